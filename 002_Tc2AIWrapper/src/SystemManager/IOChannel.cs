@@ -1,0 +1,59 @@
+using TCatSysManagerLib;
+using CalreTra.TcBaseData;
+
+namespace Tc2AIWrapper.SystemManager
+{
+    /// <summary>
+    /// Wraps one channel (variable group) and its direct variables.
+    /// </summary>
+    public class IOChannel : SmTreeItemTc2
+    {
+        IOVariableCollection variables = new IOVariableCollection();
+
+        public IOChannel(SystemManagerAccess smAccess, ITcSmTreeItem2 smTreeItem)
+            : base(smAccess, smTreeItem)
+        {
+            Init(smAccess, smTreeItem);
+        }
+
+        private void Init(SystemManagerAccess smAccess, ITcSmTreeItem2 smTreeItem)
+        {
+            foreach (ITcSmTreeItem2 childItem in smTreeItem)
+            {
+                if (childItem.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_VAR)
+                {
+                    variables.Add(new IOVariable(smAccess, childItem));
+                }
+            }
+        }
+
+        public IOVariableCollection Variables
+        {
+            get
+            {
+                return variables;
+            }
+        }
+
+        public IOVariableCollection GetLinkedVariables()
+        {
+            IOVariableCollection linkedVariables = new IOVariableCollection();
+            for (int index = 0; index < variables.Count; index++)
+            {
+                if (variables[index].LinkedItem.Count > 0 ||
+                    variables[index].GetLinkedElements().Count > 0)
+                {
+                    linkedVariables.Add(variables[index]);
+                }
+            }
+            return linkedVariables;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+
+            variables.Dispose();
+        }
+    }
+}

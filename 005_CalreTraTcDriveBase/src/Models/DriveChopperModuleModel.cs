@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Privalix.TcDriveCommon.Unit;
+
+namespace CalreTra.TcDriveBase.Models
+{
+    public class DriveChopperModuleModel
+    {
+        private static Dictionary<DriveDataNameType, DriveTuple<MDDouble>> MDDoubleParameters
+        {
+            get
+            {
+                // Each getter call returns new objects, so IsDataConsistent's != compares
+                // references against fresh instances.
+                return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>()
+                {
+                    { DriveDataNameType.contPower, new DriveTuple<MDDouble>(new MDDouble(0.0, new PowerUnit()))},
+                    { DriveDataNameType.peakPower, new DriveTuple<MDDouble>(new MDDouble(0.0, new PowerUnit()))},
+                    { DriveDataNameType.minResistance, new DriveTuple<MDDouble>(new MDDouble(0.0, new ResistanceUnit()))},
+                    { DriveDataNameType.maxThresholdVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
+                    { DriveDataNameType.minThresholdVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
+                    { DriveDataNameType.efficiency, new DriveTuple<MDDouble>(new MDDouble(0.0, new ScaleUnit()))}
+                };
+            }
+        }
+
+        public DriveChopperModuleModel(DriveModuleModel mod, DriveType t, DrivesDataSheet ds)
+        {
+            var parms = DriveChopperModuleModel.MDDoubleParameters;
+
+            // When the drive has no chopper, every rating keeps its 0 default.
+            if(mod.isChopper)
+            {
+                DriveParameterType[] chopperParams = null;
+                if (!String.IsNullOrEmpty(t.ChopperModule))
+                {
+                    chopperParams = ds.Parametersets.ChopperParameterset.Where((set) => set.ChopperType == t.ChopperModule).Select((set) => set.Parameter).FirstOrDefault();
+                }
+
+                parms = DriveModuleModel.GetMDDoubleParameters(MDDoubleParameters.Keys.ToList(), t, chopperParams);
+            }
+
+            this.contPower = parms[DriveDataNameType.contPower];
+            this.peakPower = parms[DriveDataNameType.peakPower];
+            this.minResistance = parms[DriveDataNameType.minResistance];
+            this.maxThresholdVoltage = parms[DriveDataNameType.maxThresholdVoltage];
+            this.minThresholdVoltage = parms[DriveDataNameType.minThresholdVoltage];
+            this.efficiency = parms[DriveDataNameType.efficiency];
+        }
+
+        private DriveTuple<MDDouble> contPower = null;
+        private DriveTuple<MDDouble> peakPower = null;
+        private DriveTuple<MDDouble> minResistance = null;
+        private DriveTuple<MDDouble> minThresholdVoltage = null;
+        private DriveTuple<MDDouble> maxThresholdVoltage = null;
+        private DriveTuple<MDDouble> efficiency = null;
+
+        public bool IsDataConsistent(string orderCode)
+        {
+            var MDDoubleParameterDefaults = DriveChopperModuleModel.MDDoubleParameters;
+
+
+            // Efficiency is not part of this check.
+            bool retVal = ((contPower != null) && (peakPower != null) && (minResistance != null) && (maxThresholdVoltage != null) && (minThresholdVoltage != null));
+
+            if (retVal)
+            {
+                
+                // These are reference comparisons against freshly built defaults, so they hold for
+                // any non-null value. They do not compare the stored values.
+                retVal &= (contPower != MDDoubleParameterDefaults[DriveDataNameType.contPower]);
+                retVal &= (peakPower != MDDoubleParameterDefaults[DriveDataNameType.peakPower]);
+                retVal &= (minResistance != MDDoubleParameterDefaults[DriveDataNameType.minResistance]);
+                retVal &= (maxThresholdVoltage != MDDoubleParameterDefaults[DriveDataNameType.maxThresholdVoltage]);
+                retVal &= (minThresholdVoltage != MDDoubleParameterDefaults[DriveDataNameType.minThresholdVoltage]);
+            }
+
+            return retVal;
+        }
+        public MDDouble getContPower(MainSupplyType t)
+        {
+            return this.contPower[t];
+        }
+        public MDDouble getPeakPower(MainSupplyType t)
+        {
+            return this.peakPower[t];
+        }
+        public MDDouble getMinResistance(MainSupplyType t)
+        {
+            return this.minResistance[t];
+        }
+        public MDDouble getMinThresholdVoltage(MainSupplyType t)
+        {
+            return this.minThresholdVoltage[t];
+        }
+        public MDDouble getMaxThresholdVoltage(MainSupplyType t)
+        {
+            return this.maxThresholdVoltage[t];
+        }
+        public MDDouble getEfficiency(MainSupplyType t)
+        {
+            return this.efficiency[t];
+        }
+
+    }
+}

@@ -1,0 +1,154 @@
+using System.Linq;
+using Privalix.TcDriveCommon.Unit;
+using System.Collections.Generic;
+
+namespace CalreTra.TcDriveBase.Models
+{
+    /// <summary>
+    /// Infeed data of a drive module; for modules without the power supply function every value
+    /// keeps its zero default.
+    /// </summary>
+    public class DriveInfeedModuleModel
+    {
+        public DriveInfeedModuleModel(DriveModuleModel mod, DriveType t, DrivesDataSheet ds)
+        {
+            var keysToGet = MDDoubleParameters;
+            if(mod.isPowerSupply)
+            {
+                var inftype = t.InfeedModule;
+
+                DriveParameterType[] set = null;
+                // With no infeed type, set stays null and all values come from the drive entry
+                // alone.
+                if (!string.IsNullOrEmpty(inftype))
+                    set = ds.Parametersets.InfeedParameterset.Where(set0 => set0.InfeedType == inftype).Select(set1 => set1.Parameter).FirstOrDefault();
+                // Replaces the zero defaults with read values; parameters missing from both
+                // sources become null here, not zero.
+                keysToGet = DriveModuleModel.GetMDDoubleParameters(keysToGet.Keys.ToList(), t, set);
+
+                // ALLOWEDMAINSSUPPLY is required for power supplies: an empty string makes
+                // int.Parse throw.
+                allowedMainsSupply = (MainSupplyType)int.Parse(DriveModuleModel.GetStringParam(t, set, DriveDataNameType.ALLOWEDMAINSSUPPLY));
+                maxCapacitance = InfeedMaxCapacitance.CreateInfeedMaxCapacitance(set);
+            }
+            else
+            {
+                allowedMainsSupply = MainSupplyType.UNDEFINED;
+                maxCapacitance = InfeedMaxCapacitance.CreateInfeedMaxCapacitance(null);
+            }
+
+            this.allowedMaxSupplyVoltage = keysToGet[DriveDataNameType.ALLOWEDMAXSUPPLYVOLTAGE];
+            this.allowedMinSupplyVoltage = keysToGet[DriveDataNameType.ALLOWEDMINSUPPLYVOLTAGE];
+            this.contCurrent = keysToGet[DriveDataNameType.CONTCURRENT];
+            this.efficiency = keysToGet[DriveDataNameType.EFFICIENCY];
+            this.peakCurrent = keysToGet[DriveDataNameType.PEAKCURRENT];
+            this.maxDcLinkVoltage = keysToGet[DriveDataNameType.MAXDCLINKVOLTAGE];
+        }
+
+        /// <summary>
+        /// Consistent only if the four key values were read. The inequality checks compare against
+        /// freshly built default tuples, so they hold whenever the values are non-null unless the
+        /// tuple type defines value equality.
+        /// </summary>
+        public bool IsDataConsistent(string orderCode)
+        {
+            var neededValues = MDDoubleParameters;
+            bool dataConsistent = this.contCurrent != null && this.peakCurrent != null && this.allowedMinSupplyVoltage != null && this.allowedMaxSupplyVoltage != null;
+            if (dataConsistent)
+            {
+                dataConsistent = dataConsistent && this.contCurrent != neededValues[DriveDataNameType.CONTCURRENT];
+                dataConsistent = dataConsistent && this.peakCurrent != neededValues[DriveDataNameType.PEAKCURRENT];
+                dataConsistent = dataConsistent && this.allowedMinSupplyVoltage != neededValues[DriveDataNameType.ALLOWEDMINSUPPLYVOLTAGE];
+                dataConsistent = dataConsistent && this.allowedMaxSupplyVoltage != neededValues[DriveDataNameType.ALLOWEDMAXSUPPLYVOLTAGE];
+            }
+            return dataConsistent;
+        }
+
+
+
+        /// <summary>
+        /// Built anew on each access so callers never share or change the default tuples.
+        /// </summary>
+        private static Dictionary<DriveDataNameType, DriveTuple<MDDouble>> MDDoubleParameters
+        {
+            get
+            {
+                return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>
+                {
+                    {DriveDataNameType.ALLOWEDMAXSUPPLYVOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))},
+                    {DriveDataNameType.ALLOWEDMINSUPPLYVOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))},
+                    {DriveDataNameType.CONTCURRENT, new DriveTuple<MDDouble>(new MDDouble(0, new CurrentUnit()))},
+                    {DriveDataNameType.EFFICIENCY, new DriveTuple<MDDouble>(new MDDouble(0, new ScaleUnit()))},
+                    {DriveDataNameType.PEAKCURRENT, new DriveTuple<MDDouble>(new MDDouble(0, new CurrentUnit()))},
+                    {DriveDataNameType.MAXDCLINKVOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))}
+                };
+            }
+        }
+
+        public MDDouble getContCurrent(MainSupplyType t)
+        {
+            return this.contCurrent[t];
+        }
+
+        public MDDouble getPeakCurrent(MainSupplyType t)
+        {
+            return this.peakCurrent[t];
+        }
+
+        public MDDouble getEfficiency(MainSupplyType t)
+        {
+            return this.efficiency[t];
+        }
+
+        public MDDouble getAllowedMinSupplyVoltage(MainSupplyType t)
+        {
+            return this.allowedMinSupplyVoltage[t];
+        }
+
+        public MDDouble getAllowedMaxSupplyVoltage(MainSupplyType t)
+        {
+            return this.allowedMaxSupplyVoltage[t];
+        }
+
+        public MDDouble getMaxDcLinkVoltage(MainSupplyType t)
+        {
+            return this.maxDcLinkVoltage[t];
+        }
+
+        public MainSupplyType getAllowedMainsSupply()
+        {
+            return this.allowedMainsSupply;
+        }
+        
+        /// <summary>
+        /// The supply type must share a bit with the allowed mask, and the voltage must lie in that
+        /// type's inclusive range.
+        /// </summary>
+        public bool IsAllowedSupply(MDDouble voltage, MainSupplyType supplyType)
+        {
+            return (((int)(this.allowedMainsSupply & supplyType) > 0) && (voltage.ValueInSI >= getAllowedMinSupplyVoltage(supplyType).ValueInSI && voltage.ValueInSI <= getAllowedMaxSupplyVoltage(supplyType).ValueInSI));
+        }
+
+        public MDDouble GetMaxmialCapacitance(double dcLinkVoltage)
+        {
+            if(maxCapacitance == null)
+                return null;
+
+            return maxCapacitance.GetMaxCapacitance(dcLinkVoltage);
+        }
+
+
+        private DriveTuple<MDDouble> contCurrent = null;
+        private DriveTuple<MDDouble> peakCurrent = null;
+        private DriveTuple<MDDouble> efficiency = null;
+        private DriveTuple<MDDouble> allowedMinSupplyVoltage = null;
+        private DriveTuple<MDDouble> allowedMaxSupplyVoltage = null;
+        private DriveTuple<MDDouble> maxDcLinkVoltage = null;
+        /// <summary>
+        /// Zero means no supply type is allowed, so IsAllowedSupply returns false for every type.
+        /// </summary>
+        private MainSupplyType allowedMainsSupply = 0;
+
+        private InfeedMaxCapacitance maxCapacitance = null;
+    }
+}

@@ -1,0 +1,23 @@
+namespace CalreTra.TcDriveManagerLib {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.33440")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum ControllerTypeScalingPositionScalingScalingMethod {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("no scaling")]
+        noscaling,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("rotational scaling")]
+        rotationalscaling,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("linear scaling")]
+        linearscaling,
+    }
+}

@@ -1,0 +1,19 @@
+namespace CalreTra.TcDriveManagerLib {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.33440")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum ControllerTypeScalingPositionScalingScalingType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("preferred scaling")]
+        preferredscaling,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("parameter scaling")]
+        parameterscaling,
+    }
+}

@@ -1,0 +1,16 @@
+namespace CalreTra.TcDriveManagerLib
+{
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// How an external bleeder is used; Unknown (0) is the default.
+    /// </summary>
+    public enum ExternalBleederUsageMode
+    {
+        Unknown = 0,
+
+        System = 1,
+
+        Standalone = 2
+    }
+}

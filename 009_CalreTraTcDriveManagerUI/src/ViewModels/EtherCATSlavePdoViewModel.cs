@@ -1,0 +1,18 @@
+using CalreTra.TcBaseData;
+using Privalix.TcDriveUICommon.ViewModels;
+using Privalix.TcDriveUICommon.ApplicationContracts;
+using System.Xml.Serialization;
+
+namespace CalreTra.TcDriveManagerUI.ViewModels
+{
+    /// <summary>
+    /// Empty observable object; it adds no properties to the base.
+    /// </summary>
+    public class EtherCATSlavePdoViewModel : ObservableObject
+    {
+        public EtherCATSlavePdoViewModel()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using CalreTra.MotionManagerUI.Adapter;
+using CalreTra.MotionManagerUI.Filter;
+using CalreTra.MotionManagerUI.Util;
+using CalreTra.TcDriveManagerUI.Properties;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CalreTra.TcDriveManagerUI.ViewModels
+{
+    public class PreviewDriveDefViewModel : TreeViewItemViewModel
+    {
+        /// <summary>
+        /// Parent must be another preview node, so only preview nodes nest here.
+        /// </summary>
+        public PreviewDriveDefViewModel(PreviewDriveDefViewModel parent) : base(parent, false)
+        {
+
+        }
+    }
+}

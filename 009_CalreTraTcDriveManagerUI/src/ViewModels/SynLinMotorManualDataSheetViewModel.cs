@@ -1,0 +1,349 @@
+using Privalix.TcDriveCommon.Unit;
+using Privalix.TcDriveCommon.Unit.AbstractUnitSystems;
+using CalreTra.TcDriveBase;
+using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveUICommon.ViewModelBase;
+
+namespace CalreTra.TcDriveManagerUI.ViewModels
+{
+    /// <summary>
+    /// Data sheet view model for linear motors. The basic group is built here entirely, without
+    /// calling the base implementation, so every row this group shows must be ensured in this
+    /// method.
+    /// </summary>
+    public class SynLinMotorManualDataSheetViewModel : SynMotorManualDataSheetViewModel
+    {
+        public SynLinMotorManualDataSheetViewModel() : base(ConstrTypeType.PreSelectLinearMotor)
+        {
+        }
+
+        /// <summary>
+        /// The basic group is prefilled only from an entry whose construct type is
+        /// PreSelectLinearMotor. See the note on the second branch for entries of another type.
+        /// </summary>
+        protected override void InitBasicDataSheetParaCol(DMMotorType initmotorType, bool raisedFromTakeOver)
+        {
+            // The collection is created lazily and then reused. Repeated calls, such as a
+            // take-over, ensure items in the existing collection instead of building a new one.
+            if (synBasicDataSheetParaCol == null)
+                synBasicDataSheetParaCol = new ManualDataSheetParameterCollection { Name = BasicInputGroupName, Fixed = true };
+
+            TimeUnit timeUnitModel = new TimeUnit(TimeUnit.TimeUnitEnum.Default);
+
+            // init_empty covers a missing motor and a motor without synchronous database data. The
+            // repeated null check in the next condition is already implied by !init_empty.
+            bool init_empty = initmotorType == null || initmotorType.SynchronAcMotorDatabase == null;
+            // An entry that exists but has a different construct type matches neither this branch
+            // nor the init_empty branch. In that case no rows are ensured, and an existing
+            // collection keeps its earlier values.
+            if (!init_empty && initmotorType.SynchronAcMotorDatabase != null &&
+                initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.PreSelectLinearMotor)
+            {
+                synBasicDataSheetParaCol.EnsureTextItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.Vendor.ToString(),
+                        "Vendor",
+                        initmotorType.SynchronAcMotorDatabase.VendorName,
+                        0);
+                // An empty order code falls back to the electric motor type of the database type.
+                // That fallback can still be null when DatabaseType is missing.
+                string orderCode = initmotorType.SynchronAcMotorDatabase.OrderCode;
+                if(string.IsNullOrEmpty(orderCode))
+                {
+                    orderCode = initmotorType.DatabaseType?.ElectricMotorType;
+                }
+                synBasicDataSheetParaCol.EnsureTextItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.OrderCode.ToString(),
+                        "Order code",
+                        orderCode,
+                        0);
+
+                // Standstill force reads ContinousStallTorqueForce, the shared torque/force field,
+                // and is keyed by MotorDataNameTypeExtra.F0 instead of a DataNameType.
+                double f0 = initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce != null ? initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce.ValueInSI : 0.0;
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        MotorDataNameTypeExtra.F0.ToString(),
+                        "Standstill force",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                        f0);
+
+                double standstillCurrent = initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent != null ? initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent.ValueInSI : 0.0;
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.ContinousStallCurrent.ToString(),
+                        "Standstill current",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        standstillCurrent);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.RmsCurrent.ToString(),
+                        "Rated current",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        initmotorType.SynchronAcMotorDatabase.RmsCurrent != null ? initmotorType.SynchronAcMotorDatabase.RmsCurrent.ValueInSI : 0.0);
+
+                // Peak force is stored under the OutputMaxForce key and read from PeakTorqueForce.
+                // For linear motors this key therefore holds the peak force.
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.OutputMaxForce.ToString(),
+                        "Peak force",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                       initmotorType.SynchronAcMotorDatabase.PeakTorqueForce != null ? initmotorType.SynchronAcMotorDatabase.PeakTorqueForce.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.PeakCurrent.ToString(),
+                        "Peak current",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        initmotorType.SynchronAcMotorDatabase.PeakCurrent != null ? initmotorType.SynchronAcMotorDatabase.PeakCurrent.ValueInSI : 0.0);
+
+                // Max. mechanical speed is stored under the OutputMaxSpeed key, which is the same
+                // key the actuator uses for output max speed.
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.OutputMaxSpeed.ToString(),
+                        "Max. mechanical speed",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedUnit,
+                        initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.NomRmsUmain.ToString(),
+                        "Max. rated mains voltage",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                        initmotorType.SynchronAcMotorDatabase.NomRmsUmain != null ? initmotorType.SynchronAcMotorDatabase.NomRmsUmain.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.MaxDcLinkVoltage.ToString(),
+                        "Max. DC-Link voltage",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                       initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage != null ? initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.VoltageConstant.ToString(),
+                        "Voltage constant",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedVoltageConstantUnit,
+                        initmotorType.SynchronAcMotorDatabase.VoltageConstant != null ? initmotorType.SynchronAcMotorDatabase.VoltageConstant.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.PolePairLength.ToString(),
+                        "Pole pair distance",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLengthUnit,
+                        initmotorType.SynchronAcMotorDatabase.PolePairLength != null ? initmotorType.SynchronAcMotorDatabase.PolePairLength.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.WindingResistancePh2Ph.ToString(),
+                        "Winding resistance R Ph-Ph 20°C",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualResistanceUnit,
+                        initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph != null ? initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                       CalreTra.TcDriveBase.DataNameType.WindingInductancePh2Ph.ToString(),
+                       "Winding inductance L Ph-Ph 20°C",
+                       CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualInductanceUnit,
+                       initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph != null ? initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.CoilMass.ToString(),
+                        "Motor coil mass",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualMassUnit,
+                        initmotorType.SynchronAcMotorDatabase.CoilMass != null ? initmotorType.SynchronAcMotorDatabase.CoilMass.ValueInSI : 0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.WarningTemerature.ToString(),
+                        "Motor warning temperature",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
+                        initmotorType.SynchronAcMotorDatabase.WarningTemerature != null ? initmotorType.SynchronAcMotorDatabase.WarningTemerature.ValueInSI : 0.0,
+                        1);
+
+                // Unlike the rows above, the shut down temperature, thermal time constant and i²t
+                // time constant come from DatabaseParameters through GetInitDouble, not from typed
+                // properties. So they are not null-guarded here.
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.MaxTemperature.ToString(),
+                        "Motor shut down temperature",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
+                        GetInitDouble(DataNameType.MaxTemperature, initmotorType.DatabaseParameters),
+                        1);
+
+                // Only the thermal time constant is converted from the default time unit to SI.
+                // The i²t time constant below is passed as read, so the two may be in different
+                // units.
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.TimeConstantWThCoil.ToString(),
+                        "Motor thermal time constant",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        timeUnitModel.ConvertToSI(GetInitDouble(DataNameType.TimeConstantWThCoil, initmotorType.DatabaseParameters)));
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.TimeConstantI2t.ToString(),
+                        "Time constant i²t",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        GetInitDouble(DataNameType.TimeConstantI2t, initmotorType.DatabaseParameters),
+                        1);
+            }
+
+            // The empty branch ensures the same keys, labels, units and trailing arguments as the
+            // filled branch, with null text and 0.0 values. Keep both branches aligned when adding
+            // or changing a row.
+            if (init_empty)
+            {
+                synBasicDataSheetParaCol.EnsureTextItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.Vendor.ToString(),
+                        "Vendor",
+                        null, 0);
+                synBasicDataSheetParaCol.EnsureTextItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.OrderCode.ToString(),
+                        "Order code",
+                        null, 0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        MotorDataNameTypeExtra.F0.ToString(),
+                        "Standstill force",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.ContinousStallCurrent.ToString(),
+                        "Standstill current",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.RmsCurrent.ToString(),
+                        "Rated current",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.OutputMaxForce.ToString(),
+                        "Peak force",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.PeakCurrent.ToString(),
+                        "Peak current",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.OutputMaxSpeed.ToString(),
+                        "Max. mechanical speed",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.NomRmsUmain.ToString(),
+                        "Max. rated mains voltage",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        CalreTra.TcDriveBase.DataNameType.MaxDcLinkVoltage.ToString(),
+                        "Max. DC-Link voltage",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.VoltageConstant.ToString(),
+                        "Voltage constant",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedVoltageConstantUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.PolePairLength.ToString(),
+                        "Pole pair distance",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLengthUnit,
+                        0.0);
+
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.WindingResistancePh2Ph.ToString(),
+                        "Winding resistance R Ph-Ph 20°C",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualResistanceUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                       DataNameType.WindingInductancePh2Ph.ToString(),
+                       "Winding inductance L Ph-Ph 20°C",
+                       CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualInductanceUnit,
+                       0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.CoilMass.ToString(),
+                        "Motor coil mass",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualMassUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.WarningTemerature.ToString(),
+                        "Motor warning temperature",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
+                        0.0,
+                        1);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.MaxTemperature.ToString(),
+                        "Motor shut down temperature",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
+                        0.0,
+                        1);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.TimeConstantWThCoil.ToString(),
+                        "Motor thermal time constant",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        0.0);
+                synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.TimeConstantI2t.ToString(),
+                        "Time constant i²t",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        0.0,
+                        1);
+            }
+        }
+
+        /// <summary>
+        /// The holding brake group is prefilled only for a PreSelectLinearMotor entry. Every other
+        /// case, including a missing motor or an entry of another type, resets the three brake rows
+        /// to zero.
+        /// </summary>
+        protected override void InitHoldingBrakeDataSheetParaCol(DMMotorType initmotortype)
+        {
+            // The base runs first. The null check below covers the case where the base did not
+            // create the collection.
+            base.InitHoldingBrakeDataSheetParaCol(initmotortype);
+
+            if (holdingBrakeDataSheetParaCol == null)
+                holdingBrakeDataSheetParaCol = new ManualDataSheetParameterCollection { Name = HoldingBrakeGroupName, Fixed = true };
+
+            if (initmotortype != null && initmotortype.SynchronAcMotorDatabase != null && initmotortype.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.PreSelectLinearMotor)
+            {
+                // Delay times are taken from DatabaseParameters without unit conversion. The keys
+                // end in Ms, so the value is passed on as stored.
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.ReleaseDelayTimeMs.ToString(),
+                        "Release delay time",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        GetInitDouble(DataNameType.ReleaseDelayTimeMs, initmotortype.DatabaseParameters),
+                        0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.ApplicationDelayTimeMs.ToString(),
+                        "Application delay time",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        GetInitDouble(DataNameType.ApplicationDelayTimeMs, initmotortype.DatabaseParameters),
+                        0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.MinHoldingBrakeCurrent.ToString(),
+                        "Min. motor brake current for brake monitoring",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        GetInitDouble(DataNameType.MinHoldingBrakeCurrent, initmotortype.DatabaseParameters),
+                        1);
+
+                // The early return keeps the zero defaults below from overwriting the prefilled
+                // values.
+                return; 
+            }
+
+            // The zero defaults use the same keys, units and trailing arguments as the prefilled
+            // rows, so the collection has identical rows in both paths.
+            holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
+                        DataNameType.ReleaseDelayTimeMs.ToString(),
+                        "Release delay time",
+                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        0.0,
+                        0);
+            holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
+                    DataNameType.ApplicationDelayTimeMs.ToString(),
+                    "Application delay time",
+                    CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                    0.0,
+                    0);
+            holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
+                    DataNameType.MinHoldingBrakeCurrent.ToString(),
+                    "Min. motor brake current for brake monitoring",
+                    CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                    0.0,
+                    1);
+
+        }
+    }
+}

@@ -1,0 +1,282 @@
+using Privalix.TcDriveCommon.Systems;
+using Privalix.TcDriveCommon.Unit;
+using System.Collections.Generic;
+using System.Linq;
+using TcDriveCommon.Systems;
+using CalreTra.TcDriveBase;
+using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveBase.Models;
+
+namespace CalreTra.TcDriveManagerUI.ViewModels
+{
+	public class SynRotMotorManualDataSheetViewModel : SynMotorManualDataSheetViewModel
+	{
+		public SynRotMotorManualDataSheetViewModel() : base(ConstrTypeType.Type_Rotative) { }
+
+		protected override void InitBasicDataSheetParaCol(DMMotorType initmotorType, bool raisedFromTakeOver = false)
+		{
+			// The collection is created once and reused; EnsureItemWrapper calls update items that
+			// already exist, so re-running this on take-over refreshes values instead of
+			// duplicating rows.
+			if (synBasicDataSheetParaCol == null)
+			{
+				synBasicDataSheetParaCol = new ManualDataSheetParameterCollection()
+				{
+					Name = BasicInputGroupName,
+					Fixed = true
+				};
+			}
+
+			AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM);
+			VoltageConstantUnit voltageConstantUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.V_min_div_rad);
+			TimeUnit timeUnit = new TimeUnit(TimeUnit.TimeUnitEnum.ms);
+
+			// A database motor whose construct type is rotative or undefined is taken over; any
+			// other or missing motor gets an empty sheet with zeros. The null-conditional checks
+			// mean a null motor type falls to the else branch, so the unguarded accesses inside
+			// are reached only with a non-null database entry.
+			if ((initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.Type_Rotative) || (initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.Type_Undefined))
+			{
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorType.ToString(), "Vendor", initmotorType.SynchronAcMotorDatabase.VendorName);
+				string sOrderCode = initmotorType.SynchronAcMotorDatabase.OrderCode;
+				// Falls back to the electric motor type name when the database has no order code;
+				// this may still be null if DatabaseType is missing.
+				if (string.IsNullOrEmpty(sOrderCode))
+				{
+					sOrderCode = initmotorType.DatabaseType?.ElectricMotorType;
+				}
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCodeType.ToString(), "Order code", sOrderCode);
+				// Each database value that is missing becomes 0.0, so the sheet always has every
+				// item even for incomplete database entries.
+				double dContiStallMoT = (initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce.ValueInSI : 0.0;
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.Torque, dContiStallMoT);
+				double dContiStallCur = (initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent != null) ? initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent.ValueInSI : 0.0;
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.ElecCurrent, dContiStallCur);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.ElecCurrent, (initmotorType.SynchronAcMotorDatabase.RmsCurrent != null) ? initmotorType.SynchronAcMotorDatabase.RmsCurrent.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.Torque, (initmotorType.SynchronAcMotorDatabase.PeakTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.PeakTorqueForce.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.ElecCurrent, (initmotorType.SynchronAcMotorDatabase.PeakCurrent != null) ? initmotorType.SynchronAcMotorDatabase.PeakCurrent.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.RotationalVelocityRPM, (initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed != null) ? initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.ElecPotential, (initmotorType.SynchronAcMotorDatabase.NomRmsUmain != null) ? initmotorType.SynchronAcMotorDatabase.NomRmsUmain.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.ElecPotential, (initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage != null) ? initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VoltageConstRMS, (initmotorType.SynchronAcMotorDatabase.VoltageConstant != null) ? initmotorType.SynchronAcMotorDatabase.VoltageConstant.ValueInSI : 0.0);
+				// Pole pairs are stored as a double in the database and truncated to an int here.
+				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.Cardinal, (initmotorType.SynchronAcMotorDatabase.PolePairs != null) ? (int)initmotorType.SynchronAcMotorDatabase.PolePairs.ValueInSI : 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.ElecResistance, (initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.ElecInductance, (initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia, (initmotorType.SynchronAcMotorDatabase.Inertia != null) ? initmotorType.SynchronAcMotorDatabase.Inertia.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.Temperature, (initmotorType.SynchronAcMotorDatabase.WarningTemerature != null) ? initmotorType.SynchronAcMotorDatabase.WarningTemerature.ValueInSI : 0.0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.Temperature, GetInitDouble(DataNameType.ShutdownTempMotorType, initmotorType.DatabaseParameters), 1);
+				// The thermal time constant read from the parameters is converted from
+				// milliseconds into SI seconds before it is stored.
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.Time, timeUnit.ConvertToSI(GetInitDouble(DataNameType.THTConstType, initmotorType.DatabaseParameters)));
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.Time, GetInitDouble(DataNameType.THTConstUnitType, initmotorType.DatabaseParameters), 1);
+			}
+			else
+			{
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorType.ToString(), "Vendor", null);
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCodeType.ToString(), "Order code", null);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.Torque, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.ElecCurrent, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.ElecCurrent, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.Torque, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.ElecCurrent, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.RotationalVelocityRPM, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.ElecPotential, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.ElecPotential, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VoltageConstRMS, 0);
+				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.Cardinal, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.ElecResistance, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.ElecInductance, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.Temperature, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.Temperature, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.Time, 0); //sec
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.Time, 0, 1);
+			}
+		}
+
+		protected override void InitNominalPointsDataSheetParaCol(DMMotorType initmotorType)
+		{
+			// The base class runs first; this override then builds or rebuilds the rotative
+			// operating-point rows.
+			base.InitNominalPointsDataSheetParaCol(initmotorType);
+
+			if (synNominalPointsDataSheetParaCol == null)
+			{
+				synNominalPointsDataSheetParaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
+
+				// Rows are taken over only from a rotative motor with at least one operating
+				// point. A non-null motor without them leaves the group with no rows, while a null
+				// motor gets a single zero row to edit.
+				bool isMotorTypeNull = (initmotorType == null) || (initmotorType.SynchronAcMotorDatabase == null);
+
+				if (!isMotorTypeNull
+					&& ((initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Type_Rotative)
+					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints != null
+					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints.Count > 0))
+				{
+					foreach (var op in initmotorType.SynchronAcMotorDatabase.RmsOperationPoints)
+					{
+						ManualDataSheetParameterCollection manDataSheetAddparaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.ElecPotential, op.RmsUmain.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.RotationalVelocityRPM, op.RmsSpeed.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.Torque, op.RmsTorqueForce.ValueInSI);
+
+						synNominalPointsDataSheetParaCol.Childs.Add(manDataSheetAddparaCol);
+					}
+				}
+
+				if (isMotorTypeNull)
+				{
+					ManualDataSheetParameterCollection manDataSheetAddparaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
+					AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM);
+
+					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.ElecPotential, 0);
+					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.RotationalVelocityRPM, 0);
+					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.Torque, 0);
+
+					synNominalPointsDataSheetParaCol.Childs.Add(manDataSheetAddparaCol);
+				}
+			}
+			else
+			{
+				// On later calls the previous rows are dropped and rebuilt from the new motor;
+				// unlike the first call, no zero row is added when nothing can be taken over, so
+				// the group may stay empty.
+				synNominalPointsDataSheetParaCol.Childs.Clear();
+				if ((initmotorType != null) && (initmotorType.SynchronAcMotorDatabase != null) && (initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Type_Rotative)
+					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints != null
+					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints.Count > 0)
+				{
+					foreach (var op in initmotorType.SynchronAcMotorDatabase.RmsOperationPoints)
+					{
+						ManualDataSheetParameterCollection manDataSheetAddparaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.ElecPotential, op.RmsUmain.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.RotationalVelocityRPM, op.RmsSpeed.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.Torque, op.RmsTorqueForce.ValueInSI);
+
+						synNominalPointsDataSheetParaCol.Childs.Add(manDataSheetAddparaCol);
+					}
+				}
+			}
+		}
+
+		protected override List<DSParameterType> GetNominalPointsDSParameterTypeList()
+		{
+			if (synNominalPointsDataSheetParaCol != null)
+			{
+				List<DSParameterType> DSParametertypeList = synNominalPointsDataSheetParaCol.GetDSParameterTypeList(true);
+				// Only children named as nominal-point groups count as operating points; the LINQ
+				// query is deferred and is evaluated again for the count and for each table pass.
+				var subPointsPC = from child in synNominalPointsDataSheetParaCol.Childs where child.Name == NominalPointsGroupName select child;
+				int count = subPointsPC.Count();
+				// With no operating points no tables are added, and the list from the collection
+				// is returned as it is, which may be null.
+				if (count > 0)
+				{
+					if (DSParametertypeList == null)
+						DSParametertypeList = new List<DSParameterType>();
+
+					DataNameType namedEditTableX = DataNameType.EditorMNRatedMotorType;
+					// Builds two tables from the same operating points: pass 0 fills the
+					// rated-torque table, pass 1 switches to the rated-speed table. Each point
+					// contributes one entry, so three points give two tables of three values each.
+					for (int n = 0; n < 2; n++)
+					{
+						if (n == 1)
+							namedEditTableX = DataNameType.EditorNNRatedMotorType;
+
+						UnitFractionPair xyUnits = SynchronAcMotorModel.GetDefaultParameterTableUnits(namedEditTableX);
+
+						// A table already present in the list from the collection is left
+						// untouched, so user or earlier data for that name wins over the values
+						// rebuilt here.
+						DSParameterType dSParameterType = DSParametertypeList.FirstOrDefault(p => p.Name == namedEditTableX);
+						if (dSParameterType == null)
+						{
+							dSParameterType = new DSParameterType() { Name = namedEditTableX };
+							DSParametertypeList.Add(dSParameterType);
+
+							List<ParameterTypeDataTable> ParameterTypeDataTableList = new List<ParameterTypeDataTable>();
+
+							List<Unit> defaultUnitPairList = new List<Unit>();
+							// Each table has exactly two columns, X at index 0 and Y at index 1,
+							// matching the order in which the default units are added to
+							// defaultUnitPairList.
+							for (int j = 0; j < 2; j++)
+							{
+								ParameterTypeDataTable ParameterTypeDataTableslope = new ParameterTypeDataTable();
+								ParameterTypeDataTableList.Add(ParameterTypeDataTableslope);
+								ParameterTypeDataTableslope.type = DataTypeType.LREAL_0;
+								UnitFraction ufq = (j == 0 ? xyUnits.X_Unit : xyUnits.Y_Unit);
+								defaultUnitPairList.Add(UnitUtil.GetUnitFromNumDenom(ufq.Numerator, ufq.Denominator));
+								ParameterTypeDataTableslope.unitSiNumerator = ufq.Numerator;
+								ParameterTypeDataTableslope.unitSiDenominator = ufq.Denominator;
+								// Column length equals the number of operating-point children, so
+								// indexpc below stays within range as long as subPointsPC is
+								// enumerated the same way as when it was counted.
+								ParameterTypeDataTableslope.item = new double[count];
+							}
+							dSParameterType.DataTable = ParameterTypeDataTableList.ToArray();
+
+							int indexpc = 0;
+							foreach (ManualDataSheetParameterCollection pc in subPointsPC)
+							{
+								// The X axis of both tables is the rated mains voltage of each
+								// operating point, converted from SI into the table's default X
+								// unit; the Y axis is torque for the first table and speed for the
+								// second.
+								dSParameterType.DataTable[(int)EditTable_AccessType.DataNameTable_X_Axis].item[indexpc] = defaultUnitPairList[(int)EditTable_AccessType.DataNameTable_X_Axis].ConvertFromSI(pc.GetParameter(MotorDataNameTypeExtra.Un.ToString()));
+								if (namedEditTableX == DataNameType.EditorMNRatedMotorType)
+								{
+									dSParameterType.DataTable[(int)EditTable_AccessType.DataNameTable_Y_Axis].item[indexpc] = defaultUnitPairList[(int)EditTable_AccessType.DataNameTable_Y_Axis].ConvertFromSI(pc.GetParameter(MotorDataNameTypeExtra.Mn.ToString()));
+								}
+								else
+									if (namedEditTableX == DataNameType.EditorNNRatedMotorType)
+								{
+									dSParameterType.DataTable[(int)EditTable_AccessType.DataNameTable_Y_Axis].item[indexpc] = defaultUnitPairList[(int)EditTable_AccessType.DataNameTable_Y_Axis].ConvertFromSI(pc.GetParameter(MotorDataNameTypeExtra.Nn.ToString()));
+								}
+								indexpc++;
+							}
+						}
+					}
+				}
+				return DSParametertypeList;
+			}
+
+			// Null means the nominal-points group has not been initialised yet.
+			return null;
+		}
+		protected override void InitHoldingBrakeDataSheetParaCol(DMMotorType initmotortype)
+		{
+			// The base class runs first, then the collection is created only if it does not exist
+			// yet, so later calls update the same items.
+			base.InitHoldingBrakeDataSheetParaCol(initmotortype);
+			if (holdingBrakeDataSheetParaCol == null)
+			{
+				holdingBrakeDataSheetParaCol = new ManualDataSheetParameterCollection()
+				{
+					Name = HoldingBrakeGroupName,
+					Fixed = true
+				};
+			}
+
+			// Brake data is taken from the database parameters only for a rotative motor;
+			// otherwise every brake item is reset to zero.
+			if ((initmotortype != null) && (initmotortype.SynchronAcMotorDatabase != null) && (initmotortype.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Type_Rotative))
+			{
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.Torque, GetInitDouble(DataNameType.HoldingTorqueType, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.Time, GetInitDouble(DataNameType.BrakeOpenTimeType, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.Time, GetInitDouble(DataNameType.BrakeActTimeType, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.ElecCurrent, GetInitDouble(DataNameType.BrakeCurrentType, initmotortype.DatabaseParameters), 1);
+			}
+			else
+			{
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.Torque, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.Time, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.Time, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.ElecCurrent, 0, 1);
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using CalreTra.TcDriveManagerUI.ViewModel;
+
+namespace CalreTra.TcDriveManagerUI.Views
+{
+    /// <summary>
+    /// Interaction logic for BrakeSettingView.xaml
+    /// </summary>
+    public partial class BrakeSettingView : UserControl
+    {
+        public BrakeSettingView()
+        {
+            // Builds the brake settings layout from XAML; keep it the first statement here.
+            InitializeComponent();
+        }
+    }
+}

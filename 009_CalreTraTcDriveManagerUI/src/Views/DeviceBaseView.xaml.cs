@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using CalreTra.TcDriveManagerUI.ViewModels;
+
+namespace CalreTra.TcDriveManagerUI.Views
+{
+    /// <summary>
+    /// Interaction logic for DeviceBaseView.xaml
+    /// </summary>
+    public partial class DeviceBaseView : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML and must run before any named element of the view is
+        /// used.
+        /// </summary>
+        public DeviceBaseView()
+        {
+            InitializeComponent();
+        }
+    }
+}

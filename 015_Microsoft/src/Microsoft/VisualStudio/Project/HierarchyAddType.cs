@@ -1,0 +1,11 @@
+namespace Microsoft.VisualStudio.Project
+{
+    /// <summary>
+    /// Separates creating a new item from adding an existing one.
+    /// </summary>
+    public enum HierarchyAddType
+    {
+        AddNewItem,
+        AddExistingItem
+    }
+}

@@ -1,0 +1,58 @@
+namespace TwinCAT.Measurement.Scope.API.Converter
+{
+    using System;
+    using System.ComponentModel;
+    using System.Globalization;
+    using TwinCAT.Scope2.Tools;
+
+    /// <summary>
+    /// shows timestamps (FILETIME type) in a human readable format
+    /// </summary>
+    public class TimeStampConverter : TypeConverter
+    {
+        private string BuildFormatString()
+        {
+            // The decimal separator comes from TimeNDateConversions, so the fraction after the
+            // seconds matches the separator that tool uses; "FFFFFFF" drops trailing zeros of the
+            // seven tick digits.
+            return "dd/MM/yyyy HH:mm:ss" + TimeNDateConversions.DecimalSeparatorString + "FFFFFFF";
+        }
+
+        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+        {
+            return typeof(string) == destinationType;
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (value is long)
+            {
+                long FileTime = (long)value;
+                // The long is a Windows FILETIME; FromFileTime converts it to local time.
+                return DateTime.FromFileTime(FileTime).ToString(BuildFormatString());
+            }
+
+            return base.ConvertTo(context, culture, value, destinationType);
+        }
+
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            return typeof(string) == sourceType;
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            string strValue = value as string;
+            DateTime Dummy;
+
+            // Parsing uses the current culture, not the fixed display format, so the day/month
+            // order accepted on input can differ from the one shown.
+            if (strValue != null && DateTime.TryParse(strValue , out Dummy))
+            {
+                return Dummy.ToFileTime();
+            }
+
+            return base.ConvertFrom(context, culture, value);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace TwinCAT.Measurement.Scope.Control.CommentWindow.View
+{
+    /// <summary>
+    /// Interaktionslogik für CommentGroupTitleView.xaml
+    /// </summary>
+    public partial class CommentGroupTitleView : UserControl
+    {
+        /// <summary>
+        /// The control's layout and named elements come from the matching markup file, loaded here.
+        /// </summary>
+        public CommentGroupTitleView()
+        {
+            // This must stay the first call; named elements are null until it runs.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,192 @@
+using System;
+using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Scope2.Charting.ChartingBase;
+using TwinCAT.Scope2.Communications;
+
+namespace TwinCAT.Measurement.Scope.Control.Presenter
+{
+    /// <summary>
+    /// Keeps the graph's interaction mode in step with the stored InteractionShape and passes the
+    /// graph's FindModifyStartIndex requests on to listeners of this presenter.
+    /// </summary>
+    internal class InteractionShapePresenter : ShapePresenter
+    {
+        //--------------------------------------------------------------------------------
+        internal InteractionShapePresenter(IGraph graph, ScopeShape shape)
+            :base(graph, shape)
+        { }
+
+        /// <summary>
+        /// Raised with the graph's own sender and event args, so handlers see the graph as sender.
+        /// </summary>
+        internal event EventHandler<ModifyStartIndexEventArgs> FindModifyStartIndex;
+
+        //--------------------------------------------------------------------------------
+        #region  InteractionConvert
+        public static Interactions InteractionConvert(InteractionTypes interaction)
+        {
+            switch (interaction)
+            {
+                case InteractionTypes.Annotate:
+                    
+                    return Interactions.Annotate;
+
+                case InteractionTypes.Cursor:
+                    
+                    return Interactions.Cursor;
+
+                case InteractionTypes.Draw:
+                    
+                    return Interactions.Draw;
+
+                case InteractionTypes.MeasureSignalDistance:
+                    
+                    return Interactions.MeasureSignalDistance;
+
+                case InteractionTypes.Units:
+
+                    return Interactions.Units;
+
+                case InteractionTypes.Fusion:
+
+                    return Interactions.Fusion;
+
+                case InteractionTypes.MeasureSignalFrequency:
+                    return Interactions.MeasureSignalFrequency;
+
+                // Any value without a case maps to None, so a new member must be added to both
+                // switches or its mode turns into None.
+                default:
+                    return Interactions.None;
+            }
+        }
+
+        public static InteractionTypes InteractionConvert(Interactions interaction)
+        {
+            switch (interaction)
+            {
+                case Interactions.Annotate:
+                    
+                    return InteractionTypes.Annotate;
+
+                case Interactions.Cursor:
+                    
+                    return InteractionTypes.Cursor;
+
+                case Interactions.Draw:
+                    
+                    return InteractionTypes.Draw;
+
+                case Interactions.MeasureSignalDistance:
+                    
+                    return InteractionTypes.MeasureSignalDistance;
+
+                case Interactions.Units:
+                    return InteractionTypes.Units;
+
+                case Interactions.Fusion:
+                    return InteractionTypes.Fusion;
+
+                case Interactions.MeasureSignalFrequency:
+                    return InteractionTypes.MeasureSignalFrequency;
+
+                default:
+
+                    return InteractionTypes.None;
+            }
+        }
+        #endregion
+        //--------------------------------------------------------------------------------
+        protected internal override void BeforeModelShapeChanged()
+        {
+            base.BeforeModelShapeChanged();
+
+            // The handler is removed from the outgoing shape so that its later mode changes no
+            // longer reach the graph.
+            if (ModelShape is InteractionShape)
+            {
+                ((InteractionShape)ModelShape).InteractionChanged -= Shape_InteractionChanged;
+            }
+        }
+        //--------------------------------------------------------------------------------
+        protected internal override void OnModelShapeChanged()
+        {
+            base.OnModelShapeChanged();
+
+            if (ModelShape is InteractionShape)
+            {
+                if (Graph != null)
+                {
+                    // The current mode is pushed at once because InteractionChanged only reports
+                    // later changes.
+                    Graph.Interaction = InteractionConvert(((InteractionShape)ModelShape).Interaction);
+                }
+
+                ((InteractionShape)ModelShape).InteractionChanged += Shape_InteractionChanged;
+            }
+        }
+        //--------------------------------------------------------------------------------
+        protected override void OnGraphChanged()
+        {
+            if (Graph != null)
+            {
+                if (ModelShape is InteractionShape)
+                {
+                    // The graph's requests are forwarded only when the model is an
+                    // InteractionShape.
+                    Graph.FindModifyStartIndex += Graph_FindModifyStartIndex;
+
+                    Graph.Interaction = InteractionConvert(((InteractionShape)ModelShape).Interaction);
+
+                    ResetStyle();
+
+                    Graph.BringToFront();
+
+                    RefreshPoints();
+                }
+            }
+        }
+        //--------------------------------------------------------------------------------
+        protected override void OnBeforeGraphChanged()
+        {
+            base.OnBeforeGraphChanged();
+
+            if (Graph != null)
+            {
+                // Removing a handler that was never added does nothing, so this runs even if the
+                // model was not an InteractionShape.
+                Graph.FindModifyStartIndex -= Graph_FindModifyStartIndex;
+            }
+        }
+        //--------------------------------------------------------------------------------
+        protected override void ResetStyle()
+        {
+            base.ResetStyle();
+
+            if (Graph != null)
+            {
+                // The overlay is drawn as a cursor series and kept in front of the other series.
+                Graph.SeriesType = SeriesTypes.Cursor;
+
+                Graph.BringToFront();
+            }
+        }
+        //--------------------------------------------------------------------------------
+        private void Shape_InteractionChanged(object sender, EventArgs e)
+        {
+            if (Graph != null)
+            {
+                if (ModelShape is InteractionShape)
+                {
+                    Graph.Interaction = InteractionConvert(((InteractionShape)ModelShape).Interaction);
+                }
+            }
+        }
+        //--------------------------------------------------------------------------------
+        private void Graph_FindModifyStartIndex(object sender, ModifyStartIndexEventArgs e)
+        {
+            // With no subscribers the request is dropped and the args are left unchanged.
+            FindModifyStartIndex?.Invoke(sender, e);
+        }
+    }
+}

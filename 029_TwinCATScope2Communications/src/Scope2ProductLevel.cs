@@ -1,0 +1,19 @@
+namespace TwinCAT.Scope2.Communications
+{
+    /// <summary>
+    /// Each level is a separate bit. ALY_BETA sits at 0x1000, apart from the low levels.
+    /// </summary>
+    public enum Scope2ProductLevel : ushort
+    {
+        NONE = 0x0000,
+        EXPIREDDEMO = 0x0001,
+        DEMO = 0x0002,
+        LICENSED = 0x0004,
+        BASE = 0x0008,
+        PROFESSIONAL_TRIAL = 0x0010,
+        PROFESSIONAL = 0x0020,
+        ULTIMATE_TRIAL = 0x0040,
+        ULTIMATE = 0x0080,
+        ALY_BETA = 0x1000,
+    }
+}

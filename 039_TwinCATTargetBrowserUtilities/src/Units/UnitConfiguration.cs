@@ -1,0 +1,181 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using TwinCAT.TargetBrowser.Definition;
+
+namespace TwinCAT.TargetBrowser.Utilities.Units
+{
+    /// <summary>
+    /// Groups the base unit, user unit and transformation read for one symbol; the parameterless
+    /// constructor gives each its defaults.
+    /// </summary>
+    public class UnitConfiguration
+    {
+        private Unit _unit;
+        private DerivedUnit _userUnit;
+        private UnitTransformation _transformation;
+        #region Constructors
+        public UnitConfiguration()
+        {
+            _unit = new Unit();
+            _userUnit = new DerivedUnit();
+            _transformation = new UnitTransformation();
+        }
+
+        public UnitConfiguration(Unit unit, DerivedUnit userUnit, UnitTransformation transformation)
+        {
+            _unit = unit;
+            _userUnit = userUnit;
+            _transformation = transformation;
+        }
+        #endregion
+
+        #region Properties
+        public Unit Unit
+        {
+            get { return _unit; }
+        }
+
+        public DerivedUnit UserUnit
+        {
+            get { return _userUnit; }
+        }
+
+        public UnitTransformation Transformation
+        {
+            get { return _transformation; }
+        }
+        #endregion
+
+        #region Overridden methods
+        /// <summary>
+        /// Return a text string from the current configuration
+        /// </summary>
+        /// <returns>returns: <b>Name Symbol (SI Unit)</b></returns>
+        public override string ToString()
+        {
+            // The user unit is shown first, then the transformation, then the base unit; a
+            // dimensionless base unit with neither yields an empty string.
+            if (UserUnit != null && !UserUnit.Name.Equals("None"))
+            {
+                // A user unit without its own prefix borrows the base unit's prefix symbol.
+                if(!UserUnit.Prefix.Equals(eUnitPrefix.none))
+                    return UserUnit.PrefixSymbol + UserUnit.Symbol + " (" + UserUnit.BaseName + ")";
+                else
+                    return this.Unit.PrefixSymbol + UserUnit.Symbol + " (" + UserUnit.BaseName + ")";
+            }
+            else if (Transformation != null && !Transformation.Name.Equals("None"))
+            {
+                if (!UserUnit.Prefix.Equals(eUnitPrefix.none))
+                    return UserUnit.PrefixSymbol + Transformation.Symbol + " (" + Transformation.TargetUnit + ")";
+                else
+                    return this.Unit.PrefixSymbol + Transformation.Symbol + " (" + Transformation.TargetUnit + ")";
+            }
+            else if (this.Unit.BaseUnit.Equals(eUnitBase.UnitOfOne))
+            {
+                return "";
+            }
+            else
+            {
+                if (!UserUnit.Prefix.Equals(eUnitPrefix.none))
+                {
+                    // A null Name, as left by a base unit that SetNameNSymbol has no case for,
+                    // drops the parenthesised part.
+                    if (this.Unit.Name != null)
+                    {
+                        return UserUnit.PrefixSymbol + this.Unit.Symbol + " (" + this.Unit.Name + ")";
+                    }
+                    else
+                    {
+                        return UserUnit.PrefixSymbol + this.Unit.Symbol;
+                    }
+                }
+                else
+                {
+                    if (this.Unit.Name != null)
+                    {
+                        return this.Unit.PrefixSymbol + this.Unit.Symbol + " (" + this.Unit.Name + ")";
+                    }
+                    else
+                    {
+                        return this.Unit.PrefixSymbol + this.Unit.Symbol;
+                    }
+                    
+                }
+            }
+        }
+        #endregion
+
+        #region Static methods
+        /// <summary>
+        /// Attributes on the variable itself win over those on its data type, each kind on its own.
+        /// A variable with only UserUnit, whose type carries BaseUnit and UserUnit, gets the type's
+        /// BaseUnit and its own UserUnit. Kinds found on neither keep the defaults.
+        /// </summary>
+        public static UnitConfiguration FromSymbol(ISymbol symbol)
+        {
+            if (symbol == null) { throw new ArgumentNullException("symbol"); }
+
+            // These flags record what the instance supplied, so the data type pass cannot
+            // overwrite it.
+            bool hasBaseUnit = false;
+            bool hasUserUnit = false;
+            bool hasUnitTransformation = false;
+
+            // Set default attributes
+            Unit uUnit = new Unit();
+            DerivedUnit duUnit = new DerivedUnit();
+            UnitTransformation uTransUnit = new UnitTransformation();
+
+            // Set CultureInfo:
+            CultureInfo culture = CultureInfo.CreateSpecificCulture("en-US");
+
+            // Parse symbol properties in preferential order: Variable instance -> DataType instance
+            foreach (IProperty property in symbol.Properties)
+            {
+                // If one attribute occurs twice, the later property replaces the earlier one.
+                if (property.Name == "BaseUnit")
+                {
+                    hasBaseUnit = true;
+                    uUnit = Unit.ReadBaseUnitAttribute(property.Value);
+                }
+                else if (property.Name == "UnitTransformation")
+                {
+                    hasUnitTransformation = true;
+                    uTransUnit = UnitTransformation.ReadUnitTransformationAttribute(property.Value);
+                }
+                else if (property.Name == "UserUnit")
+                {
+                    hasUserUnit = true;
+                    duUnit = DerivedUnit.ReadUserUnitAttribute(property.Value);
+                }
+            }
+            // Without a data type, only the instance attributes count.
+            if (symbol.DataType != null)
+            {
+                foreach (IProperty property in symbol.DataType.Properties)
+                {
+                    if (property.Name == "BaseUnit" && !hasBaseUnit)
+                    {
+                        uUnit = Unit.ReadBaseUnitAttribute(property.Value);
+                    }
+                    else if (property.Name == "UnitTransformation" && !hasUnitTransformation)
+                    {
+                        uTransUnit = UnitTransformation.ReadUnitTransformationAttribute(property.Value);
+                    }
+                    else if (property.Name == "UserUnit" && !hasUserUnit)
+                    {
+                        duUnit = DerivedUnit.ReadUserUnitAttribute(property.Value);
+                    }
+                }
+            }
+
+            // Create UnitConfiguration from attributes
+            UnitConfiguration newConfig = new UnitConfiguration(uUnit, duUnit, uTransUnit);
+
+            // Return configuration
+            return newConfig;
+        }
+        #endregion
+    }
+}
