@@ -14,6 +14,10 @@ namespace Privalix.TcDriveCommon.Exceptions
         {
         }
 
+        public FileNotReadableException(string msg, Exception inner, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "") : this(msg, inner, null, file, callerMember, line)
+        {
+        }
+
         public FileNotReadableException(string msg, Exception inner, string source, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) : base(msg, inner, source, file, callerMember, line)
         {
         }

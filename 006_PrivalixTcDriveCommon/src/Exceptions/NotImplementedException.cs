@@ -12,6 +12,10 @@ namespace Privalix.TcDriveCommon.Exceptions
         {
         }
 
+        public NotImplementedException([System.Runtime.CompilerServices.CallerLineNumber] int line = 0, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "") : this("", null, null, file, callerMember, line)
+        {
+        }
+
         public NotImplementedException(string msg, string source, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) : this(msg, null, source, file, callerMember, line)
         {
         }

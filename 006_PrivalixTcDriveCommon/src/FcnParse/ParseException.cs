@@ -50,6 +50,10 @@ namespace Privalix.TcDriveCommon.FcnParse
             this.exceptionType = exceptionType;
         }
 
+        public ParseException(ParseExceptionType exceptionType, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "") : this(exceptionType, null, file, callerMember, line)
+        {
+        }
+
         /// <summary>
         /// Wraps a foreign exception; the type is always InheritInner, so OwnMessage reuses the
         /// inner message.
@@ -57,6 +61,10 @@ namespace Privalix.TcDriveCommon.FcnParse
         public ParseException(Exception inner, string source, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) : base("", inner, source, file, callerMember, line)
         {
             exceptionType = ParseExceptionType.InheritInner;
+        }
+
+        public ParseException(Exception inner, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "") : this(inner, null, file, callerMember, line)
+        {
         }
 
         public ParseExceptionType ExceptionType
@@ -147,6 +155,10 @@ namespace Privalix.TcDriveCommon.FcnParse
         {
         }
 
+        public ParseNodeException(string expr, string nodeType = null, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "") : this(expr, nodeType, null, null, file, callerMember, line)
+        {
+        }
+
         public ParseNodeException(string expr, string nodeType, Exception inner, string source, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) : base("", inner, source, file, callerMember, line)
         {
             this.expr = expr;
@@ -210,6 +222,10 @@ namespace Privalix.TcDriveCommon.FcnParse
         public readonly string node;
 
         public EvaluateException(string expr, string nodeType, string source, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) : this(expr, nodeType, null, source, file, callerMember, line)
+        {
+        }
+
+        public EvaluateException(string expr, string nodeType = null, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerMemberName] string callerMember = "") : this(expr, nodeType, null, null, file, callerMember, line)
         {
         }
 

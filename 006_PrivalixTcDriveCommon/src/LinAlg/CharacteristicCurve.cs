@@ -7,7 +7,7 @@ namespace Privalix.TcDriveCommon.LinAlg
         /// <summary>
         /// The base sorts the points by x, so FindIndex can search them in order.
         /// </summary>
-        public CharacteristicCurve(Vector x, Vector y) : base(x, y, sorted: true)
+        public CharacteristicCurve(Vector x, Vector y) : base(x, y, orderByX: true)
         {
         }
 

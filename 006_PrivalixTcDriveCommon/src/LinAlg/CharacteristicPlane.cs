@@ -10,7 +10,7 @@ namespace Privalix.TcDriveCommon.LinAlg
         /// <summary>
         /// Points are kept in the given order; z rows follow x and columns follow y.
         /// </summary>
-        public CharacteristicPlane(Vector x, Vector y, Matrix z) : base(x, y, sorted: false)
+        public CharacteristicPlane(Vector x, Vector y, Matrix z) : base(x, y, orderByX: false)
         {
             if ((x.Size != z.NrRows) || (y.Size != z.NrCols)) {
                 throw new Exceptions.SizeException(string.Format("Wrong sizes in characteristic plane generation. Matrix must be of size [{0},{1}]", x.Size, y.Size));

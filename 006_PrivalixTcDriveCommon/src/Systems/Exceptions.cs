@@ -25,6 +25,11 @@ namespace Privalix.TcDriveCommon.Systems
         {
         }
 
+        public ParametrizationException(IParameterBlock parameter, uint paramIdx, string msg, [CallerLineNumber] int line = 0, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "")
+            : this(parameter, paramIdx, msg, null, null, file, callerMember, line)
+        {
+        }
+
         public ParametrizationException(IParameterBlock parameter, uint paramIdx, string msg, System.Exception inner, string source, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "", [CallerLineNumber] int line = 0)
             : base(msg, inner, source, file, callerMember, line)
         {
@@ -51,6 +56,11 @@ namespace Privalix.TcDriveCommon.Systems
     {
         public ParametrizationRangeException(IParameterBlock parameter, uint paramIdx, double lowBound, bool lowBoundIncluded, double highBound, bool highBoundIncluded, string source, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "", [CallerLineNumber] int line = 0)
             : this(parameter, paramIdx, lowBound, lowBoundIncluded, highBound, highBoundIncluded, null, source, file, callerMember, line)
+        {
+        }
+
+        public ParametrizationRangeException(IParameterBlock parameter, uint paramIdx, double lowBound, bool lowBoundIncluded, double highBound, bool highBoundIncluded, [CallerLineNumber] int line = 0, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "")
+            : this(parameter, paramIdx, lowBound, lowBoundIncluded, highBound, highBoundIncluded, null, null, file, callerMember, line)
         {
         }
 
@@ -129,6 +139,11 @@ namespace Privalix.TcDriveCommon.Systems
         /// </summary>
         public ParametrizationParseException(IParameterBlock param, uint paramIdx, ParseException parseExc, string source, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "", [CallerLineNumber] int line = 0)
             : base(param, paramIdx, parseExc.Message, parseExc, source, file, callerMember, line)
+        {
+        }
+
+        public ParametrizationParseException(IParameterBlock param, uint paramIdx, ParseException parseExc, [CallerLineNumber] int line = 0, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "")
+            : this(param, paramIdx, parseExc, null, file, callerMember, line)
         {
         }
     }

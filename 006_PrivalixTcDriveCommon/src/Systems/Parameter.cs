@@ -77,13 +77,13 @@ namespace Privalix.TcDriveCommon.Systems
         /// <summary>
         /// Gets the unit for the parameter. If no unit is defined returns a unitless unit. Property is constant.
         /// </summary>
-        public Unit.Unit Unit
+        public Unit Unit
         {
             get
             {
                 // A new Unit is built on every call, so changes made to the returned object are
                 // not kept.
-                Unit.Unit unit = UnitHelper.GetUnitFromUnitType(Definition.unit);
+                Unit unit = UnitHelper.GetUnitFromUnitType(Definition.unit);
                 if (usedUnit != null)
                 {
                     unit.SetUnitEnumWithDisplayText(usedUnit);

@@ -29,7 +29,7 @@ namespace Privalix.TcDriveCommon.Systems
         /// </summary>
         /// <param name="ParameterDefinitions">Array of ParameterDefinitions</param>
         protected ParameterBlock(ParameterDefinition[] ParameterDefinitions)
-            : base(ParameterDefinitions, null)
+            : base(ParameterDefinitions, (double[])null)
         {
             // Set the generic Tag name for a Parameter tag
             Name = BaseTagName;
@@ -42,7 +42,7 @@ namespace Privalix.TcDriveCommon.Systems
         /// </summary>
         /// <param name="ParameterDefinitions">List of ParameterDefinitions</param>
         protected ParameterBlock(List<ParameterDefinition> ParameterDefinitions)
-            : base(ParameterDefinitions.ToArray(), null)
+            : base(ParameterDefinitions.ToArray(), (double[])null)
         {
             // Set the generic Tag name for a Parameter tag
             Name = BaseTagName;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using Privalix.TcDriveCommon.Attributes;
 using Privalix.TcDriveCommon.Exceptions;
 using Privalix.TcDriveCommon.FcnParse;
 using Privalix.TcDriveCommon.Helper;

@@ -1,7 +1,5 @@
 using Privalix.TcDriveCommon.Exceptions;
 using Privalix.TcDriveCommon.LinAlg;
-using Privalix.TcDriveCommon.Parameterization;
-using Privalix.TcDriveCommon.Parameterization.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;

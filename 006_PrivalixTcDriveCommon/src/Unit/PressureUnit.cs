@@ -183,14 +183,14 @@ namespace Privalix.TcDriveCommon.Unit
         /// </summary>
         private static readonly Dictionary<PressureUnitEnum, UnitDefinition> unitDef = new Dictionary<PressureUnitEnum, UnitDefinition>
         {
-            { PressureUnitEnum.Pascal, new UnitDefinition ( unitText: "Pa", unitFactor: 1, systemOfUnit: UnitSystem.SI_UNIT, unitOffset: 0, needInterpolation: true ) },
-            { PressureUnitEnum.NewotonPerMeterSquare, new UnitDefinition ( unitText: "N/m²", unitFactor: 1, systemOfUnit: UnitSystem.SI_UNIT, unitOffset: 0, needInterpolation: true ) },
-            { PressureUnitEnum.NewotonPerMillimeterSquare, new UnitDefinition ( unitText: "N/mm²", unitFactor: 1000000, systemOfUnit: UnitSystem.SI_UNIT, unitOffset: 0, needInterpolation: true ) },
-            { PressureUnitEnum.bar, new UnitDefinition ( unitText: "bar", unitFactor: 100000, systemOfUnit: UnitSystem.SI_UNIT, unitOffset: 0, needInterpolation: true ) },
-            { PressureUnitEnum.technicalAtmosphere, new UnitDefinition ( unitText: "at", unitFactor: 98067, systemOfUnit: UnitSystem.SI_UNIT,unitOffset: 0, needInterpolation: true ) },
-            { PressureUnitEnum.physicalAtmosphere, new UnitDefinition ( unitText: "atm", unitFactor: 101330, systemOfUnit: UnitSystem.SI_UNIT, unitOffset: 0, needInterpolation: true ) },
-            { PressureUnitEnum.Torr, new UnitDefinition ( unitText: "Torr", unitFactor: 133.32, systemOfUnit: UnitSystem.SI_UNIT, unitOffset: 0, needInterpolation: true ) },
-            { PressureUnitEnum.psi, new UnitDefinition ( unitText: "psi", unitFactor: 6894.8, systemOfUnit: UnitSystem.US_UNIT, unitOffset: 0, needInterpolation: true ) },
+            { PressureUnitEnum.Pascal, new UnitDefinition ( tag: "Pa", factorToSI: 1, unitSystem: UnitSystem.SI_UNIT, offset: 0, isCommon: true ) },
+            { PressureUnitEnum.NewotonPerMeterSquare, new UnitDefinition ( tag: "N/m²", factorToSI: 1, unitSystem: UnitSystem.SI_UNIT, offset: 0, isCommon: true ) },
+            { PressureUnitEnum.NewotonPerMillimeterSquare, new UnitDefinition ( tag: "N/mm²", factorToSI: 1000000, unitSystem: UnitSystem.SI_UNIT, offset: 0, isCommon: true ) },
+            { PressureUnitEnum.bar, new UnitDefinition ( tag: "bar", factorToSI: 100000, unitSystem: UnitSystem.SI_UNIT, offset: 0, isCommon: true ) },
+            { PressureUnitEnum.technicalAtmosphere, new UnitDefinition ( tag: "at", factorToSI: 98067, unitSystem: UnitSystem.SI_UNIT,offset: 0, isCommon: true ) },
+            { PressureUnitEnum.physicalAtmosphere, new UnitDefinition ( tag: "atm", factorToSI: 101330, unitSystem: UnitSystem.SI_UNIT, offset: 0, isCommon: true ) },
+            { PressureUnitEnum.Torr, new UnitDefinition ( tag: "Torr", factorToSI: 133.32, unitSystem: UnitSystem.SI_UNIT, offset: 0, isCommon: true ) },
+            { PressureUnitEnum.psi, new UnitDefinition ( tag: "psi", factorToSI: 6894.8, unitSystem: UnitSystem.US_UNIT, offset: 0, isCommon: true ) },
         };
 
         /// <summary>

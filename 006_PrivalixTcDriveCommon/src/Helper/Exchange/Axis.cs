@@ -81,7 +81,7 @@ namespace Privalix.TcDriveCommon.Helper.Exchange
 
         public XmlSchema GetSchema()
         {
-            throw new NotImplementedException();
+            throw new System.NotImplementedException();
         }
 
         /// <summary>
