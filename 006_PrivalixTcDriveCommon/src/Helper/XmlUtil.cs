@@ -46,6 +46,20 @@ namespace Privalix.TcDriveCommon.Helper
             return xmlRootNode.Name;
         }
  
+        /// <summary>
+        /// True if the file holds text that starts (after a byte order mark and white space) with
+        /// '&lt;', as XML does; false for binary (e.g. encrypted) content.
+        /// </summary>
+        public static bool IsXmlFile(string filename)
+        {
+            using (var reader = new StreamReader(filename, true))
+            {
+                int c;
+                while ((c = reader.Read()) >= 0 && char.IsWhiteSpace((char)c)) { }
+                return c == '<';
+            }
+        }
+ 
         public static string SerializeXmlString(object obj, Type typ = null)
         {
             if (typ == null) { typ = obj.GetType(); }

@@ -18,7 +18,7 @@ namespace Privalix.TcDriveCommon.IO
         public bool UseHeaderLine { get; set; }
 
         /// <summary>The character of the column separator.</summary>
-        public char SeperatorChar
+        internal char SeperatorChar
         {
             get
             {
@@ -42,8 +42,7 @@ namespace Privalix.TcDriveCommon.IO
     }
 
     /// <summary>
-    /// The data lines of a CSV file, with its optional header line; ToString gives the text of
-    /// the file.
+    /// The data lines of a CSV file, with its optional header line.
     /// </summary>
     public class CsvFile : List<CsvLine>
     {
@@ -54,7 +53,7 @@ namespace Privalix.TcDriveCommon.IO
 
         public CsvFileSettings Settings { get; }
 
-        /// <summary>The column names, written as first line when the settings use a header line.</summary>
+        /// <summary>The column names, the first line of the file when the settings use a header line.</summary>
         public CsvLine HeaderLine { get; } = new CsvLine();
 
         /// <summary>Reads a CSV file; with a header line in the settings the first line gives the column names.</summary>
@@ -69,13 +68,6 @@ namespace Privalix.TcDriveCommon.IO
             }
             file.AddRange(lines.Select(l => new CsvLine(l.Split(file.Settings.SeperatorChar))));
             return file;
-        }
-
-        public override string ToString()
-        {
-            var sep = Settings.SeperatorChar.ToString();
-            var lines = Settings.UseHeaderLine ? new[] { HeaderLine }.Concat(this) : this;
-            return string.Concat(lines.Select(l => string.Join(sep, l) + System.Environment.NewLine));
         }
     }
 }

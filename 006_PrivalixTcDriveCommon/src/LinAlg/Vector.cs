@@ -22,7 +22,7 @@ namespace Privalix.TcDriveCommon.LinAlg
     public Vector(uint n, double value = 0) : base(n, 1u, value) { }
 
     /// <summary>Creates a vector with a copy of the values.</summary>
-    public Vector(double[] values) : base((uint)values.Length, 1u)
+    public Vector(params double[] values) : base((uint)values.Length, 1u)
     {
       Array.Copy(values, matrix, values.Length);
     }
@@ -78,49 +78,15 @@ namespace Privalix.TcDriveCommon.LinAlg
       return s;
     }
 
-    /// <summary>The index of the first smallest element.</summary>
-    public new int min() { return base.min().Item1; }
-
     /// <summary>The index of the first largest element.</summary>
     public new int max() { return base.max().Item1; }
 
-    /// <summary>The euclidean norm.</summary>
-    public double norm2() { return Math.Sqrt(matrix.Sum(v => v * v)); }
-
-    /// <summary>The scalar product with another vector of the same size.</summary>
-    public double dot(Vector x)
-    {
-      if (x.Size != Size)
-        throw new SizeException(string.Format("Cannot multiply a vector of size {0} with a vector of size {1}.", Size, x.Size));
-      double s = 0;
-      for (int i = 0; i < matrix.Length; i++)
-        s += matrix[i] * x.matrix[i];
-      return s;
-    }
-
     public new Vector abs() { base.abs(); return this; }
     public new Vector neg() { base.neg(); return this; }
-    public new Vector sqrt() { base.sqrt(); return this; }
-    public new Vector square() { base.square(); return this; }
+    public new Vector log() { base.log(); return this; }
     public new Vector add(double x) { base.add(x); return this; }
     public Vector add(Vector x) { base.add(x); return this; }
-    public new Vector sub(double x) { base.sub(x); return this; }
-    public Vector sub(Vector x) { base.sub(x); return this; }
     public new Vector mult(double x) { base.mult(x); return this; }
-    public new Vector div(double x) { base.div(x); return this; }
-    public Vector multEach(Vector x) { base.multEach(x); return this; }
-
-    /// <summary>Divides each element by the element of x.</summary>
-    public Vector divEach(Vector x)
-    {
-      if (x.Size != Size)
-        throw new SizeException(string.Format("Cannot divide a vector of size {0} by a vector of size {1}.", Size, x.Size));
-      for (int i = 0; i < matrix.Length; i++)
-        matrix[i] /= x.matrix[i];
-      return this;
-    }
-
-    public static Vector abs(Vector x) { return new Vector(x).abs(); }
     public static Vector neg(Vector x) { return new Vector(x).neg(); }
 
     /// <summary>Sets the elements to the values of another vector of the same size.</summary>
@@ -336,14 +302,10 @@ namespace Privalix.TcDriveCommon.LinAlg
     #region Operators
     public static Vector operator +(Vector x, Vector y) { return new Vector(x).add(y); }
     public static Vector operator +(Vector x, double y) { return new Vector(x).add(y); }
-    public static Vector operator +(double x, Vector y) { return new Vector(y).add(x); }
-    public static Vector operator -(Vector x, Vector y) { return new Vector(x).sub(y); }
-    public static Vector operator -(Vector x, double y) { return new Vector(x).sub(y); }
-    public static Vector operator -(double x, Vector y) { return new Vector(y).neg().add(x); }
-    public static Vector operator -(Vector x) { return new Vector(x).neg(); }
+    public static Vector operator -(Vector x, Vector y) { return (Vector)new Vector(x).sub(y); }
     public static Vector operator *(Vector x, double y) { return new Vector(x).mult(y); }
     public static Vector operator *(double x, Vector y) { return new Vector(y).mult(x); }
-    public static Vector operator /(Vector x, double y) { return new Vector(x).div(y); }
+    public static Vector operator /(Vector x, double y) { return (Vector)new Vector(x).div(y); }
 
     /// <summary>The product of a matrix with a column vector.</summary>
     public static Vector operator *(Matrix x, Vector y) { return new Vector(x * (Matrix)y); }

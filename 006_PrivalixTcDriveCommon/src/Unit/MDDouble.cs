@@ -51,6 +51,12 @@ namespace Privalix.TcDriveCommon.Unit
             unit.UnitEnumByUint = unitEnum;
         }
 
+        /// <summary>Selects the unit by its display text, e.g. "kgcm²"; the SI value stays.</summary>
+        public void SetUnitWithDisplayText(string text)
+        {
+            unit.SetUnitEnumWithDisplayText(text);
+        }
+
         public MDDouble Clone() { return new MDDouble(this); }
 
         /// <summary>
@@ -81,17 +87,11 @@ namespace Privalix.TcDriveCommon.Unit
         // the unit, between two values the unit of the resulting dimension is taken.
         public static MDDouble operator +(MDDouble x, MDDouble y) { return WithSI(x.ValueInSI + y.ValueInSI, x.unit); }
         public static MDDouble operator -(MDDouble x, MDDouble y) { return WithSI(x.ValueInSI - y.ValueInSI, x.unit); }
-        public static MDDouble operator -(MDDouble x) { return WithSI(-x.ValueInSI, x.unit); }
         public static MDDouble operator *(MDDouble x, double y) { return WithSI(x.ValueInSI * y, x.unit); }
         public static MDDouble operator *(double x, MDDouble y) { return WithSI(x * y.ValueInSI, y.unit); }
         public static MDDouble operator /(MDDouble x, double y) { return WithSI(x.ValueInSI / y, x.unit); }
         public static MDDouble operator *(MDDouble x, MDDouble y) { return WithSI(x.ValueInSI * y.ValueInSI, UnitOf(x.unit.SIDefinition * y.unit.SIDefinition)); }
         public static MDDouble operator /(MDDouble x, MDDouble y) { return WithSI(x.ValueInSI / y.ValueInSI, UnitOf(x.unit.SIDefinition / y.unit.SIDefinition)); }
-
-        public static bool operator <(MDDouble x, MDDouble y) { return x.ValueInSI < y.ValueInSI; }
-        public static bool operator >(MDDouble x, MDDouble y) { return x.ValueInSI > y.ValueInSI; }
-        public static bool operator <=(MDDouble x, MDDouble y) { return x.ValueInSI <= y.ValueInSI; }
-        public static bool operator >=(MDDouble x, MDDouble y) { return x.ValueInSI >= y.ValueInSI; }
 
         private static MDDouble WithSI(double valueInSI, Unit unit)
         {

@@ -72,18 +72,6 @@ namespace Privalix.TcDriveCommon.Unit
             return type == null ? null : (Unit)Activator.CreateInstance(type);
         }
 
-        /// <summary>Two units are equal if they are of the same type and have the same selected unit.</summary>
-        public override bool Equals(object obj)
-        {
-            var other = obj as Unit;
-            return other != null && other.GetType() == GetType() && other.UnitEnumByUint == UnitEnumByUint;
-        }
-
-        public override int GetHashCode()
-        {
-            return GetType().GetHashCode() ^ (int)UnitEnumByUint;
-        }
-
         public override string ToString()
         {
             return Text;
