@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
+using Privalix.TcDriveCommon.Systems;
 
 namespace Privalix.TcDriveCommon.Unit
 {
@@ -99,18 +100,20 @@ namespace Privalix.TcDriveCommon.Unit
         }
 
         /// <summary>
-        /// A unit of the given dimension in its base unit: a quantity unit in preference to the
-        /// dimensionless general units; a dimension without unit class gives the scalar unit.
+        /// A unit of the given dimension in its base unit: the first unit type of the parameter
+        /// system with that dimension (the general motion units have none); else the scalar unit.
         /// </summary>
         private static Unit UnitOf(UnitSIDefinition si)
         {
-            var type = typeof(Unit).Assembly.GetTypes()
-                .Where(t => typeof(Unit).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
-                .Select(t => (Unit)Activator.CreateInstance(t))
-                .Where(u => u.SIDefinition == si)
-                .OrderBy(u => u is ScalarUnit ? 0 : 1).ThenBy(u => u.GetType().Name)
-                .FirstOrDefault();
-            return type ?? new ScalarUnit();
+            foreach (UnitType type in Enum.GetValues(typeof(UnitType)))
+            {
+                if (type == UnitType.INHERIT || UnitHelper.IsGeneralMotionUnitType(type))
+                    continue;
+                var unit = UnitHelper.GetUnitFromUnitType(type);
+                if (unit.SIDefinition == si)
+                    return unit;
+            }
+            return new ScalarUnit();
         }
         #endregion
 
