@@ -25,6 +25,7 @@ namespace Examples.DriveManager
                 new EnumParameterDefinition("Cooling", "Cooling", new[] { "Convection", "Fan", "Water" }),
                 new IntParameterDefinition("PolePairs", "Pole pairs"),
             }) { Name = "Motor" };
+            set.SetIntParameter("PolePairs", 4);
             set.ParameterCheckCallback = idx =>
             {
                 if (idx == 0 && (set.GetParameter(idx) < 0 || set.GetParameter(idx) > 6000 * Math.PI / 30))
@@ -38,7 +39,6 @@ namespace Examples.DriveManager
         public int Run(string[] args)
         {
             var set = CreateMotorParameters();
-            set.SetIntParameter("PolePairs", 4);
             int rc = 0;
             foreach (var arg in args.Skip(1).Select(a => a.Split('=')))
             {

@@ -50,13 +50,13 @@ namespace Privalix.TcDriveCommon.LinAlg
       get
       {
         if (i < 0 || i >= matrix.Length)
-          throw new SizeException(string.Format("Cannot access the {0}-th element of a vector of size {1}.", i, matrix.Length));
+          throw new SizeException(string.Format("Cannot access the {0}-th element of a vector of size {1}.", i, matrix.Length), "TcDriveCommon");
         return matrix[i];
       }
       set
       {
         if (i < 0 || i >= matrix.Length)
-          throw new SizeException(string.Format("Cannot access the {0}-th element of a vector of size {1}.", i, matrix.Length));
+          throw new SizeException(string.Format("Cannot access the {0}-th element of a vector of size {1}.", i, matrix.Length), "TcDriveCommon");
         matrix[i] = value;
       }
     }
@@ -64,9 +64,6 @@ namespace Privalix.TcDriveCommon.LinAlg
     public IEnumerator<double> GetEnumerator() { return ((IEnumerable<double>)matrix).GetEnumerator(); }
 
     IEnumerator IEnumerable.GetEnumerator() { return matrix.GetEnumerator(); }
-
-    /// <summary>Returns the values as a new array.</summary>
-    public double[] ToArray() { return (double[])matrix.Clone(); }
 
     #region Element functions
     /// <summary>The sum of all elements.</summary>
@@ -85,12 +82,8 @@ namespace Privalix.TcDriveCommon.LinAlg
     public new Vector neg() { base.neg(); return this; }
     public new Vector log() { base.log(); return this; }
     public new Vector add(double x) { base.add(x); return this; }
-    public Vector add(Vector x) { base.add(x); return this; }
     public new Vector mult(double x) { base.mult(x); return this; }
     public static Vector neg(Vector x) { return new Vector(x).neg(); }
-
-    /// <summary>Sets the elements to the values of another vector of the same size.</summary>
-    public void set(Vector x) { base.set(x); }
 
     /// <summary>Indices of the elements for which the condition holds, in ascending order.</summary>
     public Vector find(Func<double, bool> condition)
@@ -114,7 +107,7 @@ namespace Privalix.TcDriveCommon.LinAlg
       if (to < 0)
         to += Size;
       if (from < 0 || from > Size || to >= Size)
-        throw new SizeException(string.Format("Cannot slice the elements {0} to {1} of a vector of size {2}.", from, to, Size));
+        throw new SizeException(string.Format("Cannot slice the elements {0} to {1} of a vector of size {2}.", from, to, Size), "TcDriveCommon");
       var res = new Vector(Math.Max(to - from + 1, 0));
       Array.Copy(matrix, from, res.matrix, 0, res.Size);
       return res;
@@ -124,7 +117,7 @@ namespace Privalix.TcDriveCommon.LinAlg
     public void setSlice(int start, Vector slice)
     {
       if (start < 0 || start + slice.Size > Size)
-        throw new SizeException(string.Format("Cannot set {0} elements from index {1} of a vector of size {2}.", slice.Size, start, Size));
+        throw new SizeException(string.Format("Cannot set {0} elements from index {1} of a vector of size {2}.", slice.Size, start, Size), "TcDriveCommon");
       Array.Copy(slice.matrix, 0, matrix, start, slice.Size);
     }
 
@@ -147,8 +140,8 @@ namespace Privalix.TcDriveCommon.LinAlg
     public Vector orderBy(Vector order)
     {
       if (order.Size != Size)
-        throw new SizeException(string.Format("Cannot order a vector of size {0} by {1} indices.", Size, order.Size));
-      var old = ToArray();
+        throw new SizeException(string.Format("Cannot order a vector of size {0} by {1} indices.", Size, order.Size), "TcDriveCommon");
+      var old = (double[])matrix.Clone();
       for (int i = 0; i < matrix.Length; i++)
         matrix[i] = old[(int)order[i]];
       return this;
@@ -199,7 +192,7 @@ namespace Privalix.TcDriveCommon.LinAlg
     public static Vector calcIntersection(Vector x1, Vector y1, Vector x2, Vector y2, out int seg1, out int seg2, int start1 = 0, int start2 = 0)
     {
       if (x1.Size != y1.Size || x2.Size != y2.Size)
-        throw new SizeException("The x and y vectors of a curve must be of the same size.");
+        throw new SizeException("The x and y vectors of a curve must be of the same size.", "TcDriveCommon");
       for (int i = Math.Max(start1, 0); i < x1.Size - 1; i++)
       {
         for (int j = Math.Max(start2, 0); j < x2.Size - 1; j++)
@@ -233,15 +226,14 @@ namespace Privalix.TcDriveCommon.LinAlg
     public static double getValueFromStrictlyMonotonCurve(double x, Vector xs, Vector ys)
     {
       if (xs.Size != ys.Size || xs.Size < 2)
-        throw new SizeException("A curve needs x and y vectors of the same size with at least two points.");
+        throw new SizeException("A curve needs x and y vectors of the same size with at least two points.", "TcDriveCommon");
       double dir = Math.Sign(xs[xs.Size - 1] - xs[0]);
       for (int i = 0; i < xs.Size - 1; i++)
-      {
         if ((xs[i + 1] - xs[i]) * dir <= 0)
           throw new ArgumentException("The x values of the curve are not strictly monoton.");
+      for (int i = 0; i < xs.Size - 1; i++)
         if ((x - xs[i]) * dir >= 0 && (xs[i + 1] - x) * dir >= 0)
           return ys[i] + (ys[i + 1] - ys[i]) * (x - xs[i]) / (xs[i + 1] - xs[i]);
-      }
       throw new ArgumentOutOfRangeException(nameof(x), x, "The value lies outside of the curve.");
     }
     #endregion
@@ -255,7 +247,7 @@ namespace Privalix.TcDriveCommon.LinAlg
     {
       int n = LU.NrRows;
       if (Size != n || P.NrRows != n)
-        throw new SizeException(string.Format("Cannot solve a system of size {0} for a vector of size {1}.", n, Size));
+        throw new SizeException(string.Format("Cannot solve a system of size {0} for a vector of size {1}.", n, Size), "TcDriveCommon");
       var y = new Vector((P * this).Values);
       for (int i = 0; i < n; i++)          // forward: L has a unit diagonal
         for (int j = 0; j < i; j++)
@@ -280,7 +272,7 @@ namespace Privalix.TcDriveCommon.LinAlg
     {
       int n = L.NrRows;
       if (Size != n)
-        throw new SizeException(string.Format("Cannot solve a system of size {0} for a vector of size {1}.", n, Size));
+        throw new SizeException(string.Format("Cannot solve a system of size {0} for a vector of size {1}.", n, Size), "TcDriveCommon");
       for (int i = 0; i < n; i++)          // forward with L
       {
         for (int j = 0; j < i; j++)
@@ -300,7 +292,7 @@ namespace Privalix.TcDriveCommon.LinAlg
     #endregion
 
     #region Operators
-    public static Vector operator +(Vector x, Vector y) { return new Vector(x).add(y); }
+    public static Vector operator +(Vector x, Vector y) { return (Vector)new Vector(x).add(y); }
     public static Vector operator +(Vector x, double y) { return new Vector(x).add(y); }
     public static Vector operator -(Vector x, Vector y) { return (Vector)new Vector(x).sub(y); }
     public static Vector operator *(Vector x, double y) { return new Vector(x).mult(y); }
