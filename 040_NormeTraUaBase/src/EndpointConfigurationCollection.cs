@@ -8,14 +8,14 @@ namespace NormeTra.UaBase
 	/// format.
 	/// </summary>
 	[CollectionDataContract(Namespace="http://opcfoundation.org/UA/2008/02/Types.xsd", Name="ListOfEndpointConfiguration", ItemName="EndpointConfiguration")]
-	public class EndpointConfigurationCollection : List<NormeTra.UaBase.EndpointConfiguration>, ICloneable
+	public class EndpointConfigurationCollection : List<NormeTra.UaSchema.EndpointConfiguration>, ICloneable
 	{
 		#region Constructors
 		public EndpointConfigurationCollection() {}
 
 		public EndpointConfigurationCollection(int capacity) : base(capacity) {}
 
-		public EndpointConfigurationCollection(IEnumerable<NormeTra.UaBase.EndpointConfiguration> collection) : base(collection) {}
+		public EndpointConfigurationCollection(IEnumerable<NormeTra.UaSchema.EndpointConfiguration> collection) : base(collection) {}
 		#endregion
 		
 		#region Static Operators
@@ -23,7 +23,7 @@ namespace NormeTra.UaBase
 		/// A null array becomes an empty collection, never null, so the conversion always yields a
 		/// usable list.
 		/// </summary>
-		public static implicit operator EndpointConfigurationCollection(EndpointConfiguration[] values)
+		public static implicit operator EndpointConfigurationCollection(NormeTra.UaSchema.EndpointConfiguration[] values)
 		{
 			if (values != null)
 			{
@@ -37,7 +37,7 @@ namespace NormeTra.UaBase
 		/// Unlike the implicit conversion, a null collection maps back to null rather than an empty
 		/// array.
 		/// </summary>
-		public static explicit operator EndpointConfiguration[](EndpointConfigurationCollection values)
+		public static explicit operator NormeTra.UaSchema.EndpointConfiguration[](EndpointConfigurationCollection values)
 		{
 			if (values != null)
 			{
@@ -60,7 +60,7 @@ namespace NormeTra.UaBase
 
 			for (int ii = 0; ii < this.Count; ii++)
 			{
-				clone.Add((EndpointConfiguration)NormeTra.UaBase.TypeUtils.Clone(this[ii]));
+				clone.Add((NormeTra.UaSchema.EndpointConfiguration)NormeTra.UaBase.TypeUtils.Clone(this[ii]));
 			}
 			
 			return clone;

@@ -577,10 +577,10 @@ namespace NormeTra.UaBase
             {
                 get 
                 {
-                    string field = m_enumerator.Current;
+                    string @field = m_enumerator.Current;
                     // Order comes from the name list, and each value is looked up in the map on
                     // every read of Current.
-                    return new KeyValuePair<string,GenericStructureDataTypeField>(field, m_list.m_map[field]);                
+                    return new KeyValuePair<string,GenericStructureDataTypeField>(@field, m_list.m_map[@field]);                
                 }
             }
             

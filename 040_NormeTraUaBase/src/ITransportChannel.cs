@@ -1,6 +1,7 @@
 namespace NormeTra.UaBase
 {
 	using System;
+	using NormeTra.UaSchema;
 
 	/// <summary>
 	/// Defines the interface for a transport channel.

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using NormeTra.UaBase;
 using NormeTra.UaSchema;
-using NormeTra.UaSecurity;
 
 #endregion
 

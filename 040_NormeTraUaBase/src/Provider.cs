@@ -1,6 +1,5 @@
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
-using NormeTra.UaEncodeable;
 
 namespace NormeTra.UaBase
 {

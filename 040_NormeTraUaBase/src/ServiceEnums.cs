@@ -1,8 +1,6 @@
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Runtime.Serialization;
-using NormeTra.UaSerialization;
-using NormeTra.UaEncodeable;
 
 namespace NormeTra.UaBase
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Security;
 using System.Net.Sockets;
-using NormeTra.UaSecurity;
-using NormeTra.UaSecurity.Asn1;
-using NormeTra.UaEncodeable;
-using NormeTra.UaBinary;
 
 namespace NormeTra.UaBase
 {

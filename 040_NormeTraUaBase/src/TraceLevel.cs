@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using NormeTra.UaEncodeable;
-using NormeTra.UaSerialization;
 
 namespace NormeTra.UaBase
 {

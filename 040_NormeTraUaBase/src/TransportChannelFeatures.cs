@@ -1,7 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using NormeTra.UaSerialization;
-using NormeTra.UaEncodeable;
 
 namespace NormeTra.UaBase
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
-using NormeTra.UaBinary;
-using NormeTra.UaEncodeable;
-using NormeTra.UaSerialization;
 
 namespace NormeTra.UaBase
 {

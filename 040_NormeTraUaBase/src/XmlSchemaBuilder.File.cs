@@ -5,7 +5,6 @@ using System.Text;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Schema;
-using Opc.Ua;
 
 namespace NormeTra.UaBase
 {
