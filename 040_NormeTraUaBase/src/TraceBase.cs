@@ -52,8 +52,10 @@ namespace NormeTra.UaBase
 
             lock (s_lock) {
 
-                foreach (var entry in s_modules) {
-                    entries.Add(GetKnownModule(entry.Value));
+                if (s_modules != null) {
+                    foreach (var entry in s_modules) {
+                        entries.Add(GetKnownModule(entry.Value));
+                    }
                 }
             }
 
