@@ -332,3 +332,45 @@ namespace NormeTra.UaBase
         #endregion
     }
 }
+
+namespace NormeTra.UaBase
+{
+    /// <summary>
+    /// The authority key identifier extension of a certificate (RFC 5280, 4.2.1.1): the key id and
+    /// the serial number of the issuer's certificate, as hexadecimal text.
+    /// </summary>
+    public class X509AuthorityKeyIdentifierExtension : System.Security.Cryptography.X509Certificates.X509Extension
+    {
+        public X509AuthorityKeyIdentifierExtension(System.Security.Cryptography.AsnEncodedData encodedExtension, bool critical) : base(encodedExtension, critical)
+        {
+            byte[] data = RawData;
+            int offset = 0;
+
+            if (data.Length < 2 || data[offset++] != 0x30) return;
+
+            int end = SecurityUtils.ReadLength(data, ref offset) + offset;
+
+            while (offset < end)
+            {
+                byte tag = data[offset++];
+                int length = SecurityUtils.ReadLength(data, ref offset);
+
+                if (tag == 0x80) KeyId = ToHex(data, offset, length);
+                else if (tag == 0x82) SerialNumber = ToHex(data, offset, length);
+
+                offset += length;
+            }
+        }
+
+        /// <summary>The identifier of the issuer's key; null if the extension has none.</summary>
+        public string KeyId { get; private set; }
+
+        /// <summary>The serial number of the issuer's certificate; null if the extension has none.</summary>
+        public string SerialNumber { get; private set; }
+
+        private static string ToHex(byte[] data, int offset, int length)
+        {
+            return System.BitConverter.ToString(data, offset, length).Replace("-", "");
+        }
+    }
+}

@@ -11,7 +11,7 @@ namespace NormeTra.UaSchema {
 [System.ComponentModel.DesignerCategoryAttribute("code")]
 [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://normetra.com/schemas/2011/12/Application.xsd")]
 [System.Xml.Serialization.XmlRootAttribute(Namespace="http://normetra.com/schemas/2011/12/Application.xsd", IsNullable=false)]
-public class EndpointConfiguration {
+public class EndpointConfiguration : ICloneable {
     
     [System.Xml.Serialization.XmlIgnore()]
     public NormeTra.UaBase.ICertificate Certificate;
@@ -193,6 +193,13 @@ public class EndpointConfiguration {
         set {
             this.endpointUrlField = value;
         }
+    }
+
+    /// <summary>
+    /// Returns a copy whose settings can be changed without changing this one.
+    /// </summary>
+    public object Clone() {
+        return this.MemberwiseClone();
     }
 }
 }

@@ -1,0 +1,93 @@
+using System;
+using System.Xml;
+using Examples.UaBase;
+using NormeTra.UaBase;
+using Xunit;
+
+namespace Tests.UaBase
+{
+    public class SchemaAndEncodingTests
+    {
+        [Fact]
+        public void DictionariesReadBackTheStructureEnumerationAndUnion()
+        {
+            SchemaBuilder builder = SchemaVerb.Build();
+            BinarySchemaBuilder binary = new BinarySchemaBuilder(builder.GetBinaryDictionary());
+            XmlSchemaBuilder xml = new XmlSchemaBuilder(builder.GetXmlDictionary());
+
+            foreach (var reader in new Func<XmlQualifiedName, GenericDataType>[] { binary.NewTypeFromDictionary, xml.NewTypeFromDictionary })
+            {
+                var point = (GenericStructureDataType)reader(new XmlQualifiedName("Point", SchemaVerb.NamespaceUri));
+                Assert.Equal(new[] { "X", "Y", "Label", "Color", "Tags" }, point.Fields);
+                Assert.Equal(1, point["Tags"].ValueRank);
+                Assert.Equal(GenericDataTypeClass.Enumerated, point["Color"].TypeDescription.TypeClass);
+                Assert.Equal(GenericDataTypeClass.Union, reader(new XmlQualifiedName("Shape", SchemaVerb.NamespaceUri)).TypeClass);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RunTimeStructureRoundTripsAndReadsAFieldByName(bool xml)
+        {
+            var type = SchemaVerb.Build().Find<GenericStructureDataType>("Point");
+            GenericEncodeableObject value = StructureVerb.NewPoint(type, 1.5, -2, "hello");
+            string encoded;
+            GenericEncodeableObject decoded = StructureVerb.RoundTrip(value, xml, out encoded);
+
+            Assert.True(value.IsEqual(decoded));
+            Variant label;
+            Assert.True(decoded.TryGetFieldValue("Label", out label));
+            Assert.Equal("hello", label.Value);
+            Assert.Equal(new[] { 7, 8 }, decoded["Tags"].ToInt32Array());
+        }
+
+        [Fact]
+        public void BinaryLayoutFollowsThePartSixEncodings()
+        {
+            BinaryEncoder encoder = new BinaryEncoder(new MessageContext());
+            encoder.WriteNodeId(null, new NodeId(5u));
+            encoder.WriteNodeId(null, new NodeId(1000u, 2));
+            encoder.WriteNodeId(null, new NodeId(70000u, 300));
+            encoder.WriteNodeId(null, new NodeId("A", 1));
+            encoder.WriteString(null, null);
+            encoder.WriteDateTime(null, new DateTime(1601, 1, 1, 0, 0, 1, DateTimeKind.Utc));
+            encoder.WriteVariant(null, new Variant(new short[] { 3 }));
+            byte[] bytes = encoder.CloseAndReturnBuffer();
+
+            Assert.Equal(new byte[] {
+                0x00, 5,
+                0x01, 2, 0xE8, 0x03,
+                0x02, 0x2C, 0x01, 0x70, 0x11, 0x01, 0x00,
+                0x03, 1, 0, 1, 0, 0, 0, (byte)'A',
+                0xFF, 0xFF, 0xFF, 0xFF,
+                0x80, 0x96, 0x98, 0, 0, 0, 0, 0,
+                0x84, 1, 0, 0, 0, 3, 0 }, bytes);
+        }
+
+        [Fact]
+        public void DecoderRejectsALengthBeyondTheData()
+        {
+            byte[] bytes = { 0x10, 0, 0, 0, (byte)'a' };
+            var e = Assert.Throws<StatusException>(() => new BinaryDecoder(bytes, new MessageContext()).ReadString(null));
+            Assert.Equal(StatusCodes.BadDecodingError, e.StatusCode.Code);
+        }
+
+        [Fact]
+        public void XmlVariantKeepsTypeAndArrayRank()
+        {
+            XmlEncoder encoder = new XmlEncoder(new XmlQualifiedName("Root", Namespaces.OpcUaXsd), new MessageContext());
+            encoder.WriteVariant("V", new Variant(new uint[] { 1, 2 }));
+            encoder.WriteVariant("S", new Variant(new LocalizedText("en", "Hi")));
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(encoder.Close());
+
+            XmlDecoder decoder = new XmlDecoder(document.DocumentElement, new MessageContext());
+            Variant array = decoder.ReadVariant("V");
+            Variant text = decoder.ReadVariant("S");
+            Assert.Equal(new TypeInfo(BuiltInType.UInt32, ValueRanks.OneDimension), array.TypeInfo);
+            Assert.Equal(new uint[] { 1, 2 }, array.Value);
+            Assert.Equal(new LocalizedText("en", "Hi"), text.Value);
+        }
+    }
+}
