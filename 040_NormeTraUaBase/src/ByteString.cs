@@ -52,7 +52,7 @@ namespace NormeTra.UaBase
 
         public object Clone() { return new ByteString(m_value != null ? (byte[])m_value.Clone() : null); }
 
-        public static explicit operator byte[](ByteString value) { return value != null ? value.m_value : null; }
+        public static implicit operator byte[](ByteString value) { return value != null ? value.m_value : null; }
         public static implicit operator ByteString(byte[] value) { return new ByteString(value); }
 
         private byte[] m_value;

@@ -1858,7 +1858,7 @@ namespace NormeTra.UaBase
 
 			if (!String.IsNullOrEmpty(settings.SubjectName))
 			{
-				items = SecurityUtils.ParseDistinguishedName(settings.SubjectName);
+				items = new List<string>(SecurityUtils.ParseDistinguishedName(settings.SubjectName));
 			}
 
 			// get application name from subject if it is not provided explicitly.

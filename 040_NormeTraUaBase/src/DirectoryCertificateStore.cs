@@ -96,6 +96,17 @@ namespace NormeTra.UaBase
             return null;
         }
 
+        /// <summary>Finds a certificate with its private key, whose file is protected by the password.</summary>
+        public ICertificate Find(string subjectName, string thumbprint, string password)
+        {
+            ICertificate certificate = Find(subjectName, thumbprint, false);
+            string keyFile = certificate != null ? GetPrivateKeyFilePath(certificate.Thumbprint) : null;
+            if (keyFile == null) return null;
+            Certificate withKey = new Certificate(File.ReadAllBytes(keyFile), password);
+            withKey.StorePath = m_storePath;
+            return withKey;
+        }
+
         public string GetPrivateKeyFilePath(string thumbprint)
         {
             if (m_noPrivateKeys || !Directory.Exists(PrivatePath)) return null;
