@@ -540,7 +540,7 @@ namespace NormeTra.UaBase
                     TransportListenerSettings settings = new TransportListenerSettings();
 
                     settings.Descriptions = endpoints;
-                    // The default configuration is cloned so that changing MaxChannelCount for one
+                    // The default configuration is cloned so that changing MaxSecureChannelCount for one
                     // group does not change it for other groups.
                     settings.Configuration = (EndpointConfiguration)application.DefaultEndpointConfiguration.Clone();
                     settings.CertificateValidator = application.CertificateValidator;
@@ -566,7 +566,7 @@ namespace NormeTra.UaBase
 
                         if (endpointConfiguration.MaxSecureChannelCount > 0)
                         {
-                            settings.Configuration.MaxChannelCount = (int)endpointConfiguration.MaxSecureChannelCount;
+                            settings.Configuration.MaxSecureChannelCount = endpointConfiguration.MaxSecureChannelCount;
                         }
                     }
 
@@ -703,7 +703,7 @@ namespace NormeTra.UaBase
 
                         if (endpointConfiguration.MaxSecureChannelCount > 0)
                         {
-                            settings.Configuration.MaxChannelCount = (int)endpointConfiguration.MaxSecureChannelCount;
+                            settings.Configuration.MaxSecureChannelCount = endpointConfiguration.MaxSecureChannelCount;
                         }
 
                     }

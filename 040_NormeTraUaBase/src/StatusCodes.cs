@@ -88,6 +88,7 @@ namespace NormeTra.UaBase
         public const uint BadConfigurationError = 0x80890000;
         public const uint BadNotConnected = 0x808A0000;
         public const uint BadNoData = 0x809B0000;
+        public const uint BadNoValidCertificates = 0x80590000;
         public const uint BadEntryExists = 0x80A00000;
         public const uint BadInvalidArgument = 0x80AB0000;
         public const uint BadConnectionRejected = 0x80AC0000;
