@@ -210,14 +210,14 @@ namespace NormeTra.UaBase
 				appendSpace = true;
 			}
 
-			if (!String.IsNullOrEmpty(SymbolicId))
+			if (!String.IsNullOrEmpty(NamespaceUri))
 			{
 				if (appendSpace)
 				{
 					buffer.Append(" ");
 				}
 
-				buffer.Append(SymbolicId);
+				buffer.Append(NamespaceUri);
 				appendSpace = true;
 			}
 
