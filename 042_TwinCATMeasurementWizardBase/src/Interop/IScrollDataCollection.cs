@@ -9,9 +9,7 @@ namespace TwinCAT.Measurement.Extensibility.Interop
     /// COM-visible ordered collection of scroll items. It adds indexed access and Insert on top of
     /// ICollection, and raises change events for binding.
     /// </summary>
-    [ComImport]
     [Guid("7137AF31-7231-4819-B0C1-2780A1504023")]
-    [TypeIdentifier]
     public interface IScrollDataCollection : ICollection<IScrollData>, INotifyCollectionChanged, INotifyPropertyChanged
     {
         /// <summary>

@@ -7,9 +7,7 @@ namespace TwinCAT.Measurement.Extensibility.Interop
     /// COM-visible scroll item. Children lets items nest into a tree, and property change events
     /// let bound views follow edits.
     /// </summary>
-    [ComImport]
     [Guid("CD64B425-E44A-43FB-9F5B-F751BBE63BFF")]
-    [TypeIdentifier]
     public interface IScrollData : INotifyPropertyChanged, INotifyPropertyChanging
     {
         /// <summary>
