@@ -593,6 +593,8 @@ namespace TwinCAT.Measurement.ProjectBase
                     continue;
                 }
                 var member = (MeasurementMemberBase)Activator.CreateInstance(type, true);
+                // The member reads itself in this container's project, so its messages reach it.
+                member.Namespace = Namespace;
                 member.ReadXml(reader);
                 AddMember(member);
             }
