@@ -5,7 +5,7 @@ namespace TwinCAT.Measurement.ProjectBase
     /// <summary>
     /// Carries a value that is about to be set; a handler that sets Cancel refuses it.
     /// </summary>
-    public class ValidatingEventArgs : EventArgs
+    public class ValidatingEventArgs : System.ComponentModel.CancelEventArgs
     {
         public ValidatingEventArgs(object value)
         {
@@ -13,8 +13,6 @@ namespace TwinCAT.Measurement.ProjectBase
         }
 
         public object Value { get; private set; }
-
-        public bool Cancel { get; set; }
     }
 
     /// <summary>

@@ -16,6 +16,14 @@ namespace TwinCAT.Measurement.ProjectBase
         }
 
         /// <summary>
+        /// Whether a member with these settings is kept out of the solution tree.
+        /// </summary>
+        public static bool IsHideInUI(this HierarchyVisibility settings)
+        {
+            return settings != HierarchyVisibility.UNCHANGED && (settings & HierarchyVisibility.SolutionExplorer) == 0;
+        }
+
+        /// <summary>
         /// Runs the action on the object unless it is null.
         /// </summary>
         public static void IfNotNull<T>(this T obj, Action<T> action) where T : class

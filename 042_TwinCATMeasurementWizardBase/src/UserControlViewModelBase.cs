@@ -75,7 +75,11 @@ namespace TwinCAT.Measurement.WizardBase
             }
         }
 
-        public bool HaveChanges => HasChanges;
+        public bool HaveChanges
+        {
+            get { return HasChanges; }
+            set { HasChanges = value; }
+        }
 
         /// <summary>Whether the page ends the wizard with Create.</summary>
         public bool UseCreate

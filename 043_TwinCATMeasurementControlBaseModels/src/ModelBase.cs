@@ -7,7 +7,8 @@ namespace TwinCAT.Measurement.ControlBaseModels
     {
         Info,
         Warning,
-        Error
+        Error,
+        Exception
     }
 
     /// <summary>
