@@ -77,6 +77,19 @@ namespace Tests.MeasurementFramework
 
         public void SetUnit(string unit) => Unit = unit;
 
+        [System.ComponentModel.Browsable(false), Visible(true)]
+        public string Source { get; set; }
+
+        public override void UpdatePropertyAttributes()
+        {
+            base.UpdatePropertyAttributes();
+            SetBrowsable(false, nameof(Comment), nameof(Source));
+            SetReadOnly(Runtime > 0, nameof(Gain));
+            SetDisplayName("Amplification", nameof(Gain));
+        }
+
+        public void RuntimeChanged() => OnPropertyAttributesChanged();
+
         protected override void _SetCopy(MeasurementMemberBase org)
         {
             base._SetCopy(org);

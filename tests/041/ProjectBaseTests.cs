@@ -100,6 +100,21 @@ namespace Tests.MeasurementFramework
         }
 
         [Fact]
+        public void PropertyViewFollowsVisibleBeforeSetBrowsable()
+        {
+            var s = new TestSignal();
+            var shown = s.GetVisibleProperties();
+            Assert.NotNull(shown["Source"]);
+            Assert.Null(shown["Comment"]);
+            Assert.Null(new TestGroup().GetVisibleProperties()["Scratch"]);
+            Assert.Equal("Amplification", shown["Gain"].DisplayName);
+            Assert.False(shown["Gain"].IsReadOnly);
+            s.Runtime = 1;
+            s.RuntimeChanged();
+            Assert.True(s.GetVisibleProperties()["Gain"].IsReadOnly);
+        }
+
+        [Fact]
         public void UnknownMembersAreSkippedWithAWarningAndOldFilesAreConverted()
         {
             var project = new TestProject(new Version(2, 0));
