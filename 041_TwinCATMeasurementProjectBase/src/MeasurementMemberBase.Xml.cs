@@ -501,6 +501,42 @@ namespace TwinCAT.Measurement.ProjectBase
         #region Files, streams and strings
 
         /// <summary>
+        /// The path of target relative to the folder basePath (or to the folder of the file
+        /// basePath), e.g. for data files saved beside a project; target itself when it is on
+        /// another drive.
+        /// </summary>
+        public static string GetRelativePath(string basePath, string target)
+        {
+            if (string.IsNullOrEmpty(basePath) || string.IsNullOrEmpty(target) || !Path.IsPathRooted(target))
+                return target;
+            var baseUri = new Uri(AsFolder(basePath));
+            var targetUri = new Uri(Path.GetFullPath(target));
+            if (baseUri.Scheme != targetUri.Scheme)
+                return target;
+            string relative = Uri.UnescapeDataString(baseUri.MakeRelativeUri(targetUri).ToString());
+            return Path.IsPathRooted(relative) ? target : relative.Replace('/', Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>
+        /// The full path of a path relative to the folder basePath (or to the folder of the file
+        /// basePath); a rooted path stays as it is.
+        /// </summary>
+        public static string GetAbsolutePath(string basePath, string relativePath)
+        {
+            if (string.IsNullOrEmpty(relativePath) || Path.IsPathRooted(relativePath) || string.IsNullOrEmpty(basePath))
+                return relativePath;
+            return Path.GetFullPath(Path.Combine(AsFolder(basePath), relativePath));
+        }
+
+        private static string AsFolder(string path)
+        {
+            string full = Path.GetFullPath(path);
+            if (!Directory.Exists(full) && Path.HasExtension(full))
+                full = Path.GetDirectoryName(full);
+            return full.EndsWith(Path.DirectorySeparatorChar.ToString()) ? full : full + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
         /// The name a file of this member gets (without folder and suffix).
         /// </summary>
         public string GetFileName()

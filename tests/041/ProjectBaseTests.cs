@@ -97,6 +97,10 @@ namespace Tests.MeasurementFramework
             Assert.Equal(loaded.Namespace, ls.Namespace);
             Assert.Equal(0, UndoRedoManager.Instance[loaded.Namespace].UndoCount);
             Assert.DoesNotContain("not saved", File.ReadAllText(file));
+            string data = Path.Combine(Path.GetDirectoryName(file), "data", "rec.tas");
+            string relative = MeasurementMemberBase.GetRelativePath(file, data);
+            Assert.Equal(Path.Combine("data", "rec.tas"), relative);
+            Assert.Equal(data, MeasurementMemberBase.GetAbsolutePath(file, relative));
         }
 
         [Fact]
