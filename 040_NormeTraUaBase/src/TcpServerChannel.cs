@@ -244,8 +244,8 @@ namespace NormeTra.UaBase
             EndpointUrl = endpointUrl;
             SendBufferSize = Math.Min(clientReceive, m_sendBufferSize);
             ReceiveBufferSize = Math.Min(clientSend, m_receiveBufferSize);
-            MaxMessageSize = clientMaxMessage == 0 ? m_maxMessageSize : Math.Min(clientMaxMessage, m_maxMessageSize);
-            MaxChunkCount = clientMaxChunks == 0 ? m_maxChunkCount : Math.Min(clientMaxChunks, m_maxChunkCount);
+            MaxMessageSize = clientMaxMessage == 0 || m_maxMessageSize == 0 ? Math.Max(clientMaxMessage, m_maxMessageSize) : Math.Min(clientMaxMessage, m_maxMessageSize);
+            MaxChunkCount = clientMaxChunks == 0 || m_maxChunkCount == 0 ? Math.Max(clientMaxChunks, m_maxChunkCount) : Math.Min(clientMaxChunks, m_maxChunkCount);
             m_socket.ReceiveBufferSize = (int)ReceiveBufferSize;
 
             BinaryEncoder encoder = new BinaryEncoder(new MessageContext());
