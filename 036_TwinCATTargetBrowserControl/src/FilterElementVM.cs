@@ -7,6 +7,7 @@ namespace TwinCAT.TargetBrowser.Control
     using System.Windows;
     using System.Windows.Media;
     using TwinCAT.TargetBrowser.Utilities;
+    using TwinCAT.TargetBrowser.Utilities.Units;
 
     /// <summary>
     /// Display entry that pairs combo box text with its operation value.

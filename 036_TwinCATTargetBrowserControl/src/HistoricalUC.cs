@@ -313,12 +313,12 @@ namespace TwinCAT.TargetBrowser.Control
             {
                 foreach (RecordVM recVM in recVMs)
                 {
-                    var tags = new List<Record.Tag>();
+                    var tags = CollectionInitializer.CreateTagCollection();
                     if (recVM.Tags != null)
                     {
                         foreach (RecordTagVM tagVM in recVM.Tags)
                         {
-                            tags.Add(new Record.Tag(tagVM.Name, tagVM.Value));
+                            tags.Add(new Tag(tagVM.Name, tagVM.Value));
                         }
                     }
                     recs.Add(new Record(recVM.ID, recVM.RecTimeRange, recVM.Alias, tags));

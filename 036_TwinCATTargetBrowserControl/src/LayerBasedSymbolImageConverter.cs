@@ -304,7 +304,7 @@ namespace TwinCAT.TargetBrowser.Control
 				// check type category
 				switch (symbol.Category)
 				{
-					case DataTypeCategory.Undefined:
+					case DataTypeCategory.None:
 						// compute as much as you can after name and module id
 						List<BitmapImage> primImgs = Primitive(symbol.TypeName, symbol.ByteSize, symbol.IsBitType, PrimitiveTypeFlags.None, location);
 						if (primImgs.Count > 0)
@@ -343,7 +343,7 @@ namespace TwinCAT.TargetBrowser.Control
 						images.Add(ToBitmapSource(Properties.Resources.ab));
 						break;
 
-					case DataTypeCategory.Structure:
+					case DataTypeCategory.Struct:
 					case DataTypeCategory.FunctionBlock:
 					case DataTypeCategory.Function:
 					case DataTypeCategory.StaticFunctionBlock:
@@ -407,7 +407,7 @@ namespace TwinCAT.TargetBrowser.Control
             // check type category
 			switch (category)
 			{
-				case DataTypeCategory.Undefined:
+				case DataTypeCategory.None:
 					// compute as much as you can after name and module id
 					List<BitmapImage> primImgs = Primitive(dType.Name, dType.ByteSize, dType.IsBitType, flags, location);
 					if (primImgs.Count > 0)
@@ -460,7 +460,7 @@ namespace TwinCAT.TargetBrowser.Control
 					images.Add(ToBitmapSource(Properties.Resources.ab));
 					break;
 
-				case DataTypeCategory.Structure:
+				case DataTypeCategory.Struct:
 				case DataTypeCategory.FunctionBlock:
 				case DataTypeCategory.Function:
 				case DataTypeCategory.StaticFunctionBlock:

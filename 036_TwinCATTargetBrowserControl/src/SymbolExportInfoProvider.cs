@@ -195,7 +195,7 @@ namespace TwinCAT.TargetBrowser.Control
                             TypesToExport(datatype.BaseType, ref types);
                         }
                         break;
-                    case Definition.DataTypeCategory.Structure:
+                    case Definition.DataTypeCategory.Struct:
                         if (datatype.BaseType != null)
                         {
                             TypesToExport(datatype.BaseType, ref types);
@@ -319,11 +319,11 @@ namespace TwinCAT.TargetBrowser.Control
             {
                 writer.WriteAttributeString(XML_ATRB_BITTYPE, XmlConvert.ToString(true));
             }
-            if (cat == Definition.DataTypeCategory.StringType)
+            if (cat == Definition.DataTypeCategory.String)
             {
                 writer.WriteAttributeString(XML_ATRB_STRINGTYPE, XmlConvert.ToString(true));
             }
-            else if (cat == Definition.DataTypeCategory.WStringType)
+            else if (cat == Definition.DataTypeCategory.StringW)
             {
                 writer.WriteAttributeString(XML_ATRB_WSTRINGTYPE, XmlConvert.ToString(true));
             }
@@ -379,7 +379,7 @@ namespace TwinCAT.TargetBrowser.Control
                     }
                 }
             }
-            else if (cat == Definition.DataTypeCategory.Structure)
+            else if (cat == Definition.DataTypeCategory.Struct)
             {
                 WriteBaseType(writer, datatype.BaseType, datatype.BaseTypeName);
 

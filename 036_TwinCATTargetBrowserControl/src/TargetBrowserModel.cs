@@ -12,7 +12,6 @@ using TwinCAT.TargetBrowser.Definition;
 using System.Windows;
 using System.Windows.Media;
 
-using T = TwinCAT.TargetBrowser.Utilities.TargetBrowserTranslation;
 using System.ComponentModel.Composition.Primitives;
 using TwinCAT.TargetBrowser.Utilities;
 
