@@ -20,11 +20,6 @@ namespace TwinCAT.TargetBrowser.Definition
         /// </summary>
         ReadOnlyCollection<ExtensionTabControl> TabControls { get; }
 
-        /// <summary>
-        /// Columns the symbol list shows beside its own for this extension.
-        /// </summary>
-        ReadOnlyCollection<GridViewColumn> AdditionalColumns { get; }
-
         event EventHandler<MessageEventArgs> MessageCallback;
 
         /// <summary>
@@ -41,6 +36,30 @@ namespace TwinCAT.TargetBrowser.Definition
         /// Called when the browser closes.
         /// </summary>
         void OnCloseControl();
+    }
+
+    /// <summary>
+    /// An extension whose symbols have more columns than the symbol list's own.
+    /// </summary>
+    public interface ITargetBrowserExtensionColumns : ITargetBrowserExtension
+    {
+        ReadOnlyCollection<GridViewColumn> AdditionalColumns { get; }
+    }
+
+    /// <summary>
+    /// ext.AdditionalColumns: the columns of an ITargetBrowserExtensionColumns, none for other
+    /// extensions. The WPF column type stays out of ITargetBrowserExtension itself, so an
+    /// extension and the code that exports its symbols load where WPF is not installed.
+    /// </summary>
+    public static class TargetBrowserExtensionColumns
+    {
+        extension(ITargetBrowserExtension ext)
+        {
+            public ReadOnlyCollection<GridViewColumn> AdditionalColumns
+            {
+                get { return (ext as ITargetBrowserExtensionColumns)?.AdditionalColumns ?? new ReadOnlyCollection<GridViewColumn>(new GridViewColumn[0]); }
+            }
+        }
     }
 
     /// <summary>
