@@ -126,9 +126,8 @@ namespace TwinCAT.TargetBrowser.Utilities
 		{
 			get 
 			{ 
-				// A new adaptor is created each time; if the wrapped symbol has no parent, the
-				// constructor throws ArgumentNullException.
-				return new AdsSymbolAdaptor(_symbol.Parent); 
+				// A new adaptor is created each time; a symbol without parent has none.
+				return _symbol.Parent == null ? null : new AdsSymbolAdaptor(_symbol.Parent); 
 			}
 		}
 

@@ -134,6 +134,8 @@ namespace TwinCAT.TypeSystem
     {
         string Name { get; }
         string TypeName { get; }
+        string Comment { get; }
+        int Size { get; }
     }
 
     public interface IRpcMethod
@@ -141,6 +143,7 @@ namespace TwinCAT.TypeSystem
         string Name { get; }
         string Comment { get; }
         string ReturnType { get; }
+        int ReturnTypeSize { get; }
         ReadOnlyCollection<IRpcMethodParameter> Parameters { get; }
     }
 

@@ -41,8 +41,9 @@ namespace TwinCAT.Ads.TypeSystem
 
         public string Name { get; }
 
-        /// <summary>The part of the name before its last dot ("" for none).</summary>
-        public string Namespace => Name.LastIndexOf('.') > 0 ? Name.Substring(0, Name.LastIndexOf('.')) : string.Empty;
+        /// <summary>The part of the name before its last dot ("" for none, and for names with
+        /// spaces such as "ARRAY [1..3] OF REAL").</summary>
+        public string Namespace => Name.LastIndexOf('.') > 0 && Name.IndexOf(' ') < 0 ? Name.Substring(0, Name.LastIndexOf('.')) : string.Empty;
 
         public string FullName => Name;
 
@@ -246,6 +247,11 @@ namespace TwinCAT.Ads.TypeSystem
         public string Name { get; }
 
         public string TypeName { get; }
+
+        public string Comment { get; set; }
+
+        /// <summary>Size of the parameter's type in bytes.</summary>
+        public int Size { get; set; }
     }
 
     public class RpcMethod : IRpcMethod
@@ -263,6 +269,9 @@ namespace TwinCAT.Ads.TypeSystem
         public string Comment { get; }
 
         public string ReturnType { get; }
+
+        /// <summary>Size of the return type in bytes.</summary>
+        public int ReturnTypeSize { get; set; }
 
         public ReadOnlyCollection<IRpcMethodParameter> Parameters { get; }
     }

@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using Examples.Scope;
+using TwinCAT.TargetBrowser.Control;
+using TwinCAT.TargetBrowser.Definition;
+using Xunit;
+
+namespace Tests.TargetBrowserControl
+{
+    public class MessageLoggerTests
+    {
+        [Fact]
+        public void MessagesGoToNumberedSlotsOfTheLogBelowTheBootDirectory()
+        {
+            string boot = Path.Combine(Path.GetTempPath(), "tc-" + Guid.NewGuid().ToString("N"), "3.1", "Boot");
+            string log = TargetBrowserLogVerb.Prepare(boot);
+
+            MessageLogger.Instance.WriteMessage(new Message(Message.MessageType.Error, "first"));
+            MessageLogger.Instance.WriteMessage(new Message(Message.MessageType.Warning, new string('x', 600)));
+
+            string[] lines = TargetBrowserLogVerb.ReadLog(log);
+            Assert.Equal("messages: 2", lines[0]);
+            Assert.Contains("[Error] first (ProcId: ", lines[1]);
+            Assert.Equal(5000000, new FileInfo(log).Length);
+            Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), lines[2]);
+            Assert.Equal(498, lines[2].Length);
+        }
+    }
+}
