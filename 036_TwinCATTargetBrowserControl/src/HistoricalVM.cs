@@ -248,6 +248,7 @@ namespace TwinCAT.TargetBrowser.Control
             {
                 _records.Add(new RecordVM(record, null));
             }
+            this._filterDesigner.SetTagNames(_records);
             this._recordList.SetRecords(_records);
         }
 
