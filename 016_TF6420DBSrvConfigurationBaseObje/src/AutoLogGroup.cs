@@ -267,7 +267,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
             }
         }
 
-        public TF6420DBSrv.Configuration.E_DBSrvObjType Type
+        public E_DBSrvObjType Type
         {
             get
             {

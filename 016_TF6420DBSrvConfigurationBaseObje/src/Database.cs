@@ -652,7 +652,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
         }
 
         #endregion
-        public TF6420DBSrv.Configuration.E_DBSrvObjType Type
+        public E_DBSrvObjType Type
         {
             get
             {

@@ -2,17 +2,6 @@ using System;
 
 namespace TF6420DBSrv.Configuration.BaseObjects
 {
-    public enum E_DBSrvObjType
-    {
-        Database,
-        AutoLogGroup,
-        DBSrvSettings,
-        Symbol,
-        ADSDevice,
-        Table,
-        SymbolList
-    }
-
     /// <summary>
     /// Each class returns one fixed kind, e.g. Symbol always returns E_DBSrvObjType.Symbol.
     /// </summary>

@@ -127,11 +127,12 @@ namespace TF6420DBSrv.Configuration.BaseObjects
         #region IXmlSerializable Members
 
         /// <summary>
-        /// The reader must already be inside the symbol element. The seven children must come in
-        /// exactly WriteXml's order, because element names are not checked.
+        /// The reader is on the symbol element. The seven children must come in exactly
+        /// WriteXml's order, because element names are not checked.
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
+            reader.ReadStartElement("Symbol");
             this.ID = uint.Parse(reader.ReadElementString());
             this.Name = reader.ReadElementString();
             this.AllocationName = reader.ReadElementString();

@@ -5,15 +5,16 @@ namespace TF6420DBSrv.Errors
     /// <summary>Turns a database-server result code into a readable text.</summary>
     public class ErrorMessage
     {
-        /// <summary>Texts of the internal codes, the code being the index.</summary>
+        /// <summary>Texts of the internal codes, the code being the index (the configuration's lists
+        /// report unknown ids with 3, 4, 18, 19 and 20).</summary>
         private static readonly string[] InternalKeys =
         {
-            "Msg_NoError", "Err_UnknownInternal", "Err_InvalidParameter", "Err_InvalidParameterSize",
-            "Err_UnknownDBID", "Err_UnknownADSDevID", "Err_UnknownAutoLogGrpID", "Err_UnknownSymbolListID",
-            "Err_UnknownTableID", "Err_NoOpenDBCon", "Err_NoOpenAdsDevCon", "Err_TargetSymbolNotFound",
-            "Err_NoValidSymbolType", "Err_NoTableName", "Err_NoDataAvailable", "Err_ExecutionTimeOut",
-            "Err_FeatureNotSupported", "Err_AutologStarted", "Err_Init_Autologgroups", "Err_ErrorLogWrongFormat",
-            "Err_FBDBReadValueNull", "Err_NoOrTooManyMetaDataEntries", "Err_NullValues_N_A",
+            "Msg_NoError", "Err_UnknownInternal", "Err_InvalidParameter", "Err_UnknownDBID",
+            "Err_UnknownADSDevID", "Err_InvalidParameterSize", "Err_NoOpenDBCon", "Err_NoOpenAdsDevCon",
+            "Err_TargetSymbolNotFound", "Err_NoValidSymbolType", "Err_NoTableName", "Err_NoDataAvailable",
+            "Err_ExecutionTimeOut", "Err_FeatureNotSupported", "Err_AutologStarted", "Err_Init_Autologgroups",
+            "Err_ErrorLogWrongFormat", "Err_FBDBReadValueNull", "Err_UnknownAutoLogGrpID", "Err_UnknownTableID",
+            "Err_UnknownSymbolListID", "Err_NoOrTooManyMetaDataEntries", "Err_NullValues_N_A",
             "Err_PLCDBCmdNoParameterInList", "Err_PLCDBCmdNoValueInList", "Err_PLCDBWriteValueNotFound",
             "Err_WrongParameterSizeAdsDevice", "Err_XMLDB_NoXMLTable"
         };

@@ -8,10 +8,10 @@ namespace Tests.DBSrvErrors
         [Fact]
         public void InternalCodeGivesInternalErrorWithItsText()
         {
-            int hr = new HRESULT(HRESULT.E_Facility.eTcDBSrv_Internal, true, 4).Value;
+            int hr = new HRESULT(HRESULT.E_Facility.eTcDBSrv_Internal, true, 3).Value;
             var ex = new TcDBSrvException(hr);
             Assert.Equal(TcDBSrvException.E_ErrorType.InternalError, ex.ErrorType);
-            Assert.Equal(4, ex.BaseError.ErrCode);
+            Assert.Equal(3, ex.BaseError.ErrCode);
             Assert.Equal("Unknown database id.", ex.Message);
         }
 

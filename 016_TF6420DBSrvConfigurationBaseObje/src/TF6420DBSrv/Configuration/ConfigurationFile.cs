@@ -548,11 +548,9 @@ namespace TF6420DBSrv.Configuration
                         {
                             case "DeviceId":
                                 newADSDev.ID = UInt32.Parse(deviceSettings.InnerText);
-                                // The name is read from the Name attribute, but the 2.x writer
-                                // emits DeviceName. Files produced by this writer therefore end up
-                                // with the default name below.
-                                if (devs.Attributes.Count > 0 && devs.Attributes["Name"] != null)
-                                    newADSDev.Name = devs.Attributes["Name"].Value;
+                                // The name is the DeviceName attribute that the 2.x writer emits.
+                                if (devs.Attributes.Count > 0 && devs.Attributes["DeviceName"] != null)
+                                    newADSDev.Name = devs.Attributes["DeviceName"].Value;
                                 break;
                             case "NetID":
                                 if (deviceSettings.InnerText != "")
@@ -1797,7 +1795,7 @@ namespace TF6420DBSrv.Configuration
                         }
                     }
                     //Use SSL
-                    if (curDB.AuthenticationMechanism != E_AuthenticationMechanism.Basic)
+                    if (curDB.AuthenticationMechanism != E_AuthenticationMechanism.None)
                     {
                         nodeDB.AppendChild(xmlDoc.CreateElement("AuthenticationMechanism")).InnerText =
                             curDB.AuthenticationMechanism.ToString();
@@ -1829,8 +1827,6 @@ namespace TF6420DBSrv.Configuration
                     ADSDevice.ID = (UInt32)(AdsDevList.Count + 1);
 
                     XmlNode device = xmlDoc.CreateElement("AdsDevice");
-                    // The name goes into a DeviceName attribute, which the 2.x reader does not
-                    // look up.
                     device.Attributes.Append(xmlDoc.CreateAttribute("DeviceName")).Value =
                         ADSDevice.Name;
                     device.AppendChild(xmlDoc.CreateElement("DeviceId")).InnerText = ADSDevice.ID.ToString();
@@ -1954,8 +1950,8 @@ namespace TF6420DBSrv.Configuration
 
         /// <summary>
         /// Returns true on failure. It builds the flat 1.0 layout in the order Log settings,
-        /// Impersonate, StartUp, PwdInfos, Databases, AdsDevices, SymbolGroups, and attaches
-        /// rootNode to the document itself.
+        /// Impersonate, StartUp, PwdInfos, Databases, AdsDevices, SymbolGroups; the caller attaches
+        /// rootNode to the document.
         /// </summary>
         private bool WriteConfigXML_V1_0(XmlNode rootNode, XmlDocument xmlDoc)
         {
@@ -2284,10 +2280,6 @@ namespace TF6420DBSrv.Configuration
                 rootNode.AppendChild(Databases);
                 rootNode.AppendChild(AdsDevices);
                 rootNode.AppendChild(SymbolGroups);
-
-                // The caller appends rootNode as well; the failure this causes there is caught and
-                // reported as false.
-                xmlDoc.AppendChild(rootNode);
             }
             catch
             {
@@ -2529,7 +2521,7 @@ namespace TF6420DBSrv.Configuration
                     "//DataStores/Databases/Database[DBId='{0}']", id.ToString()));
                 if (DbToDel != null)
                 {
-                    XmlNode PwdNode = doc.SelectSingleNode("//PwdInfos");
+                    XmlNode PwdNode = doc.SelectSingleNode("//GlobalConfig/GCfg[@Name='PwdInfos']");
                     if (PwdNode != null)
                     {
                         PwdNode.InnerXml = EncryptionClass.DecryptString(PwdNode.InnerText);

@@ -182,10 +182,10 @@ namespace TF6420DBSrv.Configuration
         public void Convert(ConfigurationFile.ConfigurationFileType OldConfigType, ConfigurationFile.ConfigurationFileType NewConfigType)
         {
 
-            // Nothing happens when the source is FileType0 or when source and target types are
+            // Nothing happens when the source is Unspecified or when source and target types are
             // equal. Only FileType1_0 is treated specially below; any other target runs the
             // conversion back from FileType1_0.
-            if ((OldConfigType != ConfigurationFile.ConfigurationFileType.FileType0) && (OldConfigType != NewConfigType))
+            if ((OldConfigType != ConfigurationFile.ConfigurationFileType.Unspecified) && (OldConfigType != NewConfigType))
             {
                 
                 if(NewConfigType == ConfigurationFile.ConfigurationFileType.FileType1_0)
@@ -261,14 +261,15 @@ namespace TF6420DBSrv.Configuration
                         IDatabase db = DatabaseList[currID];
                         IDatabase newDB = null;
 
-                        // An ODBC entry is rebuilt as a fresh object that keeps only ID and Name.
-                        // Its parameter list is not carried over; it is translated into typed
-                        // fields. All other types are changed in place.
+                        // An ODBC entry is rebuilt as a fresh object that keeps ID, Name and the
+                        // table name set above. Its parameter list is not carried over; it is
+                        // translated into typed fields. All other types are changed in place.
                         if (db.DBType == E_DatabaseType.Database_Odbc)
                         {
                             newDB = new Database();
                             newDB.ID = currID;
                             newDB.Name = db.Name;
+                            newDB.TableName = db.TableName;
                         }
                         else
                         {
