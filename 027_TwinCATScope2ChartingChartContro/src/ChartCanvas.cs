@@ -181,7 +181,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
       // from bottom to top.
       int minY = ((Control)this.canvas).Height;
       int maxY = 0;
-      if (((int)this.MarkerType & (int)ChartingCursorMarkerType.Cross) == (int)ChartingCursorMarkerType.Cross)
+      if (((int)this.MarkerType & (int)MarkerType.Cross) == (int)MarkerType.Cross)
       {
         int leftEnd = myPosX;
         int rightBegin = myPosX;
@@ -189,7 +189,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         int topEnd = myPosY;
         // The hair lines stop short of the centre: by half the circle size when a circle is drawn,
         // otherwise by half the line width. This leaves a gap around the point.
-        if(((int)this.MarkerType & (int)ChartingCursorMarkerType.Circle) == (int)ChartingCursorMarkerType.Circle)
+        if(((int)this.MarkerType & (int)MarkerType.Circle) == (int)MarkerType.Circle)
         {
           leftEnd -= this.Size/2;
           rightBegin += this.Size/2;
@@ -208,7 +208,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         graphics.DrawLine(this.linePen, new Point(myPosX, minY), new Point(myPosX, topEnd));
         graphics.DrawLine(this.linePen, new Point(myPosX, topBegin), new Point(myPosX, maxY));
       }
-      else if (((int)this.MarkerType & (int)ChartingCursorMarkerType.Circle) == (int)ChartingCursorMarkerType.Circle)
+      else if (((int)this.MarkerType & (int)MarkerType.Circle) == (int)MarkerType.Circle)
       {
         // only circle
         int leftEnd = this.canvas.CanvasRect.Left;
@@ -222,11 +222,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
     private void _PaintCircle(Graphics graphics)
     {
-      if(((int)this.MarkerType & (int)ChartingCursorMarkerType.Circle) == (int)ChartingCursorMarkerType.Circle)
+      if(((int)this.MarkerType & (int)MarkerType.Circle) == (int)MarkerType.Circle)
       {
         // The circle is filled only when the middle of the cross is not cut out, so the inner
         // cross strokes stay visible.
-        if (((int)this.MarkerType & (int)ChartingCursorMarkerType.FilledCircle) == (int)ChartingCursorMarkerType.FilledCircle && ((int)this.MarkerType & (int)ChartingCursorMarkerType.CrossCutMiddle) != (int)ChartingCursorMarkerType.CrossCutMiddle)
+        if (((int)this.MarkerType & (int)MarkerType.Fill) == (int)MarkerType.Fill && ((int)this.MarkerType & (int)MarkerType.Marker) != (int)MarkerType.Marker)
         {
           graphics.FillEllipse(this.pen.Brush, new RectangleF(this.canvas.CanvasRect.Left + this.canvas.CanvasRect.Width * this.XPosition - this.Size/2, this.canvas.CanvasRect.Top + this.canvas.CanvasRect.Height - this.canvas.CanvasRect.Height * this.YPosition - this.Size / 2, this.Size, this.Size));
         }
@@ -236,7 +236,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
     private void _PaintCross(Graphics graphics)
     {
-      if (((int)this.MarkerType & (int)ChartingCursorMarkerType.CrossCutMiddle) == (int)ChartingCursorMarkerType.CrossCutMiddle)
+      if (((int)this.MarkerType & (int)MarkerType.Marker) == (int)MarkerType.Marker)
       {
         // The inner cross uses half the pen width, rounded up. Its parity is then matched to
         // LineWidth * 5 so the strokes stay centred. For example, a pen width of 3 gives 2, and
@@ -256,14 +256,14 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         // the end near the centre is pulled back by lineWidth, which leaves the middle open.
         int rightLine = myPosY + 1;
         int leftLine = rightLine - (int)this.Size;
-        if (((int)this.MarkerType & (int)ChartingCursorMarkerType.FilledCircle) != (int)ChartingCursorMarkerType.FilledCircle)
+        if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           rightLine -= lineWidth;
         }
         graphics.DrawLine(innerPen, topLine, leftLine, botLine, rightLine);
         leftLine = (int)myPosY;
         rightLine = (int)leftLine + (int)this.Size;
-        if (((int)this.MarkerType & (int)ChartingCursorMarkerType.FilledCircle) != (int)ChartingCursorMarkerType.FilledCircle)
+        if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           leftLine += lineWidth;
         }
@@ -272,14 +272,14 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         rightLine = (int)leftLine;
         botLine = (int)myPosX + 1;
         topLine = (int)botLine - (int)this.Size;
-        if (((int)this.MarkerType & (int)ChartingCursorMarkerType.FilledCircle) != (int)ChartingCursorMarkerType.FilledCircle)
+        if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           botLine -= lineWidth;
         }
         graphics.DrawLine(innerPen, topLine, leftLine, botLine, rightLine);
         topLine = myPosX;
         botLine = topLine + (int)this.Size;
-        if (((int)this.MarkerType & (int)ChartingCursorMarkerType.FilledCircle) != (int)ChartingCursorMarkerType.FilledCircle)
+        if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           topLine += lineWidth;
         }

@@ -296,9 +296,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
           RectangleF boldMarkRect,
           RectangleF smallmarkRect)
         {
-            Linestate curLst = Linestate.NoStyle;
-            Linestate drawFillState = Linestate.NoLine;
-            Linestate prvFillState = Linestate.NoLine;
+            Linestate curLst = Linestate.None;
+            Linestate drawFillState = Linestate.None;
+            Linestate prvFillState = Linestate.None;
             float halfPenWidth = this.Pen.Width / 2.0f;
             PointF item;
             List<PointF> currentlinesegment = new List<PointF>();
@@ -310,9 +310,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             // Only line-state pairs with at least one Line flag take part. The loop below then
             // skips ahead to the first such pair, so lstEnum.Current is null if none exists and
             // then no segment switch ever happens.
-            lstEnum = this.LinestateCollection.Where(lsp => lsp.LineState.Any(ls => (ls & Linestate.Line) == Linestate.Line)).GetEnumerator();
+            lstEnum = this.LinestateCollection.Where(lsp => lsp.LineState.Any(ls => (ls & Linestate.ApplyToLine) == Linestate.ApplyToLine)).GetEnumerator();
             while (lstEnum.MoveNext()
-              && !lstEnum.Current.LineState.Any(ls => (ls & Linestate.Line) == Linestate.Line))
+              && !lstEnum.Current.LineState.Any(ls => (ls & Linestate.ApplyToLine) == Linestate.ApplyToLine))
             {
                 // check and empty
             }
@@ -338,14 +338,14 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                     currentlinesegment.Clear();
 
                     // start new path
-                    curLst = lstEnum.Current.LineState.First(ls => (ls & Linestate.Line) == Linestate.Line);
+                    curLst = lstEnum.Current.LineState.First(ls => (ls & Linestate.ApplyToLine) == Linestate.ApplyToLine);
 
-                    if ((curLst & Linestate.StrongLine) == Linestate.StrongLine)
+                    if ((curLst & Linestate.Bold) == Linestate.Bold)
                     {
                         additionalWidth = boldAdditioalWidth;
                     }
-                    else if ((curLst & Linestate.MediumLine) == Linestate.MediumLine
-                      || (curLst & Linestate.SelectedLine) == Linestate.SelectedLine)
+                    else if ((curLst & Linestate.MediumBold) == Linestate.MediumBold
+                      || (curLst & Linestate.Highlight) == Linestate.Highlight)
                     {
                         additionalWidth = middleAdditioalWidth;
                     }
@@ -359,11 +359,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                     // shifts upward, which is negative Y in screen space. Any state without
                     // Extrapolation gets no shift at all. For example, with a bold pen 6 px wide,
                     // ExtrapolationUp gives -3 and Extrapolation gives +3.
-                    if ((curLst & Linestate.ExtrapolationUp) == Linestate.ExtrapolationUp)
+                    if ((curLst & Linestate.Up) == Linestate.Up)
                     {
                         additionalWidth = -additionalWidth;
                     }
-                    else if ((curLst & Linestate.Extrapolation) != Linestate.Extrapolation)
+                    else if ((curLst & Linestate.Down) != Linestate.Down)
                     {
                         additionalWidth = 0.0f;
                     }
@@ -372,12 +372,12 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                     // the gathered fill points start a new area or close the old one.
                     // FirstOrDefault gives NoLine (default) when no Fill flag is set.
                     prvFillState = drawFillState;
-                    drawFillState = lstEnum.Current.LineState.FirstOrDefault(ls => (ls & Linestate.Fill) == Linestate.Fill);
+                    drawFillState = lstEnum.Current.LineState.FirstOrDefault(ls => (ls & Linestate.ApplyToFillArea) == Linestate.ApplyToFillArea);
 
                     // move to next area
                     while (lstEnum.MoveNext())
                     {
-                        if (lstEnum.Current.Index > i && lstEnum.Current.LineState.Any(ls => (ls & Linestate.Line) == Linestate.Line))
+                        if (lstEnum.Current.Index > i && lstEnum.Current.LineState.Any(ls => (ls & Linestate.ApplyToLine) == Linestate.ApplyToLine))
                         {
                             break;
                         }
@@ -405,13 +405,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
                 PointF location = new PointF();
                 RectangleF usedRectangle = markRect;
-                curLst = Linestate.NoLine;
+                curLst = Linestate.None;
 
                 // Markers use their own pass and enumerator, keyed on Marker flags and independent
                 // of the line styles.
-                lstEnum = LinestateCollection.Where(lsp => lsp.LineState.Any(ls => (ls & Linestate.Marker) == Linestate.Marker)).GetEnumerator();
+                lstEnum = LinestateCollection.Where(lsp => lsp.LineState.Any(ls => (ls & Linestate.ApplyToMark) == Linestate.ApplyToMark)).GetEnumerator();
                 while (lstEnum.MoveNext()
-                  && !lstEnum.Current.LineState.Any(ls => (ls & Linestate.Marker) == Linestate.Marker))
+                  && !lstEnum.Current.LineState.Any(ls => (ls & Linestate.ApplyToMark) == Linestate.ApplyToMark))
                 {
                     // check and empty
                 }
@@ -421,11 +421,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                     if (lstEnum.Current != null
                       && lstEnum.Current.Index == i)
                     {
-                        curLst = lstEnum.Current.LineState.First(ls => (ls & Linestate.Marker) == Linestate.Marker);
+                        curLst = lstEnum.Current.LineState.First(ls => (ls & Linestate.ApplyToMark) == Linestate.ApplyToMark);
                         // move to next area
                         while (lstEnum.MoveNext())
                         {
-                            if (lstEnum.Current.Index > i && lstEnum.Current.LineState.Any(ls => (ls & Linestate.Marker) == Linestate.Marker))
+                            if (lstEnum.Current.Index > i && lstEnum.Current.LineState.Any(ls => (ls & Linestate.ApplyToMark) == Linestate.ApplyToMark))
                             {
                                 break;
                             }
@@ -435,17 +435,17 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                     Linestate lst = curLst;
                     // Hidden suppresses the marker but keeps the current marker style in force for
                     // the points that follow.
-                    if ((curLst & Linestate.Hidden) == 0)
+                    if ((curLst & Linestate.Invisible) == 0)
                     {
                         float h;
                         float v;
-                        if ((lst & Linestate.StrongMarker) == Linestate.StrongMarker)
+                        if ((lst & Linestate.Bold) == Linestate.Bold)
                         {
                             h = -bolMrk2;
                             v = -bolMrkh2;
                             usedRectangle = boldMarkRect;
                         }
-                        else if ((lst & Linestate.SmallMarker) == Linestate.SmallMarker)
+                        else if ((lst & Linestate.MediumBold) == Linestate.MediumBold)
                         {
                             h = -smallmrk2;
                             v = -smallmrkh2;
@@ -461,11 +461,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         // the rectangle sits fully above the point. With MarkerExtrapolation, v
                         // becomes 0, so the rectangle hangs fully below the point. For example, a
                         // height of 6 gives a top offset of -6 or 0 instead of -3.
-                        if ((lst & Linestate.MarkerExtrapolationUp) == Linestate.MarkerExtrapolationUp)
+                        if ((lst & Linestate.Up) == Linestate.Up)
                         {
                             v += v;
                         }
-                        else if ((lst & Linestate.MarkerExtrapolation) == Linestate.MarkerExtrapolation)
+                        else if ((lst & Linestate.Down) == Linestate.Down)
                         {
                             v -= v;
                         }
@@ -479,7 +479,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         this.gp2.AddRectangle(usedRectangle);
 
                         // Add 'fancy frame' if needed
-                        if ((curLst & Linestate.MarkerFancyFrame) == Linestate.MarkerFancyFrame)
+                        if ((curLst & Linestate.MarkerArrowRight) == Linestate.MarkerArrowRight)
                         {
                             // Frame to the right
                             PointF[] framePoints = new PointF[]
@@ -492,7 +492,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                             };
                             this.gp2.AddPolygon(framePoints);
                         }
-                        else if ((curLst & Linestate.MarkerFancyFrameLeft) == Linestate.MarkerFancyFrameLeft)
+                        else if ((curLst & Linestate.MarkerArrowLeft) == Linestate.MarkerArrowLeft)
                         {
                             PointF[] frame2Points = new[]
                             {
@@ -510,8 +510,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
             // Fill points still gathered after the last segment are closed here, unless the last
             // fill state disabled fill.
-            if (this.LineFillMode != GraphFillMode.NoFill
-              && ((drawFillState & Linestate.FillDisable) != Linestate.FillDisable))
+            if (this.LineFillMode != GraphFillMode.None
+              && ((drawFillState & Linestate.Invisible) != Linestate.Invisible))
             {
                 this.addPointsToFill(currentlinesegmentFillPoints);
             }
@@ -538,7 +538,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                 }
             }
 
-            if (this.LineFillMode != GraphFillMode.NoFill)
+            if (this.LineFillMode != GraphFillMode.None)
             {
                 this.addPointsToFill(drawPoints);
             }
@@ -578,24 +578,24 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         /// <param name="fillPoints">The fill points.</param>
         private void RefreshFillPathState(Linestate curFillState, Linestate prvFillState, List<PointF> fillPoints)
         {
-            if (this.LineFillMode != GraphFillMode.NoFill)
+            if (this.LineFillMode != GraphFillMode.None)
             {
                 // When a fill-enabled area follows a disabled area, or follows the start (NoLine),
                 // the points gathered so far are thrown away. When a disabled area follows an
                 // enabled one, the gathered points are closed into a fill figure.
-                if ((curFillState & Linestate.FillDisable) != Linestate.FillDisable)
+                if ((curFillState & Linestate.Invisible) != Linestate.Invisible)
                 {
-                    if ((prvFillState & Linestate.FillDisable) == Linestate.FillDisable
-                          || prvFillState == Linestate.NoLine)
+                    if ((prvFillState & Linestate.Invisible) == Linestate.Invisible
+                          || prvFillState == Linestate.None)
                     {
                         fillPoints.Clear();
                     }
                 }
                 else
                 {
-                    if ((prvFillState & Linestate.FillDisable) != Linestate.FillDisable
-                      && prvFillState != Linestate.NoLine
-                      && (curFillState & Linestate.FillDisable) == Linestate.FillDisable)
+                    if ((prvFillState & Linestate.Invisible) != Linestate.Invisible
+                      && prvFillState != Linestate.None
+                      && (curFillState & Linestate.Invisible) == Linestate.Invisible)
                     {
                         this.addPointsToFill(fillPoints);
                     }
@@ -654,16 +654,16 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         private void AddPointsToPathes(Linestate curLst, List<PointF> currentlinesegment, Linestate fillState, List<PointF> fillPoints)
         {
             PointF[] newpnts = null;
-            if ((curLst & Linestate.Hidden) == 0)
+            if ((curLst & Linestate.Invisible) == 0)
             {
                 newpnts = currentlinesegment.ToArray();
-                if ((curLst & Linestate.StrongLine) == Linestate.StrongLine)
+                if ((curLst & Linestate.Bold) == Linestate.Bold)
                 {
                     this.boldPath.StartFigure();
                     this.boldPath.AddLines(newpnts);
                 }
-                else if ((curLst & Linestate.MediumLine) == Linestate.MediumLine
-                  || (curLst & Linestate.SelectedLine) == Linestate.SelectedLine)
+                else if ((curLst & Linestate.MediumBold) == Linestate.MediumBold
+                  || (curLst & Linestate.Highlight) == Linestate.Highlight)
                 {
                     this.middlePath.StartFigure();
                     this.middlePath.AddLines(newpnts);
@@ -677,9 +677,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
             // Only segments with an explicit Fill flag and no FillDisable add their points to the
             // running fill outline. Hidden segments still count toward the fill.
-            if (this.LineFillMode != GraphFillMode.NoFill
-              && ((fillState & Linestate.Fill) == Linestate.Fill)
-              && ((fillState & Linestate.FillDisable) != Linestate.FillDisable))
+            if (this.LineFillMode != GraphFillMode.None
+              && ((fillState & Linestate.ApplyToFillArea) == Linestate.ApplyToFillArea)
+              && ((fillState & Linestate.Invisible) != Linestate.Invisible))
             {
                 fillPoints.AddRange(currentlinesegment);
             }
@@ -753,7 +753,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                     Array.Copy(newpnts, 0, tmpPoints, 0, tmpPoints.Length);
                                     this.gp1.StartFigure();
                                     this.gp1.AddLines(tmpPoints);
-                                    if (this.LineFillMode != GraphFillMode.NoFill && tmpPoints.Length > 1)
+                                    if (this.LineFillMode != GraphFillMode.None && tmpPoints.Length > 1)
                                     {
                                         this.gp5.StartFigure();
                                         var points = FillModePoints(tmpPoints);
@@ -787,7 +787,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                     PointF[] tmpPoints = new PointF[count1 + 1];
                                     Array.Copy(newpnts, this.SelectedRange.Min, tmpPoints, 0, tmpPoints.Length);
                                     this.gp3.AddLines(tmpPoints);
-                                    if (this.LineFillMode != GraphFillMode.NoFill && tmpPoints.Length > 1)
+                                    if (this.LineFillMode != GraphFillMode.None && tmpPoints.Length > 1)
                                     {
                                         this.gp6.StartFigure();
                                         var points = FillModePoints(tmpPoints);
@@ -822,7 +822,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                     Array.Copy(newpnts, this.SelectedRange.Max, tmpPoints, 0, tmpPoints.Length);
                                     this.gp1.StartFigure();
                                     this.gp1.AddLines(tmpPoints);
-                                    if (this.LineFillMode != GraphFillMode.NoFill && tmpPoints.Length > 1)
+                                    if (this.LineFillMode != GraphFillMode.None && tmpPoints.Length > 1)
                                     {
                                         this.gp5.StartFigure();
                                         var points = FillModePoints(tmpPoints);
@@ -927,7 +927,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             }
             switch (this.LineFillMode)
             {
-                case GraphFillMode.FillToXZeroAxis:
+                case GraphFillMode.FromHorizontalZero:
                     // Fill to the vertical zero line. The outline starts at the higher end Y and
                     // closes at the lower end Y, both on the XZeroPixel column.
                     fillPointsBegin = new[] {
@@ -938,7 +938,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
           };
                     break;
 
-                case GraphFillMode.FillToYZeroAxis:
+                case GraphFillMode.FromVerticalZero:
                     fillPointsBegin = new[] {
             new PointF(smllr, this.YZeroPixel)
           };
@@ -947,7 +947,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
           };
                     break;
 
-                case GraphFillMode.FillToZeroAxis:
+                case GraphFillMode.FromCenter:
                     fillPointsBegin = new[] {
             new PointF(this.XZeroPixel, this.YZeroPixel)
           };
@@ -956,7 +956,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
           };
                     break;
 
-                case GraphFillMode.FillToLeft:
+                case GraphFillMode.FromLeft:
                     fillPointsBegin = new[] {
             new PointF(this.Parent.CanvasRect.Left, hgh)
           };
@@ -965,7 +965,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
           };
                     break;
 
-                case GraphFillMode.FillToRight:
+                case GraphFillMode.FromRight:
                     fillPointsBegin = new[] {
             new PointF(this.Parent.CanvasRect.Right, hgh)
           };
@@ -974,7 +974,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
           };
                     break;
 
-                case GraphFillMode.FillToTop:
+                case GraphFillMode.FromTop:
                     fillPointsBegin = new[] {
             new PointF(smllr, this.Parent.CanvasRect.Top)
           };
@@ -983,7 +983,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
           };
                     break;
 
-                case GraphFillMode.FillToBottom:
+                case GraphFillMode.FromBottom:
                     fillPointsBegin = new[] {
             new PointF(smllr, this.Parent.CanvasRect.Bottom)
           };
@@ -995,13 +995,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                 #region unhandled values (avoid compiler warning)
                 // These modes add no anchors. For them the fill figure is just the curve closed
                 // onto itself.
-                case GraphFillMode.NoFill:
+                case GraphFillMode.None:
                     break;
 
-                case GraphFillMode.FillToLeftRight:
+                case GraphFillMode.FromSource:
                     break;
 
-                case GraphFillMode.FillToTopBottom:
+                case GraphFillMode.FromFirst:
                     break;
                 #endregion unhandled values (avoid compiler warning)
             }
@@ -1057,7 +1057,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             {
                 lock (this.gp1)
                 {
-                    if (this.LineFillMode != GraphFillMode.NoFill
+                    if (this.LineFillMode != GraphFillMode.None
                       && this.gp5.PointCount > 0)
                     {
                         g.FillPath(this.FillBrush, this.gp5);
@@ -1090,7 +1090,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
                     if (this.SelectMode)
                     {
-                        if (this.LineFillMode != GraphFillMode.NoFill
+                        if (this.LineFillMode != GraphFillMode.None
                           && this.gp6.PointCount > 0)
                         {
                             g.FillPath(this.FillBrushInvers, this.gp6);

@@ -414,21 +414,21 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                     return new LineSeries(this);
                 case SeriesTypes.Bar:
                     return new BarSeries_Vertical(this);
-                case SeriesTypes.BarX:
+                case SeriesTypes.Bar_Horizontal:
                     return new BarSeries_Horizontal(this);
-                case SeriesTypes.StairLine:
+                case SeriesTypes.Stair:
                     return new StairLineSeries(this);
                 case SeriesTypes.Gantt:
                     return new GanttSeries(this);
                 case SeriesTypes.ExtendedLine:
                     return new ExtendedLineSeries(this);
-                case SeriesTypes.Round:
+                case SeriesTypes.RoundShape:
                     return new RoundShapeSeries(this);
                 case SeriesTypes.InteractionShape:
                     return new InteractionShapeSeries(this);
-                case SeriesTypes.Points:
+                case SeriesTypes.MarksOnly:
                     return new PointSeries(this);
-                case SeriesTypes.StairLineYBased:
+                case SeriesTypes.Stair_YBased:
                     return new StairLineSeries_YBased(this);
                 default:
                     // An unknown type gives null, and AddSeries and InsertSeries then add null to
@@ -581,8 +581,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             // is set.
             if (this.MouseMode != Charting.ChartingBase.MouseMode.None
                 && this.MouseMode != Charting.ChartingBase.MouseMode.Zoom
-                && this.MouseMode != Charting.ChartingBase.MouseMode.LeftMouseZoom
-                && this.MouseMode != Charting.ChartingBase.MouseMode.RightMouseZoom
+                && this.MouseMode != Charting.ChartingBase.MouseMode.ZoomHorizontalOnly
+                && this.MouseMode != Charting.ChartingBase.MouseMode.ZoomVerticalOnly
                 && !force) return;
             if (rect.Width == 0 && rect.Height == 0)
             {
@@ -893,7 +893,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             for (int i = series.Count - 1; i >= 0; --i)
             {
                 SeriesBase handled = series[i];
-                if (handled.HitPoint(ref pos) >= 0)
+                if (handled.HitPoint(ref pos, false) >= 0)
                 {
                     return this.series[i];
                 }

@@ -403,7 +403,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             // canvas. With 4 ticks the spacing is 100 / 4 = 25.
             float primaryTickLen = (DrawSpaceWidth / primaryTicks);
             // draw the primary ticks
-            if (parentAxis.Direction == AxesDirection.X)
+            if (parentAxis.Direction == Orientation.Horizontal)
             {
                 // The loop bound is inclusive, so primaryTicks + 1 lines are drawn and both edges
                 // are included. With 4 ticks the lines sit at 0, 25, 50, 75 and 100.

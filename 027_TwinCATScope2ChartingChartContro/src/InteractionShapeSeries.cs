@@ -53,9 +53,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         {
             switch (Interaction)
             {
-                case Interactions.Arrow_left:
+                case Interactions.SetStart:
                     return -(xRadius * 2);
-                case Interactions.Arrow_right:
+                case Interactions.SetEnd:
                     return (xRadius * 2);
             }
             return 0;
@@ -69,11 +69,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         {
             switch (Interaction)
             {
-                case Interactions.Diamond:
+                case Interactions.MoveSelectionEnd:
                     return 5;
-                case Interactions.Diamond_Left:
+                case Interactions.MoveSelectionStart:
                     return 5;
-                case Interactions.Diamond_Right:
+                case Interactions.Offset:
                     return 4;
                 default:
                     return 7;
@@ -87,7 +87,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         {
             switch (Interaction)
             {
-                case Interactions.Diamond_Right:
+                case Interactions.Offset:
                     return 4;
                 default:
                     return 7;
@@ -99,7 +99,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void AddValue(float xItem, float yItem, LinestateIndexPair lst = null)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 points.Add(new PointF(xItem, yItem));
             }
@@ -109,7 +109,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void AddValues(PointF[] points, LinestateIndexPair[] lsts = null)
         {
-            lock (this.points.SyncRoot)
+            lock (((System.Collections.ICollection)this.points).SyncRoot)
             {
                 this.points.AddRange(points);
             }
@@ -119,7 +119,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void ClearValues(bool invalidate = true)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 points.Clear();
             }
@@ -142,7 +142,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             int hitIndex = -1;
             if (Visible)
             {
-                lock (points.SyncRoot)
+                lock (((System.Collections.ICollection)points).SyncRoot)
                 {
                     if (points.Count == 0)
                         return -1;
@@ -175,7 +175,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         {
             if (Visible)
             {
-                lock (points.SyncRoot)
+                lock (((System.Collections.ICollection)points).SyncRoot)
                 {
                     if (points.Count == 0)
                         return false;
@@ -194,7 +194,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void InsertValue(float xItem, float yItem, LinestateIndexPair lst = null)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 points.Insert(0, new PointF(xItem, yItem));
             }
@@ -204,7 +204,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void InsertValues(System.Drawing.PointF[] points, LinestateIndexPair[] lsts = null)
         {
-            lock (this.points.SyncRoot)
+            lock (((System.Collections.ICollection)this.points).SyncRoot)
             {
                 this.points.InsertRange(0, points);
             }
@@ -218,7 +218,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         /// </summary>
         public override void RemoveValues(int begin, int end)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 // The front is trimmed first, so the back check compares against the already
                 // shortened list.
@@ -256,7 +256,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             // convert the values to a place on the drawing bounds
 
             PointF[] pointsCache = null;
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 // A copy is taken so the transform below cannot modify the stored values and the
                 // points lock is not held while building paths.
@@ -283,7 +283,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         int x = (int)pointsCache[0].X;
                         int y = (int)pointsCache[0].Y;
 
-                        if (Interaction == Interactions.Diamond_Left)
+                        if (Interaction == Interactions.MoveSelectionStart)
                         {
                             gpShape.StartFigure();
                             // Diamond_Left outline: flat left edge, pointed right side.
@@ -295,7 +295,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                             shape = BaseShape.Rectangle;
                         }
                         else
-                            if (Interaction == Interactions.Diamond)
+                            if (Interaction == Interactions.MoveSelectionEnd)
                             {
                                 gpShape.StartFigure();
                                 // Diamond outline: flat right edge, pointed left side.

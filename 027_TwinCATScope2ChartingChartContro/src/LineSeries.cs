@@ -43,7 +43,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         #region public/protected methods
         public override void ClearValues(bool invalidate = true)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 points.Clear();
             }
@@ -63,7 +63,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void AddValue(float xItem, float yItem, LinestateIndexPair state = null)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 points.Add(new PointF(xItem, yItem));
             }
@@ -73,7 +73,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void AddValues(System.Drawing.PointF[] points, LinestateIndexPair[] lsts = null)
         {
-            lock (this.points.SyncRoot)
+            lock (((System.Collections.ICollection)this.points).SyncRoot)
             {
                 this.points.AddRange(points);
 
@@ -84,7 +84,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void InsertValue(float xItem, float yItem, LinestateIndexPair state = null)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 this.points.Insert(0, new PointF(xItem, yItem));
             }
@@ -94,7 +94,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
         public override void InsertValues(System.Drawing.PointF[] points, LinestateIndexPair[] lsts = null)
         {
-            lock (this.points.SyncRoot)
+            lock (((System.Collections.ICollection)this.points).SyncRoot)
             {
                 this.points.InsertRange(0, points);
             }
@@ -108,7 +108,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         /// </summary>
         public override void RemoveValues(int begin, int end)
         {
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 if (begin <= points.Count)
                 {
@@ -137,7 +137,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             // convert the values to a place on the drawing bounds
 
             PointF[] pointsCache = null;
-            lock (points.SyncRoot)
+            lock (((System.Collections.ICollection)points).SyncRoot)
             {
                 // Copied so the transform does not overwrite stored values and the points lock is
                 // released before path building.
@@ -375,41 +375,37 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             }
             switch (LineFillMode)
             {
-                case GraphFillMode.AboveSignal:
+                case GraphFillMode.FromHorizontalZero:
                     FilledModePoints1 = new PointF[] { new PointF(XZeroPixel, drawYstart) };
                     FilledModePoints2 = new PointF[] { new PointF(XZeroPixel, drawYstop) };
                     break;
-                case GraphFillMode.Baseline:
+                case GraphFillMode.FromVerticalZero:
                     FilledModePoints1 = new PointF[] { new PointF(drawXstart, YZeroPixel) };
                     FilledModePoints2 = new PointF[] { new PointF(drawXStop, YZeroPixel) };
                     break;
-                case GraphFillMode.BaselineAboveSignal:
+                case GraphFillMode.FromCenter:
                     // Both ends go to the origin pixel, so the fill forms a fan from the line to
                     // that point.
                     FilledModePoints1 = new PointF[] { new PointF(XZeroPixel, YZeroPixel) };
                     FilledModePoints2 = new PointF[] { new PointF(XZeroPixel, YZeroPixel) };
                     break;
-                case GraphFillMode.Left:
+                case GraphFillMode.FromLeft:
                     FilledModePoints1 = new PointF[] { new PointF(Parent.CanvasRect.Left, drawYstart) };
                     FilledModePoints2 = new PointF[] { new PointF(Parent.CanvasRect.Left, drawYstop) };
                     break;
-                case GraphFillMode.Right:
+                case GraphFillMode.FromRight:
                     FilledModePoints1 = new PointF[] { new PointF(Parent.CanvasRect.Right, drawYstart) };
                     FilledModePoints2 = new PointF[] { new PointF(Parent.CanvasRect.Right, drawYstop) };
                     break;
-                case GraphFillMode.Top:
+                case GraphFillMode.FromTop:
                     FilledModePoints1 = new PointF[] { new PointF(drawXstart, Parent.CanvasRect.Top) };
                     FilledModePoints2 = new PointF[] { new PointF(drawXStop, Parent.CanvasRect.Top) };
                     break;
-                case GraphFillMode.TopDown:
+                case GraphFillMode.FromBottom:
                     FilledModePoints1 = new PointF[] { new PointF(drawXstart, Parent.CanvasRect.Bottom) };
                     FilledModePoints2 = new PointF[] { new PointF(drawXStop, Parent.CanvasRect.Bottom) };
                     break;
                 case GraphFillMode.None:
-                    break;
-                case GraphFillMode.Below:
-                    break;
-                case GraphFillMode.Baseline_Below:
                     break;
                 default:
                     break;

@@ -209,7 +209,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                 }
                             }
 
-                            if (this.LineFillMode != GraphFillMode.EMPTY && gp1.PathPoints.Length > 1)
+                            if (this.LineFillMode != GraphFillMode.None && gp1.PathPoints.Length > 1)
                             {
                                 gp5.StartFigure();
                                 // Leider ist es erforderlich hier die Methode NOCHMAL aufzurufen, da nur beim initialen Paint
@@ -243,7 +243,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                 gp1.StartFigure();
                                 gp1.AddLines(effectiveMinLinePoint);
 
-                                if (LineFillMode != GraphFillMode.EMPTY && effectiveMinLinePoint.Length > 1)
+                                if (LineFillMode != GraphFillMode.None && effectiveMinLinePoint.Length > 1)
                                 {
                                     gp5.StartFigure();
                                     var tuple = FillModePoints(effectiveMinLinePoint);
@@ -279,7 +279,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                 Array.Copy(doubledPs, SelectedRange.Min * 2, effectiveSelectedDoubledPs, 0, effectiveSelectedDoubledPs.Length);
                                 gp3.AddLines(effectiveSelectedDoubledPs);
 
-                                if (LineFillMode != GraphFillMode.EMPTY && effectiveSelectedDoubledPs.Length > 1)
+                                if (LineFillMode != GraphFillMode.None && effectiveSelectedDoubledPs.Length > 1)
                                 {
                                     gp6.StartFigure();
                                     var tuple = FillModePoints(effectiveSelectedDoubledPs);
@@ -316,7 +316,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                 gp1.StartFigure();
                                 gp1.AddLines(effectMaxLinePoint);
 
-                                if (LineFillMode != GraphFillMode.EMPTY && effectMaxLinePoint.Length > 1)
+                                if (LineFillMode != GraphFillMode.None && effectMaxLinePoint.Length > 1)
                                 {
                                     gp5.StartFigure();
                                     var tuple = FillModePoints(effectMaxLinePoint);
@@ -412,7 +412,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             }
             switch (this.LineFillMode)
             {
-                case GraphFillMode.FILL_LINECOLOR_TO_XY:
+                case GraphFillMode.FromHorizontalZero:
                     {
                         filLineColorPointsStart = new PointF[]
                         {new PointF(XZeroPixel, yMax),};
@@ -420,13 +420,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         {new PointF(XZeroPixel, yMin),};
                         break;
                     }
-                case GraphFillMode.FILL_LINECOLOR_TO_X:
+                case GraphFillMode.FromVerticalZero:
                     {
                         filLineColorPointsStart = new PointF[] {new PointF(xMin, this.YZeroPixel)};
                         filLineColorPointsEnd = new PointF[] {new PointF(xMax, this.YZeroPixel)};
                         break;
                     }
-                case GraphFillMode.FILL_LINECOLOR_TO_Y:
+                case GraphFillMode.FromCenter:
                     {
                         filLineColorPointsStart = new PointF[]
                         {new PointF(this.XZeroPixel, this.YZeroPixel)};
@@ -434,7 +434,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         {new PointF(this.XZeroPixel, this.YZeroPixel)};
                         break;
                     }
-                case GraphFillMode.FILL_LINECOLOR_TO_XPOSITIV:
+                case GraphFillMode.FromLeft:
                     {
                         filLineColorPointsStart = new PointF[]
                         {new PointF(this.Parent.CanvasRect.Left, yMax)};
@@ -442,7 +442,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         {new PointF(this.Parent.CanvasRect.Left, yMin)};
                         break;
                     }
-                case GraphFillMode.FILL_LINECOLOR_TO_XNEGATIV:
+                case GraphFillMode.FromRight:
                     {
                         filLineColorPointsStart = new PointF[]
                         {new PointF(this.Parent.CanvasRect.Right, yMax)};
@@ -450,7 +450,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         {new PointF(this.Parent.CanvasRect.Right, yMin)};
                         break;
                     }
-                case GraphFillMode.FILL_LINECOLOR_TO_YPOSITIV:
+                case GraphFillMode.FromTop:
                     {
                         filLineColorPointsStart = new PointF[]
                         {new PointF(xMin, this.Parent.CanvasRect.Top)};
@@ -458,7 +458,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         {new PointF(xMax, this.Parent.CanvasRect.Top)};
                         break;
                     }
-                case GraphFillMode.FILL_LINECOLOR_TO_YNEGATIV:
+                case GraphFillMode.FromBottom:
                     {
                         filLineColorPointsStart = new PointF[]
                         {new PointF(xMin, this.Parent.CanvasRect.Bottom)};
@@ -500,7 +500,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                 lock (gp1)
                 {
                     // The fill is drawn before the line so the line stays visible on top of it.
-                    if (LineFillMode != GraphFillMode.EMPTY)
+                    if (LineFillMode != GraphFillMode.None)
                         g.FillPath(FillBrush, gp5);
                     g.DrawPath(Pen, gp1);
 
@@ -516,7 +516,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                     // shared boundary samples.
                     if (SelectMode)
                     {
-                        if (LineFillMode != GraphFillMode.EMPTY)
+                        if (LineFillMode != GraphFillMode.None)
                             g.FillPath(FillBrushInvers, gp6);
                         g.DrawPath(PenInvers, gp3);
                         if (Marks)

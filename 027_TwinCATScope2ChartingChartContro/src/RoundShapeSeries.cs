@@ -206,24 +206,22 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         }
 
                         //use points for painting Fill graphic path
-                        if (LineFillMode != GraphFillMode.EmptyFill && gpShape.PathPoints.Length > 1)
+                        if (LineFillMode != GraphFillMode.None && gpShape.PathPoints.Length > 1)
                         {
                             gpFill.StartFigure();                                                                                              //initiate new figure
 
                             switch (LineFillMode)
                             {
                                 //only limited by screen does not need to add boundaries and closing
-                                case GraphFillMode.FillToBeginY:
-                                case GraphFillMode.FillToEndY:
-                                case GraphFillMode.FillToMinY:
-                                case GraphFillMode.FillToMaxY:
-                                case GraphFillMode.FillToZeroY:
-                                case GraphFillMode.FillToCustomY:
-                                case GraphFillMode.FillToEndX:
-                                case GraphFillMode.FillToBeginX:
-                                case GraphFillMode.FillToMinX:
-                                case GraphFillMode.FillToMaxX:
-                                case GraphFillMode.FillToZeroX:
+                                case GraphFillMode.FromFirst:
+                                case GraphFillMode.FromBottom:
+                                case GraphFillMode.FromTop:
+                                case GraphFillMode.FromVerticalZero:
+                                case GraphFillMode.FromCenter:
+                                case GraphFillMode.FromSource:
+                                case GraphFillMode.FromLeft:
+                                case GraphFillMode.FromRight:
+                                case GraphFillMode.FromHorizontalZero:
                                     gpFill.AddPath(gpShape, true);                                                                                //add filling figure
                                     // A line back to the centre turns an arc fill into a pie-slice
                                     // shape. For a full ellipse it adds only a segment to the
@@ -231,9 +229,6 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                     gpFill.AddLines(new[] { points[0] });                                                                         //add line to the middle of the shape
                                     break;
                                 //does not support closing
-                                case GraphFillMode.OpenHorizontal:
-                                case GraphFillMode.OpenVertical:
-                                break;
                             }
                             gpFill.CloseFigure();                                                                                              //close current filling figure
                         }
@@ -271,7 +266,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         {
                             // gpFill is filled before the outline is drawn, so the pen stays
                             // visible on top of the fill.
-                            if (LineFillMode != GraphFillMode.EmptyFill) g.FillPath(FillBrush, gpFill);                             //fill figure with brush
+                            if (LineFillMode != GraphFillMode.None) g.FillPath(FillBrush, gpFill);                             //fill figure with brush
 
                             g.DrawPath(Pen, gpShape);                                                                                 //draw figure with pen
                         }

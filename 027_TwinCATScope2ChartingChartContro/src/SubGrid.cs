@@ -407,7 +407,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             {
                 switch (parentAxis.Direction)
                 {
-                    case AxisDirection.X:
+                    case Orientation.Horizontal:
                         // j runs from 1 to SubDivisions - 1, so the main tick lines themselves are
                         // not repeated. With conv 25 and SubDivisions 5, step is 5 and lines fall
                         // 5, 10, 15 and 20 units into each interval.
@@ -423,7 +423,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                             }
                         }
                         break;
-                    case AxisDirection.Y:
+                    case Orientation.Vertical:
                     default:
                         // Same spacing as the X case, drawn as horizontal lines.
                         for (int i = 0; i <= numCrossings; i++)
@@ -444,7 +444,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             {
                 switch (parentAxis.Direction)
                 {
-                    case AxisDirection.X:
+                    case Orientation.Horizontal:
                         // When the display range spans more than one unit per main tick, each
                         // interval is split evenly into that many parts instead of using
                         // logarithmic positions.
@@ -482,7 +482,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                             }
                         }
                         break;
-                    case AxisDirection.Y:
+                    case Orientation.Vertical:
                     default:
                         // Y positions are measured from the bottom (canvasHeight - yPos) because
                         // screen y grows downward.

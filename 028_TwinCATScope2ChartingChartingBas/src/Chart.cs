@@ -1155,7 +1155,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     {
                         double max;
                         double min;
-                        if (yAxis.LabelFormatType == LabelFormatType.Numeric || yAxis.LabelFormatType == LabelFormatType.NumericShort)
+                        if (yAxis.LabelFormatType == LabelFormatType.NumericLarge || yAxis.LabelFormatType == LabelFormatType.NumericShort)
                         {
                             // Numeric axes zoom geometrically: each step multiplies the span by
                             // 0.9. Three steps give 0.729, and negative steps widen the range.
@@ -1188,7 +1188,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         if (!isZoomLimited || max - min > yAxis.ConnectedRange.Difference / 10000.0)
                         {
                             yAxis.Autoscale = false;
-                            if (yAxis.LabelFormatType == LabelFormatType.Numeric || yAxis.LabelFormatType == LabelFormatType.NumericShort)
+                            if (yAxis.LabelFormatType == LabelFormatType.NumericLarge || yAxis.LabelFormatType == LabelFormatType.NumericShort)
                             {
                                 // Clamping to the connected data range only happens on numeric
                                 // axes that are zoom-limited, independent and not synchronized
@@ -1246,7 +1246,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         double max;
                         double min;
 
-                        if (xAxis.LabelFormatType == LabelFormatType.Numeric || xAxis.LabelFormatType == LabelFormatType.NumericShort)
+                        if (xAxis.LabelFormatType == LabelFormatType.NumericLarge || xAxis.LabelFormatType == LabelFormatType.NumericShort)
                         {
                             factor = Math.Pow(faculty, e.ScaleSteps);
                             userScale = xAxis.DisplayRange.Difference * factor;
@@ -1275,7 +1275,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         if (!isZoomLimited || xAxis.ConnectedRange.Empty || max - min > xAxis.ConnectedRange.Difference / 10000.0)
                         {
                             xAxis.Autoscale = false;
-                            if (xAxis.LabelFormatType == LabelFormatType.Numeric || xAxis.LabelFormatType == LabelFormatType.NumericShort)
+                            if (xAxis.LabelFormatType == LabelFormatType.NumericLarge || xAxis.LabelFormatType == LabelFormatType.NumericShort)
                             {
                                 if (xAxis.ZoomLimited && !xAxis.ScaleDependent && xAxis.ScaleMode != ScaleModes.SynchronizeXY)
                                 {
@@ -2675,12 +2675,12 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 {
                     // Markers whose HeaderType is HidePicture are removed from the popup list. The
                     // group itself still counts them toward the size test.
-                    headerGroup = headerGroup.Where(x => x.HeaderType != HeaderType.HidePicture).ToList();
+                    headerGroup = headerGroup.Where(x => x.HeaderType != HeaderType.None).ToList();
                     return true;
                 }
                 if (IsIncludedInLargeHeaderGroup(verticalHeaderGroups, marker, out headerGroup))
                 {
-                    headerGroup = headerGroup.Where(x => x.HeaderType != HeaderType.HidePicture).ToList();
+                    headerGroup = headerGroup.Where(x => x.HeaderType != HeaderType.None).ToList();
                     return true;
                 }
             }
@@ -3105,7 +3105,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     {
                         tempMarkerSize = marker.Image.PictureSize;
                     }
-                    if (marker.HeaderType == HeaderType.HidePicture
+                    if (marker.HeaderType == HeaderType.None
                         && marker.Locked
                         && marker.ShowLockedInHeader
                         && marker.lockImage != null

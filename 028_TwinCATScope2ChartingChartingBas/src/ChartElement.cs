@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using TwinCAT.Scope2.Charting.DrawingBase;
 using System.Collections.Generic;
 
 namespace TwinCAT.Scope2.Charting.ChartingBase

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using TwinCAT.Scope2.Charting.DrawingBase.Utils;
 using System.Linq;
 
 

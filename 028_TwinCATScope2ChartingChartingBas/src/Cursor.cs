@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Timers;
-using TwinCAT.Scope2.Charting.ChartingBase.EnumsAndClasses;
 using System.Collections.ObjectModel;
 
 namespace TwinCAT.Scope2.Charting.ChartingBase

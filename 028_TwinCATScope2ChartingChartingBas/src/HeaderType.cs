@@ -18,6 +18,10 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         /// <summary>
         /// Header mit Bild
         /// </summary>
-        Picture = 2
+        Picture = 2,
+        /// <summary>
+        /// Combined with Titel or Picture, the marker is laid out without a header.
+        /// </summary>
+        Default = 4
     }
 }

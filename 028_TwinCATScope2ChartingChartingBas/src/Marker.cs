@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using TwinCAT.Scope2.Charting.ChartingBase.Properties;
-using TwinCAT.Scope2.Charting.Extensions;
 
 namespace TwinCAT.Scope2.Charting.ChartingBase
 {
