@@ -44,6 +44,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         private bool gradientBackground;
         private float gradientBackgroundValue = 0.85f;
         private bool determining;
+        private bool layingOut;
         private bool determinPending;
         private string shownToolTip;
 
@@ -54,7 +55,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             charts.ElementAdded += Charts_ElementAdded;
             charts.ElementRemoved += Charts_ElementRemoved;
             charts.CollectionCleared += Charts_CollectionCleared;
-            titleLabel = new TextLabel(this) { Enabled = false };
+            titleLabel = new TextLabel(this);
+            titleLabel.Enabled = false;
             titleLabel.DrawStringFormat.Alignment = StringAlignment.Center;
             titleLabel.EnabledChanged += delegate { InvalidateLayout(); };
         }
@@ -224,6 +226,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         internal void InvalidateLayout()
         {
+            // Changes made by the layout itself do not ask for another one.
+            if (layingOut)
+                return;
             layoutInvalidated = true;
             if (autoRefresh)
                 InvokeDetermin();
@@ -279,8 +284,16 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     chart.Validate(noInvalidate);
                 if (layoutInvalidated)
                 {
-                    layoutInvalidated = false;
-                    LayoutAll();
+                    layingOut = true;
+                    try
+                    {
+                        LayoutAll();
+                    }
+                    finally
+                    {
+                        layingOut = false;
+                        layoutInvalidated = false;
+                    }
                 }
             }
             finally

@@ -185,8 +185,11 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             }
             else
                 measured = new Size(0, font.Height);
-            PreferredSize = new Size(measured.Width + Margin.Horizontal, measured.Height + Margin.Vertical);
-            Size = PreferredSize;
+            Size preferred = new Size(measured.Width + Margin.Horizontal, measured.Height + Margin.Vertical);
+            if (preferred == PreferredSize)
+                return;
+            PreferredSize = preferred;
+            Size = preferred;
             InvalidateLayout();
         }
 
