@@ -545,7 +545,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI {
         internal event System.EventHandler MarkColorChanged;
 
         protected virtual void OnMarkColorChanged() {
-            markPen.Brush=new SolidBrush(markColor);
+            // A solid colour, not a brush that nothing keeps: libgdiplus pens point at the brush given,
+            // which is freed once the brush is collected.
+            markPen.Color=markColor;
 
             // Built with lineWidth, not markSize. The previous inverse pen and brush are replaced.
             MarkInvers=new Pen(Color.FromArgb(markColor.ToArgb()^0x00FFFFFF),lineWidth);
