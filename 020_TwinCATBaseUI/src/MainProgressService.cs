@@ -4,7 +4,6 @@ namespace TwinCAT.BaseUI
     using System.ComponentModel.Composition;
     using TwinCAT.Core;
     using TwinCAT.PlugInFramework;
-    using TwinCAT.SystemServiceObjects;
 
     /// <summary>
     /// Shared creation policy makes MEF hand every importer of IMainProgressService the same

@@ -29,10 +29,6 @@ namespace TwinCAT.BaseUI
         Closing = 3
     }
     
-    /// <summary>
-    /// Represents the method that handles scroll events.
-    /// </summary>
-    public delegate void ScrollEventHandler(object sender, ScrollEventArgs e);
     
 
 }
