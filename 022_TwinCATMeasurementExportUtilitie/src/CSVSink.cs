@@ -209,7 +209,7 @@ namespace TwinCAT.Measurement.Export.Utilities
         private void WriteAllValues(object[] values, int startIdx)
         {
             int iMax = values.Length;
-            if (differentSampleTime && interpolation == InterpolationMode.NONE)
+            if (differentSampleTime && interpolation == InterpolationMode.None)
             {
                 for (int i = iMax - 1; i >= 0; i--)
                 {

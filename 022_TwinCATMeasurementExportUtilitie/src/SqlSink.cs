@@ -8,8 +8,6 @@ using TF6420DBSrv.ADSCommunication;
 using TF6420DBSrv.Data;
 using TF6420DBSrv.DatabaseTypes;
 using TwinCAT.IoT.Communication;
-using TwinCAT.IoT.Communication.Internal;
-using TwinCAT.IoT.Communication.UserControls;
 using System.Text.RegularExpressions;
 using TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs;
 using System.Collections.ObjectModel;

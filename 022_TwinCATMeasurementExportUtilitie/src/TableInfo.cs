@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs.FB_PLCDBCmd;
+using static TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs.FB_PLCDBCmd;
 using TF6420DBSrv.Data;
 
 namespace TwinCAT.Measurement.Export.Utilities
