@@ -1,3 +1,4 @@
+using Privalix.TwinCAT.Modules;
 namespace CalreTra.TcBaseData {
     using System.Xml.Serialization;
     

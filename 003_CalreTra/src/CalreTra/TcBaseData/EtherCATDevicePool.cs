@@ -267,7 +267,7 @@ namespace CalreTra.TcBaseData
                         cachedFile.Modified = File.GetLastWriteTime(fileInfo.FullName).ToString("g");
                         // Only the vendor id and cloned names are kept, so the summary does not
                         // hold references into the full description object.
-                        cachedFile.Vendor = new EtherCATVendorType() { Id = esi.Vendor.Id, Name = (esi.Vendor.Name != null) ? Extra.CloneNameTypes(esi.Vendor.Name): null };
+                        cachedFile.Vendor = new VendorType() { Id = esi.Vendor.Id, Name = (esi.Vendor.Name != null) ? Extra.CloneNameTypes(esi.Vendor.Name): null };
                         
                         cachedFile.Descriptions = new EtherCATInfoDescriptions();
                         // Groups is assigned only when the source has at least one group, and

@@ -1,3 +1,4 @@
+using CalreTra.TcBaseData;
 namespace Privalix.TwinCAT.Modules {
     using System.Xml.Serialization;
 

@@ -1,3 +1,4 @@
+using CalreTra.TcBaseData;
 namespace Privalix.TwinCAT.Modules
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]

@@ -1,3 +1,4 @@
+using CalreTra.TcBaseData;
 using System;
 using System.Xml.Serialization;
  
