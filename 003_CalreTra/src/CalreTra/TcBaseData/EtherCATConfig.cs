@@ -62,8 +62,56 @@ namespace CalreTra.TcBaseData
             }
         }
 
+        /// <summary>Path of the device description (ESI) file of the slave.</summary>
+        public string EsiFile { get; set; }
+
         /// <summary>Path of the compatibility description (SCI) file of the slave.</summary>
         public string SciFile { get; set; }
+
+        /// <remarks/>
+        [XmlArrayItem("Slot", IsNullable = false)]
+        public EtherCATSlaveSlot[] Slots { get; set; }
+
+        /// <remarks/>
+        public EtherCATSlaveDC DC { get; set; }
+
+        /// <remarks/>
+        public EtherCATSlaveSyncUnits SyncUnits { get; set; }
+    }
+
+    /// <summary>Distributed clock cycle times of a slave, in ns.</summary>
+    [System.SerializableAttribute()]
+    [System.ComponentModel.TypeConverterAttribute(typeof(System.ComponentModel.ExpandableObjectConverter))]
+    public class EtherCATSlaveDC
+    {
+        /// <remarks/>
+        public int CycleTime0 { get; set; }
+
+        /// <remarks/>
+        public int CycleTime1 { get; set; }
+    }
+
+    /// <summary>The sync units of a slave.</summary>
+    [System.SerializableAttribute()]
+    [System.ComponentModel.TypeConverterAttribute(typeof(System.ComponentModel.ExpandableObjectConverter))]
+    public class EtherCATSlaveSyncUnits
+    {
+        /// <remarks/>
+        [XmlElement("SyncUnit")]
+        public EtherCATSlaveSyncUnit[] SyncUnit { get; set; }
+    }
+
+    /// <summary>A sync unit of a slave and the task it is assigned to.</summary>
+    [System.SerializableAttribute()]
+    public class EtherCATSlaveSyncUnit
+    {
+        /// <remarks/>
+        [XmlAttribute()]
+        public string SuTask { get; set; }
+
+        /// <remarks/>
+        [XmlText()]
+        public string Value { get; set; }
     }
 
     /// <summary>Identity and address of a slave.</summary>
@@ -98,6 +146,9 @@ namespace CalreTra.TcBaseData
 
         /// <summary>The type name, such as "EL1004-0000-0018".</summary>
         public string ProductRevision { get; set; }
+
+        /// <remarks/>
+        public string Type { get; set; }
 
         /// <remarks/>
         public EtherCATSlaveInfoType Clone()

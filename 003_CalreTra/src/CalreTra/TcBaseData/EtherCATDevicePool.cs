@@ -225,7 +225,7 @@ namespace CalreTra.TcBaseData
                 return;
             }
             EtherCATCache eniCache = GetEtherCATCacheTc(cacheFilePath);
-            bool forceNew = false;
+            bool forceNew = eniCache == null;
             if(eniCache != null)
             {
                 // A different file count forces a rebuild. Otherwise each file is checked one by

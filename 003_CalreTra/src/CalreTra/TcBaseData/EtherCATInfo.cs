@@ -44,7 +44,7 @@ namespace CalreTra.TcBaseData
 
         /// <remarks/>
         [XmlArrayItem("Module", IsNullable = false)]
-        public ModuleType[] Modules { get; set; }
+        public EtherCATModuleType[] Modules { get; set; }
     }
 
     /// <summary>A group of devices of the description, shown as one folder.</summary>
@@ -148,6 +148,9 @@ namespace CalreTra.TcBaseData
         /// <remarks/>
         public DeviceTypeSlots Slots { get; set; }
 
+        /// <summary>The compatibility description (SCI) part, set when the file describes a configured device.</summary>
+        public DeviceTypeSci Sci { get; set; }
+
         /// <remarks/>
         public VendorSpecificType VendorSpecific { get; set; }
     }
@@ -194,6 +197,21 @@ namespace CalreTra.TcBaseData
         /// <remarks/>
         [XmlElement("Port")]
         public InfoTypePort[] Port { get; set; }
+
+        /// <remarks/>
+        public VendorSpecificType VendorSpecific { get; set; }
+    }
+
+    /// <summary>Who created a compatibility description, and its target specific settings.</summary>
+    [System.SerializableAttribute()]
+    [XmlType(AnonymousType = true)]
+    public class DeviceTypeSci
+    {
+        /// <remarks/>
+        public DeviceTypeSciCreatedBy CreatedBy { get; set; }
+
+        /// <remarks/>
+        public DeviceTypeSciTargetSpecific TargetSpecific { get; set; }
     }
 
     /// <summary>A physical port of a device.</summary>
@@ -277,6 +295,10 @@ namespace CalreTra.TcBaseData
 
         /// <remarks/>
         [XmlAttribute()]
+        public string SlotGroupPdoIncrement { get; set; }
+
+        /// <remarks/>
+        [XmlAttribute()]
         public string SlotGroupIndexIncrement { get; set; }
 
         /// <remarks/>
@@ -286,7 +308,7 @@ namespace CalreTra.TcBaseData
         /// <remarks/>
         [XmlElement("ModuleClass", typeof(SlotTypeModuleClass))]
         [XmlElement("ModuleIdent", typeof(SlotTypeModuleIdent))]
-        public object[] Items { get; set; }
+        public object[] ModuleItems { get; set; }
     }
 
     /// <summary>A module class that a slot takes.</summary>
@@ -493,5 +515,7 @@ namespace CalreTra.TcBaseData
     [System.SerializableAttribute()]
     public class EtherCATModuleType : ModuleType
     {
+        /// <summary>CRC32 of the module's process data, when the module carries one.</summary>
+        public string Crc32 { get; set; }
     }
 }

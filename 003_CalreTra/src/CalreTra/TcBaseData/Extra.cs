@@ -10,6 +10,9 @@ namespace CalreTra.TcBaseData
     /// </summary>
     public static class Extra
     {
+        /// <summary>Culture id of US English, the fallback language of names.</summary>
+        public const int LCID_us_English = 1033;
+
         public static int ParseHexDecStringToInt(this string hexdecStr)
         {
             int result = 0;
