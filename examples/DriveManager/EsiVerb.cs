@@ -17,9 +17,7 @@ namespace Examples.DriveManager
 
         public int Run(string[] args)
         {
-            // The pool takes its default cache paths from the TwinCAT 3 installation.
-            if (!RegistryVerb.IsSeeded())
-                RegistryVerb.Seed(Path.GetFullPath(args[0]), "3.1");
+            RegistryVerb.EnsureSeeded();
             EtherCATDevicePool pool = EtherCATDevicePool.Instance;
             pool.SetESIFilesLocation(Path.GetFullPath(args[0]), Path.GetFullPath(args[1]));
             pool.SetEtherCATCacheTc3Path(Path.GetFullPath(args[1]));

@@ -48,11 +48,16 @@ namespace Examples.DriveManager
                 key.SetValue("InstallationPath", twinCATFolder + @"\Functions\TE130X-Scope-View");
         }
 
-        /// <summary>True when the TwinCAT 3 key names a current version.</summary>
-        public static bool IsSeeded()
+        /// <summary>
+        /// Seeds a TwinCAT 3 installation in the temp folder unless the TwinCAT 3 key already
+        /// names a current version: the device pool takes its default cache paths from there.
+        /// </summary>
+        public static void EnsureSeeded()
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(TwinCAT3Key))
-                return key?.GetValue("CurrentVersion") != null;
+                if (key?.GetValue("CurrentVersion") != null)
+                    return;
+            Seed(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TwinCAT"), "3.1");
         }
 
         /// <summary>Removes what <see cref="Seed"/> wrote; other values of the keys stay.</summary>
