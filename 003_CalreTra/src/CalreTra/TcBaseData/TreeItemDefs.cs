@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Xml.Serialization;
 
 namespace CalreTra.TcBaseData
