@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.TcAdsTypes;
 
 namespace TwinCAT.Measurement.FilterDesigner
 {

@@ -179,7 +179,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                             // Chebyshev, and the change affects all instances, since the attribute
                             // object is shared per type.
                             ReadOnlyAttribute attr = (ReadOnlyAttribute)System.ComponentModel.TypeDescriptor.GetProperties(this.GetType())["PassBandRipple"].Attributes[typeof(ReadOnlyAttribute)];
-                            attr.GetType().GetField("isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(attr, this._thisFilter != FilterName.Chebyshev);
+                            (attr.GetType().GetField("isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) ?? attr.GetType().GetField("<IsReadOnly>k__BackingField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)).SetValue(attr, this._thisFilter != FilterName.Chebyshev);
                         OnFilterNameChanged();
 
                         UndoRedoManager.Instance.Append(cmd);
@@ -265,7 +265,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                         // type in the property grid, not only this one. Bandwidth is editable only
                         // for band types.
                         ReadOnlyAttribute attr = (ReadOnlyAttribute)System.ComponentModel.TypeDescriptor.GetProperties(this.GetType())["Bandwidth"].Attributes[typeof(ReadOnlyAttribute)];
-                            attr.GetType().GetField("isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(attr, (this._thisType == FilterType.LowPass | this._thisType == FilterType.HighPass | this._thisType == FilterType.None));
+                            (attr.GetType().GetField("isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) ?? attr.GetType().GetField("<IsReadOnly>k__BackingField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)).SetValue(attr, (this._thisType == FilterType.LowPass | this._thisType == FilterType.HighPass | this._thisType == FilterType.None));
                         OnFilterTypeChanged();
 
                         UndoRedoManager.Instance.Append(cmd);

@@ -123,13 +123,13 @@ namespace TwinCAT.Measurement.FilterDesigner
             chartControl_gain.Charts.Add(gainChart);
 
             // y Axis magnitude
-            gainChart.YAxes[0].ScaleMode = ScaleModes.Manual;
+            gainChart.YAxes[0].ScaleMode = ScaleModes.MinMax;
             ScaleYgainChart();
 
             gainChart.YAxes[0].TitleLabel.Font = new Font("Verdana", 7);
             gainChart.YAxes[0].TitleLabel.DrawStringFormat.Alignment = StringAlignment.Center;
             gainChart.YAxes[0].TitleLabel.Enabled = true;
-            gainChart.YAxes[0].LabelFormatType = LabelFormatType.Analog;
+            gainChart.YAxes[0].LabelFormatType = LabelFormatType.NumericShort;
             gainChart.YAxes[0].BaseTicks = 10;
             gainChart.YAxes[0].MinDecimalPlaces = 4;
             gainChart.YAxes[0].MaxSize = new Size(80, 30000);
@@ -143,13 +143,13 @@ namespace TwinCAT.Measurement.FilterDesigner
             gainChart.XAxes[0].ManualRange = FrequencyRange;
             gainChart.XAxes[0].Logarithmic = true;
             gainChart.XAxes[0].ConnectedRangeChanged += BodePlotControl_ConnectedRangeChanged;
-            gainChart.XAxes[0].ScaleMode = ScaleModes.Logarithmic;
+            gainChart.XAxes[0].ScaleMode = ScaleModes.MinMax;
 
             // grid
             gainChart.XAxes[0].SubGrid.Visible = true;
             gainChart.XAxes[0].SubGrid.SubDivisions = 10;
             gainChart.XAxes[0].SubGrid.Color = gainChart.XAxes[0].Grid.Color;
-            gainChart.XAxes[0].LabelFormatType = LabelFormatType.Analog;
+            gainChart.XAxes[0].LabelFormatType = LabelFormatType.NumericShort;
 
             // axis title
             gainChart.XAxes[0].TitleLabel.Text = "Frequency [Hz]";
@@ -162,8 +162,8 @@ namespace TwinCAT.Measurement.FilterDesigner
             gainChart.Canvas.BackColor = SystemColors.GradientInactiveCaption;
             // Only the gain chart starts in horizontal selection mode; the phase chart starts with
             // no mouse mode.
-            gainChart.Canvas.MouseMode = MouseMode.SelectionH;
-            gainChart.Canvas.DefaultMouseMode = MouseMode.SelectionH;
+            gainChart.Canvas.MouseMode = MouseMode.Select;
+            gainChart.Canvas.DefaultMouseMode = MouseMode.Select;
             gainChart.Canvas.MouseClick += Canvas_MouseClick;
 
             // chart title
@@ -194,7 +194,7 @@ namespace TwinCAT.Measurement.FilterDesigner
             phaseChart.YAxes[0].TitleLabel.Text = "Phase [°]";
             phaseChart.YAxes[0].TitleLabel.Font = new Font("Verdana", 7);
             phaseChart.YAxes[0].TitleLabel.DrawStringFormat.Alignment = StringAlignment.Center;
-            phaseChart.YAxes[0].LabelFormatType = LabelFormatType.Analog;
+            phaseChart.YAxes[0].LabelFormatType = LabelFormatType.NumericShort;
             phaseChart.YAxes[0].TitleLabel.Enabled = true;
             phaseChart.YAxes[0].MinDecimalPlaces = 4;
             phaseChart.YAxes[0].MaxSize = new Size(80, 30000);
@@ -204,13 +204,13 @@ namespace TwinCAT.Measurement.FilterDesigner
             phaseChart.XAxes[0].ManualRange = new ValueRange(FrequencyRange);
             phaseChart.XAxes[0].Logarithmic = true;
             phaseChart.XAxes[0].ConnectedRangeChanged += BodePlotControl_ConnectedRangeChanged;
-            phaseChart.XAxes[0].ScaleMode = ScaleModes.Logarithmic;
+            phaseChart.XAxes[0].ScaleMode = ScaleModes.MinMax;
 
             // graph grid layout
             phaseChart.XAxes[0].SubGrid.Visible = true;
             phaseChart.XAxes[0].SubGrid.SubDivisions = 10;
             phaseChart.XAxes[0].SubGrid.Color = gainChart.XAxes[0].Grid.Color;
-            phaseChart.XAxes[0].LabelFormatType = LabelFormatType.Analog;
+            phaseChart.XAxes[0].LabelFormatType = LabelFormatType.NumericShort;
 
             // axis title
             phaseChart.XAxes[0].TitleLabel.Text = "Frequency [Hz]";
@@ -222,7 +222,7 @@ namespace TwinCAT.Measurement.FilterDesigner
             // Canvas parameters and style
             phaseChart.Canvas.BackColor = SystemColors.GradientInactiveCaption;
             phaseChart.Canvas.MouseMode = MouseMode.None;
-            phaseChart.Canvas.DefaultMouseMode = MouseMode.SelectionH;
+            phaseChart.Canvas.DefaultMouseMode = MouseMode.Select;
             phaseChart.Canvas.MouseClick += Canvas_MouseClick;
 
             // chart title

@@ -308,7 +308,7 @@ namespace TwinCAT.Measurement.FilterDesigner
             {
                 visible = true;
             }
-            else if (fSet.CursorVisibility == ECursorVisibility.NoneVisible)
+            else if (fSet.CursorVisibility == ECursorVisibility.None)
             {
                 visible = false;
             }

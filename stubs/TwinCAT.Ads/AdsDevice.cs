@@ -138,6 +138,10 @@ namespace TwinCAT.Ads
         /// <summary>Answers ReadWrite calls on index groups other than the symbol services.</summary>
         public AdsReadWriteHandler ReadWriteHandler { get; set; }
 
+        /// <summary>Index groups whose offsets name objects (such as a CoE index and subindex) rather than
+        /// bytes: each offset keeps the bytes last written to it; a longer read is padded with zeros.</summary>
+        public HashSet<uint> ObjectGroups { get; } = new HashSet<uint>();
+
         public ReadOnlySymbolCollection Symbols
         {
             get { lock (sync) return new ReadOnlySymbolCollection(symbols.Cast<ISymbol>().ToList()); }
@@ -207,6 +211,13 @@ namespace TwinCAT.Ads
         {
             data = null;
             if (!memory.TryGetValue(indexGroup, out var blocks)) return false;
+            if (ObjectGroups.Contains(indexGroup))
+            {
+                if (!blocks.TryGetValue(indexOffset, out var value)) return false;
+                data = new byte[length];
+                Array.Copy(value, data, Math.Min(length, value.Length));
+                return true;
+            }
             foreach (var b in blocks)
             {
                 if (b.Key <= indexOffset && (long)b.Key + b.Value.Length >= (long)indexOffset + length)
@@ -223,6 +234,11 @@ namespace TwinCAT.Ads
         {
             if (!memory.TryGetValue(indexGroup, out var blocks))
                 memory[indexGroup] = blocks = new SortedDictionary<uint, byte[]>();
+            if (ObjectGroups.Contains(indexGroup))
+            {
+                blocks[indexOffset] = data;
+                return;
+            }
             long start = indexOffset, end = (long)indexOffset + data.Length;
             var overlapping = blocks.Where(b => b.Key < end && b.Key + b.Value.Length > start).ToList();
             foreach (var b in overlapping)

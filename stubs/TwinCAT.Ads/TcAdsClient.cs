@@ -83,6 +83,12 @@ namespace TwinCAT.Ads
 
         #region read, write
 
+        public int Read(long indexGroup, long indexOffset, AdsStream dataStream) => Read((uint)indexGroup, (uint)indexOffset, dataStream);
+
+        public void Write(long indexGroup, long indexOffset, AdsStream dataStream, int offset, int length) => Write((uint)indexGroup, (uint)indexOffset, dataStream, offset, length);
+
+        public int ReadWrite(long indexGroup, long indexOffset, AdsStream readStream, AdsStream writeStream) => ReadWrite((uint)indexGroup, (uint)indexOffset, readStream, writeStream);
+
         public int Read(uint indexGroup, uint indexOffset, AdsStream dataStream) => Read(indexGroup, indexOffset, dataStream, 0, (int)dataStream.Length);
 
         /// <summary>Reads length bytes into the stream at offset; the stream position stays.</summary>
