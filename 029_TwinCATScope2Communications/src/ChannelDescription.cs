@@ -844,7 +844,7 @@ namespace TwinCAT.Scope2.Communications
 
             // Only PLC over ADS uses port, index group/offset or symbol addressing; every other
             // source gets TargetPort -1 and is identified by the fields of its own branch.
-            if ((acquisition.DataAccess.Source == DataAccessMode.SourceType.PLC) && (acquisition.DataAccess.Protocoll == DataAccessMode.ProtocollType.ADS))
+            if ((acquisition.DataAccess.Source == DataAccessMode.SourceType.TwinCAT) && (acquisition.DataAccess.Protocoll == DataAccessMode.ProtocollType.ADS))
             {
                 TargetPort = acquisition.TargetPort;
                 SymbolBased = acquisition.IsSymbolBased;
@@ -924,7 +924,7 @@ namespace TwinCAT.Scope2.Communications
 
                     DataBaseRecords = new TargetDefinitions.RecordsContainer(acquisition.DbRecords);
                 }
-                else if ((acquisition.DataAccess.Source == DataAccessMode.SourceType.File) && (acquisition.DataAccess.Format == DataAccessMode.FormatType.LOG))
+                else if ((acquisition.DataAccess.Source == DataAccessMode.SourceType.File) && (acquisition.DataAccess.Format == DataAccessMode.FormatType.TcBinary))
                 {
                     //IotFile
                     IotFileTarget = new IotFileTarget(

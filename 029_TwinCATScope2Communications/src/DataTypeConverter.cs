@@ -425,7 +425,7 @@ namespace TwinCAT.Scope2.Communications {
             // A string type carries its maximum length in the bits above the low byte, added to
             // STRING_VAR. For example, length 80 gives STRING_VAR + 80 * 256; StringLength
             // reverses this with a right shift by 8.
-            return Scope2DataType.STRING_VAR + ((length) << 8);
+            return Scope2DataType.STRING_VAR + (uint)((length) << 8);
         }
         /// <summary>
         /// If the data type is a string it returns the maximum string length. Otherwise -1.

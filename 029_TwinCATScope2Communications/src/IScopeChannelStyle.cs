@@ -1,3 +1,5 @@
+using TwinCAT.TargetBrowser.Utilities.Units;
+
 namespace TwinCAT.Scope2.Communications
 {
     /// <summary>

@@ -58,6 +58,11 @@ namespace TwinCAT.Scope2.Communications
     /// </summary>
     public struct boolSampleOperations : ISampleOperations<bool>
     {
+        public bool[] CreateArray(uint length)
+        {
+            return new bool[length];
+        }
+
         public static int SampleSize = sizeof(bool);
 
         #region Comparisons
@@ -216,6 +221,11 @@ namespace TwinCAT.Scope2.Communications
     /// </summary>
     public struct boolReadSlimSampleOperations : ISampleOperations<bool>
     {
+        public bool[] CreateArray(uint length)
+        {
+            return new bool[length];
+        }
+
         public static int SampleSize = sizeof(bool);
 
         #region Comparisons
@@ -375,6 +385,11 @@ namespace TwinCAT.Scope2.Communications
 
     public struct sbyteSampleOperations : ISampleOperations<sbyte>
     {
+        public sbyte[] CreateArray(uint length)
+        {
+            return new sbyte[length];
+        }
+
         public static int SampleSize = sizeof(sbyte);
 
         #region Comparisons
@@ -494,6 +509,11 @@ namespace TwinCAT.Scope2.Communications
 
     public struct shortSampleOperations : ISampleOperations<short>
     {
+        public short[] CreateArray(uint length)
+        {
+            return new short[length];
+        }
+
         public static int SampleSize = sizeof(short);
 
         #region Comparisons
@@ -611,6 +631,11 @@ namespace TwinCAT.Scope2.Communications
 
     public struct intSampleOperations : ISampleOperations<int>
     {
+        public int[] CreateArray(uint length)
+        {
+            return new int[length];
+        }
+
         public static int SampleSize = sizeof(int);
 
         #region Comparisons
@@ -727,6 +752,11 @@ namespace TwinCAT.Scope2.Communications
 
     public struct longSampleOperations : ISampleOperations<long>
     {
+        public long[] CreateArray(uint length)
+        {
+            return new long[length];
+        }
+
         public static int SampleSize = sizeof(long);
 
         #region Comparisons
@@ -843,6 +873,11 @@ namespace TwinCAT.Scope2.Communications
 
     public struct floatSampleOperations : ISampleOperations<float>
     {
+        public float[] CreateArray(uint length)
+        {
+            return new float[length];
+        }
+
         public static int SampleSize = sizeof(float);
 
         #region Comparisons

@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Xml.Serialization;
 using System.Reflection;
 using System.Windows.Forms.DataVisualization.Charting;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
     /// <summary>
     /// Serializable mirror of IScopeChannelStyle. Colors are kept as ARGB ints so they can be

@@ -67,8 +67,8 @@ namespace TwinCAT.Scope2.Communications
                                     | ButtonsEnabled.ScrollBackSmall | ButtonsEnabled.ScrollForwardSmall | ButtonsEnabled.ScrollForwardBig
                                     | ButtonsEnabled.Splitter3 | ButtonsEnabled.PositionTextBox | ButtonsEnabled.Splitter4
                                     | ButtonsEnabled.UndoButton | ButtonsEnabled.RedoButton | ButtonsEnabled.Splitter5
-                                    | ButtonsEnabled.CursorButton | ButtonsEnabled.PanButton | ButtonsEnabled.PanXYButton
-                                    | ButtonsEnabled.ZoomButton | ButtonsEnabled.ZoomXYButton | ButtonsEnabled.UnzoomButton
+                                    | ButtonsEnabled.CursorButton | ButtonsEnabled.PanXButton | ButtonsEnabled.PanXYButton
+                                    | ButtonsEnabled.ZoomXButton | ButtonsEnabled.ZoomXYButton | ButtonsEnabled.UnzoomButton
                                     | ButtonsEnabled.ZoomOutMaxButton | ButtonsEnabled.OverviewButton | ButtonsEnabled.Splitter6
                                     | ButtonsEnabled.MasterLabel;
             // The default time strip shows the start, end, position, absolute time and date labels

@@ -219,7 +219,7 @@ namespace TwinCAT.Scope2.Communications
     {
         public MarkerControlRowSerializable()
         {
-            this.ChoosenAxis = ChartAxis.Y;
+            this.ChoosenAxis = ChartAxis.MainAxis;
             this.SelChannelGuid = Guid.Empty;
             this.MarkerGUID = Guid.Empty;
             this.DifMarkerCollection = new List<DifMarkerSerializable>();

@@ -736,7 +736,7 @@ namespace TwinCAT.Scope2.Communications
             // Stays false by default; the existing note ties it to performance above about 6
             // million samples.
             this.restartRecord = false; // performance issue for more that 6 Mio samples
-            this.useGraphic = GraphicLibrary.GDI_Plus;
+            this.useGraphic = GraphicLibrary.GDI;
         }
 
         /// <summary>

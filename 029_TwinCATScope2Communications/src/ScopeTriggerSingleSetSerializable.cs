@@ -1,6 +1,5 @@
 using System;
 using TwinCAT.Ads;
-using TwinCAT.Scope2.Communications.ScopeSettings;
 
 namespace TwinCAT.Scope2.Communications
 {

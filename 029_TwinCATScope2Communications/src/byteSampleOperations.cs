@@ -8,6 +8,11 @@ namespace TwinCAT.Scope2.Communications
     /// </summary>
     public struct byteSampleOperations : ISampleOperations<byte>
     {
+        public byte[] CreateArray(uint length)
+        {
+            return new byte[length];
+        }
+
         /// <summary>
         /// Base size of a byte sample.
         /// </summary>

@@ -8,6 +8,11 @@ namespace TwinCAT.Scope2.Communications
     /// </summary>
     public struct doubleSampleOperations : ISampleOperations<double>
     {
+        public double[] CreateArray(uint length)
+        {
+            return new double[length];
+        }
+
         /// <summary>
         /// Base size of a double sample.
         /// </summary>

@@ -8,6 +8,11 @@ namespace TwinCAT.Scope2.Communications
     /// </summary>
     public struct ushortSampleOperations : ISampleOperations<ushort>
     {
+        public ushort[] CreateArray(uint length)
+        {
+            return new ushort[length];
+        }
+
         /// <summary>
         /// Base size of an ushort sample.
         /// </summary>

@@ -699,6 +699,7 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions
         }
 
 
+        private Record _record;
         private List<TimeRange> _selections;
 
     }

@@ -65,6 +65,14 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions
         public ulong CycleTime { get; set; }
 
         /// <summary>
+        /// The symbols of this source carry no address beyond the common symbol content.
+        /// </summary>
+        public override SymbolInfo CreateSymbolInfo(System.Xml.Linq.XElement symbolElement)
+        {
+            return new SymbolInfo(symbolElement, this);
+        }
+
+        /// <summary>
         /// Creates a clone of this object.
         /// </summary>
         /// <returns></returns>

@@ -91,6 +91,14 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions
         #endregion
 
         /// <summary>
+        /// The symbols of this source carry no address beyond the common symbol content.
+        /// </summary>
+        public override SymbolInfo CreateSymbolInfo(System.Xml.Linq.XElement symbolElement)
+        {
+            return new SymbolInfo(symbolElement, this);
+        }
+
+        /// <summary>
         /// Creates a clone of the target definition.
         /// </summary>
         /// <returns></returns>

@@ -45,6 +45,16 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         {
             get { return _transformation; }
         }
+
+        /// <summary>
+        /// A configuration with copies of this one's unit, user unit and transformation.
+        /// </summary>
+        public UnitConfiguration Copy()
+        {
+            DerivedUnit userUnit = _userUnit == null ? null
+                : new DerivedUnit(_userUnit.BaseUnit, _userUnit.Prefix, _userUnit.ScaleFactor, _userUnit.Offset, _userUnit.Name, _userUnit.Symbol);
+            return new UnitConfiguration((Unit)_unit?.Clone(), userUnit, (UnitTransformation)_transformation?.Clone());
+        }
         #endregion
 
         #region Overridden methods
