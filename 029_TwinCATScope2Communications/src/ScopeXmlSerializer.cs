@@ -50,9 +50,8 @@ namespace TwinCAT.Scope2.Communications
         /// <param name="file">Path of the save file.</param>
         public static void WriteScope(IScopeView scope, string file)
         {
-            // FileMode.Truncate needs an existing file and throws if the path does not exist; the
-            // existing content is discarded before writing.
-            using (FileStream f = File.Open(file, FileMode.Truncate, FileAccess.ReadWrite))
+            // An existing file is overwritten, a new one created.
+            using (FileStream f = File.Open(file, FileMode.Create, FileAccess.ReadWrite))
             {
                 WriteScope(scope, f);
             }
@@ -172,7 +171,7 @@ namespace TwinCAT.Scope2.Communications
                 // The input position is put back where it was on entry, and the output is rewound
                 // so the reader starts at the beginning.
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;  // file is up to date
             }
@@ -185,7 +184,7 @@ namespace TwinCAT.Scope2.Communications
                 ChangeEnabledButtons(doc);
                 RemoveChannelsListFromXYAxes(doc);
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;
             }
@@ -197,7 +196,7 @@ namespace TwinCAT.Scope2.Communications
                 ChangeEnabledButtons(doc);
                 RemoveChannelsListFromXYAxes(doc);
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;
             }
@@ -210,7 +209,7 @@ namespace TwinCAT.Scope2.Communications
                 ChangeEnabledButtons(doc);
                 RemoveChannelsListFromXYAxes(doc);
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;
             }
@@ -223,7 +222,7 @@ namespace TwinCAT.Scope2.Communications
                 ChangeEnabledButtons2(doc);
                 RemoveChannelsListFromXYAxes(doc);
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;
             }
@@ -235,7 +234,7 @@ namespace TwinCAT.Scope2.Communications
                 ChangeEnabledButtons3(doc);
                 RemoveChannelsListFromXYAxes(doc);
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;
             }
@@ -246,7 +245,7 @@ namespace TwinCAT.Scope2.Communications
                 ChangeEnabledButtons3(doc);
                 RemoveChannelsListFromXYAxes(doc);
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;
             }
@@ -256,7 +255,7 @@ namespace TwinCAT.Scope2.Communications
                 VersionXmlNode.InnerText = ActualVersion;
                 RemoveChannelsListFromXYAxes(doc);
                 inStream.Position = position;
-                doc.Save(outStream);
+                SaveDocument(doc, outStream);
                 outStream.Position = 0L;
                 return outStream;
             }
@@ -266,7 +265,7 @@ namespace TwinCAT.Scope2.Communications
                 {
                     VersionXmlNode.InnerText = ActualVersion;
                     inStream.Position = position;
-                    doc.Save(outStream);
+                    SaveDocument(doc, outStream);
                     outStream.Position = 0L;
                     return outStream;
                 }
@@ -274,6 +273,19 @@ namespace TwinCAT.Scope2.Communications
                 {
                     throw new ApplicationException(Properties.Resources.Exception_Message_InvalidScopeFile);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Saves the document indented through an XmlWriter, which writes an empty element as it
+        /// was read (XmlDocument.Save(Stream) on Mono puts a line break into it, which then reads
+        /// back as text); the stream stays open.
+        /// </summary>
+        private static void SaveDocument(XmlDocument doc, Stream outStream)
+        {
+            using (XmlWriter writer = XmlWriter.Create(outStream, new XmlWriterSettings() { Indent = true, CloseOutput = false }))
+            {
+                doc.Save(writer);
             }
         }
 
@@ -437,7 +449,7 @@ namespace TwinCAT.Scope2.Communications
                     string OldButtons = "RunButton PauseButton Splitter1 DisplaywidthTextBox Splitter2 ScrollBackBig ScrollBackSmall ScrollForwardSmall ScrollForwardBig " +
                         "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanButton ZoomButton UnzoomButton";
                     string NewButtons = "RunButton PauseButton Splitter1 DisplaywidthTextBox Splitter2 ScrollBackBig ScrollBackSmall ScrollForwardSmall ScrollForwardBig " +
-                        "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanButton ZoomButton UnzoomButton " +
+                        "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanXButton ZoomXButton UnzoomButton " +
                         "PanXYButton ZoomXYButton ZoomOutMaxButton OverviewButton Splitter6 MasterLabel";
 
                     // Only an exact match with the old default list is replaced; user-customised
@@ -461,7 +473,7 @@ namespace TwinCAT.Scope2.Communications
                     string OldButtons = "RunButton PauseButton Splitter1 DisplaywidthTextBox Splitter2 ScrollBackBig ScrollBackSmall ScrollForwardSmall ScrollForwardBig " +
                         "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanButton ZoomButton UnzoomButton PanXYButton ZoomXYButton ZoomOutMaxButton";
                     string NewButtons = "RunButton PauseButton Splitter1 DisplaywidthTextBox Splitter2 ScrollBackBig ScrollBackSmall ScrollForwardSmall ScrollForwardBig " +
-                        "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanButton ZoomButton UnzoomButton " +
+                        "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanXButton ZoomXButton UnzoomButton " +
                         "PanXYButton ZoomXYButton ZoomOutMaxButton OverviewButton Splitter6 MasterLabel";
 
                     // Only the length is compared, so any button list with exactly as many
@@ -486,7 +498,7 @@ namespace TwinCAT.Scope2.Communications
                     string OldButtons = "RunButton PauseButton Splitter1 DisplaywidthTextBox Splitter2 ScrollBackBig ScrollBackSmall ScrollForwardSmall ScrollForwardBig " +
                         "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanButton ZoomButton UnzoomButton PanXYButton ZoomXYButton ZoomOutMaxButton OverviewButton";
                     string NewButtons = "RunButton PauseButton Splitter1 DisplaywidthTextBox Splitter2 ScrollBackBig ScrollBackSmall ScrollForwardSmall ScrollForwardBig " +
-                        "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanButton ZoomButton UnzoomButton " +
+                        "Splitter3 PositionTextBox Splitter4 UndoButton RedoButton Splitter5 CursorButton PanXButton ZoomXButton UnzoomButton " +
                         "PanXYButton ZoomXYButton ZoomOutMaxButton OverviewButton Splitter6 MasterLabel";
 
                     // As in ChangeEnabledButtons2, a match is decided by length alone, so a list
