@@ -666,9 +666,9 @@ namespace TwinCAT.Scope2.Communications {
             // The total bit size covers all elements. For example, 10 REAL32 elements give 4 * 8 *
             // 10 = 320.
             Int32 typeSize = dataType.Size() * 8 * elements;
-            // The upper bound is written as elements - lower + 1. For example, lower 1 with 10
-            // elements gives [1..10].
-            return $@"<DataType><Name>ARRAY [{lower}..{elements-lower+1}] OF {typeName}</Name><BitSize>{typeSize}</BitSize><BaseType>{typeName}</BaseType><ArrayInfo><LBound>{lower}</LBound><Elements>{elements}</Elements></ArrayInfo></DataType>";
+            // The upper bound is lower + elements - 1. For example, lower 1 with 10 elements
+            // gives [1..10], lower 0 gives [0..9].
+            return $@"<DataType><Name>ARRAY [{lower}..{lower+elements-1}] OF {typeName}</Name><BitSize>{typeSize}</BitSize><BaseType>{typeName}</BaseType><ArrayInfo><LBound>{lower}</LBound><Elements>{elements}</Elements></ArrayInfo></DataType>";
         }
 
         /// <summary>
