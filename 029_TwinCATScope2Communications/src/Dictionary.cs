@@ -56,11 +56,14 @@ namespace TwinCAT.Scope2.Communications
 
         #region ICollection Member
 
+        /// <summary>
+        /// The number of units, as the enumeration and CopyTo give them.
+        /// </summary>
         public int Count
         {
             get
             {
-                return this.dictEntries.Count;
+                return this.dictEntries.Values.Sum(x => x.Count);
             }
         }
 
@@ -159,7 +162,7 @@ namespace TwinCAT.Scope2.Communications
                 foreach (T item in entry)
                 {
                     array[i] = item;
-                    arrayIndex++;
+                    i++;
                 }
             }
         }
