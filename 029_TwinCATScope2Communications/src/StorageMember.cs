@@ -71,8 +71,10 @@ namespace TwinCAT.Scope2.Communications
             StorageMember cp = obj as StorageMember;
             if (cp != null)
             {
-                // Two members with the same timestamp compare equal whatever their paths are.
-                return this.CreatedTimestamp.CompareTo(cp.CreatedTimestamp);
+                // Members with the same timestamp are ordered by their paths, so the sorted set
+                // keeps both.
+                int byTime = this.CreatedTimestamp.CompareTo(cp.CreatedTimestamp);
+                return byTime != 0 ? byTime : string.CompareOrdinal(string.Join("|", this.Paths), string.Join("|", cp.Paths));
             }
 
             return -1;
