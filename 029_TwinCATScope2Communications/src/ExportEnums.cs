@@ -48,16 +48,15 @@ namespace TwinCAT.Scope2.Communications
     }
 
     /// <summary>
-    /// Column separator of a CSV export; each value is the separator's character code, and any
-    /// other character code stands for itself.
+    /// Column separator of a CSV export.
     /// </summary>
     public enum CSVSeperator : int
     {
-        Tab = '\t',
-        Blank = ' ',
-        Comma = ',',
-        Semicolon = ';',
-        Colon = ':'
+        Tab = 0,
+        Semicolon = 1,
+        Comma = 2,
+        Colon = 3,
+        Blank = 4
     }
 
     /// <summary>
@@ -81,34 +80,37 @@ namespace TwinCAT.Scope2.Communications
 
     public static class CSVSeperatorHelper
     {
+        private static readonly char[] Chars = { '\t', ';', ',', ':', ' ' };
+
         public static char ToChar(CSVSeperator seperator)
         {
-            return (char)seperator;
+            return (int)seperator >= 0 && (int)seperator < Chars.Length ? Chars[(int)seperator] : Chars[0];
         }
 
+        /// <summary>
+        /// A character that is none of the separators gives Tab.
+        /// </summary>
         public static CSVSeperator SeperatorFromChar(char seperator)
         {
-            return (CSVSeperator)seperator;
+            int index = Array.IndexOf(Chars, seperator);
+            return index < 0 ? CSVSeperator.Tab : (CSVSeperator)index;
         }
 
-        /// <summary>
-        /// A named separator is written by its name, any other by its character.
-        /// </summary>
         public static string ConverterToString(CSVSeperator seperator)
         {
-            return Enum.IsDefined(typeof(CSVSeperator), seperator) ? seperator.ToString() : ToChar(seperator).ToString();
+            return SeperatorFromChar(ToChar(seperator)).ToString();
         }
 
         /// <summary>
-        /// Reads what ConverterToString writes; empty or unknown text gives Tab.
+        /// Reads a separator's name, as ConverterToString writes it, or its character; other
+        /// text gives Tab.
         /// </summary>
         public static CSVSeperator SeperatorFromString(string value)
         {
             if (!string.IsNullOrEmpty(value) && value.Length == 1)
                 return SeperatorFromChar(value[0]);
-            if (Enum.TryParse(value, true, out CSVSeperator seperator) && Enum.IsDefined(typeof(CSVSeperator), seperator))
-                return seperator;
-            return CSVSeperator.Tab;
+            return Enum.TryParse(value, true, out CSVSeperator seperator) && Enum.IsDefined(typeof(CSVSeperator), seperator)
+                ? seperator : CSVSeperator.Tab;
         }
     }
 
