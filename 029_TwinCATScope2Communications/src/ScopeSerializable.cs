@@ -309,7 +309,9 @@ namespace TwinCAT.Scope2.Communications
                 // same type need separate serializers.
                 string cachedName = pInfo.PropertyType.Name + "_" + pInfo.Name;
                 XmlSerializer serializer = null; 
-                // check if there is already a serializer for this type
+                // check if there is already a serializer for this type; the cache is shared by
+                // configurations read at the same time
+                lock (ScopeXmlSerializer.CachedSerializers)
                 if (!ScopeXmlSerializer.CachedSerializers.TryGetValue(cachedName, out serializer))
                 {
                     // can not deserialize as string or names as enums,
