@@ -17,6 +17,7 @@ namespace TwinCAT.Scope2.Communications
         Splitter3       =  32,
         AbsTimeLabel    =  64,
         Splitter4       = 128,
-        DateLabel       = 256
+        DateLabel       = 256,
+        All             = StartTimeLabel | Splitter1 | EndTimeLabel | Splitter2 | PositionLabel | Splitter3 | AbsTimeLabel | Splitter4 | DateLabel
 	}
 }
