@@ -15,44 +15,50 @@ namespace Tests.BaseUI
         [Fact]
         public void AboutBoxShowsProductVersionAndRefusedLicence()
         {
-            ApplicationInfoService info = SingletonPlugIn<ApplicationInfoService>.Instance;
-            info.ProductName = "Scope View";
-            info.ProductVersion = new Version(3, 4, 3);
-            using (var about = new AboutDialog())
+            UiThread.Run(() =>
             {
-                about.Show();
-                Ui.Pump(300);
-                Assert.Equal("About Scope View", about.Text);
-                Assert.Equal("Scope View", about.ProductName);
-                Assert.Equal("3.4.3", about.VersionText);
-                Assert.Equal("Not licensed", about.SerialKeyText);
-            }
+                ApplicationInfoService info = SingletonPlugIn<ApplicationInfoService>.Instance;
+                info.ProductName = "Scope View";
+                info.ProductVersion = new Version(3, 4, 3);
+                using (var about = new AboutDialog())
+                {
+                    about.Show();
+                    Ui.Pump(300);
+                    Assert.Equal("About Scope View", about.Text);
+                    Assert.Equal("Scope View", about.ProductName);
+                    Assert.Equal("3.4.3", about.VersionText);
+                    Assert.Equal("Not licensed", about.SerialKeyText);
+                }
+            });
         }
 
         [Fact]
         public void TypedKeyIsNotTakenUnderTwinCat2()
         {
-            ApplicationInfoService info = SingletonPlugIn<ApplicationInfoService>.Instance;
-            Version version = info.TwinCATVersion;
-            info.TwinCATVersion = new Version(2, 11);
-            try
+            UiThread.Run(() =>
             {
-                using (var about = new AboutDialog())
+                ApplicationInfoService info = SingletonPlugIn<ApplicationInfoService>.Instance;
+                Version version = info.TwinCATVersion;
+                info.TwinCATVersion = new Version(2, 11);
+                try
                 {
-                    about.Show();
-                    Ui.Pump(300);
-                    TextBox key = about.Controls.Find("textBoxProductKey", true).OfType<TextBox>().Single();
-                    Assert.False(key.ReadOnly);
-                    key.Text = "abcde-12345";
-                    Assert.True(about.ValidateChildren());
-                    Assert.Equal(string.Empty, about.SerialKeyText);
-                    Assert.False(SingletonPlugIn<LicenseService>.Instance.IsProductLicensed);
+                    using (var about = new AboutDialog())
+                    {
+                        about.Show();
+                        Ui.Pump(300);
+                        TextBox key = about.Controls.Find("textBoxProductKey", true).OfType<TextBox>().Single();
+                        Assert.False(key.ReadOnly);
+                        key.Text = "abcde-12345";
+                        Assert.True(about.ValidateChildren());
+                        Assert.Equal(string.Empty, about.SerialKeyText);
+                        Assert.False(SingletonPlugIn<LicenseService>.Instance.IsProductLicensed);
+                    }
                 }
-            }
-            finally
-            {
-                info.TwinCATVersion = version;
-            }
+                finally
+                {
+                    info.TwinCATVersion = version;
+                }
+            });
         }
     }
 }

@@ -17,46 +17,52 @@ namespace Tests.BaseUI
         [Fact]
         public void KeywordsAreColouredAndTypingMakesTheTextDirty()
         {
-            using (var form = new Form())
+            UiThread.Run(() =>
             {
-                var box = new SyntaxHighlightingTextBox();
-                form.Controls.Add(box);
-                form.Show();
-                box.Keywords = new[] { "IF", "THEN" };
-                box.SetText("if x THEN y", false);
-                Assert.False(box.IsDirty);
-                Assert.Equal(Color.Blue, ColourAt(box, 0, 2));
-                Assert.Equal(Color.Black, ColourAt(box, 3, 1));
-                Assert.Equal(Color.Blue, ColourAt(box, 5, 4));
-                string keyword;
-                int index;
-                Assert.True(box.GetKeywordAtCharIndex(7, out keyword, out index));
-                Assert.Equal("THEN", keyword);
-                Assert.Equal(5, index);
+                using (var form = new Form())
+                {
+                    var box = new SyntaxHighlightingTextBox();
+                    form.Controls.Add(box);
+                    form.Show();
+                    box.Keywords = new[] { "IF", "THEN" };
+                    box.SetText("if x THEN y", false);
+                    Assert.False(box.IsDirty);
+                    Assert.Equal(Color.Blue, ColourAt(box, 0, 2));
+                    Assert.Equal(Color.Black, ColourAt(box, 3, 1));
+                    Assert.Equal(Color.Blue, ColourAt(box, 5, 4));
+                    string keyword;
+                    int index;
+                    Assert.True(box.GetKeywordAtCharIndex(7, out keyword, out index));
+                    Assert.Equal("THEN", keyword);
+                    Assert.Equal(5, index);
 
-                box.Select(box.TextLength, 0);
-                box.SelectedText = " z";
-                Assert.True(box.IsDirty);
-            }
+                    box.Select(box.TextLength, 0);
+                    box.SelectedText = " z";
+                    Assert.True(box.IsDirty);
+                }
+            });
         }
 
         [Fact]
         public void CaseSensitiveModeLeavesOtherCasingUncoloured()
         {
-            using (var form = new Form())
+            UiThread.Run(() =>
             {
-                var box = new RichTextBox();
-                form.Controls.Add(box);
-                form.Show();
-                box.Text = "if IF";
-                var highlighter = new SyntaxHighlighter(box) { Keywords = new[] { "IF" } };
-                Assert.Equal(Color.Blue, ColourAt(box, 0, 2));
-                box.Select(0, 0);
-                highlighter.CaseInsensitive = false;
-                Assert.Equal(Color.Black, ColourAt(box, 0, 2));
-                Assert.Equal(Color.Blue, ColourAt(box, 3, 2));
-                Assert.False(highlighter.IsKeyword("if"));
-            }
+                using (var form = new Form())
+                {
+                    var box = new RichTextBox();
+                    form.Controls.Add(box);
+                    form.Show();
+                    box.Text = "if IF";
+                    var highlighter = new SyntaxHighlighter(box) { Keywords = new[] { "IF" } };
+                    Assert.Equal(Color.Blue, ColourAt(box, 0, 2));
+                    box.Select(0, 0);
+                    highlighter.CaseInsensitive = false;
+                    Assert.Equal(Color.Black, ColourAt(box, 0, 2));
+                    Assert.Equal(Color.Blue, ColourAt(box, 3, 2));
+                    Assert.False(highlighter.IsKeyword("if"));
+                }
+            });
         }
     }
 }

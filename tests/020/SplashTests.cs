@@ -19,31 +19,34 @@ namespace Tests.BaseUI
         [Fact]
         public void SplashShowsStatusAndProgressAndCloses()
         {
-            SplashScreen.ShowImmediatly();
-            try
+            UiThread.Run(() =>
             {
-                Ui.Pump(2000, () => Application.OpenForms.OfType<SplashScreen>().Any());
-                Form splash = Application.OpenForms.OfType<SplashScreen>().Single();
-                SplashScreen.SetStatus("Loading");
-                SplashScreen.Progress = 40;
-                Ui.Pump(2000, () => StatusShown(splash) == "Loading");
-                Assert.Equal("Loading", StatusShown(splash));
-                Assert.Equal(40, SplashScreen.Progress);
-                Assert.True(SplashScreen.IsUsed);
+                SplashScreen.ShowImmediatly();
+                try
+                {
+                    Ui.Pump(2000, () => Application.OpenForms.OfType<SplashScreen>().Any());
+                    Form splash = Application.OpenForms.OfType<SplashScreen>().Single();
+                    SplashScreen.SetStatus("Loading");
+                    SplashScreen.Progress = 40;
+                    Ui.Pump(2000, () => StatusShown(splash) == "Loading");
+                    Assert.Equal("Loading", StatusShown(splash));
+                    Assert.Equal(40, SplashScreen.Progress);
+                    Assert.True(SplashScreen.IsUsed);
 
-                // Longer than 104 characters: only the last 100 are shown, behind "... ".
-                string text = new string('a', 50) + new string('b', 100);
-                SplashScreen.SetStatus(text);
-                Ui.Pump(2000, () => StatusShown(splash) != "Loading");
-                Assert.Equal("... " + new string('b', 100), StatusShown(splash));
-            }
-            finally
-            {
-                SplashScreen.CloseImmediatly();
-            }
-            Ui.Pump(3000, () => !SplashScreen.IsUsed);
-            Assert.False(SplashScreen.IsUsed);
-            Assert.Equal(100, SplashScreen.Progress);
+                    // Longer than 104 characters: only the last 100 are shown, behind "... ".
+                    string text = new string('a', 50) + new string('b', 100);
+                    SplashScreen.SetStatus(text);
+                    Ui.Pump(2000, () => StatusShown(splash) != "Loading");
+                    Assert.Equal("... " + new string('b', 100), StatusShown(splash));
+                }
+                finally
+                {
+                    SplashScreen.CloseImmediatly();
+                }
+                Ui.Pump(3000, () => !SplashScreen.IsUsed);
+                Assert.False(SplashScreen.IsUsed);
+                Assert.Equal(100, SplashScreen.Progress);
+            });
         }
     }
 }

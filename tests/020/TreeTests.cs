@@ -19,27 +19,30 @@ namespace Tests.BaseUI
         [Fact]
         public void KeyDownAsksUser32ForTheScrollPosition()
         {
-            using (var form = new Form())
+            UiThread.Run(() =>
             {
-                var tree = new KeyedTree();
-                form.Controls.Add(tree);
-                for (int i = 0; i < 30; i++)
-                    tree.Nodes.Add("n" + i);
-                form.Show();
-                TwinCAT.BaseUI.ScrollEventArgs seen = null;
-                tree.Scroll += (s, e) => seen = e;
-                if (Type.GetType("Mono.Runtime") != null)
+                using (var form = new Form())
                 {
-                    // Mono has no user32 GetScrollInfo: the scroll path ends there.
-                    Assert.Throws<EntryPointNotFoundException>(() => tree.Press(Keys.Down));
+                    var tree = new KeyedTree();
+                    form.Controls.Add(tree);
+                    for (int i = 0; i < 30; i++)
+                        tree.Nodes.Add("n" + i);
+                    form.Show();
+                    TwinCAT.BaseUI.ScrollEventArgs seen = null;
+                    tree.Scroll += (s, e) => seen = e;
+                    if (Type.GetType("Mono.Runtime") != null)
+                    {
+                        // Mono has no user32 GetScrollInfo: the scroll path ends there.
+                        Assert.Throws<EntryPointNotFoundException>(() => tree.Press(Keys.Down));
+                    }
+                    else
+                    {
+                        tree.Press(Keys.Down);
+                        Assert.NotNull(seen);
+                        Assert.Equal(28, seen.ScrollInfo.cbSize);
+                    }
                 }
-                else
-                {
-                    tree.Press(Keys.Down);
-                    Assert.NotNull(seen);
-                    Assert.Equal(28, seen.ScrollInfo.cbSize);
-                }
-            }
+            });
         }
     }
 }

@@ -2,37 +2,30 @@ using System;
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using System.Threading;
-using Xunit;
+using System.Windows.Forms;
 
-namespace Tests.Charting
+namespace Tests
 {
     /// <summary>
-    /// Runs test bodies that create windows on one long-lived thread, as a WinForms program
-    /// does; Mono's X11 driver does not take windows from changing threads.
+    /// Runs every test body that creates windows on one long-lived thread, as a WinForms program does:
+    /// Mono's X11 driver does not take windows from changing threads, and its WinForms synchronization
+    /// context posts to the thread that first created a control. So this thread creates one before any
+    /// test does, and no test creates a control on another thread (a splash makes its own).
     /// </summary>
     internal static class UiThread
     {
         private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
-        private static readonly Thread Thread;
 
         static UiThread()
         {
-            Thread = new Thread(() =>
+            var thread = new Thread(() =>
             {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 foreach (Action action in Work.GetConsumingEnumerable())
                     action();
             }) { IsBackground = true, Name = "test windows" };
-            Thread.SetApartmentState(ApartmentState.STA);
-            Thread.Start();
-        }
-
-        /// <summary>
-        /// Ends the thread once the window tests are done, before the test host shuts down.
-        /// </summary>
-        public static void Stop()
-        {
-            Work.CompleteAdding();
-            Thread.Join();
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
         }
 
         public static void Run(Action body)
@@ -50,19 +43,6 @@ namespace Tests.Charting
             }
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
-        }
-    }
-
-    [CollectionDefinition("Windows")]
-    public class WindowsCollection : ICollectionFixture<WindowsFixture>
-    {
-    }
-
-    public class WindowsFixture : IDisposable
-    {
-        public void Dispose()
-        {
-            UiThread.Stop();
         }
     }
 }
