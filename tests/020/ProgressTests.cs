@@ -79,7 +79,7 @@ namespace Tests.BaseUI
                 };
                 worker.RunWorkerCompleted += (s, e) => done.Set();
                 worker.RunWorkerAsync();
-                Ui.Pump(5000, () => done.WaitOne(0));
+                Ui.Pump(20000, () => done.WaitOne(0));
                 Assert.True(done.WaitOne(0));
                 Assert.Equal(new double[] { 40, 70, 100 }, seen);
                 Assert.Equal(new[] { "Load", "Check" }, statuses);

@@ -57,34 +57,37 @@ namespace Tests.FilterDesigner
         [Fact]
         public void EditorDocksAPlotTabWithGainAndPhaseGraphsAndCursors()
         {
-            using (var project = new FilterDesignerProject())
-            using (var window = new Form { ClientSize = new System.Drawing.Size(800, 600) })
+            Tests.UiThread.Run(() =>
             {
-                var plot = new FilterDesignerPlot();
-                project.AddMember(plot);
-                FilterDesignerFilterSet set = FilterDesignVerb.Design(new[] { "Butterworth", "BandPass", "2", "100", "1000", "100" });
-                set.CursorVisibility = ECursorVisibility.All;
-                plot.AddMember(set);
-                var editor = new FilterDesignerEditorControl(project) { Dock = DockStyle.Fill };
-                window.Controls.Add(editor);
-                window.Show();
-                Application.DoEvents();
+                using (var project = new FilterDesignerProject())
+                using (var window = new Form { ClientSize = new System.Drawing.Size(800, 600) })
+                {
+                    var plot = new FilterDesignerPlot();
+                    project.AddMember(plot);
+                    FilterDesignerFilterSet set = FilterDesignVerb.Design(new[] { "Butterworth", "BandPass", "2", "100", "1000", "100" });
+                    set.CursorVisibility = ECursorVisibility.All;
+                    plot.AddMember(set);
+                    var editor = new FilterDesignerEditorControl(project) { Dock = DockStyle.Fill };
+                    window.Controls.Add(editor);
+                    window.Show();
+                    Application.DoEvents();
 
-                TabControl tabs = editor.Controls.OfType<TabControl>().Single();
-                Assert.Equal("Filter Plot", tabs.TabPages.Cast<TabPage>().Single().Text);
-                var charts = Descendants(tabs).OfType<ChartControl>().ToList();
-                Assert.Equal(2, charts.Count);
-                Assert.All(charts, c => Assert.Equal(set.Values.Count, c.Charts[0].Graphs.Single().Count));
-                // The half-power line, the two band edges and the ripple line.
-                Assert.Equal(new[] { 0, 4 }, charts.Select(c => c.Charts[0].Cursors.Count).OrderBy(n => n));
+                    TabControl tabs = editor.Controls.OfType<TabControl>().Single();
+                    Assert.Equal("Filter Plot", tabs.TabPages.Cast<TabPage>().Single().Text);
+                    var charts = Descendants(tabs).OfType<ChartControl>().ToList();
+                    Assert.Equal(2, charts.Count);
+                    Assert.All(charts, c => Assert.Equal(set.Values.Count, c.Charts[0].Graphs.Single().Count));
+                    // The half-power line, the two band edges and the ripple line.
+                    Assert.Equal(new[] { 0, 4 }, charts.Select(c => c.Charts[0].Cursors.Count).OrderBy(n => n));
 
-                plot.Title = "Band pass";
-                Assert.Equal("Band pass", tabs.TabPages[0].Text);
-                project.SaveToString();
-                Assert.Contains(plot.Guid.ToString(), project.LayoutString);
-                project.RemoveMember(plot);
-                Assert.Empty(tabs.TabPages);
-            }
+                    plot.Title = "Band pass";
+                    Assert.Equal("Band pass", tabs.TabPages[0].Text);
+                    project.SaveToString();
+                    Assert.Contains(plot.Guid.ToString(), project.LayoutString);
+                    project.RemoveMember(plot);
+                    Assert.Empty(tabs.TabPages);
+                }
+            });
         }
 
         private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c) =>

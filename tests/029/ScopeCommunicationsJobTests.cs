@@ -66,16 +66,19 @@ namespace Tests.ScopeCommunications
             Assert.Equal(new[] { "127.0.0.1.1.1", "5.12.34.56.1.1" }, model.Targets.TargetInformation.Select(t => t.AMSNetId));
             Assert.Equal("0.25ms", model.Times.MinSampleTime);
 
-            using (var form = new Form())
+            Tests.UiThread.Run(() =>
             {
-                var general = new General();
-                form.Controls.Add(general);
-                form.Show();
-                general.GeneralValue = model.General;
-                DataGridView grid = general.Controls.OfType<DataGridView>().Single();
-                Assert.Equal("5/ 1", grid[0, 2].Value);
-                Assert.Equal(1, grid[0, 9].Value);
-            }
+                using (var form = new Form())
+                {
+                    var general = new General();
+                    form.Controls.Add(general);
+                    form.Show();
+                    general.GeneralValue = model.General;
+                    DataGridView grid = general.Controls.OfType<DataGridView>().Single();
+                    Assert.Equal("5/ 1", grid[0, 2].Value);
+                    Assert.Equal(1, grid[0, 9].Value);
+                }
+            });
         }
 
         [Fact]
@@ -168,7 +171,8 @@ namespace Tests.ScopeCommunications
                 foreach (int days in new[] { 5, 4, 3, 2, 0 })
                     autoDelete.AddFiles(now.AddDays(-days), Path.Combine(dir, "rec" + days + ".svdx"));
                 Assert.False(File.Exists(Path.Combine(dir, "rec5.svdx")));
-                Thread.Sleep(300);
+                for (int i = 0; i < 100 && Directory.GetFiles(dir).Length > 2; i++)
+                    Thread.Sleep(100);
             }
             Assert.Equal(new[] { "rec0.svdx", "rec2.svdx" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
         }
