@@ -56,7 +56,18 @@ namespace Privalix.TcMbxGateway
 
         public void SaveConfiguration(string enifile)
         {
+            if (etherCATConfig != null)
+            {
+                XmlUtil.SerializeXmlFile(etherCATConfig, enifile, typeof(EtherCATConfig));
+            }
+        }
 
+        /// <summary>
+        /// True while the gateway's local socket is open and a gateway address is set.
+        /// </summary>
+        public bool IsMailBoxGateWayReady()
+        {
+            return mbxGateway != null && mbxGateway.IsOpen;
         }
 
         public ENITreeItem LookupTreeItem(string itemPath)
@@ -280,10 +291,10 @@ namespace Privalix.TcMbxGateway
 
                         if (coe != null)
                         {
-                            // If the XML has no InitCmds elements, this yields an empty sequence,
+                            // If the XML has no InitCmd elements, this yields an empty sequence,
                             // so the existing commands are replaced by an empty array rather than
                             // kept.
-                            var xInitcmds = coe.Elements(@"InitCmds");
+                            var xInitcmds = coe.Elements(@"InitCmds").Elements(@"InitCmd");
                             if (slave.Mailbox != null && slave.Mailbox.CoE != null)
                             {
                                 slave.Mailbox.CoE.InitCmds = GetCoEInitCmds(xInitcmds);
@@ -298,7 +309,7 @@ namespace Privalix.TcMbxGateway
         }
 
         /// <summary>
-        /// Each InitCmds element is deserialized on its own, and the results keep document order.
+        /// Each InitCmd element is deserialized on its own, and the results keep document order.
         /// </summary>
         private EthernCATSlaveMailboxCoEInitCmd[] GetCoEInitCmds(IEnumerable<XElement> xmlInitcmds)
         {
@@ -307,6 +318,7 @@ namespace Privalix.TcMbxGateway
             {
                 foreach (var xInitcmd in xmlInitcmds)
                 {
+                    xInitcmd.Name = nameof(EthernCATSlaveMailboxCoEInitCmd);
                     EthernCATSlaveMailboxCoEInitCmd initcmd = (EthernCATSlaveMailboxCoEInitCmd)XmlUtil.DeserializeXmlString(xInitcmd.ToString(), typeof(EthernCATSlaveMailboxCoEInitCmd), true);
                     initcmds.Add(initcmd);
                 }

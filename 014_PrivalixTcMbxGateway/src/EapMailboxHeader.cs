@@ -30,14 +30,12 @@ namespace Privalix.TcMbxGateway
         {
             get
             {
-                // Only 10 bits are read back here, though the setter and the constructor speak of
-                // 11.
-                return (ushort)(data & 0x3FF);
+                return (ushort)(data & 0x7FF);
             }
             set
             {
-                if ((value & 0xFC00) > 0) { throw new Exception($"The length value '{value}' is too large for a 11bit field"); }
-                data = (ushort)((data & 0xFC00) | value);
+                if ((value & 0xF800) > 0) { throw new Exception($"The length value '{value}' is too large for a 11bit field"); }
+                data = (ushort)((data & 0xF800) | value);
             }
         }
         public byte[] RawData { get { return BitConverter.GetBytes(data); } }

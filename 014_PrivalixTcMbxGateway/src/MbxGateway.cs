@@ -57,6 +57,8 @@ namespace Privalix.TcMbxGateway
             rxBuffer = new byte[1514];
         }
 
+        internal bool IsOpen { get { return localSocket != null && gatewayEndPoint != null; } }
+
         public void Disconnect()
         {
             if (localSocket == null)

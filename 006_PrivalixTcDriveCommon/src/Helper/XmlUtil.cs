@@ -85,7 +85,7 @@ namespace Privalix.TcDriveCommon.Helper
             // A null or empty rootName keeps the serialized root's name.
             XElement newRoot = new XElement(!string.IsNullOrEmpty(rootName) ? rootName : doc.Root.Name);
  
-            foreach (var child in doc.Root.Descendants())
+            foreach (var child in doc.Root.Elements())
                 newRoot.Add(child);
  
  
