@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Fields;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Fields;
+using MigraDocCore.Rendering;
 using TwinCAT.SupportInfoReport.Definition;
 using System.Reflection;
 using System.Collections.Generic;
@@ -350,6 +350,7 @@ namespace TwinCAT.SupportInfoReport {
                     }
                 }
             }
+            row = table.AddRow();
             row.Height = "0.0cm";
             row.Format.SpaceBefore = "0.0cm";
 
@@ -419,7 +420,7 @@ namespace TwinCAT.SupportInfoReport {
             try {
                 // The first argument requests Unicode text. Rendering happens before the old file
                 // is deleted, so a render failure leaves any existing report in place.
-                PdfDocumentRenderer pdfRenderer = new PdfDocumentRenderer(true, PdfSharp.Pdf.PdfFontEmbedding.Default);
+                PdfDocumentRenderer pdfRenderer = new PdfDocumentRenderer(true);
 
                 pdfRenderer.Document = document;
 

@@ -1,5 +1,6 @@
 using System;
 using TwinCAT.SupportInfoReport.Definition;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.SupportInfoReport
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.SupportInfoReport.Definition
 {
