@@ -14,6 +14,7 @@ namespace TwinCAT.Ads
         DeviceInvalidGroup = 0x702,
         DeviceInvalidOffset = 0x703,
         DeviceInvalidSize = 0x705,
+        DeviceNotFound = 0x70C,
         DeviceSyntax = 0x70D,
         DeviceSymbolNotFound = 0x710,
         DeviceNotifyHandleInvalid = 0x714,
