@@ -17,7 +17,15 @@ using Xunit;
 
 namespace Tests.SupportInfoReport
 {
+    /// <summary>The report reads the installed fonts through libgdiplus (the Wingdings 2 check); these
+    /// tests run alone, not while window tests draw text with it.</summary>
+    [CollectionDefinition("Installed fonts", DisableParallelization = true)]
+    public class InstalledFontsCollection
+    {
+    }
+
     /// <summary>One test for each job of the support information report, run as the example runs it.</summary>
+    [Collection("Installed fonts")]
     public class SupportInfoReportJobTests
     {
         internal static string TempDir()

@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Tests.SupportInfoReport
 {
+    [Collection("Installed fonts")]
     public class SupportInfoReportRuleTests
     {
         private static List<Table> Tables(PdfCreator pdf)
