@@ -1,4 +1,3 @@
-using Privalix.TwinCAT.AdsPortConnectorLib;
 using Privalix.TwinCAT.ApplicationRuntimeModuleAdapterLib;
 using Privalix.TwinCAT.RuntimeAdapterLib;
 using Privalix.TwinCAT.RuntimeProxyLib;
@@ -350,9 +349,9 @@ namespace TwinCAT.Analytics.Engine
         private void startConfig()
         {
             // The range check relies on the declaration order of AlyEngineState: states after
-            // Start and before Termination return at once, so configuration is never forced while
+            // Start and before Stop return at once, so configuration is never forced while
             // the engine is starting or running.
-            if (this.State > AlyEngineState.Start && this.State < AlyEngineState.Termination)
+            if (this.State > AlyEngineState.Start && this.State < AlyEngineState.Stop)
             {
                 return;
             }
@@ -710,9 +709,9 @@ namespace TwinCAT.Analytics.Engine
 
         private void stop()
         {
-            // Init and Stop (and anything ordered below them) are treated as already stopped, so
-            // calling stop twice is harmless.
-            if (State <= AlyEngineState.Stop)
+            // The states below Start (Init, Config, Load, Save) and Stop are treated as already
+            // stopped, so calling stop twice is harmless.
+            if (State < AlyEngineState.Start || State == AlyEngineState.Stop)
             {
                 return;
             }

@@ -250,7 +250,13 @@ namespace TwinCAT.Analytics.Engine
         protected internal override void OnTcObjectChanged()
         {
             base.OnTcObjectChanged();
-            var tmp = this.TcObject;
+            // the adapter's request for data reaches the link through the event source manager
+            dynamic esm = EventSourceManager.Instance;
+            if (extSource != null)
+                esm.TcExternalSourceAdapter.ReadFromSource.Unsubscribe(extSource);
+            extSource = this.TcObject?.AdapterExtensions.OfType<TcExternalSourceAdapter>().FirstOrDefault();
+            if (extSource != null)
+                esm.TcExternalSourceAdapter.ReadFromSource.Subscribe(extSource, new ReadFromSourceEventHandler(SrcAdaptExt_ReadFromSource));
         }
 
 

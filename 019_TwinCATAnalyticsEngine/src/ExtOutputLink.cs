@@ -95,7 +95,7 @@ namespace TwinCAT.Analytics.Engine
 				_externalOutputVariableInfo = value;
 				// The stored property is written only once the object has left the new state;
 				// before that, only the field holds the value.
-				if (TcObject.State > Privalix.TwinCAT.TypeSystem.TcObjectState.TCOS_NEW)
+				if (TcObject.State > Privalix.TwinCAT.RuntimeProxyLib.TC_TCOM_STATE.TC_TCOM_STATE_INIT)
 				{
 					// The property is created on first write when it was not found in the
 					// configuration at construction.
@@ -111,7 +111,7 @@ namespace TwinCAT.Analytics.Engine
 			set
 			{
 				_externalOutputTitle = value;
-				if (TcObject.State > Privalix.TwinCAT.TypeSystem.TcObjectState.TCOS_NEW)
+				if (TcObject.State > Privalix.TwinCAT.RuntimeProxyLib.TC_TCOM_STATE.TC_TCOM_STATE_INIT)
 				{
 					if (_titleProp != null) _titleProp.Value = value.ToString();
 					else _titleProp = TcObject.Configuration.Properties.CreateItem("ExternalOutput.Title", value.ToString(), null);
@@ -125,7 +125,7 @@ namespace TwinCAT.Analytics.Engine
 			set
 			{
 				_externalOutputTypeName = value;
-				if (TcObject.State > Privalix.TwinCAT.TypeSystem.TcObjectState.TCOS_NEW)
+				if (TcObject.State > Privalix.TwinCAT.RuntimeProxyLib.TC_TCOM_STATE.TC_TCOM_STATE_INIT)
 				{
 					if (_typeNameProp != null) _typeNameProp.Value = value.ToString();
 					else _typeNameProp = TcObject.Configuration.Properties.CreateItem("ExternalOutput.TypeName", value.ToString(), null);
@@ -156,7 +156,13 @@ namespace TwinCAT.Analytics.Engine
 		protected internal override void OnTcObjectChanged()
 		{
 			base.OnTcObjectChanged();
-
+			// the adapter's blocks reach the link through the event source manager
+			dynamic esm = EventSourceManager.Instance;
+			if (extSink != null)
+				esm.TcExternalSinkAdapter.UpdateRequest.Unsubscribe(extSink);
+			extSink = TcObject?.AdapterExtensions.OfType<Privalix.TwinCAT.ApplicationRuntimeModuleAdapterLib.TcExternalSinkAdapter>().FirstOrDefault();
+			if (extSink != null)
+				esm.TcExternalSinkAdapter.UpdateRequest.Subscribe(extSink, new Privalix.TwinCAT.ApplicationRuntimeModuleAdapterLib.UpdateRequestEventHandler(SnkAdaptExt_UpdateRequest));
 		}
 
 		internal uint BufferSize

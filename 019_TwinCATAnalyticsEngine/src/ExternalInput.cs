@@ -37,6 +37,7 @@ namespace TwinCAT.Analytics.Engine
         internal ExternalInput(string title, string variableInfo, string variableTitle, long size, string typeName)
             : base(LinkMode.Source)
         {
+            this.Name = title;
             this.Title = title;
             this.VariableInfo = variableInfo;
             this.VariableTitle = variableTitle;
@@ -47,6 +48,7 @@ namespace TwinCAT.Analytics.Engine
         internal ExternalInput(string title, string variableInfo)
             : base(LinkMode.Source)
         {
+            this.Name = title;
             this.Title=title;
             this.VariableInfo = variableInfo;
             this._lnkLock = new ReaderWriterLock();

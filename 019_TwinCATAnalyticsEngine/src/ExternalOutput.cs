@@ -39,6 +39,7 @@ namespace TwinCAT.Analytics.Engine
         internal ExternalOutput(string title, string variableInfo, string variableTitle, long size, string typeName)
             : base(LinkMode.Sink)
         {
+            this.Name = title;
             this.Title = title;
             this.VariableInfo = variableInfo;
             this.VariableTitle = variableTitle;
@@ -52,6 +53,7 @@ namespace TwinCAT.Analytics.Engine
         internal ExternalOutput(string title, string variableInfo)
             : base(LinkMode.Sink)
         {
+            this.Name = title;
             this.Title = title;
             this.VariableInfo = variableInfo;
             _currentValuePairs = new TimeValuePair[_bufferSize];

@@ -8,6 +8,7 @@ namespace TwinCAT.Analytics.Engine
     using System.Linq;
     using System.Runtime.InteropServices;
     using System.Xml;
+    using TwinCAT.Measurement.ProjectBase;
 
     /// <summary>
     /// Exposes a runtime module's symbols as members: parameters, inputs, outputs and interface
@@ -20,12 +21,31 @@ namespace TwinCAT.Analytics.Engine
 
         private List<DynamicDataAreaInfo> dynamicDataAreaInfos;
 
+        /// <summary>
+        /// Builds the members from the object's symbols and follows its state. An instanceCount
+        /// above 0 numbers the title after the class, e.g. "FFT_3".
+        /// </summary>
+        internal Module(TcComObjectAdapter obj, int instanceCount = 0)
+            : base(obj)
+        {
+            moduleCount++;
+            dynamicDataAreaInfos = new List<DynamicDataAreaInfo>();
+            Name = obj.Name;
+            if (instanceCount > 0)
+            {
+                Title = obj.Configuration.DisplayName.Text + "_" + instanceCount;
+            }
+            InitSymbols();
+            InitParameterSizeChanges();
+            obj.StateChanged += Obj_StateChanged;
+        }
+
         private void Obj_StateChanged(uint oid, TC_TCOM_STATE prevState, TC_TCOM_STATE newState)
         {
             // Fires only on the step from PREOP or lower into SAFEOP, so relational sizes are read
             // once the first online values exist; other transitions leave the dynamic areas as
             // they are.
-            if (prevState <= TC_TCOM_STATE.TCOM_STATE_PREOP && newState == TC_TCOM_STATE.TCOM_STATE_SAFEOP)
+            if (prevState <= TC_TCOM_STATE.TC_TCOM_STATE_PREOP && newState == TC_TCOM_STATE.TC_TCOM_STATE_SAFEOP)
             {
                 // first set of online data
                 //

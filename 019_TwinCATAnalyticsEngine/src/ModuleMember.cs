@@ -1,5 +1,6 @@
 using System;
 using Privalix.TwinCAT.TypeSystem;
+using TwinCAT.Measurement.ProjectBase;
 
 namespace TwinCAT.Analytics.Engine
 {
@@ -88,6 +89,7 @@ namespace TwinCAT.Analytics.Engine
             _symbol = symbol;
             _symbolName = symbol.Name;
             _symbolShortName = symbol.ShortName;
+            Name = _symbolName;
             Title = symbol.DisplayName.Text;
             
             //Evaluate comment
@@ -530,7 +532,7 @@ namespace TwinCAT.Analytics.Engine
                 // True only when the root symbol is a data area whose flags include the NO_CODEGEN
                 // bit; any other root gives false.
                 ITcDataArea _ds = this.Symbol.RootSymbol as ITcDataArea;
-                return _ds != null && ((_ds.Flags & tcDATASCOPEFLAGS.TCDATASCOPEFLAGS_NO_CODEGEN) == tcDATASCOPEFLAGS.TCDATASCOPEFLAGS_NO_CODEGEN);
+                return _ds != null && ((_ds.Flags & TcDataAreaFlags.TCDFL_NO_CODEGEN) == TcDataAreaFlags.TCDFL_NO_CODEGEN);
             }
         }
 
