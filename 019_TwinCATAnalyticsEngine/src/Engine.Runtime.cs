@@ -45,11 +45,14 @@ namespace TwinCAT.Analytics.Engine
             _ESM.TcRuntimeProxy.StateChanged.Unsubscribe(_Runtime.Runtime);
             _RuntimeCluster.Log -= _RuntimeCluster_Log;
             _RuntimeCluster.ResolveTmcPath -= _RuntimeCluster_ResolveTmcPath;
-            foreach (ObjectItem item in SubMember.OfType<ObjectItem>().ToList())
+            // the members leave the engine first, so that their disposal reaches neither the engine
+            // nor the old runtime
+            var items = SubMember.OfType<ObjectItem>().ToList();
+            RemoveMemberRange(subMember.ToArray());
+            foreach (ObjectItem item in items)
             {
                 item.Dispose();
             }
-            RemoveMemberRange(subMember.ToArray());
             _ESM.ClearUnused();
             init(null);
             _Runtime.LoadConfiguration(config);

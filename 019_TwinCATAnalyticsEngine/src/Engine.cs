@@ -302,7 +302,7 @@ namespace TwinCAT.Analytics.Engine
             get
             {
                 // Only variables of container members whose LinkType is Source are returned.
-                foreach (MeasurementMemberContainerBase memCon in subMember)
+                foreach (MeasurementMemberContainerBase memCon in subMember.OfType<MeasurementMemberContainerBase>())
                 {
                     foreach (VariableBase varb in memCon.SubMember)
                     {

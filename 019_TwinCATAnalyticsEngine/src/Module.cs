@@ -224,7 +224,7 @@ namespace TwinCAT.Analytics.Engine
                                 for (int i = 0; i < toRemove.Count; i++)
                                 {
                                     // remove from subMembers
-                                    var member = subMember.OfType<ModuleMember>().FirstOrDefault(m => m.SymbolShortName == toRemove[i].Name);
+                                    var member = subMember.OfType<ModuleMember>().FirstOrDefault(m => m.SymbolShortName == toRemove[i].ShortName);
                                     configDataArea.Symbols.RemoveItem(toRemove[i]);
                                     RemoveMember(member);
                                 }

@@ -54,7 +54,7 @@ namespace Examples.Analytics
 
         /// <summary>A module of the class fed by an input source (a time and a value input of the
         /// type) through its input Value, its output Value linked to the external output Result.</summary>
-        internal static Function Build(Engine engine, string moduleClass, uint cycleTimeNs, string valueType)
+        public static Function Build(Engine engine, string moduleClass, uint cycleTimeNs, string valueType)
         {
             engine.CreateModule(engine.ModuleListAnalyticsKernel.First(m => m.Name == moduleClass));
             var function = engine.Functions.Last();

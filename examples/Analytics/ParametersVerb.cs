@@ -7,7 +7,8 @@ namespace Examples.Analytics
     /// <summary>
     /// Creates a module of the class and works on one parameter: default, init and online value
     /// before and after writing the init and the online value; then the module's base parameter
-    /// through its view model, and the parameter's callbacks.
+    /// through its view model, and the parameter's callbacks. A parameter that sizes a dynamic data
+    /// area (as nChannels of the class Channels) rebuilds its inputs or outputs when written.
     /// </summary>
     public class ParametersVerb : IVerb
     {
@@ -42,6 +43,7 @@ namespace Examples.Analytics
                 }
                 foreach (var p in function.SubMember.OfType<ModuleParameter>())
                     Print(p, "now");
+                Console.WriteLine("Inputs and outputs: " + string.Join(", ", function.SubMember.Where(m => !(m is ModuleParameter))));
             }
             return 0;
         }

@@ -2,7 +2,8 @@
 // exported configuration) and writes the configuration of a runtime's objects in the same form:
 // <TcRuntimeConfiguration><System><Modules><Module> ... </Module></Modules></System></TcRuntimeConfiguration>.
 // Parameter values read from a class file are texts (<Default>, <Init>), those of an export the bytes in hex
-// (<DefaultData>, <InitData>). A symbol keeps the type GUID it was declared with.
+// (<DefaultData>, <InitData>). A symbol keeps the type GUID it was declared with. The parameters come
+// before the data areas; a dynamic data area carries its description as the element inside <Xml>.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,24 +18,6 @@ namespace Privalix.TwinCAT.RuntimeAdapterLib
         internal static List<TcSymbol> CreateSymbols(XElement module, TcTypeSystemAdapter typeSystem)
         {
             var symbols = new List<TcSymbol>();
-            foreach (var da in module.Elements("DataAreas").Elements("DataArea"))
-            {
-                var flags = ((bool?)da.Attribute("ArrayOfByte") == true ? TcDataAreaFlags.TCDFL_ARRAY_OF_BYTE : 0)
-                    | ((bool?)da.Attribute("NoCodeGeneration") == true ? TcDataAreaFlags.TCDFL_NO_CODEGEN : 0);
-                var area = new TcDataArea((string)da.Element("Name"), (int?)da.Attribute("AreaNo") ?? 0,
-                    (string)da.Attribute("Type") == "Output" ? TcDataAreaType.TCDW_OUT : TcDataAreaType.TCDW_IN,
-                    (uint?)da.Attribute("ContextId") ?? 0, flags, (string)da.Element("Xml"));
-                foreach (var s in da.Elements("Symbol"))
-                {
-                    var sym = new TcSymbol((string)s.Element("Name"), TypeOf(s, typeSystem), area, 0, (string)s.Element("DisplayName"),
-                        (string)s.Element("Comment"), Properties(s));
-                    sym.DeclaredTypeGuid = (string)s.Element("BaseType").Attribute("GUID");
-                    area.Symbols.Add(sym);
-                }
-                area.UpdateSymbolBitOffsets();
-                area.UpdateDataType();
-                symbols.Add(area);
-            }
             foreach (var p in module.Elements("Parameters").Elements("Parameter"))
             {
                 var type = TypeOf(p, typeSystem);
@@ -53,6 +36,24 @@ namespace Privalix.TwinCAT.RuntimeAdapterLib
                 par.GetValue(tcVALUEINST.TCVALUEINST_INIT).Data = init;
                 par.GetValue(tcVALUEINST.TCVALUEINST_VALUE).Data = init;
                 symbols.Add(par);
+            }
+            foreach (var da in module.Elements("DataAreas").Elements("DataArea"))
+            {
+                var flags = ((bool?)da.Attribute("ArrayOfByte") == true ? TcDataAreaFlags.TCDFL_ARRAY_OF_BYTE : 0)
+                    | ((bool?)da.Attribute("NoCodeGeneration") == true ? TcDataAreaFlags.TCDFL_NO_CODEGEN : 0);
+                var area = new TcDataArea((string)da.Element("Name"), (int?)da.Attribute("AreaNo") ?? 0,
+                    (string)da.Attribute("Type") == "Output" ? TcDataAreaType.TCDW_OUT : TcDataAreaType.TCDW_IN,
+                    (uint?)da.Attribute("ContextId") ?? 0, flags, da.Element("Xml")?.Elements().FirstOrDefault()?.ToString());
+                foreach (var s in da.Elements("Symbol"))
+                {
+                    var sym = new TcSymbol((string)s.Element("Name"), TypeOf(s, typeSystem), area, 0, (string)s.Element("DisplayName"),
+                        (string)s.Element("Comment"), Properties(s));
+                    sym.DeclaredTypeGuid = (string)s.Element("BaseType").Attribute("GUID");
+                    area.Symbols.Add(sym);
+                }
+                area.UpdateSymbolBitOffsets();
+                area.UpdateDataType();
+                symbols.Add(area);
             }
             return symbols;
         }
@@ -107,7 +108,7 @@ namespace Privalix.TwinCAT.RuntimeAdapterLib
                     (a.Flags & TcDataAreaFlags.TCDFL_ARRAY_OF_BYTE) != 0 ? new XAttribute("ArrayOfByte", true) : null,
                     (a.Flags & TcDataAreaFlags.TCDFL_NO_CODEGEN) != 0 ? new XAttribute("NoCodeGeneration", true) : null,
                     new XElement("Name", a.ShortName),
-                    a.Xml != null ? new XElement("Xml", a.Xml) : null,
+                    a.Xml != null ? new XElement("Xml", XElement.Parse(a.Xml)) : null,
                     a.Symbols.Select(s => new XElement("Symbol", SymbolContent(s)))))));
         }
 
