@@ -72,7 +72,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			this.points[i] = circlePoints[i];
 		}
 		this.points[30] = circlePoints[0];
-		if ((base.MarkerType & ChartingBase.MarkerTypes.Circle) == ChartingBase.MarkerTypes.Circle)
+		if ((base.MarkerType & ChartingBase.MarkerType.Circle) == ChartingBase.MarkerType.Circle)
 		{
 			this.circle = new Line(parentCanvas.Device);
 		}
@@ -90,7 +90,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		this.yPositionMarker.Pattern = -1;
 		this.yPosPoints[0] = new Vector3(-100f, 0f, 0f);
 		this.yPosPoints[1] = new Vector3(0f, 0f, 0f);
-		if ((base.MarkerType & ChartingBase.MarkerTypes.Crosshair) == ChartingBase.MarkerTypes.Crosshair)
+		if ((base.MarkerType & ChartingBase.MarkerType.Marker) == ChartingBase.MarkerType.Marker)
 		{
 			this.topCrossLine = new Line(parentCanvas.Device);
 			this.topCrossLine.Pattern = -1;
@@ -137,7 +137,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		bool flag = this.xPositionMarker == null || this.yPositionMarker == null;
 		if (!flag)
 		{
-			bool flag2 = (base.MarkerType & ChartingBase.MarkerTypes.Lines) == ChartingBase.MarkerTypes.Lines;
+			bool flag2 = (base.MarkerType & ChartingBase.MarkerType.Cross) == ChartingBase.MarkerType.Cross;
 			if (flag2)
 			{
 				bool flag3 = base.LineWidth == 1;
@@ -152,7 +152,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 					this.yPositionMarker.Width = (float)base.MarkerLineWidth;
 				}
 				float num;
-				bool flag4 = (base.MarkerType & ChartingBase.MarkerTypes.Circle) == ChartingBase.MarkerTypes.Circle;
+				bool flag4 = (base.MarkerType & ChartingBase.MarkerType.Circle) == ChartingBase.MarkerType.Circle;
 				if (flag4)
 				{
 					// Gap left on each side of the point so the guide lines stop short of the
@@ -191,7 +191,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			}
 			else
 			{
-				bool flag5 = (base.MarkerType & ChartingBase.MarkerTypes.Circle) == ChartingBase.MarkerTypes.Circle;
+				bool flag5 = (base.MarkerType & ChartingBase.MarkerType.Circle) == ChartingBase.MarkerType.Circle;
 				if (flag5)
 				{
 					Matrix world = Matrix.Scaling(0.0002f * this.widthRatio, 0.0002f * this.heightRatio, 1f);
@@ -218,7 +218,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		bool flag = this.circle == null;
 		if (!flag)
 		{
-			bool flag2 = (base.MarkerType & ChartingBase.MarkerTypes.Circle) == ChartingBase.MarkerTypes.Circle;
+			bool flag2 = (base.MarkerType & ChartingBase.MarkerType.Circle) == ChartingBase.MarkerType.Circle;
 			if (flag2)
 			{
 				this.circle.Width = (float)base.LineWidth;
@@ -241,7 +241,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 	{
 		// A fill is only drawn without a crosshair, because the crosshair arms are drawn from the
 		// centre when Filled is set.
-		bool flag = (base.MarkerType & ChartingBase.MarkerTypes.Filled) == ChartingBase.MarkerTypes.Filled && (base.MarkerType & ChartingBase.MarkerTypes.Crosshair) != ChartingBase.MarkerTypes.Crosshair;
+		bool flag = (base.MarkerType & ChartingBase.MarkerType.Fill) == ChartingBase.MarkerType.Fill && (base.MarkerType & ChartingBase.MarkerType.Marker) != ChartingBase.MarkerType.Marker;
 		if (flag)
 		{
 			// The device World transform is shared with the rest of the canvas. It is saved here
@@ -293,7 +293,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		bool flag = this.topCrossLine == null || this.bottomCrossLine == null || this.leftCrossLine == null || this.rightCrossLine == null;
 		if (!flag)
 		{
-			bool flag2 = (base.MarkerType & ChartingBase.MarkerTypes.Crosshair) == ChartingBase.MarkerTypes.Crosshair;
+			bool flag2 = (base.MarkerType & ChartingBase.MarkerType.Marker) == ChartingBase.MarkerType.Marker;
 			if (flag2)
 			{
 				// Rounds half the line width up, then adds one when its parity differs from
@@ -309,7 +309,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				this.bottomCrossLine.Width = (float)num;
 				this.leftCrossLine.Width = (float)num;
 				this.rightCrossLine.Width = (float)num;
-				bool flag4 = (base.MarkerType & ChartingBase.MarkerTypes.Filled) == ChartingBase.MarkerTypes.Filled;
+				bool flag4 = (base.MarkerType & ChartingBase.MarkerType.Fill) == ChartingBase.MarkerType.Fill;
 				// When filled, the arms run to the centre. Otherwise they stop 35 units out and
 				// leave a gap around the point.
 				if (flag4)
@@ -458,7 +458,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		bool result;
 		if (flag15)
 		{
-			bool flag16 = (base.MarkerType & ChartingBase.MarkerTypes.Circle) == ChartingBase.MarkerTypes.Circle;
+			bool flag16 = (base.MarkerType & ChartingBase.MarkerType.Circle) == ChartingBase.MarkerType.Circle;
 			if (flag16)
 			{
 				this.circle = new Line(this.ParentCanvas.Device)
@@ -480,7 +480,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			{
 				num++;
 			}
-			bool flag18 = (base.MarkerType & ChartingBase.MarkerTypes.Crosshair) == ChartingBase.MarkerTypes.Crosshair;
+			bool flag18 = (base.MarkerType & ChartingBase.MarkerType.Marker) == ChartingBase.MarkerType.Marker;
 			if (flag18)
 			{
 				this.topCrossLine = new Line(this.parentCanvas.Device)

@@ -271,15 +271,15 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     line = new LineSeries(this);
                     break;
 
-                case SeriesTypes.BarSeriesVertical:
+                case SeriesTypes.Bar:
                     line = new BarSeries_Vertical(this);
                     break;
 
-                case SeriesTypes.BarSeriesHorizontal:
+                case SeriesTypes.Bar_Horizontal:
                     line = new BarSeries_Horizontal(this);
                     break;
 
-                case SeriesTypes.StairLine:
+                case SeriesTypes.Stair:
                     line = new StairLineSeries(this);
                     break;
 
@@ -299,11 +299,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     line = new InteractionShapeSeries(this);
                     break;
 
-                case SeriesTypes.Point:
+                case SeriesTypes.MarksOnly:
                     line = new PointSeries(this);
                     break;
 
-                case SeriesTypes.YBased:
+                case SeriesTypes.Stair_YBased:
                     line = new StairLineSeries_YBased(this);
                     break;
             }
@@ -444,10 +444,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         {
             // Ignored outside these mouse modes unless force is set. When ignored, nothing is
             // invalidated.
-            if (MouseMode != MouseMode.OverviewZoom
-                && MouseMode != MouseMode.SelectionRectangle
-                && MouseMode != MouseMode.JitterZoom
-                && MouseMode != MouseMode.CAMMode
+            if (MouseMode != MouseMode.None
+                && MouseMode != MouseMode.Zoom
+                && MouseMode != MouseMode.ZoomHorizontalOnly
+                && MouseMode != MouseMode.ZoomVerticalOnly
                 && !force)
             {
                 return;

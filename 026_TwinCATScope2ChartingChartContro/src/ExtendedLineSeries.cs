@@ -88,7 +88,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
 
                 //extract changing Linestate for GraphLine
-                Linestate lState = lstPair.LineState.FirstOrDefault(ls => (ls & Linestate.LineRenderMask) == Linestate.LineRenderMask);
+                Linestate lState = lstPair.LineState.FirstOrDefault(ls => (ls & Linestate.ApplyToLine) == Linestate.ApplyToLine);
                 // Only the first entry carrying all LineRenderMask bits counts, and a repeat of
                 // the active state does not split the segment.
                 if (lState != 0 && lState != currentState)
@@ -147,10 +147,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
                 // States with any LineSecondMask bit are skipped entirely, as are batches of one
                 // point.
-                if ((current & Linestate.LineSecondMask) == 0 && reducedGraphData.Length > 1)
+                if ((current & Linestate.Invisible) == 0 && reducedGraphData.Length > 1)
                 {
                     DxMatrix transform = DxMatrix.Identity;
-                    if ((current & Linestate.MediumBoldUp) == Linestate.MediumBoldUp)
+                    if ((current & Linestate.Up) == Linestate.Up)
                     {
 
                         // Shifts the line vertically by half its pixel width converted to world
@@ -158,7 +158,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                         // range assumed against sizeRect.Height.
                         transform = DxMatrix.Translation(0, transformLine.M22 * 10000f / sizeRect.Height * (this.graph.Width / 2), 0);
                     }
-                    if ((current & Linestate.MediumBoldDown) == Linestate.MediumBoldDown)
+                    if ((current & Linestate.Down) == Linestate.Down)
                     {
                         // Same offset as the line above with the sign reversed; if both flags are
                         // set this one wins.
@@ -194,13 +194,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             int last = this.graphPoints.Count;
             int start = 0;
             // The segment before the first mark style change is drawn in DEFAULT.
-            Linestate currentState = Linestate.DEFAULT; //some dummy
+            Linestate currentState = Linestate.None; //some dummy
 
             foreach (var lstPair in this.lstCollection)
             {
 
                 //extract changing Linestate for Point
-                if (lstPair.LineState.Any(ls => (ls & Linestate.MarkRenderMask) == Linestate.MarkRenderMask))
+                if (lstPair.LineState.Any(ls => (ls & Linestate.ApplyToMark) == Linestate.ApplyToMark))
                 {
                     // Unlike lines, mark segments end one before the change index because points
                     // must not be drawn twice.
@@ -213,7 +213,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     start = lstPair.Index;
                     // Unlike RenderLine, a pair whose state equals the current one still closes a
                     // segment; it just draws the same style twice.
-                    currentState = lstPair.LineState.First(ls => (ls & Linestate.MarkRenderMask) == Linestate.MarkRenderMask);
+                    currentState = lstPair.LineState.First(ls => (ls & Linestate.ApplyToMark) == Linestate.ApplyToMark);
                 }
             }
 
@@ -244,7 +244,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         protected virtual void RenderMarkSegment(int start, int last, Linestate current)
         {
             //render no marks
-            if ((current & (Linestate.MarkRenderMask | Linestate.HiddenLine)) == (Linestate.MarkRenderMask | Linestate.HiddenLine))
+            if ((current & (Linestate.ApplyToMark | Linestate.Invisible)) == (Linestate.ApplyToMark | Linestate.Invisible))
             {
                 return;
             }
@@ -253,11 +253,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             int num = last - start + 1;
             // Bold takes precedence over medium when both flags are set; the chosen PointSize also
             // drives the vertical offset below.
-            if ((current & Linestate.MarkBoldCross) == Linestate.MarkBoldCross)
+            if ((current & Linestate.Bold) == Linestate.Bold)
             {
                 this.parentControl.Device.RenderState.PointSize = BoldFactor * LineWidth;
             }
-            else if ((current & Linestate.MarkMediumCross) == Linestate.MarkMediumCross)
+            else if ((current & Linestate.MediumBold) == Linestate.MediumBold)
             {
                 this.parentControl.Device.RenderState.PointSize = MediumBoldFactor * LineWidth;
             }
@@ -267,13 +267,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             }
             //grpahtransform is negative, so +/-
             float deltaWorldM22 = 0;
-            if ((current & Linestate.MarkSecondUp) == Linestate.MarkSecondUp)
+            if ((current & Linestate.Up) == Linestate.Up)
             {
                 // Offset of half the point size in pixels, converted to world units with the
                 // current view Y scale over the assumed 10000 world height.
                 deltaWorldM22 = parentControl.Device.Transform.View.M22 * 10000f / sizeRect.Height * (this.parentControl.Device.RenderState.PointSize / 2);
             }
-            if ((current & Linestate.MarkSecondDown) == Linestate.MarkSecondDown)
+            if ((current & Linestate.Down) == Linestate.Down)
             {
                 deltaWorldM22 = -1 * (parentControl.Device.Transform.View.M22 * 10000) / sizeRect.Height * (this.parentControl.Device.RenderState.PointSize / 2);
             }
@@ -321,7 +321,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             {
                 // In Fat mode the whole strip is drawn in one call with fillMaterial and per-range
                 // styles are ignored.
-                if (this.LineFillMode == GraphFillMode.Fat)
+                if (this.LineFillMode == GraphFillMode.FromSource)
                 {
 
                     parentControl.Device.Material = this.fillMaterial;
@@ -340,12 +340,12 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
                 int last = this.graphPoints.Count;
                 int start = 0;
-                Linestate currentState = Linestate.DEFAULT; //some dummy
+                Linestate currentState = Linestate.None; //some dummy
 
                 foreach (var lstPair in this.lstCollection)
                 {
                     //extract changing Linestate for Filling
-                    if (lstPair.LineState.Any(ls => (ls & Linestate.FilledAreaRenderMask) == Linestate.FilledAreaRenderMask))
+                    if (lstPair.LineState.Any(ls => (ls & Linestate.ApplyToFillArea) == Linestate.ApplyToFillArea))
                     {
                         if (lstPair.Index > start)
                         {
@@ -356,7 +356,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             RenderFillSegment(start, last, currentState);
                         }
                         start = lstPair.Index;
-                        currentState = lstPair.LineState.First(ls => (ls & Linestate.FilledAreaRenderMask) == Linestate.FilledAreaRenderMask);
+                        currentState = lstPair.LineState.First(ls => (ls & Linestate.ApplyToFillArea) == Linestate.ApplyToFillArea);
                     }
                 }
 
@@ -385,7 +385,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         /// <param name="current">Linestate</param>
         protected virtual void RenderFillSegment(int start, int end, Linestate current)
         {
-            if ((current & Linestate.HiddenLine) == Linestate.HiddenLine)
+            if ((current & Linestate.Invisible) == Linestate.Invisible)
             {
                 return;                
             }
@@ -421,14 +421,14 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             // Highlighting replaces every other style: the colour is HighlightColor and the width
             // grows by an added amount, not a factor.
-            if ((lst & Linestate.Highlighted) == Linestate.Highlighted)
+            if ((lst & Linestate.Highlight) == Linestate.Highlight)
             {
                 color = HighlightColor;
                 graph.Width = LineWidth + HighlightBoldFactor;
             }
             else
             {
-                 if (lst == Linestate.DEFAULT)
+                 if (lst == Linestate.None)
                 {
                     return;
                 }
@@ -436,22 +436,22 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
                 // Hidden lines keep the default pen; DrawTransform is still called, so hiding
                 // depends on the LineSecondMask check in the caller.
-                if ((lst & Linestate.HiddenLine) != 0)
+                if ((lst & Linestate.Invisible) != 0)
                 {
                     return;
                 }
 
-                if ((lst & Linestate.BoldMask) == Linestate.BoldMask)
+                if ((lst & Linestate.Bold) == Linestate.Bold)
                 {
                     graph.Width = BoldFactor * LineWidth;
                 }
                 // Checked after bold, so medium bold wins when both masks match.
-                if ((lst & Linestate.MediumBoldMask) == Linestate.MediumBoldMask)
+                if ((lst & Linestate.MediumBold) == Linestate.MediumBold)
                 {
                     graph.Width = MediumBoldFactor * LineWidth;
                 }
 
-                if ((lst & Linestate.DashMask) == Linestate.DashMask)
+                if ((lst & Linestate.Dashed) == Linestate.Dashed)
                 {
                     SetDashPattern();
                 }
@@ -488,7 +488,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             // With no colour bits set the fallback colour is returned unchanged, including its
             // alpha.
-            if ((lst & Linestate.LineMaskAll) == 0)
+            if ((lst & Linestate.Colored) == 0)
             {
                 return defaultColor;
             }
@@ -499,7 +499,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             Int32 blue = defaultColor.B;
 
             //alpha
-            Int32 reducedAlpha = (Int32)((long)(lst & Linestate.AlphaMask) >> 40);
+            Int32 reducedAlpha = (Int32)((long)(lst & Linestate.Transparent) >> 40);
 
             if (reducedAlpha > 0)
             {
@@ -507,9 +507,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             }
 
             //color does not need left shift, is on the left side already
-            red = (Int32)((long)(lst & Linestate.R) >> 32);
-            green = (Int32)((long)(lst & Linestate.G) >> 24);
-            blue = (Int32)((long)(lst & Linestate.B) >> 16);
+            red = (Int32)((long)(lst & Linestate.ColoredRed) >> 32);
+            green = (Int32)((long)(lst & Linestate.ColoredGreen) >> 24);
+            blue = (Int32)((long)(lst & Linestate.ColoredBlue) >> 16);
 
             return Color.FromArgb(alpha, red, green, blue);
 
@@ -527,9 +527,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             // Colour and alpha from the state only apply to the part whose mask bit is set; for
             // example a state with only FilledAreaMask recolours the fill but not the line or
             // marks.
-            bool setalpha = (lst & Linestate.LineMask) != 0 && renderPart == RenderPart.Line
-                || ((lst & Linestate.FilledAreaMask) != 0 && renderPart == RenderPart.Fillarea)
-                || ((lst & Linestate.MarkMask) != 0 && renderPart == RenderPart.Mark);
+            bool setalpha = (lst & Linestate.ApplyToLine) != 0 && renderPart == RenderPart.Line
+                || ((lst & Linestate.ApplyToFillArea) != 0 && renderPart == RenderPart.Fillarea)
+                || ((lst & Linestate.ApplyToMark) != 0 && renderPart == RenderPart.Mark);
 
             if (setalpha)
             {

@@ -32,7 +32,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             // Either icon flag selects the bracket marks; MarkIcon is checked first when both are
             // set.
-            if ((current & Linestate.MarkIcon) == Linestate.MarkIcon || (current & Linestate.MarkIconSmall) == Linestate.MarkIconSmall)
+            if ((current & Linestate.MarkerArrowRight) == Linestate.MarkerArrowRight || (current & Linestate.MarkerArrowLeft) == Linestate.MarkerArrowLeft)
             {
                 //render bar/lock marks
                 using (Dx3D.VertexBuffer vb = new Dx3D.VertexBuffer(typeof(Dx3D.CustomVertex.PositionOnly), 7, parentControl.Device, Dx3D.Usage.None, Dx3D.VertexFormats.Position, Dx3D.Pool.Managed))
@@ -48,11 +48,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                         Dx3D.CustomVertex.PositionOnly[] verts = (Dx3D.CustomVertex.PositionOnly[])vb.Lock(0, 0);
 
                         float markSize; 
-                        if ((current & Linestate.MarkBoldCross) == Linestate.MarkBoldCross)
+                        if ((current & Linestate.Bold) == Linestate.Bold)
                         {
                             markSize = BoldFactor * LineWidth;
                         }
-                        else if ((current & Linestate.MarkMediumCross) == Linestate.MarkMediumCross)
+                        else if ((current & Linestate.MediumBold) == Linestate.MediumBold)
                         {
                             markSize = MediumBoldFactor * LineWidth;
                         }
@@ -61,13 +61,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             markSize = MarkSize;
                         }
                         //grpahtransform is negative, so +/-
-                        if ((current & Linestate.MarkSecondUp) == Linestate.MarkSecondUp)
+                        if ((current & Linestate.Up) == Linestate.Up)
                         {
                             // Unlike the base class, the offset here is in pixels and becomes
                             // world units through scaleHeight in the draw loop.
                             deltaWorldM22 = 0.5f * markSize;
                         }
-                        else if ((current & Linestate.MarkSecondDown) == Linestate.MarkSecondDown)
+                        else if ((current & Linestate.Down) == Linestate.Down)
                         {
                             deltaWorldM22 = -0.5f * markSize;
                         }
@@ -81,7 +81,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                         float pointsizeLock = 3 * scaleWidth;
 
                         //bar ("[")
-                        if ((current & Linestate.MarkIcon) == Linestate.MarkIcon)
+                        if ((current & Linestate.MarkerArrowRight) == Linestate.MarkerArrowRight)
                         {
                             // The seven vertices form a fan around vertex 0: the vertical stem,
                             // the foot and a cap of pointsizeEnd height that extends right by
@@ -96,7 +96,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             verts[5] = new Dx3D.CustomVertex.PositionOnly(3 * pointsizeHalf + pointsizeLock, deltaPointSizeEro + pointsizeEnd, 0.0f); 
                             verts[6] = new Dx3D.CustomVertex.PositionOnly(-pointsizeHalf + pointsizeLock, deltaPointSizeEro + pointsizeEnd + pointsizeFull, 0.0f);
                         }
-                        else if ((current & Linestate.MarkIconSmall) == Linestate.MarkIconSmall)
+                        else if ((current & Linestate.MarkerArrowLeft) == Linestate.MarkerArrowLeft)
                         {
                             //inverted bar("]")
                             verts[0] = new Dx3D.CustomVertex.PositionOnly(pointsizeHalf, deltaPointSizeEro + pointsizeEnd + pointsizeFull, 0.0f);
@@ -142,7 +142,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     this.parentControl.Device.SetStreamSource(0, MarkerPoints, 0);
                 }
             }
-            else if ((current & Linestate.MarkBoldCross) == Linestate.MarkBoldCross || (current & Linestate.MarkMediumCross) == Linestate.MarkMediumCross)
+            else if ((current & Linestate.Bold) == Linestate.Bold || (current & Linestate.MediumBold) == Linestate.MediumBold)
             {
                 using (Dx3D.VertexBuffer vb = new Dx3D.VertexBuffer(typeof(Dx3D.CustomVertex.PositionOnly), 4, parentControl.Device, Dx3D.Usage.None, Dx3D.VertexFormats.Position, Dx3D.Pool.Managed))
                 {
@@ -155,11 +155,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                         Dx3D.CustomVertex.PositionOnly[] verts = (Dx3D.CustomVertex.PositionOnly[])vb.Lock(0, 0);
 
                         float markSize; 
-                        if ((current & Linestate.MarkBoldCross) == Linestate.MarkBoldCross)
+                        if ((current & Linestate.Bold) == Linestate.Bold)
                         {
                             markSize = BoldFactor * LineWidth;
                         }
-                        else if ((current & Linestate.MarkMediumCross) == Linestate.MarkMediumCross)
+                        else if ((current & Linestate.MediumBold) == Linestate.MediumBold)
                         {
                             markSize = MediumBoldFactor * LineWidth;
                         }
@@ -168,11 +168,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             markSize = MarkSize;
                         }
                         //grpahtransform is negative, so +/-
-                        if ((current & Linestate.MarkSecondUp) == Linestate.MarkSecondUp)
+                        if ((current & Linestate.Up) == Linestate.Up)
                         {
                             deltaWorldM22 = 0.5f * markSize;
                         }
-                        else if ((current & Linestate.MarkSecondDown) == Linestate.MarkSecondDown)
+                        else if ((current & Linestate.Down) == Linestate.Down)
                         {
                             deltaWorldM22 = -0.5f * markSize;
                         }

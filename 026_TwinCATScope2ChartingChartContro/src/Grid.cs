@@ -426,7 +426,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             float y = x / ticks;
             float z = 1000;
 
-            if (parentAxis.Direction == Axis.DirectionTypes.Horizontal)
+            if (parentAxis.Direction == System.Windows.Forms.Orientation.Horizontal)
             {
                 // The loop adds ticks + 1 lines, each as a start and end point, so Render can read
                 // the list in pairs. 4 ticks give 10 points.

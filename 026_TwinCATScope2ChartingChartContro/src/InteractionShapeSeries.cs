@@ -77,11 +77,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     {
                         return 0f;
                     }
-                case Interactions.MarkRightArea:
+                case Interactions.SetStart:
                     {
                         return (-xRadius * 2f);
                     }
-                case Interactions.MarkLeftArea:
+                case Interactions.SetEnd:
                     {
                         return (xRadius * 2f);
                     }
@@ -95,12 +95,12 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         {
             switch (Interaction)
             {
-                case Interactions.MarkRight:
-                case Interactions.MarkLeft:
+                case Interactions.MoveSelectionEnd:
+                case Interactions.MoveSelectionStart:
                     {
                         return 5f;
                     }
-                case Interactions.AreaSelectZoom:
+                case Interactions.Offset:
                     {
                         return 4f;
                     }
@@ -112,7 +112,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         {
             switch (Interaction)
             {
-                case Interactions.AreaSelectZoom:
+                case Interactions.Offset:
                     {
                         return 4f;
                     }
@@ -140,7 +140,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     this.drawPoints = new List<Vector3>();
                     // Arrow tag pointing left: a flat right edge and a tip at centerX - xRadius.
                     // The polyline ends on its start point so the outline is closed.
-                    if (Interaction == Interactions.MarkRight)
+                    if (Interaction == Interactions.MoveSelectionEnd)
                     {
                         this.drawPoints.Add(new Vector3((centerX + xRadius), (centerY - yRadius), 0f));
                         this.drawPoints.Add(new Vector3((centerX + xRadius), (centerY + yRadius), 0f));
@@ -150,7 +150,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                         this.drawPoints.Add(new Vector3((centerX + xRadius), (centerY - yRadius), 0f));
                         this.shape = InteractionShapeSeries.BaseShape.Rectangle;
                     }
-                    else if (Interaction == Interactions.MarkLeft)
+                    else if (Interaction == Interactions.MoveSelectionStart)
                     {
                         this.drawPoints.Add(new Vector3((centerX - xRadius), (centerY - yRadius), 0f));
                         this.drawPoints.Add(new Vector3(centerX, (centerY - yRadius), 0f));
@@ -213,7 +213,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
         private bool NeedFillArea()
         {
-            return Interaction != Interactions.AreaSelectZoom;
+            return Interaction != Interactions.Offset;
         }
 
         public override int HitPoint(ref Point point, bool snapIn)
@@ -223,7 +223,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             int hit = -1;
             if (Visible)
             {
-                lock (graphPoints.SyncRoot)
+                lock (((System.Collections.ICollection)graphPoints).SyncRoot)
                 {
                     if (graphPoints.Count <= 0)
                     {
@@ -253,7 +253,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         {
             if (Visible)
             {
-                lock (graphPoints.SyncRoot)
+                lock (((System.Collections.ICollection)graphPoints).SyncRoot)
                 {
                     if (graphPoints.Count <= 0)
                     {
@@ -280,7 +280,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             {
                 return;
             }
-            lock (graphPoints.SyncRoot)
+            lock (((System.Collections.ICollection)graphPoints).SyncRoot)
             {
                 // Translation is applied before Scale. Scale also carries the offset into clip
                 // space that Resize sets up.

@@ -27,14 +27,14 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             {
                 return;
             }
-            lock (graphPoints.SyncRoot)
+            lock (((System.Collections.ICollection)graphPoints).SyncRoot)
             {
                 // Rebuilt on every frame so that scroll (transformation) and resize (Scale)
                 // changes take effect at once.
                 transformLine = Matrix.Multiply(Matrix.Translation(transformation.X, transformation.Y, 0f), Scale);
                 if (!SelectMode)
                 {
-                    if (LineFillMode != GraphFillMode.NoFill)
+                    if (LineFillMode != GraphFillMode.None)
                     {
                         RenderFillArea();
                     }
@@ -89,7 +89,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             base.RenderSelectMode();
 
-            if (LineFillMode != GraphFillMode.NoFill)
+            if (LineFillMode != GraphFillMode.None)
             {
                 Matrix originalViewMatrix = parentControl.Device.Transform.View;
                 // Offsets the view by the scaled scroll translation so that fill vertices stay
@@ -110,7 +110,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
                 parentControl.Device.SetStreamSource(0, FillPoints, 0);
 
-                if (LineFillMode == GraphFillMode.FillBetweenPoints)
+                if (LineFillMode == GraphFillMode.FromFirst)
                 {
                     if (graphPoints.Count > 1)
                     {
@@ -170,7 +170,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             parentControl.Device.SetStreamSource(0, FillPoints, 0);
 
-            if (LineFillMode == GraphFillMode.FillBetweenPoints)
+            if (LineFillMode == GraphFillMode.FromFirst)
             {
                 if (graphPoints.Count > 1)
                 {

@@ -228,7 +228,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
                 this.CalculateCirlce();
 
-                if (this.LineFillMode != GraphFillMode.Off)
+                if (this.LineFillMode != GraphFillMode.None)
                 {
                     this.RenderFillArea();
                 }

@@ -18,7 +18,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		{
 			if (!Visible) return;
 
-			lock (graphPoints.SyncRoot)
+			lock (((System.Collections.ICollection)graphPoints).SyncRoot)
 			{
 				if (graphPoints.Count > 0)
 				{

@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX;
+using Matrix = Microsoft.DirectX.Matrix;
 using TwinCAT.Scope2.Charting.ChartingBase;
 
 namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
@@ -560,13 +561,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
                 // For NoFill or an empty list, the buffer is locked and unlocked without writing,
                 // and FillPointCount keeps its previous value.
-                if (LineFillMode != GraphFillMode.NoFill && graphPoints.Count > 0)
+                if (LineFillMode != GraphFillMode.None && graphPoints.Count > 0)
                 {
                     switch (LineFillMode)
                     {
-                        case GraphFillMode.NoFill:
+                        case GraphFillMode.None:
                             break;
-                        case GraphFillMode.FillFromLineToYZero:
+                        case GraphFillMode.FromHorizontalZero:
                             // Each data point gives two vertices: first its projection onto the
                             // baseline, then the point itself. FillPointCount is therefore twice
                             // the point count.
@@ -577,7 +578,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             }
                             FillPointCount = 2 * graphPoints.Count;
                             break;
-                        case GraphFillMode.FillFromLineToXZero:
+                        case GraphFillMode.FromVerticalZero:
                             for (int i = 0; i < graphPoints.Count; i++)
                             {
                                 vbPoints[i * 2] = new CustomVertex.PositionOnly(graphPoints[i].X, YZeroPos, 0);
@@ -591,7 +592,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             }
                             FillPointCount = 2 * graphPoints.Count;
                             break;
-                        case GraphFillMode.FillFromLineToXYZero:
+                        case GraphFillMode.FromCenter:
                             for (int i = 0; i < graphPoints.Count; i++)
                             {
                                 vbPoints[i*2] = new CustomVertex.PositionOnly(XZeroPos, YZeroPos, 0);
@@ -599,7 +600,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             }
                             FillPointCount = 2 * graphPoints.Count;
                             break;
-                        case GraphFillMode.FillFromLineToLeft:
+                        case GraphFillMode.FromLeft:
                             for (int i = 0; i < graphPoints.Count; i++)
                             {
                                 vbPoints[i * 2] = new CustomVertex.PositionOnly(0, graphPoints[i].Y, 0);
@@ -607,7 +608,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             }
                             FillPointCount = 2 * graphPoints.Count;
                             break;
-                        case GraphFillMode.FillFromLineToRight:
+                        case GraphFillMode.FromRight:
                             for (int i = 0; i < graphPoints.Count; i++)
                             {
                                 // 0 and 10000 are the canvas edges of the range produced by
@@ -618,7 +619,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             }
                             FillPointCount = 2 * graphPoints.Count;
                             break;
-                        case GraphFillMode.FillFromLineToTop:
+                        case GraphFillMode.FromTop:
                             for (int i = 0; i < graphPoints.Count; i++)
                             {
                                 vbPoints[i * 2] = new CustomVertex.PositionOnly(graphPoints[i].X, 10000, 0);
@@ -626,7 +627,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             }
                             FillPointCount = 2 * graphPoints.Count;
                             break;
-                        case GraphFillMode.FillFromLineToBottom:
+                        case GraphFillMode.FromBottom:
                             for (int i = 0; i < graphPoints.Count; i++)
                             {
                                 vbPoints[i * 2] = new CustomVertex.PositionOnly(graphPoints[i].X, 0, 0);
@@ -634,7 +635,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                             }
                             FillPointCount = 2 * graphPoints.Count;
                             break;
-                       case GraphFillMode.FillFromXLineToYLine:
+                       case GraphFillMode.FromSource:
                             // Pairs the first half of the points with the second half. With 5
                             // points, idx=2 and leftover=1, so the pairs are (0,3) and (1,4), and
                             // the middle point 2 is written last into slot 4. FillPointCount is
@@ -651,7 +652,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                                 vbPoints[graphPoints.Count - 1] = new CustomVertex.PositionOnly(graphPoints[idx]);
                             FillPointCount = graphPoints.Count; 
                             break;
-                        case GraphFillMode.FillPolygon:
+                        case GraphFillMode.FromFirst:
                             for (int i = 0; i < graphPoints.Count; i++)
                             {
                                 vbPoints[i] = new CustomVertex.PositionOnly(graphPoints[i]);
@@ -714,7 +715,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     CheckVBSize(graphPoints.Count);
                     this.ResetVBValues();
                 }
-                if (this.LineFillMode != GraphFillMode.NoFill)
+                if (this.LineFillMode != GraphFillMode.None)
                 {
                     CheckFillPointsSize(graphPoints.Count * 2 + 1);
                     this.ResetFillPointsValues();
@@ -744,7 +745,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     this.ResetVBValues();
                 }
 
-                if (this.LineFillMode != GraphFillMode.NoFill)
+                if (this.LineFillMode != GraphFillMode.None)
                 {
                     CheckFillPointsSize(graphPoints.Count * 2 + 1);
                     this.ResetFillPointsValues();
@@ -775,7 +776,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     CheckVBSize(points.Length + graphPoints.Count);
                     this.ResetVBValues();
                 }
-                if (this.LineFillMode != GraphFillMode.NoFill)
+                if (this.LineFillMode != GraphFillMode.None)
                 {
                     CheckFillPointsSize(graphPoints.Count * 2 + 1);
                     this.ResetFillPointsValues();
@@ -804,7 +805,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                 {
                     this.ResetVBValues();
                 }
-                if (this.LineFillMode != GraphFillMode.NoFill)
+                if (this.LineFillMode != GraphFillMode.None)
                 {
                     this.ResetFillPointsValues();
                 }

@@ -64,7 +64,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		/// </summary>
 		public override void AddValue(float xItem, float yItem, TwinCAT.Scope2.Charting.ChartingBase.LinestateIndexPair lst = null)
 		{
-			lock (graphPoints.SyncRoot)
+			lock (((System.Collections.ICollection)graphPoints).SyncRoot)
 			{
 				_AddStairValue(xItem, yItem);
 
@@ -92,7 +92,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		{
 			if (points == null || points.Length == 0) return;
 
-			lock (graphPoints.SyncRoot)
+			lock (((System.Collections.ICollection)graphPoints).SyncRoot)
 			{
 				// Each point goes through _AddStairValue so the corner vertex between consecutive
 				// values is kept.
@@ -128,7 +128,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		{
 			if (points == null || points.Length == 0) return;
 
-			lock (graphPoints.SyncRoot)
+			lock (((System.Collections.ICollection)graphPoints).SyncRoot)
 			{
 				for (int i = points.Length - 1; i >= 0; --i)
 				{
@@ -164,7 +164,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		/// </summary>
 		public override void RemoveValues(int begin, int end)
 		{
-			lock (graphPoints.SyncRoot)
+			lock (((System.Collections.ICollection)graphPoints).SyncRoot)
 			{
 				// Remove from the begining
 				if (begin * 2 > graphPoints.Count)
@@ -195,7 +195,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		/// </summary>
 		protected override void ResetVBValues()
 		{
-			lock (graphPoints.SyncRoot)
+			lock (((System.Collections.ICollection)graphPoints).SyncRoot)
 			{
 				CheckVBSize(MarkerPointCount);
                 Microsoft.DirectX.Direct3D.CustomVertex.PositionOnly[] marks = (Microsoft.DirectX.Direct3D.CustomVertex.PositionOnly[])MarkerPoints.Lock(0, 0);
@@ -212,7 +212,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		internal override void Render()
 		{
 			if (!Visible) return;
-			lock (graphPoints.SyncRoot)
+			lock (((System.Collections.ICollection)graphPoints).SyncRoot)
 			{
 				int start = 0;
 				int rest = graphPoints.Count;
@@ -436,7 +436,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
 
                         parentControl.Device.SetStreamSource(0, FillPoints, 0);
-                        if (LineFillMode == TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode.FillBase)
+                        if (LineFillMode == TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode.FromFirst)
                         {
                             if (graphPoints.Count > 1)
                                 parentControl.Device.DrawPrimitives(Microsoft.DirectX.Direct3D.PrimitiveType.TriangleFan, 0, FillPointCount - 2);

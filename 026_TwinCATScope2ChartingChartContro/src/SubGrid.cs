@@ -461,7 +461,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             if (!parentAxis.Logarithmic)
             {
-                if (parentAxis.Direction == AxisDirection.X)
+                if (parentAxis.Direction == System.Windows.Forms.Orientation.Horizontal)
                 {
                     for (int baseTick = 0; baseTick <= baseTicks; baseTick++)
                     {
@@ -498,7 +498,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             }
             else
             {
-                if (parentAxis.Direction == AxisDirection.X)
+                if (parentAxis.Direction == System.Windows.Forms.Orientation.Horizontal)
                 {
                     if (this.SubGridDivisions > 1)
                     {

@@ -22,12 +22,12 @@ namespace Examples.Scope
         public Axis XAxis { get { return Chart.XAxes[0]; } }
         public Axis YAxis { get { return Chart.YAxes[0]; } }
 
-        public ChartHost(int width = 800, int height = 500)
+        public ChartHost(int width = 800, int height = 500, ChartFactoryBase factory = null)
         {
             Window = new Form { ClientSize = new Size(width, height), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
             Control = new ChartControl { Dock = DockStyle.Fill, BackColor = Color.White };
             Window.Controls.Add(Control);
-            Chart = new Chart(Control, GdiChartFactory.Instance);
+            Chart = new Chart(Control, factory ?? GdiChartFactory.Instance);
             Chart.XAxes.Add(new Axis(Orientation.Horizontal));
             Chart.YAxes.Add(new Axis(Orientation.Vertical));
             XAxis.Autoscale = true;
