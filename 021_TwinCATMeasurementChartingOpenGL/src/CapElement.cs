@@ -53,11 +53,11 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         {
             switch (Mode)
             {
-                case TwinCAT.Scope2.Charting.ChartingBase.Chart3D.CapMode.Cylinder:
+                case TwinCAT.Scope2.Charting.ChartingBase.Chart3D.CapMode.Triangle:
                     { Element = new CustomCylinder(Position, Last); break; }
-                case TwinCAT.Scope2.Charting.ChartingBase.Chart3D.CapMode.Cube:
+                case TwinCAT.Scope2.Charting.ChartingBase.Chart3D.CapMode.Square:
                     { Element = new SharpGL.SceneGraph.Primitives.Cube(); break; }
-                case TwinCAT.Scope2.Charting.ChartingBase.Chart3D.CapMode.Sphere:
+                case TwinCAT.Scope2.Charting.ChartingBase.Chart3D.CapMode.Circle:
                     { Element = new SharpGL.SceneGraph.Quadrics.Sphere(); break; }
                 case TwinCAT.Scope2.Charting.ChartingBase.Chart3D.CapMode.None:
                 default:

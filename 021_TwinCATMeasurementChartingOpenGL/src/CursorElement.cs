@@ -230,7 +230,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             // Two crossed quads, each widened by HitTestVertexSize in X and Z, along the line from
             // the cursor to the wall point. The cross gives the line a hit area from more than one
             // view angle.
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointInChart) == (int)MarkerParts.PointInChart)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineTo2DChart) == (int)MarkerParts.ShowLineTo2DChart)
             {
                 // x_font
                 openGL.Vertex(UsedCursor.XPosition + RenderHelper.HitTestVertexSize, UsedCursor.YPosition,
@@ -248,7 +248,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             }
             // A degenerate quad: two zero-width pairs. This still keeps the vertex count at a
             // multiple of four.
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointProjectionToChartAxes) == (int)MarkerParts.PointProjectionToChartAxes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineOn2DChart) == (int)MarkerParts.ShowLineOn2DChart)
             {
                 // z_line
                 openGL.Vertex(x_2d_point, y_2d_point, z_2d_point + RenderHelper.HitTestVertexSize);
@@ -269,7 +269,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             float x_grid_position, y_grid_position, z_grid_position;
             CalculateXYCursorPositions(out x_grid_position, out y_grid_position, out z_grid_position);
 
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointInChart) == (int)MarkerParts.PointInChart)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineTo2DChart) == (int)MarkerParts.ShowLineTo2DChart)
             {
                 // yz plane
                 openGL.Vertex(UsedCursor.XPosition, UsedCursor.YPosition + RenderHelper.HitTestVertexSize, UsedCursor.ZPosition);
@@ -284,7 +284,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                 openGL.Vertex(UsedCursor.XPosition + RenderHelper.HitTestVertexSize, UsedCursor.YPosition, z_grid_position);
 
             }
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointProjectionToChartAxes) == (int)MarkerParts.PointProjectionToChartAxes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineOn2DChart) == (int)MarkerParts.ShowLineOn2DChart)
             {
                 // off_chart line
                 openGL.Vertex(UsedCursor.XPosition, UsedCursor.YPosition + RenderHelper.HitTestVertexSize, z_grid_position);
@@ -294,7 +294,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             }
             // Same flag test as the block above. The two blocks draw different strips: one toward
             // the X wall, one toward the Y wall.
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointProjectionToChartAxes) == (int)MarkerParts.PointProjectionToChartAxes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineOn2DChart) == (int)MarkerParts.ShowLineOn2DChart)
             {
                 // off_chart line
                 openGL.Vertex(UsedCursor.XPosition + RenderHelper.HitTestVertexSize, UsedCursor.YPosition, z_grid_position);
@@ -310,7 +310,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         private void render2DChartHitPoints(OpenGL openGL)
         {
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointInChartZAxis) == (int)MarkerParts.PointInChartZAxis)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.HighlightPointOn2DChart) == (int)MarkerParts.HighlightPointOn2DChart)
             {
                 // render 2d chart z axis point
                 float x_2d_point, y_2d_point, z_2d_point;
@@ -346,7 +346,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         private void renderHITAxisHighlight(OpenGL openGL)
         {
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.Axes) == (int)MarkerParts.Axes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.HighlightPointOnAxis) == (int)MarkerParts.HighlightPointOnAxis)
             {
 
                 float x1_z, y1_z, z1_z, x2_z, y2_z, z2_z;
@@ -438,14 +438,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             float x_2d_point, y_2d_point, z_2d_point;
             get2DZChartPoint(out x_2d_point, out y_2d_point, out z_2d_point);
 
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointInChart) == (int)MarkerParts.PointInChart)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineTo2DChart) == (int)MarkerParts.ShowLineTo2DChart)
             {
                 // x_font_line
                 openGL.Vertex(UsedCursor.XPosition, UsedCursor.YPosition, UsedCursor.ZPosition);
                 openGL.Vertex(x_2d_point, y_2d_point, z_2d_point);
             }
 
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointProjectionToChartAxes) == (int)MarkerParts.PointProjectionToChartAxes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineOn2DChart) == (int)MarkerParts.ShowLineOn2DChart)
             {
                 // z_line
                 openGL.Vertex(x_2d_point, y_2d_point, z_2d_point);
@@ -458,19 +458,19 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             CalculateXYCursorPositions(out x_grid_position, out y_grid_position, out z_grid_position);
 
 
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointInChart) == (int)MarkerParts.PointInChart)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineTo2DChart) == (int)MarkerParts.ShowLineTo2DChart)
             {
                 // z_line
                 openGL.Vertex(UsedCursor.XPosition, UsedCursor.YPosition, UsedCursor.ZPosition);
                 openGL.Vertex(UsedCursor.XPosition, UsedCursor.YPosition, z_grid_position);
             }
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointProjectionToChartAxes) == (int)MarkerParts.PointProjectionToChartAxes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineOn2DChart) == (int)MarkerParts.ShowLineOn2DChart)
             {
                 // off_chart_line
                 openGL.Vertex(UsedCursor.XPosition, UsedCursor.YPosition, z_grid_position);
                 openGL.Vertex(x_grid_position, UsedCursor.YPosition, z_grid_position);
             }
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointProjectionToChartAxes) == (int)MarkerParts.PointProjectionToChartAxes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.ShowLineOn2DChart) == (int)MarkerParts.ShowLineOn2DChart)
             {
                 // off_chart_line
                 openGL.Vertex(UsedCursor.XPosition, UsedCursor.YPosition, z_grid_position);
@@ -485,7 +485,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         private void render2DChartPoints(OpenGL openGL)
         {
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointInChartZAxis) == (int)MarkerParts.PointInChartZAxis)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.HighlightPointOn2DChart) == (int)MarkerParts.HighlightPointOn2DChart)
             {
                 openGL.PointSize((float)UsedCursor.LineWidth * 1.5f);
                 openGL.Begin(OpenGL.GL_POINTS);
@@ -505,7 +505,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         }
         private void renderGraphPointHighlight(OpenGL openGL)
         {
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.PointInChartRelatedSamples) == (int)MarkerParts.PointInChartRelatedSamples)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.HighlightDataPoint) == (int)MarkerParts.HighlightDataPoint)
             {
                 openGL.PointSize(UsedCursor.PointSize);
 
@@ -521,7 +521,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         private void renderAxisHighlight(OpenGL openGL)
         {
-            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.Axes) == (int)MarkerParts.Axes)
+            if (((int)UsedCursor.VisibleMarkerParts & (int)MarkerParts.HighlightPointOnAxis) == (int)MarkerParts.HighlightPointOnAxis)
             {
 
                 openGL.LineWidth(UsedCursor.LineWidth);

@@ -24,7 +24,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
          {
             // Each tuple is (state, first point index, last point index) of a run sharing one fill
             // state.
-            foreach (Tuple<Linestate, int, int> t in this.GetLinestateArea(Linestate.Fill))
+            foreach (Tuple<Linestate, int, int> t in this.GetLinestateArea(Linestate.ApplyToFillArea))
             {
                // Get color
                Material material = this.ApplyFillLinestate(t.Item1, GL);

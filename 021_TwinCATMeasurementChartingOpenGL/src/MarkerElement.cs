@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using SharpGL.SceneGraph;
 using SharpGL.SceneGraph.Core;
+using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Charting.ChartingBase.Chart3D;
 
 namespace TwinCAT.Measurement.Charting.Open_GL

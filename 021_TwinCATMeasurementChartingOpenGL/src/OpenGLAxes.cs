@@ -12,10 +12,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
     using SharpGL.SceneGraph.Assets;
     using SharpGL.SceneGraph.Core;
     using SharpGL.SceneGraph.Helpers;
-    using SharpGL.SceneGraph.Lighting;
-    using SharpGL.SceneGraph.Raytracing;
     using SharpGL.SceneGraph.Transformations;
-    using SharpGL.WinForms;
 
 
     public class AxisContainer
@@ -109,7 +106,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// handed out.
         /// </summary>
         public System.Collections.ObjectModel.ReadOnlyCollection<I3DAxis> Axes
-        { get { return _Axes.Select(x => x.Axis).ToList().AsReadOnly(); } }
+        { get { return _Axes.Select(x => (I3DAxis)x.Axis).ToList().AsReadOnly(); } }
 
         public OpenGL LabelGL
         {
@@ -186,7 +183,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             Axis.SubGridColor = Color.DarkSlateGray;
             Axis.LabelColor = Color.DarkSlateGray;
             Axis.TitleColor = Color.DarkSlateGray;
-            Axis.ScaleMode = AxisScaleMode.Autoscaled;
+            Axis.ScaleMode = (int)ScaleModes.AutoGrowNShrink;
         }
 
 
@@ -219,13 +216,13 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         {
             switch (Orientation)
             {
-                case AxisOrientation.XAxis:
+                case AxisOrientation.X:
                     return new OpenGLXAxis();
 
-                case AxisOrientation.YAxis:
+                case AxisOrientation.Y:
                     return new OpenGLYAxis();
 
-                case AxisOrientation.ZAxis:
+                case AxisOrientation.Z:
                     return new OpenGLZAxis();
 
                 default:
@@ -237,13 +234,13 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         {
             switch (Orientation)
             {
-                case AxisOrientation.XAxis:
+                case AxisOrientation.X:
                     return new OpenGLXGrid();
 
-                case AxisOrientation.YAxis:
+                case AxisOrientation.Y:
                     return new OpenGLYGrid();
 
-                case AxisOrientation.ZAxis:
+                case AxisOrientation.Z:
                     return new OpenGLZGrid();
 
                 default:
@@ -498,14 +495,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     {
                         switch (Orientation)
                         {
-                            case AxisOrientation.XAxis: // yz
+                            case AxisOrientation.X: // yz
                                 {
                                     FirstVertex = new float[] { 0, 10f, 0 };
                                     SecondVertex = new float[] { 0, 0, 0 };
                                     break;
                                 }
 
-                            case AxisOrientation.YAxis: // xz
+                            case AxisOrientation.Y: // xz
                                 {
                                     FirstVertex = new float[] { 10f, 0, 0 };
                                     SecondVertex = new float[] { 0, 0, 0 };
@@ -522,14 +519,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     {
                         switch (Orientation)
                         {
-                            case AxisOrientation.XAxis: // yz
+                            case AxisOrientation.X: // yz
                                 {
                                     FirstVertex = new float[] { 0, 10f, 10f };
                                     SecondVertex = new float[] { 0, 0, 10f };
                                     break;
                                 }
 
-                            case AxisOrientation.YAxis: // xz
+                            case AxisOrientation.Y: // xz
                                 {
                                     FirstVertex = new float[] { 10f, 0, 10f };
                                     SecondVertex = new float[] { 0, 0, 10f };
@@ -546,14 +543,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     {
                         switch (Orientation)
                         {
-                            case AxisOrientation.XAxis: // yz
+                            case AxisOrientation.X: // yz
                                 {
                                     FirstVertex = new float[] { 0, 0, 10f };
                                     SecondVertex = new float[] { 0, 0, 0 };
                                     break;
                                 }
 
-                            case AxisOrientation.ZAxis: // zx
+                            case AxisOrientation.Z: // zx
                                 {
                                     FirstVertex = new float[] { 10f, 0, 0 };
                                     SecondVertex = new float[] { 0, 0, 0 };
@@ -570,14 +567,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     {
                         switch (Orientation)
                         {
-                            case AxisOrientation.YAxis: // xz
+                            case AxisOrientation.Y: // xz
                                 {
                                     FirstVertex = new float[] { 10, 0, 10 };
                                     SecondVertex = new float[] { 10, 0, 0 };
                                     break;
                                 }
 
-                            case AxisOrientation.ZAxis: // zx
+                            case AxisOrientation.Z: // zx
                                 {
                                     FirstVertex = new float[] { 10f, 10, 0 };
                                     SecondVertex = new float[] { 10, 0, 0 };
@@ -595,14 +592,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     {
                         switch (Orientation)
                         {
-                            case AxisOrientation.XAxis: // yz
+                            case AxisOrientation.X: // yz
                                 {
                                     FirstVertex = new float[] { 0, 10, 10f };
                                     SecondVertex = new float[] { 0, 10f, 0 };
                                     break;
                                 }
 
-                            case AxisOrientation.ZAxis:
+                            case AxisOrientation.Z:
                                 {
                                     FirstVertex = new float[] { 10f, 10, 0 };
                                     SecondVertex = new float[] { 0, 10, 0 };
@@ -619,14 +616,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     {
                         switch (Orientation)
                         {
-                            case AxisOrientation.YAxis:
+                            case AxisOrientation.Y:
                                 {
                                     FirstVertex = new float[] { 0, 0, 10 };
                                     SecondVertex = new float[] { 0, 0, 0 };
                                     break;
                                 }
 
-                            case AxisOrientation.ZAxis:
+                            case AxisOrientation.Z:
                                 {
                                     FirstVertex = new float[] { 0, 10f, 0 };
                                     SecondVertex = new float[] { 0, 0, 0 };
@@ -844,7 +841,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         public OpenGLXGrid()
         {
-            GridLineElements = new GridLineElementCollection(AxisOrientation.XAxis);
+            GridLineElements = new GridLineElementCollection(AxisOrientation.X);
             GridLineElements.Add(CanvasBorderArea.Ground);
             GridLineElements.Add(CanvasBorderArea.Top);
             GridLineElements.Add(CanvasBorderArea.Left);
@@ -871,7 +868,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         public OpenGLYGrid()
         {
-            GridLineElements = new GridLineElementCollection(AxisOrientation.YAxis);
+            GridLineElements = new GridLineElementCollection(AxisOrientation.Y);
             GridLineElements.Add(CanvasBorderArea.Ground);
             GridLineElements.Add(CanvasBorderArea.Top);
             GridLineElements.Add(CanvasBorderArea.Front);
@@ -896,7 +893,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         public OpenGLZGrid()
         {
-            GridLineElements = new GridLineElementCollection(AxisOrientation.ZAxis);
+            GridLineElements = new GridLineElementCollection(AxisOrientation.Z);
             GridLineElements.Add(CanvasBorderArea.Left);
             GridLineElements.Add(CanvasBorderArea.Right);
             GridLineElements.Add(CanvasBorderArea.Front);

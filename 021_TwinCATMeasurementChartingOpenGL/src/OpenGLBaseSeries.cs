@@ -174,7 +174,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         protected void RenderMarks(OpenGL GL)
         {
-            foreach (var linestate in GetLinestateArea(Linestate.Mark))
+            foreach (var linestate in GetLinestateArea(Linestate.ApplyToMark))
             {
                 var material = ApplyMarkLinestate(linestate.Item1, GL);
                 material.Push(GL);
@@ -190,7 +190,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         protected void RenderLine(OpenGL GL)
         {
-            foreach (var linestate in GetLinestateArea(Linestate.Line))
+            foreach (var linestate in GetLinestateArea(Linestate.ApplyToLine))
             {
                 var material = ApplyLineLinestate(linestate.Item1, GL);
                 material.Push(GL);
@@ -496,12 +496,12 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         protected IEnumerable<Tuple<Linestate, int, int>> GetLinestateArea(Linestate IncludedFlags)
         {
-            var lastlinestate = Linestate.Standard;
+            var lastlinestate = Linestate.Normal;
             var start = 0;
             foreach (var lst in this.Linestates)
             {
                 var kind = GetSpecificLinestate(lst, IncludedFlags);
-                if (kind == Linestate.Nothing || kind == lastlinestate)
+                if (kind == Linestate.None || kind == lastlinestate)
                     continue;
 
                 // A change at the current start index only replaces the state, so no empty run is
@@ -582,7 +582,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     return linestate;
                 }
             }
-            return Linestate.Nothing;
+            return Linestate.None;
         }
 
         #endregion

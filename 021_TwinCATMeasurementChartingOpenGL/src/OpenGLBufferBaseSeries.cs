@@ -64,14 +64,14 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         {
             switch (FillMode)
             {
-            case FillMode.PlaneArea:
+            case FillMode.FromVerticalZero:
                 if (this.ZeroPoint.Z < 0)
                     return 0;
                 else if (this.ZeroPoint.Z > 10000)
                     return 10000;
                 else
                     return this.ZeroPoint.Z;
-            case FillMode.DeepDown:
+            case FillMode.FromBottom:
                 return 10000;
             default:
                 return 0;
@@ -154,7 +154,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         private void ResetFillVertices()
         {
-            if (this.FillMode != FillMode.None)
+            if (this.FillMode != (int)TwinCAT.Scope2.Charting.ChartingBase.Chart3D.FillMode.None)
                 this.FillVertices = CreateFillVertices(Points, GetZValue((FillMode)this.FillMode));
         }
         /// <summary>

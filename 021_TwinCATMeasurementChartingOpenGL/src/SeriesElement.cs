@@ -70,10 +70,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             switch (Type)
             {
                 case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Line:
-                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Dots:
-                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.DotsIndividual:
-                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Dashed:
-                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Steps:
+                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Stair:
                     {
                         // Buffered renderers are used only when the full OpenGL feature set is
                         // available. Otherwise the plain renderers are used.
@@ -83,12 +80,12 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                             Series = new LineSeries();
                         break;
                     }
-                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Bars:
+                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Bar:
                     {
                         Series = new ZYBarSeries();
                         break;
                     }
-                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Marks:
+                case TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.MarksOnly:
                     {
                         if (PossibleFeatureHandler.Instance.UseFullOpenGLFeatures)
                             Series = new MarksOnlyBufferedSeries();
