@@ -69,7 +69,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             camera = new ChartCamera { UpVector = new DoubleVector3D(0, 0, 1) };
             movingCamera = new AnimatingCamera(camera)
             {
-                DefaultCenterEyeVector = new DoubleVector3D(30, -25, 20),
+                DefaultCenterEyeVector = new DoubleVector3D(45, -38, 30),
                 DefaultOriginCenterVector = new DoubleVector3D(0, 0, 0),
                 DefaultUpVector = camera.UpVector
             };

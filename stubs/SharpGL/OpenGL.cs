@@ -1,8 +1,9 @@
 // Stand-in for SharpGL (SharpGL.dll): the OpenGL context. There is no GPU and nothing is
 // rasterised; the context keeps the state that it is given (matrix stacks, viewport, colour,
 // widths, enabled capabilities, attribute stack) and answers queries from it, and
-// Project maps a point through the given matrices as gluProject does. The texts drawn since the
-// last Clear of the colour buffer are kept with their window positions.
+// Project maps a point through the given matrices as gluProject does. The vertices given one by
+// one and the texts drawn (with their window positions) since the last Clear of the colour buffer
+// are kept.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -59,6 +60,9 @@ namespace SharpGL
         {
             current = modelview;
         }
+
+        /// <summary>The vertices given one by one since the colour buffer was last cleared.</summary>
+        public List<float[]> DrawnVertices { get; } = new List<float[]>();
 
         /// <summary>The texts drawn since the colour buffer was last cleared.</summary>
         public List<KeyValuePair<Point, string>> DrawnTexts { get; } = new List<KeyValuePair<Point, string>>();
@@ -210,7 +214,10 @@ namespace SharpGL
         public void Clear(uint mask)
         {
             if ((mask & GL_COLOR_BUFFER_BIT) != 0)
+            {
+                DrawnVertices.Clear();
                 DrawnTexts.Clear();
+            }
         }
 
         public void Enable(uint cap)
@@ -280,18 +287,22 @@ namespace SharpGL
 
         public void Vertex(float[] vertex)
         {
+            DrawnVertices.Add((float[])vertex.Clone());
         }
 
         public void Vertex(double x, double y, double z)
         {
+            DrawnVertices.Add(new[] { (float)x, (float)y, (float)z });
         }
 
         public void Vertex(float x, float y, float z)
         {
+            DrawnVertices.Add(new[] { x, y, z });
         }
 
         public void Vertex(int x, int y)
         {
+            DrawnVertices.Add(new float[] { x, y, 0 });
         }
 
         public void DrawArrays(uint mode, int first, int count)
