@@ -120,21 +120,6 @@ namespace SharpGL
             MultMatrix(new double[] { x, 0, 0, 0, 0, y, 0, 0, 0, 0, z, 0, 0, 0, 0, 1 });
         }
 
-        public void Rotate(float angle, float x, float y, float z)
-        {
-            double length = Math.Sqrt(x * x + y * y + z * z);
-            if (length == 0)
-                return;
-            double a = angle * Math.PI / 180, c = Math.Cos(a), s = Math.Sin(a), ux = x / length, uy = y / length, uz = z / length;
-            MultMatrix(new double[]
-            {
-                ux * ux * (1 - c) + c, uy * ux * (1 - c) + uz * s, ux * uz * (1 - c) - uy * s, 0,
-                ux * uy * (1 - c) - uz * s, uy * uy * (1 - c) + c, uy * uz * (1 - c) + ux * s, 0,
-                ux * uz * (1 - c) + uy * s, uy * uz * (1 - c) - ux * s, uz * uz * (1 - c) + c, 0,
-                0, 0, 0, 1
-            });
-        }
-
         public void Perspective(double fovy, double aspect, double zNear, double zFar)
         {
             double f = 1 / Math.Tan(fovy * Math.PI / 360);
