@@ -773,7 +773,7 @@ namespace TwinCAT.XAE.Automation
         {
             if (this.hierarchyNode is ITcHierarchyNode)
             {
-                throw new NotImplementedException();
+                return ((ITcHierarchyNode)this.hierarchyNode).OnCreateChild(childName, (TREEITEMTYPES)subType, previousSibling, vInfo);
             }
             throw new NotSupportedException();
         }
@@ -1477,7 +1477,7 @@ namespace TwinCAT.XAE.Automation
             {
                 try
                 {
-                    return OnImportArchive(fileName, mode, childName, vInfo);
+                    return OnImportArchive(fileName, (ArchiveImportMode)mode, childName, vInfo);
                 }
                 catch (Exception ex)
                 {
