@@ -65,8 +65,9 @@ namespace Examples.DriveManager
 
     public class XaeNode : HierarchyNode, ITcHierarchyNode
     {
-        private XaeNode(ProjectNode project, string name, TREEITEMTYPES type)
-            : base(project, null)
+        /// <summary>The node's item has the path of names below the root, which is its document name.</summary>
+        private XaeNode(ProjectNode project, string name, TREEITEMTYPES type, string include)
+            : base(project, new ProjectElement(project, include, "TreeItem"))
         {
             SetEditLabel(name);
             TcItemType = type;
@@ -98,7 +99,7 @@ namespace Examples.DriveManager
 
         internal static HierarchyNode Add(HierarchyNode parent, string name, TREEITEMTYPES type, HierarchyNode previous)
         {
-            var node = new XaeNode(parent.ProjectMgr, name, type);
+            var node = new XaeNode(parent.ProjectMgr, name, type, parent.ItemNode == null ? name : parent.ItemNode.Include + "\\" + name);
             parent.AddChildAfter(node, previous);
             return node;
         }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Examples.DriveManager;
+using Microsoft.VisualStudio.Project;
 using TCatSysManagerLib;
 using TwinCAT.XAE.Automation;
 using Xunit;
@@ -93,6 +94,25 @@ namespace Tests.XaeAutomation
             Assert.Equal((int)TCSYSMANAGERHRESULTS.CTRLE_UNSUPPORTED, Assert.IsType<UnsupportedChildTypeException>(type.InnerException).HResult);
             Assert.Equal(XmlAutomation, xml.HResult);
             Assert.Contains("<ItemName>Device 1 (EtherCAT)</ItemName>", xml.Xml);
+        }
+    
+        [Fact]
+        public void PropertiesOfAnItemAndItsChildrenAreCopiedOntoAnother()
+        {
+            var project = XaeProject.Open(Data("xae-tree.txt"));
+            XaeNode Node(string path) => (XaeNode)((TcTreeItemAdapter)project.SysManTreeItem.LookupChild(path)).GetHierarchyNode();
+            var source = Node("Device 1 (EtherCAT)^Drive 1 (AX5203)");
+            source.Comment = "X axis";
+            ((XaeNode)source.LastChild).Comment = "X outputs";
+            var target = Node("Device 1 (EtherCAT)^Drive 2 (AX5206)");
+
+            var copier = new PropertiesCopier();
+            copier.ReadProperties(project, source.ID);
+            copier.WriteProperties(target, true);
+
+            Assert.Equal("X axis", target.Comment);
+            Assert.Equal("X outputs", ((XaeNode)target.LastChild).Comment);
+            Assert.Equal(TREEITEMTYPES.TREEITEMTYPE_BOX, target.TcItemType);
         }
     }
 }

@@ -82,6 +82,7 @@ namespace Tests.XaeAutomation
             uint id = drive.ID;
 
             Assert.True(cache.TryGetFromID(id, out var found) && found == drive);
+            Assert.True(cache.TryGetNode(drive.FirstChild.GetMkDocument(), out found) && found == drive.FirstChild);
             Assert.True(cache.Remove(drive));
             Assert.False(cache.Contains(drive));
             drive.Dispose();
