@@ -1,7 +1,8 @@
 // Stand-in for an item of the XAE configuration tree (the objects behind ITcSmTreeItem in the
 // engineering host). The item keeps its name, types, state, children and its own XML data in
 // memory: ProduceXml writes them as a TreeItem element, ConsumeXml merges a TreeItem element into
-// them. A deleted item answers every call with the "item not found" error 0x98510001.
+// them. A deleted item keeps its name and answers every other call with the "item not found"
+// error 0x98510001.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,7 +48,7 @@ namespace TCatSysManagerLib
 
         public string Name
         {
-            get { Check(); return name; }
+            get { return name; }
             set
             {
                 Check();
@@ -114,11 +115,12 @@ namespace TCatSysManagerLib
 
         internal IEnumerable<XaeTreeItem> Children => children;
 
+        /// <summary>The child at the one-based index n (1...ChildCount).</summary>
         public ITcSmTreeItem get_Child(int n)
         {
             Check();
-            if (n < 0 || n >= children.Count) throw Error(InvalidArgument, "No child at index " + n);
-            return children[n];
+            if (n < 1 || n > children.Count) throw Error(InvalidArgument, "No child at index " + n);
+            return children[n - 1];
         }
 
         public IEnumerator GetEnumerator()

@@ -80,8 +80,11 @@ namespace Tc2AIWrapper.EtherCAT
         /// <remarks/>
         private string physics;
 
-        /// <remarks/>
-        [XmlAttribute()]
+        /// <summary>
+        /// Not cached: the ports it makes are cached themselves, and setting it on reading the cache
+        /// would add them a second time.
+        /// </summary>
+        [XmlIgnore()]
         public string Physics
         {
             get

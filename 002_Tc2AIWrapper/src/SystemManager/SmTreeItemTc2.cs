@@ -93,7 +93,7 @@ namespace Tc2AIWrapper.SystemManager
 			foreach (ITcSmTreeItem2 item in smTreeItem)
 			{
 				if(i==index) {nextChild = new SmTreeItemTc2(smAccess, item);}
-				else	System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+				else if (System.Runtime.InteropServices.Marshal.IsComObject(item)) System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
 				++i;
 			}
 			return nextChild;
@@ -337,7 +337,7 @@ namespace Tc2AIWrapper.SystemManager
 				if(smAccess != null && smAccess.IsImport == true) {
 					smAccess.activeTreeItems.Remove(this);
 				}
-				if(smTreeItem != null)
+				if(smTreeItem != null && System.Runtime.InteropServices.Marshal.IsComObject(smTreeItem))
 					while(System.Runtime.InteropServices.Marshal.ReleaseComObject(smTreeItem) < 0);
 				smTreeItem = null;
 			}

@@ -406,7 +406,7 @@ namespace Tc2AIWrapper.SystemManager
                 // released.
                 parentTreeItemList.Dispose();
 
-                if (tcSystemManager != null)
+                if (tcSystemManager != null && Marshal.IsComObject(tcSystemManager))
                 {
                     Marshal.ReleaseComObject(tcSystemManager);
                 }
