@@ -445,9 +445,11 @@ namespace TwinCAT.Analytics.Engine
                     // in der anfangsphase soll falls keine Daten vorliegen laenger zu warten. 
                     //Normal sollten immer genuegend Werte zum Start vorliegen
                     int waitTimeMs = _lastWrittenTime == ulong.MaxValue ? 4 * WAIT_TIMEOUT_MS : WAIT_TIMEOUT_MS;
-                    // A timeout during a stop is not an error, because InvokeStop signals the
-                    // event on purpose.
-                    if (!_waitForInput.WaitOne(waitTimeMs, true) && !_isStopping)
+                    // A write or stop between the check above and the reset set the event before
+                    // the reset, so both are looked at again. A timeout during a stop is not an
+                    // error, because InvokeStop signals the event on purpose.
+                    if (!_isStopping && (timestamp_ns > _lastWrittenTime || _lastWrittenTime == ulong.MaxValue)
+                        && !_waitForInput.WaitOne(waitTimeMs, true) && !_isStopping)
                     {
                         throw new AnalyticsEngineException(
                             "Timeout on waiting for new data! Incorrect determinations may be the result.");

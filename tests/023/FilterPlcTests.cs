@@ -63,50 +63,56 @@ END_VAR
         [Fact]
         public void CheckedDeclarationsGetTheDesignAndCommentsStay()
         {
-            string dir = Folder();
-            var messages = new List<string>();
-            FilterDesignerFilterSet set = Set(messages);
-            using (var scan = new FilterDesignerParsePlcSolutionFolder { FilterSet = set, SolutionFolder = dir })
+            UiThread.Run(() =>
             {
-                scan.ScanSolutionFolder();
-                Assert.Equal(2, scan.FileList.Count);
-                TreeNode main = Tree(scan).Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("MAIN.TcPOU"));
-                Assert.Equal(new[] { "ST_FTR_IIRSpec 0", "ST_FTR_IIRCoeff 1" }, main.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                main.Nodes[1].Checked = true;
-                scan.TransferFilterToPlc();
-            }
-            Assert.Equal(new[] { "1 files changed" }, messages);
-            string text = File.ReadAllText(Path.Combine(dir, "POUs", "MAIN.TcPOU"));
-            Assert.Contains("stSpec : ST_FTR_IIRSpec; // design of the low pass", text);
-            Assert.Contains("(* coefficients; ST_FTR_IIRSos in a comment is no declaration *)", text);
-            Assert.Contains("nOversamples := 1,", text);
-            Assert.Contains("aA\t: ARRAY [1..3] OF LREAL := [1, -1.1429805025399, 0.412801598096189];", text);
-            Assert.Contains("[0.0674552738890719, 0.134910547778144, 0.0674552738890719]; // old numerator", text);
-            Assert.Equal(Gvl, File.ReadAllText(Path.Combine(dir, "GVL.TcGVL")));
+                string dir = Folder();
+                var messages = new List<string>();
+                FilterDesignerFilterSet set = Set(messages);
+                using (var scan = new FilterDesignerParsePlcSolutionFolder { FilterSet = set, SolutionFolder = dir })
+                {
+                    scan.ScanSolutionFolder();
+                    Assert.Equal(2, scan.FileList.Count);
+                    TreeNode main = Tree(scan).Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("MAIN.TcPOU"));
+                    Assert.Equal(new[] { "ST_FTR_IIRSpec 0", "ST_FTR_IIRCoeff 1" }, main.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    main.Nodes[1].Checked = true;
+                    scan.TransferFilterToPlc();
+                }
+                Assert.Equal(new[] { "1 files changed" }, messages);
+                string text = File.ReadAllText(Path.Combine(dir, "POUs", "MAIN.TcPOU"));
+                Assert.Contains("stSpec : ST_FTR_IIRSpec; // design of the low pass", text);
+                Assert.Contains("(* coefficients; ST_FTR_IIRSos in a comment is no declaration *)", text);
+                Assert.Contains("nOversamples := 1,", text);
+                Assert.Contains("aA\t: ARRAY [1..3] OF LREAL := [1, -1.1429805025399, 0.412801598096189];", text);
+                Assert.Contains("[0.0674552738890719, 0.134910547778144, 0.0674552738890719]; // old numerator", text);
+                Assert.Equal(Gvl, File.ReadAllText(Path.Combine(dir, "GVL.TcGVL")));
+            });
         }
 
         [Fact]
         public void TransferNeedsPlcOptionsDoublePrecisionAndTheScannedFolder()
         {
-            string dir = Folder();
-            var messages = new List<string>();
-            FilterDesignerFilterSet set = Set(messages);
-            set.Precision = EPrecision.FixedPoint32Bit;
-            using (var scan = new FilterDesignerParsePlcSolutionFolder { FilterSet = set, SolutionFolder = dir })
+            UiThread.Run(() =>
             {
-                scan.ScanSolutionFolder();
-                scan.TransferFilterToPlc();
-                foreach (TreeNode file in Tree(scan).Nodes[0].Nodes)
-                    file.Nodes[0].Checked = true;
-                scan.TransferFilterToPlc();
-                set.Precision = EPrecision.FloatingPoint64Bit;
-                set.EnablePLCOptions = false;
-                scan.TransferFilterToPlc();
-                scan.SolutionFolder = Path.Combine(dir, "POUs");
-                scan.TransferFilterToPlc();
-            }
-            Assert.Equal(new[] { "Please choose a node first", "Precision must be FloatingPoint64Bit.", "Please set EnablePLCOptions to true.", "Don´t change the solution folder after the scan." }, messages);
-            Assert.Equal(Pou, File.ReadAllText(Path.Combine(dir, "POUs", "MAIN.TcPOU")));
+                string dir = Folder();
+                var messages = new List<string>();
+                FilterDesignerFilterSet set = Set(messages);
+                set.Precision = EPrecision.FixedPoint32Bit;
+                using (var scan = new FilterDesignerParsePlcSolutionFolder { FilterSet = set, SolutionFolder = dir })
+                {
+                    scan.ScanSolutionFolder();
+                    scan.TransferFilterToPlc();
+                    foreach (TreeNode file in Tree(scan).Nodes[0].Nodes)
+                        file.Nodes[0].Checked = true;
+                    scan.TransferFilterToPlc();
+                    set.Precision = EPrecision.FloatingPoint64Bit;
+                    set.EnablePLCOptions = false;
+                    scan.TransferFilterToPlc();
+                    scan.SolutionFolder = Path.Combine(dir, "POUs");
+                    scan.TransferFilterToPlc();
+                }
+                Assert.Equal(new[] { "Please choose a node first", "Precision must be FloatingPoint64Bit.", "Please set EnablePLCOptions to true.", "Don´t change the solution folder after the scan." }, messages);
+                Assert.Equal(Pou, File.ReadAllText(Path.Combine(dir, "POUs", "MAIN.TcPOU")));
+            });
         }
     }
 }
