@@ -34,16 +34,19 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         public Unit Unit
         {
             get { return _unit; }
+            set { _unit = value; }
         }
 
         public DerivedUnit UserUnit
         {
             get { return _userUnit; }
+            set { _userUnit = value; }
         }
 
         public UnitTransformation Transformation
         {
             get { return _transformation; }
+            set { _transformation = value; }
         }
 
         /// <summary>

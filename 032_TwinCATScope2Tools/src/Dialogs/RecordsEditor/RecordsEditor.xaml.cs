@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.TargetBrowser.Control;
+using TwinCAT.TargetBrowser.Definition;
 using TwinCAT.TargetBrowser.Utilities;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.RecordsEditor
@@ -83,7 +84,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.RecordsEditor
                 }
 
                 //Set the records in the control
-                RecordsControl.Records = onlyRecords.AsReadOnly();
+                RecordsControl.Records = onlyRecords;
 
                 //For all the records, set its timerangeselection (to be used if needed)
                 foreach (RecordTimeRange rtr in WindowRecords)
@@ -100,14 +101,14 @@ namespace TwinCAT.Scope2.Tools.Dialogs.RecordsEditor
         /// </summary>
         /// <param name="sender">The event sender.</param>
         /// <param name="e">The event arguments.</param>
-        private void RecordsControl_SelectedRecordsChanged(object sender, TargetBrowser.Utilities.ValueEventArgs<System.Collections.ObjectModel.ReadOnlyCollection<TargetBrowser.Utilities.Record>> e)
+        private void RecordsControl_SelectedRecordsChanged(object sender, ValueEventArgs<List<Record>> e)
         {
             // A null selection is ignored, keeping the last non-null selection.
             if (e.Value == null)
             {
                 return;
             }
-            Selection = e.Value;            
+            Selection = e.Value.AsReadOnly();            
         }
 
 

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
 {

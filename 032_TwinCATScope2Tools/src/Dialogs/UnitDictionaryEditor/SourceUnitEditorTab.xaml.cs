@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
 {

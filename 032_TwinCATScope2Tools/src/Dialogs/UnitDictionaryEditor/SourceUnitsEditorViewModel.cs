@@ -3,6 +3,7 @@ using System.Windows.Input;
 using TwinCAT.Measurement.ControlBaseModels;
 using System.Collections.ObjectModel;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -403,7 +404,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
                         {
                             cb.ValueBaseUnitString = (key.Symbol + " (" + key.Name + ")");
                         }
-                        else if (key.BaseUnit.Equals(eUnitBase.none))
+                        else if (key.BaseUnit.Equals(eUnitBase.UnitOfOne))
                         {
                             cb.ValueBaseUnitString = key.Symbol + "(None)";
 
@@ -435,71 +436,71 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
         {
             switch (_baseUnit)
             {
-                case eUnitBase.none:
+                case eUnitBase.UnitOfOne:
                     return "(None)";
-                case eUnitBase.meter:
+                case eUnitBase.Length:
                     return "m (Length)";
-                case eUnitBase.gram:
+                case eUnitBase.Mass:
                     return "g (Mass)";
-                case eUnitBase.second:
+                case eUnitBase.Time:
                     return "s (Time)";
-                case eUnitBase.ampere:
+                case eUnitBase.Current:
                     return "A (Current)";
-                case eUnitBase.kelvin:
+                case eUnitBase.Temperature:
                     return "°C (Temperature)";
-                case eUnitBase.mol:
+                case eUnitBase.AmountOfSubstance:
                     return "mol (Amount of Substance)";
-                case eUnitBase.candle:
+                case eUnitBase.LuminousIntensity:
                     return "cd (Luminous Intesity)";
-                case eUnitBase.radian:
+                case eUnitBase.Angle:
                     return "rad (Angle)";
-                case eUnitBase.meter2:
+                case eUnitBase.Area:
                     return "m² (Area)";
-                case eUnitBase.meter3:
+                case eUnitBase.Volume:
                     return "m³ (Volume)";
-                case eUnitBase.newton:
+                case eUnitBase.Force:
                     return "N (Force)";
-                case eUnitBase.pascal:
+                case eUnitBase.Pressure:
                     return "Pa (Pressure)";
-                case eUnitBase.meterps:
+                case eUnitBase.Velocity:
                     return "m/s (Velocity)";
-                case eUnitBase.meterpss:
+                case eUnitBase.Acceleration:
                     return "m/s² (Acceleration)";
-                case eUnitBase.radianps:
+                case eUnitBase.AngularVelocity:
                     return "rad/s (Angular Velocity)";
-                case eUnitBase.radianpss:
+                case eUnitBase.AngularAcceleration:
                     return "rad/s² (Angular Acceleration)";
-                case eUnitBase.hertz:
+                case eUnitBase.Frequency:
                     return "Hz (Frequency)";
-                case eUnitBase.watt:
+                case eUnitBase.Power:
                     return "W (Power)";
-                case eUnitBase.joule:
+                case eUnitBase.Energy:
                     return "J (Energy)";
-                case eUnitBase.volt:
+                case eUnitBase.Voltage:
                     return "V (Voltage)";
-                case eUnitBase.coulomb:
+                case eUnitBase.Charge:
                     return "C (Charge)";
-                case eUnitBase.farad:
+                case eUnitBase.Capacity:
                     return "F (Capacity)";
-                case eUnitBase.ohm:
+                case eUnitBase.Resistance:
                     return "Ohm (Resistance)";
-                case eUnitBase.henry:
+                case eUnitBase.Inductance:
                     return "H (Inductance)";
-                case eUnitBase.weber:
+                case eUnitBase.MagneticFlux:
                     return "Wb (MagneticFlux)";
-                case eUnitBase.siemens:
+                case eUnitBase.Conductance:
                     return "S (Conductance)";
-                case eUnitBase.tesla:
+                case eUnitBase.MagneticFluxDensity:
                     return "T (Magnetic Flux Density)";
-                case eUnitBase.steradian:
+                case eUnitBase.SolidAngle:
                     return "sr (Solid Angle)";
-                case eUnitBase.lumen:
+                case eUnitBase.LuminousFlux:
                     return "lm (Luminous Flux)";
-                case eUnitBase.lux:
+                case eUnitBase.Illuminance:
                     return "Lux (Illuminance)";
-                case eUnitBase.gray:
+                case eUnitBase.AbsorbedDose:
                     return "Gy (Absorbed Dose)";
-                case eUnitBase.katal:
+                case eUnitBase.CatalyticActivity:
                     return "kat (Catalytic Activity)";
                 default:
                     return "";

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
 {
@@ -300,7 +301,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
         {
             switch (_baseUnit)
             {
-                case eUnitBase.None:
+                case eUnitBase.UnitOfOne:
                     return "(None)";
                 case eUnitBase.Length:
                     return "m (Length)";
@@ -312,7 +313,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
                     return "A (Current)";
                 case eUnitBase.Temperature:
                     return "°C (Temperature)";
-                case eUnitBase.AmoutOfSubstance:
+                case eUnitBase.AmountOfSubstance:
                     return "mol (Amount of Substance)";
                 case eUnitBase.LuminousIntensity:
                     return "cd (Luminous Intesity)";
@@ -344,7 +345,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
                     return "V (Voltage)";
                 case eUnitBase.Charge:
                     return "C (Charge)";
-                case eUnitBase.Capacitance:
+                case eUnitBase.Capacity:
                     return "F (Capacity)";
                 case eUnitBase.Resistance:
                     return "Ohm (Resistance)";
@@ -356,9 +357,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
                     return "S (Conductance)";
                 case eUnitBase.MagneticFluxDensity:
                     return "T (Magnetic Flux Density)";
-                case eUnitBase.Solid_Angle:
+                case eUnitBase.SolidAngle:
                     return "sr (Solid Angle)";
-                case eUnitBase.Luminous_Flux:
+                case eUnitBase.LuminousFlux:
                     return "lm (Luminous Flux)";
                 case eUnitBase.Illuminance:
                     return "Lux (Illuminance)";

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using TwinCAT.Measurement.ControlBaseModels;
@@ -335,7 +336,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
 			switch (_baseUnit)
 			{
 				// No units
-				case eUnitBase.NoUnit: return "(None)";
+				case eUnitBase.UnitOfOne: return "(None)";
 
 				// Base SI-Units
 				case eUnitBase.Length: return "m (Length)";
@@ -345,7 +346,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
 				case eUnitBase.Temperature: return "°C (Temperature)";
 				case eUnitBase.AmountOfSubstance: return "mol (Amount of Substance)";
 				case eUnitBase.LuminousIntensity: return "cd (Luminous Intesity)";
-				case eUnitBase.PlaneAngle: return "rad (Angle)";
+				case eUnitBase.Angle: return "rad (Angle)";
 
 				// Special mechanical units in SI-Units
 				case eUnitBase.Area: return "m² (Area)";

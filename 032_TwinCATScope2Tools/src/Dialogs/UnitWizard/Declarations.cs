@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
@@ -83,7 +84,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
 		{
 			get
 			{
-				if (Data.BaseUnit.Equals(eUnitBase.eUb_none))
+				if (Data.BaseUnit.Equals(eUnitBase.UnitOfOne))
 				{
 					return "None (" + Data.NameExtension + ")";
 				}

@@ -6,11 +6,16 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
     using System.Windows.Controls;
     using TwinCAT.Measurement.WizardBase;
     using TwinCAT.Scope2.Communications;
+    using TwinCAT.TargetBrowser.Utilities.Units;
     using TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages;
 
     /// <seealso cref="TwinCAT.Measurement.WizardBase.MainWizardViewVM" />
     public partial class MainUnitWizardVM : MainWizardViewVM
     {
+        private bool _hasRequiredProductLevel;
+        private bool createdClicked;
+        private UnitConfiguration resultingUnit;
+
         public MainUnitWizardVM(bool hasRequiredProductLevel)
         {
             this._hasRequiredProductLevel = hasRequiredProductLevel;
@@ -81,7 +86,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
                 // presentation. Each case casts sender to the matching view model, so a page must
                 // report the code that fits its type. If a choice returns to its old value, all
                 // pages become reachable again.
-                switch (((Measurement.Extensibility.Interop.IWizardPage)sender).Functionality)
+                switch (((UserControlViewModelBase)sender).Functionality)
                 {
                     case 0:
                         if (((ValueTypeChooserVM)sender).SelectedValueType == ((ValueTypeChooserVM)sender).OldSelectedValueType)
@@ -253,7 +258,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
                 {
                     // A plain unit keeps its base unit at prefix One, and the user's scale factor
                     // and offset are carried over.
-                    this.ResultingUnit.Unit = new Unit(unitSelector.SelectedSuitableUnit.BaseUnit, eUnitPrefix.One, unitSelector.ScaleFactor, unitSelector.Offset);
+                    this.ResultingUnit.Unit = new Unit(unitSelector.SelectedSuitableUnit.BaseUnit, eUnitPrefix.none, unitSelector.ScaleFactor, unitSelector.Offset);
 
                     this.AddUserControl(new TerminalValueTransformationSelectorV(), new TerminalValueTransformationSelectorVM(this.ResultingUnit.Unit, this._hasRequiredProductLevel));
                 }
@@ -264,7 +269,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
                     // prefix page, skipping the transformation page.
                     this.ResultingUnit.Unit = new Unit(unitSelector.SelectedQuantity.BaseUnit, unitSelector.SelectedQuantity.Prefix, unitSelector.ScaleFactor, unitSelector.Offset);
 
-                    this.ResultingUnit.UserUnit = new DerivedUnit(userUnit.BaseUnit, eUnitPrefix.One, userUnit.ScaleFactor, userUnit.Offset, userUnit.Name, userUnit.Symbol);
+                    this.ResultingUnit.UserUnit = new DerivedUnit(userUnit.BaseUnit, eUnitPrefix.none, userUnit.ScaleFactor, userUnit.Offset, userUnit.Name, userUnit.Symbol);
 
                     this.AddUserControl(new PrefixSelectorV(), new PrefixSelectorVM(this.ResultingUnit));
                 }
@@ -308,7 +313,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
             if (terminalValueUserUnitSelector.HasChanges)
             {
                 this.ClearFollowingPages();
-                this.ResultingUnit = new UnitConfiguration((Unit)terminalValueUserUnitSelector._SelectedTerminal, terminalValueUserUnitSelector._SelectedTransformation, terminalValueUserUnitSelector.SelectedUserUnit);
+                this.ResultingUnit = new UnitConfiguration((Unit)terminalValueUserUnitSelector._SelectedTerminal, terminalValueUserUnitSelector.SelectedUserUnit, terminalValueUserUnitSelector._SelectedTransformation);
 
                 // A user unit with the symbol "mV/V" ends the wizard here. Create is shown, Next
                 // is blocked, and no prefix page is added.
@@ -423,9 +428,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
                 {
                     // The unit starts at scale 1 and offset 0, and is then scaled by the selected
                     // prefix.
-                    this.ResultingUnit.Unit = new Unit(unitSelector.SelectedSuitableUnit.BaseUnit, eUnitPrefix.One, 1, 0);
+                    this.ResultingUnit.Unit = new Unit(unitSelector.SelectedSuitableUnit.BaseUnit, eUnitPrefix.none, 1, 0);
 
-                    eUnitPrefix prefix = eUnitPrefix.One;
+                    eUnitPrefix prefix = eUnitPrefix.none;
                     // When PrefixScaling is off, the prefix is folded into the scale factor as 10
                     // to the power of its integer value. If that value is 3, the factor goes from
                     // 1 to 1000. If it is -3, the factor becomes 0.001. When PrefixScaling is on,
@@ -448,9 +453,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
 
                     // Here the prefix scaling goes to the user unit, while the base unit keeps the
                     // quantity's own prefix at scale 1.
-                    this.ResultingUnit.UserUnit = new DerivedUnit(userUnit.BaseUnit, eUnitPrefix.One, 1, 0, userUnit.Name, userUnit.Symbol);
+                    this.ResultingUnit.UserUnit = new DerivedUnit(userUnit.BaseUnit, eUnitPrefix.none, 1, 0, userUnit.Name, userUnit.Symbol);
 
-                    eUnitPrefix prefix = eUnitPrefix.One;
+                    eUnitPrefix prefix = eUnitPrefix.none;
                     if (!unitSelector.PrefixScaling)
                     {
                         if (Enum.TryParse(unitSelector.SelectedPrefix.ToString(), out prefix))
@@ -506,7 +511,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
         /// </summary>
         private void TerminalVM_InvalidSelection(object sender, EventArgs e)
         {
-            foreach (Measurement.Extensibility.Interop.IWizardPage page in this.OpenViewModels)
+            foreach (UserControlViewModelBase page in this.OpenViewModels)
             {
                 if (page.Functionality == 2)
                 {
@@ -557,6 +562,13 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard
             // Create is offered only on the prefix page and the scaled unit page. The mV/V case
             // sets it separately.
             this.CreateVisibility = this.SelectedOpenViewModel.GetType() == typeof(PrefixSelectorVM) || this.SelectedOpenViewModel.GetType() == typeof(ScaledValueUnitSelectorVM);
+
+            // A page the user has neither changed nor completed rebuilds its view from current
+            // data.
+            if (!this.SelectedOpenViewModel.HaveChanges && !this.SelectedOpenViewModel.IsReady)
+            {
+                this.SelectedOpenViewModel.RefreshCurrentView();
+            }
         }
     }
 }

@@ -4,6 +4,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
     using System.Linq;
     using TwinCAT.Measurement.WizardBase;
     using TwinCAT.Scope2.Communications;
+    using TwinCAT.TargetBrowser.Utilities.Units;
 
     /// <summary>
     /// View model for the wizard page that changes only the prefix of an existing unit
@@ -18,6 +19,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
         private string header;
         private eUnitPrefix oldSelectedPrefix;
         private string result;
+        private ListScrollControlVM prefixListVM;
 
         #endregion fields
 
@@ -457,13 +459,13 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                     (eUnitPrefix) 0,
                     _SelectedResult.Unit.ScaleFactor,
                     _SelectedResult.Unit.Offset),
-                    _SelectedResult.Transformation,
                     new DerivedUnit(_SelectedResult.UserUnit.BaseUnit,
                     SelectedPrefix,
                     _SelectedResult.UserUnit.ScaleFactor,
                     _SelectedResult.UserUnit.Offset,
                     _SelectedResult.UserUnit.Name,
-                    _SelectedResult.UserUnit.Symbol));
+                    _SelectedResult.UserUnit.Symbol),
+                    _SelectedResult.Transformation);
 
                 if (ResultUnit.Unit.Symbol == null)
                 {
@@ -480,13 +482,13 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                     SelectedPrefix,
                     _SelectedResult.Unit.ScaleFactor,
                     _SelectedResult.Unit.Offset),
-                    _SelectedResult.Transformation,
                     new DerivedUnit(_SelectedResult.UserUnit.BaseUnit,
                     (eUnitPrefix) 0,
                     _SelectedResult.UserUnit.ScaleFactor,
                     _SelectedResult.UserUnit.Offset,
                     _SelectedResult.UserUnit.Name,
-                    _SelectedResult.UserUnit.Symbol));
+                    _SelectedResult.UserUnit.Symbol),
+                    _SelectedResult.Transformation);
 
                 if (ResultUnit.Unit.Symbol == null)
                 {

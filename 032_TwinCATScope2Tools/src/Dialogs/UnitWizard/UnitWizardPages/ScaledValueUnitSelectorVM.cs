@@ -4,6 +4,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
     using System.Linq;
     using TwinCAT.Measurement.WizardBase;
     using TwinCAT.Scope2.Communications;
+    using TwinCAT.TargetBrowser.Utilities.Units;
 
     /// <summary>
     /// View model for the first wizard page: picks a quantity, a suitable unit for it, and a metric
@@ -19,6 +20,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
         private bool prefixScaling;
         private DerivedUnit prefixResultUnit;
         private eUnitPrefix oldSelectedPrefix;
+        private ListScrollControlVM quantityListVM;
+        private ListScrollControlVM suitableUnitListVM;
+        private ListScrollControlVM prefixListVM;
         #endregion fields
 
         #region constructors

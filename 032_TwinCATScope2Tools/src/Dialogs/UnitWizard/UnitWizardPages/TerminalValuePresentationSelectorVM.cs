@@ -5,8 +5,10 @@ using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.Extensibility.Interop;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 using TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor;
-using ITerminal = TwinCAT.Scope2.Communications.IUnit;
+using RelayCommand = TwinCAT.Measurement.ControlBaseModels.RelayCommand;
+using ITerminal = TwinCAT.TargetBrowser.Utilities.Units.IUnit;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 {
@@ -43,6 +45,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
         private string header;
         private string result;
         private string filterText;
+        private ListScrollControlVM terminalListVM;
 
         #endregion Fields
 
@@ -318,9 +321,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             if (this.SelectedTerminal != null)
             {
                 // present prefix and symbol seperately for locale specific prefixes
-                if (this.SelectedTerminal.Prefix.Equals(eUnitPrefix.None))
+                if (this.SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
                 {
-                    if (!this.SelectedTerminal.BaseUnit.Equals(eUnitBase.None))
+                    if (!this.SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne))
                     {
                         // When the base unit's name equals its value's name, only the symbol is
                         // shown; otherwise the base unit is added in parentheses, as in "V
@@ -341,7 +344,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 }
                 else
                 {
-                    if (!this.SelectedTerminal.BaseUnit.Equals(eUnitBase.None))
+                    if (!this.SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne))
                     {
                         this.Result = this.SelectedTerminal.PrefixSymbol + this.SelectedTerminal.Symbol + " (" + this.SelectedTerminal.BaseUnit.ToString() + ")";
                     }

@@ -7,8 +7,10 @@ using System.Windows.Input;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 using TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor;
-using ITerminal = TwinCAT.Scope2.Communications.IUnit;
+using RelayCommand = TwinCAT.Measurement.ControlBaseModels.RelayCommand;
+using ITerminal = TwinCAT.TargetBrowser.Utilities.Units.IUnit;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 {
@@ -38,6 +40,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 
         private string header;
         private string result;
+        private ListScrollControlVM terminalListVM;
         #endregion Fields
 
         #region Properties
@@ -275,7 +278,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 return;
             }
 
-            if (this.SelectedTerminal.Prefix.Equals(eUnitPrefix.None))
+            if (this.SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
             {
                 // The base unit enum is shown in parentheses with no space, as in "V(Volt)".
                 this.Result = this.SelectedTerminal.Symbol + "(" + this.SelectedTerminal.BaseUnit + ")";

@@ -4,8 +4,10 @@ using System.Windows.Input;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 using System.Runtime.CompilerServices;
 using TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor;
+using RelayCommand = TwinCAT.Measurement.ControlBaseModels.RelayCommand;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 {
@@ -100,12 +102,12 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
         {
             // Any prefix other than NoPrefix casts the terminal to Unit, so a prefixed DerivedUnit
             // would throw here.
-            if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.NoPrefix))
+            if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
             {
                 // A name that is null, or "None" on a unit that does have a base unit, adds
                 // nothing, so only the symbol is shown; otherwise the name follows in parentheses,
                 // as in "m (Meter)".
-                if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.None)))
+                if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne)))
                 {
                     Result = _SelectedTerminal.Symbol;
                 }
@@ -117,7 +119,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             }
             else
             {
-                if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.None)))
+                if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne)))
                 {
                     Result = ((Unit)_SelectedTerminal).PrefixSymbol + _SelectedTerminal.Symbol;
                 }
@@ -134,9 +136,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             // Throws if nothing is selected, because SelectedTransformation is then null.
             if(SelectedTransformation.Name.Equals("None"))
             {
-                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.NoPrefix))
+                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
                 {
-                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.None)))
+                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne)))
                     {
                         Result = _SelectedTerminal.Symbol;
                     }
@@ -148,7 +150,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 }
                 else
                 {
-                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.None)))
+                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne)))
                     {
                         Result = ((Unit)_SelectedTerminal).PrefixSymbol + _SelectedTerminal.Symbol;
                     }
@@ -163,7 +165,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             {
                 // With a transformation chosen, the terminal's prefix is kept but the symbol and
                 // target unit come from the transformation.
-                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.NoPrefix))
+                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
                 {
                     Result = SelectedTransformation.Symbol + " (" + SelectedTransformation.TargetUnit.ToString() + ")";
                 }

@@ -7,8 +7,10 @@ using System.Windows.Input;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 using TwinCAT.Scope2.Tools.Dialogs;
 using TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor;
+using RelayCommand = TwinCAT.Measurement.ControlBaseModels.RelayCommand;
 
 namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 {
@@ -190,9 +192,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
         {
             if (_SelectedTransformation == null)
             {
-                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.NoPrefix))
+                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
                 {
-                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.None)))
+                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne)))
                     {
                         Result = _SelectedTerminal.Symbol;
                     }
@@ -204,7 +206,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 }
                 else
                 {
-                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.None)))
+                    if (_SelectedTerminal.Name == null || (_SelectedTerminal.Name.Equals("None") && !_SelectedTerminal.BaseUnit.Equals(eUnitBase.UnitOfOne)))
                     {
                         Result = ((Unit)_SelectedTerminal).PrefixSymbol + _SelectedTerminal.Symbol;
                     }
@@ -217,7 +219,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 return;
             }
 
-            if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.NoPrefix))
+            if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
             {
                 // A target unit whose name is "UnitOfOne" is shown as "(None)", keeping the
                 // terminal prefix if it has one.
@@ -250,7 +252,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 {
                      
 
-                    if (_SelectedTransformation.Name == null || (_SelectedTransformation.Name.Equals("None") && !_SelectedTransformation.BaseUnit.Equals(eUnitBase.None)))
+                    if (_SelectedTransformation.Name == null || (_SelectedTransformation.Name.Equals("None") && !_SelectedTransformation.BaseUnit.Equals(eUnitBase.UnitOfOne)))
                     {
                         Result = ((Unit)_SelectedTerminal).PrefixSymbol + _SelectedTransformation.Symbol;
                     }
@@ -267,7 +269,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             // Throws when nothing is selected; a named user unit shows its symbol with BaseName,
             // keeping the terminal prefix.
             if (!SelectedUserUnit.Name.Equals("None")) {
-                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.NoPrefix))
+                if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
                 {
                     Result = SelectedUserUnit.Symbol + " (" + SelectedUserUnit.BaseName + ")";
                 }
