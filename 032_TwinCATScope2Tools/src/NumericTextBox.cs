@@ -71,9 +71,9 @@ namespace TwinCAT.Scope2.Tools
             {
                 // Decimal separator is OK
             }
-            else if (keyInput.Equals(numberGroupSeparator) || keyInput.Equals(negativeSign))
+            else if (keyInput.Equals(numberGroupSeparator))
             {
-                // Number group separator and negative signs are OK
+                // Number group separator is OK
             }
             else if ((allowNegative || allowDecimal) && keyInput.Equals(negativeSign))
             {

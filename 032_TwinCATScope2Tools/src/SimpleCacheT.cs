@@ -70,13 +70,11 @@ namespace TwinCAT.Scope2.Tools
                         break;
                     }
                 }
-                // A clean new entry is dropped when eviction was needed, even if a slot was just
-                // freed by it.
-                if (!dirty)
-                { return; };
                 // tmp holds the last key looked at; if it is still dirty, no clean entry was
-                // removed and a dirty entry can't be placed. With an empty queue tmp stays null
-                // here.
+                // removed: a clean new entry is then dropped, and a dirty one can't be placed.
+                // With an empty queue tmp stays null here.
+                if (!dirty && tmp.Dirty)
+                { return; };
                 if( tmp.Dirty)
                 {
                     throw new System.ArgumentOutOfRangeException("No clean entry to delete!");

@@ -275,7 +275,9 @@ namespace TwinCAT.Scope2.Tools
                     hms = strPart[0];
                 }
 
-                if (!strPart[strPart.Length - 1].Contains(":"))
+                // After a day count without a fraction, the last part is the h:m:s part itself.
+                bool fraction = strPart.Length == 3 || hms == strPart[0];
+                if (fraction && !strPart[strPart.Length - 1].Contains(":"))
                 {
                     // The digits form a decimal fraction of a second, so "5" is padded to "500"
                     // and read as 500 ms.
@@ -284,7 +286,7 @@ namespace TwinCAT.Scope2.Tools
                         return false;
                     ms1 *= (int)Math.Pow(10, 3 - strPart[strPart.Length - 1].Length);
                 }
-                else
+                else if (fraction)
                 {
                     string s1 = strPart[strPart.Length - 1].Split(':')[0];
                     string s2 = strPart[strPart.Length - 1].Split(':')[1];
