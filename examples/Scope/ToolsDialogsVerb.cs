@@ -43,7 +43,7 @@ namespace Examples.Scope
         }
 
         /// <summary>Runs a WPF part on a thread of its own; false when WPF is not there.</summary>
-        private static bool OnWindowsThread(Action part)
+        internal static bool OnWindowsThread(Action part)
         {
             Exception error = null;
             var thread = new Thread(() =>

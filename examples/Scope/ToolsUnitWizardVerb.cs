@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Tools.Dialogs.UnitWizard;
 using TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages;
@@ -55,7 +54,7 @@ namespace Examples.Scope
                         + ", user unit " + result.UserUnit.Name + " prefix " + result.UserUnit.Prefix + "; resulting unit " + result);
                     break;
             }
-            return TryWizard();
+            return ToolsDialogsVerb.OnWindowsThread(() => Console.WriteLine("wizard opens on: " + OpenWizard())) ? 0 : 3;
         }
 
         /// <summary>Selects the list entry shown with the text.</summary>
@@ -65,29 +64,6 @@ namespace Examples.Scope
             if (index < 0)
                 throw new ArgumentException("no entry \"" + text + "\" in: " + string.Join(", ", list.DataList.Select(entry => entry.Text)));
             list.SelectedPoint = index;
-        }
-
-        private static int TryWizard()
-        {
-            Exception error = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    Console.WriteLine("wizard opens on: " + OpenWizard());
-                }
-                catch (Exception e)
-                {
-                    error = e;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (error == null)
-                return 0;
-            Console.WriteLine("the wizard window (MainUnitWizardVM with its WPF pages) did not run: " + error.Message);
-            return 3;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
