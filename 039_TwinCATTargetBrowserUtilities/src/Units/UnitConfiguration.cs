@@ -1,13 +1,14 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Serialization;
 using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.TargetBrowser.Utilities.Units
 {
     /// <summary>
     /// Groups the base unit, user unit and transformation read for one symbol; the parameterless
-    /// constructor gives each its defaults.
+    /// constructor gives each its defaults. The XML serializer leaves the parts out.
     /// </summary>
     public class UnitConfiguration
     {
@@ -31,18 +32,21 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         #endregion
 
         #region Properties
+        [XmlIgnore]
         public Unit Unit
         {
             get { return _unit; }
             set { _unit = value; }
         }
 
+        [XmlIgnore]
         public DerivedUnit UserUnit
         {
             get { return _userUnit; }
             set { _userUnit = value; }
         }
 
+        [XmlIgnore]
         public UnitTransformation Transformation
         {
             get { return _transformation; }
