@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using TwinCAT.IoT;
 using TwinCAT.IoT.Communication;
-using TwinCAT.IoT.Communication.Tcp;
 using TwinCAT.IoT.MQTT;
-using TwinCAT.IoT.Communication.AlySP;
 using TwinCAT.IoT.Communication.PayLoad;
-using TwinCAT.IoT.Communication.Provider;
-using TwinCAT.IoT.Communication.Client;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.TargetBrowser.Utilities;
 

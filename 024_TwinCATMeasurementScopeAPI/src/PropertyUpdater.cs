@@ -1,8 +1,6 @@
 namespace TwinCAT.Measurement.Scope.API
 {
-    using ComponentModel;
     using Converter;
-    using Helpers;
     using Model;
     using ProjectBase;
     using TwinCAT.Scope2.ScopeClient;

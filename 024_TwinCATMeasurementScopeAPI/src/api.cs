@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Scope2.Communications.Commands;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Scope2.Tools;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2;

@@ -4,7 +4,6 @@ using TwinCAT.Measurement.Extensibility.Interop;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.WizardBase;
-using TwinCAT.Measurement.WizardBase.Helpers;
 using TwinCAT.Scope2.Communications;
 
 namespace TwinCAT.Measurement.Scope.API.Export

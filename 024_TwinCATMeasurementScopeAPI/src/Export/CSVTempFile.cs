@@ -10,7 +10,6 @@ using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
-using TwinCAT.Measurement.Scope.API.Extensions;
 using Logging;
 using TwinCAT.Scope2.ScopeClient;
 using System.Collections;

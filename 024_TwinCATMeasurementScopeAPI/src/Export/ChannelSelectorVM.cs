@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.WizardBase;
 using System;

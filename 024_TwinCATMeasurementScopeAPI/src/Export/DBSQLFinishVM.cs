@@ -7,7 +7,6 @@ using TwinCAT.Scope2.Export.Diadem;
 using TF6420DBSrv.ADSCommunication;
 using TF6420DBSrv.Configuration;
 using TF6420DBSrv.DatabaseTypes;
-using LoggingManager;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {

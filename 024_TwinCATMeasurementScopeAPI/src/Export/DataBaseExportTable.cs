@@ -5,7 +5,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
     using System.Linq;
     using System.Threading;
 
-    using Config;
     using TwinCAT.Scope2.ScopeClient;
     using TwinCAT.Scope2.Communications;
 

@@ -5,7 +5,6 @@ using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using System.Xml.Serialization;
 using TF6420DBSrv.ADSCommunication;
-using TF6420DBSrv.DatabaseTypes.DBFunctions;
 using TF6420DBSrv.Data;
 using TF6420DBSrv.Errors;
 using TwinCAT.Ads;

@@ -4,7 +4,6 @@ using System.Threading;
 using TF6420DBSrv.ADSCommunication;
 using TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs;
 using TF6420DBSrv.Data;
-using TF6420DBSrv.DatabaseTypes.DBFunctions;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Scope2.Communications;

@@ -2,7 +2,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
 {
     using Model;
     using Scope2.Communications;
-    using Scope2.Communications.Helper;
     using Scope2.Tools;
     using System;
     using System.Collections.Generic;

@@ -6,7 +6,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
     using System.IO;
     using System.Linq;
     using TF6420DBSrv.Configuration.BaseObjects;
-    using TF6420DBSrv.Utils;
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.WizardBase;

@@ -10,7 +10,6 @@ using TwinCAT.Scope2.Communications;
 using System.Xml.Serialization;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.ScopeClient;
-using TwinCAT.Scope2.ScopeClient.Classes;
 using TwinCAT.Measurement.Scope.API.Properties;
 
 namespace TwinCAT.Measurement.Scope.API.Export

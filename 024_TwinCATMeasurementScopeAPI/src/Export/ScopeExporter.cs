@@ -10,7 +10,6 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Model;
 using Logging;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Tools.ProgressBox;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {

@@ -2,7 +2,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
 {
     using Model;
     using Scope2.Communications;
-    using Scope2.Communications.Helper;
     using System;
 
     public class TDMSFinishVM : FinishVM

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using TwinCAT.Measurement.Scope.API.API;
-using TwinCAT.Measurement.Scope.API.API.Interfaces;
 
 namespace TwinCAT.Measurement.Scope.API.Images
 {

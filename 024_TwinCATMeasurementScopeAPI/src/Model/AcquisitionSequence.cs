@@ -5,7 +5,6 @@ using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Converter;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.Math;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Communications.DataAccessMode;
 using TwinCAT.Scope2.ScopeClient;

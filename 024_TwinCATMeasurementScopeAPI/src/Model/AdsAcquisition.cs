@@ -4,7 +4,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ComponentModel;
     using System.Linq;
     using TwinCAT.Ads;
-    using TwinCAT.Measurement.Limits;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API.Converter;
     using TwinCAT.Measurement.Scope.API.Properties;

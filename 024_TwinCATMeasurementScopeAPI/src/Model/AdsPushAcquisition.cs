@@ -5,7 +5,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ComponentModel;
     using System.Linq;
     using TwinCAT.Measurement.ProjectBase;
-    using TwinCAT.Measurement.Scope.API.Modeling;
     using TwinCAT.Scope2.Communications;
     using modelRes = Properties.Resource;
     #endregion

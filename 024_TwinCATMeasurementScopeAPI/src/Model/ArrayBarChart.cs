@@ -7,7 +7,6 @@ using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API.Properties;
-using TwinCAT.Measurement.Scope.API.Serialisation;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 

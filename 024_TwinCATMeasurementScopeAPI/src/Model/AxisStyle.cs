@@ -10,7 +10,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Measurement.Scope.API.Properties;
     using System.Xml.Serialization;
-    using TwinCAT.Measurement.Scope.API.Editor;
 
     /// <summary>
     /// Class for axis style

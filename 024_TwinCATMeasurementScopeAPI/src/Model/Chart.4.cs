@@ -4,15 +4,12 @@ using System.Linq;
 
 
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.Scope.API.ChannelImpl.DynShift;
 using System.Resources;
 
 using System.Drawing;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using System.Collections.Concurrent;
-using TwinCAT.Scope2.Communications.GW14;
-using TwinCAT.Scope2.Communications.Config;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -3,18 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Xml.Serialization;
-using TwinCAT.Measurement.Plc;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.Helper;
 using TwinCAT.Measurement.Scope.API.Helper;
-using TwinCAT.Measurement.Scope.Helper;
-using TwinCAT.Measurement.Scope.Helper.Convert;
-using TwinCAT.Measurement.Scope.ManagedDebug;
-using TwinCAT.Measurement.Scope.ProjectExplorer.Design;
-using TwinCAT.Measurement.Scope.ProjectExplorer.Design.QuickConfig;
-using TwinCAT.Measurement.Scope.ProjectExplorer.Design.ValueMapper;
-using TwinCAT.Measurement.Scope.TransformationImport.Desigr;
-using TwinCAT.Measurement.Scope.UiExtensibility;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.TargetBrowser;
 

@@ -5,23 +5,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Xml.Serialization;
-using TwinCAT.Common;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.Scope.API.Workflows;
-using TwinCAT.Measurement.Scope.API.Model.ComboBoxConverter;
-using TwinCAT.Measurement.Scope.API.VSIAccess;
 using VSLangProj;
-using TwinCAT.Measurement.Scope.API.CloneInformation;
-using TwinCAT.Measurement.Scope.API.Graphics;
-using TwinCAT.Measurement.Scope.API.Serialization;
 #if TF6420DATABASESERVER
 using TF6420DBSrv.TMBridge.API;
 #endif
-using TCatSysManagerLib;
-using TwinCAT.Measurement.Scope.API.Device.Base;
-using TwinCAT.Measurement.Scope.API.Graphics.Markers;
-using TwinCAT.Measurement.Scope.API.Reporting;
-using TwinCAT.Measurement.Scope.API.Extensions;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

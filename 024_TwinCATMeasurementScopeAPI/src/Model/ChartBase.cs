@@ -1,6 +1,5 @@
 namespace TwinCAT.Measurement.Scope.API.Model
 {
-    using ADSCommunication;
     using Properties;
     using Scope2.Communications;
     using Scope2.ScopeClient;
@@ -8,7 +7,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
-    using Types;
     using TwinCAT.Scope2.Export;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.WizardBase;

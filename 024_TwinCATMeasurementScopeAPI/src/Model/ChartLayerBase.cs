@@ -3,13 +3,9 @@ using EnvDTE;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.Interfaces;
 using TwinCAT.Measurement.Scope.API.LayerControlModels;
-using TwinCAT.Measurement.Scope.API.VSIAccess;
 using VSLangProj2;
-using TCatSysManagerLib;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using TwinCAT.Measurement.Scope.API.Model.ObservableCollections;
-using TwinCAT.Measurement.Scope.API.StartUp;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using TwinCAT.IoT.Communication.AlySP;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Converter;
 using TwinCAT.Measurement.Scope.API.Properties;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using TwinCAT.Measurement.Scope.API;
-using TwinCAT.Measurement.Scope.API.Design;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Measurement.ProjectBase;

@@ -10,7 +10,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ServiceProcess;
     using TwinCAT.IoT.Communication;
     using TwinCAT.IoT.Communication.File;
-    using TwinCAT.IoT.Communication.SymbolImporter;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.ProjectBase.Helper;
     using TwinCAT.Measurement.ProjectBase.QuestionManager;

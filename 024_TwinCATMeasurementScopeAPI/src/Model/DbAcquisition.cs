@@ -1,13 +1,10 @@
 using TwinCAT.Measurement.Scope.API.Converter;
-using TwinCAT.Measurement.Scope.API.Interfaces;
 using System;
 using System.ComponentModel;
 using System.Linq;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Communications.Settings;
-using TwinCAT.Measurement.Scope.API.Model.Settings;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Measurement.ProjectBase;
 

@@ -1,4 +1,3 @@
-using Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,8 +10,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Xml;
     using TwinCAT.Measurement.ControlBaseModels.MarkerTable;
     using TwinCAT.Measurement.ProjectBase;
-    using TwinCAT.Measurement.ProjectBase.Extension;
-    using TwinCAT.Measurement.ProjectBase.MemberCapabilities;
     using TwinCAT.Measurement.ProjectBase.QuestionManager;
     using TwinCAT.Measurement.Scope.API.Properties;
     

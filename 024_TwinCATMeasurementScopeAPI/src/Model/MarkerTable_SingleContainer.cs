@@ -8,7 +8,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.ScopeClient;
     using TwinCAT.Scope2.Tools;
-    using TwinCAT.Measurement.ProjectBase.Variables;
     using TwinCAT.IoT.MQTT;
     using TwinCAT.Measurement.WizardBase;
     using System.Linq;

@@ -8,7 +8,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.IoT.MQTT;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API.Converter;
-    using TwinCAT.Measurement.Scope.API.DataImport.Common;
     using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Measurement.Scope.API.Properties;
     using TwinCAT.Scope2.Communications;

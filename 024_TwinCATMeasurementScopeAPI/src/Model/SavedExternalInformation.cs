@@ -10,7 +10,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
 	using System.Diagnostics.CodeAnalysis;
 	using System.Drawing.Design;
 	using System.IO;
-	using TwinCAT.GlobalResources;
 	using System.Xml.Serialization;
 	#endregion
 

@@ -9,27 +9,11 @@ using System.Xml.Linq;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.Helper;
-using TwinCAT.Measurement.ProjectBase.Session;
-using TwinCAT.Measurement.Scope.API.Capture;
 using TwinCAT.Measurement.Scope.API.Export;
-using TwinCAT.Measurement.Scope.API.MemberProvider;
-using TwinCAT.Measurement.Scope.API.ReportActions;
-using TwinCAT.Measurement.Scope.API.Reporting;
-using TwinCAT.Measurement.Scope.API.Reporting.Model;
-using TwinCAT.Measurement.Scope.API.Tools;
-using TwinCAT.Measurement.Scope.API.Tools.MarkerWindow;
-using TwinCAT.Measurement.Scope.API.Tools.SyncWindow;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.ScopeClient.Communications;
 using TwinCAT.TargetBrowser.Utilities;
-using TwinCAT.TcDataSource.Scope2.Service;
-using TwinCAT.TcDataSource.Scope2.Service.Communications.Ads;
 using Logging;
-using TwinCAT.Measurement.ProjectBase.Projects;
 using TwinCAT.Utilities;
-using TwinCAT.Scope2.Communications.Collections;
-using TwinCAT.Remoting.Scope2.Communications.Ads;
-using TwinCAT.Remoting;
 using TwinCAT.Scope2.ScopeClient;
 
 namespace TwinCAT.Measurement.Scope.API.Model

@@ -11,7 +11,6 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Measurement.Scope.API.Properties;
-using TwinCAT.Scope2.Client;
 // ReSharper disable RedundantUsingDirective
 // ReSharper disable LoopCanBeConvertedToQuery
 using MeasurementMemberBase = TwinCAT.Measurement.ProjectBase.MeasurementMemberBase;

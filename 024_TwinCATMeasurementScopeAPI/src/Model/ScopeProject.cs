@@ -8,20 +8,13 @@ using System.Drawing.Design;
 using System.ComponentModel.Design;
 using System.IO;
 using TwinCAT.Measurement.Scope.API.Converter;
-using TwinCAT.TcAdsClient.Scope;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
-using TwinCAT.Measurement.Scope.API.ADSCommunication;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ControlBaseModels;
-using TwinCAT.Measurement.Scope.API.Messaging;
 using TwinCAT.Measurement.Extensibility.Interop;
-using TwinCAT.Scope.BaseModels;
-using TwinCAT.Logging;
 using TwinCAT.Ads;
-using TwinCAT.Parameters;
-using TwinCAT.Measurement.Scope.API.Analytic;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

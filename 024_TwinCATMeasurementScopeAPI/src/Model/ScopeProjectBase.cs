@@ -2,11 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using TwinCAT.Ads;
-using TwinCAT.Measurement.Scope.API.Data;
 
-using TwinCAT.Measurement.Scope.API.EnvDTE;
-using TwinCAT.Measurement.Scope.API.Files;
-using TwinCAT.Measurement.Scope.API.IO;
 
 
 using TwinCAT.Scope2.Communications;
@@ -14,23 +10,16 @@ using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Scope2.Tools;
 
 
-using TwinCAT.Measurement.Scope.API.Model.Internal;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.ProjectBase;
 using System.Windows.Forms;
-using TwinCAT.Measurement.ControlBaseModels.RelationInfo;
 using TwinCAT.Utilities;
-using TwinCAT.Measurement.ControlBaseModels.AcqIndication;
 
 
-using TwinCAT.Measurement.Scope.API.IoT;
-using TwinCAT.Measurement.Scope.API.IOT.File;
-using TwinCAT.Measurement.Scope.Model;
 
 
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ControlBaseModels.MarkerTable;
-using TwinCAT.Measurement.Scope.API.Diadem;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

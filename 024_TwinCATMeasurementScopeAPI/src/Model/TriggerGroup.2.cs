@@ -6,8 +6,6 @@ using System.Drawing.Design;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Measurement.Scope.API.Converter;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Scope2.Tools.ViewBase;
-using TwinCAT.Scope2.ViewModels;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

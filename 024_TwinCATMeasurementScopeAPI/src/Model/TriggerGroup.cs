@@ -11,8 +11,6 @@ using System.Timers;
 #endif
 using System.Xml.Serialization;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.Scope.API.Connector;
-using TwinCAT.Measurement.Scope.API.Controller;
 using TwinCAT.Measurement.Scope.API.Converter;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.Scope.API.Helper;

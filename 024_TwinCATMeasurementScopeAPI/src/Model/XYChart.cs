@@ -5,12 +5,9 @@ using System.Linq;
 using System.Drawing.Design;
 using System.Drawing;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.ControlModels;
-using TwinCAT.Scope2.ExportModels;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Tools;
 using TwinCAT.Scope2.ScopeClient;
-using TwinCAT.Scope2.Controls;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

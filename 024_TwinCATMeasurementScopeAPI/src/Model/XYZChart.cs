@@ -5,13 +5,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ComponentModel;
     using TCMS = Scope2.ScopeClient;
     using System.Linq;
-    using Communications.Model;
     using ProjectBase;
     using Scope2.Communications;
     using Scope2.ScopeClient;
     using Scope2.Tools;
     using Properties;
-    using Acquisitions.TE1200.Acquisition;
 
     public class XYZChart : ConnectableChart
     {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using TwinCAT.Ads;
 using TwinCAT.Scope2.Communications.ScopeStatistics;
-using TwinCAT.Scope2.Communications.ScopeStatistics.ScopeStatisticsTargets.TargetInfos;
 using TwinCAT.Measurement.Scope.API.Model;
 
 namespace TwinCAT.Measurement.Scope.API.Statistics

@@ -55,6 +55,22 @@ namespace TwinCAT.Measurement.Scope
             this.name = name;
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ResourceCategoryAttribute"/> class for the
+        /// resource type given first; without a name the key is the name of the attributed member.
+        /// </summary>
+        /// <param name="managerType">Type of the manager.</param>
+        /// <param name="name">The name.</param>
+        public ResourceCategoryAttribute(System.Type managerType, [System.Runtime.CompilerServices.CallerMemberName] string name = null)
+            : this(name, managerType)
+        {
+        }
+
+        /// <summary>
+        /// Gets or sets the resource type named with the attribute.
+        /// </summary>
+        public System.Type Type { get; set; }
+
         #endregion
 
         /// <summary>

@@ -47,6 +47,22 @@ namespace TwinCAT.Measurement.Scope
             this.name = string.Format("{0}.{1}", name, "Description");
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ResourceDescriptionAttribute"/> class for the
+        /// resource type given first; without a name the key is the name of the attributed member.
+        /// </summary>
+        /// <param name="managerType">Type of the manager.</param>
+        /// <param name="name">The name.</param>
+        public ResourceDescriptionAttribute(System.Type managerType, [System.Runtime.CompilerServices.CallerMemberName] string name = null)
+            : this(name, managerType)
+        {
+        }
+
+        /// <summary>
+        /// Gets or sets the resource type named with the attribute.
+        /// </summary>
+        public System.Type Type { get; set; }
+
         #endregion
 
         #region Protected overrides
