@@ -60,7 +60,7 @@ namespace TwinCAT.Measurement.Scope.API
         internal AdsCommunicationPoolClient(TcAds.AmsAddress adr)
         {
             address = adr;
-            LoggingManager.LogLine(new ScopeLog(string.Format("New AdsCommunicationClient({0}).", address), Severity.Informational));
+            LoggingManager.LogLine(new ScopeLog(string.Format("New AdsCommunicationClient({0}).", address), Severity.Info));
             Connected = false;
             taskTimes = new List<uint>();
             reconnectTimer = new System.Timers.Timer(timerInterval);
@@ -724,7 +724,7 @@ namespace TwinCAT.Measurement.Scope.API
                 }
                 catch (Exception err)
                 {
-                    LoggingManager.LogLine(new ScopeLog(string.Format("AdsCommunicationPoolClient({0}) could not add Notification to OnlineChangeCounter: {1}", address, err.Message), Severity.Informational));
+                    LoggingManager.LogLine(new ScopeLog(string.Format("AdsCommunicationPoolClient({0}) could not add Notification to OnlineChangeCounter: {1}", address, err.Message), Severity.Info));
                 }
             }
         }
@@ -750,7 +750,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// </summary>
         protected internal virtual void OnDeviceStateChanged()
         {
-            LoggingManager.LogLine(new ScopeLog(string.Format("AdsCommunicationClient({0}): state({1}).", address, deviceState), Severity.Informational));
+            LoggingManager.LogLine(new ScopeLog(string.Format("AdsCommunicationClient({0}): state({1}).", address, deviceState), Severity.Info));
             switch (deviceState)
             {
                 case TwinCAT.Ads.AdsState.Run:
@@ -844,7 +844,7 @@ namespace TwinCAT.Measurement.Scope.API
 
         protected internal virtual void OnIsReachableChanged()
         {
-            LoggingManager.LogLine(new ScopeLog(string.Format("AdsCommunicationClient({0}): {1}.", address, isReachable ? "reachable" : "not reachable"), Severity.Informational));
+            LoggingManager.LogLine(new ScopeLog(string.Format("AdsCommunicationClient({0}): {1}.", address, isReachable ? "reachable" : "not reachable"), Severity.Info));
             // Losing reachability forces Invalid and not connected, so the next access goes
             // through TryReconnect.
             if (IsReachable == false)

@@ -74,7 +74,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// <summary>
         /// Flag whether to keep the aspect ratio
         /// </summary>
-        [ResourceCategory(typeof(Properties.Resources), DefaultResourceKeys.XYAxisConfigurationCategoryKey)]
+        [ResourceCategory(typeof(Properties.Resource), DefaultResourceKeys.XYAxisConfigurationCategoryKey)]
         [ResourceDisplayName(typeof(Scope.Entities.Properties.Resources), "AxisOptions.Keepaspectratio")]
         public bool KeepAspectRatio
         {
@@ -87,7 +87,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// <summary>
         /// The axis orientation of the XY-chart
         /// </summary>
-        [ResourceCategory(typeof(Properties.Resources), DefaultResourceKeys.XYAxisConfigurationCategoryKey)]
+        [ResourceCategory(typeof(Properties.Resource), DefaultResourceKeys.XYAxisConfigurationCategoryKey)]
         [ResourceDisplayName(typeof(AxisOptions))]
         [TypeConverter(typeof(ReferenceAxisConverter))]
         public AxisOrientation ReferenceAxis

@@ -1,6 +1,7 @@
 namespace TwinCAT.Measurement.Scope.API;
 
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 /// <summary>
 /// Defines a set of parameters that are transmitted in the CreateUnitWizard EventArgs.

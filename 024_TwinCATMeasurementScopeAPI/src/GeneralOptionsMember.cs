@@ -62,7 +62,7 @@ namespace TwinCAT.Measurement.Scope.API
 		/// The logging defaults live here rather than in the constructor. They never appear on the
 		/// undo stack and are never passed to the validating handlers.
 		/// </summary>
-		private Logging.Severity _LoggingLevelEventViewer = Logging.Severity.Warnung;
+		private Logging.Severity _LoggingLevelEventViewer = Logging.Severity.Warning;
 		private Logging.Severity _LoggingLevelVS = Logging.Severity.Info;
 		/// <summary>
 		/// The default of 10 is never range checked. Later values only have to pass

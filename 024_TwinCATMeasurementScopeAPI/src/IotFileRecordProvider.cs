@@ -79,7 +79,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// </summary>
         private void getRecords(CancellationToken cancel)
         {
-            var recs = new List<TwinCAT.TargetBrowser.Utilities.Record>();
+            var recs = new List<TwinCAT.TargetBrowser.Definition.Record>();
 
             var error = false;
 
@@ -94,7 +94,7 @@ namespace TwinCAT.Measurement.Scope.API
                         {
                             foreach (TwinCAT.IoT.Communication.Record r in iotFile.Records)
                             {
-                                recs.Add(new TwinCAT.TargetBrowser.Utilities.Record(r.ID, new TimeRange(r.StartDateTime, r.EndDateTime), r.Name));
+                                recs.Add(new TwinCAT.TargetBrowser.Definition.Record(r.ID, new TimeRange(r.StartDateTime, r.EndDateTime), r.Name));
                             }
                         }
                     }

@@ -88,9 +88,9 @@ namespace TwinCAT.Measurement.Scope.API
         /// Skips entries with a non-positive timestamp or an end before the start; a null list
         /// gives an empty result.
         /// </summary>
-        private static List<TwinCAT.TargetBrowser.Utilities.Record> ConvertRecords(List<RecordTimestamps> records)
+        private static List<TwinCAT.TargetBrowser.Definition.Record> ConvertRecords(List<RecordTimestamps> records)
         {
-            var recs = new List<TwinCAT.TargetBrowser.Utilities.Record>();
+            var recs = new List<TwinCAT.TargetBrowser.Definition.Record>();
 
             if (null == records)
             {
@@ -119,7 +119,7 @@ namespace TwinCAT.Measurement.Scope.API
                     sMax = DateTime.FromFileTime(item.EndTimestamp);
                 }
                 var rTime = new TimeRange(sMin, sMax);
-                recs.Add(new TwinCAT.TargetBrowser.Utilities.Record(item.RecordID, rTime, item.RecordAlias));
+                recs.Add(new TwinCAT.TargetBrowser.Definition.Record(item.RecordID, rTime, item.RecordAlias));
             }
             return recs;
         }

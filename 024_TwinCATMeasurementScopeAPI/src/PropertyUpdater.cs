@@ -413,8 +413,8 @@ namespace TwinCAT.Measurement.Scope.API
         [RefreshProperties(System.ComponentModel.RefreshProperties.All)]
         [System.ComponentModel.Browsable(true)]
         [System.ComponentModel.DisplayName("Variable")]
-        [TwinCAT.Measurement.Scope.API.ResourceDescriptionAttribute("PropertyUpdater.ReusedAcquisitionOrInterpreter", null)]
-        [TwinCAT.Measurement.Scope.API.ResourceCategoryAttribute("PropertyUpdater", null)]
+        [TwinCAT.Measurement.Scope.ResourceDescriptionAttribute("PropertyUpdater.ReusedAcquisitionOrInterpreter", null)]
+        [TwinCAT.Measurement.Scope.ResourceCategoryAttribute("PropertyUpdater", null)]
         [TypeConverter(typeof(AcquisitionAndInterpreterConverter))]
         public Guid ReusedAcquisitionOrInterpreter
         {

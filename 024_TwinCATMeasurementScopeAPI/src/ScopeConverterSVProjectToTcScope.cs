@@ -142,14 +142,14 @@ namespace TwinCAT.Measurement.Scope.API
         /// Maps the detail level onto the fewer levels of the scope file. Silent and Normal both
         /// become Normal, Debug stays Debug, and every other value becomes High.
         /// </summary>
-        static private TwinCAT.Scope2.Communications.ScopeViewDetailLevel ConvertDetailLevel(Measurement.Scope.API.Model.ScopeViewDetailLevel level)
+        static private TwinCAT.Scope2.Communications.ScopeViewDetailLevel ConvertDetailLevel(Measurement.Scope.API.ScopeViewDetailLevel level)
         {
             switch (level)
             {
-                case Measurement.Scope.API.Model.ScopeViewDetailLevel.Debug:
+                case Measurement.Scope.API.ScopeViewDetailLevel.Debug:
                     return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Debug;
-                case Measurement.Scope.API.Model.ScopeViewDetailLevel.Silent:
-                case Measurement.Scope.API.Model.ScopeViewDetailLevel.Normal:
+                case Measurement.Scope.API.ScopeViewDetailLevel.Silent:
+                case Measurement.Scope.API.ScopeViewDetailLevel.Normal:
                     return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Normal;
                 default:
                     return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.High;

@@ -135,19 +135,19 @@ namespace TwinCAT.Measurement.Scope.API
             }
         }
 
-        private static Model.ScopeViewDetailLevel ConvertDetailLevel(Scope2.Communications.ScopeViewDetailLevel level)
+        private static ScopeViewDetailLevel ConvertDetailLevel(Scope2.Communications.ScopeViewDetailLevel level)
         {
             switch (level)
             {
                 case Scope2.Communications.ScopeViewDetailLevel.Default:
-                    return Model.ScopeViewDetailLevel.Default;
+                    return ScopeViewDetailLevel.Default;
                 case Scope2.Communications.ScopeViewDetailLevel.Extended:
-                    return Model.ScopeViewDetailLevel.Extended;
+                    return ScopeViewDetailLevel.Extended;
                 case Scope2.Communications.ScopeViewDetailLevel.ExtendedXYOnly:
-                    return Model.ScopeViewDetailLevel.ExtendedXYOnly;
+                    return ScopeViewDetailLevel.ExtendedXYOnly;
                 // Unknown detail levels fall back to Default.
                 default:
-                    return Model.ScopeViewDetailLevel.Default;
+                    return ScopeViewDetailLevel.Default;
             }
         }
 

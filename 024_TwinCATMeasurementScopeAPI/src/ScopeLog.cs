@@ -9,7 +9,7 @@ namespace TwinCAT.Measurement.Scope.API
     /// </summary>
     public class ScopeLog : ILog
     {
-        public ScopeLog(string message, Severity severity = Severity.Message,
+        public ScopeLog(string message, Severity severity = Severity.Info,
                   DateTime? timestamp = null,
                   string category = "",
                   string stack = "",
@@ -30,7 +30,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// <summary>
         /// Short form used by ScopeLogger.Log; leaves stack empty and data and namespace null.
         /// </summary>
-        public ScopeLog(string message, Severity severity = Severity.Message, string category = "")
+        public ScopeLog(string message, Severity severity = Severity.Info, string category = "")
             : this(message, severity, null, category, "", null)
         {
         }

@@ -36,7 +36,7 @@ namespace TwinCAT.Measurement.Scope.API
             LoggingManager.LogLine(warning);
         }
 
-        public static void Log(string message, Severity severity = Severity.Message, string category = "")
+        public static void Log(string message, Severity severity = Severity.Info, string category = "")
         {
             LoggingManager.LogLine(new ScopeLog(message, severity, category));
         }
@@ -99,20 +99,20 @@ namespace TwinCAT.Measurement.Scope.API
         }
 
         /// <summary>
-        /// Any message type other than Fatal, Error and Warning maps to Severity.Message.
+        /// Any message type other than Fatal, Error and Warning maps to Severity.Info.
         /// </summary>
         public static Severity MesseTypeToSeverity(MessageEventArgs.MessageType type)
         {
             switch (type)
             {
                 case MessageEventArgs.MessageType.Fatal:
-                    return Severity.Fatal;
+                    return Severity.Critical;
                 case MessageEventArgs.MessageType.Error:
                     return Severity.Error;
                 case MessageEventArgs.MessageType.Warning:
                     return Severity.Warning;
                 default:
-                    return Severity.Message;
+                    return Severity.Info;
             }
         }
     }   

@@ -7,6 +7,8 @@ namespace TwinCAT.Measurement.Scope.API
     using System.Xml.Linq;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.TargetBrowser.Utilities;
+    using TwinCAT.TargetBrowser.Utilities.Units;
+    using TwinCAT.TargetBrowser.Definition;
     public class TypeInfo
     {
         public string Name { get; }

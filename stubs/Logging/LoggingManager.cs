@@ -25,9 +25,12 @@ namespace Logging
         object Data { get; set; }
     }
 
-    public static class LoggingManager
+    public static partial class LoggingManager
     {
-        public static void LogLine(ILog line) =>
+        public static void LogLine(ILog line)
+        {
             Trace.WriteLine(line.Timestamp.ToString("o") + " " + line.Severity + ": " + line.Message, line.Category);
+            Dispatch(line);
+        }
     }
 }

@@ -203,3 +203,26 @@ namespace TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs
         }
     }
 }
+
+namespace TF6420DBSrv.ADSCommunication.TF6420Target
+{
+    /// <summary>The states that a database server reports.</summary>
+    public enum TcDBSrvState
+    {
+        TC_DB_STATE_INIT,
+        TC_DB_STATE_RUNNING,
+        TC_DB_STATE_LOGGING,
+        TC_DB_STATE_NO_LICENCE,
+        TC_DB_STATE_NOT_RESPONDING
+    }
+
+    /// <summary>A target with a database server: whether its ADS router and server run, and the server's state.</summary>
+    public class DBServerTarget
+    {
+        public bool AdsRouterRunning { get; set; }
+
+        public bool DBServerRunning { get; set; }
+
+        public TcDBSrvState State { get; set; }
+    }
+}

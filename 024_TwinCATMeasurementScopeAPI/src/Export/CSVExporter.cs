@@ -11,7 +11,7 @@ using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.Scope.API.Helper;
 
-using static TwinCAT.Measurement.Scope.API.Model.ChannelExtension;
+using static TwinCAT.Measurement.Scope.API.Export.ChannelExtension;
 using TwinCAT.Measurement.ControlBaseModels.MarkerTable;
 using TwinCAT.Measurement.Scope.API.Model;
 using Channel = TwinCAT.Measurement.Scope.API.Model.Channel;

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.WizardBase;
 using System;
+using TwinCAT.Measurement.Extensibility.Interop;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {

@@ -101,7 +101,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
         protected void ErrorHandler(Exception ex)
         {
-            Logging.LoggingManager.LogLine(new ScopeLog(ex.Message, Logging.Severity.ERROR, null, "Scope View", null, this, null));
+            Logging.LoggingManager.LogLine(new ScopeLog(ex.Message, Logging.Severity.Error, null, "Scope View", null, this, null));
         }
 
         abstract protected void Write(DataBaseExportBlock Block);
@@ -299,7 +299,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     // logged and the row still takes its Current.
                     if (!e.MoveNext())
                     {
-                        Logging.LoggingManager.LogLine(new ScopeLog(string.Format(Properties.Resource.DataBaseExportTable_CreateBlock_Value_for_Time__0__not_included_in_Buffer, time), Logging.Severity.WARNING, null, "Scope View", null, this, null));
+                        Logging.LoggingManager.LogLine(new ScopeLog(string.Format(Properties.Resource.DataBaseExportTable_CreateBlock_Value_for_Time__0__not_included_in_Buffer, time), Logging.Severity.Warning, null, "Scope View", null, this, null));
                     }
                 }
                 object[] data = new object[ChCnt];

@@ -1,4 +1,5 @@
 using TF6420ADSCommunication = TF6420DBSrv.ADSCommunication;
+using TF6420DBSrv.ADSCommunication.TF6420Target;
 namespace TwinCAT.Measurement.Scope.API.Export
 {
    public class DataBaserServerTargetScrollData : WizardBase.ScrollData<DBServerTarget>

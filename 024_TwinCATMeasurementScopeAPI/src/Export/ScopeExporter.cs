@@ -280,11 +280,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
         private void ScopeClientError(object sender, ClientErrorEventArgs e)
         {
             // Error types other than the three handled cases are logged as Information.
-            ILog log = new ScopeLog(e.Exception.Message, Severity.Information, null, "Scope View", null, this, null);
+            ILog log = new ScopeLog(e.Exception.Message, Severity.Info, null, "Scope View", null, this, null);
             switch (e.ErrorType)
             {
                 case ErrorType.Information:
-                    log = new ScopeLog(e.Exception.Message, Severity.Information, null, "Scope View", null, this, null);
+                    log = new ScopeLog(e.Exception.Message, Severity.Info, null, "Scope View", null, this, null);
                     break;
                 case ErrorType.Warning:
                     log = new ScopeLog(e.Exception.Message, Severity.Warning, null, "Scope View", null, this, null);

@@ -1,4 +1,4 @@
-using TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs.FB_PLCDBCmd;
+using static TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs.FB_PLCDBCmd;
 using TwinCAT.Ads;
 using TwinCAT.Scope2.Communications;
 

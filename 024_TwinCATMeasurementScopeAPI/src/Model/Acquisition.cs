@@ -22,6 +22,7 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using System.Reflection.Emit;
 using System.CodeDom.Compiler;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -2681,7 +2682,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Any length above 0 shows the array icon unless oversampling is forced, which differs
             // from IsArray, which needs a length above 1.
             Icon = AcquisitionIconCreator.Instance.GetIcon(
-                !ForceOversampling && ArrayLength > 0 ? TwinCAT.TargetBrowser.Utilities.DataTypeCategory.Array : TwinCAT.TargetBrowser.Utilities.DataTypeCategory.Primitive,
+                !ForceOversampling && ArrayLength > 0 ? TwinCAT.TargetBrowser.Definition.DataTypeCategory.Array : TwinCAT.TargetBrowser.Definition.DataTypeCategory.Primitive,
                 DataType,
                 Area,
                 Enabled,

@@ -5,6 +5,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Scope2.Tools;
 using TwinCAT.Measurement.Scope.API.Properties;
+using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

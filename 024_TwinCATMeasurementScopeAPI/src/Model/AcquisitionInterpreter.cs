@@ -13,6 +13,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Reflection;
     using TwinCAT.Measurement.Scope.API.Properties;
     using System.Globalization;
+    using TwinCAT.TargetBrowser.Utilities.Units;
 
     public class AcquisitionInterpreter : ScopeMemberContainerBase, TwinCAT.Measurement.ProjectBase.Interfaces.IHighlightable, IAcquisitionContainer
     {
@@ -1637,14 +1638,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 if (Acquisition == null)
                 {
 
-                    Icon = AcquisitionIconCreator.Instance.GetIcon(TargetBrowser.Utilities.DataTypeCategory.ANALOG, Scope2DataType.NONE, SymbolArea.Local, true, ref IconKey);
+                    Icon = AcquisitionIconCreator.Instance.GetIcon(TwinCAT.TargetBrowser.Definition.DataTypeCategory.ANALOG, Scope2DataType.NONE, SymbolArea.Local, true, ref IconKey);
                 }
                 else
                 {
                     if (Acquisition.Icon == null)
                         this.Icon = null;
                     else
-                        this.Icon = AcquisitionIconCreator.Instance.GetIcon(Acquisition.ForceOversampling == false && Acquisition.ArrayLength > 0 ? TargetBrowser.Utilities.DataTypeCategory.ARRAY : TargetBrowser.Utilities.DataTypeCategory.ANALOG, Acquisition.DataType, Acquisition.Area, Acquisition.Enabled, ref IconKey);
+                        this.Icon = AcquisitionIconCreator.Instance.GetIcon(Acquisition.ForceOversampling == false && Acquisition.ArrayLength > 0 ? TwinCAT.TargetBrowser.Definition.DataTypeCategory.ARRAY : TwinCAT.TargetBrowser.Definition.DataTypeCategory.ANALOG, Acquisition.DataType, Acquisition.Area, Acquisition.Enabled, ref IconKey);
                 }
             }
             catch { }

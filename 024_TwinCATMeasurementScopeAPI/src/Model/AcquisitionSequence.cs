@@ -6,7 +6,7 @@ using TwinCAT.Measurement.Scope.API.Converter;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Communications.DataAccessMode;
+using static TwinCAT.Scope2.Communications.DataAccessMode;
 using TwinCAT.Scope2.ScopeClient;
 using System.Xml.Serialization;
 

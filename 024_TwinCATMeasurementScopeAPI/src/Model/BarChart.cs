@@ -38,11 +38,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Master Buttons Enable
         /// </summary>
-        protected override Definitions.ButtonsEnabled MasterButtons
+        protected override ButtonsEnabled MasterButtons
         {
             get
             {
-                return Definitions.ButtonsEnabled.AllSingleBarMaster;
+                return ButtonsEnabled.AllSingleBarMaster;
             }
         }
 
@@ -50,11 +50,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// Buttons Enable
         /// </summary>
 
-        protected override Definitions.ButtonsEnabled Buttons
+        protected override ButtonsEnabled Buttons
         {
             get
             {
-                return Definitions.ButtonsEnabled.AllSingleBar;
+                return ButtonsEnabled.AllSingleBar;
             }
         }
 

@@ -753,7 +753,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             catch (Exception err)
             {
-                Logging.LoggingManager.LogLine(new ScopeLog(Resource.Chart_OnProjectStateChanged_Error_on_Changing_ProjectState, Logging.Severity.ERROR, null, "Scope View", null, this, Namespace));
+                Logging.LoggingManager.LogLine(new ScopeLog(Resource.Chart_OnProjectStateChanged_Error_on_Changing_ProjectState, Logging.Severity.Error, null, "Scope View", null, this, Namespace));
                 Errorhandler(err);
             }
         }

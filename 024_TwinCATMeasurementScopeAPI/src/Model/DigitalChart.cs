@@ -4,6 +4,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Linq;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Scope2.ScopeClient;
+    using TwinCAT.Scope2.Communications;
 
     public class DigitalChart : SingleValuesChart
     {

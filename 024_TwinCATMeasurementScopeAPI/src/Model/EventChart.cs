@@ -6,6 +6,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Xml;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Scope2.ScopeClient;
+    using TwinCAT.Scope2.Communications;
 
     public class EventChart : SingleValuesChart
     {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Xml;
 using TwinCAT.TargetBrowser.Utilities;
-using TwinCAT.Scope2.Communications.DataAccessMode;
+using static TwinCAT.Scope2.Communications.DataAccessMode;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;

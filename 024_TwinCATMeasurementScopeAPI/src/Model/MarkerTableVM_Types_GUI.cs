@@ -7,7 +7,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// <summary>
     /// One table cell: a display string plus the selectors for its marker row and channel column.
     /// </summary>
-    public class CellValue : TwinCAT.IoT.MQTT.ModelBase
+    public class CellValue : TwinCAT.Measurement.ControlBaseModels.ModelBase
     {
         public CellValue(string value)
         {
@@ -84,7 +84,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// <summary>
     /// Column width defaults to 100 and is never stored below 5.
     /// </summary>
-    public abstract class ColumnConfig : TwinCAT.Measurement.WizardBase.ModelBase
+    public abstract class ColumnConfig : TwinCAT.Measurement.ControlBaseModels.ModelBase
     {
         private double _Width = 100;
         public double Width
@@ -183,7 +183,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// <summary>
     /// One table row: its element selector, selection state and one cell per column.
     /// </summary>
-    public class MarkerTable_RowVM : TwinCAT.Measurement.WizardBase.ModelBase
+    public class MarkerTable_RowVM : TwinCAT.Measurement.ControlBaseModels.ModelBase
     {
         public MarkerTable_RowVM()
         {

@@ -450,7 +450,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 // isDisconnecting stays set until the finally block.
                 isDisconnecting = true;
-                LoggingManager.LogLine(new ScopeLog(string.Format(Properties.Resource.ScopeProject_Disconnect_, Dispose), Severity.Debug, null, "Scope View", null, this, Namespace));
+                LoggingManager.LogLine(new ScopeLog(string.Format(Properties.Resource.ScopeProject_Disconnect_, Dispose), Severity.Verbose, null, "Scope View", null, this, Namespace));
                 _StopRecord();
                 ReceivedBytes = 0;
                 if (ScopeClient != null)
@@ -459,7 +459,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // logs any still pending as a warning and goes on.
                     for (int i = 0; i < 20; i++)
                     {
-                        if (!LogPendingAsyncSubSaves(Severity.Debug))
+                        if (!LogPendingAsyncSubSaves(Severity.Verbose))
                             break;
                         Thread.Sleep(100);
                     }
@@ -501,7 +501,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         // dropped, so the save can finish on its own.
                         if (ScopeClient.IsSaving)
                         {
-                            LoggingManager.LogLine(new ScopeLog(Properties.Resource.ScopeProject_Disconnect_DisConnect_does_not_destroy_the_current_Scope_Client__because_its_saving_data_, Severity.Debug, null, "Scope View", null, this, Namespace));
+                            LoggingManager.LogLine(new ScopeLog(Properties.Resource.ScopeProject_Disconnect_DisConnect_does_not_destroy_the_current_Scope_Client__because_its_saving_data_, Severity.Verbose, null, "Scope View", null, this, Namespace));
                             if (Dispose)
                             {
                                 ScopeClient = null;
@@ -575,7 +575,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 isDisconnecting = false;
             }
-            LoggingManager.LogLine(new ScopeLog($"Leaving disconnect with disposing = '{Dispose}'.", Severity.Debug, null, "Scope View", null, this, Namespace));
+            LoggingManager.LogLine(new ScopeLog($"Leaving disconnect with disposing = '{Dispose}'.", Severity.Verbose, null, "Scope View", null, this, Namespace));
         }
 
         private bool LogPendingAsyncSubSaves(Severity severity)

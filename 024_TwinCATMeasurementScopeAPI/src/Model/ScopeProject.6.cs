@@ -49,7 +49,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                     try
                     {
-                        Logging.LoggingManager.LogLine(new ScopeLog("Enter Detach with disposing from DisconnectClient.", Logging.Severity.VERBOSE, scope: this, namespc: this.Namespace));
+                        Logging.LoggingManager.LogLine(new ScopeLog("Enter Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, scope: this, namespc: this.Namespace));
 
                         // A detach is refused while sub-saves or a save are still pending. The
                         // exception is passed to Errorhandler, but the finally block still resets
@@ -88,7 +88,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         {
                             TGroup.ClearTriggerReleaseInfos();
                         }
-                        Logging.LoggingManager.LogLine(new ScopeLog("Leaving Detach with disposing from DisconnectClient.", Logging.Severity.VERBOSE, scope: this, namespc: this.Namespace));
+                        Logging.LoggingManager.LogLine(new ScopeLog("Leaving Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, scope: this, namespc: this.Namespace));
                     }
                     catch (Exception ex)
                     {
@@ -487,7 +487,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
         }
 
-        public TwinCAT.TargetBrowser.Utilities.Record CreateRecord(int ID = 0)
+        public TwinCAT.TargetBrowser.Definition.Record CreateRecord(int ID = 0)
         {
             // Only valid on SVDX projects in Reply or Config that hold data. The record times are
             // file times.
@@ -499,7 +499,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             ITagCollection tagCollection = CollectionInitializer.CreateTagCollection();
             tagCollection.Add(new Tag("FilePath", base.FilePath));
 
-            return new TwinCAT.TargetBrowser.Utilities.Record(ID, new TimeRange(DateTime.FromFileTime(this.StartRecordTime), DateTime.FromFileTime(this.EndRecordTime)), this.FileName, tagCollection);
+            return new TwinCAT.TargetBrowser.Definition.Record(ID, new TimeRange(DateTime.FromFileTime(this.StartRecordTime), DateTime.FromFileTime(this.EndRecordTime)), this.FileName, tagCollection);
         }
 
         public IEnumerable<string> GetImageDataFiles()

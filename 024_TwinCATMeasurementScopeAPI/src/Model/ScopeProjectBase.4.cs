@@ -193,7 +193,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             catch (Exception ex)
             {
-                Logging.LoggingManager.LogLine(new ScopeLog("Error in SetFromFile", Logging.Severity.ERROR, null, "Scope View", null, this, this.Namespace));
+                Logging.LoggingManager.LogLine(new ScopeLog("Error in SetFromFile", Logging.Severity.Error, null, "Scope View", null, this, this.Namespace));
                 // Rethrowing with "throw ex" resets the exception's stack trace to this method, so
                 // callers see the trace start here rather than at the original failure inside
                 // loading.

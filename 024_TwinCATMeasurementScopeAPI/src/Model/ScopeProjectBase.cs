@@ -39,7 +39,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// colour, enable and fill-mode hooks, registers the channel in the global marker tables and
     /// adds it to auto tables for its chart or axis group.
     /// </summary>
-    protected virtual void AddedChannel(ControlBaseModels.Channel channel)
+    protected virtual void AddedChannel(Channel channel)
     {
       ValidateFeatureInter(Features.NewChannel);
       // Plum is the "no colour chosen" value, so such a channel gets a free colour. Any other
@@ -121,7 +121,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// An chan was added completed. An chan is added by file or be tried to add by security reason completed.
     /// </summary>
     /// <param name="Channel"></param>
-    protected virtual void AddedChannelCompleted(ControlBaseModels.Channel Channel)
+    protected virtual void AddedChannelCompleted(Channel Channel)
     {
       // Releases the temporary validation hooks attached in AddedChannel. While they were
       // attached, enabling a channel and changing its fill mode were always cancelled.
@@ -133,7 +133,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       }
     }
 
-    protected virtual void CheckAddedChannel(ControlBaseModels.Channel channel)
+    protected virtual void CheckAddedChannel(Channel channel)
     {
       // A channel is disabled only after loading has finished (state past Loaded) and only when
       // its chart rejects it. Channels that are already disabled, or that belong to no chart, are
@@ -324,7 +324,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
     #region Marker
 
-    protected virtual void AddedMarker(ControlBaseModels.MarkerTable.Marker marker)
+    protected virtual void AddedMarker(Marker marker)
     {
       // Markers draw from their own pool of free colours. Unlike channels, a given marker colour
       // is not recorded as used here.
@@ -414,7 +414,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       }
     }
 
-    protected virtual void AddedMarkerTableContainer(ControlBaseModels.MarkerTable.MarkerTable_Container container)
+    protected virtual void AddedMarkerTableContainer(MarkerTable_Container container)
     {
       container.ElementGuidChanged += Container_ElementGuidChanged;
       // Resolves any element Guids the container already holds, right after the lookup hook is
@@ -422,7 +422,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       _RefreshMarkerTableContainer(container);
     }
 
-    void Container_ElementGuidChanged(object sender, ControlBaseModels.MarkerTable.ElementGUIDEventArgs e)
+    void Container_ElementGuidChanged(object sender, ElementGUIDEventArgs e)
     {
       // Resolves a Guid to an element by searching the whole project tree. The lookup can return
       // nothing.
@@ -433,7 +433,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
     #region MarkerControl
 
-    protected virtual void AddedMarkerControlStyle(ControlBaseModels.MarkerControlStyle markerControlStyle)
+    protected virtual void AddedMarkerControlStyle(MarkerControlStyle markerControlStyle)
     {
       // Re-links the style only when its stored reference is missing or stale. The last chart or
       // axis group found with a matching Guid wins.
@@ -589,7 +589,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     }
 
     #region BaseOverride
-    protected override void OnSubMemberRemoved(ControlBaseModels.MeasurementMemberBase Removed)
+    protected override void OnSubMemberRemoved(MeasurementMemberBase Removed)
     {
       // Only the outermost removal takes the lock, so nested removals during this call leave empty
       // acquisitions for the outer call to clean up once.

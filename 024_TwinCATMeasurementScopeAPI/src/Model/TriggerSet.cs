@@ -7,7 +7,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ComponentModel;
     using TwinCAT.Scope2.ScopeClient;
     using TwinCAT.Measurement.Scope.API.Properties;
-    using TwinCAT.Scope;
     using TwinCAT.TypeSystem;
 
 

@@ -3,7 +3,6 @@ namespace TwinCAT.Measurement.Scope.API.Model.Reporting
     using System.Xml.Serialization;
     using TwinCAT.Reporting.Wizards.Base.Model;
     using TwinCAT.Measurement.ProjectBase;
-    using TwinCAT.Scope;
 
     /// <summary>
     /// Scope-specific report options added to a manual report configuration. The flags and the
