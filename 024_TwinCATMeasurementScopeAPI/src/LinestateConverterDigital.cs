@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using TwinCAT.Measurement.Scope.API.Converter;
 
 namespace TwinCAT.Measurement.Scope.API
 {

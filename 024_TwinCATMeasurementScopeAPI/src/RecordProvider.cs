@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
+using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.Measurement.Scope.API
 {

@@ -5,6 +5,7 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Measurement.ProjectBase;
+using TriggerGroup = TwinCAT.Measurement.Scope.API.Model.TriggerGroup;
 
 namespace TwinCAT.Measurement.Scope.API
 {
@@ -1536,8 +1537,8 @@ namespace TwinCAT.Measurement.Scope.API
                 base.OnAutoStartChanged();
             }
 
-            protected override Chart.ButtonsEnabled MasterButtons { get => throw new NotSupportedException(); }
-            protected override Chart.ButtonsEnabled Buttons { get => throw new NotSupportedException(); }
+            protected override ButtonsEnabled MasterButtons { get => throw new NotSupportedException(); }
+            protected override ButtonsEnabled Buttons { get => throw new NotSupportedException(); }
             /// <summary>
             /// Reported as never connected, so nothing treats this object as a live chart.
             /// </summary>

@@ -60,6 +60,32 @@ namespace TwinCAT.Measurement.ProjectBase
     /// Category text read by key from the resource manager of managerType (its static
     /// ResourceManager property); the key itself when there is none.
     /// </summary>
+    /// <summary>
+    /// Names a member class for the hierarchy of the development environment: its item name and
+    /// the name shown there.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class MeasurementMemberAttribute : Attribute
+    {
+        public MeasurementMemberAttribute(string itemName, string devenvName)
+        {
+            ItemName = itemName;
+            DevenvName = devenvName;
+        }
+
+        public string ItemName { get; private set; }
+
+        public string DevenvName { get; private set; }
+    }
+
+    /// <summary>
+    /// A property descriptor that stands for a property of a member.
+    /// </summary>
+    public interface IPropertyDescriptor
+    {
+        MeasurementMemberBase Element { get; }
+    }
+
     public class BaseResourceCategoryAttribute : CategoryAttribute
     {
         public BaseResourceCategoryAttribute(string name, Type managerType = null)

@@ -72,7 +72,7 @@ namespace TwinCAT.Measurement.ProjectBase
             return InteractionType.None;
         }
 
-        public void Copy(List<object> Elements, bool UseOneParent = false, int SortPriority = -1)
+        public virtual void Copy(List<object> Elements, bool UseOneParent = false, int SortPriority = -1)
         {
             Grouped("Copy", () => _Copy(Elements, UseOneParent, SortPriority));
         }

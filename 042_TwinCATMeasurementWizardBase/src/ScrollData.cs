@@ -74,7 +74,7 @@ namespace TwinCAT.Measurement.WizardBase
             }
         }
 
-        public virtual string IconName => string.Empty;
+        public virtual string IconName { get; set; } = string.Empty;
 
         public virtual Color IconBackground => Color.Transparent;
 

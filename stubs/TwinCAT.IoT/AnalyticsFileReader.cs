@@ -26,7 +26,7 @@ namespace TwinCAT.IoT.Communication.File
         public TcIoTBinaryStream Data { get; }
     }
 
-    public class TcIoTFile : IDisposable
+    public partial class TcIoTFile : IDisposable
     {
         private List<TcIoTFile_Data> dataList;
 

@@ -12,7 +12,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
     /// Lists the enum entries first and then the reachable channels; a chosen channel is stored by
     /// its Guid and shown by its name.
     /// </summary>
-    public abstract class TitleFromWithChannelGuidConverter<T> : ControlBaseModels.EnumConverter<T>
+    public abstract class TitleFromWithChannelGuidConverter<T> : ControlBaseModels.EnumConverter<T> where T : struct
     {
         public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
         {

@@ -37,7 +37,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 		{
 			get
 			{
-				HeaderKonfig header = HeaderKonfig.ALL;
+				HeaderKonfig header = HeaderKonfig.All;
 				// With StandardHeader on, the config from construction is ignored and ALL is
 				// exported.
 				if (!StandardHeader)

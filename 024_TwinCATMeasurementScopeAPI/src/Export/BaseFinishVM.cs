@@ -147,29 +147,29 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 list.Add("Name");
             if ((HeaderKonfig.Comment & config) != 0)
                 list.Add("Comment");
-            if ((HeaderKonfig.Datatype & config) != 0)
+            if ((HeaderKonfig.DataType & config) != 0)
                 list.Add("Data type");
-            if ((HeaderKonfig.Sampletime & config) != 0)
+            if ((HeaderKonfig.SampleTime & config) != 0)
                 list.Add("Sampletime");
-            if ((HeaderKonfig.Variablesize & config) != 0)
+            if ((HeaderKonfig.VariableSize & config) != 0)
                 list.Add("Variable size");
-            if ((HeaderKonfig.Symbolbased & config) != 0)
+            if ((HeaderKonfig.SymbolBased & config) != 0)
                 list.Add("Symbolbased");
-            if ((HeaderKonfig.Indexgroup & config) != 0)
+            if ((HeaderKonfig.IndexGroup & config) != 0)
                 list.Add("Index Group");
-            if ((HeaderKonfig.Indexoffset & config) != 0)
+            if ((HeaderKonfig.IndexOffset & config) != 0)
                 list.Add("Index Offset");
-            if ((HeaderKonfig.Symbolname & config) != 0)
+            if ((HeaderKonfig.SymbolName & config) != 0)
                 list.Add("Symbolname");
-            if ((HeaderKonfig.AmsNetID & config) != 0)
+            if ((HeaderKonfig.NetID & config) != 0)
                 list.Add("AmsNetID");
             if ((HeaderKonfig.Port & config) != 0)
                 list.Add("Port");
             if ((HeaderKonfig.Offset & config) != 0)
                 list.Add("Offset");
-            if ((HeaderKonfig.Scalefactor & config) != 0)
+            if ((HeaderKonfig.ScaleFactor & config) != 0)
                 list.Add("Scalefactor");
-            if ((HeaderKonfig.Bitmask & config) != 0)
+            if ((HeaderKonfig.BitMask & config) != 0)
                 list.Add("BitMask");
             if ((HeaderKonfig.Unit & config) != 0)
                 list.Add("Unit");

@@ -92,9 +92,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// <param name="encoding">Encoding used</param>
         /// <param name="config">config which fields should be exportetd</param>
         internal BinaryChannelHeader(string name, Model.AcquisitionInterpreter inter, Encoding encoding,
-            HeaderKonfig config = HeaderKonfig.HeaderName | HeaderKonfig.HeaderSymbolComment | HeaderKonfig.HeaderDataType | HeaderKonfig.HeaderSampleTime | HeaderKonfig.HeaderVariableSize |
-                HeaderKonfig.HeaderSymbolBased | HeaderKonfig.HeaderIndexGroup | HeaderKonfig.HeaderIndexOffset | HeaderKonfig.HeaderSymbolName | HeaderKonfig.HeaderNetID |
-                HeaderKonfig.HeaderPortnumber | HeaderKonfig.HeaderOffset | HeaderKonfig.HeaderScaleFactor | HeaderKonfig.HeaderBitmask
+            HeaderKonfig config = HeaderKonfig.Name | HeaderKonfig.SymbolComment | HeaderKonfig.DataType | HeaderKonfig.SampleTime | HeaderKonfig.VariableSize |
+                HeaderKonfig.SymbolBased | HeaderKonfig.IndexGroup | HeaderKonfig.IndexOffset | HeaderKonfig.SymbolName | HeaderKonfig.NetID |
+                HeaderKonfig.Port | HeaderKonfig.Offset | HeaderKonfig.ScaleFactor | HeaderKonfig.BitMask
             )
         {
             this.encoding = encoding;
@@ -178,74 +178,74 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             // 64 bit = 8 byte * n
             long size = 0;
-            if ((Header & HeaderKonfig.HeaderName) != 0)
+            if ((Header & HeaderKonfig.Name) != 0)
             {
                 // Encoded byte count of the string plus its 4-byte character count prefix.
                 size += encoding.GetByteCount(Name) + sizeof(int);
             }
-            if ((Header & HeaderKonfig.HeaderNetID) != 0)
+            if ((Header & HeaderKonfig.NetID) != 0)
             {
                 size += encoding.GetByteCount(NetId) + sizeof(int);
             }
-            if ((Header & HeaderKonfig.HeaderPortnumber) != 0)
+            if ((Header & HeaderKonfig.Port) != 0)
             {
                 size += sizeof(int);
             }
-            if ((Header & HeaderKonfig.HeaderSampleTime) != 0)
+            if ((Header & HeaderKonfig.SampleTime) != 0)
             {
                 size += sizeof(long);
             }
-            if ((Header & HeaderKonfig.HeaderSymbolBased) != 0)
+            if ((Header & HeaderKonfig.SymbolBased) != 0)
             {
                 // BinaryWriter writes a bool as a single byte.
                 size += sizeof(byte);
             }
-            if ((Header & HeaderKonfig.HeaderSymbolName) != 0)
+            if ((Header & HeaderKonfig.SymbolName) != 0)
             {
                 size += encoding.GetByteCount(symbolName) + sizeof(int);
             }
-            if ((Header & HeaderKonfig.HeaderSymbolComment) != 0)
+            if ((Header & HeaderKonfig.SymbolComment) != 0)
             {
                 size += encoding.GetByteCount(SymbolComment) + sizeof(int);
             }
-            if ((Header & HeaderKonfig.HeaderIndexGroup) != 0)
+            if ((Header & HeaderKonfig.IndexGroup) != 0)
             {
                 size += sizeof(long);
             }            
-            if ((Header & HeaderKonfig.HeaderIndexOffset) != 0)
+            if ((Header & HeaderKonfig.IndexOffset) != 0)
             {
                 size += sizeof(long);
             }
-            if ((Header & HeaderKonfig.HeaderDataType) != 0)
+            if ((Header & HeaderKonfig.DataType) != 0)
             {
                 // Name bytes, its length prefix, and the 4-byte DataTypeId written after the name.
                 size += encoding.GetByteCount(DataType) + sizeof(int) + sizeof(int);
             }
-            if ((Header & HeaderKonfig.HeaderVariableSize) != 0)
+            if ((Header & HeaderKonfig.VariableSize) != 0)
             {
                 size += sizeof(int);
             }
-            if ((Header & HeaderKonfig.HeaderOffset) != 0)
+            if ((Header & HeaderKonfig.Offset) != 0)
             {
                 size += sizeof(double);
             }
-            if ((Header & HeaderKonfig.HeaderScaleFactor) != 0)
+            if ((Header & HeaderKonfig.ScaleFactor) != 0)
             {
                 size += sizeof(double);
             }
-            if ((Header & HeaderKonfig.HeaderBitmask) != 0)
+            if ((Header & HeaderKonfig.BitMask) != 0)
             {
                 size += 8;
             }
-            if ((Header & HeaderKonfig.HeaderUnit) != 0)
+            if ((Header & HeaderKonfig.Unit) != 0)
             {
                 size += encoding.GetByteCount(Unit) + sizeof(int);// type unit as string
             }
-            if ((Header & HeaderKonfig.HeaderUnitScaleFactor) != 0)
+            if ((Header & HeaderKonfig.UnitScaleFactor) != 0)
             {
                 size += sizeof(double);// type unit as double
             }
-            if ((Header & HeaderKonfig.HeaderUnitOffset) != 0)
+            if ((Header & HeaderKonfig.UnitOffset) != 0)
             {
                 size += sizeof(double);
             }
@@ -267,7 +267,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
 
             // Name and Size
-            if ((Header & HeaderKonfig.HeaderName) != 0)
+            if ((Header & HeaderKonfig.Name) != 0)
             {
                 writer.Write(NameSize);
                 // Written as raw encoded chars; readers rely on NameSize, a character count, to
@@ -277,7 +277,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
             // Index 1
             // NetID and Size
-            if ((Header & HeaderKonfig.HeaderNetID) != 0)
+            if ((Header & HeaderKonfig.NetID) != 0)
             {
                 writer.Write(NetIdSize);
                 writer.Write(NetId);
@@ -285,7 +285,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // Index 2
             // Port
 
-            if ((Header & HeaderKonfig.HeaderPortnumber) != 0)
+            if ((Header & HeaderKonfig.Port) != 0)
             {
                 writer.Write(Port);
             }
@@ -293,20 +293,20 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // Index 3
             // SampleTime
 
-            if ((Header & HeaderKonfig.HeaderSampleTime) != 0)
+            if ((Header & HeaderKonfig.SampleTime) != 0)
             {
                 writer.Write(Sampletime);
             }
             // Index 4
             // SymbolBased
-            if ((Header & HeaderKonfig.HeaderSymbolBased) != 0)
+            if ((Header & HeaderKonfig.SymbolBased) != 0)
             {
                 writer.Write(SymbolBased);
             }
 
             // Index 5
             // SymbolName and Size
-            if ((Header & HeaderKonfig.HeaderSymbolName) != 0)
+            if ((Header & HeaderKonfig.SymbolName) != 0)
             {
                 writer.Write(SymbolNameSize);
                 writer.Write(symbolName);
@@ -315,27 +315,27 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
             // Index 6
             // symbolComment and Size
-            if ((Header & HeaderKonfig.HeaderSymbolComment) != 0)
+            if ((Header & HeaderKonfig.SymbolComment) != 0)
             {
                 writer.Write(SymbolCommentSize);
                 writer.Write(SymbolComment);
             }
             // Index 7
             // IndexGroup
-            if ((Header & HeaderKonfig.HeaderIndexGroup) != 0)
+            if ((Header & HeaderKonfig.IndexGroup) != 0)
             {
                 writer.Write(IndexGroup);
             }
             // Index 8
             // IndexOffset
-            if ((Header & HeaderKonfig.HeaderIndexOffset) != 0)
+            if ((Header & HeaderKonfig.IndexOffset) != 0)
             {
                 writer.Write(IndexOffset);
             }
 
             // Index 9
             // DataType and Size
-            if ((Header & HeaderKonfig.HeaderDataType) != 0)
+            if ((Header & HeaderKonfig.DataType) != 0)
             {
                 writer.Write(DataTypeSize);
                 writer.Write(DataType);
@@ -343,7 +343,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             }
             // Index 10
             // VariableSize
-            if ((Header & HeaderKonfig.HeaderVariableSize) != 0)
+            if ((Header & HeaderKonfig.VariableSize) != 0)
             {
                 writer.Write(VariableSize);
             }
@@ -362,7 +362,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             writer.Write(DataStartPosition);
             // Index 14
             // Offset
-            if ((Header & HeaderKonfig.HeaderOffset) != 0)
+            if ((Header & HeaderKonfig.Offset) != 0)
             {
                 // Offset is written before ScaleFactor; anything that reads this layout has to
                 // follow the same order.
@@ -370,31 +370,31 @@ namespace TwinCAT.Measurement.Scope.API.Export
             }
             // Index 15
             // ScaleFactor
-            if ((Header & HeaderKonfig.HeaderScaleFactor) != 0)
+            if ((Header & HeaderKonfig.ScaleFactor) != 0)
             {
                 writer.Write(ScaleFactor);
             }
             // Index 16
             // Bitmask
-            if ((Header & HeaderKonfig.HeaderBitmask) != 0)
+            if ((Header & HeaderKonfig.BitMask) != 0)
             {
                 writer.Write(BitMask);
             }
             // Index 17
             // type of the unit
             // currently dependant on string length, so when the type changed, there is a need to change the reader
-            if ((Header & HeaderKonfig.HeaderUnit) != 0)
+            if ((Header & HeaderKonfig.Unit) != 0)
             {
                 writer.Write(UnitSize);
                 writer.Write(Unit);
             }
             // Index 18
-            if ((Header & HeaderKonfig.HeaderUnitScaleFactor) != 0)
+            if ((Header & HeaderKonfig.UnitScaleFactor) != 0)
             {
                 writer.Write(UnitScaleFactor);
             }
             // Index 19
-            if ((Header & HeaderKonfig.HeaderUnitOffset) != 0)
+            if ((Header & HeaderKonfig.UnitOffset) != 0)
             {
                 writer.Write(UnitOffset);
             }

@@ -17,6 +17,7 @@ using TwinCAT.Measurement.Scope.API.Model;
 using Channel = TwinCAT.Measurement.Scope.API.Model.Channel;
 using MarkerControlStyle = TwinCAT.Measurement.Scope.API.Model.MarkerControlStyle;
 using TwinCAT.Measurement.ProjectBase;
+using TriggerGroup = TwinCAT.Measurement.Scope.API.Model.TriggerGroup;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {
@@ -354,11 +355,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// </summary>
         protected virtual void WriteHeader(StreamWriter writer)
         {
-            if (header != HeaderKonfig.NoHeader) WriteCommonHeader(writer);
+            if (header != HeaderKonfig.None) WriteCommonHeader(writer);
             if (IncludeTriggerInfos) WriteTriggerInfos(writer);
             if (IncludeMarkerWindow) WriteMarkerTables(writer);
 
-            if (header != HeaderKonfig.NoHeader) WriteChannelHeader(writer);
+            if (header != HeaderKonfig.None) WriteChannelHeader(writer);
         }
 
 

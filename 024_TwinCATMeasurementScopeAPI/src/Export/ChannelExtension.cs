@@ -112,15 +112,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
             return uint.MaxValue;
         }
 
-        /// <summary>
-        /// A sample time in 100 ns ticks as milliseconds, e.g. "1ms"; uint.MaxValue, a channel
-        /// without acquisition, is "*ms".
-        /// </summary>
-        internal static string ToSampleTimeString(this uint sampleTime)
-        {
-            return (sampleTime == uint.MaxValue ? "*" : (sampleTime / (double)TimeSpan.TicksPerMillisecond).ToString(System.Globalization.CultureInfo.CurrentCulture)) + "ms";
-        }
-
         internal static bool ContainsDataType(this Channel channel, Scope2DataType DataType)
         {
             return channel.SubMember.OfType<AcquisitionInterpreter>().Select(x => x.Acquisition.DataType).Any(x => x == DataType);

@@ -108,7 +108,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// <param name="YValue"></param>
         /// <param name="IsExtended"></param>
         /// <returns></returns>
-        protected override string GetProperty(string Category, object YValue, bool IsExtended)
+        protected string GetProperty(string Category, object YValue, bool IsExtended)
         {
             // Category is not written. Only YValue is repeated, once per element.
             StringBuilder builder = new StringBuilder();

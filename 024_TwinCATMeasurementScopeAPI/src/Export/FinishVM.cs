@@ -312,7 +312,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Comment);
             if ((config & HeaderKonfig.Type) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Data_type);
-            if ((config & HeaderKonfig.Sampletime) != 0)
+            if ((config & HeaderKonfig.SampleTime) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Sampletime);
             if ((config & HeaderKonfig.VariableSize) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Variable_size);
@@ -324,7 +324,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Index_Offset);
             if ((config & HeaderKonfig.DisplaySymbolName) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Symbolname);
-            if ((config & HeaderKonfig.AmsNetId) != 0)
+            if ((config & HeaderKonfig.NetID) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_AmsNetID);
             if ((config & HeaderKonfig.Port) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Port);

@@ -904,17 +904,17 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     case ExportFormat.csv:
                         CSVPropertySelectorVM propSelector = new CSVPropertySelectorVM(
                             this.csvProperties,
-                            this.csvProperties.HeaderKonfiguration != HeaderKonfig.NoHeader &&
-                            this.csvProperties.HeaderKonfiguration != HeaderKonfig.StandardHeader &&
+                            this.csvProperties.HeaderKonfiguration != HeaderKonfig.None &&
+                            this.csvProperties.HeaderKonfiguration != HeaderKonfig.StandardBIN &&
                             (int)this.csvProperties.HeaderKonfiguration != 16777215 &&
                             (int)this.csvProperties.HeaderKonfiguration != 1833);
                         // Sets the header flag from the stored settings before subscribing, so the
                         // header page state matches what was saved.
-                        this.CSVPropertySelector_HeaderChanged(this, this.csvProperties.HeaderKonfiguration != HeaderKonfig.NoHeader &&
-                                                                           this.csvProperties.HeaderKonfiguration != HeaderKonfig.StandardHeader &&
+                        this.CSVPropertySelector_HeaderChanged(this, this.csvProperties.HeaderKonfiguration != HeaderKonfig.None &&
+                                                                           this.csvProperties.HeaderKonfiguration != HeaderKonfig.StandardBIN &&
                                                                            (int)this.csvProperties.HeaderKonfiguration != 16777215 &&
                                                                            (int)this.csvProperties.HeaderKonfiguration != 1833 ?
-                                                                                                        (HeaderKonfig)int.MaxValue : HeaderKonfig.NoHeader);
+                                                                                                        (HeaderKonfig)int.MaxValue : HeaderKonfig.None);
                         propSelector.HeaderChanged += this.CSVPropertySelector_HeaderChanged;
 
                         this.AddUserControl(propSelector);

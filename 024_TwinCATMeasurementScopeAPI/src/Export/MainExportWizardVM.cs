@@ -10,7 +10,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.WizardBase;
     using TwinCAT.PlugInFramework;
-    using TwinCAT.Reporting.Client.Common;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;
     using TwinCAT.Services;

@@ -23,6 +23,7 @@ using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using System.Reflection.Emit;
 using System.CodeDom.Compiler;
 using TwinCAT.TargetBrowser.Utilities.Units;
+using ValidatingEventArgs = TwinCAT.Measurement.ProjectBase.ValidatingEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using TwinCAT.Measurement.ProjectBase;
+using TwinCAT.Scope2.Communications;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

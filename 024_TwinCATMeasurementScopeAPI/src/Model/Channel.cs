@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Xml.Serialization;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.Helper;
 using TwinCAT.Measurement.ProjectBase.Interfaces;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API.Converter;

@@ -12,9 +12,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// </summary>
     public abstract partial class Chart : AnchorTimeBase, IRptCloneInformation
     {
-        abstract protected long SetDisplayWidth(DisplayGroup displayGroup);
 
-        public abstract void GetDisplay();
 
         private void AddChannelAsGhost(Chart chart, Channel channel, List<Channel> createdChannels)
         {

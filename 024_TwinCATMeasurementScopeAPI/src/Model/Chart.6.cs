@@ -22,7 +22,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
 	{
 	#region -- Public Properties --
 
-        public abstract void Scroll(Direction direction, long shifttime); 
 
         #region Chart Layers
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Xml.Serialization;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.Helper;
 using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.TargetBrowser;

@@ -11,8 +11,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.IoT.Communication;
     using TwinCAT.IoT.Communication.File;
     using TwinCAT.Measurement.ProjectBase;
-    using TwinCAT.Measurement.ProjectBase.Helper;
-    using TwinCAT.Measurement.ProjectBase.QuestionManager;
+        using TwinCAT.Measurement.ProjectBase.QuestionManager;
     using TwinCAT.Measurement.Scope.API.Properties;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;

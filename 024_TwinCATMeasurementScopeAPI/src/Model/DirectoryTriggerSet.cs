@@ -45,7 +45,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		[Browsable(true)]
 		[ResourceDisplayName("DirectoryTriggerSet.ObservedPath", null)]
 		[ResourceDescription("DirectoryTriggerSet.ObservedPath", null)]
-		[TypeConverter(typeof(Model.PathEditor))]
+		[TypeConverter(typeof(PathEditor))]
 		[ResourceCategory("Directory", null)]
 		public string ObservedPath {
 			get { return _ObservedPath; }

@@ -55,7 +55,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         [RefreshProperties(RefreshProperties.All)]
         [ReadOnly(false), Browsable(false)]
         [ResourceDisplayName("UpdateOtherAcq")]
-        [ResourceDescription(Resources.HistoricalAcquisition.UpdateOtherAcqDescription)]
+        [ResourceDescription("UpdateOtherAcq")]
         [ResourceCategory("Misc")]
 		[XmlIgnore]
 		public bool UpdateOtherAcq

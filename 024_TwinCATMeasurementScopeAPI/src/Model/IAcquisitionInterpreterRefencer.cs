@@ -50,6 +50,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Sub members of this acquisition or interpreter.
         /// </summary>
-        ReadOnlyMeasurementMemberCollection SubMember { get; }
+        System.Collections.ObjectModel.ReadOnlyCollection<MeasurementMemberBase> SubMember { get; }
     }
 }

@@ -23,6 +23,7 @@ using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API.Helper.Linq;
 using TwinCAT.Measurement.Scope.API.Export;
 using BinaryWriter = System.IO.BinaryWriter;
+using ScopeExporter = TwinCAT.Measurement.Scope.API.Export.ScopeExporter;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

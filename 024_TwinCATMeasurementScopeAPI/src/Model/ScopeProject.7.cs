@@ -8,7 +8,6 @@ using System.Threading;
 using System.Xml.Linq;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.Helper;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.TargetBrowser.Utilities;

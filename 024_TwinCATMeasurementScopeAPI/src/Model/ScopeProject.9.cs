@@ -18,6 +18,7 @@ using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Scope2.Tools;
 using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Utilities;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 
 namespace TwinCAT.Measurement.Scope.API.Model

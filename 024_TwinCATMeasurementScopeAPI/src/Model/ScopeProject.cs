@@ -13,7 +13,7 @@ using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ControlBaseModels;
-using TwinCAT.Measurement.Extensibility.Interop;
+using ProjectObserver = TwinCAT.Measurement.Extensibility.Interop.ProjectObserver;
 using TwinCAT.Ads;
 
 namespace TwinCAT.Measurement.Scope.API.Model
@@ -71,6 +71,22 @@ namespace TwinCAT.Measurement.Scope.API.Model
         private string _analyticsEngineConfig;
         private bool _AutoConnectCharts;
         private bool _DisableNameCheck;
+
+        [XmlIgnore]
+        [Browsable(false)]
+        public bool DisableNameCheck
+        {
+            get { return _DisableNameCheck; }
+            set { _DisableNameCheck = value; }
+        }
+
+        internal event EventHandler RequestDisconnect;
+
+        event EventHandler IScopeMemberInternal.RequestDisconnect
+        {
+            add { RequestDisconnect += value; }
+            remove { RequestDisconnect -= value; }
+        }
         private bool _AutoLoadSVDXData = true;
 
         #endregion

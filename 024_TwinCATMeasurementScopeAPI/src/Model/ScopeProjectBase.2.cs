@@ -791,11 +791,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// Gets the attachment of the mail
         /// </summary>
         /// <returns></returns>
-        public virtual List<System.Net.Mail.Attachment> GetMailAttachments()
+        public virtual List<Attachment> GetMailAttachments()
         {
             // Only the saved project file is attached. Unsaved changes are not included. Passing
             // false makes the attachment take FilePath as a file path.
-            return new List<System.Net.Mail.Attachment>() { new System.Net.Mail.Attachment(FilePath, false) };
+            return new List<Attachment>() { new Attachment(FilePath, false) };
         }
 
         /// <summary>

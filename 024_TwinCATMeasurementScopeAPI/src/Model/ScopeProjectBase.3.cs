@@ -6,6 +6,7 @@ using TwinCAT.Ads;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;
 using Logging;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -28,6 +28,49 @@ namespace TwinCAT.Measurement.Scope.API.Model
 	/// </summary>
 	public abstract partial class ScopeProjectBase : MeasurementProjectBase, IScopeMember, IDisposable
   {
+    /// <summary>
+    /// A project of the given file version; it hears of the members that join or leave any
+    /// container below it.
+    /// </summary>
+    protected ScopeProjectBase(Version version, bool handleExceptions)
+      : base(version, handleExceptions)
+    {
+      SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
+    }
+
+    protected ScopeProjectBase(ScopeProjectBase org)
+      : base(org)
+    {
+      SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
+    }
+
+    private bool _SuppressMessages;
+
+    /// <summary>
+    /// Whether questions and messages of the project and its members are answered silently.
+    /// </summary>
+    [System.Xml.Serialization.XmlIgnore]
+    [System.ComponentModel.Browsable(false)]
+    public bool SuppressMessages
+    {
+      get { return _SuppressMessages; }
+      set
+      {
+        if (value != _SuppressMessages)
+        {
+          _SuppressMessages = value;
+          ScopeMemberContainerBase.OnSuppressMessagesChanged(this);
+        }
+      }
+    }
+
+    [System.Xml.Serialization.XmlIgnore]
+    [System.ComponentModel.Browsable(false)]
+    public string HelpString
+    {
+      get { return "ScopeView_ScopeNode"; }
+    }
+
     #region Event_Handler
 
     #region Validationn Events
@@ -572,7 +615,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
           }
         }
       }
-      foreach (var member in this.GetAllMarker<ControlBaseModels.MarkerTable.TimeMarker>(true, true))
+      foreach (var member in this.GetAllMarker<TimeMarker>(true, true))
       {
         if (anchorTimeBaseMember._RefreshMemberIfEqual(member))
         {
@@ -589,6 +632,127 @@ namespace TwinCAT.Measurement.Scope.API.Model
     }
 
     #region BaseOverride
+    /// <summary>
+    /// A member that joins the project directly is announced with all the members below it.
+    /// </summary>
+    protected override void OnSubMemberAdded(MeasurementMemberBase Added)
+    {
+      base.OnSubMemberAdded(Added);
+      AddedWithSubMembers(Added);
+    }
+
+    /// <summary>
+    /// Members that join or leave a container below the project are announced to the project
+    /// as if they were its own, each with the members below it.
+    /// </summary>
+    private void ScopeProjectBase_SubMemberContentChanged(object sender, SubContentChangedEventArgs<MeasurementMemberContainerBase, MeasurementMemberBase> e)
+    {
+      foreach (var removed in e.Removed)
+      {
+        if (e.Container != this)
+        {
+          OnSubMemberRemoved(removed);
+        }
+        foreach (var member in (removed as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+        {
+          OnSubMemberRemoved(member);
+        }
+      }
+      if (e.Container != this)
+      {
+        foreach (var added in e.Added)
+        {
+          AddedWithSubMembers(added);
+        }
+      }
+    }
+
+    private void AddedWithSubMembers(MeasurementMemberBase Added)
+    {
+      AddedMember(Added);
+      foreach (var member in (Added as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+      {
+        AddedMember(member);
+      }
+    }
+
+    /// <summary>
+    /// Hands a member that joined the project to the handler of its kind; the counterpart of
+    /// <see cref="OnSubMemberRemoved"/>.
+    /// </summary>
+    private void AddedMember(MeasurementMemberBase Added)
+    {
+      Added.NameValidating += new EventHandler<ValidatingEventArgs>(Member_NameValidating);
+      if (Added is AnchorTimeBase anchorTimeMember)
+      {
+        AddedAnchorTimeMember(anchorTimeMember);
+      }
+      if (Added is Chart)
+      {
+        AddedChart(Added as Chart);
+      }
+      else if (Added is OverviewChart)
+      {
+        AddedOverviewChart(Added as OverviewChart);
+      }
+      else if (Added is Acquisition)
+      {
+        AddedAcquisition(Added as Acquisition);
+      }
+      else if (Added is AcquisitionInterpreter)
+      {
+        AddedAcquisitionInterpreter(Added as AcquisitionInterpreter);
+      }
+      else if (Added is Channel)
+      {
+        AddedChannel(Added as Channel);
+        CheckAddedChannel(Added as Channel);
+        AddedChannelCompleted(Added as Channel);
+      }
+      else if (Added is DigitalStyle)
+      {
+        AddedDigitalStyle(Added as DigitalStyle);
+      }
+      else if (Added is MarkerTable_Container)
+      {
+        AddedMarkerTableContainer(Added as MarkerTable_Container);
+      }
+      else if (Added is MarkerControlStyle)
+      {
+        AddedMarkerControlStyle(Added as MarkerControlStyle);
+      }
+      else if (Added is Marker)
+      {
+        AddedMarker(Added as Marker);
+      }
+      else if (Added is ScopeShape)
+      {
+        AddedShape(Added as ScopeShape);
+      }
+      else if (Added is AxisGroup)
+      {
+        AddedAxisGroup(Added as AxisGroup);
+      }
+      else if (Added is ChartLayer)
+      {
+        AddedChartLayer(Added as ChartLayer);
+      }
+      else if (Added is DataPool)
+      {
+        AddedDataPool(Added as DataPool);
+      }
+    }
+
+    /// <summary>
+    /// Wires a chart that joined the project to it; <see cref="RemovedChart"/> unwires it.
+    /// </summary>
+    protected virtual void AddedChart(Chart chart)
+    {
+      chart.MasterChartChanged += Chart_MasterChartChanged;
+      chart.AddToMarkerWindow += Member_AddToMarkerWindow;
+      chart.CollectAllMarker += Member_CollectAllMarker;
+    }
+
     protected override void OnSubMemberRemoved(MeasurementMemberBase Removed)
     {
       // Only the outermost removal takes the lock, so nested removals during this call leave empty
@@ -612,9 +776,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
           removedLayer.LayerWindowModel?.Dispose();
         }
       }
-      if (Removed is ControlBaseModels.Chart)
+      if (Removed is Chart)
       {
-        RemovedChart(Removed as ControlBaseModels.Chart);
+        RemovedChart(Removed as Chart);
       }
       else if (Removed is Acquisition)
       {

@@ -14,7 +14,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// the undo and redo actions, so change notifications and undo history stay in step with
         /// it.
         /// </summary>
-        private string _ReportingTriggerConfigAlias;
 
         [RefreshProperties(RefreshProperties.All)]
         [ReadOnly(false)]

@@ -19,6 +19,7 @@ using TwinCAT.Measurement.Scope.API.Model.Reporting;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
+using TriggerEventActionConverter = TwinCAT.Measurement.Scope.API.Converter.TriggerEventActionConverter;
 
 #endregion
 
@@ -249,6 +250,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         #region Namespace -  Misc
         private AutoDelete _autoDelete;
         const string ImagesDirectoryName = "Images";
+        internal delegate bool DelIsShaddow();
         internal DelIsShaddow IsShaddow;
 
         [RefreshProperties(RefreshProperties.All),
@@ -777,12 +779,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         #endregion Export
 		#region Report
-        bool _IncludeTriggerWindow;
-        bool _IncludeMarkerWindow;
-        bool _IncludeCommentWindow;
-        ReportChartBackground _ReportChartBackground;
-        TriggerExportTimeModes _ReportingTimeMode;
-        long _ReportingTimeRange;
         private ScopeObservableCollection<ReportingConfigTriplet> _ReportingTripletValue = new ScopeObservableCollection<ReportingConfigTriplet>();
 		#endregion Report
         #endregion Namespace - Namespace_Export
@@ -793,9 +789,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         #region Namespace - Group UI
 
-        private ObservableValidateCollection<Chart> _ConnectedCharts;
-        private ObservableValidateCollection<Guid> _DisconnectedChartGuids;
-        bool _SubSaveOnlyConnectedCharts;
         bool _AddComment;
 		
         #endregion Namespace - Group UI

@@ -44,6 +44,9 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         private bool isExpanded;
         private string bmp;
         private bool isSelectable = true;
+        private bool isEnabled = true;
+        private bool visibility = true;
+        private bool canExpand;
 
         protected TreeElementItem()
         {
@@ -85,6 +88,51 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         /// </summary>
         public virtual bool IsVisibilityChildAddicted => false;
 
+        /// <summary>Whether the item has children to expand.</summary>
+        public bool CanExpand => canExpand;
+
+        public bool IsEnabled
+        {
+            get { return isEnabled; }
+            set { if (isEnabled != value) { isEnabled = value; OnIsEnabledChanged(); } }
+        }
+
+        /// <summary>Whether the item itself is to be shown; the visible state also asks the updater.</summary>
+        public bool Visibility
+        {
+            get { return visibility; }
+            set { if (visibility != value) { visibility = value; refreshVisibility(); } }
+        }
+
+        protected virtual void OnCanExpandChanged()
+        {
+            RaisePropertyChanged(nameof(CanExpand));
+        }
+
+        protected virtual void OnIsEnabledChanged()
+        {
+            RaisePropertyChanged(nameof(IsEnabled));
+        }
+
+        protected virtual void refreshVisibility()
+        {
+            UpdateFullVisual();
+        }
+
+        /// <summary>Updates the enabled state of the children from their members.</summary>
+        public virtual void UpdateIsEnable()
+        {
+            foreach (var child in Children.OfType<TreeElementItem>())
+                child.UpdateIsEnable();
+        }
+
+        /// <summary>Updates the selectable state of the children.</summary>
+        public virtual void UpdateIsSelectable()
+        {
+            foreach (var child in Children.OfType<TreeElementItem>())
+                child.UpdateIsSelectable();
+        }
+
         public bool IsVisible
         {
             get { return isVisible; }
@@ -107,11 +155,16 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         {
             foreach (var child in Children)
                 child.UpdateFullVisual();
-            IsVisible = (VisibleStateUpdater?.IsVisible(this) ?? true) && (!IsVisibilityChildAddicted || Children.Any(x => x.IsVisible));
+            IsVisible = Visibility && (VisibleStateUpdater?.IsVisible(this) ?? true) && (!IsVisibilityChildAddicted || Children.Any(x => x.IsVisible));
         }
 
-        private void Children_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        protected virtual void Children_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (canExpand != Children.Count > 0)
+            {
+                canExpand = Children.Count > 0;
+                OnCanExpandChanged();
+            }
             foreach (var added in e.NewItems?.OfType<ITreeElementItem>() ?? Enumerable.Empty<ITreeElementItem>())
             {
                 added.SubChildrenChanged += Child_SubChildrenChanged;

@@ -16,6 +16,9 @@ namespace TwinCAT.Measurement.ControlBaseModels.MarkerTable
 
         public System.Drawing.Color PointColor => ReferencedMember?.DisplayColor ?? System.Drawing.Color.Empty;
 
+        /// <summary>Whether the view draws the member's colour as a dot beside the item.</summary>
+        public bool CanShowColoredDot { get; set; }
+
         protected override void OnBeforeReferencedMemberChanged()
         {
             if (ReferencedMember != null)
