@@ -146,7 +146,7 @@ namespace TwinCAT.Scope2.ScopeClient
         public static bool IsScopeServerError(this AdsErrorException error, out ScopeServerErrorCode serverError, out uint handle)
         {
             // The out values are always assigned; on a non-scope error the caller gets
-            // GeneralError and uint.MaxValue as a handle that matches no channel.
+            // UnknownError and uint.MaxValue as a handle that matches no channel.
             if (error.IsScopeServerError())
             {
                 serverError = error.ErrorCode.ToServerErrorCode();
@@ -155,7 +155,7 @@ namespace TwinCAT.Scope2.ScopeClient
             }
             else
             {
-                serverError = ScopeServerErrorCode.GeneralError;
+                serverError = ScopeServerErrorCode.UnknownError;
                 handle = uint.MaxValue;
                 return false;
             }

@@ -171,11 +171,11 @@ namespace TwinCAT.Scope2.ScopeClient
             {
                 if (IsArrayChannel(channel))
                 {
-                    SetDisplayGroup(scopeDisplayModes.ArrayChart);
+                    SetDisplayGroup(scopeDisplayModes.ARRAY);
                 }
                 else
                 {
-                    SetDisplayGroup(scopeDisplayModes.TimefunctionChart);
+                    SetDisplayGroup(scopeDisplayModes.XT);
                 }
                 if (!channel.Acquisition.Disabled)
                 {
@@ -288,7 +288,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         private void SetActualScale(IScopeChannel channel, Boolean isX = false)
         {
-            bool isscaled = header.HasFlag(HeaderKonfig.scaled);
+            bool isscaled = header.HasFlag(HeaderKonfig.XYScaling);
 
             if (isX)
             {

@@ -98,7 +98,7 @@ namespace TwinCAT.Scope2.ScopeClient
 					}
 				}
 
-				SetDisplayGroup(scopeDisplayModes.Standard);
+				SetDisplayGroup(scopeDisplayModes.XT);
 				BindChannel(earliestChannel.Acquisition.FileHandle);
 
 				SamplesPerBlock = 100;
@@ -410,7 +410,7 @@ namespace TwinCAT.Scope2.ScopeClient
 					}
 					else
 					{
-						SetDisplayGroup(out dg, IsArrayChannel(channel) ? scopeDisplayModes.Delta : scopeDisplayModes.Standard);
+						SetDisplayGroup(out dg, IsArrayChannel(channel) ? scopeDisplayModes.ARRAY : scopeDisplayModes.XT);
 						BindChannel(dg, channel.Acquisition.FileHandle);
 					}
 
@@ -465,6 +465,22 @@ namespace TwinCAT.Scope2.ScopeClient
 			writer.WriteLine("Endtime of export{0}{1}{2}{3}{4}{5}", Seperator, EndTime, Seperator, date, Seperator, hour, Seperator);
 			writer.WriteLine();
 
+			writer.Flush();
+		}
+		/// <summary>
+		/// One line per header entry chosen in the configuration (in the order of HeaderKonfig),
+		/// each channel's column as its temp file gives it, then a blank line.
+		/// </summary>
+		private void WriteChannelHeader(StreamWriter writer)
+		{
+			foreach (HeaderKonfig line in Enum.GetValues(typeof(HeaderKonfig)))
+			{
+				// Single entries only; XYScaling is an option, not a line.
+				if (line == HeaderKonfig.None || line == HeaderKonfig.XYScaling || (line & (line - 1)) != 0 || !header.HasFlag(line))
+					continue;
+				writer.WriteLine(string.Join(Seperator.ToString(), Channels.Select(channel => Files[channel].GetProperty(line))));
+			}
+			writer.WriteLine();
 			writer.Flush();
 		}
 		private void WriteCommonHeaderBlankSep(StreamWriter writer)

@@ -11,7 +11,6 @@ using TwinCAT.Scope2.Export.Diadem;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
 
-using NormeTra.UaBase;
 
 namespace TwinCAT.Scope2.ScopeClient
 {

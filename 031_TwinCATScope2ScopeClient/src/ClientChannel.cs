@@ -70,7 +70,7 @@ namespace TwinCAT.Scope2.ScopeClient
             {
                 timeFrame[sIdx] = reader.ReadInt64();
                 len = reader.ReadInt32();
-                dataFrame[sIdx] = ops.ReadBlock(reader, len);
+                dataFrame[sIdx] = ops.ReadBlock(reader, (uint)len);
             }
 
             // Scaling
@@ -369,8 +369,8 @@ namespace TwinCAT.Scope2.ScopeClient
             recordTimes.TargetSampleTime = targetSampleTime;
             // Views with a time context batch notifications over 10 s instead of 0.5 s, so they
             // are not flooded with low-rate updates.
-            long notifyTime = (description.DataAccess.TimeContext == DataAccessMode.TimeContextType.None) ? defaultNotifyTime : defaultNotifyTimeHistorical;
-            if(description.DataAccess.Source == DataAccessMode.DataAccessSource.Analytics)
+            long notifyTime = (description.DataAccess.TimeContext == DataAccessMode.TimeContextType.Present) ? defaultNotifyTime : defaultNotifyTimeHistorical;
+            if(description.DataAccess.Source == DataAccessMode.SourceType.Analytics)
             {
                 // Analytics sources always collect 250 samples per notification, whatever the
                 // sample time.

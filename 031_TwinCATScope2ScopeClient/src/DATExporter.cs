@@ -63,12 +63,12 @@ namespace TwinCAT.Scope2.ScopeClient
                             uint nValueCount = DataFile.DATDataFile.getDIAdemChannelDataFile(channelName).nValueCount;
                             // The dataset count is only known after all frames are written, so it
                             // is filled in here and not in CreateHeader.
-                            DataFile.DATHeaderFile.DATChannelHeader[kvp.Key].addHeaderEntry(DatHeader.E_HeaderEntryType.NumberOfDatasets, nValueCount);
+                            DataFile.DATHeaderFile.DATChannelHeader[kvp.Key].addHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount, nValueCount);
                             // Every element of an array channel shares one "#TIME#_" header. The
                             // check keeps the dataset count from being added to it more than once;
                             // only the first element to reach it sets the count.
-                            if (!DataFile.DATHeaderFile.DATChannelHeader["#TIME#_" + channelName].containsHeaderEntry(DatHeader.E_HeaderEntryType.NumberOfDatasets))
-                                DataFile.DATHeaderFile.DATChannelHeader["#TIME#_" + channelName].addHeaderEntry(DatHeader.E_HeaderEntryType.NumberOfDatasets, nValueCount);
+                            if (!DataFile.DATHeaderFile.DATChannelHeader["#TIME#_" + channelName].containsHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount))
+                                DataFile.DATHeaderFile.DATChannelHeader["#TIME#_" + channelName].addHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount, nValueCount);
                         }
                     }
 
@@ -185,7 +185,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
                 if (channel is IScopeXYChannel)
                 {
-                    SetDisplayGroup(scopeDisplayModes.Xy);
+                    SetDisplayGroup(scopeDisplayModes.XY);
                     BindChannel(((IScopeXYChannel)channel).XAcquisition.FileHandle, channel.Acquisition.FileHandle);
                     WriteValues = WriteXYValues;
                 }
@@ -193,12 +193,12 @@ namespace TwinCAT.Scope2.ScopeClient
                 {
                     if (IsArrayChannel(channel))
                     {
-                        SetDisplayGroup(scopeDisplayModes.ArrayView);
+                        SetDisplayGroup(scopeDisplayModes.ARRAY);
                         WriteValues = WriteArrayValues;
                     }
                     else
                     {
-                        SetDisplayGroup(scopeDisplayModes.Trend);
+                        SetDisplayGroup(scopeDisplayModes.XT);
                         WriteValues = WriteYTValues;
                     }
                     BindChannel(channel.Acquisition.FileHandle);
@@ -318,43 +318,43 @@ namespace TwinCAT.Scope2.ScopeClient
 
         private void CreateGeneralHeader()
         {
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.TestOrTrialName, ScopeView.Title);
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.VersionNumberOfDatFile, string.Empty);
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.More, "Comment");
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.Comment, "TwinCAT3 Scope View data export");
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.More, "ChannelCount");
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.Comment, Channels.Count);            
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e101_DataSetDescription, ScopeView.Title);
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e2_DataSetRevisionNr, string.Empty);
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e106_Description, "Comment");
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e102_DataSetComment, "TwinCAT3 Scope View data export");
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e106_Description, "ChannelCount");
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e102_DataSetComment, Channels.Count);            
             // The Author entry is left out entirely when the author is empty.
             if (!string.IsNullOrEmpty(Author))
-                DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.Author, Author);
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.Date, TimeNDateConversions.DateToMDY(StartTime));
-            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.Time, TimeNDateConversions.DateToHMS(StartTime));
+                DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e103_DataSetPerson, Author);
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e104_DataSetDate, TimeNDateConversions.DateToMDY(StartTime));
+            DataFile.DATHeaderFile.DATGeneralHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e105_DataSetTime, TimeNDateConversions.DateToHMS(StartTime));
         }
         private void CreateGeneralTimeHeader(uint sampleTime)
         {
             DatChannelHeader timeHeader = new DatChannelHeader();
             timeHeader.sChannelName = "#TIME#";
             timeHeader.isTimeHeader = true;
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDesc, "Time axis");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelName, "X-Axis t(s)");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelUnit, "s");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataLinkType, "IMPLICIT");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, "Time axis");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, "X-Axis t(s)");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, "s");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "IMPLICIT");
 
             // The count of implicit time steps over the recording, in whole samples. For example,
             // a 1 s span with sampleTime 10000 gives 1000. A sampleTime of 0 would divide by zero.
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.NumberOfDatasets, (EndTime - StartTime)/(long)sampleTime);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount, (EndTime - StartTime)/(long)sampleTime);
 
             // DateTime.FromFileTime gives local time. Adding 315360000000000 ticks (365 days × 10
             // years × 864000000000 ticks per day) and dividing by 10^7 turns the start into
             // seconds. The 10^7 divisor also means sampleTime is treated as 100 ns units: 10000
             // gives a raster of 0.001 s.
             double valueOffset = (DateTime.FromFileTime(StartTime).Ticks + 315360000000000L) / 10000000.0;
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ValueOffset, valueOffset);
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataGenerationRasterOrScaleFactor, sampleTime / 10000000.0);
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataGenerationAbsOffsetSec, valueOffset);
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataGenerationHasSyncData, "No");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelOrderType, "increasing");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelContentType, "TIME");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e240_StartValue, valueOffset);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e241_StepValue, sampleTime / 10000000.0);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e130_Reserve1, valueOffset);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e131_Reserve2, "No");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e253_MonotonyKeyword, "increasing");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "TIME");
 
             DataFile.DATHeaderFile.DATChannelHeader.Add(timeHeader.sChannelName, timeHeader);
         }
@@ -364,16 +364,16 @@ namespace TwinCAT.Scope2.ScopeClient
             DatChannelHeader timeHeader = new DatChannelHeader();
             timeHeader.sChannelName = "#TIME#_" + name;
             timeHeader.isTimeHeader = true;
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDesc, $"Time axis ({name})");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelName, "X-Axis t(s)");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelUnit, "s");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataLinkType, "EXPLICIT");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataReference, $"{FileName}_{name}.R64"); // e.g. "DIAdem Vehdat Test_#TIME#.R64"
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataStorageLayout, "BLOCK");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataFormat, "REAL64");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.FileChannelNumberPosition, 1);
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.NumberOfFileChannels, fileChannelCount);
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelContentType, "TIME");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, $"Time axis ({name})");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, "X-Axis t(s)");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, "s");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "EXPLICIT");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e211_FileBinding, $"{FileName}_{name}.R64"); // e.g. "DIAdem Vehdat Test_#TIME#.R64"
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e213_StoringMode, "BLOCK");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e214_DataType, "REAL64");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e221_FirstValuePointer, 1);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e222_Offset, fileChannelCount);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "TIME");
             DataFile.DATHeaderFile.DATChannelHeader.Add(timeHeader.sChannelName, timeHeader);
         }
 
@@ -382,19 +382,19 @@ namespace TwinCAT.Scope2.ScopeClient
             DatChannelHeader timeHeader = new DatChannelHeader();
             timeHeader.sChannelName = "#TIME#_" + name;
             timeHeader.isTimeHeader = true;
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDesc, $"Time axis ({name})");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelName, "X-Axis t(s)");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelUnit, "s");
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataLinkType, "IMPLICIT");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, $"Time axis ({name})");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, "X-Axis t(s)");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, "s");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "IMPLICIT");
 
             // Uses the same offset conversion as the general time header, so implicit axes for
             // single channels line up with it.
             double valueOffset = (DateTime.FromFileTime(StartTime).Ticks + 315360000000000L) / 10000000.0;
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ValueOffset, valueOffset);
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataGenerationRasterOrScaleFactor, sampleTime / 10000000.0);
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelOrderType, "increasing");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e240_StartValue, valueOffset);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e241_StepValue, sampleTime / 10000000.0);
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e253_MonotonyKeyword, "increasing");
 
-            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelContentType, "TIME");
+            timeHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "TIME");
             DataFile.DATHeaderFile.DATChannelHeader.Add(timeHeader.sChannelName, timeHeader);
         }
 
@@ -419,27 +419,27 @@ namespace TwinCAT.Scope2.ScopeClient
             DatChannelHeader channelHeader = new DatChannelHeader();
             channelHeader.sChannelName = name;
             channelHeader.isTimeHeader = false;
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDesc, name);
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelName, ChannelAcquisition.SymbolComment);
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, name);
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, ChannelAcquisition.SymbolComment);
             if (IncludeUnit)
             {
                 // Resulting unit (inkl. prefix)
                 if (IsXChannel)
-                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelUnit, channel.Style.XResultingUnit.ToString());
+                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, channel.Style.XResultingUnit.ToString());
                 else
-                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelUnit, channel.Style.ResultingUnit.ToString());
+                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, channel.Style.ResultingUnit.ToString());
             }
             else
             {
                 // Symbol type
-                channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelUnit, ChannelAcquisition.DataType.ToString());
+                channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, ChannelAcquisition.DataType.ToString());
             }
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataLinkType, "EXPLICIT");
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataReference, $"{FileName}_{fileName}.R64"); // e.g. "DIAdem Vehdat Test_#TIME#.R64"
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataStorageLayout, "BLOCK");
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataFormat, "REAL64");
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.FileChannelNumberPosition, filePosition);
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.NumberOfFileChannels, fileChannelCount);
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "EXPLICIT");
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e211_FileBinding, $"{FileName}_{fileName}.R64"); // e.g. "DIAdem Vehdat Test_#TIME#.R64"
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e213_StoringMode, "BLOCK");
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e214_DataType, "REAL64");
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e221_FirstValuePointer, filePosition);
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e222_Offset, fileChannelCount);
 
             if (OffsetAndScaleFactor)
             {
@@ -452,19 +452,19 @@ namespace TwinCAT.Scope2.ScopeClient
                     // With units included, the unit scale and the style scale multiply. For
                     // example, a unit scale of 1000 and a style factor of 0.5 give 500.
                     double scaleFactor = IncludeUnit ? channel.Style.XResultingUnit.UnitScaleResult * channel.Style.XScaleFactor : channel.Style.XScaleFactor;
-                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ValueOffset, offset);
-                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataGenerationRasterOrScaleFactor, scaleFactor);
+                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e240_StartValue, offset);
+                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e241_StepValue, scaleFactor);
                 }
                 else
                 {
                     // Same composition as the X axis, using the Y style and unit.
                     double offset = IncludeUnit ? (channel.Style.ScaleFactor * channel.Style.ResultingUnit.UnitOffsetResult) + channel.Style.Offset : channel.Style.Offset;
                     double scaleFactor = IncludeUnit ? channel.Style.ResultingUnit.UnitScaleResult * channel.Style.ScaleFactor : channel.Style.ScaleFactor;
-                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ValueOffset, offset);
-                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelDataGenerationRasterOrScaleFactor, scaleFactor);
+                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e240_StartValue, offset);
+                    channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e241_StepValue, scaleFactor);
                 }
             }
-            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.ChannelContentType, "Numeric");
+            channelHeader.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "Numeric");
             DataFile.DATHeaderFile.DATChannelHeader.Add(channelHeader.sChannelName, channelHeader);
         }
 

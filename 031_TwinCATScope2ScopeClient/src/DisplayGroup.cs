@@ -452,7 +452,7 @@ namespace TwinCAT.Scope2.ScopeClient
         }
 
         /// <summary>
-        /// In display mode of scopeDisplayModes.MultiGroupSetTime. The Position of the only timestamp displayed on the screen.
+        /// In display mode of scopeDisplayModes.SingleValue. The Position of the only timestamp displayed on the screen.
         /// </summary>
         public double SinglePosition
         {
@@ -495,7 +495,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     // A new send time resets the throttling. Only single and XY modes recompute
                     // from it here; the others use it on the next start.
                     ResetSlowDown();
-                    if (DisplayMode == scopeDisplayModes.MultiGroupSetTime)
+                    if (DisplayMode == scopeDisplayModes.SingleValue)
                     {
                         SetSingleDisplayWidth(DisplayWidth);
                     }
@@ -594,7 +594,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private void _RefreshSinglePosition()
         {
 
-            if(DisplayMode == scopeDisplayModes.MultiGroupSetTime || DisplayMode == scopeDisplayModes.MultiFrameSynchron)
+            if(DisplayMode == scopeDisplayModes.SingleValue || DisplayMode == scopeDisplayModes.MultiValuesArray)
             {
                 // The base group gets the part of the width to the right of the single position as
                 // its offset. Width 1,000,000 with position 0.25 gives 750,000; position 1 gives
@@ -619,7 +619,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
             // Single-value modes and image channels keep single values; all other channels use the
             // ordered buffer.
-            if (displayMode == scopeDisplayModes.MultiFrameSynchron || displayMode == scopeDisplayModes.MultiGroupSetTime//ref: SINGLEDISPLAY
+            if (displayMode == scopeDisplayModes.MultiValuesArray || displayMode == scopeDisplayModes.SingleValue//ref: SINGLEDISPLAY
 				|| DataTypeConverter.IsImage(channel.Description.DataType))
             {
                 tmp = new SingleValueDisplayBuffer(channel);
@@ -704,7 +704,7 @@ namespace TwinCAT.Scope2.ScopeClient
             // Single-value buffers are not time-ordered together, so BST and BET are the union of
             // all buffers, clipped to [begin, end]. Without buffers, BST becomes Int64.MaxValue
             // and BET becomes Int64.MinValue.
-            if (DisplayMode == scopeDisplayModes.MultiGroupSetTime || DisplayMode == scopeDisplayModes.MultiFrameSynchron)//ref: SINGLEDISPLAY
+            if (DisplayMode == scopeDisplayModes.SingleValue || DisplayMode == scopeDisplayModes.MultiValuesArray)//ref: SINGLEDISPLAY
             {
                 //not ordered buffer -> only redraw from start of all buffers
                 long minStart = Int64.MaxValue;
@@ -757,7 +757,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         protected void TrimBufferStart(long begin)
         {
-            if (DisplayMode == scopeDisplayModes.MultiGroupSetTime || DisplayMode == scopeDisplayModes.MultiFrameSynchron)//ref: SINGLEDISPLAY
+            if (DisplayMode == scopeDisplayModes.SingleValue || DisplayMode == scopeDisplayModes.MultiValuesArray)//ref: SINGLEDISPLAY
             {
                 //not ordered buffer -> only redraw from start of all buffers
                 long minStart = Int64.MaxValue;
@@ -820,7 +820,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 end = start + data_frame_width;
             }
 
-            if (displayMode == scopeDisplayModes.MultiGroupSetTime)
+            if (displayMode == scopeDisplayModes.SingleValue)
             {
                 // In MultiGroupSetTime the whole window is moved back when its marked point lies
                 // past the group end, plus the puffer time while recording.
@@ -845,7 +845,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
             if (start < groupStart)
             {
-                if (displayMode != scopeDisplayModes.MultiFrameSynchron && displayMode != scopeDisplayModes.MultiGroupSetTime)
+                if (displayMode != scopeDisplayModes.MultiValuesArray && displayMode != scopeDisplayModes.SingleValue)
                 {
                     start = groupStart;
                     end = groupStart + width;
@@ -1380,8 +1380,8 @@ namespace TwinCAT.Scope2.ScopeClient
                 {
                     foreach (ChannelGroup group in ChannelGroups)
                     {
-                        if (displayMode == scopeDisplayModes.MultiFrameSynchron ||      // Multi Frame Sync -> Reset after every DW section
-                            displayMode == scopeDisplayModes.MultiGroupSetTime)         // Single Display -> Reset after every redraw
+                        if (displayMode == scopeDisplayModes.MultiValuesArray ||      // Multi Frame Sync -> Reset after every DW section
+                            displayMode == scopeDisplayModes.SingleValue)         // Single Display -> Reset after every redraw
                         {
                             displayArgs.ClearDisplay = true;
                         }
@@ -1395,7 +1395,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 }
                 else
                 {
-                    if (displayMode == scopeDisplayModes.RollModeMultiValue)
+                    if (displayMode == scopeDisplayModes.XT)
                     {
                         foreach (IDisplayBuffer disp in DisplayBuffers.Values)
                         {
@@ -1414,8 +1414,8 @@ namespace TwinCAT.Scope2.ScopeClient
                             }
                         }
                     }
-                    else if (displayMode == scopeDisplayModes.MultiGroupSetTime ||  // Single Display -> RollModeSingle
-                        displayMode == scopeDisplayModes.MultiFrameSynchron)      // Multi Frame Sync -> RollModeSingle
+                    else if (displayMode == scopeDisplayModes.SingleValue ||  // Single Display -> RollModeSingle
+                        displayMode == scopeDisplayModes.MultiValuesArray)      // Multi Frame Sync -> RollModeSingle
                     {
 
                         // In single-value modes only the latest stretch of maxRecordSampleTime is
@@ -1476,13 +1476,13 @@ namespace TwinCAT.Scope2.ScopeClient
 
                     MarkerFrameEventArgs.MarkerFrame displayMarker;
 
-                    bool isLiveMarker = marker.ShowDisplayedValue && this.DisplayMode == scopeDisplayModes.MultiFrameSynchron && this.DisplayMode == scopeDisplayModes.MultiGroupSetTime;
+                    bool isLiveMarker = marker.ShowDisplayedValue && this.DisplayMode == scopeDisplayModes.MultiValuesArray && this.DisplayMode == scopeDisplayModes.SingleValue;
                     //show last values if in live mode.
 
                     if (
                             isLiveMarker ||
                             (marker.TimePosition >= this.BST && marker.TimePosition <= this.BET) ||
-                                ((this.DisplayMode == scopeDisplayModes.MultiGroupSetTime || this.DisplayMode == scopeDisplayModes.MultiFrameSynchron) &&// MULTIFREQUENZ
+                                ((this.DisplayMode == scopeDisplayModes.SingleValue || this.DisplayMode == scopeDisplayModes.MultiValuesArray) &&// MULTIFREQUENZ
                                     marker.TimePosition >= this.FST && marker.TimePosition <= this.FET)
                         )
                     {
@@ -1501,7 +1501,7 @@ namespace TwinCAT.Scope2.ScopeClient
 						foreach (var channel in marker.GetClientChannels().Where(x => this.DisplayBuffers.ContainsKey(x))) {
 							// In these modes the picked value and timestamp come from the buffer
 							// start, whatever fraction or time is passed.
-							if (this.DisplayMode == scopeDisplayModes.MultiFrameSynchron) {// MULTIFREQUENZ
+							if (this.DisplayMode == scopeDisplayModes.MultiValuesArray) {// MULTIFREQUENZ
 								displayMarker.Channels.Add(channel);
 								Tuple<long, object> data = PickChannelData(channel, 1f);
 								if (data != null)
@@ -1510,7 +1510,7 @@ namespace TwinCAT.Scope2.ScopeClient
 									displayMarker.Values.Add(data.Item2);
 								}
 							}
-							else if (this.DisplayMode == scopeDisplayModes.RollModeMultiValue || this.DisplayMode == scopeDisplayModes.RollModeSingleValue || this.DisplayMode == scopeDisplayModes.XY)
+							else if (this.DisplayMode == scopeDisplayModes.XT || this.DisplayMode == scopeDisplayModes.Fusion || this.DisplayMode == scopeDisplayModes.XY)
 							{
 								displayMarker.Channels.Add(channel);
 								Tuple<long, object> data = PickChannelData(channel, sampleTime);
@@ -1520,7 +1520,7 @@ namespace TwinCAT.Scope2.ScopeClient
 									displayMarker.Values.Add(data.Item2);
 								}
 							}
-							else if(this.DisplayMode == scopeDisplayModes.MultiGroupSetTime)
+							else if(this.DisplayMode == scopeDisplayModes.SingleValue)
                             {
 								displayMarker.Channels.Add(channel);
 								Tuple<long, object> data = PickChannelData(channel, 1f);
@@ -1533,7 +1533,7 @@ namespace TwinCAT.Scope2.ScopeClient
 							}
 						}
                     }
-                    else if (baseGroup.Connected && ConnectedClient != null && ConnectedClient.State >= ScopeClientStates.STOP && marker.GetClientChannels().Count > 0 && marker.TimePosition >= this.RecordStartTime && marker.TimePosition <= this.EndTime)
+                    else if (baseGroup.Connected && ConnectedClient != null && ConnectedClient.State >= ScopeClientStates.RECORD && marker.GetClientChannels().Count > 0 && marker.TimePosition >= this.RecordStartTime && marker.TimePosition <= this.EndTime)
                     {
                         // A server lookup needs a connected base group, a client state of at least
                         // STOP, channels on the marker, and a position within the recorded range.
@@ -1570,7 +1570,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 long newET = this.DET;
                 long newST = this.DST;
 
-                if (displayMode == scopeDisplayModes.MultiGroupSetTime)
+                if (displayMode == scopeDisplayModes.SingleValue)
                 {
                     // With a single position below 1, the window end runs ahead of the frame end
                     // by the part of the width to the right of that position. With width 1000,
@@ -1985,7 +1985,7 @@ namespace TwinCAT.Scope2.ScopeClient
 				// client state is beyond RUN.
 				slower = 5;
 				StopDisplay();
-				if (parent.State > ScopeClientStates.RUN)
+				if (parent.State > ScopeClientStates.REPLY)
 				{
 					parent.DisconnectServer();
 				}
@@ -2493,7 +2493,7 @@ namespace TwinCAT.Scope2.ScopeClient
             // The samples per frame are then overwritten with room for min/max pairs plus a
             // margin: 2 × (51,000 / 3000 + 3) = 40 in the example. In MultiFrameSynchron the value
             // is 1.
-            samples_per_frame = displayMode == scopeDisplayModes.MultiFrameSynchron ? 1L : 2 * (data_frame_width / sample_width + (long)3);
+            samples_per_frame = displayMode == scopeDisplayModes.MultiValuesArray ? 1L : 2 * (data_frame_width / sample_width + (long)3);
             // Info frames come with each data frame, but no further apart than MaxInfoFrameTime
             // and no closer together than the longest channel sample time.
             info_frame_time = Math.Min(data_frame_width, DisplaySpeedHelper.MaxInfoFrameTime);
@@ -3072,7 +3072,7 @@ namespace TwinCAT.Scope2.ScopeClient
             OrderStatusTimes();
 
             // Nothing is started in state RUN or beyond, or when no data has been recorded yet.
-            if (this.parent.State >= ScopeClientStates.RUN || this.parent.EndTime <= this.parent.StartTime)
+            if (this.parent.State >= ScopeClientStates.REPLY || this.parent.EndTime <= this.parent.StartTime)
             {
                 return;
             }
@@ -3163,7 +3163,7 @@ namespace TwinCAT.Scope2.ScopeClient
             }
             // In MultiFrameSynchron, frames start on multiples of the frame width from record
             // start. With record start 0 and width 100, FST 250 becomes 200.
-            if (this.DisplayMode == scopeDisplayModes.MultiFrameSynchron && (FST - this.RecordStartTime) % this.data_frame_width > 0)
+            if (this.DisplayMode == scopeDisplayModes.MultiValuesArray && (FST - this.RecordStartTime) % this.data_frame_width > 0)
             {
                 FST -= (FST - this.RecordStartTime) % this.data_frame_width;
             }
@@ -3182,7 +3182,7 @@ namespace TwinCAT.Scope2.ScopeClient
             FET = FST + data_frame_width;
 
             // start at first frame and calculate times
-            if (displayMode == scopeDisplayModes.MultiGroupSetTime)
+            if (displayMode == scopeDisplayModes.SingleValue)
             {
                 // MultiGroupSetTime streams from the record end; the other modes stream from the
                 // next frame start.
@@ -3261,7 +3261,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 }
 
                 Goto(DST);
-                if (displayMode == scopeDisplayModes.MultiGroupSetTime)
+                if (displayMode == scopeDisplayModes.SingleValue)
                 {
                     if (BST < DST)
                     {
@@ -3348,7 +3348,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     DST = RecordStartTime;
                 }
                 Goto(DST + space);
-                if (displayMode == scopeDisplayModes.MultiGroupSetTime)
+                if (displayMode == scopeDisplayModes.SingleValue)
                 {
                     if (BST < DST)
                     {
@@ -3375,7 +3375,7 @@ namespace TwinCAT.Scope2.ScopeClient
             }
             else
             {
-                if (displayMode == scopeDisplayModes.MultiFrameSynchron || displayMode == scopeDisplayModes.MultiGroupSetTime)
+                if (displayMode == scopeDisplayModes.MultiValuesArray || displayMode == scopeDisplayModes.SingleValue)
                 {
                     // Backward steps keep DST at least one step past record start, so the new
                     // start does not fall before it.
@@ -3568,11 +3568,11 @@ namespace TwinCAT.Scope2.ScopeClient
         {
             // A window outside the buffered range, and any window in the single-value modes,
             // reloads the buffers completely.
-            if (DET < BST || BET < DST || DisplayMode ==  scopeDisplayModes.MultiFrameSynchron || DisplayMode == scopeDisplayModes.MultiGroupSetTime)
+            if (DET < BST || BET < DST || DisplayMode ==  scopeDisplayModes.MultiValuesArray || DisplayMode == scopeDisplayModes.SingleValue)
             {
                 ClearDisplayBuffers();
                 long frameEnd = DET - DST;
-                if (displayMode == scopeDisplayModes.MultiGroupSetTime)
+                if (displayMode == scopeDisplayModes.SingleValue)
                 {
                     if (frameEnd < UsedDisplayWidth)
                     {
@@ -3615,7 +3615,7 @@ namespace TwinCAT.Scope2.ScopeClient
                         frameStart = data_frame_width;
                     }
 
-                    if (displayMode == scopeDisplayModes.MultiGroupSetTime || DisplayMode == scopeDisplayModes.MultiFrameSynchron)
+                    if (displayMode == scopeDisplayModes.SingleValue || DisplayMode == scopeDisplayModes.MultiValuesArray)
                     {
                         // Single-value modes start one minimum sample time earlier, so a sample at
                         // or before the window start is present.
@@ -3671,11 +3671,11 @@ namespace TwinCAT.Scope2.ScopeClient
 
         public Tuple<long, object> PickChannelData(ClientChannel channel, long timeStamp)
         {
-            if (this.parent.State == ScopeClientStates.NOTCONNECTED || this.parent.State == ScopeClientStates.CONFIG)
+            if (this.parent.State == ScopeClientStates.INVALID || this.parent.State == ScopeClientStates.CONFIG)
             {
                 return null;
             }
-            if (this.parent.State < ScopeClientStates.STOP)
+            if (this.parent.State < ScopeClientStates.RECORD)
             {
                 return null;
             }
@@ -3684,7 +3684,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 return null;
             }
 
-            if (this.DisplayMode == scopeDisplayModes.MultiFrameSynchron || displayMode == scopeDisplayModes.MultiGroupSetTime)// Mults
+            if (this.DisplayMode == scopeDisplayModes.MultiValuesArray || displayMode == scopeDisplayModes.SingleValue)// Mults
             {
                 //return value at beginning of recent frame not at user-input position -> no overload on zooming or idle config changes
                 var v = DisplayBuffers[channel];
@@ -3741,11 +3741,11 @@ namespace TwinCAT.Scope2.ScopeClient
         public long PickChannelTime(ClientChannel channel, int idx)
         {
 
-            if (this.parent.State == ScopeClientStates.NOTCONNECTED || this.parent.State == ScopeClientStates.CONFIG)
+            if (this.parent.State == ScopeClientStates.INVALID || this.parent.State == ScopeClientStates.CONFIG)
             {
                 return 0;
             }
-            if (this.parent.State < ScopeClientStates.STOP)
+            if (this.parent.State < ScopeClientStates.RECORD)
             {
                 return 0;
             }
@@ -3754,7 +3754,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         public DisplayFrameEventArgs.ChannelFrame GetChannelDisplay(ClientChannel Channel)
         {
-            if (this.parent.State < ScopeClientStates.STOP)
+            if (this.parent.State < ScopeClientStates.RECORD)
             {
                 throw new ScopeClientException(ScopeClientErrorCode.ClientStateInvalid, parent.State);
             }
@@ -3768,7 +3768,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         public DisplayFrameEventArgs.ChannelFrame? GetXYChannelDisplay(ClientChannel xChannel, ClientChannel yChannel)
         {
-            if (this.parent.State < ScopeClientStates.STOP)
+            if (this.parent.State < ScopeClientStates.RECORD)
             {
                 throw new ScopeClientException(ScopeClientErrorCode.ClientStateInvalid, this.parent.State);
             }
@@ -3863,7 +3863,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     if (channelFrame.Times.Length > 0)
                     {
                         DisplayBuffers[channelFrame.Channel].AddDisplayFrame(channelFrame);
-                        if(DisplayMode == scopeDisplayModes.MultiGroupSetTime)
+                        if(DisplayMode == scopeDisplayModes.SingleValue)
                         {
                             // In MultiGroupSetTime the frame follows the end of the last buffered
                             // channel.
@@ -3896,7 +3896,7 @@ namespace TwinCAT.Scope2.ScopeClient
                         DET = TriggerTime;
                         DST = DET - UsedDisplayWidth;
 
-                        if (DisplayMode == scopeDisplayModes.RollModeMultiValue || DisplayMode == scopeDisplayModes.XY)
+                        if (DisplayMode == scopeDisplayModes.XT || DisplayMode == scopeDisplayModes.XY)
                         {
                             ThrowDisplayFrameEvent(true, false, true, DST, DET);
                         }
@@ -3906,7 +3906,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
                         this.TrimBufferStart(DST - maxRecordSampleTime - BufferDisplayOverhang);
 
-                        if (DisplayMode == scopeDisplayModes.RollModeSingleValue)
+                        if (DisplayMode == scopeDisplayModes.Fusion)
                         {
                             //restart frame as trigger event.
                             this.StopDisplay();
@@ -4012,7 +4012,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     }
                     switch (displayMode)
                     {
-                        case scopeDisplayModes.RollModeMultiValue:
+                        case scopeDisplayModes.XT:
                         case scopeDisplayModes.XY:
                             if (FST < BST)
                             {
@@ -4024,13 +4024,13 @@ namespace TwinCAT.Scope2.ScopeClient
                                 NewDisplayFrameRoll();
                             }
                             break;
-                        case scopeDisplayModes.MultiFrameSynchron:
+                        case scopeDisplayModes.MultiValuesArray:
                             if (BET >= FST)
                             {
                                 NewDisplayFrameRoll();
                             }
                             break;
-                        case scopeDisplayModes.RollModeSingleValue:
+                        case scopeDisplayModes.Fusion:
                             // RollModeSingleValue needs the frame start to lie inside the buffered
                             // range.
                             if (BET >= FST && BST <= FST)
@@ -4038,7 +4038,7 @@ namespace TwinCAT.Scope2.ScopeClient
                                 NewDisplayFrameRoll();
                             }
                             break;
-                        case scopeDisplayModes.MultiGroupSetTime:
+                        case scopeDisplayModes.SingleValue:
                             if (BET >= FST)
                             {
                                 NewDisplayFrameRoll();
@@ -4057,9 +4057,9 @@ namespace TwinCAT.Scope2.ScopeClient
                 // this frame's end; with a preferred send time it covers the last width ending
                 // that far beyond it. With end 5000, preferred 200 and width 1000: FST 4200, FET
                 // 5200.
-                if (displayMode != scopeDisplayModes.MultiGroupSetTime)
+                if (displayMode != scopeDisplayModes.SingleValue)
                 {
-                    if (Preferred_send_time == 0 || displayMode == scopeDisplayModes.MultiFrameSynchron)
+                    if (Preferred_send_time == 0 || displayMode == scopeDisplayModes.MultiValuesArray)
                     {
                         FST = e.FrameEndTime;
                         FET = FST + data_frame_width;

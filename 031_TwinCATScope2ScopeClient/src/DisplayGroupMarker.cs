@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using TwinCAT.Ads;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.ScopeClient
 {

@@ -21,7 +21,7 @@ namespace TwinCAT.Scope2.ScopeClient
             filePath = "ScopeViewControl Export-Event";
             // BlockWidth is used as a divisor for the block count, so it must not be zero.
             BlockWidth = eventProperties.BlockWidth;
-            this.eventdelegate = eventProperties.Eventdelegate;
+            this.eventdelegate = eventProperties.ExportEvent;
             this.mode = eventProperties.Mode;
         }
 
@@ -78,7 +78,7 @@ namespace TwinCAT.Scope2.ScopeClient
                         // Array groups and normal groups keep separate high-water marks, so
                         // replaying array data never skips normal samples that share a timestamp
                         // range, and the reverse.
-                        if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.DisplayArray)
+                        if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY)
                             index = e.ChannelFrames[i].Times.FindIndex(delegate (long t) { return t > lastEventExportTimeArray; });
                         else
                             index = e.ChannelFrames[i].Times.FindIndex(delegate (long t) { return t > lastEventExportTime; });
@@ -100,7 +100,7 @@ namespace TwinCAT.Scope2.ScopeClient
                             // sampleCount is zero that frame belongs to an earlier channel, and
                             // with an empty list this throws and the catch cancels the export.
                             long lastSamplingTime = lastFrame.Times[(lastFrame.Times.Count - 1)];
-                            if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.DisplayArray)
+                            if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY)
                             {
                                 if (lastSamplingTime > lastExportTimeArray)
                                     lastExportTimeArray = lastSamplingTime;
@@ -205,7 +205,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     if (channel is IScopeXYChannel)
                     {
                         //Setting up a new displaygroup
-                        SetDisplayGroup(scopeDisplayModes.DisplayXYY2);
+                        SetDisplayGroup(scopeDisplayModes.XY);
                         //Bind x channel and then y channel
                         this.BindChannel(((IScopeXYChannel)(channel)).XAcquisition.FileHandle, channel.Acquisition.FileHandle);
                     }
@@ -213,10 +213,10 @@ namespace TwinCAT.Scope2.ScopeClient
                     {
                         if (IsArrayChannel(channel))
                             //Setting up a new displaygroup
-                            SetDisplayGroup(scopeDisplayModes.DisplayArray);
+                            SetDisplayGroup(scopeDisplayModes.ARRAY);
                         else
                             //Setting up a new displaygroup
-                            SetDisplayGroup(scopeDisplayModes.DisplayNormal);
+                            SetDisplayGroup(scopeDisplayModes.XT);
                         //Binding channel
                         this.BindChannel(channel.Acquisition.FileHandle);
                     }
@@ -270,7 +270,7 @@ namespace TwinCAT.Scope2.ScopeClient
             try
             {
                 //displaygroup for array channels
-                dgArray = ActiveClient.CreateGroup(scopeDisplayModes.DisplayArray);
+                dgArray = ActiveClient.CreateGroup(scopeDisplayModes.ARRAY);
                 dgArray.DisplayEvent += new EventHandler<DisplayFrameEventArgs>(this.DisplayEvent);
 
                 // uint.MaxValue marks that no channel of that kind was found; later checks compare
@@ -279,7 +279,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 uint samplingTimeArrayChannel = uint.MaxValue;
 
                 //set up the new displaygroup
-                SetDisplayGroup(scopeDisplayModes.DisplayNormal);
+                SetDisplayGroup(scopeDisplayModes.XT);
 
                 foreach (IScopeChannel channel in this.Channels)
                 {

@@ -27,7 +27,7 @@ namespace TwinCAT.Scope2.ScopeClient
             this.frameEndTime = frameEndTime;
             this.frameStartTime = frameStartTime;
             this.channelFrames = new List<IChannelFrame>(channelCount);
-            this.errorCode = ScopeServerErrorCode.SCOPE_ERR_NOERROR;
+            this.errorCode = ScopeServerErrorCode.NoError;
         }
         /// <summary>
         /// Frames built here have no channel list, so ChannelFrames is null and callers should

@@ -9,7 +9,7 @@ namespace TwinCAT.Scope2.ScopeClient
 	public class OverwriteDisplayGroup : DisplayGroup
 	{
 		internal OverwriteDisplayGroup(TcAdsScopeClient parent, ReceiveMultiGroup baseGroup, int maxResolution)
-			: base(parent, baseGroup, maxResolution, scopeDisplayModes.OVERWRITE, 0)
+			: base(parent, baseGroup, maxResolution, scopeDisplayModes.YTOverwrite, 0)
 		{
 		}
 
@@ -223,7 +223,7 @@ namespace TwinCAT.Scope2.ScopeClient
 				}
 				catch (Exception e)
 				{
-					LoggingManager.LogLine(new ClientLog("Failed to assign cores -> " + e.Message, Severity.Error, source: "Scope Client", objectValue: this));
+					LoggingManager.LogLine(new ClientLog("Failed to assign cores -> " + e.Message, Severity.Error, category: "Scope Client", data: this));
 				}
 			}
 			var args = new DisplayFrameEventArgs(forward, timesOnly, clear, RecordStartTime, EndTime, Position);

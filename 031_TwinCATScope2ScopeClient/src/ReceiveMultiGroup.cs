@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using LoggingManager;
+using Logging;
 using TwinCAT.Ads;
 using TwinCAT.Scope2.Communications;
 
@@ -554,8 +554,8 @@ namespace TwinCAT.Scope2.ScopeClient
         /// </summary>
         public void StopDisplay()
         {
-            // In STOPPED the server is not contacted and only the local flag is cleared.
-            if (parent.State == ScopeClientStates.STOPPED)
+            // In a stopped state the server is not contacted and only the local flag is cleared.
+            if (parent.State.IsStopped())
             {
                 this.live = false;
                 return;

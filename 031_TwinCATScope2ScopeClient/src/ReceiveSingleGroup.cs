@@ -295,7 +295,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private Int64 GetMaxLength(Int64 maxSamples, scopeDisplayModes dispMode)
         {
             Int64 requestMaxLength = ResDisplayFrame.HeaderLength;
-            if (dispMode != scopeDisplayModes.CYCLIC_INFO_CHANNEL)
+            if (dispMode != scopeDisplayModes.SingleValue)
             {
                 foreach (ClientChannel channel in this.channels.Values)
                 {
@@ -457,7 +457,7 @@ namespace TwinCAT.Scope2.ScopeClient
         internal void ReceiveOrderedFrame(Exception err)
         {
 
-            ScopeServerErrorCode errorCode = ScopeServerErrorCode.ADSERR_SCOPE_ITF_SENDFRAME;
+            ScopeServerErrorCode errorCode = ScopeServerErrorCode.StatusNotificationFailed;
             if (err is AdsErrorException)        
             {
                 errorCode = (ScopeServerErrorCode)(err as AdsErrorException).ErrorCode;
@@ -660,7 +660,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 }
                 // Unbinding while live is refused only when the parent state is below
                 // CONN_RCV_GRP_CONNECTED.
-                if (this.live && (this.parent.State < ScopeClientStates.CONN_RCV_GRP_CONNECTED))
+                if (this.live && (this.parent.State < ScopeClientStates.CONNECTED))
                 {
                     throw new InvalidOperationException("Could not unbind channel while SingleGroup is live.");
 
@@ -737,7 +737,7 @@ namespace TwinCAT.Scope2.ScopeClient
                               Int64 samplesPerFrame, Int64 displayWidth)
         {
 
-            if (this.parent.State < ScopeClientStates.RECORD_ORDERED)
+            if (this.parent.State < ScopeClientStates.RECORD)
             {
                 throw new ScopeClientException(ScopeClientErrorCode.ClientStateInvalid, this.parent.State);
             }
@@ -832,7 +832,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         internal void OrderStatusTimes()
         {
-            if (this.parent.State < ScopeClientStates.RECORD_ORDERED)
+            if (this.parent.State < ScopeClientStates.RECORD)
             {
                 throw new ScopeClientException(ScopeClientErrorCode.ClientStateInvalid, this.parent.State);
             }
@@ -849,7 +849,7 @@ namespace TwinCAT.Scope2.ScopeClient
         {
             // Any state at or above RECORD_DISPLAY means the display already runs, and the call is
             // silently ignored.
-            if (this.parent.State >= ScopeClientStates.RECORD_DISPLAY)
+            if (this.parent.State >= ScopeClientStates.REPLY)
             {
                 return;
             }
@@ -905,7 +905,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         public void StopDisplay()
         {
-            if (this.parent.State < ScopeClientStates.RECORD_ORDERED)
+            if (this.parent.State < ScopeClientStates.RECORD)
             {
                 throw new ScopeClientException(ScopeClientErrorCode.ClientStateInvalid, this.parent.State);
             }

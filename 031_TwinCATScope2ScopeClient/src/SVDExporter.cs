@@ -227,8 +227,8 @@ namespace TwinCAT.Scope2.ScopeClient
                 scopeDisplayModes displayMode = Chart.ChartType;
                 switch (displayMode)
                 {
-                    case scopeDisplayModes.attached:
-                    case scopeDisplayModes.omni:
+                    case scopeDisplayModes.XT:
+                    case scopeDisplayModes.YTOverwrite:
                         foreach (IScopeYAxis YAxis in Chart.YAxes)
                         {
                             ScopeYAxisSerializable serializableAxis = ScopeYAxisSerializable.CreateEmpty(YAxis);
@@ -273,7 +273,7 @@ namespace TwinCAT.Scope2.ScopeClient
                             }
                         }
                         break;
-                    case scopeDisplayModes.array:
+                    case scopeDisplayModes.ARRAY:
                         // Array axes are taken from the chart's YAxes collection, and each one is
                         // expected to be an IScopeArrayAxis.
                         foreach (IScopeArrayAxis ArrayAxis in Chart.YAxes)

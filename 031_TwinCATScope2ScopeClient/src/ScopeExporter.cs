@@ -85,13 +85,13 @@ namespace TwinCAT.Scope2.ScopeClient
             // An unlisted format returns null, so callers must check the result.
             switch (exportKonfig.Format)
             {
-                case ExportFormat.csv:
+                case ExportFormat.CSV:
                     return new CSVExporter(exportKonfig, client);
                 case ExportFormat.TDMS:
                     return new TDMSExporter(exportKonfig, client);
-                case ExportFormat.D7D:
+                case ExportFormat.DAT:
                     return new DATExporter(exportKonfig, client);
-                case ExportFormat.bin:
+                case ExportFormat.BIN:
                     return new BINExporter(exportKonfig, client);
 				case ExportFormat.SVD:
 					return new SVDExporter(exportKonfig, client);
@@ -449,7 +449,7 @@ namespace TwinCAT.Scope2.ScopeClient
 			if (displayGroup == null)
 				throw new InvalidOperationException("Display group not initialized.");
 			// Pair binding needs an xy group.
-			if (displayGroup.DisplayMode != scopeDisplayModes.xy)
+			if (displayGroup.DisplayMode != scopeDisplayModes.XY)
 				throw new InvalidOperationException("Display group wrong initialized.");
 
 			// Channels are matched by FileHandle, and the first match wins if handles repeat.
@@ -471,7 +471,7 @@ namespace TwinCAT.Scope2.ScopeClient
 			if (displayGroup == null)
 				throw new InvalidOperationException("Display group not initialized.");
 			// Single-channel binding rejects both xy and oscillogram groups.
-			if (displayGroup.DisplayMode == scopeDisplayModes.xy || displayGroup.DisplayMode == scopeDisplayModes.oscillogram)
+			if (displayGroup.DisplayMode == scopeDisplayModes.XY || displayGroup.DisplayMode == scopeDisplayModes.XYZ)
 				throw new InvalidOperationException("Display group wrong initialized.");
 
 			var yChannel = ActiveClient.Channels.FirstOrDefault(cc => cc.FileHandle == yFileHandle);
@@ -490,7 +490,7 @@ namespace TwinCAT.Scope2.ScopeClient
 		{
 			if (displayGroup == null)
 				throw new InvalidOperationException("Display group not initialized.");
-			if (displayGroup.DisplayMode == scopeDisplayModes.xy || displayGroup.DisplayMode == scopeDisplayModes.oscillogram)
+			if (displayGroup.DisplayMode == scopeDisplayModes.XY || displayGroup.DisplayMode == scopeDisplayModes.XYZ)
 				throw new InvalidOperationException("Display group wrong initialized.");
 
 			var yChannel = ActiveClient.Channels.FirstOrDefault(cc => cc.FileHandle == yFileHandle);
@@ -509,7 +509,7 @@ namespace TwinCAT.Scope2.ScopeClient
 		{
 			if (displayGroup == null)
 				throw new InvalidOperationException("Display group not initialized.");
-			if (displayGroup.DisplayMode != scopeDisplayModes.xy)
+			if (displayGroup.DisplayMode != scopeDisplayModes.XY)
 				throw new InvalidOperationException("Display group wrong initialized.");
 
 			var xChannel = ActiveClient.Channels.FirstOrDefault(cc => cc.FileHandle == xFileHandle);

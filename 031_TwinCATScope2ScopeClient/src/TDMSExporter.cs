@@ -93,7 +93,7 @@ namespace TwinCAT.Scope2.ScopeClient
             {
                 // Array charts always get one group per channel, whatever groupBY says, because an
                 // array group holds exactly one channel of fixed array length.
-                if (chart.ChartType == scopeDisplayModes.scopeDisplayArray)
+                if (chart.ChartType == scopeDisplayModes.ARRAY)
                 {
                     foreach (IScopeYAxis scopeYAxis in chart.YAxes)
                     {
@@ -124,7 +124,7 @@ namespace TwinCAT.Scope2.ScopeClient
                                 // stored and replaced only when the grouping level ends, so
                                 // channels keep collecting until then: for GroupByScope, every
                                 // chart adds to one list.
-                                if (groupBY == TDMSGroupBY.GroupByChannel)
+                                if (groupBY == TDMSGroupBY.Channel)
                                 {
                                     GroupedChannelList.Add(channel.Name, channels);
                                     channels = new List<IScopeChannel>();
@@ -133,7 +133,7 @@ namespace TwinCAT.Scope2.ScopeClient
                         }
                         // Empty axes create no group, so no group ever has an empty list and
                         // channels[0] is safe in the header code.
-                        if (groupBY == TDMSGroupBY.GroupByYAxes && channels.Count != 0)
+                        if (groupBY == TDMSGroupBY.Axis && channels.Count != 0)
                         {
                             GroupedChannelList.Add(scopeYAxis.Name, channels);
                             channels = new List<IScopeChannel>();
@@ -149,20 +149,20 @@ namespace TwinCAT.Scope2.ScopeClient
                             {
                                 channels.Add(channel);
 
-                                if (groupBY == TDMSGroupBY.GroupByChannel)
+                                if (groupBY == TDMSGroupBY.Channel)
                                 {
                                     GroupedChannelList.Add(channel.Name, channels);
                                     channels = new List<IScopeChannel>();
                                 }
                             }
                         }
-                        if (groupBY == TDMSGroupBY.GroupByYAxes && channels.Count != 0)
+                        if (groupBY == TDMSGroupBY.Axis && channels.Count != 0)
                         {
                             GroupedChannelList.Add(scopeXYAxis.Name, channels);
                             channels = new List<IScopeChannel>();
                         }
                     }
-                    if (groupBY == TDMSGroupBY.GroupByCharts && channels.Count != 0)
+                    if (groupBY == TDMSGroupBY.Chart && channels.Count != 0)
                     {
                         GroupedChannelList.Add(chart.Name, channels);
                         channels = new List<IScopeChannel>();
@@ -172,7 +172,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
             // For GroupByScope the whole view is one group named after the scope; nothing is added
             // if no selected channel was found.
-            if (groupBY == TDMSGroupBY.GroupByScope && channels.Count != 0)
+            if (groupBY == TDMSGroupBY.Projekt && channels.Count != 0)
             {
                 GroupedChannelList.Add(ScopeName, channels);
             }
@@ -212,7 +212,7 @@ namespace TwinCAT.Scope2.ScopeClient
             }
             if (OneTimeStamp)
             {
-                TDMSFile.AddTDMSChannel(groupName, "Time axis", CommonTdms.DDCDataType.DT_DDC_TIMESTAMP, "Time axis",
+                TDMSFile.AddTDMSChannel(groupName, "Time axis", CommonTdms.DDCDataType.DDC_Timestamp, "Time axis",
                     "s", 1, 0, ulong.MaxValue, false);
                 ChannelCount++;
             }
@@ -315,7 +315,7 @@ namespace TwinCAT.Scope2.ScopeClient
                         // The XY time axis is added after the _X and _Y channels, unlike plain
                         // channels, where it comes first.
                         TDMSFile.AddTDMSChannel(groupName, string.Format("Time axis ({0})", XYChannel.Name),
-                            CommonTdms.DDCDataType.DT_DDC_TIMESTAMP, "Time axis",
+                            CommonTdms.DDCDataType.DDC_Timestamp, "Time axis",
                             "s", 1, 0, ulong.MaxValue, false);
                     }
                 }
@@ -326,7 +326,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private void AddTdmsChannelHeader(string grpName, string chName, Scope2DataType dType, string comt, string Unit, double ScaleFactor, double Offset, ulong BitMask)
         {
             TDMSFile.AddTDMSChannel(grpName, string.Format("Time axis ({0})", chName),
-                            CommonTdms.DDCDataType.DT_DDC_TIMESTAMP, "Time axis",
+                            CommonTdms.DDCDataType.DDC_Timestamp, "Time axis",
                             "s", 1, 0, ulong.MaxValue, false);
             AddTDMSDataChannelHeader(grpName, chName, dType, comt, IncludeUnit? Unit: null, ScaleFactor, Offset, BitMask);
         }
@@ -342,62 +342,62 @@ namespace TwinCAT.Scope2.ScopeClient
             if (sUnit == null)
             {
                 sUnit = dType.ToString();
-                if (dType == Scope2DataType.BOOL)
+                if (dType == Scope2DataType.BIT)
                     sUnit = "BOOLEAN";
             }
 
             switch (dType)
             {
-                case Scope2DataType.BOOL:
+                case Scope2DataType.BIT:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_UINT8, comment,
+                    CommonTdms.DDCDataType.DDC_UInt8, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.DINT:
+                case Scope2DataType.INT32:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_INT32, comment,
+                    CommonTdms.DDCDataType.DDC_Int32, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.INT:
+                case Scope2DataType.INT16:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_INT16, comment,
+                    CommonTdms.DDCDataType.DDC_Int16, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
                 // LINT, UDINT, UINT and ULINT are stored as FLOAT64, and SINT as INT16.
-                case Scope2DataType.LINT:
+                case Scope2DataType.INT64:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_FLOAT64, comment,
+                    CommonTdms.DDCDataType.DDC_Double, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.LREAL:
+                case Scope2DataType.REAL64:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_FLOAT64, comment,
+                    CommonTdms.DDCDataType.DDC_Double, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.REAL:
+                case Scope2DataType.REAL32:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_FLOAT32, comment,
+                    CommonTdms.DDCDataType.DDC_Float, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.SINT:
+                case Scope2DataType.INT8:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_INT16, comment,
+                    CommonTdms.DDCDataType.DDC_Int16, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.UDINT:
+                case Scope2DataType.UINT32:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_FLOAT64, comment,
+                    CommonTdms.DDCDataType.DDC_Double, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.USINT:
+                case Scope2DataType.UINT8:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                    CommonTdms.DDCDataType.DT_DDC_UINT8, comment,
+                    CommonTdms.DDCDataType.DDC_UInt8, comment,
                     sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
-                case Scope2DataType.UINT:
-                case Scope2DataType.ULINT:
+                case Scope2DataType.UINT16:
+                case Scope2DataType.UINT64:
                     TDMSFile.AddTDMSChannel(grpName, chName,
-                   CommonTdms.DDCDataType.DT_DDC_FLOAT64, comment,
+                   CommonTdms.DDCDataType.DDC_Double, comment,
                    sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                     break;
             }
@@ -509,7 +509,7 @@ namespace TwinCAT.Scope2.ScopeClient
         {
             try
             {
-                SetDisplayGroup(scopeDisplayModes.scopeDisplayTime);
+                SetDisplayGroup(scopeDisplayModes.XT);
                 DisplayEventDelegate = DisplayEvent_ExportTimeAxis;
                 uint SampleTime = GetSampleTimeFromChannel(channel);
 
@@ -588,16 +588,16 @@ namespace TwinCAT.Scope2.ScopeClient
                 
                 if (channel is IScopeXYChannel)
                 {
-                    SetDisplayGroup(scopeDisplayModes.scopeDisplayXY);
+                    SetDisplayGroup(scopeDisplayModes.XY);
                     BindChannel(((IScopeXYChannel)channel).XAcquisition.FileHandle, channel.Acquisition.FileHandle);
                 }
                 else
                 {
                     if(IsArrayChannel(channel))
-                        SetDisplayGroup(scopeDisplayModes.scopeDisplayArray);
+                        SetDisplayGroup(scopeDisplayModes.ARRAY);
 
                     else
-                        SetDisplayGroup(scopeDisplayModes.scopeDisplayTime);
+                        SetDisplayGroup(scopeDisplayModes.XT);
 
                     BindChannel(channel.Acquisition.FileHandle);
                 }

@@ -139,7 +139,7 @@ namespace TwinCAT.Scope2.ScopeClient
         /// interval instead of a threshold.
         /// </summary>
         internal TcAdsScopeClientSingleTriggerSet_Channel(SingleTriggerGroup parent, ClientChannel targetChannel, TriggerCombineOptions combineOption, Int64 interval,uint clientHandle)
-            : this(parent, targetChannel, combineOption, TriggerReleaseOptions.DYNAMIC, clientHandle)
+            : this(parent, targetChannel, combineOption, TriggerReleaseOptions.TimeInterval, clientHandle)
         {
             this.interval = interval;
             // The bind settings are a snapshot taken at construction, so later changes to

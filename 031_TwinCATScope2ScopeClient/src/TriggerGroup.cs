@@ -587,37 +587,37 @@ namespace TwinCAT.Scope2.ScopeClient
             bool triggerReleased = true;
             switch (this.triggerAction)
             {
-                case TriggerEventAction.Default:
-                case TriggerEventAction.TimePreTrigger:
-                case TriggerEventAction.AddKeyFrame:
-                case TriggerEventAction.SetPretriggerTime:
-                case TriggerEventAction.DeleteKeyFrame:
+                case TriggerEventAction.NONE:
+                case TriggerEventAction.EXPORT:
+                case TriggerEventAction.REPORT_TRIGGER:
+                case TriggerEventAction.REPORT_DATA:
+                case TriggerEventAction.REPORT_DATA_TRIGGER:
                     DefaultTriggered(releaseTime);
                     break;
 
-                case TriggerEventAction.StartRecord:
+                case TriggerEventAction.START_RECORD:
                     releaseTime = StartRecordTriggered(releaseTime);
                     break;
 
-                case TriggerEventAction.StopClientRecord:
+                case TriggerEventAction.STOP_RECORD:
                     releaseTime = StopClientTriggered(releaseTime);
                     break;
 
-                case TriggerEventAction.StopDisplayRecord:
+                case TriggerEventAction.STOP_DISPLAY:
                     releaseTime = StopDisplayTriggered(releaseTime, this.clearChartWithTrigger);
                     break;
 
-                case TriggerEventAction.StartDisplayRecord:
+                case TriggerEventAction.RESTART_DISPLAY:
                     StartDisplayTriggered(releaseTime, this.clearChartWithTrigger);
                     break;
 
-                case TriggerEventAction.StartSubSave:
+                case TriggerEventAction.START_SUBSAVE:
                     StartSubSaveTriggerd(releaseTime);
                     break;
 
                 // Listeners are notified later, from ClientStopSubSave, and only if the stop was
                 // allowed. So the common notification is suppressed here.
-                case TriggerEventAction.StopSubsave:
+                case TriggerEventAction.STOP_SUBSAVE:
                     triggerReleased = false;
                     StopSubSaveTriggerd(releaseTime);
                     break;
@@ -688,7 +688,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private long StopDisplayTriggered(long triggerTime, bool clear)
         {
             // Relies on the numeric order of ScopeClientStates: RUN and every later state qualify.
-            if ((int)this.parentClient.State >= (int)ScopeClientStates.RUN && triggerTime > this.parentClient.StartTime)
+            if ((int)this.parentClient.State >= (int)ScopeClientStates.RUNNING && triggerTime > this.parentClient.StartTime)
             {
                 foreach (DisplayGroup displayGroup in this.DisplayGroups)
                 {
@@ -860,7 +860,7 @@ namespace TwinCAT.Scope2.ScopeClient
         internal void StopSubSaveImmediatly(long endTime)
         {
             // Valid only for StopSubsave trigger groups. Any other action throws.
-            if (this.triggerAction != TriggerEventAction.StopSubsave)
+            if (this.triggerAction != TriggerEventAction.STOP_SUBSAVE)
                 throw new ScopeClientException(ScopeClientErrorCode.NoError, this);
 
             // Stops with chopping forced and no pretrigger time, so no post trigger wait applies.

@@ -48,7 +48,7 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
         /// By default unit, unitScaleFactor and unitOffset are left out of config, so the unit
         /// fields are filled but not written unless the caller adds those flags.
         /// </summary>
-        internal BinaryChannelHeader(String name, IScopeChannelAcquisition acquise, IScopeChannelStyle style, Boolean useXData = false, HeaderKonfig config = HeaderKonfig.name | HeaderKonfig.symComment | HeaderKonfig.datatype | HeaderKonfig.sampletime | HeaderKonfig.variablsize | HeaderKonfig.symbolBased | HeaderKonfig.indexGroup | HeaderKonfig.indexOffset | HeaderKonfig.symbolname | HeaderKonfig.netId | HeaderKonfig.port | HeaderKonfig.offset | HeaderKonfig.scaleFactor | HeaderKonfig.bitmask)
+        internal BinaryChannelHeader(String name, IScopeChannelAcquisition acquise, IScopeChannelStyle style, Boolean useXData = false, HeaderKonfig config = HeaderKonfig.Name | HeaderKonfig.SymbolComment | HeaderKonfig.DataType | HeaderKonfig.SampleTime | HeaderKonfig.VariableSize | HeaderKonfig.SymbolBased | HeaderKonfig.IndexGroup | HeaderKonfig.IndexOffset | HeaderKonfig.SymbolName | HeaderKonfig.NetID | HeaderKonfig.Port | HeaderKonfig.Offset | HeaderKonfig.ScaleFactor | HeaderKonfig.BitMask)
         {
             this.Header = config;
             this.Name = name.ToCharArray();
@@ -103,73 +103,73 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
             Int64 headersize = 0;
             // Each string field costs its UTF-8 byte count plus a 4-byte Int32 char count. A
             // multi-byte character makes the byte count larger than the stored count.
-            if ((this.Header & HeaderKonfig.name) != 0)
+            if ((this.Header & HeaderKonfig.Name) != 0)
             {
                 headersize += encoding.GetByteCount(this.Name) + 4;
             }
-            if ((this.Header & HeaderKonfig.netId) != 0)
+            if ((this.Header & HeaderKonfig.NetID) != 0)
             {
                 headersize += encoding.GetByteCount(this.NetId) + 4;
             }
-            if ((this.Header & HeaderKonfig.port) != 0)
+            if ((this.Header & HeaderKonfig.Port) != 0)
             {
                 headersize += 4;
             }
-            if ((this.Header & HeaderKonfig.sampletime) != 0)
+            if ((this.Header & HeaderKonfig.SampleTime) != 0)
             {
                 headersize += 8;
             }
             // BinaryWriter writes a Boolean as a single byte.
-            if ((this.Header & HeaderKonfig.symbolBased) != 0)
+            if ((this.Header & HeaderKonfig.SymbolBased) != 0)
             {
                 headersize += 1;
             }
-            if ((this.Header & HeaderKonfig.symbolname) != 0)
+            if ((this.Header & HeaderKonfig.SymbolName) != 0)
             {
                 headersize += encoding.GetByteCount(this.symbolName) + 4;
             }
-            if ((this.Header & HeaderKonfig.symComment) != 0)
+            if ((this.Header & HeaderKonfig.SymbolComment) != 0)
             {
                 headersize += encoding.GetByteCount(this.SymbolComment) + 4;
             }
-            if ((this.Header & HeaderKonfig.indexGroup) != 0)
+            if ((this.Header & HeaderKonfig.IndexGroup) != 0)
             {
                 headersize += 8;
             }
-            if ((this.Header & HeaderKonfig.indexOffset) != 0)
+            if ((this.Header & HeaderKonfig.IndexOffset) != 0)
             {
                 headersize += 8;
             }
-            if ((this.Header & HeaderKonfig.datatype) != 0)
+            if ((this.Header & HeaderKonfig.DataType) != 0)
             {
                 // Counts the name bytes, the 4-byte length and the 4-byte DataTypeId.
                 headersize += encoding.GetByteCount(this.DataType) + 4 + 4;
             }
-            if ((this.Header & HeaderKonfig.variablsize) != 0)
+            if ((this.Header & HeaderKonfig.VariableSize) != 0)
             {
                 headersize += 4;
             }
-            if ((this.Header & HeaderKonfig.scaleFactor) != 0)
+            if ((this.Header & HeaderKonfig.ScaleFactor) != 0)
             {
                 headersize += 8;
             }
-            if ((this.Header & HeaderKonfig.offset) != 0)
+            if ((this.Header & HeaderKonfig.Offset) != 0)
             {
                 headersize += 8;
             }
-            if ((this.Header & HeaderKonfig.bitmask) != 0)
+            if ((this.Header & HeaderKonfig.BitMask) != 0)
             {
                 headersize += 8;
             }
-            if ((this.Header & HeaderKonfig.unit) != 0)
+            if ((this.Header & HeaderKonfig.Unit) != 0)
             {
                 headersize += encoding.GetByteCount(this.Unit) + 4;
             }
-            if ((this.Header & HeaderKonfig.unitScaleFactor) != 0)
+            if ((this.Header & HeaderKonfig.UnitScaleFactor) != 0)
             {
                 headersize += 8;
             }
-            if ((this.Header & HeaderKonfig.unitOffset) != 0)
+            if ((this.Header & HeaderKonfig.UnitOffset) != 0)
             {
                 headersize += 8;
             }
@@ -188,53 +188,53 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
         {
             writer.Write(this.HeaderSize);
 
-            if ((this.Header & HeaderKonfig.name) != 0)
+            if ((this.Header & HeaderKonfig.Name) != 0)
             {
                 writer.Write(this.NameSize);
                 writer.Write(this.Name);
             }            
-            if ((this.Header & HeaderKonfig.netId) != 0)
+            if ((this.Header & HeaderKonfig.NetID) != 0)
             {
                 writer.Write(this.NetIdSize);
                 writer.Write(this.NetId);
             } 
-            if ((this.Header & HeaderKonfig.port) != 0)
+            if ((this.Header & HeaderKonfig.Port) != 0)
             {
                 writer.Write(this.Port);            
             }
-            if ((this.Header & HeaderKonfig.sampletime) != 0)
+            if ((this.Header & HeaderKonfig.SampleTime) != 0)
             {
                 writer.Write(this.Sampletime);
             } 
-            if ((this.Header & HeaderKonfig.symbolBased) != 0)
+            if ((this.Header & HeaderKonfig.SymbolBased) != 0)
             {
                 writer.Write(this.SymbolBased);
             } 
-            if ((this.Header & HeaderKonfig.symbolname) != 0)
+            if ((this.Header & HeaderKonfig.SymbolName) != 0)
             {
                 writer.Write(this.SymbolNameSize);
                 writer.Write(this.symbolName);
             } 
-            if ((this.Header & HeaderKonfig.symComment) != 0)
+            if ((this.Header & HeaderKonfig.SymbolComment) != 0)
             {
                 writer.Write(this.SymbolCommentSize);
                 writer.Write(this.SymbolComment);
             } 
-            if ((this.Header & HeaderKonfig.indexGroup) != 0)
+            if ((this.Header & HeaderKonfig.IndexGroup) != 0)
             {
                 writer.Write(this.IndexGroup);
             } 
-            if ((this.Header & HeaderKonfig.indexOffset) != 0)
+            if ((this.Header & HeaderKonfig.IndexOffset) != 0)
             {
                 writer.Write(this.IndexOffset);
             } 
-            if ((this.Header & HeaderKonfig.datatype) != 0)
+            if ((this.Header & HeaderKonfig.DataType) != 0)
             {
                 writer.Write(this.DataTypeSize);
                 writer.Write(this.DataType);
                 writer.Write(this.DataTypeId);
             } 
-            if ((this.Header & HeaderKonfig.variablsize) != 0)
+            if ((this.Header & HeaderKonfig.VariableSize) != 0)
             {
                 writer.Write(this.VariableSize);
             } 
@@ -244,28 +244,28 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
             writer.Write(this.SampleCount);
             writer.Write(this.DataSize);
             writer.Write(this.DataStartPosition);
-            if ((this.Header & HeaderKonfig.offset) != 0)
+            if ((this.Header & HeaderKonfig.Offset) != 0)
             {
                 writer.Write(this.Offset);
             } 
-            if ((this.Header & HeaderKonfig.scaleFactor) != 0)
+            if ((this.Header & HeaderKonfig.ScaleFactor) != 0)
             {
                 writer.Write(this.ScaleFactor);
             } 
-            if ((this.Header & HeaderKonfig.bitmask) != 0)
+            if ((this.Header & HeaderKonfig.BitMask) != 0)
             {
                 writer.Write(this.BitMask);
             } 
-            if ((this.Header & HeaderKonfig.unit) != 0)
+            if ((this.Header & HeaderKonfig.Unit) != 0)
             {
                 writer.Write(this.UnitSize);
                 writer.Write(this.Unit);
             }
-            if ((this.Header & HeaderKonfig.unitScaleFactor) != 0)
+            if ((this.Header & HeaderKonfig.UnitScaleFactor) != 0)
             {
                 writer.Write(this.UnitScaleFactor);
             } 
-            if ((this.Header & HeaderKonfig.unitOffset) != 0)
+            if ((this.Header & HeaderKonfig.UnitOffset) != 0)
             {
                 writer.Write(this.UnitOffset);
             } 

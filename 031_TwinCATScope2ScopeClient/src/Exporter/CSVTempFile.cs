@@ -281,7 +281,7 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
                     {
                         return GetProperty("VariableSize", channel.Acquisition.VariableSize);
                     }
-                case HeaderKonfig.IsSymboleBased:
+                case HeaderKonfig.SymbolBased:
                     {
                         return GetProperty("SymbolBased", channel.Acquisition.IsSymbolBased);
                     }
@@ -293,7 +293,7 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
                     {
                         return GetProperty("IndexOffset", channel.Acquisition.IndexOffset);
                     }
-                case HeaderKonfig.SymboleName:
+                case HeaderKonfig.SymbolName:
                     {
                         return GetProperty("SymbolName", channel.Acquisition.SymbolName);
                     }
@@ -532,7 +532,7 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
 
         protected void ErrorHandler(Exception ex)
         {
-            Logging.LoggingManager.LogLine(new ClientLog(ex.Message, Logging.Severity.ERROR, null, "Scope Client", null, this));
+            Logging.LoggingManager.LogLine(new ClientLog(ex.Message, Logging.Severity.Error, null, "Scope Client", null, this));
         }
     }
 }

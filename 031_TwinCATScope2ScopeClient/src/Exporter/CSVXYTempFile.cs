@@ -118,7 +118,7 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
                     {
                         return GetProperty("VariableSize", xychannel.XAcquisition.VariableSize, channel.Acquisition.VariableSize);
                     }
-                case HeaderKonfig.IsSymboleBased:
+                case HeaderKonfig.SymbolBased:
                     {
                         return GetProperty("SymbolBased", xychannel.XAcquisition.IsSymbolBased, channel.Acquisition.IsSymbolBased);
                     }
@@ -130,7 +130,7 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
                     {
                         return GetProperty("IndexOffset", xychannel.XAcquisition.IndexOffset, channel.Acquisition.IndexOffset);
                     }
-                case HeaderKonfig.SymboleName:
+                case HeaderKonfig.SymbolName:
                     {
                         return GetProperty("SymbolName", xychannel.XAcquisition.SymbolName, channel.Acquisition.SymbolName);
                     }

@@ -47,6 +47,34 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         }
 
         /// <summary>
+        /// The factor from a raw value to the value in the unit that ToString names: through the user
+        /// unit when one is set, else the base unit (with the transformation's factor), each with its prefix.
+        /// </summary>
+        public double UnitScaleResult
+        {
+            get
+            {
+                if (UserUnit != null && !UserUnit.Name.Equals("None"))
+                    return Unit.ScaleFactor * UserUnit.ScaleFactor * Math.Pow(10, (int)Unit.Prefix - (int)UserUnit.Prefix);
+                double transformation = Transformation != null && !Transformation.Name.Equals("None") ? Transformation.ScaleFactor : 1;
+                return Unit.ScaleFactor * transformation * Math.Pow(10, -(int)Unit.Prefix);
+            }
+        }
+
+        /// <summary>
+        /// The offset added after UnitScaleResult, in the same unit.
+        /// </summary>
+        public double UnitOffsetResult
+        {
+            get
+            {
+                if (UserUnit != null && !UserUnit.Name.Equals("None"))
+                    return UserUnit.Offset * Math.Pow(10, -(int)UserUnit.Prefix);
+                return Unit.Offset * Math.Pow(10, -(int)Unit.Prefix);
+            }
+        }
+
+        /// <summary>
         /// A configuration with copies of this one's unit, user unit and transformation.
         /// </summary>
         public UnitConfiguration Copy()
