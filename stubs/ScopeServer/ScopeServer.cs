@@ -660,15 +660,17 @@ namespace ScopeServer
 
             /// <summary>The frame data: per member its handle, sample count, samples (time, value),
             /// minimum and maximum. Too many samples for the budget are reduced to the minimum and
-            /// maximum of each bucket of the sample time (doubled until they fit).</summary>
+            /// maximum of each bucket of the sample time (doubled until they fit), at last to the
+            /// last sample of each member.</summary>
             public byte[] Frame(long start, long end, bool includeEnd, long bucket, int budget)
             {
                 byte[] data = Build(start, end, includeEnd, 0);
                 for (long b = Math.Max(1, bucket); data.Length > budget && b < end - start + 1; b *= 2)
                     data = Build(start, end, includeEnd, b);
-                return data;
+                return data.Length > budget ? Build(start, end, includeEnd, -1) : data;
             }
 
+            /// <summary>Bucket 0: all samples, -1: the last one only.</summary>
             private byte[] Build(long start, long end, bool includeEnd, long bucket)
             {
                 var ms = new MemoryStream();
@@ -677,7 +679,9 @@ namespace ScopeServer
                 {
                     if (!Owner.Channels.TryGetValue(m.Source, out var ch)) continue;
                     var samples = ch.Samples.Where(s => s.Time + m.Shift >= start && (s.Time + m.Shift < end || includeEnd && s.Time + m.Shift == end)).ToList();
-                    if (bucket > 0)
+                    if (bucket < 0)
+                        samples = samples.Skip(Math.Max(0, samples.Count - 1)).ToList();
+                    else if (bucket > 0)
                         samples = samples.GroupBy(s => (s.Time - start) / bucket)
                             .SelectMany(b => new[] { b.OrderBy(s => ToDouble(s.Value)).First(), b.OrderBy(s => ToDouble(s.Value)).Last() }.Distinct().OrderBy(s => s.Time)).ToList();
                     w.Write(m.Report);
