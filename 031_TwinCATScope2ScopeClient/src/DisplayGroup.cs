@@ -822,7 +822,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
             if (displayMode == scopeDisplayModes.SingleValue)
             {
-                // In MultiGroupSetTime the whole window is moved back when its marked point lies
+                // In SingleValue the whole window is moved back when its marked point lies
                 // past the group end, plus the puffer time while recording.
                 if (start + UsedDisplayWidth * SinglePosition > groupEnd + (parent.State == ScopeClientStates.RECORD ? NOTIFICATION_PUFFER_TIME : 0L))
                 {
@@ -1536,7 +1536,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     else if (baseGroup.Connected && ConnectedClient != null && ConnectedClient.State >= ScopeClientStates.RECORD && marker.GetClientChannels().Count > 0 && marker.TimePosition >= this.RecordStartTime && marker.TimePosition <= this.EndTime)
                     {
                         // A server lookup needs a connected base group, a client state of at least
-                        // STOP, channels on the marker, and a position within the recorded range.
+                        // RECORD, channels on the marker, and a position within the recorded range.
                         displayMarker = baseGroup.PickServerData(marker);
                     }
                     else
@@ -1982,7 +1982,7 @@ namespace TwinCAT.Scope2.ScopeClient
 			{
 				// Any failure while reconfiguring ends live display: slower goes past the stop
 				// threshold, the display stops, and the server connection is dropped when the
-				// client state is beyond RUN.
+				// client state is beyond REPLY.
 				slower = 5;
 				StopDisplay();
 				if (parent.State > ScopeClientStates.REPLY)
@@ -2491,7 +2491,7 @@ namespace TwinCAT.Scope2.ScopeClient
             }
 
             // The samples per frame are then overwritten with room for min/max pairs plus a
-            // margin: 2 × (51,000 / 3000 + 3) = 40 in the example. In MultiFrameSynchron the value
+            // margin: 2 × (51,000 / 3000 + 3) = 40 in the example. In MultiValuesArray the value
             // is 1.
             samples_per_frame = displayMode == scopeDisplayModes.MultiValuesArray ? 1L : 2 * (data_frame_width / sample_width + (long)3);
             // Info frames come with each data frame, but no further apart than MaxInfoFrameTime
@@ -3071,7 +3071,7 @@ namespace TwinCAT.Scope2.ScopeClient
         {
             OrderStatusTimes();
 
-            // Nothing is started in state RUN or beyond, or when no data has been recorded yet.
+            // Nothing is started in state REPLY or beyond (after a record), or when no data has been recorded yet.
             if (this.parent.State >= ScopeClientStates.REPLY || this.parent.EndTime <= this.parent.StartTime)
             {
                 return;
@@ -3161,7 +3161,7 @@ namespace TwinCAT.Scope2.ScopeClient
             {
                 FST = baseGroup.StartTime;
             }
-            // In MultiFrameSynchron, frames start on multiples of the frame width from record
+            // In MultiValuesArray, frames start on multiples of the frame width from record
             // start. With record start 0 and width 100, FST 250 becomes 200.
             if (this.DisplayMode == scopeDisplayModes.MultiValuesArray && (FST - this.RecordStartTime) % this.data_frame_width > 0)
             {
@@ -3184,7 +3184,7 @@ namespace TwinCAT.Scope2.ScopeClient
             // start at first frame and calculate times
             if (displayMode == scopeDisplayModes.SingleValue)
             {
-                // MultiGroupSetTime streams from the record end; the other modes stream from the
+                // SingleValue streams from the record end; the other modes stream from the
                 // next frame start.
                 baseGroup.StartDisplay(EndTime, data_frame_width, info_frame_time, sample_width, samples_per_frame, DisplayWidth, Preferred_send_time);
             }
@@ -3865,7 +3865,7 @@ namespace TwinCAT.Scope2.ScopeClient
                         DisplayBuffers[channelFrame.Channel].AddDisplayFrame(channelFrame);
                         if(DisplayMode == scopeDisplayModes.SingleValue)
                         {
-                            // In MultiGroupSetTime the frame follows the end of the last buffered
+                            // In SingleValue the frame follows the end of the last buffered
                             // channel.
                             FET = DisplayBuffers[channelFrame.Channel].BufferEndTime;
                             FST = FET - data_frame_width;
@@ -4031,7 +4031,7 @@ namespace TwinCAT.Scope2.ScopeClient
                             }
                             break;
                         case scopeDisplayModes.Fusion:
-                            // RollModeSingleValue needs the frame start to lie inside the buffered
+                            // Fusion needs the frame start to lie inside the buffered
                             // range.
                             if (BET >= FST && BST <= FST)
                             {

@@ -659,7 +659,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     }
                 }
                 // Unbinding while live is refused only when the parent state is below
-                // CONN_RCV_GRP_CONNECTED.
+                // CONNECTED.
                 if (this.live && (this.parent.State < ScopeClientStates.CONNECTED))
                 {
                     throw new InvalidOperationException("Could not unbind channel while SingleGroup is live.");
@@ -847,7 +847,7 @@ namespace TwinCAT.Scope2.ScopeClient
         public void StartDisplay(Int64 start, Int64 dataFrameTime, Int64 infoFrameTime, Int64 sampleTime,
             Int64 samplesPerFrame, Int64 displayWidth, Int64 delaySendTime)
         {
-            // Any state at or above RECORD_DISPLAY means the display already runs, and the call is
+            // Any state at or above REPLY means the display already runs, and the call is
             // silently ignored.
             if (this.parent.State >= ScopeClientStates.REPLY)
             {

@@ -687,7 +687,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         private long StopDisplayTriggered(long triggerTime, bool clear)
         {
-            // Relies on the numeric order of ScopeClientStates: RUN and every later state qualify.
+            // Relies on the numeric order of ScopeClientStates: RUNNING and every later state qualify.
             if ((int)this.parentClient.State >= (int)ScopeClientStates.RUNNING && triggerTime > this.parentClient.StartTime)
             {
                 foreach (DisplayGroup displayGroup in this.DisplayGroups)
