@@ -244,6 +244,7 @@ namespace TwinCAT.Measurement.Scope.API
         Radial = 5,
         Style = 10,
         Trigger = 11,
+        NONE = 0,
     }
 
     [Serializable]
@@ -336,6 +337,7 @@ namespace TwinCAT.Measurement.Scope.API
         Z = 3,
         Ring = 4,
         Radial = 5,
+        Undefined = 0,
     }
 
     public enum ChannelHighlightingMode
@@ -624,6 +626,7 @@ namespace TwinCAT.Measurement.Scope.API
     {
         Opacity = 0,
         Color = 1,
+        Dynamic = 2,
     }
 
     public enum SymbolArea

@@ -4,11 +4,14 @@ namespace TwinCAT.Measurement.Scope.API
     {
         RisingEdge,
         FallingEdge,
+        OneShot,
+        OneShotIfExist,
     }
 
 
     public enum MarkerTable_ChooserType
     {
-        Marker , Channel, 
+        Marker , Channel,
+        Used,
     }
 }

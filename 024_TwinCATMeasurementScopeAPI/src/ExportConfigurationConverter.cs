@@ -44,7 +44,7 @@ namespace TwinCAT.Measurement.Scope.API
                     return "*.svb";
                 case Scope2.Communications.ExportFormat.SVD:
                     return "*.svdx";
-                case Scope2.Communications.ExportFormat.DataBase:
+                case Scope2.Communications.ExportFormat.DataBaseServer:
                     // The database type is used only when the properties really are
                     // DataBaseProperties. Any other case shows the generic server text.
                     if (config.Format_Properties is Scope2.Communications.DataBaseProperties dbProperties)
@@ -53,12 +53,12 @@ namespace TwinCAT.Measurement.Scope.API
                         {
                             case Scope2.Communications.DataBaseProperties.DataBaseType.CSV:
                                 return "CSV-DataBase";
-                            case Scope2.Communications.DataBaseProperties.DataBaseType.SQL:
+                            case Scope2.Communications.DataBaseProperties.DataBaseType.MS_SQL:
                                 return "SQL-DataBase";
                         }
                     }
                     return "DataBase-Server";
-                case Scope2.Communications.ExportFormat.MappPictureJPG:
+                case Scope2.Communications.ExportFormat.JPEG:
                     return "*.jpg";
             }
             // Formats without a case here are shown as "...".
@@ -121,6 +121,6 @@ namespace TwinCAT.Measurement.Scope.API
         /// The database type is written as its enum name inside a Type element.
         /// </summary>
         private static string DataBaseCSVIdentifier = $"<Type>{Scope2.Communications.DataBaseProperties.DataBaseType.CSV}</Type>";
-        private static string DataBaseSQLIdentifier = $"<Type>{Scope2.Communications.DataBaseProperties.DataBaseType.SQL}</Type>";
+        private static string DataBaseSQLIdentifier = $"<Type>{Scope2.Communications.DataBaseProperties.DataBaseType.MS_SQL}</Type>";
     }
 }

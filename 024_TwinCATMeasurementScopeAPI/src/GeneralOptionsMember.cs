@@ -25,7 +25,7 @@ namespace TwinCAT.Measurement.Scope.API
 			// value that differs from the field's current value runs validation, raises the
 			// changing and changed events, and appends an entry to UndoRedoManager.Instance during
 			// construction.
-			GraphicLibraryUsage = GraphicLibrary.Vector;
+			GraphicLibraryUsage = GraphicLibrary.DirectX;
 			NameDetailLevel = 1;
 			HighlightingMode = ChannelHighlightingMode.DoubleClick;
 			// SourceLevels.Off is also what a SourceLevels field holds before any assignment, so
@@ -156,7 +156,7 @@ namespace TwinCAT.Measurement.Scope.API
 			// Shared is refused here, before any subscriber is asked. Handlers of
 			// GraphicLibraryValidating therefore never see Shared, and the property keeps its
 			// current value with no event and no undo entry.
-			if(value == GraphicLibrary.Shared)
+			if(value == GraphicLibrary.HMI)
 				return false;
 
 			// The value is boxed into the event args. Any subscriber that sets Cancel vetoes the

@@ -166,7 +166,7 @@ namespace TwinCAT.Measurement.Scope.API
                 ServerUseFileStore = project.UseFileStore,
                 Comment = project.Comment,
                 RestartRecord = project.AutoRestartRecord,
-                UseGraphic = TwinCAT.Scope2.Communications.GraphicLibrary.Winform,
+                UseGraphic = TwinCAT.Scope2.Communications.GraphicLibrary.GDI,
                 RunMode = project.StartMode,
                 ScopeStopAutoSave = new ScopeStopAutoSave()
                 {
@@ -374,7 +374,7 @@ namespace TwinCAT.Measurement.Scope.API
             // always returns a non-null style.
             sChart.Style.DisplayOverwriteMode = Chart.DisplayOverwriteMode;
 
-            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.YT_Chart;
+            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.XT;
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Chart.SubMember.OfType<MarkerContainer>()
                 .SelectMany(x => x.GetUserUsableMarker()), sChart);
 
-            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.XY_Chart;
+            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.XY;
             sChart.MaxResolution = Chart.MaxResolution;
             var XAxis = Chart.SubMember.OfType<AxisGroup>().SelectMany(x => x.SubMember.OfType<Axis>()
                 .Where(y => y.Orientation == AxisOrientation.X)).FirstOrDefault();
@@ -443,7 +443,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Chart.SubMember.OfType<MarkerContainer>()
                 .SelectMany(x => x.GetUserUsableMarker()), sChart);
 
-            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.Array_BarChart;
+            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.ARRAY;
             var XAxis = Chart.SubMember.OfType<AxisGroup>().SelectMany(x => x.SubMember.OfType<Axis>()
                 .Where(y => y.Orientation == AxisOrientation.X)).FirstOrDefault();
 
@@ -785,14 +785,14 @@ namespace TwinCAT.Measurement.Scope.API
         {
             switch (Mode)
             {
-                case ScaleModes.ALU_DLU:
-                case ScaleModes.ALU_MLS:
-                case ScaleModes.ALU_DLS:
-                    return ScaleModes.Auto;
-                case ScaleModes.MALU_MLU:
-                    return ScaleModes.Manual;
-                case ScaleModes.XPS_DLS:
-                    return ScaleModes.Auto;
+                case ScaleModes.AutoGrowNShrink:
+                case ScaleModes.AutoGrowOnly:
+                case ScaleModes.AutoGrowNShrink:
+                    return ScaleModes.AutoGrowNShrink;
+                case ScaleModes.MinMax:
+                    return ScaleModes.MinMax;
+                case ScaleModes.AutoGrowNShrink:
+                    return ScaleModes.AutoGrowNShrink;
                 default:
                     return Mode;
             }
@@ -806,10 +806,10 @@ namespace TwinCAT.Measurement.Scope.API
         {
             switch (Mode)
             {
-                case ScaleModes.Auto:
-                case ScaleModes.Manual:
-                case ScaleModes.MALU_MLU:
-                case ScaleModes.XPS_DLS:
+                case ScaleModes.AutoGrowNShrink:
+                case ScaleModes.MinMax:
+                case ScaleModes.MinMax:
+                case ScaleModes.AutoGrowNShrink:
                     return true;
                 default:
                     return false;

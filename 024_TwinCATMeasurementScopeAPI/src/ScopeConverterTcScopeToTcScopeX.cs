@@ -166,22 +166,22 @@ namespace TwinCAT.Measurement.Scope.API
 
             switch (chart.ChartType)
             {
-                case Scope2.Communications.scopeDisplayModes.Y_T_Chart:
-                case Scope2.Communications.scopeDisplayModes.Y_T_Chart_Superimposed:
+                case Scope2.Communications.scopeDisplayModes.XT:
+                case Scope2.Communications.scopeDisplayModes.YTOverwrite:
                     neoChart = new Model.YTChart()
                     {
                         DisplayOverwriteMode = chart.Style.DisplayOverwriteMode
                     };
                     neoChart.AddMember(overviewChart);
                     break;
-                case Scope2.Communications.scopeDisplayModes.X_Y_Chart:
+                case Scope2.Communications.scopeDisplayModes.XY:
                     neoChart = new Model.XYChart()
                     {
                         MaxResolution = chart.MaxResolution
                     };
                     neoChart.AddMember(overviewChart);
                     break;
-                case Scope2.Communications.scopeDisplayModes.VALUE_Bar_Chart:
+                case Scope2.Communications.scopeDisplayModes.SingleValue:
                     neoChart = new Model.ArrayBarChart();
                     break;
 
@@ -406,7 +406,7 @@ namespace TwinCAT.Measurement.Scope.API
             // AxisMax and AxisMin above become the bounds.
             if (axis.Style.AutoScale == false)
             {
-                neoAxis.ScalingMode = Scope2.Communications.ScaleModes.MANUAL;
+                neoAxis.ScalingMode = Scope2.Communications.ScaleModes.MinMax;
             }
             else
             {
@@ -557,10 +557,10 @@ namespace TwinCAT.Measurement.Scope.API
 
             switch (acquisition.DataAccess.Source)
             {
-                case Scope2.Communications.DataAccessMode.SourceType.ADS:
+                case Scope2.Communications.DataAccessMode.SourceType.TwinCAT:
                     // Request maps to a polled ADS acquisition, and device notification maps to a
                     // push acquisition. For push, IndexGroup is reused as SourceId.
-                    if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.Request)
+                    if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.ADS)
                     {
                         neoAcquisition = new Model.AdsAcquisition()
                         {
@@ -572,7 +572,7 @@ namespace TwinCAT.Measurement.Scope.API
                             ContextMask = acquisition.ContextMask
                         };
                     }
-                    else if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.DeviceNotifictaion)
+                    else if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.ADS_Push)
                     {
                         neoAcquisition = new Model.AdsPushAcquisition()
                         {
@@ -581,7 +581,7 @@ namespace TwinCAT.Measurement.Scope.API
                         };
                     }
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.DB:
+                case Scope2.Communications.DataAccessMode.SourceType.DataBaseServer:
                     neoAcquisition = new Model.DbAcquisition()
                     {
                         Column = acquisition.DbColumn,
@@ -592,7 +592,7 @@ namespace TwinCAT.Measurement.Scope.API
                         TimeColumn = acquisition.DbTimeCol
                     };
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.IotFile:
+                case Scope2.Communications.DataAccessMode.SourceType.Analytics:
                     neoAcquisition = new Model.IotFileAcquisition()
                     {
                         Path = acquisition.IotFilePath,
@@ -602,7 +602,7 @@ namespace TwinCAT.Measurement.Scope.API
                         ValueByteOffset = acquisition.IotFileValueByteOffset
                     };
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.Mqtt:
+                case Scope2.Communications.DataAccessMode.SourceType.Stream:
                     var mqttAcquisition = new Model.MqttAcquisition()
                     {
                         CmdTopic = acquisition.MqttCmdTopic,
@@ -617,7 +617,7 @@ namespace TwinCAT.Measurement.Scope.API
                     mqttAcquisition.ValueByteOffset = acquisition.MqttValueByteOffset;
                     neoAcquisition = mqttAcquisition;
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.OpcUa:
+                case Scope2.Communications.DataAccessMode.SourceType.OpcUaServer:
                     // If either OPC UA part is missing, an empty OPC acquisition is created. The
                     // common settings below are still applied to it.
                     if (acquisition.OpcUaSymbol is null || acquisition.OpcUaAddress is null)
@@ -720,8 +720,8 @@ namespace TwinCAT.Measurement.Scope.API
             return new Model.AspectRatioScalingStyle()
             {
                 AspectRatioScaling = axis.AspectRatioScaling,
-                ReferenceAxis = axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.XY_WITH_YRATIO ? Model.AxisOrientation.X : Model.AxisOrientation.Y,
-                KeepAspectRatio = axis.Style.ScaleMode == Scope2.Communications.ScaleModes.XY_WITH_YRATIO || axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.XY_WITH_YRATIO
+                ReferenceAxis = axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY ? Model.AxisOrientation.X : Model.AxisOrientation.Y,
+                KeepAspectRatio = axis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY || axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY
             };
         }
 

@@ -152,14 +152,14 @@ namespace TwinCAT.Measurement.Scope.API
                     strAttr = nameNode.Attribute("WStringType");
                     if (strAttr != null && strAttr.Value == "true")
                     {
-                        this.Category = DataTypeCategory.WString;
+                        this.Category = DataTypeCategory.StringW;
                         StringLength = BitSize / 16;
                     }
                 }
             }
             if(element.Elements("SubItem").Count() > 0)
             {
-                Category = DataTypeCategory.Complex;
+                Category = DataTypeCategory.Struct;
                 foreach (var item in element.Elements("SubItem"))
                 {
                     this.SubTypes.Add(new SubType(item));
@@ -364,7 +364,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// </summary>
         private Scope2DataType Scope2DataTypeFromString()
         {
-            Scope2DataType t = Scope2DataType.None;
+            Scope2DataType t = Scope2DataType.VOID;
             if (!Enum.TryParse(BaseType, out t))
             {
                 switch (BaseType)
@@ -372,30 +372,30 @@ namespace TwinCAT.Measurement.Scope.API
                     case "BYTE":
                     case "Byte":
                     case "USINT":
-                        t = Scope2DataType.Byte;
+                        t = Scope2DataType.UINT8;
                         break;
                     case "SINT":
                     case "SByte":
-                        t = Scope2DataType.SByte;
+                        t = Scope2DataType.INT8;
                         break;
                     case "Int16":
                     case "INT":
-                        t = Scope2DataType.Int16;
+                        t = Scope2DataType.INT16;
                         break;
                     case "DINT":
                     case "Int32":
-                        t = Scope2DataType.Int32;
+                        t = Scope2DataType.INT32;
                         break;
                     case "LINT":
                     case "Int64":
                     case "FILETIME":
                     case "DCTIME":
-                        t = Scope2DataType.Int64;
+                        t = Scope2DataType.INT64;
                         break;
                     case "UINT":
                     case "WORD":
                     case "UInt16":
-                        t = Scope2DataType.UInt16;
+                        t = Scope2DataType.UINT16;
                         break;
                     case "DATE":
                     case "TIME":
@@ -404,33 +404,33 @@ namespace TwinCAT.Measurement.Scope.API
                     case "TOD":
                     case "UInt32":
                     case "TIME_OF_DAY":
-                        t = Scope2DataType.UInt32;
+                        t = Scope2DataType.UINT32;
                         break;
                     case "LWORD":
                     case "ULINT":
                     case "LTIME":
                     case "UInt64":
-                        t = Scope2DataType.UInt64;
+                        t = Scope2DataType.UINT64;
                         break;
                     case "REAL":
                     case "Real":
                     case "Single":
-                        t = Scope2DataType.Single;
+                        t = Scope2DataType.REAL32;
                         break;
                     case "LREAL":
                     case "Double":
-                        t = Scope2DataType.Double;
+                        t = Scope2DataType.REAL64;
                         break;
                     case "BOOL":
                     case "BOOLEAN":
                     case "Boolean":
-                        t = Scope2DataType.Boolean;
+                        t = Scope2DataType.BIT;
                         break;
                     case "ITcVnDisplayableImage":
-                        t = Scope2DataType.ByteImageHandle;
+                        t = Scope2DataType.IMAGE;
                         break;
                     case "STRING(255)":
-                        t = Scope2DataType.String;
+                        t = Scope2DataType.STRING_255;
                         break;
                     default:
                         t = DataTypeConverter.FromString(BaseType);
@@ -441,7 +441,7 @@ namespace TwinCAT.Measurement.Scope.API
             // base type is.
             if (PropertyInformation.Any(x => x.Name != null && x.Value != null && x.Name.Equals("Category") && x.Value.Equals("SizeByteImage")))
             {
-                t = Scope2DataType.ByteImageHandle;
+                t = Scope2DataType.IMAGE;
             }
 
             return t;
@@ -534,7 +534,7 @@ namespace TwinCAT.Measurement.Scope.API
                                         repeat = true;
                                     }
                                     break;
-                                case DataTypeCategory.Complex:
+                                case DataTypeCategory.Struct:
                                     if (baseInfo.SubTypes.Count == 1)
                                     {
                                         data.BaseType = baseInfo.SubTypes[0].Type;
@@ -547,7 +547,7 @@ namespace TwinCAT.Measurement.Scope.API
 
                             // If the scope type still cannot be mapped, alias chains are resolved
                             // through GetBaseType.
-                            if (data.ScopeType == Scope2DataType.None)
+                            if (data.ScopeType == Scope2DataType.VOID)
                             {
                                 var baseByType = GetBaseType(baseInfo.Name);
                                 if (baseByType != baseInfo)

@@ -96,11 +96,11 @@ namespace TwinCAT.Measurement.Scope.API
         /// </summary>
         private List<SymbolInfo> CreateSubSymbolList()
         {
-            if (TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.Structure)
+            if (TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.Struct)
             {
                 return TypeInfo.SubTypes.Select(subtype => new SymbolInfo(Name + "." + subtype.Name, types[subtype.Type], TargetDefinition, types, Context, CycleTime)).ToList();
             }
-            else if (TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.EnumMultiDimensionalArray)
+            else if (TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.Array)
             {
                 // Every array element gets the array's base type, so all elements share a single
                 // TypeInfo.

@@ -597,7 +597,9 @@ namespace TwinCAT.Scope2.Communications
 			XMLDB			= 0x1100,
 			[Obsolete]
 			INFLUXDB		= 0x1200,
-            NONE            = 0xFFFF
+            NONE            = 0xFFFF,
+			SVDX = 0x2000,
+			IoT_File = 0x2010,
 		};
 		/// <summary>
 		/// Different data format types

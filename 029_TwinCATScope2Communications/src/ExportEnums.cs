@@ -13,7 +13,8 @@ namespace TwinCAT.Scope2.Communications
         TDMS = 3,
         SVD = 4,
         Event = 5,
-        DataBaseServer = 6
+        DataBaseServer = 6,
+        JPEG = 7,
     }
 
     /// <summary>

@@ -15,5 +15,16 @@ namespace TwinCAT.Scope2.Communications
         ULTIMATE_TRIAL = 0x0040,
         ULTIMATE = 0x0080,
         ALY_BETA = 0x1000,
+        // The scope view levels by their licence codes.
+        Level151 = 151,
+        Level260 = 260,
+        Level300 = 300,
+        Level303 = 303,
+        Level304 = 304,
+        Level320 = 320,
+        Level323 = 323,
+        MeasurmentWithoutLicence = 0x0100,
+        TE7001 = 0x0200,
+        TE7002 = 0x0400,
     }
 }

@@ -12,6 +12,7 @@ namespace TwinCAT.Scope2.Communications
         Info = 4,
         CustomPicture = 5,
         CustomFolder = 6,
-        Text = 7
+        Text = 7,
+        AeTapeMonitoring = 8,
     }
 }

@@ -15,6 +15,11 @@ namespace TwinCAT.Scope2.Communications
         EXPORT,
         REPORT_TRIGGER,
         REPORT_DATA,
-        REPORT_DATA_TRIGGER
+        REPORT_DATA_TRIGGER,
+        Silent,
+        UserScope,
+        CreateMark,
+        CreateComment,
+        CommentAndSave,
     }
 }

@@ -28,7 +28,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
                 // "Manual" is handled explicitly before the generic parse, so the text ConvertTo
                 // produces for Manual always round-trips.
                 if(stringValue == "Manual")
-                    return ScaleModes.Manual;
+                    return ScaleModes.MinMax;
 
                 // Other strings go through Enum.TryParse, which is case-sensitive here. Text that
                 // does not parse falls through to the base StringConverter.
@@ -45,7 +45,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
             if(value is ScaleModes scaleMode)
             {
                 // Only Manual gets custom text. Every other mode goes to the base converter.
-                if(scaleMode == ScaleModes.Manual)
+                if(scaleMode == ScaleModes.MinMax)
                     return "Manual";
             }
                    
@@ -56,7 +56,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
             // Only these three modes are offered, even if ScaleModes defines more members.
-            return new StandardValuesCollection(new List<ScaleModes> { ScaleModes.BIT8, ScaleModes.BIT16, ScaleModes.Manual });
+            return new StandardValuesCollection(new List<ScaleModes> { ScaleModes.AutoGrowOnly, ScaleModes.MinMaxGrowOnly, ScaleModes.MinMax });
         }
         #endregion
     }

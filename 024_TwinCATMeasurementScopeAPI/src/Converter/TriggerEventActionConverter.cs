@@ -70,7 +70,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
                 }
             }
 
-            return Communications.TriggerEventAction.Undefined;
+            return Communications.TriggerEventAction.NONE;
         }
 
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)

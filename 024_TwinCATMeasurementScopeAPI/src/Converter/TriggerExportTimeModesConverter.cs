@@ -46,7 +46,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
             TriggerGroup Trigger = context.GetMember().OfType<TriggerGroup>().FirstOrDefault();
             List<TriggerExportTimeModes> Values = new List<TriggerExportTimeModes>();
 
-            if (Trigger != null && Trigger.ExportConfiguration != null && Trigger.ExportConfiguration.Format == Scope2.Communications.ExportFormat.Influx)
+            if (Trigger != null && Trigger.ExportConfiguration != null && Trigger.ExportConfiguration.Format == Scope2.Communications.ExportFormat.DataBaseServer)
             {
                 Values.Add(TriggerExportTimeModes.LastData);
             }

@@ -212,11 +212,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 // DisplayEvent checks the mode of the sender.
                 if (channel.IsArrayChannel())
                 {
-                    SetDisplayGroup(scopeDisplayModes.eArray);
+                    SetDisplayGroup(scopeDisplayModes.ARRAY);
                 }
                 else
                 {
-                    SetDisplayGroup(scopeDisplayModes.eNormal);
+                    SetDisplayGroup(scopeDisplayModes.XT);
                 }
 
                 if (channel.Enabled)
@@ -376,7 +376,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     {
                         // Array frames without time stamps cannot be placed in time, so the export
                         // stops here with the server version error.
-                        if ((display.DisplayMode == scopeDisplayModes.eArray) && (channelFrame.Times.Count == 0))
+                        if ((display.DisplayMode == scopeDisplayModes.ARRAY) && (channelFrame.Times.Count == 0))
                         {
                             throw new InvalidOperationException(TwinCAT.Measurement.Scope.API.Properties.Resource.Export_Error_ScopeServerVersion);
                         }

@@ -66,7 +66,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                             groupRef = item;
                 // While this group is bound, displayEventDelegate points to DisplayEvent_SetTime,
                 // so incoming frames only lower StartTime and carry no data.
-                SetDisplayGroup(scopeDisplayModes.Values);
+                SetDisplayGroup(scopeDisplayModes.SingleValue);
                 BindChannel(groupRef.ScopeChannels.First());
                 // The probe block uses a fixed 100 samples. With a reference sample time of 10000
                 // the display width is 100 * 10000 = 1,000,000.
@@ -205,11 +205,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // Any mode not listed falls through to the final return and gets a timestamp column.
             switch (IncludedTimestamps)
             {
-                case Timelines.Extended:
+                case Timelines.All:
                     return true;
-                case Timelines.Minimal:
+                case Timelines.None:
                     return false;
-                case Timelines.FewerExtended:
+                case Timelines.OnePerSampleTime:
                     // A timestamp column is written only when the sample time differs from the
                     // previous channel's. For sample times 1, 1 and 2 the results are true, false,
                     // true. Because lastSampleTime starts at 0, a first channel with sample time 0
@@ -283,7 +283,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         {
                             // Full takes every marker table in the project. Any other selection
                             // keeps only the tables whose names are listed.
-                            if (sConfig.IncludeMarkerTables == GroupSelect.Full || sConfig.MarkerTables.Contains(markerControlStyle.Name))
+                            if (sConfig.IncludeMarkerTables == GroupSelect.All || sConfig.MarkerTables.Contains(markerControlStyle.Name))
                                 MarkerTables.Add(markerControlStyle);
                         }
                     }
@@ -538,7 +538,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             // Binary display mode is read with the array-sample request and all other modes with
             // the plain sample request.
-            if (param.dg.DisplayMode == scopeDisplayModes.Binary)
+            if (param.dg.DisplayMode == scopeDisplayModes.SingleValue)
                 return OrderArraySamples(param.dg, param.File.ReadyEvent, GetSampleTimeFromChannel(param.channel), 0.95f);
             return OrderSamples(param.dg, param.File.ReadyEvent, GetSampleTimeFromChannel(param.channel), 0.95f);
         }
@@ -810,7 +810,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     {
                         // A binary-mode frame without timestamps cannot be exported and aborts
                         // with a server-version error.
-                        if (frame.Times.Count == 0 && DG.DisplayMode == scopeDisplayModes.Binary)
+                        if (frame.Times.Count == 0 && DG.DisplayMode == scopeDisplayModes.SingleValue)
                         {
                             throw new InvalidOperationException(Resource.Export_Error_ScopeServerVersion);
                         }

@@ -436,7 +436,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 ReadNewLine();
             CurrentIndex--;
             var retVal = CurrentLine;
-            if (Interpolation == InterpolationMode.Step)
+            if (Interpolation == InterpolationMode.Stair)
                 CurrentLine = emptyLine;
             return retVal;
         }
@@ -457,7 +457,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 {
                     CurrentIndex = shiftOffset;
                     shiftOffset = 0;
-                    if (Interpolation == InterpolationMode.Step)
+                    if (Interpolation == InterpolationMode.Stair)
                         NextLine = emptyLine;
                     return;
                 }

@@ -140,14 +140,14 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         {
                             string fileName = hdr.Value.FileName;
                             uint count = DataFile.DATDataFile.getDIAdemChannelDataFile(fileName).nValueCount;
-                            (DataFile.DATHeaderFile.DATChannelHeader[hdr.Key] as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ValueCount, count);
+                            (DataFile.DATHeaderFile.DATChannelHeader[hdr.Key] as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount, count);
 
                             // The time header is keyed "#TIME#_" plus the data file name and gets
                             // the count from the first data header that shares it; later headers
                             // in the same file do not overwrite it.
-                            if (!(DataFile.DATHeaderFile.DATChannelHeader[$"{"#TIME#"}_{fileName}"] as DatHeader).containsHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ValueCount))
+                            if (!(DataFile.DATHeaderFile.DATChannelHeader[$"{"#TIME#"}_{fileName}"] as DatHeader).containsHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount))
                             {
-                                (DataFile.DATHeaderFile.DATChannelHeader[$"{"#TIME#"}_{fileName}"] as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ValueCount, count);
+                                (DataFile.DATHeaderFile.DATChannelHeader[$"{"#TIME#"}_{fileName}"] as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount, count);
                             }
                         }
                     }
@@ -304,7 +304,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     // so wird jeder Kanal Einzelnt exportiert
 
                     // is channel a digital "array"?
-                    SetDisplayGroup(scopeDisplayModes.Value_YT);
+                    SetDisplayGroup(scopeDisplayModes.XT);
 
                     foreach (var datause in dataUses)
                     {
@@ -317,12 +317,12 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     // channels use YT mode and single values.
                     if (channel.IsArrayChannel())
                     {
-                        SetDisplayGroup(scopeDisplayModes.Value_YT_Interval);
+                        SetDisplayGroup(scopeDisplayModes.XT);
                         WriteValues = WriteArrayValues;
                     }
                     else
                     {
-                        SetDisplayGroup(scopeDisplayModes.YT);
+                        SetDisplayGroup(scopeDisplayModes.XT);
                     }
 
                     DataFile.DATDataFile.CreateDIAdemDATChannelDataFile(channel.Name, this.FileName + "_" + channel.Name, "R64");
@@ -448,18 +448,18 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// </summary>
         private void CreateGeneralHeader()
         {
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ProjectName, Project.Name);
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_Description, string.Empty);
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_CommentName, "Comment");
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_Comment, "TwinCAT3 Scope View data export");
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_CommentName, "ChannelCount");
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_Comment, Channels.Count);
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e101_DataSetDescription, Project.Name);
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e2_DataSetRevisionNr, string.Empty);
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e106_Description, "Comment");
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e102_DataSetComment, "TwinCAT3 Scope View data export");
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e106_Description, "ChannelCount");
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e102_DataSetComment, Channels.Count);
             if (!string.IsNullOrEmpty(Author))
             {
-                (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_Originator, Author);
+                (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e103_DataSetPerson, Author);
             }
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_MeasDate, TwinCAT.Scope2.Tools.TimeNDateConversions.DateToMDY(StartTime));
-            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_MeasTime, TwinCAT.Scope2.Tools.TimeNDateConversions.DateToHMS(StartTime));
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e104_DataSetDate, TwinCAT.Scope2.Tools.TimeNDateConversions.DateToMDY(StartTime));
+            (DataFile.DATHeaderFile.DATGeneralHeader as DatHeader).addHeaderEntry(DatHeader.E_HeaderEntryType.e105_DataSetTime, TwinCAT.Scope2.Tools.TimeNDateConversions.DateToHMS(StartTime));
         }
 
         /// <summary>
@@ -474,23 +474,23 @@ namespace TwinCAT.Measurement.Scope.API.Export
             header.isTimeHeader = true;
             header.FileName = string.Empty;
 
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ChannelComment, "Time axis");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DName, "X-Axis t(s)");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DUnit, "s");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueSource, "IMPLICIT");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, "Time axis");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, "X-Axis t(s)");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, "s");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "IMPLICIT");
             // The count is the recorded span divided by the sample time, both in the same time
             // unit, e.g. a span of 10,000,000 at 100,000 gives 100 values.
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ValueCount, (EndTime - StartTime) / sampleTime);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e220_ValueCount, (EndTime - StartTime) / sampleTime);
             // Converts the start into seconds on a shifted epoch: the constant is 365 days in 100
             // ns ticks, e.g. 315,360,000,000,000 / 10,000,000 = 31,536,000 seconds.
             double offset = ((DateTime.FromFileTime(StartTime)).Ticks + 315360000000000) / 10000000.0;
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueOffset, offset);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e240_StartValue, offset);
             // Sample time is in 100 ns units, so 10,000 becomes a step of 0.001 s.
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueLinFactor, sampleTime / 10000000.0);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_TimeStampValue, offset);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_TimeStampAvailable, "No");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_XValuesMonoton, "increasing");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_V_ValueType, "TIME");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e241_StepValue, sampleTime / 10000000.0);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e130_Reserve1, offset);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e131_Reserve2, "No");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e253_MonotonyKeyword, "increasing");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "TIME");
 
             DataFile.DATHeaderFile.DATChannelHeader.Add(header.sChannelName, header);
         }
@@ -508,16 +508,16 @@ namespace TwinCAT.Measurement.Scope.API.Export
             header.isTimeHeader = true;
             header.FileName = name;
 
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ChannelComment, $"Time axis ({name})");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DName, "X-Axis t(s)");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DUnit, "s");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueSource, "EXPLICIT");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_FileName, $"{this.FileName}_{name}.R64");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DFileFormat, "BLOCK");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DType, "REAL64");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_FileBlockNo, 1);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_FileBlockCount, fileChannelCount);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_V_ValueType, "TIME");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, $"Time axis ({name})");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, "X-Axis t(s)");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, "s");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "EXPLICIT");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e211_FileBinding, $"{this.FileName}_{name}.R64");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e213_StoringMode, "BLOCK");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e214_DataType, "REAL64");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e221_FirstValuePointer, 1);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e222_Offset, fileChannelCount);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "TIME");
 
             DataFile.DATHeaderFile.DATChannelHeader.Add(header.sChannelName, header);
         }
@@ -535,17 +535,17 @@ namespace TwinCAT.Measurement.Scope.API.Export
             header.isTimeHeader = true;
             header.FileName = string.Empty;
 
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ChannelComment, $"Time axis ({name})");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DName, "X-Axis t(s)");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DUnit, "s");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueSource, "IMPLICIT");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, $"Time axis ({name})");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, "X-Axis t(s)");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, "s");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "IMPLICIT");
             // Same start offset as the general time axis, so implicit axes of all channels line
             // up.
             double offset = (DateTime.FromFileTime(StartTime).Ticks + 315360000000000) / 10000000.0;
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueOffset, offset);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueLinFactor, sampleTime / 10000000.0);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_XValuesMonoton, "increasing");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_V_ValueType, "TIME");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e240_StartValue, offset);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e241_StepValue, sampleTime / 10000000.0);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e253_MonotonyKeyword, "increasing");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "TIME");
 
             DataFile.DATHeaderFile.DATChannelHeader.Add(header.sChannelName, header);
         }
@@ -572,22 +572,22 @@ namespace TwinCAT.Measurement.Scope.API.Export
             header.isTimeHeader = false;
             header.FileName = fileName;
 
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_ChannelComment, name);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DName, acq.Comment);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e201_ChannelComment, name);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e200_ChannelName, acq.Comment);
             if (IncludeUnit)
             {
-                header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DUnit, inter.ResultingUnit.ToString());
+                header.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, inter.ResultingUnit.ToString());
             }
             else
             {
-                header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DUnit, acq.DataType.ToString());
+                header.addHeaderEntry(DatHeader.E_HeaderEntryType.e202_ChannelUnit, acq.DataType.ToString());
             }
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueSource, "EXPLICIT");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_FileName, $"{this.FileName}_{fileName}.R64");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DFileFormat, "BLOCK");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DType, "REAL64");
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_FileBlockNo, filePosition);
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_FileBlockCount, fileChannelCount);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e210_ChannelType, "EXPLICIT");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e211_FileBinding, $"{this.FileName}_{fileName}.R64");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e213_StoringMode, "BLOCK");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e214_DataType, "REAL64");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e221_FirstValuePointer, filePosition);
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e222_Offset, fileChannelCount);
 
             if (OffsetAndScaleFactor)
             {
@@ -597,11 +597,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 // conversion values otherwise.
                 double scale = IncludeUnit ? inter.ScaleResult : inter.ScaleFactor;
 
-                header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueOffset, offset);
-                header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_1DValueLinFactor, scale);
+                header.addHeaderEntry(DatHeader.E_HeaderEntryType.e240_StartValue, offset);
+                header.addHeaderEntry(DatHeader.E_HeaderEntryType.e241_StepValue, scale);
             }
 
-            header.addHeaderEntry(DatHeader.E_HeaderEntryType.C_E_HeaderEntryType_V_ValueType, "Numeric");
+            header.addHeaderEntry(DatHeader.E_HeaderEntryType.e260_DataInterfaceDisplay, "Numeric");
 
             DataFile.DATHeaderFile.DATChannelHeader.Add(header.sChannelName, header);
         }

@@ -32,7 +32,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 // Throws if a channel has no temp file, so InitFileStream must have run for the
                 // current Channels.
                 CSVTempFile file = this.Files[c];
-                writer.Write(file.GetProperty(TwinCAT.Scope2.Communications.HeaderKonfig.ChannelName));
+                writer.Write(file.GetProperty(TwinCAT.Scope2.Communications.HeaderKonfig.Name));
                 writer.Write(Seperator);
             }
             writer.WriteLine();

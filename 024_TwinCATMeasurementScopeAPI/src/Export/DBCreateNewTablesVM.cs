@@ -248,7 +248,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     Scope2DataType dataType = mapColumnData.MapedChannel.GetDataType(SelectedComboBoxItem.Direction);
                     // A direction the channel has no data type for is ignored, leaving the
                     // column's type and direction unchanged.
-                    if (dataType != Scope2DataType.Unknown)
+                    if (dataType != Scope2DataType.VOID)
                     {
                         mapColumnData.DataType = dataType;
                         mapColumnData.Direction = SelectedComboBoxItem.Direction;

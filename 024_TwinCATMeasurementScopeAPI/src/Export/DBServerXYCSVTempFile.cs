@@ -17,12 +17,12 @@ namespace TwinCAT.Measurement.Scope.API.Export
 		{
 			switch (header)
 			{
-				case Scope2.Communications.HeaderKonfig.CHANNELNAME:
+				case Scope2.Communications.HeaderKonfig.Name:
 					// The column names get " X" and " Y" suffixes, for example "Speed" becomes
 					// "Speed X" and "Speed Y".
 					return GetProperty("Name", channel.Name + " X", channel.Name + " Y");
 
-				case Scope2.Communications.HeaderKonfig.DATA_TYPE:
+				case Scope2.Communications.HeaderKonfig.DataType:
 					// The X and Y acquisitions are each taken as the first ADS-backed interpreter
 					// with that usage. First throws if either is missing.
 					var ChannelToAnalyzeForX = channel.SubMember.OfType<AcquisitionInterpreter>().
@@ -44,25 +44,25 @@ namespace TwinCAT.Measurement.Scope.API.Export
 			{
 				case Scope2.Communications.Scope2DataType.BIT:
 					return "[#Bit#]";
-				case Scope2.Communications.Scope2DataType.INT:
+				case Scope2.Communications.Scope2DataType.INT16:
 					return "[#SmallInt#]";
-				case Scope2.Communications.Scope2DataType.DINT:
+				case Scope2.Communications.Scope2DataType.INT32:
 					return "[#Integer#]";
-				case Scope2.Communications.Scope2DataType.LINT:
+				case Scope2.Communications.Scope2DataType.INT64:
 					return "[#BigInt#]";
-				case Scope2.Communications.Scope2DataType.SINT:
+				case Scope2.Communications.Scope2DataType.INT8:
 					return "[#TinyInt#]";
-				case Scope2.Communications.Scope2DataType.REAL:
+				case Scope2.Communications.Scope2DataType.REAL32:
 					return "[#Real#]";
-				case Scope2.Communications.Scope2DataType.LREAL:
+				case Scope2.Communications.Scope2DataType.REAL64:
 					return "[#Float#]";
-				case Scope2.Communications.Scope2DataType.UDINT:
+				case Scope2.Communications.Scope2DataType.UINT32:
 					return "[#Integer#]";
-				case Scope2.Communications.Scope2DataType.ULINT:
+				case Scope2.Communications.Scope2DataType.UINT64:
 					return "[#BigInt#]";
-				case Scope2.Communications.Scope2DataType.RTICKS:
+				case Scope2.Communications.Scope2DataType.INT64:
 					return "[#BigInt#]";
-				case Scope2.Communications.Scope2DataType.UINT:
+				case Scope2.Communications.Scope2DataType.UINT16:
 					return "[#SmallInt#]";
 				default:
 					return Datatype.ToString();

@@ -180,7 +180,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 case Scope2DataType.BIT_ARRAY_8: return "[#TinyInt#]";
                 case Scope2DataType.REAL32: return "[#Real#]";
                 case Scope2DataType.REAL64: return "[#Float#]";
-                case Scope2DataType.STRING: return "[#NVarChar_255#]";
+                case Scope2DataType.STRING_255: return "[#NVarChar_255#]";
                 default: return string.Empty;
             }
         }

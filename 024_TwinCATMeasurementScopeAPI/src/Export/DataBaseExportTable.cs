@@ -196,7 +196,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 {
                     return;
                 }
-                if (dg.DisplayMode == scopeDisplayModes.scopeDisplayMode_YT &&
+                if (dg.DisplayMode == scopeDisplayModes.XT &&
                     Frame.ChannelFrames[0].Times.Count == 0)
                 {
                     throw new InvalidOperationException(Properties.Resource.Export_Error_ScopeServerVersion);

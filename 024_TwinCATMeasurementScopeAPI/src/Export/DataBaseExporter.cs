@@ -255,7 +255,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
         protected bool ExportGroup(Tuple<DisplayGroup, AutoResetEvent, int> param, uint SampleTime)
         {
-            if (param.Item1.DisplayMode == scopeDisplayModes.arraysamples)
+            if (param.Item1.DisplayMode == scopeDisplayModes.ARRAY)
             {
                 return this.OrderArraySamples(param.Item1, param.Item2, SampleTime, Await, 250, param.Item3);
             }
@@ -352,7 +352,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                             if (arraySampleDisplay == null)
                             {
                                 //Set Arrayssample display                                
-                                SetDisplayGroup(out arraySampleDisplay, scopeDisplayModes.arraysamples);
+                                SetDisplayGroup(out arraySampleDisplay, scopeDisplayModes.ARRAY);
                                 arraySampleResetEvent = new AutoResetEvent(false);
                             }
                             dpl = arraySampleDisplay;
@@ -370,7 +370,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                             //normal display
                             if (dp == null)
                             {
-                                SetDisplayGroup(out dp, scopeDisplayModes.samples);
+                                SetDisplayGroup(out dp, scopeDisplayModes.XT);
                                 ResetEvent = new AutoResetEvent(false);
                             }
 
@@ -391,7 +391,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         // Indicees and DataTypes stay aligned with table.Columns by position.
                         Channels.Add(null);
                         Indicees.Add(0);
-                        DataTypes.Add(Scope2DataType.based_on_Analogdata);
+                        DataTypes.Add(Scope2DataType.VOID);
                     }
                 }
             }

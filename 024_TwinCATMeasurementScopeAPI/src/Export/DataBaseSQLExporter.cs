@@ -360,28 +360,28 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // 4-byte Integer column; any other type throws.
             switch (type)
             {
-                case Scope2DataType.BOOL:
+                case Scope2DataType.BIT:
                     return ColumnDataTypes.BOOL;
-                case Scope2DataType.INT:
+                case Scope2DataType.INT16:
                     return ColumnDataTypes.INT;
-                case Scope2DataType.DINT:
+                case Scope2DataType.INT32:
                     return ColumnDataTypes.DINT;
-                case Scope2DataType.LINT:
+                case Scope2DataType.INT64:
                     return ColumnDataTypes.LINT;
-                case Scope2DataType.SINT:
+                case Scope2DataType.INT8:
                     return ColumnDataTypes.SINT;
-                case Scope2DataType.REAL:
+                case Scope2DataType.REAL32:
                     return ColumnDataTypes.REAL;
-                case Scope2DataType.LREAL:
+                case Scope2DataType.REAL64:
                     return ColumnDataTypes.LREAL;
-                case Scope2DataType.UINT:
+                case Scope2DataType.UINT16:
                     return ColumnDataTypes.INT;
-                case Scope2DataType.UDINT:
+                case Scope2DataType.UINT32:
                     return ColumnDataTypes.DINT;
-                case Scope2DataType.ULINT:
+                case Scope2DataType.UINT64:
                     return ColumnDataTypes.LINT;
-                case Scope2DataType.USINT:
-                case Scope2DataType.BYTE:
+                case Scope2DataType.UINT8:
+                case Scope2DataType.UINT8:
                     return ColumnDataTypes.SINT;
                 default:
                     throw new InvalidOperationException();

@@ -173,9 +173,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 int nTotalSize = (int)ParaList[0].nParaSize;
 
                 bool bReAligment =
-                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.STRING ||
-                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.WSTRING ||
-                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.BLOB_Big;
+                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.ePT_STRING ||
+                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.ePT_WSTRING ||
+                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.ePT_Binary;
 
                 if (!bReAligment)
                     StructSize = (int)ParaList[0].nParaSize;
@@ -188,8 +188,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                     switch (ExpPara.eParaType)
                     {
-                        case FB_PLCDBCmd.E_ExpParameterType.ByteStream:
-                        case FB_PLCDBCmd.E_ExpParameterType.BLOB_Small:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Binary:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_ByteArray:
                             {
                                 // Byte streams add their size without padding but may still raise
                                 // the final alignment.
@@ -197,8 +197,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 bDoAlignment = false;
                                 break;
                             }
-                        case FB_PLCDBCmd.E_ExpParameterType.STRING:
-                        case FB_PLCDBCmd.E_ExpParameterType.WSTRING:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_STRING:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_WSTRING:
                             {
                                 // Strings are not padded themselves, but the next aligned field is
                                 // padded as if a fresh record started.
@@ -206,21 +206,21 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 bDoAlignment = false;
                                 break;
                             }
-                        case FB_PLCDBCmd.E_ExpParameterType.BLOB_Big:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Binary:
                             {
                                 bReAligment = true;
                                 bDoAlignment = true;
                                 break;
                             }
-                        case FB_PLCDBCmd.E_ExpParameterType.BOOL:
-                        case FB_PLCDBCmd.E_ExpParameterType.BYTE:
-                        case FB_PLCDBCmd.E_ExpParameterType.INT:
-                        case FB_PLCDBCmd.E_ExpParameterType.DINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.LINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.UINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.UDINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.REAL:
-                        case FB_PLCDBCmd.E_ExpParameterType.LREAL:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Bool:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Byte:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Int16:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Int32:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Int64:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_UInt16:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_UInt32:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Single:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Double:
                             {
                                 bDoAlignment = true;
                                 break;

@@ -39,7 +39,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // header rows line up column for column.
             switch (header)
             {
-                case HeaderKonfig.Channel:
+                case HeaderKonfig.Name:
                     // Channel names get the element index appended (Name_0, Name_1, ...), so every
                     // array element has its own column name.
                     return this.GetProperty("Name", this.channel.Name, true);
@@ -69,29 +69,29 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // BigInt, because the matching signed type would overflow.
             switch (Datatype)
             {
-                case (Scope2DataType.tBool):
+                case (Scope2DataType.BIT):
                     return "[#Bit#]";
-                case (Scope2DataType.tInt16):
+                case (Scope2DataType.INT16):
                     return "[#SmallInt#]";
-                case Scope2DataType.tInt32:
+                case Scope2DataType.INT32:
                     return "[#Integer#]";
-                case Scope2DataType.tInt64:
+                case Scope2DataType.INT64:
                     return "[#BigInt#]";
-                case Scope2DataType.tUInt8:
+                case Scope2DataType.UINT8:
                     return "[#TinyInt#]";
-                case Scope2DataType.tReal32:
+                case Scope2DataType.REAL32:
                     return "[#Real#]";
-                case Scope2DataType.tReal64:
+                case Scope2DataType.REAL64:
                     return "[#Float#]";
-                case Scope2DataType.tUInt16:
+                case Scope2DataType.UINT16:
                     return "[#Integer#]";
-                case Scope2DataType.tUInt32:
+                case Scope2DataType.UINT32:
                     return "[#BigInt#]";
                 // UInt64 also maps to BigInt, which is signed 64-bit, so values above
                 // Int64.MaxValue do not fit this column type.
-                case Scope2DataType.tUInt64:
+                case Scope2DataType.UINT64:
                     return "[#BigInt#]";
-                case Scope2DataType.tChar:
+                case Scope2DataType.INT8:
                     return "[#SmallInt#]";
                 default:
                     // Unmapped types fall back to the enum name, not a bracketed column type.

@@ -197,7 +197,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         // Array groups and scope groups keep separate last-sent times, so samples
                         // already passed on in an earlier block are skipped. FindIndex returns -1
                         // when every time is at or before that mark.
-                        int startIndex = ((DisplayGroup)sender).DisplayMode == scopeDisplayModes.Array ? e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTimeArray) : e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTime);
+                        int startIndex = ((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY ? e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTimeArray) : e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTime);
 
                         if (startIndex >= 0)
                         {
@@ -216,7 +216,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                             // This reads displayData by the frame index i, so it assumes exactly
                             // one entry was added per frame so far.
                             var timeMax = displayData[i].Times[displayData[i].Times.Count - 1];
-                            if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.Array)
+                            if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY)
                             {
                                 if (timeMax > max_time_array)
                                 {
@@ -275,7 +275,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     var max_time_array = this.lastEventExportTimeArray;
                     for (int i = 0; i < e.ChannelFrames.Count; i++)
                     {
-                        int startIndex = ((DisplayGroup)sender).DisplayMode == scopeDisplayModes.Array ? e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTimeArray) : e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTime);
+                        int startIndex = ((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY ? e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTimeArray) : e.ChannelFrames[i].Times.FindIndex(t => t > this.lastEventExportTime);
 
                         if (startIndex >= 0)
                         {
@@ -299,7 +299,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                             // As in column mode, the index i into displayData assumes one entry
                             // per frame.
                             var timeMax = displayData[i].Times[displayData[i].Times.Count - 1];
-                            if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.Array)
+                            if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY)
                             {
                                 if (timeMax > max_time_array)
                                 {
@@ -464,13 +464,13 @@ namespace TwinCAT.Measurement.Scope.API.Export
             {
                 // Array channels need their own display group. Both groups call the same
                 // DisplayEvent handler.
-                this.dgArray = this.ActiveClient.CreateGroup(scopeDisplayModes.Array);
+                this.dgArray = this.ActiveClient.CreateGroup(scopeDisplayModes.ARRAY);
                 this.dgArray.DisplayEvent += new EventHandler<DisplayFrameEventArgs>(this.DisplayEvent);
                 // MaxValue marks that no channel of that kind was found. It is later checked
                 // before the array group is used.
                 uint scopeSampleTime = uint.MaxValue;
                 uint arraySampleTime = uint.MaxValue;
-                this.SetDisplayGroup(scopeDisplayModes.Scope);
+                this.SetDisplayGroup(scopeDisplayModes.XT);
                 foreach (var channel in this.Channels)
                 {
                     if (!channel.Enabled)

@@ -70,7 +70,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         protected override bool OrderSamples(DisplayGroup displayGroup, AutoResetEvent ReadyEvent, uint SampleTime, float progressFactor = 1.0F)
         {
             // JPEG Export always works on full samples
-            if (displayGroup.DisplayMode == scopeDisplayModes.Image)
+            if (displayGroup.DisplayMode == scopeDisplayModes.MultiValuesArray)
             {
                 // Image groups are set to position 0 when samples are fetched one at a time.
                 if (this.SamplesPerBlock == 1)
@@ -264,7 +264,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
             try
             {
-                this.SetDisplayGroup(out threadGroup, scopeDisplayModes.Image);
+                this.SetDisplayGroup(out threadGroup, scopeDisplayModes.MultiValuesArray);
                 this.BindChannel(threadGroup, imageAcquisition.ScopeClientChannel);
                 this.resetEventPair.Add(imageAcquisition.ScopeClientChannel, signal);
                 this.OrderSamples(threadGroup, signal, imageAcquisition.SampleTime);

@@ -455,7 +455,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         {
                             switch (this.dbProperties.Type)
                             {
-                                case DataBaseProperties.DataBaseType.SQL:
+                                case DataBaseProperties.DataBaseType.MS_SQL:
                                     // SQL tables are created for the database server with its
                                     // version. CSV tables use the ODBC type and no version.
                                     dbCreate.RefreshCurrentView(this.ExportKonfig.Channels, E_DatabaseType.dtDMServer, this.dbProperties.DBServerVersion);
@@ -1020,7 +1020,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                             this.AddUserControl(new DBCSVFinishVM(this.ExportKonfig, this.CreateReusableConfiguration, this.NeedFilePath));
                             break;
-                        case DataBaseProperties.DataBaseType.SQL:
+                        case DataBaseProperties.DataBaseType.MS_SQL:
 
                             this.AddUserControl(new DBSQLFinishVM(this.ExportKonfig, this.CreateReusableConfiguration, this.NeedFilePath));
                             break;
@@ -1093,11 +1093,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 }
                 else if (typeSelector.SQLSelected)
                 {
-                    this.dbProperties.Type = DataBaseProperties.DataBaseType.SQL;
+                    this.dbProperties.Type = DataBaseProperties.DataBaseType.MS_SQL;
                     DataBaseProperties dbProps = this.ExportKonfig.Format_Properties as DataBaseProperties;
                     if (dbProps != null)
                     {
-                        dbProps.Type = DataBaseProperties.DataBaseType.SQL;
+                        dbProps.Type = DataBaseProperties.DataBaseType.MS_SQL;
                     }
                     if (this.OpenViewModels.Count > this.DBPropertyIndex && !(this.OpenViewModels[this.DBPropertyIndex] is DBPropertySelectorVM))
                     {
@@ -1245,7 +1245,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 case ExportFormat.SVD:
                     this.AddFormatUserControl_SVD();
                     break;
-                case ExportFormat.DataBase:
+                case ExportFormat.DataBaseServer:
                     if (this.OpenViewModels.OfType<DBSelectTypeVM>().Any())
                     {
                         break;

@@ -168,7 +168,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 {
                     // With excluded images, image acquisitions are saved only the first time;
                     // otherwise on every save.
-                    marker.ImageAcquisition.SaveOption = this.properties.ExcludedImages.Count > 0 ? SaveOption.OnlyFirstTime : SaveOption.EveryTime;
+                    marker.ImageAcquisition.SaveOption = this.properties.ExcludedImages.Count > 0 ? SaveOption.ExcludeData : SaveOption.IncludeDataInSVDX;
                 }
             }
 

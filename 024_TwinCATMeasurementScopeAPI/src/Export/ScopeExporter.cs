@@ -115,7 +115,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             // An erroring or stopped client can deliver no more frames. Cancelling and setting
             // FailedEvent releases any pending wait, and the next Cancel() poll ends the loop.
-            if (e.NewState == ScopeClientStates.Error || e.NewState == ScopeClientStates.Stopped)
+            if (e.NewState == ScopeClientStates.UNEXPECTEDSTOP || e.NewState == ScopeClientStates.AUTOSTOP)
             {
                 Canceled = true;
                 FailedEvent.Set();
@@ -143,7 +143,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             {
                 if (currentTime < ActiveClient.StartTime)
                     return ActiveClient.StartTime;
-                else if (ActiveClient.State != ScopeClientStates.Running && currentTime > ActiveClient.EndTime)
+                else if (ActiveClient.State != ScopeClientStates.RUNNING && currentTime > ActiveClient.EndTime)
                     return ActiveClient.EndTime;
             }
             return currentTime;
@@ -283,13 +283,13 @@ namespace TwinCAT.Measurement.Scope.API.Export
             ILog log = new ScopeLog(e.Exception.Message, Severity.Info, null, "Scope View", null, this, null);
             switch (e.ErrorType)
             {
-                case ErrorType.Information:
+                case ErrorType.OperationalErrors:
                     log = new ScopeLog(e.Exception.Message, Severity.Info, null, "Scope View", null, this, null);
                     break;
-                case ErrorType.Warning:
+                case ErrorType.ExternalErrors:
                     log = new ScopeLog(e.Exception.Message, Severity.Warning, null, "Scope View", null, this, null);
                     break;
-                case ErrorType.Error:
+                case ErrorType.InternalErrors:
                     log = new ScopeLog(e.Exception.Message, Severity.Error, null, "Scope View", null, this, null);
                     break;
             }
@@ -301,11 +301,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // Several client channels mean an XY export. A single array channel uses the array
             // diagram, and everything else uses the control bar.
             if (clientChannels.Count > 1)
-                return scopeDisplayModes.XYDiagram;
+                return scopeDisplayModes.XY;
 
             if (channel.IsArrayChannel())
-                return scopeDisplayModes.ArrayDiagram;
-            return scopeDisplayModes.Controlbar;
+                return scopeDisplayModes.ARRAY;
+            return scopeDisplayModes.SingleValue;
         }
 
         protected IEnumerable<ClientChannel> FindClientChannels(Channel channel)
@@ -410,15 +410,15 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     return new BINExporter(exportKonfig, client);
                 case ExportFormat.SVD:
                     return new SVDExporter(exportKonfig, client);
-                case ExportFormat.HDA:
+                case ExportFormat.Event:
                     return new EventExporter(exportKonfig, client);
-                case ExportFormat.SQL:
+                case ExportFormat.DataBaseServer:
                     DataBaseProperties props = (DataBaseProperties)exportKonfig.Format_Properties;
                     switch (props.Type)
                     {
                         case DataBaseProperties.DataBaseType.CSV:
                             return new DataBaseCSVExporter(exportKonfig, client);
-                        case DataBaseProperties.DataBaseType.SQL:
+                        case DataBaseProperties.DataBaseType.MS_SQL:
                             return new DataBaseSQLExporter(exportKonfig, client);
                     }
                     break;
@@ -728,7 +728,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             if (displayGroup == null)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_not_initialized_);
             // Only XYDiagram groups accept an x/y pair.
-            if (displayGroup.DisplayMode != scopeDisplayModes.XYDiagram)
+            if (displayGroup.DisplayMode != scopeDisplayModes.XY)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_wrong_initialized_);
 
             if (xChannel == null || yChannel == null)
@@ -744,7 +744,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             if (displayGroup == null)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_not_initialized_);
-            if (displayGroup.DisplayMode != scopeDisplayModes.XYDiagram)
+            if (displayGroup.DisplayMode != scopeDisplayModes.XY)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_wrong_initialized_);
 
             if (xChannel == null || yChannel == null || zChannel == null)
@@ -763,7 +763,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             if (displayGroup == null)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_not_initialized_);
             // XY and XYZ groups reject single-channel binding.
-            if (displayGroup.DisplayMode == scopeDisplayModes.XYDiagram || displayGroup.DisplayMode == scopeDisplayModes.XYZDiagram)
+            if (displayGroup.DisplayMode == scopeDisplayModes.XY || displayGroup.DisplayMode == scopeDisplayModes.XYZ)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_wrong_initialized_);
 
             if (yChannel == null)
@@ -781,7 +781,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             if (displayGroup == null)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_not_initialized_);
-            if (displayGroup.DisplayMode == scopeDisplayModes.XYDiagram || displayGroup.DisplayMode == scopeDisplayModes.XYZDiagram)
+            if (displayGroup.DisplayMode == scopeDisplayModes.XY || displayGroup.DisplayMode == scopeDisplayModes.XYZ)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_wrong_initialized_);
 
             if (yChannel == null)
@@ -799,7 +799,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             if (displayGroup == null)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_not_initialized_);
-            if (displayGroup.DisplayMode != scopeDisplayModes.XYDiagram)
+            if (displayGroup.DisplayMode != scopeDisplayModes.XY)
                 throw new InvalidOperationException(Properties.Resource.ScopeExporter_BindChannel_Display_group_wrong_initialized_);
 
             if (xChannel == null || yChannel == null)

@@ -71,12 +71,12 @@ namespace TwinCAT.Measurement.Scope.API.Export
             string FileName = Path.Combine(Path.GetDirectoryName(this.FilePath), Path.GetFileNameWithoutExtension(this.FilePath) + "_{0}.tdms");
             ExportFile File = null;
             ExportGroup Group = null;
-            if (this.FileLevel == TDMSGroupBY.One)
+            if (this.FileLevel == TDMSGroupBY.Projekt)
             {
                 File = new(this.FilePath);
                 Files.Add(File);
             }
-            if (this.GroupLevel == TDMSGroupBY.One)
+            if (this.GroupLevel == TDMSGroupBY.Projekt)
             {
                 Group = new(Project.Name);
                 File.Groups.Add(Group);
@@ -174,7 +174,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             }
             if (OneTimeStamp)
             {
-                group.TimeChannel = TDMSFile.AddTDMSChannel(group.GroupName, "Time axis", Diadem.CommonTdms.DDCDataType.dtTimeStamp, "Time axis", "s", 1.0, 0.0, UInt64.MaxValue, false);
+                group.TimeChannel = TDMSFile.AddTDMSChannel(group.GroupName, "Time axis", Diadem.CommonTdms.DDCDataType.DDC_Timestamp, "Time axis", "s", 1.0, 0.0, UInt64.MaxValue, false);
             }
             foreach (var channel in channels)
             {
@@ -188,7 +188,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             string name = channel.Channel.Name;
             if (!OneTimeStamp)
             {
-                channel.TimeChannel = group.addChannel("Time axis (" + name + ")", Diadem.CommonTdms.DDCDataType.dtTimeStamp, "Time axis", "s", 1.0, 0.0, UInt64.MaxValue, false);
+                channel.TimeChannel = group.addChannel("Time axis (" + name + ")", Diadem.CommonTdms.DDCDataType.DDC_Timestamp, "Time axis", "s", 1.0, 0.0, UInt64.MaxValue, false);
             }
             AcquisitionInterpreter[] aus = channel.Channel.GetAcquisitionInterpreter();
             foreach (var au in aus)
@@ -246,29 +246,29 @@ namespace TwinCAT.Measurement.Scope.API.Export
             switch (dType)
             {
                 case Scope2DataType.BIT:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtUInt8, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_UInt8, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.INT16:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtInt16, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Int16, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.INT32:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtInt32, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Int32, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.INT64:
                     // 64-bit integers and unsigned 16/32/64-bit values are stored as double; INT8
                     // widens to Int16.
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtDouble, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Double, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.INT8:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtInt16, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Int16, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.REAL32:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtFloat, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Float, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.REAL64:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtDouble, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Double, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.UINT16:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtDouble, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Double, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.UINT32:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtDouble, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Double, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.UINT64:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtDouble, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_Double, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 case Scope2DataType.UINT8:
-                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.dtUInt8, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
+                    return group.addChannel(chName, Diadem.CommonTdms.DDCDataType.DDC_UInt8, comment, sUnit, ScaleFactor, Offset, BitMask, IncludeMinMax);
                 default:
                     break;
             }
@@ -631,7 +631,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             AutoResetEvent ReadyEvent = null;
             try
             {
-                this.SetDisplayGroup(out dg, scopeDisplayModes.TimesValues);
+                this.SetDisplayGroup(out dg, scopeDisplayModes.XT);
 
                 ReadyEvent = new AutoResetEvent(false);
                 UInt32 SampleTime = GetSampleTimeFromChannel(channel.Channel);
@@ -807,7 +807,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     if (
                         ef.Times.Count == 0
                         &&
-                        dg.DisplayMode == scopeDisplayModes.FFT
+                        dg.DisplayMode == scopeDisplayModes.ARRAY
                         )
                     {
                         throw new InvalidOperationException(Resource.Export_Error_ScopeServerVersion);

@@ -18,7 +18,7 @@ namespace TwinCAT.Measurement.Scope.API.Helper
         {
             // An interpreter that arrives without a usage is treated as a request for the first
             // axis before conflicts are checked.
-            if (acquisitionInterpreter.Usage == DataUsage.Unknown)
+            if (acquisitionInterpreter.Usage == DataUsage.NONE)
             {
                 acquisitionInterpreter.Usage = DataUsage.X;
             }

@@ -25,42 +25,42 @@ namespace TwinCAT.Measurement.Scope.API.Helper
             switch (DataType)
             {
                 case AdsDatatypeId.ADST_VOID:
-                    return E_ExpParameterType.eParam_Undefined;
+                    return E_ExpParameterType.ePT_Empty;
                 // Signed and unsigned 8-bit values share the single byte parameter type, so the
                 // sign is not kept by this mapping.
                 case AdsDatatypeId.ADST_INT8:
                 case AdsDatatypeId.ADST_UINT8:
-                    return E_ExpParameterType.eParam_Byte;
+                    return E_ExpParameterType.ePT_Byte;
                 case AdsDatatypeId.ADST_INT16:
-                    return E_ExpParameterType.eParam_Int16;
+                    return E_ExpParameterType.ePT_Int16;
                 case AdsDatatypeId.ADST_UINT16:
-                    return E_ExpParameterType.eParam_UInt16;
+                    return E_ExpParameterType.ePT_UInt16;
                 case AdsDatatypeId.ADST_INT32:
-                    return E_ExpParameterType.eParam_Int32;
+                    return E_ExpParameterType.ePT_Int32;
                 case AdsDatatypeId.ADST_UINT32:
-                    return E_ExpParameterType.eParam_UInt32;
+                    return E_ExpParameterType.ePT_UInt32;
                 case AdsDatatypeId.ADST_INT64:
-                    return E_ExpParameterType.eParam_Int64;
+                    return E_ExpParameterType.ePT_Int64;
                 case AdsDatatypeId.ADST_UINT64:
-                    return E_ExpParameterType.eParam_UInt64;
+                    return E_ExpParameterType.ePT_UInt64;
                 case AdsDatatypeId.ADST_REAL32:
-                    return E_ExpParameterType.eParam_Real32;
+                    return E_ExpParameterType.ePT_Single;
                 case AdsDatatypeId.ADST_REAL64:
-                    return E_ExpParameterType.eParam_Real64;
+                    return E_ExpParameterType.ePT_Double;
                 case AdsDatatypeId.ADST_BIGTYPE:
-                    return E_ExpParameterType.eParam_Blob;
+                    return E_ExpParameterType.ePT_Binary;
                 case AdsDatatypeId.ADST_STRING:
-                    return E_ExpParameterType.eParam_String;
+                    return E_ExpParameterType.ePT_STRING;
                 case AdsDatatypeId.ADST_WSTRING:
-                    return E_ExpParameterType.eParam_WString;
+                    return E_ExpParameterType.ePT_WSTRING;
                 case AdsDatatypeId.ADST_BIT:
-                    return E_ExpParameterType.eParam_Bool;
+                    return E_ExpParameterType.ePT_Bool;
                 // ADST_MAXTYPES is used here as the marker for a date-time column.
                 case AdsDatatypeId.ADST_MAXTYPES:
-                    return E_ExpParameterType.eParam_DateTime;
+                    return E_ExpParameterType.ePT_DateTime;
                 // Every type not listed, including VOID, ends up undefined.
                 default:
-                    return E_ExpParameterType.eParam_Undefined;
+                    return E_ExpParameterType.ePT_Empty;
             }
         }
 
@@ -131,7 +131,7 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                 case AdsDatatypeId.ADST_BIT:
                     return Scope2DataType.BIT;
                 default:
-                    return Scope2DataType.UNDEFINED;
+                    return Scope2DataType.VOID;
             }
         }
     }

@@ -322,12 +322,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Records in the target throws here.
             acq.Records = (RecordsContainer)address.Records.Clone();
             acq.IsHistorical = false;
-            acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.None;
+            acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
 
             if (acq.Records != null && acq.Records.Count() > 0)
             {
                 acq.IsHistorical = true;
-                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Relative;
+                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 // The time range is taken from the first selection of the first record only.
                 var range = acq.Records.First().Selections.First();
                 acq.DataAccess.TimeRange = new TimeRangeInfo(range.StartTime.ToFileTime(), range.EndTime.ToFileTime());
@@ -355,7 +355,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             acq.Records = (RecordsContainer)address.Records.Clone();
             acq.IsHistorical = true;
-            acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Relative;
+            acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
 
             var symbolName = symbol.Element("Name");
             if (symbolName != null)
@@ -427,12 +427,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
             if (acq.Records != null && acq.Records.Count() > 0)
             {
                 acq.IsHistorical = true;
-                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Relative;
+                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
             }
             else
             {
                 acq.IsHistorical = false;
-                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.None;
+                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
             }
 
             var symbolName = symbol.Element("Name");
@@ -466,7 +466,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Records are assigned twice and must not be null here, or Count throws.
             if (acq.Records.Count > 0)
             {
-                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Relative;
+                acq.DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 var timeRange = acq.Records.First().Selections.First();
                 acq.DataAccess.TimeRange = new TimeRangeInfo(timeRange.StartTime.ToFileTime(), timeRange.EndTime.ToFileTime());
             }

@@ -237,15 +237,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
             OnPropertyAttributesChanged();
 
             // Update the time context value of the DataAccess according to IsHistorical
-            if (DataAccess.Source == DataAccessMode.SourceType.Database)
+            if (DataAccess.Source == DataAccessMode.SourceType.DataBaseServer)
             {
                 if (IsHistorical)
                 {
-                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Relative;
+                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 }
                 else
                 {
-                    DataAccess.TimeContext = DataAccessMode.TimeContextType.None;
+                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 }
             }
         }
@@ -3021,7 +3021,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Custom, but not while cloning or reading XML.
             if (!OnCloneOrReadXML &&
                 NameRelationInfo != null &&
-                NameRelationInfo.UsedNameType != NameType.None &&
+                NameRelationInfo.UsedNameType != NameType.Custom &&
                 !NameRelationInfo.nameIsExpected(Name, CreateName()))
             {
                 NameRelationInfo.UsedNameType = NameType.Custom;
@@ -3107,7 +3107,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // An empty string is returned when no name can be generated; callers must not treat it
             // as a name.
             if (nameRelationInfo != null &&
-                nameRelationInfo.UsedNameType != NameType.None &&
+                nameRelationInfo.UsedNameType != NameType.Custom &&
                 !string.IsNullOrEmpty(this.GetFullName()))
             {
                 return nameRelationInfo.GetGeneratedAcquisitionName(this, NameType.DetailLevel);
@@ -3161,7 +3161,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             var nameRelationInfo = sender as NameRelationInfo;
 
-            if (nameRelationInfo != null && nameRelationInfo.UsedNameType != NameType.None && !onReadXML)
+            if (nameRelationInfo != null && nameRelationInfo.UsedNameType != NameType.Custom && !onReadXML)
             {
                 UpdateName();
             }

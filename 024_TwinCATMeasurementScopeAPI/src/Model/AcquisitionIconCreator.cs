@@ -216,66 +216,66 @@ namespace TwinCAT.Measurement.Scope.API.Model
             result.Add(PrimitiveImage(location));
             switch (scopeDataType)
             {
-                case Scope2DataType.Bool:
+                case Scope2DataType.BIT:
                     {
                         result.Add(Resource.Bool);
                         break;
                     }
-                case Scope2DataType.Int16:
+                case Scope2DataType.INT16:
                     {
                         result.Add(Resource._16);
                         result.Add(Resource.Int);
                         break;
                     }
-                case Scope2DataType.Int32:
+                case Scope2DataType.INT32:
                     {
                         result.Add(Resource._32);
                         result.Add(Resource.Int);
                         break;
                     }
-                case Scope2DataType.Int64:
+                case Scope2DataType.INT64:
                     {
                         result.Add(Resource._64);
                         result.Add(Resource.Int);
                         break;
                     }
-                case Scope2DataType.Int8:
+                case Scope2DataType.INT8:
                     {
                         result.Add(Resource._8);
                         result.Add(Resource.Int);
                         break;
                     }
-                case Scope2DataType.Real32:
+                case Scope2DataType.REAL32:
                     {
                         result.Add(Resource._32);
                         result.Add(Resource.Float);
                         break;
                     }
-                case Scope2DataType.Real64:
+                case Scope2DataType.REAL64:
                     {
                         result.Add(Resource._64);
                         result.Add(Resource.Float);
                         break;
                     }
-                case Scope2DataType.UInt16:
+                case Scope2DataType.UINT16:
                     {
                         result.Add(Resource._16);
                         result.Add(Resource.Unsigned);
                         break;
                     }
-                case Scope2DataType.UInt32:
+                case Scope2DataType.UINT32:
                     {
                         result.Add(Resource._32);
                         result.Add(Resource.Unsigned);
                         break;
                     }
-                case Scope2DataType.UInt64:
+                case Scope2DataType.UINT64:
                     {
                         result.Add(Resource._64);
                         result.Add(Resource.Unsigned);
                         break;
                     }
-                case Scope2DataType.UInt8:
+                case Scope2DataType.UINT8:
                     {
                         result.Add(Resource._8);
                         result.Add(Resource.Unsigned);
@@ -287,7 +287,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         break;
                     }
                 // Unknown and Struct add no type layer, so they show only the base shape.
-                case Scope2DataType.Unknown:
+                case Scope2DataType.VOID:
                     {
                         break;
                     }

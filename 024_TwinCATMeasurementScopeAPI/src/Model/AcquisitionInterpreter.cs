@@ -1638,14 +1638,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 if (Acquisition == null)
                 {
 
-                    Icon = AcquisitionIconCreator.Instance.GetIcon(TwinCAT.TargetBrowser.Definition.DataTypeCategory.ANALOG, Scope2DataType.NONE, SymbolArea.Local, true, ref IconKey);
+                    Icon = AcquisitionIconCreator.Instance.GetIcon(TwinCAT.TargetBrowser.Definition.DataTypeCategory.Primitive, Scope2DataType.VOID, SymbolArea.Local, true, ref IconKey);
                 }
                 else
                 {
                     if (Acquisition.Icon == null)
                         this.Icon = null;
                     else
-                        this.Icon = AcquisitionIconCreator.Instance.GetIcon(Acquisition.ForceOversampling == false && Acquisition.ArrayLength > 0 ? TwinCAT.TargetBrowser.Definition.DataTypeCategory.ARRAY : TwinCAT.TargetBrowser.Definition.DataTypeCategory.ANALOG, Acquisition.DataType, Acquisition.Area, Acquisition.Enabled, ref IconKey);
+                        this.Icon = AcquisitionIconCreator.Instance.GetIcon(Acquisition.ForceOversampling == false && Acquisition.ArrayLength > 0 ? TwinCAT.TargetBrowser.Definition.DataTypeCategory.Array : TwinCAT.TargetBrowser.Definition.DataTypeCategory.Primitive, Acquisition.DataType, Acquisition.Area, Acquisition.Enabled, ref IconKey);
                 }
             }
             catch { }

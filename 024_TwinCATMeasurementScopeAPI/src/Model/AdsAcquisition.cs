@@ -32,10 +32,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // otherwise query the target before the address is complete. It is switched back on at
             // the end of the constructor.
             SuppressRefreshSymbol = true;
-            DataAccess.Source = DataAccessMode.SourceType.Default;  // Only symbol without values 
-            DataAccess.Protocoll = DataAccessMode.ProtocollType.Default;
+            DataAccess.Source = DataAccessMode.SourceType.TwinCAT;  // Only symbol without values 
+            DataAccess.Protocoll = DataAccessMode.ProtocollType.ADS;
             // Scope 2 opens specified ADS port and runs scope as TIME_MOD 
-            DataAccess.Format = DataAccessMode.FormatType.Default;
+            DataAccess.Format = DataAccessMode.FormatType.TcBinary;
  
             // Initial values  
             ContextMask = -1;        // Use task context no for sample time calculation 
@@ -142,7 +142,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // Only the default data source builds a description. Any other source throws
                 // below, so the description is never left null past that branch.
                 ChannelDescription description = null;
-                if (DataAccess.Source == DataAccessMode.SourceType.Default)
+                if (DataAccess.Source == DataAccessMode.SourceType.TwinCAT)
                 {
                     // A symbol-based channel is addressed by _symbolName. Otherwise it is
                     // addressed by _indexGroup and _indexOffset, and the symbol-based flag passed
@@ -735,7 +735,7 @@ protected internal virtual void OnTargetPortChanged()
                     usermode == TcOsRtUM_Mode.TCOSRTUM_MODE_SIMULATION ||
                     usermode == TcOsRtUM_Mode.TCOSRTUM_MODE_SIMULATION_EXTERNALTICK)
                 {
-                    DataAccess.TimeContext = DataAccessMode.TimeContextType.NONE;
+                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 }
             }
         }
@@ -901,7 +901,7 @@ protected internal virtual void OnTargetPortChanged()
             else
             {
                 var tmpDataType = DataTypeConverter.AdsToScope2Datatype(symbol.Datatype);
-                if (tmpDataType != Scope2DataType.unknown)
+                if (tmpDataType != Scope2DataType.VOID)
                 {
                     DataType = tmpDataType;
                 }

@@ -32,9 +32,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
             : base()
         {
             // init default values
-            this.DataAccess.Source = DataAccessMode.SourceType.Symbol;
-            this.DataAccess.Protocoll = DataAccessMode.ProtocollType.Ads;
-            this.DataAccess.Format = DataAccessMode.FormatType.ByValue;
+            this.DataAccess.Source = DataAccessMode.SourceType.TwinCAT;
+            this.DataAccess.Protocoll = DataAccessMode.ProtocollType.ADS_Push;
+            this.DataAccess.Format = DataAccessMode.FormatType.TcBinary;
             // Base sample time default of 100000 applies only until user settings are copied
             // below.
             this.BaseSampleTime = 100000u;
@@ -82,7 +82,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             get
             {
                 // setup dynamic variable size
-                if (this.DataType == Scope2DataType.VT_BIT)
+                if (this.DataType == Scope2DataType.BIT)
                 {
                     // For bit channels each oversample bit takes one bit of storage, so the size
                     // is the sample count rounded up to whole bytes: 20 samples give 20 / 8 = 2
@@ -98,7 +98,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 ChannelDescription desc = null;
                 // Only symbol-based access can be described; any other source mode throws instead
                 // of returning a null description.
-                if (this.DataAccess.Source == DataAccessMode.SourceType.Symbol)
+                if (this.DataAccess.Source == DataAccessMode.SourceType.TwinCAT)
                 {
                     desc = new ChannelDescription(
                                   this.DataAccess,

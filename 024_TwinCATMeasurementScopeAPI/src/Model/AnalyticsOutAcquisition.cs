@@ -31,7 +31,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // init default values
             this.DataAccess.Source = DataAccessMode.SourceType.Analytics;
-            this.DataAccess.Format = DataAccessMode.FormatType.ByValue;
+            this.DataAccess.Format = DataAccessMode.FormatType.TcBinary;
             // The protocol has no named value for this source, so an out-of-range marker is stored
             // instead.
             this.DataAccess.Protocoll = (DataAccessMode.ProtocollType)0xffff; //unknown
@@ -67,7 +67,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             get
             {
                 // setup dynamic variable size
-                if (this.DataType == Scope2DataType.VT_BIT)
+                if (this.DataType == Scope2DataType.BIT)
                 {
                     // Same rounding as the symbol channel: the bit count is rounded up to whole
                     // bytes, 9 samples give 2 bytes.

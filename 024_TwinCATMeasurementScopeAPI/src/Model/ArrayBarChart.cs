@@ -40,7 +40,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             get
             {
-                return scopeDisplayModes.ARRAYBAR;
+                return scopeDisplayModes.ARRAY;
             }
         }
 
@@ -659,9 +659,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // is rejected.
                     switch ((ScaleModes)e.Value)
                     {
-                        case ScaleModes.MINMAX:
-                        case ScaleModes.ZEROBASEDSYMMETRICAL:
-                        case ScaleModes.ZEROBASEDMAXIMUM:
+                        case ScaleModes.MinMax:
+                        case ScaleModes.MinMaxAbs:
+                        case ScaleModes.ZeroAutoGrowOnly:
                             break;
                         default:
                             e.Cancel = true;
@@ -699,17 +699,17 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // modes become min/max.
             if (axis is ValueAxis)
             {
-                if (axis.ScalingMode == ScaleModes.MAXIMUM)
+                if (axis.ScalingMode == ScaleModes.AutoGrowOnly)
                 {
-                    axis.ScalingMode = ScaleModes.ZEROBASEDSYMMETRICAL;
+                    axis.ScalingMode = ScaleModes.MinMaxAbs;
                 }
-                else if (axis.ScalingMode == ScaleModes.SYMMETRICAL)
+                else if (axis.ScalingMode == ScaleModes.MinMaxAbs)
                 {
-                    axis.ScalingMode = ScaleModes.ZEROBASEDMAXIMUM;
+                    axis.ScalingMode = ScaleModes.ZeroAutoGrowOnly;
                 }
-                else if (axis.ScalingMode == ScaleModes.LIMITED || axis.ScalingMode == ScaleModes.ZEROBASEDLIMITED)
+                else if (axis.ScalingMode == ScaleModes.AutoGrowOnly || axis.ScalingMode == ScaleModes.ZeroAutoGrowNShrink)
                 {
-                    axis.ScalingMode = ScaleModes.MINMAX;
+                    axis.ScalingMode = ScaleModes.MinMax;
                 }
             }
             else

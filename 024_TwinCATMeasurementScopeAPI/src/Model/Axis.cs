@@ -23,10 +23,10 @@ namespace TwinCAT.Measurement.Scope.API.Model {
 		public Axis() {
 			_ActualTitle = string.Empty;
 			_Logarithmic = false;
-			_orientation = AxisOrientation.Left;
+			_orientation = AxisOrientation.Y;
 			_ManualMin = -0.5;
 			_ManualMax = 0.5;
-			_scalingMode = ScaleModes.SM_Automatic;
+			_scalingMode = ScaleModes.AutoGrowNShrink;
 			_Inverted = false;
 			_aspectRatioScaleFactor = 1.0d;
 			Suffix = ".svaxis";
@@ -252,7 +252,7 @@ namespace TwinCAT.Measurement.Scope.API.Model {
 		protected internal virtual bool OnScalingModeValidating(ScaleModes value) {
 			// SM_FixedRange and SM_RescaleAndKeepAspect are always refused here, before any
 			// ScalingModeValidating handler runs, so no subscriber can allow them on this axis.
-			if (value == ScaleModes.SM_FixedRange || value == ScaleModes.SM_RescaleAndKeepAspect)
+			if (value == ScaleModes.MinMax || value == ScaleModes.SynchronizeXY)
 				return false;
 			ValidatingEventArgs e = new ValidatingEventArgs(value);
 			ScalingModeValidating?.Invoke(this, e);
@@ -618,7 +618,7 @@ namespace TwinCAT.Measurement.Scope.API.Model {
 			this.SetBrowsable(true, new[] { "Title", "ScalingMode", "ManualMax", "ManualMin", "Logarithmic" });
 			// Because the flag is ScalingMode == SM_Manual, the mode and limit fields are marked
 			// read-only exactly when the axis is in manual mode and editable in every other mode.
-			this.SetReadOnly(ScalingMode == ScaleModes.SM_Manual, "ScalingMode", "ManualMax", "ManualMin");
+			this.SetReadOnly(ScalingMode == ScaleModes.MinMax, "ScalingMode", "ManualMax", "ManualMin");
 			this.SetConverter(typeof(BaseScaleModeConverter), "ScalingMode");
 			SetDisplayNames();
 		}

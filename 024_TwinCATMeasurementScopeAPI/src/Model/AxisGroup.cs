@@ -2758,7 +2758,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 					// The reference axis keeps its own mode.
 					if (ars.KeepAspectRatio && axis.Orientation != ars.ReferenceAxis)
 					{
-						axis.ScalingMode = ScaleModes.AspectRatio;
+						axis.ScalingMode = ScaleModes.SynchronizeXY;
 					}
 					switch (axis.Orientation)
 					{
@@ -2787,12 +2787,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
 					{
 						if (a.Orientation != ars.ReferenceAxis)
 						{
-							a.ScalingMode = ScaleModes.AspectRatio;
+							a.ScalingMode = ScaleModes.SynchronizeXY;
 						}
-						else if (a.ScalingMode == ScaleModes.AspectRatio)
+						else if (a.ScalingMode == ScaleModes.SynchronizeXY)
 						{
 							// A reference axis found in aspect-ratio mode goes back to Yt.
-							a.ScalingMode = ScaleModes.Yt;
+							a.ScalingMode = ScaleModes.AutoGrowNShrink;
 						}
 
 						switch (a.Orientation)
@@ -3390,14 +3390,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
             if (sender is Axis)
             {
                 var axis = sender as Axis;
-                if (axis.ScalingMode == ScaleModes.AspectRatio)
+                if (axis.ScalingMode == ScaleModes.SynchronizeXY)
                 {
                     // Other aspect-ratio axes are reset.
                     foreach (Axis a in this.SubMember.OfType<Axis>())
                     {
-                        if (a != axis && a.ScalingMode == ScaleModes.AspectRatio)
+                        if (a != axis && a.ScalingMode == ScaleModes.SynchronizeXY)
                         {
-                            a.ScalingMode = ScaleModes.Yt;
+                            a.ScalingMode = ScaleModes.AutoGrowNShrink;
                         }
                     }
                 }
@@ -3453,15 +3453,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 // Every axis except the reference follows the ratio.
                                 foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation != ars.ReferenceAxis))
                                 {
-                                    axis.ScalingMode = ScaleModes.AspectRatio;
+                                    axis.ScalingMode = ScaleModes.SynchronizeXY;
                                 }
                             }
                             else
                             {
                                 // Only axes that are in aspect-ratio mode are reset.
-                                foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.ScalingMode == ScaleModes.AspectRatio))
+                                foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.ScalingMode == ScaleModes.SynchronizeXY))
                                 {
-                                    axis.ScalingMode = ScaleModes.Yt;
+                                    axis.ScalingMode = ScaleModes.AutoGrowNShrink;
                                 }
                             }
                         }
@@ -3474,13 +3474,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             {
                                 {
                                     // The reference axis leaves aspect-ratio mode.
-                                    foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation == ars.ReferenceAxis && x.ScalingMode == ScaleModes.AspectRatio))
+                                    foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation == ars.ReferenceAxis && x.ScalingMode == ScaleModes.SynchronizeXY))
                                     {
-                                        axis.ScalingMode = ScaleModes.Yt;
+                                        axis.ScalingMode = ScaleModes.AutoGrowNShrink;
                                     }
                                     foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation != ars.ReferenceAxis))
                                     {
-                                        axis.ScalingMode = ScaleModes.AspectRatio;
+                                        axis.ScalingMode = ScaleModes.SynchronizeXY;
                                     }
                                 }
                             }

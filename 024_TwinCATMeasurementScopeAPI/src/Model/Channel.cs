@@ -211,7 +211,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             else
                inter.ScopeClientChannel = null;
 
-            if ( NameRelationInfo != null && NameRelationInfo.UsedNameType != NameType.NONE && !onReadXML )
+            if ( NameRelationInfo != null && NameRelationInfo.UsedNameType != NameType.Custom && !onReadXML )
                UpdateName();
 
             // An interpreter with a GUID but no resolved acquisition means the signal has gone
@@ -738,7 +738,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       protected override void OnNameChanged()
       {
          base.OnNameChanged();
-         if ( !OnCloneOrReadXML && NameRelationInfo != null && NameRelationInfo.UsedNameType != NameType.NONE && !NameRelationInfo.nameIsExpected(Name, CreateName()) )
+         if ( !OnCloneOrReadXML && NameRelationInfo != null && NameRelationInfo.UsedNameType != NameType.Custom && !NameRelationInfo.nameIsExpected(Name, CreateName()) )
             NameRelationInfo.UsedNameType = NameType.Custom;
       }
 
@@ -779,7 +779,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                break;
             case SeriesStyle ss:
                if ( !OnCloneOrReadXML && DynamicStyles != null )
-                  ss.SeriesType = SeriesTypes.YInterval;
+                  ss.SeriesType = SeriesTypes.Gantt;
                // Plum is the constructor default and counts as "no colour chosen yet". A channel
                // still on Plum takes the series colour; otherwise the channel colour is pushed to
                // the series.
@@ -798,7 +798,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                break;
             case DynamicStyle div:
                if ( !OnCloneOrReadXML && FindSeriesStyle(out var ss2) )
-                  ss2.SeriesType = SeriesTypes.YInterval;
+                  ss2.SeriesType = SeriesTypes.Gantt;
                div.ChannelColor = DisplayColor;
                div.EnabledChanged += DynamicStyle_EnabledChanged;
                break;
@@ -1179,7 +1179,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
       private void UpdateName()
       {
-         if ( NameRelationInfo != null && NameRelationInfo.UsedNameType != NameType.NONE )
+         if ( NameRelationInfo != null && NameRelationInfo.UsedNameType != NameType.Custom )
             Name = CreateName();
       }
 
@@ -1730,7 +1730,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
       private void NameRelationInfo_UsedNameTypeChanged(object sender, EventArgs e)
       {
-         if ( sender is NameRelationInfo nri && nri.UsedNameType != NameType.NONE && !onReadXML )
+         if ( sender is NameRelationInfo nri && nri.UsedNameType != NameType.Custom && !onReadXML )
             UpdateName();
       }
 
@@ -1749,7 +1749,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       {
          var nri = new NameRelationInfo();
          nri.UsedNameType = NameType.Acquisition; // initialize with other value as NONE -> to avoid naming at setting PropertyValue
-         nri.UsedNameType = NameRelationInfo.nameIsExpected(Name, CreateName()) ? NameType.Acquisition : NameType.NONE;
+         nri.UsedNameType = NameRelationInfo.nameIsExpected(Name, CreateName()) ? NameType.Acquisition : NameType.Custom;
          AddMember(nri);
       }
 
@@ -1850,33 +1850,33 @@ namespace TwinCAT.Measurement.Scope.API.Model
                switch (InteractionHelper.GetStringType(file, out var memberBase))
                {
                   case StringType.TargetBrowserXML:
-                     var retVal = InteractionType.NONE;
-                     retVal = InteractionHelper.IsDisconnectableState(this) ? InteractionType.NEW : InteractionType.NONE;
-                     if (retVal == InteractionType.NEW && InteractionHelper.ContainsTBStringVisionType(file))
-                        retVal = InteractionType.NONE;
+                     var retVal = InteractionType.None;
+                     retVal = InteractionHelper.IsDisconnectableState(this) ? InteractionType.Copy : InteractionType.None;
+                     if (retVal == InteractionType.Copy && InteractionHelper.ContainsTBStringVisionType(file))
+                        retVal = InteractionType.None;
 
                      return retVal;
                   case StringType.MemberBaseXML:
                      if (memberBase is Channel ch && ch.Any<AcquisitionInterpreter>(x => x.AcquisitionGUID != Guid.Empty && IsAllowedAcquisition(x.AcquisitionGUID)))
-                        return InteractionType.NEW;
+                        return InteractionType.Copy;
                      break;
                }
                break;
             case Sequence seq:
-               return InteractionType.NONE;
+               return InteractionType.None;
             case Acquisition acq:
                if (acq is AnalyticsOutAcquisition && acq.Namespace != Namespace)
-                  return InteractionType.NONE;
+                  return InteractionType.None;
 
                if (DataTypeConverter.IsDynamicSizeType(acq.DataType) == false
                   && InteractionHelper.AcquisitionDataCanBeAddedToElement(this, acq) == true)
                {
                   if (acq.Namespace == Namespace)
-                     return InteractionType.ADD;
+                     return InteractionType.Add;
                   else
                   {
                      if (InteractionHelper.IsDisconnectableState(this) == true)
-                        return InteractionType.NEW;
+                        return InteractionType.Copy;
                   }
                }
                break;
@@ -1885,7 +1885,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                   && inter.Namespace == Namespace)
                   || InteractionHelper.IsDisconnectableState(this))
                {
-                  return InteractionType.NEW;
+                  return InteractionType.Copy;
                }
                break;
             // Dynamic styles can be dropped only on YT, XY, Digital and XYZ charts. A style from
@@ -1893,12 +1893,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
             case DynamicStyle dstyle:
                if (InteractionHelper.GetChartType(this) == ChartType.YT || InteractionHelper.GetChartType(this) == ChartType.XY || InteractionHelper.GetChartType(this) == ChartType.Digital || InteractionHelper.GetChartType(this) == ChartType.XYZ)
                   if (dstyle.Namespace != Namespace || InteractionHelper.CtrlPressed(KeyState))
-                     return InteractionType.NEW;
+                     return InteractionType.Copy;
                   else
-                     return InteractionType.MOVE;
+                     return InteractionType.Move;
                break;
          }
-         return InteractionType.NONE;
+         return InteractionType.None;
       }
 
       /// <summary>

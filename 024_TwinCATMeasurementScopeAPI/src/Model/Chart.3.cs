@@ -235,7 +235,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // Unset means not yet evaluated. The first read loads the license state, so
                 // callers always get Full, Basic or None after that.
-                if (_LoadedLayerLicenseState == LayerLicenseState.Unset)
+                if (_LoadedLayerLicenseState == LayerLicenseState.Unknown)
                 {
                     // evaluate the license state on first access
                     this.ReloadChartLicense();

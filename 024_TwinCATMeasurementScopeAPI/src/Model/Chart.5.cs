@@ -350,8 +350,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// </summary>
         protected virtual void UpdateScalingMode(Axis axis)
         {
-            if (axis.ScalingMode == ScaleModes.MinimumMaximum || axis.ScalingMode == ScaleModes.AutoZoom)
-                axis.ScalingMode = ScaleModes.Manual;
+            if (axis.ScalingMode == ScaleModes.MinMax || axis.ScalingMode == ScaleModes.AutoGrowNShrink)
+                axis.ScalingMode = ScaleModes.MinMax;
         }
 
         protected virtual void SetDisplayWidth()

@@ -51,11 +51,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				// instead.
 				this.StartDisplay(true);
 			}
-			catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.ScopeIsStopped)
+			catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.GroupDisplayStopt)
 			{
 				GetDisplay();
 			}
-			catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.SqlJobNotRunning)
+			catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.ServerStateInvalid)
             {
             }
             catch (Exception exception)
@@ -72,11 +72,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // instead.
                 this.AutoStartDisplay_Async(1);
             }
-            catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.ScopeIsStopped)
+            catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.GroupDisplayStopt)
             {
                 GetDisplay();
             }
-            catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.SqlJobNotRunning)
+            catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.ServerStateInvalid)
             {
             }
             catch (Exception exception)

@@ -504,7 +504,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     chart.StartDisplay();
                 }
-                else if (ScopeState > ScopeViewState.Save + 1)
+                else if (ScopeState > ScopeViewState.Config + 1)
                     chart.GetDisplay(true);
             }
         }
@@ -736,7 +736,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // Mouse panning is only active above Save: only X when Y zoom is off, XY without a
                 // master chart, otherwise only Y.
-                if (ScopeState > ScopeViewState.Save)
+                if (ScopeState > ScopeViewState.Config)
                 {
                     if (ZoomStyle?.YZoom == false)
                         ActiveMouseMode = MouseModes.PANNING_X;

@@ -428,7 +428,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Only HybridStack is refused; any other value, or a value that is not a ScaleModes,
             // passes through.
             if (content is ScaleModes scaleModes &&
-                scaleModes == ScaleModes.HybridStack)
+                scaleModes == ScaleModes.SynchronizeXY)
             {
                 e.Cancel = true;
             }

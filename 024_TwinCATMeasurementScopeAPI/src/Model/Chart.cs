@@ -286,7 +286,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
     public abstract partial class Chart
     {
-        GraphicLibrary _GraphicLibrary = Scope2.Communications.GraphicLibrary.Automatic;
+        GraphicLibrary _GraphicLibrary = Scope2.Communications.GraphicLibrary.GDI;
 
         [XmlIgnore]
         [Browsable(false)]

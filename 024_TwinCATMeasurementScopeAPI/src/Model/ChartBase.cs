@@ -104,7 +104,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                     {
                                         // The window end is DisplayStartTime plus the collector's
                                         // layer width, for example 5000 plus 2000 gives 7000.
-                                        this.AddDataToChannelLayer(frame, e.Forward ? Direction.Forward : Direction.Backward,
+                                        this.AddDataToChannelLayer(frame, e.Forward ? Direction.Forward : Direction.Reverse,
                                             e.ClearDisplay,
                                             e.DisplayStartTime, e.DisplayStartTime + this.CalcLayerDisplayWidth(rdc),
                                             chLayer);

@@ -929,7 +929,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             try
             {
-                if (ScopeState >= ScopeViewState.Active)
+                if (ScopeState >= ScopeViewState.Running)
                 {
                     DisplayGroupChart?.GetDisplay();
                     OverviewChart?.GetDisplay();
@@ -1232,7 +1232,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         aG.BindChannelToMarkerInternal(timeMarker);
                 }
 
-                if (ScopeState >= ScopeViewState.Active)
+                if (ScopeState >= ScopeViewState.Running)
                     DisplayGroupChart?.RefreshMarkerValues(timeMarker.ClientMarker);
 
                 // Bind Marker with ImageAcquisition of connected image and image with ConnectToMarker (only, if image marker are inserted)
@@ -1359,7 +1359,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     RefreshChartLayerDGPosition(dataCollector);
                     dataCollector.DisplayGroup?.SetDisplayWidth(DisplayWidth, Resolution);
                     RefreshChartLayerVisibleDW(dataCollector);
-                    if (ScopeState >= ScopeViewState.Active)
+                    if (ScopeState >= ScopeViewState.Running)
                     {
                         dataCollector.GetDisplay();
                     }
@@ -1498,7 +1498,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 foreach (ScopeClient.DisplayFrameEventArgs.ChannelFrame dispChannel in e.ChannelFrames)
                                 {
                                     if (chan.CheckFrame(dispChannel))
-                                        AddDataToChannel(dispChannel, e.Forward ? Direction.Forward : Direction.Backward, e.ClearDisplay, e.DisplayStartTime, e.DisplayStartTime + DisplayWidth, chan);
+                                        AddDataToChannel(dispChannel, e.Forward ? Direction.Forward : Direction.Reverse, e.ClearDisplay, e.DisplayStartTime, e.DisplayStartTime + DisplayWidth, chan);
                                 }
                             }
                             catch (Exception ex)

@@ -28,7 +28,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // New sequences hold 64-bit floating point samples; the base may convert the default
             // value to this type when it fills new samples.
-            DataType = Scope2DataType.Ieee64;
+            DataType = Scope2DataType.REAL64;
             // Default sample time for a custom sequence; the recorded-file sequence uses the same
             // figure as its fallback cycle time.
             SampleTime = 10000;

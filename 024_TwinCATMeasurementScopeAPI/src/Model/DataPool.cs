@@ -308,7 +308,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         // no timing of its own.
                         csvSeq.SampleTime = 10000; // necessary to set to enable write access
                         csvSeq.Name = channelName;
-                        csvSeq.DataType = Scope2DataType.TcLReal;
+                        csvSeq.DataType = Scope2DataType.REAL64;
                         csvSeqs.Add(csvSeq);
 
                         elements.Add(csvSeq, new List<object>());
@@ -490,7 +490,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         internal IEnumerable<SavedExternalInformation> CollectFilledExternalImageInformations()
         {
-            foreach (var histImgAcq in this.GetSubMember<Acquisition>(x => x.DataType.IsImage() && x.SaveOption == SaveOption.ToFile))
+            foreach (var histImgAcq in this.GetSubMember<Acquisition>(x => x.DataType.IsImage() && x.SaveOption == SaveOption.IncludeDataInSVDX))
             {
                 foreach (var externalInfo in histImgAcq.GetSubMember<SavedExternalInformation>(x => !string.IsNullOrWhiteSpace(x.ExternalFilePath)))
                 {

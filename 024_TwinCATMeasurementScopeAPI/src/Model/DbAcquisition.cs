@@ -22,8 +22,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // The source is fixed to the database server here because the Description getter
             // throws for any other source.
-            DataAccess.Source = DataAccessMode.SourceType.DatabaseServerAds;
-            DataAccess.Format = DataAccessMode.FormatType.Binary;
+            DataAccess.Source = DataAccessMode.SourceType.DataBaseServer;
+            DataAccess.Format = DataAccessMode.FormatType.DBServerBinary;
             Records = new RecordsContainer();
 
             // The default name is set before the user settings are copied, so a copy that carries
@@ -63,7 +63,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // Only BitArray8 recomputes the size. Every other type keeps whatever
                 // _variableSize already holds.
-                if (DataType == Scope2DataType.BitArray8)
+                if (DataType == Scope2DataType.BIT_ARRAY_8)
                 {
                     // 1 bool = 1 bit -> 8bit = 1 byte
                     _variableSize = Oversample / 8;
@@ -80,7 +80,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                 // Only the database server source can build a description, and the trailing 0 is
                 // passed as is.
-                if (DataAccess.Source == DataAccessMode.SourceType.DatabaseServerAds)
+                if (DataAccess.Source == DataAccessMode.SourceType.DataBaseServer)
                 {
                     desc = new ChannelDescription(DataType, VariableSize, FileHandle, DataAccess, ID, ServerId, Select, Column, Table, TimeColumn, Records, SampleTime, ForceOversampling, Oversample, TimeOffset, ArrayLength, 0);
                 }
@@ -913,7 +913,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             IsHistorical = false;
             // not used.
             TimeColumn = "none";
-            DataAccess.TimeContext = DataAccessMode.TimeContextType.None;
+            DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
 
             if (Records != null && Records.Count > 0)
             {
@@ -924,7 +924,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     TimeColumn = this.Records.First().Record.Alias;
 
                     // Mark as time related
-                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Dynamic;
+                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                     // Database access operates on sample rate (time driven) or record range
                     IsHistorical = true;
                 }

@@ -533,12 +533,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
 			// The watcher exists only from Online through Running and only for local observation;
 			// outside that range it is stopped, detached and disposed.
-			if (ScopeState >= ScopeViewState.Online &&
+			if (ScopeState >= ScopeViewState.Connected &&
 				ScopeState <= ScopeViewState.Running &&
 				directoryWatcher == null &&
 				!UseServerFileSystem) {
 				InitWatcher();
-			} else if (ScopeState < ScopeViewState.Online ||
+			} else if (ScopeState < ScopeViewState.Connected ||
 				ScopeState > ScopeViewState.Running) {
 				if (directoryWatcher != null) {
 					directoryWatcher.StopWatching();

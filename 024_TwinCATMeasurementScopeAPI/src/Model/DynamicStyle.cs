@@ -856,7 +856,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // Connections are re-evaluated only from the Prepared state upward, because
             // ClientChannel may be unset before then.
-            if (ScopeState >= ScopeViewState.Prepared)
+            if (ScopeState >= ScopeViewState.Connected)
             {
                 foreach (Condition cond in Conditions)
                 {

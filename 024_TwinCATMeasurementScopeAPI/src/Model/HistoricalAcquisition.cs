@@ -533,7 +533,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				IsHistorical = true;
 				// Only the first selection sets the time range. Any further selections do not
 				// affect DataAccess.TimeRange.
-				DataAccess.TimeContext = TimeContextType.History;
+				DataAccess.TimeContext = TimeContextType.Historical;
 				// Select *first* time range from records container
 				TimeRange firstTimeRange = _records.Selections.FirstOrDefault();
 				// Sanity check
@@ -551,7 +551,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				// With no records the acquisition falls back to live data. DataAccess.TimeRange is
 				// not reset, so it keeps its last historical value.
 				IsHistorical = false;
-				DataAccess.TimeContext = TimeContextType.Live;
+				DataAccess.TimeContext = TimeContextType.Present;
 			}
 		}
 

@@ -699,7 +699,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             // When nothing is cached, the image is fetched from the display group at the marker
             // time. This only happens once the scope is at least online.
-            if (this.ScopeState >= ScopeViewState.Online)
+            if (this.ScopeState >= ScopeViewState.Connected)
             {
                 Tuple<long, object> value = this.GetValue(this.TimePosition);
                 if (value != null)

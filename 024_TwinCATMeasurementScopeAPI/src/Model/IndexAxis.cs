@@ -23,7 +23,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             Orientation = AxisOrientation.X;
             Name = Resource.IndexAxis_IndexAxis_Index_Axis;
             Title = Resource.IndexAxis_IndexAxis_Index_Axis;
-            ScalingMode = ScaleModes.Manual;
+            ScalingMode = ScaleModes.MinMax;
 
             ManualMin = 0;
             ManualMax = 10;
@@ -66,8 +66,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // Zero and FittedMinMax are refused before base runs, so base never captures a display
             // range for them.
-            if (value == ScaleModes.Zero ||
-                value == ScaleModes.FittedMinMax)
+            if (value == ScaleModes.ZeroAutoGrowOnly ||
+                value == ScaleModes.MinMax)
                 return false;
 
             return base.OnScalingModeValidating(value);

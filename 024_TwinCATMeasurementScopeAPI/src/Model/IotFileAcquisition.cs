@@ -29,10 +29,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // These four settings define the IoT file channel. Description accepts only the Device
             // source with the Basic format.
-            DataAccess.Source = DataAccessMode.SourceType.Device;
+            DataAccess.Source = DataAccessMode.SourceType.TwinCAT;
             DataAccess.Protocoll = DataAccessMode.ProtocollType.IoT_File;
-            DataAccess.Format = DataAccessMode.FormatType.Basic;
-            DataAccess.TimeContext = DataAccessMode.TimeContextType.Cyclictime;
+            DataAccess.Format = DataAccessMode.FormatType.TcBinary;
+            DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
 
             // Records start as an empty container, so Description and the target comparisons have
             // a container to work with before user settings are applied.
@@ -75,7 +75,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 TwinCAT.Scope2.Communications.ChannelDescription channelDescription = null;
                 // Only the Device source with Basic format yields a description. The constructor
                 // sets both, so a throw here means DataAccess was changed after construction.
-                if (DataAccess.Source == DataAccessMode.SourceType.Device && DataAccess.Format == DataAccessMode.FormatType.Basic)
+                if (DataAccess.Source == DataAccessMode.SourceType.TwinCAT && DataAccess.Format == DataAccessMode.FormatType.TcBinary)
                     channelDescription = new ChannelDescription(DataType, _variableSize, FileHandle,
                                                                 DataAccess, _path, SampleTime,
                                                                 Records, _symbolName, _valueByteOffset,

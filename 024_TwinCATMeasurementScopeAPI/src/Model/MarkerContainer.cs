@@ -244,7 +244,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     Marker mYer = new Marker
                     {
-                        Orientation = CursorAlignment.Y
+                        Orientation = CursorAlignment.Horizontal
                     };
                     this.AddMember(mYer);
 
@@ -255,7 +255,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 Marker mXer = new Marker
                 {
-                    Orientation = CursorAlignment.X
+                    Orientation = CursorAlignment.Vertical
                 };
 
                 this.AddMember(mXer);

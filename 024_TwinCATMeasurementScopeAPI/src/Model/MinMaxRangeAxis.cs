@@ -441,8 +441,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Validate changed from UI the Scaling Mode
         /// Set new <see cref="ManualMinMax"/> Range because current scalingmode 
-        /// unequal <see cref="ScaleModes.ManualMinMax"/> and value equal 
-        /// <see cref="ScaleModes.ManualMinMax"/>.
+        /// unequal <see cref="ScaleModes.MinMax"/> and value equal 
+        /// <see cref="ScaleModes.MinMax"/>.
         /// 
         /// <see cref="ManualMinMaxChanged"/> is true when ManualMin/Max
         /// was changed manual from UI
@@ -462,8 +462,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // 7.5.
             if (!ManualMinMaxChanged &&
                 // current <> new
-                 ScalingMode != ScaleModes.ManualMinMax &&
-                 value == ScaleModes.ManualMinMax &&
+                 ScalingMode != ScaleModes.MinMax &&
+                 value == ScaleModes.MinMax &&
                  // must be online having all data
                  GetDisplayRange != null)
             {

@@ -49,9 +49,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // The source and protocol are fixed to MQTT here, and the Description getter throws
             // for any other pair.
-            DataAccess.Source = DataAccessMode.SourceType.MQTT;
+            DataAccess.Source = DataAccessMode.SourceType.Stream;
             DataAccess.Protocoll = DataAccessMode.ProtocollType.MQTT;
-            DataAccess.Format = DataAccessMode.FormatType.default_format;
+            DataAccess.Format = DataAccessMode.FormatType.TcBinary;
 
             // apply user setting if given
             if (ScopeProjectBase.UseUserSettings == true)
@@ -79,7 +79,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             get
             {
                 // only for bool ads data type the bit size is of special interest
-                if (DataType == Scope2DataType.AdsDataTypeBit)
+                if (DataType == Scope2DataType.BIT)
                 {
                     // Bit signals are packed eight samples per byte, so the byte size is
                     // Oversample / 8 rounded up; for example, an Oversample of 10 gives 10 / 8 = 1
@@ -98,7 +98,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // Only the combination where both the source and the protocol are MQTT can be
                 // described. The constructor sets exactly this pair, so reaching the else branch
                 // means DataAccess was changed afterwards.
-                if (DataAccess.Source == DataAccessMode.SourceType.MQTT && DataAccess.Protocoll == DataAccessMode.ProtocollType.MQTT)
+                if (DataAccess.Source == DataAccessMode.SourceType.Stream && DataAccess.Protocoll == DataAccessMode.ProtocollType.MQTT)
                 {
                     // The argument order has to match this ChannelDescription constructor
                     // parameter for parameter. Several of the values are strings, so swapping two

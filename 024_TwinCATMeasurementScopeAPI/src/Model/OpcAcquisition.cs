@@ -42,8 +42,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			// Description throws unless Source still holds this marker and Protocoll is still
 			// OPC_UA, so these two lines decide whether the channel can be described at all.
 			DataAccess.Source = (DataAccessMode.SourceType)OpcAcquisitionSource;
-			DataAccess.Protocoll = DataAccessMode.ProtocollType.OPC_UA;
-			DataAccess.Format = DataAccessMode.FormatType.DataAccess;
+			DataAccess.Protocoll = DataAccessMode.ProtocollType.OPCUA;
+			DataAccess.Format = DataAccessMode.FormatType.OpcUa;
 			BaseSampleTime = 2500000;
 
 			// The copy runs through the public setters, so every value it brings in is validated,
@@ -88,7 +88,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				// Any other source or protocol throws here, so result is never null after this
 				// if/else.
 				if((int)DataAccess.Source == OpcAcquisitionSource
-					&& DataAccess.Protocoll == DataAccessMode.ProtocollType.OPC_UA)
+					&& DataAccess.Protocoll == DataAccessMode.ProtocollType.OPCUA)
 				{
 					// The address and symbol objects are built fresh from the current property
 					// values, so the description captures the settings at the moment of the read.

@@ -609,7 +609,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			// suspended. Below Measure it starts live display unless it is already live.
 			if (this.OverviewVisible)
 				if (DisplayGroupOverview != null)
-					if (this.ScopeState >= ScopeViewState.Measure)
+					if (this.ScopeState >= ScopeViewState.Running)
                         if (this._SuspendGetData)
                            this._RefreshAfterSuspend = true;
                         else
@@ -719,7 +719,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				foreach (Channel chn in this._Channels.Where(x => x.Enabled))
 				{
 					foreach (ScopeClient.DisplayFrameEventArgs.ChannelFrame cf in e.ChannelFrames)
-						chn.AddOverviewData(new AddDataYTEventArgs(cf, e.Forward ? Direction.Forward : Direction.Backward,
+						chn.AddOverviewData(new AddDataYTEventArgs(cf, e.Forward ? Direction.Forward : Direction.Reverse,
 							e.ClearDisplay, startTime: this.StartTime, endTime: this.StartTime + GetDisplayWidth(), sourceID: SourceID));
 				}
 

@@ -376,9 +376,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				// phase is treated as expected. Null is returned silently, without calling the
 				// error handler.
 				if (clientException != null
-					&& clientException.ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.StateMismatch
+					&& clientException.ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.ClientStateInvalid
 					&& clientException.Tag is TwinCAT.Scope2.ScopeClient.ScopeClientStates
-					&& (TwinCAT.Scope2.ScopeClient.ScopeClientStates)clientException.Tag > TwinCAT.Scope2.ScopeClient.ScopeClientStates.ScopeClientStateProcessingPreIdentPhase)
+					&& (TwinCAT.Scope2.ScopeClient.ScopeClientStates)clientException.Tag > TwinCAT.Scope2.ScopeClient.ScopeClientStates.CONFIG)
 				{
 					// Callers cannot tell this silent case apart from a handled error, because
 					// both return null.

@@ -46,7 +46,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // product; other products skip it.
             if (SingletonPlugIn<ApplicationInfoService>.Instance.ProductName == TC3ScopeServerProductName)
             {
-                if (!TryValidateFeature(ScopeServerProductLevel.Server))
+                if (!TryValidateFeature(ScopeServerProductLevel.TC3_SERVER))
                 {
                     return false;
                 }
@@ -313,7 +313,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     // A client in RecordProcessing is only marked Detached instead of being
                     // stopped.
-                    if (ScopeClient.State == ScopeClientStates.RecordProcessing) //ScopeServer would complain
+                    if (ScopeClient.State == ScopeClientStates.RECORD) //ScopeServer would complain
                     {
                         SetProjectState(ScopeViewState.Detached);
                     }
@@ -326,7 +326,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     // A WrongServerState error that reports the server already at Stopped or later
                     // means the record has ended, so it is not rethrown.
-                    if (!(ex.ErrorCode == ScopeClientErrorCode.WrongServerState && ex.Tag is ScopeClientStates tag && tag >= ScopeClientStates.Stopped))
+                    if (!(ex.ErrorCode == ScopeClientErrorCode.ServerStateInvalid && ex.Tag is ScopeClientStates tag && tag >= ScopeClientStates.AUTOSTOP))
                     {
                         throw ex;
                     }
@@ -662,7 +662,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     {
                         foreach (var ac in project.DataPool.SubMember.OfType<Acquisition>().Where(x => DataTypeConverter.IsImage(x.DataType)))
                         {
-                            ac.SaveOption = SaveOption.Disabled;
+                            ac.SaveOption = SaveOption.ExcludeData;
                         }
                     }
                 }
@@ -774,7 +774,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         private bool ContainsStartRecordTrigger()
         {
-            return this.TriggerModule?.Any((TriggerGroup x) => x.Enabled && x.TriggerAction == TriggerEventAction.StartRecord) ?? false;
+            return this.TriggerModule?.Any((TriggerGroup x) => x.Enabled && x.TriggerAction == TriggerEventAction.START_RECORD) ?? false;
         }
 
         #region IScopeExporter

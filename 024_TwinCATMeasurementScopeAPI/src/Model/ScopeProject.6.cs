@@ -634,7 +634,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             // states it must overlap the record range.
                             if ((((highlightChannelRangeDD = HighlightChannelRangeDD.Generate(xmlData)) != null) && ((this.ScopeState == ScopeViewState.Config) || ((highlightChannelRangeDD.StartPosition < this.EndRecordTime) && (highlightChannelRangeDD.EndPosition > this.StartRecordTime)))))
                             {
-                                return InteractionType.MOVE;
+                                return InteractionType.Move;
                             }
 
                             break;
@@ -654,12 +654,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                         Acquisition acquisition;
                                         if (((acquisition = this.AcquisitionByGuid(acquisitionInterpreter.AcquisitionGUID)) == null) || acquisition.DataType.IsString())
                                         {
-                                            return InteractionType.NONE;
+                                            return InteractionType.None;
                                         }
                                     }
                                 }
                             }
-                            return InteractionType.MOVE;
+                            return InteractionType.Move;
                         }
                 }
             }
@@ -671,12 +671,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // Trigger groups can be moved only when they already belong to this project.
                     if (this.Contains(triggerGroup, true))
                     {
-                        return InteractionType.MOVE;
+                        return InteractionType.Move;
                     }
                 }
                 else if (Element is Sequence)
                 {
-                    return InteractionType.NONE;
+                    return InteractionType.None;
                 }
             }
 
@@ -798,7 +798,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 case "StopRecord":
                     // This relies on the enum order: valid states lie strictly between Running and
                     // Busy.
-                    return this.ScopeState > ScopeViewState.Running && this.ScopeState < ScopeViewState.Busy;
+                    return this.ScopeState > ScopeViewState.Running && this.ScopeState < ScopeViewState.AutoStop;
                 case "StartRecord":
                     return !this.ContainsData;
                 case "SaveToSvdx":

@@ -389,13 +389,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // or Diadem exports that include images.
             if ((AutoSaveMode == AutoSaveModes.SVDX ||
                     (AutoSaveMode == AutoSaveModes.Export && AutoSaveExportConfiguration != null &&
-                        ((AutoSaveExportConfiguration.Format == ExportFormat.Excel) || (AutoSaveExportConfiguration.Format == ExportFormat.Diadem)) && (AutoSaveExportConfiguration.IncludeAllImages || AutoSaveExportConfiguration.Images.Count > 0))))
+                        ((AutoSaveExportConfiguration.Format == ExportFormat.CSV) || (AutoSaveExportConfiguration.Format == ExportFormat.DAT)) && (AutoSaveExportConfiguration.IncludeAllImages || AutoSaveExportConfiguration.Images.Count > 0))))
             {
                 if (DataPool != null)
                 {
                     // The settings only matter when at least one image acquisition is cleared
                     // after saving.
-                    if (DataPool.SubMember.OfType<Acquisition>().Any(x => DataTypeConverter.IsImage(x.DataType) && x.SaveOption == SaveOption.Clear))
+                    if (DataPool.SubMember.OfType<Acquisition>().Any(x => DataTypeConverter.IsImage(x.DataType) && x.SaveOption == SaveOption.ExcludeData))
                     {
                         this.SetBrowsable(ImagesDeleteMode == ImagesAutoDeleteMode.Capacity || ImagesDeleteMode == ImagesAutoDeleteMode.CapacityOrOlderThan, nameof(ImageAutoDeleteCapacity));
                         this.SetBrowsable(ImagesDeleteMode == ImagesAutoDeleteMode.OlderThan || ImagesDeleteMode == ImagesAutoDeleteMode.CapacityOrOlderThan, nameof(ImageAutoDeleteOlderThan));

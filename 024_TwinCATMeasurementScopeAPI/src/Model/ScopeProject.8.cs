@@ -117,7 +117,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // Acts only in states at or above ConfigChanged and not in Reply_SVDX. Lower states
             // are ignored.
-            if (ScopeState >= ScopeViewState.ConfigChanged && ScopeState != ScopeViewState.Reply_SVDX)
+            if (ScopeState >= ScopeViewState.Connected && ScopeState != ScopeViewState.Reply_SVDX)
             {
                 // A detached scope is disconnected without a stop, and only after the user
                 // confirms or when messages are suppressed.
@@ -218,7 +218,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             // Once configured, the width also may not exceed the span actually recorded so far.
             if (displayWidth > EndRecordTime - StartRecordTime &&
-                ScopeState >= ScopeViewState.ConfigChanged)
+                ScopeState >= ScopeViewState.Connected)
             {
                 // An empty or negative recorded span leaves the width unchanged, but true is still
                 // returned, so the proposed value is rejected.
@@ -325,10 +325,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 switch (e.NewState)
                 {
-                    case ScopeClientStates.invalid:
+                    case ScopeClientStates.INVALID:
                         ScopeState = ScopeViewState.Invalid;
                         break;
-                    case ScopeClientStates.config:
+                    case ScopeClientStates.CONFIG:
                         // Dropping to config while running, and not during a disconnect started
                         // here, is treated as a failed start. The project disconnects without a
                         // stop before the state is set to Config.
@@ -340,46 +340,46 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                         ScopeState = ScopeViewState.Config;
                         break;
-                    case ScopeClientStates.connected:
+                    case ScopeClientStates.CONNECTED:
                         ScopeState = ScopeViewState.Connected;
                         break;
-                    case ScopeClientStates.running:
+                    case ScopeClientStates.RUNNING:
                         ScopeState = ScopeViewState.Running;
                         break;
-                    case ScopeClientStates.record:
+                    case ScopeClientStates.RECORD:
                         ScopeState = ScopeViewState.Record;
                         break;
-                    case ScopeClientStates.reply:
+                    case ScopeClientStates.REPLY:
                         ScopeState = ScopeViewState.Reply;
                         break;
-                    case ScopeClientStates.autoStop:
+                    case ScopeClientStates.AUTOSTOP:
                         ScopeState = ScopeViewState.AutoStop;
                         break;
-                    case ScopeClientStates.routerStop:
+                    case ScopeClientStates.ROUTERSTOP:
                         RaiseMessage(Resource.Message_RouterStop, MessageEventArgs.MessageType.Warning);
                         ScopeState = ScopeViewState.RouterStop;
                         break;
-                    case ScopeClientStates.serverRouterStop:
+                    case ScopeClientStates.SERVERROUTERSTOP:
                         RaiseMessage(Resource.Message_ServerRouterStop, MessageEventArgs.MessageType.Warning);
                         ScopeState = ScopeViewState.ServerRouterStop;
                         break;
-                    case ScopeClientStates.serverReset:
+                    case ScopeClientStates.SERVERRESET:
                         RaiseMessage(Resource.Message_ServerReset, MessageEventArgs.MessageType.Warning);
                         ScopeState = ScopeViewState.ServerReset;
                         break;
-                    case ScopeClientStates.serverTriggerStop:
+                    case ScopeClientStates.SERVERTRIGGERSTOP:
                         RaiseMessage(Resource.Message_TriggerStop, MessageEventArgs.MessageType.Info);
                         ScopeState = ScopeViewState.ServerTriggerStop;
                         break;
-                    case ScopeClientStates.overloadStop:
+                    case ScopeClientStates.OVERLOADSTOP:
                         RaiseMessage(Resource.Message_ServerOverload, MessageEventArgs.MessageType.Warning);
                         ScopeState = ScopeViewState.OverloadStop;
                         break;
-                    case ScopeClientStates.unexpectedStop:
+                    case ScopeClientStates.UNEXPECTEDSTOP:
                         RaiseMessage(Resource.Message_UnexpectedStop, MessageEventArgs.MessageType.Error);
                         ScopeState = ScopeViewState.UnExpectedStop;
                         break;
-                    case ScopeClientStates.triggerOverload:
+                    case ScopeClientStates.TRIGGEROVERLOAD:
                         RaiseMessage(Resource.Message_TriggerOverload, MessageEventArgs.MessageType.Warning);
                         ScopeState = ScopeViewState.TriggerOverload;
                         break;                    
@@ -447,7 +447,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // Create new OrderDataGroup on Demand
                 if (OrderDataGroup == null && ScopeClient != null)
-                    OrderDataGroup = ScopeClient.CreateGroup(Scope2.Communications.scopeDisplayModes.channelPick);
+                    OrderDataGroup = ScopeClient.CreateGroup(Scope2.Communications.scopeDisplayModes.SingleValue);
 
                 // The group may still be null when there is no ScopeClient, and then no frame is
                 // supplied.
@@ -782,7 +782,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // Nothing is added when earlier exports are kept or no special auto-save handling is
             // set, so no older files become deletion candidates.
-            if (KeepPreviousImageExports || AutoSaveMode == AutoSaveModes.NoSpecialHandling)
+            if (KeepPreviousImageExports || AutoSaveMode == AutoSaveModes.None)
             {
                 return;
             }
@@ -792,7 +792,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         private void _autoDelete_AddPreviousFiles(object sender, PreviousFilesArgs e)
         {
-            if (KeepPreviousExports || AutoSaveMode == AutoSaveModes.NoSpecialHandling)
+            if (KeepPreviousExports || AutoSaveMode == AutoSaveModes.None)
             {
                 return;
             }

@@ -311,7 +311,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // declared between Record_SVDX and Reply_SVDX counts as holding sub-save data.
                 return this.ScopeState == ScopeViewState.Record ||
                     this.ScopeState == ScopeViewState.Reply ||
-                    (this.ScopeState >= ScopeViewState.Record_SVDX && this.ScopeState <= ScopeViewState.Reply_SVDX);
+                    (this.ScopeState >= ScopeViewState.Reply && this.ScopeState <= ScopeViewState.Reply_SVDX);
             }
         }
 

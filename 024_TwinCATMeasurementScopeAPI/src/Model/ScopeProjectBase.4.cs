@@ -519,7 +519,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // The export tool product with a valid export tool level skips every per-format check
             // below.
             if (SingletonPlugIn<ApplicationInfoService>.Instance.ProductName == Tc3ScopeExportToolProductName
-                && TryValidateFeature(ScopeServerProductLevel.ScopeExportTool))
+                && TryValidateFeature(ScopeServerProductLevel.FREE))
                 return;
 
 
@@ -528,23 +528,23 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 ValidateFeature(Features.ExportImages);
             switch (config.Format)
             {
-                case ExportFormat.Goeb_Packet:
+                case ExportFormat.SVD:
                     ValidateFeatureInter(Features.ExportScope);
                     break;
-                case ExportFormat.Slim_Goeb_Packet:
-                case ExportFormat.Goeb_Binary:
-                case ExportFormat.Comma_separated_Values:
+                case ExportFormat.BIN:
+                case ExportFormat.BIN:
+                case ExportFormat.CSV:
                     ValidateSimpleExport(config.Channels);
                     break;
-                case ExportFormat.ASAM_ATFX:
-                case ExportFormat.Diadem_DAT:
+                case ExportFormat.TDMS:
+                case ExportFormat.DAT:
                     ValidateFeatureInter(Features.ExportDiadem);
                     break;
-                case ExportFormat.Database:
+                case ExportFormat.DataBaseServer:
                     // Only the TF6420 database type is checked like a simple export; every other
                     // database type, and every unlisted format, needs the Diadem export feature.
                     if (config.Format_Properties is DataBaseProperties dbP
-                        && dbP.Type == DataBaseProperties.DataBaseType.TF6420)
+                        && dbP.Type == DataBaseProperties.DataBaseType.CSV)
                     {
                         ValidateSimpleExport(config.Channels);
                         break;

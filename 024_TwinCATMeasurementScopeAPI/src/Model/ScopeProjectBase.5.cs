@@ -374,7 +374,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // The level is reset to Unkown first, so a failure later in this method cannot leave
             // an earlier level behind. If nothing sets it again, the zero check at the end throws.
-            productLevel = Scope2ProductLevel.Unkown;
+            productLevel = Scope2ProductLevel.NONE;
             isFullScopeChild = PlugInFramework.SingletonPlugIn<ApplicationInfoService>.Instance.ProductName == TC3ScopeViewProductName || Process.GetCurrentProcess().ProcessName.ToLower().StartsWith(MSVisualStudioProcessName) || Process.GetCurrentProcess().ProcessName.ToLower().StartsWith(TcXaeShellProcessName);
             // Load license levels if not running as Scope View or Scope Server
             if (PlugInFramework.SingletonPlugIn<ApplicationInfoService>.Instance.ProductName != TC3ScopeViewProductName && PlugInFramework.SingletonPlugIn<ApplicationInfoService>.Instance.ProductName != TC3ScopeServerProductName)
@@ -399,7 +399,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // else branch.
             if (tc3SvLicense == null && hmiSvLicense == null)
             {
-                productLevel = Scope2ProductLevel.Unkown;
+                productLevel = Scope2ProductLevel.NONE;
             }
             else
             {
@@ -512,16 +512,16 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 if (service.LicenseInfos[0].Level == 596)
                 {
                     // Standard
-                    ServerProductLevel = ScopeServerProductLevel.Standard;
+                    ServerProductLevel = ScopeServerProductLevel.BASE;
                 }
                 else
                 {
                     // Performance
-                    ServerProductLevel = ScopeServerProductLevel.Performance;
+                    ServerProductLevel = ScopeServerProductLevel.TC3_SERVER;
                 }
             }
             else {
-                ServerProductLevel = ScopeServerProductLevel.Unkown;
+                ServerProductLevel = ScopeServerProductLevel.NONE;
             }
         }
     }

@@ -55,15 +55,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Reads the shared level once into a local, so the switch below sees a single value.
             // Unknown triggers SetProductLevel, and its result is used here.
             Scope2ProductLevel _productLevel = ScopeProjectBase.productLevel;
-            if (_productLevel == Scope2ProductLevel.Unknown)
+            if (_productLevel == Scope2ProductLevel.NONE)
                 _productLevel = SetProductLevel();
             switch (_productLevel)
             {
-                case Scope2ProductLevel.Base:
+                case Scope2ProductLevel.BASE:
                     return ScopeLicense.Base;
-                case Scope2ProductLevel.ProfessionalTrial:
+                case Scope2ProductLevel.PROFESSIONAL_TRIAL:
                     return ScopeLicense.ProfessionalTrial;
-                case Scope2ProductLevel.Professional:
+                case Scope2ProductLevel.PROFESSIONAL:
                     return ScopeLicense.Professional;
                 // Any level not mapped above, Unknown included, gives no licence.
                 default:
@@ -294,7 +294,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // Levels ordered below Base still count as a match above, but they are left out of
                 // the message.
-                if (productLevel >= Scope2ProductLevel.Base)
+                if (productLevel >= Scope2ProductLevel.BASE)
                     requiredLevelString = requiredLevelString + string.Format("'{0}'", (object)productLevel);
             }
             throw new InvalidProductLevelException(currenLevelString, requiredLevelString, FeatureName);

@@ -201,10 +201,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     System.Threading.Interlocked.Increment(ref pendingAsyncSubSaveCollbackCount);
                     int timeout;
 
-                    // With StopMode.Select a queued export gives up after 3 seconds and raises
+                    // With StopMode.ClientStop a queued export gives up after 3 seconds and raises
                     // TimeoutException. Otherwise it waits without limit until a slot frees or the
                     // token is cancelled.
-                    if (StopMode == TwinCAT.Scope2.Communications.StopMode.Select)
+                    if (StopMode == TwinCAT.Scope2.Communications.StopMode.ClientStop)
                     {
                         timeout = 3000;
                     }
@@ -214,7 +214,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
 
                     //fixed capacity of 1 for svdx
-                    if (exportconfig.Format == TwinCAT.Scope2.Communications.ExportFormat.Svdx)
+                    if (exportconfig.Format == TwinCAT.Scope2.Communications.ExportFormat.SVD)
                     {
                         if (!svdxTriggerExportSync.Wait(timeout, triggerExportCancel.Token)) throw new TimeoutException(TwinCAT.Measurement.Scope.API.Properties.Resource.Exception_Export_CannotQueue);
                     }
@@ -256,7 +256,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // was taken, so releasing would raise the semaphore above its capacity.
                     if (!wasCanceled)
                     {
-                        if (exportconfig.Format == TwinCAT.Scope2.Communications.ExportFormat.Svdx)
+                        if (exportconfig.Format == TwinCAT.Scope2.Communications.ExportFormat.SVD)
                             svdxTriggerExportSync?.Release();
                         else
                             triggerExportSync?.Release();
@@ -404,7 +404,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // An axis-attached marker that lies before the recording start is moved to the
             // recording end once historic data exists.
-            if (timeMarker.AttachToAxis && ScopeState >= ScopeViewState.Historic && timeMarker.TimePosition < StartRecordTime)
+            if (timeMarker.AttachToAxis && ScopeState >= ScopeViewState.Record && timeMarker.TimePosition < StartRecordTime)
             {
                 timeMarker.TimePosition = EndRecordTime;
             }
@@ -481,7 +481,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // Connecting needs a state beyond Loaded, since a marker without a live client has
             // nothing to bind to.
-            if (imageMarker.ImageAcquisition != null && ScopeState > ScopeViewState.Loaded)
+            if (imageMarker.ImageAcquisition != null && ScopeState > ScopeViewState.Config)
             {
                 imageMarker.Connect(ScopeClient);
                 imageMarker.FullBind();
@@ -491,7 +491,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         private void TimeMarker_PositionChanged(object sender, EventArgs e)
         {
-            if (this.ScopeState >= ScopeViewState.Historic)
+            if (this.ScopeState >= ScopeViewState.Record)
             {
                 TimeMarker timeMarker = sender as TimeMarker;
                 // Values are refreshed only for positions inside the display group's recorded
@@ -506,7 +506,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         private void Timemarker_ShowFullArrayChanged(object sender, EventArgs e)
         {
-            if (this.ScopeState >= ScopeViewState.Historic)
+            if (this.ScopeState >= ScopeViewState.Record)
             {
                 TimeMarker timeMarker = sender as TimeMarker;
                 if (timeMarker != null && MarkerDisplayGroup != null && timeMarker.TimePosition >= MarkerDisplayGroup.RecordStartTime && timeMarker.TimePosition <= MarkerDisplayGroup.EndTime)
@@ -651,7 +651,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             base.AddedOverviewChart(overviewChart);
             // Overview charts added during record setup or recording begin at the recording start.
-            if (ScopeState >= ScopeViewState.SetRecord && ScopeState <= ScopeViewState.RecordSetupWithInvalidTriggerSets) overviewChart.StartTime = StartRecordTime;
+            if (ScopeState >= ScopeViewState.Record && ScopeState <= ScopeViewState.Record) overviewChart.StartTime = StartRecordTime;
         }
 
         protected override void AddedAcquisitionInterpreter(AcquisitionInterpreter acquisitionInterpreter)

@@ -446,7 +446,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		/// </summary>
 		public Func<object, byte[]> GetValueConverter()
 		{
-			if (DataType == Scope2DataType.Auto)
+			if (DataType == Scope2DataType.VOID)
 			{
 				Type type = _data.First().GetType();
 				lock (dictLock)
@@ -474,27 +474,27 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			{
 				switch (DataType)
 				{
-					case Scope2DataType.BOOL:
+					case Scope2DataType.BIT:
 						return (x) => { return BitConverter.GetBytes((bool)x); };
-					case Scope2DataType.INT:
+					case Scope2DataType.INT16:
 						return (x) => { return BitConverter.GetBytes((short)x); };
-					case Scope2DataType.DINT:
+					case Scope2DataType.INT32:
 						return (x) => { return BitConverter.GetBytes((int)x); };
-					case Scope2DataType.LINT:
+					case Scope2DataType.INT64:
 						return (x) => { return BitConverter.GetBytes((long)x); };
-					case Scope2DataType.SINT:
+					case Scope2DataType.INT8:
 						return (x) => { return new byte[] { (byte)(sbyte)x }; };
-					case Scope2DataType.REAL:
+					case Scope2DataType.REAL32:
 						return (x) => { return BitConverter.GetBytes((float)x); };
-					case Scope2DataType.LREAL:
+					case Scope2DataType.REAL64:
 						return (x) => { return BitConverter.GetBytes((double)x); };
-					case Scope2DataType.UINT:
+					case Scope2DataType.UINT16:
 						return (x) => { return BitConverter.GetBytes((ushort)x); };
-					case Scope2DataType.UDINT:
+					case Scope2DataType.UINT32:
 						return (x) => { return BitConverter.GetBytes((uint)x); };
-					case Scope2DataType.ULINT:
+					case Scope2DataType.UINT64:
 						return (x) => { return BitConverter.GetBytes((ulong)x); };
-					case Scope2DataType.USINT:
+					case Scope2DataType.UINT8:
 						return (x) => { return new byte[] { (byte)x }; };
 					default:
 						return null;
@@ -549,7 +549,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		/// </summary>
 		public string GetIotType()
 		{
-			if (DataType == Scope2DataType.Auto)
+			if (DataType == Scope2DataType.VOID)
 			{
 				if (StringToTypeDict == null)
 					InitStringDict();
@@ -1207,7 +1207,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			{
 				this.Name = export.Reference.Name;
 				SampleTime = export.Reference.SampleTime;
-				if (export.Reference.DataType != Scope2DataType.Auto)
+				if (export.Reference.DataType != Scope2DataType.VOID)
 				{
 					DataType = export.Reference.DataType;
 				}

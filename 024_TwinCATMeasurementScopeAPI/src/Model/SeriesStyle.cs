@@ -43,7 +43,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             FillMode = GraphFillMode.None;
             LineWidth = 2;
             Antialias = true;
-            SeriesType = SeriesTypes.Plot;
+            SeriesType = SeriesTypes.MarksOnly;
             _MarkSize = 2;
             Suffix = ".svstyle";
 
@@ -626,7 +626,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // The Enum type is always refused. No message is raised, so the setter silently keeps
             // the previous type.
-            if (value == SeriesTypes.Enum)
+            if (value == SeriesTypes.Stair)
             {
                 return false;
             }

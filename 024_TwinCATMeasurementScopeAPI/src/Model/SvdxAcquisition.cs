@@ -731,9 +731,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         public SvdxAcquisition()
         {
             DataAccess.Protocoll = TwinCAT.Scope2.Communications.DataAccessMode.ProtocollType.SVDX;
-            DataAccess.Source = TwinCAT.Scope2.Communications.DataAccessMode.SourceType.OfflineFile;
-            DataAccess.Format = TwinCAT.Scope2.Communications.DataAccessMode.FormatType.Normal;
-            DataAccess.TimeContext = TwinCAT.Scope2.Communications.DataAccessMode.TimeContextType.RecordTime;
+            DataAccess.Source = TwinCAT.Scope2.Communications.DataAccessMode.SourceType.File;
+            DataAccess.Format = TwinCAT.Scope2.Communications.DataAccessMode.FormatType.Svd;
+            DataAccess.TimeContext = TwinCAT.Scope2.Communications.DataAccessMode.TimeContextType.Historical;
             this.SvdxFileHandle = -1;
             this.Path = "";
             this.SymbolName = "";
@@ -960,9 +960,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                     }
 
                                     // Data counts as included only when the recording was saved
-                                    // with SaveOption.Complete. Any other option means the data
+                                    // with SaveOption.IncludeDataInSVDX. Any other option means the data
                                     // lives outside the file.
-                                    DataIncluded = acq.SaveOption == TwinCAT.Scope2.Communications.SaveOption.Complete;
+                                    DataIncluded = acq.SaveOption == TwinCAT.Scope2.Communications.SaveOption.IncludeDataInSVDX;
                                     
                                     if (TwinCAT.Scope2.Communications.DataTypeConverter.IsImage(acq.DataType))
                                     {

@@ -38,13 +38,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
             ((IEnvironmentSettings)this).VSHierarchySettings = HierarchyVisibility.ShowChildsOnly;
 
             // The mode is set before Name, Title and Orientation are set.
-            ScalingMode = ScaleModes.ManualMinMax;
+            ScalingMode = ScaleModes.MinMax;
 
             Name = Resource.TimeAxis_TimeAxis_Time_Axis;
             Title = Resource.TimeAxis_TimeAxis_Time_Axis;
             Orientation = AxisOrientation.X;
 
-            ScalingMode = ScaleModes.ManualMinMax;
+            ScalingMode = ScaleModes.MinMax;
             ShowAbsoluteTimes = TimesAbsoluteTypes.None;
             // This is a .NET custom time format: 24-hour hours, minutes, seconds and milliseconds,
             // e.g. 13:05:09.042.
@@ -313,7 +313,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         #region Interface Implementation
 
         /// <summary>
-        /// Must be <see cref="ScaleModes.ManualMinMax"/>
+        /// Must be <see cref="ScaleModes.MinMax"/>
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
@@ -321,7 +321,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // Only ManualMinMax is accepted, and base is not asked. This makes it the only mode
             // the axis can hold.
-            return (value == ScaleModes.ManualMinMax);
+            return (value == ScaleModes.MinMax);
         }
 
         protected internal override bool  OnLogarithmicValidating(bool value)

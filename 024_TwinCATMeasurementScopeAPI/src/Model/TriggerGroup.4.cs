@@ -415,7 +415,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // SinceLastTrigger is refused unless an export configuration exists and its format is
             // FormatDiadem. The refusal happens before any listener is asked, so no handler can
             // override it. A missing configuration counts as not Diadem.
-            if (value == TriggerExportTimeModes.SinceLastTrigger && (ExportConfiguration == null || ExportConfiguration.Format != ExportFormat.FormatDiadem))
+            if (value == TriggerExportTimeModes.SinceLastTrigger && (ExportConfiguration == null || ExportConfiguration.Format != ExportFormat.DAT))
                 return false;
 
             var eventArgs = new ValidatingEventArgs(value);
@@ -688,7 +688,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // This runs on every configuration change, including undo and redo, after the field
             // already holds the new value.
-            if (this.ExportTimeMode == TriggerExportTimeModes.SinceLastTrigger && this.ExportConfiguration != null && this.ExportConfiguration.Format != ExportFormat.FormatDiadem)
+            if (this.ExportTimeMode == TriggerExportTimeModes.SinceLastTrigger && this.ExportConfiguration != null && this.ExportConfiguration.Format != ExportFormat.DAT)
                 this.ExportTimeMode = TriggerExportTimeModes.SinceLastTrigger;
 
             this.ExportConfigurationChanged?.Invoke(this, EventArgs.Empty);

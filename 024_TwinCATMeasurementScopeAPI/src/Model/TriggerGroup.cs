@@ -42,7 +42,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			LockTriggerReleaseInfos = new object();
 			triggerReleaseInfos = new List<TriggerReleaseInfo>();
             DisplayColor = SystemColors.Highlight;
-            _category = TriggerCategory.Normal;
+            _category = TriggerCategory.None;
             _categoryContentValue = "";
             _UsePostTrigger = true;
             _UsePreTrigger = true;
@@ -55,7 +55,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             _restartRecord = false;
             _subSaveLength = 600000000;
             _subSavePath = "";
-            _triggerAction = TriggerEventAction.Normal;
+            _triggerAction = TriggerEventAction.NONE;
             _triggerPrePercent = 0;
             _autoDelete = new AutoDelete();
             _autoDelete.AddPreviousFiles += _autoDelete_AddPreviousFiles;
@@ -163,7 +163,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				{
 				    CategoryContentValue = value;
 				}				
-                else if (!UseServerFileSystem && Category == TriggerCategory.Graphic)
+                else if (!UseServerFileSystem && Category == TriggerCategory.CustomPicture)
                 {
                     CategoryContentValue = GetRelativePath(FolderPath, value);
                 }
@@ -475,7 +475,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             EventHandler temp = CategoryChanged;
 	        switch (Category)
             {
-                case TriggerCategory.Normal:
+                case TriggerCategory.None:
                     CategoryContentValue = string.Empty;
                     break;
                 case TriggerCategory.Alert:
@@ -496,19 +496,19 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     if (ImageSize < 16)
                         ImageSize = 16;
                     break;
-                case TriggerCategory.Information:                    
+                case TriggerCategory.Info:                    
                     this.AbsoluteSinglePicturePath = Path.Combine(ScopeProjectBase.ScopeViewFunctionsFolder, ImagesDirectoryName, "%Trigger_Information.png");
                     this.DisplayColor = Color.LightBlue;
                     if (ImageSize < 16)
                         ImageSize = 16;
                     break;
-                case TriggerCategory.Graphic:
+                case TriggerCategory.CustomPicture:
                     this.ImageSize = 16;
                     _RefreshContentPath();
                     if (!File.Exists(AbsoluteSinglePicturePath))
                         AbsoluteSinglePicturePath = Path.Combine(ScopeProjectBase.ScopeViewFunctionsFolder, ImagesDirectoryName, "%Trigger_Information.png");
                     break;
-                case TriggerCategory.GraphicLibrary:
+                case TriggerCategory.CustomFolder:
                     if (!Directory.Exists(AbsoluteSinglePicturePath))
                     {
                         if (File.Exists(AbsoluteSinglePicturePath))
@@ -518,7 +518,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
                     this.ImageSize = 16;
                     break;
-                case TriggerCategory.Graph:
+                case TriggerCategory.CustomPicture:
                     this.CategoryContentValue = "Trigger";
                     this.ImageSize = 20;
                     break;
@@ -627,7 +627,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 var tempImgDir = ImageDirPath;
                                 if (!Directory.Exists(tempImgDir))
                                     Directory.CreateDirectory(tempImgDir);
-                                if (File.Exists(AbsoluteSinglePicturePath) && !UseServerFileSystem && Category == TriggerCategory.Graphic
+                                if (File.Exists(AbsoluteSinglePicturePath) && !UseServerFileSystem && Category == TriggerCategory.CustomPicture
                                     && !AbsoluteSinglePicturePath.StartsWith(tempImgDir))
                                 {
                                     ImageCache.Instance.RemoveImage(AbsoluteSinglePicturePath, false);

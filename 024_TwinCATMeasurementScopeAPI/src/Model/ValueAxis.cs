@@ -16,11 +16,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
         #region Variables
         /// <summary>
         /// Scaling is to be zero based by client
-        /// This excludes <see cref="ScaleModes.Automatic"/> 
-        /// and <see cref="ScaleModes.Manual"/> from <see cref="ScalingMode"/>.
+        /// This excludes <see cref="ScaleModes.AutoGrowNShrink"/> 
+        /// and <see cref="ScaleModes.MinMax"/> from <see cref="ScalingMode"/>.
         /// 
-        /// When <see cref="ScaleModes.Automatic"/> is set,
-        /// it is changed to <see cref="ScaleModes.Zero"/>
+        /// When <see cref="ScaleModes.AutoGrowNShrink"/> is set,
+        /// it is changed to <see cref="ScaleModes.ZeroAutoGrowOnly"/>
         /// </summary>
         bool _UseZerobasedScalingOnly;
 
@@ -77,11 +77,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         /// <summary>
         /// Scaling is to be zero based by client
-        /// This excludes <see cref="ScaleModes.Automatic"/> 
-        /// and <see cref="ScaleModes.Manual"/> from <see cref="ScalingMode"/>.
+        /// This excludes <see cref="ScaleModes.AutoGrowNShrink"/> 
+        /// and <see cref="ScaleModes.MinMax"/> from <see cref="ScalingMode"/>.
         /// 
-        /// When <see cref="ScaleModes.Automatic"/> is set,
-        /// it is changed to <see cref="ScaleModes.Zero"/>
+        /// When <see cref="ScaleModes.AutoGrowNShrink"/> is set,
+        /// it is changed to <see cref="ScaleModes.ZeroAutoGrowOnly"/>
         /// </summary>
         [XmlIgnore]
         [Browsable(false)]
@@ -103,15 +103,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             if (UseZerobasedScalingOnly)
             {
-                if (ScalingMode == ScaleModes.Automatic)
+                if (ScalingMode == ScaleModes.AutoGrowNShrink)
                 {
                     // This assignment runs through OnScalingModeValidating, which now accepts
                     // Zero.
-                    ScalingMode = ScaleModes.Zero;
+                    ScalingMode = ScaleModes.ZeroAutoGrowOnly;
                 }
-                else if (ScalingMode == ScaleModes.Manual)
+                else if (ScalingMode == ScaleModes.MinMax)
                 {
-                    ScalingMode = ScaleModes.Manual;
+                    ScalingMode = ScaleModes.MinMax;
                 }
             }
         }
@@ -140,8 +140,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         #region Interface Implementation
 
         /// <summary>
-        /// When scaling is zero based only, <see cref="ScaleModes.Automatic"/>
-        /// and <see cref="ScaleModes.Manual"/> are not valid
+        /// When scaling is zero based only, <see cref="ScaleModes.AutoGrowNShrink"/>
+        /// and <see cref="ScaleModes.MinMax"/> are not valid
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
@@ -154,8 +154,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 if (!UseZerobasedScalingOnly)
                     return true; // no limitation
 
-                if (value != ScaleModes.Automatic && 
-                    value != ScaleModes.Manual)
+                if (value != ScaleModes.AutoGrowNShrink && 
+                    value != ScaleModes.MinMax)
                     return true; // limitation and right value
             }
 

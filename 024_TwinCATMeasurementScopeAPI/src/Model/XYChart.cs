@@ -19,7 +19,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // The mouse mode starts as XY panning only when the server state is already past
             // CommDone. Otherwise the default mode stays.
-            if ((int)this.ScopeState > (int)ScopeServerState.CommDone)
+            if ((int)this.ScopeState > (int)ScopeServerState.CONNECTED)
             {
                 _activeMouseMode = MouseModes.PANNING_XY;
             }
@@ -214,7 +214,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             base.OnProjectStateChanged();
             // Panning is offered only once communication is past CommDone. Before that, mouse
             // interaction is off.
-            if ((int)this.ScopeState > (int)ScopeServerState.CommDone)
+            if ((int)this.ScopeState > (int)ScopeServerState.CONNECTED)
             {
                 this.ActiveMouseMode = MouseModes.PANNING_XY;
             }
@@ -335,7 +335,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // The warning is shown only once the server is past CommDone, so clamping during
                 // loading or setup stays silent.
-                if (this.ProjectState > (int)ScopeServerState.CommDone)
+                if (this.ProjectState > (int)ScopeServerState.CONNECTED)
                 {
                     RaiseMessage(string.Format(TwinCAT.Measurement.Scope.API.Properties.Resource.XYChart_OnDisplayWidthValidating_New_DisplayWidth_is_bigger_than_maximal_resolution_of__0__and_is_changed_to___1_, this.Name, TimeNDateConversions.TimeToDHMSF(new TimeSpan((long)MaxResolution * (long)maxSampleTime))), MessageEventArgs.MessageType.MT_WARNING);
                 }
@@ -438,7 +438,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     style.FillMode = GraphFillMode.None;
                 }
                 style.FillModeValidating += new EventHandler<ValidatingEventArgs>(SStyle_FillModeValidating);
-                if (style.SeriesType == SeriesTypes.Image)
+                if (style.SeriesType == SeriesTypes.ExtendedLine)
                 {
                     style.SeriesType = SeriesTypes.Line;
                 }
@@ -475,7 +475,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             if (e.Value is SeriesTypes)
             {
                 SeriesTypes type = (SeriesTypes)e.Value;
-                if (type == SeriesTypes.Image)
+                if (type == SeriesTypes.ExtendedLine)
                 {
                     e.Cancel = true;
                 }

@@ -60,7 +60,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Three signals make up one channel in this chart, matching ChannelDimensions.
         /// </summary>
-        protected override scopeDisplayModes _DisplayMode => scopeDisplayModes.scopeDisplayXYZ;
+        protected override scopeDisplayModes _DisplayMode => scopeDisplayModes.XYZ;
 
         public override int ChannelDimensions => 3;
 

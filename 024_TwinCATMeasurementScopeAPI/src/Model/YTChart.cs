@@ -26,9 +26,9 @@ public class YTChart : ConnectableChart
 		{
 			if (!DisplayOverwriteMode)
 			{
-				return Scope2.Communications.scopeDisplayModes.scopeDisplayLive;
+				return Scope2.Communications.scopeDisplayModes.XT;
 			}
-			return Scope2.Communications.scopeDisplayModes.scopeDisplayWraped;
+			return Scope2.Communications.scopeDisplayModes.YTOverwrite;
 		}
 	}
 
@@ -362,7 +362,7 @@ public class YTChart : ConnectableChart
 			if (channel2 != null)
 			{
 				AcquisitionInterpreter acquisitionInterpreter2 = channel2.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault();
-				if (acquisitionInterpreter2 != null && acquisitionInterpreter2.Acquisition != null && acquisitionInterpreter2.Acquisition.DataType == Scope2DataType.scope2IecBool)
+				if (acquisitionInterpreter2 != null && acquisitionInterpreter2.Acquisition != null && acquisitionInterpreter2.Acquisition.DataType == Scope2DataType.BIT)
 				{
 					SetFillModeBool(channel2);
 				}
@@ -542,7 +542,7 @@ public class YTChart : ConnectableChart
 	{
 		ButtonsEnabled buttonsEnabled = base._CreateEnabledButtons();
 		// Zoom add/remove buttons exist only on charts without a master.
-		buttonsEnabled = ((!(base.MasterChart == Guid.Empty)) ? (buttonsEnabled & ~ButtonsEnabled.AddZoomButton & ~ButtonsEnabled.RemoveZoomButton) : (buttonsEnabled | ButtonsEnabled.AddZoomButton | ButtonsEnabled.RemoveZoomButton));
+		buttonsEnabled = ((!(base.MasterChart == Guid.Empty)) ? (buttonsEnabled & ~ButtonsEnabled.ZoomXYButton & ~ButtonsEnabled.UnzoomButton) : (buttonsEnabled | ButtonsEnabled.ZoomXYButton | ButtonsEnabled.UnzoomButton));
 		return buttonsEnabled;
 	}
 
@@ -678,7 +678,7 @@ public class YTChart : ConnectableChart
 		if (sender is AcquisitionInterpreter acquisitionInterpreter && acquisitionInterpreter.Acquisition != null)
 		{
 			acquisitionInterpreter.Acquisition.DataTypeChanged += Acquisition_DataTypeChanged;
-			if (acquisitionInterpreter.Acquisition.DataType == Scope2DataType.scope2IecBool)
+			if (acquisitionInterpreter.Acquisition.DataType == Scope2DataType.BIT)
 			{
 				Channel channel = SubMember.OfType<AxisGroup>().SelectMany((AxisGroup x) => x.SubMember.OfType<Channel>()).Where((Channel x) => x.SubMember.Contains(acquisitionInterpreter))
 					.FirstOrDefault();
@@ -692,7 +692,7 @@ public class YTChart : ConnectableChart
 
 	private void Acquisition_DataTypeChanged(object sender, EventArgs e)
 	{
-		if (!(sender is Acquisition acquisition) || acquisition.DataType != Scope2DataType.scope2IecBool)
+		if (!(sender is Acquisition acquisition) || acquisition.DataType != Scope2DataType.BIT)
 		{
 			return;
 		}
