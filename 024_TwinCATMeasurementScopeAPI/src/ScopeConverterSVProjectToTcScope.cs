@@ -146,13 +146,13 @@ namespace TwinCAT.Measurement.Scope.API
         {
             switch (level)
             {
-                case Measurement.Scope.API.ScopeViewDetailLevel.Debug:
-                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Debug;
-                case Measurement.Scope.API.ScopeViewDetailLevel.Silent:
-                case Measurement.Scope.API.ScopeViewDetailLevel.Normal:
-                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Normal;
+                case Measurement.Scope.API.ScopeViewDetailLevel.FullAly:
+                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Extended;
+                case Measurement.Scope.API.ScopeViewDetailLevel.ExtendedXYOnly:
+                case Measurement.Scope.API.ScopeViewDetailLevel.Default:
+                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Default;
                 default:
-                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.High;
+                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.ExtendedXYOnly;
             }
         }
 
@@ -787,12 +787,9 @@ namespace TwinCAT.Measurement.Scope.API
             {
                 case ScaleModes.AutoGrowNShrink:
                 case ScaleModes.AutoGrowOnly:
-                case ScaleModes.AutoGrowNShrink:
                     return ScaleModes.AutoGrowNShrink;
                 case ScaleModes.MinMax:
                     return ScaleModes.MinMax;
-                case ScaleModes.AutoGrowNShrink:
-                    return ScaleModes.AutoGrowNShrink;
                 default:
                     return Mode;
             }
@@ -808,8 +805,6 @@ namespace TwinCAT.Measurement.Scope.API
             {
                 case ScaleModes.AutoGrowNShrink:
                 case ScaleModes.MinMax:
-                case ScaleModes.MinMax:
-                case ScaleModes.AutoGrowNShrink:
                     return true;
                 default:
                     return false;

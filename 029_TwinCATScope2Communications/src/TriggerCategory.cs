@@ -14,5 +14,6 @@ namespace TwinCAT.Scope2.Communications
         CustomFolder = 6,
         Text = 7,
         AeTapeMonitoring = 8,
+        Graph = 9,
     }
 }

@@ -343,7 +343,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             // With the sResult header flag the result offset and scale are used instead of the
             // plain ones.
-            bool result = (header & HeaderKonfig.sResult) == HeaderKonfig.sResult;
+            bool result = (header & HeaderKonfig.XYScaling) == HeaderKonfig.XYScaling;
 
             ActualOffset = result ? inter.OffsetResult : inter.Offset;
             ActualScaleFactor = result ? inter.ScaleResult : inter.ScaleFactor;

@@ -41,7 +41,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             foreach (Channel c in Channels)
             {
                 CSVTempFile file = this.Files[c];
-                writer.Write(file.GetProperty(TwinCAT.Scope2.Communications.HeaderKonfig.ChannelParameter));
+                writer.Write(file.GetProperty(TwinCAT.Scope2.Communications.HeaderKonfig.Name));
                 writer.Write(Seperator);
             }
             writer.WriteLine();

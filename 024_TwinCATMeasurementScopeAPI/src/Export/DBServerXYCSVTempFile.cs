@@ -60,8 +60,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
 					return "[#Integer#]";
 				case Scope2.Communications.Scope2DataType.UINT64:
 					return "[#BigInt#]";
-				case Scope2.Communications.Scope2DataType.INT64:
-					return "[#BigInt#]";
 				case Scope2.Communications.Scope2DataType.UINT16:
 					return "[#SmallInt#]";
 				default:

@@ -381,7 +381,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 case Scope2DataType.UINT64:
                     return ColumnDataTypes.LINT;
                 case Scope2DataType.UINT8:
-                case Scope2DataType.UINT8:
                     return ColumnDataTypes.SINT;
                 default:
                     throw new InvalidOperationException();

@@ -188,7 +188,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                     switch (ExpPara.eParaType)
                     {
-                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Binary:
                         case FB_PLCDBCmd.E_ExpParameterType.ePT_ByteArray:
                             {
                                 // Byte streams add their size without padding but may still raise

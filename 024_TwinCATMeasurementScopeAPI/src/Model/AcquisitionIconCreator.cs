@@ -281,17 +281,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         result.Add(Resource.Unsigned);
                         break;
                     }
-                case Scope2DataType.LookAhead:
+                case Scope2DataType.IMAGE:
                     {
                         result.Add(Resource.ImageAcquisition);
                         break;
                     }
-                // Unknown and Struct add no type layer, so they show only the base shape.
+                // Unknown adds no type layer, so it shows only the base shape.
                 case Scope2DataType.VOID:
-                    {
-                        break;
-                    }
-                case Scope2DataType.Struct:
                     {
                         break;
                     }

@@ -109,6 +109,17 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// </summary>
     public class ElementGUIDEventArgs : EventArgs
     {
+        public ElementGUIDEventArgs(Guid elementGuid)
+        {
+            ElementGuid = elementGuid;
+        }
+
+        public Guid ElementGuid { get; }
+
+        /// <summary>
+        /// The element found for the Guid; null when there is none.
+        /// </summary>
+        public MeasurementMemberBase Element { get; set; }
     }
 
     /// <summary>

@@ -85,6 +85,18 @@ namespace TwinCAT.Measurement.Scope.API.Model
             RaisePropertyChanging("Type");
         }
         public event EventHandler                       TypeChanged;
+
+        /// <summary>
+        /// Asks the project for the element of a Guid that the container keeps.
+        /// </summary>
+        public event EventHandler<ElementGUIDEventArgs> ElementGuidChanged;
+
+        protected MeasurementMemberBase ResolveElement(Guid guid)
+        {
+            var args = new ElementGUIDEventArgs(guid);
+            ElementGuidChanged?.Invoke(this, args);
+            return args.Element;
+        }
         protected internal virtual void OnTypeChanged()
         {
             this.TypeChanged?.Invoke(this, EventArgs.Empty);

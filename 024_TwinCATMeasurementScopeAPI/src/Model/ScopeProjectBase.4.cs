@@ -532,7 +532,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     ValidateFeatureInter(Features.ExportScope);
                     break;
                 case ExportFormat.BIN:
-                case ExportFormat.BIN:
                 case ExportFormat.CSV:
                     ValidateSimpleExport(config.Channels);
                     break;

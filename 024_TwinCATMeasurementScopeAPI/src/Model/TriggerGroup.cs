@@ -518,7 +518,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
                     this.ImageSize = 16;
                     break;
-                case TriggerCategory.CustomPicture:
+                case TriggerCategory.Graph:
                     this.CategoryContentValue = "Trigger";
                     this.ImageSize = 20;
                     break;
