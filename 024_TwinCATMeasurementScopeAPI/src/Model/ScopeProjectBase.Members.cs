@@ -184,7 +184,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Serializes the commands of the charts' scope clients with other callers.
         /// </summary>
-        internal readonly object extCmdSync = new object();
+        internal readonly ExternalCommandMonitor extCmdSync = new ExternalCommandMonitor();
 
         /// <summary>
         /// How long a command waits for <see cref="extCmdSync"/>, in milliseconds.
@@ -464,8 +464,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
             var answer = QuestionerManager.Instance[typeof(ScopeProject)].AskQuestion(new YesNoQuestion(
                 Properties.Resource.Message_ScopeProject_RemoveChannel_Title,
                 string.Format(Properties.Resource.Message_ScopeProject_RemoveChannel_Text, channel.Title),
-                "RemoveChannelOfAcquisition", StandardAnswers.YES)) as StandardAnswer;
-            return answer == null || answer.Result == StandardAnswers.YES;
+                "RemoveChannelOfAcquisition", StandardAnswers.Yes)) as StandardAnswer;
+            return answer == null || answer.Result == StandardAnswers.Yes;
         }
 
         /// <summary>
