@@ -1010,6 +1010,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			}
 		}
 
+		/// <summary>
+		/// Hands the data to the views again.
+		/// </summary>
+		internal void RefreshData() => RaiseDataUpdated();
+
 		protected virtual void RaiseDataUpdated()
 		{
 			this.SampleCount = this.Data.Count;

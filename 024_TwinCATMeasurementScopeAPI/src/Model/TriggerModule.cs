@@ -3,6 +3,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Collections.Generic;
     using System.Linq;
     using TwinCAT.Measurement.ProjectBase;
+    using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.ScopeClient;
 
     /// <summary>
@@ -77,6 +78,18 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 AddMember(group);
             }
             group.AddMember(new TriggerReleaseInfo() { ReleaseTime = timestamp, ContentValue = e.PicPath });
+        }
+
+        /// <summary>
+        /// Adds a trigger group for an event of the event logger that came in during the record:
+        /// named after the event, released at its time.
+        /// </summary>
+        internal TriggerGroup AddEventInfoTriggers(MeasurementEventInfo info)
+        {
+            var group = new TriggerGroup() { Title = info.EventName };
+            AddMember(group);
+            group.AddMember(new TriggerReleaseInfo() { ReleaseTime = info.TimeStamp, ContentValue = info.EventName });
+            return group;
         }
 
         IEnumerator<TriggerGroup> IEnumerable<TriggerGroup>.GetEnumerator()
