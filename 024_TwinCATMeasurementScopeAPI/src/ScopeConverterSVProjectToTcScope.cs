@@ -9,6 +9,7 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.TargetBrowser.Utilities;
+using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
 
 namespace TwinCAT.Measurement.Scope.API
 {

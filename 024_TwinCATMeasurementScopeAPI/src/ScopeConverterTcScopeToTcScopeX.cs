@@ -432,7 +432,7 @@ namespace TwinCAT.Measurement.Scope.API
             style.Precision = axis.Style.Precision;
             // The boolean ShowName maps to a title source: true shows the axis's own title, false
             // shows none.
-            style.ShowName = axis.Style.ShowName ? Model.UseTitleFrom.Axis : Model.UseTitleFrom.None;
+            style.ShowName = axis.Style.ShowName ? UseTitleFrom.Axis : UseTitleFrom.None;
             style.LineWidth = axis.Style.LineWidth;
             style.Visible = axis.Style.Visible;
         }
@@ -491,15 +491,15 @@ namespace TwinCAT.Measurement.Scope.API
             // Off.
             if (channel.Style.Marks)
             {
-                seriesStyle.MarkState = Model.MarkConfiguration.On;
+                seriesStyle.MarkState = MarkConfiguration.On;
             }
             else if (channel.Style.AutoMarks)
             {
-                seriesStyle.MarkState = Model.MarkConfiguration.Auto;
+                seriesStyle.MarkState = MarkConfiguration.Auto;
             }
             else
             {
-                seriesStyle.MarkState = Model.MarkConfiguration.Off;
+                seriesStyle.MarkState = MarkConfiguration.Off;
             }
 
             seriesStyle.MarkColor = System.Drawing.Color.FromArgb(channel.Style.MarkColorValue);
@@ -524,7 +524,7 @@ namespace TwinCAT.Measurement.Scope.API
             channelInterpreter.Offset = channel.Style.Offset;
             channelInterpreter.ResultingUnit = channel.Style.ResultingUnit;
             channelInterpreter.ScaleFactor = channel.Style.ScaleFactor;
-            channelInterpreter.Usage = Model.DataUsage.Y;
+            channelInterpreter.Usage = DataUsage.Y;
             neoChannel.AddMember(channelInterpreter);
 
             // This handler cancels every FillMode validation. FillMode itself was already set
@@ -543,7 +543,7 @@ namespace TwinCAT.Measurement.Scope.API
                 channelInterpreter2.Offset = channel.Style.XOffset;
                 channelInterpreter2.ResultingUnit = channel.Style.XResultingUnit;
                 channelInterpreter2.ScaleFactor = channel.Style.XScaleFactor;
-                channelInterpreter2.Usage = Model.DataUsage.X;
+                channelInterpreter2.Usage = DataUsage.X;
                 neoChannel.AddMember(channelInterpreter2);
             }
             return neoChannel;
@@ -690,7 +690,7 @@ namespace TwinCAT.Measurement.Scope.API
 
             var yAxis = new Model.ValueAxis()
             {
-                Orientation = Model.AxisOrientation.Y
+                Orientation = AxisOrientation.Y
             };
             // The same XY axis data supplies the Y axis. The X axis comes from DependentXAxis.
             // Both can add markers to this group's container.
@@ -698,7 +698,7 @@ namespace TwinCAT.Measurement.Scope.API
 
             var xAxis = new Model.ValueAxis()
             {
-                Orientation = Model.AxisOrientation.X
+                Orientation = AxisOrientation.X
             };
             AxisConverter(neoAxisGroup, xAxis, axis.DependentXAxis);
 
@@ -720,7 +720,7 @@ namespace TwinCAT.Measurement.Scope.API
             return new Model.AspectRatioScalingStyle()
             {
                 AspectRatioScaling = axis.AspectRatioScaling,
-                ReferenceAxis = axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY ? Model.AxisOrientation.X : Model.AxisOrientation.Y,
+                ReferenceAxis = axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY ? AxisOrientation.X : AxisOrientation.Y,
                 KeepAspectRatio = axis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY || axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY
             };
         }
@@ -896,7 +896,7 @@ namespace TwinCAT.Measurement.Scope.API
                                 // A Y interpreter always matches. An X interpreter matches only
                                 // when the set uses the X client. The X interpreter is added after
                                 // the Y one, so when both match, X is the one kept.
-                                if ((item4.Usage == Model.DataUsage.X && triggerSet.UseXScopeClient) || item4.Usage == Model.DataUsage.Y)
+                                if ((item4.Usage == DataUsage.X && triggerSet.UseXScopeClient) || item4.Usage == DataUsage.Y)
                                 {
                                     neoTriggerSet.AcquisitionInterpreterGuid = item4.Guid;
                                     neoTriggerSet.ConnectedAcquisitionInterpreter = item4;

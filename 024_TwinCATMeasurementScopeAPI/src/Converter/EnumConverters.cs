@@ -64,6 +64,17 @@ namespace TwinCAT.Measurement.Scope.API.Converter
         }
     }
 
+    /// <summary>
+    /// The scaling modes that keep zero in the range.
+    /// </summary>
+    public class ZeroScaleModeConverter : NamedEnumConverter<ScaleModes>
+    {
+        public ZeroScaleModeConverter()
+            : base(ScaleModes.ZeroAutoGrowNShrink, ScaleModes.ZeroAutoGrowOnly)
+        {
+        }
+    }
+
     public class MarkStateConverter : NamedEnumConverter<MarkConfiguration>
     {
     }

@@ -25,7 +25,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter {
         /// Any value that is not a string yields a default UnitConfiguration instead of throwing.
         /// </summary>
         public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
-            TwinCAT.Scope2.Communications.UnitConfiguration unit = new TwinCAT.Scope2.Communications.UnitConfiguration();
+            TwinCAT.TargetBrowser.Utilities.Units.UnitConfiguration unit = new TwinCAT.TargetBrowser.Utilities.Units.UnitConfiguration();
             if (value is string) {
                 string[] array = ((string)value).Split(';');
                 string unitString = "";
@@ -49,13 +49,13 @@ namespace TwinCAT.Measurement.Scope.API.Converter {
                 }
                 // A key with no matching segment keeps the default from the new configuration.
                 if (!unitString.Equals("")) {
-                    unit.Unit = TwinCAT.Scope2.Communications.Unit.ReadBaseUnitAttribute(unitString);
+                    unit.Unit = TwinCAT.TargetBrowser.Utilities.Units.Unit.ReadBaseUnitAttribute(unitString);
                 }
                 if (!trformationString.Equals("")) {
-                    unit.Transformation = TwinCAT.Scope2.Communications.UnitTransformation.ReadUnitTransformationAttribute(trformationString);
+                    unit.Transformation = TwinCAT.TargetBrowser.Utilities.Units.UnitTransformation.ReadUnitTransformationAttribute(trformationString);
                 }
                 if (!userUnitString.Equals("")) {
-                    unit.UserUnit = TwinCAT.Scope2.Communications.DerivedUnit.ReadUserUnitAttribute(userUnitString);
+                    unit.UserUnit = TwinCAT.TargetBrowser.Utilities.Units.DerivedUnit.ReadUserUnitAttribute(userUnitString);
                 }
             }
             return unit;
@@ -66,9 +66,9 @@ namespace TwinCAT.Measurement.Scope.API.Converter {
                 // A null value is shown as the text of a default configuration rather than an
                 // empty string.
                 if ((value != null)) {
-                    return ((TwinCAT.Scope2.Communications.UnitConfiguration)(value)).ToString();
+                    return ((TwinCAT.TargetBrowser.Utilities.Units.UnitConfiguration)(value)).ToString();
                 }
-                return new TwinCAT.Scope2.Communications.UnitConfiguration().ToString();
+                return new TwinCAT.TargetBrowser.Utilities.Units.UnitConfiguration().ToString();
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

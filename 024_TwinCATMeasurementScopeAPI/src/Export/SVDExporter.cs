@@ -11,6 +11,7 @@ using System.Xml.Serialization;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Measurement.Scope.API.Properties;
+using TriggerGroup = TwinCAT.Measurement.Scope.API.Model.TriggerGroup;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {

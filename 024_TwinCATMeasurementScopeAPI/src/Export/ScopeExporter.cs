@@ -10,6 +10,7 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Model;
 using Logging;
 using TwinCAT.Scope2.Communications;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {

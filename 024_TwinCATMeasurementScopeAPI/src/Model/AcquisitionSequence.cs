@@ -9,6 +9,7 @@ using TwinCAT.Scope2.Communications;
 using static TwinCAT.Scope2.Communications.DataAccessMode;
 using TwinCAT.Scope2.ScopeClient;
 using System.Xml.Serialization;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -8,6 +8,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.Scope.API.Converter;
     using TwinCAT.Measurement.Scope.API.Properties;
     using TwinCAT.Scope2.Communications;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
     using static TwinCAT.Measurement.Scope.API.AdsCommunicationPoolTarget;
  
  

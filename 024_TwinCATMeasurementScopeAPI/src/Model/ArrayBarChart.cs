@@ -10,6 +10,7 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

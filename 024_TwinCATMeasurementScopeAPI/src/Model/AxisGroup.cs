@@ -10,6 +10,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using QuestionManager = TwinCAT.Measurement.ProjectBase.QuestionManager;
 using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
+using TwinCAT.Measurement.ProjectBase.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -3082,7 +3083,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             list.Add(new MenuCommand("AddComment", delegate(object o)
             {
                 Comment comment = this.AddComment();
-                TwinCAT.Measurement.ProjectBase.Helper.FocusHelper.RaiseFocus(this, comment);
+                FocusHelper.RaiseFocus(this, comment);
             }));
             list.Add(new MenuCommand("AddTemplateComment", delegate(object o)
             {
@@ -3090,7 +3091,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 var comment = this.AddTemplateComment(o as string);
 				if (comment != null)
 				{
-                    TwinCAT.Measurement.ProjectBase.Helper.FocusHelper.RaiseFocus(this, comment);
+                    FocusHelper.RaiseFocus(this, comment);
                 }		
             }));
             ChartType chartType = InteractionHelper.GetChartType(this);

@@ -13,6 +13,8 @@ using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
+using TwinCAT.Measurement.ProjectBase.Helper;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

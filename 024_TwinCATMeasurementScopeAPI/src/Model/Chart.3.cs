@@ -10,6 +10,7 @@ using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Properties;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -1003,7 +1004,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // checking basic features, and a warning is raised in both fallback cases.
             try
             {
-                ScopeProjectBase.ValidateFeature(TwinCAT.Scope2.Communications.Features.FullLayer);
+                ScopeProjectBase.ValidateFeature(Features.FullLayer);
                 LoadedLayerLicenseState = LayerLicenseState.Full;
             }
             catch (InvalidProductLevelException exInvalidPL)
@@ -1012,7 +1013,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 var NL = "\n";
                 try
                 {
-                    ScopeProjectBase.ValidateFeature(TwinCAT.Scope2.Communications.Features.BasicLayer);
+                    ScopeProjectBase.ValidateFeature(Features.BasicLayer);
                     LoadedLayerLicenseState = LayerLicenseState.Basic;
                     user_info.AppendFormat(Resource.Warning_License_OnlyBaseLayerFeatures,
                         exInvalidPL.CurrentLicense);

@@ -149,7 +149,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             var allAcquisitionInterpretersWithAcqInstance = Channels.Where(x => x.Enabled).SelectMany(x=>x.SubMember.OfType<AcquisitionInterpreter>()).Where(x=>x.Acquisition!=null);
             foreach (AcquisitionInterpreter interpreter in allAcquisitionInterpretersWithAcqInstance)
             {
-                if (interpreter.Acquisition != null && interpreter.Acquisition.DataAccess.TimeContext == Scope2.Communications.RecordTimeContext.Duration)
+                if (interpreter.Acquisition != null && interpreter.Acquisition.DataAccess.TimeContext == Scope2.Communications.DataAccessMode.TimeContextType.Historical)
                 {
                     recordDimChangeable = true;
                 }

@@ -7,6 +7,7 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.TargetBrowser;
+using TwinCAT.Measurement.ProjectBase.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -13,6 +13,7 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Scope2.Tools;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 #pragma warning disable 1591
 

@@ -9,6 +9,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TF6420DBSrv.ADSCommunication;
     using TF6420DBSrv.Configuration;
     using TwinCAT.Measurement.ProjectBase;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     /// <summary>
     /// Abstract class describes a chart -> recorder

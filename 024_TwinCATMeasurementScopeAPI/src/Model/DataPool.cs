@@ -15,6 +15,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.Scope.API.Properties;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;
+    using TwinCAT.Measurement.ProjectBase.Helper;
 
     /// <summary>
     /// Class <see cref="DataPool"/>.

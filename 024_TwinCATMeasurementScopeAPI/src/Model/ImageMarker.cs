@@ -14,6 +14,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.ProjectBase.QuestionManager;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.ScopeClient;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     /// <summary>
     /// Class of an image marker

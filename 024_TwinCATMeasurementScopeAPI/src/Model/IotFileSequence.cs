@@ -10,6 +10,7 @@ using TwinCAT.IoT.Communication.File;
 using TwinCAT.IoT.Communication.Stream;
 using TwinCAT.Scope2.Communications;
 using System.Xml.Serialization;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

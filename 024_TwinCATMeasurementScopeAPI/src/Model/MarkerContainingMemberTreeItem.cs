@@ -48,7 +48,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       if (this.OnlyTimeMarker == true)
       {
         foreach (var removedMarkerItem in this.Children.OfType<MarkerTreeItem>().Where(x =>
-            !(x.ReferencedMember is Scope.API.TimeMarker)).ToList())
+            !(x.ReferencedMember is TimeMarker)).ToList())
         {
           // Clearing the reference lets each removed item release its subscriptions before it
           // leaves the tree.

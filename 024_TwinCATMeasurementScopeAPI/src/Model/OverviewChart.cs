@@ -495,7 +495,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			{
 				IEnumerable<AcquisitionInterpreter> aqis = chn.SubMember.OfType<AcquisitionInterpreter>().Where(x => x.Acquisition != null);
 				foreach (AcquisitionInterpreter aqi in aqis)
-					if (aqi.Acquisition.DataAccess.TimeContext == (Communications.scopeTimeContextFlag.GetHistorical | Communications.scopeTimeContextFlag.GetHistoricalMinMax) || aqi.Acquisition.DataAccess.TimeContext == Communications.scopeTimeContextFlag.SpotValues)
+					if (aqi.Acquisition.DataAccess.TimeContext == Communications.DataAccessMode.TimeContextType.Historical || aqi.Acquisition.DataAccess.TimeContext == Communications.DataAccessMode.TimeContextType.Present)
 						return true;
 			}
 			return false;

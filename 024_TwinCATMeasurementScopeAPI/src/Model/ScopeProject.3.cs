@@ -8,6 +8,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.Scope.API.Converter;
     using System.IO;
     using TwinCAT.Scope2.Communications;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
     
     public partial class ScopeProject : ScopeProjectBase, IScopeMemberInternal
     {

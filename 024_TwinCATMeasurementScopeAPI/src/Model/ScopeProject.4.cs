@@ -11,6 +11,8 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.Scope.API.Images;
 using TwinCAT.Measurement.Scope.API.Export;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
+using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -13,6 +13,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Scope2.ScopeClient;
     using TwinCAT.TargetBrowser.Definition;
     using TwinCAT.TargetBrowser.Utilities;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     public partial class ScopeProject : ScopeProjectBase, IScopeMemberInternal
     {

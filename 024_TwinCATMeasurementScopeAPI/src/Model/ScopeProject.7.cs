@@ -14,6 +14,7 @@ using TwinCAT.TargetBrowser.Utilities;
 using Logging;
 using TwinCAT.Utilities;
 using TwinCAT.Scope2.ScopeClient;
+using TwinCAT.Measurement.ProjectBase.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

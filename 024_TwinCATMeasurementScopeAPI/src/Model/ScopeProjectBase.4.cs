@@ -18,6 +18,7 @@ using TwinCAT.Measurement;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.PlugInFramework;
 using TwinCAT.Services;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -5,6 +5,7 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Utilities;
+using ScopeExporter = TwinCAT.Measurement.Scope.API.Export.ScopeExporter;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -17,6 +17,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 	using TwinCAT.Measurement.Scope.API.Properties;
 	using TwinCAT.Scope2.Communications;
 	using TwinCAT.TargetBrowser.Utilities;
+	using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 	/// <summary>
 	/// Base for acquisitions that hold their samples in memory instead of reading them from a

@@ -8,6 +8,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API.Converter;
     using TwinCAT.Scope2.Communications;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     /// <summary>
     /// Represents Series Style information

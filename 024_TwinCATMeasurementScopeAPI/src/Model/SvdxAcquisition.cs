@@ -764,7 +764,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     DataAccess,
                     SymbolName,
                     DataType,
-                    (uint)(ArrayLength * TwinCAT.Scope2.Communications.Native7Tags.MultiplicationFactorTag[base.DataType]),
+                    (uint)(ArrayLength * base.DataType.Size()),
                     Records,
                     this.SvdxFileHandle,
                     All_path,

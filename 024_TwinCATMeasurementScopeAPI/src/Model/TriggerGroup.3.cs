@@ -11,6 +11,7 @@ using TwinCAT.Measurement.ProjectBase;
 using System.ComponentModel;
 using System.Resources;
 using TwinCAT.Measurement.Scope.API.Converter;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -20,6 +20,7 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using TriggerEventActionConverter = TwinCAT.Measurement.Scope.API.Converter.TriggerEventActionConverter;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 #endregion
 

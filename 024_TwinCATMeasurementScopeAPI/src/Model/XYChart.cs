@@ -8,6 +8,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Tools;
 using TwinCAT.Scope2.ScopeClient;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

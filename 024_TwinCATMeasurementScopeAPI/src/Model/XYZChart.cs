@@ -10,6 +10,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using Scope2.ScopeClient;
     using Scope2.Tools;
     using Properties;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     public class XYZChart : ConnectableChart
     {
