@@ -9,7 +9,7 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.TargetBrowser.Utilities;
-using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
 
 namespace TwinCAT.Measurement.Scope.API
 {
@@ -568,7 +568,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Bandwidth = marker.Bandwidth,
                 Width = marker.Width,
                 ColorValue = marker.DisplayColor.ToArgb(),
-                Orientation = marker.Orientation,
+                Orientation = (TwinCAT.Scope2.Communications.CursorAlignment)marker.Orientation,
                 Locked = marker.Locked,
                 ShowPosition = marker.ShowPosition,
                 ValuePrecision = marker.ValuePrecision,

@@ -59,7 +59,7 @@ namespace TwinCAT.Measurement.Scope.API
                     AutoDeleteOlderThan = autoDelete.OlderThan,
                     AutoDeleteCapacity = autoDelete.Capacity,
                     Comment = operating.Comment,
-                    HandleException = true
+                    HandleExceptions = true
                 };
 
                 // The data pool is added before StartInitalizing and before any chart. The flag
@@ -432,7 +432,7 @@ namespace TwinCAT.Measurement.Scope.API
             style.Precision = axis.Style.Precision;
             // The boolean ShowName maps to a title source: true shows the axis's own title, false
             // shows none.
-            style.ShowName = axis.Style.ShowName ? UseTitleFrom.Axis : UseTitleFrom.None;
+            style.ShowName = axis.Style.ShowName ? UseTitleFrom.True : UseTitleFrom.False;
             style.LineWidth = axis.Style.LineWidth;
             style.Visible = axis.Style.Visible;
         }
@@ -785,7 +785,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Locked = marker.Locked,
                 Title = marker.Name,
                 Name = marker.Name,
-                Orientation = marker.Orientation,
+                Orientation = (TwinCAT.Measurement.ControlBaseModels.CursorAlignment)marker.Orientation,
                 Position = marker.Position,
                 ShowPosition = marker.ShowPosition,
                 ValuePrecision = marker.ValuePrecision,

@@ -8,8 +8,9 @@ namespace TwinCAT.Measurement.ProjectBase
     /// </summary>
     public class MenuCommand
     {
-        public MenuCommand(string name, Action<object> action, bool enabled = true, bool visible = true, bool isChecked = false)
+        public MenuCommand(string name, Action<object> action, bool enabled = true, bool visible = true, bool isChecked = false, string text = null)
         {
+            Text = text ?? name;
             Name = name;
             Action = action;
             Enabled = enabled;
@@ -18,6 +19,9 @@ namespace TwinCAT.Measurement.ProjectBase
         }
 
         public string Name { get; private set; }
+
+        /// <summary>The text of the command in a menu; its name unless given.</summary>
+        public string Text { get; private set; }
 
         public Action<object> Action { get; private set; }
 

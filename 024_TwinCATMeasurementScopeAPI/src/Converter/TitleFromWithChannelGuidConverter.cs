@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Measurement.Scope.API.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Converter
 {

@@ -942,7 +942,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
         protected void Informationhandler(string Message)
         {
-            Project.RaiseProjectMessage(Message, MessageEventArgs.MessageType.Information);
+            Project.RaiseProjectMessage(Message, MessageEventArgs.MessageType.Info);
         }
 
         protected void Warninghandler(String Message)

@@ -7,6 +7,14 @@ namespace TwinCAT.Measurement.Scope.API.Helper
     internal static class IEnumerableExtension
     {
         /// <summary>
+        /// The members in the order they are shown: by sort priority, then by name.
+        /// </summary>
+        internal static IEnumerable<T> OrderBySortPrioAndName<T>(this IEnumerable<T> members) where T : TcBase.MeasurementMemberBase
+        {
+            return members.OrderBy(x => x.SortPriority).ThenBy(x => x.Name, System.StringComparer.CurrentCulture);
+        }
+
+        /// <summary>
         /// Flattens the direct SubMember of each container, one level deep, keeping only elements
         /// of type T.
         /// </summary>

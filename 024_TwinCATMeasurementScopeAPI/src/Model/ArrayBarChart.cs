@@ -9,7 +9,7 @@ using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
-using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
 using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
@@ -304,7 +304,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     seriesStyle.SeriesType = SeriesTypes.Line;
                     if (!raisedUpdateMessage)
                     {
-                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.WARNING);
+                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.Warning);
                         raisedUpdateMessage = true;
                     }
                 }
@@ -349,7 +349,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     {
                         if (!_CanShowBarChannels(seriesStyle))
                         {
-                            RaiseMessage(Resource.No_Bar_With_GDI_And_Log, MessageEventArgs.MessageType.WARNING);
+                            RaiseMessage(Resource.No_Bar_With_GDI_And_Log, MessageEventArgs.MessageType.Warning);
                             e.Cancel = true;
                         }
                     }
@@ -571,7 +571,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                                     if (seriesStyle.SeriesType == SeriesTypes.Bar && !_CanShowBarChannels(seriesStyle))
                                                     {
                                                         seriesStyle.SeriesType = SeriesTypes.Line;
-                                                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.WARNING);
+                                                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.Warning);
                                                     }
                                                 }
                                             }

@@ -9,8 +9,9 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using QuestionManager = TwinCAT.Measurement.ProjectBase.QuestionManager;
-using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
 using TwinCAT.Measurement.ProjectBase.Helper;
+using TwinCAT.Measurement.Scope.API.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -2575,7 +2576,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 							// move.
 							chart.StartDisplay();
 						}
-						else if (this.ScopeState > ProgramState.Configure)
+						else if (this.ScopeState > ScopeViewState.Config)
 						{
 							// When not live, the display is only refreshed past Configure.
 							chart.GetDisplay(true);

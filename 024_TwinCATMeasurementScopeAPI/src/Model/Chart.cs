@@ -317,7 +317,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     SelectMany(x => x.SubMember.OfType<DynamicStyleContainer>()).
                     SelectMany(x => x.SubMember.OfType<DynamicStyle>()).
                     Any(x => ((x.Linestate & Linestate.Colored) != 0) || ((x.Linestate & Linestate.Dashed) != 0))){
-                    RaiseMessage(Properties.Resource.Chart_OnGraphicLibraryChanged_Colored_and_Dashed_Linestates_are_ignored_if_GDI__Library_is_selected_, MessageEventArgs.MessageType.WARNING);
+                    RaiseMessage(Properties.Resource.Chart_OnGraphicLibraryChanged_Colored_and_Dashed_Linestates_are_ignored_if_GDI__Library_is_selected_, MessageEventArgs.MessageType.Warning);
                 }
             }
         }

@@ -12,7 +12,7 @@ using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.Scope.API.Images;
 using TwinCAT.Measurement.Scope.API.Export;
 using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
-using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -110,7 +110,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                     // This runs even when the try block failed, so the project always ends up in
                     // Detached state here.
-                    this.RaiseMessage(Resource.ScopeProject_DetachClient_Detached_from_ScopeServer_, MessageEventArgs.MessageType.INFO);
+                    this.RaiseMessage(Resource.ScopeProject_DetachClient_Detached_from_ScopeServer_, MessageEventArgs.MessageType.Info);
                     this.ScopeState = ScopeViewState.Detached;
                 }
             }
@@ -334,7 +334,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
 
                     this.InitProjectMarker();
-                    this.RaiseMessage(Resource.ScopeProject_AttachClient_Reattached_to_ScopeServer_, MessageEventArgs.MessageType.INFO);
+                    this.RaiseMessage(Resource.ScopeProject_AttachClient_Reattached_to_ScopeServer_, MessageEventArgs.MessageType.Info);
                 }
                 // This also returns true when SetScopeClient left the client null, even though
                 // nothing was attached.
@@ -741,7 +741,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                         else
                                         {
                                             //event occured outside of record range
-                                            this.RaiseMessage(Resource.ScopeProject__Copy_Event_occured_outside_of_the_RecordRange, MessageEventArgs.MessageType.WARNING);
+                                            this.RaiseMessage(Resource.ScopeProject__Copy_Event_occured_outside_of_the_RecordRange, MessageEventArgs.MessageType.Warning);
                                         }
                                     }
                                 }
@@ -858,7 +858,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
                     catch (Exception ex)
                     {
-                        this.RaiseMessage(Resource.ScopeProject_GetMailAttachments_Failed_to_create_Scope_Data_File___ + ex.Message, MessageEventArgs.MessageType.ERROR);
+                        this.RaiseMessage(Resource.ScopeProject_GetMailAttachments_Failed_to_create_Scope_Data_File___ + ex.Message, MessageEventArgs.MessageType.Error);
                         return null;
                     }
                 }

@@ -231,7 +231,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         void RaiseTimeTriggerWarning()
         {
-            RaiseMessage(Resource.TriggerGroup_TimeTrigger_StartRecord_Error + ".", MessageEventArgs.MessageType.WARNING);
+            RaiseMessage(Resource.TriggerGroup_TimeTrigger_StartRecord_Error + ".", MessageEventArgs.MessageType.Warning);
         }
 
         [RefreshProperties(RefreshProperties.All), ResourceCategory("Trigger Group", null), 
@@ -640,7 +640,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             }
                             catch (Exception e)
                             {
-                                RaiseMessage(e.Message, MessageEventArgs.MessageType.ERROR);
+                                RaiseMessage(e.Message, MessageEventArgs.MessageType.Error);
                             }
                             return;
                         }

@@ -338,7 +338,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // loading or setup stays silent.
                 if (this.ProjectState > (int)ScopeServerState.CONNECTED)
                 {
-                    RaiseMessage(string.Format(TwinCAT.Measurement.Scope.API.Properties.Resource.XYChart_OnDisplayWidthValidating_New_DisplayWidth_is_bigger_than_maximal_resolution_of__0__and_is_changed_to___1_, this.Name, TimeNDateConversions.TimeToDHMSF(new TimeSpan((long)MaxResolution * (long)maxSampleTime))), MessageEventArgs.MessageType.MT_WARNING);
+                    RaiseMessage(string.Format(TwinCAT.Measurement.Scope.API.Properties.Resource.XYChart_OnDisplayWidthValidating_New_DisplayWidth_is_bigger_than_maximal_resolution_of__0__and_is_changed_to___1_, this.Name, TimeNDateConversions.TimeToDHMSF(new TimeSpan((long)MaxResolution * (long)maxSampleTime))), MessageEventArgs.MessageType.Warning);
                 }
                 // Setting DisplayWidth here re-enters validation with the clamped value. That
                 // value then passes, because it equals the bound.

@@ -92,6 +92,21 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         }
         #endregion
 
+        /// <summary>
+        /// The text of the configuration; the format "OnlySymbol" gives only the symbol of the
+        /// resulting unit (with its prefix), without the quantity in brackets.
+        /// </summary>
+        public string ToString(string format)
+        {
+            string text = ToString();
+            if (format == "OnlySymbol")
+            {
+                int bracket = text.IndexOf(" (", StringComparison.Ordinal);
+                return bracket < 0 ? text : text.Substring(0, bracket);
+            }
+            return text;
+        }
+
         #region Overridden methods
         /// <summary>
         /// Return a text string from the current configuration

@@ -62,8 +62,10 @@ namespace TwinCAT.Measurement.ControlBaseModels.MarkerTable
         /// <summary>
         /// Where a position set on the marker snaps to (e.g. the nearest sample); none: as set.
         /// </summary>
+        public delegate double DelGetNearestPosition(double position);
+
         [Browsable(false), XmlIgnore]
-        public Func<double, double> GetNearestPosition { get; set; }
+        public DelGetNearestPosition GetNearestPosition { get; set; }
 
         [Category("Common")]
         public virtual double Position
