@@ -16,6 +16,14 @@ namespace TwinCAT.Measurement.ProjectBase
         }
 
         /// <summary>
+        /// The first member of type T of the list, or null.
+        /// </summary>
+        public static T FirstOrDefault<T>(this IEnumerable<MeasurementMemberBase> members) where T : MeasurementMemberBase
+        {
+            return members.OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>
         /// Whether a member with these settings is kept out of the solution tree.
         /// </summary>
         public static bool IsHideInUI(this HierarchyVisibility settings)

@@ -72,6 +72,22 @@ namespace TwinCAT.Measurement.ProjectBase
             return InteractionType.None;
         }
 
+        /// <summary>
+        /// Whether the member is being moved to another container: it leaves one and joins the
+        /// other, and is neither new nor gone.
+        /// </summary>
+        public bool IsMoving { get; private set; }
+
+        public void StartMoving()
+        {
+            IsMoving = true;
+        }
+
+        public void StopMoving()
+        {
+            IsMoving = false;
+        }
+
         public virtual void Copy(List<object> Elements, bool UseOneParent = false, int SortPriority = -1)
         {
             Grouped("Copy", () => _Copy(Elements, UseOneParent, SortPriority));

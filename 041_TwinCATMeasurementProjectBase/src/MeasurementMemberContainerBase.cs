@@ -516,8 +516,18 @@ namespace TwinCAT.Measurement.ProjectBase
         {
             if (SourceParent != this)
             {
-                SourceParent?.RemoveMember(Element);
-                AddMember(Element);
+                bool moving = Element.IsMoving;
+                Element.StartMoving();
+                try
+                {
+                    SourceParent?.RemoveMember(Element);
+                    AddMember(Element);
+                }
+                finally
+                {
+                    if (!moving)
+                        Element.StopMoving();
+                }
             }
             if (SortPriorty >= 0)
                 Element.SortPriority = SortPriorty;

@@ -11,6 +11,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
 using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
+using QuestionManager = TwinCAT.Measurement.ProjectBase.QuestionManager;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {

@@ -91,6 +91,16 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// </summary>
         public event EventHandler<ElementGUIDEventArgs> ElementGuidChanged;
 
+        /// <summary>
+        /// Tells the views that the values related to the container changed.
+        /// </summary>
+        public event EventHandler UpdateRelatedValue;
+
+        internal void RaiseUpdateRelatedValue()
+        {
+            UpdateRelatedValue?.Invoke(this, EventArgs.Empty);
+        }
+
         protected MeasurementMemberBase ResolveElement(Guid guid)
         {
             var args = new ElementGUIDEventArgs(guid);

@@ -363,7 +363,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // is copied straight into _ImageAutoDelete, without validation or an undo entry.
                 if (this._ImageAutoDelete.AutoDeleteModeChangeChanges(this.AutoDeleteMode) && this.AutoDeleteValidatingMessage())
                 {
-                    this.ImagesDeleteMode = this._ImageAutoDelete.AutoDeleteMode;
+                    this.ImagesDeleteMode = (ImagesAutoDeleteMode)this._ImageAutoDelete.AutoDeleteMode;
                 }
                 else
                 {
@@ -727,7 +727,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // The image enum value is cast implicitly by assignment into the deleter's
                 // AutoDeleteMode, using the same numeric value.
-                this._ImageAutoDelete.AutoDeleteMode = this.ImagesDeleteMode;
+                this._ImageAutoDelete.AutoDeleteMode = (AutoDeleteMode)this.ImagesDeleteMode;
             }
         }
         #endregion

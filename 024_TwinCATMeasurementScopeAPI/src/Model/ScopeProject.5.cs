@@ -315,7 +315,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // stopped.
                     if (ScopeClient.State == ScopeClientStates.RECORD) //ScopeServer would complain
                     {
-                        SetProjectState(ScopeViewState.Detached);
+                        SetProjectState((int)ScopeViewState.Detached);
                     }
                     else
                     {

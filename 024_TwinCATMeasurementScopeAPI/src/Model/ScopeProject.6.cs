@@ -14,6 +14,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.TargetBrowser.Definition;
     using TwinCAT.TargetBrowser.Utilities;
     using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
+    using QuestionManager = TwinCAT.Measurement.ProjectBase.QuestionManager;
 
     public partial class ScopeProject : ScopeProjectBase, IScopeMemberInternal
     {
@@ -266,7 +267,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         {
                             // Acquisitions that use the local server are routed through the
                             // headless server.
-                            this.ScopeClient.AddTarget(Acq.AmsNetId, this.HeadlessServer, targetConnection);
+                            this.ScopeClient.AddTarget(Acq.AmsNetId, true, targetConnection);
                         }
                         else
                         {
@@ -274,7 +275,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         }
                     }
 
-                    this.ScopeClient.AttachClient(this.StartMode, this.StopMode, "default", this.UseFileStore, this.FilePath, this.RecordTime, isShaddow);
+                    this.ScopeClient.AttachClient((TwinCAT.Scope2.Communications.RunMode)this.StartMode, this.StopMode, "default", this.UseFileStore, this.FilePath, this.RecordTime, isShaddow);
                     // Only a shadow writes its current config back to the server, and only when
                     // WriteConfig is true.
                     if (isShaddow && WriteConfig)
@@ -836,12 +837,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 QuestionManager.IAnswer answer = null;
                 if (!this.SuppressMessages)
                 {
-                    answer = QuestionManager.QuestionerManager.Instance[typeof(ScopeProject)].AskQuestion(new QuestionManager.YesNoQuestion(Resource.Message_ScopeProject_GetMailAttachments_Title, Resource.Message_ScopeProject_GetMailAttachments_Message, "SaveSvdxForMail", QuestionManager.StandardAnswers.YES));
+                    answer = QuestionManager.QuestionerManager.Instance[typeof(ScopeProject)].AskQuestion(new QuestionManager.YesNoQuestion(Resource.Message_ScopeProject_GetMailAttachments_Title, Resource.Message_ScopeProject_GetMailAttachments_Message, "SaveSvdxForMail", QuestionManager.StandardAnswers.Yes));
                 }
 
                 // With messages suppressed the SVDX is always saved without asking. If saving
                 // fails, null is returned.
-                if (this.SuppressMessages || ((answer as QuestionManager.StandardAnswer)?.Result == QuestionManager.StandardAnswers.YES))
+                if (this.SuppressMessages || ((answer as QuestionManager.StandardAnswer)?.Result == QuestionManager.StandardAnswers.Yes))
                 {
                     try
                     {

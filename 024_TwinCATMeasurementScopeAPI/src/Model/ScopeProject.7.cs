@@ -143,7 +143,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 else
                 {
-                    this._ImageAutoDelete.AutoDeleteMode = ImagesDeleteMode;
+                    this._ImageAutoDelete.AutoDeleteMode = (AutoDeleteMode)ImagesDeleteMode;
                 }
 
                 this._headlesSeverConnectionId = other.HeadlessServerConnectionId;
@@ -373,9 +373,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             // The age limit is editable only when the FloatingWindow flag is set, and the file
             // count only when the NumberOfFiles flag is set.
-            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.FloatingWindow) == AutoDeleteMode.FloatingWindow)
+            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.OlderThan) == AutoDeleteMode.OlderThan)
                 , nameof(AutoDeleteOlderThan));
-            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.NumberOfFiles) == AutoDeleteMode.NumberOfFiles)
+            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.Capacity) == AutoDeleteMode.Capacity)
                 , nameof(AutoDeleteCapacity));
             this.SetReadOnly(!InteractionHelper.IsDisconnectableState(this)
                 , nameof(StopMode), nameof(AutoRestartRecord), nameof(UseAutoSave), nameof(UseFileStore),
@@ -404,7 +404,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         this.SetBrowsable(ImagesDeleteMode == ImagesAutoDeleteMode.Capacity
                             || ImagesDeleteMode == ImagesAutoDeleteMode.OlderThan
                             || ImagesDeleteMode == ImagesAutoDeleteMode.CapacityOrOlderThan
-                            || (ImagesDeleteMode == ImagesAutoDeleteMode.SameSettingLikeData && AutoDeleteMode != AutoDeleteMode.None)
+                            || (ImagesDeleteMode == ImagesAutoDeleteMode.SameSettingLikeData && AutoDeleteMode != AutoDeleteMode.Disabled)
                                 , nameof(KeepPreviousImageExports));
                         this.SetBrowsable(true, nameof(ImagesDeleteMode));
                     }
@@ -426,7 +426,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 this.SetBrowsable(false, nameof(ImagesDeleteMode), nameof(ImageAutoDeleteCapacity), nameof(ImageAutoDeleteOlderThan));
             }
             // Keeping previous exports is offered only when some data auto delete mode is active.
-            this.SetBrowsable(!(AutoDeleteMode == AutoDeleteMode.None), nameof(KeepPreviousExports));
+            this.SetBrowsable(!(AutoDeleteMode == AutoDeleteMode.Disabled), nameof(KeepPreviousExports));
         }
         /// <inheritdoc/>
         public override MenuCommand[] GetCommands()
@@ -476,7 +476,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
                 }));
             }
-            commands.Add(new MenuCommand(nameof(ChangeAmsNetId), o => this.ChangeAmsNetID(o), true, ScopeState.IsDisconnectable(), false));
+            commands.Add(new MenuCommand(nameof(ChangeAmsNetId), o => this.ChangeAmsNetID(o as AmsNetId), true, ScopeState.IsDisconnectable(), false));
             commands.Add(new MenuCommand("NewYTChart", o => AddMember(new YTChart())));
             commands.Add(new MenuCommand("NewABChart", o => AddMember(new ArrayBarChart())));
             commands.Add(new MenuCommand("NewXYChart", o => AddMember(new XYChart())));

@@ -176,9 +176,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         private bool RefreshChartDisplayWidth(Chart chart, long displayWidth)
         {
             // Safety reduction in case of an active test: StopMode EndWithStop 
-            if (StopMode == StopMode.StopAfterProjectStop && !ScopeState.IsReply())
+            if (StopMode == StopMode.ClientStop && !ScopeState.IsReply())
             {
-                // Tighter limit while a test is active with StopMode.StopAfterProjectStop and the
+                // Tighter limit while a test is active with StopMode.ClientStop and the
                 // scope is not replaying. The recorded time is cut by a margin that grows with its
                 // size: above 600000000 by 100000000, above 200000000 by 20000000, otherwise by
                 // 10000000. For example, 700000000 gives 600000000, and 300000000 gives 280000000.
@@ -740,7 +740,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     // FirstOrDefault runs over the channel's interpreters, and a channel with no
                     // acquisition set skips the reduction.
-                    AcquisitionInterpreter ai = channel.FirstOrDefault(x => x.Acquisition != null);
+                    AcquisitionInterpreter ai = channel.FirstOrDefault<AcquisitionInterpreter>(x => x.Acquisition != null);
 
                     if (ai != null && ai.Acquisition.IsArray && !ai.Acquisition.ForceOversampling)
                     {
