@@ -209,7 +209,7 @@ namespace TwinCAT.Measurement.Scope.API
         {
             if (!this.IsReachable)
             {
-                LoggingManager.LogLine(Severity.Warning, String.Format("AdsCommunicationTarget({0}) no longer reachable.", this.netId), "", "Scope View", null);
+                LoggingManager.LogLine(new ScopeLog(String.Format("AdsCommunicationTarget({0}) no longer reachable.", this.netId), Severity.Warning, category: "Scope View"));
             }
 
             // Only clients already open get the new value.

@@ -14,6 +14,7 @@ using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Utilities;
 using TwinCAT.IoT.Communication;
 using TwinCAT.IoT.Communication.File;
+using TimeRange = TwinCAT.TargetBrowser.Definition.TimeRange;
 
 namespace TwinCAT.Measurement.Scope.API
 {

@@ -40,6 +40,7 @@ namespace TwinCAT.Measurement.Scope.API
             this.Error = error;
         }
 
+        public List<Record> Records { get; }
         public RecordsContainer SelectedRecords { get; }
         public bool Error { get; }
     }

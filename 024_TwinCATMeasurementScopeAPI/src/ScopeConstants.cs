@@ -71,5 +71,7 @@ namespace TwinCAT.Measurement.Scope.API
         ServerReset = 130,//     Scope was stopped because the remote manager was in invalid state and was reset.
         TriggerOverload = 140,//     Scope was stopped because trigger pre-processing wasn't able to handle the amount of configured data.
         Detached = 150,//Scope is in detach mode.
+        WaitForImportingProcessingEnds = 160,// An import is still being processed.
+        Properties = 170,// The members are shown for editing their properties.
     }
 }

@@ -168,7 +168,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Comment = project.Comment,
                 RestartRecord = project.AutoRestartRecord,
                 UseGraphic = TwinCAT.Scope2.Communications.GraphicLibrary.GDI,
-                RunMode = project.StartMode,
+                RunMode = (TwinCAT.Scope2.Communications.RunMode)project.StartMode,
                 ScopeStopAutoSave = new ScopeStopAutoSave()
                 {
 
@@ -260,7 +260,7 @@ namespace TwinCAT.Measurement.Scope.API
         {
             TwinCAT.Scope2.Communications.ScopeTriggerSingleSetSerializable sg = new ScopeTriggerSingleSetSerializable()
             {
-                CombineOption = channelTriggerSet.CombineOption,
+                CombineOption = (TwinCAT.Scope2.Communications.TriggerCombineOptions)channelTriggerSet.CombineOption,
                 Name = GetFreeName(channelTriggerSet.Name),
                 ReleaseOption = channelTriggerSet.ReleaseOption,
                 Threshold = channelTriggerSet.Threshold,
@@ -489,7 +489,7 @@ namespace TwinCAT.Measurement.Scope.API
                     TimeStripFontSize = MenuStyle.TimeStripFontSize,
                     ExtendTimeStringFormat = MenuStyle.UseLongTimeFormat,
                     EnabledButtons = (TwinCAT.Scope2.Communications.ButtonsEnabled)(int)MenuStyle.EnabledButtons,
-                    EnabledTimeLabels = MenuStyle.EnabledTimeLabels,
+                    EnabledTimeLabels = (TwinCAT.Scope2.Communications.TimesEnabled)MenuStyle.EnabledTimeLabels,
                     YZoom = ZoomStyle?.YZoom ?? true,
                     ScaleOnZoom = ZoomStyle?.ScaleOnZoom ?? true
 

@@ -47,7 +47,7 @@ namespace TwinCAT.Measurement.Scope.API
                 {
                     Title = scopeViewSerializable.Title,
                     ViewDetailLevel = ConvertDetailLevel(scopeViewSerializable.ViewDetailLevel),
-                    StartMode = operating.RunMode,
+                    StartMode = (RunMode)operating.RunMode,
                     StopMode = operating.StopMode,
                     AutoRestartRecord = operating.RestartRecord,
                     UseFileStore = operating.ServerUseFileStore,
@@ -231,7 +231,7 @@ namespace TwinCAT.Measurement.Scope.API
             chartMenuStyle.ToolStripFontSize = chart.Style.ToolStripFontSize;
             chartMenuStyle.VisibleTimeStrip = chart.Style.VisibleTimestrip;
             chartMenuStyle.VisibleToolStrip = chart.Style.VisibleToolstrip;
-            chartMenuStyle.EnabledTimeLabels = chart.Style.EnabledTimeLabels;
+            chartMenuStyle.EnabledTimeLabels = (TimesEnabled)chart.Style.EnabledTimeLabels;
             chartMenuStyle.UseLongTimeFormat = chart.Style.ExtendTimeStringFormat;
             chartMenuStyle.ButtonSize = chart.Style.ButtonSize;
 
@@ -507,7 +507,7 @@ namespace TwinCAT.Measurement.Scope.API
             seriesStyle.FillColor = System.Drawing.Color.FromArgb(channel.Style.FillColorValue);
             // FillMode is cast by numeric value. This relies on both enums using the same
             // numbering.
-            seriesStyle.FillMode = (AxesGroup.PropertyItems.GraphFillMode)channel.Style.FillMode;
+            seriesStyle.FillMode = (GraphFillMode)channel.Style.FillMode;
             seriesStyle.LineWidth = channel.Style.LineWidth;
             seriesStyle.SeriesType = channel.Style.SeriesType;
             seriesStyle.Antialias = channel.Style.Antialias;
@@ -847,7 +847,7 @@ namespace TwinCAT.Measurement.Scope.API
         {
             var neoTriggerSet = new Model.ChannelTriggerSet()
             {
-                CombineOption = triggerSet.CombineOption,
+                CombineOption = (TriggerCombineOptions)triggerSet.CombineOption,
                 Enabled = triggerSet.Enabled,
                 Title = triggerSet.Name,
                 ReleaseOption = triggerSet.ReleaseOption,

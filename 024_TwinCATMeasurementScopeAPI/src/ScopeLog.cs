@@ -30,7 +30,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// <summary>
         /// Short form used by ScopeLogger.Log; leaves stack empty and data and namespace null.
         /// </summary>
-        public ScopeLog(string message, Severity severity = Severity.Info, string category = "")
+        public ScopeLog(string message, Severity severity, string category)
             : this(message, severity, null, category, "", null)
         {
         }

@@ -13,6 +13,7 @@ using TwinCAT;
 using TwinCAT.Scope2.Communications.Properties;
 using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Utilities;
+using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.Measurement.Scope.API
 {
@@ -60,7 +61,7 @@ namespace TwinCAT.Measurement.Scope.API
                 using (var refProject = new ScopeProject())
                 {
                     refProject.AutoConnectCharts = false;
-                    refProject.HandleException = false;
+                    refProject.HandleExceptions = false;
                     refProject.SetFromFile(RefFile);
                     // The reference project always gets ID 1; matching projects follow in
                     // directory order.

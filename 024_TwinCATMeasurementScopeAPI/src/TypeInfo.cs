@@ -264,7 +264,7 @@ namespace TwinCAT.Measurement.Scope.API
                         {
                             UnitTransformation transfo = UnitTransformation.ReadUnitTransformationAttribute(child.NextNode.ToString());
                             if (!config.Unit.BaseUnit.Equals(transfo.BaseUnit))
-                                config.Unit = new Unit(transfo.BaseUnit);
+                                config.Unit = new Unit(transfo.BaseUnit, eUnitPrefix.none, 1.0, 0.0);
                             if (config.Unit.Symbol == null)
                                 config.Unit.Symbol = Unit.GetSymbolFromEnumValues(string.Format("{0:X}", (int)config.Unit.BaseUnit));
                             config.Transformation = transfo;
@@ -281,7 +281,7 @@ namespace TwinCAT.Measurement.Scope.API
                             if (!config.Transformation.TargetUnit.Equals(userUnit.BaseUnit))
                             {
                                 if (!config.Unit.BaseUnit.Equals(userUnit.BaseUnit))
-                                    config.Unit = new Unit(config.UserUnit.BaseUnit);
+                                    config.Unit = new Unit(config.UserUnit.BaseUnit, eUnitPrefix.none, 1.0, 0.0);
                             }
                             if (config.Unit.Symbol == null)
                                 config.Unit.Symbol = Unit.GetSymbolFromEnumValues(string.Format("{0:X}", (int)config.Unit.BaseUnit));

@@ -119,19 +119,19 @@ namespace TwinCAT.Measurement.Scope.API
             switch (TargetDefinition)
             {
                 case TargetDefinition_IotFileInputSource simpleIotTargetDefinition:
-                    CycleTime = simpleIotTargetDefinition.CycleTime;
+                    CycleTime = (long)simpleIotTargetDefinition.CycleTime;
                     break;
 
                 case TargetDefinition_MqttInputSource mqttIotTargetDefinition:
-                    CycleTime = mqttIotTargetDefinition.CycleTime;
+                    CycleTime = (long)mqttIotTargetDefinition.CycleTime;
                     break;
 
                 case TargetDefinition_DbInputSource dbInputSource:
-                    CycleTime = dbInputSource.CycleTime;
+                    CycleTime = (long)dbInputSource.CycleTime;
                     break;
 
                 default:
-                    CycleTime = TargetDefinition.ContextCycleTimes.FirstOrDefault(x => x.Context == Context)?.CycleTime ?? TargetDefinition.ContextCycleTimes.First().CycleTime;
+                    CycleTime = (long)(TargetDefinition.ContextCycleTimes.FirstOrDefault(x => x.Context == Context)?.CycleTime ?? TargetDefinition.ContextCycleTimes.First().CycleTime);
                     break;
             }
         }

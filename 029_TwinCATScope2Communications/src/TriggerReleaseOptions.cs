@@ -8,6 +8,8 @@ namespace TwinCAT.Scope2.Communications
         RisingEdge = 0,
         FallingEdge,
         OnChangeEnds,
-        TimeInterval
+        TimeInterval,
+        OneShot,
+        OneShotIfExist
     }
 }

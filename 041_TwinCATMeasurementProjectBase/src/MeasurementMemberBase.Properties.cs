@@ -83,6 +83,14 @@ namespace TwinCAT.Measurement.ProjectBase
             ForEach(propertyNames, s => s.DisplayName = displayName);
         }
 
+        /// <summary>
+        /// Sets the display name of a property of the member given, or of this member.
+        /// </summary>
+        protected void SetDisplayName(string displayName, string propertyName, object member)
+        {
+            (member as MeasurementMemberBase ?? this).SetDisplayName(displayName, new[] { propertyName });
+        }
+
         protected void SetCategory(string category, params string[] propertyNames)
         {
             ForEach(propertyNames, s => s.Category = category);

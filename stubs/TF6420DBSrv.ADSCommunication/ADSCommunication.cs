@@ -22,6 +22,8 @@ namespace TF6420DBSrv.ADSCommunication
             public string DBConnName;
             /// <summary>The database on the database server.</summary>
             public string DBName;
+            /// <summary>The kind of database server of the connection.</summary>
+            public TF6420DBSrv.Configuration.BaseObjects.E_DatabaseType eDBType;
         }
 
         public TF6420_Config(AmsNetId netId)

@@ -78,7 +78,8 @@ namespace TF6420DBSrv.ADSCommunication
             {
                 DBID = uint.Parse(((string)d.Element("DBId") ?? "0").Trim(), CultureInfo.InvariantCulture),
                 DBConnName = (string)d.Attribute("Name") ?? string.Empty,
-                DBName = (string)d.Element("DBDatabase") ?? string.Empty
+                DBName = (string)d.Element("DBDatabase") ?? string.Empty,
+                eDBType = Enum.TryParse((string)d.Element("DBType"), out TF6420DBSrv.Configuration.BaseObjects.E_DatabaseType type) ? type : TF6420DBSrv.Configuration.BaseObjects.E_DatabaseType.None
             }).ToList();
         }
 

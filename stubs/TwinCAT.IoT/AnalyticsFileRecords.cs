@@ -25,6 +25,13 @@ namespace TwinCAT.IoT.Communication
 
         /// <summary>File time of the last sample.</summary>
         public long EndTimestamp { get; }
+
+        /// <summary>The record's number in the folder, counted from 1 in the order of the start times.</summary>
+        public long ID { get; internal set; }
+
+        public System.DateTime StartDateTime => System.DateTime.FromFileTime(StartTimestamp);
+
+        public System.DateTime EndDateTime => System.DateTime.FromFileTime(EndTimestamp);
     }
 }
 
@@ -33,6 +40,9 @@ namespace TwinCAT.IoT.Communication.File
     public partial class TcIoTFile
     {
         private List<Record> records;
+
+        /// <summary>The number of data files read.</summary>
+        public int DataFileCount => dataList.Count;
 
         /// <summary>The records of the folder, in the order of their start times.</summary>
         public List<Record> Records
@@ -46,7 +56,7 @@ namespace TwinCAT.IoT.Communication.File
                     {
                         var last = group.Last().Data.GetBinaryStreamSamples(long.MinValue, long.MaxValue, CancellationToken.None).LastOrDefault();
                         long start = group.First().Data.Header.StreamStartTime;
-                        records.Add(new Record(group.Key, start, last?.Timestamp ?? start));
+                        records.Add(new Record(group.Key, start, last?.Timestamp ?? start) { ID = records.Count + 1 });
                     }
                 }
                 return records;

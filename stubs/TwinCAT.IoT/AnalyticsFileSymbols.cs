@@ -163,6 +163,17 @@ namespace TwinCAT.IoT.Communication.Stream
         public TcIoTSymbolCollection SubSymbols { get; }
         public bool HasSubSymbols => SubSymbols.Count > 0;
 
+        /// <summary>Whether the symbol (an element of it, for an array) is of a base type; isArray tells
+        /// whether it is an array.</summary>
+        public bool IsDotNetBaseType(out bool isArray)
+        {
+            var type = stream.GetDataType(DataType);
+            isArray = type.Kind == TcIoTDataType.Kinds.Array;
+            if (isArray)
+                type = stream.GetDataType(type.ElementType);
+            return type.Kind == TcIoTDataType.Kinds.Base;
+        }
+
         /// <summary>The type of the symbol: array dimensions (no elements for a scalar), the byte
         /// length of an element (of a string without its terminator), whether the element is a
         /// struct, a STRING or a WSTRING, and the type code of a base element.</summary>

@@ -30,7 +30,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
             }
 
             // Sequence Filter for properties
-            if (acq is Sequence && Member.ProjectState != ProjectState.Properties)
+            if (acq is Sequence && Member.ProjectState != (int)ScopeViewState.Properties)
             {
                 return false;
             }

@@ -132,3 +132,45 @@ namespace TwinCAT.Measurement.Scope.API.Converter
         }
     }
 }
+
+namespace TwinCAT.Measurement.Scope.API.Converter
+{
+    using System;
+    using System.ComponentModel;
+    using System.Linq;
+    using TwinCAT.Measurement.Scope.API.Properties;
+    using Communications = TwinCAT.Scope2.Communications;
+
+    internal partial class TriggerEventActionConverter
+    {
+        /// <summary>
+        /// Offers every action; those with a friendly name in the resources show it, the others their name.
+        /// </summary>
+        public TriggerEventActionConverter()
+            : base(typeof(Communications.TriggerEventAction))
+        {
+            var values = Enum.GetValues(typeof(Communications.TriggerEventAction)).Cast<Communications.TriggerEventAction>().ToArray();
+            svc = new StandardValuesCollection(values);
+            FriendlyNames = values.Select(v => FriendlyName(v) ?? v.ToString()).ToArray();
+        }
+
+        private static string FriendlyName(Communications.TriggerEventAction action)
+        {
+            switch (action)
+            {
+                case Communications.TriggerEventAction.START_RECORD: return Resource.TriggerEventActionConverter_FriendlyNames_Start_Record;
+                case Communications.TriggerEventAction.STOP_RECORD: return Resource.TriggerEventActionConverter_FriendlyNames_Stop_Record;
+                case Communications.TriggerEventAction.STOP_DISPLAY: return Resource.TriggerEventActionConverter_FriendlyNames_Stop_Display;
+                case Communications.TriggerEventAction.RESTART_DISPLAY: return Resource.TriggerEventActionConverter_FriendlyNames_Restart_Display;
+                case Communications.TriggerEventAction.START_SUBSAVE: return Resource.TriggerEventActionConverter_FriendlyNames_Start_Subsave;
+                case Communications.TriggerEventAction.STOP_SUBSAVE: return Resource.TriggerEventActionConverter_FriendlyNames_Stop_Subsave;
+                case Communications.TriggerEventAction.EXPORT: return Resource.TriggerEventActionConverter_FriendlyNames_Export;
+                case Communications.TriggerEventAction.REPORT_TRIGGER: return Resource.TriggerEventActionConverter_FriendlyNames_Report_Trigger;
+                case Communications.TriggerEventAction.REPORT_DATA: return Resource.TriggerEventActionConverter_FriendlyNames_Report_Data;
+                case Communications.TriggerEventAction.REPORT_DATA_TRIGGER: return Resource.TriggerEventActionConverter_FriendlyNames_Report_DataTrigger;
+                case Communications.TriggerEventAction.CreateMark: return Resource.TriggerEventActionConverter_FriendlyNames_Set_Mark;
+                default: return null;
+            }
+        }
+    }
+}

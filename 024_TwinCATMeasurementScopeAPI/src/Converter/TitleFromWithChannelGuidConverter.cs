@@ -61,7 +61,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
                                                 .FirstOrDefault(x => x.Contains(axisGroup, false));
                             if (chart != null)
                             {
-                                return chart.GetSubMember<AxisGroup>(x => x.Any(y => y.Contains(axisStyle, false)))
+                                return chart.GetSubMember<AxisGroup>(x => x.Any<ProjectBase.MeasurementMemberContainerBase>(y => y.Contains(axisStyle, false)))
                                                                         .OrderBySortPrioAndName()
                                                                         .SelectMany(x => x.GetSubMember<Channel>().OrderBySortPrioAndName());
                             }

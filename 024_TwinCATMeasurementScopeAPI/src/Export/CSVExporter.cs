@@ -567,6 +567,21 @@ namespace TwinCAT.Measurement.Scope.API.Export
             writer.WriteLine();
             writer.Flush();
         }
+        /// <summary>
+        /// One line for each single entry of the header configuration, with each channel's part
+        /// in the order of the channels; XYScaling is an option, not a line.
+        /// </summary>
+        private void WriteChannelHeader(StreamWriter writer)
+        {
+            foreach (HeaderKonfig line in Enum.GetValues(typeof(HeaderKonfig)))
+            {
+                if (line == HeaderKonfig.None || line == HeaderKonfig.XYScaling || (line & (line - 1)) != 0 || (header & line) != line)
+                    continue;
+                writer.WriteLine(string.Join(Seperator.ToString(), Channels.Select(channel => Files[channel].GetProperty(line))));
+            }
+            writer.Flush();
+        }
+
         private void WriteCommonHeaderBlankSep(StreamWriter writer)
         {
             writer.WriteLine($"Name \"{ScopeName}\" ");
@@ -662,8 +677,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
         }
         private bool CheckValue(CellValue value)
         {
-            return CheckElementSelection(value.ColumnSelector)
-                && CheckElementSelection(value.RowSelector);
+            return CheckElementSelection(value.ChannelSelector)
+                && CheckElementSelection(value.MarkerSelector);
 
         }
         private void WriteTableColumnHeader(StreamWriter writer, BaseMarkerTableVM table)

@@ -152,3 +152,15 @@ namespace TwinCAT.Measurement.Scope.API.Export
         }
     }
 }
+
+namespace TwinCAT.Measurement.Scope.API.Export
+{
+    internal static class HeaderKonfigExtension
+    {
+        /// <summary>Whether the header names the units, so that the values are given in them.</summary>
+        public static bool IncludeUnit(this TwinCAT.Scope2.Communications.HeaderKonfig header)
+        {
+            return (header & TwinCAT.Scope2.Communications.HeaderKonfig.Unit) == TwinCAT.Scope2.Communications.HeaderKonfig.Unit;
+        }
+    }
+}

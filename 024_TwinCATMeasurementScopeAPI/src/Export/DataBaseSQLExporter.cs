@@ -5,6 +5,7 @@ using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using System.Xml.Serialization;
 using TF6420DBSrv.ADSCommunication;
+using static TF6420DBSrv.ADSCommunication.TF6420_SQL;
 using TF6420DBSrv.Data;
 using TF6420DBSrv.Errors;
 using TwinCAT.Ads;

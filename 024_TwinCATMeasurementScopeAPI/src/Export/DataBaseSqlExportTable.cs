@@ -4,6 +4,7 @@ using System.Threading;
 using TF6420DBSrv.ADSCommunication;
 using TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs;
 using TF6420DBSrv.Data;
+using TF6420DBSrv.DatabaseTypes;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Scope2.Communications;
@@ -152,7 +153,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 // Errors are logged, not rethrown, so a failed block is lost while later blocks
                 // are still written.
                 Logging.LoggingManager.LogLine(
-                        new ScopeLog(e.Message, Logging.Severity.Error, sender: this));
+                        new ScopeLog(e.Message, Logging.Severity.Error, data: this));
             }
         }
 

@@ -86,7 +86,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // overridden to check nothing.
             this.FilePath = "ScopeViewControl Export-Event";
             this.BlockWidth = eventProperties.BlockWidth;
-            this.mode = eventProperties.Mode;
+            this.mode = (EventExportMode)eventProperties.Mode;
         }
 
         #endregion Constructors

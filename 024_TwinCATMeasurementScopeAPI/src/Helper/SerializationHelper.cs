@@ -81,17 +81,17 @@ namespace TwinCAT.Measurement.Scope.API.Helper
             // Rebuilt for every record; this initial instance is never added.
             RecordTimeRange iter = new RecordTimeRange();
 
-            Utilities.Record currentRecord = new Utilities.Record();
-            List<Utilities.TimeRange> currentSelections = new List<Utilities.TimeRange>();
-            Utilities.TimeRange item = new Utilities.TimeRange();
+            Definition.Record currentRecord = new Definition.Record();
+            List<Definition.TimeRange> currentSelections = new List<Definition.TimeRange>();
+            Definition.TimeRange item = new Definition.TimeRange();
             long currentId = 0;
             string currentAlias = "";
-            Utilities.TimeRange currentTime = new Utilities.TimeRange();
+            Definition.TimeRange currentTime = new Definition.TimeRange();
             // A single tag collection is created for the whole call and passed to every record, so
             // later records also hold the tags of earlier ones.
             Definition.ITagCollection tags = Utilities.CollectionInitializer.CreateTagCollection();
 
-            Utilities.Tag currentTag = new Utilities.Tag();
+            Definition.Tag currentTag = new Definition.Tag();
             // while there is content inside the records element
             while (reader.Read())
             {
@@ -119,7 +119,7 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                 // Times are read back as local time to match how SerializeRecords writes them.
                 var start = XmlConvert.ToDateTime(reader.ReadElementString("StartTime"), XmlDateTimeSerializationMode.Local);
                 var end = XmlConvert.ToDateTime(reader.ReadElementString("EndTime"), XmlDateTimeSerializationMode.Local);
-                currentTime = new Utilities.TimeRange(start, end);
+                currentTime = new Definition.TimeRange(start, end);
                 // read the tags
                 while (reader.Read())
                 {
@@ -139,12 +139,12 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                     var name = reader.ReadElementString("Name");
                     var value = reader.ReadElementString("Value");
                     // Name must come before Value, the same order SerializeRecords writes them.
-                    currentTag = new Utilities.Tag(name, value);
+                    currentTag = new Definition.Tag(name, value);
                     tags.Add(currentTag);
                 }
 
                 // create the record
-                currentRecord = new Utilities.Record(currentId, currentTime, currentAlias, tags);
+                currentRecord = new Definition.Record(currentId, currentTime, currentAlias, tags);
 
                 // read the selections
                 while (reader.Read())
@@ -165,7 +165,7 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                     reader.ReadStartElement("Selection");
                     var startTime = XmlConvert.ToDateTime(reader.ReadElementString("StartTime"), XmlDateTimeSerializationMode.Local);
                     var endTime = XmlConvert.ToDateTime(reader.ReadElementString("EndTime"), XmlDateTimeSerializationMode.Local);
-                    item = new Utilities.TimeRange(startTime, endTime);
+                    item = new Definition.TimeRange(startTime, endTime);
                     // currentSelections is also created once per call, so every record receives
                     // the same list, which grows with each record read.
                     currentSelections.Add(item);

@@ -98,7 +98,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 if (DataTypeConverter.IsImage(acq.DataType))
                 {
                     acq.BaseSampleTime = 10000000; // 1fps
-                    acq.SaveOption = SaveOption.FileBased;
+                    acq.SaveOption = SaveOption.ExcludeData;
                 }
 
                 // Without an explicit setting, a missing name means address-based access. A zero
@@ -579,7 +579,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 if (DataTypeConverter.IsImage(acq.DataType))
                 {
                     acq.BaseSampleTime = 10000000; // 1fps
-                    acq.SaveOption = SaveOption.FileBased;
+                    acq.SaveOption = SaveOption.ExcludeData;
                 }
 
                 // Arrays use the target cycle time as base even if the image branch set one frame
@@ -799,9 +799,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     return "REAL";
                 case REAL64:
                     return "LREAL";
-                case BOOLEAN:
+                case BIT:
                     return "BOOL";
-                case STRING:
+                case STRING_255:
                     return "STRING(255)";
                 default:
                     if (DataTypeConverter.IsString(type))
@@ -890,7 +890,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     sym.Add(new XAttribute("TargetId", "0"));
                     XElement symnam = new XElement("Name"); sym.Add(symnam);
-                    symnam.SetValue(acqs.SymbolName);
+                    symnam.SetValue((acqs as MqttAcquisition)?.SymbolName ?? (acqs as AdsAcquisition)?.SymbolName);
                     XElement symbty = new XElement("BaseType"); sym.Add(symbty);
                     symbty.SetValue(FromScopeDataType(acqs.DataType));
                     XElement symbis = new XElement("BitSize"); sym.Add(symbis);

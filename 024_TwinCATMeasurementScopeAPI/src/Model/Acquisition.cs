@@ -1041,7 +1041,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             else
             {
-                this.SaveOption = SaveOption.None;
+                this.SaveOption = SaveOption.IncludeDataInSVDX;
                 this.CompressionMode = CompressionMode.NoCompression;
             }
 
@@ -1977,7 +1977,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         protected internal virtual bool OnSaveOptionValidating(SaveOption value)
         {
             // File-based saving is only accepted for image data types.
-            if ((value == SaveOption.FileBased) && (!DataTypeConverter.IsImage(this.DataType)))
+            if ((value == SaveOption.ExcludeData) && (!DataTypeConverter.IsImage(this.DataType)))
             {
                 return false;
             }
@@ -2897,7 +2897,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 new MenuCommand(
                     "ApplyFullSymbolName",
                     o =>  { },
-                    isEnabled: true,
+                    enabled: true,
                     visible: true,
                     isChecked: false
                     ),

@@ -917,7 +917,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // SampleCount - MaxSampleCount.
                     if (this.SampleCount + Math.Abs(value) > 99999.0)
                     {
-                        value = (double)(this.SampleCount - this.MaxSampleCount);
+                        value = (double)(this.SampleCount - Sequence.MaxSampleCount);
                     }
                     return value;
                 }

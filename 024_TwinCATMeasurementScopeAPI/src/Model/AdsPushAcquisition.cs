@@ -356,7 +356,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 return (adsAcq != null)
                     && base.HasSameTarget(Acquisition)
                     && (this.SourceId == adsAcq.SourceId)
-                    && ContentStringComparer.CompareStrings(this.SymbolName, adsAcq.SymbolName) == 0;
+                    && Helper.ContentStringComparer.CompareStrings(this.SymbolName, adsAcq.SymbolName) == 0;
             }
             catch (Exception)
             {

@@ -22,7 +22,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             HelpString = "ScopeView_SingleBarChart";
             // Mouse panning on Y is only enabled for states beyond Online; otherwise the default
             // mouse mode is kept.
-            if (ScopeState > ScopeMode.Online)
+            if (ScopeState > ScopeViewState.Invalid)
                 _activeMouseMode = MouseModes.PANNING_Y;
         }
 
@@ -89,7 +89,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             base.OnProjectStateChanged();
             // Same rule as in the constructor, applied again whenever the project state changes.
-            if (ScopeState > ScopeMode.Online)
+            if (ScopeState > ScopeViewState.Invalid)
                 ActiveMouseMode = MouseModes.PANNING_Y;
             else
                 ActiveMouseMode = MouseModes.NONE;

@@ -31,12 +31,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
       /// Plum acts as the "unset" colour that later style and colour logic checks against. At most
       /// three interpreters are allowed (X, Y, Z).
       /// </summary>
+      /// <summary>The first of the channel's interpreters that matches, or null.</summary>
+      public AcquisitionInterpreter FirstOrDefault(Func<AcquisitionInterpreter, bool> predicate = null) => FirstOrDefault<AcquisitionInterpreter>(predicate);
+
       public Channel()
       {
          Enabled = true;
          Suffix = ".svchannel";
 
-         if ( UseUserSettings )
+         if ( ScopeProjectBase.UseUserSettings )
             _SetCopy(ScopeUserSettings.Instance.Channel);
          IsFileBased = false;
          Name = DEFAULT_NAME;
@@ -1338,7 +1341,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       /// </summary>
       internal void RaiseRebind()
       {
-         if ( !SupressRebind && ScopeState > ScopeInternalState.Deinitialized )
+         if ( !SupressRebind && ScopeState > ScopeViewState.Invalid )
          {
             if ( Enabled )
                RebindChannel?.Invoke(this, EventArgs.Empty);

@@ -22,7 +22,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             : base()
         {
             // A new trigger set starts as OneShot and with no interpreter connected.
-            _releaseOption = TriggerReleaseOptions.OneShot;
+            _releaseOption = TwinCAT.Scope2.Communications.TriggerReleaseOptions.OneShot;
             _connectedAcquisitionInterpreter = null;
             this.Name = Properties.Resource.ChannelTriggerSet_ChannelTriggerSet_Channel_Triggerset;
         }
@@ -65,13 +65,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                         cmd.UndoAction = (object preVal) => {
                             OnBeforeReleaseOptionChanged();
-                            _releaseOption = ((TriggerReleaseOptions)preVal);
+                            _releaseOption = ((TwinCAT.Scope2.Communications.TriggerReleaseOptions)preVal);
                             OnReleaseOptionChanged();
                         };
 
                         cmd.RedoAction = (object setVal) => {
                             OnBeforeReleaseOptionChanged();
-                            _releaseOption = ((TriggerReleaseOptions)setVal);
+                            _releaseOption = ((TwinCAT.Scope2.Communications.TriggerReleaseOptions)setVal);
                             OnReleaseOptionChanged();
                         };
 
@@ -92,7 +92,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
 
             // OneShotIfExist is never accepted for a channel trigger.
-            if (value == TriggerReleaseOptions.OneShotIfExist)
+            if (value == TwinCAT.Scope2.Communications.TriggerReleaseOptions.OneShotIfExist)
                 return false;
 
             // Release options can only change while the scope can be disconnected.
@@ -552,13 +552,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         {
                             // On a first attach, uint.MaxValue is passed for both handles instead
                             // of stored ones.
-                            ClientTriggerSet = TriggerGroup.AddSingleTriggerSet(srcChannel, CombineOption, ReleaseOption, t, uint.MaxValue, uint.MaxValue);
+                            ClientTriggerSet = TriggerGroup.AddSingleTriggerSet(srcChannel, (TwinCAT.Scope2.Communications.TriggerCombineOptions)CombineOption, ReleaseOption, t, uint.MaxValue, uint.MaxValue);
                         }
                         else
                         {
                             // On reattach, the handles saved by the last bind are passed back to
                             // the trigger group.
-                            ClientTriggerSet = TriggerGroup.AddSingleTriggerSet(srcChannel, CombineOption, ReleaseOption, t, ClientTriggerHandle, GroupHandle);
+                            ClientTriggerSet = TriggerGroup.AddSingleTriggerSet(srcChannel, (TwinCAT.Scope2.Communications.TriggerCombineOptions)CombineOption, ReleaseOption, t, ClientTriggerHandle, GroupHandle);
                         }
 
                         // Both handles are kept so that a later call with reattach set can pass

@@ -40,7 +40,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             // An undo step is only recorded for a real user move. Frames set by
                             // the display, live runs, scope states below IDLE, and moves from or
                             // to position 0 do not go into history.
-                            if (!SetPositionBYDisplayFrame && ScopeState >= Command.DataAcquisition.IDLE && !Live && _positionAbsolute != 0 && value != 0)
+                            if (!SetPositionBYDisplayFrame && ScopeState >= ScopeViewState.Config && !Live && _positionAbsolute != 0 && value != 0)
                             {
                                 cmd = this.AppendPositionCommand(_positionAbsolute, value);
                             }

@@ -186,7 +186,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     foreach (Model.AcquisitionInterpreter acquisition in from x in channelOfGroup.SubMember.OfType<Model.AcquisitionInterpreter>() where x.Acquisition != null select x)
                     {
-                        if(acquisition.Acquisition.DataAccess.TimeContext == ADSCommunication.TimeContext.History)
+                        if(acquisition.Acquisition.DataAccess.TimeContext == DataAccessMode.TimeContextType.Historical)
                         {
                             return true;
                         }

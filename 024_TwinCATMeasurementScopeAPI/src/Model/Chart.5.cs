@@ -446,9 +446,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// </summary>
         protected virtual void SetOpacityValue(ChartLayer chartLayer)
         {
-            if (chartLayer.StyleMode == GraphStyleModes.Dynamic)
+            if (chartLayer.StyleMode == StyleType.Dynamic)
             {
-                var allLayers = GetChartLayers().Where(x => x.StyleMode == GraphStyleModes.Dynamic && x != chartLayer);
+                var allLayers = GetChartLayers().Where(x => x.StyleMode == StyleType.Dynamic && x != chartLayer);
                 if (allLayers.Any())
                 {
                     var minLayerOpacity = allLayers.Min(x => x.OpacityValue) - 30;

@@ -69,7 +69,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // The initial mouse mode is chosen only when the project is past Initialized. Panning
             // is restricted to X when the zoom style disables Y zoom. A missing zoom style yields
             // null, which is not false, so it falls back to XY panning.
-            if (ScopeState > ScopeProjectBaseState.Initialized)
+            if (ScopeState > ScopeViewState.Invalid)
             {
                 if (ZoomStyle?.YZoom == false)
                     _activeMouseMode = MouseModes.PANNING_X;
@@ -1004,7 +1004,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             // while not live, and when a previous width exists. Changes made
                             // during setup, in live mode or from a zero width are applied but
                             // cannot be undone.
-                            if (base.ScopeState >= ScopeProjectBaseState.AcquisitionInitialized
+                            if (base.ScopeState >= ScopeViewState.Config
                                 && !Live
                                 && _displayWidth != 0)
                             {

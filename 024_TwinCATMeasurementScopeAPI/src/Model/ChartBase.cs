@@ -7,6 +7,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
+    using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Scope2.Export;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.WizardBase;

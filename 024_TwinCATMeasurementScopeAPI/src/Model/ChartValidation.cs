@@ -270,7 +270,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             var ds = sender as DynamicStyle;
             // The warnings only apply to the GDI+ library, which ignores coloured and dashed line
             // states; other libraries stay silent.
-            if (ds != null && this.GraphicLibrary == GraphicLibrary.GDIPlus)
+            if (ds != null && this.GraphicLibrary == GraphicLibrary.GDI)
             {
                 if ((ds.Linestate & Linestate.Colored) != 0)
                 {
@@ -288,7 +288,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // Enabling a channel is only checked once the scope has gone past Opened; disabling it
             // is never blocked here.
-            if (this.ScopeState > State.Opened
+            if (this.ScopeState > ScopeViewState.Invalid
                 && e.Value is bool enable
                 && enable
                 && sender is Channel ch)
@@ -373,7 +373,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // An undo entry is recorded only for manual position changes on a stopped, initialised
             // chart with a non-zero position; changes driven by display frames are skipped.
             if (!this.SetPositionBYDisplayFrame
-                && this.ScopeState >= State.Initialized
+                && this.ScopeState >= ScopeViewState.Config
                 && !this.Live
                 && this._positionAbsolute != 0)
             {

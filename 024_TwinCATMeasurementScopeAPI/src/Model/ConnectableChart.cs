@@ -1513,7 +1513,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             catch (Exception exc)
             {
-                LoggingManager.LogLine(new ScopeLog(Properties.Resource.Chart_DisplayGroup_DisplayEvent_Error_in_ScopeViewControlChart_NewDisplayFrame + " -> " + exc.Message, Severity.Error, source: "Scope View", data: this, nameSpace: this.Namespace));
+                LoggingManager.LogLine(new ScopeLog(Properties.Resource.Chart_DisplayGroup_DisplayEvent_Error_in_ScopeViewControlChart_NewDisplayFrame + " -> " + exc.Message, Severity.Error, category: "Scope View", data: this, nameSpace: this.Namespace));
             }
             finally
             {
@@ -1628,7 +1628,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             catch (Exception exc)
             {
-                LoggingManager.LogLine(new ScopeLog(Properties.Resource.Chart_DisplayGroupChart_UnexpectedStopEvent_Error_in_ScopeViewControlChart_UnexpectedStopEvent___ + " -> " + exc.Message, Severity.Error, source: "Scope View", data: this, nameSpace: this.Namespace));
+                LoggingManager.LogLine(new ScopeLog(Properties.Resource.Chart_DisplayGroupChart_UnexpectedStopEvent_Error_in_ScopeViewControlChart_UnexpectedStopEvent___ + " -> " + exc.Message, Severity.Error, category: "Scope View", data: this, nameSpace: this.Namespace));
             }
         }
 

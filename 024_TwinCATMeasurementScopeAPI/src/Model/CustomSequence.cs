@@ -312,7 +312,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         public override double MinStartIndex()
         {
             // Becomes negative while SampleCount is below MaxSampleCount.
-            return this.SampleCount - this.MaxSampleCount;
+            return this.SampleCount - Sequence.MaxSampleCount;
         }
 
         /// <summary>

@@ -598,7 +598,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             if (Element is string)
             {
                 // While an import is still being processed, every drop onto the pool is refused.
-                if (this.ProjectState == ProjectState.WaitForImportingProcessingEnds)
+                if (this.ScopeState == ScopeViewState.WaitForImportingProcessingEnds)
                     return InteractionType.Denied;
 
                 // A dropped string is treated as serialized acquisition XML; see _Copy.
@@ -606,14 +606,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             else if (Element is Sequence)
             {
-                if (this.ProjectState == ProjectState.WaitForImportingProcessingEnds)
+                if (this.ScopeState == ScopeViewState.WaitForImportingProcessingEnds)
                     return InteractionType.Denied;
 
                 return InteractionType.Cut;
             }
             else if (Element is Acquisition)
             {
-                if (this.ProjectState == ProjectState.WaitForImportingProcessingEnds)
+                if (this.ScopeState == ScopeViewState.WaitForImportingProcessingEnds)
                     return InteractionType.Denied;
 
                 // outord should only be move to another namespace

@@ -94,7 +94,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         private protected override void InitDefault()
         {
             // User default settings are copied in first, so the base defaults run on top of them.
-            if (UseUserSettings)
+            if (ScopeProjectBase.UseUserSettings)
             {
                 this._SetCopy(ScopeUserSettings.Instance.DigitalChart);
             }

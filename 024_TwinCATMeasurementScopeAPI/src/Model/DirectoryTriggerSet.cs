@@ -495,7 +495,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		protected override void OnBeforeClientTriggerSetChanged() {
 			base.OnBeforeClientTriggerSetChanged();
 			if (ClientTriggerSet != null) {
-				var dirSet = ClientTriggerSet as ScopeClient.TcAdsScopeClientSingleTriggerSet_Directory;
+				var dirSet = ClientTriggerSet as TcAdsScopeClientSingleTriggerSet_Directory;
 				if (dirSet != null) {
 					// Unsubscribe before the client set is replaced so the old set stops
 					// delivering images here.
@@ -507,7 +507,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		protected override void OnClientTriggerSetChanged() {
 			base.OnClientTriggerSetChanged();
 			if (ClientTriggerSet != null) {
-				var dirSet = ClientTriggerSet as ScopeClient.TcAdsScopeClientSingleTriggerSet_Directory;
+				var dirSet = ClientTriggerSet as TcAdsScopeClientSingleTriggerSet_Directory;
 				if (dirSet != null) {
 					dirSet.ImageReleased += DirSet_ImageReleased;
 				}

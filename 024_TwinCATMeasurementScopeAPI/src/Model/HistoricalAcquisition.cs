@@ -535,7 +535,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				// affect DataAccess.TimeRange.
 				DataAccess.TimeContext = TimeContextType.Historical;
 				// Select *first* time range from records container
-				TimeRange firstTimeRange = _records.Selections.FirstOrDefault();
+				var firstTimeRange = _records.SelectMany(x => x.Selections).FirstOrDefault();
 				// Sanity check
 				if (firstTimeRange != null)
 				{
@@ -568,8 +568,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			// stack.
 			if (pInfo.Name == "Records")
 			{
-				RecordsContainer rc = new RecordsContainer();
-				rc.ReadXml(reader);
+				RecordsContainer rc = new RecordsContainer((System.Collections.Generic.List<RecordTimeRange>)Helper.SerializationHelper.Deserialize(typeof(System.Collections.Generic.List<RecordTimeRange>), reader, name));
 				// assign internal record
 				Records = rc;
 			}

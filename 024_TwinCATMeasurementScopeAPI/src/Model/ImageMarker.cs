@@ -730,7 +730,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 ByteImage image = this.GetCurrentImageData();
                 if (image != null)
                 {
-                    return image.ImageData.ConvertToBitmap();
+                    return Helper.ConvertHelper.ConvertToBitmap(image.ImageData);
                 }
             }
             catch (Exception err)

@@ -792,7 +792,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // The limit is a fixed 100000, although the message reports MaxSampleCount.
             if (this.SampleCount + numSamples > 100000)
             {
-                this.RaiseMessage(string.Format(Resource.Sequence_InsertData_Unable_to_add_data_to_the_acquisition__0__because_the_sample_count_would_exceed_the_max_sample_count_of__1__samples, this.Name, this.MaxSampleCount), MessageEventArgs.MessageType.Error);
+                this.RaiseMessage(string.Format(Resource.Sequence_InsertData_Unable_to_add_data_to_the_acquisition__0__because_the_sample_count_would_exceed_the_max_sample_count_of__1__samples, this.Name, Sequence.MaxSampleCount), MessageEventArgs.MessageType.Error);
                 return;
             }
             if (this._refFile != null)
@@ -839,7 +839,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             if (this.SampleCount + numSamples > 100000)
             {
-                this.RaiseMessage(string.Format(Resource.Sequence_InsertData_Unable_to_add_data_to_the_acquisition__0__because_the_sample_count_would_exceed_the_max_sample_count_of__1__samples, this.Name, this.MaxSampleCount), MessageEventArgs.MessageType.Error);
+                this.RaiseMessage(string.Format(Resource.Sequence_InsertData_Unable_to_add_data_to_the_acquisition__0__because_the_sample_count_would_exceed_the_max_sample_count_of__1__samples, this.Name, Sequence.MaxSampleCount), MessageEventArgs.MessageType.Error);
                 return;
             }
             if (this._refFile != null)
@@ -934,7 +934,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <returns></returns>
         public override double MinStartIndex()
         {
-            return this.SampleCount - this.MaxSampleCount;
+            return this.SampleCount - Sequence.MaxSampleCount;
         }
 
         /// <summary>

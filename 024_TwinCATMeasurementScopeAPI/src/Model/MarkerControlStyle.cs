@@ -209,13 +209,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     foreach (AcquisitionInterpreter acquisitionInterpreter in refDataCollector.SubMember.OfType<AcquisitionInterpreter>())
                     {
-                        if (!this.Any(x => x.GuidUsedValue == acquisitionInterpreter.Guid))
+                        if (!this.Any<MarkerTable_SingleContainer>(x => x.GuidUsedValue == acquisitionInterpreter.Guid))
                         {
                             this.AddMember(new MarkerTable_SingleContainer() { UsedValue = acquisitionInterpreter, Type = MarkerTable_ChooserType.Used });
                         }
                     }
                 }
-                else if (!this.Any(x => x.GuidUsedValue == chartLayer.Guid))
+                else if (!this.Any<MarkerTable_SingleContainer>(x => x.GuidUsedValue == chartLayer.Guid))
                 {
                     this.AddMember(new MarkerTable_SingleContainer() { UsedValue = chartLayer, Type = MarkerTable_ChooserType.Used });
                 }
@@ -228,7 +228,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         internal void AddMarkerToAutoTable(Marker marker)
         {
             // A null marker, or one whose Guid is already used by a row, is ignored.
-            if (marker == null || this.Any(x => x.GuidUsedValue == marker.Guid))
+            if (marker == null || this.Any<MarkerTable_SingleContainer>(x => x.GuidUsedValue == marker.Guid))
                 return;
             
 
@@ -310,6 +310,33 @@ namespace TwinCAT.Measurement.Scope.API.Model
         internal void AddChartLayerToAutoTable(ChartLayer chartLayer)
         {
             AddChartLayer(chartLayer);
+        }
+
+        /// <summary>
+        /// A member added to the project gets its row when the table shows the member that holds it.
+        /// </summary>
+        internal void AddedMember(MeasurementMemberBase member)
+        {
+            if (!(this.ReferencedMember is MeasurementMemberContainerBase referenced) || !referenced.Contains(member, true))
+                return;
+            if (member is Marker marker)
+                AddMarkerToAutoTable(marker);
+            else if (member is Channel channel)
+                AddChannelToAutoTable(channel);
+        }
+
+        /// <summary>
+        /// The rows that show the removed member show the next one instead, or go when there is none.
+        /// </summary>
+        internal void UpdateSelection(MeasurementMemberBase removed, MeasurementMemberBase next)
+        {
+            foreach (var row in this.SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue == removed).ToList())
+            {
+                if (next != null)
+                    row.UsedValue = next;
+                else
+                    this.RemoveMemberRange(new MeasurementMemberBase[] { row });
+            }
         }
         #endregion
 

@@ -17,10 +17,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// </summary>
     public abstract class ElementSelectionVM : ModelBase
     {
-        private MeasurementMemberBase referencedMember;
+        private MarkerTable_Container referencedMember;
         private ObservableCollection<ComboBoxElement> refElements;
 
-        public MeasurementMemberBase ReferencedMember
+        public MarkerTable_Container ReferencedMember
         {
             get { return referencedMember; }
             set
@@ -102,6 +102,92 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// </summary>
     public abstract class BaseMarkerTableVM : ModelBase
     {
+        protected BaseMarkerTableVM(BaseMarkerControlStyle controlStyle)
+        {
+            ControlStyle = controlStyle;
+        }
+
+        /// <summary>The settings of the table.</summary>
+        public BaseMarkerControlStyle ControlStyle { get; }
+
+        public ObservableCollection<MarkerTable_RowVM> Rows { get; } = new ObservableCollection<MarkerTable_RowVM>();
+
+        public ObservableCollection<ColumnConfig> Columns { get; } = new ObservableCollection<ColumnConfig>();
+    }
+
+    /// <summary>
+    /// The view model of a marker table: a row for each row of its settings (the markers and
+    /// their differences when the markers stand in the rows, else the other elements), a column for
+    /// each of the other kind, and in each cell the value of the marker (or the difference of the
+    /// two markers) at the channel.
+    /// </summary>
+    public class MarkerTableVM : BaseMarkerTableVM
+    {
+        public MarkerTableVM(ScopeProjectBase project, MarkerControlStyle style)
+            : base(style)
+        {
+            Project = project;
+            var containers = style.SubMember.OfType<MarkerTable_Container>().OrderBy(x => x.SortPriority).ToList();
+            var markerContainers = containers.Where(IsMarkerContainer).ToList();
+            var others = containers.Where(x => !IsMarkerContainer(x)).ToList();
+            var columnSelectors = (style.MarkerInRows ? others : markerContainers).Select(Selector).ToList();
+            Columns.Add(new CC_MarkerSelector());
+            foreach (var selector in columnSelectors)
+            {
+                Columns.Add(new CC_ElementChooser() { ElementSelector = selector });
+            }
+            foreach (var container in style.MarkerInRows ? markerContainers : others)
+            {
+                var row = new MarkerTable_RowVM() { ElementSelector = Selector(container) };
+                foreach (var column in columnSelectors)
+                {
+                    var marker = style.MarkerInRows ? row.ElementSelector : column;
+                    var element = style.MarkerInRows ? column : row.ElementSelector;
+                    row.Values.Add(new CellValue(marker, element, CellText(marker.ReferencedMember, element.ReferencedMember)));
+                }
+                Rows.Add(row);
+            }
+        }
+
+        public ScopeProjectBase Project { get; }
+
+        private static bool IsMarkerContainer(MarkerTable_Container container)
+        {
+            return container is MarkerTable_PairContainer pair ? pair.Type == MarkerTable_ChooserType.Marker
+                : (container as MarkerTable_SingleContainer)?.UsedValue is BaseMarker;
+        }
+
+        private static ElementSelectionVM Selector(MarkerTable_Container container)
+        {
+            return container is MarkerTable_PairContainer
+                ? new TwoElementSelection_VM() { ReferencedMember = container }
+                : (ElementSelectionVM)new OneElementSelection_VM() { ReferencedMember = container };
+        }
+
+        private static string CellText(MarkerTable_Container markerContainer, MarkerTable_Container elementContainer)
+        {
+            if (!((elementContainer as MarkerTable_SingleContainer)?.UsedValue is Channel channel))
+                return string.Empty;
+            if (markerContainer is MarkerTable_SingleContainer single && single.UsedValue is Marker marker && marker.ContainsChannelValue(channel))
+                return Convert.ToString(marker.GetChannelValue(channel), System.Globalization.CultureInfo.InvariantCulture);
+            if (markerContainer is MarkerTable_PairContainer pair && pair.FirstElement is Marker first && pair.SecondElement is Marker second
+                && first.ContainsChannelValue(channel) && second.ContainsChannelValue(channel))
+                return Convert.ToString(Convert.ToDouble(second.GetChannelValue(channel)) - Convert.ToDouble(first.GetChannelValue(channel)), System.Globalization.CultureInfo.InvariantCulture);
+            return string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// The entry "Position" of the drop-down of a marker table cell: the position of a marker
+    /// rather than a member.
+    /// </summary>
+    public class PositionPlaceholder : ScopeMemberBase
+    {
+        public PositionPlaceholder()
+        {
+            Name = "Position";
+            Guid = OneElementSelection_VM.PositionPlaceholderGuid;
+        }
     }
 
     /// <summary>
@@ -216,21 +302,98 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             if (ReferencedMember is MeasurementMemberContainerBase container)
             {
-                markers.AddRange(container.SubMember.OfType<BaseMarker>().Where(x => !markers.Contains(x)));
+                List<BaseMarker> found = markers;
+                markers.AddRange(container.SubMember.OfType<BaseMarker>().Where(x => !found.Contains(x)).ToList());
             }
         }
 
         /// <summary>
-        /// Fills the table with the markers of the referenced member.
+        /// The markers of the referenced member.
         /// </summary>
-        public virtual void AutoFill()
+        internal IEnumerable<BaseMarker> GetAllReferencedMarkers()
         {
             var markers = new List<BaseMarker>();
             CollectAllReferencedMarkers(ref markers);
-            foreach (var marker in markers.Where(x => !SubMember.OfType<MarkerTable_SingleContainer>().Any(y => y.UsedValue == x)))
+            return markers;
+        }
+
+        /// <summary>
+        /// Starts filling the table anew: the rows that it holds go.
+        /// </summary>
+        public virtual void AutoFill()
+        {
+            RemoveMemberRange(SubMember.OfType<MarkerTable_Container>().ToArray());
+        }
+
+        private bool autoMarkerDiffs;
+
+        /// <summary>
+        /// Whether the table holds the difference of each two marker rows that follow each other.
+        /// </summary>
+        public bool AutoMarkerDiffs
+        {
+            get { return autoMarkerDiffs; }
+            set
             {
-                AddMember(new MarkerTable_SingleContainer() { UsedValue = marker });
+                if (autoMarkerDiffs != value)
+                {
+                    Change(nameof(AutoMarkerDiffs), autoMarkerDiffs, value, v =>
+                    {
+                        autoMarkerDiffs = v;
+                        RaisePropertyChanged(nameof(AutoMarkerDiffs), true);
+                    });
+                    if (value)
+                    {
+                        AutoFillMarkerDiffs();
+                    }
+                }
             }
+        }
+
+        /// <summary>
+        /// The marker rows in the order of the table.
+        /// </summary>
+        private List<MarkerTable_SingleContainer> MarkerRows()
+        {
+            return SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue is BaseMarker).OrderBy(x => x.SortPriority).ToList();
+        }
+
+        /// <summary>
+        /// Adds a difference row for each two marker rows that follow each other and have none.
+        /// </summary>
+        internal void AutoFillMarkerDiffs()
+        {
+            var markers = MarkerRows().Select(x => x.UsedValue).ToList();
+            for (int i = 1; i < markers.Count; i++)
+            {
+                if (!SubMember.OfType<MarkerTable_PairContainer>().Any(x => x.FirstElement == markers[i - 1] && x.SecondElement == markers[i]))
+                {
+                    AddMember(new MarkerTable_PairContainer() { FirstElement = markers[i - 1], SecondElement = markers[i], Type = MarkerTable_ChooserType.Marker });
+                }
+            }
+        }
+
+        /// <summary>
+        /// Numbers the marker rows anew in their order, then adds the differences of the markers
+        /// that now follow each other.
+        /// </summary>
+        internal void RefreshRowOrder()
+        {
+            var rows = MarkerRows();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                rows[i].SortPriority = i - 1000;
+            }
+            AutoFillMarkerDiffs();
+        }
+
+        /// <summary>
+        /// Removes the rows that show the member, alone or as one end of a difference.
+        /// </summary>
+        internal void RemoveRemovedMember(MeasurementMemberBase member)
+        {
+            RemoveMemberRange(SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue == member).ToArray());
+            RemoveMemberRange(SubMember.OfType<MarkerTable_PairContainer>().Where(x => x.FirstElement == member || x.SecondElement == member).ToArray());
         }
     }
 }

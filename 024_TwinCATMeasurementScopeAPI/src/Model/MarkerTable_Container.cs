@@ -107,6 +107,24 @@ namespace TwinCAT.Measurement.Scope.API.Model
             ElementGuidChanged?.Invoke(this, args);
             return args.Element;
         }
+        /// <summary>
+        /// Links the member to the row where the row holds it by its Guid only (after loading).
+        /// </summary>
+        internal void SetElementForGuid(MeasurementMemberBase member)
+        {
+            if (this is MarkerTable_SingleContainer single && single.UsedValue == null && single.GuidUsedValue == member.Guid)
+            {
+                single.UsedValue = member;
+            }
+            else if (this is MarkerTable_PairContainer pair)
+            {
+                if (pair.FirstElement == null && pair.GuidFirstElement == member.Guid)
+                    pair.FirstElement = member;
+                if (pair.SecondElement == null && pair.GuidSecondElement == member.Guid)
+                    pair.SecondElement = member;
+            }
+        }
+
         protected internal virtual void OnTypeChanged()
         {
             this.TypeChanged?.Invoke(this, EventArgs.Empty);

@@ -592,6 +592,18 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		public event EventHandler<long> RecordTimeChanged;
 		#endregion
 
+		/// <summary>
+		/// Starts the live display of the overview's group while the overview is shown.
+		/// </summary>
+		public void StartDisplay()
+		{
+			if (this.OverviewVisible && DisplayGroupOverview != null)
+			{
+				this.SetDisplayWidth();
+				DisplayGroupOverview.StartDisplay();
+			}
+		}
+
 		#region public methodes - public void StopDisplay()
 		public void StopDisplay()
 		{
@@ -720,7 +732,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				{
 					foreach (ScopeClient.DisplayFrameEventArgs.ChannelFrame cf in e.ChannelFrames)
 						chn.AddOverviewData(new AddDataYTEventArgs(cf, e.Forward ? Direction.Forward : Direction.Reverse,
-							e.ClearDisplay, startTime: this.StartTime, endTime: this.StartTime + GetDisplayWidth(), sourceID: SourceID));
+							e.ClearDisplay, this.StartTime, this.StartTime + GetDisplayWidth(), SourceID));
 				}
 
 				if (this.DisplayFrameEnded != null)

@@ -769,15 +769,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             // A property becomes read-only while a live value source drives it, so manual edits
             // cannot fight the incoming values.
-            SetReadOnly(Any((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "Aperture"), "Aperture");
-            SetReadOnly(Any((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "StartDegree"), "StartDegree");
+            SetReadOnly(Any<PropertyUpdater>((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "Aperture"), "Aperture");
+            SetReadOnly(Any<PropertyUpdater>((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "StartDegree"), "StartDegree");
 
-            SetReadOnly(Any((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "XRadius"), "XRadius");
-            SetReadOnly(Any((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "YRadius"), "YRadius");
+            SetReadOnly(Any<PropertyUpdater>((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "XRadius"), "XRadius");
+            SetReadOnly(Any<PropertyUpdater>((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "YRadius"), "YRadius");
             // The centre is locked only when both X and Y are driven. If only one axis is bound,
             // the other can still be edited.
-            SetReadOnly(Any((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "Center" && x.AdditionalPropertyInfo == "X")
-                && Any((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "Center" && x.AdditionalPropertyInfo == "Y"), "Center");
+            SetReadOnly(Any<PropertyUpdater>((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "Center" && x.AdditionalPropertyInfo == "X")
+                && Any<PropertyUpdater>((x) => x.ReferenceAcquisitionInterpreter != null && x.PropertyName == "Center" && x.AdditionalPropertyInfo == "Y"), "Center");
         }
         protected override void addedPropertyUpdater(PropertyUpdater propertyUpdater)
         {

@@ -211,7 +211,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             return commands.ToArray();
         }
 
-        protected override void RaiseMessage(string message, MessageEventArgs.MessageType type)
+        protected override void RaiseMessage(string message, MessageEventArgs.MessageType type = MessageEventArgs.MessageType.Message)
         {
             // The message is logged with this member and its namespace before the base raises it,
             // so it is still logged when a listener throws.

@@ -51,7 +51,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                     try
                     {
-                        Logging.LoggingManager.LogLine(new ScopeLog("Enter Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, scope: this, namespc: this.Namespace));
+                        Logging.LoggingManager.LogLine(new ScopeLog("Enter Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, data: this, nameSpace: this.Namespace));
 
                         // A detach is refused while sub-saves or a save are still pending. The
                         // exception is passed to Errorhandler, but the finally block still resets
@@ -90,7 +90,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         {
                             TGroup.ClearTriggerReleaseInfos();
                         }
-                        Logging.LoggingManager.LogLine(new ScopeLog("Leaving Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, scope: this, namespc: this.Namespace));
+                        Logging.LoggingManager.LogLine(new ScopeLog("Leaving Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, data: this, nameSpace: this.Namespace));
                     }
                     catch (Exception ex)
                     {

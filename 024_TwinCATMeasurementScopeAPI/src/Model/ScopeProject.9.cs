@@ -73,7 +73,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // ".Ext." is appended to the mask only when it names an enabled-or-not image
             // acquisition of this project, so folders of other symbols stay unmatched.
             Match replaceImageVariableName = Regex.Match(fileName, @"(?<=.Ext.)(.*)");
-            if (replaceImageVariableName.Success && DataPool.Any(x => DataTypeConverter.IsImage(x.DataType) && _GetAcquisitionSymbolName(x) == replaceImageVariableName.Value)) fileNameMask += ".Ext." + replaceImageVariableName.Value;
+            if (replaceImageVariableName.Success && DataPool.Any<Acquisition>(x => DataTypeConverter.IsImage(x.DataType) && _GetAcquisitionSymbolName(x) == replaceImageVariableName.Value)) fileNameMask += ".Ext." + replaceImageVariableName.Value;
             // Takes the first brace pair, e.g. mask "Rec_{yyyyMMdd}" yields the format "yyyyMMdd".
             // An empty pair "{}" gives an empty format and the name never matches.
             Match match = Regex.Match(fileNameMask, @"\{([^}]*)\}");

@@ -10,6 +10,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Xml.Serialization;
     using TwinCAT.Ads;
     using TwinCAT.Measurement.ProjectBase;
+    using TwinCAT.Measurement.ProjectBase.QuestionManager;
     using TwinCAT.Measurement.Scope.API.Export;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.ScopeClient;
@@ -370,6 +371,52 @@ namespace TwinCAT.Measurement.Scope.API.Model
             if (ScopeClient == null)
             {
                 ScopeClient = new TcAdsScopeClient();
+            }
+        }
+
+        /// <summary>
+        /// Asks whether the changed auto delete setting may delete files; true (cancel the change)
+        /// when the answer is no. Silent projects do not ask.
+        /// </summary>
+        private bool AutoDeleteValidatingMessage()
+        {
+            if (SuppressMessages)
+            {
+                return false;
+            }
+
+            var answer = QuestionerManager.Instance[typeof(ScopeProject)].AskQuestion(new YesNoQuestion(
+                Properties.Resource.Message_TriggerGroup_AutoDeleteFileLoss_Title,
+                Properties.Resource.Message_TriggerGroup_AutoDeleteFileLoss_Message,
+                "AutoDeleteFileLoss", StandardAnswers.Yes)) as StandardAnswer;
+            return answer != null && answer.Result != StandardAnswers.Yes;
+        }
+
+        protected internal virtual void OnImageAutoDeleteCapacityChanged()
+        {
+            this.ImageAutoDeleteCapacityChanged?.Invoke(this, EventArgs.Empty);
+            base.RaisePropertyChanged(nameof(this.ImageAutoDeleteCapacity), true);
+        }
+
+        /// <summary>
+        /// The start mode follows the trigger groups: a group that starts the record makes the
+        /// project start by trigger, else the client starts it.
+        /// </summary>
+        private void refreshStartMode()
+        {
+            _startMode = GetTriggerGroups().Any(x => x.Enabled && x.TriggerAction == TriggerEventAction.START_RECORD) ? API.RunMode.TrigerStart : API.RunMode.ClientStart;
+        }
+
+        /// <summary>
+        /// Loads the recorded data of the data file: the project connects to the scope server with
+        /// the file and replays it.
+        /// </summary>
+        public void LoadData()
+        {
+            if (ScopeState == ScopeViewState.Config_SVDX && File.Exists(FilePath))
+            {
+                Connect(false);
+                ScopeState = ScopeViewState.Reply;
             }
         }
 

@@ -359,7 +359,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                         List<Acquisition> acqs = null;
                                         try
                                         {
-                                            acqs = Acquisition.AcquisitionsFromXml(s, bRawDataDefault: false);
+                                            acqs = Acquisition.AcquisitionsFromXml(s, preferSequence: false);
                                         }
                                         catch (Exception ex)
                                         {

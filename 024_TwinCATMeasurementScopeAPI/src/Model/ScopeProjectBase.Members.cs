@@ -1,3 +1,4 @@
+using TwinCAT.Scope2.Communications;
 namespace TwinCAT.Measurement.Scope.API.Model
 {
     using System;
@@ -10,7 +11,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.Extensibility.Interop.ProjectObserver;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.ProjectBase.QuestionManager;
-    using TwinCAT.Scope2.Communications;
 
     /// <summary>
     /// The settings, folders, licence levels and look-ups of a scope project that its other parts
@@ -65,6 +65,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
         #endregion
 
         #region User settings and folders
+
+        /// <summary>
+        /// Gives the member a name that no other member of its class in the project carries.
+        /// </summary>
+        public void CheckName(MeasurementMemberBase member)
+        {
+            member.Name = CheckName(member, member.Name);
+        }
 
         /// <summary>
         /// Whether new members take their settings from the user settings.
@@ -172,7 +180,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         private string _Layout;
         private ScopeViewDetailLevel _viewDetailLevel = ScopeViewDetailLevel.Default;
         private bool _HasSuppressUseUsersettings;
-        private bool disposed;
+        protected bool disposed;
         private readonly object InitializingSyncRoot = new object();
         private int InitializingCount;
         private readonly Dictionary<int, MemberContentChangedHandler> _MemberContentChangedHandler = new Dictionary<int, MemberContentChangedHandler>();

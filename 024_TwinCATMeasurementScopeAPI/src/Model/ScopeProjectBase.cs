@@ -182,7 +182,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       // its chart rejects it. Channels that are already disabled, or that belong to no chart, are
       // left alone.
       var chart = this.SubMember.OfType<Chart>().Where(x => x.Contains(channel, true)).FirstOrDefault();
-      if (chart != null && channel.Enabled && ScopeState > ScopeState.Loaded && !chart.TryValidate(channel))
+      if (chart != null && channel.Enabled && ScopeState > ScopeViewState.Invalid && !chart.TryValidate(channel))
       {
         channel.Enabled = false;
       }
@@ -469,7 +469,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     {
       // Resolves a Guid to an element by searching the whole project tree. The lookup can return
       // nothing.
-      e.Element = FindElement(this, e.ElementGuid);
+      e.Element = InteractionHelper.FindElement(this, e.ElementGuid);
     }
 
     #endregion Marker

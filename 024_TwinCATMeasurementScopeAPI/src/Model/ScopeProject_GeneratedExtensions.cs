@@ -228,7 +228,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     {
                         if (exporter != null)
                         {
-                            await exporter.ExportAsync();
+                            await exporter.ExportAsync(false);
                             // Exported files are passed to the trigger group so its auto-delete
                             // can remove them later.
                             triggerGroup.AutoDeleteAddFile(exporter.GetExportPaths().ToArray());

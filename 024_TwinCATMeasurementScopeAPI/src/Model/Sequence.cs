@@ -1361,7 +1361,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		protected override void CreateIcon()
 		{
 			// The array icon is used only when ArrayLength is non-zero and oversampling is off.
-			Icon = AcquisitionIconCreator.Instance.GetIcon((ForceOversampling || ArrayLength == 0) ? DataTypeCategory.Unknown : DataTypeCategory.Array, DataType,
+			Icon = AcquisitionIconCreator.Instance.GetIcon((ForceOversampling || ArrayLength == 0) ? TwinCAT.TargetBrowser.Definition.DataTypeCategory.None : TwinCAT.TargetBrowser.Definition.DataTypeCategory.Array, DataType,
 				Area, Enabled, ref IconKey, true);
 		}
 

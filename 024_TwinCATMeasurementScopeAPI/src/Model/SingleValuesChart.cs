@@ -17,6 +17,30 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
         }
 
+        long _preferredSendTime;
+        internal long PreferredSendTime
+        {
+            get { return _preferredSendTime; }
+            set
+            {
+                if (_preferredSendTime != value)
+                {
+                    _preferredSendTime = value;
+                    if (DisplayGroupChart != null)
+                        DisplayGroupChart.Preferred_send_time = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives a channel style a position style when it has none.
+        /// </summary>
+        protected void AddPositionStyle(ChannelStyle style)
+        {
+            if (!System.Linq.Enumerable.Any(style.SubMember, x => x is ChartPositionStyle))
+                style.AddMember(new ChartPositionStyle());
+        }
+
         protected override long SetDisplayWidth(DisplayGroup displayGroup)
         {
             long displayWidth = DisplayWidth;

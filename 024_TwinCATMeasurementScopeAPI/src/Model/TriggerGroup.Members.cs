@@ -21,6 +21,43 @@ namespace TwinCAT.Measurement.Scope.API.Model
         internal event EventHandler<FindDataArgs> CollectData;
 
         /// <summary>
+        /// Whether a release adds a comment to the record.
+        /// </summary>
+        public bool AddComment
+        {
+            get { return _AddComment; }
+            set { Change(nameof(AddComment), _AddComment, value, v => { _AddComment = v; RaisePropertyChanged(nameof(AddComment), true); }); }
+        }
+
+        /// <summary>
+        /// Whether the action of a release is one of the reports.
+        /// </summary>
+        public bool IsReportingTriggerEventAction()
+        {
+            return TriggerAction == TriggerEventAction.REPORT_TRIGGER || TriggerAction == TriggerEventAction.REPORT_DATA || TriggerAction == TriggerEventAction.REPORT_DATA_TRIGGER;
+        }
+
+        /// <summary>
+        /// The file name (without folder and extension) of the data saved at a release: the group's
+        /// name and the local time of the release.
+        /// </summary>
+        public string GenerateSubSaveFileName(long releaseTime)
+        {
+            return string.Format("{0}_{1:yyyyMMdd_HHmmss_fff}", Name, DateTime.FromFileTime(releaseTime));
+        }
+
+        /// <summary>
+        /// Connects the chart to the group unless it was disconnected from it.
+        /// </summary>
+        internal void TryConnect(Chart chart)
+        {
+            if (ConnectedCharts != null && !ConnectedCharts.Contains(chart) && DisconnectedChartGuids?.Contains(chart.Guid) != true)
+            {
+                ConnectedCharts.Add(chart);
+            }
+        }
+
+        /// <summary>
         /// The releases of the group.
         /// </summary>
         public IEnumerable<TriggerReleaseInfo> GetTriggerReleaseInfos()

@@ -69,7 +69,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// Notes an image dropped at a time of the record as a release of the group of dropped
         /// images, which is created on the first one.
         /// </summary>
-        internal void AddDroppedImageTrigger(long timestamp, ImageTriggerReleaseArgs e)
+        internal void AddDroppedImageTrigger(long timestamp, string picPath)
         {
             DroppedTriggerGroup group = SubMember.OfType<DroppedTriggerGroup>().FirstOrDefault();
             if (group == null)
@@ -77,7 +77,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 group = new DroppedTriggerGroup();
                 AddMember(group);
             }
-            group.AddMember(new TriggerReleaseInfo() { ReleaseTime = timestamp, ContentValue = e.PicPath });
+            group.AddMember(new TriggerReleaseInfo() { ReleaseTime = timestamp, ContentValue = picPath });
         }
 
         /// <summary>

@@ -275,7 +275,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             if (IsSilent)
             {
-                if (!this.HasIcon)
+                if (this.Icon == null)
                 {
                     this.Icon = Properties.Resource.TriggerSingle_Green;
                 }
@@ -330,7 +330,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             base.OnProjectStateChanged();
             // Every state ordered at or below Modified clears the release flag. Because this uses
             // the setter, the reset is recorded for undo.
-            if (this.ScopeState <= ScopeProjectState.Modified)
+            if (this.ScopeState <= ScopeViewState.Config)
             {
                 this.IsReleased = false;
             }

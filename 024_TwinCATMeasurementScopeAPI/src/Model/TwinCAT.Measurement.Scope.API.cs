@@ -112,13 +112,13 @@ public class TimeTriggerSet : ServerTriggerSet
 				{
 					if (!reattach)
 					{
-						ClientTriggerSet = TriggerGroup.AddTimeTriggerSet(ClientChannel, CombineOption, Interval, uint.MaxValue, uint.MaxValue);
+						ClientTriggerSet = TriggerGroup.AddTimeTriggerSet(ClientChannel, (TwinCAT.Scope2.Communications.TriggerCombineOptions)CombineOption, Interval, uint.MaxValue, uint.MaxValue);
 					}
 					else
 					{
 						// Reattaching passes the stored trigger and group handles; a fresh bind
 						// passes uint.MaxValue for both instead.
-						ClientTriggerSet = TriggerGroup.AddTimeTriggerSet(ClientChannel, CombineOption, Interval, ClientTriggerHandle, GroupHandle);
+						ClientTriggerSet = TriggerGroup.AddTimeTriggerSet(ClientChannel, (TwinCAT.Scope2.Communications.TriggerCombineOptions)CombineOption, Interval, ClientTriggerHandle, GroupHandle);
 					}
 					ClientTriggerHandle = ClientTriggerSet.Handle;
 					GroupHandle = ClientTriggerSet.GroupHandle;

@@ -257,13 +257,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// Built fresh on each read from the current property values. The array oversampling flag
         /// is only true when both ForceOversampling and IsArray are set.
         /// </summary>
-        public override ChannelDescription Description => new ChannelDescription(true, TargetPort, DataType, IndexGroup, IndexOffset, _variableSize, FileHandle,
+        public override ChannelDescription Description => new ChannelDescription(TargetPort, DataType, IndexGroup, IndexOffset, _variableSize, FileHandle,
             UseTaskSampleTime,
             ForceOversampling,
             Oversample,
             ForceOversampling && IsArray,
             false,
             IsArray,
+            DataAccess,
             TimeOffset,
             ArrayLength);
 

@@ -59,7 +59,7 @@ namespace TwinCAT.Measurement.Scope.API.Statistics
                                 node = xmlDoc.SelectSingleNode("TcTargetDesc/OsImage");
                                 if (node != null)
                                 {
-                                    OSInformation = new ScopeStatisticsTargets.OsImage(node);
+                                    OSInformation = new ScopeStatisticsTargets.TargetInfos.OsImage(node);
                                 }
                             }
                         }

@@ -32,25 +32,28 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         #endregion
 
         #region Properties
+        /// <summary>Raised when a part that UnitScaleResult is made of is set.</summary>
+        public event EventHandler UnitScaleResultChanged;
+
         [XmlIgnore]
         public Unit Unit
         {
             get { return _unit; }
-            set { _unit = value; }
+            set { _unit = value; UnitScaleResultChanged?.Invoke(this, EventArgs.Empty); }
         }
 
         [XmlIgnore]
         public DerivedUnit UserUnit
         {
             get { return _userUnit; }
-            set { _userUnit = value; }
+            set { _userUnit = value; UnitScaleResultChanged?.Invoke(this, EventArgs.Empty); }
         }
 
         [XmlIgnore]
         public UnitTransformation Transformation
         {
             get { return _transformation; }
-            set { _transformation = value; }
+            set { _transformation = value; UnitScaleResultChanged?.Invoke(this, EventArgs.Empty); }
         }
 
         /// <summary>

@@ -22,6 +22,17 @@ namespace TwinCAT.IoT.MQTT
 
         public int BrokerPort { get; set; }
 
+        /// <summary>The user, the password as the settings hold it, and the TLS certificates.</summary>
+        public string UserID { get; set; }
+        public string PasswordCrypted { get; set; }
+        public bool WithCertificates { get; set; }
+        public string CA_Certificate { get; set; }
+        public string Cert_Certificate { get; set; }
+        public string Key_Certificate { get; set; }
+        public string Key_PwdCrypted { get; set; }
+
+        public ConnectionSettings Clone() => (ConnectionSettings)MemberwiseClone();
+
         /// <summary>Writes the settings as a ConnectionSettings element.</summary>
         public void Write(out string text)
         {
