@@ -382,7 +382,7 @@ namespace CalreTra.TcDriveBase
         {
             get
             {
-                return (this.ConstructType == ConstrTypeType.ASync
+                return (this.ConstructType == ConstrTypeType.SyncRot
                     || this.ConstructType == ConstrTypeType.SyncLinActuator
                     || this.ConstructType == ConstrTypeType.AsyncRot
                     || this.ConstructType == ConstrTypeType.BLDCRot

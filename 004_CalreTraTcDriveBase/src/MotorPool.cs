@@ -328,7 +328,7 @@ namespace CalreTra.TcDriveBase
         {
         }
 
-        private DataSourceEnum dataSource = DataSourceEnum.PeripheralsDatabase;
+        private DataSourceEnum dataSource = DataSourceEnum.Database;
         List<string> orderCodesFromAppDataFolder = new List<string>();
         Dictionary<string, FileInfo> orderCodesAddedDict = new Dictionary<string, FileInfo>();
         Dictionary<string, List<FileInfo>> duplicateOrderCodesDict = new Dictionary<string, List<FileInfo>>();
@@ -492,7 +492,7 @@ namespace CalreTra.TcDriveBase
                 return retVal;
             }
 
-            if (NeedsSignatureCheck && (dataSource == DataSourceEnum.PeripheralsDatabase) && !CheckSignature(filename))
+            if (NeedsSignatureCheck && (dataSource == DataSourceEnum.Database) && !CheckSignature(filename))
             {
                 filesWithSignErrors.Add(filename);
                 return retVal;

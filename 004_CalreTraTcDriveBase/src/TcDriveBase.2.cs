@@ -812,6 +812,23 @@ namespace CalreTra.TcDriveBase
         
         /// <remarks/>
         MechEff,
+        
+        // Names that the motor model gives default units for; the schema has no other name for them.
+        EddyCurrLossCoefficient,
+        ElectricalTimeConstant,
+        IonEliminatorCurrentV4,
+        IronlossCoefficient,
+        MainVoltageUNruleV4,
+        MasterDataV4,
+        MaxAllowableRotEnergy,
+        MechanicalTimeConstant,
+        MotorResistance20v4,
+        NominalMainVoltageCurveRMS,
+        NominalMainVoltageCurveSpek,
+        NominalTorque,
+        StallCurrentLinearV4,
+        TemperaturCoefficienCopper,
+        Tolerance,
     }
 
     /// <remarks/>

@@ -441,15 +441,15 @@ namespace CalreTra.TcDriveBase
             }
             else if (numerator == DataSheetDataUnitType.degreeangle && denominator == DataSheetDataUnitType.second)
             {
-                return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.degreeanglebysecond);
+                return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.degPerSecond);
             }
             else if (numerator == DataSheetDataUnitType.revolution && denominator == DataSheetDataUnitType.second)
             {
-                return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.radianbysecond);
+                return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerSecond);
             }
             else if (numerator == DataSheetDataUnitType.revolution && denominator == DataSheetDataUnitType.minutetime)
             {
-                return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionbyminute);
+                return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
             }
             else if (numerator == DataSheetDataUnitType.metre && denominator == DataSheetDataUnitType.squaresecond)
             {
@@ -457,7 +457,7 @@ namespace CalreTra.TcDriveBase
             }
             else if (numerator == DataSheetDataUnitType.degreeangle && denominator == DataSheetDataUnitType.squaresecond)
             {
-                return new UNIT.AngularAccelUnit(UNIT.AngularAccelUnit.AngularAccelUnitEnum.degreeanglebysquaresecond);
+                return new UNIT.AngularAccelUnit(UNIT.AngularAccelUnit.AngularAccelUnitEnum.degPerSquareSecond);
             }
             else if (numerator == DataSheetDataUnitType.metre && denominator == DataSheetDataUnitType.cubicsecond)
             {
@@ -465,7 +465,7 @@ namespace CalreTra.TcDriveBase
             }
             else if (numerator == DataSheetDataUnitType.degreeangle && denominator == DataSheetDataUnitType.cubicsecond)
             {
-                return new UNIT.AngularJerkUnit(UNIT.AngularJerkUnit.AngularJerkUnitEnum.degreeanglebycubicsecond);
+                return new UNIT.AngularJerkUnit(UNIT.AngularJerkUnit.AngularJerkUnitEnum.degPerCubedSecond);
             }
             else if (numerator == DataSheetDataUnitType.kilogram && denominator == DataSheetDataUnitType.cubicmetre)
             {
@@ -473,15 +473,15 @@ namespace CalreTra.TcDriveBase
             }
             else if (numerator == DataSheetDataUnitType.kilogram && denominator == DataSheetDataUnitType.litre)
             {
-                return new UNIT.DensityUnit(UNIT.DensityUnit.DensityUnitEnum.kilogrambylitre);
+                return new UNIT.DensityUnit(UNIT.DensityUnit.DensityUnitEnum.kilogramPerLitre);
             }
             else if (numerator == DataSheetDataUnitType.gram && denominator == DataSheetDataUnitType.cubicmetre)
             {
-                return new UNIT.DensityUnit(UNIT.DensityUnit.DensityUnitEnum.grambycubicmetre);
+                return new UNIT.DensityUnit(UNIT.DensityUnit.DensityUnitEnum.gramPerCubicMeter);
             }
             else if (numerator == DataSheetDataUnitType.metre && denominator == DataSheetDataUnitType.revolution)
             {
-                return new UNIT.LinearFeedConstantUnit(UNIT.LinearFeedConstantUnit.LinearFeedConstantUnitEnum.metrebyrevolution);
+                return new UNIT.LinearFeedConstantUnit(UNIT.LinearFeedConstantUnit.LinearFeedConstantUnitEnum.meterPerRev);
             }
             else if (numerator == DataSheetDataUnitType.newtonmetre && denominator == DataSheetDataUnitType.ampere)
             {
@@ -501,19 +501,19 @@ namespace CalreTra.TcDriveBase
             }
             else if (numerator == DataSheetDataUnitType.newtonmetre && denominator == DataSheetDataUnitType.degreeangle)
             {
-                return new UNIT.AngularStiffnessUnit(UNIT.AngularStiffnessUnit.AngularStiffnessUnitEnum.newtonmeterbydegreeangle);
+                return new UNIT.AngularStiffnessUnit(UNIT.AngularStiffnessUnit.AngularStiffnessUnitEnum.newtonMeterPerDegree);
             }
             else if (numerator == DataSheetDataUnitType.newtonmetre && denominator == DataSheetDataUnitType.minuteangle)
             {
-                return new UNIT.AngularStiffnessUnit(UNIT.AngularStiffnessUnit.AngularStiffnessUnitEnum.newtonmeterbyminuteangle);
+                return new UNIT.AngularStiffnessUnit(UNIT.AngularStiffnessUnit.AngularStiffnessUnitEnum.newtonMeterPerArcMin);
             }
             else if (numerator == DataSheetDataUnitType.newtonmetre && denominator == DataSheetDataUnitType.secondangle)
             {
-                return new UNIT.AngularStiffnessUnit(UNIT.AngularStiffnessUnit.AngularStiffnessUnitEnum.newtonmeterbysecondangle);
+                return new UNIT.AngularStiffnessUnit(UNIT.AngularStiffnessUnit.AngularStiffnessUnitEnum.newtonMeterPerArcSec);
             }
             else if (numerator == DataSheetDataUnitType.volt && denominator == DataSheetDataUnitType.revolutionsminuterpm)
             {
-                return new UNIT.VoltageConstantUnit(UNIT.VoltageConstantUnit.VoltageConstantUnitEnum.voltbymeasurementrotaryunit);
+                return new UNIT.VoltageConstantUnit(UNIT.VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS);
             }
             else if (numerator == DataSheetDataUnitType.volt && denominator == DataSheetDataUnitType.velocitymetresecond)
             {
@@ -570,7 +570,7 @@ namespace CalreTra.TcDriveBase
                     return new UNIT.TimeUnit();
 
                 case DataSheetDataUnitType.minutetime:
-                    return new UNIT.TimeUnit(UNIT.TimeUnit.TimeUnitEnum.minute);
+                    return new UNIT.TimeUnit(UNIT.TimeUnit.TimeUnitEnum.min);
 
                 case DataSheetDataUnitType.hour:
                     return new UNIT.TimeUnit(UNIT.TimeUnit.TimeUnitEnum.hour);
@@ -579,22 +579,22 @@ namespace CalreTra.TcDriveBase
                     return new UNIT.AngleUnit();
 
                 case DataSheetDataUnitType.degreeangle:
-                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.degreeangle);
+                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.degree);
 
                 case DataSheetDataUnitType.minuteangle:
-                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.minuteangle);
+                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.arcmin);
 
                 case DataSheetDataUnitType.secondangle:
-                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.secondangle);
+                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.arcsec);
 
                 case DataSheetDataUnitType.revolution:
-                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.motorrevolution);
+                    return new UNIT.AngleUnit(UNIT.AngleUnit.AngleUnitEnum.fullrotations);
 
                 case DataSheetDataUnitType.velocitymetresecond:
                     return new UNIT.LinearSpeedUnit();
 
                 case DataSheetDataUnitType.revolutionsminuterpm:
-                    return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionbyminute);
+                    return new UNIT.AngularSpeedUnit(UNIT.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
 
                 case DataSheetDataUnitType.angularvelocity:
                     return new UNIT.AngularSpeedUnit();
@@ -609,10 +609,10 @@ namespace CalreTra.TcDriveBase
                     return new UNIT.MassUnit();
 
                 case DataSheetDataUnitType.gram:
-                    return new UNIT.MassUnit(UNIT.MassUnit.MassUnitEnum.g);
+                    return new UNIT.MassUnit(UNIT.MassUnit.MassUnitEnum.gram);
 
                 case DataSheetDataUnitType.tonne:
-                    return new UNIT.MassUnit(UNIT.MassUnit.MassUnitEnum.t);
+                    return new UNIT.MassUnit(UNIT.MassUnit.MassUnitEnum.tonne);
 
                 case DataSheetDataUnitType.newton:
                     return new UNIT.ForceUnit();
@@ -645,7 +645,7 @@ namespace CalreTra.TcDriveBase
                     return new UNIT.VolumeUnit();
 
                 case DataSheetDataUnitType.litre:
-                    return new UNIT.VolumeUnit(UNIT.VolumeUnit.VolumeUnitEnum.l);
+                    return new UNIT.VolumeUnit(UNIT.VolumeUnit.VolumeUnitEnum.liter);
 
                 case DataSheetDataUnitType.degreeCelsius:
                     return new UNIT.TemperatureUnit();

@@ -55,7 +55,7 @@ namespace CalreTra.TcDriveBase.Helper
         /// <summary>
         /// NotDefined supply is passed through to the compatibility check unchanged.
         /// </summary>
-        public List<AccessoryModel> LookupDriveAccessory(string driveOrderCode, MainSupplyType supply = MainSupplyType.NotDefined)
+        public List<AccessoryModel> LookupDriveAccessory(string driveOrderCode, MainSupplyType supply = MainSupplyType.NONE)
         {
             return modelList.Where(c => c.AccType == AccessoryTypeEnum.DriveAccessory
                  && ((DriveAccessoryModel)c).IsCompatibleDrive(driveOrderCode, supply)

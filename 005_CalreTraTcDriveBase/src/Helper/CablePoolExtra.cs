@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBase.Models.FeedbackDict;
+using static CalreTra.TcDriveBase.Models.FeedbackDict;
 using CalreTra.TcDriveBase.Models.OrderCode;
 
 namespace CalreTra.TcDriveBase.Helper

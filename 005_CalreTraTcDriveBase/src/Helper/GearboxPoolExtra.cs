@@ -3,7 +3,6 @@ using Privalix.TcDriveCommon.Helper;
 using System.Collections.Generic;
 using System.Linq;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBase.BusinessLogic.Misc;
 
 namespace CalreTra.TcDriveBase.Helper
 {

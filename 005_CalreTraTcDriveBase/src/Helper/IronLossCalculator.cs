@@ -1,5 +1,4 @@
 using Privalix.TcDriveCommon.LinAlg;
-using CalreTra.TcDriveBase.Compiler;
 using CalreTra.TcDriveBase.Models;
 using System;
 

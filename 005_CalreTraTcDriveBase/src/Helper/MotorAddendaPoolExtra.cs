@@ -17,7 +17,7 @@ namespace CalreTra.TcDriveBase.Helper
             List<string> flangeNameList = new List<string>();
             // Each parameterset block runs only when Parametersets and that array are non-null; a
             // missing block leaves its name list empty.
-            if (ds.Parametersets is ParametersetsType && ds.Parametersets.FlangeParameterset is FlangeParametersetType[])
+            if (ds.Parametersets is MotorAddendaDataSheetParametersets && ds.Parametersets.FlangeParameterset is FlangeParametersetType[])
             {
                 FlangeParametersetType[] flList = ds.Parametersets.FlangeParameterset;
                 foreach (var fi in flList)
@@ -45,7 +45,7 @@ namespace CalreTra.TcDriveBase.Helper
             }
 
             List<string> bearingNameList = new List<string>();
-            if (ds.Parametersets is ParametersetsType && ds.Parametersets.BearingParameterset is BearingParametersetType[])
+            if (ds.Parametersets is MotorAddendaDataSheetParametersets && ds.Parametersets.BearingParameterset is BearingParametersetType[])
             {
                 BearingParametersetType[] bearingList = ds.Parametersets.BearingParameterset;
                 foreach (var bi in bearingList)
@@ -70,7 +70,7 @@ namespace CalreTra.TcDriveBase.Helper
             }
 
             List<string> shaftMatList = new List<string>();
-            if (ds.Parametersets is ParametersetsType && ds.Parametersets.ShaftMaterialParameterset is ShaftMaterialParametersetType[])
+            if (ds.Parametersets is MotorAddendaDataSheetParametersets && ds.Parametersets.ShaftMaterialParameterset is ShaftMaterialParametersetType[])
             {
                 ShaftMaterialParametersetType[] shaftMatSetList = ds.Parametersets.ShaftMaterialParameterset;
                 foreach (var si in shaftMatSetList)
@@ -94,7 +94,7 @@ namespace CalreTra.TcDriveBase.Helper
             }
 
             List<string> flangeScrewingNameList = new List<string>();
-            if (ds.Parametersets is ParametersetsType && ds.Parametersets.FlangeScrewingParameterset is FlangeScrewingParametersetType[])
+            if (ds.Parametersets is MotorAddendaDataSheetParametersets && ds.Parametersets.FlangeScrewingParameterset is FlangeScrewingParametersetType[])
             {
                 FlangeScrewingParametersetType[] flangeScrewingSetList = ds.Parametersets.FlangeScrewingParameterset;
                 foreach (var si in flangeScrewingSetList)

@@ -17,13 +17,13 @@ namespace CalreTra.TcDriveBase.Helper
 		/// force by efficiency divided by thread lead.
 		/// </summary>
 		internal PMSMLinAct_CharacteristicCalculator(SynchronAcMotorModel mot, double umain, bool limitByMechSpeed) :
-			base(mot, umain, limitByMechSpeed, MoveStyle.Force)
+			base(mot, umain, limitByMechSpeed, MoveStyle.Linear)
 		{
 			Init();
 		}
 
 		internal PMSMLinAct_CharacteristicCalculator(LinearActuatorAddData motAddData, double umain, bool limitByMechSpeed) :
-			base(motAddData, umain, limitByMechSpeed, MoveStyle.Force)
+			base(motAddData, umain, limitByMechSpeed, MoveStyle.Linear)
 		{
 			Init();
 		}
@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveBase.Helper
 
                 // Without a torque-current curve a linear torque constant is used instead.
                 double curlim = Motor.TorqueCurrentCurve != null ?
-                                Motor.TorqueCurrentCurve.EvaluateInverse(torlim, CharacteristicBase.OutsideRangeEval.Clamp) :
+                                Motor.TorqueCurrentCurve.EvaluateInverse(torlim, CharacteristicBase.OutsideRangeEval.Constant) :
                                 torlim / Motor.TorqueForceConstant.ValueInSI;
                 return Math.Min(d, curlim);
             }

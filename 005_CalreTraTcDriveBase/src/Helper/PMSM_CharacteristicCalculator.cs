@@ -29,17 +29,17 @@ namespace CalreTra.TcDriveBase.Helper
 
             this.LimitByMaxMechanicalSpeed = limitByMechSpeed;
 
-            if (moveStyle == MoveStyle.rot_move)
+            if (moveStyle == MoveStyle.Rotary)
             {
-                this.X_VelUnit = Privalix.TcDriveCommon.Unit.GeneralVelUnit.GeneralVelUnitEnum.U_rpm;
-                this.Y_CurrentUnit = Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.U_A;
-                this.Y_ForceUnit = Privalix.TcDriveCommon.Unit.GeneralForceUnit.GeneralForceUnitEnum.U_Nm;
+                this.X_VelUnit = Privalix.TcDriveCommon.Unit.GeneralVelUnit.GeneralVelUnitEnum.revolutionsPerMinute;
+                this.Y_CurrentUnit = Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.ampere;
+                this.Y_ForceUnit = Privalix.TcDriveCommon.Unit.GeneralForceUnit.GeneralForceUnitEnum.newtonMeter;
             }
             else
             {
-                this.X_VelUnit = Privalix.TcDriveCommon.Unit.GeneralVelUnit.GeneralVelUnitEnum.U_m_s;
-                this.Y_CurrentUnit = Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.U_A;
-                this.Y_ForceUnit = Privalix.TcDriveCommon.Unit.GeneralForceUnit.GeneralForceUnitEnum.U_N;
+                this.X_VelUnit = Privalix.TcDriveCommon.Unit.GeneralVelUnit.GeneralVelUnitEnum.metersPerSecond;
+                this.Y_CurrentUnit = Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.ampere;
+                this.Y_ForceUnit = Privalix.TcDriveCommon.Unit.GeneralForceUnit.GeneralForceUnitEnum.newton;
             }
 
             this.X_VelUnitStandard = this.X_VelUnit;
@@ -68,13 +68,13 @@ namespace CalreTra.TcDriveBase.Helper
 
             switch (e_consType)
             {                
-                case ConstrTypeType.PMSMRot:
-                    return new PMSM_CharacteristicCalculator(mot, umain.ValueInSI, limitByMechSpeed, MoveStyle.rot_move);
+                case ConstrTypeType.SyncRot:
+                    return new PMSM_CharacteristicCalculator(mot, umain.ValueInSI, limitByMechSpeed, MoveStyle.Rotary);
 
-                case ConstrTypeType.PMSMLin:
-                    return new PMSM_CharacteristicCalculator(mot, umain.ValueInSI, limitByMechSpeed, MoveStyle.lin_move);
+                case ConstrTypeType.SyncLin:
+                    return new PMSM_CharacteristicCalculator(mot, umain.ValueInSI, limitByMechSpeed, MoveStyle.Linear);
 
-                case ConstrTypeType.PseudoLinear:
+                case ConstrTypeType.SyncLinActuator:
                     return new PMSMLinAct_CharacteristicCalculator(mot, umain.ValueInSI, limitByMechSpeed);
 
                 default:
@@ -95,10 +95,10 @@ namespace CalreTra.TcDriveBase.Helper
                 return new PMSMLinAct_CharacteristicCalculator(motAddData as LinearActuatorAddData, umain.ValueInSI, limitByMechSpeed);
             
             if (motAddData is RotaryPmsmAddData)
-                return new PMSM_CharacteristicCalculator(motAddData, umain.ValueInSI, limitByMechSpeed, MoveStyle.rot_move);
+                return new PMSM_CharacteristicCalculator(motAddData, umain.ValueInSI, limitByMechSpeed, MoveStyle.Rotary);
 
             if (motAddData is LinearPmsmAddData)
-                return new PMSM_CharacteristicCalculator(motAddData, umain.ValueInSI, limitByMechSpeed, MoveStyle.lin_move);
+                return new PMSM_CharacteristicCalculator(motAddData, umain.ValueInSI, limitByMechSpeed, MoveStyle.Linear);
 
             if (motAddData is RotaryPmsmDriveIncludedAddData)
                 return new PmsmDriveInclued_CharacteristicCalculator(motAddData as RotaryPmsmDriveIncludedAddData, umain.ValueInSI, limitByMechSpeed);
@@ -259,9 +259,9 @@ namespace CalreTra.TcDriveBase.Helper
             var core = this.CalcContinuousOperationCurveOutForce(size);
             Tuple<Vector, Vector> voltage = null;
 
-            var curCtrlFnomNew = this.Motor.TorqueCurrentCurve.Evaluate(driveNomCurrent.ValueInSI, CharacteristicBase.OutsideRangeEval.CONSTANT);
-            var curCtrlFmaxNew = this.Motor.TorqueCurrentCurve.Evaluate(driveMaxCurrent.ValueInSI, CharacteristicBase.OutsideRangeEval.CONSTANT);
-            if (this.Motor.ConstructType == ConstrTypeType.PseudoLinear)
+            var curCtrlFnomNew = this.Motor.TorqueCurrentCurve.Evaluate(driveNomCurrent.ValueInSI, CharacteristicBase.OutsideRangeEval.Constant);
+            var curCtrlFmaxNew = this.Motor.TorqueCurrentCurve.Evaluate(driveMaxCurrent.ValueInSI, CharacteristicBase.OutsideRangeEval.Constant);
+            if (this.Motor.ConstructType == ConstrTypeType.SyncLinActuator)
             {
                 var p = this.Motor.ThreadLead.ValueInSI;
                 var eta = this.Motor.MechEff.ValueInSI;
@@ -338,7 +338,7 @@ namespace CalreTra.TcDriveBase.Helper
             {
                 // Currents come from inverting the torque-current curve, and out-of-range torques
                 // are held constant at the curve ends.
-                YCurrentS1[i] = this.Motor.TorqueCurrentCurve.EvaluateInverse(YForceS1[i], CharacteristicBase.OutsideRangeEval.CONSTANT);
+                YCurrentS1[i] = this.Motor.TorqueCurrentCurve.EvaluateInverse(YForceS1[i], CharacteristicBase.OutsideRangeEval.Constant);
             }
 
             if (!this.HasStandardVelUnit)
@@ -641,7 +641,7 @@ namespace CalreTra.TcDriveBase.Helper
 
                 //Berechne statisches Moment
                 double force = (this.Motor.TorqueCurrentCurve != null && this.Motor.TorqueCurrentCurve.NrOfPoints >=2 ?
-                this.Motor.TorqueCurrentCurve.Evaluate(currentAxis[i], CharacteristicBase.OutsideRangeEval.CONSTANT) : this.Motor.TorqueForceConstant.ValueInSI * currentAxis[i]);
+                this.Motor.TorqueCurrentCurve.Evaluate(currentAxis[i], CharacteristicBase.OutsideRangeEval.Constant) : this.Motor.TorqueForceConstant.ValueInSI * currentAxis[i]);
 
                 // Berechne Force/Torque mit iron losses (Ironloss) falls vorhanden
                 if (this.Motor.IronLoss != null)
@@ -876,7 +876,7 @@ namespace CalreTra.TcDriveBase.Helper
             
             // Flux guess at a very small current (CurrentLimit/10000); it decides whether the
             // torque curve can be read directly near zero or needs a linear blend.
-            double mathConstAtPeakCurrent = this.Motor.TorqueCurrentCurve.Evaluate(iqMin, CharacteristicBase.OutsideRangeEval.CONSTANT) /3 / iqMin / gpn;
+            double mathConstAtPeakCurrent = this.Motor.TorqueCurrentCurve.Evaluate(iqMin, CharacteristicBase.OutsideRangeEval.Constant) /3 / iqMin / gpn;
 
             double psipm = psipm_0;
 
@@ -886,18 +886,18 @@ namespace CalreTra.TcDriveBase.Helper
                 // near zero.
                 if (iq > 0.0001)
                 {
-                    psipm = this.Motor.TorqueCurrentCurve.Evaluate(iq, CharacteristicBase.OutsideRangeEval.CONSTANT)/ 3d / iq / gpn;
+                    psipm = this.Motor.TorqueCurrentCurve.Evaluate(iq, CharacteristicBase.OutsideRangeEval.Constant)/ 3d / iq / gpn;
                 }
                 else
                 {
-                    psipm = this.Motor.TorqueCurrentCurve.Evaluate(0.0001d, CharacteristicBase.OutsideRangeEval.CONSTANT) / 3d / 0.0001 / gpn;
+                    psipm = this.Motor.TorqueCurrentCurve.Evaluate(0.0001d, CharacteristicBase.OutsideRangeEval.Constant) / 3d / 0.0001 / gpn;
                 }
             }
             else
             {
                 //Estimation of Mathe constante at CurrentLimit, linear interpolation from PsiPM at iq=0
                 iqMin = this.CurrentLimit;
-                double avgBackEmfAtPeakCurrent = this.Motor.TorqueCurrentCurve.Evaluate(iqMin, CharacteristicBase.OutsideRangeEval.CONSTANT) / 3 / iqMin / gpn;
+                double avgBackEmfAtPeakCurrent = this.Motor.TorqueCurrentCurve.Evaluate(iqMin, CharacteristicBase.OutsideRangeEval.Constant) / 3 / iqMin / gpn;
 
 
                 // Straight line from psipm_0 at iq = 0 to the value at CurrentLimit; e.g. psipm_0

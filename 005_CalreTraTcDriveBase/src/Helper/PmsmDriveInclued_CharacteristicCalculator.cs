@@ -18,7 +18,7 @@ namespace CalreTra.TcDriveBase.Helper
         /// Calculator for motors with an integrated drive; torque and current curves from the base
         /// calculator are capped by the drive axis module's continuous and peak current ratings.
         /// </summary>
-        internal PmsmDriveInclued_CharacteristicCalculator(RotaryPmsmDriveIncludedAddData mot, double umain, bool limitByMechSpeed) : base(mot, umain, limitByMechSpeed, Privalix.TcDriveCommon.Unit.MoveStyle.Characteristics) { }
+        internal PmsmDriveInclued_CharacteristicCalculator(RotaryPmsmDriveIncludedAddData mot, double umain, bool limitByMechSpeed) : base(mot, umain, limitByMechSpeed, Privalix.TcDriveCommon.Unit.MoveStyle.Rotary) { }
 
         public RotaryPmsmDriveIncludedAddData MotorAddData => PmsmMotorAddData as RotaryPmsmDriveIncludedAddData;
 
@@ -62,10 +62,10 @@ namespace CalreTra.TcDriveBase.Helper
             DriveModuleModel drive = MotorAddData.Model.IntegratedDriveModel;
 
             //Ermitteln von I-cont vom DriveModul Ger MotTyp kann hier nicht RMS verwendet werden, weil es ein Gerätespezifischer Typ ist
-            double IContAxis = drive.IntegratedAxisModule.ContCurrentConfig.GetCurrent(MainSupplyType.Undef).ValueInSI;
+            double IContAxis = drive.IntegratedAxisModule.ContCurrentConfig.GetCurrent(MainSupplyType.NONE).ValueInSI;
 
             //TorquedarfMot: Evaluate aus Torque vs highest curve bei I-Cont aus dem Drive!
-            double TorOfDriveAtIContDrive = data.MotorModel.TorqueCurrentCurve.Evaluate(IContAxis, CharacteristicBase.OutsideRangeEval.Clamp);
+            double TorOfDriveAtIContDrive = data.MotorModel.TorqueCurrentCurve.Evaluate(IContAxis, CharacteristicBase.OutsideRangeEval.Constant);
 
             return TorOfDriveAtIContDrive;
         }
@@ -112,11 +112,11 @@ namespace CalreTra.TcDriveBase.Helper
 
             var addData = MotorAddData;
 
-            double PeakCurDriveAxis = MotorAddData.Model.IntegratedDriveModel.IntegratedAxisModule.PeakCurrentConfig.GetCurrent(MainSupplyType.Undef).ValueInSI;
+            double PeakCurDriveAxis = MotorAddData.Model.IntegratedDriveModel.IntegratedAxisModule.PeakCurrentConfig.GetCurrent(MainSupplyType.NONE).ValueInSI;
 
             // Motor torque reached at the drive's peak axis current, clamped to the torque-current
             // curve's range.
-            double PeakTorDriveAtPeakCurDriveAxis = addData.MotorModel.TorqueCurrentCurve.Evaluate(PeakCurDriveAxis, CharacteristicBase.OutsideRangeEval.Clamp);
+            double PeakTorDriveAtPeakCurDriveAxis = addData.MotorModel.TorqueCurrentCurve.Evaluate(PeakCurDriveAxis, CharacteristicBase.OutsideRangeEval.Constant);
 
             // Item2 is capped by the peak current value and Item3 by the torque at peak current,
             // point by point over the base result.

@@ -1,6 +1,5 @@
 using Privalix.TcDriveCommon.Exceptions;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveCommon;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -101,16 +100,16 @@ namespace CalreTra.TcDriveBase.Helper
 		/// </summary>
 		public static bool IsNotDeprecated(IArticleModel art)
 		{
-			return (art.ReleaseState == ReleaseEnumType.Released) ||
-				(art.ReleaseState == ReleaseEnumType.OnDecommissioning) ||
-				(art.ReleaseState == ReleaseEnumType.Pending);
+			return (art.ReleaseState == ReleaseEnumType.release) ||
+				(art.ReleaseState == ReleaseEnumType.releaseCustomerSpecific) ||
+				(art.ReleaseState == ReleaseEnumType.releaseInternal);
 		}
 
 		public static bool IsDeprecated(IArticleModel art)
 		{
-			return (art.ReleaseState == ReleaseEnumType.Substituted) ||
-				(art.ReleaseState == ReleaseEnumType.Withdrawn) ||
-				(art.ReleaseState == ReleaseEnumType.Retired);
+			return (art.ReleaseState == ReleaseEnumType.deprecated) ||
+				(art.ReleaseState == ReleaseEnumType.deprecatedInternal) ||
+				(art.ReleaseState == ReleaseEnumType.deprecatedCustomerSpecific);
 		}
 
 		public static bool IsDeprecated(IArticle art)

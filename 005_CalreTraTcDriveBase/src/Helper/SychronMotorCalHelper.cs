@@ -1,4 +1,3 @@
-using CalreTra.TcDriveBase.LangBase;
 using CalreTra.TcDriveBase.Models;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.LinAlg;
@@ -44,7 +43,7 @@ namespace CalreTra.TcDriveBase.Helper
                 // held by Emf as a side effect.
                 if (smObj.IsRotary)
                 {
-                    ((VoltageConstantUnit)Emf.Unit).UnitEnum = VoltageConstantUnit.VoltageConstantUnitEnum.VpkRadPs;
+                    ((VoltageConstantUnit)Emf.Unit).UnitEnum = VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS;
                     EmfInUnit = Emf.ValueInUnit;
                 }
                 else
@@ -68,8 +67,8 @@ namespace CalreTra.TcDriveBase.Helper
 
                 double val = 0.0;
                 var retVal = smObj.IsRotary ?
-                    new MDDouble(0.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs)) :
-                    new MDDouble(0.0, new LinearSpeedUnit(LinearSpeedUnit.LinearSpeedUnitEnum.MPs));
+                    new MDDouble(0.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond)) :
+                    new MDDouble(0.0, new LinearSpeedUnit(LinearSpeedUnit.LinearSpeedUnitEnum.metersPerSecond));
                 // The last argument, true, picks one root. A null return covers both the case with
                 // no solution and the case where Emf is null.
                 if (Cal.GetQuadraticEquationRoot(a, b, c, ref val, true))
@@ -120,7 +119,7 @@ namespace CalreTra.TcDriveBase.Helper
 
             if (smObj.IsRotary)
             {
-                ((VoltageConstantUnit)Emf.Unit).UnitEnum = VoltageConstantUnit.VoltageConstantUnitEnum.VpkRadPs;
+                ((VoltageConstantUnit)Emf.Unit).UnitEnum = VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS;
                 e = Emf.ValueInUnit;
             }
             else
@@ -136,7 +135,7 @@ namespace CalreTra.TcDriveBase.Helper
 
             if (smObj.IsRotary)
             {
-                ((AngularSpeedUnit)Velo.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.RadPs;
+                ((AngularSpeedUnit)Velo.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond;
                 w = Velo.ValueInUnit;
             }
             else
@@ -191,7 +190,7 @@ namespace CalreTra.TcDriveBase.Helper
 
             if (smObj.IsRotary)
             {
-                ((VoltageConstantUnit)Emf.Unit).UnitEnum = VoltageConstantUnit.VoltageConstantUnitEnum.VpkRadPs;
+                ((VoltageConstantUnit)Emf.Unit).UnitEnum = VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS;
                 e = Emf.ValueInUnit;
             }
             else
@@ -206,7 +205,7 @@ namespace CalreTra.TcDriveBase.Helper
 
             if (smObj.IsRotary)
             {
-                ((AngularSpeedUnit)Velo.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.RadPs;
+                ((AngularSpeedUnit)Velo.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond;
                 w = Velo.ValueInUnit;
             }
             else
@@ -358,7 +357,7 @@ namespace CalreTra.TcDriveBase.Helper
                     // The points are resampled on an evenly spaced speed grid. Example: 0 to 100
                     // rad/s with nInterval = 4 gives 0, 25, 50, 75, 100.
                     var v = (double)(minSpeed + (n * (maxSpeed - minSpeed) / nInterval));
-                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs));
+                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
 
                     // Despite its name, iArr here holds the current values from the sweep. The
                     // interpolated torque is read from the Iq values, so mfArr receives currents
@@ -486,7 +485,7 @@ namespace CalreTra.TcDriveBase.Helper
                 for (int n = 0; n <= nInterval; n++)
                 {
                     var v = (double)(minSpeed + (n * (maxSpeed - minSpeed) / nInterval));
-                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs));
+                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
 
                     var curr = Cal.LinearInterpolation(v, ref velValues, ref iValues, pointCount);
                     iArr[n] = new MDDouble(curr, new CurrentUnit());
@@ -547,7 +546,7 @@ namespace CalreTra.TcDriveBase.Helper
             {
                 // calc the termal max torque force value:
                 MDDouble iTherm = new MDDouble(0.0, new CurrentUnit());
-                MDDouble vTherm = new MDDouble(0.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs));
+                MDDouble vTherm = new MDDouble(0.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
 
                 // GetTermalMaxCurrentSpeed sets both ref arguments to null before computing, so
                 // the zero values set above never reach the gradient.
@@ -567,7 +566,7 @@ namespace CalreTra.TcDriveBase.Helper
 
                         if (smObj.IsRotary)
                         {
-                            vArr[i] = new MDDouble(vAct, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs));
+                            vArr[i] = new MDDouble(vAct, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
                         }
                         else
                         {
@@ -647,7 +646,7 @@ namespace CalreTra.TcDriveBase.Helper
                     // set the crosspoints:
                     iTherm = new MDDouble(iCross, new CurrentUnit());
                     vTherm = smObj.IsRotary
-                                ? new MDDouble(vCross, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs))
+                                ? new MDDouble(vCross, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond))
                                 : new MDDouble(vCross, new LinearSpeedUnit());
 
                     return true;
@@ -933,7 +932,7 @@ namespace CalreTra.TcDriveBase.Helper
 
                     if (smObj.IsRotary)
                     {
-                        vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs));
+                        vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
                         mArr[n] = pointCount > 1 ? 
                                     new MDDouble(Cal.LinearInterpolation(v, ref speedArr, ref mArrTmp, pointCount), new TorqueUnit()) :
                                     new MDDouble(mArrTmp[0], new TorqueUnit());
@@ -1015,7 +1014,7 @@ namespace CalreTra.TcDriveBase.Helper
 
                 if (smObj.IsRotary)
                 {
-                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs));
+                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
                 }
                 else
                 {
@@ -1197,7 +1196,7 @@ namespace CalreTra.TcDriveBase.Helper
 
                 if (smObj.IsRotary)
                 {
-                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs));
+                    vArr[n] = new MDDouble(v, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
                 }
                 else
                 {
@@ -1303,6 +1302,25 @@ namespace CalreTra.TcDriveBase.Helper
             }
 
             return boundaryCurve;
+        }
+
+        /// <summary>
+        /// The speeds of a curve, each limited to the motor's maximal mechanical speed in either
+        /// direction; a motor without one leaves the curve as it is.
+        /// </summary>
+        private static Vector restrictVelocityCurveByMaxMechSpeed(Vector x, SynchronAcMotorModel smObj)
+        {
+            if (x == null || smObj.MaxMechanicalSpeed == null)
+            {
+                return x;
+            }
+            double max = smObj.MaxMechanicalSpeed.ValueInSI;
+            var result = new Vector(x);
+            for (int i = 0; i < result.Size; i++)
+            {
+                result[i] = Math.Max(-max, Math.Min(max, result[i]));
+            }
+            return result;
         }
 
         /// <summary>
@@ -1623,7 +1641,7 @@ namespace CalreTra.TcDriveBase.Helper
 
                     // const2 is the SI value of 1 rad/s, so dividing by it gives rad/s for rotary
                     // motors; linear motors use 1.
-                    var const2 = smObj.IsRotary ? new MDDouble(1.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs)).ValueInSI : 1.0;
+                    var const2 = smObj.IsRotary ? new MDDouble(1.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond)).ValueInSI : 1.0;
 
                     var overwriteAct = true;
                     double? firstForceValue = null;
@@ -1856,7 +1874,7 @@ namespace CalreTra.TcDriveBase.Helper
             MDDouble Id = new MDDouble(0, new CurrentUnit());
             
 
-            var const2 =  smObj.IsRotary ? new MDDouble(1.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPs)).ValueInSI : 1.0;
+            var const2 =  smObj.IsRotary ? new MDDouble(1.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond)).ValueInSI : 1.0;
 
             // The last slot is left free for the closing zero-speed point. Steps with no speed
             // solution keep speed 0.

@@ -37,7 +37,7 @@ namespace CalreTra.TcDriveBase.Models
             }
         }
 
-        protected override DSType DataSheetType { get { return DSType.Accessory; } }
+        protected override DSType DataSheetType { get { return DSType.Accessories; } }
 
         /// <summary>
         /// Builds an empty accessory and lets ReadXml populate it from the reader's current

@@ -74,7 +74,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             // Default release state. CreateAccessoryModel overwrites it with the catalogue release
             // definition.
-            this.ReleaseState = ReleaseEnumType.Released;
+            this.ReleaseState = ReleaseEnumType.release;
         }
         #endregion
 
@@ -177,22 +177,22 @@ namespace CalreTra.TcDriveBase.Models
                 switch (parameter.Name)
                 {
     #region General
-                    case AccessoryDataNameType.ArticleNote:
+                    case AccessoryDataNameType.AdditonalDescriptionNote:
                         model.ArticleNote = IArticleUtil.GetArticleAdditionalDescription(parameter.DataTable);
                         break;
 
-                    case AccessoryDataNameType.PictureID:
+                    case AccessoryDataNameType.ImageID:
                         model.PictureID = parameter.Data.Value;
                         break;
 
-                    case AccessoryDataNameType.StepLink:
+                    case AccessoryDataNameType.StepFile:
                         model.StepModelLink = parameter.Data.Value;
                         break;
-                    case AccessoryDataNameType.StepModel:
+                    case AccessoryDataNameType.StepFileId:
                         model.StepModelID = parameter.Data.Value;
                         break;
                     // The DrawingLink parameter fills DrawingID, not a link property.
-                    case AccessoryDataNameType.DrawingLink:
+                    case AccessoryDataNameType.MeasurementSheet:
                         model.DrawingID = parameter.Data.Value;
                         break;
                     case AccessoryDataNameType.Documentation:

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Privalix.TcDriveCommon.Base;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using Privalix.TcDriveCommon.Culture;

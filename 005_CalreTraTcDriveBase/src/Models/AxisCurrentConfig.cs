@@ -84,8 +84,8 @@ namespace CalreTra.TcDriveBase.Models
         /// </summary>
         bool[] usages = new[] { false, false, false, false, false, false };
         List<CurrentConfig> configs = new List<CurrentConfig>();
-        static IReadOnlyList<DriveDataNameType> DatanameWithoutChannelNr = new List<DriveDataNameType>() { DriveDataNameType.MotorCurrentParamSet, DriveDataNameType.MotorCurrentParamSetSupplyType };
-        static IReadOnlyList<DriveDataNameType> PossibleDatanames = new List<DriveDataNameType>() { DriveDataNameType.DriveMcuType, DriveDataNameType.MotorCurrentParamSetChannelNr, DriveDataNameType.MotorCurrentParamSet, DriveDataNameType.MotorCurrentParamSetSupplyType, DriveDataNameType.MotorCurrentParamSetCooling };
+        static IReadOnlyList<DriveDataNameType> DatanameWithoutChannelNr = new List<DriveDataNameType>() { DriveDataNameType.AxisOverallContinuousCurrent, DriveDataNameType.AxisOverallPeakCurrent };
+        static IReadOnlyList<DriveDataNameType> PossibleDatanames = new List<DriveDataNameType>() { DriveDataNameType.AxisContinuousCurrent, DriveDataNameType.AxisPeakCurrent, DriveDataNameType.AxisOverallContinuousCurrent, DriveDataNameType.AxisOverallPeakCurrent, DriveDataNameType.AxisMaxConfigContinuousCurrent };
 
         public bool HasChannelNrConfig { get; private set; }
         public bool UsesSupplyVoltage { get { return usages[0]; } }
@@ -213,7 +213,7 @@ namespace CalreTra.TcDriveBase.Models
             return config;
         }
 
-        public MDDouble GetCurrent(MainSupplyType t = MainSupplyType.UNDEFINED, MDDouble Umain = null, MotorAddCoolingDefinition? cooling = null, int ChannelNr = -1, MDDouble pwm = null)
+        public MDDouble GetCurrent(MainSupplyType t = MainSupplyType.NONE, MDDouble Umain = null, MotorAddCoolingDefinition? cooling = null, int ChannelNr = -1, MDDouble pwm = null)
         {
             IList<MDDouble> possibleCurrent = this.GetPossibleCurrent(t, Umain, cooling, ChannelNr, pwm);
             if (possibleCurrent == null)
@@ -227,10 +227,10 @@ namespace CalreTra.TcDriveBase.Models
             }
         }
 
-        public IList<MDDouble> GetPossibleCurrent(MainSupplyType t = MainSupplyType.UNDEFINED, MDDouble Umain = null, MotorAddCoolingDefinition? cooling = null, int ChannelNr = -1, MDDouble pwm = null)
+        public IList<MDDouble> GetPossibleCurrent(MainSupplyType t = MainSupplyType.NONE, MDDouble Umain = null, MotorAddCoolingDefinition? cooling = null, int ChannelNr = -1, MDDouble pwm = null)
         {
             CurrentConfig.CurrentConfigSupply sup;
-            if (t == MainSupplyType.UNDEFINED)
+            if (t == MainSupplyType.NONE)
             {
                 sup = CurrentConfig.CurrentConfigSupply.NotImportant;
             }
@@ -246,13 +246,13 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (cooling.Value)
                 {
-                    case MotorAddCoolingDefinition.INTERNAL_COOLING:
+                    case MotorAddCoolingDefinition.Item0SurfaceCooling:
                         cool = CurrentConfig.CurrentCooling.Convection;
                         break;
-                    case MotorAddCoolingDefinition.EXTERNAL_OR_RECOMMENDED_EXTERNAL_COOLING:
+                    case MotorAddCoolingDefinition.Item1FanCooling:
                         cool = CurrentConfig.CurrentCooling.FanCooling;
                         break;
-                    case MotorAddCoolingDefinition.FORCED_EXTERNAL_COOLING:
+                    case MotorAddCoolingDefinition.Item2WaterCooling:
                         cool = CurrentConfig.CurrentCooling.WaterCooling;
                         break;
                     default:

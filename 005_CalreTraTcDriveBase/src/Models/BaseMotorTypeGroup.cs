@@ -163,7 +163,7 @@ namespace CalreTra.TcDriveBase.Models
 
 			group.AddMotorDefinition (mot);
 
-			if (mot.MovingStyle == MoveStyle.Translatory)
+			if (mot.MovingStyle == MoveStyle.Linear)
 			{
 				translatoryMotorGroup.AddMotorDefinition(mot);
 			}

@@ -55,10 +55,10 @@ namespace CalreTra.TcDriveBase.Models
             cult = CultureHelperBase.CheckCulture(cult);
             List<ParameterDefinition> definition = new List<ParameterDefinition>()
             {
-                new TextParameterDefinition("IPclass",CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult),UnitType.Any,""),
-                new DoubleParameterDefinition("resistance", CultureHelperBasic.Inst.GetTranslation("Resistance", cult), UnitType.Resistance, "R"),
-                new DoubleParameterDefinition("maxlDcLinkVoltage",CultureHelperBasic.Inst.GetTranslation("DcLinkVoltageMaximal", cult), UnitType.Voltage, ""),
-                new DoubleParameterDefinition("bleederContPower",CultureHelperBasic.Inst.GetTranslation("BrakeResistanceRatedPower", cult), UnitType.Power, "P", "cont")
+                new TextParameterDefinition("IPclass",CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult),UnitType.SCALAR,""),
+                new DoubleParameterDefinition("resistance", CultureHelperBasic.Inst.GetTranslation("Resistance", cult), UnitType.RESISTANCE, "R"),
+                new DoubleParameterDefinition("maxlDcLinkVoltage",CultureHelperBasic.Inst.GetTranslation("DcLinkVoltageMaximal", cult), UnitType.VOLTAGE, ""),
+                new DoubleParameterDefinition("bleederContPower",CultureHelperBasic.Inst.GetTranslation("BrakeResistanceRatedPower", cult), UnitType.POWER, "P", "cont")
             };
 
             // Slot 0 is only a placeholder for the text parameter "IPclass", so values stay
@@ -70,7 +70,7 @@ namespace CalreTra.TcDriveBase.Models
             // key "bleederPeakPower0.1" and the label "10 %".
             foreach(double duty in characteristicLine)
             {
-                definition.Add(new DoubleParameterDefinition("bleederPeakPower" + duty.ToString(), CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " " + (duty * 100).ToString() + " % " + CultureHelperBasic.Inst.GetTranslation("DutyCycle", cult), UnitType.Power, "P", "max" + (duty * 100).ToString() + "%"));
+                definition.Add(new DoubleParameterDefinition("bleederPeakPower" + duty.ToString(), CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " " + (duty * 100).ToString() + " % " + CultureHelperBasic.Inst.GetTranslation("DutyCycle", cult), UnitType.POWER, "P", "max" + (duty * 100).ToString() + "%"));
                 values.Add(getPeakPower(duty, -1).ValueInSI);
             }
             // Peak power at the lowest duty cycle with -1 passed as voltage is the reference.
@@ -83,7 +83,7 @@ namespace CalreTra.TcDriveBase.Models
             {
                 // 48 V is already a DC value, so it is passed without the √2 factor used for the
                 // AC supplies.
-                definition.Add(new DoubleParameterDefinition("bleederPeakPower48V", CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " @ 48 V DC", UnitType.Power, "P", "max48V"));
+                definition.Add(new DoubleParameterDefinition("bleederPeakPower48V", CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " @ 48 V DC", UnitType.POWER, "P", "max48V"));
                 values.Add(specialcase);
             }
             foreach (double voltage in new double[] { 115, 230, 400, 480 })
@@ -93,20 +93,20 @@ namespace CalreTra.TcDriveBase.Models
                 specialcase = getPeakPower(minDuty, voltage * Math.Sqrt(2)).ValueInSI;
                 if (specialcase < maxPeak)
                 {
-                    definition.Add(new DoubleParameterDefinition("bleederPeakPower" + voltage.ToString() + "V", CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " @ " + voltage.ToString() + " V AC", UnitType.Power, "P", "max" + voltage.ToString() + "V"));
+                    definition.Add(new DoubleParameterDefinition("bleederPeakPower" + voltage.ToString() + "V", CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " @ " + voltage.ToString() + " V AC", UnitType.POWER, "P", "max" + voltage.ToString() + "V"));
                     values.Add(specialcase);
                 }
             }
             // Cable length is listed only when the model reports a cable.
             if (HasCable)
             {
-                definition.Add(new DoubleParameterDefinition("cableLength",CultureHelperBasic.Inst.GetTranslation("CableLength", cult), UnitType.Length, ""));
+                definition.Add(new DoubleParameterDefinition("cableLength",CultureHelperBasic.Inst.GetTranslation("CableLength", cult), UnitType.POSITION, ""));
                 values.Add(CableLength.ValueInSI);
             }
             // Mass is optional. When it is null, the row is left out rather than written as zero.
             if (Mass != null)
             {
-                definition.Add(new DoubleParameterDefinition("mass", CultureHelperBasic.Inst.GetTranslation("Mass", cult), UnitType.Mass, ""));
+                definition.Add(new DoubleParameterDefinition("mass", CultureHelperBasic.Inst.GetTranslation("Mass", cult), UnitType.MASS, ""));
                 values.Add(Mass.ValueInSI);
             }
             ParameterCollection parameters = new ParameterCollection(definition.ToArray());

@@ -3,7 +3,6 @@ using Privalix.TcDriveCommon.Unit;
 using Privalix.TcDriveCommon.LinAlg;
 using System.Text.RegularExpressions;
 using CalreTra.TcDriveBase.Util;
-using Privalix.TcDriveCommon.Logger;
 
 namespace CalreTra.TcDriveBase.Models
 {
@@ -17,7 +16,7 @@ namespace CalreTra.TcDriveBase.Models
 
         private BrakeResistanceModel()
             : base()
-        { ReleaseState = ReleaseEnumType.RELEASE; }
+        { ReleaseState = ReleaseEnumType.release; }
         /// <summary>
         /// Returns null when checkDataConsistent is set and a required value is missing or the
         /// Foster fit is too poor.
@@ -55,21 +54,21 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch(curr.Name)
                 {
-                    case BrakeResistanceDataNameType.PictureID:
+                    case BrakeResistanceDataNameType.ImageID:
                         model.PictureID = curr.Data.Value; break;
                     case BrakeResistanceDataNameType.DrawingID:
                         model.DrawingID = curr.Data.Value; break;
-                    case BrakeResistanceDataNameType.StepModelLink:
+                    case BrakeResistanceDataNameType.StepFile:
                         model.StepModelLink = curr.Data.Value; break;
-                    case BrakeResistanceDataNameType.StepModelID:
+                    case BrakeResistanceDataNameType.StepFileId:
                         model.StepModelID = curr.Data.Value; break;
-                    case BrakeResistanceDataNameType.IP_CLASS:
+                    case BrakeResistanceDataNameType.IPclass:
                         // int.Parse throws on a non-numeric value, so a malformed IP class aborts
                         // the whole factory call.
                         int ipclass = int.Parse(curr.Data.Value);
                         model.IPClass = (IPClassEnumType)ipclass;
                         break;
-                    case BrakeResistanceDataNameType.BreakResistanceUsage:
+                    case BrakeResistanceDataNameType.Usage:
                         int usage = int.Parse(curr.Data.Value);
                         model.BrakeResistanceUsage = UsageEnum.CreateUsageEnum((ArticleUsageEnumType)usage);
                         break;
@@ -80,12 +79,12 @@ namespace CalreTra.TcDriveBase.Models
                         model.Resistance = UnitUtil.CreateMDDouble(curr.Data); break;
                     case BrakeResistanceDataNameType.MaxDCLinkVoltage:
                         model.MaxDCLinkVoltage = UnitUtil.CreateMDDouble(curr.Data); break;
-                    case BrakeResistanceDataNameType.PowerRating:
+                    case BrakeResistanceDataNameType.NominalPower:
                         model.NominalPower = UnitUtil.CreateMDDouble(curr.Data); break;
-                    case BrakeResistanceDataNameType.Mass:
+                    case BrakeResistanceDataNameType.Weight:
                         model.Mass = UnitUtil.CreateMDDouble(curr.Data);
                         break;
-                    case BrakeResistanceDataNameType.CharacteristicCurve:
+                    case BrakeResistanceDataNameType.OverloadFactor:
                         // A curve entry without a table is skipped, leaving OverloadFactors null,
                         // which later fails the consistency check.
                         if(curr.DataTable == null) { continue; }
@@ -93,10 +92,10 @@ namespace CalreTra.TcDriveBase.Models
                         // table with fewer than two entries throws here.
                         model.OverloadFactors = new CharacteristicCurve((Vector)curr.DataTable[0].itemAsDouble, (Vector)curr.DataTable[1].itemAsDouble);
                         break;
-                    case BrakeResistanceDataNameType.PowerRatingBaseTime:
+                    case BrakeResistanceDataNameType.OverloadBaseTime:
                         model.OverloadBaseTime = UnitUtil.CreateMDDouble(curr.Data);
                         break;
-                    case BrakeResistanceDataNameType.MaxCableLength:
+                    case BrakeResistanceDataNameType.CableLength:
                         model.CableLength = UnitUtil.CreateMDDouble(curr.Data);
                         break;
                     case BrakeResistanceDataNameType.Documentation:
@@ -191,7 +190,7 @@ namespace CalreTra.TcDriveBase.Models
             IDataType dataType = BrakeResistanceParameterType.ParameterDefinition[dataname].DataTyp;
             if(dataType is MultiDataTableType)
             {
-                return new UnitFraction(DataSheetDataUnitType.UNITLESS, DataSheetDataUnitType.UNITLESS);
+                return new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none);
             }
             else
             {

@@ -66,9 +66,9 @@ namespace CalreTra.TcDriveBase.Models
         public static CabinetPowerLoss CraetePowerLoss(DriveModuleModel mod, DriveType t, DrivesDataSheet ds)
         {
             CabinetPowerLoss res = new CabinetPowerLoss() as CabinetPowerLoss;
-            DriveTuple<MDDouble> ppl = DriveModuleModel.GetMDDoubleParam(t, DriveDataNameType.CabinetSpecificPowerLoss);
+            DriveTuple<MDDouble> ppl = DriveModuleModel.GetMDDoubleParam(t, DriveDataNameType.PowerLossConstant);
 
-            if (ppl != null) { res.ConstantPart = ppl[MainSupplyType.Ac3p]; }
+            if (ppl != null) { res.ConstantPart = ppl[MainSupplyType.PHASE_3_AC]; }
 
             if (mod.isPowerSupply)
             {
@@ -78,8 +78,8 @@ namespace CalreTra.TcDriveBase.Models
                     LT_parameters = (from set in ds.Parametersets.InfeedParameterset where set.InfeedType == t.InfeedModule select set.Parameter).FirstOrDefault();
                 }
 
-                DriveTuple<MDDouble> LineVoltage = DriveModuleModel.GetMDDoubleParam(LT_parameters, DriveDataNameType.InfeedLinearLoss);
-                if (LineVoltage != null) { res.InfeedPart = LineVoltage[MainSupplyType.Ac3p]; }
+                DriveTuple<MDDouble> LineVoltage = DriveModuleModel.GetMDDoubleParam(LT_parameters, DriveDataNameType.InfeedPowerLoss);
+                if (LineVoltage != null) { res.InfeedPart = LineVoltage[MainSupplyType.PHASE_3_AC]; }
             }
 
             if (mod.isAxisModule)
@@ -91,7 +91,7 @@ namespace CalreTra.TcDriveBase.Models
                     LT_parameters = (from set in ds.Parametersets.AxisParameterset where set.AxisType == t.AxisModule select set.Parameter).FirstOrDefault();
                     if (LT_parameters != null)
                     {
-                        Gain = (from parameter in LT_parameters where parameter.Name == DriveDataNameType.PowerLossOfLineFilter select parameter).FirstOrDefault();
+                        Gain = (from parameter in LT_parameters where parameter.Name == DriveDataNameType.AxisPowerLoss select parameter).FirstOrDefault();
                     }
                 }
 
@@ -173,7 +173,7 @@ namespace CalreTra.TcDriveBase.Models
         public bool UsesSupplyType { get { return axisPartUsages[1]; } }
         public bool UsesPwm { get { return axisPartUsages[2]; } }
 
-        public MDDouble GetPowerLoss(MDDouble nomInfeedPower, MDDouble nomAxisCurrent, MainSupplyType supply = MainSupplyType.Unknown, MDDouble umain = null, MDDouble freq = null)
+        public MDDouble GetPowerLoss(MDDouble nomInfeedPower, MDDouble nomAxisCurrent, MainSupplyType supply = MainSupplyType.NONE, MDDouble umain = null, MDDouble freq = null)
         {
             MDDouble res = new MDDouble(0, new PowerUnit());
 
@@ -189,7 +189,7 @@ namespace CalreTra.TcDriveBase.Models
                 AxisPowerLossConfig match = null;
                 // An unknown supply becomes NotImportant, so only rows marked NotImportant pass
                 // when the supply type column is used.
-                CurrentConfigSupply sup = supply == MainSupplyType.Unknown ? CurrentConfigSupply.NotImportant : (CurrentConfigSupply)supply;
+                CurrentConfigSupply sup = supply == MainSupplyType.NONE ? CurrentConfigSupply.NotImportant : (CurrentConfigSupply)supply;
                 var filtered = AxisPart.Where(x => {
                     if(UsesSupplyType && x.SupplyType != CurrentConfigSupply.NotImportant && x.SupplyType != sup) { return false; }
                     // Rows with a rated voltage below the given mains voltage are dropped; with no

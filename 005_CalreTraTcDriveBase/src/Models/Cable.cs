@@ -1,4 +1,5 @@
 using System;
+using Privalix.TcDriveCommon.Culture;
 using System.Xml;
 using System.Linq;
 using Privalix.TcDriveCommon.Systems;
@@ -42,7 +43,7 @@ namespace CalreTra.TcDriveBase.Models
     {
         private CableModel()
         {
-            ReleaseState = ReleaseEnumType.undocumented;
+            ReleaseState = ReleaseEnumType.noRelease;
             FixedLength = 0;
             MaximalLength = null;
         }
@@ -101,24 +102,24 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (param.Name)
                 {
-                    case CableDataNameType.Note:
+                    case CableDataNameType.AdditonalDescriptionNote:
                         {
                             ret.ArticleNote = IArticleUtil.GetArticleAdditionalDescription(param.DataTable);
                         }
                         break;
-                    case CableDataNameType.Picture:
+                    case CableDataNameType.ImageID:
                         {
                             ret.PictureID = param.Data.Value;
                         }
                         break;
-                    case CableDataNameType.FixedLength:
+                    case CableDataNameType.CableLength:
                         {
                             // Int32.Parse throws on a non-integer value in the data sheet; a fixed
                             // length of 0 means none was given.
                             ret.FixedLength = Int32.Parse(param.Data.Value);
                         }
                         break;
-                    case CableDataNameType.CableLengthPossible:
+                    case CableDataNameType.PossibleCableLengths:
                         {
                             // Only a single-row table is taken as the length list; anything else
                             // leaves PossibleCableLengths null.
@@ -129,7 +130,7 @@ namespace CalreTra.TcDriveBase.Models
                             }
                         }
                         break;
-                    case CableDataNameType.CableLengthMaximal:
+                    case CableDataNameType.MaxCableLength:
                         {
                             ret.MaximalLength = UnitUtil.CreateMDDouble(param.Data);
                         }
@@ -148,7 +149,7 @@ namespace CalreTra.TcDriveBase.Models
                             ret.compatibleEnds.Add(param.Data.Value);
                         }
                         break;
-                    case CableDataNameType.DocumentationDescription:
+                    case CableDataNameType.Documentation:
                         {
                             ret.Documentation = new DocumentationStorage(param.DataTable);
                         }
@@ -274,14 +275,14 @@ namespace CalreTra.TcDriveBase.Models
             List<double> values = new List<double>();
             if (HasFixedLength)
             {
-                var length = new DoubleParameterDefinition("length", CultureHelperBasic.Inst.GetTranslation("CableLength", cult), UnitType.Distance, "l", "",
+                var length = new DoubleParameterDefinition("length", CultureHelperBasic.Inst.GetTranslation("CableLength", cult), UnitType.POSITION, "l", "",
                     new List<string> { "m" });
                 actData.Add(length);
                 values.Add(Length);
             }
             if (HasMaximalLength)
             {
-                var length = new DoubleParameterDefinition("maxLength", CultureHelperBasic.Inst.GetTranslation("CableLengthMax", cult), UnitType.Distance, "l", "max",
+                var length = new DoubleParameterDefinition("maxLength", CultureHelperBasic.Inst.GetTranslation("CableLengthMax", cult), UnitType.POSITION, "l", "max",
                     new List<string> { "m" });
                 actData.Add(length);
                 values.Add(MaximalLength.ValueInSI);
@@ -345,7 +346,7 @@ namespace CalreTra.TcDriveBase.Models
         public CableTypeEnum CableType { get { return Model.CableType; } }
         public bool HasMaximalLength { get { return Model.MaximalLength != null; } }
         public MDDouble MaximalLength { get { return Model.MaximalLength; } }
-        protected override DSType DataSheetType { get { return DSType.Cable; } }
+        protected override DSType DataSheetType { get { return DSType.Cables; } }
 
         public static Cable createArticleFromXml(System.Xml.XmlReader reader)
         {

@@ -10,7 +10,7 @@ namespace CalreTra.TcDriveBase.Models
         /// Defaults to both supply types so accessories without a CompatibleSupply entry fit any
         /// supply.
         /// </summary>
-        private MainSupplyType supplyType = MainSupplyType.Mains1AC | MainSupplyType.Mains3AC;
+        private MainSupplyType supplyType = MainSupplyType.PHASE_1_AC | MainSupplyType.PHASE_3_AC;
         public DriveAccessoryModel()
         {
         }
@@ -35,7 +35,7 @@ namespace CalreTra.TcDriveBase.Models
             {
                 compatibleDrive = param.Data.Value;
             }
-            param = type.Parameter.Where(x => x.Name == AccessoryDataNameType.CompatibleSupply).FirstOrDefault();
+            param = type.Parameter.Where(x => x.Name == AccessoryDataNameType.SupplyType).FirstOrDefault();
             if (null != param)
             {
                 // The data sheet value is taken as the integer flag value of MainSupplyType;
@@ -47,7 +47,7 @@ namespace CalreTra.TcDriveBase.Models
         /// Matches when the drive pattern is found and at least one supply flag overlaps, e.g.
         /// Mains1AC passed against Mains1AC|Mains3AC.
         /// </summary>
-        public bool IsCompatibleDrive(string driveOrderCode, MainSupplyType supply = MainSupplyType.Mains1AC|MainSupplyType.Mains3AC)
+        public bool IsCompatibleDrive(string driveOrderCode, MainSupplyType supply = MainSupplyType.PHASE_1_AC|MainSupplyType.PHASE_3_AC)
         {
             if (string.IsNullOrEmpty(compatibleDrive))
             {

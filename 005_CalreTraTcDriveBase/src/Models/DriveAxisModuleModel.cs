@@ -17,9 +17,9 @@ namespace CalreTra.TcDriveBase.Models
             {
                 return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>()
                 {
-                    { DriveDataNameType.efficiency, new DriveTuple<MDDouble>(new MDDouble(1.0, new ScaleUnit()))},
-                    { DriveDataNameType.motorChokeCableLength, new DriveTuple<MDDouble>(new MDDouble(-1.0, new DistanceUnit()))},
-                    { DriveDataNameType.motorMaxCableLength, new DriveTuple<MDDouble>(new MDDouble(-1.0, new DistanceUnit()))}
+                    { DriveDataNameType.AxisEfficiency, new DriveTuple<MDDouble>(new MDDouble(1.0, new ScaleUnit()))},
+                    { DriveDataNameType.AxisMotorChokeCableLength, new DriveTuple<MDDouble>(new MDDouble(-1.0, new DistanceUnit()))},
+                    { DriveDataNameType.AxisMotorMaxCableLength, new DriveTuple<MDDouble>(new MDDouble(-1.0, new DistanceUnit()))}
                 };
             }
         }
@@ -41,25 +41,25 @@ namespace CalreTra.TcDriveBase.Models
 
                 // uint.Parse throws when the channel count or option string is missing or not
                 // numeric, so both parameters are required for every axis module.
-                nrOfChannels = uint.Parse(DriveModuleModel.GetStringParam(t, ax, DriveDataNameType.axisNrOfChannels));
+                nrOfChannels = uint.Parse(DriveModuleModel.GetStringParam(t, ax, DriveDataNameType.AxisNrOfChannels));
 
-                var strAllowedFeedbacks = DriveModuleModel.GetStringParam(t, ax, DriveDataNameType.allowedFeedbackType);
+                var strAllowedFeedbacks = DriveModuleModel.GetStringParam(t, ax, DriveDataNameType.AxisAllowedFeedbacks);
                 if (!String.IsNullOrEmpty(strAllowedFeedbacks))
                 {
                     // The feedback type stays None when the parameter is absent or empty.
                     allowedFeedbacks = (FeedbackDict.FeedbackEnum)int.Parse(strAllowedFeedbacks);
                 }
-                driveModuleOptions = uint.Parse(DriveModuleModel.GetStringParam(t, ax, DriveDataNameType.driveModuleOptions));
+                driveModuleOptions = uint.Parse(DriveModuleModel.GetStringParam(t, ax, DriveDataNameType.AxisModuleOptions));
 
-                contCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.contCurrentConfig);
-                maxConfigurableContCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.maxConfigurableContCurrentConfig);
-                peakCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.peakCurrentConfig);
-                contDeviceCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.contDeviceCurrentConfig);
-                peakDeviceCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.peakDeviceCurrentConfig);
+                contCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.AxisContinuousCurrent);
+                maxConfigurableContCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.AxisMaxConfigContinuousCurrent);
+                peakCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.AxisPeakCurrent);
+                contDeviceCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.AxisOverallContinuousCurrent);
+                peakDeviceCurrent = AxisCurrentConfig.CreateAxisCurrentConfig(ax, DriveDataNameType.AxisOverallPeakCurrent);
 
                 // Only the THREE supply entry is used, and 0 A is the fallback when the parameter
                 // is missing.
-                var tmp = DriveModuleModel.GetMDDoubleParam(ax, DriveDataNameType.smallestChannelCurrentAtHighestResolution);
+                var tmp = DriveModuleModel.GetMDDoubleParam(ax, DriveDataNameType.AxisSmallestCurrentAtHighestResolution);
 
                 if (tmp == null)
                 {
@@ -67,11 +67,11 @@ namespace CalreTra.TcDriveBase.Models
                 }
                 else
                 {
-                    this.SmallestChannelCurrentAtHighestResolution = tmp[MainSupplyType.THREE];
+                    this.SmallestChannelCurrentAtHighestResolution = tmp[MainSupplyType.PHASE_3_AC];
                 }
 
                 // ax is still null when t.AxisModule is empty, and this Where call then throws.
-                var posIfMaxFreq = ax.Where((type) => type.Name == DriveDataNameType.posInterfaceMaxFreq).FirstOrDefault();
+                var posIfMaxFreq = ax.Where((type) => type.Name == DriveDataNameType.AxisFeedbackAnalogFrequencyLimit).FirstOrDefault();
 
                 if (posIfMaxFreq != null)
                 {
@@ -115,9 +115,9 @@ namespace CalreTra.TcDriveBase.Models
                 this.allowedFeedbacks = FeedbackDict.FeedbackEnum.None;
             }
 
-            this.efficiency = parms[DriveDataNameType.efficiency];
-            this.motorChokeCableLength = parms[DriveDataNameType.motorChokeCableLength];
-            this.motorMaxCableLength = parms[DriveDataNameType.motorMaxCableLength];
+            this.efficiency = parms[DriveDataNameType.AxisEfficiency];
+            this.motorChokeCableLength = parms[DriveDataNameType.AxisMotorChokeCableLength];
+            this.motorMaxCableLength = parms[DriveDataNameType.AxisMotorMaxCableLength];
         }
 
         public bool IsDataConsistent(string orderCode)

@@ -17,7 +17,7 @@ namespace CalreTra.TcDriveBase.Models
             {
                 return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>()
                 {
-                    { DriveDataNameType.capacitance, new DriveTuple<MDDouble>(new MDDouble(0.0, new CapacitanceUnit()))}
+                    { DriveDataNameType.Capacitance, new DriveTuple<MDDouble>(new MDDouble(0.0, new CapacitanceUnit()))}
                 };
             }
         }
@@ -40,7 +40,7 @@ namespace CalreTra.TcDriveBase.Models
                 parms = DriveModuleModel.GetMDDoubleParameters(parms.Keys.ToList(), t, capacitanceParams);
             }
 
-            this.capacitance = parms[DriveDataNameType.capacitance];
+            this.capacitance = parms[DriveDataNameType.Capacitance];
         }
 
         private DriveTuple<MDDouble> capacitance = null;
@@ -51,7 +51,7 @@ namespace CalreTra.TcDriveBase.Models
 
             // Equals against a freshly built default, so a module still at 0 F counts as
             // incomplete.
-            return ((capacitance != null) && (!capacitance.Equals(MDDoubleParameterDefaults[DriveDataNameType.capacitance])));
+            return ((capacitance != null) && (!capacitance.Equals(MDDoubleParameterDefaults[DriveDataNameType.Capacitance])));
         }
 
         public MDDouble getCapacitance(MainSupplyType t)

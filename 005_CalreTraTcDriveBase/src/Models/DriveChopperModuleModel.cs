@@ -15,12 +15,12 @@ namespace CalreTra.TcDriveBase.Models
                 // references against fresh instances.
                 return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>()
                 {
-                    { DriveDataNameType.contPower, new DriveTuple<MDDouble>(new MDDouble(0.0, new PowerUnit()))},
-                    { DriveDataNameType.peakPower, new DriveTuple<MDDouble>(new MDDouble(0.0, new PowerUnit()))},
-                    { DriveDataNameType.minResistance, new DriveTuple<MDDouble>(new MDDouble(0.0, new ResistanceUnit()))},
-                    { DriveDataNameType.maxThresholdVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
-                    { DriveDataNameType.minThresholdVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
-                    { DriveDataNameType.efficiency, new DriveTuple<MDDouble>(new MDDouble(0.0, new ScaleUnit()))}
+                    { DriveDataNameType.ChopperContPower, new DriveTuple<MDDouble>(new MDDouble(0.0, new PowerUnit()))},
+                    { DriveDataNameType.ChopperPeakPower, new DriveTuple<MDDouble>(new MDDouble(0.0, new PowerUnit()))},
+                    { DriveDataNameType.ChopperMinimalResistance, new DriveTuple<MDDouble>(new MDDouble(0.0, new ResistanceUnit()))},
+                    { DriveDataNameType.ChopperMaximalThresholdVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
+                    { DriveDataNameType.ChopperMinimalThresholdVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
+                    { DriveDataNameType.ChopperEfficiency, new DriveTuple<MDDouble>(new MDDouble(0.0, new ScaleUnit()))}
                 };
             }
         }
@@ -41,12 +41,12 @@ namespace CalreTra.TcDriveBase.Models
                 parms = DriveModuleModel.GetMDDoubleParameters(MDDoubleParameters.Keys.ToList(), t, chopperParams);
             }
 
-            this.contPower = parms[DriveDataNameType.contPower];
-            this.peakPower = parms[DriveDataNameType.peakPower];
-            this.minResistance = parms[DriveDataNameType.minResistance];
-            this.maxThresholdVoltage = parms[DriveDataNameType.maxThresholdVoltage];
-            this.minThresholdVoltage = parms[DriveDataNameType.minThresholdVoltage];
-            this.efficiency = parms[DriveDataNameType.efficiency];
+            this.contPower = parms[DriveDataNameType.ChopperContPower];
+            this.peakPower = parms[DriveDataNameType.ChopperPeakPower];
+            this.minResistance = parms[DriveDataNameType.ChopperMinimalResistance];
+            this.maxThresholdVoltage = parms[DriveDataNameType.ChopperMaximalThresholdVoltage];
+            this.minThresholdVoltage = parms[DriveDataNameType.ChopperMinimalThresholdVoltage];
+            this.efficiency = parms[DriveDataNameType.ChopperEfficiency];
         }
 
         private DriveTuple<MDDouble> contPower = null;
@@ -69,11 +69,11 @@ namespace CalreTra.TcDriveBase.Models
                 
                 // These are reference comparisons against freshly built defaults, so they hold for
                 // any non-null value. They do not compare the stored values.
-                retVal &= (contPower != MDDoubleParameterDefaults[DriveDataNameType.contPower]);
-                retVal &= (peakPower != MDDoubleParameterDefaults[DriveDataNameType.peakPower]);
-                retVal &= (minResistance != MDDoubleParameterDefaults[DriveDataNameType.minResistance]);
-                retVal &= (maxThresholdVoltage != MDDoubleParameterDefaults[DriveDataNameType.maxThresholdVoltage]);
-                retVal &= (minThresholdVoltage != MDDoubleParameterDefaults[DriveDataNameType.minThresholdVoltage]);
+                retVal &= (contPower != MDDoubleParameterDefaults[DriveDataNameType.ChopperContPower]);
+                retVal &= (peakPower != MDDoubleParameterDefaults[DriveDataNameType.ChopperPeakPower]);
+                retVal &= (minResistance != MDDoubleParameterDefaults[DriveDataNameType.ChopperMinimalResistance]);
+                retVal &= (maxThresholdVoltage != MDDoubleParameterDefaults[DriveDataNameType.ChopperMaximalThresholdVoltage]);
+                retVal &= (minThresholdVoltage != MDDoubleParameterDefaults[DriveDataNameType.ChopperMinimalThresholdVoltage]);
             }
 
             return retVal;

@@ -21,8 +21,8 @@ namespace CalreTra.TcDriveBase.Models
                 {
                     parameterSet = ds.Parametersets.CouplingParameterset.Where((CouplingParametersetType set) => set.CouplingType == t.CouplingModule).Select((CouplingParametersetType set) => set.Parameter).FirstOrDefault();
                 }
-                nrOfChannels = uint.Parse(DriveModuleModel.GetStringParam(t, parameterSet, DriveDataNameType.COUPLING_NR_CH));
-                DriveParameterType parameterType = parameterSet.Where((DriveParameterType type) => type.Name == DriveDataNameType.COUPLING_I_CH).FirstOrDefault();
+                nrOfChannels = uint.Parse(DriveModuleModel.GetStringParam(t, parameterSet, DriveDataNameType.CouplingNrChannels));
+                DriveParameterType parameterType = parameterSet.Where((DriveParameterType type) => type.Name == DriveDataNameType.CouplingChannelMaxCurrent).FirstOrDefault();
                 // Start at double.MaxValue so the loop keeps the smallest current in the first
                 // table row; with no table the value stays double.MaxValue.
                 double val = double.MaxValue;

@@ -28,21 +28,21 @@ namespace CalreTra.TcDriveBase.Models
 
                 // ALLOWEDMAINSSUPPLY is required for power supplies: an empty string makes
                 // int.Parse throw.
-                allowedMainsSupply = (MainSupplyType)int.Parse(DriveModuleModel.GetStringParam(t, set, DriveDataNameType.ALLOWEDMAINSSUPPLY));
+                allowedMainsSupply = (MainSupplyType)int.Parse(DriveModuleModel.GetStringParam(t, set, DriveDataNameType.InfeedMainsSupply));
                 maxCapacitance = InfeedMaxCapacitance.CreateInfeedMaxCapacitance(set);
             }
             else
             {
-                allowedMainsSupply = MainSupplyType.UNDEFINED;
+                allowedMainsSupply = MainSupplyType.NONE;
                 maxCapacitance = InfeedMaxCapacitance.CreateInfeedMaxCapacitance(null);
             }
 
-            this.allowedMaxSupplyVoltage = keysToGet[DriveDataNameType.ALLOWEDMAXSUPPLYVOLTAGE];
-            this.allowedMinSupplyVoltage = keysToGet[DriveDataNameType.ALLOWEDMINSUPPLYVOLTAGE];
-            this.contCurrent = keysToGet[DriveDataNameType.CONTCURRENT];
-            this.efficiency = keysToGet[DriveDataNameType.EFFICIENCY];
-            this.peakCurrent = keysToGet[DriveDataNameType.PEAKCURRENT];
-            this.maxDcLinkVoltage = keysToGet[DriveDataNameType.MAXDCLINKVOLTAGE];
+            this.allowedMaxSupplyVoltage = keysToGet[DriveDataNameType.InfeedAllowedMaximalMainsSupplyVoltage];
+            this.allowedMinSupplyVoltage = keysToGet[DriveDataNameType.InfeedAllowedMinimalMainsSupplyVoltage];
+            this.contCurrent = keysToGet[DriveDataNameType.InfeedContCurrent];
+            this.efficiency = keysToGet[DriveDataNameType.InfeedEfficiency];
+            this.peakCurrent = keysToGet[DriveDataNameType.InfeedPeakCurrent];
+            this.maxDcLinkVoltage = keysToGet[DriveDataNameType.InfeedMaxDcLinkVoltage];
         }
 
         /// <summary>
@@ -56,10 +56,10 @@ namespace CalreTra.TcDriveBase.Models
             bool dataConsistent = this.contCurrent != null && this.peakCurrent != null && this.allowedMinSupplyVoltage != null && this.allowedMaxSupplyVoltage != null;
             if (dataConsistent)
             {
-                dataConsistent = dataConsistent && this.contCurrent != neededValues[DriveDataNameType.CONTCURRENT];
-                dataConsistent = dataConsistent && this.peakCurrent != neededValues[DriveDataNameType.PEAKCURRENT];
-                dataConsistent = dataConsistent && this.allowedMinSupplyVoltage != neededValues[DriveDataNameType.ALLOWEDMINSUPPLYVOLTAGE];
-                dataConsistent = dataConsistent && this.allowedMaxSupplyVoltage != neededValues[DriveDataNameType.ALLOWEDMAXSUPPLYVOLTAGE];
+                dataConsistent = dataConsistent && this.contCurrent != neededValues[DriveDataNameType.InfeedContCurrent];
+                dataConsistent = dataConsistent && this.peakCurrent != neededValues[DriveDataNameType.InfeedPeakCurrent];
+                dataConsistent = dataConsistent && this.allowedMinSupplyVoltage != neededValues[DriveDataNameType.InfeedAllowedMinimalMainsSupplyVoltage];
+                dataConsistent = dataConsistent && this.allowedMaxSupplyVoltage != neededValues[DriveDataNameType.InfeedAllowedMaximalMainsSupplyVoltage];
             }
             return dataConsistent;
         }
@@ -75,12 +75,12 @@ namespace CalreTra.TcDriveBase.Models
             {
                 return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>
                 {
-                    {DriveDataNameType.ALLOWEDMAXSUPPLYVOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))},
-                    {DriveDataNameType.ALLOWEDMINSUPPLYVOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))},
-                    {DriveDataNameType.CONTCURRENT, new DriveTuple<MDDouble>(new MDDouble(0, new CurrentUnit()))},
-                    {DriveDataNameType.EFFICIENCY, new DriveTuple<MDDouble>(new MDDouble(0, new ScaleUnit()))},
-                    {DriveDataNameType.PEAKCURRENT, new DriveTuple<MDDouble>(new MDDouble(0, new CurrentUnit()))},
-                    {DriveDataNameType.MAXDCLINKVOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))}
+                    {DriveDataNameType.InfeedAllowedMaximalMainsSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))},
+                    {DriveDataNameType.InfeedAllowedMinimalMainsSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))},
+                    {DriveDataNameType.InfeedContCurrent, new DriveTuple<MDDouble>(new MDDouble(0, new CurrentUnit()))},
+                    {DriveDataNameType.InfeedEfficiency, new DriveTuple<MDDouble>(new MDDouble(0, new ScaleUnit()))},
+                    {DriveDataNameType.InfeedPeakCurrent, new DriveTuple<MDDouble>(new MDDouble(0, new CurrentUnit()))},
+                    {DriveDataNameType.InfeedMaxDcLinkVoltage, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit()))}
                 };
             }
         }

@@ -44,13 +44,13 @@ namespace CalreTra.TcDriveBase.Models
       // set default settings
       if (model.IsInDriveGroup(2u) || model.IsInDriveGroup(8u))
       {
-        InfeedMainsSupply = MainSupplyType.AC_3Phase_400V;
+        InfeedMainsSupply = MainSupplyType.PHASE_3_AC;
         InfeedMainsSupplyVoltage = new MDDouble(400.0, new VoltageUnit());
         ChopperThresholdVoltage = new MDDouble(830.0, new VoltageUnit());
       }
       else if (model.IsInDriveGroup(4u) || model.IsInDriveGroup(16u))
       {
-        InfeedMainsSupply = MainSupplyType.DC_48V;
+        InfeedMainsSupply = MainSupplyType.PHASE_1_DC;
         InfeedMainsSupplyVoltage = new MDDouble(48.0, new VoltageUnit());
         ChopperThresholdVoltage = new MDDouble(50.0, new VoltageUnit());
       }
@@ -62,13 +62,13 @@ namespace CalreTra.TcDriveBase.Models
         {
           // The supply type stays three-phase 400 V while the voltage is 230 V; both values feed
           // every supply-dependent rating below.
-          InfeedMainsSupply = MainSupplyType.AC_3Phase_400V;
+          InfeedMainsSupply = MainSupplyType.PHASE_3_AC;
           InfeedMainsSupplyVoltage = new MDDouble(230.0, new VoltageUnit());
           ChopperThresholdVoltage = new MDDouble(410.0, new VoltageUnit());
         }
         else
         {
-          InfeedMainsSupply = MainSupplyType.AC_3Phase_400V;
+          InfeedMainsSupply = MainSupplyType.PHASE_3_AC;
           InfeedMainsSupplyVoltage = new MDDouble(400.0, new VoltageUnit());
           ChopperThresholdVoltage = new MDDouble(820.0, new VoltageUnit());
         }
@@ -76,15 +76,15 @@ namespace CalreTra.TcDriveBase.Models
       else
       {
         // all other modules
-        InfeedMainsSupply = MainSupplyType.AC_3Phase_400V;
+        InfeedMainsSupply = MainSupplyType.PHASE_3_AC;
         InfeedMainsSupplyVoltage = new MDDouble(400.0, new VoltageUnit());
         ChopperThresholdVoltage = new MDDouble(830.0, new VoltageUnit());
       }
 
       // modify MainSupply if not allowed
-      if (!this.Model.InfeedModule.getAllowedMainsSupply().HasFlag(MainSupplyType.AC_3Phase_400V) && this.Model.InfeedModule.getAllowedMainsSupply().HasFlag(MainSupplyType.AC_1Phase_230V))
+      if (!this.Model.InfeedModule.getAllowedMainsSupply().HasFlag(MainSupplyType.PHASE_3_AC) && this.Model.InfeedModule.getAllowedMainsSupply().HasFlag(MainSupplyType.PHASE_1_AC))
       {
-        InfeedMainsSupply = MainSupplyType.AC_1Phase_230V;
+        InfeedMainsSupply = MainSupplyType.PHASE_1_AC;
         InfeedMainsSupplyVoltage = new MDDouble(230.0, new VoltageUnit());
         ChopperThresholdVoltage = new MDDouble(470.0, new VoltageUnit());
       }
@@ -163,10 +163,10 @@ namespace CalreTra.TcDriveBase.Models
         if (this.OrderCode.StartsWith("PS"))
         {
           paramDefs.AddRange(new[]{
-                               new DoubleParameterDefinition("infeedContCurrent", CultureHelperBasic.Inst.GetTranslation("CurrentRatedOutput", cult), UnitType.Current), 
-                               new DoubleParameterDefinition("infeedPeakCurrent", CultureHelperBasic.Inst.GetTranslation("CurrentOutputMax", cult), UnitType.Current)});
-          paramValues.AddRange(new[]{(Model.InfeedModule.getContCurrent(MainSupplyType.DC_48V).ValueInSI), 
-                                   Model.InfeedModule.getPeakCurrent(MainSupplyType.DC_48V).ValueInSI});
+                               new DoubleParameterDefinition("infeedContCurrent", CultureHelperBasic.Inst.GetTranslation("CurrentRatedOutput", cult), UnitType.CURRENT), 
+                               new DoubleParameterDefinition("infeedPeakCurrent", CultureHelperBasic.Inst.GetTranslation("CurrentOutputMax", cult), UnitType.CURRENT)});
+          paramValues.AddRange(new[]{(Model.InfeedModule.getContCurrent(MainSupplyType.PHASE_1_DC).ValueInSI), 
+                                   Model.InfeedModule.getPeakCurrent(MainSupplyType.PHASE_1_DC).ValueInSI});
         }
         else
         {
@@ -176,15 +176,15 @@ namespace CalreTra.TcDriveBase.Models
             string supplyStringExtended = "";
             switch (supply)
             {
-              case MainSupplyType.DC_48V:
+              case MainSupplyType.PHASE_1_DC:
                 supplyString = "1-";
                 supplyStringExtended = "1dc";
                 break;
-              case MainSupplyType.AC_1Phase_230V:
+              case MainSupplyType.PHASE_1_AC:
                 supplyString = "1~";
                 supplyStringExtended = "1ac";
                 break;
-              case MainSupplyType.AC_3Phase_400V:
+              case MainSupplyType.PHASE_3_AC:
                 supplyString = "3~";
                 supplyStringExtended = "3ac";
                 break;
@@ -195,13 +195,13 @@ namespace CalreTra.TcDriveBase.Models
 
             // Blocks are added only for supply types the infeed permits, so the parameter count
             // varies per device.
-            if ((Model.InfeedModule.getAllowedMainsSupply() & supply) != MainSupplyType.Undefined)
+            if ((Model.InfeedModule.getAllowedMainsSupply() & supply) != MainSupplyType.NONE)
             {
               paramDefs.AddRange(new[]{
-                                 new DoubleParameterDefinition("infeedMinVoltage" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedMinVoltage", cult) + " " + supplyString, UnitType.Voltage), 
-                                 new DoubleParameterDefinition("infeedMaxVoltage" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedMaxVoltage", cult) + " " + supplyString, UnitType.Voltage), 
-                                 new DoubleParameterDefinition("infeedContCurrent" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedContCurrent", cult) + " " + supplyString, UnitType.Current), 
-                                 new DoubleParameterDefinition("infeedPeakCurrent" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedMaxCurrent", cult) + " " + supplyString, UnitType.Current)});
+                                 new DoubleParameterDefinition("infeedMinVoltage" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedMinVoltage", cult) + " " + supplyString, UnitType.VOLTAGE), 
+                                 new DoubleParameterDefinition("infeedMaxVoltage" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedMaxVoltage", cult) + " " + supplyString, UnitType.VOLTAGE), 
+                                 new DoubleParameterDefinition("infeedContCurrent" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedContCurrent", cult) + " " + supplyString, UnitType.CURRENT), 
+                                 new DoubleParameterDefinition("infeedPeakCurrent" + supplyStringExtended, CultureHelperBasic.Inst.GetTranslation("InfeedMaxCurrent", cult) + " " + supplyString, UnitType.CURRENT)});
               paramValues.AddRange(new[]{(Model.InfeedModule.getAllowedMinSupplyVoltage(supply).ValueInSI), 
                                        (Model.InfeedModule.getAllowedMaxSupplyVoltage(supply).ValueInSI), 
                                        (Model.InfeedModule.getContCurrent(supply).ValueInSI), 
@@ -214,9 +214,9 @@ namespace CalreTra.TcDriveBase.Models
       if (isAxisModule)
       {
         paramDefs.AddRange(new[]{
-                           new DoubleParameterDefinition("nr", CultureHelperBasic.Inst.GetTranslation("NumberofChannels", cult), UnitType.Counter), 
-                           new DoubleParameterDefinition("contCurrent", CultureHelperBasic.Inst.GetTranslation("ChannelNomCurrent", cult), UnitType.Current), 
-                           new DoubleParameterDefinition("peakCurrent", CultureHelperBasic.Inst.GetTranslation("ChannelPeakCurrent", cult), UnitType.Current)});
+                           new DoubleParameterDefinition("nr", CultureHelperBasic.Inst.GetTranslation("NumberofChannels", cult), UnitType.SCALAR), 
+                           new DoubleParameterDefinition("contCurrent", CultureHelperBasic.Inst.GetTranslation("ChannelNomCurrent", cult), UnitType.CURRENT), 
+                           new DoubleParameterDefinition("peakCurrent", CultureHelperBasic.Inst.GetTranslation("ChannelPeakCurrent", cult), UnitType.CURRENT)});
         paramValues.AddRange(new[]{AxisNrOfChannels, GetAxisContCurrent().ValueInSI, GetAxisPeakCurrent().ValueInSI});
         // Device totals are listed only for multi-channel modules; single-channel modules would
         // repeat the channel values.
@@ -224,27 +224,27 @@ namespace CalreTra.TcDriveBase.Models
         {
           // multiple channels: add channel parameters
           paramDefs.AddRange(new[]{
-                             new DoubleParameterDefinition("contDeviceCurrent", CultureHelperBasic.Inst.GetTranslation("DeviceNomCurrent", cult), UnitType.Current), 
-                             new DoubleParameterDefinition("peakDeviceCurrent", CultureHelperBasic.Inst.GetTranslation("DevicePeakCurrent", cult), UnitType.Current)});
+                             new DoubleParameterDefinition("contDeviceCurrent", CultureHelperBasic.Inst.GetTranslation("DeviceNomCurrent", cult), UnitType.CURRENT), 
+                             new DoubleParameterDefinition("peakDeviceCurrent", CultureHelperBasic.Inst.GetTranslation("DevicePeakCurrent", cult), UnitType.CURRENT)});
           paramValues.AddRange(new[]{GetAxisContDeviceCurrent().ValueInSI, GetAxisPeakDeviceCurrent().ValueInSI});
         }
       }
 
       if (isCapacitance)
       {
-        paramDefs.Add(new DoubleParameterDefinition("cap", CultureHelperBasic.Inst.GetTranslation("Capacitance", cult), UnitType.Capacitance));
+        paramDefs.Add(new DoubleParameterDefinition("cap", CultureHelperBasic.Inst.GetTranslation("Capacitance", cult), UnitType.CAPACITANCE));
         paramValues.Add(Capacitance.ValueInSI);
       }
 
       if (isBrakingModule)
       {
-        paramDefs.Add(new DoubleParameterDefinition("bleederContPower", CultureHelperBasic.Inst.GetTranslation("BrakeResistanceRatedPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("Internal", cult), UnitType.Power));
+        paramDefs.Add(new DoubleParameterDefinition("bleederContPower", CultureHelperBasic.Inst.GetTranslation("BrakeResistanceRatedPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("Internal", cult), UnitType.POWER));
         paramValues.Add(BleederContPower.ValueInSI);
         foreach (var factor in Model.ResistanceModule.getOverloadFactorsDutyCycles())
         {
           // Each duty cycle factor gets its own key suffix and label; a factor of 0.5 is shown as
           // 50 %.
-          paramDefs.Add(new DoubleParameterDefinition("bleederPeakPower" + factor.ToString(), CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("Internal", cult) + " " + (factor * 100).ToString() + " % " + CultureHelperBasic.Inst.GetTranslation("DutyCycle", cult), UnitType.Power));
+          paramDefs.Add(new DoubleParameterDefinition("bleederPeakPower" + factor.ToString(), CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("Internal", cult) + " " + (factor * 100).ToString() + " % " + CultureHelperBasic.Inst.GetTranslation("DutyCycle", cult), UnitType.POWER));
           paramValues.Add(getBleederPeakPower(factor).ValueInSI);
         }
       }
@@ -252,9 +252,9 @@ namespace CalreTra.TcDriveBase.Models
       if (isChopper)
       {
         paramDefs.AddRange(new[]{
-                           new DoubleParameterDefinition("chopperContPower", CultureHelperBasic.Inst.GetTranslation("BrakeResistanceRatedPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("External", cult), UnitType.Power), 
-                           new DoubleParameterDefinition("chopperPeakPower", CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("External", cult), UnitType.Power), 
-                           new DoubleParameterDefinition("maxDcLinkVoltage", CultureHelperBasic.Inst.GetTranslation("Max", cult) + " " + CultureHelperBasic.Inst.GetTranslation("DcLinkVoltage", cult), UnitType.Voltage)});
+                           new DoubleParameterDefinition("chopperContPower", CultureHelperBasic.Inst.GetTranslation("BrakeResistanceRatedPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("External", cult), UnitType.POWER), 
+                           new DoubleParameterDefinition("chopperPeakPower", CultureHelperBasic.Inst.GetTranslation("BrakeResistancePeakPower", cult) + " " + CultureHelperBasic.Inst.GetTranslation("External", cult), UnitType.POWER), 
+                           new DoubleParameterDefinition("maxDcLinkVoltage", CultureHelperBasic.Inst.GetTranslation("Max", cult) + " " + CultureHelperBasic.Inst.GetTranslation("DcLinkVoltage", cult), UnitType.VOLTAGE)});
         paramValues.AddRange(new[]{ChopperContPower.ValueInSI, 
                                  ChopperPeakPower.ValueInSI, 
                                  ChopperMaxThresholdVoltage.ValueInSI});
@@ -272,7 +272,7 @@ namespace CalreTra.TcDriveBase.Models
 
     protected override DSType DataSheetType
     {
-      get { return DSType.PRD; }
+      get { return DSType.Drive; }
     }
 
     public override bool HasPicture
@@ -297,7 +297,7 @@ namespace CalreTra.TcDriveBase.Models
       }
       if (!string.IsNullOrEmpty(pictureId))
       {
-        addFileSet = AddFilePool.Instance.GetPngFile(pictureId, DSType.PRD);
+        addFileSet = AddFilePool.Instance.GetPngFile(pictureId, DSType.Drive);
       }
       return AddFileUtil.GetPicture(addFileSet, fileType);
     }
@@ -313,7 +313,7 @@ namespace CalreTra.TcDriveBase.Models
       string pictureId = null;
       AddFilePool.AddFileSet addFileSet = null;
       // Perspectives other than top and front leave the id null, so a null file set is passed on.
-      if (persp == PicturePerspective.Top)
+      if (persp == PicturePerspective.Orthogonal)
       {
         pictureId = Model.PictureID;
       }
@@ -323,7 +323,7 @@ namespace CalreTra.TcDriveBase.Models
       }
       if (!string.IsNullOrEmpty(pictureId))
       {
-        addFileSet = AddFilePool.Instance.GetPngFile(pictureId, DSType.PRD);
+        addFileSet = AddFilePool.Instance.GetPngFile(pictureId, DSType.Drive);
       }
       return AddFileUtil.GetPicture(addFileSet, fileType);
     }
@@ -363,11 +363,11 @@ namespace CalreTra.TcDriveBase.Models
         // check mains supply
         switch (InfeedMainsSupply)
         {
-          case MainSupplyType.DC_48V:
+          case MainSupplyType.PHASE_1_DC:
             // for axis module 48V infeeds, input at X3 is direct connected to dc link (at the module)
             return InfeedMainsSupplyVoltage;
-          case MainSupplyType.AC_1Phase_230V:
-          case MainSupplyType.AC_3Phase_400V:
+          case MainSupplyType.PHASE_1_AC:
+          case MainSupplyType.PHASE_3_AC:
             // Peak of the sine, taken as the DC link voltage of a rectified AC supply: 400 V gives
             // about 566 V, 230 V about 325 V.
             return InfeedMainsSupplyVoltage * Math.Sqrt(2);
@@ -380,7 +380,7 @@ namespace CalreTra.TcDriveBase.Models
     //**********************************************************
     /// <summary>
     /// Set/Gets mains supply for infeed module
-    /// Default: MainSupplyType.AC_3Phase_400V
+    /// Default: MainSupplyType.PHASE_3_AC
     /// </summary>
     //**********************************************************
     public MainSupplyType InfeedMainsSupply { get; set; }
@@ -436,7 +436,7 @@ namespace CalreTra.TcDriveBase.Models
     /// <param name="umain">Mains voltage</param>
     /// <returns></returns>
     //**********************************************************
-    public MDDouble GetCabinetPowerLoss(MDDouble nomInfeedPower, MDDouble nomAxisCurrent, MainSupplyType supply = MainSupplyType.Undefined, MDDouble umain = null)
+    public MDDouble GetCabinetPowerLoss(MDDouble nomInfeedPower, MDDouble nomAxisCurrent, MainSupplyType supply = MainSupplyType.NONE, MDDouble umain = null)
     {
       // Returns null when the model has no loss calculator; callers must handle that.
       if (Model.CabinetPowerLossCalculator != null)

@@ -16,7 +16,7 @@ namespace CalreTra.TcDriveBase.Models
         private List<DriveModule> axisModuleList;
         private List<DriveModule> devicesModuleList;
 
-        public DriveModuleGroup(MainSupplyType supply = MainSupplyType.THREE_PHASE_MAINS, MDDouble supplyVoltage = null, MDDouble chopperThresholdVoltage = null, MDDouble additionalCapacitance = null)
+        public DriveModuleGroup(MainSupplyType supply = MainSupplyType.PHASE_3_AC, MDDouble supplyVoltage = null, MDDouble chopperThresholdVoltage = null, MDDouble additionalCapacitance = null)
         {
             axisModuleList = new List<DriveModule>();
             devicesModuleList = new List<DriveModule>();
@@ -126,14 +126,14 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (InfeedMainsSupply)
                 {
-                    case MainSupplyType.SINGLE_PHASE_CONDUCTOR:
+                    case MainSupplyType.PHASE_1_DC:
                         return InfeedMainsSupplyVoltage;
-                    case MainSupplyType.SINGLE_PHASE_CABLE:
-                    case MainSupplyType.THREE_PHASE_MAINS:
+                    case MainSupplyType.PHASE_1_AC:
+                    case MainSupplyType.PHASE_3_AC:
                         // Rectified peak of the mains voltage: 400 V * sqrt(2) ≈ 565.7 V.
                         return InfeedMainsSupplyVoltage * Math.Sqrt(2);
                     default:
-                    case MainSupplyType.DC_LINK_CABLE:
+                    case MainSupplyType.NONE:
                         // Unknown supply types fall through to the DC-link case and give 0 V, so
                         // dependent powers become 0 as well.
                         return new MDDouble(0, new VoltageUnit());
@@ -285,7 +285,7 @@ namespace CalreTra.TcDriveBase.Models
 
                 // Starts with all supply types allowed and ANDs in each power supply's set.
                 // Without power supplies, all types remain allowed.
-                return foreachSumation(MainSupplyType.DC_LINK_CABLE | MainSupplyType.THREE_PHASE_MAINS | MainSupplyType.SINGLE_PHASE_CABLE | MainSupplyType.SINGLE_PHASE_CONDUCTOR, (a, b) => (b.Model.isPowerSupply) ? a & b.Model.InfeedModule.getAllowedMainsSupply() : a);
+                return foreachSumation(MainSupplyType.NONE | MainSupplyType.PHASE_3_AC | MainSupplyType.PHASE_1_AC | MainSupplyType.PHASE_1_DC, (a, b) => (b.Model.isPowerSupply) ? a & b.Model.InfeedModule.getAllowedMainsSupply() : a);
             }
         }
         public MDDouble InfeedAllowedMinSupplyVoltage
@@ -314,15 +314,15 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (InfeedMainsSupply)
                 {
-                    case MainSupplyType.SINGLE_PHASE_CONDUCTOR:
+                    case MainSupplyType.PHASE_1_DC:
                         return InfeedMainsSupplyVoltage * InfeedContCurrent;
-                    case MainSupplyType.SINGLE_PHASE_CABLE:
+                    case MainSupplyType.PHASE_1_AC:
                         return InfeedMainsSupplyVoltage * InfeedContCurrent;
-                    case MainSupplyType.THREE_PHASE_MAINS:
+                    case MainSupplyType.PHASE_3_AC:
                         // Three-phase power is U * I * sqrt(3): 400 V * 10 A * 1.732 ≈ 6928 W.
                         return InfeedMainsSupplyVoltage * InfeedContCurrent * Math.Sqrt(3);
                     default:
-                    case MainSupplyType.DC_LINK_CABLE:
+                    case MainSupplyType.NONE:
                         // For DC_LINK_CABLE, InfeedDCLinkVoltage is 0, so this power is 0.
                         return InfeedDCLinkVoltage * InfeedContCurrent;
                 }
@@ -334,14 +334,14 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (InfeedMainsSupply)
                 {
-                    case MainSupplyType.SINGLE_PHASE_CONDUCTOR:
+                    case MainSupplyType.PHASE_1_DC:
                         return InfeedMainsSupplyVoltage * InfeedPeakCurrent;
-                    case MainSupplyType.SINGLE_PHASE_CABLE:
+                    case MainSupplyType.PHASE_1_AC:
                         return InfeedMainsSupplyVoltage * InfeedPeakCurrent;
-                    case MainSupplyType.THREE_PHASE_MAINS:
+                    case MainSupplyType.PHASE_3_AC:
                         return InfeedMainsSupplyVoltage * InfeedPeakCurrent * Math.Sqrt(3);
                     default:
-                    case MainSupplyType.DC_LINK_CABLE:
+                    case MainSupplyType.NONE:
                         return InfeedDCLinkVoltage * InfeedPeakCurrent;
                 }
             }

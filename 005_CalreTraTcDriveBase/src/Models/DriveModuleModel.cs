@@ -18,7 +18,7 @@ namespace CalreTra.TcDriveBase.Models
         private DriveModuleModel(DriveFunctionType type)
         {
             this.type = type;
-            this.ReleaseState = ReleaseEnumType.Undefined;
+            this.ReleaseState = ReleaseEnumType.noRelease;
             this.PossibleBrakingResistanceOption = BrakeResistanceOption.NONE;
         }
 
@@ -30,7 +30,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             var converter = EnumerationFlag<DriveFunctionType>.FromValue(
                 uint.Parse(
-                    t.Parameter.Where(type => type.Name == DriveDataNameType.FUNCTIONALITIES).Select(type => type.Data.Value).FirstOrDefault()));
+                    t.Parameter.Where(type => type.Name == DriveDataNameType.ModuleTypes).Select(type => type.Data.Value).FirstOrDefault()));
 
             // create drive model
             var m = new DriveModuleModel(converter);
@@ -39,7 +39,7 @@ namespace CalreTra.TcDriveBase.Models
             m.DriveGroupNameTmp = t.GroupType;
 
             //additional drive group names
-            var p = t.Parameter.Where(data => data.Name == DriveDataNameType.DRIVEGROUPS).FirstOrDefault();
+            var p = t.Parameter.Where(data => data.Name == DriveDataNameType.AdditionalDriveGroups).FirstOrDefault();
             // Only the first row of the DRIVEGROUPS table is read; a null list means the sheet
             // lists no extra groups.
             if (p != null && p.DataTable != null)
@@ -55,7 +55,7 @@ namespace CalreTra.TcDriveBase.Models
 
 
             //Documentation
-            p = t.Parameter.Where(data => data.Name == DriveDataNameType.DOCUMENTATION).FirstOrDefault();
+            p = t.Parameter.Where(data => data.Name == DriveDataNameType.Documentation).FirstOrDefault();
             if (p != null && p.DataTable != null)
             {
                 m.Documentation = new DocumentationStorage(p.DataTable);
@@ -65,7 +65,7 @@ namespace CalreTra.TcDriveBase.Models
 
 
             // Picture-IDs
-            p = t.Parameter.Where(data => data.Name == DriveDataNameType.PICTUREID).FirstOrDefault();
+            p = t.Parameter.Where(data => data.Name == DriveDataNameType.ImageID).FirstOrDefault();
             // The picture table must have exactly two rows of equal length, keys in the first and
             // values in the second; any other shape leaves both picture IDs unset.
             if (p != null && p.DataTable != null && p.DataTable.Length == 2 && p.DataTable[0].item.Length == p.DataTable[1].item.Length)
@@ -81,11 +81,11 @@ namespace CalreTra.TcDriveBase.Models
                 }
             }
 
-            m.DrawingID = GetStringParam(t, DriveDataNameType.DRAWINGID);
-            m.DimensionSheetLink = GetStringParam(t, DriveDataNameType.DIMENSIONSHEETLINK);
-            m.EplanLink = GetStringParam(t, DriveDataNameType.EPLANLINK);
-            m.StepModelLink = GetStringParam(t, DriveDataNameType.STEPMODELLINK);
-            m.StepModelID = GetStringParam(t, DriveDataNameType.STEPMODELID);
+            m.DrawingID = GetStringParam(t, DriveDataNameType.MeasurementSheet);
+            m.DimensionSheetLink = GetStringParam(t, DriveDataNameType.Dimensions);
+            m.EplanLink = GetStringParam(t, DriveDataNameType.EPLANmacro);
+            m.StepModelLink = GetStringParam(t, DriveDataNameType.CADdrawing);
+            m.StepModelID = GetStringParam(t, DriveDataNameType.StepFileId);
 
             m.GeneralOrderCode = t.OrderCode;
             m.ReleaseState = IArticleUtil.getLocalReleaseDefinition(t.ReleaseDefinition);
@@ -94,7 +94,7 @@ namespace CalreTra.TcDriveBase.Models
 
             #region DriveUsage
             int usage = 0;
-            string usageString = GetStringParam(t, DriveDataNameType.DRIVEUSAGE);
+            string usageString = GetStringParam(t, DriveDataNameType.Usage);
             // A missing or non-numeric usage value falls back to Internal.
             if (!string.IsNullOrEmpty(usageString) && int.TryParse(usageString, out usage))
                 m.DriveUsage = UsageEnum.CreateUsageEnum((ArticleUsageEnumType)usage);
@@ -105,18 +105,18 @@ namespace CalreTra.TcDriveBase.Models
             #region AllowedMaxNomDcLink AllowedMinNomDcLink
             // Only the multi-phase entry of the tuple is kept for the DC link limits; if the
             // parameter is absent the limit stays null and CheckUmain will throw on it.
-            var mddoubleVals = DriveModuleModel.GetMDDoubleParam(t, DriveDataNameType.ALLOWEDMAXNOMDCLINK);
+            var mddoubleVals = DriveModuleModel.GetMDDoubleParam(t, DriveDataNameType.MaximalNominalDCLinkVoltage);
             if (mddoubleVals != null)
-                m.AllowedMaxNomDcLink = mddoubleVals[MainSupplyType.MULTI_PHASE_SUPPLY];
+                m.AllowedMaxNomDcLink = mddoubleVals[MainSupplyType.PHASE_3_AC];
 
-            mddoubleVals = DriveModuleModel.GetMDDoubleParam(t, DriveDataNameType.ALLOWEDMINNOMDCLINK);
+            mddoubleVals = DriveModuleModel.GetMDDoubleParam(t, DriveDataNameType.MinimalNominalDCLinkVoltage);
             if (mddoubleVals != null)
-                m.AllowedMinNomDcLink = mddoubleVals[MainSupplyType.MULTI_PHASE_SUPPLY];
+                m.AllowedMinNomDcLink = mddoubleVals[MainSupplyType.PHASE_3_AC];
             #endregion
 
             // The option is parsed as unsigned and then cast through int, so a negative text value
             // throws here instead of producing a negative enum.
-            var pBRVal = GetStringParam(t, DriveDataNameType.BR_OPTION);
+            var pBRVal = GetStringParam(t, DriveDataNameType.ChopperPossibleResistanceOption);
             if (!string.IsNullOrEmpty(pBRVal))
                 m.PossibleBrakingResistanceOption = (BrakeResistanceOption)(int)uint.Parse(pBRVal);
 
@@ -374,7 +374,7 @@ namespace CalreTra.TcDriveBase.Models
         public bool CheckUmain(MDDouble umain, MainSupplyType supplyType)
         {
             double uval = umain.ValueInSI;
-            if(supplyType == MainSupplyType.SINGLE_PHASE_SUPPLY || supplyType == MainSupplyType.MULTI_PHASE_SUPPLY)
+            if(supplyType == MainSupplyType.PHASE_1_AC || supplyType == MainSupplyType.PHASE_3_AC)
             {
                 uval = uval * Math.Sqrt(2);
             }
@@ -397,7 +397,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             if (isAxisModule)
             {
-                var cableMax = AxisModule.getMotorChokeCableLength(MainSupplyType.MULTI_PHASE_SUPPLY).ValueInSI;
+                var cableMax = AxisModule.getMotorChokeCableLength(MainSupplyType.PHASE_3_AC).ValueInSI;
                 return cableMax > 0 && cableLength > cableMax;
             }
             return false;

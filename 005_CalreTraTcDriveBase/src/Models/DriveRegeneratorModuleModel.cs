@@ -15,10 +15,10 @@ namespace CalreTra.TcDriveBase.Models
                 // in.
                 return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>()
                 {
-                    { DriveDataNameType.allowedMinSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
-                    { DriveDataNameType.allowedMaxSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
-                    { DriveDataNameType.minimalSetableDCLinkVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
-                    { DriveDataNameType.maximalSetableDCLinkVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))}
+                    { DriveDataNameType.RegeneratorAllowedMinimalMainsSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
+                    { DriveDataNameType.RegeneratorAllowedMaximalMainsSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
+                    { DriveDataNameType.RegeneratorMinimalDCVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))},
+                    { DriveDataNameType.RegeneratorMaximalDCVoltage, new DriveTuple<MDDouble>(new MDDouble(0.0, new VoltageUnit()))}
                 };
             }
         }
@@ -39,7 +39,7 @@ namespace CalreTra.TcDriveBase.Models
 
                 // int.Parse throws when the allowed mains supply is missing. The value is used as
                 // bit flags in IsAllowedMainsSupply.
-                this.allowedMainsSupply = (MainSupplyType)int.Parse(DriveModuleModel.GetStringParam(t, regeneratorParams, DriveDataNameType.allowedMainsSupply));
+                this.allowedMainsSupply = (MainSupplyType)int.Parse(DriveModuleModel.GetStringParam(t, regeneratorParams, DriveDataNameType.RegeneratorMainsSupply));
 
                 this.nominalPowerConfig = RegeneratorPowerConfig.CreateRegeneratorPowerConfig(regeneratorParams);
             }
@@ -51,21 +51,21 @@ namespace CalreTra.TcDriveBase.Models
                 this.nominalPowerConfig = null;
             }
 
-            this.allowedMinSupplyVoltage = parms[DriveDataNameType.allowedMinSupplyVoltage];
-            this.allowedMaxSupplyVoltage = parms[DriveDataNameType.allowedMaxSupplyVoltage];
+            this.allowedMinSupplyVoltage = parms[DriveDataNameType.RegeneratorAllowedMinimalMainsSupplyVoltage];
+            this.allowedMaxSupplyVoltage = parms[DriveDataNameType.RegeneratorAllowedMaximalMainsSupplyVoltage];
 
             // Only the THREE supply entry is kept. The values stay null when the parameter is
             // missing.
-            var tmp = parms[DriveDataNameType.minimalSetableDCLinkVoltage];
+            var tmp = parms[DriveDataNameType.RegeneratorMinimalDCVoltage];
             if(tmp != null)
             {
-                this.minimalSetableDCLinkVoltage = tmp[MainSupplyType.THREE];
+                this.minimalSetableDCLinkVoltage = tmp[MainSupplyType.PHASE_3_AC];
             }
 
-            tmp = parms[DriveDataNameType.maximalSetableDCLinkVoltage];
+            tmp = parms[DriveDataNameType.RegeneratorMaximalDCVoltage];
             if (tmp != null)
             {
-                this.maximalSetableDCLinkVoltage = tmp[MainSupplyType.THREE];
+                this.maximalSetableDCLinkVoltage = tmp[MainSupplyType.PHASE_3_AC];
             }
         }
 
@@ -87,8 +87,8 @@ namespace CalreTra.TcDriveBase.Models
                 
                 // Reference comparison against new default instances, so only the null check above
                 // has any effect.
-                retVal &= (allowedMinSupplyVoltage != MDDoubleParameterDefaults[DriveDataNameType.allowedMinSupplyVoltage]);
-                retVal &= (allowedMaxSupplyVoltage != MDDoubleParameterDefaults[DriveDataNameType.allowedMaxSupplyVoltage]);
+                retVal &= (allowedMinSupplyVoltage != MDDoubleParameterDefaults[DriveDataNameType.RegeneratorAllowedMinimalMainsSupplyVoltage]);
+                retVal &= (allowedMaxSupplyVoltage != MDDoubleParameterDefaults[DriveDataNameType.RegeneratorAllowedMaximalMainsSupplyVoltage]);
             }
 
             return retVal;

@@ -14,7 +14,7 @@ namespace CalreTra.TcDriveBase.Models
 
             // Only the drive's own parameter list is read. The axis-style parameter sets are not
             // used for this value.
-            var strBrakeResistanceOrderCode = DriveModuleModel.GetStringParam(t.Parameter, DriveDataNameType.brakeResistance);
+            var strBrakeResistanceOrderCode = DriveModuleModel.GetStringParam(t.Parameter, DriveDataNameType.InternalBrakingResistance);
 
             if (!String.IsNullOrEmpty(strBrakeResistanceOrderCode))
             {

@@ -31,9 +31,9 @@ namespace CalreTra.TcDriveBase.Models
         {
             get
             {
-                if (x == MainSupplyType.MainSupply1) return this.Item1;
-                if (x == MainSupplyType.MainSupply2) return this.Item2;
-                if (x == MainSupplyType.MainSupply3) return this.Item3;
+                if (x == MainSupplyType.PHASE_1_DC) return this.Item1;
+                if (x == MainSupplyType.PHASE_1_AC) return this.Item2;
+                if (x == MainSupplyType.PHASE_3_AC) return this.Item3;
                 else return default(T);
             }
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using CalreTra.TcDriveBase.Models;
 using Privalix.TcDriveCommon.Culture;
-using Privalix.TcDriveCommon.Facet.Provider;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
 
@@ -142,7 +141,7 @@ namespace CalreTra.TcDriveBase.Models
                             }
                             break;
                         }
-                    case FeedbackDataNameType.DisplayedRelativePositionInterface:
+                    case FeedbackDataNameType.RelativePositionInterface:
                         // RelativePositionInterfaceType
                         {
                             if (param.Data != null && double.TryParse(param.Data.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out val))
@@ -151,7 +150,7 @@ namespace CalreTra.TcDriveBase.Models
                             }
                             break;
                         }
-                    case FeedbackDataNameType.MaxContinouousOperatingSpeed:
+                    case FeedbackDataNameType.MaxContinousOperationSpeed:
                         // MaxContinousOperationSpeed
                         {
                             // Unlike the enum cases, there is no null or parse guard here.
@@ -160,92 +159,92 @@ namespace CalreTra.TcDriveBase.Models
                             mod.MaxContinousOperationSpeed = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.MaximumTemperatureFeedbackDelivery:
+                    case FeedbackDataNameType.MaxTemperature:
                         // MaxTemperature 
                         {
                             mod.MaxTemperature = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.NumberOfClockCyclesForMultiPosition:
+                    case FeedbackDataNameType.AbsolutePositionData_NumberOfClockCyclesForMultiPos:
                         //NumberOfClockCyclesForMultiPos
                         {
                             mod.AbsolutePositionData.NumberOfClockCyclesForMultiPos = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.NumberOfClockCyclesForSinglePosition:
+                    case FeedbackDataNameType.AbsolutePositionData_NumberOfClockCyclesForSinglePos:
                         //NumberOfClockCyclesForSinglePos
                         {
                             mod.AbsolutePositionData.NumberOfClockCyclesForSinglePos = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
            
-                    case FeedbackDataNameType.ResolutionForMultiturn:
+                    case FeedbackDataNameType.AbsolutePositionData_ResolutionMultiPos:
                         //ResolutionMultiPos
                         {
                             mod.AbsolutePositionData.ResolutionMultiPos = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.ResolutionForSingleturn:
+                    case FeedbackDataNameType.AbsolutePositionData_ResolutionSinglePos:
                         //ResolutionSinglePos
                         {
                             mod.AbsolutePositionData.ResolutionSinglePos = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.LinearResolutionNumerator:
+                    case FeedbackDataNameType.AbsolutePositionData_LinearResolution_Numerator:
                         //LinearResolutionNumerator
                         {
                             mod.AbsolutePositionData.LinearResolutionNumerator = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.LinearResolutionDenominator:
+                    case FeedbackDataNameType.AbsolutePositionData_LinearResolution_Denominator:
                         //LinearResolutionDenominator
                         {
                             mod.AbsolutePositionData.LinearResolutionDenominator = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.ExcitationFrequency:
+                    case FeedbackDataNameType.AbsolutePositionData_Resolver_ExcitationFrequency:
                         //ExcitationFrequency
                         {
                             mod.AbsolutePositionData.Resolver.ExcitationFrequency = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.NumberOfExcitationFrequencyPoles:
+                    case FeedbackDataNameType.AbsolutePositionData_Resolver_NumberOfPoles:
                         //NumberOfPoles
                         {
                             mod.AbsolutePositionData.Resolver.NumberOfPoles = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.PhaseShift:
+                    case FeedbackDataNameType.AbsolutePositionData_Resolver_PhaseShift:
                         //PhaseShift
                         {
                             mod.AbsolutePositionData.Resolver.PhaseShift = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.TransformationRatio:
+                    case FeedbackDataNameType.AbsolutePositionData_Resolver_TransformationRatio:
                         //TransformationRatio
                         {
                             mod.AbsolutePositionData.Resolver.TransformationRatio = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.NumberOfIncrements:
+                    case FeedbackDataNameType.RelativePositonData_ResolutionPerRotation:
                         //ResolutionPerRotation
                         {
                             mod.RelativePositionData.ResolutionPerRotation = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.SignalPeriodLength:
+                    case FeedbackDataNameType.RelativePositonData_LengthPerSignalPeriod:
                         //LengthPerSignalPeriod
                         {
                             mod.RelativePositionData.LengthPerSignalPeriod = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.DelaytimeAfterPowerUp:
+                    case FeedbackDataNameType.PowerManagement_DelayTimeAfterPowerUp:
                         //DelayTimeAfterPowerUp
                         {
                             mod.PowerManagement.DelayTimeAfterPowerUp = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.PowerSupply:
+                    case FeedbackDataNameType.PowerManagement_PowerSupply:
                         //PowerSupply
                         {
                             // This follows the same parse-and-truncate rule as Kind. An unparsable
@@ -256,7 +255,7 @@ namespace CalreTra.TcDriveBase.Models
                             }
                             break;
                         }
-                    case FeedbackDataNameType.BiSSCrcPolynomial:
+                    case FeedbackDataNameType.AbsolutePositionData_SensorMode_CrcPolynomial:
                         //CrcPolynomial
                         {
                             // Only the three drive-bus absolute interfaces keep a CRC polynomial.
@@ -265,25 +264,25 @@ namespace CalreTra.TcDriveBase.Models
                             // AbsolutePositionInterface as set so far, so the interface parameter
                             // must come earlier in the same array or in fb.Parameter, or the
                             // polynomial is dropped.
-                            if (mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_DailyCycle_AbsolutePositionEncoderViaDataTelegram &&
-                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlTelegramOnly &&
-                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlAndDataTelegram)
+                            if (mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item1BiSSB &&
+                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item6BiSSCunidirectional &&
+                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item5BiSSC)
                             {
                                 continue;
                             }
                             mod.AbsolutePositionData.BiSS.CrcPolynomial = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.BiSSDataLayout:
+                    case FeedbackDataNameType.AbsolutePositionData_SensorMode_DataLayout:
                         //DataLayout
                         {
                             // Unlike the CRC cases, this gate does not skip the parameter. It
                             // falls through to 'break', so the effect is the same, and the data
                             // layout is only set for the three drive-bus interfaces. It depends on
                             // the interface having been read before this parameter.
-                            if (mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.DriveBus_DailyCycle_AbsolutePositionEncoderViaDataTelegram ||
-                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlTelegramOnly ||
-                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlAndDataTelegram)
+                            if (mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item1BiSSB ||
+                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item6BiSSCunidirectional ||
+                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                             {
                                 if (param.Data != null && double.TryParse(param.Data.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out val))
                                 {
@@ -292,27 +291,27 @@ namespace CalreTra.TcDriveBase.Models
                             }
                             break;
                         }
-                    case FeedbackDataNameType.BiSSCrcPolynomial2:
+                    case FeedbackDataNameType.AbsolutePositionData_SensorMode_InvertedCrc:
                         {
                             //CrcPolynomial
-                            if (mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_DailyCycle_AbsolutePositionEncoderViaDataTelegram &&
-                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlTelegramOnly &&
-                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlAndDataTelegram)
+                            if (mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item1BiSSB &&
+                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item6BiSSCunidirectional &&
+                                    mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item5BiSSC)
                             {
                                 continue;
                             }
                             mod.AbsolutePositionData.BiSS.CrcPolynomial = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
-                    case FeedbackDataNameType.MaximumCalculationTime:
+                    case FeedbackDataNameType.AbsolutePositionData_SensorMode_MaxCalculationTime:
                         //MaxPostionCalculationTime
                         {
                             // The calculation time is kept only for the drive-bus interfaces. It
                             // is subject to the same order dependency on AbsolutePositionInterface
                             // as the CRC polynomial.
-                            if (mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_DailyCycle_AbsolutePositionEncoderViaDataTelegram &&
-                                   mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlTelegramOnly &&
-                                   mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlAndDataTelegram)
+                            if (mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item1BiSSB &&
+                                   mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item6BiSSCunidirectional &&
+                                   mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item5BiSSC)
                             {
                                 continue;
                             }
@@ -324,13 +323,13 @@ namespace CalreTra.TcDriveBase.Models
                         }
                     // Both parameter names write the same MaxClockSpeed, so whichever appears
                     // later wins. The value is only stored for the drive-bus interfaces.
-                    case FeedbackDataNameType.InfoSSIMaxClockSpeed:
+                    case FeedbackDataNameType.AbsolutePositionData_RegisterMode_MaxClockSpeed:
                     //MaxClockSpeed
-                    case FeedbackDataNameType.MaximumClockPulseCyclicalCommunication:
+                    case FeedbackDataNameType.AbsolutePositionData_SensorMode_MaxClockSpeed:
                         {
-                            if (mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.DriveBus_DailyCycle_AbsolutePositionEncoderViaDataTelegram ||
-                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlTelegramOnly ||
-                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlAndDataTelegram)
+                            if (mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item1BiSSB ||
+                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item6BiSSCunidirectional ||
+                                    mod.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                             {
                                 mod.AbsolutePositionData.BiSS.MaxClockSpeed = UnitUtil.CreateMDDouble(param.Data);
                             }                            
@@ -352,14 +351,14 @@ namespace CalreTra.TcDriveBase.Models
         private bool IsDataConsistent()
         {
             bool result = true;
-            if (this.AbsolutePositionInterface != AbsolutePositionInterfaceType.No)
+            if (this.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface)
             {
-                if (this.Kind == KindType.Rotary)
+                if (this.Kind == KindType.Item0Rotatory)
                 {
                     // The analog sin/cos interface requires excitation frequency, pole count and
                     // phase shift. TransformationRatio is not checked. Single-turn and multi-turn
                     // resolution are not required for this interface.
-                    if (AbsolutePositionInterface == AbsolutePositionInterfaceType.AnalogSinCosInput_AquadBx1v0)
+                    if (AbsolutePositionInterface == AbsolutePositionInterfaceType.Item8Resolver)
                     {
                         if (AbsolutePositionData.Resolver.ExcitationFrequency == null ||
                             AbsolutePositionData.Resolver.NumberOfPoles == null ||
@@ -368,30 +367,30 @@ namespace CalreTra.TcDriveBase.Models
                             result = false;
                         }
                     }
-                    else if (AbsolutePositionInterface != AbsolutePositionInterfaceType.DigitalResolverInterface &&
-                        AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_DailyCycle_AbsolutePositionEncoderViaDataTelegram &&
-                        AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlTelegramOnly &&
-                        AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlAndDataTelegram &&
+                    else if (AbsolutePositionInterface != AbsolutePositionInterfaceType.Item30Privalixinternal &&
+                        AbsolutePositionInterface != AbsolutePositionInterfaceType.Item1BiSSB &&
+                        AbsolutePositionInterface != AbsolutePositionInterfaceType.Item6BiSSCunidirectional &&
+                        AbsolutePositionInterface != AbsolutePositionInterfaceType.Item5BiSSC &&
                         (AbsolutePositionData.ResolutionMultiPos == null || AbsolutePositionData.ResolutionSinglePos == null))
                     {
                         result = false;                        
                     }
                 }
-                else if (this.Kind == KindType.Linear &&
-                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.DigitalResolverInterface &&
-                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_DailyCycle_AbsolutePositionEncoderViaDataTelegram &&
-                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlTelegramOnly &&
-                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.DriveBus_FastCycle_AbsolutePositionEncoderViaControlAndDataTelegram &&                
+                else if (this.Kind == KindType.Item1Linear &&
+                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item30Privalixinternal &&
+                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item1BiSSB &&
+                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item6BiSSCunidirectional &&
+                    this.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item5BiSSC &&                
                     (AbsolutePositionData.LinearResolutionNumerator == null || AbsolutePositionData.LinearResolutionDenominator == null))
                 {
                     result = false;                    
                 }
             }
-            if (this.RelativePositionInterface != RelativePositionInterfaceType.No)
+            if (this.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface)
             {
                 // A rotary incremental feedback needs increments per rotation, and a linear one
                 // needs the signal period length. Any other Kind value has no requirement here.
-                if (this.Kind == KindType.Rotary)
+                if (this.Kind == KindType.Item0Rotatory)
                 {
                     if (this.RelativePositionData.ResolutionPerRotation == null)
                     {
@@ -400,7 +399,7 @@ namespace CalreTra.TcDriveBase.Models
                 }
                 else
                 {
-                    if (this.Kind == KindType.Linear)
+                    if (this.Kind == KindType.Item1Linear)
                     {
                         if (this.RelativePositionData.LengthPerSignalPeriod == null)
                         {
@@ -495,7 +494,7 @@ namespace CalreTra.TcDriveBase.Models
             var type = paramType.DataTyp;
             // Speed is the one parameter whose unit depends on geometry: metre per second for
             // linear feedback, and revolution over none for rotary feedback.
-            if (dataname == FeedbackDataNameType.MaxContinouousOperatingSpeed)
+            if (dataname == FeedbackDataNameType.MaxContinousOperationSpeed)
             {
                 if (!isRotary)
                 {

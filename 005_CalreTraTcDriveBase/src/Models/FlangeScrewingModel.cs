@@ -1,6 +1,4 @@
-using Privalix.TcDriveCommon.Exception;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Units.Unit;
 using System;
 
 namespace CalreTra.TcDriveBase.Models
@@ -11,7 +9,7 @@ namespace CalreTra.TcDriveBase.Models
         {
         }
 
-        internal static FlangeScrewingModel CreateModel(AMRDriveLib.Comp.FlangeScrewingParametersetType paramSet)
+        internal static FlangeScrewingModel CreateModel(FlangeScrewingParametersetType paramSet)
         {
             FlangeScrewingModel retVal = new FlangeScrewingModel();
             retVal.Name = paramSet.Screwing;
@@ -20,36 +18,36 @@ namespace CalreTra.TcDriveBase.Models
             MDDouble nominalDiameter = null;
 
             // Names not listed are ignored. If a name repeats, its last entry wins.
-            foreach (AMRDriveLib.Comp.MotorAddendumParameterType parameter in paramSet.Parameter)
+            foreach (MotorAddendumParameterType parameter in paramSet.Parameter)
             {
                 switch (parameter.Name)
                 {
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.nrofscrews:
+                    case MotorAddendumDataNameType.FlangeScrewingNrScrews:
                         // int.Parse throws on text that is not an integer.
                         retVal.NrScrews = (uint)int.Parse(parameter.Data.Value);
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.screwtype:
+                    case MotorAddendumDataNameType.FlangeScrewingMetricThread:
                         sThread = parameter.Data.Value;
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.screwsize:
+                    case MotorAddendumDataNameType.FlangeScrewingScrewLength:
                         nominalDiameter = UnitUtil.CreateMDDouble(parameter.Data);
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.screwpitchdiameter:
+                    case MotorAddendumDataNameType.FlangeScrewingPitchDiameter:
                         retVal.PitchDiameter = UnitUtil.CreateMDDouble(parameter.Data);
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.screwheaddiameter:
+                    case MotorAddendumDataNameType.FlangeScrewingScrewHeadDiameter:
                         retVal.HeadDiameter = UnitUtil.CreateMDDouble(parameter.Data);
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.youngsmodulusscrews:
+                    case MotorAddendumDataNameType.FlangeScrewingEmoduleScrew:
                         retVal.EModuleScrew = UnitUtil.CreateMDDouble(parameter.Data);
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.youngsmodulusparts:
+                    case MotorAddendumDataNameType.FlangeScrewingEmoduleParts:
                         retVal.EModuleParts = UnitUtil.CreateMDDouble(parameter.Data);
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.tensilestrengthofscrews:
+                    case MotorAddendumDataNameType.FlangeScrewingScrewStrength:
                         retVal.Strength = UnitUtil.CreateMDDouble(parameter.Data);
                         break;
-                    case AMRDriveLib.Comp.MotorAddendumDataNameType.clampinglengthofscrews:
+                    case MotorAddendumDataNameType.FlangeScrewingClampingLength:
                         retVal.ClampingLength = UnitUtil.CreateMDDouble(parameter.Data);
                         break;
                 }
@@ -152,7 +150,7 @@ namespace CalreTra.TcDriveBase.Models
             var motorModel = mot.GetPmsmMotorDSModel(withBrake);
             // The output flange is loaded with peak torque. The other flange uses holding brake
             // torque when braked, or else continuous stall torque.
-            if (flange == FlangeType.OUTPUT)
+            if (flange == FlangeType.A_FLANGE)
             {
                 TassemblySetting = motorModel.PeakTorqueForce.ValueInSI;                            // [Tassembly Setting] = [Nm]
             }
@@ -175,7 +173,7 @@ namespace CalreTra.TcDriveBase.Models
             distanceBearingAtoBearingB.SetUnitWithInt(3u);
             #region motor flange specific calculations
 
-            if (flange == FlangeType.OUTPUT)
+            if (flange == FlangeType.A_FLANGE)
             {
                 // These order-code prefixes get a fixed 1e5 instead of a screw limit. AM88 is in
                 // this list but not in the axial one below.
@@ -307,7 +305,7 @@ namespace CalreTra.TcDriveBase.Models
 
         static readonly double mu_complete = 0.08;
         static readonly double mu_T = 0.2;
-        static readonly MDDouble AllowedSettling = new MDDouble(14.5, new DistanceUnit(DistanceUnit.DistanceUnitEnum.MU));
+        static readonly MDDouble AllowedSettling = new MDDouble(14.5, new DistanceUnit(DistanceUnit.DistanceUnitEnum.micrometer));
         static readonly double kA = 1.5;
     }
 }

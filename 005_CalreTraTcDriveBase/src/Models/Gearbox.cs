@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Windows.Media;
 using System.Xml;
 using CalreTra.TcDriveBase.Util;
+using CalreTra.TcDriveBase.Models.OrderCode;
 using System.Linq;
 
 namespace CalreTra.TcDriveBase.Models
@@ -45,16 +46,16 @@ namespace CalreTra.TcDriveBase.Models
 
             List<ParameterDefinition> parDef = new List<ParameterDefinition>
             {
-                new DoubleParameterDefinition("ratio",					CultureHelperBasic.Inst.GetTranslation("GearRatio", cult),					UnitType.Dimensionless,	"i", "",	null),
-                new DoubleParameterDefinition("stagesNr",				CultureHelperBasic.Inst.GetTranslation("NumberofStages", cult),				UnitType.Dimensionless,	"Z", "",	null),
-                new DoubleParameterDefinition("efficiency",				CultureHelperBasic.Inst.GetTranslation("Efficiency", cult),					UnitType.Scalar,		"η", "",	null),
-                new DoubleParameterDefinition("torqueNom",				CultureHelperBasic.Inst.GetTranslation("TorqueNomOutput", cult),			UnitType.Moment,		"T", "2n",	null),
-                new DoubleParameterDefinition("torqueMax",				CultureHelperBasic.Inst.GetTranslation("TorqueOutputMax", cult),			UnitType.Moment,		"T", "2max",null),
-                new DoubleParameterDefinition("torqueEmerg",			CultureHelperBasic.Inst.GetTranslation("EmergencyOutputTorque", cult),		UnitType.Moment,		"T", "2emerg",null),
-                new DoubleParameterDefinition("torqueNoLoadRun",		CultureHelperBasic.Inst.GetTranslation("TorqueNoLoadRunning", cult),		UnitType.Moment,		"T", "012",null),
-                new DoubleParameterDefinition("inertia",				CultureHelperBasic.Inst.GetTranslation("InertiaMotorSide", cult),			UnitType.Inertia,		"I", "1",	null),
-                new DoubleParameterDefinition("speedNom",				CultureHelperBasic.Inst.GetTranslation("VelocityNomMotorSide", cult),		UnitType.Velocity,		"ω", "1nom",null),
-                new DoubleParameterDefinition("speedMax",				CultureHelperBasic.Inst.GetTranslation("VelocityMaxMotorSide", cult),		UnitType.Velocity,		"ω", "1max",null)
+                new DoubleParameterDefinition("ratio",					CultureHelperBasic.Inst.GetTranslation("GearRatio", cult),					UnitType.SCALAR,	"i", "",	null),
+                new DoubleParameterDefinition("stagesNr",				CultureHelperBasic.Inst.GetTranslation("NumberofStages", cult),				UnitType.SCALAR,	"Z", "",	null),
+                new DoubleParameterDefinition("efficiency",				CultureHelperBasic.Inst.GetTranslation("Efficiency", cult),					UnitType.SCALAR,		"η", "",	null),
+                new DoubleParameterDefinition("torqueNom",				CultureHelperBasic.Inst.GetTranslation("TorqueNomOutput", cult),			UnitType.TORQUE,		"T", "2n",	null),
+                new DoubleParameterDefinition("torqueMax",				CultureHelperBasic.Inst.GetTranslation("TorqueOutputMax", cult),			UnitType.TORQUE,		"T", "2max",null),
+                new DoubleParameterDefinition("torqueEmerg",			CultureHelperBasic.Inst.GetTranslation("EmergencyOutputTorque", cult),		UnitType.TORQUE,		"T", "2emerg",null),
+                new DoubleParameterDefinition("torqueNoLoadRun",		CultureHelperBasic.Inst.GetTranslation("TorqueNoLoadRunning", cult),		UnitType.TORQUE,		"T", "012",null),
+                new DoubleParameterDefinition("inertia",				CultureHelperBasic.Inst.GetTranslation("InertiaMotorSide", cult),			UnitType.INERTIA,		"I", "1",	null),
+                new DoubleParameterDefinition("speedNom",				CultureHelperBasic.Inst.GetTranslation("VelocityNomMotorSide", cult),		UnitType.ROT_VELOCITY,		"ω", "1nom",null),
+                new DoubleParameterDefinition("speedMax",				CultureHelperBasic.Inst.GetTranslation("VelocityMaxMotorSide", cult),		UnitType.ROT_VELOCITY,		"ω", "1max",null)
             };
 
             // EmergencyStopTorque is not checked at load, so a null value throws here.
@@ -80,16 +81,16 @@ namespace CalreTra.TcDriveBase.Models
                 // This placeholder value shifts the numeric values by one so they keep lining up
                 // with parDef. Slot 0 is then filled with text instead.
                 data.Insert(0, 0);
-                parDef.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.Dimensionless, "", ""));
+                parDef.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.SCALAR, "", ""));
             }
 
             if (Model.Mass != null)
             {
-                parDef.Add(new DoubleParameterDefinition("mass", CultureHelperBasic.Inst.GetTranslation("Mass", cult), UnitType.Mass, "m", "", null));
+                parDef.Add(new DoubleParameterDefinition("mass", CultureHelperBasic.Inst.GetTranslation("Mass", cult), UnitType.MASS, "m", "", null));
                 data.Add(Model.Mass.ValueInSI);
             }
 
-            ParameterCollection col = new ParameterCollection(parDef.ToArray(), null);
+            ParameterCollection col = new ParameterCollection(parDef.ToArray(), (double[])null);
 
             if (IPClassSet)
             {
@@ -168,11 +169,11 @@ namespace CalreTra.TcDriveBase.Models
             {
                 // Without this check GetParameter would be asked for a parameter the configuration
                 // does not have.
-                if (!((ParameterCollection)OrderCodeConfiguration).HasParameter(ConfigurationVariablesGearbox.ShaftDefinition))
+                if (!((ParameterCollection)OrderCodeConfiguration).HasParameter(GearboxOrderCode.ShaftOptionName))
                     return false;
 
-                int shaftDefinition = (int)((ParameterCollection)OrderCodeConfiguration).GetParameter(ConfigurationVariablesGearbox.ShaftDefinition);
-                return OrderCodeConfiguration.ParameterIsSet(ConfigurationVariablesGearbox.ShaftDefinition) && shaftDefinition == (int)ProductShaftType.ShaftWithFeatherKey;
+                int shaftDefinition = (int)((ParameterCollection)OrderCodeConfiguration).GetParameter(GearboxOrderCode.ShaftOptionName);
+                return OrderCodeConfiguration.ParameterIsSet(GearboxOrderCode.ShaftOptionName) && shaftDefinition == (int)ProductShaftType.ShaftWithFeatherKey;
             }
         }
         /// <summary>
@@ -182,10 +183,10 @@ namespace CalreTra.TcDriveBase.Models
         /// </summary>
         public override ImageSource GetTechnicalDrawing()
         {
-            AddFilePool.AddFileSet drawing = AddFilePool.Instance.GetXamlFile(this.Model.DrawingID, DSType.GearboxDataSheet);
+            AddFilePool.AddFileSet drawing = AddFilePool.Instance.GetXamlFile(this.Model.DrawingID, DSType.Gearbox);
             if (hasFeatherKey && (drawing != null))
             {
-                AddFilePool.AddFileSet measurements = AddFilePool.Instance.GetXamlFile(this.Model.MeasurementFeatherKeyID, DSType.GearboxDataSheet);
+                AddFilePool.AddFileSet measurements = AddFilePool.Instance.GetXamlFile(this.Model.MeasurementFeatherKeyID, DSType.Gearbox);
                 return Util.AddFileUtil.GetStackedXamlPicture(drawing, measurements);
             }
             return Util.AddFileUtil.GetXamlPicture(drawing);
@@ -214,7 +215,7 @@ namespace CalreTra.TcDriveBase.Models
             return additionalString;
         }
 
-        protected override DSType DataSheetType => DSType.GearboxDataSheet;
+        protected override DSType DataSheetType => DSType.Gearbox;
         #region Serializer-Methods
         public static Gearbox createArticleFromXml(XmlReader reader)
         {

@@ -27,7 +27,7 @@ namespace CalreTra.TcDriveBase.Models
             // The flange type is the first run of digits in the lowercased type value. 0 builds a
             // quadratic model and 1 a cylindrical one. A value with no digits leaves the type at
             // 0, so it also gives a quadratic model. Any other number returns null.
-            Match m = Regex.Match(paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.GearboxFlangeType).Data.Value.ToLower(),
+            Match m = Regex.Match(paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.FlangeConstructionType).Data.Value.ToLower(),
                 @"\d+");
             int flangeType = 0;
 
@@ -67,31 +67,31 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (actParameter.Name)
                 {
-                    case GearboxDataNameType.ShaftDiameter:
+                    case GearboxDataNameType.ShaftDiameterDriveSide:
                         model.ShaftDiameter = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case GearboxDataNameType.ShaftLength:
+                    case GearboxDataNameType.ShaftLengthDriveSide:
                         model.ShaftLength = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case GearboxDataNameType.CenterHoleDiameter:
+                    case GearboxDataNameType.CenterHoleDiameterDriveSide:
                         model.CenterHoleDiameter = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case GearboxDataNameType.CenterHoleDepth:
+                    case GearboxDataNameType.CenterHoleDepthDriveSide:
                         model.CenterHoleDepth = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case GearboxDataNameType.ShaftOffsetLength:
+                    case GearboxDataNameType.ShaftShoulderLengthDriveSide:
                         model.ShaftShoulderLength = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case GearboxDataNameType.ShaftOffsetDiameter:
+                    case GearboxDataNameType.ShaftShoulderDiameterDriveSide:
                         model.ShaftShoulderDiameter = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case GearboxDataNameType.PitchCircleDiameter:
+                    case GearboxDataNameType.PitchCircleDiameterDriveSide:
                         model.PitchCircleDiameter = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case GearboxDataNameType.ThreadSize:
+                    case GearboxDataNameType.ThreadSizeDriveSide:
                         threadSize = actParameter.Data.Value;
                         break;
-                    case GearboxDataNameType.ThreadDepth:
+                    case GearboxDataNameType.ThreadDepthDriveSide:
                         threadDepth = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
                 }
@@ -204,7 +204,7 @@ namespace CalreTra.TcDriveBase.Models
 
         protected override void SetParameter(DriveSideFlangeParametersetType paramSet)
         {
-            GearboxParameterType actParam = paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.FlangeSideLength);
+            GearboxParameterType actParam = paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.FlangeSideLengthDriveSide);
             FlangeSideLength = UnitUtil.CreateMDDouble(actParam.Data);
         }
 
@@ -263,7 +263,7 @@ namespace CalreTra.TcDriveBase.Models
 
         protected override void SetParameter(DriveSideFlangeParametersetType paramSet)
         {
-            GearboxParameterType actParam = paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.FlangeDiameter);
+            GearboxParameterType actParam = paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.FlangeDiameterDriveSide);
             FlangeDiameter = UnitUtil.CreateMDDouble(actParam.Data);
         }
 
@@ -323,7 +323,7 @@ namespace CalreTra.TcDriveBase.Models
         /// <summary>
         /// A depth given as a plain number is taken as millimetres.
         /// </summary>
-        public MetricThread(string thread, double depth) : this(thread, new MDDouble(depth, new DistanceUnit(DistanceUnit.DistanceUnitEnum.Millimeter)))
+        public MetricThread(string thread, double depth) : this(thread, new MDDouble(depth, new DistanceUnit(DistanceUnit.DistanceUnitEnum.millimeter)))
         {
         }
 
@@ -468,11 +468,11 @@ namespace CalreTra.TcDriveBase.Models
                 // The table keys use a comma as decimal separator, so the number after the leading
                 // "M" is parsed with German culture: "M2,5" gives 2.5 mm. An invariant culture
                 // would read the comma as a thousands separator and give 25.
-                Size = new MDDouble(double.Parse(name.Substring(1), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), new DistanceUnit(DistanceUnit.DistanceUnitEnum.Millimeter));
-                FineClearanceHole = new MDDouble(f, new DistanceUnit(DistanceUnit.DistanceUnitEnum.Millimeter));
-                MiddleClearanceHole = new MDDouble(m, new DistanceUnit(DistanceUnit.DistanceUnitEnum.Millimeter));
-                RoughClearanceHole = new MDDouble(r, new DistanceUnit(DistanceUnit.DistanceUnitEnum.Millimeter));
-                StandardThreadLead = new MDDouble(h, new DistanceUnit(DistanceUnit.DistanceUnitEnum.Millimeter));
+                Size = new MDDouble(double.Parse(name.Substring(1), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), new DistanceUnit(DistanceUnit.DistanceUnitEnum.millimeter));
+                FineClearanceHole = new MDDouble(f, new DistanceUnit(DistanceUnit.DistanceUnitEnum.millimeter));
+                MiddleClearanceHole = new MDDouble(m, new DistanceUnit(DistanceUnit.DistanceUnitEnum.millimeter));
+                RoughClearanceHole = new MDDouble(r, new DistanceUnit(DistanceUnit.DistanceUnitEnum.millimeter));
+                StandardThreadLead = new MDDouble(h, new DistanceUnit(DistanceUnit.DistanceUnitEnum.millimeter));
             }
         }
 

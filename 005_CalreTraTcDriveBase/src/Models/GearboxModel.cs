@@ -26,7 +26,7 @@ namespace CalreTra.TcDriveBase.Models
         /// </summary>
         public GearboxModel()
         {
-            ReleaseState = Parts.ReleaseEnumType.proposed;
+            ReleaseState = ReleaseEnumType.develop;
             Mass = null;
         }
 
@@ -75,15 +75,15 @@ namespace CalreTra.TcDriveBase.Models
         /// throws instead of rejecting the entry. flangeModelDict is not read here; the flange is
         /// resolved later through flangeKey.
         /// </summary>
-        internal static GearboxModel CreateGearbox(GearboxType gb, string vendorName, Parts.MechanicalParametersetType[] mechParams, IReadOnlyDictionary<string, GearboxFlangeModel> flangeModelDict)
+        internal static GearboxModel CreateGearbox(GearboxType gb, string vendorName, MechanicalParametersetType[] mechParams, IReadOnlyDictionary<string, GearboxFlangeModel> flangeModelDict)
         {
             GearboxModel newGear = new GearboxModel();
             newGear.GeneralOrderCode = gb.OrderCode;
             newGear.Vendor = vendorName;
             newGear.SeriesType = gb.SeriesType;
             newGear.SizeType = gb.SizeType;
-            newGear.ReleaseState = Enum.IArticleUtil.getLocalReleaseDefinition(gb.ReleaseDefinition);
-            newGear.DataBaseArticleDescription = CalreTra.TcDriveBase.Enum.IArticleUtil.GetArticleDescription(gb.Name);
+            newGear.ReleaseState = IArticleUtil.getLocalReleaseDefinition(gb.ReleaseDefinition);
+            newGear.DataBaseArticleDescription = IArticleUtil.GetArticleDescription(gb.Name);
 
             // Catalog parameters are applied in order, so a name that appears twice leaves its
             // last value.
@@ -93,39 +93,37 @@ namespace CalreTra.TcDriveBase.Models
                 switch (param.Name)
                 {
 
-                    case Parts.GearboxDataNameType.additionalDataTable:
-                        newGear.ArticleNote = CalreTra.TcDriveBase.Enum.IArticleUtil.GetArticleAdditionalDescription(param.DataTable);
+                    case GearboxDataNameType.AdditonalDescriptionNote:
+                        newGear.ArticleNote = IArticleUtil.GetArticleAdditionalDescription(param.DataTable);
                         break;
-                    case Parts.GearboxDataNameType.adjustmentGeometry:
+                    case GearboxDataNameType.GearboxConstructionType:
                         ParseGearboxDataEnums(param.Data.Value, ref newGear);
                         break;
-                    case Parts.GearboxDataNameType.dataTable:
+                    case GearboxDataNameType.Documentation:
                         newGear.Documentation = new DocumentationStorage(param.DataTable);
                         break;
-                    case Parts.GearboxDataNameType.dataTableReference://ignore
-                        break;
-                    case Parts.GearboxDataNameType.stepModelLink:
+                    case GearboxDataNameType.CADHyperlink:
                         newGear.StepModelLink = param.Data.Value;
                         break;
-                    case Parts.GearboxDataNameType.stepModelRef:
+                    case GearboxDataNameType.CADFileID:
                         newGear.StepModelID = param.Data.Value;
                         break;
-                    case Parts.GearboxDataNameType.dimensionSheetLink:
+                    case GearboxDataNameType.DrawingHyperlink:
                         newGear.DimensionSheetLink = param.Data.Value;
                         break;
-                    case Parts.GearboxDataNameType.pictureRef:
+                    case GearboxDataNameType.ImageID:
                         newGear.PictureID = param.Data.Value;
                         break;
-                    case Parts.GearboxDataNameType.drawingRef:
+                    case GearboxDataNameType.MeasurementSheet:
                         newGear.DrawingID = param.Data.Value;
                         break;
-                    case Parts.GearboxDataNameType.featherKeyDrawingRef:
+                    case GearboxDataNameType.FeatherKeyMeasurementSheet:
                         newGear.MeasurementFeatherKeyID = param.Data.Value;
                         break;
-                    case Parts.GearboxDataNameType.hygienicDesign:
+                    case GearboxDataNameType.HygienicDesign:
                         newGear.IsHygienicDesign = param.Data.Value == "1";
                         break;
-                    case Parts.GearboxDataNameType.protectionClass:
+                    case GearboxDataNameType.IPclass:
                         // The number is cast to IPClassEnumType without a range check.
                         int res = int.Parse(param.Data.Value);
 
@@ -133,7 +131,7 @@ namespace CalreTra.TcDriveBase.Models
                         break;
                     // Weight in the catalog parameters is ignored. Mass comes only from the
                     // mechanical parameter set below.
-                    case Parts.GearboxDataNameType.weight:
+                    case GearboxDataNameType.Mass:
                         break;
                 }
 
@@ -146,55 +144,55 @@ namespace CalreTra.TcDriveBase.Models
 
             // The first parameter set whose GearboxType matches is used. If none matches, every
             // mechanical value stays unset and the consistency check rejects the entry.
-            Parts.MechanicalParametersetType mech = mechParams.FirstOrDefault(m => m.GearboxType == gb.MechanicalGearboxType);
+            MechanicalParametersetType mech = mechParams.FirstOrDefault(m => m.GearboxType == gb.MechanicalGearboxType);
 
             if (mech != null) { 
-                foreach (Parts.GearboxParameterType param in mech.Parameter)
+                foreach (GearboxParameterType param in mech.Parameter)
                 {
                     switch (param.Name)
                     {
-                        case Parts.GearboxDataNameType.efficiency:
+                        case GearboxDataNameType.Efficiency:
                             newGear.Efficiency = UnitUtil.CreateMDDouble(param.Data);
                             break;
 
-                        case Parts.GearboxDataNameType.gearBoxBacklash:
+                        case GearboxDataNameType.Backlash:
                             
                             newGear.Backlash = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.gearBoxEmergencyStopTorque:
+                        case GearboxDataNameType.EmergencyStopTorque:
                             newGear.EmergencyStopTorque = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.gearRatioNumerator:
+                        case GearboxDataNameType.GearRatioNumerator:
                             newGear.GearRatioNumerator = int.Parse(param.Data.Value);
                             break;
-                        case Parts.GearboxDataNameType.gearRatioDenominator:
+                        case GearboxDataNameType.GearRatioDenominator:
                             newGear.GearRatioDenominator = int.Parse(param.Data.Value);
                             break;
-                        case Parts.GearboxDataNameType.inertiaMotorSide:
+                        case GearboxDataNameType.InertiaDriveSide:
                             newGear.InertiaMotorSide = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.maxInputSpeed:
+                        case GearboxDataNameType.MaxInputSpeed:
                             newGear.MaxInputSpeed = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.maxOutputTorque:
+                        case GearboxDataNameType.MaxOutTorque:
                             newGear.MaxOutTorque = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.nomInputSpeed:
+                        case GearboxDataNameType.NomInputSpeed:
                             newGear.NomInputSpeed = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.nomOutputTorque:
+                        case GearboxDataNameType.NomOutTorque:
                             newGear.NomOutTorque = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.numberGearStages:
+                        case GearboxDataNameType.NrOfGearStages:
                             newGear.NrOfGearStages = int.Parse(param.Data.Value);
                             break;
-                        case Parts.GearboxDataNameType.torsionalRigidity:
+                        case GearboxDataNameType.TorsionalRigidity:
                             newGear.TorsionalRigidity = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.noLoadRunningTorque:
+                        case GearboxDataNameType.NoLoadRunningTorque:
                             newGear.NoLoadRunningTorque = UnitUtil.CreateMDDouble(param.Data);
                             break;
-                        case Parts.GearboxDataNameType.weight:
+                        case GearboxDataNameType.Mass:
                             newGear.Mass = UnitUtil.CreateMDDouble(param.Data);
                             break;
 

@@ -22,7 +22,7 @@ namespace CalreTra.TcDriveBase.Models
                 return null;
             }
 
-            var parameterType = param.Where(type => type.Name == DriveDataNameType.INFEED_MAX_CAPACITANCE).FirstOrDefault();
+            var parameterType = param.Where(type => type.Name == DriveDataNameType.InfeedMaxLoadableCapacitance).FirstOrDefault();
             // The parameter must carry exactly two rows: voltages in row 0, capacitances in row 1.
             if (parameterType == null || parameterType.DataTable == null || parameterType.DataTable.Length != 2)
             {

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Privalix.TcDriveCommon.TcTypes;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.Diagnosis;
-using Privalix.TcDriveCommon.Extensions;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase.Models.OrderCode;
-using Privalix.TcDriveCommon.Drawing;
 using Privalix.TcDriveCommon.Culture;
 
 namespace CalreTra.TcDriveBase.Models
@@ -63,10 +59,10 @@ namespace CalreTra.TcDriveBase.Models
             // define parameters
             List<ParameterDefinition> parameterDefinitions = new List<ParameterDefinition>()
             {
-                new DoubleParameterDefinition("forceStandstill", CultureHelperBasic.Inst.GetTranslation("ForceStandstill", cult), UnitType.Force, "F", "0")
-                , new DoubleParameterDefinition("forcePeak", CultureHelperBasic.Inst.GetTranslation("ForcePeak", cult), UnitType.Force, "F", "max")
-                , new DoubleParameterDefinition("ThreadLead", CultureHelperBasic.Inst.GetTranslation("ThreadLead",cult),UnitType.ThreadLead,"p",string.Empty)
-                , new DoubleParameterDefinition("EfficiencyMech", CultureHelperBasic.Inst.GetTranslation("EfficiencyMech", cult),UnitType.Efficiency,"η","mech",PreferredUnits.Scale_percent),
+                new DoubleParameterDefinition("forceStandstill", CultureHelperBasic.Inst.GetTranslation("ForceStandstill", cult), UnitType.FORCE, "F", "0")
+                , new DoubleParameterDefinition("forcePeak", CultureHelperBasic.Inst.GetTranslation("ForcePeak", cult), UnitType.FORCE, "F", "max")
+                , new DoubleParameterDefinition("ThreadLead", CultureHelperBasic.Inst.GetTranslation("ThreadLead",cult),UnitType.LINEAR_FEED_CONSTANT,"p",string.Empty)
+                , new DoubleParameterDefinition("EfficiencyMech", CultureHelperBasic.Inst.GetTranslation("EfficiencyMech", cult),UnitType.SCALE,"η","mech",PreferredUnits.Scale_percent),
             };//force standstill and peak need to be converted to force
             // Torque is turned into force as F = T / p * η. For example, 1 Nm with p = 0.005 m and
             // η = 0.9 gives 180 N. The order of these values must match the first four
@@ -91,20 +87,20 @@ namespace CalreTra.TcDriveBase.Models
                 // The rounded voltage goes into both the parameter id and the label, so two
                 // operating points that round to the same voltage produce the same id.
                 string id = rmsVector.ToString();
-                parameterDefinitions.Add(new DoubleParameterDefinition("forceNom" + id, CultureHelperBasic.Inst.GetTranslation("ForceNom", cult) + " @ " + id + " V " + suffix, UnitType.Force, "F", "n" + id));
-                parameterDefinitions.Add(new DoubleParameterDefinition("speedNom" + id, CultureHelperBasic.Inst.GetTranslation("VelocityRated", cult) + " @ " + id + " V " + suffix, UnitType.Velocity, "v", "max" + id));
+                parameterDefinitions.Add(new DoubleParameterDefinition("forceNom" + id, CultureHelperBasic.Inst.GetTranslation("ForceNom", cult) + " @ " + id + " V " + suffix, UnitType.FORCE, "F", "n" + id));
+                parameterDefinitions.Add(new DoubleParameterDefinition("speedNom" + id, CultureHelperBasic.Inst.GetTranslation("VelocityRated", cult) + " @ " + id + " V " + suffix, UnitType.VELOCITY, "v", "max" + id));
                 valuesSI.Add(opPt.RmsTorqueForce.ValueInSI / threadLead * efficiency);//needs to be converted to force
                 // Rotational speed times thread lead gives linear velocity. For example, 50 rev/s
                 // with p = 0.005 m gives 0.25 m/s.
                 valuesSI.Add(opPt.RmsSpeed.ValueInSI * threadLead);//needs to be converted to velocity
             }
             parameterDefinitions.AddRange(new List<ParameterDefinition>(){
-                 new DoubleParameterDefinition("curStandstill", CultureHelperBasic.Inst.GetTranslation("CurrentStandstill", cult), UnitType.Current, "I", "0")
-                , new DoubleParameterDefinition("curPeak", CultureHelperBasic.Inst.GetTranslation("CurrentPeak", cult), UnitType.Current, "I", "max")
-                , new DoubleParameterDefinition("torqueCons", CultureHelperBasic.Inst.GetTranslation("TorqueConstant", cult), UnitType.TorqueConstant, "K", "t")
-                , new DoubleParameterDefinition("velConst", CultureHelperBasic.Inst.GetTranslation("VoltageConstant", cult), UnitType.VoltageConstant, "K", "e")
-                , new DoubleParameterDefinition("polePairs", CultureHelperBasic.Inst.GetTranslation("NumberofPolePairs", cult), UnitType.Number, "n", "p")
-                , new DoubleParameterDefinition("maxMovement", CultureHelperBasic.Inst.GetTranslation("MaxMovement", cult), UnitType.MoveDistance, "x", "max",PreferredUnits.Length_mm)
+                 new DoubleParameterDefinition("curStandstill", CultureHelperBasic.Inst.GetTranslation("CurrentStandstill", cult), UnitType.CURRENT, "I", "0")
+                , new DoubleParameterDefinition("curPeak", CultureHelperBasic.Inst.GetTranslation("CurrentPeak", cult), UnitType.CURRENT, "I", "max")
+                , new DoubleParameterDefinition("torqueCons", CultureHelperBasic.Inst.GetTranslation("TorqueConstant", cult), UnitType.TORQUE_DIVIDED_BY_CURRENT, "K", "t")
+                , new DoubleParameterDefinition("velConst", CultureHelperBasic.Inst.GetTranslation("VoltageConstant", cult), UnitType.VOLTAGE_MULTIPLIED_BY_TIME, "K", "e")
+                , new DoubleParameterDefinition("polePairs", CultureHelperBasic.Inst.GetTranslation("NumberofPolePairs", cult), UnitType.SCALAR, "n", "p")
+                , new DoubleParameterDefinition("maxMovement", CultureHelperBasic.Inst.GetTranslation("MaxMovement", cult), UnitType.POSITION, "x", "max",PreferredUnits.Length_mm)
             });
             // The travel is max position minus min position. The values are listed in the same
             // order as the six definitions just added.
@@ -123,26 +119,26 @@ namespace CalreTra.TcDriveBase.Models
             if (MotorModelWithBrake != null)
             {
                 // now add the data with brake
-                paramBrake.Add(new DoubleParameterDefinition("inertiaWithBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWithBrake", cult), UnitType.Inertia, "I", string.Empty));
+                paramBrake.Add(new DoubleParameterDefinition("inertiaWithBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWithBrake", cult), UnitType.INERTIA, "I", string.Empty));
                 valuesBrake.Add(MotorModelWithBrake.Inertia.ValueInSI);
             }
 
             MDDouble dParam = Model.GetMotorLength(MotorAddDataConfigEnum.brake_optional);
             if (dParam != null)
             {
-                paramBrake.Add(new DoubleParameterDefinition("motorLengthWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithBrake", cult), UnitType.MoveDistance, "Y", string.Empty));
+                paramBrake.Add(new DoubleParameterDefinition("motorLengthWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithBrake", cult), UnitType.POSITION, "Y", string.Empty));
                 valuesBrake.Add(dParam.ValueInSI);
             }
             dParam = Model.GetMotorMass(MotorAddDataConfigEnum.brake_optional);
             if (dParam != null)
             {
-                paramBrake.Add(new DoubleParameterDefinition("motorMassWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithBrake", cult), UnitType.Mass, "m", string.Empty));
+                paramBrake.Add(new DoubleParameterDefinition("motorMassWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithBrake", cult), UnitType.MASS, "m", string.Empty));
                 valuesBrake.Add(dParam.ValueInSI);
             }
             if (MotorModelWithBrake != null)
             {
                 // now add the data with brake
-                paramBrake.Add(new DoubleParameterDefinition("holdingBrakeTorque", CultureHelperBasic.Inst.GetTranslation("HoldingBrakeTorque", cult), UnitType.Torque, "T", "brake"));
+                paramBrake.Add(new DoubleParameterDefinition("holdingBrakeTorque", CultureHelperBasic.Inst.GetTranslation("HoldingBrakeTorque", cult), UnitType.TORQUE, "T", "brake"));
                 valuesBrake.Add(MotorModelWithBrake.HoldingBrakeTorque.ValueInSI);
             }
 
@@ -150,20 +146,20 @@ namespace CalreTra.TcDriveBase.Models
             List<double> valuesNoBrake = new List<double>();
             if (MotorModelWithoutBrake != null)
             {
-                paramNoBrake.Add(new DoubleParameterDefinition("inertiaWithoutBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWOBrake", cult), UnitType.Inertia, "I", string.Empty));
+                paramNoBrake.Add(new DoubleParameterDefinition("inertiaWithoutBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWOBrake", cult), UnitType.INERTIA, "I", string.Empty));
                 valuesNoBrake.Add(MotorModelWithoutBrake.Inertia.ValueInSI);
             }
 
             dParam = Model.GetMotorLength(MotorAddDataConfigEnum.without_brake);
             if (dParam != null)
             {
-                paramNoBrake.Add(new DoubleParameterDefinition("motorLengthWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithoutBrake", cult), UnitType.MoveDistance, "Y", string.Empty));
+                paramNoBrake.Add(new DoubleParameterDefinition("motorLengthWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithoutBrake", cult), UnitType.POSITION, "Y", string.Empty));
                 valuesNoBrake.Add(dParam.ValueInSI);
             }
             dParam = Model.GetMotorMass(MotorAddDataConfigEnum.without_brake);
             if (dParam != null)
             {
-                paramNoBrake.Add(new DoubleParameterDefinition("motorMassWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithoutBrake", cult), UnitType.Mass, "m", string.Empty));
+                paramNoBrake.Add(new DoubleParameterDefinition("motorMassWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithoutBrake", cult), UnitType.MASS, "m", string.Empty));
                 valuesNoBrake.Add(dParam.ValueInSI);
             }
             // When the order code has a brake option that is not chosen yet, both variants are
@@ -204,16 +200,16 @@ namespace CalreTra.TcDriveBase.Models
                 Helper.IPClassEnumConverter conv = new Helper.IPClassEnumConverter();
                 // Inserted at index 0, and Cooling is inserted there after it, so the table starts
                 // with Cooling and then IPclass. The text values follow the same order.
-                parameterDefinitions.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.Number, "", ""));
+                parameterDefinitions.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.SCALAR, "", ""));
                 textParamValues.Add(conv.ConvertTo(m.IPClass, cult));
             }
-            parameterDefinitions.Insert(0, new TextParameterDefinition("Cooling", CultureHelperBasic.Inst.GetTranslation("Cooling", cult), UnitType.Number, "", ""));
+            parameterDefinitions.Insert(0, new TextParameterDefinition("Cooling", CultureHelperBasic.Inst.GetTranslation("Cooling", cult), UnitType.SCALAR, "", ""));
             // Model is dereferenced here without the null check used just above, so a null Model
             // fails at this point.
             textParamValues.Insert(0, CultureHelperBasic.Inst.GetTranslation(Model.Cooling.DisplayName, cult));
 
             // create collection
-            ParameterCollection collection = new ParameterCollection(parameterDefinitions.ToArray(), null);
+            ParameterCollection collection = new ParameterCollection(parameterDefinitions.ToArray(), (double[])null);
 
             // fill collection
             for (int i = 0; i < textParamValues.Count; i++)
@@ -352,7 +348,7 @@ namespace CalreTra.TcDriveBase.Models
             return string.Format(CultureHelperBasic.Inst.GetTranslation("ToleranceGeneral", cult), "DIN ISO 2768 mK");
         }
 
-        protected override DSType DataSheetType { get { return DSType.Linear_Motor; } }
+        protected override DSType DataSheetType { get { return DSType.MotorAddenda; } }
 
         public override bool HasStepfile { get { return Model.StepDefinition.HasItems; } }
 
@@ -367,10 +363,10 @@ namespace CalreTra.TcDriveBase.Models
             string StepfileID = Model.StepDefinition.GetFileID(false, FeedbackDict.FeedbackEnum.Oct18BitMT);
             if (StepfileID != null)
             {
-                AddFilePool.AddFileSet fileSet = AddFilePool.Instance.GetStepFile(StepfileID, DSType.Linear_Motor);
+                AddFilePool.AddFileSet fileSet = AddFilePool.Instance.GetStepFile(StepfileID, DSType.MotorAddenda);
                 if (fileSet == null)
                 {
-                    fileSet = AddFilePool.Instance.GetZipFile(StepfileID, DSType.Linear_Motor);
+                    fileSet = AddFilePool.Instance.GetZipFile(StepfileID, DSType.MotorAddenda);
                 }
                 return fileSet;
             }

@@ -1,6 +1,5 @@
 using Privalix.TcDriveCommon.Culture;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Unit.UnitExpression;
 
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models.OrderCode;
@@ -54,10 +53,10 @@ namespace CalreTra.TcDriveBase.Models
                 // The same order code is looked up twice, once per brake option, so both motor
                 // variants are linked to this actuator; the option must be set before each
                 // ToString call.
-                oc.SetIntParameter("BrakingOption", (int)BrakingOptionEnumType.EXTERNAL_BRAKE);
+                oc.SetIntParameter("BrakingOption", (int)MotorAddBrakeDefinition.Item1NoBrake);
                 PmsmMotorModelWithoutBrake =
                     MotorPoolExtra.Instance.LookupSynchronACMotor(oc.ToString());
-                oc.SetIntParameter("BrakingOption", (int)BrakingOptionEnumType.INTERNAL_BRAKE);
+                oc.SetIntParameter("BrakingOption", (int)MotorAddBrakeDefinition.Item2HoldingBrake);
                 PmsmMotorModelWithBrake =
                     MotorPoolExtra.Instance.LookupSynchronACMotor(oc.ToString());
             }
@@ -74,13 +73,13 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (item.Name)
                 {
-                    case MotorAddendumDataNameType.ActuatorProperties_DynamicLoadRatingAsValue:
+                    case MotorAddendumDataNameType.DynamicLoadRatingSpindle:
                         DynamicLoadRating = UnitUtil.CreateMDDouble(item.Data);
                         break;
-                    case MotorAddendumDataNameType.ActuatorProperties_LubricationStoke:
+                    case MotorAddendumDataNameType.LubricationStrokeSpindleBallScrewNut:
                         LubricationStroke = UnitUtil.CreateMDDouble(item.Data);
                         break;
-                    case MotorAddendumDataNameType.ActuatorProperties_NominalPointsAtStandstill:
+                    case MotorAddendumDataNameType.NominalPointsAtStandstillForce:
                         // Accepts the table only with exactly three rows (voltage, speed, force)
                         // of equal length; otherwise the standstill points stay null and the entry
                         // is skipped silently.
@@ -99,9 +98,9 @@ namespace CalreTra.TcDriveBase.Models
                             for (int i = 0; i < item.DataTable[0].item.Length; i++)
                             {
                                 nominalPointsAtStandstillForce.Add(new RmsOperationPoint(
-                                    MoveStyle.Dynamic,
+                                    MoveStyle.Rotary,
                                     new MDDouble(voltages[i], new VoltageUnit()),
-                                    new MDDouble(speeds[i], new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RoundsPerMinute)),
+                                    new MDDouble(speeds[i], new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute)),
                                     new MDDouble(forces[i], new TorqueUnit())));
                             }
                         }
@@ -198,13 +197,13 @@ namespace CalreTra.TcDriveBase.Models
 
         /// <summary>
         /// Read-only property of the motor used move style
-        //(static = 0 = MoveStyle.Static; dynamic = 8 = MoveStyle.Dynamic   )
+        //(static = 0 = MoveStyle.Linear; dynamic = 8 = MoveStyle.Rotary   )
         /// </summary>
         public override MoveStyle MovingStyle
         {
             // Always static, whatever the stored points say; they are built with
-            // MoveStyle.Dynamic.
-            get { return MoveStyle.Static; }
+            // MoveStyle.Rotary.
+            get { return MoveStyle.Linear; }
         }
         public override SynchronAcMotorModel GetPmsmMotorDSModel(bool withBrake = false)
         {

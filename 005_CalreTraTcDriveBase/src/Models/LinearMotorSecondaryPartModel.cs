@@ -37,7 +37,7 @@ namespace CalreTra.TcDriveBase.Models
                             compatibleMotor = param.Data.Value;
                         }
                         break;
-                    case AccessoryDataNameType.SecondaryPartLength:
+                    case AccessoryDataNameType.Length:
                         {
                             // Parsed with invariant culture so a decimal point is read the same on
                             // every system locale.

@@ -56,8 +56,8 @@ namespace CalreTra.TcDriveBase.Models
             // names the value at index i of v; every Add to one needs a matching Add to the other.
             var c = new List<ParameterDefinition>(
                 new ParameterDefinition[]{
-                 new DoubleParameterDefinition("forceContinuous", CultureHelperBasic.Inst.GetTranslation("ForceContinuous", cult), UnitType.Force, "F", "c", null ),
-                 new DoubleParameterDefinition("forcePeak", CultureHelperBasic.Inst.GetTranslation("ForcePeak", cult), UnitType.Force, "F", "max", null )
+                 new DoubleParameterDefinition("forceContinuous", CultureHelperBasic.Inst.GetTranslation("ForceContinuous", cult), UnitType.FORCE, "F", "c", null ),
+                 new DoubleParameterDefinition("forcePeak", CultureHelperBasic.Inst.GetTranslation("ForcePeak", cult), UnitType.FORCE, "F", "max", null )
                 });
 
             // Values are taken in SI units, so unit conversion for display is left to the
@@ -81,17 +81,17 @@ namespace CalreTra.TcDriveBase.Models
                 // The voltage text becomes part of the parameter key, so two operating points that
                 // round to the same voltage give two entries with the same key.
                 string rmsAcString = rmsAc.ToString();
-                c.Add(new DoubleParameterDefinition("speedNom" + rmsAcString, CultureHelperBasic.Inst.GetTranslation("VelocityRated", cult) + " @ " + rmsAcString + " V " + uMainDesc, UnitType.Speed, "v", "max" + rmsAcString, null));
+                c.Add(new DoubleParameterDefinition("speedNom" + rmsAcString, CultureHelperBasic.Inst.GetTranslation("VelocityRated", cult) + " @ " + rmsAcString + " V " + uMainDesc, UnitType.VELOCITY, "v", "max" + rmsAcString, null));
                 v.Add(operatePoint.RmsSpeed.ValueInSI);
             }
 
             c.AddRange(new List<ParameterDefinition>(
                 new ParameterDefinition[]{
-                 new DoubleParameterDefinition("curContinuous", CultureHelperBasic.Inst.GetTranslation("CurrentContinuous", cult), UnitType.Current, "I", "c", null ),
-                 new DoubleParameterDefinition("curPeak", CultureHelperBasic.Inst.GetTranslation("CurrentPeak", cult), UnitType.Current, "I", "max", null ),
-                 new DoubleParameterDefinition("forceCons", CultureHelperBasic.Inst.GetTranslation("ForceConstant", cult), UnitType.ForcePerCurrent, "K", "t", null ),
-                 new DoubleParameterDefinition("velConst", CultureHelperBasic.Inst.GetTranslation("VoltageConstant", cult), UnitType.Voltage, "K", "e", null ),
-                 new DoubleParameterDefinition("polePairs", CultureHelperBasic.Inst.GetTranslation("PolePairDist", cult), UnitType.Null, "n", "dist", null )
+                 new DoubleParameterDefinition("curContinuous", CultureHelperBasic.Inst.GetTranslation("CurrentContinuous", cult), UnitType.CURRENT, "I", "c", null ),
+                 new DoubleParameterDefinition("curPeak", CultureHelperBasic.Inst.GetTranslation("CurrentPeak", cult), UnitType.CURRENT, "I", "max", null ),
+                 new DoubleParameterDefinition("forceCons", CultureHelperBasic.Inst.GetTranslation("ForceConstant", cult), UnitType.FORCE_DIVIDED_BY_CURRENT, "K", "t", null ),
+                 new DoubleParameterDefinition("velConst", CultureHelperBasic.Inst.GetTranslation("VoltageConstant", cult), UnitType.VOLTAGE, "K", "e", null ),
+                 new DoubleParameterDefinition("polePairs", CultureHelperBasic.Inst.GetTranslation("PolePairDist", cult), UnitType.SCALAR, "n", "dist", null )
                 }));
 
             v.AddRange(new List<double>(new double[] { dsmotor.ContinousStallCurrent.ValueInSI,
@@ -104,7 +104,7 @@ namespace CalreTra.TcDriveBase.Models
             // Mass is optional; without it the sheet simply has one row fewer.
             if (this.Model.Mass != null)
             {
-                c.Add(new DoubleParameterDefinition("mass", CultureHelperBasic.Inst.GetTranslation("Mass", cult), UnitType.Mass, "m", "", null));
+                c.Add(new DoubleParameterDefinition("mass", CultureHelperBasic.Inst.GetTranslation("Mass", cult), UnitType.MASS, "m", "", null));
                 v.Add(Model.Mass.ValueInSI);
             }
 
@@ -118,14 +118,14 @@ namespace CalreTra.TcDriveBase.Models
                 var conv = new IPClassEnumConverter();
                 // Text rows are inserted at the front: IP class first, then Cooling ahead of it,
                 // giving Cooling at index 0 and IP class at index 1, matching the order of lText.
-                c.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.Unknown, "", ""));
+                c.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.SCALAR, "", ""));
                 lText.Add(conv.ConvertTo(dsModel.IPClass, cult));
             }
 
-            c.Insert(0, new TextParameterDefinition("Cooling", CultureHelperBasic.Inst.GetTranslation("Cooling", cult), UnitType.Unknown, "", ""));
+            c.Insert(0, new TextParameterDefinition("Cooling", CultureHelperBasic.Inst.GetTranslation("Cooling", cult), UnitType.SCALAR, "", ""));
             lText.Insert(0, CultureHelperBasic.Inst.GetTranslation(Model.Cooling.DisplayName, cult));
 
-            var collection = new ParameterCollection(c.ToArray(), null);
+            var collection = new ParameterCollection(c.ToArray(), (double[])null);
             // For each text row a zero placeholder is pushed onto the front of v, so that after
             // this loop index i in v again lines up with index i in c.
             for (int i = 0; i < lText.Count; i++)
@@ -208,7 +208,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             get
             {
-                return DSType.LinearMotor;
+                return DSType.MotorAddenda;
             }
         }
 

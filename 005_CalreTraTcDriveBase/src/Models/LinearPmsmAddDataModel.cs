@@ -1,9 +1,5 @@
-using Privalix.TcDriveCommon.Drawing;
-using Privalix.TcDriveCommon.Extensions;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.Units;
 using CalreTra.TcDriveBase.Models.OrderCode;
-using CalreTra.TcDriveBase.Properties;
 using System;
 using System.Linq;
 using System.Text;
@@ -101,7 +97,7 @@ namespace CalreTra.TcDriveBase.Models
             }
         }
 
-        public override Privalix.TcDriveCommon.Unit.MoveStyle MovingStyle { get { return Privalix.TcDriveCommon.Unit.MoveStyle.PositionAndSpeed; } }
+        public override Privalix.TcDriveCommon.Unit.MoveStyle MovingStyle { get { return Privalix.TcDriveCommon.Unit.MoveStyle.Linear; } }
 
         /// <summary>
         /// The brake flag is ignored because this motor has only one model.

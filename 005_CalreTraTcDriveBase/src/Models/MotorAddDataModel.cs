@@ -127,7 +127,7 @@ namespace CalreTra.TcDriveBase.Models
             : base()
         {
             // Defaults apply when the database entry gives no release state or cooling parameter.
-            ReleaseState = ReleaseEnumType.ReleasedToPublic;
+            ReleaseState = ReleaseEnumType.release;
             Cooling = MotorCoolingDefEnum.ConvectionCooling;
         }
 
@@ -137,7 +137,7 @@ namespace CalreTra.TcDriveBase.Models
 
             // The Type parameter selects the concrete model class; without it, or with an unknown
             // type, null is returned.
-            MotorAddendumParameterType paraset = data.Parameter.Where(x => x.Name == MotorAddendumDataNameType.Type).FirstOrDefault();
+            MotorAddendumParameterType paraset = data.Parameter.Where(x => x.Name == MotorAddendumDataNameType.MotorType).FirstOrDefault();
             if (paraset == null)
             {
                 return motor;
@@ -180,28 +180,28 @@ namespace CalreTra.TcDriveBase.Models
             {
                 switch (item.Name)
                 {
-                    case MotorAddendumDataNameType.Type:
+                    case MotorAddendumDataNameType.MotorType:
                         // already processed
                         break;
                     case MotorAddendumDataNameType.BrakeOption:
                         motor.BrakeOptions = EnumerationFlag<BrakeDefEnum>.FromValue(uint.Parse(item.Data.Value));
                         break;
-                    case MotorAddendumDataNameType.CoolingModification:
+                    case MotorAddendumDataNameType.CoolingOption:
                         motor.Cooling = Enumeration.FromValue<MotorCoolingDefEnum>(uint.Parse(item.Data.Value));
                         break;
                     case MotorAddendumDataNameType.HygienicDesign:
                         motor.hygienicDesign = Enumeration.FromValue<HygienicDesignEnum>(uint.Parse(item.Data.Value));
                         break;
-                    case MotorAddendumDataNameType.StepExportDefinition:
+                    case MotorAddendumDataNameType.StepFile:
                         motor.StepDefinition = new MotorStepUtil(item.DataTable);
                         break;
-                    case MotorAddendumDataNameType.DocumentationStorage:
+                    case MotorAddendumDataNameType.Documentation:
                         motor.Documentation = new DocumentationStorage(item.DataTable);
                         break;
-                    case MotorAddendumDataNameType.PictureID:
+                    case MotorAddendumDataNameType.ImageID:
                         motor.PictureID = item.Data.Value;
                         break;
-                    case MotorAddendumDataNameType.CADIdIndependentOfFeedback:
+                    case MotorAddendumDataNameType.MeasurementSheet:
                         // The table must have exactly two columns: feedback type codes and drawing
                         // IDs at the same index. Code 0 maps to feedbacks using two motor
                         // connectors, code 1 to one connector, any other code to None.
@@ -224,7 +224,7 @@ namespace CalreTra.TcDriveBase.Models
                             }
                         }
                         break;
-                    case MotorAddendumDataNameType.MeasurementFeatherKeyID:
+                    case MotorAddendumDataNameType.FeatherKeyMeasurementSheet:
                         motor.MeasurementFeatherKeyID = item.Data.Value;
                         break;
                     case MotorAddendumDataNameType.Price:
@@ -251,7 +251,7 @@ namespace CalreTra.TcDriveBase.Models
                             motor.MotorMass.Add((MotorAddDataConfigEnum)configMass[i], new MDDouble(masses[i], new MassUnit()));
                         }
                         break;
-                    case MotorAddendumDataNameType.ElectricalMotorModel:
+                    case MotorAddendumDataNameType.ElectricalMotorType:
                         motor.ElectricalMotorModel = new Dictionary<MotorAddDataConfigEnum, string>();
                         int[] configEDS = item.DataTable[0].itemAsInt;
                         string[] EDSs = item.DataTable[1].item;
@@ -260,10 +260,10 @@ namespace CalreTra.TcDriveBase.Models
                             motor.ElectricalMotorModel.Add((MotorAddDataConfigEnum)configEDS[i], EDSs[i]);
                         }
                         break;
-                    case MotorAddendumDataNameType.PossibleFeedback:
+                    case MotorAddendumDataNameType.PossibleFeedbacks:
                         motor.PossibleFeedbacks = (FeedbackDict.FeedbackEnum)int.Parse(item.Data.Value);
                         break;
-                    case MotorAddendumDataNameType.ShaftOption:
+                    case MotorAddendumDataNameType.Shaftoption:
                         motor.SetParameterShaftOption(item);
                         break;
                     case MotorAddendumDataNameType.IPclass:

@@ -21,7 +21,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             // The type is matched by name after lowercasing, as "quadratic" or "cylindrical".
             // Unlike the gearbox side, no digits are read, and any other value returns null.
-            var flangeType = paramSet.Parameter.FirstOrDefault((m) => (m.Name == MotorAddendumDataNameType.MotorFlangeType)).Data.Value.ToLower();
+            var flangeType = paramSet.Parameter.FirstOrDefault((m) => (m.Name == MotorAddendumDataNameType.FlangeConstructionType)).Data.Value.ToLower();
             MotorFlangeModel model = null;
 
             if (flangeType == "quadratic")
@@ -67,10 +67,10 @@ namespace CalreTra.TcDriveBase.Models
                     case MotorAddendumDataNameType.FlangeThickness:
                         model.FlangeThickness = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case MotorAddendumDataNameType.ShaftOffsetDiameter:
+                    case MotorAddendumDataNameType.ShaftShoulderDiameter:
                         model.ShaftShoulderDiameter = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;
-                    case MotorAddendumDataNameType.ShaftOffsetLength:
+                    case MotorAddendumDataNameType.DistanceShaftFlange:
                         // The ShaftOffsetLength parameter is stored as ShaftFlangeDistance.
                         model.ShaftFlangeDistance = UnitUtil.CreateMDDouble(actParameter.Data);
                         break;

@@ -64,7 +64,7 @@ namespace CalreTra.TcDriveBase.Models
                 return null;
             }
 
-            var parameterType = param.Where(type => type.Name == DriveDataNameType.REGEN_CONFIGURATION).FirstOrDefault();
+            var parameterType = param.Where(type => type.Name == DriveDataNameType.RegeneratorNominalPower).FirstOrDefault();
             // Exactly four rows are required, one per column of usages.
             if (parameterType == null || parameterType.DataTable == null || parameterType.DataTable.Length != 4)
             {
@@ -170,20 +170,20 @@ namespace CalreTra.TcDriveBase.Models
             // members.
             if (t != MainSupplyType.NONE)
             {
-                sup = t;
+                sup = (AxisCurrentConfig.CurrentConfig.CurrentConfigSupply)t;
             }
             AxisCurrentConfig.CurrentConfig.CurrentCooling cool = AxisCurrentConfig.CurrentConfig.CurrentCooling.NotImportant;
             if (cooling.HasValue)
             {
                 switch (cooling.Value)
                 {
-                    case MotorAddCoolingDefinition.Convection:
+                    case MotorAddCoolingDefinition.Item0SurfaceCooling:
                         cool = AxisCurrentConfig.CurrentConfig.CurrentCooling.Convection;
                         break;
-                    case MotorAddCoolingDefinition.FanCooling:
+                    case MotorAddCoolingDefinition.Item1FanCooling:
                         cool = AxisCurrentConfig.CurrentConfig.CurrentCooling.FanCooling;
                         break;
-                    case MotorAddCoolingDefinition.WaterCooling:
+                    case MotorAddCoolingDefinition.Item2WaterCooling:
                         cool = AxisCurrentConfig.CurrentConfig.CurrentCooling.WaterCooling;
                         break;
                 }

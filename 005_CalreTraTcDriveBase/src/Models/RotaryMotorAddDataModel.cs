@@ -107,7 +107,7 @@ namespace CalreTra.TcDriveBase.Models
 			this.flangeScrewingA				= data.A_FlangeScrewing;
 			this.flangeScrewingB				= data.B_FlangeScrewing;
 
-			var param							= data.Parameter.Where(x=>x.Name == MotorAddendumDataNameType.DistWToB_A).FirstOrDefault();
+			var param							= data.Parameter.Where(x=>x.Name == MotorAddendumDataNameType.BearingDistanceAtoShaft).FirstOrDefault();
 			if(param != null)
 			{
 				var key							= param.DataTable[0].itemAsInt;
@@ -120,7 +120,7 @@ namespace CalreTra.TcDriveBase.Models
 				}
 			}
 
-			param								= data.Parameter.Where(x=>x.Name == MotorAddendumDataNameType.DistBToB).FirstOrDefault();
+			param								= data.Parameter.Where(x=>x.Name == MotorAddendumDataNameType.BearingDistanceAtoB).FirstOrDefault();
 			if(param != null)
 			{
 				var key							= param.DataTable[0].itemAsInt;
@@ -138,7 +138,7 @@ namespace CalreTra.TcDriveBase.Models
 		{
 			get
 			{
-				return MoveStyle.Rotatory;
+				return MoveStyle.Rotary;
 			}
 		}
 

@@ -4,12 +4,12 @@ using System.Windows.Media;
 using System.Xml;
 using System.Xml.Serialization;
 using Privalix.TcDriveCommon.Culture;
-using Privalix.TcDriveCommon.Io;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models.OrderCode;
 using CalreTra.TcDriveBase.Util;
+using CalreTra.TcDriveBase.MotorHandling;
 using System.Globalization;
 
 using Privalix.TcDriveCommon.Helper;
@@ -101,10 +101,10 @@ namespace CalreTra.TcDriveBase.Models
                 // distinct voltage after rounding. Two points that round to the same volt would
                 // give duplicate keys.
                 arret.ParamDef.Add(new DoubleParameterDefinition("torqueNom" + istr,
-                                CultureHelperBasic.Inst.GetTranslation("TorqueRated", cult) + " @ " + istr + " V " + cstr, UnitType.Effort,
+                                CultureHelperBasic.Inst.GetTranslation("TorqueRated", cult) + " @ " + istr + " V " + cstr, UnitType.TORQUE,
                                 "T", "n" + istr));
                 arret.ParamDef.Add(new DoubleParameterDefinition("speedNom" + istr,
-                                CultureHelperBasic.Inst.GetTranslation("VelocityRotRated", cult) + " @ " + istr + " V " + cstr, UnitType.LinearVelocity,
+                                CultureHelperBasic.Inst.GetTranslation("VelocityRotRated", cult) + " @ " + istr + " V " + cstr, UnitType.ROT_VELOCITY,
                                 "ω", "n" + istr));
                 // Values are added in the same order as the definitions above, torque first and
                 // then speed. ParamDef and ParamDoubleValue are matched by position, so both lists
@@ -115,18 +115,18 @@ namespace CalreTra.TcDriveBase.Models
             // Stall and peak torque are inserted at positions 0 and 1 after the loop, so they
             // appear before the operating points in both lists. Each insert into ParamDef is
             // paired with an insert at the same index into ParamDoubleValue.
-            arret.ParamDef.Insert(0, new DoubleParameterDefinition("torqueStall", CultureHelperBasic.Inst.GetTranslation("TorqueStandstill", cult), UnitType.Effort,
+            arret.ParamDef.Insert(0, new DoubleParameterDefinition("torqueStall", CultureHelperBasic.Inst.GetTranslation("TorqueStandstill", cult), UnitType.TORQUE,
                                                             "T", "0"));
             arret.ParamDoubleValue.Insert(0, MotorModelForParams.ContinousStallTorqueForce.ValueInSI);
-            arret.ParamDef.Insert(1, new DoubleParameterDefinition("torquePeak", CultureHelperBasic.Inst.GetTranslation("TorqueMax", cult), UnitType.Effort,
+            arret.ParamDef.Insert(1, new DoubleParameterDefinition("torquePeak", CultureHelperBasic.Inst.GetTranslation("TorqueMax", cult), UnitType.TORQUE,
                                                             "T", "max"));
             arret.ParamDoubleValue.Insert(1, MotorModelForParams.PeakTorqueForce.ValueInSI);
             if (addCurrentValues)
             {
                 arret.ParamDef.AddRange(new List<ParameterDefinition> {
-                    new  DoubleParameterDefinition("curStandstill", CultureHelperBasic.Inst.GetTranslation("CurrentStandstill", cult), UnitType.Current, "I", "0"),
-                    new  DoubleParameterDefinition("curPeak", CultureHelperBasic.Inst.GetTranslation("CurrentPeak", cult), UnitType.Current, "I", "max"),
-                    new DoubleParameterDefinition("torqueCons", CultureHelperBasic.Inst.GetTranslation("TorqueConstant", cult), UnitType.KTP, "K", "t")});
+                    new  DoubleParameterDefinition("curStandstill", CultureHelperBasic.Inst.GetTranslation("CurrentStandstill", cult), UnitType.CURRENT, "I", "0"),
+                    new  DoubleParameterDefinition("curPeak", CultureHelperBasic.Inst.GetTranslation("CurrentPeak", cult), UnitType.CURRENT, "I", "max"),
+                    new DoubleParameterDefinition("torqueCons", CultureHelperBasic.Inst.GetTranslation("TorqueConstant", cult), UnitType.TORQUE_DIVIDED_BY_CURRENT, "K", "t")});
                 arret.ParamDoubleValue.AddRange(new List<double> { MotorModelForParams.ContinousStallCurrent.ValueInSI,
                                                                    MotorModelForParams.PeakCurrent.ValueInSI,
                                                                    MotorModelForParams.TorqueForceConstant.ValueInSI
@@ -134,8 +134,8 @@ namespace CalreTra.TcDriveBase.Models
             }
             
             arret.ParamDef.AddRange(new List<ParameterDefinition> {
-                new  DoubleParameterDefinition("velConst", CultureHelperBasic.Inst.GetTranslation("VoltageConstant", cult), UnitType.KVP, "K", "e"),
-                new  DoubleParameterDefinition("polePairs", CultureHelperBasic.Inst.GetTranslation("NumberofPolePairs", cult), UnitType.Dimensionless, "n", "p")});
+                new  DoubleParameterDefinition("velConst", CultureHelperBasic.Inst.GetTranslation("VoltageConstant", cult), UnitType.VOLTAGE_MULTIPLIED_BY_TIME, "K", "e"),
+                new  DoubleParameterDefinition("polePairs", CultureHelperBasic.Inst.GetTranslation("NumberofPolePairs", cult), UnitType.SCALAR, "n", "p")});
             arret.ParamDoubleValue.AddRange(new List<double> { MotorModelForParams.VoltageConstant.ValueInSI,
                                                                MotorModelForParams.PolePairs.ValueInSI
                                                              });
@@ -194,14 +194,14 @@ namespace CalreTra.TcDriveBase.Models
                     // into the separate ParamTextValue list. The order of text values must
                     // therefore follow the order in which the text definitions end up at the
                     // front.
-                    arret.ParamDef.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.Dimensionless, "", ""));
+                    arret.ParamDef.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.SCALAR, "", ""));
                     arret.ParamTextValue.Add(ipcls.ConvertTo(rotmod.GetIPClass(mot.ShaftOption), cult));
                 }
                 else
                 {
                     if (!rotmod.HasSealingRingOption)
                     {
-                        arret.ParamDef.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.Dimensionless, "", ""));
+                        arret.ParamDef.Insert(0, new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.SCALAR, "", ""));
                         arret.ParamTextValue.Add(ipcls.ConvertTo(rotmod.GetIPClass(PrivalixMotorShaft.SmoothShaft), cult));
                     }
                     else
@@ -209,8 +209,8 @@ namespace CalreTra.TcDriveBase.Models
                         // The without-sealing-ring entry is inserted at index 0 and the
                         // with-sealing-ring entry at index 1. The text values are added in the
                         // same order, smooth shaft first and then sealing-ring smooth shaft.
-                        arret.ParamDef.Insert(0, new TextParameterDefinition("IPclassWoSealing", CultureHelperBasic.Inst.GetTranslation("ProtectionClassWOSealingRing", cult), UnitType.Dimensionless, "", ""));
-                        arret.ParamDef.Insert(1, new TextParameterDefinition("IPclassWithSealing", CultureHelperBasic.Inst.GetTranslation("ProtectionClassWithSealingRing", cult), UnitType.Dimensionless, "", ""));
+                        arret.ParamDef.Insert(0, new TextParameterDefinition("IPclassWoSealing", CultureHelperBasic.Inst.GetTranslation("ProtectionClassWOSealingRing", cult), UnitType.SCALAR, "", ""));
+                        arret.ParamDef.Insert(1, new TextParameterDefinition("IPclassWithSealing", CultureHelperBasic.Inst.GetTranslation("ProtectionClassWithSealingRing", cult), UnitType.SCALAR, "", ""));
                         arret.ParamTextValue.Add(ipcls.ConvertTo(rotmod.GetIPClass(PrivalixMotorShaft.SmoothShaft), cult));
                         arret.ParamTextValue.Add(ipcls.ConvertTo(rotmod.GetIPClass(PrivalixMotorShaft.SealingRingSmoothShaft), cult));
                     }
@@ -219,7 +219,7 @@ namespace CalreTra.TcDriveBase.Models
             
             // Cooling is inserted last at index 0 in both ParamDef and ParamTextValue, so it
             // always becomes the first text row, ahead of the protection class.
-            arret.ParamDef.Insert(0, new TextParameterDefinition("Cooling", CultureHelperBasic.Inst.GetTranslation("Cooling", cult), UnitType.Dimensionless, "", ""));
+            arret.ParamDef.Insert(0, new TextParameterDefinition("Cooling", CultureHelperBasic.Inst.GetTranslation("Cooling", cult), UnitType.SCALAR, "", ""));
             arret.ParamTextValue.Insert(0, CultureHelperBasic.Inst.GetTranslation(mot.BaseModel.Cooling.DisplayName, cult));
             return arret;
         }
@@ -229,7 +229,7 @@ namespace CalreTra.TcDriveBase.Models
             ParamDefList result = new ParamDefList();
             if (mot.MotorModelWithBrake != null)
             {
-                result.ParamDef.Add(new DoubleParameterDefinition("inertiaWithBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWithBrake", cult), UnitType.MassInertia, "I", ""));
+                result.ParamDef.Add(new DoubleParameterDefinition("inertiaWithBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWithBrake", cult), UnitType.INERTIA, "I", ""));
                 result.ParamDoubleValue.Add(mot.MotorModelWithBrake.Inertia.ValueInSI);
             }
             // Length and mass are looked up for the configuration with a brake and a feedback
@@ -238,19 +238,19 @@ namespace CalreTra.TcDriveBase.Models
             MDDouble hilf = mot.BaseModel.GetMotorLength(MotorAddDataConfigEnum.BrakeIsSelected | MotorAddDataConfigEnum.Feedback);
             if (hilf != null)
             {
-                result.ParamDef.Add(new DoubleParameterDefinition("motorLengthWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithBrake", cult), UnitType.Length, "Y", ""));
+                result.ParamDef.Add(new DoubleParameterDefinition("motorLengthWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithBrake", cult), UnitType.POSITION, "Y", ""));
                 result.ParamDoubleValue.Add(hilf.ValueInSI);
             }
             hilf = mot.BaseModel.GetMotorMass(MotorAddDataConfigEnum.BrakeIsSelected | MotorAddDataConfigEnum.Feedback);
             if (hilf != null)
             {
-                result.ParamDef.Add(new DoubleParameterDefinition("motorMassWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithBrake", cult), UnitType.Mass, "m", ""));
+                result.ParamDef.Add(new DoubleParameterDefinition("motorMassWithBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithBrake", cult), UnitType.MASS, "m", ""));
                 result.ParamDoubleValue.Add(hilf.ValueInSI);
             }
             // Holding-brake torque is listed only when a with-brake motor model exists.
             if (mot.MotorModelWithBrake != null)
             {
-                result.ParamDef.Add(new DoubleParameterDefinition("holdingBrakeTorque", CultureHelperBasic.Inst.GetTranslation("HoldingBrakeTorque", cult), UnitType.Effort, "T", "brake"));
+                result.ParamDef.Add(new DoubleParameterDefinition("holdingBrakeTorque", CultureHelperBasic.Inst.GetTranslation("HoldingBrakeTorque", cult), UnitType.TORQUE, "T", "brake"));
                 result.ParamDoubleValue.Add(mot.MotorModelWithBrake.HoldingBrakeTorque.ValueInSI);
             }
             return result;
@@ -261,20 +261,20 @@ namespace CalreTra.TcDriveBase.Models
             ParamDefList result = new ParamDefList();
             if (mot.MotorModelWithoutBrake != null)
             {
-                result.ParamDef.Add(new DoubleParameterDefinition("inertiaWithoutBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWOBrake", cult), UnitType.MassInertia, "I", ""));
+                result.ParamDef.Add(new DoubleParameterDefinition("inertiaWithoutBrake", CultureHelperBasic.Inst.GetTranslation("InertiaWOBrake", cult), UnitType.INERTIA, "I", ""));
                 result.ParamDoubleValue.Add(mot.MotorModelWithoutBrake.Inertia.ValueInSI);
             }
             // This is the same lookup as the brake variant, but with only the feedback flag set.
             MDDouble hilf = mot.BaseModel.GetMotorLength(MotorAddDataConfigEnum.Feedback);
             if (hilf != null)
             {
-                result.ParamDef.Add(new DoubleParameterDefinition("motorLengthWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithoutBrake", cult), UnitType.Length, "Y", ""));
+                result.ParamDef.Add(new DoubleParameterDefinition("motorLengthWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithoutBrake", cult), UnitType.POSITION, "Y", ""));
                 result.ParamDoubleValue.Add(hilf.ValueInSI);
             }
             hilf = mot.BaseModel.GetMotorMass(MotorAddDataConfigEnum.Feedback);
             if (hilf != null)
             {
-                result.ParamDef.Add(new DoubleParameterDefinition("motorMassWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithoutBrake", cult), UnitType.Mass, "m", ""));
+                result.ParamDef.Add(new DoubleParameterDefinition("motorMassWithoutBrake", CultureHelperBasic.Inst.GetTranslation("MotorMassWithoutBrake", cult), UnitType.MASS, "m", ""));
                 result.ParamDoubleValue.Add(hilf.ValueInSI);
             }
             return result;
@@ -286,12 +286,12 @@ namespace CalreTra.TcDriveBase.Models
 
         public override ImageSource GetTechnicalDrawing()
         {
-            AddFilePool.AddFileSet picture = AddFilePool.Instance.GetXamlFile(Model.GetDrawingID(Feedback), DSType.Rotary);
+            AddFilePool.AddFileSet picture = AddFilePool.Instance.GetXamlFile(Model.GetDrawingID(Feedback), DSType.MotorAddenda);
             // For shaft options with a feather key, the feather-key dimension drawing is stacked
             // onto the main drawing. This happens only when the main drawing was found.
             if (HasFeatherKey && picture != null)
             {
-                AddFilePool.AddFileSet picture2 = AddFilePool.Instance.GetXamlFile(Model.MeasurementFeatherKeyID, DSType.Rotary);                
+                AddFilePool.AddFileSet picture2 = AddFilePool.Instance.GetXamlFile(Model.MeasurementFeatherKeyID, DSType.MotorAddenda);                
                 return AddFileUtil.GetStackedXamlPicture(picture, picture2);
             }
             return AddFileUtil.GetXamlPicture(picture);
@@ -306,7 +306,7 @@ namespace CalreTra.TcDriveBase.Models
 
         protected override DSType DataSheetType
         {
-            get { return DSType.Rotary; }
+            get { return DSType.MotorAddenda; }
         }
 
         #region Step file
@@ -326,12 +326,12 @@ namespace CalreTra.TcDriveBase.Models
             string fileid = Model.StepDefinition.GetFileID(HasBrake.HasValue ? HasBrake.Value : false, Feedback);
             if(fileid != null)
             {
-                var set = AddFilePool.Instance.GetStepFile(fileid, DSType.Rotary);
+                var set = AddFilePool.Instance.GetStepFile(fileid, DSType.MotorAddenda);
                 // If no STEP file is stored under the ID, a zip file with the same ID is tried
                 // next. The result is null when neither exists.
                 if(set == null)
                 {
-                    set = AddFilePool.Instance.GetZipFile(fileid, DSType.Rotary);
+                    set = AddFilePool.Instance.GetZipFile(fileid, DSType.MotorAddenda);
                 }
                 return set;
             }

@@ -279,7 +279,7 @@ namespace CalreTra.TcDriveBase.Models
             var nn = pmsmmot.RmsSpeedAtNomRmsUmain;
             if (nn != null)
             {
-                var omega = new MDDouble(1.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.rev_per_min));
+                var omega = new MDDouble(1.0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute));
                 // Converts the SI angular speed to revolutions per minute by dividing by the SI
                 // value of 1 rpm; the result is appended unrounded.
                 desc.Append(nn.ValueInSI / omega.ValueInSI);

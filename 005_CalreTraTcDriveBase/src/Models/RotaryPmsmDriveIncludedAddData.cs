@@ -7,7 +7,6 @@ using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase.Models;
 using CalreTra.TcDriveBase.Models.OrderCode;
-using CalreTra.TcDriveBase.SelectionTool.Xml;
 using CalreTra.TcDriveBase.Util;
 
 namespace CalreTra.TcDriveBase.Models
@@ -59,13 +58,13 @@ namespace CalreTra.TcDriveBase.Models
         {
             // Drawings and step files are always looked up for the one feedback type these motors
             // are built with.
-            var addFile = AddFilePool.Instance.GetXamlFile(this.Model.GetDrawingID(FeedbackDict.FeedbackEnum.Oct24BitST_Safe), DSType.RotaryPmsmDriveIncludedMachine);
+            var addFile = AddFilePool.Instance.GetXamlFile(this.Model.GetDrawingID(FeedbackDict.FeedbackEnum.Oct24BitST_Safe), DSType.MotorAddenda);
 
             // With a feather key shaft the feather key measurement drawing is stacked on the main
             // drawing.
             if (this.HasFeatherKey && addFile != null)
             {
-                var measurement = AddFilePool.Instance.GetXamlFile(this.Model.MeasurementFeatherKeyID, DSType.RotaryPmsmDriveIncludedMachine);
+                var measurement = AddFilePool.Instance.GetXamlFile(this.Model.MeasurementFeatherKeyID, DSType.MotorAddenda);
                 return AddFileUtil.GetStackedXamlPicture(addFile, measurement);
             }
             return AddFileUtil.GetXamlPicture(addFile);
@@ -79,7 +78,7 @@ namespace CalreTra.TcDriveBase.Models
 
         protected override DSType DataSheetType
         {
-            get { return DSType.RotaryPmsmDriveIncludedMachine; }
+            get { return DSType.MotorAddenda; }
         }
 
         public override bool HasStepfile
@@ -95,10 +94,10 @@ namespace CalreTra.TcDriveBase.Models
             {
                 // A plain step file is preferred; a zip archive under the same ID is the fallback,
                 // and null comes back if neither exists.
-                var file = AddFilePool.Instance.GetStepFile(dictionaryOut, DSType.RotaryPmsmDriveIncludedMachine);
+                var file = AddFilePool.Instance.GetStepFile(dictionaryOut, DSType.MotorAddenda);
                 if (file == null)
                 {
-                    file = AddFilePool.Instance.GetZipFile(dictionaryOut, DSType.RotaryPmsmDriveIncludedMachine);
+                    file = AddFilePool.Instance.GetZipFile(dictionaryOut, DSType.MotorAddenda);
                 }
                 return file;
             }

@@ -9,7 +9,6 @@ using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models;
 using CalreTra.TcDriveBase.Models.OrderCode;
-using CalreTra.TcDriveBase.SelectionTool.Xml;
 using CalreTra.TcDriveBase.Util;
 using FeedbackDict = CalreTra.TcDriveBase.Models.FeedbackDict;
 
@@ -46,7 +45,7 @@ namespace CalreTra.TcDriveBase.Models
 
         protected override DSType DataSheetType
         {
-            get { return DSType.RotaryPmsmDriveIncludedMachine; }
+            get { return DSType.MotorAddenda; }
         }
         #endregion BaseClass
 
@@ -103,14 +102,14 @@ namespace CalreTra.TcDriveBase.Models
         {
             // The feedback values only act as drawing keys: with an encoder one drawing is chosen,
             // without encoder the other.
-            FeedbackDict.FeedbackEnum feedback = this.RotStepperOrderCode.HasEncoder ? FeedbackDict.FeedbackEnum.Resolver : FeedbackDict.FeedbackEnum.SinCos_nonIP65;
-            var addFile = AddFilePool.Instance.GetXamlFile(this.Model.GetDrawingID(feedback), DSType.RotaryPmsmDriveIncludedMachine);
+            FeedbackDict.FeedbackEnum feedback = this.RotStepperOrderCode.HasEncoder ? FeedbackDict.FeedbackEnum.Resolver : FeedbackDict.FeedbackEnum.HiperfaceSksST;
+            var addFile = AddFilePool.Instance.GetXamlFile(this.Model.GetDrawingID(feedback), DSType.MotorAddenda);
 
             // The measurement drawing is always stacked on when a main drawing exists, whatever
             // the shaft.
             if (addFile != null)
             {
-                var measurement = AddFilePool.Instance.GetXamlFile(this.Model.MeasurementFeatherKeyID, DSType.RotaryPmsmDriveIncludedMachine);
+                var measurement = AddFilePool.Instance.GetXamlFile(this.Model.MeasurementFeatherKeyID, DSType.MotorAddenda);
                 return AddFileUtil.GetStackedXamlPicture(addFile, measurement);
             }
             return AddFileUtil.GetXamlPicture(addFile);
@@ -133,10 +132,10 @@ namespace CalreTra.TcDriveBase.Models
 
             if (dictionaryOut != null)
             {
-                var file = AddFilePool.Instance.GetStepFile(dictionaryOut, DSType.RotaryPmsmDriveIncludedMachine);
+                var file = AddFilePool.Instance.GetStepFile(dictionaryOut, DSType.MotorAddenda);
                 if (file == null)
                 {
-                    file = AddFilePool.Instance.GetZipFile(dictionaryOut, DSType.RotaryPmsmDriveIncludedMachine);
+                    file = AddFilePool.Instance.GetZipFile(dictionaryOut, DSType.MotorAddenda);
                 }
                 return file;
             }
@@ -168,19 +167,19 @@ namespace CalreTra.TcDriveBase.Models
             // index.
             var tmpDefinitions = new List<ParameterDefinition>()
             {
-                new DoubleParameterDefinition("nomCur", CultureHelperBasic.Inst.GetTranslation("CurrentNominal", cult), UnitType.Current, "I", "n"),
-                new DoubleParameterDefinition("inertia", CultureHelperBasic.Inst.GetTranslation("Inertia", cult), UnitType.Inertia, "I", null, PreferredUnits.Inertia_kgcm2),
-                new DoubleParameterDefinition("stillstandTorque", CultureHelperBasic.Inst.GetTranslation("TorqueStandstill", cult), UnitType.Torque, "M", "0"),
-                new DoubleParameterDefinition("breakdownTorque", CultureHelperBasic.Inst.GetTranslation("TorqueBreakdown", cult), UnitType.Torque, "M", "p"),
-                new DoubleParameterDefinition("resistance", CultureHelperBasic.Inst.GetTranslation("ResistanceWindingP2P", cult), UnitType.Resistance, "R", "20"),
-                new DoubleParameterDefinition("inductance", CultureHelperBasic.Inst.GetTranslation("InductanceWindingP2P", cult), UnitType.Inductance, "L", ""),
-                new DoubleParameterDefinition("steps", CultureHelperBasic.Inst.GetTranslation("StepsPerRotation", cult), UnitType.NotDefined, "n", ""),
-                new DoubleParameterDefinition("stepAngle", CultureHelperBasic.Inst.GetTranslation("FullStepAngle", cult), UnitType.Angle, "φ", "0", PreferredUnits.Angle_degree),
-                new DoubleParameterDefinition("lengthWithEnc", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithEncoder", cult), UnitType.Length, "Y", ""),
-                new DoubleParameterDefinition("lengthWithoutEnc", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithoutEncoder", cult), UnitType.Length, "Y", ""),
-                new DoubleParameterDefinition("massWithEnc", CultureHelperBasic.Inst.GetTranslation("MotorMassWithEncoder",cult), UnitType.Mass, "m", ""),
-                new DoubleParameterDefinition("massWithoutEnc", CultureHelperBasic.Inst.GetTranslation("MotorMassWithoutEncoder", cult), UnitType.Mass, "m", ""),
-                new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.NotDefined, "", "")
+                new DoubleParameterDefinition("nomCur", CultureHelperBasic.Inst.GetTranslation("CurrentNominal", cult), UnitType.CURRENT, "I", "n"),
+                new DoubleParameterDefinition("inertia", CultureHelperBasic.Inst.GetTranslation("Inertia", cult), UnitType.INERTIA, "I", null, PreferredUnits.Inertia_kgcm2),
+                new DoubleParameterDefinition("stillstandTorque", CultureHelperBasic.Inst.GetTranslation("TorqueStandstill", cult), UnitType.TORQUE, "M", "0"),
+                new DoubleParameterDefinition("breakdownTorque", CultureHelperBasic.Inst.GetTranslation("TorqueBreakdown", cult), UnitType.TORQUE, "M", "p"),
+                new DoubleParameterDefinition("resistance", CultureHelperBasic.Inst.GetTranslation("ResistanceWindingP2P", cult), UnitType.RESISTANCE, "R", "20"),
+                new DoubleParameterDefinition("inductance", CultureHelperBasic.Inst.GetTranslation("InductanceWindingP2P", cult), UnitType.INDUCTANCE, "L", ""),
+                new DoubleParameterDefinition("steps", CultureHelperBasic.Inst.GetTranslation("StepsPerRotation", cult), UnitType.SCALAR, "n", ""),
+                new DoubleParameterDefinition("stepAngle", CultureHelperBasic.Inst.GetTranslation("FullStepAngle", cult), UnitType.ANGLE, "φ", "0", PreferredUnits.Angle_degree),
+                new DoubleParameterDefinition("lengthWithEnc", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithEncoder", cult), UnitType.POSITION, "Y", ""),
+                new DoubleParameterDefinition("lengthWithoutEnc", CultureHelperBasic.Inst.GetTranslation("MotorLengthWithoutEncoder", cult), UnitType.POSITION, "Y", ""),
+                new DoubleParameterDefinition("massWithEnc", CultureHelperBasic.Inst.GetTranslation("MotorMassWithEncoder",cult), UnitType.MASS, "m", ""),
+                new DoubleParameterDefinition("massWithoutEnc", CultureHelperBasic.Inst.GetTranslation("MotorMassWithoutEncoder", cult), UnitType.MASS, "m", ""),
+                new TextParameterDefinition("IPclass", CultureHelperBasic.Inst.GetTranslation("ProtectionClass", cult), UnitType.SCALAR, "", "")
             };
 
             MotorAddDataConfigEnum config = MotorAddDataConfigEnum.StackingIsPossible | MotorAddDataConfigEnum.WithEncoder;
@@ -201,7 +200,7 @@ namespace CalreTra.TcDriveBase.Models
                 0
             };
 
-            var holder = new ParameterCollection(tmpDefinitions.ToArray(), null);
+            var holder = new ParameterCollection(tmpDefinitions.ToArray(), (double[])null);
             var converter = new IPClassEnumConverter();
             holder.SetTextParameter("IPclass", converter.ConvertTo(this.Model.GetIPClass(PrivalixMotorShaft.SmoothShaft), cult));
 

@@ -46,29 +46,29 @@ namespace CalreTra.TcDriveBase.Models
         public RotaryStepperMotorModel() : base()
         {
             IsAc = false;
-            ReleaseState = ReleaseEnumType.internal__MotorObsolet;
-            ConstructType = ConstrTypeType.Stepper;
+            ReleaseState = ReleaseEnumType.deprecatedInternal;
+            ConstructType = ConstrTypeType.StepperRot;
         }
 
         /// <summary>
         /// Factory to create model Rotary Stepper Motors from csv based motor data line
         /// </summary>
         /// <returns>created motor model, or null if the data is not usable</returns>
-        public static RotaryStepperMotorModel CreateRotaryStepperMotorModel(DataModel.DSMotorType mot /*line*/, string schemaVersion, string dataVersion, string vendor, DataModel.DSParametersetType[] paramSets /*multi csv gesamt*/)
+        public static RotaryStepperMotorModel CreateRotaryStepperMotorModel(DSMotorType mot /*line*/, string schemaVersion, string dataVersion, string vendor, DSParametersetType[] paramSets /*multi csv gesamt*/)
         {
             try
             {
                 // Motor line and parameter set are joined by ElectricMotorType; only the first
                 // matching set is used.
-                DataModel.DSParametersetType ds = paramSets.FirstOrDefault(d => d.ElectricMotorType == mot.ElectricMotorType);
+                DSParametersetType ds = paramSets.FirstOrDefault(d => d.ElectricMotorType == mot.ElectricMotorType);
                 if (ds == null)
                     return null;
 
                 // for csv and knp based motors there are two different construct types, because knp motors are markes as vector, ignoring their 6SY/6SN electric motor type
-                ConstrTypeType imported_ConstrType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(ds.Parameter, DataNameType.mdb_motor_constrtype);
+                ConstrTypeType imported_ConstrType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(ds.Parameter, DataNameType.ConstrType);
                 // Any construct type other than Stepper falls through to the final null, so
                 // callers get null both for other motor kinds and for unusable data.
-                if (imported_ConstrType == ConstrTypeType.Stepper)
+                if (imported_ConstrType == ConstrTypeType.StepperRot)
                 {
                     RotaryStepperMotorModel motObj = new RotaryStepperMotorModel();
                     motObj.SchemaVersion = schemaVersion;
@@ -106,7 +106,7 @@ namespace CalreTra.TcDriveBase.Models
             return null;
         }
 
-        public static RotaryStepperMotorModel CreateRotaryStepperMotorModelFromParameters(DataModel.DSParameterType[] paras)
+        public static RotaryStepperMotorModel CreateRotaryStepperMotorModelFromParameters(DSParameterType[] paras)
         {
             try
             {
@@ -114,7 +114,7 @@ namespace CalreTra.TcDriveBase.Models
                 // Unlike the csv factory, this path runs no consistency check, so the returned
                 // model may have unset values; null is returned when paras is null or not a
                 // stepper.
-                if (paras != null && MotorPool.GetIntFromParameterlist(paras, DataNameType.mdb_motor_constrtype) == (int)ConstrTypeType.Stepper)
+                if (paras != null && MotorPool.GetIntFromParameterlist(paras, DataNameType.ConstrType) == (int)ConstrTypeType.StepperRot)
                 {
                     retVal = new RotaryStepperMotorModel();
                     SetParameters(ref retVal, paras);
@@ -127,7 +127,7 @@ namespace CalreTra.TcDriveBase.Models
             }
         }
 
-        private static void SetParameters(ref RotaryStepperMotorModel rotStepperMotorObj, DataModel.DSParameterType[] paras)
+        private static void SetParameters(ref RotaryStepperMotorModel rotStepperMotorObj, DSParameterType[] paras)
         {
             if (rotStepperMotorObj != null)
                 if (paras != null)
@@ -135,23 +135,23 @@ namespace CalreTra.TcDriveBase.Models
                     {
                         // Read before the loop; zero means not found and later fails
                         // IsDataConsistent.
-                        rotStepperMotorObj.StepsPerRotation = MotorPool.GetIntFromParameterlist(paras, DataNameType.mdb_motor_steprotation);
+                        rotStepperMotorObj.StepsPerRotation = MotorPool.GetIntFromParameterlist(paras, DataNameType.SteppsPerRot);
 
                         // optional in motor.csv and only some in csv-importer
-                        foreach (DataModel.DSParameterType param in paras)
+                        foreach (DSParameterType param in paras)
                         {
                             // Units are normalised before CreateMDDouble reads the value, so each
                             // MDDouble carries the unit of the parameter.
                             SynchronAcMotorModel.EnsureDSParameterTypeUnit(param);
                             // When a name occurs more than once, the last occurrence wins, since
                             // each match overwrites the property.
-                            if (param.Name == DataModel.DataNameType.mdb_universal_creditname) { rotStepperMotorObj.VendorName = param.Data != null ? param.Data.Value : String.Empty; }
-                            if (param.Name == DataModel.DataNameType.mdb_universal_txtid) { rotStepperMotorObj.OrderCode = param.Data != null ? param.Data.Value : String.Empty; }
-                            if (param.Name == DataModel.DataNameType.mdb_universal_savedate) { rotStepperMotorObj.DataVersion = param.Data != null ? param.Data.Value : String.Empty; }
-                            if (param.Name == DataModel.DataNameType.mdb_servo_mn) { rotStepperMotorObj.NominalCurrent = UnitUtil.CreateMDDouble(param.Data); }
-                            if (param.Name == DataModel.DataNameType.mdb_motor_stilltorque) { rotStepperMotorObj.StandstillTorque = UnitUtil.CreateMDDouble(param.Data); }
-                            if (param.Name == DataModel.DataNameType.mdb_motor_breaktorque) { rotStepperMotorObj.BreakdownTorque = UnitUtil.CreateMDDouble(param.Data); }
-                            if (param.Name == DataModel.DataNameType.mdb_motor_inertia)
+                            if (param.Name == DataNameType.Vendor) { rotStepperMotorObj.VendorName = param.Data != null ? param.Data.Value : String.Empty; }
+                            if (param.Name == DataNameType.OrderCode) { rotStepperMotorObj.OrderCode = param.Data != null ? param.Data.Value : String.Empty; }
+                            if (param.Name == DataNameType.Version) { rotStepperMotorObj.DataVersion = param.Data != null ? param.Data.Value : String.Empty; }
+                            if (param.Name == DataNameType.Inrms) { rotStepperMotorObj.NominalCurrent = UnitUtil.CreateMDDouble(param.Data); }
+                            if (param.Name == DataNameType.M0) { rotStepperMotorObj.StandstillTorque = UnitUtil.CreateMDDouble(param.Data); }
+                            if (param.Name == DataNameType.Mpullout) { rotStepperMotorObj.BreakdownTorque = UnitUtil.CreateMDDouble(param.Data); }
+                            if (param.Name == DataNameType.J)
                             {
                                 rotStepperMotorObj.Inertia = UnitUtil.CreateMDDouble(param.Data);
                                 // Inertia is always shown in kgcm², whatever display unit the
@@ -159,11 +159,11 @@ namespace CalreTra.TcDriveBase.Models
                                 rotStepperMotorObj.Inertia.SetUnitWithDisplayText("kgcm²");
                             }
 
-                            if (param.Name == DataModel.DataNameType.mdb_motor_rph) { rotStepperMotorObj.ResistancePh2Ph = UnitUtil.CreateMDDouble(param.Data); }
-                            if (param.Name == DataModel.DataNameType.mdb_motor_lph) { rotStepperMotorObj.InductancePh2Ph = UnitUtil.CreateMDDouble(param.Data); }
-                            if (param.Name == DataModel.DataNameType.mdb_motor_kemf) { rotStepperMotorObj.VoltageConstant = UnitUtil.CreateMDDouble(param.Data); }
-                            if (param.Name == DataModel.DataNameType.mdb_inv_ud_max_est) { rotStepperMotorObj.MaxDcLinkVoltage = UnitUtil.CreateMDDouble(param.Data); }
-                            if (param.Name == DataModel.DataNameType.mdb_motor_maxvel)
+                            if (param.Name == DataNameType.R) { rotStepperMotorObj.ResistancePh2Ph = UnitUtil.CreateMDDouble(param.Data); }
+                            if (param.Name == DataNameType.Ld) { rotStepperMotorObj.InductancePh2Ph = UnitUtil.CreateMDDouble(param.Data); }
+                            if (param.Name == DataNameType.kEMF) { rotStepperMotorObj.VoltageConstant = UnitUtil.CreateMDDouble(param.Data); }
+                            if (param.Name == DataNameType.Umaxrms) { rotStepperMotorObj.MaxDcLinkVoltage = UnitUtil.CreateMDDouble(param.Data); }
+                            if (param.Name == DataNameType.Vmax)
                             {
                                 rotStepperMotorObj.MaxMechanicalSpeed = UnitUtil.CreateMDDouble(param.Data);
                             }// not to be confused with mdb_motor_nmax, which has no real use for rotary and linear stepper motors
@@ -172,7 +172,7 @@ namespace CalreTra.TcDriveBase.Models
                         // Evaluated after the loop so the brake code is built from the final
                         // OrderCode, including one overwritten by mdb_universal_txtid. Example:
                         // OrderCode "X" gives MotorbrakeType "X-brake".
-                        if (MotorPool.GetIntFromParameterlist(paras, DataNameType.mdb_motor_mbrake) == 1)
+                        if (MotorPool.GetIntFromParameterlist(paras, DataNameType.BrakeType) == 1)
                         {
                             rotStepperMotorObj.MotorbrakeType = rotStepperMotorObj.OrderCode + "-brake";
                         }
@@ -183,7 +183,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             // ConstructType must still be Stepper and StepsPerRotation strictly positive; every
             // other listed value only has to be present, not in range.
-            return (ConstructType == ConstrTypeType.Stepper)
+            return (ConstructType == ConstrTypeType.StepperRot)
                 && (this.StepsPerRotation > 0)
                 && (this.MaxDcLinkVoltage != null)
                 && (this.ResistancePh2Ph != null)
@@ -365,13 +365,13 @@ namespace CalreTra.TcDriveBase.Models
         /// </summary>
         public Vector GetSpeedVectorInUnit(Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum unit = default(Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum))
         {
-            return Privalix.TcDriveCommon.Unit.AngularSpeedUnit.ConvertFromTo(SpeedVectorRPM, Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum.revolutions_per_minute, unit);
+            return Privalix.TcDriveCommon.Unit.AngularSpeedUnit.ConvertFromTo(SpeedVectorRPM, Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute, unit);
         }
         /// <summary>y-Values are in Nm</summary>
         public Vector TorqueVectorNm { get; private set; }
-        public Vector GetTorqueVectorInUnit(TorqueUnit.TorqueUnitEnum unit = TorqueUnit.TorqueUnitEnum.Newtonmeter)
+        public Vector GetTorqueVectorInUnit(TorqueUnit.TorqueUnitEnum unit = TorqueUnit.TorqueUnitEnum.newtonMeter)
         {
-            return Privalix.TcDriveCommon.Unit.TorqueUnit.ConvertFromTo(TorqueVectorNm, TorqueUnit.TorqueUnitEnum.Newtonmeter, unit);
+            return Privalix.TcDriveCommon.Unit.TorqueUnit.ConvertFromTo(TorqueVectorNm, TorqueUnit.TorqueUnitEnum.newtonMeter, unit);
         }
         public override string ToString()
         {
@@ -397,9 +397,9 @@ namespace CalreTra.TcDriveBase.Models
             // speed for Circular, force and linear speed otherwise), so a constructed point is
             // never empty but is invalid until real values are set.
             RmsUmain = Umain != null ? Umain : new Privalix.TcDriveCommon.Unit.MDDouble(0, new VoltageUnit());
-            if (speed == null) { speed = moveStyle == MoveStyle.Circular ? new Privalix.TcDriveCommon.Unit.MDDouble(0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutions_per_minute)) : new Privalix.TcDriveCommon.Unit.MDDouble(0, new LinearSpeedUnit()); }
+            if (speed == null) { speed = moveStyle == MoveStyle.Rotary ? new Privalix.TcDriveCommon.Unit.MDDouble(0, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute)) : new Privalix.TcDriveCommon.Unit.MDDouble(0, new LinearSpeedUnit()); }
             RmsSpeed = speed;
-            if (torque == null) { torque = moveStyle == MoveStyle.Circular ? new Privalix.TcDriveCommon.Unit.MDDouble(0, new TorqueUnit()) : new Privalix.TcDriveCommon.Unit.MDDouble(0, new ForceUnit()); }
+            if (torque == null) { torque = moveStyle == MoveStyle.Rotary ? new Privalix.TcDriveCommon.Unit.MDDouble(0, new TorqueUnit()) : new Privalix.TcDriveCommon.Unit.MDDouble(0, new ForceUnit()); }
             RmsTorqueForce = torque;
         }
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Privalix.TcDriveBase.MMI.Util;
 using Privalix.TcDriveCommon.Unit;
 
 namespace CalreTra.TcDriveBase.Models

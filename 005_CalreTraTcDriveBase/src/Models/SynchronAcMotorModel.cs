@@ -324,8 +324,8 @@ namespace CalreTra.TcDriveBase.Models
             this.IsAc = true;
             this.IsPrivalixMotorShaftSpeicified = false;
             this.ShaftType = PrivalixMotorShaft.Unknown;
-            this.MotorBrakeKind = BrakeTypeType.No;
-            this.ReleaseState = ReleaseEnumType.In;
+            this.MotorBrakeKind = BrakeTypeType.NoBrake;
+            this.ReleaseState = ReleaseEnumType.develop;
         }
 
         /// <summary>
@@ -346,10 +346,10 @@ namespace CalreTra.TcDriveBase.Models
                 // linear, yields null.
                 if (paras != null)
                 {
-                    ConstrTypeType consTypeType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(paras, DataNameType.ConstructType);
-                    if(consTypeType == ConstrTypeType.Rotary
-                        || consTypeType == ConstrTypeType.Spindle
-                        || consTypeType == ConstrTypeType.Linear)
+                    ConstrTypeType consTypeType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(paras, DataNameType.ConstrType);
+                    if(consTypeType == ConstrTypeType.SyncRot
+                        || consTypeType == ConstrTypeType.SyncLinActuator
+                        || consTypeType == ConstrTypeType.SyncLin)
                     {
                         result = new SynchronAcMotorModel();
                         result.ConstructType = consTypeType;
@@ -396,11 +396,11 @@ namespace CalreTra.TcDriveBase.Models
                     return null;
                 }
 
-                consType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(ps.Parameter, DataNameType.ConstructType);
+                consType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(ps.Parameter, DataNameType.ConstrType);
 
-                if (consType == ConstrTypeType.Rotary
-                    || consType == ConstrTypeType.Spindle
-                    || consType == ConstrTypeType.Linear)
+                if (consType == ConstrTypeType.SyncRot
+                    || consType == ConstrTypeType.SyncLinActuator
+                    || consType == ConstrTypeType.SyncLin)
                 {
                     // The identity fields are copied before SetParameter runs. This is needed
                     // because the brake type string and the integrated drive lookup in
@@ -447,7 +447,7 @@ namespace CalreTra.TcDriveBase.Models
             // The move style only selects which speed and torque parameters apply, and how RMS
             // operation points are built. Spindle is treated as rotary here.
             MoveStyle mStyle = MoveStyle.Rotary;
-            if (motorModel.ConstructType == ConstrTypeType.Linear)
+            if (motorModel.ConstructType == ConstrTypeType.SyncLin)
             {
                 mStyle = MoveStyle.Linear;
             }
@@ -463,34 +463,34 @@ namespace CalreTra.TcDriveBase.Models
 
                 switch (param.Name)
                 {
-                    case DataNameType.ManufacturerName:
+                    case DataNameType.Vendor:
                         motorModel.VendorName = param.Data.Value;
                         break;
                     case DataNameType.OrderCode:
                         motorModel.OrderCode = param.Data.Value;
                         break;
-                    case DataNameType.DatasheetVersion:
+                    case DataNameType.Version:
                         motorModel.DataVersion = param.Data.Value;
                         break;
-                    case DataNameType.StatorWindingStallCurrent:
+                    case DataNameType.I0rms:
                         motorModel.ContinousStallCurrent = UnitUtil.CreateMDDouble(param.Data);
                         break;
-                    case DataNameType.PeakCurrent:
+                    case DataNameType.Iprms:
                         motorModel.PeakCurrent = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
-                    case DataNameType.RMSCurrent:
+                    case DataNameType.Inrms:
                         motorModel.RmsCurrent = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // torque force constant
-                    case DataNameType.TorqueForceConstant:
-                    case DataNameType.MotorLinearTorqueForceV4:
+                    case DataNameType.kT:
+                    case DataNameType.kF:
                         motorModel.TorqueForceConstant = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // force rotaty
-                    case DataNameType.PeakTorqueRotary:
+                    case DataNameType.Mpeak:
                         // The rotary peak torque is taken for rotary and spindle motors. For a
                         // spindle it can be overwritten or kept, depending on which key appears
                         // last in the list.
@@ -501,21 +501,21 @@ namespace CalreTra.TcDriveBase.Models
                         break;
 
                     // force linear
-                    case DataNameType.PeakTorqueLinear:
+                    case DataNameType.Fpeak:
                         // For a spindle, the linear peak value describes the output force and does
                         // not set PeakTorqueForce.
-                        if (motorModel.ConstructType == ConstrTypeType.Linear)
+                        if (motorModel.ConstructType == ConstrTypeType.SyncLin)
                         {
                             motorModel.PeakTorqueForce = UnitUtil.CreateMDDouble(param.Data);
                         }
-                        else if(motorModel.ConstructType == ConstrTypeType.Spindle)
+                        else if(motorModel.ConstructType == ConstrTypeType.SyncLinActuator)
                         {
                             motorModel.OutputMaxForce = UnitUtil.CreateMDDouble(param.Data);
                         }
                         break;
 
-                    case DataNameType.BackEMFAmplitudeLineToLineVpkRpm:
-                    case DataNameType.BackEMFAmplitudeLineToLineVpkm_s:
+                    case DataNameType.kErms:
+                    case DataNameType.kEMF:
                         motorModel.VoltageConstant = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
@@ -525,16 +525,16 @@ namespace CalreTra.TcDriveBase.Models
                         break;
 
                     // Linear motor
-                    case DataNameType.PolePairWidthLinearMotor:
+                    case DataNameType.PolePairDist:
                         motorModel.PolePairLength = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
-                    case DataNameType.StatorWinding1PhaseLineToLine:
+                    case DataNameType.Lq:
                         motorModel.WindingInductancePh2Ph = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // Max mechanical speed rotary
-                    case DataNameType.MaxMechanicalSpeedRotary:
+                    case DataNameType.Nmax:
                         if (mStyle == MoveStyle.Rotary)
                         {
                             motorModel.MaxMechanicalSpeed = UnitUtil.CreateMDDouble(param.Data);
@@ -542,31 +542,31 @@ namespace CalreTra.TcDriveBase.Models
                         break;
 
                     // Max mechanical speed linear
-                    case DataNameType.MaxMechanicalSpeedLinear:
+                    case DataNameType.Vmax:
                         // For a spindle, the linear maximum speed goes to OutputMaxSpeed, while
                         // MaxMechanicalSpeed comes from the rotary key.
-                        if (motorModel.ConstructType == ConstrTypeType.Linear)
+                        if (motorModel.ConstructType == ConstrTypeType.SyncLin)
                         {
                             motorModel.MaxMechanicalSpeed = UnitUtil.CreateMDDouble(param.Data);
                         }
-                        else if (motorModel.ConstructType == ConstrTypeType.Spindle)
+                        else if (motorModel.ConstructType == ConstrTypeType.SyncLinActuator)
                         {
                             motorModel.OutputMaxSpeed = UnitUtil.CreateMDDouble(param.Data);
                         }
                         break;
 
                     // Stator winding resistance line to line
-                    case DataNameType.StatorResistanceLineToLine:
+                    case DataNameType.R:
                         motorModel.WindingResistancePh2Ph = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // Maximum dc-link voltage
-                    case DataNameType.MaxDCLinkVoltage:
+                    case DataNameType.Umaxrms:
                         motorModel.MaxDcLinkVoltage = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // Inertia
-                    case DataNameType.Inertia:
+                    case DataNameType.J:
                         motorModel.Inertia = UnitUtil.CreateMDDouble(param.Data);
                         // After conversion, only the display unit changes to kgcm². The SI value
                         // stays in kg·m².
@@ -579,38 +579,38 @@ namespace CalreTra.TcDriveBase.Models
                         break;
 
                     // Magnetic attraction force
-                    case DataNameType.MagneticAttractionForce:
+                    case DataNameType.Fa:
                         motorModel.MagneticAttractionForce = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // NorminalRMSMainVoltagev0 aka Umain RMS
-                    case DataNameType.NominalRMSMainVoltage:
+                    case DataNameType.Unrms:
                         motorModel.NomRmsUmain = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // Warning temperature
-                    case DataNameType.WarningTemperature:
+                    case DataNameType.TMotorWarn:
                         motorModel.WarningTemerature = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // Holding brake torque
-                    case DataNameType.HoldingBrakeTorque:
+                    case DataNameType.MBrake:
                         motorModel.HoldingBrakeTorque = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // I2T limitation time constant
-                    case DataNameType.I2tLimitationTimeConstant:
+                    case DataNameType.Ti2t:
                         motorModel.TI2tTimeConstant = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // Motor thermal time constant
-                    case DataNameType.MotorThermalTimeConstant:
+                    case DataNameType.Mtc:
                         motorModel.MotorThermalConstant = UnitUtil.CreateMDDouble(param.Data);
                         break;
 
                     // Motor brake kind
                     // 0 : no brake
-                    case DataNameType.MotorBrakeKind:
+                    case DataNameType.BrakeType:
                         int bkind;
                         // A non-numeric brake kind leaves the brake kind as the default, No. Any
                         // other value also sets a brake type name derived from ElectricMotorType,
@@ -619,48 +619,48 @@ namespace CalreTra.TcDriveBase.Models
                         if (int.TryParse(param.Data.Value, out bkind))
                         {
                             motorModel.MotorBrakeKind = (BrakeTypeType)bkind;
-                            if (motorModel.MotorBrakeKind != BrakeTypeType.No)
+                            if (motorModel.MotorBrakeKind != BrakeTypeType.NoBrake)
                                 motorModel.MotorbrakeType = motorModel.ElectricMotorType + "-brake";
                         }
                         break;
 
-                    case DataNameType.Lss:
+                    case DataNameType.Lqi:
                         // The Lq table keeps zero points so that its first point can be used by
                         // GetLq.
                         FillCharacteristicCurve(param, motorModel.LqCurrentPoints, false);
                         break;
 
                     // torque / current curve ( Mn )
-                    case DataNameType.MotorTorqueCurve:
-                    case DataNameType.MotorLinearTorqueForceCurveV4:
+                    case DataNameType.Mi:
+                    case DataNameType.Fi:
                         // Zero points are dropped here because TorqueCurrentCurve prepends its own
                         // origin point.
                         FillCharacteristicCurve(param, motorModel.TorqueForceCurrentPoints, true);
                         break;
 
                     // Stator Winding Resistance Curve
-                    case DataNameType.MotorResistancTempCurve:
+                    case DataNameType.TempSensorRT:
                         FillCharacteristicCurve(param, motorModel.TemperatureResistancePoints, false);
                         break;
 
                     // tempForceCurve -> RmsOperationPoints (RmsTorqueForce)
-                    case DataNameType.MotorRMSOperatingCurve:
-                    case DataNameType.MotorRmsOperationCurveV4:
+                    case DataNameType.NnUnrms:
+                    case DataNameType.VnUnrms:
                         FillCharacteristicCurve(param, tempForceCurve, false);
                         break;
 
                     // speedVoltageCurve -> RmsOperationPoints (RmsUmain)
-                    case DataNameType.MotorMainVoltageCurve:
+                    case DataNameType.MnUnrms:
                         FillCharacteristicCurve(param, speedVoltageCurve, false);
                         break;
 
-                    case DataNameType.IronLossCalculator6:
+                    case DataNameType.PvFE:
                         double yScaling = 1.0;
                         // For rotary motors the second axis is scaled from rpm to rad/s, a factor
                         // of 2π / 60 ≈ 0.1047. Linear motors keep a factor of 1.
                         if (motorModel.IsRotary)
                         {
-                            yScaling = AngularSpeedUnit.ConvertFromTo(1, AngularSpeedUnit.AngularSpeedUnitEnum.Rpm, AngularSpeedUnit.AngularSpeedUnitEnum.RadPerSecond);
+                            yScaling = AngularSpeedUnit.ConvertFromTo(1, AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute, AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond);
                         }
                         motorModel.IronLoss = FillIronLossCalc(param, 1, yScaling);
                         break;
@@ -797,8 +797,8 @@ namespace CalreTra.TcDriveBase.Models
                 var drive = Helper.DrivePoolExtra.Instance.LookupFromOrderCode(motorModel.IntegratedServoDrive);
                 if (drive != null)
                 {
-                    double driveMaxPeakCurrent = drive.AxisModule.PeakCurrentConfig.GetCurrent(MainSupplyType.MainSupply100to120, null, null, -1, null).ValueInSI;
-                    double driveMaxContCurrent = drive.AxisModule.ContCurrentConfig.GetCurrent(MainSupplyType.MainSupply100to120, null, null, -1, null).ValueInSI;
+                    double driveMaxPeakCurrent = drive.AxisModule.PeakCurrentConfig.GetCurrent(MainSupplyType.PHASE_1_AC, null, null, -1, null).ValueInSI;
+                    double driveMaxContCurrent = drive.AxisModule.ContCurrentConfig.GetCurrent(MainSupplyType.PHASE_1_AC, null, null, -1, null).ValueInSI;
                     // calculate torque force limitation bases on drive's nominal current
                     motorModel.PeakCurrent.ValueInSI = Math.Min(motorModel.PeakCurrent.ValueInSI, driveMaxPeakCurrent);
                     motorModel.ContinousStallCurrent.ValueInSI = Math.Min(motorModel.ContinousStallCurrent.ValueInSI, driveMaxContCurrent);
@@ -914,17 +914,17 @@ namespace CalreTra.TcDriveBase.Models
             ret &= this.VoltageConstant != null;
             ret &= this.PeakTorqueForce != null;
 
-            if (this.ConstructType == ConstrTypeType.Rotary)
+            if (this.ConstructType == ConstrTypeType.SyncRot)
             {
                 ret &= this.Inertia != null;
                 ret &= this.PolePairs != null;
             }
-            else if (this.ConstructType == ConstrTypeType.Spindle)
+            else if (this.ConstructType == ConstrTypeType.SyncLinActuator)
             {
                 ret &= this.ThreadLead != null;
                 ret &= this.MaxPosLin != null;
             }
-            else if (this.ConstructType == ConstrTypeType.Linear)
+            else if (this.ConstructType == ConstrTypeType.SyncLin)
             {
                 ret &= this.CoilMass != null;
                 ret &= this.PolePairLength != null;
@@ -979,13 +979,13 @@ namespace CalreTra.TcDriveBase.Models
                     if (this.IsRotary)
                     {
                         //Nm/(rad/s) /sqrt(3)
-                        return new MDDouble(torqueForce.ValueInSI / (Iq.ValueInSI * 60) * 2.0 * Math.PI / Math.Sqrt(3.0), new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.NmPerA_RadPerS));
+                        return new MDDouble(torqueForce.ValueInSI / (Iq.ValueInSI * 60) * 2.0 * Math.PI / Math.Sqrt(3.0), new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS));
 
                     }
                     else
                     {
                         // N / (A * sqrt(3)) 
-                        return new MDDouble(torqueForce.ValueInSI / (Iq.ValueInSI * Math.Sqrt(3)), new VoltageConstantLinearUnit(VoltageConstantLinearUnit.VoltageConstantLinearUnitEnum.NPerA));
+                        return new MDDouble(torqueForce.ValueInSI / (Iq.ValueInSI * Math.Sqrt(3)), new VoltageConstantLinearUnit(VoltageConstantLinearUnit.VoltageConstantLinearUnitEnum.voltPerMPerS));
                     }
                 }
                 return VoltageConstant;
@@ -1002,7 +1002,7 @@ namespace CalreTra.TcDriveBase.Models
                     {
                         //Nm/(rad/s) / sqrt(3)
                         return new MDDouble(torqueForce.ValueInSI / (current.ValueInSI * 60) * 2.0 * Math.PI / Math.Sqrt(3.0),
-                            new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.NmPerA_RadPerS));
+                            new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS));
 
                     }
                     else
@@ -1352,7 +1352,7 @@ namespace CalreTra.TcDriveBase.Models
                 return unit;
             }
             // Names without a default entry get a dimensionless None/None unit.
-            return new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None);
+            return new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none);
         }
 
         /// <summary>
@@ -1369,99 +1369,99 @@ namespace CalreTra.TcDriveBase.Models
             }
             // Unlisted table names get None/None units. Listed names return their stored pair,
             // which can be null.
-            return new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None));
+            return new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none));
         }
 
         private static Dictionary<DataNameType, UnitFraction> DefaultUnits = new Dictionary<DataNameType, UnitFraction>()
         {
-            { DataNameType.ManufacturerName, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
-            { DataNameType.DisplayName, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
-            { DataNameType.ConstructType, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
-            { DataNameType.MasterDataV4, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
-            { DataNameType.PolePairs, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
-            { DataNameType.MotorBrakeKind, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
+            { DataNameType.Vendor, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
+            { DataNameType.NamePlate, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
+            { DataNameType.ConstrType, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
+            { DataNameType.MasterDataV4, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
+            { DataNameType.PolePairs, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
+            { DataNameType.BrakeType, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
             
-            { DataNameType.StatorWindingStallCurrent, new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None)},
-            { DataNameType.RMSCurrent, new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None)},
-            { DataNameType.PeakCurrent, new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None)},
-            { DataNameType.StallCurrentLinearV4, new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None)},
-            { DataNameType.IonEliminatorCurrentV4, new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None)},
+            { DataNameType.I0rms, new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none)},
+            { DataNameType.Inrms, new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none)},
+            { DataNameType.Iprms, new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none)},
+            { DataNameType.StallCurrentLinearV4, new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none)},
+            { DataNameType.IonEliminatorCurrentV4, new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none)},
             
-            { DataNameType.NominalRMSMainVoltage, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None)},
-            { DataNameType.MaxDCLinkVoltage, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None)},
-            { DataNameType.NominalMainVoltageCurveRMS, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None)},
-            { DataNameType.NominalMainVoltageCurveSpek, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None)},
-            { DataNameType.MotorResistance20v4, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None)},
-            { DataNameType.MainVoltageUNruleV4, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.Second)},
+            { DataNameType.Unrms, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none)},
+            { DataNameType.Umaxrms, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none)},
+            { DataNameType.NominalMainVoltageCurveRMS, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none)},
+            { DataNameType.NominalMainVoltageCurveSpek, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none)},
+            { DataNameType.MotorResistance20v4, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none)},
+            { DataNameType.MainVoltageUNruleV4, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.second)},
 
-            { DataNameType.PeakTorqueRotary, new UnitFraction(DataSheetDataUnitType.NewtonMeter, DataSheetDataUnitType.None)},
-            { DataNameType.HoldingBrakeTorque, new UnitFraction(DataSheetDataUnitType.NewtonMeter, DataSheetDataUnitType.None)},
+            { DataNameType.Mpeak, new UnitFraction(DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none)},
+            { DataNameType.MBrake, new UnitFraction(DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none)},
 
-            { DataNameType.TorqueForceConstant, new UnitFraction(DataSheetDataUnitType.NewtonMeter, DataSheetDataUnitType.Ampere)},
+            { DataNameType.kT, new UnitFraction(DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.ampere)},
             
-            { DataNameType.BackEMFAmplitudeLineToLineVpkRpm, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.Rpm)},
+            { DataNameType.kErms, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.revolutionsminuterpm)},
 
-            { DataNameType.StatorResistanceLineToLine, new UnitFraction(DataSheetDataUnitType.Ohm, DataSheetDataUnitType.None)},
+            { DataNameType.R, new UnitFraction(DataSheetDataUnitType.ohm, DataSheetDataUnitType.none)},
 
-            { DataNameType.StatorInductanceLineToLine, new UnitFraction(DataSheetDataUnitType.MilliHenry, DataSheetDataUnitType.None)},
-            { DataNameType.StatorWinding1PhaseLineToLine, new UnitFraction(DataSheetDataUnitType.MilliHenry, DataSheetDataUnitType.None)},
+            { DataNameType.Ld, new UnitFraction(DataSheetDataUnitType.henry, DataSheetDataUnitType.none)},
+            { DataNameType.Lq, new UnitFraction(DataSheetDataUnitType.henry, DataSheetDataUnitType.none)},
 
-            { DataNameType.OperationTemperature, new UnitFraction(DataSheetDataUnitType.Celsius, DataSheetDataUnitType.None)},
-            { DataNameType.WarningTemperature, new UnitFraction(DataSheetDataUnitType.Celsius, DataSheetDataUnitType.None)},
+            { DataNameType.TMotorLimit, new UnitFraction(DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none)},
+            { DataNameType.TMotorWarn, new UnitFraction(DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none)},
 
-            { DataNameType.ElectricalTimeConstant, new UnitFraction(DataSheetDataUnitType.Second, DataSheetDataUnitType.None)},
-            { DataNameType.MechanicalTimeConstant, new UnitFraction(DataSheetDataUnitType.Second, DataSheetDataUnitType.None)},
-            { DataNameType.I2tLimitationTimeConstant, new UnitFraction(DataSheetDataUnitType.Second, DataSheetDataUnitType.None)},
-            { DataNameType.BrakeEngageTime, new UnitFraction(DataSheetDataUnitType.Second, DataSheetDataUnitType.None)},
-            { DataNameType.BrakeReleaseTime, new UnitFraction(DataSheetDataUnitType.Second, DataSheetDataUnitType.None)},
-            { DataNameType.MotorThermalTimeConstant, new UnitFraction(DataSheetDataUnitType.Minute, DataSheetDataUnitType.None)},
-            { DataNameType.TemperaturCoefficienCopper, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
+            { DataNameType.ElectricalTimeConstant, new UnitFraction(DataSheetDataUnitType.second, DataSheetDataUnitType.none)},
+            { DataNameType.MechanicalTimeConstant, new UnitFraction(DataSheetDataUnitType.second, DataSheetDataUnitType.none)},
+            { DataNameType.Ti2t, new UnitFraction(DataSheetDataUnitType.second, DataSheetDataUnitType.none)},
+            { DataNameType.TBrakeOn, new UnitFraction(DataSheetDataUnitType.second, DataSheetDataUnitType.none)},
+            { DataNameType.TBrakeOff, new UnitFraction(DataSheetDataUnitType.second, DataSheetDataUnitType.none)},
+            { DataNameType.Mtc, new UnitFraction(DataSheetDataUnitType.minutetime, DataSheetDataUnitType.none)},
+            { DataNameType.TemperaturCoefficienCopper, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
 
-            { DataNameType.MaxMechanicalSpeedRotary, new UnitFraction(DataSheetDataUnitType.Rpm, DataSheetDataUnitType.None)},
+            { DataNameType.Nmax, new UnitFraction(DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none)},
 
-            { DataNameType.Inertia, new UnitFraction(DataSheetDataUnitType.KgMeterSquare, DataSheetDataUnitType.None)},
-            { DataNameType.IronlossCoefficient, new UnitFraction(DataSheetDataUnitType.KgMeterSquare, DataSheetDataUnitType.None)},
-            { DataNameType.EddyCurrLossCoefficient, new UnitFraction(DataSheetDataUnitType.KgMeterSquare, DataSheetDataUnitType.None)},
-            { DataNameType.MaxAllowableRotEnergy, new UnitFraction(DataSheetDataUnitType.Joule, DataSheetDataUnitType.None)},
+            { DataNameType.J, new UnitFraction(DataSheetDataUnitType.momentofinertia, DataSheetDataUnitType.none)},
+            { DataNameType.IronlossCoefficient, new UnitFraction(DataSheetDataUnitType.momentofinertia, DataSheetDataUnitType.none)},
+            { DataNameType.EddyCurrLossCoefficient, new UnitFraction(DataSheetDataUnitType.momentofinertia, DataSheetDataUnitType.none)},
+            { DataNameType.MaxAllowableRotEnergy, new UnitFraction(DataSheetDataUnitType.joule, DataSheetDataUnitType.none)},
 
-            { DataNameType.PolePairWidthLinearMotor, new UnitFraction(DataSheetDataUnitType.Meter, DataSheetDataUnitType.None)},
+            { DataNameType.PolePairDist, new UnitFraction(DataSheetDataUnitType.metre, DataSheetDataUnitType.none)},
 
-            { DataNameType.PeakTorqueLinear, new UnitFraction(DataSheetDataUnitType.Newton, DataSheetDataUnitType.None)},
-            { DataNameType.MagneticAttractionForce, new UnitFraction(DataSheetDataUnitType.Newton, DataSheetDataUnitType.None)},
-            { DataNameType.MotorLinearTorqueForceV4, new UnitFraction(DataSheetDataUnitType.Newton, DataSheetDataUnitType.Ampere)},
-            { DataNameType.BackEMFAmplitudeLineToLineVpkm_s, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.MeterPerSecond)},
+            { DataNameType.Fpeak, new UnitFraction(DataSheetDataUnitType.newton, DataSheetDataUnitType.none)},
+            { DataNameType.Fa, new UnitFraction(DataSheetDataUnitType.newton, DataSheetDataUnitType.none)},
+            { DataNameType.kF, new UnitFraction(DataSheetDataUnitType.newton, DataSheetDataUnitType.ampere)},
+            { DataNameType.kEMF, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.velocitymetresecond)},
 
             // coil mass
-            { DataNameType.CoilMass, new UnitFraction(DataSheetDataUnitType.Kilogramm, DataSheetDataUnitType.None)},
+            { DataNameType.CoilMass, new UnitFraction(DataSheetDataUnitType.kilogram, DataSheetDataUnitType.none)},
 
-            { DataNameType.MaxMechanicalSpeedLinear, new UnitFraction(DataSheetDataUnitType.Meter, DataSheetDataUnitType.Second)},
+            { DataNameType.Vmax, new UnitFraction(DataSheetDataUnitType.metre, DataSheetDataUnitType.second)},
             
-            { DataNameType.ThreadLead, new UnitFraction(DataSheetDataUnitType.Meter, DataSheetDataUnitType.Turn)},
-            { DataNameType.Tolerance, new UnitFraction(DataSheetDataUnitType.Meter, DataSheetDataUnitType.None)},
-            { DataNameType.MinPosLin, new UnitFraction(DataSheetDataUnitType.Meter, DataSheetDataUnitType.None)},
-            { DataNameType.MaxPosLin, new UnitFraction(DataSheetDataUnitType.Meter, DataSheetDataUnitType.None)},
-            { DataNameType.MechEff, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
+            { DataNameType.ThreadLead, new UnitFraction(DataSheetDataUnitType.metre, DataSheetDataUnitType.revolution)},
+            { DataNameType.Tolerance, new UnitFraction(DataSheetDataUnitType.metre, DataSheetDataUnitType.none)},
+            { DataNameType.MinPosLin, new UnitFraction(DataSheetDataUnitType.metre, DataSheetDataUnitType.none)},
+            { DataNameType.MaxPosLin, new UnitFraction(DataSheetDataUnitType.metre, DataSheetDataUnitType.none)},
+            { DataNameType.MechEff, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
 
-            { DataNameType.NominalFrequency, new UnitFraction(DataSheetDataUnitType.Hertz, DataSheetDataUnitType.None)},
-            { DataNameType.NominalCurrent, new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None)},
-            { DataNameType.NominalVoltage, new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None)},
-            { DataNameType.NominalSpeed, new UnitFraction(DataSheetDataUnitType.Rpm, DataSheetDataUnitType.None)},
-            { DataNameType.NominalPower, new UnitFraction(DataSheetDataUnitType.Watt, DataSheetDataUnitType.None)},
-            { DataNameType.PowerFactor, new UnitFraction(DataSheetDataUnitType.None, DataSheetDataUnitType.None)},
-            { DataNameType.NominalTorque, new UnitFraction(DataSheetDataUnitType.NewtonMeter, DataSheetDataUnitType.None)},
-            { DataNameType.StallTorque, new UnitFraction(DataSheetDataUnitType.NewtonMeter, DataSheetDataUnitType.None)},
+            { DataNameType.ASMFRQnrms, new UnitFraction(DataSheetDataUnitType.hertz, DataSheetDataUnitType.none)},
+            { DataNameType.ASMInrms, new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none)},
+            { DataNameType.ASMUnrms, new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none)},
+            { DataNameType.ASMNnrms, new UnitFraction(DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none)},
+            { DataNameType.ASMPnrms, new UnitFraction(DataSheetDataUnitType.watt, DataSheetDataUnitType.none)},
+            { DataNameType.ASMCosFi, new UnitFraction(DataSheetDataUnitType.none, DataSheetDataUnitType.none)},
+            { DataNameType.NominalTorque, new UnitFraction(DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none)},
+            { DataNameType.M0, new UnitFraction(DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none)},
         };
 
         private static Dictionary<DataNameType, UnitFractionPair> DefaultTableUnits = new Dictionary<DataNameType, UnitFractionPair>()
         {
-            {DataNameType.MotorTorqueCurve, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.NewtonMeter, DataSheetDataUnitType.None))},
-            {DataNameType.Lss, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.MilliHenry, DataSheetDataUnitType.None))},
-            { DataNameType.MotorRMSOperatingCurve, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.Rpm, DataSheetDataUnitType.None))},
-            { DataNameType.MotorMainVoltageCurve, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.NewtonMeter, DataSheetDataUnitType.None))},
-            { DataNameType.MotorResistancTempCurve, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.Celsius, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.Ohm, DataSheetDataUnitType.None))},
-            { DataNameType.MotorLinearTorqueForceCurveV4, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.Ampere, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.Newton, DataSheetDataUnitType.None))},
-            {DataNameType.IronLossCalculator6, null },
-            { DataNameType.MotorRmsOperationCurveV4, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.Volt, DataSheetDataUnitType.None), new UnitFraction(DataSheetDataUnitType.MeterPerSecond, DataSheetDataUnitType.None))},
+            {DataNameType.Mi, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none))},
+            {DataNameType.Lqi, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.henry, DataSheetDataUnitType.none))},
+            { DataNameType.NnUnrms, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none))},
+            { DataNameType.MnUnrms, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none))},
+            { DataNameType.TempSensorRT, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.ohm, DataSheetDataUnitType.none))},
+            { DataNameType.Fi, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.ampere, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.newton, DataSheetDataUnitType.none))},
+            {DataNameType.PvFE, null },
+            { DataNameType.VnUnrms, new UnitFractionPair(new UnitFraction(DataSheetDataUnitType.volt, DataSheetDataUnitType.none), new UnitFraction(DataSheetDataUnitType.velocitymetresecond, DataSheetDataUnitType.none))},
         };
     }
 }

@@ -210,9 +210,9 @@ namespace CalreTra.TcDriveBase.Models
             {
                 // The preference order is AC_400V, then AC_230V, then DC_48V. A group with none of
                 // them throws.
-                if (allowedMainsSupply.HasFlag(MainSupplyType.AC_400V)) return MainSupplyType.AC_400V;
-                if (allowedMainsSupply.HasFlag(MainSupplyType.AC_230V)) return MainSupplyType.AC_230V;
-                if (allowedMainsSupply.HasFlag(MainSupplyType.DC_48V)) return MainSupplyType.DC_48V;
+                if (allowedMainsSupply.HasFlag(MainSupplyType.PHASE_3_AC)) return MainSupplyType.PHASE_3_AC;
+                if (allowedMainsSupply.HasFlag(MainSupplyType.PHASE_1_AC)) return MainSupplyType.PHASE_1_AC;
+                if (allowedMainsSupply.HasFlag(MainSupplyType.PHASE_1_DC)) return MainSupplyType.PHASE_1_DC;
                 throw new NotImplementedException("Should not be possible. Missing MainSupply");
             }
         }
@@ -223,9 +223,9 @@ namespace CalreTra.TcDriveBase.Models
             {
                 // If the nominal voltage is outside the allowed range or the type is not allowed,
                 // the maximum of the range is returned instead.
-                case MainSupplyType.AC_400V: if (IsAllowedSupply(supply, 400)) return new MDDouble(400, new VoltageUnit()); return GetAllowedMaxSupplyVoltage(supply);
-                case MainSupplyType.AC_230V: if (IsAllowedSupply(supply, 230)) return new MDDouble(230, new VoltageUnit()); return GetAllowedMaxSupplyVoltage(supply);
-                case MainSupplyType.DC_48V: if (IsAllowedSupply(supply, 48)) return new MDDouble(48, new VoltageUnit()); return GetAllowedMaxSupplyVoltage(supply);
+                case MainSupplyType.PHASE_3_AC: if (IsAllowedSupply(supply, 400)) return new MDDouble(400, new VoltageUnit()); return GetAllowedMaxSupplyVoltage(supply);
+                case MainSupplyType.PHASE_1_AC: if (IsAllowedSupply(supply, 230)) return new MDDouble(230, new VoltageUnit()); return GetAllowedMaxSupplyVoltage(supply);
+                case MainSupplyType.PHASE_1_DC: if (IsAllowedSupply(supply, 48)) return new MDDouble(48, new VoltageUnit()); return GetAllowedMaxSupplyVoltage(supply);
                 default:
                     throw new NotImplementedException("Should not be possible. Missing MainSupply");
             }
@@ -240,8 +240,8 @@ namespace CalreTra.TcDriveBase.Models
             // between groups.
             get => new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>()
             {
-                { DriveDataNameType.MINIMAL_RECTIFIER_SUPPLY_VOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit())) },
-                { DriveDataNameType.MAXIMAL_RECTIFIER_SUPPLY_VOLTAGE, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit())) },
+                { DriveDataNameType.GroupAllowedMinimalSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit())) },
+                { DriveDataNameType.GroupAllowedMaximalSupplyVoltage, new DriveTuple<MDDouble>(new MDDouble(0, new VoltageUnit())) },
             };
         }
 
@@ -261,7 +261,7 @@ namespace CalreTra.TcDriveBase.Models
 
         public bool CanConnectMotor(MotorAddDataModel motor)
         {
-            if (motor.MovingStyle == MoveStyle.Rotatory)
+            if (motor.MovingStyle == MoveStyle.Rotary)
                 return RotaryMotorTypeGroup.IsCompatibleMotorType(motor);
             return LinearMotorTypeGroup.IsCompatibleMotorType(motor);
         }
@@ -296,7 +296,7 @@ namespace CalreTra.TcDriveBase.Models
                 }
                 if (canBeUsed)
                 {
-                    if (p.MovingStyle == MoveStyle.Rotatory)
+                    if (p.MovingStyle == MoveStyle.Rotary)
                     {
                         RotaryMotorTypeGroup.AddMotorDefinition(p);
                     }
@@ -327,9 +327,9 @@ namespace CalreTra.TcDriveBase.Models
             else return "-";
         }
 
-        public string DC_VoltageRange { get { return getVoltageRange(MainSupplyType.DC_48V); } }
-        public string AC1_VoltageRange { get { return getVoltageRange(MainSupplyType.AC_230V); } }
-        public string AC3_VoltageRange { get { return getVoltageRange(MainSupplyType.AC_400V); } }
+        public string DC_VoltageRange { get { return getVoltageRange(MainSupplyType.PHASE_1_DC); } }
+        public string AC1_VoltageRange { get { return getVoltageRange(MainSupplyType.PHASE_1_AC); } }
+        public string AC3_VoltageRange { get { return getVoltageRange(MainSupplyType.PHASE_3_AC); } }
 
 
         private DriveGroup(DrivesDataSheet ds, GroupType t)
@@ -356,9 +356,9 @@ namespace CalreTra.TcDriveBase.Models
             list = DriveModuleModel.GetMDDoubleParameters(list.Keys.ToList(), tmpParaDefs);
             // FEEDING_SYSTEM is parsed as an integer flag mask of MainSupplyType. A missing or
             // non-numeric value throws here and the group is not registered.
-            allowedMainsSupply = (MainSupplyType)int.Parse(DriveModuleModel.GetStringParam(tmpParaDefs, DriveDataNameType.FEEDING_SYSTEM));
-            allowedMaxSupplyVoltage = list[DriveDataNameType.MAXIMAL_RECTIFIER_SUPPLY_VOLTAGE];
-            allowedMinSupplyVoltage = list[DriveDataNameType.MINIMAL_RECTIFIER_SUPPLY_VOLTAGE];
+            allowedMainsSupply = (MainSupplyType)int.Parse(DriveModuleModel.GetStringParam(tmpParaDefs, DriveDataNameType.GroupAllowedSupply));
+            allowedMaxSupplyVoltage = list[DriveDataNameType.GroupAllowedMaximalSupplyVoltage];
+            allowedMinSupplyVoltage = list[DriveDataNameType.GroupAllowedMinimalSupplyVoltage];
         }
 
 
@@ -470,7 +470,7 @@ namespace CalreTra.TcDriveBase.Models
                 var chopperThrMaxs = new Dictionary<MainSupplyType, double>();
 
 
-                var validPowerSupply = MainSupplyType.AC_230V | MainSupplyType.AC_400V | MainSupplyType.DC_48V;
+                var validPowerSupply = MainSupplyType.PHASE_1_AC | MainSupplyType.PHASE_3_AC | MainSupplyType.PHASE_1_DC;
                 foreach (MainSupplyType ms in Enum.GetValues(typeof(MainSupplyType)))
                 {
                     // Each concrete supply gets a threshold seed of min = double.MaxValue and max
@@ -521,8 +521,8 @@ namespace CalreTra.TcDriveBase.Models
                 // If the group has no chopper device, the seeds stay as they are, so the min is
                 // double.MaxValue and the max is 0. GetStandardThresholdVoltage then clamps min to
                 // max and returns 0.
-                grp.minimalChopperThreshold = new DriveTuple<MDDouble>(new MDDouble(chopperThrMins[MainSupplyType.DC_48V], new VoltageUnit()), new MDDouble(chopperThrMins[MainSupplyType.AC_230V], new VoltageUnit()), new MDDouble(chopperThrMins[MainSupplyType.AC_400V], new VoltageUnit()));
-                grp.maximalChopperThreshold = new DriveTuple<MDDouble>(new MDDouble(chopperThrMaxs[MainSupplyType.DC_48V], new VoltageUnit()), new MDDouble(chopperThrMaxs[MainSupplyType.AC_230V], new VoltageUnit()), new MDDouble(chopperThrMaxs[MainSupplyType.AC_400V], new VoltageUnit()));
+                grp.minimalChopperThreshold = new DriveTuple<MDDouble>(new MDDouble(chopperThrMins[MainSupplyType.PHASE_1_DC], new VoltageUnit()), new MDDouble(chopperThrMins[MainSupplyType.PHASE_1_AC], new VoltageUnit()), new MDDouble(chopperThrMins[MainSupplyType.PHASE_3_AC], new VoltageUnit()));
+                grp.maximalChopperThreshold = new DriveTuple<MDDouble>(new MDDouble(chopperThrMaxs[MainSupplyType.PHASE_1_DC], new VoltageUnit()), new MDDouble(chopperThrMaxs[MainSupplyType.PHASE_1_AC], new VoltageUnit()), new MDDouble(chopperThrMaxs[MainSupplyType.PHASE_3_AC], new VoltageUnit()));
                 grp.PossibleBrakeResistanceConnection = tmpBrakeRes;
             }
         }

@@ -47,7 +47,7 @@ namespace CalreTra.TcDriveBase.Models {
         /// conversion.
         /// </summary>
         public static UsageEnum CreateUsageEnum(ArticleUsageEnumType t) {
-            return t == ArticleUsageEnumType.External ? UsageEnum.External : UsageEnum.Internal;
+            return t == ArticleUsageEnumType.Item0External ? UsageEnum.External : UsageEnum.Internal;
         }
     }
 }

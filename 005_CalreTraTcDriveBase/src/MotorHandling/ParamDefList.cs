@@ -42,7 +42,7 @@ namespace CalreTra.TcDriveBase.MotorHandling
 		/// </summary>
 		public ParameterCollection CreateParamCollection()
 		{
-			ParameterCollection paramCol = new ParameterCollection(ParamDef.ToArray(),null);
+			ParameterCollection paramCol = new ParameterCollection(ParamDef.ToArray(), (double[])null);
 
 			for (int i = 0; i < ParamTextValue.Count; i++)
 			{

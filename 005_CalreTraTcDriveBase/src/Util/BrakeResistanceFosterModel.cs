@@ -170,7 +170,7 @@ namespace CalreTra.TcDriveBase.Util
 
                 B = Matrix.transpose(D);
 
-                d = Matrix.solveLinearEquation(B * D, B * res, LinearEquationSolver.HouseholderQR);
+                d = Matrix.solveLinearEquation(B * D, B * res, LinearEquationSolver.LU_DECOMPOSITION);
 
                 for (int i = 0; i < nParams; i++)
                 {

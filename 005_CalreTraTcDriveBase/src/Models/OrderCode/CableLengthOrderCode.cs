@@ -2,7 +2,6 @@ using Privalix.TcDriveCommon.Collections;
 using Privalix.TcDriveCommon.Culture;
 using Privalix.TcDriveCommon.Exceptions;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.XML;
 using System;
 using System.Linq;
 
@@ -23,7 +22,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode {
         /// </summary>
         internal static readonly ParameterDefinition CableLengthParamDef = new ParseValueParameterDefinition("CableLength",
                       CultureHelperBasic.Inst.GetInvariantCulture("CableLength"), 
-                      UnitType.NotSpecified, "", "");
+                      UnitType.SCALAR, "", "");
 
         /// <summary>
         /// Create a cable length code type object
@@ -77,7 +76,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode {
                     if (GetIntParameter(0) < 0)
                         throw new ParametrizationLowBoundException(this, 0,
                             0,
-                            true);
+                            true, nameof(CableLengthOrderCode));
             }
         }
 

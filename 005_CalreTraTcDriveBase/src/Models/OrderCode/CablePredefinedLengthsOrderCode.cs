@@ -2,7 +2,6 @@ using Privalix.TcDriveCommon.Collections;
 using Privalix.TcDriveCommon.Culture;
 using Privalix.TcDriveCommon.Exceptions;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.XML;
 using System;
 using System.Collections.Generic;
 

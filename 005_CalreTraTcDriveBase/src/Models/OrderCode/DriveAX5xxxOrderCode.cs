@@ -59,8 +59,8 @@ namespace CalreTra.TcDriveBase.Models.OrderCode {
                 new EnumParameterDefinition(FirmwareOptionName,
                     CultureHelperBasic.Inst.GetInvariantCulture(FirmwareOptionName),
                     fwDict.Values.ToList(),
-                    fromOldTable: fwOldDict,
-                    forwardDict: fwDict);
+                    enumTextSubs: fwOldDict,
+                    xmlDict: fwDict);
             FirmwareAX5xxxOptionChar = new Dictionary2Way<string, char>(){
                     {fwDict["NotDefined"], 'x' }, 
                     {fwDict["FW206"],'0'}, 
@@ -75,7 +75,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode {
                 new EnumParameterDefinition(DualUseOptionName,
                     CultureHelperBasic.Inst.GetInvariantCulture(DualUseOptionName),
                     duDict.Values.ToList(),
-                    forwardDict: duDict);
+                    xmlDict: duDict);
             DualUseAX5xxxOptionChar = new Dictionary2Way<string, char>(){
                     {duDict["NotDefined"], 'x' }, 
                     {duDict["Limited"],'0'}, 

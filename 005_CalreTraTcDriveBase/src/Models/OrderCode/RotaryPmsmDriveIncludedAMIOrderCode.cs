@@ -4,7 +4,6 @@ using System.Linq;
 using Privalix.TcDriveCommon.Collections;
 using Privalix.TcDriveCommon.Culture;
 using Privalix.TcDriveCommon.Helper;
-using Privalix.TcDriveCommon.Models;
 using Privalix.TcDriveCommon.Systems;
 
 namespace CalreTra.TcDriveBase.Models.OrderCode

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Privalix.TcDriveCommon.Collections;
 using Privalix.TcDriveCommon.Culture;
-using Privalix.TcDriveCommon.Models;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Helper;
 

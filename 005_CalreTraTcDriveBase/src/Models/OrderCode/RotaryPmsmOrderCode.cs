@@ -1,7 +1,6 @@
 using Privalix.TcDriveCommon.Collections;
 using Privalix.TcDriveCommon.Culture;
 using Privalix.TcDriveCommon.Helper;
-using Privalix.TcDriveCommon.Model;
 using Privalix.TcDriveCommon.Systems;
 using System;
 using System.Collections.Generic;
@@ -97,13 +96,13 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
                 {"HoldingBrakeSealingAir", CultureHelperBasic.Inst.GetInvariantCulture("HoldingBrakeSealingAir") }
             };
             BrakeOptionConvection = new EnumParameterDefinition(BrakeOptionName, CultureHelperBasic.Inst.GetInvariantCulture(BrakeOptionName),
-                conv.Values.ToList(), backwardDictionary: conv);
+                conv.Values.ToList(), xmlDict: conv);
             // For forced cooling, the plain NoBrake and HoldingBrake names are mapped onto the
             // IP20 entries, so settings made without an IP rating land on IP20.
             BrakeOptionForcedCooling = new EnumParameterDefinition(BrakeOptionName, CultureHelperBasic.Inst.GetInvariantCulture(BrakeOptionName),
-                fc.Values.ToList(), "", "", new Dictionary<string, string>() { { "NoBrake", fc["NoBrakeIP20"] }, { "HoldingBrake", fc["HoldingBrakeIP20"] } }, backwardDictionary: fc);
+                fc.Values.ToList(), "", "", new Dictionary<string, string>() { { "NoBrake", fc["NoBrakeIP20"] }, { "HoldingBrake", fc["HoldingBrakeIP20"] } }, xmlDict: fc);
             BrakeOptionAM88 = new EnumParameterDefinition(BrakeOptionName, CultureHelperBasic.Inst.GetInvariantCulture(BrakeOptionName),
-                am88.Values.ToList(), backwardDictionary: am88);
+                am88.Values.ToList(), xmlDict: am88);
             
             BrakeOptionAM88Char = new Dictionary2Way<String, Char>
             {
@@ -135,7 +134,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
                 {"DirectConnectionAX8000", CultureHelperBasic.Inst.GetInvariantCulture("DirectConnectionAX8000") }
             };
             ConnectorOptionAM88 = new EnumParameterDefinition(ConnectorOptionName, CultureHelperBasic.Inst.GetInvariantCulture(ConnectorOptionName),
-                con.Values.ToList(), backwardDictionary: con);
+                con.Values.ToList(), xmlDict: con);
 
             ConnectorOptionAM88Char = new Dictionary2Way<String, Char>
             {
@@ -216,7 +215,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
             if(shaftOpt.Count > 2)
             {
                 return new EnumParameterDefinition(ShaftOptionName, CultureHelperBasic.Inst.GetInvariantCulture(ShaftOptionName),
-                    shaftOpt.Values.ToList(), backwardDictionary: shaftOpt, propertyNameBackwards: shaftPropName.Count>0? shaftPropName: null);
+                    shaftOpt.Values.ToList(), xmlDict: shaftOpt, enumTextSubs: shaftPropName.Count>0? shaftPropName: null);
             }
             return null;
         }
@@ -230,7 +229,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
                 // Only single-bit flags pass the power-of-two test, so combined values such as All
                 // never become selectable entries. The key is the feedback's order character, so
                 // two feedbacks sharing a character would collide on Add.
-                if (possibleFeedbacks.HasFlag(fb) && fb != FeedbackDict.FeedbackEnum.NotDefined && (((int)fb & ((int)fb - 1)) == 0))
+                if (possibleFeedbacks.HasFlag(fb) && fb != FeedbackDict.FeedbackEnum.None && (((int)fb & ((int)fb - 1)) == 0))
                 {
                     fdbck.Add(FeedbackDict.GetFeedbackOrderChar(fb).ToString(), (FeedbackDict.GetNameList(fb)).FirstOrDefault());
                 }
@@ -240,7 +239,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
             if(fdbck.Count > 2)
             {
                 return new EnumParameterDefinition(FeedbackOptionName, CultureHelperBasic.Inst.GetInvariantCulture(FeedbackOptionName),
-                    fdbck.Values.ToList(), backwardDictionary: fdbck);
+                    fdbck.Values.ToList(), xmlDict: fdbck);
             }
             return null;
         }
@@ -290,7 +289,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
                         CultureHelperBasic.Inst.GetInvariantCulture("DirectConnectionAX8000")
                     }));
 
-                pDefs.Add(new ParseValueParameterDefinition(CableLengthName, CultureHelperBasic.Inst.GetInvariantCulture(CableLengthName), UnitType.Raw));
+                pDefs.Add(new ParseValueParameterDefinition(CableLengthName, CultureHelperBasic.Inst.GetInvariantCulture(CableLengthName), UnitType.SCALAR));
             }
 
             return pDefs.ToArray();
@@ -484,7 +483,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
             // the code and description.
             if(GetParameterDefinition(idx).propertyName == CableLengthName && GetParameter(idx) < 0)
             {
-                throw new ParametrizationLowBoundException(this, idx, 0);
+                throw new ParametrizationLowBoundException(this, idx, 0, true, nameof(RotaryPmsmOrderCode));
             }
         }
 
@@ -530,7 +529,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
                 FeedbackDict.FeedbackEnum fdbk = FeedbackDict.GetFeedbackFromOrderChar(c);
                 // An unknown feedback character resets the selection to NotDefined instead of
                 // keeping the previous feedback.
-                if (fdbk != FeedbackDict.FeedbackEnum.NotDefined)
+                if (fdbk != FeedbackDict.FeedbackEnum.None)
                 {
                     SetTextParameter(FeedbackOptionName, FeedbackDict.GetNameList(fdbk)[0]);
                 }

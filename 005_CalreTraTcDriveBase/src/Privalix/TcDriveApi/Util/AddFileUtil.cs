@@ -22,7 +22,7 @@ namespace CalreTra.TcDriveBase.Util
         /// <param name="set">Das AddFileSet-Bild, welches in das ImageSource-Objekt konvertiert wird.</param>
         public static ImageSource GetPicture(AddFilePool.AddFileSet set, Models.PictureFileType filetype)
         {
-            if (set == null || set.FileType != FileTypeType.Image || !set.DataAvailable)
+            if (set == null || set.FileType != FileTypeType.PNG || !set.DataAvailable)
             {
                 return PictureDbBase.GetPicNotAvailable();
             }
@@ -124,7 +124,7 @@ namespace CalreTra.TcDriveBase.Util
 
         private static DrawingGroup getXamlDrawingGroup(AddFilePool.AddFileSet set)
         {
-            if (set == null || set.FileType != FileTypeType.XamlDRW || !set.DataAvailable)
+            if (set == null || set.FileType != FileTypeType.XAML || !set.DataAvailable)
             {
                 return null;
             }

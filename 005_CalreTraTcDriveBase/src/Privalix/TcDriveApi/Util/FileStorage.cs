@@ -60,7 +60,7 @@ namespace CalreTra.TcDriveBase.Util
 
     public abstract class FileStorage
     {
-        public const FileTypeType StepFileDef = FileTypeType.Step;
+        public const FileTypeType StepFileDef = FileTypeType.STEP;
         public const FileTypeType DocFileDef = FileTypeType.PDF;
 
         public FileStorage(FileTypeType fType)
