@@ -513,7 +513,7 @@ namespace CalreTra.TcDriveBase
             }
             else if (numerator == DataSheetDataUnitType.volt && denominator == DataSheetDataUnitType.revolutionsminuterpm)
             {
-                return new UNIT.VoltageConstantUnit(UNIT.VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS);
+                return new UNIT.VoltageConstantUnit(UNIT.VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRpm);
             }
             else if (numerator == DataSheetDataUnitType.volt && denominator == DataSheetDataUnitType.velocitymetresecond)
             {

@@ -59,7 +59,7 @@ namespace CalreTra.TcDriveBase.Helper
         /// </summary>
         protected override void EndingFillModelList()
         {
-            foreach (DriveModuleModel driveModuleModel in ModelList)
+            foreach (DriveModuleModel driveModuleModel in modelList)
             {
                 var main = DriveGroup.GetDriveGroup(driveModuleModel.DriveGroupNameTmp);
                 // The temporary group name is cleared here, so this resolution runs once per
@@ -98,7 +98,7 @@ namespace CalreTra.TcDriveBase.Helper
             }
             // Called after every model has its final index and device type, so the groups see the
             // resolved values.
-            DriveGroup.UpdateDriveGroups(ModelList);
+            DriveGroup.UpdateDriveGroups(modelList);
         }
 
         /// <summary>

@@ -464,7 +464,10 @@ namespace CalreTra.TcDriveBase.Models
         public static void UpdateDriveGroups(IList<DriveModuleModel> drives)
         {
             //On any chance the drive configuration changes...
-            foreach (var grp in Instances.Values)
+            // Runs while the drive pool loads, so the field is read, as AddNewDriveGroup does: the
+            // property would load the pool again, without end when no sheet named a group.
+            if (instances == null) return;
+            foreach (var grp in instances.Values)
             {
                 var chopperThrMins = new Dictionary<MainSupplyType, double>();
                 var chopperThrMaxs = new Dictionary<MainSupplyType, double>();

@@ -19,9 +19,9 @@ namespace Privalix.TcDriveCommon.Helper
             DisplayName = displayName;
         }
 
-        public uint Value { get; private set; }
+        public uint Value { get; set; }
 
-        public string DisplayName { get; private set; }
+        public string DisplayName { get; set; }
 
         public override string ToString() { return DisplayName; }
 
@@ -67,7 +67,7 @@ namespace Privalix.TcDriveCommon.Helper
             TranslationKey = translKey;
         }
 
-        public string TranslationKey { get; private set; }
+        public string TranslationKey { get; set; }
     }
 
     /// <summary>
@@ -133,6 +133,6 @@ namespace Privalix.TcDriveCommon.Helper
             TranslationKey = translKey;
         }
 
-        public string TranslationKey { get; private set; }
+        public string TranslationKey { get; set; }
     }
 }
