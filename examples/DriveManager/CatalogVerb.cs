@@ -28,8 +28,8 @@ namespace Examples.DriveManager
             Show("feedbacks", FeedbackPoolExtra.Instance.ModelList.Select(m => m.GeneralOrderCode));
             Show("brake resistors", BrakeResistancePoolExtra.Instance.ModelList.Select(m => m.GeneralOrderCode));
             Show("accessories", AccessoriesPoolExtra.Instance.ModelList.Select(m => m.GeneralOrderCode));
-            Show("signature errors", Pool<MotorDataSheet, MotorPool>.FilesSignError.Concat(AddFilePool.FilesSignError).Distinct());
-            Show("parse errors", Pool<MotorDataSheet, MotorPool>.FilesParseError.Concat(AddFilePool.FilesParseError).Distinct());
+            Show("signature errors", SheetErrors(true));
+            Show("parse errors", SheetErrors(false));
             foreach (var orderCode in args.Skip(1))
             {
                 var sheet = MotorPool.Instance.LookupMotorDataSheet(orderCode);
@@ -44,6 +44,23 @@ namespace Examples.DriveManager
                     models.Count == 0 ? "not found" : string.Join("; ", models.Select(m => m.ArticleType + " " + m.GetType().Name + " " + m.ArticleDescription.Description)));
             }
             return 0;
+        }
+
+        /// <summary>The sheets that a pool refused for their signature (or their XML), each pool keeping its own list.</summary>
+        public static IEnumerable<string> SheetErrors(bool signature)
+        {
+            return new[]
+            {
+                signature ? Pool<MotorDataSheet, MotorPool>.FilesSignError : Pool<MotorDataSheet, MotorPool>.FilesParseError,
+                signature ? Pool<MotorAddendaDataSheet, MotorAddendaPool>.FilesSignError : Pool<MotorAddendaDataSheet, MotorAddendaPool>.FilesParseError,
+                signature ? Pool<DrivesDataSheet, DrivePool>.FilesSignError : Pool<DrivesDataSheet, DrivePool>.FilesParseError,
+                signature ? Pool<GearboxesDataSheet, GearboxPool>.FilesSignError : Pool<GearboxesDataSheet, GearboxPool>.FilesParseError,
+                signature ? Pool<CablesDataSheet, CablesPool>.FilesSignError : Pool<CablesDataSheet, CablesPool>.FilesParseError,
+                signature ? Pool<FeedbacksDataSheet, FeedbacksPool>.FilesSignError : Pool<FeedbacksDataSheet, FeedbacksPool>.FilesParseError,
+                signature ? Pool<BrakeResistancesDataSheet, BrakeResistancePool>.FilesSignError : Pool<BrakeResistancesDataSheet, BrakeResistancePool>.FilesParseError,
+                signature ? Pool<AccessoriesDataSheet, AccessoriesPool>.FilesSignError : Pool<AccessoriesDataSheet, AccessoriesPool>.FilesParseError,
+                signature ? AddFilePool.FilesSignError : AddFilePool.FilesParseError,
+            }.SelectMany(l => l).Select(f => System.IO.Path.GetFileName(f)).Distinct();
         }
 
         private static void Show(string what, IEnumerable<string> items)

@@ -8,7 +8,8 @@ namespace Examples.DriveManager
     /// Chooses where the pools of the drive base read the peripherals database, as a developer
     /// sets it in the registry: the signed database next to the assembly (Database), or the
     /// developer peripherals root (Peripherals, the same sheets in the root's layout), which the
-    /// pools read unsigned. The pools read the choice once per process.
+    /// pools read unsigned, its additional files found through the local network path. The pools
+    /// read the choice once per process.
     /// </summary>
     public static class Catalogue
     {
@@ -34,6 +35,13 @@ namespace Examples.DriveManager
                     key.DeleteValue("UseTfsPeripherals", false);
                     key.DeleteValue("PeripheralsTfsRoot", false);
                 }
+            }
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Path.Combine(DriveBaseKey, @"Datamanager\Path")))
+            {
+                if (developerRoot)
+                    key.SetValue("LocalNetworkDataPath", DeveloperRoot);
+                else
+                    key.DeleteValue("LocalNetworkDataPath", false);
             }
         }
     }

@@ -136,12 +136,12 @@ namespace CalreTra.TcDriveBase.Helper
         /// <summary>
         /// The combined design types of all gearboxes loaded into the pool.
         /// </summary>
-        public GearboxDesignType AvailableDesignType { get; private set; }
+        public GearboxDesignType AvailableDesignType { get; private set; } = GearboxDesignType.FromValue(0);
 
         /// <summary>
         /// The combined output geometries of all gearboxes loaded into the pool.
         /// </summary>
-        public GearboxOutputGeometry AvailableOutputGeometry { get; private set; }
+        public GearboxOutputGeometry AvailableOutputGeometry { get; private set; } = GearboxOutputGeometry.FromValue(0);
 
         /// <summary>
         /// Lookups the gearbox.

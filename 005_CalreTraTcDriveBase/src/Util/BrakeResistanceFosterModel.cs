@@ -143,7 +143,7 @@ namespace CalreTra.TcDriveBase.Util
         }
 
         /// <summary>
-        /// Gauss-Newton step solved by QR on the normal equations, followed by a line search
+        /// Gauss-Newton step solved by LU decomposition of the normal equations, followed by a line search
         /// clamped so the step does not leave the parameter box. Stops when the best step length is
         /// 0 or after 1000 iterations.
         /// </summary>

@@ -289,6 +289,9 @@ namespace Privalix.TcDriveCommon.LinAlg
     }
 
     public static Vector forwBackwInsertCholesky(Matrix L, Vector b) { return new Vector(b).forwBackwInsertCholesky(L); }
+
+    /// <summary>The vector as a new row matrix (x' in x' * x); the vector stays a column.</summary>
+    public new Matrix transpose() { return Matrix.transpose(this); }
     #endregion
 
     #region Operators
