@@ -1,6 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 using CalreTra.TcDriveBase;
+using CalreTra.TcDriveBase.Helper;
+using CalreTra.TcDriveBase.Models;
+using CalreTra.TcDriveBase.Models.OrderCode;
 
 namespace Examples.DriveManager
 {
@@ -43,6 +48,50 @@ namespace Examples.DriveManager
                 else
                     key.DeleteValue("LocalNetworkDataPath", false);
             }
+        }
+    
+        /// <summary>The article models of the pools that sell articles (motors by their addenda).</summary>
+        public static IEnumerable<IArticleModel> ArticleModels
+        {
+            get
+            {
+                return MotorAddendaPoolExtra.Instance.ModelList.Cast<IArticleModel>()
+                    .Concat(DrivePoolExtra.Instance.ModelList).Concat(GearboxPoolExtra.Instance.ModelList)
+                    .Concat(CablePoolExtra.Instance.ModelList).Concat(BrakeResistancePoolExtra.Instance.ModelList)
+                    .Concat(AccessoriesPoolExtra.Instance.ModelList);
+            }
+        }
+
+        /// <summary>The article model with this general order code (or the one that replaced it).</summary>
+        public static IArticleModel FindModel(string generalOrderCode)
+        {
+            return new IArticleModel[]
+            {
+                MotorAddendaPoolExtra.Instance.LookupFromOrderCode(generalOrderCode), DrivePoolExtra.Instance.LookupFromOrderCode(generalOrderCode),
+                GearboxPoolExtra.Instance.LookupFromOrderCode(generalOrderCode), CablePoolExtra.Instance.LookupFromOrderCode(generalOrderCode),
+                BrakeResistancePoolExtra.Instance.LookupFromOrderCode(generalOrderCode), AccessoriesPoolExtra.Instance.LookupFromOrderCode(generalOrderCode),
+            }.FirstOrDefault(m => m != null);
+        }
+
+        /// <summary>
+        /// The order code configuration of the article that a full order code configures, or null.
+        /// An article whose options do not fit the code refuses it.
+        /// </summary>
+        public static OrderCode Configure(string orderCode)
+        {
+            foreach (var model in ArticleModels)
+            {
+                var configuration = OrderCode.GenerateOrderCode(model);
+                try
+                {
+                    if (configuration.SetConfigurationFromOrderCode(orderCode))
+                        return configuration;
+                }
+                catch (Privalix.TcDriveCommon.Systems.ParametrizationException)
+                {
+                }
+            }
+            return null;
         }
     }
 }

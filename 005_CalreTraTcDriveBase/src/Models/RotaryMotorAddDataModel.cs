@@ -269,6 +269,9 @@ namespace CalreTra.TcDriveBase.Models
 			ShaftMaterialModel	res			= null;
 
 			_ = MotorAddendaPoolExtra.Instance.ShaftMaterialDict.TryGetValue(this.shaftMaterialKey, out res);
+			// The stress calculation needs the diameter of the shaft, which the flange gives.
+			if (res != null && GetFlange() != null)
+				res.ShaftDiameter = GetFlange().ShaftDiameter.Clone();
 			return				res;
 		}
 

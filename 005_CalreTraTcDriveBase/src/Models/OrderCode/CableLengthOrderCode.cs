@@ -95,7 +95,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode {
             string strSeg=orderCode.Substring(LengthStart,LengthEnd-LengthStart+1);
             if (int.TryParse(strSeg, out code)) {
                 //TwinCAT uses 0.1 m
-                this.SetIntParameter(CableLengthName, code / 10);
+                this.SetParameter(CableLengthName, code / 10.0);
                 if (orderCode == this.ToString()) return true;
             }
             // A segment still holding the placeholder means no length has been chosen. Zero is
