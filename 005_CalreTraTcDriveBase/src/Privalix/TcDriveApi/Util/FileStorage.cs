@@ -215,7 +215,7 @@ namespace CalreTra.TcDriveBase.Util
                     }
                     if (file != null)
                     {
-                        file.StoreFile(filename);
+                        file.StoreFile(Path.GetDirectoryName(Path.GetFullPath(filename)), Path.GetFileName(filename));
                         return filename;
                     }
                 }
