@@ -15,11 +15,11 @@ namespace Examples.DriveManager
     public class CatalogVerb : IVerb
     {
         public string Name => "catalog";
-        public string Usage => "<database|developer> [order code...]  (database: the signed sheets next to the assembly; developer: the developer peripherals root)";
+        public string Usage => "<database|developer|root folder> [order code...]  (database: the signed sheets next to the assembly; developer: the developer peripherals root shipped with it, or another one)";
 
         public int Run(string[] args)
         {
-            Catalogue.Use(args.Length > 0 && args[0] == "developer");
+            Catalogue.Use(args[0] != "database", args[0] == "developer" || args[0] == "database" ? null : args[0]);
             Show("motors", MotorPool.Instance.DataSheetList.SelectMany(ds => ds.Motors.Select(m => m.OrderCode)));
             Show("motor addenda", MotorAddendaPoolExtra.Instance.ModelList.Select(m => m.GeneralOrderCode));
             Show("drives", DrivePoolExtra.Instance.ModelList.Select(m => m.GeneralOrderCode));

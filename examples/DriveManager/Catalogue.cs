@@ -26,30 +26,36 @@ namespace Examples.DriveManager
             get { return Path.Combine(Path.GetDirectoryName(typeof(MotorPool).Assembly.Location), "Peripherals"); }
         }
 
-        public static void Use(bool developerRoot)
+        /// <param name="root">Another developer root in the same layout, when not the one shipped.</param>
+        public static void Use(bool developerRoot, string root = null)
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(DriveBaseKey))
+            root = root ?? DeveloperRoot;
+            lock (DriveBaseKey)
             {
-                if (developerRoot)
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(DriveBaseKey))
                 {
-                    key.SetValue("UseTfsPeripherals", 1);
-                    key.SetValue("PeripheralsTfsRoot", DeveloperRoot);
+                    // Values already set stay untouched, so that pools loading meanwhile read them whole.
+                    if (developerRoot && (!(key.GetValue("UseTfsPeripherals") is int use) || use != 1 || (string)key.GetValue("PeripheralsTfsRoot") != root))
+                    {
+                        key.SetValue("UseTfsPeripherals", 1);
+                        key.SetValue("PeripheralsTfsRoot", root);
+                    }
+                    else if (!developerRoot)
+                    {
+                        key.DeleteValue("UseTfsPeripherals", false);
+                        key.DeleteValue("PeripheralsTfsRoot", false);
+                    }
                 }
-                else
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Path.Combine(DriveBaseKey, @"Datamanager\Path")))
                 {
-                    key.DeleteValue("UseTfsPeripherals", false);
-                    key.DeleteValue("PeripheralsTfsRoot", false);
+                    if (developerRoot && (string)key.GetValue("LocalNetworkDataPath") != root)
+                        key.SetValue("LocalNetworkDataPath", root);
+                    else if (!developerRoot)
+                        key.DeleteValue("LocalNetworkDataPath", false);
                 }
-            }
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Path.Combine(DriveBaseKey, @"Datamanager\Path")))
-            {
-                if (developerRoot)
-                    key.SetValue("LocalNetworkDataPath", DeveloperRoot);
-                else
-                    key.DeleteValue("LocalNetworkDataPath", false);
             }
         }
-    
+
         /// <summary>The article models of the pools that sell articles (motors by their addenda).</summary>
         public static IEnumerable<IArticleModel> ArticleModels
         {
