@@ -31,6 +31,11 @@ namespace Examples.DriveManager
                 model = resistor.FosterModel;
                 baseTime = resistor.OverloadBaseTime?.ValueInSI ?? baseTime;
             }
+            else if (!args[0].Contains(':'))
+            {
+                Console.WriteLine("no brake resistor {0} in the catalogue", args[0]);
+                return 2;
+            }
             else
             {
                 var pairs = args[0].Split(',').Select(p => p.Split(':').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToArray();
