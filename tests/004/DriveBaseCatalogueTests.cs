@@ -11,6 +11,15 @@ using Xunit;
 namespace Tests.DriveBase
 {
     /// <summary>
+    /// The drive base's tests share the process-wide pools and start the example as a child process;
+    /// they run on their own, after the parallel tests, so as not to load the machine beside them.
+    /// </summary>
+    [CollectionDefinition("Drive base catalogue", DisableParallelization = true)]
+    public class DriveBaseCatalogueCollection
+    {
+    }
+
+    /// <summary>
     /// The peripherals catalogue of the drive base and the additional files of its articles, read
     /// from the developer peripherals root as the example reads them (the pools read their root
     /// once per process; every test of the drive base chooses the same one).
