@@ -250,7 +250,13 @@ namespace TwinCAT.Analytics.Engine
         protected internal override void OnTcObjectChanged()
         {
             base.OnTcObjectChanged();
-            var tmp = this.TcObject;
+            // the adapter's request for data reaches the link through the event source manager
+            dynamic esm = EventSourceManager.Instance;
+            if (extSource != null)
+                esm.TcExternalSourceAdapter.ReadFromSource.Unsubscribe(extSource);
+            extSource = this.TcObject?.AdapterExtensions.OfType<TcExternalSourceAdapter>().FirstOrDefault();
+            if (extSource != null)
+                esm.TcExternalSourceAdapter.ReadFromSource.Subscribe(extSource, new ReadFromSourceEventHandler(SrcAdaptExt_ReadFromSource));
         }
 
 
@@ -439,9 +445,11 @@ namespace TwinCAT.Analytics.Engine
                     // in der anfangsphase soll falls keine Daten vorliegen laenger zu warten. 
                     //Normal sollten immer genuegend Werte zum Start vorliegen
                     int waitTimeMs = _lastWrittenTime == ulong.MaxValue ? 4 * WAIT_TIMEOUT_MS : WAIT_TIMEOUT_MS;
-                    // A timeout during a stop is not an error, because InvokeStop signals the
-                    // event on purpose.
-                    if (!_waitForInput.WaitOne(waitTimeMs, true) && !_isStopping)
+                    // A write or stop between the check above and the reset set the event before
+                    // the reset, so both are looked at again. A timeout during a stop is not an
+                    // error, because InvokeStop signals the event on purpose.
+                    if (!_isStopping && (timestamp_ns > _lastWrittenTime || _lastWrittenTime == ulong.MaxValue)
+                        && !_waitForInput.WaitOne(waitTimeMs, true) && !_isStopping)
                     {
                         throw new AnalyticsEngineException(
                             "Timeout on waiting for new data! Incorrect determinations may be the result.");

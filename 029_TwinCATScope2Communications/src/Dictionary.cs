@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.Communications
 {
@@ -55,11 +56,14 @@ namespace TwinCAT.Scope2.Communications
 
         #region ICollection Member
 
+        /// <summary>
+        /// The number of units, as the enumeration and CopyTo give them.
+        /// </summary>
         public int Count
         {
             get
             {
-                return this.dictEntries.Count;
+                return this.dictEntries.Values.Sum(x => x.Count);
             }
         }
 
@@ -158,7 +162,7 @@ namespace TwinCAT.Scope2.Communications
                 foreach (T item in entry)
                 {
                     array[i] = item;
-                    arrayIndex++;
+                    i++;
                 }
             }
         }

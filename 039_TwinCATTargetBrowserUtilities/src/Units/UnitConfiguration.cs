@@ -1,13 +1,14 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Serialization;
 using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.TargetBrowser.Utilities.Units
 {
     /// <summary>
     /// Groups the base unit, user unit and transformation read for one symbol; the parameterless
-    /// constructor gives each its defaults.
+    /// constructor gives each its defaults. The XML serializer leaves the parts out.
     /// </summary>
     public class UnitConfiguration
     {
@@ -31,19 +32,63 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         #endregion
 
         #region Properties
+        [XmlIgnore]
         public Unit Unit
         {
             get { return _unit; }
+            set { _unit = value; }
         }
 
+        [XmlIgnore]
         public DerivedUnit UserUnit
         {
             get { return _userUnit; }
+            set { _userUnit = value; }
         }
 
+        [XmlIgnore]
         public UnitTransformation Transformation
         {
             get { return _transformation; }
+            set { _transformation = value; }
+        }
+
+        /// <summary>
+        /// The factor from a raw value to the value in the unit that ToString names: through the user
+        /// unit when one is set, else the base unit (with the transformation's factor), each with its prefix.
+        /// </summary>
+        public double UnitScaleResult
+        {
+            get
+            {
+                if (UserUnit != null && !UserUnit.Name.Equals("None"))
+                    return Unit.ScaleFactor * UserUnit.ScaleFactor * Math.Pow(10, (int)Unit.Prefix - (int)UserUnit.Prefix);
+                double transformation = Transformation != null && !Transformation.Name.Equals("None") ? Transformation.ScaleFactor : 1;
+                return Unit.ScaleFactor * transformation * Math.Pow(10, -(int)Unit.Prefix);
+            }
+        }
+
+        /// <summary>
+        /// The offset added after UnitScaleResult, in the same unit.
+        /// </summary>
+        public double UnitOffsetResult
+        {
+            get
+            {
+                if (UserUnit != null && !UserUnit.Name.Equals("None"))
+                    return UserUnit.Offset * Math.Pow(10, -(int)UserUnit.Prefix);
+                return Unit.Offset * Math.Pow(10, -(int)Unit.Prefix);
+            }
+        }
+
+        /// <summary>
+        /// A configuration with copies of this one's unit, user unit and transformation.
+        /// </summary>
+        public UnitConfiguration Copy()
+        {
+            DerivedUnit userUnit = _userUnit == null ? null
+                : new DerivedUnit(_userUnit.BaseUnit, _userUnit.Prefix, _userUnit.ScaleFactor, _userUnit.Offset, _userUnit.Name, _userUnit.Symbol);
+            return new UnitConfiguration((Unit)_unit?.Clone(), userUnit, (UnitTransformation)_transformation?.Clone());
         }
         #endregion
 
