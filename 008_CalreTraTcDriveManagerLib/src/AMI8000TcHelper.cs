@@ -4,7 +4,6 @@ using CalreTra.TcDriveBase.Models;
 using CalreTra.TcDriveManagerLib.Exceptions;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Systems;
-using OTCommLogicIF;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -44,7 +43,7 @@ namespace CalreTra.TcDriveManagerLib
         public static MotorDataSheetMapping GetMotorDataSheetMapping(EcProtocolType protocalType, ConstrTypeType contrType)
         {
             MotorDataSheetMapping dsMapping = motorMappingList.FirstOrDefault(m => m.ProtocalType == protocalType && m.MotorConstructType == contrType);
-            if (dsMapping == null && contrType == ConstrTypeType.Rotary)
+            if (dsMapping == null && contrType == ConstrTypeType.SyncRot)
             {
                 // MDP742 keeps motor data in 0x8011 and extra velocity limits in 0x8012. The DS402
                 // branch below mirrors this layout in 0x2003/0x2004, except rated current, which
@@ -52,26 +51,26 @@ namespace CalreTra.TcDriveManagerLib
                 if (protocalType == EcProtocolType.CoE_MDP742)
                 {
                     dsMapping = new MotorDataSheetMapping(protocalType, contrType, 0, 0);
-                    dsMapping.AddMappingItem(0x8011, 0x11, DataNameType.CERSPH, 1);
-                    dsMapping.AddMappingItem(0x8011, 0x12, DataNameType.CELSGSPH, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x11, DataNameType.R, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x12, DataNameType.Lq, 1);
                     dsMapping.AddMappingItem(0x8011, 0x13, DataNameType.KLSPEICHER, 1);
                     // The device commutation offset is 270 higher than the database value. Expr
                     // converts database to device and BackExpr converts back, so the two must stay
                     // exact inverses. For example, a database 0 is stored as 270 and read back as
                     // 0.
-                    DataSheetMappingItem<DataNameType> dsItem = dsMapping.AddMappingItem(0x8011, 0x15, DataNameType.CECOMMOFFS, 1);   //Commutation position offset
+                    DataSheetMappingItem<DataNameType> dsItem = dsMapping.AddMappingItem(0x8011, 0x15, DataNameType.MechComOffs, 1);   //Commutation position offset
                     dsItem.Expr = string.Format("{0}+270", dsItem.DatabaseVariable);
                     dsItem.BackExpr = string.Format("{0}-270", dsItem.ParaVariable);
-                    dsMapping.AddMappingItem(0x8011, 0x16, DataNameType.CEKT, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x16, DataNameType.kT, 1);
                     // The factor 10000000 scales the rated inertia between the database value and
                     // the device unit. Both protocol branches must use the same factor, or values
                     // read back under one protocol will not match the other.
-                    dsMapping.AddMappingItem(0x8011, 0x18, DataNameType.CEJNENN, 10000000);
-                    dsMapping.AddMappingItem(0x8011, 0x19, DataNameType.CEIMAX, 1);
-                    dsMapping.AddMappingItem(0x8011, 0x1B, DataNameType.CENMAX, 1);
-                    dsMapping.AddMappingItem(0x8011, 0x2B, DataNameType.CECONSTRTYPE, 1);
-                    dsMapping.AddMappingItem(0x8011, 0x2C, DataNameType.CEPOLESPAIRS, 1);
-                    dsMapping.AddMappingItem(0x8011, 0x2D, DataNameType.CETHERMCONTIME, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x18, DataNameType.J, 10000000);
+                    dsMapping.AddMappingItem(0x8011, 0x19, DataNameType.Iprms, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x1B, DataNameType.Nmax, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x2B, DataNameType.ConstrType, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x2C, DataNameType.PolePairs, 1);
+                    dsMapping.AddMappingItem(0x8011, 0x2D, DataNameType.Mtc, 1);
                     dsMapping.AddMappingItem(0x8011, 0x30, DataNameType.CEJEXT, 1);
                     dsMapping.AddMappingItem(0x8011, 0x31, DataNameType.CEDEGRESIST, 1);
                     dsMapping.AddMappingItem(0x8012, 0x11, DataNameType.DRVVELOMAXIDC, 1);
@@ -82,19 +81,19 @@ namespace CalreTra.TcDriveManagerLib
                 if (protocalType == EcProtocolType.CoE_DS402)
                 {
                     dsMapping = new MotorDataSheetMapping(protocalType, contrType, 0, 0);
-                    dsMapping.AddMappingItem(0x2003, 0x11, DataNameType.CERSPH, 1);
-                    dsMapping.AddMappingItem(0x6075, 0x0, DataNameType.CELSGSPH, 1);
+                    dsMapping.AddMappingItem(0x2003, 0x11, DataNameType.R, 1);
+                    dsMapping.AddMappingItem(0x6075, 0x0, DataNameType.Lq, 1);
                     dsMapping.AddMappingItem(0x2003, 0x13, DataNameType.KLSPEICHER, 1);
-                    DataSheetMappingItem<DataNameType> dsItem = dsMapping.AddMappingItem(0x2003, 0x15, DataNameType.CECOMMOFFS, 1);   //Commutation position offset
+                    DataSheetMappingItem<DataNameType> dsItem = dsMapping.AddMappingItem(0x2003, 0x15, DataNameType.MechComOffs, 1);   //Commutation position offset
                     dsItem.Expr = string.Format("{0}+270", dsItem.DatabaseVariable);
                     dsItem.BackExpr = string.Format("{0}-270", dsItem.ParaVariable);
-                    dsMapping.AddMappingItem(0x2003, 0x16, DataNameType.CEKT, 1);
-                    dsMapping.AddMappingItem(0x2003, 0x18, DataNameType.CEJNENN, 10000000);
-                    dsMapping.AddMappingItem(0x2003, 0x19, DataNameType.CEIMAX, 1);
-                    dsMapping.AddMappingItem(0x2003, 0x1B, DataNameType.CENMAX, 1);
-                    dsMapping.AddMappingItem(0x2003, 0x2B, DataNameType.CECONSTRTYPE, 1);
-                    dsMapping.AddMappingItem(0x2003, 0x2C, DataNameType.CEPOLESPAIRS, 1);
-                    dsMapping.AddMappingItem(0x2003, 0x2D, DataNameType.CETHERMCONTIME, 1);
+                    dsMapping.AddMappingItem(0x2003, 0x16, DataNameType.kT, 1);
+                    dsMapping.AddMappingItem(0x2003, 0x18, DataNameType.J, 10000000);
+                    dsMapping.AddMappingItem(0x2003, 0x19, DataNameType.Iprms, 1);
+                    dsMapping.AddMappingItem(0x2003, 0x1B, DataNameType.Nmax, 1);
+                    dsMapping.AddMappingItem(0x2003, 0x2B, DataNameType.ConstrType, 1);
+                    dsMapping.AddMappingItem(0x2003, 0x2C, DataNameType.PolePairs, 1);
+                    dsMapping.AddMappingItem(0x2003, 0x2D, DataNameType.Mtc, 1);
                     dsMapping.AddMappingItem(0x2003, 0x30, DataNameType.CEJEXT, 1);
                     dsMapping.AddMappingItem(0x2003, 0x31, DataNameType.CEDEGRESIST, 1);
                     dsMapping.AddMappingItem(0x2004, 0x11, DataNameType.DRVVELOMAXIDC, 1);
@@ -141,13 +140,13 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     if (absInterface == AbsolutePositionInterfaceType.CoE_EncInfo)
                     {
-                        dsMapping = new FeedbackDataSheetMapping(protocalType, absInterface, RelativePositionInterfaceType.None, feedbackUse, isRotary, 0);
+                        dsMapping = new FeedbackDataSheetMapping(protocalType, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, 0);
                         int nIndex = 0x8000;
                         if (protocalType == EcProtocolType.CoE_DS402)
                         {
                             nIndex = 0x2010;
                         }
-                        dsMapping.AddMappingItem(nIndex, 18, FeedbackDataNameType.NumberOfIncrementsPerMotorRevolution, 1);
+                        dsMapping.AddMappingItem(nIndex, 18, FeedbackDataNameType.RelativePositonData_ResolutionPerRotation, 1);
                         dsMapping.AddMappingItem(nIndex, 19, FeedbackDataNameType.GearRatio, 1);
                         feedbackMappingList.Add(dsMapping);
                     }
@@ -1204,7 +1203,7 @@ namespace CalreTra.TcDriveManagerLib
                             conFb.DMMotorType.DatabaseType = ElectronicDataSheet.GetDSMotorFromNameplate(conFb.ElectronicNameplate, CoE.Encoding);
                             if (conFb.DMMotorType.DatabaseType != null && conFb.DMMotorType.DatabaseType.Parameter != null)
                             {
-                                DSParameterType dSParameterType = conFb.DMMotorType.DatabaseType.Parameter.FirstOrDefault(p => p.Name == DataNameType.MotorSerialNumber);
+                                DSParameterType dSParameterType = conFb.DMMotorType.DatabaseType.Parameter.FirstOrDefault(p => p.Name == DataNameType.SerialNr);
                                 if (dSParameterType != null && dSParameterType.Data != null)
                                 {
                                     conFb.DMMotorType.SerialNo = dSParameterType.Data.Value;
@@ -1257,12 +1256,12 @@ namespace CalreTra.TcDriveManagerLib
 
         private async Task<List<FeedbackParameterType>> TryGetFeedbackParameterTypeListFromDevice(List<ParaData> _parameters, FeedbackTypeFeedbackUse feedbackuse, WhichValue whichValue, Startuplist startuplist, int nChn, AbsolutePositionInterfaceType eFbInterfaceType, bool isRotary)
         {
-            KindType eFbKind = isRotary ? KindType.Rotary : KindType.Linear;
+            KindType eFbKind = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
             FeedbackDataSheetMapping dsMapping = GetFeedbackDataSheetMapping(TcLogic.ProtocalType, eFbInterfaceType, feedbackuse, isRotary);
             List<FeedbackParameterType> databaseParameters = dsMapping != null ? await TryResumeDatabaseParameterFromParas(isRotary, _parameters, dsMapping.Items, whichValue) : null;
             if (databaseParameters != null)
             {
-                TcDriveHelperBase.CompleteFeedbackParameterTypeListFromDevice(eFbInterfaceType, RelativePositionInterfaceType.None, eFbKind, databaseParameters);
+                TcDriveHelperBase.CompleteFeedbackParameterTypeListFromDevice(eFbInterfaceType, RelativePositionInterfaceType.Item0Nointerface, eFbKind, databaseParameters);
             }
             return databaseParameters;
         }
@@ -1278,12 +1277,12 @@ namespace CalreTra.TcDriveManagerLib
             {
                 throw new InvalidOperationException("Use TryGetFeedbackParameterTypeListFromDevice instead");
             }
-            KindType eFbKind = isRotary ? KindType.Rotary : KindType.Linear;
+            KindType eFbKind = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
             FeedbackDataSheetMapping dsMapping = GetFeedbackDataSheetMapping(TcLogic.ProtocalType, eFbInterfaceType, feedbackuse, isRotary);
             List<FeedbackParameterType> databaseParameters = dsMapping != null ? TryResumeDatabaseParameterFromParasOffline(isRotary, _parameters, dsMapping.Items, whichValue) : null;
             if (databaseParameters != null)
             {
-                TcDriveHelperBase.CompleteFeedbackParameterTypeListFromDevice(eFbInterfaceType, RelativePositionInterfaceType.None, eFbKind, databaseParameters);
+                TcDriveHelperBase.CompleteFeedbackParameterTypeListFromDevice(eFbInterfaceType, RelativePositionInterfaceType.Item0Nointerface, eFbKind, databaseParameters);
             }
             return databaseParameters;
         }
@@ -1325,7 +1324,7 @@ namespace CalreTra.TcDriveManagerLib
                                     databasePara.Data = new DataType();
                                     if (paraItem.ValueType != typeof(string))
                                     {
-                                        databasePara.Data.type = DataTypeType.DOUBLE;
+                                        databasePara.Data.type = DataTypeType.real64;
                                         double? dDispVal = TryGetDoubleFromParaOffline(startuplist, paraItem, whichValue, TcLogic.CurrentCulture, true);
                                         if (dDispVal.HasValue)
                                         {
@@ -1341,7 +1340,7 @@ namespace CalreTra.TcDriveManagerLib
                                     }
                                     else
                                     {
-                                        databasePara.Data.type = DataTypeType.STRING;
+                                        databasePara.Data.type = DataTypeType.visibleString;
                                         databasePara.Data.Value = TryGetTextFromParaOffline(startuplist, paraItem, whichValue, TcLogic.CurrentCulture);
                                     }
                                     if (!string.IsNullOrEmpty(databasePara.Data.Value))
@@ -1396,7 +1395,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             databasePara.DataTable[i] = new DataTableType();
                             var dataTable = databasePara.DataTable[i];
-                            dataTable.type = DataTypeType.ARRAY_OF_DOUBLE;
+                            dataTable.type = DataTypeType.real641;
                             dataTable.item = new string[numberofTableItems];
                         }
                         int dataCnt = 0;
@@ -1607,7 +1606,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                 {
                     absPosInterfaceList = new Dictionary<KindType, List<AbsolutePositionInterfaceType>>()
                     {
-                        {KindType.Rotary, new List<AbsolutePositionInterfaceType>() { AbsolutePositionInterfaceType.CoE_EncInfo } },
+                        {KindType.Item0Rotatory, new List<AbsolutePositionInterfaceType>() { AbsolutePositionInterfaceType.CoE_EncInfo } },
                     };
                 }
             }
@@ -1697,7 +1696,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                 {
                                     AbsolutePositionInterfaceType eFbInterfaceType = dmFeedback.DatabaseType.AbsolutePosInterface;
                                     bool isRotary = dmFeedback.DatabaseType.IsRotary;
-                                    if (eFbInterfaceType != AbsolutePositionInterfaceType.None)
+                                    if (eFbInterfaceType != AbsolutePositionInterfaceType.Item0Nointerface)
                                     {
                                         FeedbackDataSheetMapping dsMapping = GetFeedbackDataSheetMapping(TcLogic.ProtocalType, eFbInterfaceType, feedbackUse, isRotary);
                                         if (dsMapping != null && dsMapping.Items.Count > 0)
@@ -1776,7 +1775,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                         bool? isStandardMotor = true;
                         if (isStandardMotor != null)
                         {
-                            ConstrTypeType eMotorType = isStandardMotor == true ? ConstrTypeType.Rotary : ConstrTypeType.Linear;
+                            ConstrTypeType eMotorType = isStandardMotor == true ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin;
                             MotorDataSheetMapping dsMapping = GetMotorDataSheetMapping(TcLogic.ProtocalType, eMotorType);
                             int nCommandCnt = 0;
                             if (dsMapping != null)
@@ -2163,7 +2162,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
         {
             if (dmMotorType != null && dmMotorType.DatabaseParameters != null)
             {
-                if (dmMotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.CECOMMOFFS) == null)
+                if (dmMotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MechComOffs) == null)
                 {
                     CoEDataItem setModeParam = (CoEDataItem)GetParamterPerDMPropName(drvTree, _parameters, "CommutationOffs", 0);
                     if (setModeParam != null && !setModeParam.IsReadOnly)
@@ -2471,9 +2470,9 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                         {
                             DMInverterChannelTypeBlock workBlock = drvChannel.Block[nBlock];
                             int nChn = drvChannel.ChnId;
-                            AbsolutePositionInterfaceType eFbInterfaceType = AbsolutePositionInterfaceType.None;
+                            AbsolutePositionInterfaceType eFbInterfaceType = AbsolutePositionInterfaceType.Item0Nointerface;
                             bool isRotary = true;
-                            KindType eFbKind = isRotary ? KindType.Rotary : KindType.Linear;
+                            KindType eFbKind = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
                             Dictionary<KindType, List<AbsolutePositionInterfaceType>> absPosInterfaceList;
                             Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceList;
                             GetSupportedFeedbackInterfaces(drvChannel, feedbackUse, out absPosInterfaceList, out relPosInterfaceList);
@@ -2483,7 +2482,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                 {
                                     eFbInterfaceType = absPosInterfaceList[eFbKind].First();
                                 }
-                                if (eFbInterfaceType != AbsolutePositionInterfaceType.None)
+                                if (eFbInterfaceType != AbsolutePositionInterfaceType.Item0Nointerface)
                                 {
                                     DMFeedbackType dmFeedback = new DMFeedbackType() { FeedbackUse = feedbackUse };
                                     dmFeedback.DatabaseType = new FeedbackType() { IsRotary = isRotary, AbsolutePosInterface = eFbInterfaceType };
@@ -2585,7 +2584,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
 
         public async Task<DMMotorType> TryGetChannelMotorFromDevice(IDriveTree drvTree, int nBlock, List<ParaData> _parameters, WhichValue whichValue)
         {
-            MotorDataSheetMapping dsMapping = GetMotorDataSheetMapping(TcLogic.ProtocalType, ConstrTypeType.Rotary);
+            MotorDataSheetMapping dsMapping = GetMotorDataSheetMapping(TcLogic.ProtocalType, ConstrTypeType.SyncRot);
             return await TryGetChannelSynRotMotorFromDevice(drvTree, nBlock, _parameters, whichValue, dsMapping);
         }
         public async Task<ExternalBrakeResistorType> TryGetExternalBrakeResistorFromDevice(IDriveTree drvTree, List<ParaData> _parameters, WhichValue whichValue)

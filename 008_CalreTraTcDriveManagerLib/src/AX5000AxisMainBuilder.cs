@@ -58,7 +58,7 @@ namespace CalreTra.TcDriveManagerLib
             if (input.MotorModel.IsRotary == false
                 && input.DMFeedback2 != null
                 && input.FeedbackModel2 != null
-                && input.FeedbackModel2.Kind == KindType.Rotarian
+                && input.FeedbackModel2.Kind == KindType.Item0Rotatory
                 )
             {
                 result.ErrId = AxisMainVerifyResult.Err_LinSynWithRotFb2NotSupported;
@@ -110,7 +110,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else if (input.DMFeedback2.UsedInController)
                     {
-                        if (input.FeedbackModel2.Kind == KindType.Rotarian)
+                        if (input.FeedbackModel2.Kind == KindType.Item0Rotatory)
                         {
                             result.IsValid = true;
                         }
@@ -354,7 +354,7 @@ namespace CalreTra.TcDriveManagerLib
                             result.McEncMask = 0x7fff_ffff;
                         }
                         // FeedCons2 Calculation
-                        if (input.FeedbackModel2!=null && input.FeedbackModel2.Kind == KindType.Translatorian && input.Load!=null && input.Load.MoveStyle== Privalix.TcDriveCommon.Unit.MoveStyle.Rotatory) 
+                        if (input.FeedbackModel2!=null && input.FeedbackModel2.Kind == KindType.Item1Linear && input.Load!=null && input.Load.MoveStyle== Privalix.TcDriveCommon.Unit.MoveStyle.Rotatory) 
                         {
                             DistanceUnit du = new DistanceUnit { Text = input.Load.FeedConstantUnit };
                             long z1 = input.Load.GearRatioLoadSide;
@@ -364,7 +364,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         // STM motors use the absolute reference system, and their offsets and soft
                         // limits are given in the load's feed constant unit.
-                        if (input.MotorModel.ConstructType == ConstrTypeType.STM)
+                        if (input.MotorModel.ConstructType == ConstrTypeType.StepperRot)
                         {
                             result.NcEncReferenceSystem = AxisMainResult.AbsoluteNcEncReferenceSystem;
                             // When the drive already applies the encoder offset, the controller

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Converter;
-using CalreTra.TcDriveBaseExt.DriveInterface;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using static CalreTra.TcBaseData.Extra;
@@ -20,7 +18,7 @@ namespace CalreTra.TcDriveManagerLib
     /// true when the block was written, which for most blocks means the value differed from the
     /// model value. Block types not listed here are left unchanged and return false.
     /// </summary>
-    private async Task<bool> TryUpdateDMParaWithDrivePara(IDriveTree drvTree, List<ParaData> _parameters, Privalix.TcDriveCommon.Systems.IParameterBlock iparablock, string propName, Privalix.TcDriveCommon.Systems.WhichValue whichValue)
+    private async Task<bool> TryUpdateDMParaWithDrivePara(IDriveTree drvTree, List<ParaData> _parameters, Privalix.TcDriveCommon.Systems.IParameterBlock iparablock, string propName, WhichValue whichValue)
     {
       // Channel 0 is used for any tree node that is not an inverter channel.
       int nChn = 0;
@@ -45,13 +43,13 @@ namespace CalreTra.TcDriveManagerLib
               if (propName == "PowerSupplyType")
               {
                 // Any drive value other than 0, 1 or 2 falls back to _3_OR_4_PHASE_MAINS_SUPPLY.
-                MainSupplyType type = MainSupplyType._3_OR_4_PHASE_MAINS_SUPPLY;
+                MainSupplyType type = MainSupplyType.PHASE_3_AC;
                 if (dValue == 0)
-                  type = MainSupplyType._1_OR_3_PHASE_MAINS_SUPPLY;
+                  type = MainSupplyType.ALL_SUPPLY;
                 if (dValue == 1)
-                  type = MainSupplyType.DC_MAINS_SUPPLY;
+                  type = MainSupplyType.PHASE_1_DC;
                 if (dValue == 2)
-                  type = MainSupplyType._3_PHASE_MAINS_SUPPLY;
+                  type = MainSupplyType.PHASE_3_AC;
 
                 // The model is only written, and true only returned, when the value actually
                 // changes, so callers count changed parameters rather than parameters read.
@@ -81,8 +79,8 @@ namespace CalreTra.TcDriveManagerLib
           DMInverterChannelTypeBlock dmInverterChnTypeBlock = (DMInverterChannelTypeBlock)load.Parent;
           DSMotorType motorDSType = (dmInverterChnTypeBlock.Motor != null ? dmInverterChnTypeBlock.Motor.DatabaseType : null);
           SynchronAcMotorModel motorModel = null;
-          if ((motorDSType != null) && (motorDSType.ConstructType == ConstrTypeType.Synchron_Standard || motorDSType.ConstructType == ConstrTypeType.Synchron_Tubular
-          || motorDSType.ConstructType == ConstrTypeType.Synchron_Linear))
+          if ((motorDSType != null) && (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLin
+          || motorDSType.ConstructType == ConstrTypeType.SyncLin))
             motorModel = dmInverterChnTypeBlock.Motor.SynchronAcMotorDatabase;
 
           // The load block is only updated for synchronous standard, tubular or linear motors; for
@@ -119,7 +117,7 @@ namespace CalreTra.TcDriveManagerLib
               string tempPropName = propName;
               // Standard and tubular synchronous motors read LoadInertia; every other type that
               // reaches here (only linear, by the check above) reads LoadMass.
-              if (motorDSType.ConstructType == ConstrTypeType.Synchron_Standard || motorDSType.ConstructType == ConstrTypeType.Synchron_Tubular)
+              if (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLin)
               {
                 if (propName == "LoadInertiaMass")
                   tempPropName = "LoadInertia";
@@ -331,14 +329,14 @@ namespace CalreTra.TcDriveManagerLib
     /// <summary>
     /// Uses the offline parameter list as the source.
     /// </summary>
-    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, IParameterBlock iparablock, Privalix.TcDriveCommon.Systems.WhichValue whichValue)
+    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, IParameterBlock iparablock, WhichValue whichValue)
     {
       List<ParaData> lAds = TcLogic.GetOfflineParameterlist();
       return await UpdateModelWithPara(drvTree, lAds, iparablock, whichValue);
     }
 
     // copy the parameter data to the driver model ... could be changed?!
-    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, List<ParaData> _parameters, IParameterBlock iparablock, Privalix.TcDriveCommon.Systems.WhichValue whichValue)
+    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, List<ParaData> _parameters, IParameterBlock iparablock, WhichValue whichValue)
     {
       int nChn = 0;
       if (drvTree is DMInverterChannelType)

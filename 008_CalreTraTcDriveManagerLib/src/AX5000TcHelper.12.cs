@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
 
 namespace CalreTra.TcDriveManagerLib

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.Common;
 using CalreTra.TcBaseData;
 
 #pragma warning disable 1591

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CalreTra.TcBaseData;
 using TwinCAT.Ads;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 

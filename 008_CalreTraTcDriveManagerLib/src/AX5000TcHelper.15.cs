@@ -5,16 +5,8 @@ using System.Threading.Tasks;
 using CalreTra.TcDriveBase;
 using CalreTra.TcBaseData;
 using System.Globalization;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveCommon.ProcessDataManager;
-using CalreTra.TcDriveBaseExt;
-using CalreTra.TcBaseData.FileManager;
+using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
-using CalreTra.TcDriveCommon.Extension;
-using CalreTra.TcDriveCommon.FileManagerBase;
-using CalreTra.TcDriveCommon.FileManagerHelper;
-using CalreTra.TcDriveCommon.TcHelpers;
-using CalreTra.TcDriveCommon.PluginBase;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -128,7 +120,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // Rotative and tubular motors give torque in Nm. Any other
                                     // construction type gives force in N. With no motor database
                                     // the unit stays Nm.
-                                    isForTorque = workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Rotative || workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Tubular;
+                                    isForTorque = workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncRot || workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin;
                                     // P-0-0092 is used only when P-0-0094 gave no usable
                                     // (positive) value. Its current is then converted into torque
                                     // or force through the motor database.

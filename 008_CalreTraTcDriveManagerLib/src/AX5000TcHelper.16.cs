@@ -1,11 +1,5 @@
-using Privalix.TwinCAT.Ads;
-using Privalix.TwinCAT.Ads.TypeSystem;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TwinCAT.Acs;
-using CalreTra.TwinCAT.Acs.Navigator;
-using CalreTra.TwinCAT.CommonTools;
-using CalreTra.TwinCAT.MotionTools;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +9,6 @@ using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Privalix.TcDriveCommon.Unit;
 using Privalix.TcDriveCommon;
-using Privalix.TwinCAT.Ads.Internal;
 using TCatSysManagerLib;
 
 
@@ -631,7 +624,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public async Task<Tuple<MainSupplyType, double?>> GetInfeedOnlineMainsTypeAndVoltage(IDriveTree drvTree)
         {
-            MainSupplyType mainSupplyType = MainSupplyType.UnknownSupply;
+            MainSupplyType mainSupplyType = MainSupplyType.NONE;
             double? dMainsVoltage = null;
             if (drvTree is TcDMDrive && ((TcDMDrive)drvTree).IsPowerSupply)
             {

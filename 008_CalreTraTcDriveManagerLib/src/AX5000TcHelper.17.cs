@@ -12,7 +12,6 @@ using Privalix.TcDriveCommon;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using Privalix.TcDriveBaseExt;
 using System.Threading.Tasks;
 
 namespace CalreTra.TcDriveManagerLib
@@ -48,8 +47,8 @@ namespace CalreTra.TcDriveManagerLib
                     // fill it in.
                     switch ((int)dVal)
                     {
-                        case 0: onlineMainsType = MainSupplyType.AC3PH_400V; break;
-                        case 1: onlineMainsType = MainSupplyType.AC3PH_230V; break;
+                        case 0: onlineMainsType = MainSupplyType.PHASE_3_AC; break;
+                        case 1: onlineMainsType = MainSupplyType.PHASE_3_AC; break;
                         case 2: onlineMainsType = MainSupplyType.DC_AC1PH_230V; break;
                         default: break;
                     }
@@ -76,7 +75,7 @@ namespace CalreTra.TcDriveManagerLib
                     // The type is inferred from the voltage only when the type parameter gave no
                     // usable code. A value of 400 or more after the division maps to AC3PH_400V.
                     if (onlineMainsVoltage >= 400 && onlineMainsType == default(MainSupplyType))
-                        onlineMainsType = MainSupplyType.AC3PH_400V;
+                        onlineMainsType = MainSupplyType.PHASE_3_AC;
                 }
             }
 

@@ -1,10 +1,7 @@
-using CalreTra.TcArtec;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveDataSheetManager;
-using CalreTra.TcMbxGateway;
-using CalreTra.TcMotorManager.Common;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace CalreTra.TcDriveManagerLib
 {
-    public class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
+    public partial class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
     {
         /// <summary>
         /// reset downloaded external brake resistor data and setting at device
@@ -239,7 +236,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dspara.Name = mappingItem.DataName;
                                 dspara.Data = new DataType();
                                 if (soeDataItem.ValueType != typeof(string)) {
-                                    dspara.Data.type = DataTypeType.REAL;
+                                    dspara.Data.type = DataTypeType.real32;
                                     double? dvalue = await this.TryGetDoubleFromPara(nChn, startuplist, soeDataItem, whichValue, bUploaded);
                                     if (dvalue != null) {
                                         double? dbvalue = mappingItem.GetDataBaseValue(dvalue.Value);
@@ -258,7 +255,7 @@ namespace CalreTra.TcDriveManagerLib
                                     }
                                 }
                                 else {
-                                    dspara.Data.type = DataTypeType.STRING;
+                                    dspara.Data.type = DataTypeType.visibleString;
                                     dspara.Data.Value = await this.TryGetTextFromPara(nChn, startuplist, soeDataItem, whichValue, bUploaded);
                                 }
                                 // Single values whose text stays null or empty are dropped from
@@ -305,7 +302,7 @@ namespace CalreTra.TcDriveManagerLib
                         for (int i = 0; i < nTableCount; i++) {
                             dspara.DataTable[i] = new DataTableType();
                             DataTableType table = dspara.DataTable[i];
-                            table.type = DataTypeType.STRING_LIST;
+                            table.type = DataTypeType.visibleString1;
                             table.item = new string[nElementCount];
                         }
 
@@ -384,7 +381,7 @@ namespace CalreTra.TcDriveManagerLib
                             for(int i=0; i<2; i++) {
                                 brPara.DataTable[i] = new DataTableType();
                                 DataTableType table = brPara.DataTable[i];
-                                table.type = DataTypeType.STRING_LIST;
+                                table.type = DataTypeType.visibleString1;
                                 table.item = new string[nSetCount];
                                 for (int j = 0; j<nSetCount; j++) {
                                     if (i == 0)

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CalreTra.TcBaseData; //kind of TcBase.dll
-using CalreTra.TcMbxGatewayLib;
-using CalreTra.TcmDriveBase;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Privalix.TcDriveCommon.IOCTL;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Fileformats;
 using Privalix.TcDriveCommon;
 using System.Globalization;
 using CalreTra.TcBaseData;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using TwinCAT.Ads;
 using CalreTra.TcBaseData;
-using CalreTra.Framework;
 using System.Linq.Expressions;
 
 namespace CalreTra.TcDriveManagerLib

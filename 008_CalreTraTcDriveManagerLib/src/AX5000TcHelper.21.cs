@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveBaseExt;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveHelper;
+using Privalix.TcDriveCommon;
 using static CalreTra.TcBaseData.Extra;
 
 namespace CalreTra.TcDriveManagerLib

@@ -1,6 +1,5 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveBaseExt;
 using CalreTra.TcDriveManagerLib.Culture;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib.Culture;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using CalreTra.TcDriveManagerLib.MCCA;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -628,7 +627,7 @@ namespace CalreTra.TcDriveManagerLib
                         DMInverterChannelTypeBlock block = drive.Block[nBlock];
                         if (block?.Controller?.FWSetting != null && block?.Controller?.FWSetting?.SupportedModes != null)
                         {
-                            if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary || block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary3X2 || block.Motor.DatabaseType.ConstructType == ConstrTypeType.RotaryMagnetless)
+                            if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary3X2 || block.Motor.DatabaseType.ConstructType == ConstrTypeType.RotaryMagnetless)
                             {
                                 FieldWeakeningSetting fWSetting = block.Controller.FWSetting;
 
@@ -758,7 +757,7 @@ namespace CalreTra.TcDriveManagerLib
                     DMInverterChannelTypeBlock block = drive.Block[nBlock];
                     if (block != null && block.Motor != null && block.Motor.DatabaseType != null)
                     {
-                        if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary || block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary3X2 || block.Motor.DatabaseType.ConstructType == ConstrTypeType.RotaryMagnetless)
+                        if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary3X2 || block.Motor.DatabaseType.ConstructType == ConstrTypeType.RotaryMagnetless)
                         {
                             FieldWeakeningSetting fWSetting = block.Controller.FWSetting;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -6,17 +6,12 @@ using System.Text;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
 
-using Privalix.TC.DriveBase.GUI;
 using CalreTra.TcBaseData;
 using Privalix.TcDriveCommon.Unit;
-using TcMbxGateway;
+using Privalix.TcMbxGateway;
 using Privalix.TcDriveCommon;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using Privalix.TC.DriveBase.Logic;
-using DriveApp;
-using static CalreTra.TcDriveManagerLib.TypeCheckHelper;
-using TcDriveBaseExt.Controls;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -1,10 +1,8 @@
-using DriveManagerResource = CalreTra.TcDriveManagerLib.Properties.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using CalreTra.TcDrive;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System.Security.Cryptography.X509Certificates;
 
 namespace CalreTra.TcDriveManagerLib

@@ -1,5 +1,5 @@
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,22 +71,22 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     if (rotary)
                                     {
-                                        constrType = ConstrTypeType.PMSM;
+                                        constrType = ConstrTypeType.SyncRot;
                                     }
                                     else
                                     {
-                                        constrType = ConstrTypeType.LinSM;
+                                        constrType = ConstrTypeType.SyncLin;
                                     }
                                 }
                                 else
                                 {
                                     if (rotary)
                                     {
-                                        constrType = ConstrTypeType.ASM;
+                                        constrType = ConstrTypeType.AsyncRot;
                                     }
                                     else
                                     {
-                                        constrType = ConstrTypeType.LinASM;
+                                        constrType = ConstrTypeType.AsyncLin;
                                     }
                                 }
 
@@ -110,9 +110,9 @@ namespace CalreTra.TcDriveManagerLib
                                         // MPRC10. Later branches that test for PMSM alone (control
                                         // mode, rated speed) therefore see MPRC10 for these
                                         // motors.
-                                        if (constrType == ConstrTypeType.PMSM && sOrderCode.StartsWith("AA"))
+                                        if (constrType == ConstrTypeType.SyncRot && sOrderCode.StartsWith("AA"))
                                         {
-                                            constrType = ConstrTypeType.MPRC10;
+                                            constrType = ConstrTypeType.AsyncRot;
                                         }
 
                                         dmMotor.DatabaseType.ConstructType = constrType;//同步异步或混合  直旋转
@@ -121,7 +121,7 @@ namespace CalreTra.TcDriveManagerLib
                                         dmMotor.CurrentConfigParasetId = nBlock;
                                         // The control mode is only read for ASM and PMSM, so
                                         // MPRC10 motors get neither control mode set.
-                                        if (constrType == ConstrTypeType.ASM || constrType == ConstrTypeType.PMSM)
+                                        if (constrType == ConstrTypeType.AsyncRot || constrType == ConstrTypeType.SyncRot)
                                         {
                                             //工作模式
                                             SoEDataItem soeDataCtrlModeItem = LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0451"), "eControlMode");
@@ -129,7 +129,7 @@ namespace CalreTra.TcDriveManagerLib
                                             if (dCtrlMode.HasValue)
                                             {
                                                 int nCtrlMode = (int)dCtrlMode.Value;
-                                                if (constrType == ConstrTypeType.ASM)
+                                                if (constrType == ConstrTypeType.AsyncRot)
                                                 {
                                                     // For ASM only modes 3 (U/f) and 0 (current control
                                                     // with feedback) are mapped. Any other value leaves
@@ -143,7 +143,7 @@ namespace CalreTra.TcDriveManagerLib
                                                         dmMotor.AsynchronICtrlMode = AsynchronDaldaRelMode.DaldaRelWithFeedback;
                                                     }
                                                 }
-                                                else if (constrType == ConstrTypeType.PMSM)
+                                                else if (constrType == ConstrTypeType.SyncRot)
                                                 {
                                                     // For PMSM, mode 4 gives ExternController and every
                                                     // other value gives UFControl.
@@ -173,7 +173,7 @@ namespace CalreTra.TcDriveManagerLib
                                             }
 
                                             //优先取电机编号描述
-                                            DSParameterType dsparaType = dsparas.FirstOrDefault(p => p.Name == DataNameType.ElectricMotorType);
+                                            DSParameterType dsparaType = dsparas.FirstOrDefault(p => p.Name == DataNameType.ElecType);
                                             // A positive ElectricMotorType value marks the motor
                                             // as braked, and the brake name is the bracketed order
                                             // code with "-brake" added, for example
@@ -192,11 +192,11 @@ namespace CalreTra.TcDriveManagerLib
                                                 }
                                             }
 
-                                            if (constrType == ConstrTypeType.PMSM || constrType == ConstrTypeType.ASM || constrType == ConstrTypeType.MPRC10)
+                                            if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.AsyncRot || constrType == ConstrTypeType.AsyncRot)
                                             {
                                                 // The rated speed from the data sheet wins. S-x-0113
                                                 // is only read when the data sheet has no entry.
-                                                DSParameterType ratedSpeedType = dsparas.FirstOrDefault(p => p.Name == DataNameType.MotorSpeedNominal);
+                                                DSParameterType ratedSpeedType = dsparas.FirstOrDefault(p => p.Name == DataNameType.NnUnrms);
 
                                                 //需要取额定值
                                                 if (ratedSpeedType == null)
@@ -204,9 +204,9 @@ namespace CalreTra.TcDriveManagerLib
                                                     double? mSpeedNominal = await TryGetDoubleFromPara(nChn, workStartuplist, LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"S-{nBlock}-0113"), null), whichValue, true);//需要额定值
                                                     if (mSpeedNominal.HasValue)
                                                     {
-                                                        ratedSpeedType = new DSParameterType() { Name = DataNameType.MotorSpeedNominal, Data = new ParameterTypeData() };
-                                                        ratedSpeedType.Data.type = DataTypeType.TypeFloat;
-                                                        ratedSpeedType.Data.unitSiNumerator = DataSheetDataUnitType.Revolution;
+                                                        ratedSpeedType = new DSParameterType() { Name = DataNameType.NnUnrms, Data = new ParameterTypeData() };
+                                                        ratedSpeedType.Data.type = DataTypeType.real32;
+                                                        ratedSpeedType.Data.unitSiNumerator = DataSheetDataUnitType.revolution;
                                                         ratedSpeedType.Data.Value = mSpeedNominal.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                         // The DM2CalculationFlag comment marks this value as
                                                         // derived rather than imported. The same flag is
@@ -217,10 +217,10 @@ namespace CalreTra.TcDriveManagerLib
                                                     }
                                                 }
                                             }
-                                            else if (constrType == ConstrTypeType.LinSM)
+                                            else if (constrType == ConstrTypeType.SyncLin)
                                             {
                                                 //线性同步电机
-                                                DSParameterType dtRatedFreqNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.MotorFrequencyNominal);
+                                                DSParameterType dtRatedFreqNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.ASMFRQnrms);
 
                                                 //需要取额定值
                                                 if (dtRatedFreqNominal != null && dtRatedFreqNominal.Data != null)
@@ -242,9 +242,9 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // 2 gives 120 * 2 / 60 = 4, stored in m/s.
                                                                 double value = ratedSpeed.Value * dtRatedFreq.Value / 60.0;
                                                                 velocityNominal = new DSParameterType() { Name = DataNameType.VelocityMaxProfile, Data = new ParameterTypeData() };
-                                                                velocityNominal.Data.type = DataTypeType.TypeFloat;
-                                                                velocityNominal.Data.unitSiNumerator = DataSheetDataUnitType.Meter;
-                                                                velocityNominal.Data.unitSiDenominator = DataSheetDataUnitType.Second;
+                                                                velocityNominal.Data.type = DataTypeType.real32;
+                                                                velocityNominal.Data.unitSiNumerator = DataSheetDataUnitType.metre;
+                                                                velocityNominal.Data.unitSiDenominator = DataSheetDataUnitType.second;
                                                                 velocityNominal.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 velocityNominal.Comment = new NameType(DM2CalculationFlag);
 
@@ -252,7 +252,7 @@ namespace CalreTra.TcDriveManagerLib
                                                             }
                                                         }
 
-                                                        DSParameterType dmLinSMCurrentNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.MotorCurrentNominal);
+                                                        DSParameterType dmLinSMCurrentNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.Inrms);
 
                                                         if (dmLinSMCurrentNominal == null)
                                                         {
@@ -262,9 +262,9 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // Example: 3000 with a frequency of 2 gives 3000 *
                                                                 // 60 / (2 * 1000) = 90, stored as A rms.
                                                                 double current = dCurrentNominal.Value * 60.0 / (dtRatedFreq.Value * 1000);
-                                                                dmLinSMCurrentNominal = new DSParameterType() { Name = DataNameType.MotorCurrentNominal, Data = new ParameterTypeData() };
-                                                                dmLinSMCurrentNominal.Data.type = DataTypeType.TypeFloat;
-                                                                dmLinSMCurrentNominal.Data.unitSiNumerator = DataSheetDataUnitType.Ampere;
+                                                                dmLinSMCurrentNominal = new DSParameterType() { Name = DataNameType.Inrms, Data = new ParameterTypeData() };
+                                                                dmLinSMCurrentNominal.Data.type = DataTypeType.real32;
+                                                                dmLinSMCurrentNominal.Data.unitSiNumerator = DataSheetDataUnitType.ampere;
                                                                 dmLinSMCurrentNominal.Data.unitSiDenominator = DataSheetDataUnitType.RootMeanSquare;
                                                                 dmLinSMCurrentNominal.Data.Value = current.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dmLinSMCurrentNominal.Comment = new NameType(DM2CalculationFlag);
@@ -277,8 +277,8 @@ namespace CalreTra.TcDriveManagerLib
                                             }
 
                                             #region // 温度传感器类型，默认无，设置数据有几类 temperatureSensorType itemSpread
-                                            DSParameterType tempSensorTypeDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.temperatureSensorType);
-                                            DSParameterType tempConDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.temperatureSensorConnection);
+                                            DSParameterType tempSensorTypeDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.TempSensorType);
+                                            DSParameterType tempConDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.TempSensorCon);
 
                                             // The P-x-0061 code is only decoded when either the
                                             // sensor type or the connection entry is missing. When
@@ -376,7 +376,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 {
                                                     // An entry that already exists is reused, but its
                                                     // value is overwritten below with the decoded type.
-                                                    tempSensorTypeDSPara = new DSParameterType() { Name = DataNameType.temperatureSensorType, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
+                                                    tempSensorTypeDSPara = new DSParameterType() { Name = DataNameType.TempSensorType, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
                                                     tempSensorTypeDSPara.Data.type = DataTypeType.TypeEnum;
                                                     dsparas.Add(tempSensorTypeDSPara);
                                                 }
@@ -387,7 +387,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                                 if (tempConDSPara == null)
                                                 {
-                                                    tempConDSPara = new DSParameterType() { Name = DataNameType.temperatureSensorConnection, Data = new ParameterTypeData() };
+                                                    tempConDSPara = new DSParameterType() { Name = DataNameType.TempSensorCon, Data = new ParameterTypeData() };
                                                     tempConDSPara.Data.type = DataTypeType.TypeEnum;
                                                     // Only the connection entry created here is flagged
                                                     // as calculated. A created sensor type entry gets no
@@ -410,7 +410,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 DSParameterType dTorqueOrForceNominal = null;
                                                 if (rotary)
                                                 {
-                                                    dTorqueOrForceNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.TorqueNominal);
+                                                    dTorqueOrForceNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.MnUnrms);
                                                 }
                                                 else
                                                 {
@@ -419,7 +419,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                                 if (dTorqueOrForceNominal == null)
                                                 {
-                                                    DSParameterType P_POLES = dsparas.FirstOrDefault(p => p.Name == DataNameType.PolePairNo);
+                                                    DSParameterType P_POLES = dsparas.FirstOrDefault(p => p.Name == DataNameType.PolePairs);
                                                     double? dPolePairDist = null;
                                                     if (P_POLES != null)
                                                     {
@@ -447,9 +447,9 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // Example: a rated current of 8 with 4 pole pairs
                                                                 // gives 8 / 4 = 2, stored as N per A.
                                                                 double dValueIqTCnstMaxDefW = dtCurrentRated.Value / dPolePairDist.Value;
-                                                                dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.TorqueNominal, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
-                                                                dTorqueOrForceNominal.Data.type = DataTypeType.TypeFloat;
-                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.Newton;
+                                                                dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.MnUnrms, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
+                                                                dTorqueOrForceNominal.Data.type = DataTypeType.real32;
+                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.newton;
                                                                 dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.PerAmpere;
                                                                 dTorqueOrForceNominal.Data.Value = dValueIqTCnstMaxDefW.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dTorqueOrForceNominal.Comment = new NameType(DM2CalculationFlag);
@@ -467,8 +467,8 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // pole pair value of 3 gives 4.
                                                                 double dValueIqTCnstMaxDefW = dtDistMaxTorque.Value / dPolePairDist.Value;
                                                                 dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.ForceNominal, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
-                                                                dTorqueOrForceNominal.Data.type = DataTypeType.TypeFloat;
-                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.Ampere_Tensor;
+                                                                dTorqueOrForceNominal.Data.type = DataTypeType.real32;
+                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.ampere;
                                                                 dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.PerAmpere;
                                                                 dTorqueOrForceNominal.Data.Value = dValueIqTCnstMaxDefW.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dTorqueOrForceNominal.Comment = new NameType(DM2CalculationFlag);

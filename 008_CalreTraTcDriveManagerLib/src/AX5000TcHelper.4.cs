@@ -7,11 +7,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using TwinCAT.Ads;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Gateway;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Transfer;
 using Privalix.TcDriveCommon.Exceptions;
 
 namespace CalreTra.TcDriveManagerLib
@@ -66,7 +64,7 @@ namespace CalreTra.TcDriveManagerLib
                                     if (dbValue.HasValue)
                                     {
                                         DSParameterType dspara = EnsureDSParameterWithData(dsParameterTypeList, mappingItem.DataName);
-                                        dspara.Data.type = DataTypeType.REAL;
+                                        dspara.Data.type = DataTypeType.real32;
                                         dspara.Data.Value = dbValue.Value.ToString(CultureInfo.InvariantCulture);
                                         UnitFraction unitdb = SynchronAcMotorModel.GetDefaultParameterUnit(mappingItem.DataName);
                                         dspara.Data.unitSiNumerator = unitdb.Numerator;
@@ -80,7 +78,7 @@ namespace CalreTra.TcDriveManagerLib
                                 if (!string.IsNullOrEmpty(textVal))
                                 {
                                     DSParameterType dspara = EnsureDSParameterWithData(dsParameterTypeList, mappingItem.DataName);
-                                    dspara.Data.type = DataTypeType.STRING;
+                                    dspara.Data.type = DataTypeType.visibleString;
                                     dspara.Data.Value = textVal;
                                 }
                             }
@@ -133,7 +131,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             dspara.DataTable[i] = new ParameterTypeDataTable();
                             ParameterTypeDataTable tbl = dspara.DataTable[i];
-                            tbl.type = DataTypeType.REALARRAY;
+                            tbl.type = DataTypeType.real641;
                             tbl.item = new double[nCountElementId];
                             // Table 0 carries the X unit, and every later table carries the Y
                             // unit.
@@ -206,9 +204,9 @@ namespace CalreTra.TcDriveManagerLib
                         FeedbackModel fbmodel = dmFBCom.FeedbackDatabaseModel;
                         if (fbmodel != null)
                         {
-                            if (motor.DatabaseType.ConstructType == ConstrTypeType.SYNCHRON_MOTOR ||
-                                motor.DatabaseType.ConstructType == ConstrTypeType.SYNCHRON_MOTOR_WITHOUT_BRAKE ||
-                                motor.DatabaseType.ConstructType == ConstrTypeType.SYNCHRON_ACMOTOR)
+                            if (motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot ||
+                                motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot ||
+                                motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot)
                             {
                                 SynchronAcMotorModel db = motor.SynchronAcMotorDatabase;
                                 if (db != null)
@@ -220,7 +218,7 @@ namespace CalreTra.TcDriveManagerLib
                                         // the full capped maximum.
                                         const double fSafetyFactor = 0.95; //The load speed limit is 15% lower than no load, but we still choice 95%, users can set suitable value in their own software.
                                         DriveModule drvBase = new DriveModule(IDriveTreeHelper.GetRootDMDrive(dmChannel).DataBaseModel);
-                                        if (motor.DatabaseType.ConstructType == ConstrTypeType.SYNCHRON_ACMOTOR)
+                                        if (motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot)
                                         {
                                             MDDouble fbSpeedLimit = DMUtil.GetDriveLimitedFeedbackMaxAllowedVelo(drvBase, fbmodel);
                                             // A feedback limit counts only when present and above
@@ -262,7 +260,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 (xFeedbackLimitedMaxVelo != null && xFeedbackLimitedMaxVelo.Value > Double.Epsilon) ?
                                                 Math.Min(xDbLimitedMaxVelo, xFeedbackLimitedMaxVelo.Value) : xDbLimitedMaxVelo;
                                             
-                                            if (motor.DatabaseType.ConstructType == ConstrTypeType.SYNCHRON_MOTOR_WITHOUT_BRAKE)
+                                            if (motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot)
                                             {
                                                 // Non-synchronous-AC branches work in rpm. S-0-0113
                                                 // gets the capped maximum, and S-0-0091 gets 95% of
@@ -273,7 +271,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 SetSoEDataValue(dmChannel, motor.Calc.SoE, startuplist, _parameters, "S-0-0091",
                                                 dSpeedMaxRpm * fSafetyFactor * Math.Pow(2, 30) / 60000); //p=-3, rpm
                                             }
-                                            else if (motor.DatabaseType.ConstructType == ConstrTypeType.SYNCHRON_MOTOR)
+                                            else if (motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot)
                                             {
                                                 // For SYNCHRON_MOTOR, S-0-0113 prefers the datasheet
                                                 // MaxMechanicalSpeed in its own unit, capped by the

@@ -471,10 +471,10 @@ namespace CalreTra.TcDriveManagerLib
                     // resolver. Every other combination leaves the parameters untouched.
                     if (dmMotor != null && dmMotor.SynchronAcMotorDatabase != null &&
                         dmFeedback != null && dmFeedback.FeedbackDatabaseModel != null &&
-                        dmMotor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Linear &&
-                        dmFeedback.FeedbackDatabaseModel.Kind == KindType.TranslatoricReal &&
-                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.NoAbsInterface &&
-                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.ResolverInterface)
+                        dmMotor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin &&
+                        dmFeedback.FeedbackDatabaseModel.Kind == KindType.Item1Linear &&
+                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface &&
+                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item8Resolver)
                     {
                         double dPolePairDistance_m = dmMotor.SynchronAcMotorDatabase.PolePairLength.ValueInSI;
                         CalculateAndAjustParameterForLinearMotorWithLinearFeedback(drvChannel, nBlock, startuplist, _parameters, dmFeedback, dPolePairDistance_m);

@@ -70,7 +70,7 @@ namespace CalreTra.TcDriveManagerLib
                             if ((!String.IsNullOrEmpty(driveProductRev)) &&
                                (Regex.IsMatch(driveProductRev, "^AX5[1-2]\\d\\d-0{4}-021\\d")))
                             {
-                                bSetVeloObserver = (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.NotAvailable) &&
+                                bSetVeloObserver = (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface) &&
                                                         (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Sine_cosine_increment_without_commutation_evaluation);
                                 if (!bSetVeloObserver)
                                 {
@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveManagerLib
                             }
                             else
                             {
-                                bSetVeloObserver = feedbackDB.AbsolutePositionInterface == AbsolutePositionInterfaceType.Sine_cosine_with_Hiperface___SinCos;
+                                bSetVeloObserver = feedbackDB.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item4Hiperface;
                             }
                         }
 
@@ -293,7 +293,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Nameplate writing is refused unless the feedback reads back as the Hiperface
                     // SinCos interface.
-                    if (absInterface != AbsolutePositionInterfaceType.Sine_cosine_with_Hiperface___SinCos)
+                    if (absInterface != AbsolutePositionInterfaceType.Item4Hiperface)
                     {
                         verifyRet = new VerifyResult() { IsValid = false, ErrMessage = "The feedback with OCT interface is required." };
                     }
@@ -575,8 +575,8 @@ namespace CalreTra.TcDriveManagerLib
                         // Load inertia is added only for rotary and U-profile linear motors, or
                         // for yoke types whose pole-pair length is positive. Other types keep
                         // Jload = 0.
-                        if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_rotary_motor) ||
-                           (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_two_sided_primary_part_in_U_profile_laminate))
+                        if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncRot) ||
+                           (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin))
                         {
                             double? dLoadMomentOfInertia_kg_m2 = GetDoubleValue(nChn, WhichValue.SetValue, _parameters,
                                                                                 "P-0-0071",
@@ -589,7 +589,7 @@ namespace CalreTra.TcDriveManagerLib
                                 Jload = ((double)dLoadMomentOfInertia_kg_m2) / 10000.0;
                             }
                         }
-                        else if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_yoke_Silde_type) &&
+                        else if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin) &&
                                 (motorModel.PolePairLength != null) &&
                                 (motorModel.PolePairLength.ValueInSI > 0))
                         {
@@ -607,8 +607,8 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_rotary_motor) ||
-                        (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_two_sided_primary_part_in_U_profile_laminate))
+                    if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncRot) ||
+                        (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin))
                     {
                         Jmot = motorModel.Inertia.ValueInSI;
                         // Jres is the reference inertia. The larger value below applies to
@@ -643,7 +643,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         Kp_InUnit = (float)v_opt;
 
-                        if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_rotary_motor)
+                        if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncRot)
                         {
                             // rotary motor
                             // Parallel	AL_ControlMode[2] = 4  refers to Kp=Kp/2
@@ -658,7 +658,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                     }
-                    else if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_yoke_Silde_type)
+                    else if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin)
                     {
 
                         if (SetVKpInNmPerRadPerS(drvChannel, _parameters, true))

@@ -1,7 +1,6 @@
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveBaseExt;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +36,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         // The encoder position offset is taken only for synchronous motors with a
                         // database value; otherwise the earlier value remains.
-                        DSParameterType data1307 = workBlock.Motor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType._1307_EncPosOff);
+                        DSParameterType data1307 = workBlock.Motor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.EncPosOff);
                         if (data1307 != null && data1307.Data != null)
                         {
                             ax5000AxisMainInput.EncPosOff = UnitUtil.CreateMDDouble(data1307.Data);
@@ -440,8 +439,8 @@ namespace CalreTra.TcDriveManagerLib
                                     if (dmParaFedConstantLinear != null && axisMainInput.MotorModel != null)
                                     {
                                         //Configuring drive's parameters according to motor type: linear
-                                        if (axisMainInput.MotorModel.ConstructType == ConstrTypeType.Linear ||
-                                            axisMainInput.MotorModel.ConstructType == ConstrTypeType.LinearIM ||
+                                        if (axisMainInput.MotorModel.ConstructType == ConstrTypeType.SyncLin ||
+                                            axisMainInput.MotorModel.ConstructType == ConstrTypeType.AsyncLin ||
                                             axisMainInput.MotorModel.ConstructType == ConstrTypeType.LinearInMgAxis)
                                         {
                                             if (EnsureSoEDataItemListInStartuplistAndDMCalcSoE(dmInverterChannelType, TcLogic.Startuplist
@@ -704,15 +703,15 @@ namespace CalreTra.TcDriveManagerLib
                         if (propName == "PowerSupplyType")
                         {
                             MainSupplyType powerSupplyType = ((InfeedTypePowerSupplyMains)iparablock).PowerSupplyType;
-                            if (powerSupplyType==MainSupplyType.T230V)
+                            if (powerSupplyType==MainSupplyType.PHASE_1_AC)
                             {
                                 soeDataItemVal.SetDisplayValue(0, WhichValue.SetValue, "0",TcLogic.CurrentCulture, true);
                             }
-                            else if (powerSupplyType == MainSupplyType.T120V)
+                            else if (powerSupplyType == MainSupplyType.PHASE_1_AC)
                             {
                                 soeDataItemVal.SetDisplayValue(0, WhichValue.SetValue, "1", TcLogic.CurrentCulture, true);
                             }
-                            else if (powerSupplyType == MainSupplyType.T400V)
+                            else if (powerSupplyType == MainSupplyType.PHASE_3_AC)
                             {
                                 soeDataItemVal.SetDisplayValue(0, WhichValue.SetValue, "2", TcLogic.CurrentCulture, true);
                             }

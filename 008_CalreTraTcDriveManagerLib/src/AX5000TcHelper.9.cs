@@ -2,33 +2,23 @@ using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using Privalix.TcDriveUiCommon;
 using System;
 using System.Threading.Tasks;
-using Privalix.TcDrivePartner;
-using static Privalix.TcDriveUiCommon.UiHelper;
 using System.Windows;
 using System.Collections.Generic;
-using ADS;
 using TwinCAT.Ads;
 using System.ComponentModel.Design;
-using Microsoft.VisualStudio;
-using Microsoft.VisualStudio.Shell;
-using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;
 using System.Linq;
 using System.Xml.Serialization;
 using Privalix.TcDriveCommon;
-using TcMbxGateway;
-using Privalix.TcDriveUiCommon.Controls;
-using Privalix.TcDriveUiCommon.Models.MessageBox;
+using Privalix.TcMbxGateway;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TCDriveCommon.TcRegistry;
 
 namespace CalreTra.TcDriveManagerLib
 {
-    public class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
+    public partial class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
     {
         /// <summary>
         /// Writes one value from the configuration tool into the matching drive parameter, then
@@ -75,7 +65,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 bRes = soeData.SetDisplayValue(0, WhichValue.SetValue, "1", TcLogic.CurrentCulture);
                             }
-                            else if (mainType == MainSupplyType.HardVdcMeasureDC)
+                            else if (mainType == MainSupplyType.PHASE_1_DC)
                             {
                                 bRes = soeData.SetDisplayValue(0, WhichValue.SetValue, "2", TcLogic.CurrentCulture);
                             }
@@ -168,14 +158,14 @@ namespace CalreTra.TcDriveManagerLib
                                 // The combined inertia/mass field maps to inertia for construction
                                 // types 1 and 3 and to mass for type 2. For any other type the
                                 // name passes through unchanged.
-                                if (motor.ConstructType == ConstrTypeType.ConstrType1 || motor.ConstructType == ConstrTypeType.ConstrType3)
+                                if (motor.ConstructType == ConstrTypeType.SyncRot || motor.ConstructType == ConstrTypeType.AsyncRot)
                                 {
                                     if (propName == "LoadInertiaMass")
                                     {
                                         actPropName = "LoadInertia";
                                     }
                                 }
-                                else if (motor.ConstructType == ConstrTypeType.ConstrType2)
+                                else if (motor.ConstructType == ConstrTypeType.SyncLin)
                                 {
                                     if (propName == "LoadInertiaMass")
                                     {
@@ -192,11 +182,11 @@ namespace CalreTra.TcDriveManagerLib
 
                                         // For types 1 and 3 the SI angular speed is converted to
                                         // whole rpm.
-                                        if (motor.ConstructType == ConstrTypeType.ConstrType1 || motor.ConstructType == ConstrTypeType.ConstrType3)
+                                        if (motor.ConstructType == ConstrTypeType.SyncRot || motor.ConstructType == ConstrTypeType.AsyncRot)
                                         {
                                             eVal = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revPerMin).ConvertFromSI(dValInSI), 0);
                                         }
-                                        else if (motor.ConstructType == ConstrTypeType.ConstrType2 && motor.PolePairLength.ValueInSI > 0)
+                                        else if (motor.ConstructType == ConstrTypeType.SyncLin && motor.PolePairLength.ValueInSI > 0)
                                         {
                                             double? rpmSpeed = ConvertMperSToRpm(motor.PolePairLength.ValueInSI, dValInSI);
                                             eVal = rpmSpeed.Value;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using CalreTra.TcDriveBase;
 
 namespace CalreTra.TcDriveManagerLib
@@ -39,9 +39,9 @@ namespace CalreTra.TcDriveManagerLib
         {
             MotorDataSheetMapping dsmapping;
 
-            if (contrType == ConstrTypeType.Mt_rotary ||
-                    contrType == ConstrTypeType.Mt_rotary_encoderless ||
-                    contrType == ConstrTypeType.Mt_linear)
+            if (contrType == ConstrTypeType.SyncRot ||
+                    contrType == ConstrTypeType.SyncRot ||
+                    contrType == ConstrTypeType.SyncLin)
             {
                 // Rotary, encoderless rotary and linear motors are cached and created with paraset
                 // 0 whatever nBlock is passed, so every parameter set of a channel shares one
@@ -63,9 +63,9 @@ namespace CalreTra.TcDriveManagerLib
             // by every later caller with the same key.
             if (dsmapping == null)
             {
-                if (contrType == ConstrTypeType.Mt_rotary ||
-                    contrType == ConstrTypeType.Mt_rotary_encoderless ||
-                    contrType == ConstrTypeType.Mt_linear)
+                if (contrType == ConstrTypeType.SyncRot ||
+                    contrType == ConstrTypeType.SyncRot ||
+                    contrType == ConstrTypeType.SyncLin)
                 {
                     // Paraset 0 here matches the lookup above, so the next call finds this entry
                     // instead of building a duplicate.
@@ -74,23 +74,23 @@ namespace CalreTra.TcDriveManagerLib
                     // The parameter number alone is added first; no datasheet name or scaling is
                     // attached to it here.
                     dsmapping.AddMappingItem(@"P-0-0053");
-                    if(contrType == ConstrTypeType.Mt_rotary ||
-                        contrType== ConstrTypeType.Mt_rotary_encoderless)
+                    if(contrType == ConstrTypeType.SyncRot ||
+                        contrType== ConstrTypeType.SyncRot)
                     {
                         // The trailing number is passed to AddMappingItem as a factor between
                         // datasheet and parameter value, for example 10000 for the rotor inertia
                         // and 1000.0 for the force constant.
-                        dsmapping.AddMappingItem(@"P-0-0051", null, DataNameType.TorqueConstant, 1.0);
+                        dsmapping.AddMappingItem(@"P-0-0051", null, DataNameType.kT, 1.0);
                         dsmapping.AddMappingItem(
-                            @"P-0-0071", "RotorMomentOfInertia", DataNameType.RotorMomentOfInertia, 10000);
+                            @"P-0-0071", "RotorMomentOfInertia", DataNameType.J, 10000);
                     }
                     else
                     {
-                        dsmapping.AddMappingItem(@"P-0-0125", null, DataNameType.MotorForceConstant, 1000.0);
+                        dsmapping.AddMappingItem(@"P-0-0125", null, DataNameType.kF, 1000.0);
                         dsmapping.AddMappingItem(
-@"P-0-0127", "CoilUnitMass", DataNameType.CoilUnitMass, 1);
+@"P-0-0127", "CoilUnitMass", DataNameType.CoilMass, 1);
                     }
-                    var dsmpItem = dsmapping.AddMappingItem(@"P-0-0057", null, DataNameType.MaxCurrent);
+                    var dsmpItem = dsmapping.AddMappingItem(@"P-0-0057", null, DataNameType.Iprms);
                     // Datasheet-to-parameter expression for the maximum current item: the
                     // parameter value is the datasheet value plus 270.0, and BackExpr reverses it,
                     // e.g. 30 in the datasheet becomes 300 in the parameter and back to 30.
@@ -103,35 +103,35 @@ namespace CalreTra.TcDriveManagerLib
 
                     dsmapping.AddMappingItem(@"S-0-0196", null, DataNameType.CurrentController_Tn);
 
-                    dsmapping.AddMappingItem(@"S-0-0109", null, DataNameType.NominalCurrent);
+                    dsmapping.AddMappingItem(@"S-0-0109", null, DataNameType.Inrms);
 
                     dsmapping.AddMappingItem(@"P-0-0077", null, DataNameType.HighestOperatingVelocity);
 
-                    dsmapping.AddMappingItem(@"P-0-0067", null, DataNameType.MotorType);
+                    dsmapping.AddMappingItem(@"P-0-0067", null, DataNameType.ElecType);
 
-                    dsmapping.AddMappingItem(@"P-0-0066", "WindingResistance", DataNameType.PhaseResistance);
+                    dsmapping.AddMappingItem(@"P-0-0066", "WindingResistance", DataNameType.R);
 
                     // P-0-0066 is mapped twice, once per member, so one parameter feeds both phase
                     // resistance and phase inductance.
-                    dsmapping.AddMappingItem(@"P-0-0066", "WindingInductance", DataNameType.PhaseInductance, 1000.0);
+                    dsmapping.AddMappingItem(@"P-0-0066", "WindingInductance", DataNameType.Lq, 1000.0);
 
                     dsmapping.AddMappingItem(@"S-0-0201", null, DataNameType.DriveImax);
                     dsmapping.AddMappingItem(@"S-0-0204", null, DataNameType.DriveImaxRedTime);
-                    dsmapping.AddMappingItem(@"P-0-0055", null, DataNameType.MotorPolePairs, 1000.0);
-                    dsmapping.AddMappingItem(@"P-0-0062", "nTimeConstant", DataNameType.MotorTimeConstant, 60.0);
+                    dsmapping.AddMappingItem(@"P-0-0055", null, DataNameType.PolePairs, 1000.0);
+                    dsmapping.AddMappingItem(@"P-0-0062", "nTimeConstant", DataNameType.Mtc, 60.0);
                     // The same P-0-0062 parameter carries two members; the second uses a factor of
                     // 1/1.5, so a parameter value of 3 corresponds to 2 on the datasheet side, or
                     // the reverse, depending on how AddMappingItem applies the factor.
                     dsmapping.AddMappingItem(@"P-0-0062", "nTimeConstant2", DataNameType.RotorTorqueConstant, 1.0 / 1.5);
                     
-                    if (contrType == ConstrTypeType.Mt_rotary ||
-                        contrType == ConstrTypeType.Mt_rotary_encoderless)
+                    if (contrType == ConstrTypeType.SyncRot ||
+                        contrType == ConstrTypeType.SyncRot)
                     {
                         dsmapping.AddMappingItem(@"P-0-0073", null, DataNameType.CoolingTemperatureMax);
                     }
                     else
                     {
-                        dsmapping.AddMappingItem(@"P-0-0128", null, DataNameType.CoilTemperatureMax);
+                        dsmapping.AddMappingItem(@"P-0-0128", null, DataNameType.TMotorLimit);
                     }
                     // The characteristic curve is written as 10 index pairs; the column argument 0
                     // selects the Iq member and 1 the paired member, and i selects the row, so
@@ -147,8 +147,8 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Rotary types map the second curve as IOverI0 and linear types as
                     // OffLoadForceCurve, both using the same P-0-0074 members Iq and M.
-                    if (contrType == ConstrTypeType.Mt_rotary ||
-                        contrType == ConstrTypeType.Mt_rotary_encoderless)
+                    if (contrType == ConstrTypeType.SyncRot ||
+                        contrType == ConstrTypeType.SyncRot)
                     {
                         for (int i = 0; i < 10; i++)
                         {
@@ -192,12 +192,12 @@ namespace CalreTra.TcDriveManagerLib
                     // the lookup.
                     motorMappingList.Add(dsmapping);
                 }
-                else if (contrType == ConstrTypeType.Mt_synchronous_rotary ||
-                    contrType == ConstrTypeType.Mt_synchronous_linear)
+                else if (contrType == ConstrTypeType.SyncRot ||
+                    contrType == ConstrTypeType.SyncLin)
                 {
                     // Only the synchronous rotary type builds a mapping; the synchronous linear
                     // type reaches this branch but returns null.
-                    if (contrType == ConstrTypeType.Mt_synchronous_rotary)
+                    if (contrType == ConstrTypeType.SyncRot)
                     {
                         dsmapping = new MotorDataSheetMapping(EcProtocolType.SoE, contrType, nChn, nBlock);
                         // For this type the parameter numbers carry nBlock in the set field, e.g.
@@ -210,7 +210,7 @@ namespace CalreTra.TcDriveManagerLib
                         dsmapping.AddMappingItem($"P-{nBlock}-0102", null, DataNameType.CoilMaximumCurrent);
                         dsmapping.AddMappingItem($"S-{nBlock}-0196", null, DataNameType.CurrentControllerTn);
                         dsmapping.AddMappingItem($"S-{nBlock}-0111", null, DataNameType.CurrentControllerTn);
-                        dsmapping.AddMappingItem($"S-{nBlock}-0109", null, DataNameType.NominalCurrent);
+                        dsmapping.AddMappingItem($"S-{nBlock}-0109", null, DataNameType.Inrms);
                         dsmapping.AddMappingItem($"P-{nBlock}-0100", null, DataNameType.NominalTorque);
                         // NominalTorque is mapped from two parameters; S-x-0091 uses a factor of
                         // 17895.
@@ -255,10 +255,10 @@ namespace CalreTra.TcDriveManagerLib
                 dsmapping.AddMappingItem($"P-{nBlock}-0060", "Type", DataNameType.Type);
                 // Applying and releasing times both use a factor of 2000 between datasheet and
                 // parameter value.
-                dsmapping.AddMappingItem($"S-{nBlock}-0206", null, DataNameType.ApplyingTime, 2000);
-                dsmapping.AddMappingItem($"S-{nBlock}-0207", null, DataNameType.ReleasingTime, 2000);
+                dsmapping.AddMappingItem($"S-{nBlock}-0206", null, DataNameType.TBrakeOn, 2000);
+                dsmapping.AddMappingItem($"S-{nBlock}-0207", null, DataNameType.TBrakeOff, 2000);
                 dsmapping.AddMappingItem($"P-{nBlock}-0059", null, DataNameType.ReleasingMaximumSpeed);
-                dsmapping.AddMappingItem($"P-{nBlock}-0072", "nHoldingTorque", DataNameType.HoldingTorque);
+                dsmapping.AddMappingItem($"P-{nBlock}-0072", "nHoldingTorque", DataNameType.MBrake);
 
                 motorBrakeMappingList.Add(dsmapping);
             }
@@ -286,8 +286,8 @@ namespace CalreTra.TcDriveManagerLib
                     string strParaVariable = $"Temperature.[{i}]";
                     string strDatabaseVariable = $"Resistance.[{i}]";
 
-                    dsmapping.AddMappingItem($"P-{nBlock}-0076", strParaVariable, DataNameType.TemperatureResistance, 0, i);
-                    dsmapping.AddMappingItem($"P-{nBlock}-0076", strDatabaseVariable, DataNameType.TemperatureResistance, 1, i);
+                    dsmapping.AddMappingItem($"P-{nBlock}-0076", strParaVariable, DataNameType.TempSensorRT, 0, i);
+                    dsmapping.AddMappingItem($"P-{nBlock}-0076", strDatabaseVariable, DataNameType.TempSensorRT, 1, i);
                 }
 
                 motorTemperatureSensorMappingList.Add(dsmapping);
@@ -315,8 +315,8 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // When neither an absolute nor a relative interface is set, no mapping is built
                 // and null is returned and not cached.
-                if (absInterface != AbsolutePositionInterfaceType.at_no ||
-                    relInterface != RelativePositionInterfaceType.rp_no)
+                if (absInterface != AbsolutePositionInterfaceType.Item0Nointerface ||
+                    relInterface != RelativePositionInterfaceType.Item0Nointerface)
                 {
                     const string strFeedback = "P-0-0150";
                     const string strFeedback2 = "P-0-0180";
@@ -344,88 +344,88 @@ namespace CalreTra.TcDriveManagerLib
             // mapping, not only from the guarded caller.
             if (dsmapping.IsRotary)
             {
-                if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.at_no ||
-                dsmapping.RelativeInterface != RelativePositionInterfaceType.rp_no)
+                if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.Item0Nointerface ||
+                dsmapping.RelativeInterface != RelativePositionInterfaceType.Item0Nointerface)
                 {
-                    dsmapping.AddMappingItem(idnStr, "eType", FeedbackDataNameType.FeedBackType);
+                    dsmapping.AddMappingItem(idnStr, "eType", FeedbackDataNameType.TypeOfConstruction);
                     // Rotary feedback scales the frequency limit by 1/60, while linear feedback
                     // uses 1000.0 for the same member.
                     dsmapping.AddMappingItem(idnStr, "stLimits.nFrequencyLimit_U_s",
                         FeedbackDataNameType.FeedbackFrequencyLimit, 1.0 / 60.0);
                     dsmapping.AddMappingItem(idnStr, "stLimits.nMaxTemperature_C",
-                        FeedbackDataNameType.FeedbackMaxTemperture);
+                        FeedbackDataNameType.MaxTemperature);
 
                     dsmapping.AddMappingItem(idnStr, "stPowerManagement.eControlVoltage",
-                        FeedbackDataNameType.ControlVoltageType);
+                        FeedbackDataNameType.PowerManagement_PowerSupply);
 
                     dsmapping.AddMappingItem(idnStr, "stPowerManagement.nDelayTimeAfterPowerUp_ms",
-                        FeedbackDataNameType.FeedbackDelayTime, 1000.0);
+                        FeedbackDataNameType.PowerManagement_DelayTimeAfterPowerUp, 1000.0);
 
-                    if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.at_no)
+                    if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.Item0Nointerface)
                     {
                         dsmapping.AddMappingItem(idnStr, "stParaCh.nBitResolutionSinglePos",
-                            FeedbackDataNameType.BitResolutionSinglePos);
+                            FeedbackDataNameType.AbsolutePositionData_ResolutionSinglePos);
 
                         dsmapping.AddMappingItem(idnStr, "stParaCh.nBitResolutionMultiPos",
-                            FeedbackDataNameType.BitResolutionMultiPos);
+                            FeedbackDataNameType.AbsolutePositionData_ResolutionMultiPos);
 
-                        if (dsmapping.AbsoluteInterface == AbsolutePositionInterfaceType.at_resolver)
+                        if (dsmapping.AbsoluteInterface == AbsolutePositionInterfaceType.Item8Resolver)
                         {
                             dsmapping.AddMappingItem(idnStr, "stProcessCh.uData.stResolver.nNumberOfPoles",
-                                FeedbackDataNameType.ResolverNumberofPoles);
+                                FeedbackDataNameType.AbsolutePositionData_Resolver_NumberOfPoles);
                             dsmapping.AddMappingItem(idnStr, "stProcessCh.uData.stResolver.nExcitationFreq",
-                                FeedbackDataNameType.ResolverExcitationFrequency, 0.001);
+                                FeedbackDataNameType.AbsolutePositionData_Resolver_ExcitationFrequency, 0.001);
                             dsmapping.AddMappingItem(idnStr, "stProcessCh.uData.stResolver.nPhaseShift",
-                                FeedbackDataNameType.ResolverPhaseShift);
+                                FeedbackDataNameType.AbsolutePositionData_Resolver_PhaseShift);
                             dsmapping.AddMappingItem(idnStr, "stProcessCh.uData.stResolver.nTransformationRatio_100",
-                                FeedbackDataNameType.ResolverTransformationRatio);
+                                FeedbackDataNameType.AbsolutePositionData_Resolver_TransformationRatio);
                         }
                         
 
                     }
 
-                    if (dsmapping.RelativeInterface != RelativePositionInterfaceType.rp_no)
+                    if (dsmapping.RelativeInterface != RelativePositionInterfaceType.Item0Nointerface)
                     {
                         // Both the SinCos and TTL resolution members are mapped to the same
                         // datasheet name, so either union member receives the value.
                         dsmapping.AddMappingItem(idnStr, "stProcessCh.uData.stSinCos1Vss.lResolutionOfFbPerRotation",
-                                FeedbackDataNameType.ResolutionofFeedbackPerRotation);
+                                FeedbackDataNameType.RelativePositonData_ResolutionPerRotation);
 
                         dsmapping.AddMappingItem(idnStr, "stProcessCh.uData.stTTL.lResolutionOfFbPerRotation",
-                                FeedbackDataNameType.ResolutionofFeedbackPerRotation);
+                                FeedbackDataNameType.RelativePositonData_ResolutionPerRotation);
                     }
                 }
             }
             else
             {
-                if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.at_no ||
-                    dsmapping.RelativeInterface != RelativePositionInterfaceType.rp_no)
+                if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.Item0Nointerface ||
+                    dsmapping.RelativeInterface != RelativePositionInterfaceType.Item0Nointerface)
                 {
 
-                    dsmapping.AddMappingItem(idnStr, "eType", FeedbackDataNameType.FeedBackType);
+                    dsmapping.AddMappingItem(idnStr, "eType", FeedbackDataNameType.TypeOfConstruction);
                     dsmapping.AddMappingItem(idnStr, "stLimits.nFrequencyLimit_U_s",
                         FeedbackDataNameType.FeedbackFrequencyLimit, 1000.0);
                     dsmapping.AddMappingItem(idnStr, "stLimits.nMaxTemperature_C",
-                        FeedbackDataNameType.FeedbackMaxTemperture);
+                        FeedbackDataNameType.MaxTemperature);
 
                     dsmapping.AddMappingItem(idnStr, "stPowerManagement.eControlVoltage",
-                        FeedbackDataNameType.ControlVoltageType);
+                        FeedbackDataNameType.PowerManagement_PowerSupply);
 
                     dsmapping.AddMappingItem(idnStr, "stPowerManagement.nDelayTimeAfterPowerUp_ms",
-                        FeedbackDataNameType.FeedbackDelayTime, 1000.0);
+                        FeedbackDataNameType.PowerManagement_DelayTimeAfterPowerUp, 1000.0);
 
-                    if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.at_no)
+                    if (dsmapping.AbsoluteInterface != AbsolutePositionInterfaceType.Item0Nointerface)
                     {
                         dsmapping.AddMappingItem(idnStr, "stParaCh.nBitResolutionSinglePos",
-                            FeedbackDataNameType.BitResolutionSinglePos);
+                            FeedbackDataNameType.AbsolutePositionData_ResolutionSinglePos);
                     }
 
-                    if (dsmapping.RelativeInterface != RelativePositionInterfaceType.rp_no)
+                    if (dsmapping.RelativeInterface != RelativePositionInterfaceType.Item0Nointerface)
                     {
                         // Length per signal period is stored in nanometres, so a factor of 10^9 is
                         // used, e.g. 0.00002 m maps to 20000 nm.
                         dsmapping.AddMappingItem(idnStr, "stProcessCh.uData.stSinCos1Vss.lLengthPerSignalperiod_nm",
-                            FeedbackDataNameType.LengthPerSignalPeriod, Math.Pow(10, 9));
+                            FeedbackDataNameType.RelativePositonData_LengthPerSignalPeriod, Math.Pow(10, 9));
                     }
                 }
             }

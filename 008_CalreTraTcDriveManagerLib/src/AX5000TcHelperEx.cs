@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using TwinCAT.Ads;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -468,7 +468,7 @@ namespace CalreTra.TcDriveManagerLib
                                                                     // sheet does not already carry that entry.
                                                                     if (dsEncoderInfo == null)
                                                                     {
-                                                                        dsEncoderInfo = new DSParameterType() { Name = DataNameType.SP_ELECTRONIC_DATA_SHEET_TYPE, Data = new ParameterTypeData() { type = DataTypeType.UINT16} };
+                                                                        dsEncoderInfo = new DSParameterType() { Name = DataNameType.SP_ELECTRONIC_DATA_SHEET_TYPE, Data = new ParameterTypeData() { type = DataTypeType.uint16} };
                                                                         dsEncoderInfo.Data.Value = "2";
                                                                         dsPars.Add(dsEncoderInfo);
                                                                         dmMotor.DatabaseType.Parameter = dsPars.ToArray();
@@ -521,7 +521,7 @@ namespace CalreTra.TcDriveManagerLib
                     bool bIsRotary = feedbackInfo.IsRotary;  
                     // A feedback counts as found when either the absolute or the relative
                     // interface reports something.
-                    if (eAbsFbInterfaceType != AbsolutePositionInterfaceType.EmptyConfig || eRelFbInterfaceType != RelativePositionInterfaceType.EmptyRelativeFeedback)
+                    if (eAbsFbInterfaceType != AbsolutePositionInterfaceType.Item0Nointerface || eRelFbInterfaceType != RelativePositionInterfaceType.Item0Nointerface)
                     {
                         DMFeedbackType dmfeedback = new DMFeedbackType() { DataSource = DMDataSource.FeedbackMemory, FeedbackUse = feedbackUse};
                         dmfeedback.DatabaseType = new FeedbackType() { IsRotary = bIsRotary, AbsolutePosInterface = eAbsFbInterfaceType, RelativePosInterface = eRelFbInterfaceType};
@@ -589,7 +589,7 @@ namespace CalreTra.TcDriveManagerLib
                             AbsPositionInterface = eAbsFbInterfaceType,
                             DMFeedbackType = dmfeedback,
                             IsRotary = bIsRotary,
-                            IsDefault = eAbsFbInterfaceType == AbsolutePositionInterfaceType.NoFeedback,
+                            IsDefault = eAbsFbInterfaceType == AbsolutePositionInterfaceType.Item0Nointerface,
                             ScannedFeedbackParameter = defaultDSLEncData,
                         };
                         if(iConnector != null)

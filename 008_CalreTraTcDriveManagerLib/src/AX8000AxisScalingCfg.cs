@@ -1,6 +1,4 @@
 using CalreTra.TcBaseData;
-using BCoEComm;
-using BCoEComm.Types;
 using TwinCAT.Ads;
 
 namespace CalreTra.TcDriveManagerLib

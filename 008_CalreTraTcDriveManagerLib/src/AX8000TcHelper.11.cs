@@ -1,26 +1,18 @@
-using Privalix.TcDriveCommon.GeneralPara;
-using Privalix.TcDriveCommon.MotType;
-using Privalix.TcDriveCommon.SDParaCatInfo;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using CalreTra.TcDriveManagerLib.XmlParaEntities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
-using Resource = TcDriveManagerLib.TcDMResourceManager;
-using TcDMDrive = Privalix.TcDriveCommon.Systems.Drive;
 
 
 using Privalix.TcDriveCommon;
-using Privalix.AX8000_Conf;
-using CalreTra.TcEntityCreationLib;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -68,7 +60,7 @@ namespace CalreTra.TcDriveManagerLib
                                    ((int)0).ToString(), TcLogic.CurrentCulture, true, true);
 
                         }
-                        else if (type == MainSupplyType.SinglePhase)
+                        else if (type == MainSupplyType.PHASE_1_AC)
                         {
                             matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                    ((int)1).ToString(), TcLogic.CurrentCulture, true, true);
@@ -228,7 +220,7 @@ namespace CalreTra.TcDriveManagerLib
                                        ((int)0).ToString(), TcLogic.CurrentCulture, false, true);
 
                             }
-                            else if (type == MainSupplyType.SinglePhase)
+                            else if (type == MainSupplyType.PHASE_1_AC)
                             {
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                        ((int)1).ToString(), TcLogic.CurrentCulture, false, true);

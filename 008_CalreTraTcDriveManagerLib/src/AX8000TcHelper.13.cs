@@ -1,6 +1,5 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveBase.Extra;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using System;
@@ -47,10 +46,10 @@ namespace CalreTra.TcDriveManagerLib
                                 // DC; any other code becomes UNKNOWN.
                                 if (propName == "PowerSupplyType")
                                 {
-                                    MainSupplyType supplyType = MainSupplyType.UNKNOWN;
-                                    if (dVal == 0) supplyType = MainSupplyType.THREE_PHASE;
-                                    else if (dVal == 1) supplyType = MainSupplyType.ONE_PHASE;
-                                    else if (dVal == 2) supplyType = MainSupplyType.DC_SUPPLY;
+                                    MainSupplyType supplyType = MainSupplyType.NONE;
+                                    if (dVal == 0) supplyType = MainSupplyType.PHASE_3_AC;
+                                    else if (dVal == 1) supplyType = MainSupplyType.PHASE_1_AC;
+                                    else if (dVal == 2) supplyType = MainSupplyType.PHASE_1_DC;
                                     if (infeedPowMains.PowerSupplyType != supplyType)
                                     {
                                         infeedPowMains.PowerSupplyType = supplyType;
@@ -124,10 +123,10 @@ namespace CalreTra.TcDriveManagerLib
                                 // one-phase, 2 DC, anything else UNKNOWN.
                                 if (propName == "PowerSupplyRegeneratorPowerSupplyType")
                                 {
-                                    MainSupplyType supplyType = MainSupplyType.UNKNOWN;
-                                    if (dVal == 0) supplyType = MainSupplyType.THREE_PHASE;
-                                    else if (dVal == 1) supplyType = MainSupplyType.ONE_PHASE;
-                                    else if (dVal == 2) supplyType = MainSupplyType.DC_SUPPLY;
+                                    MainSupplyType supplyType = MainSupplyType.NONE;
+                                    if (dVal == 0) supplyType = MainSupplyType.PHASE_3_AC;
+                                    else if (dVal == 1) supplyType = MainSupplyType.PHASE_1_AC;
+                                    else if (dVal == 2) supplyType = MainSupplyType.PHASE_1_DC;
                                     if (regenPowMains.PowerSupplyType != supplyType)
                                     {
                                         regenPowMains.PowerSupplyType = supplyType;
@@ -643,7 +642,7 @@ namespace CalreTra.TcDriveManagerLib
                     rootDrive,
                     bloackIdx,
                     CurrentSettingType.In,
-                    MainSupplyType.THREE_PHASE,
+                    MainSupplyType.PHASE_3_AC,
                     mainVoltage, null, null, mainSupplyIsDC);
                 if (currVal != null && currVal.ValueInSI > double.Epsilon)
                 {

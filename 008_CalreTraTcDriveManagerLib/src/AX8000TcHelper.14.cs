@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcBaseData.NameType;
 using CalreTra.TcDriveBase;
 
 namespace CalreTra.TcDriveManagerLib
@@ -382,7 +383,7 @@ namespace CalreTra.TcDriveManagerLib
                                 bool bRot = true;
                                 if (drvChannelBlock.Motor != null && drvChannelBlock.Motor.SynchronAcMotorDatabase != null)
                                 {
-                                    bRot = ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.rotat_AC_servomot ||
+                                    bRot = ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.SyncRot ||
                                     ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.rotat_progr_DC_servomot;
 
                                     if (drvChannelBlock.Motor.SynchronAcMotorDatabase.ContinousStallTorqueForce != null)

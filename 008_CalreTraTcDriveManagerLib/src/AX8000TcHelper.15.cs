@@ -5,12 +5,9 @@ namespace CalreTra.TcDriveManagerLib
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Privalix.TcDriveCommon.DriveNode;
     using Privalix.TcDriveCommon.Unit;
-    using Privalix.TcDriveManager.Common;
     using CalreTra.TcBaseData;
     using CalreTra.TcDriveBase;
-    using TcAds2Wrapper;
 
     public partial class AX8000TcHelper : CoETcDriveHelperBase, ITcDriveHelper
     {
@@ -712,7 +709,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public async Task<Tuple<CalreTra.TcDriveBase.MainSupplyType, double?>> GetInfeedOnlineMainsTypeAndVoltage(IDriveTree drvTree)
         {
-            CalreTra.TcDriveBase.MainSupplyType onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.None;
+            CalreTra.TcDriveBase.MainSupplyType onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.NONE;
             double? onlineMainsVoltage = null;
 
             if (drvTree is TcDMDrive)
@@ -730,11 +727,11 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             int nValue = (int)value.Value;
                             if (nValue == 0)
-                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.ThreePhasesAC;
+                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.PHASE_3_AC;
                             else if (nValue == 1)
-                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.DC;
+                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.PHASE_1_DC;
                             else if (nValue == 2)
-                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.SinglePhaseAC;
+                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.PHASE_1_AC;
                         }
                     }
 

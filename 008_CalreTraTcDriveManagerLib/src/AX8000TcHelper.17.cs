@@ -1,5 +1,5 @@
 using CalreTra.TcBaseData;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,5 @@
-using CalreTra.Ads.Extensions;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.TwinCAT;
-using CalreTra.TcDriveBaseExt;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveManagerBase;
+using Privalix.TcDriveCommon;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,6 @@ using System.IO.Compression;
 using System.Xml.Linq;
 using System.IO;
 using TwinCAT.Ads;
-using TcDriveBaseExt;
 using System.Globalization;
 
 namespace CalreTra.TcDriveManagerLib

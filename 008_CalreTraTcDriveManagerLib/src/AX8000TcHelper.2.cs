@@ -459,7 +459,7 @@ namespace CalreTra.TcDriveManagerLib
             }
         }
 
-        private void SetAsynDeviceSettingPara(uDaldaRel.IDriveTree drvTree,
+        private void SetAsynDeviceSettingPara(IDriveTree drvTree,
             Startuplist startuplist, List<ParaData> _parameters,
             MainSupplyType mainSupplyType,
             MDDouble umains,
@@ -526,7 +526,7 @@ namespace CalreTra.TcDriveManagerLib
             }
         }
 
-        private void SetAsynICtrlParameter(uDaldaRel.IDriveTree drvTree, DMInverterChannelTypeBlock workBlock,
+        private void SetAsynICtrlParameter(IDriveTree drvTree, DMInverterChannelTypeBlock workBlock,
             Startuplist startuplist, List<ParaData> _parameters)
         {
             if (workBlock == null)
@@ -577,7 +577,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Only UFControl and DaldaRelWithFeedback are reported, in that order. Any error gives an
         /// empty list instead of an exception.
         /// </summary>
-        internal List<AsynchronDaldaRelMode> GetAvailableAsynchronControlModes(uDaldaRel.IDriveTree drvTree)
+        internal List<AsynchronDaldaRelMode> GetAvailableAsynchronControlModes(IDriveTree drvTree)
         {
             List<AsynchronDaldaRelMode> availableModes = new List<AsynchronDaldaRelMode>();
             try
@@ -604,7 +604,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Only DaldaRelWithFeedback and Sensorless are reported, in that order. Any error gives an
         /// empty list.
         /// </summary>
-        internal List<SynchronDaldaRelMode> GetAvailableSynchronControlModes(uDaldaRel.IDriveTree drvTree)
+        internal List<SynchronDaldaRelMode> GetAvailableSynchronControlModes(IDriveTree drvTree)
         {
             List<SynchronDaldaRelMode> availableModes = new List<SynchronDaldaRelMode>();
             try
@@ -625,7 +625,7 @@ namespace CalreTra.TcDriveManagerLib
             return availableModes;
         }
 
-        private List<EnumInfoType> GetAvailableControlModes<T>(uDaldaRel.IDriveTree drvTree)
+        private List<EnumInfoType> GetAvailableControlModes<T>(IDriveTree drvTree)
         {
             List<EnumInfoType> availableModes = new List<EnumInfoType>();
             try
@@ -669,7 +669,7 @@ namespace CalreTra.TcDriveManagerLib
             return availableModes;
         }
 
-        internal async Task<AsynchronDaldaRelMode> GetConfiguredAsynchronDaldaRelMode(uDaldaRel.IDriveTree drvTree, WhichValue whichValue)
+        internal async Task<AsynchronDaldaRelMode> GetConfiguredAsynchronDaldaRelMode(IDriveTree drvTree, WhichValue whichValue)
         {
             try
             {
@@ -685,7 +685,7 @@ namespace CalreTra.TcDriveManagerLib
             return AsynchronDaldaRelMode.UFControl;
         }
 
-        internal async Task<SynchronDaldaRelMode> GetConfiguredSynchronDaldaRelMode(uDaldaRel.IDriveTree drvTree, WhichValue whichValue)
+        internal async Task<SynchronDaldaRelMode> GetConfiguredSynchronDaldaRelMode(IDriveTree drvTree, WhichValue whichValue)
         {
             try
             {
@@ -701,7 +701,7 @@ namespace CalreTra.TcDriveManagerLib
             return SynchronDaldaRelMode.DaldaRelWithFeedback;
         }
 
-        private async Task<int?> GetConfiguredMotorDaldaRelMode<T>(uDaldaRel.IDriveTree drvTree, WhichValue whichValue)
+        private async Task<int?> GetConfiguredMotorDaldaRelMode<T>(IDriveTree drvTree, WhichValue whichValue)
         {
             int? nICtrlMode = null;
             try

@@ -1,8 +1,6 @@
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveBaseLib;
 using CalreTra.TcDriveManagerLib.Culture;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using CalreTra.TcDriveManagerLib.TcVerify;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,8 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using TcMbxGateway;
-using CalreTra.TcDriveManagerLib.ReportEventArgs;
+using Privalix.TcMbxGateway;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -4,10 +4,8 @@ using System.Threading.Tasks;
 using TwinCAT.Ads;
 using CalreTra.TcBaseData;
 using System.Collections.Concurrent;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using CalreTra.TcDriveManagerLib.Properties;
-using CalreTra.TcDriveManagerLib.Controls;
 using System.Linq;
 using CalreTra.TcDriveBase;
 
@@ -459,9 +457,9 @@ namespace CalreTra.TcDriveManagerLib
                     if (inverterChannel.Block != null && inverterChannel.Block.Count > nBlock)
                     {
                         DMInverterChannelTypeBlock drvBlock = inverterChannel.Block[nBlock];
-                        if (drvBlock?.Motor?.DatabaseType != null && (drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.tint_synhous 
-                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.tint_synhous_lin
-                                                                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.tint_asynhous)                                                                     
+                        if (drvBlock?.Motor?.DatabaseType != null && (drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot 
+                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncLin
+                                                                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.AsyncRot)                                                                     
                            )
                         {
                             if (drvBlock?.Controller?.FWSetting != null)
@@ -569,9 +567,9 @@ namespace CalreTra.TcDriveManagerLib
                     DMInverterChannelTypeBlock drvBlock = inverterChannel.Block[nBlock];
                     if (drvBlock != null)
                     {
-                        if (drvBlock?.Motor?.DatabaseType != null && (drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.tint_synhous
-                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.tint_synhous_lin
-                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.tint_asynhous)                            
+                        if (drvBlock?.Motor?.DatabaseType != null && (drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot
+                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncLin
+                            || drvBlock.Motor.DatabaseType.ConstructType == ConstrTypeType.AsyncRot)                            
                            )
                         {
                             FieldWeakeningSetting fwSetting = drvBlock.Controller.FWSetting;

@@ -1,10 +1,8 @@
 using CalreTra.TcDriveBase;
 using TwinCAT.Ads;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcMbxGateway;
+using Privalix.TcDriveCommon;
+using Privalix.TcMbxGateway;
 using CalreTra.TcBaseData;
-using CalreTra.DriveTest;
-using CalreTra.CoeTerminalDefinition;
 
 namespace CalreTra.TcDriveManagerLib
 {

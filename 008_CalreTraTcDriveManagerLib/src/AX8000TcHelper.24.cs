@@ -1,9 +1,6 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveManagerLib.Properties;
-using CalreTra.TcDriveManagerLib.TcIo;
-using CalreTra.TcDriveMonitor;
+using Privalix.TcDriveCommon;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -300,8 +297,8 @@ namespace CalreTra.TcDriveManagerLib {
                                                                 Name = DataNameType.ratedVoltageCoefficient,
                                                                 Data = new ParameterTypeData(),
                                                             };
-                                                            paraVoltageConstant.Data.type = DataTypeType.REAL;
-                                                            paraVoltageConstant.Data.unitSiNumerator = DataSheetDataUnitType.Nm;
+                                                            paraVoltageConstant.Data.type = DataTypeType.real32;
+                                                            paraVoltageConstant.Data.unitSiNumerator = DataSheetDataUnitType.newtonmetre;
                                                             paraVoltageConstant.Data.unitSiDenominator = DataSheetDataUnitType.A;
                                                             // Written with the invariant culture so the stored
                                                             // value always uses a dot decimal separator,
@@ -315,7 +312,7 @@ namespace CalreTra.TcDriveManagerLib {
                                                                 Name = DataNameType.partnerVoltageConstant,
                                                                 Data = new ParameterTypeData(),
                                                             };
-                                                            paraVoltageConstant.Data.type = DataTypeType.REAL;
+                                                            paraVoltageConstant.Data.type = DataTypeType.real32;
                                                             paraVoltageConstant.Data.unitSiNumerator = DataSheetDataUnitType.N;
                                                             paraVoltageConstant.Data.unitSiDenominator = DataSheetDataUnitType.A;
                                                             paraVoltageConstant.Data.Value = factorKt.ToString(CultureInfo.InvariantCulture);
@@ -338,7 +335,7 @@ namespace CalreTra.TcDriveManagerLib {
                                                                     Name = DataNameType.ratedElectricalMotorConstantKE,
                                                                     Data = new ParameterTypeData(),
                                                                 };
-                                                                paraElM.Data.type = DataTypeType.REAL;
+                                                                paraElM.Data.type = DataTypeType.real32;
                                                                 paraElM.Data.unitSiNumerator = DataSheetDataUnitType.A;
                                                                 paraElM.Data.Value = valueElM.ToString(CultureInfo.InvariantCulture);
                                                                 paraElM.Comment = new NameType(DM2CalculationFlag);

@@ -6,7 +6,6 @@ using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.CanOpen.Gp;
 
 namespace CalreTra.TcDriveManagerLib
 {

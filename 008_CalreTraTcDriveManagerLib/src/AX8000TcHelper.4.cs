@@ -36,7 +36,7 @@ namespace CalreTra.TcDriveManagerLib
                             Slot starterKitEscSlot = currentStarterKitEsc.Slots[num];
                             foreach (ModuleType designModule in starterKitEscSlot.ModuleList)
                             {
-                                KindType kindType = KindType.Rotary;
+                                KindType kindType = KindType.Item0Rotatory;
                                 AbsolutePositionInterfaceType absPosItf = AbsolutePositionInterfaceType.Unknown;
 
                                 // Only the low 16 bits of the module ident are compared, so ident
@@ -46,39 +46,39 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     if (moduleId == AX8000TcHelper.ModuleId_Feedback_OCT_Linear)
                                     {
-                                        kindType = KindType.Linear;
+                                        kindType = KindType.Item1Linear;
                                     }
-                                    absPosItf = AbsolutePositionInterfaceType.OCT;
+                                    absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                                 }
                                 else if (moduleId == AX8000TcHelper.ModuleId_Feedback_EnDat22_Rotary || moduleId == AX8000TcHelper.ModuleId_Feedback_EnDat22_Linear)
                                 {
                                     if (moduleId == AX8000TcHelper.ModuleId_Feedback_EnDat22_Linear)
                                     {
-                                        kindType = KindType.Linear;
+                                        kindType = KindType.Item1Linear;
                                     }
-                                    absPosItf = AbsolutePositionInterfaceType.EnDat22;
+                                    absPosItf = AbsolutePositionInterfaceType.Item3EnDat22;
                                 }
                                 else if (moduleId == AX8000TcHelper.ModuleId_Feedback_BiSSC_Rotary || moduleId == AX8000TcHelper.ModuleId_Feedback_BiSSC_Linear)
                                 {
                                     if (moduleId == AX8000TcHelper.ModuleId_Feedback_BiSSC_Linear)
                                     {
-                                        kindType = KindType.Linear;
+                                        kindType = KindType.Item1Linear;
                                     }
-                                    absPosItf = AbsolutePositionInterfaceType.BiSSC;
+                                    absPosItf = AbsolutePositionInterfaceType.Item5BiSSC;
                                 }
                                 else if (moduleId == AX8000TcHelper.ModuleId_Feedback_EnDat30_Rotary || moduleId == AX8000TcHelper.ModuleId_Feedback_EnDat30_Linear)
                                 {
                                     if (moduleId == AX8000TcHelper.ModuleId_Feedback_EnDat30_Linear)
                                     {
-                                        kindType = KindType.Linear;
+                                        kindType = KindType.Item1Linear;
                                     }
-                                    absPosItf = AbsolutePositionInterfaceType.EnOCT;
+                                    absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                                 }
                                 else if (moduleId == AX8000TcHelper.ModuleId_Feedback_Incremental_Rotary || moduleId == AX8000TcHelper.ModuleId_Feedback_Incremental_Linear)
                                 {
                                     if (moduleId == AX8000TcHelper.ModuleId_Feedback_Incremental_Linear)
                                     {
-                                        kindType = KindType.Linear;
+                                        kindType = KindType.Item1Linear;
                                     }
 
                                     // The relative dictionary is created lazily. It stays null
@@ -100,13 +100,13 @@ namespace CalreTra.TcDriveManagerLib
                                     // separate module. The Contains checks stop duplicates when
                                     // rotary and linear modules sit in the same slot under
                                     // different kinds.
-                                    if (!itfs.Contains(RelativePositionInterfaceType.SignalLevels))
+                                    if (!itfs.Contains(RelativePositionInterfaceType.Item1Sinecosine1Vpp))
                                     {
-                                        itfs.Add(RelativePositionInterfaceType.SignalLevels);
+                                        itfs.Add(RelativePositionInterfaceType.Item1Sinecosine1Vpp);
                                     }
-                                    if (!itfs.Contains(RelativePositionInterfaceType.QuadratureEncoding))
+                                    if (!itfs.Contains(RelativePositionInterfaceType.Item2IncrementalTTL5V))
                                     {
-                                        itfs.Add(RelativePositionInterfaceType.QuadratureEncoding);
+                                        itfs.Add(RelativePositionInterfaceType.Item2IncrementalTTL5V);
                                     }
                                 }
 
@@ -121,7 +121,7 @@ namespace CalreTra.TcDriveManagerLib
                                     {
                                         itfs.Add(absPosItf);
                                         // in case of BiSS-C we also allow BiSS-D
-                                        if (absPosItf == AbsolutePositionInterfaceType.BiSSC)
+                                        if (absPosItf == AbsolutePositionInterfaceType.Item5BiSSC)
                                         {
                                             itfs.Add(AbsolutePositionInterfaceType.BiSSD);
                                         }
@@ -522,32 +522,32 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (isRotOct)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.OCT;
+                            absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                             isRotary = true;
                         }
                         else if (isLinOct)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.OCT;
+                            absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                             isRotary = false;
                         }
                         else if (isRotEnDat22)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.EnDat22;
+                            absPosItf = AbsolutePositionInterfaceType.Item3EnDat22;
                             isRotary = true;
                         }
                         else if (isLinEnDat22)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.EnDat22;
+                            absPosItf = AbsolutePositionInterfaceType.Item3EnDat22;
                             isRotary = false;
                         }
                         else if (isRotBiSSC)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.BiSSC;
+                            absPosItf = AbsolutePositionInterfaceType.Item5BiSSC;
                             isRotary = true;
                         }
                         else if (isLinBiSSC)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.BiSSC;
+                            absPosItf = AbsolutePositionInterfaceType.Item5BiSSC;
                             isRotary = false;
                         }
                         else if (isRotSimulation)
@@ -559,12 +559,12 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         else if (isRotEnDat30)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.EnOCT;
+                            absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                             isRotary = true;
                         }
                         else if (isLinEnDat30)
                         {
-                            absPosItf = AbsolutePositionInterfaceType.EnOCT;
+                            absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                             isRotary = false;
                         }
                         else if (isRotIncremental || isLinIncremental)
@@ -588,11 +588,11 @@ namespace CalreTra.TcDriveManagerLib
                                     // 1            Incremental with A, B, N signals
                                     if (rowIndex == 0)
                                     {
-                                        relPosItf = RelativePositionInterfaceType.SignalLevels;
+                                        relPosItf = RelativePositionInterfaceType.Item1Sinecosine1Vpp;
                                     }
                                     else if (rowIndex == 1)
                                     {
-                                        relPosItf = RelativePositionInterfaceType.QuadratureEncoding;
+                                        relPosItf = RelativePositionInterfaceType.Item2IncrementalTTL5V;
                                     }
                                     // isRotary is only taken from the module id when the signal
                                     // shape was read. If the read fails, a linear incremental
@@ -617,7 +617,7 @@ namespace CalreTra.TcDriveManagerLib
 
         private async System.Threading.Tasks.Task<List<FeedbackParameterType>> TryGetFeedbackParameterTypeListFromDevice(List<ParaData> _parameters, FeedbackTypeFeedbackUse feedbackuse, WhichValue whichValue, Startuplist currentStartuplist, int nChn, AbsolutePositionInterfaceType absInterfaceType, RelativePositionInterfaceType relInterfaceType, bool isRotary)
         {
-            KindType eFbKind = isRotary ? KindType.Rotary : KindType.Linear;
+            KindType eFbKind = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
 
             FeedbackDataSheetMapping currentFeedbackDataSheetMapping = GetFeedbackDataSheetMapping(absInterfaceType, relInterfaceType, feedbackuse, isRotary, nChn);
             // A null mapping or a null parameter list gives null, and in that case the list is not
@@ -681,7 +681,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 if (isRotOct.HasValue && isRotOct.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.OCT;
+                    absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                     isRotary = true;
                 }
                 // The rotary OCT test is a separate if, not part of this else-if chain, so when
@@ -690,27 +690,27 @@ namespace CalreTra.TcDriveManagerLib
                 // branch fully decides them.
                 if (isLinOct.HasValue && isLinOct.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.OCT;
+                    absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                     isRotary = false;
                 }
                 else if (isRotEnDat22.HasValue && isRotEnDat22.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.EnDat22;
+                    absPosItf = AbsolutePositionInterfaceType.Item3EnDat22;
                     isRotary = true;
                 }
                 else if (isLinEnDat22.HasValue && isLinEnDat22.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.EnDat22;
+                    absPosItf = AbsolutePositionInterfaceType.Item3EnDat22;
                     isRotary = false;
                 }
                 else if (isRotBiSSC.HasValue && isRotBiSSC.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.BiSSC;
+                    absPosItf = AbsolutePositionInterfaceType.Item5BiSSC;
                     isRotary = true;
                 }
                 else if (isLinBiSSC.HasValue && isLinBiSSC.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.BiSSC;
+                    absPosItf = AbsolutePositionInterfaceType.Item5BiSSC;
                     isRotary = false;
                 }
                 else if (isRotSimulation.HasValue && isRotSimulation.Value)
@@ -720,12 +720,12 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else if (isRotEnDat30.HasValue && isRotEnDat30.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.EnOCT;
+                    absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                     isRotary = true;
                 }
                 else if (isLinEnDat30.HasValue && isLinEnDat30.Value)
                 {
-                    absPosItf = AbsolutePositionInterfaceType.EnOCT;
+                    absPosItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                     isRotary = false;
                 }
                 else if ((isRotIncremental.HasValue && isRotIncremental.Value) || (isLinIncremental.HasValue && isLinIncremental.Value))
@@ -746,11 +746,11 @@ namespace CalreTra.TcDriveManagerLib
                             // 1            Incremental with A, B, N signals
                             if (rowIndex == 0)
                             {
-                                relPosItf = RelativePositionInterfaceType.SignalLevels;
+                                relPosItf = RelativePositionInterfaceType.Item1Sinecosine1Vpp;
                             }
                             else if (rowIndex == 1)
                             {
-                                relPosItf = RelativePositionInterfaceType.QuadratureEncoding;
+                                relPosItf = RelativePositionInterfaceType.Item2IncrementalTTL5V;
                             }
                             // isRotIncremental.Value throws InvalidOperationException if only the
                             // linear check produced a value and the rotary check returned null;

@@ -1,6 +1,6 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -211,19 +211,19 @@ namespace CalreTra.TcDriveManagerLib
             // built, but without an absolute interface type.
             if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_OCT_Rotary)
             {
-                absItf = AbsolutePositionInterfaceType.OCT;
+                absItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                 isRotary = true;
                 fbConnector = AX8yxxFeedbackConnector.DefaultConnector_CorrespondingToDriveChannel;
             }
             else if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_OCT_Linear)
             {
-                absItf = AbsolutePositionInterfaceType.OCT;
+                absItf = AbsolutePositionInterfaceType.Item30Privalixinternal;
                 isRotary = false;
                 fbConnector = AX8yxxFeedbackConnector.DefaultConnector_CorrespondingToDriveChannel;
             }
             else if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_EnDat22_Rotary)
             {
-                absItf = AbsolutePositionInterfaceType.EnDat2;
+                absItf = AbsolutePositionInterfaceType.Item2EnDat21;
                 isRotary = true;
                 // For EnDat and BiSS the connector comes from the caller, and a null connector is
                 // cast from 0. OCT always uses the connector that belongs to the drive channel.
@@ -231,31 +231,31 @@ namespace CalreTra.TcDriveManagerLib
             }
             else if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_EnDat22_Linear)
             {
-                absItf = AbsolutePositionInterfaceType.EnDat2;
+                absItf = AbsolutePositionInterfaceType.Item2EnDat21;
                 isRotary = false;
                 fbConnector = (AX8yxxFeedbackConnector)(nConnector != null ? nConnector.Value : 0);
             }
             else if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_BiSSC_Rotary)
             {
-                absItf = AbsolutePositionInterfaceType.BiSSC;
+                absItf = AbsolutePositionInterfaceType.Item5BiSSC;
                 isRotary = true;
                 fbConnector = (AX8yxxFeedbackConnector)(nConnector != null ? nConnector.Value : 0);
             }
             else if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_BiSSC_Linear)
             {
-                absItf = AbsolutePositionInterfaceType.BiSSC;
+                absItf = AbsolutePositionInterfaceType.Item5BiSSC;
                 isRotary = false;
                 fbConnector = (AX8yxxFeedbackConnector)(nConnector != null ? nConnector.Value : 0);
             }
             else if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_EnDat30_Rotary)
             {
-                absItf = AbsolutePositionInterfaceType.EnDat3;
+                absItf = AbsolutePositionInterfaceType.Item12EnDat302wire;
                 isRotary = true;
                 fbConnector = (AX8yxxFeedbackConnector)(nConnector != null ? nConnector.Value : 0);
             }
             else if (DMUtil.LowWord(nInterface) == ModuleId_Feedback_EnDat30_Linear)
             {
-                absItf = AbsolutePositionInterfaceType.EnDat3;
+                absItf = AbsolutePositionInterfaceType.Item12EnDat302wire;
                 isRotary = false;
                 fbConnector = (AX8yxxFeedbackConnector)(nConnector != null ? nConnector.Value : 0);
             }
@@ -272,17 +272,17 @@ namespace CalreTra.TcDriveManagerLib
                 },
             };
 
-            List<FeedbackParameterType> listFbPara = await TryGetFeedbackParameterTypeListFromDevice(_parameters, feedbackUse, WhichValue.ActValue, null, nChn, absItf, RelativePositionInterfaceType.NONE, isRotary);
+            List<FeedbackParameterType> listFbPara = await TryGetFeedbackParameterTypeListFromDevice(_parameters, feedbackUse, WhichValue.ActValue, null, nChn, absItf, RelativePositionInterfaceType.Item0Nointerface, isRotary);
             dmfeedback.DatabaseParameters = listFbPara;
 
             // The encoder info object is per channel, 1024 indices apart, with EnDat 3 at a
             // different base. For example, channel 1 with EnDat 2.2 gives 0x32E1 + 1024 = 0x36E1,
             // and as Feedback2 it gives 0x3701.
-            int nIndexEncInfo = (absItf == AbsolutePositionInterfaceType.EnDat3) ? 0x32E2 + 1024 * nChn : 0x32E1 + 1024 * nChn;
+            int nIndexEncInfo = (absItf == AbsolutePositionInterfaceType.Item12EnDat302wire) ? 0x32E2 + 1024 * nChn : 0x32E1 + 1024 * nChn;
             if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                 nIndexEncInfo += 32;
             // The name and serial-number subitems differ between EnDat 3 and the other interfaces.
-            int nIndexOfSubItemBaseName = (absItf == AbsolutePositionInterfaceType.EnDat3) ? 0x10 : 0x0B;
+            int nIndexOfSubItemBaseName = (absItf == AbsolutePositionInterfaceType.Item12EnDat302wire) ? 0x10 : 0x0B;
             CoEDataItem coeDataItemEncBaseName = LookupCoEDataItem(_parameters, nIndexEncInfo, nIndexOfSubItemBaseName);
             if (coeDataItemEncBaseName != null)
             {
@@ -291,7 +291,7 @@ namespace CalreTra.TcDriveManagerLib
                 await TcLogic.UploadParameter(coeDataItemEncBaseName);
                 dmfeedback.DatabaseType.OrderCode = coeDataItemEncBaseName.GetDisplayValue(WhichValue.ActValue, TcLogic.CurrentCultureLCID, true);
             }
-            int nIndexOfSubItemSerialNo = (absItf == AbsolutePositionInterfaceType.EnDat3) ? 0x12 : 0x0C;
+            int nIndexOfSubItemSerialNo = (absItf == AbsolutePositionInterfaceType.Item12EnDat302wire) ? 0x12 : 0x0C;
             CoEDataItem coeDataItemEncSerialNr = LookupCoEDataItem(_parameters, nIndexEncInfo, nIndexOfSubItemSerialNo);
             if (coeDataItemEncSerialNr != null)
             {
@@ -301,7 +301,7 @@ namespace CalreTra.TcDriveManagerLib
 
             // The datasheet object follows the same layout as the encoder info: it is per channel,
             // 1024 indices apart, and Feedback2 adds 32.
-            int nIndexDataSheet = (absItf == AbsolutePositionInterfaceType.EnDat3) ? 0x32EB + 1024 * nChn : 0x32E4 + 1024 * nChn;
+            int nIndexDataSheet = (absItf == AbsolutePositionInterfaceType.Item12EnDat302wire) ? 0x32EB + 1024 * nChn : 0x32E4 + 1024 * nChn;
             if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                 nIndexDataSheet += 32;
             CoEData coeData = (CoEData)_parameters.FirstOrDefault(p => ((CoEData)p).Index == nIndexDataSheet);
@@ -597,7 +597,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // A feedback with neither an absolute nor a relative interface
                                     // has no datasheet mapping, so only the Calc CoE items below
                                     // are reset.
-                                    if(!(fbInfo.AbsItf == AbsolutePositionInterfaceType.NONE && fbInfo.RelativeItf == RelativePositionInterfaceType.NONE))
+                                    if(!(fbInfo.AbsItf == AbsolutePositionInterfaceType.Item0Nointerface && fbInfo.RelativeItf == RelativePositionInterfaceType.Item0Nointerface))
                                     {
                                         FeedbackDataSheetMapping mapping = GetFeedbackDataSheetMapping(fbInfo.AbsItf, fbInfo.RelativeItf, feedbackUse, fbInfo.IsRotary, drvChannel.ChnId);
                                         if(mapping != null && mapping.Items.Count>0)

@@ -1,6 +1,4 @@
 using Privalix.TcDriveCommon.Unit;
-using CalreTra.Automation.CoE;
-using CalreTra.Automation.CoE.Extensions.DataSheets;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
@@ -8,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static CalreTra.TcDriveBase.AxisPropertyPageDefinitions;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -27,39 +24,39 @@ namespace CalreTra.TcDriveManagerLib
                 // This is the fallback for interfaces not listed below. It also covers NA with a
                 // relative interface other than TTL, so those configure the OCT rotary module.
                 uint feedbackModuleId = ModuleId_Feedback_OCT_Rotary;
-                if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.OCT)
+                if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item30Privalixinternal)
                 {
                     feedbackModuleId = ModuleId_Feedback_OCT_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_OCT_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.EnDat22)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item3EnDat22)
                 {
                     feedbackModuleId = ModuleId_Feedback_EnDat22_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_EnDat22_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC ||
-                         feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC_MultiTRAC)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                         feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item6BiSSCunidirectional)
                 {
                     feedbackModuleId = ModuleId_Feedback_BiSSC_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_BiSSC_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.EnDat30)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item12EnDat302wire)
                 {
                     feedbackModuleId = ModuleId_Feedback_EnDat30_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_EnDat30_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.NA)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                 {
-                    if (feedback.RelativePositionInterface == RelativePositionInterfaceType.TTL ||
+                    if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
                         feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
                     {
                         feedbackModuleId = ModuleId_Feedback_Incremental_Rotary;
 
-                        if (feedback.Kind == KindType.Linear)
+                        if (feedback.Kind == KindType.Item1Linear)
                             feedbackModuleId = ModuleId_Feedback_Incremental_Linear;
                     }
                 }
@@ -152,9 +149,9 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // AqB counts as no absolute interface, so such an encoder gets the command
                         // only if it has a relative interface.
-                        bool isAbsFBUsed = feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.NA &&
+                        bool isAbsFBUsed = feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface &&
                             feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.AqB;
-                        bool isIncFBUsed = feedback.RelativePositionInterface != RelativePositionInterfaceType.NA;
+                        bool isIncFBUsed = feedback.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface;
                         if (isAbsFBUsed || isIncFBUsed)
                         {
                             int feedbackIndex = 0x3143 + (0x400 * axis.ChnId);//0x3143(Axis.{x}.Param.Command1) + (0x400 * axis_n)
@@ -171,9 +168,9 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC ||
-                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC_MultiTRAC ||
-                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.SSI)
+                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item6BiSSCunidirectional ||
+                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item10SSIbinary)
                     {
                         // Feedback2 sits 0x20 above Feedback1. For example, channel 1 with
                         // Feedback2 gives 0x32EF + 0x400 + 0x20 = 0x370F.
@@ -186,7 +183,7 @@ namespace CalreTra.TcDriveManagerLib
                         int value_IsPowerFromIF = (int)(feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.SINECOS ? 1 : 0);
                         SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 2, value_IsPowerFromIF.ToString());
 
-                        if (feedback.Kind == KindType.Rotary)
+                        if (feedback.Kind == KindType.Item0Rotatory)
                         {
                             // This dereferences PowerManagement and AbsolutePositionData without
                             // null checks. A missing section throws, which is different from the
@@ -218,7 +215,7 @@ namespace CalreTra.TcDriveManagerLib
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, (0).ToString());
                             }
                         }
-                        else if (feedback.Kind == KindType.Linear)
+                        else if (feedback.Kind == KindType.Item1Linear)
                         {
                             int resolutionSinglePos = feedback.AbsolutePositionData.ResolutionSinglePos != default ? (int)feedback.AbsolutePositionData.ResolutionSinglePos.ValueInSI : 0;
                             int numberOfClockCyclesForSinglePos = feedback.AbsolutePositionData.NumberOfClockCyclesForSinglePos != default ? (int)feedback.AbsolutePositionData.NumberOfClockCyclesForSinglePos.ValueInSI : 0;
@@ -244,9 +241,9 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.NA)
+                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                     {
-                        if (feedback.RelativePositionInterface == RelativePositionInterfaceType.TTL ||
+                        if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
                             feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
                         {
                             int detailIndex = 0x32EF + (0x400 * axis.ChnId);//0x32EF(Feedback1.Detail) and 0x330F(Feedback2.Detail) + (0x400 * axis_n)
@@ -386,12 +383,12 @@ namespace CalreTra.TcDriveManagerLib
                 await TcLogic.UploadParameter(coeDataDataSheet);
                 // For EnDat30 the items are shifted by one, so the enable flag is item 2 and the
                 // name is item 3. For other interfaces they are items 1 and 2.
-                CoEDataItem? GeneralInformation_EnableUserNameplate = absItf == AbsolutePositionInterfaceType.EnDat30 ? coeDataDataSheet.Items[2] : coeDataDataSheet.Items[1];
+                CoEDataItem? GeneralInformation_EnableUserNameplate = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? coeDataDataSheet.Items[2] : coeDataDataSheet.Items[1];
                 if (GeneralInformation_EnableUserNameplate != null &&
                     GeneralInformation_EnableUserNameplate.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture, true) is double isEnableUserNameplate &&
                     (int)isEnableUserNameplate == 1)
                 {
-                    CoEDataItem? GeneralInformation_UserName = absItf == AbsolutePositionInterfaceType.EnDat30 ? coeDataDataSheet.Items[3] : coeDataDataSheet.Items[2];
+                    CoEDataItem? GeneralInformation_UserName = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? coeDataDataSheet.Items[3] : coeDataDataSheet.Items[2];
                     if (GeneralInformation_UserName != null &&
                         GeneralInformation_UserName.GetBinaryArrFromValue(WhichValue.ActValue) is byte[] CoE_Eds_DriveName)
                     {

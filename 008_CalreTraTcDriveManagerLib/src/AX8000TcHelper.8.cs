@@ -1,16 +1,12 @@
-using Privalix.TcDriveManager.Forms;
-using Privalix.TcDriveManagerPro;
-using Privalix.TcDriveTrace;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -176,7 +172,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (motorModel.ConstructType == ConstrTypeType.SynchronousRotary || motorModel.ConstructType == ConstrTypeType.PermanentMagnetLinear)
+                    if (motorModel.ConstructType == ConstrTypeType.SyncRot || motorModel.ConstructType == ConstrTypeType.SyncLin)
                     {
                         double dEMotorInertia = motorModel.Inertia.ValueInSI; // [kgm²]
                         double dInertia = dEMotorInertia + dLoadInertia;
@@ -333,7 +329,7 @@ namespace CalreTra.TcDriveManagerLib
                         // Linear motors are limited to 100 % of the lower of motor and feedback
                         // maximum speed, all others to 95 %, rounded to whole units; e.g. 6000 at
                         // 0.95 gives 5700.
-                        double dFactor = motorModel.ConstructType == ConstrTypeType.PermanentMagnetLinear ? 1 : 0.95; //Linear motor to 100%, others 95%
+                        double dFactor = motorModel.ConstructType == ConstrTypeType.SyncLin ? 1 : 0.95; //Linear motor to 100%, others 95%
                         double? dFbMaxSpeed = null;
                         if (dmFeedback1 != null && dmFeedback1.FeedbackDatabaseModel != null)
                             dFbMaxSpeed = dmFeedback1.FeedbackDatabaseModel.MaxContinousOperationSpeed?.ValueInUnit;
@@ -349,7 +345,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
 
                     //Profile vel
-                    if (motorModel.ConstructType == ConstrTypeType.SynchronousLinear && motorModel.PolePairLength != null)
+                    if (motorModel.ConstructType == ConstrTypeType.SyncLin && motorModel.PolePairLength != null)
                     {
                         double dPoleLength = motorModel.PolePairLength.ValueInSI;
                         double dPoleLength_100Nanometer = dPoleLength * Math.Pow(10, 7);

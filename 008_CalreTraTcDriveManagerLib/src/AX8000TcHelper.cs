@@ -4,17 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
 using System.Xml.Serialization;
-using Mbxgw;
 using CalreTra.TcDriveBase;
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveCommon.Xml.CoE;
-using CalreTra.TcDriveCommon;
-using System.Windows.Forms;
-using CalreTra.TcDriveBase.TcControlInterface.TcCtrlIf;
-using CalreTra.TcDriveBase.TcControlInterface.TcCtrlIf.AX8000;
-using CalreTra.TcDriveBase.TcControlInterface;
+using Privalix.TcDriveCommon;
 using CalreTra.TcDriveManagerLib.Culture;
-using CalreTra.TcDriveManagerLib.Forms;
 using TwinCAT.TypeSystem;
 using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
@@ -76,17 +69,17 @@ namespace CalreTra.TcDriveManagerLib
                 // move by 0x400 per channel in the 0x3xxx range and by 0x800 per channel in the
                 // 0x6xxx range; channel 1 gives 0x32C0 + 0x400 = 0x36C0 and 0x6075 + 0x800 =
                 // 0x6875.
-                if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncLinear || constrType == ConstrTypeType.cSyncTorque)
+                if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncLin || constrType == ConstrTypeType.SyncRot)
                 {
                     dsMapper = new MotorDataSheetMapping(EcProtocolType.CoE_DS402, constrType, nChn, 0); ;
                     int nGroupIndex = 0x32C0 + 0x400 * nChn;
-                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.MaximumMotorCoilTemperature);
+                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.TMotorLimit);
                     // Torque motors use the rotary item names here and below; only the linear type
                     // gets its own names for current and pole distance.
-                    if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncTorque)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncRot)
                     {
-                        dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.NominalCurrent);
-                        dsMapper.AddMappingItem(nGroupIndex, 11, DataNameType.Maximumcurrent);
+                        dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.Inrms);
+                        dsMapper.AddMappingItem(nGroupIndex, 11, DataNameType.Iprms);
                         dsMapper.AddMappingItem(nGroupIndex, 14, DataNameType.AxisM_MtrPh2InvParPlInd);
                         dsMapper.AddMappingItem(nGroupIndex, 23, DataNameType.AxisM_MtrPolePitch);
                     }
@@ -94,40 +87,40 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.AxisM_MtrNomCoil_1_0_a);
                         dsMapper.AddMappingItem(nGroupIndex, 11, DataNameType.AxisM_MtrMaxCoil_1_0_a);
-                        dsMapper.AddMappingItem(nGroupIndex, 23, DataNameType.AxisM_MtrPlDistance);
+                        dsMapper.AddMappingItem(nGroupIndex, 23, DataNameType.PolePairDist);
                     }
                     dsMapper.AddMappingItem(nGroupIndex, 3, DataNameType.DataSetId);
-                    dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.InternalResistance);
-                    dsMapper.AddMappingItem(nGroupIndex, 5, DataNameType.InductivityUd);
-                    dsMapper.AddMappingItem(nGroupIndex, 6, DataNameType.InductivityUq);
+                    dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.R);
+                    dsMapper.AddMappingItem(nGroupIndex, 5, DataNameType.Ld);
+                    dsMapper.AddMappingItem(nGroupIndex, 6, DataNameType.Lq);
                     dsMapper.AddMappingItem(nGroupIndex, 7, DataNameType.MaximumAmpElectricalRotary);
                     dsMapper.AddMappingItem(nGroupIndex, 8, DataNameType.MinimumControllerInd);
-                    dsMapper.AddMappingItem(nGroupIndex, 9, DataNameType.AxisM_MtrNomSpeed);
+                    dsMapper.AddMappingItem(nGroupIndex, 9, DataNameType.NnUnrms);
                     dsMapper.AddMappingItem(nGroupIndex, 10, DataNameType.AxisM_JLS);
-                    dsMapper.AddMappingItem(nGroupIndex, 16, DataNameType.NominalVoltageMotor);
+                    dsMapper.AddMappingItem(nGroupIndex, 16, DataNameType.Unrms);
 
                     nGroupIndex = 0x32C8 + 0x400 * nChn;
                     // The extra argument is a factor passed to the mapping item for this entry.
-                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.AxisM_MtrVoltageConst, 60.0);
+                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.kErms, 60.0);
                     dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.AxisM_MtrFluxConst, 2.0 / 3.0);
 
                     // The 0x6xxx objects step by 0x800 per channel, not 0x400 like the 0x32xx
                     // objects.
                     nGroupIndex = 0x6075 + 0x800 * nChn;
-                    dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.AxisM_MtrRatedCurrent);
+                    dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.Inrms);
 
                     nGroupIndex = 0x6080 + 0x800 * nChn;
-                    if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncTorque)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncRot)
                     {
-                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.RatedSpeedMotor);
+                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.NnUnrms);
                     }
                     else
                     {
-                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.AxisM_MtrMaxVelocity);
+                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.Nmax);
                     }
 
                     nGroupIndex = 0x32C2 + 0x400 * nChn;
-                    if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncTorque)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncRot)
                     {
                         // Subindexes 1..6 map onto one data name, indexed as two groups of three
                         // by the last two arguments: (0,1), (0,4), (0,9), then (1,1), (1,4),
@@ -176,22 +169,22 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     motorMappingList.Add(dsMapper);
                 }
-                else if (constrType == ConstrTypeType.cAsyncRotary || constrType == ConstrTypeType.cAsyncLinear)
+                else if (constrType == ConstrTypeType.AsyncRot || constrType == ConstrTypeType.AsyncLin)
                 {
-                    if (constrType == ConstrTypeType.cAsyncRotary)
+                    if (constrType == ConstrTypeType.AsyncRot)
                     {
                         dsMapper = new MotorDataSheetMapping(EcProtocolType.CoE_DS402, constrType, nChn, 0);
                         int nGroupIndex = 0x32C0 + 0x400 * nChn;
-                        dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.MaximumMotorCoilTemperature);
+                        dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.TMotorLimit);
                         dsMapper.AddMappingItem(nGroupIndex, 20, DataNameType.TemperaturDetectionMode);
-                        dsMapper.AddMappingItem(nGroupIndex, 18, DataNameType.AxisM_MtrNomVoltage);
+                        dsMapper.AddMappingItem(nGroupIndex, 18, DataNameType.Unrms);
                         // 24693 is 0x6075 and 24704 is 0x6080, so these use the same 0x800
                         // per-channel stride as the synchronous entries.
                         dsMapper.AddMappingItem(24693 + 0x800 * nChn, 0, DataNameType.AxisM_MtrNomFieldVoltage);
                         dsMapper.AddMappingItem(nGroupIndex, 3, DataNameType.DataSetId);
-                        dsMapper.AddMappingItem(nGroupIndex, 12, DataNameType.AxisM_MtrTorqueConst);
-                        dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.AxisM_MtrMaxCurrent);
-                        dsMapper.AddMappingItem(24704 + 0x800 * nChn, 0, DataNameType.RatedSpeedMotor);
+                        dsMapper.AddMappingItem(nGroupIndex, 12, DataNameType.kT);
+                        dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.Iprms);
+                        dsMapper.AddMappingItem(24704 + 0x800 * nChn, 0, DataNameType.NnUnrms);
 
                         MotorTemeratureSensorDataSheetMapping motTempSensorMapping = GetMotorTemperatureSensorDataSheetMapping(nChn);
                         if (motTempSensorMapping != null && motTempSensorMapping.Items != null && motTempSensorMapping.Items.Count > 0)
@@ -264,7 +257,7 @@ namespace CalreTra.TcDriveManagerLib
                 // returned.
                 if (isRotary)
                 {
-                    if (absInterface == AbsolutePositionInterfaceType.HIPERFACE22BitEnc)
+                    if (absInterface == AbsolutePositionInterfaceType.Item4Hiperface)
                     {
                         dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
@@ -285,7 +278,7 @@ namespace CalreTra.TcDriveManagerLib
                         dsMapper.AddMappingItem(nGroupIndex, 17, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd_hr);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.EnDAT21)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item2EnDat21)
                     {
                         dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
@@ -295,8 +288,8 @@ namespace CalreTra.TcDriveManagerLib
                         dsMapper.AddMappingItem(nGroupIndex, 63, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd_hr);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.BiSS26_32BitC ||
-                             absInterface == AbsolutePositionInterfaceType.BiSS32_44BitC)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                             absInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                     {
                         dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
@@ -315,7 +308,7 @@ namespace CalreTra.TcDriveManagerLib
                         dsMapper.AddMappingItem(nGroupIndex, 13, FeedbackDataNameType.ParaEncPosEncoMultiTurnPolling);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.HIPERFACE12BitEnc)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item4Hiperface)
                     {
                         // For HIPERFACE12BitEnc the mapping is created and cached without any
                         // items; the computed group index is not used.
@@ -325,11 +318,11 @@ namespace CalreTra.TcDriveManagerLib
                             nGroupIndex += 0x20;
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.NoAbsoluteEncoder &&
+                    else if (absInterface == AbsolutePositionInterfaceType.Item0Nointerface &&
                              (relInterface == RelativePositionInterfaceType.QuadratureA ||
                               relInterface == RelativePositionInterfaceType.QuadratureB))
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.NoAbsoluteEncoder, relInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.Item0Nointerface, relInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -340,7 +333,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    if (absInterface == AbsolutePositionInterfaceType.EnDAT21)
+                    if (absInterface == AbsolutePositionInterfaceType.Item2EnDat21)
                     {
                         dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
@@ -350,8 +343,8 @@ namespace CalreTra.TcDriveManagerLib
                         dsMapper.AddMappingItem(nGroupIndex, 63, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd_hr);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.BiSS26_32BitC ||
-                             absInterface == AbsolutePositionInterfaceType.BiSS32_44BitC)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                             absInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                     {
                         dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
@@ -373,7 +366,7 @@ namespace CalreTra.TcDriveManagerLib
                     // This chain starts a separate if, not an else-if; it only matches interfaces
                     // that the branch above does not handle, so it acts as a continuation of that
                     // branch.
-                    if (absInterface == AbsolutePositionInterfaceType.HIPERFACE12BitEnc)
+                    if (absInterface == AbsolutePositionInterfaceType.Item4Hiperface)
                     {
                         dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E2 + 0x400 * nChn;
@@ -381,12 +374,12 @@ namespace CalreTra.TcDriveManagerLib
                             nGroupIndex += 0x20;
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.NoAbsoluteEncoder)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                     {
                         if (relInterface == RelativePositionInterfaceType.QuadratureA ||
                          relInterface == RelativePositionInterfaceType.QuadratureB)
                         {
-                            dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.NoAbsoluteEncoder, relInterface, feedbackUse, isRotary, nChn);
+                            dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.Item0Nointerface, relInterface, feedbackUse, isRotary, nChn);
                             int nGroupIndex = 0x32EF + 0x400 * nChn;
                             if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                                 nGroupIndex += 0x20;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalreTra.TcDriveBase;
 using CalreTra.TcBaseData;
-using BCoEComm.Types;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -1,17 +1,6 @@
-using Privalix.AMD.DM.API;
-using Privalix.AMD.DM.API.Intf;
-using Privalix.AMD.DM.API.Service;
-using Privalix.AMD.DM.Model.Features;
-using Privalix.AMD.DM.Model.Nodes;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
-using CalreTra.TcDmLoad;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveIo;
-using CalreTra.TcDrvHmi;
-using CalreTra.TcMdpDataTypes;
-using CalreTra.TcMdpModels;
-using CalreTra.TcMdpRwSupport;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,7 +80,7 @@ namespace CalreTra.TcDriveManagerLib
 
             // A linear motor combined with a rotary second feedback is rejected before any
             // resolution lookup.
-            if (!input.MotorModel.IsRotary && input.DMFeedback2 != null && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcROTFEEDBACK)
+            if (!input.MotorModel.IsRotary && input.DMFeedback2 != null && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item0Rotatory)
             {
                 //当前并未支持的组合：TcDMLinear + TC_ROT_FEEDBACK
                 ret.ErrId = AxisMainVerifyResult.Err_LinSynWithRotFb2NotSupported;
@@ -129,7 +118,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (input.MotorModel.IsRotary)
                 {
-                    if (input.SyncMotorModel.ConstructType == ConstrTypeType.TcLinear)
+                    if (input.SyncMotorModel.ConstructType == ConstrTypeType.SyncLin)
                     {
                         // 同步直线驱动器，不支持模零。这已经是一个系统不允许的约束。
                         if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
@@ -159,7 +148,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     if (input.DMFeedback2.UsedInController)
                     {
-                        if (input.FeedbackModel2.Kind == KindType.TcROTFEEDBACK)
+                        if (input.FeedbackModel2.Kind == KindType.Item0Rotatory)
                         {
                             if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
                             {
@@ -171,7 +160,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         // This is a second if, not an else-if, so IsValid set by the rotary branch
                         // above stays unless this branch also runs.
-                        if (input.FeedbackModel2.Kind == KindType.TcLINFEEDBACK)
+                        if (input.FeedbackModel2.Kind == KindType.Item1Linear)
                         {
                             if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
                             {
@@ -426,7 +415,7 @@ namespace CalreTra.TcDriveManagerLib
                 ret.DrvGearRatioFb2 = new GearRatio();
                 ret.DrvPosResoFb2 = input.DefaultRotaryPosReso.Clone();
             }
-            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcROTFEEDBACK))
+            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item0Rotatory))
             {
                 /*情形3：
                     3.1.4	Syn	            Rot	                Rot	                1
@@ -565,7 +554,7 @@ namespace CalreTra.TcDriveManagerLib
                         ret.McVeloScaling = 600000 * factorTcMdp1Rev / twoPow20 / 1;
                         ret.NcVeloScaling = ret.McVeloScaling * ncVeloBase;
 
-                        if(input.MotorModel.ConstructType== ConstrTypeType.TcLinear)
+                        if(input.MotorModel.ConstructType== ConstrTypeType.SyncLin)
                         {
                             //同步直线驱动器，不支持模零。这已经是一个系统不允许的约束。
 
@@ -621,7 +610,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
             }
-            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcLINFEEDBACK))
+            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item1Linear))
             {
                 /*情形4：
                     3.1.6	Syn	            Rot	                Lin	                3
@@ -791,7 +780,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
             }
-            else if ((!input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcLINFEEDBACK))
+            else if ((!input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item1Linear))
             {
                 /*情形6：
                     Syn	            Lin	                Lin                     
@@ -1003,7 +992,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         static void SetNcIfSyncLinActuator(AX8yxxAxisMainInput input, AX8yxxAxisMainResult ret)
         {
-            if (input.MotorModel.ConstructType == ConstrTypeType.TcLinear)
+            if (input.MotorModel.ConstructType == ConstrTypeType.SyncLin)
             {
                 //同步直线驱动器，不支持模零。这已经是一个系统不允许的约束。
                 ret.NcEncReferenceSystem = AxisMainResult.AbsoluteNcEncReferenceSystem;

@@ -44,7 +44,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             IpeakToIn = 1.5;
             this.IsAc = true;
-            this.ConstructType = ConstrTypeType.Asynchronous;
+            this.ConstructType = ConstrTypeType.AsyncRot;
         }
 
         // Additional parameters so we get closer to the properties of a synchronous one
@@ -229,8 +229,8 @@ namespace CalreTra.TcDriveManagerLib
                 if (paras != null)
                 {
                     ConstrTypeType constrType =
-                         (ConstrTypeType)MotorPool.GetIntFromParameterlist(paras, DataNameType.MotorType);
-                    if (constrType == ConstrTypeType.Asynchronous)
+                         (ConstrTypeType)MotorPool.GetIntFromParameterlist(paras, DataNameType.ElecType);
+                    if (constrType == ConstrTypeType.AsyncRot)
                     {
                         motorModel = new AsynchronousMotorType();
                         motorModel.ConstructType = constrType;
@@ -241,7 +241,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             SynchronAcMotorModel.EnsureDSParameterTypeUnit(para);
 
-                            if (para.Name == DataNameType.MotorManufacturer)
+                            if (para.Name == DataNameType.Vendor)
                             {
                                 motorModel.VendorName = para.Data == null ? string.Empty : para.Data.Value;
                             }
@@ -249,7 +249,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 motorModel.OrderCode = para.Data == null ? string.Empty : para.Data.Value;
                             }
-                            if (para.Name == DataNameType.DataVersion)
+                            if (para.Name == DataNameType.Version)
                             {
                                 motorModel.DataVersion = para.Data == null ? string.Empty : para.Data.Value;
                             }
@@ -263,17 +263,17 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                             }
 
-                            if (para.Name == DataNameType.NominalVoltageRMS)
+                            if (para.Name == DataNameType.Unrms)
                             {
                                 motorModel.NominalVoltage = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalCurrentRMS)
+                            if (para.Name == DataNameType.Inrms)
                             {
                                 motorModel.NominalCurrent = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalPower)
+                            if (para.Name == DataNameType.ASMPnrms)
                             {
                                 motorModel.NominalPower = UnitUtil.CreateMDDouble(para.Data);
                             }
@@ -283,12 +283,12 @@ namespace CalreTra.TcDriveManagerLib
                                 motorModel.PowerFactor = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalSpeed)
+                            if (para.Name == DataNameType.NnUnrms)
                             {
                                 motorModel.NominalSpeed = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalFrequency)
+                            if (para.Name == DataNameType.ASMFRQnrms)
                             {
                                 motorModel.NominalFrequency = UnitUtil.CreateMDDouble(para.Data);
                             }
@@ -298,12 +298,12 @@ namespace CalreTra.TcDriveManagerLib
                                 peakCurrent = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.MaxMechSpeed)
+                            if (para.Name == DataNameType.Nmax)
                             {
                                 motorModel.MaxMechanicalSpeed = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.MotorBrakeKind)
+                            if (para.Name == DataNameType.BrakeType)
                             {
                                 if (Int32.TryParse(para.Data.Value, out int val))
                                 {

@@ -1,12 +1,10 @@
-using Privalix.TcDriveCommon.Protocol;
 using CalreTra.TcBaseData;
 using System.Collections.Generic;
 using Privalix.TcDriveCommon.Systems;
-using CalreTra.TcDriveBase.DriveCom402;
 using Privalix.TcDriveCommon.Unit;
 using System.Threading.Tasks;
 using System.Linq;
-using TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System;
 
 namespace CalreTra.TcDriveManagerLib

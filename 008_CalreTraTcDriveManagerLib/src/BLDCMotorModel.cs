@@ -22,7 +22,7 @@ namespace CalreTra.TcDriveManagerLib
     {
     	public BLDCMotorModel() : base()
         {
-            ConstructType = ConstrTypeType.BLDCM;
+            ConstructType = ConstrTypeType.BLDCRot;
             IsAc = false; 
         }
             
@@ -59,7 +59,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (paras == null)
                     return null;
 
-                if (MotorPool.GetIntFromParameterlist(paras, DataNameType.MotorType) == (int) MotorTypeType.BLDCM)
+                if (MotorPool.GetIntFromParameterlist(paras, DataNameType.ElecType) == (int) MotorTypeType.BLDCM)
                 {
 
                     motor = new BLDCMotorModel();
@@ -73,16 +73,16 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (para.Name == DataNameType.MotorModel) motor.VendorName = para.Data == null ? String.Empty : para.Data.Value;
                         if (para.Name == DataNameType.OrderCode)  motor.OrderCode = para.Data == null ? String.Empty : para.Data.Value;
-                        if (para.Name == DataNameType.DataVersion) motor.DataVersion = para.Data == null ? String.Empty : para.Data.Value;
-                        if (para.Name == DataNameType.Inertia) motor.Inertia = UnitUtil.CreateMDDouble(para.Data);
-                        if (para.Name == DataNameType.PolePair) motor.PolePairs = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.Version) motor.DataVersion = para.Data == null ? String.Empty : para.Data.Value;
+                        if (para.Name == DataNameType.J) motor.Inertia = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.PolePairs) motor.PolePairs = UnitUtil.CreateMDDouble(para.Data);
                         if (para.Name == DataNameType.MaxCurrentPeak) motor.PeakCurrent = UnitUtil.CreateMDDouble(para.Data);
-                        if (para.Name == DataNameType.MaxCurrentRms) motor.RmsCurrent = UnitUtil.CreateMDDouble(para.Data);
-                        if (para.Name == DataNameType.MotorTorqueConstantAtRmsCurrent) motor.TorqueForceConstant = UnitUtil.CreateMDDouble(para.Data);
-                        if (para.Name == DataNameType.MotorWindingResPhPh) motor.WindingResistancePh2Ph = UnitUtil.CreateMDDouble(para.Data);
-                        if (para.Name == DataNameType.MotorWindingInductancePhase) motor.WindingInductancePh2Ph = UnitUtil.CreateMDDouble(para.Data);
-                        if (para.Name == DataNameType.MotorVoltageConstantPhPh) motor.VoltageConstant = UnitUtil.CreateMDDouble(para.Data);
-                        if (para.Name == DataNameType.MotorMaxSpeed) motor.MaxMechanicalSpeed = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.Iprms) motor.RmsCurrent = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.kT) motor.TorqueForceConstant = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.R) motor.WindingResistancePh2Ph = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.Lq) motor.WindingInductancePh2Ph = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.kErms) motor.VoltageConstant = UnitUtil.CreateMDDouble(para.Data);
+                        if (para.Name == DataNameType.Nmax) motor.MaxMechanicalSpeed = UnitUtil.CreateMDDouble(para.Data);
 
                         if (para.Name == DataNameType.MotorTorqueAtSyncmotorVoltage) SynchronAcMotorModel.FillCharacteristicCurve(para, velocityCurve, false);
                         if (para.Name == DataNameType.MotorRmsCurrentAtSyncmotorVoltage) SynchronAcMotorModel.FillCharacteristicCurve(para, torqueCurve, false);

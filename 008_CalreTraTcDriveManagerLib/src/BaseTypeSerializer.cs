@@ -175,7 +175,7 @@ namespace CalreTra.TcDriveManagerLib
                     // point would make the fallback use a stale or default value.
                     if (dsmotor.IsAc)
                     {
-                        dsmotor.ConstructType = isSynchronous ? (isRotary ? ConstrTypeType.Synchron_Rota : ConstrTypeType.Synchron_Linear) : (isRotary ? ConstrTypeType.Aynchron_Rota : ConstrTypeType.Aynchron_Linear);
+                        dsmotor.ConstructType = isSynchronous ? (isRotary ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (isRotary ? ConstrTypeType.AsyncRot : ConstrTypeType.AsyncLin);
                     }
                     else
                     {
@@ -302,11 +302,11 @@ namespace CalreTra.TcDriveManagerLib
             {
                 xele.Add(new XAttribute("unitPrefix", paraData.unitPrefix));
             }
-            if (paraData.unitSiNumerator != DataSheetDataUnitType.None)
+            if (paraData.unitSiNumerator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiNumerator", (int)paraData.unitSiNumerator));
             }
-            if (paraData.unitSiDenominator != DataSheetDataUnitType.None)
+            if (paraData.unitSiDenominator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiDenominator", (int)paraData.unitSiDenominator));
             }
@@ -358,11 +358,11 @@ namespace CalreTra.TcDriveManagerLib
             {
                 xele.Add(new XAttribute("unitPrefix", paraDT.unitPrefix));
             }
-            if (paraDT.unitSiNumerator != DataSheetDataUnitType.None)
+            if (paraDT.unitSiNumerator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiNumerator", (int)paraDT.unitSiNumerator));
             }
-            if (paraDT.unitSiDenominator != DataSheetDataUnitType.None)
+            if (paraDT.unitSiDenominator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiDenominator", (int)paraDT.unitSiDenominator));
             }
@@ -723,7 +723,7 @@ namespace CalreTra.TcDriveManagerLib
         public static XElement GetXElement(this DataType data, string xname = "Data")
         {
             var xele = new XElement(xname);
-            if (data.type != DataTypeType.BIT)
+            if (data.type != DataTypeType.boolean)
             {
                 xele.Add(new XAttribute("type", data.type));
             }
@@ -731,11 +731,11 @@ namespace CalreTra.TcDriveManagerLib
             {
                 xele.Add(new XAttribute("unitPrefix", data.unitPrefix));
             }
-            if (data.unitSiNumerator != DataSheetDataUnitType.None)
+            if (data.unitSiNumerator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiNumerator", data.unitSiNumerator));
             }
-            if (data.unitSiDenominator != DataSheetDataUnitType.None)
+            if (data.unitSiDenominator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiDenominator", data.unitSiDenominator));
             }
@@ -793,11 +793,11 @@ namespace CalreTra.TcDriveManagerLib
             {
                 xele.Add(new XAttribute("unitPrefix", table.unitPrefix));
             }
-            if (table.unitSiNumerator != DataSheetDataUnitType.None)
+            if (table.unitSiNumerator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiNumerator", table.unitSiNumerator));
             }
-            if (table.unitSiDenominator != DataSheetDataUnitType.None)
+            if (table.unitSiDenominator != DataSheetDataUnitType.none)
             {
                 xele.Add(new XAttribute("unitSiDenominator", table.unitSiDenominator));
             }

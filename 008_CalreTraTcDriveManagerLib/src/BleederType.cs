@@ -4,7 +4,6 @@ namespace CalreTra.TcDriveManagerLib
     using System.Xml;
     using System.Xml.Serialization;
     using System.Xml.Linq;
-    using Utility;
 
     [SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]

@@ -8,7 +8,7 @@ using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 
 using CalreTra.TcBaseData;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 
 
 

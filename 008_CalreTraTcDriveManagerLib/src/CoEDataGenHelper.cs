@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveBaseExt;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Exceptions;
 using Privalix.TcDriveCommon.Unit;
@@ -390,8 +389,8 @@ namespace CalreTra.TcDriveManagerLib
         {
             if (numDenomPair != null)
             {
-                DataSheetDataUnitType nominator = DataSheetDataUnitType.None;
-                DataSheetDataUnitType denominator = DataSheetDataUnitType.None;
+                DataSheetDataUnitType nominator = DataSheetDataUnitType.none;
+                DataSheetDataUnitType denominator = DataSheetDataUnitType.none;
 
                 CalreTra.TcBaseData.UnitTypeType nomunitType = numDenomPair.Item1;
                 if (nomunitType != null)

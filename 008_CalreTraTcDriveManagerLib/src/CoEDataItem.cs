@@ -1,4 +1,5 @@
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcBaseData.NameType;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib.Culture;
 using CalreTra.TcDriveManagerLib.Exceptions;

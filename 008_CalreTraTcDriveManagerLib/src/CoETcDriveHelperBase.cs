@@ -1,7 +1,6 @@
 using Privalix.TcDriveCommon.Exceptions;
-using Privalix.TcDriveManager;
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using CalreTra.TcDriveManagerLib;
 using System;
 using System.Collections.Generic;
@@ -52,7 +51,7 @@ namespace CalreTra.TcDriveManagerLib
                                     if (dbValue != null)
                                     {
                                         CalreTra.TcDriveBase.DSParameterType dspara = EnsureDSParameterWithData(dsParameterTypeList, mappingItem.DataName);
-                                        dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_DOUBLE;
+                                        dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.real64;
                                         // Numbers are stored with the invariant culture so the
                                         // datasheet reads the same on every machine, while
                                         // parameter text uses TcLogic.CurrentCulture.
@@ -69,7 +68,7 @@ namespace CalreTra.TcDriveManagerLib
                                 if (!string.IsNullOrEmpty(lwValue))
                                 {
                                     CalreTra.TcDriveBase.DSParameterType dspara = EnsureDSParameterWithData(dsParameterTypeList, mappingItem.DataName);
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_ST;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.visibleString;
                                     dspara.Data.Value = lwValue;
                                 }
                             }
@@ -117,7 +116,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             dspara.DataTable[i] = new CalreTra.TcDriveBase.ParameterTypeDataTable();
                             CalreTra.TcDriveBase.ParameterTypeDataTable dt = dspara.DataTable[i];
-                            dt.type = CalreTra.TcDriveBase.DataTypeType.DataType_ARRAY_OF_SINT;
+                            dt.type = CalreTra.TcDriveBase.DataTypeType.int81;
                             dt.item = new double[elementCount];
                             // Table 0 gets the X unit and every later table gets the Y unit.
                             CalreTra.TcDriveBase.UnitFraction dtUnit = i == 0 ? dtUnits.X_Unit : dtUnits.Y_Unit;
@@ -187,7 +186,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dspara.Data = new CalreTra.TcDriveBase.DataType();
                                 if (coeDataItem.ValueType != typeof(string))
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_DOUBLE;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.real64;
                                     double? axValue = await TryGetDoubleFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture, true);
                                     if (axValue != null)
                                     {
@@ -203,7 +202,7 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 else
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_ST;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.visibleString;
                                     dspara.Data.Value = await TryGetTextFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture);
                                 }
                                 // The entry is kept only when it got a value; a number that cannot
@@ -252,7 +251,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             dspara.DataTable[i] = new CalreTra.TcDriveBase.DataTableType();
                             CalreTra.TcDriveBase.DataTableType dt = dspara.DataTable[i];
-                            dt.type = CalreTra.TcDriveBase.DataTypeType.DataType_ARRAY_OF_SINT;
+                            dt.type = CalreTra.TcDriveBase.DataTypeType.int81;
                             dt.item = new string[elementCount];
                         }
                         int nSetCount = 0;
@@ -313,7 +312,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dspara.Data = new CalreTra.TcDriveBase.DataType();
                                 if (coeDataItem.ValueType != typeof(string))
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_DOUBLE;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.real64;
                                     double? axValue = await TryGetDoubleFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture, true);
                                     if (axValue != null)
                                     {
@@ -329,7 +328,7 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 else
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_ST;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.visibleString;
                                     dspara.Data.Value = await TryGetTextFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture);
                                 }
                                 if (!string.IsNullOrEmpty(dspara.Data.Value))
@@ -376,7 +375,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             dspara.DataTable[i] = new CalreTra.TcDriveBase.DataTableType();
                             CalreTra.TcDriveBase.DataTableType dt = dspara.DataTable[i];
-                            dt.type = CalreTra.TcDriveBase.DataTypeType.DataType_ARRAY_OF_SINT;
+                            dt.type = CalreTra.TcDriveBase.DataTypeType.int81;
                             dt.item = new string[elementCount];
                         }
                         int nSetCount = 0;

@@ -1,14 +1,13 @@
 using System.Linq;
 using System.Text;
 using CalreTra.TcBaseData;
-using CalreTra.TcDrive;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using System.Reflection;
 
 using System.Xml.XPath;
 using System.Xml.Serialization;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 
 
 namespace CalreTra.TcDriveManagerLib

@@ -240,11 +240,11 @@ namespace CalreTra.TcDriveManagerLib {
         }
 
         static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new IntParameterDefinition(DriveManagerParaNames.Filter_Type_n, "Filter type", UnitType.Unit_None, "", ""),
-            new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassFrequency_n, "Low pass frequency", UnitType.Unit_Frequency, "", ""),
-            new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassDamping_n, "Low pass damping", UnitType.Unit_None, "", ""),
-            new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassFrequency_n, "High pass frequency", UnitType.Unit_Frequency, "", ""),
-            new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassDamping_n, "High pass damping", UnitType.Unit_None, "", "")
+            new IntParameterDefinition(DriveManagerParaNames.Filter_Type_n, "Filter type", UnitType.SCALAR, "", ""),
+            new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassFrequency_n, "Low pass frequency", UnitType.FREQUENCY, "", ""),
+            new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassDamping_n, "Low pass damping", UnitType.SCALAR, "", ""),
+            new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassFrequency_n, "High pass frequency", UnitType.FREQUENCY, "", ""),
+            new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassDamping_n, "High pass damping", UnitType.SCALAR, "", "")
         };
 
         public override void WriteXml(XmlWriter writer) {

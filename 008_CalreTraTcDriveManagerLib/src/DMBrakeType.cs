@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.Xml.Linq;
 using CalreTra.TcDriveBase.Models;
 using System.Diagnostics;
-using Privalix.TcDriveCommon.TcComInteropWrapper;
 
 namespace CalreTra.TcDriveManagerLib
 {

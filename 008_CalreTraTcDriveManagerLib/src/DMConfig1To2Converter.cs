@@ -289,9 +289,9 @@ namespace CalreTra.TcDriveManagerLib
                                                 // with the default unit prefix, so values already
                                                 // scaled by a prefix must be stored without one in
                                                 // the old file.
-                                                if (dsParam.Data.type != DataTypeType.BintypeCASCODE)
+                                                if (dsParam.Data.type != DataTypeType.visibleString)
                                                 {
-                                                    dsParam.Data.type = DataTypeType.BintypeREAL;
+                                                    dsParam.Data.type = DataTypeType.real64;
                                                     dsParam.Data.unitPrefix = default(DataSheetDataUnitPrefixType);
                                                 }
                                             }
@@ -299,9 +299,9 @@ namespace CalreTra.TcDriveManagerLib
                                             {
                                                 foreach (var dttype in dsParam.DataTable)
                                                 {
-                                                    if (dttype.type != DataTypeType.BintypeCASCODEARRAY)
+                                                    if (dttype.type != DataTypeType.visibleString1)
                                                     {
-                                                        dttype.type = DataTypeType.BintypeREALARRAY;
+                                                        dttype.type = DataTypeType.real641;
                                                         dttype.unitPrefix = default(DataSheetDataUnitPrefixType);
                                                     }
                                                 }
@@ -390,20 +390,20 @@ namespace CalreTra.TcDriveManagerLib
                                     Name = DataNameType.Maccodetype,
                                     Data = new ParameterTypeData
                                     {
-                                        type = DataTypeType.BintypeCASCODE,
+                                        type = DataTypeType.visibleString,
                                         Value = strMotorOrderCode
                                     }
                                 });
                             }
 
-                            if (motorDSParameters.FirstOrDefault(d => d.Name == DataNameType.Mmotor_TypeType) == null)
+                            if (motorDSParameters.FirstOrDefault(d => d.Name == DataNameType.ElecType) == null)
                             {
                                 motorDSParameters.Add(new DSParameterType
                                 {
-                                    Name = DataNameType.Mmotor_TypeType,
+                                    Name = DataNameType.ElecType,
                                     Data = new ParameterTypeData
                                     {
-                                        type = DataTypeType.BintypeCASCODE,
+                                        type = DataTypeType.visibleString,
                                         Value = strMotorType
                                     }
                                 });
@@ -434,7 +434,7 @@ namespace CalreTra.TcDriveManagerLib
                                 if (motorDSType.OrderCode.StartsWith("AL") || motorDSType.OrderCode.StartsWith("AM") || motorDSType.OrderCode.StartsWith("AA"))
                                 {
                                     motorDSType.IsAc = true;
-                                    motorDSType.ConstructType = motorDSType.OrderCode.StartsWith("AM") ? ConstrTypeType.RotaryConstruction : (motorDSType.OrderCode.StartsWith("AL") ? ConstrTypeType.LinearConstruction : ConstrTypeType.Available); ;
+                                    motorDSType.ConstructType = motorDSType.OrderCode.StartsWith("AM") ? ConstrTypeType.SyncRot : (motorDSType.OrderCode.StartsWith("AL") ? ConstrTypeType.SyncLin : ConstrTypeType.AsyncRot); ;
                                     motorDSType.VendorName = "Privalix";
                                     // Only rotary motors of this family take the commutation
                                     // feedback from the old Feedback1Type property.
@@ -445,13 +445,13 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 else
                                 {
-                                    var venderParam = motorDSParameters.FirstOrDefault((p) => p.Name == DataNameType.Mvendor_NameType);
+                                    var venderParam = motorDSParameters.FirstOrDefault((p) => p.Name == DataNameType.Vendor);
                                     if (venderParam != null)
                                     {
                                         motorDSType.VendorName = venderParam.Data.Value;
                                     }
 
-                                    var constructionTypeParam = motorDSParameters.FirstOrDefault((p) => (p.Name == DataNameType.Mconstruction_TypeType));
+                                    var constructionTypeParam = motorDSParameters.FirstOrDefault((p) => (p.Name == DataNameType.ConstrType));
                                     if (constructionTypeParam != null)
                                     {
                                         motorDSType.IsAc = true;
@@ -516,7 +516,7 @@ namespace CalreTra.TcDriveManagerLib
                                     block.Motor.DataSource = DMDataSource.FeedbackMemory;                                    
                                 }
 
-                                var brakeTypeParam = motorDSParameters.FirstOrDefault((p) => p.Name == DataNameType.Mbrake_TypeType);
+                                var brakeTypeParam = motorDSParameters.FirstOrDefault((p) => p.Name == DataNameType.BrakeType);
                                 BrakeTypeType brakeType = BrakeTypeType.None;
                                 if (brakeTypeParam != null)
                                 {
@@ -590,7 +590,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 Name = DataNameType.Maccodetype,
                                                 Data = new ParameterTypeData
                                                 {
-                                                    type = DataTypeType.BintypeCASCODE,
+                                                    type = DataTypeType.visibleString,
                                                     Value = strMotorOrderCode
                                                 }
                                             });
@@ -614,7 +614,7 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     // Linear motors and rotary motors with construction Available
                                     // get the second flag set.
-                                    block.CreateLoad(block.Motor.DatabaseType.IsRotary, !block.Motor.DatabaseType.IsRotary || block.Motor.DatabaseType.ConstructType == ConstrTypeType.Available);
+                                    block.CreateLoad(block.Motor.DatabaseType.IsRotary, !block.Motor.DatabaseType.IsRotary || block.Motor.DatabaseType.ConstructType == ConstrTypeType.AsyncRot);
                                     if (ncTreeItem != null && ncTreeItem.NcAxisDef != null && ncTreeItem.NcAxisDef.AxisParam != null)
                                     {
                                         var unit = ncTreeItem.NcAxisDef.AxisParam.Unit;
@@ -804,7 +804,7 @@ namespace CalreTra.TcDriveManagerLib
             if (soeparameterlist != null && soeparameterlist.Count > 0)
             {
                 // Rotary is the default when the construction cannot be read.
-                ConstrTypeType constrType = ConstrTypeType.RotaryConstruction;
+                ConstrTypeType constrType = ConstrTypeType.SyncRot;
 
                 bool bRotary = true;                
                 // IDN P-n-0050 with the split subitems gives both principle and shape; both must
@@ -818,7 +818,7 @@ namespace CalreTra.TcDriveManagerLib
                     // asynchronous gives rotary or linear, otherwise disk or tube.
                     bool bAsychronous = ((int)(double.Parse(funcPrinciple.DataFLOAT, CultureInfo.InvariantCulture))) == 0;
                     bRotary = ((int)(double.Parse(construction.DataFLOAT, CultureInfo.InvariantCulture))) == 0;
-                    constrType = (bAsychronous) ? (bRotary ? ConstrTypeType.RotaryConstruction : ConstrTypeType.LinearConstruction) : (bRotary ? ConstrTypeType.DiskConstruction : ConstrTypeType.TubeConstruction);                        
+                    constrType = (bAsychronous) ? (bRotary ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRotary ? ConstrTypeType.AsyncRot : ConstrTypeType.AsyncLin);                        
                 }
                 else
                 {
@@ -828,7 +828,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (motorConstruction != null && !string.IsNullOrEmpty(motorConstruction.DataFLOAT))
                     {
                         constrType = (ConstrTypeType)double.Parse(motorConstruction.DataFLOAT, CultureInfo.InvariantCulture);
-                        bRotary = (constrType == ConstrTypeType.RotaryConstruction || constrType == ConstrTypeType.DiskConstruction);
+                        bRotary = (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.AsyncRot);
                     }
                 }
 
@@ -840,10 +840,10 @@ namespace CalreTra.TcDriveManagerLib
                     // so later lookups for it find this entry.
                     dsParameterList.Add(new DSParameterType
                     {
-                        Name = DataNameType.Mconstruction_TypeType,
+                        Name = DataNameType.ConstrType,
                         Data = new ParameterTypeData()
                         {
-                            type = DataTypeType.BintypeREAL,
+                            type = DataTypeType.real64,
                             Value = ((int)constrType).ToString()
                         }
                     });
@@ -898,7 +898,7 @@ namespace CalreTra.TcDriveManagerLib
                                             {
                                                 dsParameter.DataTable[nTableId] = new ParameterTypeDataTable
                                                 {
-                                                    type = DataTypeType.BintypeREALARRAY,
+                                                    type = DataTypeType.real641,
                                                     unitPrefix = default(DataSheetDataUnitPrefixType),
                                                 };
                                             }
@@ -918,7 +918,7 @@ namespace CalreTra.TcDriveManagerLib
                                         {
                                             dsParameter.Data = new ParameterTypeData
                                             {
-                                                type = DataTypeType.BintypeREAL,
+                                                type = DataTypeType.real64,
                                                 unitPrefix = default(DataSheetDataUnitPrefixType),
                                             };
                                         }
@@ -941,7 +941,7 @@ namespace CalreTra.TcDriveManagerLib
                                         Name = datasheetMappingItem.DataName,
                                         Data = new ParameterTypeData
                                         {
-                                            type = DataTypeType.BintypeCASCODE,
+                                            type = DataTypeType.visibleString,
                                             Value = soeparam.DataString
                                         }
                                     };
@@ -951,7 +951,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (constrType == ConstrTypeType.RotaryConstruction || constrType == ConstrTypeType.DiskConstruction)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.AsyncRot)
                     {
                         var feedbackTypeParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.MdriveCFB_source_typeType));
                         if (feedbackTypeParam == null)
@@ -972,20 +972,20 @@ namespace CalreTra.TcDriveManagerLib
                                         Data = new ParameterTypeData()
                                     };
 
-                                    feedbackTypeParam.Data.type = DataTypeType.BintypeREAL;
-                                    feedbackTypeParam.Data.unitSiNumerator = DataSheetDataUnitType.Rev;
+                                    feedbackTypeParam.Data.type = DataTypeType.real64;
+                                    feedbackTypeParam.Data.unitSiNumerator = DataSheetDataUnitType.revolution;
                                     feedbackTypeParam.Data.Value = ((double)dDoubleFeedbackType).ToString(CultureInfo.InvariantCulture);
                                     dsParameterList.Add(feedbackTypeParam);
                                 }
                             }
                         }
                     }
-                    else if (constrType == ConstrTypeType.LinearConstruction)
+                    else if (constrType == ConstrTypeType.SyncLin)
                     {
-                        var revMaxParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.Mspeed_maxType));
+                        var revMaxParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.Nmax));
                         if (revMaxParam == null)
                         {
-                            var linVeloMaxparam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.MsystemV_maxType));
+                            var linVeloMaxparam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.Umaxrms));
                             if (linVeloMaxparam != null && linVeloMaxparam.Data != null)
                             {
                                 double? dLinVeloMax = DMUtil.GetDoubleValue(linVeloMaxparam.Data);
@@ -1005,13 +1005,13 @@ namespace CalreTra.TcDriveManagerLib
                                             double dRevMax = (double)dnominalVelo * ((double)dLinVeloMax) / 60.0;
                                             revMaxParam = new DSParameterType
                                             {
-                                                Name = DataNameType.Mspeed_maxType,
+                                                Name = DataNameType.Nmax,
                                                 Data = new ParameterTypeData()
                                             };
 
-                                            revMaxParam.Data.type = DataTypeType.BintypeREAL;
-                                            revMaxParam.Data.unitSiNumerator = DataSheetDataUnitType.Meter;
-                                            revMaxParam.Data.unitSiDenominator = DataSheetDataUnitType.Sec;
+                                            revMaxParam.Data.type = DataTypeType.real64;
+                                            revMaxParam.Data.unitSiNumerator = DataSheetDataUnitType.metre;
+                                            revMaxParam.Data.unitSiDenominator = DataSheetDataUnitType.second;
                                             revMaxParam.Data.Value = dRevMax.ToString(CultureInfo.InvariantCulture);
                                             dsParameterList.Add(revMaxParam);
                                         }
@@ -1021,7 +1021,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    var brakeParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.Mbrake_TypeType));
+                    var brakeParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.BrakeType));
                     if (brakeParam == null)
                     {
                         // Only an unsplit P-n-0060 entry is read, and a brake parameter is added
@@ -1034,19 +1034,19 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 brakeParam = new DSParameterType
                                 {
-                                    Name = DataNameType.Mbrake_TypeType,
+                                    Name = DataNameType.BrakeType,
                                     Data = new ParameterTypeData()
                                 };
 
-                                brakeParam.Data.type = DataTypeType.BintypeREAL;
+                                brakeParam.Data.type = DataTypeType.real64;
                                 brakeParam.Data.Value = soeBrakeValue.ToString(CultureInfo.InvariantCulture);
                                 dsParameterList.Add(brakeParam);
                             }
                         }                       
                     }
 
-                    var tempSensorParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.Mtemp_sensor_TypeType));
-                    var tempSensorConParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.Mtemp_sensor_con_typeType));
+                    var tempSensorParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.TempSensorType));
+                    var tempSensorConParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.TempSensorCon));
                     // Sensor type and connection are filled only when at least one is missing; an
                     // existing one then has its value overwritten too.
                     if (tempSensorParam == null || tempSensorConParam == null)
@@ -1148,7 +1148,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             tempSensorParam = new DSParameterType
                             {
-                                Name = DataNameType.Mtemp_sensor_TypeType,
+                                Name = DataNameType.TempSensorType,
                                 Data = new ParameterTypeData()
                             };
 
@@ -1163,7 +1163,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             tempSensorConParam = new DSParameterType
                             {
-                                Name = DataNameType.Mtemp_sensor_con_typeType,
+                                Name = DataNameType.TempSensorCon,
                                 Data = new ParameterTypeData()
                             };
                             tempSensorConParam.Data.type = DataTypeType.BintypeENUM;
@@ -1175,12 +1175,12 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Pole pairs (rotary) or linear offset (linear) are derived only for rotary or
                     // linear construction when absent.
-                    if (constrType == ConstrTypeType.RotaryConstruction || constrType == ConstrTypeType.LinearConstruction)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncLin)
                     {
                         DSParameterType polePairParam = null;
                         if (bRotary)
                         {
-                            polePairParam = dsParameterList.FirstOrDefault(p => p.Name == DataNameType.Mpole_pairType);
+                            polePairParam = dsParameterList.FirstOrDefault(p => p.Name == DataNameType.PolePairs);
                         }
                         else
                         {
@@ -1217,13 +1217,13 @@ namespace CalreTra.TcDriveManagerLib
                                             double dPolePair = (double)dnominalFre / ((double)polePairParam2Value);
                                             polePairParam = new DSParameterType
                                             {
-                                                Name = DataNameType.Mpole_pairType,
+                                                Name = DataNameType.PolePairs,
                                                 Data = new ParameterTypeData()
                                             };
 
-                                            polePairParam.Data.type = DataTypeType.BintypeREAL;
-                                            polePairParam.Data.unitSiNumerator = DataSheetDataUnitType.Hz;
-                                            polePairParam.Data.unitSiDenominator = DataSheetDataUnitType.Min;
+                                            polePairParam.Data.type = DataTypeType.real64;
+                                            polePairParam.Data.unitSiNumerator = DataSheetDataUnitType.hertz;
+                                            polePairParam.Data.unitSiDenominator = DataSheetDataUnitType.minutetime;
                                             polePairParam.Data.Value = dPolePair.ToString(CultureInfo.InvariantCulture);
                                             dsParameterList.Add(polePairParam);
                                         }
@@ -1246,9 +1246,9 @@ namespace CalreTra.TcDriveManagerLib
                                                 Data = new ParameterTypeData()
                                             };
 
-                                            polePairParam.Data.type = DataTypeType.BintypeREAL;
-                                            polePairParam.Data.unitSiNumerator = DataSheetDataUnitType.Mm;
-                                            polePairParam.Data.unitSiDenominator = DataSheetDataUnitType.Min;
+                                            polePairParam.Data.type = DataTypeType.real64;
+                                            polePairParam.Data.unitSiNumerator = DataSheetDataUnitType.metre;
+                                            polePairParam.Data.unitSiDenominator = DataSheetDataUnitType.minutetime;
                                             polePairParam.Data.Value = dPolePair.ToString(CultureInfo.InvariantCulture);
                                             dsParameterList.Add(polePairParam);
                                         }

@@ -5,9 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using Privalix.TcDriveCommon.Nodes;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveManager.Migration;
 using CalreTra.TcDriveBase.Models;
 using System.Diagnostics;
 

@@ -16,9 +16,9 @@ namespace CalreTra.TcDriveManagerLib
     {
         private static readonly ParameterDefinition[] _parameterDefinition =
         {
-            new DoubleParameterDefinition("MaxAllowedMainVoltage", "Max allowed main voltage", UnitType.Voltage, "U", "", null),
-            new DoubleParameterDefinition("MinDcLinkVoltage", "Min DcLink voltage", UnitType.Voltage, "U", "", null),
-            new DoubleParameterDefinition("MaxDcLinkVoltage", "Max DcLink voltage", UnitType.Voltage, "U", "", null),
+            new DoubleParameterDefinition("MaxAllowedMainVoltage", "Max allowed main voltage", UnitType.VOLTAGE, "U", "", null),
+            new DoubleParameterDefinition("MinDcLinkVoltage", "Min DcLink voltage", UnitType.VOLTAGE, "U", "", null),
+            new DoubleParameterDefinition("MaxDcLinkVoltage", "Max DcLink voltage", UnitType.VOLTAGE, "U", "", null),
         };
 
         public DMInverterTypeDevice(IDriveTree parent) : base(_parameterDefinition)

@@ -628,15 +628,15 @@ namespace CalreTra.TcDriveManagerLib
                 double[] temperatures_Celsius = null, resistances_Ohm = null;
                 if (GetDefautlMotorTempSensorRTValues(selTempSensorTypeEnum, ref temperatures_Celsius, ref resistances_Ohm))
                 {
-                    DSParameterType dsTempSensorRT = new DSParameterType() { Name = DataNameType.MotorTempSensorRT };
+                    DSParameterType dsTempSensorRT = new DSParameterType() { Name = DataNameType.TempSensorRT };
 
                     var paraTableList = new List<ParameterTypeDataTable>();
-                    var unitFracPair = SynchronAcMotorModel.GetDefaultParameterTableUnits(DataNameType.MotorTempSensorRT);
+                    var unitFracPair = SynchronAcMotorModel.GetDefaultParameterTableUnits(DataNameType.TempSensorRT);
                     for (int i = 0; i < 2; i++)
                     {
                         ParameterTypeDataTable datatable = new ParameterTypeDataTable();
                         paraTableList.Add(datatable);
-                        datatable.type = DataTypeType.LREAL64;
+                        datatable.type = DataTypeType.real64;
                         var unitFrac = i == 0 ? unitFracPair.X_Unit : unitFracPair.Y_Unit;
                         datatable.unitSiNumerator = unitFrac.Numerator;
                         datatable.unitSiDenominator = unitFrac.Denominator;
@@ -724,7 +724,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Strings are matched by pattern when a pattern char is given; otherwise
                     // String.Compare with false compares them case-sensitively under the current
                     // culture.
-                    if (dsPara.Data.type == DataTypeType.STRING)
+                    if (dsPara.Data.type == DataTypeType.visibleString)
                     {
                         if (compareStringPatternChar != null)
                         {
@@ -756,7 +756,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // MotorTorqueConstant tolerates a rounded difference of up to 1 in its
                             // stored unit: 10.0 and 10.9 are the same, 10.0 and 11.2 are not.
-                            if (dsPara.Name == DataNameType.MotorTorqueConstant)
+                            if (dsPara.Name == DataNameType.kT)
                                 bIsSame = System.Math.Round(System.Math.Abs(dval - dvalCompare), nSignificantOrDecimalDigits[0]) <= 1;
                             else
                                 bIsSame = System.Math.Round(System.Math.Abs(dval - dvalCompare), nSignificantOrDecimalDigits[0]) <= double.Epsilon;
@@ -1461,7 +1461,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (data.unitSiNumerator != dataCompare.unitSiNumerator)
                         return false;
 
-                    if (data.type == DataTypeType.STRING)
+                    if (data.type == DataTypeType.visibleString)
                         return String.Compare(data.Value, dataCompare.Value, false) == 0;
 
                     double dval = double.Parse(data.Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -1574,7 +1574,7 @@ namespace CalreTra.TcDriveManagerLib
             // Accepts types ordered before SINT in DataTypeType, other than STRING. The text is
             // parsed with the invariant culture and scaled by 10^unitPrefix, so "1.5" with prefix
             // −3 gives 0.0015. Text that does not parse gives null.
-            if (dt != null && dt.type != DataTypeType.STRING && dt.type < DataTypeType.SINT)
+            if (dt != null && dt.type != DataTypeType.visibleString && dt.type < DataTypeType.int8)
             {
                 double val = 0;
                 if (double.TryParse(dt.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))
@@ -1597,7 +1597,7 @@ namespace CalreTra.TcDriveManagerLib
         public static double? GetDoubleValue(this DataTableType dtTable, int nElement)
         {
             // Accepts SINT and later types except PTR. An nElement outside the items throws.
-            if (dtTable != null && dtTable.type >= DataTypeType.SINT && dtTable.type!=DataTypeType.PTR)
+            if (dtTable != null && dtTable.type >= DataTypeType.int8 && dtTable.type!=DataTypeType.PTR)
             {
                 double val = 0;                
                 if (double.TryParse(dtTable.item[nElement], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))
@@ -1619,7 +1619,7 @@ namespace CalreTra.TcDriveManagerLib
         public static double? GetDoubleValue(this ParameterTypeData dt)
         {
             // Same rule as the DataType overload, for drive-side values.
-            if (dt != null && dt.type != DataTypeType.STRING && dt.type < DataTypeType.SINT)
+            if (dt != null && dt.type != DataTypeType.visibleString && dt.type < DataTypeType.int8)
             {
                 double val = 0;
                 if (double.TryParse(dt.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))
@@ -1643,7 +1643,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             // Items are already doubles, so only the prefix is applied. The excluded types give
             // null.
-            if (dtTable != null && dtTable.type != DataTypeType.SINT && dtTable.type != DataTypeType.PTR && dtTable.type != DataTypeType.STRING && dtTable.type != DataTypeType.BOOL)
+            if (dtTable != null && dtTable.type != DataTypeType.int8 && dtTable.type != DataTypeType.PTR && dtTable.type != DataTypeType.visibleString && dtTable.type != DataTypeType.boolean)
             {
                 double val = dtTable.item[nElement];
                 if (dtTable.unitPrefix != 0)
@@ -1909,7 +1909,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 vel = fbModel.MaxContinousOperationSpeed?.Clone();
 
-                if (drvModule != null && fbModel.Kind == KindType.RotaryEncoder)
+                if (drvModule != null && fbModel.Kind == KindType.Item0Rotatory)
                 {
                     double? velLimit = null;
                     MDDouble veloLimit = null;
@@ -1937,7 +1937,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         if (veloLimit?.Unit is FrequencyUnit)
                         {
-                            if (fbModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.ResolverAbsolutePosition)
+                            if (fbModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item8Resolver)
                             {
                                 var dPolePairs = fbModel.AbsolutePositionData?.Resolver?.NumberOfPoles;
                                 if(dPolePairs!=null && dPolePairs.ValueInSI > double.Epsilon)

@@ -1,8 +1,6 @@
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveManagerLib.DeviceBase;
-using SpecificDrivesManagerLib.Factories;
 using System;
 
 namespace CalreTra.TcDriveManagerLib

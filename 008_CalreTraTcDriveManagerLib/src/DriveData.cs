@@ -209,8 +209,8 @@ namespace CalreTra.TcDriveManagerLib
 
             if (this.DatabaseType != null)
             {
-                DatabaseType.IsAc = (DatabaseType.ConstructType == ConstrTypeType.ACInduction || DatabaseType.ConstructType == ConstrTypeType.ACPM
-                        || DatabaseType.ConstructType == ConstrTypeType.ACPMRotaryStepper || DatabaseType.ConstructType == ConstrTypeType.ACReluctance);
+                DatabaseType.IsAc = (DatabaseType.ConstructType == ConstrTypeType.AsyncRot || DatabaseType.ConstructType == ConstrTypeType.SyncRot
+                        || DatabaseType.ConstructType == ConstrTypeType.StepperRot || DatabaseType.ConstructType == ConstrTypeType.ACReluctance);
                 BaseTypeSerializer.GetXElement(this.DatabaseType, "DatabaseType").WriteTo(writer);
             }
             if (this.DatabaseParameters != null && this.DatabaseParameters.Count > 0)
@@ -279,7 +279,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (this.DatabaseType != null && this.DatabaseType.ConstructType == ConstrTypeType.ACStepper)
+                    if (this.DatabaseType != null && this.DatabaseType.ConstructType == ConstrTypeType.StepperRot)
                     {
                         DSParameterType dSParameterType = this.DatabaseParameters.FirstOrDefault(d => d.Name == DataNameType.Ctrlmode);
                         if (dSParameterType != null && dSParameterType.Data != null)
@@ -288,7 +288,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         else
                         {
-                            var parameter = new DSParameterType() { Name = DataNameType.Ctrlmode, Data = new ParameterTypeData { type = DataTypeType.INT32, Value = ((int)StepperControlType.VF).ToString() } };
+                            var parameter = new DSParameterType() { Name = DataNameType.Ctrlmode, Data = new ParameterTypeData { type = DataTypeType.int32, Value = ((int)StepperControlType.VF).ToString() } };
                             this.DatabaseParameters.Add(parameter);
                         }
                     }

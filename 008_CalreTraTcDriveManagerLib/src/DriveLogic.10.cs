@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using CalreTra.AdsParser;
-using CalreTra.AdsParserExt;
 using CalreTra.TcDriveBase;
 using Privalix.TcDriveCommon.Unit;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.Mbx;
-using Privalix.TcDriveCommon.Encoders;
 using System.Linq;
 
 namespace CalreTra.TcDriveManagerLib

@@ -40,8 +40,8 @@ namespace CalreTra.TcDriveManagerLib
                             DMUtil.IsAlmostSame(elJP70xxDs000, elJP70xxDs001,
                                 GetSignificantOrDecimalDigits(productRevision, elJP70xxDs000.Name)))
                         {
-                            var elJP70xxDsA = list1.FirstOrDefault(p => p.Name == DataNameType.RatedTorque);
-                            var elJP70xxDsB = list2.FirstOrDefault(p => p.Name == DataNameType.RatedTorque);
+                            var elJP70xxDsA = list1.FirstOrDefault(p => p.Name == DataNameType.MnUnrms);
+                            var elJP70xxDsB = list2.FirstOrDefault(p => p.Name == DataNameType.MnUnrms);
                             if (null != elJP70xxDsA &&
                                 DMUtil.IsAlmostSame(elJP70xxDsA, elJP70xxDsB,
                                     GetSignificantOrDecimalDigits(productRevision, elJP70xxDsA.Name, true)))
@@ -52,8 +52,8 @@ namespace CalreTra.TcDriveManagerLib
                                     DMUtil.IsAlmostSame(elJP70xxDsC, elJP70xxDsD,
                                         GetSignificantOrDecimalDigits(productRevision, elJP70xxDsC.Name)))
                                 {
-                                    var elJP70xxDsE = list1.FirstOrDefault(p => p.Name == DataNameType.Inertia);
-                                    var elJP70xxDsF = list2.FirstOrDefault(p => p.Name == DataNameType.Inertia);
+                                    var elJP70xxDsE = list1.FirstOrDefault(p => p.Name == DataNameType.J);
+                                    var elJP70xxDsF = list2.FirstOrDefault(p => p.Name == DataNameType.J);
                                     // Inertia and rated current pass compareDecimal as true both
                                     // to the digit lookup and to IsAlmostSame, so they are
                                     // compared on decimals, e.g. 4 decimals for inertia on these
@@ -62,8 +62,8 @@ namespace CalreTra.TcDriveManagerLib
                                         DMUtil.IsAlmostSame(elJP70xxDsE, elJP70xxDsF,
                                             GetSignificantOrDecimalDigits(productRevision, elJP70xxDsE.Name, true), false, false, null, true))
                                     {
-                                        var elJP70xxDsG = list1.FirstOrDefault(p => p.Name == DataNameType.RatedCurrent);
-                                        var elJP70xxDsH = list2.FirstOrDefault(p => p.Name == DataNameType.RatedCurrent);
+                                        var elJP70xxDsG = list1.FirstOrDefault(p => p.Name == DataNameType.Inrms);
+                                        var elJP70xxDsH = list2.FirstOrDefault(p => p.Name == DataNameType.Inrms);
                                         if (null != elJP70xxDsG)
                                         {
                                             return DMUtil.IsAlmostSame(elJP70xxDsG, elJP70xxDsH,
@@ -96,8 +96,8 @@ namespace CalreTra.TcDriveManagerLib
                         if (null != pd005 &&
                             DMUtil.IsAlmostSame(pd005, pd006, GetSignificantOrDecimalDigits(productRevision, pd005.Name)))
                         {
-                            var pd007 = list1.FirstOrDefault(p => p.Name == DataNameType.Inertia);// Positionsdaten Motorträgheitsmoment
-                            var pd008 = list2.FirstOrDefault(p => p.Name == DataNameType.Inertia);// Positionsdaten Motorträgheitsmoment
+                            var pd007 = list1.FirstOrDefault(p => p.Name == DataNameType.J);// Positionsdaten Motorträgheitsmoment
+                            var pd008 = list2.FirstOrDefault(p => p.Name == DataNameType.J);// Positionsdaten Motorträgheitsmoment
                             if (null != pd007 &&
                                 DMUtil.IsAlmostSame(pd007, pd008, GetSignificantOrDecimalDigits(productRevision, pd007.Name, true), false, false, null, true))
                             {
@@ -114,8 +114,8 @@ namespace CalreTra.TcDriveManagerLib
                                     !Regex.IsMatch(productRevision, ELM72xx) &&
                                     !Regex.IsMatch(productRevision, MO72xx))
                                 {
-                                    var pd011 = list1.FirstOrDefault(p => p.Name == DataNameType.RatedCurrent);
-                                    var pd012 = list2.FirstOrDefault(p => p.Name == DataNameType.RatedCurrent);
+                                    var pd011 = list1.FirstOrDefault(p => p.Name == DataNameType.Inrms);
+                                    var pd012 = list2.FirstOrDefault(p => p.Name == DataNameType.Inrms);
                                     retVal = null != pd011 &&
                                         DMUtil.IsAlmostSame(pd011, pd012, GetSignificantOrDecimalDigits(productRevision, pd011.Name));
                                 }
@@ -138,7 +138,7 @@ namespace CalreTra.TcDriveManagerLib
             int[] retVal = new int[] { 2 };
             if (DataNameType.Feedback == dt ||
                 DataNameType.Feedback2Type == dt ||
-                DataNameType.MotorType == dt ||
+                DataNameType.ElecType == dt ||
                 DataNameType.Feedback2Kind == dt ||
                 DataNameType.Feedback2 == dt)
             {
@@ -149,7 +149,7 @@ namespace CalreTra.TcDriveManagerLib
 
             // This is a new if rather than an else-if, so the Feedback group above is never
             // overwritten by a later branch.
-            if (DataNameType.MaxCurrent == dt ||
+            if (DataNameType.Iprms == dt ||
                 DataNameType.Current == dt)
             {
                 retVal = new int[] { 1 };
@@ -191,7 +191,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 retVal = new int[] { 0, 2 };
             }
-            else if (DataNameType.TorqueConstant == dt)
+            else if (DataNameType.kT == dt)
             {
                 if (!string.IsNullOrEmpty(productRevision) && Regex.IsMatch(productRevision, AX5xxx))
                 {
@@ -206,7 +206,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 retVal = new int[] { 2, 2 };
             }
-            else if (DataNameType.Inertia == dt)
+            else if (DataNameType.J == dt)
             {
                 // For inertia, any family other than ELJP72xx, ELJP70xx or ELJP74xx keeps the
                 // default { 2 } even when compareDecimal is set.
@@ -222,7 +222,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
             }
-            else if (DataNameType.RatedTorque == dt)
+            else if (DataNameType.MnUnrms == dt)
             {
                 if (!string.IsNullOrEmpty(productRevision) && Regex.IsMatch(productRevision, ELJP70xx))
                 {

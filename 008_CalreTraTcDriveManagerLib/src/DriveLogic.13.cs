@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CalreTra.TcDrive.TcMarketplace;
 using System.Text.RegularExpressions;
 using CalreTra.TcDriveManagerLib.Culture;
 

@@ -2,10 +2,7 @@ namespace CalreTra.TcDriveManagerLib
 {
     using Privalix.TcDriveCommon.Systems;
     using Privalix.TcDriveCommon.Unit;
-    using Privalix.TcDriveCommon.Utility;
-    using CalreTra.Tc2AIWrapper;
     using CalreTra.TcBaseData;
-    using CalreTra.TcDMAppBase;
     using CalreTra.TcDriveBase;
     using System;
     using System.Collections.Generic;
@@ -107,14 +104,14 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public static readonly List<UmainSettingCombination> AMPPowersupplyUmainCombis = new List<UmainSettingCombination>()
         {
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_1phase,MainVoltage=120 ,UToleranceNegative=8,UTolerancePositive=10 },
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_1phase,MainVoltage=200 ,UToleranceNegative=12,UTolerancePositive=10 },
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_1phase,MainVoltage=220 ,UToleranceNegative=20,UTolerancePositive=10 },
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_1phase,MainVoltage=230 ,UToleranceNegative=20,UTolerancePositive=10 },
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_3phase,MainVoltage=200 ,UToleranceNegative=8, UTolerancePositive=10},
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_3phase,MainVoltage=230 ,UToleranceNegative=20,UTolerancePositive=10 },
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_3phase,MainVoltage=400 ,UToleranceNegative=20,UTolerancePositive=10 },
-            new UmainSettingCombination(){MainSupplyType=MainSupplyType.Mains_3phase,MainVoltage=480 ,UToleranceNegative=20,UTolerancePositive=8 }
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_1_AC,MainVoltage=120 ,UToleranceNegative=8,UTolerancePositive=10 },
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_1_AC,MainVoltage=200 ,UToleranceNegative=12,UTolerancePositive=10 },
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_1_AC,MainVoltage=220 ,UToleranceNegative=20,UTolerancePositive=10 },
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_1_AC,MainVoltage=230 ,UToleranceNegative=20,UTolerancePositive=10 },
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_3_AC,MainVoltage=200 ,UToleranceNegative=8, UTolerancePositive=10},
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_3_AC,MainVoltage=230 ,UToleranceNegative=20,UTolerancePositive=10 },
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_3_AC,MainVoltage=400 ,UToleranceNegative=20,UTolerancePositive=10 },
+            new UmainSettingCombination(){MainSupplyType=MainSupplyType.PHASE_3_AC,MainVoltage=480 ,UToleranceNegative=20,UTolerancePositive=8 }
         };
 
         private static readonly int AsciiCode_A = (int)'A';
@@ -252,7 +249,7 @@ namespace CalreTra.TcDriveManagerLib
                             // An electric cylinder is rejected before motor lookup when the
                             // channel does not support it. The reason is reported as information
                             // and 517 is returned.
-                            if ((connectedFeedback.DMMotorType?.DatabaseType?.ConstructType == ConstrTypeType.ElectricCylinder)
+                            if ((connectedFeedback.DMMotorType?.DatabaseType?.ConstructType == ConstrTypeType.SyncLinActuator)
                                 && !tcLogic.IsElectricCylinderAAxxSupported(drvChannel))
                             {
                                 errId = 517;

@@ -3,7 +3,6 @@ using Privalix.TcDriveCommon.Helper.Exchange;
 using Privalix.TcMbxGateway;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveManagerLib.IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,18 +4,14 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Policy;
 using System.Text.RegularExpressions;
-using CalreTra.TcDriveCommon.AxisModule;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Helper.Exchange;
 using Privalix.TcDriveCommon.IO;
-using Privalix.TcDriveCommon.Task;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Utils;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveCommon.Helper;
+using Privalix.TcDriveCommon.Helper;
 using CalreTra.TcDriveManagerLib.Culture;
-using TwinCAT.SystemManager;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -107,7 +103,7 @@ namespace CalreTra.TcDriveManagerLib
                                     return retVal;
                                 }
 
-                                if (mtrType.ConstructType == ConstrTypeType.AC_synchronous_asynchronous_motor || mtrType.ConstructType == ConstrTypeType.Rotary_synchronous_motor_without_encoder_resolver || mtrType.ConstructType == ConstrTypeType.Rotary_synchronous_motor_with_encoder_resolver)
+                                if (mtrType.ConstructType == ConstrTypeType.AC_synchronous_asynchronous_motor || mtrType.ConstructType == ConstrTypeType.SyncRot || mtrType.ConstructType == ConstrTypeType.SyncRot)
                                 {
                                     // Both synchronous and asynchronous construct types are
                                     // refused on revisions that match ELJP70xx or ELJP74xx. An
@@ -121,7 +117,7 @@ namespace CalreTra.TcDriveManagerLib
                                     }
                                 }
                                 else if (mtrType.ConstructType == ConstrTypeType.Asynchronous_motor_or_linear_motor ||
-                                         mtrType.ConstructType == ConstrTypeType.Asynchronous_motor)
+                                         mtrType.ConstructType == ConstrTypeType.AsyncRot)
                                 {
                                     if (!tcLogic.IsAsynchronMotorSupported(drvChn))
                                     {
@@ -131,8 +127,8 @@ namespace CalreTra.TcDriveManagerLib
                                         return retVal;
                                     }
                                 }
-                                else if (mtrType.ConstructType == ConstrTypeType.AC_Servo_Brushless_10V_to_10V ||
-                                         mtrType.ConstructType == ConstrTypeType.AC_Servo_Brushless)
+                                else if (mtrType.ConstructType == ConstrTypeType.SyncRot ||
+                                         mtrType.ConstructType == ConstrTypeType.SyncRot)
                                 {
                                     // Brushless types need a revision matching ELJP74xx. An empty
                                     // revision is not rejected.
@@ -144,8 +140,8 @@ namespace CalreTra.TcDriveManagerLib
                                         return retVal;
                                     }
                                 }
-                                else if (mtrType.ConstructType == ConstrTypeType.StepperMotor_at_13V ||
-                                         mtrType.ConstructType == ConstrTypeType.StepperMotor_at_14V)
+                                else if (mtrType.ConstructType == ConstrTypeType.StepperRot ||
+                                         mtrType.ConstructType == ConstrTypeType.StepperRot)
                                 {
                                     // Stepper types need a revision matching ELJP70xx. An empty
                                     // revision is not rejected.
@@ -200,9 +196,9 @@ namespace CalreTra.TcDriveManagerLib
                                         // The feedback's kind chooses which list applies.
                                         tcLogic.GetSupportedFeedbackInterfaces(drvChn, FeedbackTypeFeedbackUse.Commutation, out dicAbsPosInterface, out dicRelPosInterface);
 
-                                        var kind = fbkType.IsRotary ? KindType.Rotary : KindType.Linear;
+                                        var kind = fbkType.IsRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
 
-                                        if (dicAbsPosInterface != null && fbkType.AbsolutePosInterface != AbsolutePositionInterfaceType.None)
+                                        if (dicAbsPosInterface != null && fbkType.AbsolutePosInterface != AbsolutePositionInterfaceType.Item0Nointerface)
                                         {
                                             // A missing entry for this kind counts as unsupported.
                                             // A null dictionary, or an interface of None, skips
@@ -218,7 +214,7 @@ namespace CalreTra.TcDriveManagerLib
                                             }
                                         }
 
-                                        if (dicRelPosInterface != null && fbkType.RelativePosInterface != RelativePositionInterfaceType.None)
+                                        if (dicRelPosInterface != null && fbkType.RelativePosInterface != RelativePositionInterfaceType.Item0Nointerface)
                                         {
                                             if (!dicRelPosInterface.ContainsKey(kind) ||
                                                 (dicRelPosInterface.ContainsKey(kind) &&
@@ -367,7 +363,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // blocks the import. The source feedback is preferred. Otherwise
                                 // the first datasheet that lists the motor's feedback order code
                                 // is used. If none does, no feedback is added.
-                                if (mtrType.ConstructType == ConstrTypeType.AC_synchronous_asynchronous_motor || mtrType.ConstructType == ConstrTypeType.Rotary_synchronous_motor_without_encoder_resolver)
+                                if (mtrType.ConstructType == ConstrTypeType.AC_synchronous_asynchronous_motor || mtrType.ConstructType == ConstrTypeType.SyncRot)
                                 {
                                     var fbk = invBlock.Feedback.FirstOrDefault((f) => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
 
@@ -437,7 +433,7 @@ namespace CalreTra.TcDriveManagerLib
 
                             if (tcLogic != null)
                             {
-                                MainSupplyType supplyType = MainSupplyType.Unknown;
+                                MainSupplyType supplyType = MainSupplyType.NONE;
                                 double uMain = 0;
                                 // The supply settings are read from the target channel's own
                                 // setup, not from the source DC link. A zero result means

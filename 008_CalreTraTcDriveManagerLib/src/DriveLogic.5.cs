@@ -487,7 +487,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // feedback. The value is written back to blk.Motor too, because
                                 // the block holds the same object that was passed in.
                                 if (dmMotorType.SynchronICtrlMode == SynchronDaldaRelMode.Sensorless &&
-                                    dsm.ConstructType != TcDriveBase.ConstrTypeType.BestPossiblePMSM)
+                                    dsm.ConstructType != TcDriveBase.ConstrTypeType.SyncRot)
                                 {// use feedback for essential types
                                     dmMotorType.SynchronICtrlMode = SynchronDaldaRelMode.DaldaRelWithFeedback;
                                     blk.Motor.SynchronICtrlMode = dmMotorType.SynchronICtrlMode;
@@ -604,7 +604,7 @@ namespace CalreTra.TcDriveManagerLib
                             this.AdjustLoad(rootDrv, blk, true); // Handle with CARE!
                             if (tcLogic != null)
                             {
-                                TcDriveBase.MainSupplyType mst = TcDriveBase.MainSupplyType.SingleAC;
+                                TcDriveBase.MainSupplyType mst = TcDriveBase.MainSupplyType.PHASE_1_AC;
                                 double domp = 0;
                                 GetPowerSupplySettings(drvChannel, ref domp, ref mst, true);
                                 MDDouble effUmain = GetEffectiveUmainForMotorControl(drvChannel);

@@ -14,7 +14,6 @@ using System.ComponentModel;
 using Privalix.TcDriveCommon.Unit;
 using TwinCAT.Ads;
 using System.Runtime.InteropServices;
-using CalreTra.TcDriveTopologyInterface;
 using System.Text.RegularExpressions;
 using CalreTra.TcDriveBase.Models;
 
@@ -37,7 +36,7 @@ namespace CalreTra.TcDriveManagerLib
             try
             {
                 if (drvChannel != null && dmMotorType != null
-                    && dmMotorType.DatabaseType?.ConstructType == ConstrTypeType.Linear)
+                    && dmMotorType.DatabaseType?.ConstructType == ConstrTypeType.SyncLin)
                 {
                     if (drvChannel.TcLink == null || string.IsNullOrEmpty(drvChannel.TcLink?.NcItemPathName?.Value))
                     {
@@ -96,7 +95,7 @@ namespace CalreTra.TcDriveManagerLib
                 // Otherwise it returns a string, empty when both sums are within the rating.
                 if (tcLogic.HasConfiguredChannelCurrents(dMDrive))
                 {
-                    MainSupplyType mainSupplyType = MainSupplyType.Unknown;
+                    MainSupplyType mainSupplyType = MainSupplyType.NONE;
                     MDDouble mainSupplyVoltage = new MDDouble(0, new VoltageUnit());
                     double tempValue = 0;
                     // The true flag and the ref outputs fill the supply type and voltage that
@@ -476,8 +475,8 @@ namespace CalreTra.TcDriveManagerLib
         /// <summary>
         /// Gets or sets the default move mode
         /// </summary>
-        [DefaultValue(MoveStyle.Speed)]
-        public static MoveStyle DefaultLoadMoveStyle { get; set; } = MoveStyle.Speed;
+        [DefaultValue(MoveStyle.Linear)]
+        public static MoveStyle DefaultLoadMoveStyle { get; set; } = MoveStyle.Linear;
 
         /// <summary>
         /// Gets or sets the default feed constant unit for translatory loads
@@ -794,13 +793,13 @@ namespace CalreTra.TcDriveManagerLib
                                 // An OrderNumber parameter is added from the catalogue order code
                                 // only when the list is non-empty and lacks one. An empty or null
                                 // list stays as it is.
-                                DSParameterType orderPara = retVal.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.OrderNumber);
+                                DSParameterType orderPara = retVal.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.OrderCode);
                                 if (orderPara == null)
                                 {
                                     orderPara = new DSParameterType()
                                     {
-                                        Name = DataNameType.OrderNumber,
-                                        Data = new ParameterTypeData { type = DataTypeType.STRING, Value = dsMotorInDatabase.OrderCode }
+                                        Name = DataNameType.OrderCode,
+                                        Data = new ParameterTypeData { type = DataTypeType.visibleString, Value = dsMotorInDatabase.OrderCode }
                                     };
 
                                     retVal.DatabaseParameters.Add(orderPara);

@@ -207,7 +207,7 @@ namespace CalreTra.TcDriveManagerLib
                         TwinCATLogic tcLogicPower = GetTwinCATLogic(drooRoot);
                         tcLogicPower?.UpdateModelWithPara(invDevice, invDevice, WhichValue.SetValue);
                         voltageInV = invDevice.MaxAllowedMainVoltage;
-                        mainSupplyType = TcDriveBase.MainSupplyType.DC;
+                        mainSupplyType = TcDriveBase.MainSupplyType.PHASE_1_DC;
                         return true;
                     }
                 }
@@ -259,7 +259,7 @@ namespace CalreTra.TcDriveManagerLib
             // unchanged.
             double voltageInV = 400; 
             MainSupplyType mainSupplyType = MainSupplyType.ACpwm;
-            if (GetPowerSupplySettings(drvTree, ref voltageInV, ref  mainSupplyType) && mainSupplyType == MainSupplyType.DC)
+            if (GetPowerSupplySettings(drvTree, ref voltageInV, ref  mainSupplyType) && mainSupplyType == MainSupplyType.PHASE_1_DC)
             {
                 TcDMDrive targetRoot = IDriveTreeHelper.GetRootDMDrive(drvTree);
                 if (!string.IsNullOrEmpty(targetRoot.ProductRevision))
@@ -370,7 +370,7 @@ namespace CalreTra.TcDriveManagerLib
         private double GetMaxDcLinkVoltage(double setMainVoltage, MainSupplyType setMainSupplyType, double setUTolerancePositive)
         {
             double maxDcLinkVoltage = 890;
-            if (setMainSupplyType == MainSupplyType.DC)
+            if (setMainSupplyType == MainSupplyType.PHASE_1_DC)
             {
                 maxDcLinkVoltage = setMainVoltage * (1 + (setUTolerancePositive / 100));
             }
@@ -391,7 +391,7 @@ namespace CalreTra.TcDriveManagerLib
         private double GetMaxMainVoltageFromMaxDcLinkVoltage(double dMaxDcLinkVoltage, MainSupplyType setMainSupplyType, double setUTolerancePositive)
         {
             double mainVoltage = 18;
-            if (setMainSupplyType == MainSupplyType.DC)
+            if (setMainSupplyType == MainSupplyType.PHASE_1_DC)
             {
                 mainVoltage = dMaxDcLinkVoltage / (1 + (setUTolerancePositive / 100));
             }

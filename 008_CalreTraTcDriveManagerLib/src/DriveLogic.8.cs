@@ -1,8 +1,4 @@
-using Privalix.TcBaseData;
-using Privalix.TcBaseData.FoEData;
 using Privalix.TcDriveCommon;
-using Privalix.TcDriveCommon.Panels;
-using Privalix.TcDriveCommon.PdoSelectionLogic;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
@@ -39,7 +35,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 if (drvRefCont != null && powerSupply != null)
                     {
-                        if (powerSupply.Infeed?.PowerSupplyMains?.PowerSupplyType == MainSupplyType.AC_1Phase)
+                        if (powerSupply.Infeed?.PowerSupplyMains?.PowerSupplyType == MainSupplyType.PHASE_1_AC)
                         {
                              if(drvRefCont is XCOMMItem topXCOMMItem)
                              {
@@ -340,7 +336,7 @@ namespace CalreTra.TcDriveManagerLib
                                 drvPowerSupplyMain.UToleranceNegative = utoleranceN;
 
                                 //also add the UmainsPhaseErrDetection setting as SetPowerSupplySettings(...) is hard to pass more than 4 parameters via ADS
-                                drvPowerSupplyMain.UmainsPhaseErrDetection = (drvPowerSupplyMain.PowerSupplyType == MainSupplyType.AC_3Phase) ? 1 : 0;
+                                drvPowerSupplyMain.UmainsPhaseErrDetection = (drvPowerSupplyMain.PowerSupplyType == MainSupplyType.PHASE_3_AC) ? 1 : 0;
 
                                 //this is to SET pre calculate max DC link voltage and to SAVE and STORE
                                 SetPowerSupplySettings(drvPowerSupply, true);
@@ -359,12 +355,12 @@ namespace CalreTra.TcDriveManagerLib
                             double drvmainsvoltageInV = mainsvoltageInV;
 
                             // Axis modules without their own supply accept only DC feeds.
-                            MainSupplyType mainSupplyType = MainSupplyType.UNDEFINED;
+                            MainSupplyType mainSupplyType = MainSupplyType.NONE;
                             if (Enum.IsDefined(typeof(MainSupplyType), mainstype))
                             {
                                 mainSupplyType = (MainSupplyType)mainstype;
                             }
-                            if(mainSupplyType != MainSupplyType.DC)
+                            if(mainSupplyType != MainSupplyType.PHASE_1_DC)
                             {
                                 AdsErrorCode = 1795;
                             }
@@ -579,7 +575,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                 // A motor of another construct type, or one with no
                                 // SynchronAcMotorDatabase, adds no limit for this channel.
-                                if ((motor.DatabaseType.ConstructType == ConstrTypeType.LinearSynchron || motor.DatabaseType.ConstructType == ConstrTypeType.RotatorySynchron || motor.DatabaseType.ConstructType == ConstrTypeType.RotatoryInduction) && motor.SynchronAcMotorDatabase != null)
+                                if ((motor.DatabaseType.ConstructType == ConstrTypeType.SyncLin || motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || motor.DatabaseType.ConstructType == ConstrTypeType.AsyncRot) && motor.SynchronAcMotorDatabase != null)
                                 {
                                     MDDouble drvDepMAX = GetDriveDependMotorMaxDCLinkVoltage(drvPowerSupply, motor.SynchronAcMotorDatabase);
                                     if (drvDepMAX != null)
@@ -673,7 +669,7 @@ namespace CalreTra.TcDriveManagerLib
             double? retvalue = null;
 
             // Values under 5 V count as nothing connected.
-            if (onlineMainType != MainSupplyType.UNDEFINED && onlineMainsVoltage != null && onlineMainsVoltage.Value >= 5)
+            if (onlineMainType != MainSupplyType.NONE && onlineMainsVoltage != null && onlineMainsVoltage.Value >= 5)
             //some drives return very strange values (like 3.4E-43)! 
             //Because of the end-scopes onlineMainsVoltage always returns something like 0.005 or so, if nothing is connected
             {
@@ -685,7 +681,7 @@ namespace CalreTra.TcDriveManagerLib
                     double tolerancePos = 10.0;
                     double toleranceNeg = 10.0;
 
-                    if (onlineMainType == MainSupplyType.DC)
+                    if (onlineMainType == MainSupplyType.PHASE_1_DC)
                     {
                         //some devices 24V and 48V devices work fine with 30% overvoltage & undervoltage
                         if (Math.Abs(voltage - 24) < double.Epsilon || Math.Abs(voltage - 48) < double.Epsilon)
@@ -693,7 +689,7 @@ namespace CalreTra.TcDriveManagerLib
                             tolerancePos = toleranceNeg = 30.0;
                         }
                     }
-                    else if (onlineMainType == MainSupplyType.AC_1Phase)
+                    else if (onlineMainType == MainSupplyType.PHASE_1_AC)
                     {
                         //some devices 230V devices work fine with 20% overvoltage & undervoltage
                         if (Math.Abs(voltage - 230) < double.Epsilon)
@@ -701,7 +697,7 @@ namespace CalreTra.TcDriveManagerLib
                             tolerancePos = toleranceNeg = 20.0;
                         }
                     }
-                    else if (onlineMainType == MainSupplyType.AC_3Phase)
+                    else if (onlineMainType == MainSupplyType.PHASE_3_AC)
                     {
                         //some devices 480V devices work fine with 20% overvoltage
                         if (Math.Abs(voltage - 480) < double.Epsilon)
@@ -738,7 +734,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public static UmainSettingCombination GetPrettyUmainSettingCombination(string productRev, MainSupplyType onlineMainType, double? onlineMainsVoltage)
         {
-            if (onlineMainType != MainSupplyType.UNDEFINED && onlineMainsVoltage != null && onlineMainsVoltage.Value >= 5)
+            if (onlineMainType != MainSupplyType.NONE && onlineMainsVoltage != null && onlineMainsVoltage.Value >= 5)
             {
                 UmainSettingCombination umainSettingCombination = null;
                 if (Regex.IsMatch(productRev, AMP8xxx))
@@ -766,7 +762,7 @@ namespace CalreTra.TcDriveManagerLib
                         double tolerancePos = 10.0;
                         double toleranceNeg = 10.0;
 
-                        if (onlineMainType == MainSupplyType.DC)
+                        if (onlineMainType == MainSupplyType.PHASE_1_DC)
                         {
                             //some devices 24V and 48V devices work fine with 30% overvoltage & undervoltage
                             if (Math.Abs(mainvoltage - 24) < double.Epsilon || Math.Abs(mainvoltage - 48) < double.Epsilon)
@@ -774,7 +770,7 @@ namespace CalreTra.TcDriveManagerLib
                                 tolerancePos = toleranceNeg = 30.0;
                             }
                         }
-                        else if (onlineMainType == MainSupplyType.AC_1Phase)
+                        else if (onlineMainType == MainSupplyType.PHASE_1_AC)
                         {
                             //some devices 230V devices work fine with 20% overvoltage & undervoltage
                             if (Math.Abs(mainvoltage - 230) < double.Epsilon)
@@ -782,7 +778,7 @@ namespace CalreTra.TcDriveManagerLib
                                 tolerancePos = toleranceNeg = 20.0;
                             }
                         }
-                        else if (onlineMainType == MainSupplyType.AC_3Phase)
+                        else if (onlineMainType == MainSupplyType.PHASE_3_AC)
                         {
                             //some devices 480V devices work fine with 20% overvoltage
                             if (Math.Abs(mainvoltage - 480) < double.Epsilon)

@@ -588,7 +588,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             try
             {
-                if (infeedTypePowerSupplyMains.PowerSupplyType == MainSupplyType.AC400)
+                if (infeedTypePowerSupplyMains.PowerSupplyType == MainSupplyType.PHASE_3_AC)
                 {
                     // An AC400 supply uses the main voltage directly. It is reduced by the
                     // negative tolerance and 5 V, then scaled by sin(2π/3) ≈ 0.866. For example,

@@ -12,34 +12,18 @@ using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-using CalreTra.Tc2AIWrapper;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Extension;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveCommon.Exceptions;
+using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Helper;
 using Privalix.TcDriveCommon.Helper.Exchange;
 using Privalix.TcMbxGateway;
-using Privalix.TcDriveCommon.Helper.Exchange.AMI8000;
-using CalreTra.TcDriveManagerLib.Helper;
-using Privalix.TcDriveCommon.Const;
-using CalreTra.TcDriveCommon.Helper;
-using CalreTra.TcDriveManager;
-using CalreTra.TcDriveBase.Models.Common;
-using CalreTra.TcDriveManagerLib.Properties;
-using Privalix.TcDriveCommon.Helper.Exchange.AX5000;
-using Privalix.TcDriveCommon.Helper.Exchange.AX8000;
-using Privalix.TcDriveCommon.Helper.MotorCoupling;
+using Privalix.TcDriveCommon.Helper;
 using Privalix.TcDriveCommon.Unit;
 using CultureInfo = System.Globalization.CultureInfo;
-using CalreTra.TcDriveBase.Models.ConfigRules;
-using CalreTra.TcDriveBase.Models.SMI;
 using Tc2AIWrapper;
-using CalreTra.TcDriveBase.Models.Enums;
-using Privalix.Tc3.Tc3ProductFactory;
 
 
 namespace CalreTra.TcDriveManagerLib

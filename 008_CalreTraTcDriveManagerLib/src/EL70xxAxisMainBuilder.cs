@@ -1,12 +1,8 @@
 namespace CalreTra.TcDriveManagerLib
 {
     using CalreTra.TcDriveBase.Models;
-    using CalreTra.TcDriveManager;
-    using CalreTra.TcDriveManagerLib.DriveManagerIO;
     using System;
     using TwinCAT.Ads;
-    using static CalreTra.TcDriveManagerLib.DMDefinition;
-    using static CalreTra.TcDriveManagerLib.DMSuppModels;
 
     /// <summary>
     /// EL70x1 这种旧的伺服驱动器， 这些伺服器有很多坑无法通过DriveManager的画面设置到正确的位置

@@ -1,6 +1,5 @@
 namespace CalreTra.TcDriveManagerLib
 {
-    using CalreTra.TcDriveManager;
     using System;
     using System.Globalization;
 

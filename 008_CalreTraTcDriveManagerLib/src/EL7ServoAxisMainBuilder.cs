@@ -217,7 +217,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     result.McVeloScaling = 0.256;
 
-                    if (input.MotorModel.ConstructType == ConstrTypeType.ROTARY)
+                    if (input.MotorModel.ConstructType == ConstrTypeType.SyncRot)
                     {
                         result.NcEncReferenceSystem = AxisMainResult.AbsoluteNcEncReferenceSystem;
                         if (input.IsDrvConsiderEncOffset)

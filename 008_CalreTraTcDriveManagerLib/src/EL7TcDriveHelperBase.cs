@@ -1,27 +1,18 @@
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Master;
 using Privalix.TcDriveCommon.Systems;
-using CalreTra.TcAppDriveWrapper;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Tools;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBaseExt.ExternalBrakingResistorFunction;
-using CalreTra.TcDriveManagerGatewayScanProcess;
-using CalreTra.TcDriveManagerInterfaceLib;
 using CalreTra.TcDriveManagerLib.Culture;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using TwinCAT.Ads;
 using System.Data;
-using CalreTra.TcDriveManagerAppDriveHelperLib;
-using CalreTra.Helper;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -2350,7 +2341,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (workBlock.Motor.SynchronAcMotorDatabase != null)
                     {
                         axisMainInput.MotorModel = workBlock.Motor.SynchronAcMotorDatabase;
-                        var dsPara = workBlock.Motor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.Win32_FeedbackDataRelatedEncoderOffset);
+                        var dsPara = workBlock.Motor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.EncPosOff);
                         if (dsPara != null && dsPara.Data != null)
                         {
                             axisMainInput.EncPosOff = UnitUtil.CreateMDDouble(dsPara.Data);

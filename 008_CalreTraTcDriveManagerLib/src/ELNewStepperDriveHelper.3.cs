@@ -1,8 +1,6 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.TreeListDesign;
-using CalreTra.TcRemoteManagerLib;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -86,7 +84,7 @@ namespace CalreTra.TcDriveManagerLib
                                                         // A value is written back only when the upload
                                                         // returns 0 and the motor already has this
                                                         // parameter. Missing entries are not created here.
-                                                        var dsPara = dmMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_RESISTANCE);
+                                                        var dsPara = dmMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.R);
                                                         if (dsPara != null && dsPara.Data != null)
                                                         {
                                                             // LCID 1033 is en-US, so the value stored in the
@@ -103,7 +101,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     var uploadRet = await TcLogic.UploadParameter(coeItemMotorInductance);
                                                     if (uploadRet == 0L)
                                                     {
-                                                        var dsPara = dmMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_INDUCTANCE);
+                                                        var dsPara = dmMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.Lq);
                                                         if (dsPara != null && dsPara.Data != null)
                                                         {
                                                             dsPara.Data.Value = coeItemMotorInductance.GetDisplayValue(WhichValue.ActValue, 1033, true);
@@ -172,7 +170,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // The interface type and rotary flag are fixed here. The same values are
                         // used for the feedback record and for the parameter mapping lookup below.
-                        AbsolutePositionInterfaceType aeFbInterfaceType = AbsolutePositionInterfaceType.FEEDBACK_SINCOS_ENDAT;
+                        AbsolutePositionInterfaceType aeFbInterfaceType = AbsolutePositionInterfaceType.Item2EnDat21;
                         bool aisRotary = true;
                         var conFb = new ConnectedFeedback()
                         {
@@ -188,15 +186,15 @@ namespace CalreTra.TcDriveManagerLib
                             // The work is done on a list copy, because parameters are added below.
                             // The array is replaced at the end.
                             var pParameterlist = conFb.DMMotorType.DatabaseType.Parameter.ToList();
-                            DSParameterType pMaxCurrent = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_MAX_CURRENT);
+                            DSParameterType pMaxCurrent = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.Iprms);
                             if (pMaxCurrent != null && pMaxCurrent.Data != null)
                             {
                                 // SerialNo takes the nameplate's maximum-current value as text.
                                 conFb.DMMotorType.SerialNo = pMaxCurrent.Data.Value;
                             }
-                            DSParameterType pCurrent = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_RATED_CURRENT);
-                            DSParameterType pVoltage = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_RATED_VOLTAGE);
-                            DSParameterType pRatedPower = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_RATED_POWER);
+                            DSParameterType pCurrent = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.Inrms);
+                            DSParameterType pVoltage = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.Unrms);
+                            DSParameterType pRatedPower = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.ASMPnrms);
                             // Each value below is derived only when the nameplate lacks it.
                             // Derived entries are marked with DM2CalculationFlag so they can be
                             // told apart from scanned ones.
@@ -215,11 +213,11 @@ namespace CalreTra.TcDriveManagerLib
                                         var powerval = currentval.Value * voltageval.Value;
                                         pRatedPower = new DSParameterType()
                                         {
-                                            Name = DataNameType.cMOTOR_RATED_POWER,
+                                            Name = DataNameType.ASMPnrms,
                                             Data = new ParameterTypeData()
                                             {
-                                                type = DataTypeType.REAL,
-                                                unitSiNumerator = DataSheetDataUnitType.W,
+                                                type = DataTypeType.real32,
+                                                unitSiNumerator = DataSheetDataUnitType.watt,
                                                 Value = powerval.ToString(CultureInfo.InvariantCulture),
                                             },
                                             Comment = new NameType(DM2CalculationFlag),
@@ -229,7 +227,7 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                             }
 
-                            DSParameterType pRatedSpeed = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_NOMINAL_SPEED);
+                            DSParameterType pRatedSpeed = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.NnUnrms);
                             if (pRatedSpeed == null)
                             {
                                 if (pVoltage?.Data != null)
@@ -237,14 +235,14 @@ namespace CalreTra.TcDriveManagerLib
                                     // The clone keeps the voltage entry's data and unit. Only the
                                     // name and comment are changed.
                                     pRatedSpeed = BaseTypeSerializer.Clone(pVoltage);
-                                    pRatedSpeed.Name = DataNameType.cMOTOR_NOMINAL_SPEED;
+                                    pRatedSpeed.Name = DataNameType.NnUnrms;
                                     pRatedSpeed.Comment = new NameType(DM2CalculationFlag);
                                     pParameterlist.Add(pRatedSpeed);
                                 }
                             }
 
-                            DSParameterType pNominalTorque = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_NOMINAL_TORQUE);
-                            DSParameterType pnominalCurrent = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_NOMINAL_CURRENT);
+                            DSParameterType pNominalTorque = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.MnUnrms);
+                            DSParameterType pnominalCurrent = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.Inrms);
                             if (pNominalTorque == null)
                             {
                                 if (pnominalCurrent?.Data != null)
@@ -253,14 +251,14 @@ namespace CalreTra.TcDriveManagerLib
                                     // is set from it only when the torque entry has been derived
                                     // here.
                                     pNominalTorque = BaseTypeSerializer.Clone(pnominalCurrent);
-                                    pNominalTorque.Name = DataNameType.cMOTOR_NOMINAL_TORQUE;
+                                    pNominalTorque.Name = DataNameType.MnUnrms;
                                     pNominalTorque.Comment = new NameType(DM2CalculationFlag);
                                     pParameterlist.Add(pNominalTorque);
                                     conFb.DMMotorType.DatabaseType.ElectricMotorType = pNominalTorque.Data.Value;
                                 }
                             }
 
-                            DSParameterType pNominalHoldingTorque = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_HOLDING_TORQUE);
+                            DSParameterType pNominalHoldingTorque = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.MBrake);
                             DSParameterType pCurrRed = pParameterlist.FirstOrDefault(p => p.Name == DataNameType.cMOTOR_CURRENT_REDUCTION);
                             if (pNominalHoldingTorque == null)
                             {
@@ -271,10 +269,10 @@ namespace CalreTra.TcDriveManagerLib
                                     {
                                         pNominalHoldingTorque = new DSParameterType()
                                         {
-                                            Name = DataNameType.cMOTOR_HOLDING_TORQUE,
+                                            Name = DataNameType.MBrake,
                                             Data = new ParameterTypeData()
                                             {
-                                                type = DataTypeType.REAL,
+                                                type = DataTypeType.real32,
                                                 Value = ((int)(dbvalue.Value * 4)).ToString(),
                                             },
                                             Comment = new NameType(DM2CalculationFlag),
@@ -325,7 +323,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         private async Task<List<FeedbackParameterType>> TryGetFeedbackParameterTypeListFromDevice(List<ParaData> _parameters, FeedbackTypeFeedbackUse feedbackuse, WhichValue whichValue, Startuplist startuplist, int nChn, AbsolutePositionInterfaceType eFbInterfaceType, RelativePositionInterfaceType relFbInterfaceType, bool isRotary)
         {
-            var eFbKind = isRotary ? KindType.ROTATIV : KindType.TRANSLATORIC;
+            var eFbKind = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
             var mapping = GetFeedbackDataSheetMapping(TcLogic.ProtocalType, eFbInterfaceType, relFbInterfaceType, feedbackuse, isRotary, nChn);
             var retList = mapping != null ? await TryResumeDatabaseParameterFromParas(isRotary, _parameters, mapping.Items, whichValue) : new List<FeedbackParameterType>();
             if (retList != null)

@@ -62,7 +62,7 @@ namespace CalreTra.TcDriveManagerLib
             Startuplist startuplist, List<ParaData> _parameters, MotorDataSheetMapping dsMapping, MDDouble umain)
         {
             //write CommutationOffs to CoE only when CommutationOffs not included in motor database
-            if (dmMotorType != null && dmMotorType.DatabaseParameters != null && dmMotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.DF_CommutationOffs) == null)
+            if (dmMotorType != null && dmMotorType.DatabaseParameters != null && dmMotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MechComOffs) == null)
             {
                 var pCommutationOffs = GetParamterPerDMPropName(drvTree, _parameters, "CommutationOffs") as CoEDataItem;
                 if (pCommutationOffs != null && !pCommutationOffs.IsReadOnly)
@@ -589,11 +589,11 @@ namespace CalreTra.TcDriveManagerLib
                             int iChn = drvChannel.ChnId;
                             var workBlock = drvChannel.Block[nBlock];
 
-                            AbsolutePositionInterfaceType absFbInterfaceType = AbsolutePositionInterfaceType.NotApplicable;
-                            RelativePositionInterfaceType relFbInterfaceType = RelativePositionInterfaceType.NotApplicable;
+                            AbsolutePositionInterfaceType absFbInterfaceType = AbsolutePositionInterfaceType.Item0Nointerface;
+                            RelativePositionInterfaceType relFbInterfaceType = RelativePositionInterfaceType.Item0Nointerface;
 
                             bool bIsRotary = true;
-                            KindType kind = bIsRotary ? KindType.Rotary : KindType.Translatory;
+                            KindType kind = bIsRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
 
                             GetSupportedFeedbackInterfaces(drvChannel, feedbackUse, out Dictionary<KindType, List<AbsolutePositionInterfaceType>> absPosInterfaceDict, out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceDict);
 
@@ -622,14 +622,14 @@ namespace CalreTra.TcDriveManagerLib
                                             // Any other value picks the single supported one.
                                             relFbInterfaceType =
                                                 (encoder_type != 0 && encoder_type != 7) ?
-                                                (relPosInterfaceDict[kind].First()) : RelativePositionInterfaceType.NotApplicable;
+                                                (relPosInterfaceDict[kind].First()) : RelativePositionInterfaceType.Item0Nointerface;
                                         }
                                     }
                                 }
                             }
 
-                            if (absFbInterfaceType != AbsolutePositionInterfaceType.NotApplicable
-                            || relFbInterfaceType != RelativePositionInterfaceType.NotApplicable)
+                            if (absFbInterfaceType != AbsolutePositionInterfaceType.Item0Nointerface
+                            || relFbInterfaceType != RelativePositionInterfaceType.Item0Nointerface)
                             {
                                 var dbParams = await TryGetFeedbackParameterTypeListFromDevice(
                                 _parameters,
@@ -768,7 +768,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // The rotary servo constructor type selects the datasheet mapping for this
                         // rotary stepper.
-                        ConstrTypeType constrType = ConstrTypeType.RotaryServoMotor; //rotary stepper
+                        ConstrTypeType constrType = ConstrTypeType.SyncRot; //rotary stepper
                         var dsMapping = GetMotorDataSheetMapping(TcLogic.ProtocalType, constrType, drvChannel.ChnId);
                         DMMotorType dmMotor = await TryGetChannelStepperRotMotorFromDevice(drvTree, nBlock,
                             _parameters, whichValue, dsMapping);

@@ -1,7 +1,4 @@
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveGenericDataType;
-using CalreTra.Data;
-using CalreTra.TcBaseData2Lib;
 using CalreTra.TcDriveBase;
 using Microsoft.Win32;
 using System;

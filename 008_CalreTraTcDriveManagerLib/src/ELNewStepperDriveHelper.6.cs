@@ -1,14 +1,11 @@
-using Privalix.TcDriveManagerLib;
 using System;
 using System.Linq;
-using TcDriveAppHandler;
 using Privalix.TcDriveCommon.Unit;
 using System.Collections.Generic;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using static TcDriveAppHandler.Enums;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -17,7 +14,7 @@ namespace CalreTra.TcDriveManagerLib
     /// the model block and makes sure a startup init command carries it, so the value is applied
     /// again when the terminal starts.
     /// </summary>
-    public class ELNewStepperDriveHelper : EL7TcDriveHelperBase, ITcDriveHelper
+    public partial class ELNewStepperDriveHelper : EL7TcDriveHelperBase, ITcDriveHelper
     {
         #region Set Parameter
         /// <summary>

@@ -100,7 +100,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 return m.ProtocalType == protocalType && m.MotorConstructType == contrType && m.Channel == nChn;
             });
-            if (mapping == null && contrType == ConstrTypeType.STEPPER)
+            if (mapping == null && contrType == ConstrTypeType.StepperRot)
             {
                 if (protocalType == EcProtocolType.CoE_MDP742)
                 {
@@ -108,19 +108,19 @@ namespace CalreTra.TcDriveManagerLib
                     // channel 0 uses 0x8011, and each higher channel adds another MDP742 offset.
                     int nIndex1 = 0x8011 + ELNewStepper_ModuleChnIndexOffset_MDP742 * nChn;
                     mapping = new MotorDataSheetMapping(protocalType, contrType, nChn, 0);
-                    mapping.AddMappingItem(nIndex1, 0x12, DataNameType.MOT_NR_PP, 1);
+                    mapping.AddMappingItem(nIndex1, 0x12, DataNameType.PolePairs, 1);
                     mapping.AddMappingItem(nIndex1, 0x16, DataNameType.MOT_NR_POLE, 1.0);
                     // Gear factor entries carry 10000000 where most entries carry 1 or 1.0.
                     mapping.AddMappingItem(nIndex1, 0x18, DataNameType.CTRL_FACTOR_GEAR, 10000000);
                     mapping.AddMappingItem(nIndex1, 0x19, DataNameType.CTRL_FACTOR_ENC, 1.0);
-                    mapping.AddMappingItem(nIndex1, 0x30, DataNameType.MOT_NR_PH_RESIST, 1.0);
-                    mapping.AddMappingItem(nIndex1, 0x31, DataNameType.MOT_NR_PH_INDUCTANCE, 1.0);
+                    mapping.AddMappingItem(nIndex1, 0x30, DataNameType.R, 1.0);
+                    mapping.AddMappingItem(nIndex1, 0x31, DataNameType.Lq, 1.0);
                     mapping.AddMappingItem(nIndex1, 0x33, DataNameType.MOT_NR_GEAR_INERT, 1.0);
                     int nIndex2 = 0x8012 + ELNewStepper_ModuleChnIndexOffset_MDP742 * nChn;
                     // The nominal and maximum RMS currents come from the object that follows the
                     // main motor object, 0x8012 instead of 0x8011.
-                    mapping.AddMappingItem(nIndex2, 0x11, DataNameType.MOT_NR_I_NOM_RMS, 1);
-                    mapping.AddMappingItem(nIndex2, 0x12, DataNameType.MOT_NR_I_MAX_RMS, 1);
+                    mapping.AddMappingItem(nIndex2, 0x11, DataNameType.Inrms, 1);
+                    mapping.AddMappingItem(nIndex2, 0x12, DataNameType.Iprms, 1);
                     motorMappingList.Add(mapping);
                 }
                 else if (protocalType == EcProtocolType.CoE_DS402)
@@ -130,16 +130,16 @@ namespace CalreTra.TcDriveManagerLib
                     // Under DS402 the pole-pair value comes from the standard object 0x6075,
                     // subindex 0, shifted per channel. The other values come from the vendor range
                     // at 0x2003.
-                    mapping.AddMappingItem(0x6075 + ELNewStepper_ModuleChnIndexOffset_DS402 * nChn, 0x00, DataNameType.MOT_NR_PP, 1);
+                    mapping.AddMappingItem(0x6075 + ELNewStepper_ModuleChnIndexOffset_DS402 * nChn, 0x00, DataNameType.PolePairs, 1);
                     mapping.AddMappingItem(nBaseIndex, 0x16, DataNameType.MOT_NR_POLE, 1.0);
                     mapping.AddMappingItem(nBaseIndex, 0x18, DataNameType.CTRL_FACTOR_GEAR, 10000000);
                     mapping.AddMappingItem(nBaseIndex, 0x19, DataNameType.CTRL_FACTOR_ENC, 1.0);
-                    mapping.AddMappingItem(nBaseIndex, 0x30, DataNameType.MOT_NR_PH_RESIST, 1.0);
-                    mapping.AddMappingItem(nBaseIndex, 0x31, DataNameType.MOT_NR_PH_INDUCTANCE, 1.0);
+                    mapping.AddMappingItem(nBaseIndex, 0x30, DataNameType.R, 1.0);
+                    mapping.AddMappingItem(nBaseIndex, 0x31, DataNameType.Lq, 1.0);
                     mapping.AddMappingItem(nBaseIndex, 0x33, DataNameType.MOT_NR_GEAR_INERT, 1.0);
                     int nBaseIndex2 = 0x2004 + ELNewStepper_ModuleChnIndexOffset_DS402 * nChn;
-                    mapping.AddMappingItem(nBaseIndex2, 0x11, DataNameType.MOT_NR_I_NOM_RMS, 1);
-                    mapping.AddMappingItem(nBaseIndex2, 0x12, DataNameType.MOT_NR_I_MAX_RMS, 1);                    
+                    mapping.AddMappingItem(nBaseIndex2, 0x11, DataNameType.Inrms, 1);
+                    mapping.AddMappingItem(nBaseIndex2, 0x12, DataNameType.Iprms, 1);                    
                     motorMappingList.Add(mapping);
                 }
             }
@@ -167,8 +167,8 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         nIndex = 0x2004 + ELNewStepper_ModuleChnIndexOffset_DS402 * nChn;
                     }
-                    mapping.AddMappingItem(nIndex, 0x11, DataNameType.MOT_NR_I_NOM_RMS, 1);
-                    mapping.AddMappingItem(nIndex, 0x12, DataNameType.MOT_NR_I_MAX_RMS, 1);
+                    mapping.AddMappingItem(nIndex, 0x11, DataNameType.Inrms, 1);
+                    mapping.AddMappingItem(nIndex, 0x12, DataNameType.Iprms, 1);
                     motorBrakeMappingList.Add(mapping);
                 }
             }
@@ -192,7 +192,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // Only a rotary EnDat encoder with an incremental interface gets a mapping. Every
                 // other combination with no cached entry returns null and is not cached.
-                if (isRotary && absInterface == AbsolutePositionInterfaceType.ENDAT && relInterface == RelativePositionInterfaceType.INCHORDER)
+                if (isRotary && absInterface == AbsolutePositionInterfaceType.Item2EnDat21 && relInterface == RelativePositionInterfaceType.INCHORDER)
                 {
                     mapping = new FeedbackDataSheetMapping(protocalType, absInterface, relInterface, feedbackUse, isRotary, 0);
                     // Starts from the MDP742 base, and the DS402 branch below overrides it.

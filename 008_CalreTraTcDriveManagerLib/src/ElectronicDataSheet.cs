@@ -1,8 +1,7 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBase.Models.Converter;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -235,7 +234,7 @@ namespace CalreTra.TcDriveManagerLib
                             // A unit of Undefined in the nameplate is replaced by the motor
                             // model's default for this parameter. The Specified flag is true only
                             // for a nonzero unit, so it stays false when no default exists either.
-                            if(w_ds_parameter_data!= null && w_ds_parameter_data.unitSiNumerator == DataSheetDataUnitType.Undefined && defaultUnit.Numerator != DataSheetDataUnitType.Undefined)
+                            if(w_ds_parameter_data!= null && w_ds_parameter_data.unitSiNumerator == DataSheetDataUnitType.none && defaultUnit.Numerator != DataSheetDataUnitType.none)
                             {
                                 w_ds_parameter_data.unitSiNumerator = defaultUnit.Numerator;
                             }
@@ -244,7 +243,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
                             w_ds_parameter_data.unitSiDenominator = (DataSheetDataUnitType)itemDef.unitSiDenominator;
-                            if (w_ds_parameter_data.unitSiDenominator == DataSheetDataUnitType.Undefined && defaultUnit.Denominator != DataSheetDataUnitType.Undefined)
+                            if (w_ds_parameter_data.unitSiDenominator == DataSheetDataUnitType.none && defaultUnit.Denominator != DataSheetDataUnitType.none)
                             {
                                 w_ds_parameter_data.unitSiDenominator = defaultUnit.Denominator;
                             }
@@ -254,7 +253,7 @@ namespace CalreTra.TcDriveManagerLib
 
                             if (itemDef.dataType == 0x09) //string
                             {
-                                w_ds_parameter_data.type = DataTypeType.STRING;
+                                w_ds_parameter_data.type = DataTypeType.visibleString;
                                 w_ds_parameter_data.Value = Extra.ConvertByteArrayToString( data.dataByteArr, encoding);
                             }
                             else
@@ -296,7 +295,7 @@ namespace CalreTra.TcDriveManagerLib
                                 #region write Unit
                                
                                 parameterDataTable.unitSiNumerator = (DataSheetDataUnitType)itemDef.unitSiNumerator;
-                                if (parameterDataTable.unitSiNumerator == DataSheetDataUnitType.Undefined && defaultUnit.Numerator != DataSheetDataUnitType.Undefined)
+                                if (parameterDataTable.unitSiNumerator == DataSheetDataUnitType.none && defaultUnit.Numerator != DataSheetDataUnitType.none)
                                 {
                                     parameterDataTable.unitSiNumerator = defaultUnit.Numerator;
                                 }
@@ -305,7 +304,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
                                 parameterDataTable.unitSiDenominator = (DataSheetDataUnitType)itemDef.unitSiDenominator;
-                                if (parameterDataTable.unitSiDenominator == DataSheetDataUnitType.Undefined && defaultUnit.Denominator != DataSheetDataUnitType.Undefined)
+                                if (parameterDataTable.unitSiDenominator == DataSheetDataUnitType.none && defaultUnit.Denominator != DataSheetDataUnitType.none)
                                 {
                                     parameterDataTable.unitSiDenominator = defaultUnit.Denominator;
                                 }
@@ -316,7 +315,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // string type currently not supported
                                 if (itemDef.dataType != 0x09)
                                 {
-                                    parameterDataTable.type = DataTypeType.ARRAYOFDOUBLE;
+                                    parameterDataTable.type = DataTypeType.real641;
                                     parameterDataTable.item = GetDoubleValueArr(itemDef, data.dataByteArr);
                                 }
 
@@ -337,11 +336,11 @@ namespace CalreTra.TcDriveManagerLib
                     result.Parameter = ds_parameters.ToArray();
                     result.IsAc = true;
 
-                    result.ConstructType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(ds_parameters.ToArray(), DataNameType.ConstructType);
+                    result.ConstructType = (ConstrTypeType)MotorPool.GetIntFromParameterlist(ds_parameters.ToArray(), DataNameType.ConstrType);
 
                    
 
-                    DSParameterType ds_parameter_dataver = ds_parameters.FirstOrDefault(p => p.Name == DataNameType.DataVersion);
+                    DSParameterType ds_parameter_dataver = ds_parameters.FirstOrDefault(p => p.Name == DataNameType.Version);
                     if (ds_parameter_dataver != null)
                     {
                         result.DataVersion = ds_parameter_dataver.Data.Value;
@@ -363,13 +362,13 @@ namespace CalreTra.TcDriveManagerLib
                     }
 
 
-                    DSParameterType ds_parameter_vendor = ds_parameters.FirstOrDefault(p => p.Name == DataNameType.VendorName);
+                    DSParameterType ds_parameter_vendor = ds_parameters.FirstOrDefault(p => p.Name == DataNameType.Vendor);
                     if (ds_parameter_vendor != null)
                     {
                         result.VendorName = ds_parameter_vendor.Data.Value;
                     }
 
-                    DSParameterType ds_parameter_mtype = ds_parameters.FirstOrDefault(p => p.Name == DataNameType.ElectricMotorType);
+                    DSParameterType ds_parameter_mtype = ds_parameters.FirstOrDefault(p => p.Name == DataNameType.ElecType);
                     if (ds_parameter_mtype != null)
                     {
                         result.ElectricMotorType = ds_parameter_mtype.Data.Value;
@@ -391,7 +390,7 @@ namespace CalreTra.TcDriveManagerLib
         {
 
 
-            dataNameType = DataNameType.VendorName;
+            dataNameType = DataNameType.Vendor;
             // Enum.TryParse is case-sensitive here and also accepts numeric strings. Names
             // containing characters that are not valid in an identifier are mapped explicitly
             // below. Any other name is skipped by the caller.
@@ -400,28 +399,28 @@ namespace CalreTra.TcDriveManagerLib
                 //Replace charts which cant be replaced in enum
                 if (itemName == "Serial#")
                 {
-                    dataNameType = DataNameType.SerialNumber;
+                    dataNameType = DataNameType.SerialNr;
                     return true;
                 }
 
                 //Replace charts which cant be replaced in enum
                 if (itemName == "M(i)")
                 {
-                    dataNameType = DataNameType.InertiaOfMotor;
+                    dataNameType = DataNameType.J;
                     return true;
                 }
 
                 //Replace charts which cant be replaced in enum
                 if (itemName == "Lq(i)")
                 {
-                    dataNameType = DataNameType.StatorInductanceX;
+                    dataNameType = DataNameType.Lq;
                     return true;
                 }
 
                 //Replace charts which cant be replaced in enum
                 if (itemName == "Nn(Unrms)")
                 {
-                    dataNameType = DataNameType.NominalVelocity;
+                    dataNameType = DataNameType.VnUnrms;
                     return true;
                 }
 
@@ -435,14 +434,14 @@ namespace CalreTra.TcDriveManagerLib
                 //Replace charts which cant be replaced in enum
                 if (itemName == "TempSensorR(T)")
                 {
-                    dataNameType = DataNameType.TemperatureSensor_ResistanceTMT;
+                    dataNameType = DataNameType.TempSensorRT;
                     return true;
                 }
 
                 //Replace charts which cant be replaced in enum
                 if (itemName == "F(i)")
                 {
-                    dataNameType = DataNameType.BackEmfConstant;
+                    dataNameType = DataNameType.kErms;
                     return true;
                 }
 
@@ -755,8 +754,8 @@ namespace CalreTra.TcDriveManagerLib
                         string itemName = item.GetName();
                         // Membership is decided by name, so an item counts toward the quick CRC
                         // range only when its name bytes match one of these five strings exactly.
-                        if (itemName == DataNameType.VendorName.ToString() ||
-                            itemName == DataNameType.ElectricMotorType.ToString() ||
+                        if (itemName == DataNameType.Vendor.ToString() ||
+                            itemName == DataNameType.ElecType.ToString() ||
                             itemName == "CompElecType" ||
                             itemName == "Serial#" ||
                             itemName == "OrderCode")

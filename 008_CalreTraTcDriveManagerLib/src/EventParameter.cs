@@ -2,13 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.ComponentModel;
-using Config =CalreTra.TcDriveManagerLib.Properties.Settings;
-using CalreTra.TcDriveBase.FaultSystem;
 using CalreTra.TcDriveManagerLib.Culture;
-using TcEventSettings=TwinCAT.Common.TcEventSettings;
-using TcEventSource=TwinCAT.Common.TcEventSource;
-using TcEventSeverity=TwinCAT.Common.TcEventSeverity;
-using TcEventHistoryMode=TwinCAT.Common.TcEventHistoryMode;
 
 
 namespace CalreTra.TcDriveManagerLib

@@ -22,14 +22,14 @@ namespace CalreTra.TcDriveManagerLib {
         }
 
         private static readonly global::Privalix.TcDriveCommon.Systems.ParameterDefinition[] parameterDefinition = {
-            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("PowerSupplyType", "Power supply type", global::Privalix.TcDriveCommon.Systems.UnitType.Other),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("MainVoltage", "Main voltage", global::Privalix.TcDriveCommon.Systems.UnitType.Umains, "U"),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("UTolerancePositive", "Main voltage tolerance positive", global::Privalix.TcDriveCommon.Systems.UnitType.Other),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("UToleranceNegative", "Main voltage tolerance negative", global::Privalix.TcDriveCommon.Systems.UnitType.Other),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("MinDcLinkVoltage", "Min DcLink voltage", global::Privalix.TcDriveCommon.Systems.UnitType.Umains, "U"),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("MaxDcLinkVoltage", "Max DcLink voltage", global::Privalix.TcDriveCommon.Systems.UnitType.Umains, "U"),
-            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("UmainsPhaseErrDetection", "Umains phase error detection", global::Privalix.TcDriveCommon.Systems.UnitType.Other),
-            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("LongFilterForUmainsPhaseErrDetection", "Long filter time for Umains phase error detection", global::Privalix.TcDriveCommon.Systems.UnitType.Other)
+            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("PowerSupplyType", "Power supply type", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("MainVoltage", "Main voltage", global::Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("UTolerancePositive", "Main voltage tolerance positive", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("UToleranceNegative", "Main voltage tolerance negative", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("MinDcLinkVoltage", "Min DcLink voltage", global::Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("MaxDcLinkVoltage", "Max DcLink voltage", global::Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
+            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("UmainsPhaseErrDetection", "Umains phase error detection", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR),
+            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("LongFilterForUmainsPhaseErrDetection", "Long filter time for Umains phase error detection", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR)
         };
 
         public DriveInfeedModuleModel DatabaseModel { get; set; }
@@ -138,13 +138,13 @@ namespace CalreTra.TcDriveManagerLib {
         }
 
         private static readonly global::Privalix.TcDriveCommon.Systems.ParameterDefinition[] parameterDefinition = {
-            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("PowerSupplyRegeneratorPowerSupplyType", "Power supply type", global::Privalix.TcDriveCommon.Systems.UnitType.Other),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorMainVoltage", "Main voltage", global::Privalix.TcDriveCommon.Systems.UnitType.Umains, "U"),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorUTolerancePositive", "Main voltage tolerance positive", global::Privalix.TcDriveCommon.Systems.UnitType.Other),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorUToleranceNegative", "Main voltage tolerance negative", global::Privalix.TcDriveCommon.Systems.UnitType.Other),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorSwitchOnVoltageThreshold", "Switch-On voltage threshold", global::Privalix.TcDriveCommon.Systems.UnitType.Umains),
-            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorSwitchOffVoltageThreshold", "Voltage threshold max power", global::Privalix.TcDriveCommon.Systems.UnitType.Umains),
-            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("UmainsPhaseErrDetection", "Umains phase error detection", global::Privalix.TcDriveCommon.Systems.UnitType.Other)
+            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("PowerSupplyRegeneratorPowerSupplyType", "Power supply type", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorMainVoltage", "Main voltage", global::Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorUTolerancePositive", "Main voltage tolerance positive", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorUToleranceNegative", "Main voltage tolerance negative", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorSwitchOnVoltageThreshold", "Switch-On voltage threshold", global::Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE),
+            new global::Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorSwitchOffVoltageThreshold", "Voltage threshold max power", global::Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE),
+            new global::Privalix.TcDriveCommon.Systems.IntParameterDefinition("UmainsPhaseErrDetection", "Umains phase error detection", global::Privalix.TcDriveCommon.Systems.UnitType.SCALAR)
         };
 
         public DriveRegeneratorModuleModel DatabaseModel { get; set; }

@@ -656,30 +656,30 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         private static readonly ParameterDefinition[] rotary_parameterDefinition =
         {
-                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.None,""),
-                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.None,""),
-                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.None,""),
-                new DoubleParameterDefinition("LoadInertiaMass", "Load inertia", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication torque", UnitType.Torque,""),
-                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.RotationalSpeed,""),
+                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("LoadInertiaMass", "Load inertia", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication torque", UnitType.TORQUE,""),
+                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.ROT_VELOCITY,""),
          };
 
         private static readonly ParameterDefinition[] linear_parameterDefinition =
         {
-                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.None,""),
-                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.None,""),
-                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.None,""),
-                new DoubleParameterDefinition("LoadInertiaMass", "Load mass", UnitType.Mass,""),
-                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication force", UnitType.Force,""),
-                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.Speed,""),
+                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("LoadInertiaMass", "Load mass", UnitType.MASS,""),
+                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication force", UnitType.FORCE,""),
+                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.ROT_VELOCITY,""),
 
          };
         #endregion

@@ -60,7 +60,7 @@ namespace CalreTra.TcDriveManagerLib
 
         //Ensure Parameter Wrapper
         public ManualDataSheetItemWrapper EnsureDoubleItemWrapper(string propname, string displayname
-                                                                    , UnitType unitType = UnitType.NoDimension
+                                                                    , UnitType unitType = UnitType.SCALAR
                                                                     , double defaultvalue = 0.0, int configMode = 0)
         {
             ParameterDefinition pd = HasParameter(propname) ? GetParameterDefinition(propname) : null;
@@ -99,7 +99,7 @@ namespace CalreTra.TcDriveManagerLib
         /// widened in DefaultValue and narrowed again by AddChild.
         /// </summary>
         public ManualDataSheetItemWrapper EnsureIntItemWrapper(string propname, string displayname
-                                                                , UnitType unitType = UnitType.NoDimension
+                                                                , UnitType unitType = UnitType.SCALAR
                                                                 , int defaultvalue = 0, int configMode = 0)
         {
             ParameterDefinition pd = HasParameter(propname) ? GetParameterDefinition(propname) : null;
@@ -204,7 +204,7 @@ namespace CalreTra.TcDriveManagerLib
         /// so a resize from 3 to 4 loses all three old entries.
         /// </summary>
         public ManualDataSheetItemWrapper EnsureDoubleArrayItemWrapper(string propname, string displayname, int nSize
-                                                                    , UnitType unitType = UnitType.NoDimension
+                                                                    , UnitType unitType = UnitType.SCALAR
                                                                     , double defaultvalue = 0.0,int configMode = 0)
         {
             ParameterDefinition pd = HasParameter(propname) ? GetParameterDefinition(propname) : null;
@@ -345,7 +345,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                         {
-                            parameterType.Data.type = DataTypeType.STRING_TYPE;
+                            parameterType.Data.type = DataTypeType.visibleString;
                             parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                         }
                         else if (paraDef.paramType == ParameterDefinition.ParameterType.INT
@@ -353,14 +353,14 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // Enum selections are exported as their integer index, typed as a
                             // real.
-                            parameterType.Data.type = DataTypeType.REAL_TYPE;
+                            parameterType.Data.type = DataTypeType.real32;
 
                             var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                             parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
                         {
-                            parameterType.Data.type = DataTypeType.REAL_TYPE;
+                            parameterType.Data.type = DataTypeType.real32;
 
                             var value = unit.ConvertFromSI(GetParameter(paraDef.propertyName));
                             parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -450,19 +450,19 @@ namespace CalreTra.TcDriveManagerLib
                     parameterType.Data.unitSiDenominatorSpecified = unitSiFraction.Denominator != default(uint);
                     if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                     {
-                        parameterType.Data.type = DataTypeType.T_STRING;
+                        parameterType.Data.type = DataTypeType.visibleString;
                         parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                     }
                     else if (paraDef.paramType == ParameterDefinition.ParameterType.INT)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
                         var value = unit.ConvertFromSI(GetParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
@@ -497,20 +497,20 @@ namespace CalreTra.TcDriveManagerLib
                     parameterType.Data.unitSiDenominatorSpecified = unitSiFraction.Denominator != default(uint);
                     if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                     {
-                        parameterType.Data.type = DataTypeType.T_STRING;
+                        parameterType.Data.type = DataTypeType.visibleString;
                         parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                     }
                     else if (paraDef.paramType == ParameterDefinition.ParameterType.INT
                         || paraDef.paramType == ParameterDefinition.ParameterType.ENUM)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);

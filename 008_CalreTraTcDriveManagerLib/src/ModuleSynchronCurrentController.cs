@@ -313,8 +313,8 @@ namespace CalreTra.TcDriveManagerLib
         }
 
         private static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[] {
-          new DoubleParameterDefinition("CutoffFrequency", "Cut off frequency", UnitType.Hertz),
-          new DoubleParameterDefinition("TimeConstant", "Time constant", UnitType.Second),
+          new DoubleParameterDefinition("CutoffFrequency", "Cut off frequency", UnitType.FREQUENCY),
+          new DoubleParameterDefinition("TimeConstant", "Time constant", UnitType.TIME),
         };
 
         protected override void checkParameter(uint idx)
@@ -362,9 +362,9 @@ namespace CalreTra.TcDriveManagerLib
         }
 
         private static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[] {
-          new DoubleParameterDefinition("Damping", "Damping", UnitType.Percentage),
-          new DoubleParameterDefinition("CutoffFrequency", "Cut off frequency", UnitType.Hertz),
-          new DoubleParameterDefinition("TimeConstant", "Time constant", UnitType.Second),
+          new DoubleParameterDefinition("Damping", "Damping", UnitType.SCALE),
+          new DoubleParameterDefinition("CutoffFrequency", "Cut off frequency", UnitType.FREQUENCY),
+          new DoubleParameterDefinition("TimeConstant", "Time constant", UnitType.TIME),
         };
 
         protected override void checkParameter(uint idx)
@@ -406,8 +406,8 @@ namespace CalreTra.TcDriveManagerLib
         }
 
         private static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[] {
-          new DoubleParameterDefinition("Frequency", "Frequency", UnitType.Hertz),
-          new DoubleParameterDefinition("GainAtInfiniteFrequency", "Gain at infinite frequency", UnitType.Percentage),
+          new DoubleParameterDefinition("Frequency", "Frequency", UnitType.FREQUENCY),
+          new DoubleParameterDefinition("GainAtInfiniteFrequency", "Gain at infinite frequency", UnitType.SCALE),
         };
 
         protected override void checkParameter(uint idx)
@@ -439,10 +439,10 @@ namespace CalreTra.TcDriveManagerLib
         }
 
         private static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[] {
-          new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassFrequency_n, "Low pass frequency", UnitType.Hertz),
-          new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassDamping_n, "Low pass damping", UnitType.Percentage),
-          new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassFrequency_n, "High pass frequency", UnitType.Hertz),
-          new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassDamping_n, "High pass damping", UnitType.Percentage),
+          new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassFrequency_n, "Low pass frequency", UnitType.FREQUENCY),
+          new DoubleParameterDefinition(DriveManagerParaNames.Filter_LowPassDamping_n, "Low pass damping", UnitType.SCALE),
+          new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassFrequency_n, "High pass frequency", UnitType.FREQUENCY),
+          new DoubleParameterDefinition(DriveManagerParaNames.Filter_HighPassDamping_n, "High pass damping", UnitType.SCALE),
         };
 
         protected override void checkParameter(uint idx)

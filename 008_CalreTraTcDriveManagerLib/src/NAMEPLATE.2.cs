@@ -38,7 +38,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <returns>A new instance of the Nameplate structure</returns>
         public static NAMEPLATE New(ConstrTypeType motorConstructionType, System.Text.Encoding encoding)
         {
-            if (motorConstructionType == ConstrTypeType.Rotatory)
+            if (motorConstructionType == ConstrTypeType.SyncRot)
             {
                 try
                 {
@@ -47,46 +47,46 @@ namespace CalreTra.TcDriveManagerLib
                     // changes the plate's layout.
                     List<NAMEPLATE_ITEM> tmpItemList = new List<NAMEPLATE_ITEM>();
 
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCode));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompManufact));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.OrderCode));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Vendor));
 
                     // This entry is built by name from a string rather than through a DataNameType
                     // value, as an optional basic ASCII string with no units and zero length.
-                    tmpItemList.Add(NAMEPLATE_ITEM.New1DItem(encoding, "CompElecType" , DataTypeType.COMPTYPE_STRING_ASCII, DataSheetDataUnitType.None, DataSheetDataUnitType.None,0,NAMEPLATE_ITEM_REQUIRED.Optional, NAMEPLATE_ITEM_GROUP.Basic));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompSN));
+                    tmpItemList.Add(NAMEPLATE_ITEM.New1DItem(encoding, "CompElecType" , DataTypeType.visibleString, DataSheetDataUnitType.none, DataSheetDataUnitType.none,0,NAMEPLATE_ITEM_REQUIRED.Optional, NAMEPLATE_ITEM_GROUP.Basic));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.SerialNr));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompName));
 
 
 
                     // The current item is built by hand instead of through NewItem so it can be
                     // marked fixed and given one preset one-byte data entry before it is added.
-                    NAMEPLATE_ITEM tmpElecCurr = NAMEPLATE_ITEM.New1DItem(encoding, DataNameType.CompCon_ElecCurr.ToString(),DataTypeType.COMPTYPE_UINT, DataSheetDataUnitType.None, DataSheetDataUnitType.None, 0, NAMEPLATE_ITEM_REQUIRED.Mandatory, NAMEPLATE_ITEM_GROUP.Basic);
+                    NAMEPLATE_ITEM tmpElecCurr = NAMEPLATE_ITEM.New1DItem(encoding, DataNameType.Inrms.ToString(),DataTypeType.uint16, DataSheetDataUnitType.none, DataSheetDataUnitType.none, 0, NAMEPLATE_ITEM_REQUIRED.Mandatory, NAMEPLATE_ITEM_GROUP.Basic);
                     tmpElecCurr.IsFixed = true;
                     tmpElecCurr.itemDATAs.Add(new NAMEPLATE_DATA() { dataByteArr = new byte[1] });
                     tmpItemList.Add(tmpElecCurr);
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_ElecPowFact));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_ElecVolt));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_PeakElecCurr));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_MomentConst));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.ASMCosFi));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Unrms));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Iprms));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.kT));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_MaxAcceleration));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_MecMechPerformance));
 
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_NominalSpeed));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_NominalTorque));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_PeakTorque));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_MaxSpeed));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.NnUnrms));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.MnUnrms));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Mpeak));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Nmax));
 
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_STO));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_StandstillCurr));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_StandstillTorque));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_ThermalTimeConst));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_MaxVoltage));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.I0rms));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.M0));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Mtc));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Umaxrms));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_PeakPower));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_Weight));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_Inertia));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_Resistance));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_Inductance));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompCon_VoltageConst));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.J));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.R));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.Lq));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.kErms));
 
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.PowerRatingType));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.ThermalClassType));
@@ -94,9 +94,9 @@ namespace CalreTra.TcDriveManagerLib
                     
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.PrincipleRotorType));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompMotMain_PoleNumber));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompMotMain_ElecTorqueConst));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.kT));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompMotMain_MagnFluxDensity));
-                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompMotMain_Efficiency));
+                    tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.MechEff));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompMotFB_SensorType));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompMotFB_SensorResolution));
                     tmpItemList.Add(NAMEPLATE_ITEM.NewItem(encoding, DataNameType.CompMotFB_GearBoxType));

@@ -5,10 +5,9 @@ using System.Text;
 using System.IO;
 
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveBaseExt;
 
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 
 
 
@@ -61,38 +60,38 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         internal int GetDataByteSize(int nEleCount = 1)
         {
-            if (this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_BOOL ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_INT8 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UINT8 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_STRING ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_BYTE ||
+            if (this.dataType == (byte)DataTypeType.boolean ||
+                this.dataType == (byte)DataTypeType.int8 ||
+                this.dataType == (byte)DataTypeType.uint8 ||
+                this.dataType == (byte)DataTypeType.visibleString ||
+                this.dataType == (byte)DataTypeType.uint8 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UNICODE16)
             {
                 // String and UNICODE16 are counted at one byte per element here.
                 return nEleCount;
             }
-            else if (this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_INT16 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UINT16 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_WORD ||
+            else if (this.dataType == (byte)DataTypeType.int16 ||
+                this.dataType == (byte)DataTypeType.uint16 ||
+                this.dataType == (byte)DataTypeType.uint16 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UNICODE32)
             {
                 // UNICODE32 is counted at two bytes per element here.
                 return 2 * nEleCount;
             }
-            else if (this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_INT32 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UINT32 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_DWORD ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_REAL32 ||
+            else if (this.dataType == (byte)DataTypeType.int32 ||
+                this.dataType == (byte)DataTypeType.uint32 ||
+                this.dataType == (byte)DataTypeType.uint32 ||
+                this.dataType == (byte)DataTypeType.real32 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_DT ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_TIME)
             {
                 return 4 * nEleCount;
             }
-            else if (this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_INT64 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UINT64 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_REAL64 ||
+            else if (this.dataType == (byte)DataTypeType.int64 ||
+                this.dataType == (byte)DataTypeType.uint64 ||
+                this.dataType == (byte)DataTypeType.real64 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_BIT128 ||
-                this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_LWORD ||
+                this.dataType == (byte)DataTypeType.uint64 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_DATE)
             {
                 return 8 * nEleCount;

@@ -98,7 +98,7 @@ namespace CalreTra.TcDriveManagerLib
 					dataColNr = 1;
 					// Strings always count as one column; other types derive it from the data
 					// length. Example: 20 bytes of 2-byte values give 10 columns.
-					if (itemDEFs[0].dataType != (byte)DataTypeType.NN_DataType_STRING_Type && itemDEFs[0].dataType != (byte)DataTypeType.NN_DataType_USTRING_Type)
+					if (itemDEFs[0].dataType != (byte)DataTypeType.visibleString && itemDEFs[0].dataType != (byte)DataTypeType.NN_DataType_USTRING_Type)
 					{
 						dataColNr = (byte)(itemDATAs[0].dataByteArr.Length / itemDEFs[0].GetDataByteSize(1));
 					}
@@ -326,7 +326,7 @@ namespace CalreTra.TcDriveManagerLib
 			if (nRow < this.itemDEFs.Count)
 			{
 				DataSheetDataUnitType unit = (DataSheetDataUnitType)this.itemDEFs[nRow].unitSiNumerator;
-				if (unit != DataSheetDataUnitType.NONE)
+				if (unit != DataSheetDataUnitType.none)
 				{
 					return unit.ToString();
 				}
@@ -342,7 +342,7 @@ namespace CalreTra.TcDriveManagerLib
 			if (nRow < this.itemDEFs.Count)
 			{
 				DataSheetDataUnitType unit = (DataSheetDataUnitType)this.itemDEFs[nRow].unitSiDenominator;
-				if (unit != DataSheetDataUnitType.NONE)
+				if (unit != DataSheetDataUnitType.none)
 				{
 					return unit.ToString();
 				}
@@ -403,7 +403,7 @@ namespace CalreTra.TcDriveManagerLib
 			NAMEPLATE_ITEM_DEF itemDef = this.itemDEFs[nRow];
 			// Only STRING stores the raw encoded text and resizes the entry. USTRING falls through
 			// to numeric parsing.
-			if (itemDef.dataType == (byte)DataTypeType.NN_DataType_STRING_Type)
+			if (itemDef.dataType == (byte)DataTypeType.visibleString)
 			{
 				this.itemDATAs[nRow].dataByteArr = this.encoding.GetBytes(displayVal);
 				UpdateItemByteSize();
@@ -459,47 +459,47 @@ namespace CalreTra.TcDriveManagerLib
 		/// </summary>
 		private byte[] GetDataBytes(DataTypeType dt, object valueInType)
 		{
-			if (dt == DataTypeType.NN_DataType_BOOLEAN_Type)
+			if (dt == DataTypeType.boolean)
 			{
 				return BitConverter.GetBytes((bool)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER8_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER8_Type)
+			else if (dt == DataTypeType.int8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER8_Type)
 			{
 				return new byte[] { (byte)(sbyte)valueInType };
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER16_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type)
+			else if (dt == DataTypeType.int16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type)
 			{
 				return BitConverter.GetBytes((short)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER32_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER32_Type)
+			else if (dt == DataTypeType.int32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER32_Type)
 			{
 				return BitConverter.GetBytes((int)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER64_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER64_Type)
+			else if (dt == DataTypeType.int64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER64_Type)
 			{
 				return BitConverter.GetBytes((long)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED8_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED8_Type)
+			else if (dt == DataTypeType.uint8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED8_Type)
 			{
 				return new byte[] { (byte)valueInType };
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED16_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type)
+			else if (dt == DataTypeType.uint16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type)
 			{
 				return BitConverter.GetBytes((ushort)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED32_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED32_Type)
+			else if (dt == DataTypeType.uint32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED32_Type)
 			{
 				return BitConverter.GetBytes((uint)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED64_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED64_Type)
+			else if (dt == DataTypeType.uint64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED64_Type)
 			{
 				return BitConverter.GetBytes((ulong)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_REAL32_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL32_Type)
+			else if (dt == DataTypeType.real32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL32_Type)
 			{
 				return BitConverter.GetBytes((float)valueInType);
 			}
-			else if (dt == DataTypeType.NN_DataType_REAL64_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL64_Type)
+			else if (dt == DataTypeType.real64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL64_Type)
 			{
 				return BitConverter.GetBytes((double)valueInType);
 			}
@@ -512,51 +512,51 @@ namespace CalreTra.TcDriveManagerLib
 		/// </summary>
 		private Type GetBaseValueType(DataTypeType dt)
 		{
-			if (dt == DataTypeType.NN_DataType_BOOLEAN_Type)
+			if (dt == DataTypeType.boolean)
 			{
 				return typeof(bool);
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER8_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER8_Type)
+			else if (dt == DataTypeType.int8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER8_Type)
 			{
 				return typeof(sbyte);
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER16_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type)
+			else if (dt == DataTypeType.int16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type)
 			{
 				return typeof(short);
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER32_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER32_Type)
+			else if (dt == DataTypeType.int32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER32_Type)
 			{
 				return typeof(int);
 			}
-			else if (dt == DataTypeType.NN_DataType_INTEGER64_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER64_Type)
+			else if (dt == DataTypeType.int64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER64_Type)
 			{
 				return typeof(long);
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED8_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED8_Type)
+			else if (dt == DataTypeType.uint8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED8_Type)
 			{
 				return typeof(byte);
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED16_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type)
+			else if (dt == DataTypeType.uint16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type)
 			{
 				return typeof(ushort);
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED32_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED32_Type)
+			else if (dt == DataTypeType.uint32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED32_Type)
 			{
 				return typeof(uint);
 			}
-			else if (dt == DataTypeType.NN_DataType_UNSIGNED64_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED64_Type)
+			else if (dt == DataTypeType.uint64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED64_Type)
 			{
 				return typeof(ulong);
 			}
-			else if (dt == DataTypeType.NN_DataType_REAL32_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL32_Type)
+			else if (dt == DataTypeType.real32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL32_Type)
 			{
 				return typeof(float);
 			}
-			else if (dt == DataTypeType.NN_DataType_REAL64_Type || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL64_Type)
+			else if (dt == DataTypeType.real64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL64_Type)
 			{
 				return typeof(double);
 			}
-			else if (dt == DataTypeType.NN_DataType_STRING_Type || dt == DataTypeType.NN_DataType_USTRING_Type)
+			else if (dt == DataTypeType.visibleString || dt == DataTypeType.NN_DataType_USTRING_Type)
 			{
 				return typeof(string);
 			}
@@ -583,7 +583,7 @@ namespace CalreTra.TcDriveManagerLib
 			{
 				// Only STRING data has a variable length here; every other type is sized from its
 				// definition. USTRING does not take this branch.
-				if (this.itemDEFs[0].dataType == (byte)DataTypeType.NN_DataType_STRING_Type)
+				if (this.itemDEFs[0].dataType == (byte)DataTypeType.visibleString)
 				{
 					byteSize += this.itemDATAs[0].dataByteArr.Length;
 				}
@@ -654,7 +654,7 @@ namespace CalreTra.TcDriveManagerLib
 		/// Builds a single-value entry with one definition and one zeroed data array of one value's
 		/// width. Its size field stays 0 until UpdateItemByteSize or GetBytes runs.
 		/// </summary>
-		public static NAMEPLATE_ITEM New1DItem(Encoding encoding, string name, DataTypeType datatypeEnum, DataSheetDataUnitType unitSiNumeratorEnum = DataSheetDataUnitType.NONE, DataSheetDataUnitType unitSiDenominatorEnum = DataSheetDataUnitType.NONE, int nDecimals = 0, NAMEPLATE_ITEM_REQUIRED required = NAMEPLATE_ITEM_REQUIRED.Mandatory, NAMEPLATE_ITEM_GROUP group = NAMEPLATE_ITEM_GROUP.Basic)
+		public static NAMEPLATE_ITEM New1DItem(Encoding encoding, string name, DataTypeType datatypeEnum, DataSheetDataUnitType unitSiNumeratorEnum = DataSheetDataUnitType.none, DataSheetDataUnitType unitSiDenominatorEnum = DataSheetDataUnitType.none, int nDecimals = 0, NAMEPLATE_ITEM_REQUIRED required = NAMEPLATE_ITEM_REQUIRED.Mandatory, NAMEPLATE_ITEM_GROUP group = NAMEPLATE_ITEM_GROUP.Basic)
 		{
 			NAMEPLATE_ITEM item = new NAMEPLATE_ITEM(encoding, name);
 			NAMEPLATE_ITEM_DEF dEF = new NAMEPLATE_ITEM_DEF(datatypeEnum, unitSiNumeratorEnum, unitSiDenominatorEnum, nDecimals);
@@ -679,28 +679,28 @@ namespace CalreTra.TcDriveManagerLib
 			{
 				case DataNameType.DriveManufacturer:
 				case DataNameType.DriveName:
-				case DataNameType.OrderNumber:
+				case DataNameType.OrderCode:
 				case DataNameType.ManufacturerSpecificInformation:
 					// Only ManufacturerSpecificInformation among these is optional.
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_STRING_Type, required: nametype == DataNameType.ManufacturerSpecificInformation ? NAMEPLATE_ITEM_REQUIRED.Optional : NAMEPLATE_ITEM_REQUIRED.Mandatory);
-				case DataNameType.SerialNumber:
-					return New1DItem(encoding, "Serial#", DataTypeType.NN_DataType_STRING_Type);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.visibleString, required: nametype == DataNameType.ManufacturerSpecificInformation ? NAMEPLATE_ITEM_REQUIRED.Optional : NAMEPLATE_ITEM_REQUIRED.Mandatory);
+				case DataNameType.SerialNr:
+					return New1DItem(encoding, "Serial#", DataTypeType.visibleString);
 				case DataNameType.DateOfManufacturing:
 				case DataNameType.LastModificationDate:
 				case DataNameType.LastServiceDate:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Amps_A, DataSheetDataUnitType.NONE, -2);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
 				case DataNameType.ProductLine:
 				case DataNameType.ProductType:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED8_Type);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint8);
 				case DataNameType.ControlFirmwareRevision:
 				case DataNameType.Unrms:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.V, DataSheetDataUnitType.NONE, 0);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
 				case DataNameType.RatedPrimaryInputFrequency:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.V, DataSheetDataUnitType.Second, 0);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.second, 0);
 				case DataNameType.RatedPowerUnitCurrent:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Nm, DataSheetDataUnitType.NONE, 0);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, 0);
 				case DataNameType.RatedSlipFrequencyAtFullLoad:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Nm, DataSheetDataUnitType.Amps_A, -3);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.ampere, -3);
 				case DataNameType.GainQuantityExchange:
 					// Table presets set the row and column counts directly and allocate each row
 					// with room for every column, zero-filled.
@@ -709,14 +709,14 @@ namespace CalreTra.TcDriveManagerLib
 					// check.
 					MAX_IqQuantityExchange.dataRowNr = 2;
 					MAX_IqQuantityExchange.dataColNr = 10;
-					NAMEPLATE_ITEM_DEF IDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.Amps_A, DataSheetDataUnitType.NONE, -2);
+					NAMEPLATE_ITEM_DEF IDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
 					MAX_IqQuantityExchange.itemDEFs.Add(IDEF);
 					MAX_IqQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[IDEF.GetDataByteSize(MAX_IqQuantityExchange.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF NDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.Nm, DataSheetDataUnitType.NONE, -3);
+					NAMEPLATE_ITEM_DEF NDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, -3);
 					MAX_IqQuantityExchange.itemDEFs.Add(NDEF);
 					MAX_IqQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -724,24 +724,24 @@ namespace CalreTra.TcDriveManagerLib
 					});
 					return MAX_IqQuantityExchange;
 				case DataNameType.MaximumLimitOfFieldWeakening:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.V, DataSheetDataUnitType.rpm, -4);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.revolutionsminuterpm, -4);
 				case DataNameType.RatedAirGapFlux:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Ohm, DataSheetDataUnitType.NONE, -1);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.ohm, DataSheetDataUnitType.none, -1);
 				case DataNameType.MaximumPhaseCurrent:
 				case DataNameType.MaximumDCbusVoltages:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Henry, DataSheetDataUnitType.NONE, -4);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.henry, DataSheetDataUnitType.none, -4);
 				case DataNameType.MaximumLeQ:
 					NAMEPLATE_ITEM MaximumLeQuantityExchange = new NAMEPLATE_ITEM(encoding, "Lq(i)");
 					MaximumLeQuantityExchange.dataRowNr = 2;
 					MaximumLeQuantityExchange.dataColNr = 10;
-					NAMEPLATE_ITEM_DEF MAXLeDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.Amps_A, DataSheetDataUnitType.NONE, -2);
+					NAMEPLATE_ITEM_DEF MAXLeDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
 					MaximumLeQuantityExchange.itemDEFs.Add(MAXLeDEF);
 					MaximumLeQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[MAXLeDEF.GetDataByteSize(MaximumLeQuantityExchange.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF MAXNDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.Henry, DataSheetDataUnitType.NONE, -4);
+					NAMEPLATE_ITEM_DEF MAXNDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.henry, DataSheetDataUnitType.none, -4);
 					MaximumLeQuantityExchange.itemDEFs.Add(MAXNDEF);
 					MaximumLeQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -749,29 +749,29 @@ namespace CalreTra.TcDriveManagerLib
 					});
 					return MaximumLeQuantityExchange;
 				case DataNameType.RatedPower:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.rpm, DataSheetDataUnitType.NONE, 2);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none, 2);
 				case DataNameType.RequiredPower:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.kgm2, DataSheetDataUnitType.NONE, -7);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.momentofinertia, DataSheetDataUnitType.none, -7);
 				case DataNameType.Acceleration:
 				case DataNameType.Deceleration:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.DegreeCelsius, DataSheetDataUnitType.NONE);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none);
 				case DataNameType.Torque:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Second, DataSheetDataUnitType.NONE, -1);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.second, DataSheetDataUnitType.none, -1);
 				case DataNameType.MaximumSpeedControllerUpperLimit:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Hour, DataSheetDataUnitType.NONE, -1);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.hour, DataSheetDataUnitType.none, -1);
 				case DataNameType.MaximumFrequencyLimit:
 					NAMEPLATE_ITEM FreqLimit = new NAMEPLATE_ITEM(encoding, "NnUnrms");
 					FreqLimit.dataRowNr = 2;
 					FreqLimit.dataColNr = 2;
 					FreqLimit.DefinedRequirement = NAMEPLATE_ITEM_REQUIRED.Optional;
-					NAMEPLATE_ITEM_DEF FDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.V, DataSheetDataUnitType.NONE, 0);
+					NAMEPLATE_ITEM_DEF FDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
 					FreqLimit.itemDEFs.Add(FDEF);
 					FreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[FDEF.GetDataByteSize(FreqLimit.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF NRMSDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.rpm, DataSheetDataUnitType.NONE, 0);
+					NAMEPLATE_ITEM_DEF NRMSDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none, 0);
 					FreqLimit.itemDEFs.Add(NRMSDEF);
 					FreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -783,14 +783,14 @@ namespace CalreTra.TcDriveManagerLib
 					MinFreqLimit.dataRowNr = 2;
 					MinFreqLimit.dataColNr = 2;
 					MinFreqLimit.DefinedRequirement = NAMEPLATE_ITEM_REQUIRED.Optional;
-					NAMEPLATE_ITEM_DEF MF1DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.V, DataSheetDataUnitType.NONE, 0);
+					NAMEPLATE_ITEM_DEF MF1DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
 					MinFreqLimit.itemDEFs.Add(MF1DEF);
 					MinFreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[MF1DEF.GetDataByteSize(MinFreqLimit.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF MF2DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.Nm, DataSheetDataUnitType.NONE, 0);
+					NAMEPLATE_ITEM_DEF MF2DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, 0);
 					MinFreqLimit.itemDEFs.Add(MF2DEF);
 					MinFreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -798,38 +798,38 @@ namespace CalreTra.TcDriveManagerLib
 					});
 					return MinFreqLimit;
 				case DataNameType.ControlType:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED8_Type, required: NAMEPLATE_ITEM_REQUIRED.Optional);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint8, required: NAMEPLATE_ITEM_REQUIRED.Optional);
 				case DataNameType.BrakeState:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED8_Type, required: NAMEPLATE_ITEM_REQUIRED.Optional, group: NAMEPLATE_ITEM_GROUP.Brake);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint8, required: NAMEPLATE_ITEM_REQUIRED.Optional, group: NAMEPLATE_ITEM_GROUP.Brake);
 				case DataNameType.BrakeIStatic:
 				case DataNameType.BrakeIDynamic:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.V, DataSheetDataUnitType.NONE, 0, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
 				case DataNameType.BrakeIN:
 				case DataNameType.BrakeResistance:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Amps_A, DataSheetDataUnitType.NONE, -2, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
 				case DataNameType.BrakeFiringAngle:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Nm, DataSheetDataUnitType.NONE, 0, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, 0, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
 				case DataNameType.BrakeIH:
 				case DataNameType.BrakeTokenAvailable:
-				case DataNameType.BrakeApplicationTime:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED16_Type, DataSheetDataUnitType.Second, DataSheetDataUnitType.NONE, -1, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
+				case DataNameType.TBrakeOn:
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.second, DataSheetDataUnitType.none, -1, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
 				case DataNameType.TemperatureSensorCount:
-					return New1DItem(encoding, nametype.ToString(), DataTypeType.NN_DataType_UNSIGNED8_Type, required: NAMEPLATE_ITEM_REQUIRED.Optional, group: NAMEPLATE_ITEM_GROUP.TemperatureSensor);
-				case DataNameType.TemperatureSensorResistance:
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint8, required: NAMEPLATE_ITEM_REQUIRED.Optional, group: NAMEPLATE_ITEM_GROUP.TemperatureSensor);
+				case DataNameType.TempSensorRT:
 					// Row 0 is signed so that it can hold values below zero. Row 1 is unsigned.
 					NAMEPLATE_ITEM R = new NAMEPLATE_ITEM(encoding, "TempSensorR(T)");
 					R.dataRowNr = 2;
 					R.dataColNr = 10;
 					R.DefinedRequirement = NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn;
 					R.Group = NAMEPLATE_ITEM_GROUP.TemperatureSensor;
-					NAMEPLATE_ITEM_DEF RDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type, DataSheetDataUnitType.DegreeCelsius, DataSheetDataUnitType.NONE, -1);
+					NAMEPLATE_ITEM_DEF RDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type, DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none, -1);
 					R.itemDEFs.Add(RDEF);
 					R.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[RDEF.GetDataByteSize(R.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF TDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.Ohm, DataSheetDataUnitType.NONE, 0);
+					NAMEPLATE_ITEM_DEF TDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.ohm, DataSheetDataUnitType.none, 0);
 					R.itemDEFs.Add(TDEF);
 					R.itemDATAs.Add(new NAMEPLATE_DATA()
 					{

@@ -12,7 +12,6 @@ namespace CalreTra.TcDriveManagerLib
 
     using TcBaseData;
 
-    using Xml.Common.XMLServices.Parser.XmlParser;
 
     /// <summary>
     /// NC Axis parameter list

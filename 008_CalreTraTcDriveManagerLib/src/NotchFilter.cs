@@ -39,9 +39,9 @@ namespace CalreTra.TcDriveManagerLib {
         }
 
         static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new DoubleParameterDefinition("Frequency", "Frequency", UnitType.Unit_Frequency, "", ""),
-            new DoubleParameterDefinition("Bandwidth", "Bandwidth", UnitType.Unit_Frequency, "", ""),
-            new DoubleParameterDefinition("Depth", "Depth [dB]", UnitType.Unit_None, "", "")
+            new DoubleParameterDefinition("Frequency", "Frequency", UnitType.FREQUENCY, "", ""),
+            new DoubleParameterDefinition("Bandwidth", "Bandwidth", UnitType.FREQUENCY, "", ""),
+            new DoubleParameterDefinition("Depth", "Depth [dB]", UnitType.SCALAR, "", "")
         };
 
     }

@@ -10,7 +10,6 @@ using Tc2AIWrapper;
 using TwinCAT.Ads;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveBaseExt;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -322,11 +322,11 @@ namespace CalreTra.TcDriveManagerLib
         #region Fields
         private static readonly ParameterDefinition[] parameterDefinition =
             {
-                new IntParameterDefinition(DriveManagerParaNames.Modulo_IsOn, "IsModuloOn", UnitType.Number, "", ""),
-                new IntParameterDefinition(DriveManagerParaNames.Modulo_DataStorage, "ModuloDataStorage", UnitType.Number, "", ""),
-                new DoubleParameterDefinition(DriveManagerParaNames.Modulo_Value, "ModuloValue", UnitType.Number, "", ""),
-                new DoubleParameterDefinition(DriveManagerParaNames.Modulo_MinPositionRange, "MinPosRangeLimit", UnitType.Number, "", ""),
-                new DoubleParameterDefinition(DriveManagerParaNames.Modulo_MaxPositionRange, "MaxPosRangeLimit", UnitType.Number, "", ""),
+                new IntParameterDefinition(DriveManagerParaNames.Modulo_IsOn, "IsModuloOn", UnitType.SCALAR, "", ""),
+                new IntParameterDefinition(DriveManagerParaNames.Modulo_DataStorage, "ModuloDataStorage", UnitType.SCALAR, "", ""),
+                new DoubleParameterDefinition(DriveManagerParaNames.Modulo_Value, "ModuloValue", UnitType.SCALAR, "", ""),
+                new DoubleParameterDefinition(DriveManagerParaNames.Modulo_MinPositionRange, "MinPosRangeLimit", UnitType.SCALAR, "", ""),
+                new DoubleParameterDefinition(DriveManagerParaNames.Modulo_MaxPositionRange, "MaxPosRangeLimit", UnitType.SCALAR, "", ""),
             };
         #endregion
 
@@ -461,11 +461,11 @@ namespace CalreTra.TcDriveManagerLib
         #region Fields
         private static readonly ParameterDefinition[] parameterDefinition =
             {
-                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_Value_Online_n, "Activated position offset", UnitType.Number, "", ""),
-                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_Storage_Online_n, "Activated source", UnitType.Number, "", ""),
-                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_NewValue_n, "New position offset", UnitType.Number, "", ""),
-                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_NewStorage_n, "New source", UnitType.Number, "", ""),
-                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_Delta_n, "Position offset delta", UnitType.Number, "", ""),
+                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_Value_Online_n, "Activated position offset", UnitType.SCALAR, "", ""),
+                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_Storage_Online_n, "Activated source", UnitType.SCALAR, "", ""),
+                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_NewValue_n, "New position offset", UnitType.SCALAR, "", ""),
+                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_NewStorage_n, "New source", UnitType.SCALAR, "", ""),
+                new IntParameterDefinition(DriveManagerParaNames.PositionOffset_Delta_n, "Position offset delta", UnitType.SCALAR, "", ""),
             };
         #endregion
 
@@ -588,9 +588,9 @@ namespace CalreTra.TcDriveManagerLib
         #region Fields
         private static readonly ParameterDefinition[] parameterDefinition =
             {
-                new IntParameterDefinition(DriveManagerParaNames.ASM_EnableAccelerationControl, "EnableAccelerationControl", UnitType.Number, "",""),
-                new IntParameterDefinition(DriveManagerParaNames.ASM_EnableSlipCompensation, "EnableSlipCompensation", UnitType.Number, "",""),
-                new IntParameterDefinition(DriveManagerParaNames.ASM_EnableStallProtectionControl, "EnableStallProtectionControl", UnitType.Number, "",""),
+                new IntParameterDefinition(DriveManagerParaNames.ASM_EnableAccelerationControl, "EnableAccelerationControl", UnitType.SCALAR, "",""),
+                new IntParameterDefinition(DriveManagerParaNames.ASM_EnableSlipCompensation, "EnableSlipCompensation", UnitType.SCALAR, "",""),
+                new IntParameterDefinition(DriveManagerParaNames.ASM_EnableStallProtectionControl, "EnableStallProtectionControl", UnitType.SCALAR, "",""),
             };
         #endregion
 

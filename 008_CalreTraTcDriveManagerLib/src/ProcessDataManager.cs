@@ -1,7 +1,4 @@
-using Privalix.TcDriveBase;
 using Privalix.TcDriveCommon;
-using Privalix.TcDriveManagerLib;
-using CalreTra.DriveBase;
 using CalreTra.TcBaseData;
 using System;
 using System.Collections.Generic;
@@ -10,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Linq;
 using TCatSysManagerLib;
-using IDriveTree = Privalix.TcDriveBase.IDriveTree;
 
 namespace CalreTra.TcDriveManagerLib
 {

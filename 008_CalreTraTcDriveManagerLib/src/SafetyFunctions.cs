@@ -30,7 +30,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         internal static readonly ParameterDefinition[] parameterDefinition =
             {
-                new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SS1DelayTime, "SS1 time to STO",  UnitType.Second, "t_SS1")
+                new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SS1DelayTime, "SS1 time to STO",  UnitType.TIME, "t_SS1")
             };
         
         /// <summary>

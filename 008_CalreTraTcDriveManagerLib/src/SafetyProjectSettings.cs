@@ -20,10 +20,10 @@ namespace CalreTra.TcDriveManagerLib
         /// to which parameter.
         /// </summary>
         internal static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPSingleturnPosUL  , "SLP singleturn upper limit", UnitType.AxisPos, "s_SLP_UL", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPSingleturnPosLL  , "SLP singleturn lower limit", UnitType.AxisPos, "s_SLP_LL", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPMultiturnPosUL  , "SLP multiturn upper limit", UnitType.AxisPos, "s_SLP_UL", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPMultiturnPosLL  , "SSR multiturn lower limit", UnitType.AxisPos, "s_SLP_LL", "", null)
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPSingleturnPosUL  , "SLP singleturn upper limit", UnitType.GENERAL_POSITION, "s_SLP_UL", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPSingleturnPosLL  , "SLP singleturn lower limit", UnitType.GENERAL_POSITION, "s_SLP_LL", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPMultiturnPosUL  , "SLP multiturn upper limit", UnitType.GENERAL_POSITION, "s_SLP_UL", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLPMultiturnPosLL  , "SSR multiturn lower limit", UnitType.GENERAL_POSITION, "s_SLP_LL", "", null)
         };
 
         public SafetyFunctionSLP()
@@ -260,8 +260,8 @@ namespace CalreTra.TcDriveManagerLib
         /// Row 0 is the maximum and row 1 is the minimum. checkParameter depends on this order.
         /// </summary>
         internal static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSRMaximumValue  , "SSR velocity upper limit", UnitType.AxisVelocityRotRel, "n_SSR_UL", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSRMinimumValue  , "SSR velocity lower limit", UnitType.AxisVelocityRotRel, "n_SSR_LL", "", null)
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSRMaximumValue  , "SSR velocity upper limit", UnitType.ROT_VELOCITY, "n_SSR_UL", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSRMinimumValue  , "SSR velocity lower limit", UnitType.ROT_VELOCITY, "n_SSR_LL", "", null)
         };
 
         public SafetyFunctionSSR()
@@ -406,8 +406,8 @@ namespace CalreTra.TcDriveManagerLib
     public class SafetyFunctionSSM : SafetyFunction
     {
         internal static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSMMaximumValue  , "SSM velocity upper limit", UnitType.AxisVelocityRotRel, "n_SSM_UL", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSMMinimumValue  , "SSM velocity lower limit", UnitType.AxisVelocityRotRel, "n_SSM_LL", "", null)
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSMMaximumValue  , "SSM velocity upper limit", UnitType.ROT_VELOCITY, "n_SSM_UL", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SSMMinimumValue  , "SSM velocity lower limit", UnitType.ROT_VELOCITY, "n_SSM_LL", "", null)
         };
 
         public SafetyFunctionSSM()
@@ -547,8 +547,8 @@ namespace CalreTra.TcDriveManagerLib
     public class SafetyFunctionSLS : SafetyFunction
     {
         internal static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLSMaximumValue  , "SLS velocity upper limit", UnitType.AxisVelocityRotRel, "n_SLS_UL", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLSMinimumValue  , "SLS velocity lower limit", UnitType.AxisVelocityRotRel, "n_SLS_LL", "", null)
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLSMaximumValue  , "SLS velocity upper limit", UnitType.ROT_VELOCITY, "n_SLS_UL", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SLSMinimumValue  , "SLS velocity lower limit", UnitType.ROT_VELOCITY, "n_SLS_LL", "", null)
         };
 
         public SafetyFunctionSLS()
@@ -693,9 +693,9 @@ namespace CalreTra.TcDriveManagerLib
         /// Row 0 is the delay and rows 1 and 2 are the window. checkParameter uses these indices.
         /// </summary>
         internal static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SS2DelayTime  , "SS2 time to SOS", UnitType.Second, "t_SS2", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SOSPositivePositionZeroWindow  , "SOS position upper limit", UnitType.AxisPos, "s_Zero_SOS_UL", "", null),
-            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SOSNegativePositionZeroWindow  , "SOS position lower limit", UnitType.AxisPos, "s_Zero_SOS_LL", "", null)
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SS2DelayTime  , "SS2 time to SOS", UnitType.TIME, "t_SS2", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SOSPositivePositionZeroWindow  , "SOS position upper limit", UnitType.GENERAL_POSITION, "s_Zero_SOS_UL", "", null),
+            new DoubleParameterDefinition(DriveManagerParaNames.SafetyFunction_SOSNegativePositionZeroWindow  , "SOS position lower limit", UnitType.GENERAL_POSITION, "s_Zero_SOS_LL", "", null)
         };
 
         public SafetyFunctionSS2wSOS()

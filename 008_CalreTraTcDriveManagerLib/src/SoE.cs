@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading.Tasks;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using Tc2_Ads2;
 using TwinCAT.Ads;
 using System.Threading;
 using Privalix.TcMbxGateway;

@@ -2,10 +2,8 @@ namespace CalreTra.TcDriveManagerLib
 {
 	using System;
 	using CalreTra.TcDriveManagerLib;
-	using CalreTra.TcLinkCommonClient;
 	using CalreTra.TcBaseData;
 	using System.Collections.Generic;
-	using CalreTra.TcDriveCommon;
 	/// <summary>
 	/// Wraps one drive tree node for automation calls. Every method returns a numeric code: 1 when
 	/// DrvLogic or the tree node is missing or the node is not the required kind, 2 when an

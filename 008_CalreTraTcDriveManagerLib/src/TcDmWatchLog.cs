@@ -1,9 +1,6 @@
-using CalreTra.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mb = CalreTra.TcMbx.Base;
-using TcMbx = CalreTra.TcMbx;
 using System.Globalization;
 using System.Xml.Linq;
 using System.Xml;

@@ -1,10 +1,7 @@
-using Privalix.TcDriveCommon.CommandManagement;
-using Privalix.TcDriveCommon.Diag;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveManagerLib.Contracts.v1x0;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,36 +33,36 @@ namespace CalreTra.TcDriveManagerLib
         {
             if (dsparas != null)
             {
-                FeedbackParameterType feedbackKind = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.FB_KIND);
+                FeedbackParameterType feedbackKind = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.Kind);
                 if (feedbackKind == null)
                 {
                     feedbackKind = new FeedbackParameterType()
                     {
-                        Name = FeedbackDataNameType.FB_KIND,
+                        Name = FeedbackDataNameType.Kind,
                         Data = new DataType()
                     };
                     feedbackKind.Data.type = DataTypeType.ENUM;
                     feedbackKind.Data.Value = ((int)eFbKind).ToString();
                     dsparas.Add(feedbackKind);
                 }
-                FeedbackParameterType feedbackAbsInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.FB_ABSOLUTEPOSITIONINTERFACETYPE);
+                FeedbackParameterType feedbackAbsInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.AbsolutePositionInterface);
                 if (feedbackAbsInterfaceType == null)
                 {
                     feedbackAbsInterfaceType = new FeedbackParameterType()
                     {
-                        Name = FeedbackDataNameType.FB_ABSOLUTEPOSITIONINTERFACETYPE,
+                        Name = FeedbackDataNameType.AbsolutePositionInterface,
                         Data = new DataType()
                     };
                     feedbackAbsInterfaceType.Data.type = DataTypeType.ENUM;
                     feedbackAbsInterfaceType.Data.Value = ((int)absInterfaceType).ToString();
                     dsparas.Add(feedbackAbsInterfaceType);
                 }
-                FeedbackParameterType feedbackRelInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.FB_RELATIVEPOSITIONINTERFACETYPE);
+                FeedbackParameterType feedbackRelInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.RelativePositionInterface);
                 if (feedbackRelInterfaceType == null)
                 {
                     feedbackRelInterfaceType = new FeedbackParameterType()
                     {
-                        Name = FeedbackDataNameType.FB_RELATIVEPOSITIONINTERFACETYPE,
+                        Name = FeedbackDataNameType.RelativePositionInterface,
                         Data = new DataType()
                     };
                     feedbackRelInterfaceType.Data.type = DataTypeType.ENUM;
@@ -201,9 +198,9 @@ namespace CalreTra.TcDriveManagerLib
 
                 //正旋 带 绝对值 编码器的标准机 无论限制是什么，都应该小于机械最大转速
                 if ((
-                     (fbModel.Kind == KindType.ABSOLUTE && (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS))
+                     (fbModel.Kind == KindType.Item0Rotatory && (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator))
                      ||
-                     (fbModel.Kind == KindType.INCREMETAL && syncModel.ConstructType == ConstrTypeType.HYBRID_T1628)
+                     (fbModel.Kind == KindType.Item1Linear && syncModel.ConstructType == ConstrTypeType.SyncLin)
                     ))
                 {
                     vmax = GetMinNullableDouble(vmax, vMaxFb);
@@ -228,9 +225,9 @@ namespace CalreTra.TcDriveManagerLib
                     if (vMaxDrvByVdcUdc > double.Epsilon)
                     {
                         if ((
-                             (fbModel.Kind == KindType.ABSOLUTE && (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS))
+                             (fbModel.Kind == KindType.Item0Rotatory && (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator))
                              ||
-                             (fbModel.Kind == KindType.INCREMETAL && syncModel.ConstructType == ConstrTypeType.HYBRID_T1628)
+                             (fbModel.Kind == KindType.Item1Linear && syncModel.ConstructType == ConstrTypeType.SyncLin)
                             ))
                         {
                             vmax = GetMinNullableDouble(vmax, vMaxDrvByVdcUdc);
@@ -243,7 +240,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // For standard construct types the SI application speed is converted to rpm; for
                 // other types it is used as given.
-                double? maxAppSpeed = (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                double? maxAppSpeed = (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                 vmax = GetMinNullableDouble(vmax, maxAppSpeed);
             }
 
@@ -351,7 +348,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (vMaxFb > double.Epsilon)
                     {
                         //正旋 带 绝对值 编码器的标准机 无论限制是什么，都应该小于机械最大转速
-                        if (((fbModel.Kind == KindType.ABSOLUTE && bldcModel.ConstructType == ConstrTypeType.BLDC) || (fbModel.Kind == KindType.INCREMETAL && bldcModel.ConstructType == ConstrTypeType.BLDC_IRON_FREE))
+                        if (((fbModel.Kind == KindType.Item0Rotatory && bldcModel.ConstructType == ConstrTypeType.BLDCRot) || (fbModel.Kind == KindType.Item1Linear && bldcModel.ConstructType == ConstrTypeType.BLDCRot))
                             )
                         {
                             vmax = GetMinNullableDouble(vmax, vMaxFb);
@@ -362,7 +359,7 @@ namespace CalreTra.TcDriveManagerLib
 
             if (load.MaxApplicationSpeed > 0)
             {
-                double? maxAppSpeed = (bldcModel.ConstructType == ConstrTypeType.BLDC) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                double? maxAppSpeed = (bldcModel.ConstructType == ConstrTypeType.BLDCRot) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                 vmax = GetMinNullableDouble(vmax, maxAppSpeed);
             }
             return vmax;
@@ -376,11 +373,11 @@ namespace CalreTra.TcDriveManagerLib
         protected virtual double? GetNcPositionUnitConvertFactor(IDriveTree drvTree, SynchronAcMotorModel syncModel)
         {
             double? mPerRpmRes = null;
-            if (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS)
+            if (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator)
             {
                 mPerRpmRes = 60;
             }
-            else if (syncModel.ConstructType == ConstrTypeType.HYBRID_T1628)
+            else if (syncModel.ConstructType == ConstrTypeType.SyncLin)
             {
                 var drvRoot = IDriveTreeHelper.GetRootDMDrive(drvTree);
                 var orderCode = drvRoot.DataBaseType.OrderCode;
@@ -460,7 +457,7 @@ namespace CalreTra.TcDriveManagerLib
                 ncwrapper.SetParameter(NcAxisDefWrapper.Encoder_EncParam_ModuloFactor, NcAxisDefWrapper.NCWhichValue.NewValue, axisMainRet.NcEncModuloFactor.Value);
             }
 
-            bool selected = axisMainInput.MotorModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS;
+            bool selected = axisMainInput.MotorModel.ConstructType == ConstrTypeType.SyncLinActuator;
             // The extra encoder entries are shown when the old reference system was absolute and
             // the new one differs, or always for linear synchronous motors.
             bool visible = (axisMainRet.NcEncReferenceSystem != oldMaxRefSystem && oldMaxRefSystem == AxisMainResult.AbsoluteNcEncReferenceSystem);
@@ -595,7 +592,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                         double dVLimitTmp = ncwrapper.MotorVLimitForNc ?? 0;
-                        if (syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS)
+                        if (syncModel.ConstructType == ConstrTypeType.SyncLinActuator)
                         {
                             dVLimitTmp = ncwrapper.MotorVLimitForNc ?? 0;
                         }
@@ -612,7 +609,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         ncwrapper.MotorVmaxForNc = Math.Round(dVLimitTmp, 3);
 
-                        ncwrapper.MotorVeloUnit = (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS) ? "rpm" : "m/s";
+                        ncwrapper.MotorVeloUnit = (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator) ? "rpm" : "m/s";
 
                         double? mPerRpmRes = GetNcPositionUnitConvertFactor(drvTree, syncModel);
                         if (mPerRpmRes != null)
@@ -638,13 +635,13 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (load.MaxApplicationSpeed > 0)
                         {
-                            double maxAppSpeed = (asyncModel.ConstructType == ConstrTypeType.SPINDLE) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                            double maxAppSpeed = (asyncModel.ConstructType == ConstrTypeType.AsyncRot) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                             dAsyMechMaxSpeed = Math.Min(dAsyMechMaxSpeed, maxAppSpeed);
                         }
 
                         ncwrapper.MotorVmaxForNc = Math.Round(dAsyMechMaxSpeed, 3);
                         ncwrapper.MotorVThermalMaxForNc = ncwrapper.MotorVmaxForNc;
-                        ncwrapper.MotorVeloUnit = (asyncModel.ConstructType == ConstrTypeType.SPINDLE) ? "rpm" : "m/s";
+                        ncwrapper.MotorVeloUnit = (asyncModel.ConstructType == ConstrTypeType.AsyncRot) ? "rpm" : "m/s";
 
                         // The asynchronous maximum is taken as rpm and divided by 60, even for
                         // construct types whose unit is shown as m/s.
@@ -656,7 +653,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         return nGearFactor > double.Epsilon;
                     }
-                    else if (bldcModel != null && bldcModel.ConstructType == ConstrTypeType.BLDC)
+                    else if (bldcModel != null && bldcModel.ConstructType == ConstrTypeType.BLDCRot)
                     {
                         ncwrapper.MotorVLimitForNc = GetBLDCMotorVLimitInRpmOrMpersForNc(bldcModel, umain, dmFeedback, load, angularVeloUnit);
                         ncwrapper.MotorVThermalMaxForNc = bldcModel.GetMotorVThermalMaxForNcInRpm(umain);
@@ -695,8 +692,8 @@ namespace CalreTra.TcDriveManagerLib
                                     if (dFbVmaxInRpm > double.Epsilon)
                                     {
                                         if (
-                                            (fbModel.Kind == KindType.ABSOLUTE && rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ||
-                                            (fbModel.Kind == KindType.INCREMETAL && rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_TermIndex) //增量编码器里面还涉及index脉冲的最大转速限值
+                                            (fbModel.Kind == KindType.Item0Rotatory && rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ||
+                                            (fbModel.Kind == KindType.Item1Linear && rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) //增量编码器里面还涉及index脉冲的最大转速限值
                                         )
                                         {
                                             motorVmaxForNc = Math.Min(motorVmaxForNc, dFbVmaxInRpm);
@@ -707,21 +704,21 @@ namespace CalreTra.TcDriveManagerLib
 
                             if (load.MaxApplicationSpeed > 0)
                             {
-                                double maxAppSpeed = (rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                                double maxAppSpeed = (rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                                 motorVmaxForNc = Math.Min(motorVmaxForNc, maxAppSpeed);
                             }
 
                             ncwrapper.MotorVmaxForNc = Math.Round(motorVmaxForNc, 3);
-                            ncwrapper.MotorVeloUnit = (rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ? "rpm" : "m/s";
+                            ncwrapper.MotorVeloUnit = (rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ? "rpm" : "m/s";
 
                             // Only STEPPER_ASycSER_MOTOR gets an NC velocity; other stepper types
                             // get 0 and so return false.
-                            nGearFactor = (rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ? (motorVmaxForNc * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide)) : 0;
+                            nGearFactor = (rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ? (motorVmaxForNc * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide)) : 0;
 
                             nGearFactor = Math.Round(nGearFactor, 3);
 
                             double? currVeloRef = (
-                                rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ?
+                                rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ?
                                 ((double)dRefMotorSpeedInRpmOrMperS) * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide) :
                                 0;
                             currVeloRef = Math.Round(currVeloRef.Value, 3);

@@ -117,17 +117,17 @@ namespace CalreTra.TcDriveManagerLib {
         private static readonly Privalix.TcDriveCommon.Systems.ParameterDefinition[] parameterDefinition = new Privalix.TcDriveCommon.Systems.ParameterDefinition[]
         {
             new Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("UmainsPeakVoltage", 
-                "Max. rectified mains voltage", Privalix.TcDriveCommon.Systems.UnitType.Voltage, "U"),
+                "Max. rectified mains voltage", Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
             new Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupply_DcLinkVoltage_Online", 
-                "Actual DC Link voltage", Privalix.TcDriveCommon.Systems.UnitType.Voltage, "U"),
+                "Actual DC Link voltage", Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
             new Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorSwitchOnVoltageThreshold", 
-                "Switch-On voltage threshold", Privalix.TcDriveCommon.Systems.UnitType.Voltage, "U"),
+                "Switch-On voltage threshold", Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
             new Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("PowerSupplyRegeneratorSwitchOffVoltageThreshold", 
-                "Voltage threshold max. power", Privalix.TcDriveCommon.Systems.UnitType.Voltage, "U"),
+                "Voltage threshold max. power", Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, "U"),
             new Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("EnergyStoredInDcLink", 
-                "DCLink energy", Privalix.TcDriveCommon.Systems.UnitType.WattHour, "Wh"),
+                "DCLink energy", Privalix.TcDriveCommon.Systems.UnitType.ENERGY, "Wh"),
             new Privalix.TcDriveCommon.Systems.DoubleParameterDefinition("EnergyFeedbackToMains", 
-                "Recovery energy", Privalix.TcDriveCommon.Systems.UnitType.WattHour, "Wh")
+                "Recovery energy", Privalix.TcDriveCommon.Systems.UnitType.ENERGY, "Wh")
         };
 
         public RegenEnergyManagementType() 

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 using Privalix.TcDriveCommon;
-using Privalix.TcMotionPipeFacility;
 using CalreTra.TcDriveBase;
-using CalreTra.TcCfgBase;
-using CalreTra.TcSysManExt;
-using CalreTra.TcSupportLib;
 using CalreTra.TcBaseData;
-using FileOperations;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -1,9 +1,7 @@
 using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 using Privalix.TcDriveCommon;
-using Privalix.TcMotionPipeFacility;
 using CalreTra.TcDriveBase;
-using CalreTra.TcCfgBase;
 
 
 namespace CalreTra.TcDriveManagerLib

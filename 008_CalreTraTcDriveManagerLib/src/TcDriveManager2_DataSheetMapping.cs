@@ -5,11 +5,8 @@ using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.FcnParse;
-using Privalix.TcDriveManager;
 using CalreTra.TcDriveBase;
-using CalreTra.TcCfgBase;
 using CalreTra.TcBaseData;
-using Privalix.TcDriveManagerLib;
 
 namespace CalreTra.TcDriveManagerLib
 {

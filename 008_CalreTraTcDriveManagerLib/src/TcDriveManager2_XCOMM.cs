@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
-using Privalix.TcDriveManager;
 using CalreTra.TcDriveBase;
-using CalreTra.TcCfgBase;
 using CalreTra.TcBaseData;
-using Community;
-using Privalix.TcDriveManagerLib;
-using CalreTra.TcSysManExt;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -8,8 +8,7 @@ using TwinCAT.Ads;
 using System.IO.Compression;
 using BK = CalreTra;
 using System.IO;
-using CalreTra.TcDriveCommon;
-using TwinCAT.NcAxisWrapper;
+using Privalix.TcDriveCommon;
 using System.Collections;
 
 namespace CalreTra.TcDriveManagerLib

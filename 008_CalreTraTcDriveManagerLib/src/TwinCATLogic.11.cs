@@ -555,7 +555,7 @@ namespace CalreTra.TcDriveManagerLib
             return false;
         }
 
-        public bool SetVoltageCompensationForMotorCable(IDriveTree drvTree, DMInverterChannelTypeBlock workBlock, MainSupplyType mainSupplyType, Unit.MDDouble umains, double? motorCableLen_m)
+        public bool SetVoltageCompensationForMotorCable(IDriveTree drvTree, DMInverterChannelTypeBlock workBlock, MainSupplyType mainSupplyType, Privalix.TcDriveCommon.Unit.MDDouble umains, double? motorCableLen_m)
         {
             try
             {

@@ -10,14 +10,8 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Privalix.TcMbxGateway;
-using CalreTra.Tc2AdsLogger;
 using CalreTra.TcBaseData;
-using CalreTra.TcDMWrapper;
-using CalreTra.TcReportingDotNet;
 using Tc2AIWrapper;
-using TcDriveManager;
-using TcReportingManager;
-using TcStd;
 using TwinCAT.Ads;
 
 

@@ -1,14 +1,7 @@
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Ui.WinForms;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBase.Models.Xml;
-using CalreTra.TcDriveManagerLib.BuildIn;
-using CalreTra.TcDriveManagerLib.DataBaseMapping;
-using CalreTra.TcDriveManagerLib.DriveError;
-using CalreTra.TcDriveManagerLib.ObjectTable;
-using CalreTra.TcMbxGateway.TcObjectTableLib;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 using TwinCAT.Ads;
 

@@ -6,12 +6,9 @@ using TwinCAT.Ads;
 
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
-using CalreTra.TcAdsConnector;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveManager;
-using CalreTra.TcDriveManagerLib.TwinCATNc;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 
 namespace CalreTra.TcDriveManagerLib
 {

@@ -1,15 +1,11 @@
 using System;
-using NTree = CalreTra.TcDriveManager.Utils.NodeTree;
 using System.Linq;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.Vlist;
 using static Privalix.TcDriveCommon.Systems.ParameterDefinition;
-using static Privalix.TcDriveCommon.Vlist.Channel;
-using TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System.Threading.Tasks;
-using ApiMbxGateway;
 using TwinCAT.Ads;
 using CalreTra.TcBaseData;
 using System.Runtime.ExceptionServices;

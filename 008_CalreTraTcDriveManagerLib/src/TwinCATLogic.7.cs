@@ -307,7 +307,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     // Other helpers take the first motor database parameter named Inom or I_peak,
                     // whichever comes first in the list.
-                    motorMFi = await this.TryGetChannelMotorParameterTypeFromDevice(drvTree, nBlock, _parameters, whichValue, DataNameType.Inom, DataNameType.I_peak);
+                    motorMFi = await this.TryGetChannelMotorParameterTypeFromDevice(drvTree, nBlock, _parameters, whichValue, DataNameType.Inrms, DataNameType.Iprms);
                 }
             }
             return new Tuple<DSParameterType, bool>(motorMFi, bHasInterpolation);

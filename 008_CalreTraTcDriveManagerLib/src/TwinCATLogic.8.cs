@@ -1,6 +1,5 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;

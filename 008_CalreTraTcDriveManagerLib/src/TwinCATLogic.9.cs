@@ -1,6 +1,4 @@
-using CalreTra.DMXmlDocument;
 using CalreTra.TcDriveManagerLib.Culture;
-using CalreTra.TcDriveSvrLib;
 using System.Collections.Generic;
 using System.Text;
 using System;

@@ -13,21 +13,12 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using TcLineCodingGuard = TwinCAT.CommonUtils;
-using TcAxisCapabilityHelperLib;
-using TcDriveTuningCommName;
-using TcAmsPortNoWrapper;
-using TcDMAliasAccess;
-using MagmaDrawingHelper;
-using TcFeedbackTypeBlockLib;
 using CalreTra;
 using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
-using TwinCAT.CommonUtils;
 using TwinCAT.TypeSystem;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using TcDMDataModel;
 using CalreTra.TcDriveManagerLib.Culture;
 
 namespace CalreTra.TcDriveManagerLib
@@ -461,7 +452,7 @@ namespace CalreTra.TcDriveManagerLib
                 DMFeedbackType selFBType = workBlock.Feedback.FirstOrDefault(f => f.FeedbackUse == feedbackuse);
                 if (selFBType != null && selFBType.FeedbackDatabaseModel != null)
                 {
-                    if (selFBType.FeedbackDatabaseModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.SSI)
+                    if (selFBType.FeedbackDatabaseModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item10SSIbinary)
                     {
                         return false;
                     }

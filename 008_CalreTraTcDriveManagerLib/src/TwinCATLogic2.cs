@@ -12,15 +12,7 @@ using TwinCAT;
 using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 
-using Privalix.TcDrive;
-using Privalix.TcDriveAdmin;
-using Privalix.TcDriveAdmin.Drives;
-using Privalix.TcDriveCommon.Server;
 using CalreTra.TcBaseData;
-using Privalix.TcDriveManager;
-using Privalix.TcDriveManager.SafetySettings;
-using Privalix.TcDriveManager.SafetySettings.Model;
-using Privalix.TcDriveManager.multax;
 
 namespace CalreTra.TcDriveManagerLib
 {

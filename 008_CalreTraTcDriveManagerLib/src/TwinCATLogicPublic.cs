@@ -6,15 +6,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway.Log;
 using Microsoft.Win32;
 using TwinCAT.Ads;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
 using System.Text.RegularExpressions;
-using TwinCAT.Ads.Logging;
 using TwinCAT.Ads.TypeSystem;
-using TwinCAT.Ads.TcpRouter;
 using System.Drawing;
 
 namespace CalreTra.TcDriveManagerLib

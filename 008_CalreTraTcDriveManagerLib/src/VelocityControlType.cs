@@ -361,10 +361,10 @@ namespace CalreTra.TcDriveManagerLib {
         }
 
         static readonly ParameterDefinition[] parameterDefinition = new ParameterDefinition[]{
-            new IntParameterDefinition("VelocityControl_ObserverMode", "Observer mode", UnitType.Unit_None, "", ""),
-            new DoubleParameterDefinition("VelocityControl_ObserverBandwidth", "Band width", UnitType.Unit_Frequency, "", ""),
-            new DoubleParameterDefinition("VelocityControl_ObserverCorrectionFactorTorqueToAccel", "Correction factor torque acceleration", UnitType.Unit_None, "", ""),
-            new DoubleParameterDefinition("VelocityControl_ObserverDamping", "High pass damping", UnitType.Unit_None, "", "")
+            new IntParameterDefinition("VelocityControl_ObserverMode", "Observer mode", UnitType.SCALAR, "", ""),
+            new DoubleParameterDefinition("VelocityControl_ObserverBandwidth", "Band width", UnitType.FREQUENCY, "", ""),
+            new DoubleParameterDefinition("VelocityControl_ObserverCorrectionFactorTorqueToAccel", "Correction factor torque acceleration", UnitType.SCALAR, "", ""),
+            new DoubleParameterDefinition("VelocityControl_ObserverDamping", "High pass damping", UnitType.SCALAR, "", "")
         };
     }
 }
