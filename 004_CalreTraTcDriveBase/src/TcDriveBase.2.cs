@@ -336,6 +336,10 @@ namespace CalreTra.TcDriveBase
 
         /// <remarks/>
         TypeOfConstruction,
+        // Objects of the drives' feedback settings that the drive manager maps and no name above stands for.
+        ParamDSParaUnsignedMfrSpecAd, ParamDSParaUnsignedMfrSpecAd_hr, ParamDSParaPositionEncoder_0, ParaEncPosEncoResoGeber_FeedbAbsolutePositionType,
+        ParaEncPosEncoResoGeber_FeedbAbsPosInfoBits, ParaEncPosEncoSingleTurnPolling, ParaEncPosEncoMultiTurnPolling, ParaPosEncoProtWord,
+        ParaSSICode, ParaInductosynProperty, ABS_LENGTH, GearRatio,
     }
 
     /// <remarks/>
@@ -960,6 +964,9 @@ namespace CalreTra.TcDriveBase
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("visibleString[]")]
         visibleString1 = 96,
+        // Types of the drive manager's electronic nameplate and data sheets that no code above stands for.
+        ENUM = 97, PTR = 98, PARAMETER_DATATYPE_UNICODE16 = 99, PARAMETER_DATATYPE_UNICODE32 = 100, PARAMETER_DATATYPE_DT = 101,
+        PARAMETER_DATATYPE_TIME = 102, PARAMETER_DATATYPE_BIT128 = 103, PARAMETER_DATATYPE_DATE = 104, TwinCAT_Drive_7000 = 105,
     }
 
     /// <remarks/>

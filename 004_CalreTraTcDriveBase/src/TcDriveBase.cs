@@ -950,6 +950,8 @@ namespace CalreTra.TcDriveBase
         BLDCLin = 7,
 
         SyncLinActuator = 8,
+        // A refurbished motor of the drive manager, configured like a manual input.
+        Refurbished = 9,
     }
 
     [Flags]

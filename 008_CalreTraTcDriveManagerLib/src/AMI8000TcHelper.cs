@@ -138,7 +138,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (isRotary)
                 {
-                    if (absInterface == AbsolutePositionInterfaceType.CoE_EncInfo)
+                    if (absInterface == AbsolutePositionInterfaceType.Item30Privalixinternal)
                     {
                         dsMapping = new FeedbackDataSheetMapping(protocalType, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, 0);
                         int nIndex = 0x8000;
@@ -162,7 +162,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         internal static TcDMDriveWatchLog NewWatchLog(IDriveTree drvTree, EcProtocolType protocalType)
         {
-            if (protocalType == EcProtocolType.None)
+            if (protocalType == EcProtocolType.Unknown)
             {
                 return null;
             }
@@ -280,7 +280,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public static Tuple<int, int> GetIndexSubIndex(IDriveTree drvTree, EcProtocolType protocalType, string propName)
         {
-            if (protocalType == EcProtocolType.None)
+            if (protocalType == EcProtocolType.Unknown)
             {
                 return null;
             }
@@ -1195,7 +1195,7 @@ namespace CalreTra.TcDriveManagerLib
                         var nameplte = await TcLogic.FoELoadFile("nameplte", 0, CoE.Encoding);
                         if (nameplte != null)
                         {
-                            AbsolutePositionInterfaceType eFbInterfaceType = AbsolutePositionInterfaceType.CoE_EncInfo;
+                            AbsolutePositionInterfaceType eFbInterfaceType = AbsolutePositionInterfaceType.Item30Privalixinternal;
                             bool isRotary = true;
                             ConnectedFeedback conFb = new ConnectedFeedback() { AbsPositionInterface = eFbInterfaceType, IsDefault = true, IsRotary = isRotary };
                             conFb.DMMotorType = new DMMotorType();
@@ -1606,7 +1606,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                 {
                     absPosInterfaceList = new Dictionary<KindType, List<AbsolutePositionInterfaceType>>()
                     {
-                        {KindType.Item0Rotatory, new List<AbsolutePositionInterfaceType>() { AbsolutePositionInterfaceType.CoE_EncInfo } },
+                        {KindType.Item0Rotatory, new List<AbsolutePositionInterfaceType>() { AbsolutePositionInterfaceType.Item30Privalixinternal } },
                     };
                 }
             }
@@ -1986,7 +1986,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     SetICtrlParameter(dmChannel, workBlock.Motor.Calc.CoE, motorModel, startuplist, _parameters);
                                     SetVCtrlParameter(dmChannel, workBlock.Motor.Calc.CoE, motorModel, 0, startuplist, _parameters);
 
-                                    AbsolutePositionInterfaceType eFbInterfaceType = AbsolutePositionInterfaceType.CoE_EncInfo;
+                                    AbsolutePositionInterfaceType eFbInterfaceType = AbsolutePositionInterfaceType.Item30Privalixinternal;
                                     FeedbackTypeFeedbackUse feedbackUse = FeedbackTypeFeedbackUse.Commutation;
                                     if (commuDmFeedback == null)
                                     {
@@ -2565,7 +2565,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     {
                                         DMBrakeType dmBrakeType = new DMBrakeType();
                                         dmBrakeType.DatabaseType = new DSBrakeType();
-                                        dmBrakeType.DatabaseType.BrakeType = BrakeTypeType.External;
+                                        dmBrakeType.DatabaseType.BrakeType = BrakeTypeType.HoldingBrake;
                                         dmBrakeType.DatabaseParameters = databaseParameters;
 
                                         return dmBrakeType;
@@ -2795,7 +2795,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                 double dVal = dValInSI;//m/s
                                 if (device.IsMotorRotary)
                                 {
-                                    dVal = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM).ConvertFromSI(dValInSI));
+                                    dVal = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertFromSI(dValInSI));
                                 }
                                 isSetValueChanged = coeItem.SetDisplayValue(WhichValue.SetValue, dVal.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture, false, true);
                             }
@@ -3452,7 +3452,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     double dVelocityInSI = dVal.Value;//m/s
                                     if (load.IsMotorRotary)
                                     {
-                                        dVelocityInSI = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM).ConvertToSI(dVal.Value), 5);
+                                        dVelocityInSI = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertToSI(dVal.Value), 5);
                                     }
                                     if (!Extra.HasMinimalDifference(load.MaxApplicationSpeed, dVelocityInSI, 3))
                                     {
@@ -3675,7 +3675,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                         double dVelocityInSI = dVal.Value;//m/s
                                         if (load.IsMotorRotary)
                                         {
-                                            dVelocityInSI = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM).ConvertToSI(dVal.Value), 5);
+                                            dVelocityInSI = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertToSI(dVal.Value), 5);
                                         }
                                         if (!Extra.HasMinimalDifference(load.MaxApplicationSpeed, dVelocityInSI, 3))
                                         {

@@ -354,7 +354,7 @@ namespace CalreTra.TcDriveManagerLib
                             result.McEncMask = 0x7fff_ffff;
                         }
                         // FeedCons2 Calculation
-                        if (input.FeedbackModel2!=null && input.FeedbackModel2.Kind == KindType.Item1Linear && input.Load!=null && input.Load.MoveStyle== Privalix.TcDriveCommon.Unit.MoveStyle.Rotatory) 
+                        if (input.FeedbackModel2!=null && input.FeedbackModel2.Kind == KindType.Item1Linear && input.Load!=null && input.Load.MoveStyle== Privalix.TcDriveCommon.Unit.MoveStyle.Rotary) 
                         {
                             DistanceUnit du = new DistanceUnit { Text = input.Load.FeedConstantUnit };
                             long z1 = input.Load.GearRatioLoadSide;
@@ -384,11 +384,11 @@ namespace CalreTra.TcDriveManagerLib
                                     // keep their own setting.
                                     if (input.Load.FeedConstantUnit == "mm")
                                     {
-                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.Millimeters;
+                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                                     }
                                     else if (input.Load.FeedConstantUnit == "m")
                                     {
-                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.Meters;
+                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                                     }
                                     double v_inUnit = du.ConvertFromSI(v_mm);
                                     result.NcEncOffset = v_inUnit;
@@ -410,11 +410,11 @@ namespace CalreTra.TcDriveManagerLib
                                 DistanceUnit du = input.SyncMotorModel.MinPosLin.Unit as DistanceUnit;
                                 if (input.Load.FeedConstantUnit == "mm")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Millimeters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                                 }
                                 else if (input.Load.FeedConstantUnit == "m")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Meters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                                 }
                                 double v_inUnit = du.ConvertFromSI(v_mm);
                                 result.NcEncSoftEndMinControl = new NcAxisDefTypeEncoderEncParamSoftEndMinControl()
@@ -429,11 +429,11 @@ namespace CalreTra.TcDriveManagerLib
                                 DistanceUnit du = input.SyncMotorModel.MaxPosLin.Unit as DistanceUnit;
                                 if (input.Load.FeedConstantUnit == "mm")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Millimeters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                                 }
                                 else if (input.Load.FeedConstantUnit == "m")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Meters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                                 }
                                 double v_inUnit = du.ConvertFromSI(v_mm);
                                 result.NcEncSoftEndMaxControl = new NcAxisDefTypeEncoderEncParamSoftEndMaxControl()

@@ -45,11 +45,11 @@ namespace CalreTra.TcDriveManagerLib
                 // Any drive value other than 0, 1 or 2 falls back to _3_OR_4_PHASE_MAINS_SUPPLY.
                 MainSupplyType type = MainSupplyType.PHASE_3_AC;
                 if (dValue == 0)
-                  type = MainSupplyType.ALL_SUPPLY;
-                if (dValue == 1)
-                  type = MainSupplyType.PHASE_1_DC;
-                if (dValue == 2)
                   type = MainSupplyType.PHASE_3_AC;
+                if (dValue == 1)
+                  type = MainSupplyType.PHASE_1_AC;
+                if (dValue == 2)
+                  type = MainSupplyType.PHASE_1_DC;
 
                 // The model is only written, and true only returned, when the value actually
                 // changes, so callers count changed parameters rather than parameters read.
@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveManagerLib
           DMInverterChannelTypeBlock dmInverterChnTypeBlock = (DMInverterChannelTypeBlock)load.Parent;
           DSMotorType motorDSType = (dmInverterChnTypeBlock.Motor != null ? dmInverterChnTypeBlock.Motor.DatabaseType : null);
           SynchronAcMotorModel motorModel = null;
-          if ((motorDSType != null) && (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLin
+          if ((motorDSType != null) && (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLinActuator
           || motorDSType.ConstructType == ConstrTypeType.SyncLin))
             motorModel = dmInverterChnTypeBlock.Motor.SynchronAcMotorDatabase;
 
@@ -117,7 +117,7 @@ namespace CalreTra.TcDriveManagerLib
               string tempPropName = propName;
               // Standard and tubular synchronous motors read LoadInertia; every other type that
               // reaches here (only linear, by the check above) reads LoadMass.
-              if (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLin)
+              if (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLinActuator)
               {
                 if (propName == "LoadInertiaMass")
                   tempPropName = "LoadInertia";
@@ -173,7 +173,7 @@ namespace CalreTra.TcDriveManagerLib
                     double dSpLmt = dSpeedLmt;
                     if (load.IsMotorRotary)
                     {
-                      dSpLmt = Math.Round(new Privalix.TcDriveCommon.Unit.AngularSpeedUnit(Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum.RPM).ConvertToSI(dSpeedLmt), 5);
+                      dSpLmt = Math.Round(new Privalix.TcDriveCommon.Unit.AngularSpeedUnit(Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertToSI(dSpeedLmt), 5);
                     }
                     else if (motorModel.PolePairLength.ValueInSI > 0)
                     {

@@ -501,7 +501,7 @@ namespace CalreTra.TcDriveManagerLib
                 // for non-channel trees and when the parameter has no value.
                 double? frequency = TcLogic.TryGetDoubleValueInUnit(drvTree, _parameters, WhichValue.SetValue, "ConfiguredChannelPWMFrequency", 0);
                 if (frequency.HasValue)
-                    return new MDDouble(frequency.Value, new FrequencyUnit(FrequencyUnit.FrequencyUnitEnum.second_Hz));
+                    return new MDDouble(frequency.Value, new FrequencyUnit(FrequencyUnit.FrequencyUnitEnum.Hz));
             }
             return null;
         }

@@ -48,8 +48,8 @@ namespace CalreTra.TcDriveManagerLib
                     switch ((int)dVal)
                     {
                         case 0: onlineMainsType = MainSupplyType.PHASE_3_AC; break;
-                        case 1: onlineMainsType = MainSupplyType.PHASE_3_AC; break;
-                        case 2: onlineMainsType = MainSupplyType.DC_AC1PH_230V; break;
+                        case 1: onlineMainsType = MainSupplyType.PHASE_1_AC; break;
+                        case 2: onlineMainsType = MainSupplyType.PHASE_1_DC; break;
                         default: break;
                     }
                 }
@@ -67,13 +67,13 @@ namespace CalreTra.TcDriveManagerLib
 
                 if (onlineMainsVoltage != null)
                 {
-                    // For every type except DC_AC1PH_230V, including the default when the type was
+                    // For every type except PHASE_1_DC, including the default when the type was
                     // unknown, the reading is divided by 1.414. For example, a reading of 565.7
                     // becomes about 400.
-                    if (onlineMainsType != MainSupplyType.DC_AC1PH_230V)
+                    if (onlineMainsType != MainSupplyType.PHASE_1_DC)
                         onlineMainsVoltage /= 1.414;
                     // The type is inferred from the voltage only when the type parameter gave no
-                    // usable code. A value of 400 or more after the division maps to AC3PH_400V.
+                    // usable code. A value of 400 or more after the division maps to PHASE_3_AC.
                     if (onlineMainsVoltage >= 400 && onlineMainsType == default(MainSupplyType))
                         onlineMainsType = MainSupplyType.PHASE_3_AC;
                 }
@@ -368,7 +368,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             DMErrorCode nRet = DMErrorCode.DMNotReady;
             if (extBRpara == null)
-                return (long)DMErrorCode.ParameterNotExist;
+                return (long)DMErrorCode.Dataset_Parameters_NotAvailable;
             if (drvTree is CalreTra.TcDriveManagerLib.TcDMDrive)
             {
                 TcDMDrive dmDrive = (TcDMDrive)drvTree;
@@ -475,7 +475,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (nRetTemp > 0)
                         nRet = DMErrorCode.NoError;
                     else
-                        nRet = (nValueToWrite_BR != null && soeDataItem != null) || nValueToWrite_Opt != null ? DMErrorCode.Chopper_CannotWriteNCParameter : DMErrorCode.DMNotReady;
+                        nRet = (nValueToWrite_BR != null && soeDataItem != null) || nValueToWrite_Opt != null ? DMErrorCode.Chopper_SetExternalBrakeResistor_Failed : DMErrorCode.DMNotReady;
                 }
                 else
                 {

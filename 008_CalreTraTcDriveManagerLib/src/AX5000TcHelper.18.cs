@@ -245,7 +245,7 @@ namespace CalreTra.TcDriveManagerLib
                                             // decimal separator does not depend on the user's
                                             // locale.
                                             dspara.Data.Value = dbvalue.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                                            if(dspara.Name == BrakeResistanceDataNameType.Power) {
+                                            if(dspara.Name == BrakeResistanceDataNameType.NominalPower) {
                                                 dPn = dbvalue.Value;
                                                 UnitFraction u = BrakeResistanceModel.GetDefaultParameterUnit(mappingItem.DataName);
                                                 dspara.Data.unitSiNumerator = u.Numerator;
@@ -376,7 +376,7 @@ namespace CalreTra.TcDriveManagerLib
                         // always have the same length.
                         if(nSetCount == dPercents.Length) {
                             BrakeResistanceParameterType brPara = new BrakeResistanceParameterType();
-                            brPara.Name = BrakeResistanceDataNameType.SwitchoffThresholdTable;
+                            brPara.Name = BrakeResistanceDataNameType.MaxDCLinkVoltage;
                             brPara.DataTable = new DataTableType[2];
                             for(int i=0; i<2; i++) {
                                 brPara.DataTable[i] = new DataTableType();

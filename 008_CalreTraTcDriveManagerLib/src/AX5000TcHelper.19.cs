@@ -558,7 +558,7 @@ namespace CalreTra.TcDriveManagerLib
                             swHW.Trigger = new ProbeUnitTypeOtherConnectorType()
                             {
                                 Label = nChn == 0 ? (nProbeEnum == 8 ? "X11" : "X41") : (nProbeEnum == 9 ? "X21" : "X42"),
-                                Source = (nProbeEnum == 8 ? ProbeUnitTypeOtherConnectorSourceType.Encoder1 : ProbeUnitTypeOtherConnectorSourceType.Encoder2)
+                                Source = (nProbeEnum == 8 ? ProbeUnitTypeOtherConnectorSourceType.ReferenceSignalFeedback1 : ProbeUnitTypeOtherConnectorSourceType.ReferenceSignalFeedback2)
                             };
                             mux.SupportedSignals.Add(swHW);
                         }

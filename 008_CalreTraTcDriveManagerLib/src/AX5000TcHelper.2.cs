@@ -140,7 +140,7 @@ namespace CalreTra.TcDriveManagerLib
                     int nControlMode;
                     // Default mode 3 is kept for any ICtrlMode other than the two handled below.
                     nControlMode = 3;
-                    if (workBlock.Controller.Asynchron.ICtrlMode == AsynchronDaldaRelMode.DaldaRelNoFeedback)
+                    if (workBlock.Controller.Asynchron.ICtrlMode == AsynchronDaldaRelMode.UFControl)
                     {
                         nControlMode = 3;
                         // The no-feedback mode also sets P-x-0103 and the P-x-0356 command mode

@@ -54,7 +54,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
                 // Continuous mode writes 1, any other mode writes 0.
-                uint uNice = (probeUnitType.Mode == ProbeUnitTypeMode.Continuous) ? (uint)1 : (uint)0;
+                uint uNice = (probeUnitType.Mode == ProbeUnitTypeMode.ContinousMeasuring) ? (uint)1 : (uint)0;
                 SoEDataItem soedataitemMode = LookupSoEDataItem(_parameters, 0x00A9, "Bit5");
                 if (null != soedataitemMode && soedataitemMode.SetDisplayValue(chnId, WhichValue.SetValue, uNice.ToString(), TcLogic.CurrentCulture, false))
                 {
@@ -63,7 +63,7 @@ namespace CalreTra.TcDriveManagerLib
                     ++nSoEModifierCount;
                 }
                 // One-measurement auto activation writes 1, any other value writes 0.
-                uint uLen = (probeUnitType.AutoActivation == ProbeUnitTypeAutoActivation.OneMeasurement) ? (uint)1 : (uint)0;
+                uint uLen = (probeUnitType.AutoActivation == ProbeUnitTypeAutoActivation.ActivationWithCommand) ? (uint)1 : (uint)0;
                 SoEDataItem soedataitemActivation = LookupSoEDataItem(_parameters, 0x00A9, "Bit8");
                 if (null != soedataitemActivation && soedataitemActivation.SetDisplayValue(chnId, WhichValue.SetValue, uLen.ToString(), TcLogic.CurrentCulture, false))
                 {
@@ -137,7 +137,7 @@ namespace CalreTra.TcDriveManagerLib
                     int? uLogicOp = null;
                     // Operations not listed here leave uLogicOp null and the logic field
                     // unchanged; the value 4 is never written.
-                    if (ProbeUnitTypeLogicLogicOperation.None == probeUnitType.Logic.LogicOperation)
+                    if (ProbeUnitTypeLogicLogicOperation.Mux1 == probeUnitType.Logic.LogicOperation)
                         uLogicOp = 0;
                     else if (ProbeUnitTypeLogicLogicOperation.Mux2 == probeUnitType.Logic.LogicOperation)
                         uLogicOp = 1;
@@ -168,7 +168,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 // Latched value writes 1, any other source writes 0, into a different parameter
                 // from the multiplexer and logic fields.
-                uint uValueSrc = (ProbeUnitTypeProbeValueSource.LatchedValue == probeUnitType.ProbeValueSource) ? (uint)1 : (uint)0;
+                uint uValueSrc = (ProbeUnitTypeProbeValueSource.Feedback1Value == probeUnitType.ProbeValueSource) ? (uint)1 : (uint)0;
                 SoEDataItem soedataitemValueSrc = LookupSoEDataItem(_parameters, SoE.GetIDNfromStr("P-0-0250"), "nValueSource");
                 if (null != soedataitemValueSrc && soedataitemValueSrc.SetDisplayValue(chnId, WhichValue.SetValue, uValueSrc.ToString(), TcLogic.CurrentCulture, false))
                 {
@@ -232,7 +232,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (probeUnitType.IsConfigured)
                 {
                     ProbeUnitOperationOption opOption = probeUnitType.OperationOption;
-                    if (ProbeUnitOperationOption.Transparent == opOption || ProbeUnitOperationOption.ManualOperation == opOption)
+                    if (ProbeUnitOperationOption.ExtendedNcProbeUnit == opOption || ProbeUnitOperationOption.ManualOperation == opOption)
                     {
                         // Manual operation keeps 405 out of the process data, while transparent
                         // mode includes it.

@@ -106,7 +106,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     var item = new StartuplistItemPresetting()
                     {
-                        Action = TcLogic.Startuplist?.SoEInitCmdList?.FirstOrDefault(s => s.IDN == scData.Index) == null ? PrecesstingActionOption.Add : PrecesstingActionOption.Change,
+                        Action = TcLogic.Startuplist?.SoEInitCmdList?.FirstOrDefault(s => s.IDN == scData.Index) == null ? PrecesstingActionOption.Add : PrecesstingActionOption.ChangeLink,
                         Parameter = scData,
                         IsSeleted = true,
                     };
@@ -153,7 +153,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             switch (probeUnitType.OperationOption)
                             {
-                                case ProbeUnitOperationOption.Default:
+                                case ProbeUnitOperationOption.ExtendedNcProbeUnit:
                                 case ProbeUnitOperationOption.ManualOperation:
                                     {
                                         // Default and manual mode only unlink 134 and 135 from

@@ -627,7 +627,7 @@ namespace CalreTra.TcDriveManagerLib
                         DMInverterChannelTypeBlock block = drive.Block[nBlock];
                         if (block?.Controller?.FWSetting != null && block?.Controller?.FWSetting?.SupportedModes != null)
                         {
-                            if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary3X2 || block.Motor.DatabaseType.ConstructType == ConstrTypeType.RotaryMagnetless)
+                            if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot)
                             {
                                 FieldWeakeningSetting fWSetting = block.Controller.FWSetting;
 
@@ -757,7 +757,7 @@ namespace CalreTra.TcDriveManagerLib
                     DMInverterChannelTypeBlock block = drive.Block[nBlock];
                     if (block != null && block.Motor != null && block.Motor.DatabaseType != null)
                     {
-                        if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.Rotary3X2 || block.Motor.DatabaseType.ConstructType == ConstrTypeType.RotaryMagnetless)
+                        if (block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot || block.Motor.DatabaseType.ConstructType == ConstrTypeType.SyncRot)
                         {
                             FieldWeakeningSetting fWSetting = block.Controller.FWSetting;
 

@@ -147,7 +147,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 {
                                                     // For PMSM, mode 4 gives ExternController and every
                                                     // other value gives UFControl.
-                                                    dmMotor.SynchronICtrlMode = (nCtrlMode == 4) ? SynchronDaldaRelMode.ExternController : SynchronDaldaRelMode.UFControl;
+                                                    dmMotor.SynchronICtrlMode = (nCtrlMode == 4) ? SynchronDaldaRelMode.DaldaRelWithFeedback : SynchronDaldaRelMode.Sensorless;
                                                 }
                                             }
                                         }
@@ -167,7 +167,7 @@ namespace CalreTra.TcDriveManagerLib
                                             if (brakeName == null)
                                             {
                                                 brakeName = new DSParameterType() { Name = DataNameType.BrakeType, Data = new ParameterTypeData() };
-                                                brakeName.Data.type = DataTypeType.TypeEnum;
+                                                brakeName.Data.type = DataTypeType.ENUM;
                                                 brakeName.Data.Value = ((int)constrType).ToString();
                                                 dsparas.Add(brakeName);
                                             }
@@ -265,7 +265,7 @@ namespace CalreTra.TcDriveManagerLib
                                                                 dmLinSMCurrentNominal = new DSParameterType() { Name = DataNameType.Inrms, Data = new ParameterTypeData() };
                                                                 dmLinSMCurrentNominal.Data.type = DataTypeType.real32;
                                                                 dmLinSMCurrentNominal.Data.unitSiNumerator = DataSheetDataUnitType.ampere;
-                                                                dmLinSMCurrentNominal.Data.unitSiDenominator = DataSheetDataUnitType.RootMeanSquare;
+                                                                dmLinSMCurrentNominal.Data.unitSiDenominator = DataSheetDataUnitType.none;
                                                                 dmLinSMCurrentNominal.Data.Value = current.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dmLinSMCurrentNominal.Comment = new NameType(DM2CalculationFlag);
 
@@ -377,7 +377,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     // An entry that already exists is reused, but its
                                                     // value is overwritten below with the decoded type.
                                                     tempSensorTypeDSPara = new DSParameterType() { Name = DataNameType.TempSensorType, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
-                                                    tempSensorTypeDSPara.Data.type = DataTypeType.TypeEnum;
+                                                    tempSensorTypeDSPara.Data.type = DataTypeType.ENUM;
                                                     dsparas.Add(tempSensorTypeDSPara);
                                                 }
 
@@ -388,7 +388,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 if (tempConDSPara == null)
                                                 {
                                                     tempConDSPara = new DSParameterType() { Name = DataNameType.TempSensorCon, Data = new ParameterTypeData() };
-                                                    tempConDSPara.Data.type = DataTypeType.TypeEnum;
+                                                    tempConDSPara.Data.type = DataTypeType.ENUM;
                                                     // Only the connection entry created here is flagged
                                                     // as calculated. A created sensor type entry gets no
                                                     // flag.
@@ -450,7 +450,7 @@ namespace CalreTra.TcDriveManagerLib
                                                                 dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.MnUnrms, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
                                                                 dTorqueOrForceNominal.Data.type = DataTypeType.real32;
                                                                 dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.newton;
-                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.PerAmpere;
+                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.ampere;
                                                                 dTorqueOrForceNominal.Data.Value = dValueIqTCnstMaxDefW.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dTorqueOrForceNominal.Comment = new NameType(DM2CalculationFlag);
 
@@ -469,7 +469,7 @@ namespace CalreTra.TcDriveManagerLib
                                                                 dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.ForceNominal, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
                                                                 dTorqueOrForceNominal.Data.type = DataTypeType.real32;
                                                                 dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.ampere;
-                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.PerAmpere;
+                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.ampere;
                                                                 dTorqueOrForceNominal.Data.Value = dValueIqTCnstMaxDefW.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dTorqueOrForceNominal.Comment = new NameType(DM2CalculationFlag);
 

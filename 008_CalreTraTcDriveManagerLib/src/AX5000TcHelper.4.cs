@@ -243,7 +243,7 @@ namespace CalreTra.TcDriveManagerLib
                                         }
                                         else
                                         {
-                                            AngularSpeedUnit asUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM);
+                                            AngularSpeedUnit asUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
                                             MDDouble dbFeedbackAllowedMaxVelo = DMUtil.GetDriveLimitedFeedbackMaxAllowedVelo(drvBase, fbmodel);
                                             double? xFeedbackLimitedMaxVelo = null;
                                             // The feedback limit is converted to rpm only when its
@@ -568,7 +568,7 @@ namespace CalreTra.TcDriveManagerLib
                                         // leave BrakeType at its default.
                                         if ((int)dValBrakeType.Value == 1)
                                         {
-                                            dmBrake.DatabaseType.BrakeType = BrakeTypeType.HOLDING;
+                                            dmBrake.DatabaseType.BrakeType = BrakeTypeType.HoldingBrake;
                                         }
                                         dmBrake.DatabaseParameters = theDbList;
                                         return dmBrake;
@@ -605,7 +605,7 @@ namespace CalreTra.TcDriveManagerLib
                     SoEDataItem para0096ForceUnock = (SoEDataItem)para0096.Items[1];
                     string value1 = null;
                     string value2 = null;
-                    if (motorBrakeForceCtrl == MotorBrakeForceControlEnum.Auto)
+                    if (motorBrakeForceCtrl == MotorBrakeForceControlEnum.Automatic)
                     {
                         value1 = "0";
                         value2 = "0";

@@ -276,7 +276,7 @@ namespace CalreTra.TcDriveManagerLib
                     int idn_EncVirtualAxisChCfg = 0;
                     // Any other feedback use leaves the IDN at 0, so nothing is reset and the
                     // result is 0x300.
-                    if (feedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (feedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         idn_EncVirtualAxisChCfg = SoE.GetIDNfromStr("P-0-0150");
                     }
@@ -507,7 +507,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Any use other than Feedback1 selects the Feedback2 parameter set (0180,
                     // 0182, 0183); nBlock selects the parameter block in the IDN string.
-                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         soe_fbCfg = (SoEData)LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0150"));
                     }
@@ -589,7 +589,7 @@ namespace CalreTra.TcDriveManagerLib
                                         }
 
                                         SoEData soeDatafbGearNum;
-                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                                         {
                                             soeDatafbGearNum = (SoEData)LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0152"));
                                         }
@@ -609,7 +609,7 @@ namespace CalreTra.TcDriveManagerLib
                                         }
 
                                         SoEData soeDatafbGearDenum;
-                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                                         {
                                             soeDatafbGearDenum = (SoEData)LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0153"));
                                         }

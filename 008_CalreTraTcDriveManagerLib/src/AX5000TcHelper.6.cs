@@ -274,7 +274,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 SoEDataItem soeDataItem1 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "eFeedbackUse");
                 // eFeedbackUse is written as "0" for Feedback1 and "1" for any other use.
-                if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1 ? "0" : "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath)) == null)
+                if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ? "0" : "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath)) == null)
                     SendList.Add(soeDataItem1);
             }
             // nullable1 is the process interface, nullable2 is the parameter interface, nullable3
@@ -418,7 +418,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             // The velocity observer (P-0-0514 eMode = 1) is considered only for feedback 1.
             bool flag = false;
-            if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+            if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
             {
                 string orderText = IDriveTreeHelper.GetRootDMDrive((IDriveTree)invChannel).ProductRevision;
                 // On drives whose product revision matches this pattern, any non-zero parameter

@@ -45,7 +45,7 @@ namespace CalreTra.TcDriveManagerLib
                             if (soeDataItemFbUse != null)
                             {
                                 // Position maps to "0"; every other use maps to "1".
-                                if (soeDataItemFbUse.SetDisplayValue(nChn, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Position ? "0" : "1", TcLogic.CurrentCulture, true))
+                                if (soeDataItemFbUse.SetDisplayValue(nChn, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ? "0" : "1", TcLogic.CurrentCulture, true))
                                 {
                                     // Index plus sub-item path identifies an entry. The check
                                     // keeps each entry once in the list passed on.
@@ -61,7 +61,7 @@ namespace CalreTra.TcDriveManagerLib
                         bool bSetVeloObserver = false;
                         // The velocity observer is only considered when this feedback is used for
                         // position.
-                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Position)
+                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                         {
                             // Drives whose product revision matches the AX51xx/AX52xx -0000-021x
                             // pattern enable the observer for any usable absolute or relative
@@ -71,7 +71,7 @@ namespace CalreTra.TcDriveManagerLib
                                (Regex.IsMatch(driveProductRev, "^AX5[1-2]\\d\\d-0{4}-021\\d")))
                             {
                                 bSetVeloObserver = (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface) &&
-                                                        (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Sine_cosine_increment_without_commutation_evaluation);
+                                                        (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface);
                                 if (!bSetVeloObserver)
                                 {
                                     bSetVeloObserver = feedbackDB.RelativePositionInterface != RelPositionInterfaceType.NotAvailable;
@@ -616,7 +616,7 @@ namespace CalreTra.TcDriveManagerLib
                         Jres = 0.0001875;
 
                         if (dmFeedback1 != null && dmFeedback1.FeedbackDatabaseModel != null &&
-                            dmFeedback1.FeedbackDatabaseModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Sine_cosine_increment_without_commutation_evaluation)
+                            dmFeedback1.FeedbackDatabaseModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                         {
                             Jres = 0.0003125;
                         }

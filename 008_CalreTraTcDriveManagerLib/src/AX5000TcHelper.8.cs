@@ -232,7 +232,7 @@ namespace CalreTra.TcDriveManagerLib
                     // is changed by this call.
                     if (ax5000AxisMainRet.FeedConstantLinearFb2 != null && ax5000AxisMainRet.FeedConstantLinearFb2.Unit is Privalix.TcDriveCommon.Unit.DistanceUnit)
                     {
-                        ((ax5000AxisMainRet.FeedConstantLinearFb2.Unit as Privalix.TcDriveCommon.Unit.DistanceUnit)).UnitEnum = Privalix.TcDriveCommon.Unit.DistanceUnit.DistanceUnitEnum.um;
+                        ((ax5000AxisMainRet.FeedConstantLinearFb2.Unit as Privalix.TcDriveCommon.Unit.DistanceUnit)).UnitEnum = Privalix.TcDriveCommon.Unit.DistanceUnit.DistanceUnitEnum.micrometer;
 
                         AxisMainResultPreviewItem previewItem = NewAxisMainResultItem(dmInverterChannelType, "FeedConstantLinearFb2", null,
                                                                                         _parameters, "FeedConstantLinearFb2",
@@ -441,7 +441,7 @@ namespace CalreTra.TcDriveManagerLib
                                         //Configuring drive's parameters according to motor type: linear
                                         if (axisMainInput.MotorModel.ConstructType == ConstrTypeType.SyncLin ||
                                             axisMainInput.MotorModel.ConstructType == ConstrTypeType.AsyncLin ||
-                                            axisMainInput.MotorModel.ConstructType == ConstrTypeType.LinearInMgAxis)
+                                            axisMainInput.MotorModel.ConstructType == ConstrTypeType.SyncLin)
                                         {
                                             if (EnsureSoEDataItemListInStartuplistAndDMCalcSoE(dmInverterChannelType, TcLogic.Startuplist
                                                                                                 , axisMainInput.DMFeedback2.Calc.SoE
@@ -703,7 +703,7 @@ namespace CalreTra.TcDriveManagerLib
                         if (propName == "PowerSupplyType")
                         {
                             MainSupplyType powerSupplyType = ((InfeedTypePowerSupplyMains)iparablock).PowerSupplyType;
-                            if (powerSupplyType==MainSupplyType.PHASE_1_AC)
+                            if (powerSupplyType==MainSupplyType.PHASE_3_AC)
                             {
                                 soeDataItemVal.SetDisplayValue(0, WhichValue.SetValue, "0",TcLogic.CurrentCulture, true);
                             }
@@ -711,7 +711,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 soeDataItemVal.SetDisplayValue(0, WhichValue.SetValue, "1", TcLogic.CurrentCulture, true);
                             }
-                            else if (powerSupplyType == MainSupplyType.PHASE_3_AC)
+                            else if (powerSupplyType == MainSupplyType.PHASE_1_DC)
                             {
                                 soeDataItemVal.SetDisplayValue(0, WhichValue.SetValue, "2", TcLogic.CurrentCulture, true);
                             }

@@ -57,11 +57,11 @@ namespace CalreTra.TcDriveManagerLib
                             // other type leaves bRes false, so nothing is stored and null is
                             // returned.
                             var mainType = (MainSupplyType)((int)dValInSI);
-                            if (mainType == MainSupplyType.PowerRegulative)
+                            if (mainType == MainSupplyType.PHASE_3_AC)
                             {
                                 bRes = soeData.SetDisplayValue(0, WhichValue.SetValue, "0", TcLogic.CurrentCulture);
                             }
-                            else if (mainType == MainSupplyType.HardVdcMeasureMixed)
+                            else if (mainType == MainSupplyType.PHASE_1_AC)
                             {
                                 bRes = soeData.SetDisplayValue(0, WhichValue.SetValue, "1", TcLogic.CurrentCulture);
                             }
@@ -184,7 +184,7 @@ namespace CalreTra.TcDriveManagerLib
                                         // whole rpm.
                                         if (motor.ConstructType == ConstrTypeType.SyncRot || motor.ConstructType == ConstrTypeType.AsyncRot)
                                         {
-                                            eVal = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revPerMin).ConvertFromSI(dValInSI), 0);
+                                            eVal = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertFromSI(dValInSI), 0);
                                         }
                                         else if (motor.ConstructType == ConstrTypeType.SyncLin && motor.PolePairLength.ValueInSI > 0)
                                         {

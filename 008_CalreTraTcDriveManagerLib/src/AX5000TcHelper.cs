@@ -39,9 +39,9 @@ namespace CalreTra.TcDriveManagerLib
         {
             MotorDataSheetMapping dsmapping;
 
-            if (contrType == ConstrTypeType.SyncRot ||
-                    contrType == ConstrTypeType.SyncRot ||
-                    contrType == ConstrTypeType.SyncLin)
+            if (contrType == ConstrTypeType.AsyncRot ||
+                    contrType == ConstrTypeType.AsyncRot ||
+                    contrType == ConstrTypeType.AsyncLin)
             {
                 // Rotary, encoderless rotary and linear motors are cached and created with paraset
                 // 0 whatever nBlock is passed, so every parameter set of a channel shares one
@@ -63,9 +63,9 @@ namespace CalreTra.TcDriveManagerLib
             // by every later caller with the same key.
             if (dsmapping == null)
             {
-                if (contrType == ConstrTypeType.SyncRot ||
-                    contrType == ConstrTypeType.SyncRot ||
-                    contrType == ConstrTypeType.SyncLin)
+                if (contrType == ConstrTypeType.AsyncRot ||
+                    contrType == ConstrTypeType.AsyncRot ||
+                    contrType == ConstrTypeType.AsyncLin)
                 {
                     // Paraset 0 here matches the lookup above, so the next call finds this entry
                     // instead of building a duplicate.
@@ -74,8 +74,8 @@ namespace CalreTra.TcDriveManagerLib
                     // The parameter number alone is added first; no datasheet name or scaling is
                     // attached to it here.
                     dsmapping.AddMappingItem(@"P-0-0053");
-                    if(contrType == ConstrTypeType.SyncRot ||
-                        contrType== ConstrTypeType.SyncRot)
+                    if(contrType == ConstrTypeType.AsyncRot ||
+                        contrType== ConstrTypeType.AsyncRot)
                     {
                         // The trailing number is passed to AddMappingItem as a factor between
                         // datasheet and parameter value, for example 10000 for the rotor inertia
@@ -124,8 +124,8 @@ namespace CalreTra.TcDriveManagerLib
                     // the reverse, depending on how AddMappingItem applies the factor.
                     dsmapping.AddMappingItem(@"P-0-0062", "nTimeConstant2", DataNameType.RotorTorqueConstant, 1.0 / 1.5);
                     
-                    if (contrType == ConstrTypeType.SyncRot ||
-                        contrType == ConstrTypeType.SyncRot)
+                    if (contrType == ConstrTypeType.AsyncRot ||
+                        contrType == ConstrTypeType.AsyncRot)
                     {
                         dsmapping.AddMappingItem(@"P-0-0073", null, DataNameType.CoolingTemperatureMax);
                     }
@@ -147,8 +147,8 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Rotary types map the second curve as IOverI0 and linear types as
                     // OffLoadForceCurve, both using the same P-0-0074 members Iq and M.
-                    if (contrType == ConstrTypeType.SyncRot ||
-                        contrType == ConstrTypeType.SyncRot)
+                    if (contrType == ConstrTypeType.AsyncRot ||
+                        contrType == ConstrTypeType.AsyncRot)
                     {
                         for (int i = 0; i < 10; i++)
                         {
@@ -351,7 +351,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Rotary feedback scales the frequency limit by 1/60, while linear feedback
                     // uses 1000.0 for the same member.
                     dsmapping.AddMappingItem(idnStr, "stLimits.nFrequencyLimit_U_s",
-                        FeedbackDataNameType.FeedbackFrequencyLimit, 1.0 / 60.0);
+                        FeedbackDataNameType.MaxContinousOperationSpeed, 1.0 / 60.0);
                     dsmapping.AddMappingItem(idnStr, "stLimits.nMaxTemperature_C",
                         FeedbackDataNameType.MaxTemperature);
 
@@ -404,7 +404,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     dsmapping.AddMappingItem(idnStr, "eType", FeedbackDataNameType.TypeOfConstruction);
                     dsmapping.AddMappingItem(idnStr, "stLimits.nFrequencyLimit_U_s",
-                        FeedbackDataNameType.FeedbackFrequencyLimit, 1000.0);
+                        FeedbackDataNameType.MaxContinousOperationSpeed, 1000.0);
                     dsmapping.AddMappingItem(idnStr, "stLimits.nMaxTemperature_C",
                         FeedbackDataNameType.MaxTemperature);
 
@@ -441,7 +441,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 string str = @"P-0-0208";
                 dsBRmapping.AddMappingItem(str, "Resistance", BrakeResistanceDataNameType.Resistance);
-                dsBRmapping.AddMappingItem(str, "ContinuousPower", BrakeResistanceDataNameType.ContinuousPower);
+                dsBRmapping.AddMappingItem(str, "ContinuousPower", BrakeResistanceDataNameType.NominalPower);
             }
 
             return dsBRmapping;

@@ -350,7 +350,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             int wIDNDetectedFeedback = 0;
             int wIDNDetectStatus = 0;
-            if(feedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+            if(feedbackUse == FeedbackTypeFeedbackUse.Commutation)
             {
                 wIDNDetectedFeedback = SoE.GetIDNfromStr("P-0-0163");
                 wIDNDetectStatus = SoE.GetIDNfromStr("P-0-0151");
@@ -376,7 +376,7 @@ namespace CalreTra.TcDriveManagerLib
                         AX5yxxConnectedFeedback conFb = await GetScanEnc(nChn, _parameters, feedbackUse, soeDataScannedFeedback);
                         // Feedback 2 returns the scan result as it is, without any motor
                         // identification.
-                        if(feedbackUse != FeedbackTypeFeedbackUse.Feedback1)
+                        if(feedbackUse != FeedbackTypeFeedbackUse.Commutation)
                         {
                             return conFb;
                         }

@@ -54,7 +54,7 @@ namespace CalreTra.TcDriveManagerLib
                         // The drive codes are 0, 1 and 2 for the three supported supply types. Any
                         // other MainSupplyType value writes nothing, but the startup command step
                         // still runs.
-                        if (type == MainSupplyType.ThreePhaseWithPCFanPumpsBrakeTransformer)
+                        if (type == MainSupplyType.PHASE_3_AC)
                         {
                             matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                    ((int)0).ToString(), TcLogic.CurrentCulture, true, true);
@@ -65,7 +65,7 @@ namespace CalreTra.TcDriveManagerLib
                             matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                    ((int)1).ToString(), TcLogic.CurrentCulture, true, true);
                         }
-                        else if (type == MainSupplyType.ThreePhaseWithPCFanPumps)
+                        else if (type == MainSupplyType.PHASE_1_DC)
                         {
                             matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                    ((int)2).ToString(), TcLogic.CurrentCulture, true, true);
@@ -214,7 +214,7 @@ namespace CalreTra.TcDriveManagerLib
                             // code 0, 1 or 2. An unmapped type leaves flag false, so no result is
                             // produced.
                             MainSupplyType type = (MainSupplyType)(int)dValInSI;
-                            if (type == MainSupplyType.ThreePhaseWithPCFanPumpsBrakeTransformer)
+                            if (type == MainSupplyType.PHASE_3_AC)
                             {
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                        ((int)0).ToString(), TcLogic.CurrentCulture, false, true);
@@ -225,7 +225,7 @@ namespace CalreTra.TcDriveManagerLib
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                        ((int)1).ToString(), TcLogic.CurrentCulture, false, true);
                             }
-                            else if (type == MainSupplyType.ThreePhaseWithPCFanPumps)
+                            else if (type == MainSupplyType.PHASE_1_DC)
                             {
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                        ((int)2).ToString(), TcLogic.CurrentCulture, false, true);
@@ -332,7 +332,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // SI value through unchanged.
                                 if (blk.IsMotorRotary == true)//motor rotary 
                                 {
-                                    maxApplicationSpeedRpm = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.Rpm).ConvertFromSI(dValInSI), 0);
+                                    maxApplicationSpeedRpm = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertFromSI(dValInSI), 0);
                                 }
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                             maxApplicationSpeedRpm.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture, false, true);

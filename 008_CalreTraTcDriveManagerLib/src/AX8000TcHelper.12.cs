@@ -41,11 +41,11 @@ namespace CalreTra.TcDriveManagerLib
 								// Any value other than 0, 1 or 2 leaves the default enum value,
 								// which is then compared and stored like a real mapping.
 								if (setValue == 0)
-									supplyType = MainSupplyType.Infinite;
+									supplyType = MainSupplyType.PHASE_3_AC;
 								else if (setValue == 1)
-									supplyType = MainSupplyType.SingleDriveCapacitor;
+									supplyType = MainSupplyType.PHASE_1_AC;
 								else if (setValue == 2)
-									supplyType = MainSupplyType.MultiCapacitor;
+									supplyType = MainSupplyType.PHASE_1_DC;
 								if (infeedPowMains.PowerSupplyType != supplyType)
 								{
 									infeedPowMains.PowerSupplyType = supplyType;
@@ -103,11 +103,11 @@ namespace CalreTra.TcDriveManagerLib
 							{
 								MainSupplyType supplyType = default(MainSupplyType);
 								if (setValue == 0)
-									supplyType = MainSupplyType.Infinite;
+									supplyType = MainSupplyType.PHASE_3_AC;
 								else if (setValue == 1)
-									supplyType = MainSupplyType.SingleDriveCapacitor;
+									supplyType = MainSupplyType.PHASE_1_AC;
 								else if (setValue == 2)
-									supplyType = MainSupplyType.MultiCapacitor;
+									supplyType = MainSupplyType.PHASE_1_DC;
 
 								if (regenPowMains.PowerSupplyType != supplyType)
 								{
@@ -179,7 +179,7 @@ namespace CalreTra.TcDriveManagerLib
 									// speed, for example 60 rpm becomes about 6.28319 rad/s.
 									// Linear motors keep the raw value.
 									if (load.IsMotorRotary)
-										speed = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.r_per_min).ConvertToSI(dVal.Value), 5);
+										speed = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertToSI(dVal.Value), 5);
 
 									if (!Extra.HasMinimalDifference(load.MaxApplicationSpeed, speed, 3))
 									{

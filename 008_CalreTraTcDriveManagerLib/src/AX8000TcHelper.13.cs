@@ -269,7 +269,7 @@ namespace CalreTra.TcDriveManagerLib
                                             // For rotary motors the stored speed is in RPM and is
                                             // converted to SI with 5 decimals; linear motors keep
                                             // the value as read.
-                                            dOutVal = Math.Round((new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM)).ConvertToSI(dVal.Value), 5);
+                                            dOutVal = Math.Round((new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute)).ConvertToSI(dVal.Value), 5);
                                         }
                                         // Uses a tolerance argument of 3 here, unlike the other
                                         // comparisons.
@@ -439,11 +439,11 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // The parameter type decides whether the value is stored truncated
                                 // to an integer or as a double.
-                                if (paradef.paramType == ParameterDefinition.ParameterType.INT)
+                                if (paradef.paramType == ParameterDefinition.ParameterType.INTERGER)
                                 {
                                     posOffset.SetIntParameter(paradef.propertyName, (int)dVal.Value);
                                 }
-                                if (paradef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                                if (paradef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                                 {
                                     posOffset.SetParameter(paradef.propertyName, dVal.Value);
                                 }

@@ -384,7 +384,7 @@ namespace CalreTra.TcDriveManagerLib
                                 if (drvChannelBlock.Motor != null && drvChannelBlock.Motor.SynchronAcMotorDatabase != null)
                                 {
                                     bRot = ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.SyncRot ||
-                                    ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.rotat_progr_DC_servomot;
+                                    ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.BLDCRot;
 
                                     if (drvChannelBlock.Motor.SynchronAcMotorDatabase.ContinousStallTorqueForce != null)
                                     {

@@ -399,7 +399,7 @@ namespace CalreTra.TcDriveManagerLib
             DMErrorCode lrc = DMErrorCode.DMNotReady;
             if (extBRpara == null)
             {
-                return (long)DMErrorCode.General_ParameterNotAvailable;
+                return (long)DMErrorCode.Dataset_Parameters_NotAvailable;
             }
 
             if (drvTree is TcDMDrive)
@@ -462,7 +462,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    return (long)DMErrorCode.General_ParameterNotAvailable;
+                    return (long)DMErrorCode.Dataset_Parameters_NotAvailable;
                 }
             }
 

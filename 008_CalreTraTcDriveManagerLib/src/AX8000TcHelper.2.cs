@@ -376,7 +376,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // Every motor write in this block is limited to construct type Type_50. Other
                 // types keep only the motor reset above.
-                if (motorModel.ConstructType == ConstrTypeType.Type_50)
+                if (motorModel.ConstructType == ConstrTypeType.SyncRot)
                 {
                     var coe_eRot_15_REG_TEMP_MAX = 0x32C0 + 0x400 * nChn;
                     SetValueInStartuplistAndDMCalcCoE(calcCoE, startuplist, _parameters, coe_eRot_15_REG_TEMP_MAX, 5, "850");
@@ -404,7 +404,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // The unit is rpm despite the variable name. Both speeds are converted from SI
                     // into rpm before they are written.
-                    var hzUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.rpm);
+                    var hzUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
                     try
                     {
                         // A missing PowerFactor, NominalSpeed, NominalFrequency or PolePairs

@@ -40,7 +40,7 @@ namespace CalreTra.TcDriveManagerLib
             // list and the calculated CoE data unchanged.
             switch (workBlock.Motor.SynchronICtrlMode)
             {
-                case SynchronDaldaRelMode.Foc:
+                case SynchronDaldaRelMode.DaldaRelWithFeedback:
                     {
                         //DaldaRelMode=8
                         SetValueInStartuplistAndDMCalcCoE(motorCalcCoE, startuplist, _parameters, 24672 + 2048 * drvChannel.ChnId, 0, "8");
@@ -144,7 +144,7 @@ namespace CalreTra.TcDriveManagerLib
                                             // enabled value keeps the default of the new
                                             // DSBrakeType.
                                             if ((int)dVal.Value == (int)Brake.External)
-                                                drvBrake.DatabaseType.BrakeType = BrakeTypeType.External; //24 V external
+                                                drvBrake.DatabaseType.BrakeType = BrakeTypeType.HoldingBrake; //24 V external
                                             drvBrake.DatabaseParameters = databaseParameters;
                                         }
                                         return drvBrake;

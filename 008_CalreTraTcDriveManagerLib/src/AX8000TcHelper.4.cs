@@ -37,7 +37,7 @@ namespace CalreTra.TcDriveManagerLib
                             foreach (ModuleType designModule in starterKitEscSlot.ModuleList)
                             {
                                 KindType kindType = KindType.Item0Rotatory;
-                                AbsolutePositionInterfaceType absPosItf = AbsolutePositionInterfaceType.Unknown;
+                                AbsolutePositionInterfaceType absPosItf = AbsolutePositionInterfaceType.Item0Nointerface;
 
                                 // Only the low 16 bits of the module ident are compared, so ident
                                 // variants that differ in the high word map to the same interface.
@@ -110,7 +110,7 @@ namespace CalreTra.TcDriveManagerLib
                                     }
                                 }
 
-                                if (absPosItf != AbsolutePositionInterfaceType.Unknown)
+                                if (absPosItf != AbsolutePositionInterfaceType.Item0Nointerface)
                                 {
                                     if (!absItfsDict.ContainsKey(kindType))
                                     {
@@ -123,7 +123,7 @@ namespace CalreTra.TcDriveManagerLib
                                         // in case of BiSS-C we also allow BiSS-D
                                         if (absPosItf == AbsolutePositionInterfaceType.Item5BiSSC)
                                         {
-                                            itfs.Add(AbsolutePositionInterfaceType.BiSSD);
+                                            itfs.Add(AbsolutePositionInterfaceType.Item1BiSSB);
                                         }
                                     }
                                 }
@@ -148,13 +148,13 @@ namespace CalreTra.TcDriveManagerLib
                             // entries must keep one.
                             if (itfs.Count > 0)
                             {
-                                kvp.Value.Insert(0, RelativePositionInterfaceType.Unknown);
+                                kvp.Value.Insert(0, RelativePositionInterfaceType.Item0Nointerface);
                             }
                             // Absolute Unknown is always put first for every kind that has an
                             // incremental interface, so an incremental-only encoder can be chosen.
                             // This loop runs only over kinds present in relItfsDict, so
                             // absolute-only kinds never get a leading Unknown.
-                            itfs.Insert(0, AbsolutePositionInterfaceType.Unknown);
+                            itfs.Insert(0, AbsolutePositionInterfaceType.Item0Nointerface);
                         }
                     }
                 }
@@ -214,7 +214,7 @@ namespace CalreTra.TcDriveManagerLib
                             string paramPropertyName = null;
                             switch (feedbackuse)
                             {
-                                case FeedbackTypeFeedbackUse.Feedback1:
+                                case FeedbackTypeFeedbackUse.Commutation:
                                     paramPropertyName = "AxisMain_InvertFeedback1";
                                     break;
                                 case FeedbackTypeFeedbackUse.Feedback2:
@@ -270,7 +270,7 @@ namespace CalreTra.TcDriveManagerLib
                             string paramPropertyName = null;
                             switch (feedbackuse)
                             {
-                                case FeedbackTypeFeedbackUse.Feedback1:
+                                case FeedbackTypeFeedbackUse.Commutation:
                                     paramPropertyName = "AxisMain_InvertFeedback1";
                                     break;
                                 case FeedbackTypeFeedbackUse.Feedback2:
@@ -412,7 +412,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // A full feedback description is built only when at least one
                                 // interface is known. Otherwise only the simulation case produces
                                 // a result, and an empty slot returns null.
-                                if (feedbackInfo.AbsItf != AbsolutePositionInterfaceType.Unknown || feedbackInfo.RelativeItf != RelativePositionInterfaceType.Unknown)
+                                if (feedbackInfo.AbsItf != AbsolutePositionInterfaceType.Item0Nointerface || feedbackInfo.RelativeItf != RelativePositionInterfaceType.Item0Nointerface)
                                 {
                                     DMFeedbackType dmfeedback = new DMFeedbackType();
                                     dmfeedback.FeedbackUse = feedbackuse;
@@ -515,8 +515,8 @@ namespace CalreTra.TcDriveManagerLib
                         bool isLinIncremental = (DMUtil.LowWord(moduleId) == ModuleId_Feedback_Incremental_Linear);
                         bool isRotSimulation = (DMUtil.LowWord(moduleId) == ModuleId_Feedback_Simulation_Rotary);
 
-                        AbsolutePositionInterfaceType absPosItf = AbsolutePositionInterfaceType.Unknown;
-                        RelativePositionInterfaceType relPosItf = RelativePositionInterfaceType.Unknown;
+                        AbsolutePositionInterfaceType absPosItf = AbsolutePositionInterfaceType.Item0Nointerface;
+                        RelativePositionInterfaceType relPosItf = RelativePositionInterfaceType.Item0Nointerface;
                         bool isRotary = true;
                         bool isSimulation = false;
 
@@ -674,8 +674,8 @@ namespace CalreTra.TcDriveManagerLib
                 bool? isLinIncremental = TcLogic.SlotsManager.IsSlotWithModuleConfigured(nSlot, ModuleId_Feedback_Incremental_Linear);
                 bool? isRotSimulation = TcLogic.SlotsManager.IsSlotWithModuleConfigured(nSlot, ModuleId_Feedback_Simulation_Rotary);
 
-                AbsolutePositionInterfaceType absPosItf = AbsolutePositionInterfaceType.Unknown;
-                RelativePositionInterfaceType relPosItf = RelativePositionInterfaceType.Unknown;
+                AbsolutePositionInterfaceType absPosItf = AbsolutePositionInterfaceType.Item0Nointerface;
+                RelativePositionInterfaceType relPosItf = RelativePositionInterfaceType.Item0Nointerface;
                 bool isRotary = true;
                 bool isSimulation = false;
 

@@ -52,7 +52,7 @@ namespace CalreTra.TcDriveManagerLib
                 else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                 {
                     if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
-                        feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
+                        feedback.RelativePositionInterface == RelativePositionInterfaceType.Item6IncrementalHTL)
                     {
                         feedbackModuleId = ModuleId_Feedback_Incremental_Rotary;
 
@@ -145,12 +145,12 @@ namespace CalreTra.TcDriveManagerLib
                     // by an earlier run are dropped and only this run's values remain.
                     dmFeedback.Calc = new DMCalc() { CoE = new DMCalcCoE() };
 
-                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         // AqB counts as no absolute interface, so such an encoder gets the command
                         // only if it has a relative interface.
                         bool isAbsFBUsed = feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface &&
-                            feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.AqB;
+                            feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface;
                         bool isIncFBUsed = feedback.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface;
                         if (isAbsFBUsed || isIncFBUsed)
                         {
@@ -180,7 +180,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         // The encoder is treated as powered from the interface only for the
                         // SINECOS supply. Every other supply writes 0.
-                        int value_IsPowerFromIF = (int)(feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.SINECOS ? 1 : 0);
+                        int value_IsPowerFromIF = (int)(feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.Item35Vwithoutsense ? 1 : 0);
                         SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 2, value_IsPowerFromIF.ToString());
 
                         if (feedback.Kind == KindType.Item0Rotatory)
@@ -202,13 +202,13 @@ namespace CalreTra.TcDriveManagerLib
                             // The padding goes into the subindex next to the part that is sent
                             // last. Only the two listed layouts write anything. Any other layout
                             // leaves subindices 5 to 7 unchanged.
-                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.MultiTurnHighSinglTurnLow)
+                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item0Msbfirstleftalignedmultipositionsinglepositionstatuscrcmcd)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 5, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, multiTurnAddBits.ToString());
                             }
-                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.SinglTurnHighMultiTurnLow)
+                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item1Msbfirstrightalignedmultipositionsinglepositionstautscrc)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 5, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, multiTurnAddBits.ToString());
@@ -226,13 +226,13 @@ namespace CalreTra.TcDriveManagerLib
 
                             // Linear encoders use subindices 6 to 8 instead of the rotary 5 to 7.
                             // The layout rule for where the padding goes is the same.
-                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.MultiTurnHighSinglTurnLow)
+                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item0Msbfirstleftalignedmultipositionsinglepositionstatuscrcmcd)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 8, multiTurnAddBits.ToString());
                             }
-                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.SinglTurnHighMultiTurnLow)
+                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item1Msbfirstrightalignedmultipositionsinglepositionstautscrc)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, multiTurnAddBits.ToString());
@@ -244,7 +244,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                     {
                         if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
-                            feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
+                            feedback.RelativePositionInterface == RelativePositionInterfaceType.Item6IncrementalHTL)
                         {
                             int detailIndex = 0x32EF + (0x400 * axis.ChnId);//0x32EF(Feedback1.Detail) and 0x330F(Feedback2.Detail) + (0x400 * axis_n)
                             if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback2)
@@ -254,7 +254,7 @@ namespace CalreTra.TcDriveManagerLib
                             int subIndex = 3;
                             string value = "0";//INDUSTRIAL_INC_ENC(0) / Analog_Hall(2)
                             // Open-collector TTL selects source 1. Plain TTL keeps 0.
-                            if (feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
+                            if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item6IncrementalHTL)
                                 value = "1";//DIGITAL_Hall(1)
 
                             SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, subIndex, value);
@@ -263,9 +263,9 @@ namespace CalreTra.TcDriveManagerLib
                             if (feedback.PowerManagement != null)
                             {
                                 int value_PowerSource = 0;//No calc
-                                if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.SINECOS)
+                                if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.Item35Vwithoutsense)
                                     value_PowerSource = 1;//Supplied by interface(SinCos)
-                                else if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.ExternalSupply)
+                                else if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.Item0Novoltage)
                                     value_PowerSource = 2;//Externally
 
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 2, value_PowerSource.ToString());
@@ -285,7 +285,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         var displayOperationModes = GetOperationModeParameters(axis, _parameters);
                         if (displayOperationModes != default)
@@ -313,7 +313,7 @@ namespace CalreTra.TcDriveManagerLib
                     
                     // Only the invert parameter of the feedback in use is reset to its default.
                     // The other one is never touched.
-                    var axisFeedbackData1 = dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1 ?
+                    var axisFeedbackData1 = dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ?
                         GetParamterPerDMPropName(axis, _parameters, nameof(DefaultParaPropName.AxisMain_InvertFeedback1), 0) as CoEDataItem : default;
                     if (axisFeedbackData1 != default && !axisFeedbackData1.IsReadOnly)
                     {

@@ -257,21 +257,21 @@ namespace CalreTra.TcDriveManagerLib
                 // returned.
                 if (isRotary)
                 {
-                    if (absInterface == AbsolutePositionInterfaceType.Item4Hiperface)
+                    if (absInterface == AbsolutePositionInterfaceType.Item7HiperfaceDSL)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
                         // Feedback 2 objects sit 0x20 above feedback 1 within the same channel
                         // block, so channel 0 uses 0x32E1 and 0x3301.
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
-                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 9, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_n);
+                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 9, FeedbackDataNameType.AbsolutePositionData_ResolutionSinglePos);
                         // Expr converts a database value to the parameter value as 2^x. BackExpr
                         // converts back with a base 2 logarithm; for example, 2^12 = 4096 and back
                         // gives 12.
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
-                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 10, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_r);
+                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 10, FeedbackDataNameType.AbsolutePositionData_ResolutionMultiPos);
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
                         dsMapper.AddMappingItem(nGroupIndex, 18, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd);
@@ -280,7 +280,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else if (absInterface == AbsolutePositionInterfaceType.Item2EnDat21)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -291,14 +291,14 @@ namespace CalreTra.TcDriveManagerLib
                     else if (absInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
                              absInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
-                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 3, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_n);
+                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 3, FeedbackDataNameType.AbsolutePositionData_ResolutionSinglePos);
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
-                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 4, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_r);
+                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 4, FeedbackDataNameType.AbsolutePositionData_ResolutionMultiPos);
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
                         dsMapper.AddMappingItem(nGroupIndex, 9, FeedbackDataNameType.ParamDSParaPositionEncoder_0);
@@ -312,21 +312,21 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // For HIPERFACE12BitEnc the mapping is created and cached without any
                         // items; the computed group index is not used.
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E2 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
                         feedbackMappingList.Add(dsMapper);
                     }
                     else if (absInterface == AbsolutePositionInterfaceType.Item0Nointerface &&
-                             (relInterface == RelativePositionInterfaceType.QuadratureA ||
-                              relInterface == RelativePositionInterfaceType.QuadratureB))
+                             (relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
+                              relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V))
                     {
                         dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.Item0Nointerface, relInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
-                        dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.ParaEncPosEncoIncPerRevMotor);
+                        dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.RelativePositonData_ResolutionPerRotation);
                         dsMapper.AddMappingItem(nGroupIndex, 7, FeedbackDataNameType.ParaEncPosEncoResoGeber_FeedbAbsolutePositionType);
                         feedbackMappingList.Add(dsMapper);
                     }//for other cases, do nothing
@@ -335,7 +335,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     if (absInterface == AbsolutePositionInterfaceType.Item2EnDat21)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -346,7 +346,7 @@ namespace CalreTra.TcDriveManagerLib
                     else if (absInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
                              absInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -368,7 +368,7 @@ namespace CalreTra.TcDriveManagerLib
                     // branch.
                     if (absInterface == AbsolutePositionInterfaceType.Item4Hiperface)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E2 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -376,8 +376,8 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else if (absInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                     {
-                        if (relInterface == RelativePositionInterfaceType.QuadratureA ||
-                         relInterface == RelativePositionInterfaceType.QuadratureB)
+                        if (relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
+                         relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V)
                         {
                             dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.Item0Nointerface, relInterface, feedbackUse, isRotary, nChn);
                             int nGroupIndex = 0x32EF + 0x400 * nChn;
@@ -386,7 +386,7 @@ namespace CalreTra.TcDriveManagerLib
                             // For linear quadrature encoders, subindex 6 holds the increment
                             // resolution, not increments per revolution, and the position-type
                             // entry is at subindex 8 instead of 7.
-                            dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.ParaEncPosEncoIncrResolution);
+                            dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.RelativePositonData_LengthPerSignalPeriod);
                             dsMapper.AddMappingItem(nGroupIndex, 8, FeedbackDataNameType.ParaEncPosEncoResoGeber_FeedbAbsolutePositionType);
                             feedbackMappingList.Add(dsMapper);
                         }
@@ -410,14 +410,14 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     // The brake resistor objects have fixed indexes with no per-channel offset.
                     int nGroupIndex = 0x8000;
-                    dsMapper.AddMappingItem(nGroupIndex, 0x0b, BrakeResistanceDataNameType.HardwareBrakeResistance);
-                    dsMapper.AddMappingItem(nGroupIndex, 0x0c, BrakeResistanceDataNameType.Pcbr2Pn);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x0b, BrakeResistanceDataNameType.Resistance);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x0c, BrakeResistanceDataNameType.OverloadFactor);
                 }
                 else if (protocolType == EcProtocolType.CoE_MDPZero)
                 {
                     int nGroupIndex = 0x2c17;
-                    dsMapper.AddMappingItem(nGroupIndex, 0x33, BrakeResistanceDataNameType.HardwareBrakeResistance);
-                    dsMapper.AddMappingItem(nGroupIndex, 0x34, BrakeResistanceDataNameType.Pcbr2Pn);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x33, BrakeResistanceDataNameType.Resistance);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x34, BrakeResistanceDataNameType.OverloadFactor);
                 }
                 dsBRmappingList.Add(dsMapper);
             }

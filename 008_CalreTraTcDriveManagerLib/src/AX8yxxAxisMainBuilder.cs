@@ -1017,10 +1017,10 @@ namespace CalreTra.TcDriveManagerLib
                             //TwinCAT中只支持matter(M,MM),imperial(IN,FT)这2种分类，imperial种类是以MM为存储的基础的。
                             if (input.Load.FeedConstantUnit=="mm")
                             {
-                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.MM;
+                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                             }else if (input.Load.FeedConstantUnit == "m")
                             {
-                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.M;
+                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                             }
 
                             double valueConvertedFromSI = distanceUnit.ConvertFromSI(valueInSI);
@@ -1046,11 +1046,11 @@ namespace CalreTra.TcDriveManagerLib
                     //TwinCAT中只支持matter(M,MM),imperial(IN,FT)这2种分类，imperial种类是以MM为存储的基础的。
                     if (input.Load.FeedConstantUnit == "mm")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.MM;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                     }
                     else if (input.Load.FeedConstantUnit == "m")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.M;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                     }
 
                     double valueConvertedFromSI = distanceUnit.ConvertFromSI(valueInSI);
@@ -1068,11 +1068,11 @@ namespace CalreTra.TcDriveManagerLib
                     //TwinCAT中只支持matter(M,MM),imperial(IN,FT)这2种分类，imperial种类是以MM为存储的基础的。
                     if (input.Load.FeedConstantUnit == "mm")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.MM;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                     }
                     else if (input.Load.FeedConstantUnit == "m")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.M;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                     }
 
                     double valueConvertedFromSI = distanceUnit.ConvertFromSI(valueInSI);

@@ -308,7 +308,7 @@ namespace CalreTra.TcDriveManagerLib
                                 if (Int32.TryParse(para.Data.Value, out int val))
                                 {
                                     motorModel.MotorBrakeKind = (BrakeTypeType)val;
-                                    if (motorModel.MotorBrakeKind != BrakeTypeType.None)
+                                    if (motorModel.MotorBrakeKind != BrakeTypeType.NoBrake)
                                     {
                                         //set motor brake type
                                         motorModel.MotorbrakeType = motorModel.OrderCode + "-brake";
@@ -321,19 +321,19 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (motorModel.NominalFrequency != null && motorModel.NominalSpeed != null)
                         {
-                            ((AngularSpeedUnit)motorModel.NominalSpeed.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.per_minute;
+                            ((AngularSpeedUnit)motorModel.NominalSpeed.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute;
                             int nPolePairs = (int)(60 * motorModel.NominalFrequency.ValueInSI / motorModel.NominalSpeed.ValueInUnit);
                             motorModel.PolePairs = new MDDouble() { ValueInSI = nPolePairs };
 
                             double nNominalSpeed = motorModel.NominalSpeed.ValueInUnit;
-                            motorModel.MaxSynchronSpeed = new MDDouble(nNominalSpeed, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.per_minute));
+                            motorModel.MaxSynchronSpeed = new MDDouble(nNominalSpeed, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute));
 
                             double nMaxSpeedAtMaxTorque = nNominalSpeed;
                             if (motorModel.NominalVoltage != null && motorModel.ConnectionType == AsynchronousMotorTypeConnectionType.DeltaConnection)
                             {
                                 nMaxSpeedAtMaxTorque = Math.Round(nNominalSpeed * 400 / motorModel.NominalVoltage.ValueInSI); // formula given by Product Management
                             }
-                            motorModel.MaxSpeedAtMaxTorque = new MDDouble(nMaxSpeedAtMaxTorque, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.per_minute));
+                            motorModel.MaxSpeedAtMaxTorque = new MDDouble(nMaxSpeedAtMaxTorque, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute));
 
                             if (motorModel.NominalPower != null)
                             {

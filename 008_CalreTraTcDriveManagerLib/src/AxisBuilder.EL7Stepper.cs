@@ -82,7 +82,7 @@ namespace CalreTra.TcDriveManagerLib
                                         // Rotary motors give speed in rpm, and the model stores SI
                                         // units. For example, 60 rpm becomes 6.28319 rad/s after
                                         // rounding to 5 places.
-                                        valToSet = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RotationsPerMinute).ConvertToSI(dVal.Value), 5);
+                                        valToSet = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertToSI(dVal.Value), 5);
                                     }
                                     // Speed uses a looser tolerance of 0x03 than the other values,
                                     // which use 0x05.
@@ -591,7 +591,7 @@ namespace CalreTra.TcDriveManagerLib
                                     {
                                         double valToSet = dVal.Value;
                                         if (load.IsMotorRotary)
-                                            valToSet = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RotationsPerMinute).ConvertToSI(dVal.Value), 5);
+                                            valToSet = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertToSI(dVal.Value), 5);
                                         if (!Extra.HasMinimalDifference(load.MaxApplicationSpeed, valToSet, 0x03))
                                         {
                                             load.MaxApplicationSpeed = valToSet;
@@ -673,7 +673,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (dmInverterChannelType.Block != null && dmInverterChannelType.Block.Count > nBlock)
                 {
                     DMInverterChannelTypeBlock blok = dmInverterChannelType.Block[nBlock];
-                    if (blok.Motor?.DatabaseType?.ConstructType == CalreTra.TcDriveBase.ConstrTypeType.REM)
+                    if (blok.Motor?.DatabaseType?.ConstructType == CalreTra.TcDriveBase.ConstrTypeType.StepperRot)
                     {
                         if (blok.Motor?.RotaryStepperMotorDatabase != null)
                         {
@@ -718,7 +718,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // The supply voltage is scaled by UMainFactor. For example, 48 V times 0.8
                     // gives 38.4 V, expressed in millivolts.
-                    fieldWeakeningSetting.Umain = new MDDouble(umain.ValueInSI * fieldWeakeningSetting.UMainFactor, new VoltageUnit(VoltageUnit.VoltageUnitEnum.MilliVolts));
+                    fieldWeakeningSetting.Umain = new MDDouble(umain.ValueInSI * fieldWeakeningSetting.UMainFactor, new VoltageUnit(VoltageUnit.VoltageUnitEnum.millivolt));
                     fieldWeakeningSetting.ILim = rotStepperMotorModel.NominalCurrent.Clone();
                     fieldWeakeningSetting.IRms = rotStepperMotorModel.NominalCurrent.Clone();
                     MDDouble modeValue = TcLogic.GetConfiguredPeakOrRatedChannelCurrent(drvTree, _parameterList, CurrentSettingType.In);
@@ -728,7 +728,7 @@ namespace CalreTra.TcDriveManagerLib
                     double curMax = modeValue != null ? Math.Min(modeValue.ValueInUnit, fieldWeakeningSetting.IRms.ValueInSI) : fieldWeakeningSetting.IRms.ValueInSI;
                     // The d-axis limit is negative and half the current cap. For example, a 2 A
                     // cap gives -1 A, expressed in milliamperes.
-                    fieldWeakeningSetting.IdLim = new MDDouble(-curMax * fieldWeakeningSetting.CurrentFactor, new CurrentUnit(CurrentUnit.CurrentUnitEnum.MilliAmpere));
+                    fieldWeakeningSetting.IdLim = new MDDouble(-curMax * fieldWeakeningSetting.CurrentFactor, new CurrentUnit(CurrentUnit.CurrentUnitEnum.milliampere));
                     return fieldWeakeningSetting;
                 }
             }

@@ -72,7 +72,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public static Tuple<Vector, Vector> CalculateS5Curve(BLDCMotorModel bldcMotorModel, MDDouble umain)
         {
-            AngularSpeedUnit rpmUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.REVOLUTION_PER_MINUTE);
+            AngularSpeedUnit rpmUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
             double kt = bldcMotorModel.TorqueForceConstant.ValueInSI; // for PMSM motor: N m/A or N m/A rms (ValueInSI), for LMRM motor N/A
             double r12 = bldcMotorModel.WindingResistancePh2Ph.ValueInSI; // Ohm
 
@@ -150,7 +150,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public static MDDouble GetSpeedFromCurrent(BLDCMotorModel bldcMotorModel, MDDouble umain, MDDouble I)
         {
-            AngularSpeedUnit rpmUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.REVOLUTION_PER_MINUTE);
+            AngularSpeedUnit rpmUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
             double kt = bldcMotorModel.TorqueForceConstant.ValueInSI; // for PMSM motor: N m/A or N m/A rms (ValueInSI), for LMRM motor N/A
             double r12 = bldcMotorModel.WindingResistancePh2Ph.ValueInSI; // Ohm
 

@@ -101,7 +101,7 @@ namespace CalreTra.TcDriveManagerLib
                             motor.RmsOperationPoints.Clear();
                             for (int i = 0; i < velocityCurve.Count; i++)
                             {
-                                motor.RmsOperationPoints.Add(new RmsOperationPoint(MoveStyle.None, velocityCurve[i].x, velocityCurve[i].y, torqueCurve[i].y));
+                                motor.RmsOperationPoints.Add(new RmsOperationPoint(MoveStyle.Rotary, velocityCurve[i].x, velocityCurve[i].y, torqueCurve[i].y));
                             }
                         }
                     }

@@ -181,7 +181,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // For non-AC motors only the combination synchronous and rotary maps to
                         // Sychronous_Rota_or_Linear. Every other combination becomes DC_Motor.
-                        dsmotor.ConstructType = isSynchronous & isRotary ? ConstrTypeType.Sychronous_Rota_or_Linear : ConstrTypeType.DC_Motor;
+                        dsmotor.ConstructType = isSynchronous & isRotary ? ConstrTypeType.SyncRot : ConstrTypeType.BLDCRot;
                     }
 
                 }

@@ -567,7 +567,7 @@ namespace CalreTra.TcDriveManagerLib
                     ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.WriteRestrictions = TcBaseData.AccessTypeWriteRestrictions.Operational;
 
                 if (((sdoInfoEntry.ObjAccess & 0x40) >> 6) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.RxPdoMap;
+                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.RxPdo;
 
                 // Bit 7 with bit 6 already set gives Tx_RxPdoMap. This relies on PdoMapping having
                 // been reset by the new Flags above.
@@ -575,11 +575,11 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     if (((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping == default(TcBaseData.FlagsPdoMapping))
                     {
-                        ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.TxPdoMap;
+                        ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.TxPdo;
                     }
                     else
                     {
-                        ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.Tx_RxPdoMap;
+                        ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.TxAndRxHasToBeMapped;
                     }
                 }
 

@@ -32,12 +32,12 @@ namespace CalreTra.TcDriveManagerLib {
                 res = cf2.Id == this.Id;
                 if (res) { 
                     foreach (var pDef in parameterDefinition) { 
-                        if (pDef.paramType == ParameterDefinition.ParameterType.pdpInt32) {
+                        if (pDef.paramType == ParameterDefinition.ParameterType.INTERGER) {
                            res = this.GetIntParameter(pDef.propertyName) == cf2.GetIntParameter(pDef.propertyName);
-                        } else if (pDef.paramType == ParameterDefinition.ParameterType.pdpDouble) {
+                        } else if (pDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT) {
                             res = this.GetParameter(pDef.propertyName).AboutEqual(cf2.GetParameter(pDef.propertyName));
                         }
-                        else if (pDef.paramType == ParameterDefinition.ParameterType.pdpString) {
+                        else if (pDef.paramType == ParameterDefinition.ParameterType.TEXT) {
                             res = string.Compare(this.GetTextParameter(pDef.propertyName), cf2.GetTextParameter(pDef.propertyName), true) == 0;
                         }
                         // Stops at the first differing parameter, so res is false on return.
@@ -113,7 +113,7 @@ namespace CalreTra.TcDriveManagerLib {
                 double amorHigh = this.HighPassDamping;
 
                 // Pass-through: b0 = 1 only, so the integer b0 is qmath and all others are 0.
-                if (this.FilterType == ControllerFilterType.SwitchOff) {
+                if (this.FilterType == ControllerFilterType.NoFilter) {
                     b0 = 1.0;
                     b1 = 0.0;
                     b2 = 0.0;
@@ -291,11 +291,11 @@ namespace CalreTra.TcDriveManagerLib {
             foreach (var pDef in parameterDefinition) {
                 var name = pDef.propertyName;
 
-                if (pDef.paramType == ParameterDefinition.ParameterType.pdpInt32) {
+                if (pDef.paramType == ParameterDefinition.ParameterType.INTERGER) {
                     ret.SetIntParameter(name, this.GetIntParameter(name));
-                } else if (pDef.paramType == ParameterDefinition.ParameterType.pdpString) {
+                } else if (pDef.paramType == ParameterDefinition.ParameterType.TEXT) {
                     ret.SetTextParameter(name, this.GetTextParameter(name));
-                } else if (pDef.paramType == ParameterDefinition.ParameterType.pdpDouble) {
+                } else if (pDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT) {
                     ret.SetParameter(name, this.GetParameter(name));
                 }
             }

@@ -517,13 +517,13 @@ namespace CalreTra.TcDriveManagerLib
                                 }
 
                                 var brakeTypeParam = motorDSParameters.FirstOrDefault((p) => p.Name == DataNameType.BrakeType);
-                                BrakeTypeType brakeType = BrakeTypeType.None;
+                                BrakeTypeType brakeType = BrakeTypeType.NoBrake;
                                 if (brakeTypeParam != null)
                                 {
                                     // The brake type is a real number in text, truncated by the
                                     // cast; a value like "1" becomes enum value 1.
                                     brakeType = (BrakeTypeType)double.Parse(brakeTypeParam.Data.Value, CultureInfo.InvariantCulture);
-                                    if (brakeType != BrakeTypeType.None)
+                                    if (brakeType != BrakeTypeType.NoBrake)
                                     {
                                         // The brake type key is derived from the motor order code,
                                         // e.g. order code X gives "X-brake".
@@ -622,7 +622,7 @@ namespace CalreTra.TcDriveManagerLib
                                         {
                                             // "mm" or "m" (any case) gives a translatory load;
                                             // every other NC unit counts as rotatory.
-                                            block.Load.MoveStyle = (string.Compare(unit, "mm", true) == 0 || string.Compare(unit, "m", true) == 0) ? MoveStyle.TranslatoryStyle : MoveStyle.RotatoryStyle;
+                                            block.Load.MoveStyle = (string.Compare(unit, "mm", true) == 0 || string.Compare(unit, "m", true) == 0) ? MoveStyle.Linear : MoveStyle.Rotary;
                                             block.Load.FeedConstantUnit = unit;
                                             block.Load.IsFeedConstantSetFromDM1 = false;
                                             if (ncTreeItem.NcAxisDef.Encoder != null && ncTreeItem.NcAxisDef.Encoder.Length > 0)
@@ -1152,7 +1152,7 @@ namespace CalreTra.TcDriveManagerLib
                                 Data = new ParameterTypeData()
                             };
 
-                            tempSensorParam.Data.type = DataTypeType.BintypeENUM;
+                            tempSensorParam.Data.type = DataTypeType.ENUM;
                             dsParameterList.Add(tempSensorParam);
                         }
 
@@ -1166,7 +1166,7 @@ namespace CalreTra.TcDriveManagerLib
                                 Name = DataNameType.TempSensorCon,
                                 Data = new ParameterTypeData()
                             };
-                            tempSensorConParam.Data.type = DataTypeType.BintypeENUM;
+                            tempSensorConParam.Data.type = DataTypeType.ENUM;
                             dsParameterList.Add(tempSensorConParam);
                         }
 

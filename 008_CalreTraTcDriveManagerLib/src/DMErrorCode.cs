@@ -256,6 +256,12 @@ namespace CalreTra.TcDriveManagerLib
         [System.Xml.Serialization.XmlEnumAttribute( "The given startuplist xml is not valid for CoE." )]
         DM_AdjustStartuplistIsNotCoE = ( 1539 ),
 
+        [System.Xml.Serialization.XmlEnumAttribute( "The motor default can only be scanned and set in PreOp." )]
+        DM_TryScanAndSetMotorDefaultPreOpPhaseIsNotSet = ( 1540 ),
+
+        [System.Xml.Serialization.XmlEnumAttribute( "The channel type is not confirmed." )]
+        DM_ChannelType_is_not_confirmed = ( 1541 ),
+
 
         /// <summary>
         /// PDO codes start at 1616 (0x650), inside the 0x600 block.
@@ -340,6 +346,12 @@ namespace CalreTra.TcDriveManagerLib
 
         [System.Xml.Serialization.XmlEnumAttribute( "Failed to reset external brake resistor." )]
         Chopper_ResetExternalBrakeResistor_Failed = ( 1881 ),
+
+        [System.Xml.Serialization.XmlEnumAttribute( "The startup list already holds the external brake resistor settings." )]
+        NoChange = ( 1882 ),
+
+        [System.Xml.Serialization.XmlEnumAttribute( "The startup list holds no external brake resistor settings." )]
+        NoErrorStartuplistIsEmpty = ( 1883 ),
 
     }
 }

@@ -96,7 +96,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // Input PDOs are matched against the Tx list and output PDOs against
                             // the Rx list; a CoE-type PDO matches neither and gets no excludes.
-                            if (this.moduleInESI.TxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.In)
+                            if (this.moduleInESI.TxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.Tx)
                             {
                                 var moduleILTxPdo = this.moduleInESI.TxPdo.FirstOrDefault(p => p.Index?.Value != null &&
                                                 TcBaseData.Extra.ParseHexDecStringToInt(p.Index.Value) == TcBaseData.Extra.ParseHexDecStringToInt(this.pdo.Index.Value));
@@ -105,7 +105,7 @@ namespace CalreTra.TcDriveManagerLib
                                     returnExcludes = moduleILTxPdo.Exclude;
                                 }
                             }
-                            else if (this.moduleInESI.RxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.Out)
+                            else if (this.moduleInESI.RxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.Rx)
                             {
                                 var moduleILRxPdo = this.moduleInESI.RxPdo.FirstOrDefault(p => p.Index?.Value != null &&
                                                 TcBaseData.Extra.ParseHexDecStringToInt(p.Index.Value) == TcBaseData.Extra.ParseHexDecStringToInt(this.pdo.Index.Value));
@@ -117,7 +117,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         else
                         {
-                            if (paraManager.EtherCatDevice.TxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.In)
+                            if (paraManager.EtherCatDevice.TxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.Tx)
                             {
                                 var mainDeviceTxPdo = paraManager.EtherCatDevice.TxPdo.FirstOrDefault(p => p.Index?.Value != null &&
                                                 TcBaseData.Extra.ParseHexDecStringToInt(p.Index.Value) == TcBaseData.Extra.ParseHexDecStringToInt(this.pdo.Index.Value));
@@ -126,7 +126,7 @@ namespace CalreTra.TcDriveManagerLib
                                     returnExcludes = mainDeviceTxPdo.Exclude;
                                 }
                             }
-                            else if (paraManager.EtherCatDevice.RxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.Out)
+                            else if (paraManager.EtherCatDevice.RxPdo != null && this.PdoType == TcBaseData.PdoTypeEnum.Rx)
                             {
                                 var mainDeviceRxPdo = paraManager.EtherCatDevice.RxPdo.FirstOrDefault(p => p.Index?.Value != null && 
                                                 TcBaseData.Extra.ParseHexDecStringToInt(p.Index.Value) == TcBaseData.Extra.ParseHexDecStringToInt(this.pdo.Index.Value));   
@@ -275,7 +275,7 @@ namespace CalreTra.TcDriveManagerLib
 
                             // Relies on the enum order: every protocol from CoE up to, but not
                             // including, FoE is handled as CoE.
-                            if(paraManager.ProtocalType >= EcProtocolType.CoE && paraManager.ProtocalType < EcProtocolType.FoE )  // CoE
+                            if(paraManager.ProtocalType >= EcProtocolType.CoE_DS402 && paraManager.ProtocalType < EcProtocolType.FoE )  // CoE
                             {
                                 var indexdatapdo = paralist.FirstOrDefault(p => p.Index == nIndex);
 

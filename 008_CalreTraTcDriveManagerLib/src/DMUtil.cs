@@ -623,7 +623,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public static DSParameterType GetDefaultTempSensorRTDSParameterType(TempSensorTypeEnum selTempSensorTypeEnum)
         {
-            if (selTempSensorTypeEnum != TempSensorTypeEnum.Item0Unknown)
+            if (selTempSensorTypeEnum != TempSensorTypeEnum.Item0noswitchorsensor)
             {
                 double[] temperatures_Celsius = null, resistances_Ohm = null;
                 if (GetDefautlMotorTempSensorRTValues(selTempSensorTypeEnum, ref temperatures_Celsius, ref resistances_Ohm))
@@ -1917,7 +1917,7 @@ namespace CalreTra.TcDriveManagerLib
                     // The relative interface limit is tried first. The absolute interface limit is
                     // used only when the relative one produced no value. Limits not given in a
                     // frequency unit are ignored.
-                    if (fbModel.RelativePositionInterface != RelativePositionInterfaceType.undefined
+                    if (fbModel.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface
                         && (drvModule.AxisMaxRelPosInterfaceFreqLimit != null)
                         && (drvModule.AxisMaxRelPosInterfaceFreqLimit.TryGetValue(fbModel.RelativePositionInterface, out veloLimit))
                         )
@@ -1959,7 +1959,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // The unit is set to rev/min before ValueInUnit is read, so the minimum
                         // compares values in the same unit as velLimit.
-                        vel.Unit.UnitEnumByUint = (uint)AngularSpeedUnit.AngularSpeedUnitEnum.Revolutionspermin;
+                        vel.Unit.UnitEnumByUint = (uint)AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute;
                         if (velLimit.HasValue && velLimit.Value > double.Epsilon)
                         {
                             vel.ValueInUnit = System.Math.Min(vel.ValueInUnit, velLimit.Value);
@@ -1969,7 +1969,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // Without a stored positive speed, the interface limit alone becomes the
                         // result.
-                        vel = new MDDouble(default(double), new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.Revolutionspermin));
+                        vel = new MDDouble(default(double), new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute));
                         vel.ValueInUnit = velLimit.Value;
                     }
                 }
@@ -1989,7 +1989,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (rotStepperMotorModel != null)
                 {
-                    SynchronAcMotorModel syncmotorModel = new SynchronAcMotorModel() { ConstructType = ConstrTypeType.DS402ExtendedConfiguration };
+                    SynchronAcMotorModel syncmotorModel = new SynchronAcMotorModel() { ConstructType = ConstrTypeType.SyncRot };
                     syncmotorModel.WindingResistancePh2Ph = rotStepperMotorModel.ResistancePh2Ph?.Clone();
                     syncmotorModel.WindingInductancePh2Ph = rotStepperMotorModel.InductancePh2Ph?.Clone();
                     // Pole pairs are StepsPerRotation / 4, so 200 steps give 50.

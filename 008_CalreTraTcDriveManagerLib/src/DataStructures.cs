@@ -282,7 +282,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <returns></returns>
         public string GetInfo()
         {
-            if (this.configurationField != PositionLimitSwitchTypeConfiguration.None)
+            if (this.configurationField != PositionLimitSwitchTypeConfiguration.NoLimitSwitch)
             {
                 StringBuilder sb = new StringBuilder();
 
@@ -317,7 +317,7 @@ namespace CalreTra.TcDriveManagerLib
         public bool IsWithIOConfigured(int nId)
         {
             // Not Configured
-            if (this.configurationField == PositionLimitSwitchTypeConfiguration.None)
+            if (this.configurationField == PositionLimitSwitchTypeConfiguration.NoLimitSwitch)
             {
                 return false;
             }
@@ -438,7 +438,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <returns></returns>
         public string GetInfo()
         {
-            if (OutputNumber != null && this.Configuration != DiagnosticOutputTypeConfigration.None)
+            if (OutputNumber != null && this.Configuration != DiagnosticOutputTypeConfigration.NoOutput)
             {
                 return "DIAG";
             }
@@ -453,7 +453,7 @@ namespace CalreTra.TcDriveManagerLib
         public bool IsWithIOConfigured(int nId)
         {
             // Not Configured
-            if (OutputNumber == null || this.Configuration == DiagnosticOutputTypeConfigration.None)
+            if (OutputNumber == null || this.Configuration == DiagnosticOutputTypeConfigration.NoOutput)
             {
                 return false;
             }
@@ -642,7 +642,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <returns></returns>
         public string GetInfo()
         {
-            if (this.configurationField != HardwareEnableTypeConfiguration.None)
+            if (this.configurationField != HardwareEnableTypeConfiguration.NoHardwareEnable)
             {
                 return "HE";
             }
@@ -657,7 +657,7 @@ namespace CalreTra.TcDriveManagerLib
         public bool IsWithIOConfigured(int nId)
         {
             // Not Configured
-            if (this.configurationField == HardwareEnableTypeConfiguration.None)
+            if (this.configurationField == HardwareEnableTypeConfiguration.NoHardwareEnable)
             {
                 return false;
             }

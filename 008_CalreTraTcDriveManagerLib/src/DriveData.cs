@@ -198,7 +198,7 @@ namespace CalreTra.TcDriveManagerLib
             writer.WriteAttributeString("IsManualMFiInput", XmlConvert.ToString(IsManualMFiInput));
             if (HasSimulationFeedbackAsDefault)
                 writer.WriteAttributeString("HasSimulationFeedbackAsDefault", XmlConvert.ToString(HasSimulationFeedbackAsDefault));
-            if (DataSource != DMDataSource.UI) //Only add the DataSource attribute if it is diffetrent from UI as default
+            if (DataSource != DMDataSource.Unknown) //Only add the DataSource attribute if it is diffetrent from UI as default
                 writer.WriteAttributeString("DataSource", ((int)this.DataSource).ToString());
 
             if (!String.IsNullOrEmpty(SerialNo))
@@ -210,7 +210,7 @@ namespace CalreTra.TcDriveManagerLib
             if (this.DatabaseType != null)
             {
                 DatabaseType.IsAc = (DatabaseType.ConstructType == ConstrTypeType.AsyncRot || DatabaseType.ConstructType == ConstrTypeType.SyncRot
-                        || DatabaseType.ConstructType == ConstrTypeType.StepperRot || DatabaseType.ConstructType == ConstrTypeType.ACReluctance);
+                        || DatabaseType.ConstructType == ConstrTypeType.StepperRot || DatabaseType.ConstructType == ConstrTypeType.StepperRot);
                 BaseTypeSerializer.GetXElement(this.DatabaseType, "DatabaseType").WriteTo(writer);
             }
             if (this.DatabaseParameters != null && this.DatabaseParameters.Count > 0)
@@ -284,11 +284,11 @@ namespace CalreTra.TcDriveManagerLib
                         DSParameterType dSParameterType = this.DatabaseParameters.FirstOrDefault(d => d.Name == DataNameType.Ctrlmode);
                         if (dSParameterType != null && dSParameterType.Data != null)
                         {
-                            dSParameterType.Data.Value = ((int)StepperControlType.VF).ToString();
+                            dSParameterType.Data.Value = ((int)StepperControlType.Standard).ToString();
                         }
                         else
                         {
-                            var parameter = new DSParameterType() { Name = DataNameType.Ctrlmode, Data = new ParameterTypeData { type = DataTypeType.int32, Value = ((int)StepperControlType.VF).ToString() } };
+                            var parameter = new DSParameterType() { Name = DataNameType.Ctrlmode, Data = new ParameterTypeData { type = DataTypeType.int32, Value = ((int)StepperControlType.Standard).ToString() } };
                             this.DatabaseParameters.Add(parameter);
                         }
                     }

@@ -158,8 +158,8 @@ namespace CalreTra.TcDriveManagerLib
                             // Only the first listed interface is checked, and only when
                             // AbsoluteHardware is the sole kind offered.
                             if (supportedAbsoluteInterfaces != null && supportedAbsoluteInterfaces.Count == 1 &&
-                                supportedAbsoluteInterfaces.ContainsKey(KindType.AbsoluteHardware) && supportedAbsoluteInterfaces[KindType.AbsoluteHardware] != null &&
-                                supportedAbsoluteInterfaces[KindType.AbsoluteHardware].First() == AbsolutePositionInterfaceType.AbsolutePositionWithoutAbsoluteFeedback)
+                                supportedAbsoluteInterfaces.ContainsKey(KindType.Item0Rotatory) && supportedAbsoluteInterfaces[KindType.Item0Rotatory] != null &&
+                                supportedAbsoluteInterfaces[KindType.Item0Rotatory].First() == AbsolutePositionInterfaceType.Item0Nointerface)
                             {
                                 b = false;
                             }
@@ -444,7 +444,7 @@ namespace CalreTra.TcDriveManagerLib
             if (model?.CapacitanceModule != null)
             {
                 // The capacitance is always read for the MasterControl supply type.
-                return model.CapacitanceModule.getCapacitance(MainSupplyType.MasterControl);
+                return model.CapacitanceModule.getCapacitance(MainSupplyType.PHASE_3_AC);
             }
             return null;
         }

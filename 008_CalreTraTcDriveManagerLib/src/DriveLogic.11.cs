@@ -316,7 +316,7 @@ namespace CalreTra.TcDriveManagerLib
                     // In case when communication profile is selected, Resetting the feedback in hardware 
                     // is not enough. Performing an InitReset after SetChannelFeedback call, will set the 
                     // required parameter as specifed in the DriveTree into hardware.
-                    if ((Regex.IsMatch(drvData.ProductRevision, ELJP74xx) || Regex.IsMatch(drvData.ProductRevision, EL7062)) && feedbackUse == FeedbackTypeFeedbackUse.PrimaryFeedback)
+                    if ((Regex.IsMatch(drvData.ProductRevision, ELJP74xx) || Regex.IsMatch(drvData.ProductRevision, EL7062)) && feedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         if (tcLogic != null)
                         {

@@ -161,9 +161,9 @@ namespace CalreTra.TcDriveManagerLib
 
         #region Scan Motor Related Task Reason
 
-        private static LoadFeedConstantValueUnit defaultTranslatoryFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.Translatory_Unit1);
+        private static LoadFeedConstantValueUnit defaultTranslatoryFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.Linear);
 
-        private static LoadFeedConstantValueUnit defaultRotatoryFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.Rotatory_Unit9);
+        private static LoadFeedConstantValueUnit defaultRotatoryFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.Rotary);
 
 
         #endregion
@@ -223,7 +223,7 @@ namespace CalreTra.TcDriveManagerLib
                             else
                             {
                                 // 如果存在多个反馈时, 先找 指定绝对位置接口 类型的反馈
-                                var absFeedback = conectedFeedbackList.FirstOrDefault(cf => cf.AbsPositionInterface == AbsolutePositionInterfaceType.EcatEsm);
+                                var absFeedback = conectedFeedbackList.FirstOrDefault(cf => cf.AbsPositionInterface == AbsolutePositionInterfaceType.Item30Privalixinternal);
                                 if (absFeedback != null)
                                 {
                                     connectedFeedback = absFeedback;

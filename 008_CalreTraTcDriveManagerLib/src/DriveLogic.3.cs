@@ -103,7 +103,7 @@ namespace CalreTra.TcDriveManagerLib
                                     return retVal;
                                 }
 
-                                if (mtrType.ConstructType == ConstrTypeType.AC_synchronous_asynchronous_motor || mtrType.ConstructType == ConstrTypeType.SyncRot || mtrType.ConstructType == ConstrTypeType.SyncRot)
+                                if (mtrType.ConstructType == ConstrTypeType.SyncRot || mtrType.ConstructType == ConstrTypeType.SyncRot || mtrType.ConstructType == ConstrTypeType.SyncRot)
                                 {
                                     // Both synchronous and asynchronous construct types are
                                     // refused on revisions that match ELJP70xx or ELJP74xx. An
@@ -116,7 +116,7 @@ namespace CalreTra.TcDriveManagerLib
                                         return retVal;
                                     }
                                 }
-                                else if (mtrType.ConstructType == ConstrTypeType.Asynchronous_motor_or_linear_motor ||
+                                else if (mtrType.ConstructType == ConstrTypeType.AsyncRot ||
                                          mtrType.ConstructType == ConstrTypeType.AsyncRot)
                                 {
                                     if (!tcLogic.IsAsynchronMotorSupported(drvChn))
@@ -338,7 +338,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // kept. The new one takes its rotary or linear kind from the
                                 // motor.
                                 if ((motorConfig.AsynchronAcMotorDatabase != null &&
-                                     motorConfig.AsynchronICtrlMode == AsynchronDaldaRelMode.Sensorless) || (motorConfig.SynchronAcMotorDatabase != null && (motorConfig.SynchronICtrlMode == SynchronDaldaRelMode.Sensorless)))
+                                     motorConfig.AsynchronICtrlMode == AsynchronDaldaRelMode.UFControl) || (motorConfig.SynchronAcMotorDatabase != null && (motorConfig.SynchronICtrlMode == SynchronDaldaRelMode.Sensorless)))
                                 {
                                     var cFbk = invBlock.Feedback.FirstOrDefault((f) => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
                                     if(cFbk!= null && !cFbk.IsSimulation)
@@ -363,7 +363,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // blocks the import. The source feedback is preferred. Otherwise
                                 // the first datasheet that lists the motor's feedback order code
                                 // is used. If none does, no feedback is added.
-                                if (mtrType.ConstructType == ConstrTypeType.AC_synchronous_asynchronous_motor || mtrType.ConstructType == ConstrTypeType.SyncRot)
+                                if (mtrType.ConstructType == ConstrTypeType.SyncRot || mtrType.ConstructType == ConstrTypeType.SyncRot)
                                 {
                                     var fbk = invBlock.Feedback.FirstOrDefault((f) => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
 
@@ -405,7 +405,7 @@ namespace CalreTra.TcDriveManagerLib
                                 tempConfig.DatabaseParameters = GetBrakeDatabaseParameters(motorConfig.DatabaseParameters);
 
                                 var param = tempConfig.DatabaseParameters.FirstOrDefault((p) => p.Name == DataNameType.BrakeType);
-                                var tp = BrakeTypeType.Physical_brake;
+                                var tp = BrakeTypeType.HoldingBrake;
 
                                 // The BrakeType parameter is read as a number and cast to
                                 // BrakeTypeType. A missing or non-numeric value leaves
@@ -442,7 +442,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                 MDDouble uCtrlMode = GetEffectiveUmainForMotorControl(drvChannel);
 
-                                var nMtrUpdResult = tcLogic.SetChannelMotor(drvChannel, blknum, supplyType, new MDDouble(uMain, new VoltageUnit(VoltageUnit.VoltageUnitEnum.V)), uCtrlMode);
+                                var nMtrUpdResult = tcLogic.SetChannelMotor(drvChannel, blknum, supplyType, new MDDouble(uMain, new VoltageUnit(VoltageUnit.VoltageUnitEnum.volt)), uCtrlMode);
 
                                 if (nMtrUpdResult == 0)
                                 {

@@ -497,7 +497,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // is needed either when an asynchronous motor defaults to
                                 // simulation and is sensorless, or whenever the synchronous mode
                                 // is sensorless.
-                                if (dmMotorType.HasSimulationFeedbackAsDefault && dmMotorType.AsynchronICtrlMode == AsynchronDaldaRelMode.Sensorless || // i*frequency only
+                                if (dmMotorType.HasSimulationFeedbackAsDefault && dmMotorType.AsynchronICtrlMode == AsynchronDaldaRelMode.UFControl || // i*frequency only
                                     dmMotorType.SynchronICtrlMode == SynchronDaldaRelMode.Sensorless) // psi*cosphi
                                 {
                                     DMFeedbackType comFb = blk.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
@@ -579,7 +579,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dmb.DatabaseType = b;
                                 dmb.DatabaseParameters = GetBrakeDatabaseParameters(dmMotorType.DatabaseParameters);
                                 TcDriveBase.DSParameterType dsp = dmb.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.BrakeType);
-                                TcDriveBase.BrakeTypeType btt = TcDriveBase.BrakeTypeType.ControlVoltageSwitchedBrake;
+                                TcDriveBase.BrakeTypeType btt = TcDriveBase.BrakeTypeType.HoldingBrake;
                                 if (dsp != null && dsp.Data != null)
                                 {
                                     double? ubt = DMUtil.GetDoubleValue(dsp.Data);
@@ -610,7 +610,7 @@ namespace CalreTra.TcDriveManagerLib
                                 MDDouble effUmain = GetEffectiveUmainForMotorControl(drvChannel);
                                 // The DC link voltage from the power supply settings is passed in
                                 // millivolts. For example, domp = 600000 means 600 V.
-                                ret = tcLogic.SetChannelMotor(drvChannel, nBlock, mst, new MDDouble(domp, new VoltageUnit(VoltageUnit.VoltageUnitEnum.mV)), effUmain);
+                                ret = tcLogic.SetChannelMotor(drvChannel, nBlock, mst, new MDDouble(domp, new VoltageUnit(VoltageUnit.VoltageUnitEnum.millivolt)), effUmain);
                                 if (ret == 0)
                                 {
                                     SaveAndStore(rootDrv, null, true, false);

@@ -271,12 +271,12 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // Unparsable XML also lands here, because the parser returns null
                                 // on any exception.
-                                retVal = (Int64)DMErrorCode.DM_AdjustStartuplistListIsEmpty;
+                                retVal = (Int64)DMErrorCode.DM_StartuplistXmlIsNotValid;
                             }
                         }
 
                         // Listeners are notified only after the helper reports success.
-                        if (retVal == (Int64)DMErrorCode.EcNoErr)
+                        if (retVal == (Int64)DMErrorCode.NoError)
                         {
                             tcLogic.NotifyContentChanged();
                         }
@@ -593,7 +593,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 // A null error code from WriteSlaveState counts as failure, the same as any code
                 // other than EcNoErr.
-                bool retVal = err.HasValue && err.Value == (long)DMErrorCode.EcNoErr;
+                bool retVal = err.HasValue && err.Value == (long)DMErrorCode.NoError;
                 if (retVal)
                 {
                     // The wait loop polls every 500 ms for up to 10000 ms, so about 20 reads at
@@ -818,7 +818,7 @@ namespace CalreTra.TcDriveManagerLib
                         // feedback could not be resolved.
                         if (regardedFeedback != null)
                         {
-                            verifyResult.ErrId = (Int64)DMErrorCode.MT_ConnectedPositionInterfaceDatabaseError;
+                            verifyResult.ErrId = (Int64)DMErrorCode.Motor_Scanned_ButFeedbackInterfaceNotConsistentWithDatabase;
                             verifyResult.ErrMessage = String.Format(Strings.Inconsistent_data_a_motor_with_the_same_order_code_0_is_found_but_feedback_interface_not_same,
                                 dsMotorScanned.OrderCode,
                                 DMUtil.GetXmlEnumName<AbsolutePositionInterfaceType>(regardedFeedback.AbsolutePositionInterface), 
@@ -828,7 +828,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // This message is only chosen when bMatchedPosIF is false and
                             // regardedFeedback is null.
-                            verifyResult.ErrId = (Int64)DMErrorCode.MT_ConnectedPositionInterfaceDatabaseError;
+                            verifyResult.ErrId = (Int64)DMErrorCode.Motor_Scanned_ButFeedbackInterfaceNotConsistentWithDatabase;
                             verifyResult.ErrMessage = String.Format(Strings.Inconsistent_data_a_motor_with_the_same_order_code_0_is_found_in_database_but_no_feedback,
                                 dsMotorScanned.OrderCode,
                                 DMUtil.GetXmlEnumName<AbsolutePositionInterfaceType>(conFb.AbsPositionInterface));
@@ -837,13 +837,13 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    verifyResult.ErrId = (Int64)DMErrorCode.MT_NotSupportedFeedback;
+                    verifyResult.ErrId = (Int64)DMErrorCode.Feedback_Type_NotSupported;
                     verifyResult.ErrMessage = String.Format(Strings.Feedback_with_interface_0_is_f, DMUtil.GetXmlEnumName<AbsolutePositionInterfaceType>(conFb.AbsPositionInterface));
                 }
             }
             else
             {
-                verifyResult.ErrId = (Int64)DMErrorCode.DM_NoConnectedFeedback;
+                verifyResult.ErrId = (Int64)DMErrorCode.Feedback_Scan_Failed;
                 verifyResult.ErrMessage = Strings.No_motor_is_found_please_check_wiring;
             }
             return retVal;

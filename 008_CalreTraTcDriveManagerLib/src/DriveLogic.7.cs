@@ -258,7 +258,7 @@ namespace CalreTra.TcDriveManagerLib
             // without conversion. With an AC supply the determined mains voltage is returned
             // unchanged.
             double voltageInV = 400; 
-            MainSupplyType mainSupplyType = MainSupplyType.ACpwm;
+            MainSupplyType mainSupplyType = MainSupplyType.PHASE_3_AC;
             if (GetPowerSupplySettings(drvTree, ref voltageInV, ref  mainSupplyType) && mainSupplyType == MainSupplyType.PHASE_1_DC)
             {
                 TcDMDrive targetRoot = IDriveTreeHelper.GetRootDMDrive(drvTree);

@@ -622,7 +622,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (tcLinkType != null && this.currentSysman != null && this.currentSysman.IsReady)
                 {
-                    if (sysmanItemType == TcLinkPathInVsSolution.IO_Item)
+                    if (sysmanItemType == TcLinkPathInVsSolution.IoItem)
                     {
                         if (!string.IsNullOrEmpty(tcLinkType.IoItemPathName) && this.currentSysman.LookupTreeItem(tcLinkType.IoItemPathName) != null)
                         {
@@ -677,7 +677,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     TcSmTreeItem smTreeItem = null;
 
-                    if (sysmanItemType == TcLinkPathInVsSolution.IO_Item)
+                    if (sysmanItemType == TcLinkPathInVsSolution.IoItem)
                     {
                         smTreeItem = !string.IsNullOrEmpty(tcLinkType.IoItemPathName) ? this.currentSysman.LookupTreeItem(tcLinkType.IoItemPathName) : null;
                     }

@@ -523,7 +523,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
 
-                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 
@@ -649,7 +649,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
 
-                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 
@@ -753,7 +753,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
 
-                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 
@@ -880,7 +880,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         {
 
-                            if (paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 

@@ -366,7 +366,7 @@ namespace CalreTra.TcDriveManagerLib
                     // umain is compared in SI units, so 480 V on a supply other than High300V_450V
                     // gives ShouldDo, while 400 V gives ShouldReset. A null umain also gives
                     // ShouldReset.
-                    if (umain != null && umain.ValueInSI > 410 && mainSupply != MainSupplyType.High300V_450V)
+                    if (umain != null && umain.ValueInSI > 410 && mainSupply != MainSupplyType.PHASE_1_DC)
                     {
                         cableReq = VCmpd4MotorCableReq.ShouldDo;
                     }

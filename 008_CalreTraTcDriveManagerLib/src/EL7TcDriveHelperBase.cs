@@ -2683,7 +2683,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     bool bEnableManual = false;
                     int nValue = 0;
-                    if (motorBrakeForceEnum == MotorBrakeForceControlEnum.Reset)
+                    if (motorBrakeForceEnum == MotorBrakeForceControlEnum.Automatic)
                     {
                         // Reset only switches the override off; the state in sub-index 2 is left
                         // as it is.

@@ -18,7 +18,7 @@ namespace CalreTra.TcDriveManagerLib
         public static Tuple<int, int> GetIndexSubIndex(IDriveTree drvTree, EcProtocolType protocalType, string propName, int nChn)
         {
             // No mapping exists without a protocol, so this returns before any name comparison.
-            if (protocalType == EcProtocolType.NONE)
+            if (protocalType == EcProtocolType.Unknown)
                 return null;
             // These are only defaults. A branch that returns always assigns both values first.
             int mdpIndex = 0x0, mdpSI = 0;

@@ -299,7 +299,7 @@ namespace CalreTra.TcDriveManagerLib
                         };
                         // The feedback parameters are read from the channel's actual values using
                         // the same interface type and rotary flag as the motor entry.
-                        var dbparameters = await TryGetFeedbackParameterTypeListFromDevice(_parameters, feedbackUse, WhichValue.ActValue, null, drvChannel.ChnId, aeFbInterfaceType, RelativePositionInterfaceType.UNKNOWN, aisRotary);
+                        var dbparameters = await TryGetFeedbackParameterTypeListFromDevice(_parameters, feedbackUse, WhichValue.ActValue, null, drvChannel.ChnId, aeFbInterfaceType, RelativePositionInterfaceType.Item0Nointerface, aisRotary);
                         dmfeedback.DatabaseParameters = dbparameters;
                         conFb.DMFeedbackType = dmfeedback;
                         // The stepper control mode comes from the actual (device) value, not the

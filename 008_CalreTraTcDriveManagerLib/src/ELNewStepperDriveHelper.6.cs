@@ -114,7 +114,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // second and rounded to a whole number. For example, 62.8 rad/s is
                                 // about 9.995 rps, which is written as 10. For a non-rotary motor
                                 // the SI value is written as it is.
-                                valueStepperMotorMaxSpeed = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.Rps).ConvertFromSI(dValInSI), 0);
+                                valueStepperMotorMaxSpeed = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerSecond).ConvertFromSI(dValInSI), 0);
                             }
                             result = citem.SetDisplayValue(WhichValue.SetValue, valueStepperMotorMaxSpeed.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture, false);
                         }

@@ -66,7 +66,7 @@ namespace CalreTra.TcDriveManagerLib
 						}
 
 						#endregion
-						var volConUnit = new Privalix.TcDriveCommon.Unit.VoltageConstantUnit(Privalix.TcDriveCommon.Unit.VoltageConstantUnit.VoltageConstantUnitEnum.V_per_kRPM);
+						var volConUnit = new Privalix.TcDriveCommon.Unit.VoltageConstantUnit(Privalix.TcDriveCommon.Unit.VoltageConstantUnit.VoltageConstantUnitEnum.milliVoltPerRpm);
 						// For FOCwithEnc the returned speed is umain divided by the voltage
 						// constant in V/kRPM; the field-weakening result above is computed but
 						// never returned. Example: 48 V over 12 V/kRPM gives 4.

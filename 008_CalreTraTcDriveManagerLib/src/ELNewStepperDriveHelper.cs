@@ -192,7 +192,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // Only a rotary EnDat encoder with an incremental interface gets a mapping. Every
                 // other combination with no cached entry returns null and is not cached.
-                if (isRotary && absInterface == AbsolutePositionInterfaceType.Item2EnDat21 && relInterface == RelativePositionInterfaceType.INCHORDER)
+                if (isRotary && absInterface == AbsolutePositionInterfaceType.Item2EnDat21 && relInterface == RelativePositionInterfaceType.Item1Sinecosine1Vpp)
                 {
                     mapping = new FeedbackDataSheetMapping(protocalType, absInterface, relInterface, feedbackUse, isRotary, 0);
                     // Starts from the MDP742 base, and the DS402 branch below overrides it.
@@ -215,7 +215,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         internal static TcDMDriveWatchLog NewWatchLog(IDriveTree drvTree, EcProtocolType protocalType)
         {
-            if (protocalType == EcProtocolType.Undefined)
+            if (protocalType == EcProtocolType.Unknown)
             {
                 return null;
             }

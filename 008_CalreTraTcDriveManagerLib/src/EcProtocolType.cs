@@ -1,14 +1,12 @@
 namespace CalreTra.TcDriveManagerLib
 {
     /// <summary>
-    /// SoE is 1, CoE variants are 10 to 13 and CoE_Unknown is 100, so a CoE check can test that
-    /// range.
+    /// CoE variants are 10 to 13, CoE_Unknown is 100 and SoE comes after all of them, so a CoE
+    /// check can test the range from CoE_DS402 up to SoE (or up to 100).
     /// </summary>
     public enum EcProtocolType
     {
         Unknown = 0,
-
-        SoE = 1,
 
         CoE_DS402 = 10,
         CoE_MDP742 = 11,
@@ -17,5 +15,7 @@ namespace CalreTra.TcDriveManagerLib
         CoE_Unknown = 100,
         FoE = 101,
         AoE = 102,
+
+        SoE = 200,
     }
 }

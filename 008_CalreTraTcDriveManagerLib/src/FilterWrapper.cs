@@ -56,7 +56,7 @@ namespace CalreTra.TcDriveManagerLib
 		{
 			if (filter != null)
 			{
-				if (filter.FilterType == ControllerFilterType.None)
+				if (filter.FilterType == ControllerFilterType.NoFilter)
 				{
 					this.currentParameterBlock = null;
 				}

@@ -244,7 +244,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             DistanceUnit.DistanceUnitEnum distanceUnitEnum = DistanceUnit.DistanceUnitEnum.meter;
             if (unitStr == "mm")
-                distanceUnitEnum = DistanceUnit.DistanceUnitEnum.mm;
+                distanceUnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
             if (unitStr == "m")
                 distanceUnitEnum = DistanceUnit.DistanceUnitEnum.meter;
             return distanceUnitEnum;
@@ -473,21 +473,21 @@ namespace CalreTra.TcDriveManagerLib
             }
             foreach (var para in paraDefinition)
             {
-                if (para.paramType == ParameterDefinition.ParameterType.Int)
+                if (para.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     if (GetIntParameter(para.propertyName) != other.GetIntParameter(para.propertyName))
                     {
                         return false;
                     }
                 }
-                else if (para.paramType == ParameterDefinition.ParameterType.Double)
+                else if (para.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                 {
                     if (Extra.AboutEqual(GetParameter(para.propertyName), other.GetParameter(para.propertyName)) == false)
                     {
                         return false;
                     }
                 }
-                else if (para.paramType == ParameterDefinition.ParameterType.String)
+                else if (para.paramType == ParameterDefinition.ParameterType.TEXT)
                 {
                     if (String.Compare(GetTextParameter(para.propertyName), other.GetTextParameter(para.propertyName), true) != 0)
                     {
@@ -756,15 +756,15 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 foreach (var para in paraDefinition)
                 {
-                    if (para.paramType == ParameterDefinition.ParameterType.Int)
+                    if (para.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
                         target.SetIntParameter(para.propertyName, this.GetIntParameter(para.propertyName));
                     }
-                    else if (para.paramType == ParameterDefinition.ParameterType.Double)
+                    else if (para.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
                         target.SetParameter(para.propertyName, this.GetParameter(para.propertyName));
                     }
-                    else if (para.paramType == ParameterDefinition.ParameterType.String)
+                    else if (para.paramType == ParameterDefinition.ParameterType.TEXT)
                     {
                         target.SetTextParameter(para.propertyName, this.GetTextParameter(para.propertyName));
                     }

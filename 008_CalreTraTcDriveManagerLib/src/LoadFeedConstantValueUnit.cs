@@ -10,7 +10,7 @@ namespace CalreTra.TcDriveManagerLib
             this.MoveStyle = moveStyle;
             // Rotary motion defaults to one full turn (360 in the first rotary unit); any other
             // move style falls back to linear units with 60 mm.
-            if (moveStyle == Privalix.TcDriveCommon.Unit.MoveStyle.MOVE_STYLE_ROTARY)
+            if (moveStyle == Privalix.TcDriveCommon.Unit.MoveStyle.Rotary)
             {
                 string tmpUnit = "°";
                 this.FeedConstantUnits = new List<string>(new string[] { tmpUnit, "Degree", "s"});

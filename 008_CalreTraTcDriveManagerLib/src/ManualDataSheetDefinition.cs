@@ -277,11 +277,11 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         childParaCollection.EnsureTextItemWrapper(w.ParaDef.propertyName, w.ParaDef.name, w.DefaultText, w.ConfigMode);
                     }
-                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
                         childParaCollection.EnsureDoubleItemWrapper(w.ParaDef.propertyName, w.ParaDef.name, w.ParaDef.unit, w.DefaultValue, w.ConfigMode);
                     }
-                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.INT)
+                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
                         // The int default was stored as a double in the wrapper, so the cast
                         // restores it exactly.
@@ -348,8 +348,8 @@ namespace CalreTra.TcDriveManagerLib
                             parameterType.Data.type = DataTypeType.visibleString;
                             parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                         }
-                        else if (paraDef.paramType == ParameterDefinition.ParameterType.INT
-                            || paraDef.paramType == ParameterDefinition.ParameterType.ENUM)
+                        else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER
+                            || paraDef.paramType == ParameterDefinition.ParameterType.ENUMERATION)
                         {
                             // Enum selections are exported as their integer index, typed as a
                             // real.
@@ -358,7 +358,7 @@ namespace CalreTra.TcDriveManagerLib
                             var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                             parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         }
-                        else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                        else if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                         {
                             parameterType.Data.type = DataTypeType.real32;
 
@@ -379,7 +379,7 @@ namespace CalreTra.TcDriveManagerLib
             var bInvalidValue = false;
             var strMsg = string.Empty;
             var paraDef = itemWrapper.ParaDef;
-            if (paraDef.paramType != ParameterDefinition.ParameterType.ARRAY)
+            if (paraDef.paramType != ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
             {
                 if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                 {
@@ -391,7 +391,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
 
                 //Amplification factor N is allowed to be zero
-                if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                 {
                     if (paraDef.propertyName != DataNameType.Amplification_factor_N.ToString())
                     {
@@ -403,7 +403,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
 
-                if (paraDef.paramType == ParameterDefinition.ParameterType.INT)
+                if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     bInvalidValue = GetIntParameter(paraDef.propertyName) <= 0;
                     if (bInvalidValue)
@@ -453,14 +453,14 @@ namespace CalreTra.TcDriveManagerLib
                         parameterType.Data.type = DataTypeType.visibleString;
                         parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INT)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
                         parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
                         parameterType.Data.type = DataTypeType.real32;
                         var value = unit.ConvertFromSI(GetParameter(paraDef.propertyName));
@@ -500,15 +500,15 @@ namespace CalreTra.TcDriveManagerLib
                         parameterType.Data.type = DataTypeType.visibleString;
                         parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INT
-                        || paraDef.paramType == ParameterDefinition.ParameterType.ENUM)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER
+                        || paraDef.paramType == ParameterDefinition.ParameterType.ENUMERATION)
                     {
                         parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
                         parameterType.Data.type = DataTypeType.real32;
 
@@ -553,17 +553,17 @@ namespace CalreTra.TcDriveManagerLib
                     if (string.Compare(GetTextParameter(pd.propertyName), dso.GetTextParameter(pd.propertyName)) != 0)
                         return false;
                 }
-                else if (pd.paramType == ParameterDefinition.ParameterType.INT)
+                else if (pd.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     if (GetIntParameter(pd.propertyName) != dso.GetIntParameter(pd.propertyName))
                         return false;
                 }
-                else if (pd.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                else if (pd.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                 {
                     if (Math.Abs(GetParameter(pd.propertyName) - dso.GetParameter(pd.propertyName)) > double.Epsilon)
                         return false;
                 }
-                else if (pd.paramType == ParameterDefinition.ParameterType.ARRAY)
+                else if (pd.paramType == ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
                 {
                     if (GetVectorParameter(pd.propertyName) != dso.GetVectorParameter(pd.propertyName))
                         return false;

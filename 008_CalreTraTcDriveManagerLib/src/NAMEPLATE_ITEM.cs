@@ -98,7 +98,7 @@ namespace CalreTra.TcDriveManagerLib
 					dataColNr = 1;
 					// Strings always count as one column; other types derive it from the data
 					// length. Example: 20 bytes of 2-byte values give 10 columns.
-					if (itemDEFs[0].dataType != (byte)DataTypeType.visibleString && itemDEFs[0].dataType != (byte)DataTypeType.NN_DataType_USTRING_Type)
+					if (itemDEFs[0].dataType != (byte)DataTypeType.visibleString && itemDEFs[0].dataType != (byte)DataTypeType.PARAMETER_DATATYPE_UNICODE16)
 					{
 						dataColNr = (byte)(itemDATAs[0].dataByteArr.Length / itemDEFs[0].GetDataByteSize(1));
 					}
@@ -463,43 +463,43 @@ namespace CalreTra.TcDriveManagerLib
 			{
 				return BitConverter.GetBytes((bool)valueInType);
 			}
-			else if (dt == DataTypeType.int8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER8_Type)
+			else if (dt == DataTypeType.int8 || dt == DataTypeType.int81)
 			{
 				return new byte[] { (byte)(sbyte)valueInType };
 			}
-			else if (dt == DataTypeType.int16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type)
+			else if (dt == DataTypeType.int16 || dt == DataTypeType.int161)
 			{
 				return BitConverter.GetBytes((short)valueInType);
 			}
-			else if (dt == DataTypeType.int32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER32_Type)
+			else if (dt == DataTypeType.int32 || dt == DataTypeType.int321)
 			{
 				return BitConverter.GetBytes((int)valueInType);
 			}
-			else if (dt == DataTypeType.int64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER64_Type)
+			else if (dt == DataTypeType.int64 || dt == DataTypeType.int641)
 			{
 				return BitConverter.GetBytes((long)valueInType);
 			}
-			else if (dt == DataTypeType.uint8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED8_Type)
+			else if (dt == DataTypeType.uint8 || dt == DataTypeType.uint81)
 			{
 				return new byte[] { (byte)valueInType };
 			}
-			else if (dt == DataTypeType.uint16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type)
+			else if (dt == DataTypeType.uint16 || dt == DataTypeType.uint161)
 			{
 				return BitConverter.GetBytes((ushort)valueInType);
 			}
-			else if (dt == DataTypeType.uint32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED32_Type)
+			else if (dt == DataTypeType.uint32 || dt == DataTypeType.uint321)
 			{
 				return BitConverter.GetBytes((uint)valueInType);
 			}
-			else if (dt == DataTypeType.uint64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED64_Type)
+			else if (dt == DataTypeType.uint64 || dt == DataTypeType.uint641)
 			{
 				return BitConverter.GetBytes((ulong)valueInType);
 			}
-			else if (dt == DataTypeType.real32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL32_Type)
+			else if (dt == DataTypeType.real32 || dt == DataTypeType.real321)
 			{
 				return BitConverter.GetBytes((float)valueInType);
 			}
-			else if (dt == DataTypeType.real64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL64_Type)
+			else if (dt == DataTypeType.real64 || dt == DataTypeType.real641)
 			{
 				return BitConverter.GetBytes((double)valueInType);
 			}
@@ -516,47 +516,47 @@ namespace CalreTra.TcDriveManagerLib
 			{
 				return typeof(bool);
 			}
-			else if (dt == DataTypeType.int8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER8_Type)
+			else if (dt == DataTypeType.int8 || dt == DataTypeType.int81)
 			{
 				return typeof(sbyte);
 			}
-			else if (dt == DataTypeType.int16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type)
+			else if (dt == DataTypeType.int16 || dt == DataTypeType.int161)
 			{
 				return typeof(short);
 			}
-			else if (dt == DataTypeType.int32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER32_Type)
+			else if (dt == DataTypeType.int32 || dt == DataTypeType.int321)
 			{
 				return typeof(int);
 			}
-			else if (dt == DataTypeType.int64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER64_Type)
+			else if (dt == DataTypeType.int64 || dt == DataTypeType.int641)
 			{
 				return typeof(long);
 			}
-			else if (dt == DataTypeType.uint8 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED8_Type)
+			else if (dt == DataTypeType.uint8 || dt == DataTypeType.uint81)
 			{
 				return typeof(byte);
 			}
-			else if (dt == DataTypeType.uint16 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type)
+			else if (dt == DataTypeType.uint16 || dt == DataTypeType.uint161)
 			{
 				return typeof(ushort);
 			}
-			else if (dt == DataTypeType.uint32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED32_Type)
+			else if (dt == DataTypeType.uint32 || dt == DataTypeType.uint321)
 			{
 				return typeof(uint);
 			}
-			else if (dt == DataTypeType.uint64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED64_Type)
+			else if (dt == DataTypeType.uint64 || dt == DataTypeType.uint641)
 			{
 				return typeof(ulong);
 			}
-			else if (dt == DataTypeType.real32 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL32_Type)
+			else if (dt == DataTypeType.real32 || dt == DataTypeType.real321)
 			{
 				return typeof(float);
 			}
-			else if (dt == DataTypeType.real64 || dt == DataTypeType.NN_DataType_WITH_BIT_LEN8_REAL64_Type)
+			else if (dt == DataTypeType.real64 || dt == DataTypeType.real641)
 			{
 				return typeof(double);
 			}
-			else if (dt == DataTypeType.visibleString || dt == DataTypeType.NN_DataType_USTRING_Type)
+			else if (dt == DataTypeType.visibleString || dt == DataTypeType.PARAMETER_DATATYPE_UNICODE16)
 			{
 				return typeof(string);
 			}
@@ -709,14 +709,14 @@ namespace CalreTra.TcDriveManagerLib
 					// check.
 					MAX_IqQuantityExchange.dataRowNr = 2;
 					MAX_IqQuantityExchange.dataColNr = 10;
-					NAMEPLATE_ITEM_DEF IDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
+					NAMEPLATE_ITEM_DEF IDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
 					MAX_IqQuantityExchange.itemDEFs.Add(IDEF);
 					MAX_IqQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[IDEF.GetDataByteSize(MAX_IqQuantityExchange.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF NDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, -3);
+					NAMEPLATE_ITEM_DEF NDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, -3);
 					MAX_IqQuantityExchange.itemDEFs.Add(NDEF);
 					MAX_IqQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -734,14 +734,14 @@ namespace CalreTra.TcDriveManagerLib
 					NAMEPLATE_ITEM MaximumLeQuantityExchange = new NAMEPLATE_ITEM(encoding, "Lq(i)");
 					MaximumLeQuantityExchange.dataRowNr = 2;
 					MaximumLeQuantityExchange.dataColNr = 10;
-					NAMEPLATE_ITEM_DEF MAXLeDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
+					NAMEPLATE_ITEM_DEF MAXLeDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
 					MaximumLeQuantityExchange.itemDEFs.Add(MAXLeDEF);
 					MaximumLeQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[MAXLeDEF.GetDataByteSize(MaximumLeQuantityExchange.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF MAXNDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.henry, DataSheetDataUnitType.none, -4);
+					NAMEPLATE_ITEM_DEF MAXNDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.henry, DataSheetDataUnitType.none, -4);
 					MaximumLeQuantityExchange.itemDEFs.Add(MAXNDEF);
 					MaximumLeQuantityExchange.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -764,14 +764,14 @@ namespace CalreTra.TcDriveManagerLib
 					FreqLimit.dataRowNr = 2;
 					FreqLimit.dataColNr = 2;
 					FreqLimit.DefinedRequirement = NAMEPLATE_ITEM_REQUIRED.Optional;
-					NAMEPLATE_ITEM_DEF FDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
+					NAMEPLATE_ITEM_DEF FDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
 					FreqLimit.itemDEFs.Add(FDEF);
 					FreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[FDEF.GetDataByteSize(FreqLimit.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF NRMSDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none, 0);
+					NAMEPLATE_ITEM_DEF NRMSDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none, 0);
 					FreqLimit.itemDEFs.Add(NRMSDEF);
 					FreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -783,14 +783,14 @@ namespace CalreTra.TcDriveManagerLib
 					MinFreqLimit.dataRowNr = 2;
 					MinFreqLimit.dataColNr = 2;
 					MinFreqLimit.DefinedRequirement = NAMEPLATE_ITEM_REQUIRED.Optional;
-					NAMEPLATE_ITEM_DEF MF1DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
+					NAMEPLATE_ITEM_DEF MF1DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
 					MinFreqLimit.itemDEFs.Add(MF1DEF);
 					MinFreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[MF1DEF.GetDataByteSize(MinFreqLimit.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF MF2DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, 0);
+					NAMEPLATE_ITEM_DEF MF2DEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, 0);
 					MinFreqLimit.itemDEFs.Add(MF2DEF);
 					MinFreqLimit.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
@@ -822,14 +822,14 @@ namespace CalreTra.TcDriveManagerLib
 					R.dataColNr = 10;
 					R.DefinedRequirement = NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn;
 					R.Group = NAMEPLATE_ITEM_GROUP.TemperatureSensor;
-					NAMEPLATE_ITEM_DEF RDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_INTEGER16_Type, DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none, -1);
+					NAMEPLATE_ITEM_DEF RDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.int161, DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none, -1);
 					R.itemDEFs.Add(RDEF);
 					R.itemDATAs.Add(new NAMEPLATE_DATA()
 					{
 						dataByteArr = new byte[RDEF.GetDataByteSize(R.dataColNr)],
 					});
 
-					NAMEPLATE_ITEM_DEF TDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.NN_DataType_WITH_BIT_LEN8_UNSIGNED16_Type, DataSheetDataUnitType.ohm, DataSheetDataUnitType.none, 0);
+					NAMEPLATE_ITEM_DEF TDEF = new NAMEPLATE_ITEM_DEF(DataTypeType.uint161, DataSheetDataUnitType.ohm, DataSheetDataUnitType.none, 0);
 					R.itemDEFs.Add(TDEF);
 					R.itemDATAs.Add(new NAMEPLATE_DATA()
 					{

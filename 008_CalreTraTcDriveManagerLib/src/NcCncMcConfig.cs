@@ -1580,7 +1580,7 @@ namespace CalreTra.TcDriveManagerLib
                                     //input
                                     if (typeName.Contains("NCENCSTUCT_IN") || typeName.Contains("NCENCODERSTRUCT_IN"))
                                     {
-                                        if (subItemEnum == eNcAxisComponentVarSubItem.NcEncoder_Inputs_nActPos) { nSubItemId = 1; }
+                                        if (subItemEnum == eNcAxisComponentVarSubItem.NcEncoder_Inputs_nInData1) { nSubItemId = 1; }
                                         if (subItemEnum == eNcAxisComponentVarSubItem.NcEncoder_Inputs_nInData2) { nSubItemId = 2; }
                                         if (subItemEnum == eNcAxisComponentVarSubItem.NcEncoder_Inputs_nStatus1) { nSubItemId = 3; }
                                         if (subItemEnum == eNcAxisComponentVarSubItem.NcEncoder_Inputs_nStatus2) { nSubItemId = 4; }

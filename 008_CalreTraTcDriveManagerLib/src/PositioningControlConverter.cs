@@ -422,15 +422,15 @@ namespace CalreTra.TcDriveManagerLib
                                 var paramDef = this.GetParameterDefinition((string)elePropName.Value);
                                 if (paramDef != null)
                                 {
-                                    if (paramDef.paramType == ParameterDefinition.ParameterType.Text)
+                                    if (paramDef.paramType == ParameterDefinition.ParameterType.TEXT)
                                     {
                                         this.SetTextParameter(paramDef.propertyName, eleValue.Value);
                                     }
-                                    else if (paramDef.paramType == ParameterDefinition.ParameterType.Int)
+                                    else if (paramDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                                     {
                                         this.SetIntParameter(paramDef.propertyName, XmlConvert.ToInt32(eleValue.Value));
                                     }
-                                    else if (paramDef.paramType == ParameterDefinition.ParameterType.Double)
+                                    else if (paramDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                                     {
                                         this.SetParameter(paramDef.propertyName, XmlConvert.ToDouble(eleValue.Value));
                                     }

@@ -328,7 +328,7 @@ namespace CalreTra.TcDriveManagerLib
                 return null;
 
             List<EtherCATSlavePdoEntryType> availibleEntries = new List<EtherCATSlavePdoEntryType>();
-            if (paraManager.ProtocalType >= EcProtocolType.CoE && paraManager.ProtocalType < EcProtocolType.SoE)
+            if (paraManager.ProtocalType >= EcProtocolType.CoE_DS402 && paraManager.ProtocalType < EcProtocolType.SoE)
             {
                 List<ParaData> paralist_in_slot = paralist;
                 if (Slot != null && ProcessDataManager.onlyInSlot)

@@ -303,18 +303,18 @@ namespace CalreTra.TcDriveManagerLib
             // Compare all parameters
             foreach (ParameterDefinition paraDef in collectionObj1)
             {
-                if (paraDef.paramType == ParameterDefinition.ParameterType.IntParameter)
+                if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     if (GetIntParameter(paraDef.propertyName) != (obj2 as SafetyFunction).GetIntParameter(paraDef.propertyName))
                         return false;
                 }
-                else if (paraDef.paramType == ParameterDefinition.ParameterType.BoolParameter)
+                else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     if (!GetParameter(paraDef.propertyName).Equals((obj2 as SafetyFunction).GetParameter(paraDef.propertyName)))
                         return false;
                 }
                 // test text separately since not clear how to compare locali
-                else if (paraDef.paramType == ParameterDefinition.ParameterType.TextParameter)
+                else if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                 {
                     var valEx = GetTextParameter(paraDef.propertyName, null);
                     var valOther = (obj2 as SafetyFunction).GetTextParameter(paraDef.propertyName, null);

@@ -347,8 +347,8 @@ namespace CalreTra.TcDriveManagerLib
                         slot.ConfigSlot.Module.ModuleIdent = module.Type.ModuleIdent;
                         // PDOs are rebuilt for the new module so indexes follow this slot's id and
                         // group.
-                        slot.ConfigSlot.Module.RxPdo = this.GetPdos(slot, module, PdoTypeEnum.RxPdo);
-                        slot.ConfigSlot.Module.TxPdo = this.GetPdos(slot, module, PdoTypeEnum.TxPdo);
+                        slot.ConfigSlot.Module.RxPdo = this.GetPdos(slot, module, PdoTypeEnum.Rx);
+                        slot.ConfigSlot.Module.TxPdo = this.GetPdos(slot, module, PdoTypeEnum.Tx);
 
                         ret = EnsureSlotRet.ModuleChanged;
                     }
@@ -502,9 +502,9 @@ namespace CalreTra.TcDriveManagerLib
 
                 PdoType[] srcPdos = null;
 
-                if (pdoTypeEnum == PdoTypeEnum.RxPdo)
+                if (pdoTypeEnum == PdoTypeEnum.Rx)
                     srcPdos = moduleType.RxPdo;
-                else if (pdoTypeEnum == PdoTypeEnum.TxPdo)
+                else if (pdoTypeEnum == PdoTypeEnum.Tx)
                     srcPdos = moduleType.TxPdo;
 
                 if (srcPdos != null)

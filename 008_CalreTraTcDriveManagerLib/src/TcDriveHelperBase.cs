@@ -213,11 +213,11 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // The drive limit is read in rpm for rotary units and in mm/s for linear
                         // ones, so the value taken below is in those units.
-                        vMaxDrv.Unit.UnitEnumByUint = (uint)AngularSpeedUnit.AngularSpeedUnitEnum.rpm;
+                        vMaxDrv.Unit.UnitEnumByUint = (uint)AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute;
                     }
                     else if (vMaxDrv.Unit is LinearSpeedUnit)
                     {
-                        vMaxDrv.Unit.UnitEnumByUint = (uint)LinearSpeedUnit.LinearSpeedUnitEnum.mm_per_s;
+                        vMaxDrv.Unit.UnitEnumByUint = (uint)LinearSpeedUnit.LinearSpeedUnitEnum.millimetersPerSecond;
                     }
 
                     double? vMaxDrvByVdcUdc = vMaxDrv.ValueInUnit;
@@ -303,7 +303,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (rotStepperMotorModel != null && umain != null)
                 {
-                    if (controlMode == StepperControlType.OpenLoop)
+                    if (controlMode == StepperControlType.Standard)
                     {
                         double iPhase = rotStepperMotorModel.NominalCurrent.ValueInSI;
                         double phasePhaseInd = rotStepperMotorModel.InductancePh2Ph.ValueInSI;
@@ -317,7 +317,7 @@ namespace CalreTra.TcDriveManagerLib
                     else if (controlMode == StepperControlType.FOCwithEnc)
                     {
                         //calculate according to KeMotor
-                        VoltageConstantUnit voltageConstantUnitRmsLLpKrpm = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.V_rms_l_l_p_krpm);
+                        VoltageConstantUnit voltageConstantUnitRmsLLpKrpm = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.milliVoltPerRpm);
 
                         // With encoder, the speed is the supply voltage divided by the voltage
                         // constant expressed per krpm, so the quotient is in krpm.
@@ -348,7 +348,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (vMaxFb > double.Epsilon)
                     {
                         //正旋 带 绝对值 编码器的标准机 无论限制是什么，都应该小于机械最大转速
-                        if (((fbModel.Kind == KindType.Item0Rotatory && bldcModel.ConstructType == ConstrTypeType.BLDCRot) || (fbModel.Kind == KindType.Item1Linear && bldcModel.ConstructType == ConstrTypeType.BLDCRot))
+                        if (((fbModel.Kind == KindType.Item0Rotatory && bldcModel.ConstructType == ConstrTypeType.BLDCRot) || (fbModel.Kind == KindType.Item1Linear && bldcModel.ConstructType == ConstrTypeType.BLDCLin))
                             )
                         {
                             vmax = GetMinNullableDouble(vmax, vMaxFb);
@@ -553,7 +553,7 @@ namespace CalreTra.TcDriveManagerLib
                 var dmFeedback = blkVal.Feedback != null ? blkVal.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation) : null;
                 if (motorType != null && motorType.DatabaseType != null && load != null && umain != null)
                 {
-                    var angularVeloUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.rpm);
+                    var angularVeloUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
                     double nGearFactor = 0;
 
                     double fFeedConstant = load.FeedConstant;
@@ -576,7 +576,7 @@ namespace CalreTra.TcDriveManagerLib
                         // ThermalMax is chosen only when at least one RMS operating point has a
                         // supply voltage at or below umain; with no points, or none reachable at
                         // this voltage, the option falls back to NoLimit.
-                        load.SyncMotorVmaxForNcFavoriteOption = (vlimitArray == null || vlimitArray.FirstOrDefault(p => p.RmsUmain?.ValueInSI <= umain.ValueInSI) == null) ? SyncMotorVmaxForNcFavoriteOptionEnum.NoLimit : SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax;
+                        load.SyncMotorVmaxForNcFavoriteOption = (vlimitArray == null || vlimitArray.FirstOrDefault(p => p.RmsUmain?.ValueInSI <= umain.ValueInSI) == null) ? SyncMotorVmaxForNcFavoriteOptionEnum.VmaxComplex : SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax;
                         ncwrapper.MotorVLimitForNc = GetSyncMotorVLimitInRpmOrMpersForNc(drvTree, syncModel, umain, dmFeedback, load, angularVeloUnit);
 
                         MDDouble imax = null;
@@ -602,7 +602,7 @@ namespace CalreTra.TcDriveManagerLib
                             // Only rotary synchronous motors may be capped by the thermal maximum;
                             // the linear-motor branch keeps the plain speed limit even when
                             // ThermalMax is selected.
-                            if (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax && ncwrapper.MotorVThermalMaxForNc != null)
+                            if (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax && ncwrapper.MotorVThermalMaxForNc != null)
                             {
                                 dVLimitTmp = Math.Min((double)ncwrapper.MotorVThermalMaxForNc, dVLimitTmp);
                             }
@@ -658,7 +658,7 @@ namespace CalreTra.TcDriveManagerLib
                         ncwrapper.MotorVLimitForNc = GetBLDCMotorVLimitInRpmOrMpersForNc(bldcModel, umain, dmFeedback, load, angularVeloUnit);
                         ncwrapper.MotorVThermalMaxForNc = bldcModel.GetMotorVThermalMaxForNcInRpm(umain);
 
-                        double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
+                        double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
                         ncwrapper.MotorVmaxForNc = Math.Round(dMotorVLimitForNc, 3);
 
                         ncwrapper.MotorVeloUnit = "rpm";
@@ -693,7 +693,7 @@ namespace CalreTra.TcDriveManagerLib
                                     {
                                         if (
                                             (fbModel.Kind == KindType.Item0Rotatory && rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ||
-                                            (fbModel.Kind == KindType.Item1Linear && rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) //增量编码器里面还涉及index脉冲的最大转速限值
+                                            (fbModel.Kind == KindType.Item1Linear && rotStepperMotorModel.ConstructType == ConstrTypeType.StepperLin) //增量编码器里面还涉及index脉冲的最大转速限值
                                         )
                                         {
                                             motorVmaxForNc = Math.Min(motorVmaxForNc, dFbVmaxInRpm);
@@ -736,7 +736,7 @@ namespace CalreTra.TcDriveManagerLib
                             // change the result.
                             ncwrapper.MotorVLimitForNc = ncwrapper.MotorVThermalMaxForNc = motorVmaxForNc;
 
-                            double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
+                            double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
                             ncwrapper.MotorVmaxForNc = Math.Round(dMotorVLimitForNc, 3);
                             ncwrapper.MotorVeloUnit = "rpm";
                             nGearFactor = dMotorVLimitForNc * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide);

@@ -648,7 +648,7 @@ namespace CalreTra.TcDriveManagerLib {
             {
                 writer.WriteStartElement(eleName);
 
-                if (AxisType != NcCncMcAxisType.AX)
+                if (AxisType != NcCncMcAxisType.Unknown)
                     writer.WriteAttributeString("AxisType", ((int)AxisType).ToString());
                 if (AxisType == NcCncMcAxisType.MC && !String.IsNullOrEmpty(MCProject))
                     writer.WriteAttributeString("MCProject", MCProject);

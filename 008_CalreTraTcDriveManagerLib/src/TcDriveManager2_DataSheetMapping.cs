@@ -136,7 +136,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             // Protocol values from CanOpen up to 99 all count as CoE-style. The item must then get
             // a CoEMappingParaRef, or the cast below fails.
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 DataSheetMappingItem<T> item = new DataSheetMappingItem<T>(ProtocalType);
 
@@ -174,7 +174,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public virtual DataSheetMappingItem<T> AddMappingItem(int nIndex, int nSubIndex, T dataname,int nTable,int  iElement, double dFactor = 1.0)
         {
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 DataSheetMappingItem<T> item = new DataSheetMappingItem<T>(ProtocalType);
 
@@ -217,7 +217,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public virtual DataSheetMappingItem<T> LookupMappingItem(int nIndex, int nSubIndex)
         {
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 return Items.FirstOrDefault(m =>
                 {
@@ -272,7 +272,7 @@ namespace CalreTra.TcDriveManagerLib
             Factor = 1.0;
             // Neither CoE nor SoE leaves ParaRef null. AddMappingItem only creates items for those
             // protocols.
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 ParaRef = new CoEMappingParaRef();
             }

@@ -22,6 +22,17 @@ namespace CalreTra.TcDriveManagerLib
         internal static readonly int MDP5001_ChannelProfileNr_STM = 703;
         internal static readonly int MDP5001_ChannelProfileNr_POW = 0;
 
+        // Objects linked between drives (cross communication): DS402 target position and position
+        // demand value, the same objects of the second axis (port D of the double-axis modules),
+        // and the position objects of the MDP drive profile.
+        internal static readonly int CoE_DS402_TargetPositionObject_Index = 0x607A;
+        internal static readonly int CoE_DS402_TargetPositionObject_Port_D_Index = 0x687A;
+        internal static readonly int CoE_DS402_PositionDemandObject_Index = 0x6062;
+        internal static readonly int CoE_DS402_PositionDemandObject_Port_D_Index = 0x6862;
+        internal static readonly int CoE_MDP_TargetPositionObject_Index = 0x7010;
+        internal static readonly int CoE_MDP_ActualPositionObject_Index = 0x6000;
+        internal static readonly int CoE_NC_RequestedObject_Index = 0x7010;
+
         public EcProtocolType eProtocolType { get; set; }
         private TcDM2Ads adsECMasterClient;
         private EcSlaveState ecSlaveState;

@@ -206,7 +206,7 @@ namespace CalreTra.TcDriveManagerLib
                             }
                         }
                     }
-                    else if (ProtocalType >= EcProtocolType.CoE && (int)ProtocalType < 100)
+                    else if (ProtocalType >= EcProtocolType.CoE_DS402 && (int)ProtocalType < 100)
                     {
                         CoEData coeData = para as CoEData;
                         // A list entry counts as writable when at least one of its items is

@@ -191,7 +191,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 // Filtering by read-only state runs only on parameters that passed the slot check,
                 // so it can hide but never re-show a parameter hidden there.
-                if (isVisible && (paraUIVisibleFilter != DriveLogic.ParaUIVisibleFilterOption.All))
+                if (isVisible && (paraUIVisibleFilter != DriveLogic.ParaUIVisibleFilterOption.WritableAndReadOnly))
                 {
                     isVisible = (paraUIVisibleFilter == DriveLogic.ParaUIVisibleFilterOption.OnlyReadOnly && coeData.IsReadOnly)
                                 || (paraUIVisibleFilter == DriveLogic.ParaUIVisibleFilterOption.OnlyWritable && !coeData.IsReadOnly);
@@ -370,7 +370,7 @@ namespace CalreTra.TcDriveManagerLib
                 MotorAddCoolingDefinition? bAddCooling = null;
                 if (IsFanApplied(drvDrive))
                 {
-                    bAddCooling = MotorAddCoolingDefinition.Fan;
+                    bAddCooling = MotorAddCoolingDefinition.Item1FanCooling;
                 }
 
                 double dSumAllIDevice = 0;
@@ -425,7 +425,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // The sum is built from ValueInSI values, so the result is tagged with the
                     // ampere unit rather than any unit from the database.
-                    return new MDDouble(dSumAllIDevice, new Unit(new Privalix.TcDriveCommon.Unit.CurrentUnit(Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.A)));
+                    return new MDDouble(dSumAllIDevice, new Unit(new Privalix.TcDriveCommon.Unit.CurrentUnit(Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.ampere)));
                 }
 
                 // Reached only when no channel produced a current above epsilon; the device-level
@@ -463,7 +463,7 @@ namespace CalreTra.TcDriveManagerLib
                 // cooling choice to the database lookup.
                 if (IsFanApplied(drvDrive))
                 {
-                    bAddCooling = MotorAddCoolingDefinition.Fan;
+                    bAddCooling = MotorAddCoolingDefinition.Item1FanCooling;
                 }
 
                 MDDouble chnCurrent = LookupChannelCurrentInDatabase(drvDrive, chn, settingType, mainSupplyType, umains, bAddCooling, channelFreq);

@@ -40,7 +40,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Imax limits against the rated current and Ipeak against the peak current.
                     // The first motor database found wins, in the order synchronous, asynchronous,
                     // stepper.
-                    if (CurrentSettingType.Imax == currentSettingType /* Imax */)
+                    if (CurrentSettingType.Ipeak == currentSettingType /* Imax */)
                     {
                         if (null != workBlock.Motor?.SynchronAcMotorDatabase)
                         {

@@ -37,7 +37,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // The protocol enum is compared by range: every value from CoEMailboxOfTwinCAT
                     // up to but not including SoE counts as CoE.
-                    if ((ProtocalType >= EcProtocolType.CoEMailboxOfTwinCAT) && (ProtocalType < EcProtocolType.SoE))
+                    if ((ProtocalType >= EcProtocolType.CoE_DS402) && (ProtocalType < EcProtocolType.SoE))
                     {
                         if (coedataGenHelper == null)
                         {
@@ -100,7 +100,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     if (paraManager != null && paraManager.IsReady)
                     {
-                        if ((ProtocalType >= EcProtocolType.CoEMailboxOfTwinCAT) && (ProtocalType < EcProtocolType.SoE))
+                        if ((ProtocalType >= EcProtocolType.CoE_DS402) && (ProtocalType < EcProtocolType.SoE))
                         {
                             if (coedataGenHelper == null)
                             {
@@ -169,7 +169,7 @@ namespace CalreTra.TcDriveManagerLib
 
         private void InitSetValues(List<ParaData> _parameters)
         {
-            if ((ProtocalType >= EcProtocolType.CoEMailboxOfTwinCAT) && (ProtocalType < EcProtocolType.SoE))
+            if ((ProtocalType >= EcProtocolType.CoE_DS402) && (ProtocalType < EcProtocolType.SoE))
             {
                 if (Startuplist != null)
                 {
@@ -394,7 +394,7 @@ namespace CalreTra.TcDriveManagerLib
 
             try
             {
-                if ((ProtocalType >= EcProtocolType.CoEMailboxOfTwinCAT) && (ProtocalType < EcProtocolType.SoE))
+                if ((ProtocalType >= EcProtocolType.CoE_DS402) && (ProtocalType < EcProtocolType.SoE))
                 {
                     var curParalist = new List<CoEDataItem>();
                     foreach (var item in paralist)
@@ -788,7 +788,7 @@ namespace CalreTra.TcDriveManagerLib
                         ParameterDefinition paraDef = iparablock.GetParameterDefinition((uint)i);
                         // Only numeric parameter types are passed to the helper; other definitions
                         // in the block are skipped.
-                        if (paraDef.paramType == ParameterType.PID_DOUBLE || paraDef.paramType == ParameterType.PID_UINT || paraDef.paramType == ParameterType.PID_SINT)
+                        if (paraDef.paramType == ParameterType.FLOATING_POINT || paraDef.paramType == ParameterType.INTERGER || paraDef.paramType == ParameterType.INTERGER)
                         {
                             var dVal = Convert.ToDouble(iparablock.GetObjectParameter(paraDef.propertyName));
                             tcDriveHelper.TrySetDriveManagerParameter(drvTree, _parameters, iparablock, paraDef.propertyName, dVal);

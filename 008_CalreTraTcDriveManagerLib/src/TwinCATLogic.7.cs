@@ -54,7 +54,7 @@ namespace CalreTra.TcDriveManagerLib
                         if (null != this.diagManager.DiagMessageColBase) this.diagManager.DiagMessageColBase = null;
                         if (null == this.diagManager.ChnDiagMessageColsDic) this.diagManager.ChnDiagMessageColsDic = new Dictionary<int, DMDiagMessageColBase>();
                     }
-                    else if (this.ProtocalType >= EcProtocolType.EC_PROTOCOL_COE && this.ProtocalType < EcProtocolType.EC_PROTOCOL_NONE)
+                    else if (this.ProtocalType >= EcProtocolType.CoE_DS402 && this.ProtocalType < EcProtocolType.SoE)
                     {
                         this.diagManager.IsLatestMessageOnTop = false;
                         if (null == this.diagManager.DiagMessageColBase) this.diagManager.DiagMessageColBase = new DMDiagMessageColBase();
@@ -230,7 +230,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (!this.IsTargetTwinCATStarted() || !this.RootTcDMDrive.Status.IsDriveOnline) return false;
                 List<ParaData> _parameters = this.GetOfflineParameterlist();
-                if (this.ProtocalType >= EcProtocolType.EC_PROTOCOL_COE && this.ProtocalType < EcProtocolType.EC_PROTOCOL_NONE)
+                if (this.ProtocalType >= EcProtocolType.CoE_DS402 && this.ProtocalType < EcProtocolType.SoE)
                 {
                     // Object 0x10F3 is read fresh, then the value of subindex 2 is written into
                     // subindex 3 to acknowledge messages.
@@ -546,7 +546,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             ulong uOldDriveControlDWord = Extra.ParseHexDecStringToUlong(drive.DrvParam.DriveControlDWord);
                             ulong uTargetDriveControlDWord = 0;
-                            if (NcDriveFollowingErrorMode.None == eDrvFollingErrorMode)
+                            if (NcDriveFollowingErrorMode.Intern == eDrvFollingErrorMode)
                             {
                                 // Clearing 0x100 turns the following-error check off. Example:
                                 // 0x00000107 & 0xFFFFFEFF = 0x00000007; every other bit stays as

@@ -529,7 +529,7 @@ namespace CalreTra.TcDriveManagerLib
                             SaveProcessData(false);
                             // Success only when every pair was newly added. If some already
                             // existed, the result is still reported as partial.
-                            nDevErrNr = nSucceedCnt == list.Count ? DMErrorCode.DMOk : DMErrorCode.AdvancedEntriesAllAddedPartially;
+                            nDevErrNr = nSucceedCnt == list.Count ? DMErrorCode.NoError : DMErrorCode.DM_AddPdoEntriesIsNotAllExcuted;
                             if (raiseNodification)
                             {
                                 NotifyContentChanged();
@@ -539,7 +539,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // Reported as all existing only when every pair was already present.
                             // Any mix of existing and failed pairs counts as all failed.
-                            nDevErrNr = nExistCnt == list.Count ? DMErrorCode.AdvancedEntriesAllExists : DMErrorCode.AdvancedEntriesAllFailed;
+                            nDevErrNr = nExistCnt == list.Count ? DMErrorCode.DM_AddPdoEntriesIsAlreadyIncluded : DMErrorCode.DM_AddPdoEntries_Failed;
                         }
                     }
                 }

@@ -166,7 +166,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Channel id 0 reads the channel A axis state; any other id reads channel B.
                     int nAxisState = chnType.ChnId == 0 ? RootTcDMDrive.Status.AxisStateChnA : RootTcDMDrive.Status.AxisStateChnB;
                     // Protocols from TCOM up to, but not including, MCI use this axis-state test.
-                    if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                    if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                     {
                         // Configurable unless the axis state equals this value.
                         return nAxisState != 7;
@@ -396,7 +396,7 @@ namespace CalreTra.TcDriveManagerLib
                             // Only the numerator of the resolution is used; the denominator is
                             // ignored.
                             dDrvResolution = scaleFac.Numerator;
-                            if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                            if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                             {
                                 CoEDataItem coedataMaxPosRng = (CoEDataItem)GetParamterPerDMPropName(drvTree, _parameters,
                                     DriveManagerParaNames.Modulo_MaxPositionRange, 0);
@@ -791,7 +791,7 @@ namespace CalreTra.TcDriveManagerLib
                     long nMinPosRng = 0;
                     long nMaxPosRng = 0;
                     UInt32 RESOLUTION31Bit = (UInt32)Math.Pow(2, 31);
-                    if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                    if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                     {
                         CoEDataItem coedataMaxPosRng = (CoEDataItem)GetParamterPerDMPropName(drvTree, _parameters,
                             DriveManagerParaNames.Modulo_MaxPositionRange, 0);
@@ -851,7 +851,7 @@ namespace CalreTra.TcDriveManagerLib
                     // nErr is always 0 here; only the resolution guards this block.
                     if (nErr == 0 && dResolution > 0)
                     {
-                        if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                        if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                         {
                             // Values at exactly plus or minus 2^31 are accepted unchanged.
                             if (dFinalNewOffsetDrv > RESOLUTION31Bit || dFinalNewOffsetDrv < -RESOLUTION31Bit)

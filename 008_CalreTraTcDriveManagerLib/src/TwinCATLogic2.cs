@@ -764,7 +764,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 try
                 {
-                    if (ioItem != null && protocalType == EcProtocolType.None)
+                    if (ioItem != null && protocalType == EcProtocolType.Unknown)
                     {
                         var ioTreeItem = ioItem.GetTreeItem();
                         protocalType = TryGetProtocolType(ioTreeItem, Reporter);

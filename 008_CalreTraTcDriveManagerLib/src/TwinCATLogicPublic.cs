@@ -571,7 +571,7 @@ namespace CalreTra.TcDriveManagerLib
 
             // With no helper, the result is AC mains with an unknown voltage (null), not a
             // measured value.
-            return new Tuple<MainSupplyType, double?>(MainSupplyType.ACMAINS, null);
+            return new Tuple<MainSupplyType, double?>(MainSupplyType.PHASE_3_AC, null);
         }
 
         internal bool SetChannelContinousAndPeakCurrent(IDriveTree drvTree, MainSupplyType mainSupplyType, MDDouble mainsVoltage, bool compareOldCurrent)
