@@ -421,7 +421,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         // Saved once after all commands are ensured rather than after each one.
                         TcLogic.SaveStartuplist();
-                        retCode = TcErrCode.NO_ERROR;
+                        retCode = (long)DMErrorCode.NoError;
                     }
                     else
                     {

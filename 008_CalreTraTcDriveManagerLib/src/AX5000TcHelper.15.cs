@@ -34,7 +34,7 @@ namespace CalreTra.TcDriveManagerLib
                         int nBlockId = 0;
                         DMInverterChannelTypeBlock workBlock = inverterChnType.Block[nBlockId];
                         int nChannel = inverterChnType.ChnId;
-                        bool flag_isModulo = (inverterChnType.Modulo != null) && (inverterChnType.Modulo.ModuloDataStorage != ModuloDataStorageType.None);
+                        bool flag_isModulo = (inverterChnType.Modulo != null) && (inverterChnType.Modulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled);
                         var parameters = TcLogic.GetOfflineParameterlist();
                         // Keep one chart per channel number, created on first use and reused
                         // afterwards.
@@ -220,13 +220,13 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                         ProcessDataManager procDataMan = TcLogic.ProcessData;
-                        TcLogic.UpdateProcessDataWithParameters(parameters, (int)ProcessDataDirection.Up, (int)ProcessDataDirection.Down);
+                        TcLogic.UpdateProcessDataWithParameters(parameters, (int)ProcessDataGroupEnum.Inputs, (int)ProcessDataGroupEnum.Outputs);
                         // Since the New ATCPI is 2.12.090 , Index offset should be used.
                         int nPdoIndex = 16 + PdoIndexOffsetForSoEChannel * nChannel;
-                        DMPdoType soePdo1 = procDataMan.PdoGroups[(int)ProcessDataPdoGroups.Sercos_Master_to_Slave].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
+                        DMPdoType soePdo1 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Outputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
                         // Since the New ATCPI is 2.12.090 , Index offset should be used.
                         nPdoIndex = 24 + PdoIndexOffsetForSoEChannel * nChannel;
-                        DMPdoType soePdo2 = procDataMan.PdoGroups[(int)ProcessDataPdoGroups.Sercos_Slave_to_Master].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
+                        DMPdoType soePdo2 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Inputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
                         if( soePdo1 != null && soePdo2 != null)
                         {
                             DMPdoType[] dmPdos = { soePdo1, soePdo2 };
@@ -350,7 +350,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (soeDataStatus != null)
                     {
                         long hr = await TcLogic.UploadParameter(soeDataStatus, nChannel);
-                        if (hr == (int)ErrorCodeEnum.NoError)
+                        if (hr == (int)DMErrorCode.NoError)
                         {
                             // Only the NC state bits of the status word are returned. Any failure
                             // or exception returns 0.
@@ -426,7 +426,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (soeDataS436 != null)
                 {
                     long hr = await TcLogic.UploadParameter(soeDataS436, nChn);
-                    if (hr == (int)ErrorCodeEnum.NoError)
+                    if (hr == (int)DMErrorCode.NoError)
                     {
                         double? s436Value = soeDataS436.TryGetDoubleValueInUnit(nChn, WhichValue.ActValue, TcLogic.CurrentCulture);
                         if (s436Value.HasValue)
@@ -459,7 +459,7 @@ namespace CalreTra.TcDriveManagerLib
             if (soeDataErrCounter != null && soeDataErrCounter.Items != null && soeDataErrCounter.Items.Count > 0)
             {
                 long hr = await TcLogic.UploadParameter(soeDataErrCounter, nChn);
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     List<DMErrorCounter> dmErrorCounters = new List<DMErrorCounter>();
                     foreach (SoEDataItem item in soeDataErrCounter.Items)
@@ -501,7 +501,7 @@ namespace CalreTra.TcDriveManagerLib
                         if (soeDataS390 != null)
                         {
                             long hr = await TcLogic.UploadParameter(soeDataS390, nChn);
-                            if (hr == (int)ErrorCodeEnum.NoError)
+                            if (hr == (int)DMErrorCode.NoError)
                             {
                                 double? s390Value = soeDataS390.TryGetDoubleValueInUnit(nChn, WhichValue.ActValue, TcLogic.CurrentCulture);
                                 if (s390Value.HasValue)
@@ -513,7 +513,7 @@ namespace CalreTra.TcDriveManagerLib
                                     if (soeDataS95 != null)
                                     {
                                         hr = await TcLogic.UploadParameter(soeDataS95, nChn);
-                                        if (hr == (int)ErrorCodeEnum.NoError)
+                                        if (hr == (int)DMErrorCode.NoError)
                                         {
                                             // The message text is always read with LCID 1033, not
                                             // the current culture.
@@ -542,7 +542,7 @@ namespace CalreTra.TcDriveManagerLib
                         if (soeDataS375 != null)
                         {
                             long hr = await TcLogic.UploadParameter(soeDataS375, nChn);
-                            if (hr == (int)ErrorCodeEnum.NoError)
+                            if (hr == (int)DMErrorCode.NoError)
                             {
                                 int count375 = soeDataS375.Items.Count;
                                 for (int i = 0; i < count375; i++)
@@ -586,7 +586,7 @@ namespace CalreTra.TcDriveManagerLib
                         foreach (SoEData soeDataForInvalid in listSoEDataForInvalid)
                         {
                             long hr = await TcLogic.UploadParameter(soeDataForInvalid, nChn);
-                            if (hr == (int)ErrorCodeEnum.NoError)
+                            if (hr == (int)DMErrorCode.NoError)
                             {
                                 InvalidOperationDataListModel model = null;
                                 int count = soeDataForInvalid.Items.Count;
@@ -644,7 +644,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 //Get S-0-0435 (Operat Time Since Product. Finish)
                 long hr = await TcLogic.UploadParameter(soeDataS435, 0); //global attribute
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     double? s435Value = soeDataS435.TryGetDoubleValueInUnit(0, WhichValue.ActValue, TcLogic.CurrentCulture);
                     if (s435Value.HasValue)
@@ -656,11 +656,11 @@ namespace CalreTra.TcDriveManagerLib
                 //logbook
                 //Get P-0-0300 (Error code logbook)
                 hr = await TcLogic.UploadParameter(soeDataErrCode, nChn);
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     //Get P-0-0301 (Error time logbook)
                     hr = await TcLogic.UploadParameter(soeDataErrTime, nChn);
-                    if (hr == (int)ErrorCodeEnum.NoError)
+                    if (hr == (int)DMErrorCode.NoError)
                     {
                         // The code and time logbooks are paired by position, so they are only read
                         // when both have the same number of entries. Otherwise the whole logbook
@@ -715,7 +715,7 @@ namespace CalreTra.TcDriveManagerLib
             if (soeDataS436 != null)
             {
                 long hr = await TcLogic.UploadParameter(soeDataS436, nChn);
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     double? s436Value = soeDataS436.TryGetDoubleValueInUnit(nChn, WhichValue.ActValue, TcLogic.CurrentCulture);
                     if (s436Value.HasValue)

@@ -329,7 +329,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // The group of each item picks which PDO it belongs to: AT for the
                                 // AT group, and MDT for everything else.
-                                DMPdoType pdo = p.Group == PdoGroup.AT ? AT : MDT;
+                                DMPdoType pdo = p.Group == ProcessDataItemPresetting.PdoGroup.AT ? AT : MDT;
                                 int nIndex = p.Parameter.Index;
                                 if (p.Action == PrecesstingActionOption.Delete
                                     && pdo.ExcludeEntry(nIndex, 0))

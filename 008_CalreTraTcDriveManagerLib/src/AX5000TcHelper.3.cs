@@ -285,8 +285,8 @@ namespace CalreTra.TcDriveManagerLib
                                             // both exist, they are kept untouched.
                                             if (tempConDSPara == null || tempSensorTypeDSPara == null)
                                             {
-                                                TempSensorTypeType tempSensorType = TempSensorTypeType.None;
-                                                TempSensorConType tempSensorCon = TempSensorConType.None;
+                                                TempSensorTypeEnum tempSensorType = TempSensorTypeEnum.Item0noswitchorsensor;
+                                                TempSensorConEnum tempSensorCon = TempSensorConEnum.Item0Noconnect;
 
                                                 DSParameterType tempRTDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.tempSensorRTCompatible); //tempSensorRTCompatible
                                                 double? tempType = await TryGetDoubleFromPara(nChn, workStartuplist, LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0061"), null), whichValue, true);
@@ -299,38 +299,38 @@ namespace CalreTra.TcDriveManagerLib
                                                     int nType = (int)tempType.Value;
                                                     if (nType == 0)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.KTY84;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item4KTY84130;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 1)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PT1000;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item5Pt1000;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 2)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.KTY84;
-                                                        tempSensorCon = TempSensorConType.Series;
+                                                        tempSensorType = TempSensorTypeEnum.Item4KTY84130;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 3)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PTC;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 4)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.None;
-                                                        tempSensorCon = TempSensorConType.None;
+                                                        tempSensorType = TempSensorTypeEnum.Item0noswitchorsensor;
+                                                        tempSensorCon = TempSensorConEnum.Item0Noconnect;
                                                     }
                                                     else if (nType == 5)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PT1000;
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorType = TempSensorTypeEnum.Item5Pt1000;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 6)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PTC;
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 7)
                                                     {
@@ -340,14 +340,14 @@ namespace CalreTra.TcDriveManagerLib
                                                         // cases.
                                                         if (tempRTDSPara != null && !DMUtil.IsDataEmpty(tempRTDSPara))
                                                         {
-                                                            tempSensorType = TempSensorTypeType.RTWithPT1000;
+                                                            tempSensorType = TempSensorTypeEnum.Item5Pt1000;
                                                         }
                                                         else
                                                         {
-                                                            tempSensorType = TempSensorTypeType.KTY84;
+                                                            tempSensorType = TempSensorTypeEnum.Item4KTY84130;
                                                         }
 
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 8)
                                                     {
@@ -355,20 +355,20 @@ namespace CalreTra.TcDriveManagerLib
                                                         // type at None but still sets a single connection.
                                                         if (tempRTDSPara != null && !DMUtil.IsDataEmpty(tempRTDSPara))
                                                         {
-                                                            tempSensorType = TempSensorTypeType.RTWithPT1000;
+                                                            tempSensorType = TempSensorTypeEnum.Item5Pt1000;
                                                         }
 
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 9)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.Bimetal_NC;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 10)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.Bimetal_NC;
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                 }
 

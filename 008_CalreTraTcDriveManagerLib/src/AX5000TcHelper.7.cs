@@ -74,7 +74,7 @@ namespace CalreTra.TcDriveManagerLib
                                                         (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface);
                                 if (!bSetVeloObserver)
                                 {
-                                    bSetVeloObserver = feedbackDB.RelativePositionInterface != RelPositionInterfaceType.NotAvailable;
+                                    bSetVeloObserver = feedbackDB.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface;
                                 }
                             }
                             else

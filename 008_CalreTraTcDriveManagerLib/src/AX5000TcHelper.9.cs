@@ -252,7 +252,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // drive values 0 to 5. An unmapped type leaves bRes false, and
                                 // nothing else changes.
                                 var flrType = (ControllerFilterType)((int)dValInSI);
-                                if ((int)flrType == (int)ControllerFilterTypeEnum.None)
+                                if ((int)flrType == (int)ControllerFilterType.NoFilter)
                                 {
                                     bRes = soeDataItemFilterPara.SetDisplayValue(chnNo, WhichValue.SetValue, "0", TcLogic.CurrentCulture);
                                 }

@@ -137,7 +137,7 @@ namespace CalreTra.TcDriveManagerLib
             if (coeDataCounter != null)
             {
                 long nErr = await TcLogic.UploadParameter(coeDataCounter);
-                if (nErr == (long)Ads.NoErr)
+                if (nErr == (long)AdsErrorCode.NoError)
                 {
                     int counterCnt = Convert.ToInt32(((CoEDataItem)coeDataCounter.Items[0]).ActValue);
                     // A count that does not fit inside Items gives null rather than a partial
@@ -542,7 +542,7 @@ namespace CalreTra.TcDriveManagerLib
                             dmDrive.HasDualUseInfo = true;
                             long nErr1 = await TcLogic.UploadParameter(coeDataItem);
 
-                            if (nErr1 == (long)Ads.NoErr)
+                            if (nErr1 == (long)AdsErrorCode.NoError)
                             {
                                 double? value = coeDataItem.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture);
                                 if (value.HasValue)
@@ -581,7 +581,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         long nErr = await TcLogic.UploadParameter(coeData);
 
-                        if (nErr == (long)Ads.NoErr)
+                        if (nErr == (long)AdsErrorCode.NoError)
                         {
                             string paraValue = coeData.GetDisplayValue(WhichValue.ActValue, 1033);
                             listExtraInfos.Add(new Tuple<string, string>(coeData.GetDisplayPath(TcLogic.CurrentCulture), paraValue));
@@ -599,7 +599,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             long nErr = await TcLogic.UploadParameter(coeData);
 
-                            if (nErr == (long)Ads.NoErr)
+                            if (nErr == (long)AdsErrorCode.NoError)
                             {
                                 if (coeData.Items?.Count > 0)
                                 {
@@ -622,7 +622,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             long nErr = await TcLogic.UploadParameter(coeData);
 
-                            if (nErr == (long)Ads.NoErr)
+                            if (nErr == (long)AdsErrorCode.NoError)
                             {
                                 string paraValue = coeData.GetDisplayValue(WhichValue.ActValue, 1033);
                                 listExtraInfos.Add(new Tuple<string, string>(coeData.GetDisplayPath(TcLogic.CurrentCulture), paraValue));
@@ -634,7 +634,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             long nErr = await TcLogic.UploadParameter(coeData);
 
-                            if (nErr == (long)Ads.NoErr)
+                            if (nErr == (long)AdsErrorCode.NoError)
                             {
                                 if (coeData.Items?.Count > 0)
                                 {

@@ -224,11 +224,11 @@ namespace CalreTra.TcDriveManagerLib
                                 case (int)IDriveMotorBrakeStatus.Closed:
                                     switch ((int)doubleMotorBrakeControl.Value)
                                     {
-                                        case (int)IDriveMotorBrakeControl.Auto:
+                                        case (int)MotorBrakeForceControlEnum.Automatic:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.AutomaticLocked;
                                             break;
-                                        case (int)IDriveMotorBrakeControl.OpenImmediately:
-                                        case (int)IDriveMotorBrakeControl.CloseImmediately:
+                                        case (int)MotorBrakeForceControlEnum.ForceUnlock:
+                                        case (int)MotorBrakeForceControlEnum.ForceLock:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.ForceLocked;
                                             break;
                                     }
@@ -237,11 +237,11 @@ namespace CalreTra.TcDriveManagerLib
                                 case (int)IDriveMotorBrakeStatus.De_energized:
                                     switch ((int)doubleMotorBrakeControl.Value)
                                     {
-                                        case (int)IDriveMotorBrakeControl.Auto:
+                                        case (int)MotorBrakeForceControlEnum.Automatic:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.AutomaticUnlocked;
                                             break;
-                                        case (int)IDriveMotorBrakeControl.OpenImmediately:
-                                        case (int)IDriveMotorBrakeControl.CloseImmediately:
+                                        case (int)MotorBrakeForceControlEnum.ForceUnlock:
+                                        case (int)MotorBrakeForceControlEnum.ForceLock:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.ForceUnlocked;
                                             break;
                                     }

@@ -263,7 +263,7 @@ namespace CalreTra.TcDriveManagerLib
                 CoEDataItem coeitmeEncoderTypeCode = LookupCoEDataItem(_parameters, nIndexInfo, nSubIndexTypeCode);
                 if (coeitmeEncoderTypeCode != null)
                 {
-                    if (await TcLogic.UploadParameter(coeitmeEncoderTypeCode) == VALERR.OK)
+                    if (await TcLogic.UploadParameter(coeitmeEncoderTypeCode) == (long)AdsErrorCode.NoError)
                     {
                         dslAccess.EncoderTypeCode = coeitmeEncoderTypeCode.GetDisplayValue(WhichValue.ActValue);
                     }
@@ -273,7 +273,7 @@ namespace CalreTra.TcDriveManagerLib
                 CoEDataItem coeitmeEncoderSerialNummer = LookupCoEDataItem(_parameters, nIndexInfo, nSubIndexSerialNummer);
                 if (coeitmeEncoderSerialNummer != null)
                 {
-                    if(await TcLogic.UploadParameter(coeitmeEncoderSerialNummer) == VALERR.OK)
+                    if(await TcLogic.UploadParameter(coeitmeEncoderSerialNummer) == (long)AdsErrorCode.NoError)
                     {
                         dslAccess.EncoderSerialNummer = coeitmeEncoderSerialNummer.GetDisplayValue(WhichValue.ActValue);
                     }
@@ -288,7 +288,7 @@ namespace CalreTra.TcDriveManagerLib
                     CoEDataItem coeitmeEncoderOpTime = LookupCoEDataItem(_parameters, nIndex, nSubIndex);
                     if (coeitmeEncoderOpTime != null)
                     {
-                        if (await TcLogic.UploadParameter(coeitmeEncoderOpTime) == VALERR.OK)
+                        if (await TcLogic.UploadParameter(coeitmeEncoderOpTime) == (long)AdsErrorCode.NoError)
                         {
                             double? val = coeitmeEncoderOpTime.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture);
                             if (val.HasValue)
@@ -391,7 +391,7 @@ namespace CalreTra.TcDriveManagerLib
                 CoEDataItem coeItemDSLsHubDeviceType = LookupCoEDataItem(_parameters, nIndex, nSubIndex);
                 if (coeItemDSLsHubDeviceType != null)
                 {
-                    if (await TcLogic.UploadParameter(coeItemDSLsHubDeviceType) == VALERR.OK)
+                    if (await TcLogic.UploadParameter(coeItemDSLsHubDeviceType) == (long)AdsErrorCode.NoError)
                     {
                         double? val = coeItemDSLsHubDeviceType.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture);
                         // A device type above zero indicates that a hub is present. Its type code
@@ -406,7 +406,7 @@ namespace CalreTra.TcDriveManagerLib
                             CoEDataItem coeitmesHubTypeCode = LookupCoEDataItem(_parameters, nIndexInfo, nSubIndexTypeCode);
                             if (coeitmesHubTypeCode != null)
                             {
-                                if (await TcLogic.UploadParameter(coeitmesHubTypeCode) == VALERR.OK)
+                                if (await TcLogic.UploadParameter(coeitmesHubTypeCode) == (long)AdsErrorCode.NoError)
                                 {
                                     sHub.EncoderTypeCode = coeitmesHubTypeCode.GetDisplayValue(WhichValue.ActValue);
                                 }
@@ -417,7 +417,7 @@ namespace CalreTra.TcDriveManagerLib
                             CoEDataItem coeitmesHubSerialNummer = LookupCoEDataItem(_parameters, nIndexInfo, nSubIndexSerialNummer);
                             if (coeitmesHubSerialNummer != null)
                             {
-                                if (await TcLogic.UploadParameter(coeitmesHubSerialNummer) == VALERR.OK)
+                                if (await TcLogic.UploadParameter(coeitmesHubSerialNummer) == (long)AdsErrorCode.NoError)
                                 {
                                     sHub.EncoderSerialNummer = coeitmesHubSerialNummer.GetDisplayValue(WhichValue.ActValue);
                                 }
@@ -708,7 +708,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     //upload Status DSL access
                     VALERR ret3 = await TcLogic.UploadParameter(coeItemDSLAccessStatus);
-                    if (ret3 == VALERR.OK)
+                    if (ret3 == (long)AdsErrorCode.NoError)
                     {
                         double? val1 = coeItemDSLAccessStatus.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture, true);
                         if (val1.HasValue)
@@ -780,7 +780,7 @@ namespace CalreTra.TcDriveManagerLib
                 // The request object is read back first. If it still reports that a command is
                 // executing, nothing is written, so a running command is not overwritten.
                 VALERR ret2 = await TcLogic.UploadParameter(coeItemDSLAccessRequest);
-                if (ret2 == VALERR.OK)
+                if (ret2 == (long)AdsErrorCode.NoError)
                 {
                     double? val = coeItemDSLAccessRequest.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture, true);
                     if(val.HasValue && Convert.ToByte(val) == CoE.CoeCmdStatus_CmdIsExecuting)
@@ -853,7 +853,7 @@ namespace CalreTra.TcDriveManagerLib
             if (coeItemDSLAccessResponse != null)
             {
                 VALERR ret2 = await TcLogic.UploadParameter(coeItemDSLAccessResponse);
-                if (ret2 == VALERR.OK)
+                if (ret2 == (long)AdsErrorCode.NoError)
                 {
                     byte[] binArr = coeItemDSLAccessResponse.GetBinaryArrFromValue(WhichValue.ActValue);
                     //12 - 32 Mybe 11 - 32 is signal

@@ -121,7 +121,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (input.SyncMotorModel.ConstructType == ConstrTypeType.SyncLin)
                     {
                         // 同步直线驱动器，不支持模零。这已经是一个系统不允许的约束。
-                        if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                        if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                         {
                             ret.IsValid = false;
                             ret.ErrId = AxisMainVerifyResult.Err_ModuloIsNotSupportedForSyncLinActor;
@@ -150,7 +150,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         if (input.FeedbackModel2.Kind == KindType.Item0Rotatory)
                         {
-                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                             {
                                 ret.IsValid = false;
                                 ret.ErrId = AxisMainVerifyResult.Err_ModuloIsButNotSupported;
@@ -162,7 +162,7 @@ namespace CalreTra.TcDriveManagerLib
                         // above stays unless this branch also runs.
                         if (input.FeedbackModel2.Kind == KindType.Item1Linear)
                         {
-                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                             {
                                 ret.IsValid = false;
                                 ret.ErrId = AxisMainVerifyResult.Err_ModuloIsButNotSupported;
@@ -202,7 +202,7 @@ namespace CalreTra.TcDriveManagerLib
                         return ret;
                     }
 
-                    if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                    if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                     {
                         //线性电机，反馈也是线性的，可以直接传递。不能管用模零。
                         ret.IsValid = false;
@@ -445,7 +445,7 @@ namespace CalreTra.TcDriveManagerLib
                         ret.DrvPosResoFb2 = new ScalingFactor();
                         ret.DrvGearRatioFb2 = new GearRatio();
 
-                        bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off;
+                        bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled;
 
                         //2、取最大值
                         double maxPosReso = ret.DrvPossiblePosResos.Keys.Max();
@@ -860,7 +860,7 @@ namespace CalreTra.TcDriveManagerLib
             ret.DrvPosResoFb1 = new ScalingFactor();
             ret.DrvPossiblePosResos = GetRotReasonablePosResos(input);
 
-            bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off;
+            bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled;
 
             // Max throws on an empty sequence, so at least one reasonable rotary resolution is
             // required.

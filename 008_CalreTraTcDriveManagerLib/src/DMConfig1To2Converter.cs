@@ -1051,8 +1051,8 @@ namespace CalreTra.TcDriveManagerLib
                     // existing one then has its value overwritten too.
                     if (tempSensorParam == null || tempSensorConParam == null)
                     {
-                        TempSensorTypeType tempSensorDSType = TempSensorTypeType.Unknown;
-                        TempSensorConType tempSensorDSCon = TempSensorConType.Unknown;
+                        TempSensorTypeEnum tempSensorDSType = TempSensorTypeEnum.Item0noswitchorsensor;
+                        TempSensorConEnum tempSensorDSCon = TempSensorConEnum.Item0Noconnect;
                         var tempSensorTypeParam = dsParameterList.FirstOrDefault(p => (p.Name == DataNameType.MamplifierMotorTemperatureSource));
 
                         var tempSensorType = soeparameterlist.FirstOrDefault(s => s.IDN == string.Format("P-{0}-0061", nBlock));
@@ -1067,38 +1067,38 @@ namespace CalreTra.TcDriveManagerLib
                                 // codes above 10 or negative leave both Unknown.
                                 if (nTempSensorValue == 0)
                                 {
-                                    tempSensorDSCon = TempSensorConType.Dual;
-                                    tempSensorDSType = TempSensorTypeType.Pt1000;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
+                                    tempSensorDSType = TempSensorTypeEnum.Item5Pt1000;
                                 }
                                 else if (nTempSensorValue == 1)
                                 {
-                                    tempSensorDSCon = TempSensorConType.Dual;
-                                    tempSensorDSType = TempSensorTypeType.Ptc155;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
+                                    tempSensorDSType = TempSensorTypeEnum.Item2Temperatureswitch;
                                 }
                                 else if (nTempSensorValue == 2)
                                 {
-                                    tempSensorDSCon = TempSensorConType.Triple;
-                                    tempSensorDSType = TempSensorTypeType.Pt1000;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
+                                    tempSensorDSType = TempSensorTypeEnum.Item5Pt1000;
                                 }
                                 else if (nTempSensorValue == 3)
                                 {
-                                    tempSensorDSCon = TempSensorConType.Dual;
-                                    tempSensorDSType = TempSensorTypeType.Ptc180;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
+                                    tempSensorDSType = TempSensorTypeEnum.Item2Temperatureswitch;
                                 }
                                 else if (nTempSensorValue == 4)
                                 {
-                                    tempSensorDSCon = TempSensorConType.Unknown;
-                                    tempSensorDSType = TempSensorTypeType.Unknown;
+                                    tempSensorDSCon = TempSensorConEnum.Item0Noconnect;
+                                    tempSensorDSType = TempSensorTypeEnum.Item0noswitchorsensor;
                                 }
                                 else if (nTempSensorValue == 5)
                                 {
-                                    tempSensorDSCon = TempSensorConType.Single;
-                                    tempSensorDSType = TempSensorTypeType.Ptc155;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
+                                    tempSensorDSType = TempSensorTypeEnum.Item2Temperatureswitch;
                                 }
                                 else if (nTempSensorValue == 6)
                                 {
-                                    tempSensorDSCon = TempSensorConType.Single;
-                                    tempSensorDSType = TempSensorTypeType.Ptc180;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
+                                    tempSensorDSType = TempSensorTypeEnum.Item2Temperatureswitch;
                                 }
                                 else if (nTempSensorValue == 7)
                                 {
@@ -1106,41 +1106,41 @@ namespace CalreTra.TcDriveManagerLib
                                     // given, otherwise Pt1000.
                                     if (tempSensorTypeParam != null && !DMUtil.IsDataEmpty(tempSensorTypeParam))
                                     {
-                                        tempSensorDSType = TempSensorTypeType.Other;
+                                        tempSensorDSType = TempSensorTypeEnum.Item1CharacteristicsTable;
                                     }
                                     else
                                     {
-                                        tempSensorDSType = TempSensorTypeType.Pt1000;
+                                        tempSensorDSType = TempSensorTypeEnum.Item5Pt1000;
                                     }
 
-                                    tempSensorDSCon = TempSensorConType.Single;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
                                 }
                                 else if (nTempSensorValue == 8)
                                 {
-                                    tempSensorDSType = TempSensorTypeType.Other;
-                                    tempSensorDSCon = TempSensorConType.Dual;
+                                    tempSensorDSType = TempSensorTypeEnum.Item1CharacteristicsTable;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
                                 }
                                 else if (nTempSensorValue == 9)
                                 {
-                                    tempSensorDSType = TempSensorTypeType.Ptc175;
-                                    tempSensorDSCon = TempSensorConType.Dual;
+                                    tempSensorDSType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
                                 }
                                 else if (nTempSensorValue == 10)
                                 {
-                                    tempSensorDSType = TempSensorTypeType.Ptc175;
-                                    tempSensorDSCon = TempSensorConType.Single;
+                                    tempSensorDSType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                    tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
                                 }
                             }
                         }
                         
                         // When nothing was recognized, a given amplifier temperature source still
                         // yields a single "Other" sensor.
-                        if (tempSensorDSType == TempSensorTypeType.Unknown && tempSensorDSCon == TempSensorConType.Unknown)
+                        if (tempSensorDSType == TempSensorTypeEnum.Item0noswitchorsensor && tempSensorDSCon == TempSensorConEnum.Item0Noconnect)
                         {
                             if (tempSensorTypeParam != null && !DMUtil.IsDataEmpty(tempSensorTypeParam))
                             {
-                                tempSensorDSType = TempSensorTypeType.Other;
-                                tempSensorDSCon = TempSensorConType.Single;
+                                tempSensorDSType = TempSensorTypeEnum.Item1CharacteristicsTable;
+                                tempSensorDSCon = TempSensorConEnum.Item1Feedbackport;
                             }
                         }
 

@@ -187,7 +187,7 @@ namespace CalreTra.TcDriveManagerLib
                             var treeItems = sysman.LookupTreeItem(rootPathName).GetChilds();
                             foreach (var treeItem in treeItems)
                             {
-                                if (treeItem.ItemType == (int)TcTreeItemType.CNCParameterSetList)
+                                if (treeItem.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_CNCPARAMSETLIST)
                                 {
                                     string objectId = null;
                                     // Among the CNC parameter sets, the one whose task has the
@@ -197,7 +197,7 @@ namespace CalreTra.TcDriveManagerLib
                                     var paramSets = treeItem.GetChilds();
                                     foreach (var paramSet in paramSets)
                                     {
-                                        if (paramSet.ItemType == (int)TcTreeItemType.CNCParameterSet)
+                                        if (paramSet.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_CNCPARAMSET)
                                         {
                                             var paramSetTItem = paramSet.GetTreeItem();
                                             if (paramSetTItem != null && paramSetTItem.TaskDef != null && priority > paramSetTItem.TaskDef.Priority)

@@ -147,7 +147,7 @@ namespace CalreTra.TcDriveManagerLib
             bool bIsDM2SupportedDrive = false;
             try
             {
-                if (smTreeItem != null && smTreeItem.ItemType == (int)TreeItemType.Box)
+                if (smTreeItem != null && smTreeItem.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_BOX)
                 {
                     TreeItem treeItem = this.LookupTcSmTreeItemTreeItemKeyValuePair(smTreeItem).Value;
                     if (treeItem?.EtherCAT?.Slave?.Info != null)

@@ -127,7 +127,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Modulo counts as active only when a modulo object exists and its storage is
                     // not ModuloNone.
                     bool isOutputSideModulo = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage !=
-                                              ModuloDataStorageEnum.ModuloNone;
+                                              DriveModuloDataStorageMode.Disabled;
                     result.DrvPosResoFb1 = new ScalingFactor();
                     if (isOutputSideModulo)
                     {

@@ -2211,7 +2211,7 @@ namespace CalreTra.TcDriveManagerLib
                 EL7ServoAxisMainInput axisMainInput = GetAxisMainInput(drvChannel, 0, _parameters) as EL7ServoAxisMainInput;
                 // axisMainInput is dereferenced without a null check here. The catch turns any
                 // failure, including a non-channel drvTree, into a result of 0.
-                if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuleModuloDataStorageType.NoData)
+                if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                 {
                     AxisMainVerifyResult axisMainRet = EL7ServoAxisMainBuilder.Verify(axisMainInput);
                     if (axisMainRet != null && axisMainRet.IsValid && axisMainInput.Load != null)
@@ -2253,7 +2253,7 @@ namespace CalreTra.TcDriveManagerLib
                     UpdateAxisMainInput(drvChannel, 0, _parameters);
                     EL7ServoAxisMainInput axisMainInput = GetAxisMainInput(drvChannel, 0, _parameters) as EL7ServoAxisMainInput;
 
-                    if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuleModuloDataStorageType.NoData)
+                    if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                     {
                         verifyRet = EL7ServoAxisMainBuilder.Verify(axisMainInput);
                         if (verifyRet != null && verifyRet.IsValid && axisMainInput.Load != null)

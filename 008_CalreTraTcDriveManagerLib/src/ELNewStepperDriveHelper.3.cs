@@ -430,7 +430,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (drvTree is DMInverterChannelType drvChannel)
                 {
                     // A null Modulo counts as having no modulo storage.
-                    var isStorage = drvChannel.Modulo != null ? drvChannel.Modulo.ModuloDataStorage != ModuloDataStorageType.MODULO_DATA_STORAGE_TYPE_NONE : false;
+                    var isStorage = drvChannel.Modulo != null ? drvChannel.Modulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled : false;
                     int nBlock = 0;
                     var dmAxis = drvChannel.Block[nBlock];
                     int nChannel = drvChannel.ChnId;

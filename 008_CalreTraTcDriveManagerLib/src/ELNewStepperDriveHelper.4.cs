@@ -429,8 +429,8 @@ namespace CalreTra.TcDriveManagerLib
                                 // Only the output and NC-input PDO groups are searched. Both
                                 // required and unrequired indices are matched by the parsed hex or
                                 // decimal index string.
-                                if ((pdoGroup.Key == (int)ProcessDataDirection.OutputsToEthercat)
-                                || (pdoGroup.Key == (int)ProcessDataDirection.InputsToNC))
+                                if ((pdoGroup.Key == (int)ProcessDataGroupEnum.Outputs)
+                                || (pdoGroup.Key == (int)ProcessDataGroupEnum.Inputs))
                                 {
                                     // check and modify PDOs
                                     foreach (var nPdoIndex in pdoIndexListRequired)

@@ -214,7 +214,7 @@ namespace CalreTra.TcDriveManagerLib
 								}
 								catch { }
 								nErr = driveLogic.SetExternalBrakeResistorSettings(IDrvTree, parameterExternalBrakeResistorMode, enable, ebUsageMode);
-								if (nErr == RESULT.ADS_S_OK)
+								if (nErr == (long)AdsErrorCode.NoError)
 								{
 									// The max DC link voltage of the power supply and all its
 									// followers depends on the external resistor settings, so it
@@ -261,7 +261,7 @@ namespace CalreTra.TcDriveManagerLib
 							if (DriveLogic.IsExternalBrakeResistorPossibleForDrive(external.DatabaseType, driveModule, lowerLimit, upperLimit))
 							{
 								nErr = DrvLogic.SelectExternalBrakeResistor(twincatLogic, IDrvTree, external);
-								if (nErr == RESULT.ADS_S_OK)
+								if (nErr == (long)AdsErrorCode.NoError)
 								{
 									// Selecting the resistor type alone does not switch it on;
 									// enabling goes through the same path as
@@ -302,7 +302,7 @@ namespace CalreTra.TcDriveManagerLib
 					if (twincatLogic!=null)
 					{
 						nErr = DrvLogic.ResetExternalBrakeResistor(twincatLogic, IDrvTree, true);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							// After the reset the resistor is also marked as not in use, with
 							// usage mode 0.
@@ -337,7 +337,7 @@ namespace CalreTra.TcDriveManagerLib
                     // NC parameters are only written when the motor step succeeded and both a
                     // positive feed constant and a unit name were given; otherwise the motor
                     // result is returned as is.
-                    if ((nErr == RESULT.ADS_S_OK) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
+                    if ((nErr == (long)AdsErrorCode.NoError) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
                     {
                         // A zero or negative acceleration time is replaced by 1 before the NC
                         // parameters are written.
@@ -378,7 +378,7 @@ namespace CalreTra.TcDriveManagerLib
 						// Parameter set 0 is used for NC parameters in ScanMotor and
 						// SetNcParameters, but the caller's set here.
 						nErr = DrvLogic.SelectMotor(TcLogic, drvChannel, parameterSet, motorLibrary, null, null, true, true);
-						if ((nErr == RESULT.ADS_S_OK) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
+						if ((nErr == (long)AdsErrorCode.NoError) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
 						{
 							if (accelTimeIns <= Double.Epsilon)
 								accelTimeIns = 1;
@@ -412,7 +412,7 @@ namespace CalreTra.TcDriveManagerLib
 					if (TcLogic != null)
 					{
 						nErr = DrvLogic.ResetMotor(TcLogic, drvChannel, parameterSet, true, shouldResetSlot);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							DrvLogic.SaveDriveData(DrvRef);
 							DrvLogic.NotifyFieldbusConnectivityChanged(drvChannel);
@@ -444,7 +444,7 @@ namespace CalreTra.TcDriveManagerLib
 					if ((feedbackLibrary != null) && (TcLogic != null))
 					{
 						nErr = DrvLogic.SelectFeedback(TcLogic, drvChannel, 0, fbUse, feedbackLibrary);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							DrvLogic.SaveDriveData(DrvRef);
 							DrvLogic.NotifyFieldbusConnectivityChanged(drvChannel);
@@ -475,7 +475,7 @@ namespace CalreTra.TcDriveManagerLib
 					if (TcLogic != null)
 					{
 						nErr = DrvLogic.ResetFeedbeck(TcLogic, drvChannel, parameterSet, FeedbackTypeFeedbackUse.Commutation, true, shouldResetSlot);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							DrvLogic.SaveDriveData(DrvRef);
 							DrvLogic.NotifyFieldbusConnectivityChanged(drvChannel);
@@ -502,7 +502,7 @@ namespace CalreTra.TcDriveManagerLib
 					// Values are passed through without the feed constant, unit or acceleration
 					// checks used by ScanMotor and LoadMotor.
 					nErr = DrvLogic.TrySetNcParameters(drvChannel, 0, feedconstant, ncunit, accelTimeIns);
-					if (nErr == RESULT.ADS_S_OK)
+					if (nErr == (long)AdsErrorCode.NoError)
 					{
 						DrvLogic.SaveDriveData(DrvRef);
 						DrvLogic.NotifyDataContentChanged(drvChannel);

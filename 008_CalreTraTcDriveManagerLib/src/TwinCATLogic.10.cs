@@ -820,7 +820,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // First request: the category ID is sent and a single uint member count comes
                     // back.
-                    byte[] rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)DrvItemIgIndexOffsetType.NumCategoryMembers, sizeof(uint), wBuffer);
+                    byte[] rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)IdxOff_NumCatIds, sizeof(uint), wBuffer);
                     if (rBuffer != null && rBuffer.Length > 0)
                     {
                         var numIds = BitConverter.ToUInt32(rBuffer, 0);
@@ -828,7 +828,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // Second request: the read length is count * 4 bytes, and the same
                             // category ID is sent again.
-                            rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)DrvItemIgIndexOffsetType.CategoryMember, ((int)numIds * sizeof(uint)), wBuffer);
+                            rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)IdxOff_CatIdList, ((int)numIds * sizeof(uint)), wBuffer);
 
                             if (rBuffer != null && rBuffer.Length > 0)
                             {

@@ -132,7 +132,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // FindAll on a null child list yields null, and ForEach below
                                 // would then throw.
-                                var dynamicContanier = subTreeItem.GetChilds()?.FindAll(p => (TwinCatSysManagerItemType)p.ItemType == TwinCatSysManagerItemType.IXxRContainer);
+                                var dynamicContanier = subTreeItem.GetChilds()?.FindAll(p => p.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_IXXRCONTAINER);
                                 // ObjectId is taken as a hex string after its first two
                                 // characters, e.g. "#x03010020" gives 0x03010020. A malformed id
                                 // throws from uint.Parse, which this method does not catch.
