@@ -223,10 +223,10 @@ namespace CalreTra.TcDriveManagerLib
                         TcLogic.UpdateProcessDataWithParameters(parameters, (int)ProcessDataGroupEnum.Inputs, (int)ProcessDataGroupEnum.Outputs);
                         // Since the New ATCPI is 2.12.090 , Index offset should be used.
                         int nPdoIndex = 16 + PdoIndexOffsetForSoEChannel * nChannel;
-                        DMPdoType soePdo1 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Outputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
+                        DMPdoType soePdo1 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Inputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
                         // Since the New ATCPI is 2.12.090 , Index offset should be used.
                         nPdoIndex = 24 + PdoIndexOffsetForSoEChannel * nChannel;
-                        DMPdoType soePdo2 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Inputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
+                        DMPdoType soePdo2 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Outputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
                         if( soePdo1 != null && soePdo2 != null)
                         {
                             DMPdoType[] dmPdos = { soePdo1, soePdo2 };
