@@ -474,7 +474,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Mask for one feedback-1 revolution, e.g. 1048575 for a resolution of
                     // 1048576.
                     result.NcEncSubMask = (ulong)input.CurPosResoFb1.Numerator - 1;
-                    DrivePositionDataScaling posScal = input.DrvPosDataScalingType;
+                    ushort posScal = input.DrvPosDataScalingType;
                     // These flags are tested by masking bit fields of the drive scaling words, so
                     // other bits in the same word do not affect them.
                     bool isPosCountWork = (posScal & DrivePositionDataScaling.PosScalingTypeMask) == DrivePositionDataScaling.CountScaling;

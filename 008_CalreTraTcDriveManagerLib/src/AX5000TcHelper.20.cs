@@ -109,7 +109,7 @@ namespace CalreTra.TcDriveManagerLib
                         // Checked after the digital input, so a connector source wins when both
                         // are set: Input1 gives 8, any other source gives 9.
                         if (null != probeUnitType.Mux[1].HardwareSignal.Connector)
-                            uNoO2 = (probeUnitType.Mux[1].HardwareSignal.Connector.Source == ProbeUnitTypeMux1HardwareSignalConnectorSource.Input1) ? 8 : 9;
+                            uNoO2 = (probeUnitType.Mux[1].HardwareSignal.Connector.Source == ProbeUnitTypeOtherConnectorSourceType.ReferenceSignalFeedback1) ? 8 : 9;
                     }
                     else if (null != probeUnitType.Mux[1].SoftwareSignal && !String.IsNullOrEmpty(probeUnitType.Mux[1].SoftwareSignal.ParameterIndexPath))
                         uNoO2 = 10;

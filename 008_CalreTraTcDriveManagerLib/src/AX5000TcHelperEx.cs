@@ -630,7 +630,7 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     // Any process interface other than Resolver is treated as
                                     // SinCos 1 Vss.
-                                    if ((int)dValInterface == (int)ProcessChannelInterfaceType.Resolver)
+                                    if ((int)dValInterface == (int)FeedbackTypeProcessChannelInterface.Resolver)
                                         CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stProcessCh.uData.stResolver"), tgtSoeData);
                                     else
                                         CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stProcessCh.uData.stSinCos1Vss"), tgtSoeData);
@@ -659,20 +659,20 @@ namespace CalreTra.TcDriveManagerLib
                                     int nPIntType = (int)dValInterface;
                                     switch (nPIntType)
                                     {
-                                        case (int)ParaChannelInterfaceType.Ss1BlockOneWay:
-                                        case (int)ParaChannelInterfaceType.Ss1BlockTwoWay:
-                                        case (int)ParaChannelInterfaceType.Ss1LinkOneWay:
+                                        case (int)FeedbackTypeParameterChannelInterface.BiSS:
+                                        case (int)FeedbackTypeParameterChannelInterface.BiSSCmode:
+                                        case (int)FeedbackTypeParameterChannelInterface.MES:
                                             CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stBiSS"), tgtSoeData);
                                             break;
 
                                         default:
                                             // Parameter interfaces not listed here copy no union
                                             // data.
-                                            if(nPIntType == (int)ParaChannelInterfaceType.EnDat || nPIntType == (int)ParaChannelInterfaceType.EnDatPlus)
+                                            if(nPIntType == (int)FeedbackTypeParameterChannelInterface.EnDat21 || nPIntType == (int)FeedbackTypeParameterChannelInterface.EnDat22)
                                                 CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stEnDat"), tgtSoeData);
-                                            else if (nPIntType == (int)ParaChannelInterfaceType.Hiperface)
+                                            else if (nPIntType == (int)FeedbackTypeParameterChannelInterface.Hiperface)
                                                 CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stHiperface"), tgtSoeData);
-                                            else if (nPIntType == (int)ParaChannelInterfaceType.HiperfaceDSL)
+                                            else if (nPIntType == (int)FeedbackTypeParameterChannelInterface.Digitalcommutationchannel)
                                                 CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stHiperfaceDSL"), tgtSoeData);
                                             break;
                                     }

@@ -1,3 +1,4 @@
+using TwinCAT.Ads;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -567,7 +567,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public long ResetChannelFeedback(IDriveTree drvTree, int nBlock, FeedbackTypeFeedbackUse feedbackUse, bool shouldResetSlot)
         {
-            long nReturn = (long)ErrorNumber.TcDriveException;
+            long nReturn = (long)DMErrorCode.DMException;
 
             try
             {
@@ -647,7 +647,7 @@ namespace CalreTra.TcDriveManagerLib
                                 }
 
                                 // The checksum is refreshed only after real changes. 0 means
-                                // reset, and TcDriveNoChangesApplied means nothing needed
+                                // reset, and NoChange means nothing needed
                                 // resetting.
                                 if (nResettingItemsCount > 0)
                                 {
@@ -656,17 +656,17 @@ namespace CalreTra.TcDriveManagerLib
                                         TcLogic.RefreshCRC();
                                 }
                                 else
-                                    nReturn = (long)ErrorNumber.TcDriveNoChangesApplied;
+                                    nReturn = (long)DMErrorCode.NoChange;
                             }
                         }
                         else
                         {
-                            nReturn = (long)ErrorNumber.TcInvalidNumberOfInversEntities;
+                            nReturn = (long)DMErrorCode.DMNotReady;
                         }
                     }
                     else
                     {
-                        nReturn = (long)ErrorNumber.TcInvalidNumberOfInversEntities;
+                        nReturn = (long)DMErrorCode.DMNotReady;
                     }
                 }
                 #endregion
@@ -685,7 +685,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public long SetChannelFeedback(IDriveTree drvTree, int nBlock, FeedbackTypeFeedbackUse feedbackUse)
         {
-            long nReturn = (long)ErrorNumber.TcDriveException;
+            long nReturn = (long)DMErrorCode.DMException;
 
             try
             {
@@ -728,17 +728,17 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 else
                                 {
-                                    nReturn = (long)ErrorNumber.TcDriveMotionStackInitFailed;
+                                    nReturn = (long)DMErrorCode.Feedback_Reset_Failed;
                                 }
                             }
                             else
                             {
-                                nReturn = (long)ErrorNumber.TcDriveFeedbackNotInitialized;
+                                nReturn = (long)DMErrorCode.Feedback_NotConfigued;
                             }
                         }
                         else
                         {
-                            nReturn = (long)ErrorNumber.TcInvalidNumberOfInversEntities;
+                            nReturn = (long)DMErrorCode.DMNotReady;
                         }
                     }
                 }
@@ -758,7 +758,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public long SetChannelScannedFeedback(IDriveTree drvTree, int nBlock, ConnectedFeedback connectedFeedback)
         {
-            long nReturn = (long)ErrorNumber.TcDriveException;
+            long nReturn = (long)DMErrorCode.DMException;
 
             if (connectedFeedback != null && connectedFeedback.DMFeedbackType != null)
                 nReturn = SetChannelFeedback(drvTree, nBlock, connectedFeedback.DMFeedbackType.FeedbackUse);

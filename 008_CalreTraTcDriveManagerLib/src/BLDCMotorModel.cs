@@ -59,7 +59,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (paras == null)
                     return null;
 
-                if (MotorPool.GetIntFromParameterlist(paras, DataNameType.ElecType) == (int) MotorTypeType.BLDCM)
+                if (MotorPool.GetIntFromParameterlist(paras, DataNameType.ConstrType) == (int)ConstrTypeType.BLDCRot)
                 {
 
                     motor = new BLDCMotorModel();

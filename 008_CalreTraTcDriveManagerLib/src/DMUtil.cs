@@ -479,7 +479,7 @@ namespace CalreTra.TcDriveManagerLib
             string relativePath = filespec;
             if (!string.IsNullOrEmpty(filespec) && !string.IsNullOrEmpty(folder)
                  && (filespec.StartsWith(folder, StringComparison.OrdinalIgnoreCase)
-                    || filespec.StartsWith(LongPathDirectory.GetDirectoryName(folder), StringComparison.OrdinalIgnoreCase))//long path
+                    || filespec.StartsWith(System.IO.Path.GetDirectoryName(folder), StringComparison.OrdinalIgnoreCase))//long path
                 )
             {
                 try

@@ -21,7 +21,7 @@ namespace CalreTra.TcDriveManagerLib
                     drvData.Name = label;
                     // The file name follows the drive name and keeps its folder and extension,
                     // e.g. "C:\\P\\Old.xml" becomes "C:\\P\\New.xml".
-                    drvRef.FileName = LongPathDirectory.GetDirectoryName(drvRef.FileName) + "\\" + drvData.Name + System.IO.Path.GetExtension(drvRef.FileName);
+                    drvRef.FileName = System.IO.Path.GetDirectoryName(drvRef.FileName) + "\\" + drvData.Name + System.IO.Path.GetExtension(drvRef.FileName);
 
 
                     if (changeTmTreeItemName) {
@@ -42,7 +42,7 @@ namespace CalreTra.TcDriveManagerLib
                                         // drive name is read back from it and the file name is
                                         // rebuilt from that value.
                                         drvData.Name = treeItem.Name;
-                                        drvRef.FileName = LongPathDirectory.GetDirectoryName(drvRef.FileName) + "\\" + drvData.Name + System.IO.Path.GetExtension(drvRef.FileName);
+                                        drvRef.FileName = System.IO.Path.GetDirectoryName(drvRef.FileName) + "\\" + drvData.Name + System.IO.Path.GetExtension(drvRef.FileName);
                                         // The tree item's path changes with its name, so the
                                         // stored link path is refreshed or later lookups would
                                         // fail.
@@ -99,16 +99,16 @@ namespace CalreTra.TcDriveManagerLib
                         // The old child folder is derived from the old file path and old name
                         // captured before the rename; drvRef.FileName has already changed by this
                         // point, so it cannot be used here.
-                        var oldFolder = LongPathDirectory.GetDirectoryName(oldFileName) + "\\" + oldName;
-                        if (LongPathDirectory.Exists(oldFolder))
+                        var oldFolder = System.IO.Path.GetDirectoryName(oldFileName) + "\\" + oldName;
+                        if (System.IO.Directory.Exists(oldFolder))
                         {
                             // The new folder is built from the final name, which may be the tree
                             // item's name rather than the label if the tree item adjusted it.
-                            var newFolder = LongPathDirectory.GetDirectoryName(drvRef.FileName) + "\\" + drvData.Name;
+                            var newFolder = System.IO.Path.GetDirectoryName(drvRef.FileName) + "\\" + drvData.Name;
                             try {
                                 // If the move throws, the children keep their old file names and
                                 // the error is only reported; the rename still returns true.
-                                LongPathDirectory.MoveTo(oldFolder, newFolder);
+                                System.IO.Directory.Move(oldFolder, newFolder);
                                 foreach (var childDrvRef in drvRef.Items)
                                 {
                                     // Children keep their own file names and only change folder,
@@ -256,6 +256,7 @@ namespace CalreTra.TcDriveManagerLib
             return false;
         }
 
+#if DCLINK_ENERGY_MANAGEMENT // energy management of another version: its DC-link model (DCLinkRefType, regenerators) is not in this one
         public async System.Threading.Tasks.Task UpdateEnergyManagement(DriveRefType defDef)
         {
             try
@@ -369,6 +370,7 @@ namespace CalreTra.TcDriveManagerLib
                 WriteReport(ex);
             }
         }
+#endif
         private void FillConnectedDcLinks(IDriveRefTypeContainer regenDefDef, List<IDriveRefTypeContainer> connectedDclinks)
         {
             try

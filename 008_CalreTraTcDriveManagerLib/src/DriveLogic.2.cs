@@ -338,7 +338,7 @@ namespace CalreTra.TcDriveManagerLib
 							{
 								// The file gets the whole tree item document, including the
 								// container with the drive entries.
-								using (System.IO.FileStream fs = LongPathFile.Open(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+								using (System.IO.FileStream fs = System.IO.File.Open(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
 								{
 									xDoc.Save(fs);
 								}

@@ -177,7 +177,7 @@ namespace CalreTra.TcDriveManagerLib
 
 					// A child file is placed in a folder named after the parent file. For example
 					// Proj\PS.ext has children in Proj\PS\Axis.ext.
-					string currentPath = LongPathDirectory.GetDirectoryName(parentDrvRef.FileName)
+					string currentPath = System.IO.Path.GetDirectoryName(parentDrvRef.FileName)
 										+ "\\" + parentPathName + "\\"
 										+ drvName + drvFileExt;
 

@@ -593,7 +593,7 @@ namespace CalreTra.TcDriveManagerLib
             loadTreeItem = null;
             try
             {
-                using (FileStream stream = LongPathFile.Open(fileName, FileMode.Open, FileAccess.Read))
+                using (FileStream stream = System.IO.File.Open(fileName, FileMode.Open, FileAccess.Read))
                 {
                     XDocument doc = XDocument.Load(stream);
                     XElement drvElement = null;
@@ -735,17 +735,17 @@ namespace CalreTra.TcDriveManagerLib
         {
             try
             {
-                string strDir = LongPathDirectory.GetDirectoryName(drvRef.FileName);
-                if (!string.IsNullOrEmpty(strDir) && !LongPathDirectory.Exists(strDir))
+                string strDir = System.IO.Path.GetDirectoryName(drvRef.FileName);
+                if (!string.IsNullOrEmpty(strDir) && !System.IO.Directory.Exists(strDir))
                 {
                     try
                     {
-                        LongPathDirectory.Create(strDir);
+                        System.IO.Directory.CreateDirectory(strDir);
                         Stopwatch stopwatch = new Stopwatch();
                         stopwatch.Start();
                         // Waits up to 10 s for the new directory to become visible. Any failure is
                         // only reported, and bDirExists below then decides what still gets saved.
-                        while (!LongPathDirectory.Exists(strDir))
+                        while (!System.IO.Directory.Exists(strDir))
                         {
                             if (stopwatch.ElapsedMilliseconds > 10000)
                             {
@@ -758,7 +758,7 @@ namespace CalreTra.TcDriveManagerLib
                         WriteReport(ex, null, false);
                     }
                 }
-                bool bDirExists = !string.IsNullOrEmpty(strDir) && LongPathDirectory.Exists(strDir);
+                bool bDirExists = !string.IsNullOrEmpty(strDir) && System.IO.Directory.Exists(strDir);
                 // The drive data is saved when its directory exists or when it is to be stored in
                 // TwinCAT.
                 if (bDirExists | bStoreInTC)

@@ -30,7 +30,7 @@ namespace CalreTra.TcDriveManagerLib
                         var nChn = drvChannel.ChnId;
                         if (dmMotor != null && dmMotor.DatabaseParameters != null)
                         {
-                            var motorIndexOffset = GetMotorDataSheetMapping(TcLogic.ProtocalType, (CalreTra.TcDriveBase.ConstrTypeType)ELBaseTypeConStrType.c3D_STEPPER_MOTOR, nChn);
+                            var motorIndexOffset = GetMotorDataSheetMapping(TcLogic.ProtocalType, CalreTra.TcDriveBase.ConstrTypeType.StepperRot, nChn);
                             if (motorIndexOffset != null)
                             {
                                 var _parameters = TcLogic.GetOfflineParameterlist();

@@ -127,7 +127,14 @@ namespace CalreTra.TcDriveManagerLib
         /// Abs singleturn
         /// </summary>
         [System.Xml.Serialization.XmlEnumAttribute("5:ABSOLUTE SINGLETURN RANGE (with single overflow)")]
-        ABS_SINGLETURN = 5
+        ABS_SINGLETURN = 5,
+
+        // Velocity-only reference systems of an encoder without a position.
+        [System.Xml.Serialization.XmlEnumAttribute("6:TACHOMETER")]
+        TACHOMETER = 6,
+
+        [System.Xml.Serialization.XmlEnumAttribute("7:ANALOG")]
+        ANALOG = 7
 
     }
 

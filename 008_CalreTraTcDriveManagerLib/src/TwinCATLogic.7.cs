@@ -185,8 +185,8 @@ namespace CalreTra.TcDriveManagerLib
                     List<DMDiagMessageType> actualDiagMessages = new List<DMDiagMessageType>();
                     foreach (DMDiagMessageType diagMessage in diagMessages)
                     {
-                        if (diagMessage.DiagCode == (uint)DiagRelatedConst.NoDiagMessage) break;// clear messages
-                        if (diagMessage.DiagCode == (uint)DiagRelatedConst.DiscDriveMessage) break;// clear messages
+                        if (diagMessage.DiagCode == (uint)Const.NoDiagMessage) break;// clear messages
+                        if (diagMessage.DiagCode == (uint)Const.DiscDriveMessage) break;// clear messages
                         actualDiagMessages.Add(diagMessage);
                     }
                     return actualDiagMessages;

@@ -582,8 +582,8 @@ namespace CalreTra.TcDriveManagerLib
                                 UInt32 nRefSys = await NcAds.GetNcEncoderReferencSystem(ncAdsClinet, nNcAxisId);
                                 // Encoder-range checks run only when modulo is off and the
                                 // reference system is neither tachometer nor analog.
-                                if (nErr == 0 && nRefSys != (UInt32)EnNC_REFERENCESYSTEM.TACHOMETER
-                                    && nRefSys != (UInt32)EnNC_REFERENCESYSTEM.ANALOG
+                                if (nErr == 0 && nRefSys != (UInt32)NcEncReferenceSystemEnum.TACHOMETER
+                                    && nRefSys != (UInt32)NcEncReferenceSystemEnum.ANALOG
                                     && !bModuloOn)
                                 {
                                     var strBuilder = new StringBuilder();
@@ -657,7 +657,7 @@ namespace CalreTra.TcDriveManagerLib
                                     double dPosInNcAfterOffsetIsSet = ncAxisOnline.fPosIst + dPosDeltaInNc;
                                     // Soft-end limits are checked only for the tachometer and
                                     // analog reference systems.
-                                    if (nRefSys == (UInt32)EnNC_REFERENCESYSTEM.TACHOMETER || nRefSys == (UInt32)EnNC_REFERENCESYSTEM.ANALOG)
+                                    if (nRefSys == (UInt32)NcEncReferenceSystemEnum.TACHOMETER || nRefSys == (UInt32)NcEncReferenceSystemEnum.ANALOG)
                                     {
                                         if (ncAxisPara.bEncEnableSoftEndMaxControl != 0 && dPosInNcAfterOffsetIsSet > ncAxisPara.fEncSoftEndMax)
                                         {
@@ -706,7 +706,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 }
                                             }
                                         }
-                                        else if (nRefSys == (uint)EnNC_REFERENCESYSTEM.TACHOMETER || nRefSys == (uint)EnNC_REFERENCESYSTEM.ANALOG)
+                                        else if (nRefSys == (uint)NcEncReferenceSystemEnum.TACHOMETER || nRefSys == (uint)NcEncReferenceSystemEnum.ANALOG)
                                         {
                                             // Absolute encoder,
                                             drvNewOffsetdrv = DMUtil.MODABS(drvNewOffsetdrv, Math.Pow(2, 32) - 1);
