@@ -38,6 +38,7 @@ namespace CalreTra.TcDriveManagerLib
             // This list collects every item that has to be uploaded from the device before any
             // value can be read.
             List<ParaData> paraDataList = new List<ParaData>();
+            int nChannelNr = drvTree is DMInverterChannelType drvChannel ? drvChannel.ChnId : 0;
 
             var kv = ((SoEData)(GetParamterPerDMPropName(drvTree, _parameters, "PositionControl_Kv")));
             // Items are added before the null check, but a null item always causes a return before

@@ -170,11 +170,11 @@ namespace CalreTra.TcDriveManagerLib
                 // The double is truncated toward zero before it is compared with the import codes.
                 int nConnectorType = (int)((double)dConnector);
                 if (nConnectorType == (int)ImportConnectorType.DL_port_1)
-                    nConnector = (nChn == 0) ? (int)ConnectorType.DL_port_1a : (int)ConnectorType.DL_port_2a;
+                    nConnector = (nChn == 0) ? (int)AX5000FeedbackConnector.DL_port_1a : (int)AX5000FeedbackConnector.DL_port_2a;
                 else if (nConnectorType == (int)ImportConnectorType.DL_port_2)
-                    nConnector = (nChn == 0) ? (int)ConnectorType.DL_port_1b : (int)ConnectorType.DL_port_2b;
+                    nConnector = (nChn == 0) ? (int)AX5000FeedbackConnector.DL_port_1b : (int)AX5000FeedbackConnector.DL_port_2b;
                 else if (nConnectorType == (int)ImportConnectorType.Optional_encoder)
-                    nConnector = (nChn == 0) ? (int)ConnectorType.Optional_encoder_1 : (int)ConnectorType.Optional_encoder_2;
+                    nConnector = (nChn == 0) ? (int)AX5000FeedbackConnector.Optional_encoder_1 : (int)AX5000FeedbackConnector.Optional_encoder_2;
                 else if (nConnectorType == (int)ImportConnectorType.Double_SM_Opt_enc)
                     nConnector = (nChn == 0) ? 41 : 42;
                 else

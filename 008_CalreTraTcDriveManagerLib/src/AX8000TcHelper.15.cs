@@ -2,6 +2,7 @@ namespace CalreTra.TcDriveManagerLib
 {
 
     using System;
+    using TwinCAT.Ads;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;

@@ -74,3 +74,20 @@ namespace CalreTra.TcDriveManagerLib
         De_energized = 1,
     }
 }
+
+namespace CalreTra.TcDriveManagerLib
+{
+    /// <summary>
+    /// Feedback connectors of an AX5000 channel as the drive numbers them (tens: port, ones:
+    /// channel), like the double optional encoder 41 and 42.
+    /// </summary>
+    internal enum AX5000FeedbackConnector
+    {
+        DL_port_1a = 11,
+        DL_port_1b = 12,
+        DL_port_2a = 21,
+        DL_port_2b = 22,
+        Optional_encoder_1 = 31,
+        Optional_encoder_2 = 32,
+    }
+}

@@ -1,6 +1,7 @@
 namespace CalreTra.TcDriveManagerLib
 {
 	using System;
+	using TwinCAT.Ads;
 	using CalreTra.TcDriveManagerLib;
 	using CalreTra.TcBaseData;
 	using System.Collections.Generic;
