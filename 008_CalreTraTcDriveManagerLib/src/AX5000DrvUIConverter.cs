@@ -25,7 +25,7 @@ namespace CalreTra.TcDriveManagerLib
         SoEData soeDataDrvReso;
 
         NcAxisDefWrapper ncwrapper;
-        public AX5000DrvUIConverter(CultureInfo curCulture, SoEData soeDataMotorConstrutionType, SoEData soeDataPolePairDistance, SoEData soeDataDrvReso, double? onlineMainsVoltage, NcAxisDefWrapper ncwrapper)
+        public AX5000DrvUIConverter(CultureInfo curCulture, SoEData soeDataMotorConstrutionType, SoEData soeDataPolePairDistance, SoEData soeDataDrvReso, double? onlineMainsVoltage, NcAxisDefWrapper ncwrapper = null)
         {
             this.curCulture = curCulture;
             this.soeDataMotorConstrutionType = soeDataMotorConstrutionType;

@@ -61,7 +61,7 @@ namespace CalreTra.TcDriveManagerLib
               }
               else
               {
-                if (!HasMinimalDifference(infeedPowMains.GetParameter(propName), dValue.Value))
+                if (!Extra.HasMinimalDifference(infeedPowMains.GetParameter(propName), dValue.Value))
                 {
                   infeedPowMains.SetObjectParameter(propName, dValue.Value);
                   bRet = true;
@@ -105,7 +105,7 @@ namespace CalreTra.TcDriveManagerLib
                 // Torque limit = torque/force constant (SI) * channel peak current * relative
                 // limit in percent / 100. Example: 2.0 * 10 * 150 / 100 = 30.
                 double newVal = motorModel.TorqueForceConstant.ValueInSI * dIdev_peak.Value * dTorque_limit_rel.Value / 100.0;
-                if (!HasMinimalDifference(load.MaxApplicationTorqueForce, newVal))
+                if (!Extra.HasMinimalDifference(load.MaxApplicationTorqueForce, newVal))
                 {
                   load.MaxApplicationTorqueForce = newVal;
                   bRet = true;
@@ -140,7 +140,7 @@ namespace CalreTra.TcDriveManagerLib
                     // example 25000 becomes 2.5. The stored value is rounded to 5 decimals, but
                     // the comparison uses the unrounded value.
                     double dValI = dDriverValue.Value / 10000.0;
-                    if (!HasMinimalDifference(load.LoadInertiaMass, dValI))
+                    if (!Extra.HasMinimalDifference(load.LoadInertiaMass, dValI))
                     {
                       load.LoadInertiaMass = Math.Round(dValI, 5);
                       bRet = true;
@@ -148,7 +148,7 @@ namespace CalreTra.TcDriveManagerLib
                   }
                   else if (tempPropName == "LoadMass")
                   {
-                    if (!HasMinimalDifference(load.LoadInertiaMass, dDriverValue.Value))
+                    if (!Extra.HasMinimalDifference(load.LoadInertiaMass, dDriverValue.Value))
                     {
                       load.LoadInertiaMass = Math.Round(dDriverValue.Value, 5);
                       bRet = true;
@@ -186,7 +186,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Speed is compared with a tolerance argument of 3, unlike the other
                     // comparisons, which use the default.
-                    if (!HasMinimalDifference(load.MaxApplicationSpeed, dSpLmt, 3))
+                    if (!Extra.HasMinimalDifference(load.MaxApplicationSpeed, dSpLmt, 3))
                     {
                       load.MaxApplicationSpeed = dSpLmt;
                       bRet = true;
@@ -235,7 +235,7 @@ namespace CalreTra.TcDriveManagerLib
               }
               else
               {
-                if (!HasMinimalDifference(filter.GetParameter(propName), dValue.Value))
+                if (!Extra.HasMinimalDifference(filter.GetParameter(propName), dValue.Value))
                 {
                   filter.SetObjectParameter(propName, dValue.Value);
                   bRet = true;

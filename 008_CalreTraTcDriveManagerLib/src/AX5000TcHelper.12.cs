@@ -15,7 +15,7 @@ namespace CalreTra.TcDriveManagerLib
     {
         #region Helper functions
 
-        internal SoEDataItem LookupSoEDataItem(List<ParaData> _parameters, int nIndex, string subItemPath)
+        internal SoEDataItem LookupSoEDataItem(List<ParaData> _parameters, int nIndex, string subItemPath = null)
         {
             // Every entry is cast to SoEData, so the list must hold only SoE parameters. The first
             // match on the index wins.
@@ -77,7 +77,7 @@ namespace CalreTra.TcDriveManagerLib
             return bSetToStartuplist;
         }
 
-        private double? GetDoubleValue(int nChn, WhichValue wv, List<ParaData> _parameters, string idnStr, string subItemPath)
+        private double? GetDoubleValue(int nChn, WhichValue wv, List<ParaData> _parameters, string idnStr, string subItemPath = null)
         {
             SoEDataItem para = LookupSoEDataItem(_parameters, SoE.GetIDNfromStr(idnStr), subItemPath);
             if (para != null)
@@ -92,7 +92,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <param name="needUploadIfRequired">需要离线操作时是否上传</param>
         /// <returns></returns>
         private async Task<double?> TryGetDoubleFromPara(int nChn, Startuplist startuplist, SoEDataItem soeDataItem,
-                    WhichValue whichValue, bool needUploadIfRequired)
+                    WhichValue whichValue, bool needUploadIfRequired = true)
         {
             // The upload is done only for the live value; other value kinds are read from the
             // offline list as they are.

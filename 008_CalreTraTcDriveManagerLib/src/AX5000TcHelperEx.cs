@@ -577,7 +577,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // A clone is used so the shared parameter object is not changed. The
                             // clone is reset to defaults and then filled with the scanned values.
-                            defaultDSLEncData = (SoEData)(object)depDefDataIndexTypedObj.Clone();
+                            defaultDSLEncData = (SoEData)(object)depDefDataIndexTypedObj.Clone(null);
                             if(defaultDSLEncData != null)
                             {
                                 defaultDSLEncData.SetValueFromStartuplistBinaryArr(nChn, WhichValue.SetValue, depDefDataIndexTypedObj.GetStartuplistBinaryArrFromValue(nChn, WhichValue.DefaultValue), TcLogic.CurrentCulture);

@@ -12,7 +12,7 @@ namespace CalreTra.TcDriveManagerLib
         /// name, an unmatched protocol, or a tree that is none of the handled types. Callers must
         /// therefore handle null. Channel offsets assume nChannel starts at 0.
         /// </summary>
-        public static new Tuple<int, int> GetIndexSubIndex(IDriveTree drvTree, EcProtocolType protocalType, string propName, int nChannel)
+        public static new Tuple<int, int> GetIndexSubIndex(IDriveTree drvTree, EcProtocolType protocalType, string propName, int nChannel = 0)
         {
 
             // Checked before the device-type checks, so this name resolves the same way for any

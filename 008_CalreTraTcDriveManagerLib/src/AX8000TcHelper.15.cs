@@ -20,7 +20,7 @@ namespace CalreTra.TcDriveManagerLib
         /// only if its type is known and IsModuleFeedbackScannable accepts it, whatever the value
         /// of onlyScannable.
         /// </summary>
-        private List<ModuleType> GetModuleTypesInSlot(int nSlotNr, bool onlyScannable)
+        private List<ModuleType> GetModuleTypesInSlot(int nSlotNr, bool onlyScannable = false)
         {
             try
             {

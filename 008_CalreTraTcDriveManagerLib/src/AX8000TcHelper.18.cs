@@ -607,7 +607,7 @@ namespace CalreTra.TcDriveManagerLib
                                         // parameter, so its unit and scaling are applied without
                                         // changing the target's own set value. Locale 1033 keeps
                                         // the number format fixed, independent of the UI culture.
-                                        CoEDataItem coeItemNew = (CoEDataItem)coeItemTargetPosDest.Clone();
+                                        CoEDataItem coeItemNew = (CoEDataItem)coeItemTargetPosDest.Clone(null);
                                         coeItemNew.SetValueFromBinaryArr(WhichValue.SetValue, BitConverter.GetBytes(commutationCheckResult.nCommutationOffset.Value));
                                         valueOrg = coeItemNew.GetDisplayValue(WhichValue.SetValue, 1033, true, false);
                                         unit = coeItemNew.DisplayUnit;

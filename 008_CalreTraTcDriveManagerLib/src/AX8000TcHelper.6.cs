@@ -85,7 +85,7 @@ namespace CalreTra.TcDriveManagerLib
                                         bCheckAllModules = (setModule == null);
                                         if (setModule != null)
                                         {
-                                            WriteReport(string.Format("Try {0} ...", Extra.GetCultureName(setModule.Name)), ReportType.Information, strLoc, false);
+                                            WriteReport(string.Format("Try {0} ...", Extra.GetCultureName(setModule.Name, TcLogic.CurrentCultureLCID)), ReportType.Information, strLoc, false);
                                             AX8yxxConnectedFeedback conFb = await ScanAX8yxxConnectedFeedback(drvChannel.ChnId, feedbackUse, fbSlotNr, coeDataSlotsConfig, setModule, setInterface, nConnector);
                                             if (!TestedModules.Contains(setModule)) TestedModules.Add(setModule);
                                             if (conFb != null)
@@ -101,7 +101,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (nInterface != setInterface)
                                                         if (coeitemConfigFb1Slot.SetDisplayValue(WhichValue.SetValue, nInterface.ToString(), TcLogic.CurrentCulture, true))
                                                         {
-                                                            WriteReport(string.Format("Try {0} ...", Extra.GetCultureName(module.Name)), ReportType.Information, strLoc, false);
+                                                            WriteReport(string.Format("Try {0} ...", Extra.GetCultureName(module.Name, TcLogic.CurrentCultureLCID)), ReportType.Information, strLoc, false);
                                                             AX8yxxConnectedFeedback conFb2 = await ScanAX8yxxConnectedFeedback(drvChannel.ChnId, feedbackUse, fbSlotNr, coeDataSlotsConfig, module, nInterface, nConnector);
                                                             if (!TestedModules.Contains(module)) TestedModules.Add(module);
                                                             if (conFb2 != null)
@@ -132,7 +132,7 @@ namespace CalreTra.TcDriveManagerLib
                                             uint nInterface = Extra.ParseHexDecStringToUint(setModule.Type.ModuleIdent);
                                             if (coeitemConfigFb1Slot.SetDisplayValue(WhichValue.SetValue, nInterface.ToString(), TcLogic.CurrentCulture, true))
                                             {
-                                                WriteReport(string.Format("Try {0} ...", Extra.GetCultureName(setModule.Name)), ReportType.Information, strLoc, false);
+                                                WriteReport(string.Format("Try {0} ...", Extra.GetCultureName(setModule.Name, TcLogic.CurrentCultureLCID)), ReportType.Information, strLoc, false);
                                                 AX8yxxConnectedFeedback conFb = await ScanAX8yxxConnectedFeedback(drvChannel.ChnId, feedbackUse, fbSlotNr, coeDataSlotsConfig, setModule, nInterface, nConnector);
                                                 if (!TestedModules.Contains(setModule)) TestedModules.Add(setModule);
                                                 if (conFb != null)

@@ -1295,7 +1295,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         /// <param name="coeDataItem">The selected CoE data item.</param>
         /// <returns>If successfull, the parameter contains an actual value, otherwise null.</returns>
-        internal async Task<double?> TryGetDoubleFromPara(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist)
+        internal async Task<double?> TryGetDoubleFromPara(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist = false)
         {
             // 2020-07-26: always upload basis parameters if device access is online:
             if (coeDataItem != null)
@@ -1317,7 +1317,7 @@ namespace CalreTra.TcDriveManagerLib
             return TryGetDoubleFromParaOffline(startuplist, coeDataItem, whichValue, culture, useScalingIfExist);
         }
 
-        internal double? TryGetDoubleFromParaOffline(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist)
+        internal double? TryGetDoubleFromParaOffline(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist = false)
         {
             if (coeDataItem != null)
             {

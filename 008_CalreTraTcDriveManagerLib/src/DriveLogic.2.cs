@@ -254,7 +254,7 @@ namespace CalreTra.TcDriveManagerLib
 		/// <param name="bStoreInTc"></param>
 		/// <param name="bSaveAsFile"></param>
 		/// <returns></returns>
-		private bool SaveAndStore(TcDMDrive dmdrv, string fileName, bool bStoreInTc, bool bSaveAsFile)
+		private bool SaveAndStore(TcDMDrive dmdrv, string fileName = null, bool bStoreInTc = true, bool bSaveAsFile = false)
 		{
 			try
 			{

@@ -222,7 +222,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <param name="allowedPowerRange"></param>
         /// <param name="isStrict"></param>
         /// <returns></returns>
-        public static bool IsExternalBrakeResistorPossibleForDrive(TcDriveBase.BrakeResistanceType br, TcDriveBase.Models.DriveModule drvMdule, Tuple<double, double> allowedResistanceRange, Tuple<double, double> allowedPowerRange, bool isStrict)
+        public static bool IsExternalBrakeResistorPossibleForDrive(TcDriveBase.BrakeResistanceType br, TcDriveBase.Models.DriveModule drvMdule, Tuple<double, double> allowedResistanceRange, Tuple<double, double> allowedPowerRange, bool isStrict = false)
         {
             bool res = false;
             if (drvMdule != null && br != null)

@@ -133,7 +133,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Computes the common maximum DC-link voltage and writes it to the supply first, then to
         /// every follower; nothing is written when no limit is found.
         /// </summary>
-        public void SetPowerSupplyAndAllFollowersMaxDclinkVoltage(IDriveTree drvTree, bool setInvertChnCurrentsAsWell, bool compareOldCurrent)
+        public void SetPowerSupplyAndAllFollowersMaxDclinkVoltage(IDriveTree drvTree, bool setInvertChnCurrentsAsWell = false, bool compareOldCurrent = false)
         {
             //only the AxisModule - with AxisModule communicate to powersupply via XCOM, 
             //or PowerSupply - might calculate max DClink voltage with AxisModule talk via XCOM

@@ -502,7 +502,7 @@ namespace CalreTra.TcDriveManagerLib
                             var pKp = GetParamterPerDMPropName(drvTree, lstParameters, "VelocityControl_Kp") as CoEDataItem;
                             if (pKp != null && !pKp.IsReadOnly)
                             {
-                                var copyKp = pKp.Clone() as CoEDataItem;
+                                var copyKp = pKp.Clone(null) as CoEDataItem;
                                 string valStr = Kp.ToString(TcLogic.CurrentCulture);
 
                                 bSuccess = copyKp.SetDisplayValue(WhichValue.SetValue, valStr, TcLogic.CurrentCulture);

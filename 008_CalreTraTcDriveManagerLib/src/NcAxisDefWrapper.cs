@@ -38,7 +38,7 @@ namespace CalreTra.TcDriveManagerLib
             InitResetItemsCurrentValue(ncItem,  hiddenChildSmTreeItems);
         }
 
-        internal void InitResetItemsCurrentValue(TcSmTreeItem ncItem, List<TcSmTreeItem> hiddenChildSmTreeItems)
+        internal void InitResetItemsCurrentValue(TcSmTreeItem ncItem, List<TcSmTreeItem> hiddenChildSmTreeItems = null)
         {
             var ncTreeItem = ncItem?.GetTreeItem();
             if (ncTreeItem is not null)

@@ -448,7 +448,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Only TwinCAT 2 and 3 projects can link. Exceptions are swallowed, so callers get no
         /// signal that a link failed.
         /// </summary>
-        public void LinkVariables(string path1, string path2, int offs1, int offs2, int size)
+        public void LinkVariables(string path1, string path2, int offs1 = 0, int offs2 = 0, int size = 0)
         {
             try
             {

@@ -444,7 +444,7 @@ namespace CalreTra.TcDriveManagerLib
             return null;
         }
 
-        public bool IsFanApplied(IDriveTree drvTree, ParaData paraData)
+        public bool IsFanApplied(IDriveTree drvTree, ParaData paraData = null)
         {
             if (drvTree != null)
             {

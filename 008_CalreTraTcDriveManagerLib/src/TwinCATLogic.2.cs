@@ -617,7 +617,7 @@ namespace CalreTra.TcDriveManagerLib
                 return this.isReady;
             }
         }
-        public void InitReset(IDriveTree drvTree, bool bRaiseNotification)
+        public void InitReset(IDriveTree drvTree, bool bRaiseNotification = true)
         {
             // isReady is cleared first and set true only after every InitReset step below has run,
             // so any early exit leaves the instance not ready.

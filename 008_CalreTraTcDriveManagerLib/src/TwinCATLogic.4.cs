@@ -25,7 +25,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <param name="umains"></param>
         /// <param name="defaultSynDrvIpeakToIn"></param>
         /// <returns>maximum current in A</returns>
-        internal double? GetMaxConfigurableCurrent(DMInverterChannelType drvChannel, DMInverterChannelTypeBlock workBlock, CurrentSettingType currentSettingType, MainSupplyType mainSupplyType, MDDouble umains, double defaultSynDrvIpeakToIn, bool considerIpeakToIn)
+        internal double? GetMaxConfigurableCurrent(DMInverterChannelType drvChannel, DMInverterChannelTypeBlock workBlock, CurrentSettingType currentSettingType, MainSupplyType mainSupplyType, MDDouble umains, double defaultSynDrvIpeakToIn, bool considerIpeakToIn = false)
         {
             // Any exception is swallowed and the caller gets null, the same as for a missing
             // channel, block or motor.
@@ -431,7 +431,7 @@ namespace CalreTra.TcDriveManagerLib
         # endregion
 
         # region Scan/Detect connected feedback (TcDriveHelper as facade class)
-        public async Task<List<ConnectedFeedback>> DetectConnectedFeedbackAtChn(IDriveTree drvTree, FeedbackTypeFeedbackUse feedbackUse, int? nConnector)
+        public async Task<List<ConnectedFeedback>> DetectConnectedFeedbackAtChn(IDriveTree drvTree, FeedbackTypeFeedbackUse feedbackUse, int? nConnector = null)
         {
             try
             {
@@ -857,7 +857,7 @@ namespace CalreTra.TcDriveManagerLib
             return hiddenSmTreeItemList;
         }
 
-        public NcAxisDefWrapper GetNcAxisDefWrapper(IDriveTree drvTree, int nBlock)
+        public NcAxisDefWrapper GetNcAxisDefWrapper(IDriveTree drvTree, int nBlock = 0)
         {
             int nChn = 0;
             if (drvTree is DMInverterChannelType)

@@ -87,7 +87,7 @@ namespace CalreTra.TcDriveManagerLib
             }
         }
 
-        public List<DMDiagMessageType> SortDMDiagMessages(DMDiagMessageColBase diagMessageColModel, bool isLatestMessageOnTop, bool onlyNewMessages, bool onlyActualMessages)
+        public List<DMDiagMessageType> SortDMDiagMessages(DMDiagMessageColBase diagMessageColModel, bool isLatestMessageOnTop, bool onlyNewMessages, bool onlyActualMessages = false)
         {
             // Messages are only sorted when the log holds at least one item and no more items than
             // MessageCount; otherwise the result is null, not an empty list.

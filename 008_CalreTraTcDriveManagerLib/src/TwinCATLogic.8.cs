@@ -253,7 +253,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Tx then Rx PDOs are searched first, then each slot module's Tx then Rx PDOs. The first
         /// match wins. Returns null when no entry matches.
         /// </summary>
-        public static TcSmTreeItem GetCoEProcessDataEntryTcSmTreeItem(TcSysManager currentSysman, TcSmTreeItem smItem, int nIndex, int? nSubIndex)
+        public static TcSmTreeItem GetCoEProcessDataEntryTcSmTreeItem(TcSysManager currentSysman, TcSmTreeItem smItem, int nIndex, int? nSubIndex = null)
         {
             try
             {

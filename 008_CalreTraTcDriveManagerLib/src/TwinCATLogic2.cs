@@ -620,7 +620,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Returns null when no NC tree item is mapped to the channel or the item has no
         /// IsgAxisDef.
         /// </summary>
-        public IsgAxisDefWrapper GetIsgAxisDefWrapper(IDriveTree drvTree, int nBlock)
+        public IsgAxisDefWrapper GetIsgAxisDefWrapper(IDriveTree drvTree, int nBlock = 0)
         {
             IsgAxisDefWrapper retVal = null;
             var drvTreeIdtType = drvTree as DMInverterChannelType;

@@ -472,7 +472,7 @@ namespace CalreTra.TcDriveManagerLib
                 TcDriveHelper.CheckIfExternalDCLinkConnected(drvTree, paraData, whichvalue);
         }
 
-        public async Task<Tuple<ExternalBleederUsageMode, bool>> CheckExternalBrakeResistorStatus(IDriveTree drvTree, ParaData paraData, WhichValue whichvalue)
+        public async Task<Tuple<ExternalBleederUsageMode, bool>> CheckExternalBrakeResistorStatus(IDriveTree drvTree, ParaData paraData, WhichValue whichvalue = WhichValue.SetValue)
         {
             // When offline the actual value is reported as (Unknown, false), the same as an
             // unsupported node.

@@ -330,7 +330,7 @@ namespace CalreTra.TcBaseData
             }
         }
 
-        public static bool HasMinimalDifference(this double value1, double value2, int units)
+        public static bool HasMinimalDifference(this double value1, double value2, int units = 5)
         {
             Int64 iValue1 = BitConverter.DoubleToInt64Bits(value1);
             Int64 iValue2 = BitConverter.DoubleToInt64Bits(value2);
