@@ -1659,7 +1659,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                             workBlock.Motor.Calc = new DMCalc() { CoE = new DMCalcCoE() };
                         }
                         SetVCtrlParameter(drvTree, workBlock.Motor.Calc.CoE, motorModel, workBlock.Load.LoadInertiaMass, TcLogic.Startuplist, _parameters);
-                        TcLogic.SaveStartuplist(false, nShowReport: false);
+                        TcLogic.SaveStartuplist(false);
                         return true;
                     }
                 }
@@ -1728,7 +1728,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                             }
                             if (nCommandCnt > 0)
                             {
-                                TcLogic.SaveStartuplist(false, nShowReport: false);
+                                TcLogic.SaveStartuplist(false);
                                 lRet = 0;
                             }
                             else
@@ -1805,7 +1805,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
 
                             if (nCommandCnt > 0)
                             {
-                                TcLogic.SaveStartuplist(false, nShowReport: false);
+                                TcLogic.SaveStartuplist(false);
                                 lRet = 0;
                             }
                             else
@@ -1851,7 +1851,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     lRet = SetFeedbackParameter(dmChannel, dmFeedback, startuplist, _parameters, feedbackUse);
                                     if (lRet == 0)
                                     {
-                                        TcLogic.SaveStartuplist(false, nShowReport: false);
+                                        TcLogic.SaveStartuplist(false);
                                     }
                                 }
                             }
@@ -2006,7 +2006,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     {
                                         SetFeedbackParameter(dmChannel, commuDmFeedback, startuplist, _parameters, FeedbackTypeFeedbackUse.Commutation);
                                     }
-                                    TcLogic.SaveStartuplist(false, nShowReport: false);
+                                    TcLogic.SaveStartuplist(false);
                                     lRet = 0;
                                 }
                             }
@@ -2239,7 +2239,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                     var ensureRet = TcLogic.Startuplist.EnsureCoEInitCmd(coeItem);
                     if (ensureRet.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || ensureRet.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                     {
-                        TcLogic.SaveStartuplist(false, nShowReport: false);
+                        TcLogic.SaveStartuplist(false);
                     }
                 }
             }
@@ -2394,7 +2394,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     if (ensureRet.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || ensureRet.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                     {
                                         EnsureCopiedInitCmdInCalCoE(workBlock.Motor.Calc?.CoE, ensureRet.Item1);
-                                        TcLogic.SaveStartuplist(false, nShowReport: false);
+                                        TcLogic.SaveStartuplist(false);
                                     }
                                 }
                             }
@@ -2750,7 +2750,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                 }
                                 if (nCommandCnt > 0)
                                 {
-                                    TcLogic.SaveStartuplist(false, nShowReport: false);
+                                    TcLogic.SaveStartuplist(false);
                                 }
                                 verRet = new VerifyResult() { IsValid = true };
                                 TcLogic.RootTcDMDrive.SetDirty();
@@ -2811,7 +2811,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                             }
                             if (nCommandCnt > 0)
                             {
-                                TcLogic.SaveStartuplist(false, nShowReport: false);
+                                TcLogic.SaveStartuplist(false);
                             }
                             verRet = new VerifyResult() { IsValid = true };
                         }
@@ -3035,7 +3035,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     }
                                     if (changeCnt > 0)
                                     {
-                                        TcLogic.SaveStartuplist(false, nShowReport: false);
+                                        TcLogic.SaveStartuplist(false);
                                         if (refreshCRC)
                                         {
                                             TcLogic.RefreshCRC();
@@ -3055,7 +3055,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                 var ensureRet = TcLogic.Startuplist.EnsureCoEInitCmd(coeItem);
                                 if (ensureRet.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || ensureRet.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                 {
-                                    TcLogic.SaveStartuplist(false, nShowReport: false);
+                                    TcLogic.SaveStartuplist(false);
                                     if (refreshCRC)
                                     {
                                         TcLogic.RefreshCRC();
@@ -3150,7 +3150,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                             }
                             if (nChangedCnt > 0)
                             {
-                                TcLogic.SaveStartuplist(false, nShowReport: false);
+                                TcLogic.SaveStartuplist(false);
                             }
                             double? dVttMaxPos = maxPosRangePara?.TryGetDoubleValueInUnit(WhichValue.SetValue, TcLogic.CurrentCulture, false);
                             if (dVttMaxPos.HasValue)
@@ -3177,7 +3177,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                 var ensureRet = TcLogic.Startuplist.EnsureCoEInitCmd(coeItem);
                                 if (ensureRet.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || ensureRet.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                 {
-                                    TcLogic.SaveStartuplist(false, nShowReport: false);
+                                    TcLogic.SaveStartuplist(false);
                                 }
                                 double dVal = modulo.ModuloValue;
                                 if (axisInput != null)
@@ -3271,7 +3271,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                             var ensureRet = TcLogic.Startuplist.EnsureCoEInitCmd(coeItem);
                             if (ensureRet.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || ensureRet.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                             {
-                                TcLogic.SaveStartuplist(false, nShowReport: false);
+                                TcLogic.SaveStartuplist(false);
                             }
                             verRet = new VerifyResult() { IsValid = true };
                         }
@@ -3376,7 +3376,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                 }
                 if (verRet == null && nCommandCnt > 0)
                 {
-                    TcLogic.SaveStartuplist(false, nShowReport: false);
+                    TcLogic.SaveStartuplist(false);
                 }
             }
             return verRet;

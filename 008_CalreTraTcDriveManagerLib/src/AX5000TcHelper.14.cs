@@ -217,7 +217,7 @@ namespace CalreTra.TcDriveManagerLib
                             // checks above.
                             foreach (int nIndex in lstCommonInfoIdnsForInputs)
                             {
-                                if (pdo.ExcludeEntry(nIndex))
+                                if (pdo.ExcludeEntry(nIndex, 0))
                                 {
                                     cnt++;
                                 }
@@ -245,7 +245,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             foreach (int nIndex in lstCommonInfoIdnsForOutputs)
                             {
-                                if (pdo.ExcludeEntry(nIndex))
+                                if (pdo.ExcludeEntry(nIndex, 0))
                                 {
                                     cnt++;
                                 }

@@ -370,7 +370,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // list.
                                     if (lstParaAffected.FirstOrDefault(s => s.Index == soedataitem.Index) == null)
                                     {
-                                        lstParaAffected.Add(soedataitem.GetTopPara());
+                                        lstParaAffected.Add((SoEData)soedataitem.GetTopPara());
                                     }
                                 }
                                 else
@@ -410,7 +410,7 @@ namespace CalreTra.TcDriveManagerLib
                                         {
                                             if (lstParaAffected.FirstOrDefault(s => s.Index == soedataitem.Index) == null)
                                             {
-                                                lstParaAffected.Add(soedataitem.GetTopPara());
+                                                lstParaAffected.Add((SoEData)soedataitem.GetTopPara());
                                             }
                                         }
                                         else

@@ -74,11 +74,11 @@ namespace CalreTra.TcDriveManagerLib
                                         // BaseException reports carry the exception's own message.
                                         // The last argument differs from the generic catch below,
                                         // which reports without it.
-                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (Exception)null, true);
+                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (string)null, true);
                                     }
                                     catch
                                     {
-                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name), ReportType.Error, (Exception)null, false);
+                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
                                     }
                                 }
                                 else if (feedbackParameterType.DataTable != null)
@@ -114,15 +114,15 @@ namespace CalreTra.TcDriveManagerLib
                                                             SendList.Add((SoEData)soeDataItem.GetTopPara());
                                                     }
                                                     else
-                                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (Exception)null, false);
+                                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
                                                 }
                                                 catch (BaseException ex)
                                                 {
-                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (Exception)null, true);
+                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (string)null, true);
                                                 }
                                                 catch
                                                 {
-                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (Exception)null, false);
+                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
                                                 }
                                             }
                                         }
@@ -142,7 +142,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // Unexpected failures are logged only as Information, with the full exception
                 // text, and the method returns false.
-                this.WriteReport(ex.ToString(), ReportType.Information, (Exception)null, false);
+                this.WriteReport(ex.ToString(), ReportType.Information, (string)null, false);
             }
             return false;
         }
@@ -199,11 +199,11 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // If soeDataItem is null, SetDisplayValue is never called, so no
                             // exception can reach these handlers with a null item.
-                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "': " + ex.OwnMessage, ReportType.Error, (Exception)null, true);
+                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "': " + ex.OwnMessage, ReportType.Error, (string)null, true);
                         }
                         catch
                         {
-                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "'.", ReportType.Error, (Exception)null, false);
+                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "'.", ReportType.Error, (string)null, false);
                         }
                     }
                 }
@@ -213,7 +213,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             catch (Exception ex)
             {
-                this.WriteReport(ex.Message, ReportType.Information, (Exception)null, false);
+                this.WriteReport(ex.Message, ReportType.Information, (string)null, false);
             }
             return false;
         }

@@ -84,7 +84,7 @@ namespace CalreTra.TcDriveManagerLib
                             // the text, so the two cannot drift apart on a refused write.
                             iparablock.SetObjectParameter(propName, dValInSI);
 
-                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(0, soeData.GetTopPara(), false);
+                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(0, (SoEData)soeData.GetTopPara(), false);
                             // The startup list is saved only when a command was created or
                             // changed. Other results leave the saved file untouched.
                             if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
@@ -132,7 +132,7 @@ namespace CalreTra.TcDriveManagerLib
                                         SoEDataItem maxForTorqueItem = GetParamterPerDMPropName(drvTree, _parameters, propName, ivtChnBlock.Id) as SoEDataItem;
                                         if (maxForTorqueItem != null && maxForTorqueItem.SetDisplayValue(chnNo, WhichValue.SetValue, newVal.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture))
                                         {
-                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, maxForTorqueItem.GetTopPara(), bIsChnDisabled);
+                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, (SoEData)maxForTorqueItem.GetTopPara(), bIsChnDisabled);
                                             if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                             {
                                                 sucessCnt++;
@@ -218,7 +218,7 @@ namespace CalreTra.TcDriveManagerLib
                                     {
                                         iparablock.SetObjectParameter(propName, dValInSI);
 
-                                        var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, drvPara.GetTopPara(), bIsChnDisabled);
+                                        var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, (SoEData)drvPara.GetTopPara(), bIsChnDisabled);
                                         if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                         {
                                             TcLogic.SaveStartuplist(false);
@@ -279,7 +279,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                 if (bRes)
                                 {
-                                    updatePara.Add(soeDataItemFilterPara.GetTopPara());
+                                    updatePara.Add((SoEData)soeDataItemFilterPara.GetTopPara());
                                     // The model is refreshed from the drive parameters before the
                                     // dependent checks, so the frequency and damping reads below
                                     // see current values.
@@ -326,13 +326,13 @@ namespace CalreTra.TcDriveManagerLib
                                                             if (updatePara.FirstOrDefault(s =>
                                                                     s.Index == soeDataItemFreqLow.Index) == null)
                                                             {
-                                                                updatePara.Add(soeDataItemFreqLow.GetTopPara());
+                                                                updatePara.Add((SoEData)soeDataItemFreqLow.GetTopPara());
                                                             }
 
                                                             if (updatePara.FirstOrDefault(s =>
                                                                     s.Index == soeDataItemFreqHigh.Index) == null)
                                                             {
-                                                                updatePara.Add(soeDataItemFreqHigh.GetTopPara());
+                                                                updatePara.Add((SoEData)soeDataItemFreqHigh.GetTopPara());
                                                             }
                                                         }
                                                     }
@@ -346,14 +346,14 @@ namespace CalreTra.TcDriveManagerLib
                                                             Math.Min(curHighPassFreqUiMax.Value,
                                                                 filter.LowPassFrequency / scl);
                                                         if (soeDataItemFreqHigh.SetDisplayValue(chnNo, WhichValue.SetValue,
-                                                            fToSet.ToString(formatProvider: TcLogic.CurrentCulture),
+                                                            fToSet.ToString(TcLogic.CurrentCulture),
                                                             TcLogic.CurrentCulture))
                                                         {
                                                             filter.HighPassFrequency = fToSet;
                                                             if (updatePara.FirstOrDefault(s =>
                                                                     s.Index == soeDataItemFreqHigh.Index) == null)
                                                             {
-                                                                updatePara.Add(soeDataItemFreqHigh.GetTopPara());
+                                                                updatePara.Add((SoEData)soeDataItemFreqHigh.GetTopPara());
                                                             }
                                                         }
                                                     }
@@ -381,7 +381,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingLow.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingLow.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingLow.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -406,7 +406,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingHigh.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingHigh.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingHigh.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -431,7 +431,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemFreqHigh.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemFreqHigh.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemFreqHigh.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -452,7 +452,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingLow.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingLow.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingLow.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -480,7 +480,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingHigh.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingHigh.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingHigh.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -498,7 +498,7 @@ namespace CalreTra.TcDriveManagerLib
                                     iparablock.SetObjectParameter(propName, dValInSI);
                                     if (updatePara.FirstOrDefault(s => s.Index == soeDataItemFilterPara.Index) == null)
                                     {
-                                        updatePara.Add(soeDataItemFilterPara.GetTopPara());
+                                        updatePara.Add((SoEData)soeDataItemFilterPara.GetTopPara());
                                     }
                                 }
                             }
@@ -579,7 +579,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                                 if (lstPara.FirstOrDefault(s => s.Index == soeDataItemModuloOn.Index) == null)
                                                 {
-                                                    lstPara.Add(soeDataItemModuloOn.GetTopPara());
+                                                    lstPara.Add((SoEData)soeDataItemModuloOn.GetTopPara());
                                                 }
                                             }
                                         }
@@ -604,7 +604,7 @@ namespace CalreTra.TcDriveManagerLib
                                         {
                                             iparablock.SetObjectParameter(DriveManagerParaNames.Modulo_IsOn, dValInSI);
 
-                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, soeDataItemModuloOn.GetTopPara(), bIsChnDisabled);
+                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, (SoEData)soeDataItemModuloOn.GetTopPara(), bIsChnDisabled);
                                             if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                             {
                                                 TcLogic.SaveStartuplist(false);

@@ -778,7 +778,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // The CRC state is captured before the startup list changes, and
                                 // the CRC is refreshed only when an entry was created or updated.
                                 bool bCrcOn = TcLogic.CanRefreshCRC();
-                                var returnSet = TcLogic.Startuplist.EnsureCoEInitCmd(coeDataItem as ParaData, false);
+                                var returnSet = TcLogic.Startuplist.EnsureCoEInitCmd(coeDataItem as CoEDataItem, false);
                                 if (returnSet.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || returnSet.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                 {
                                     TcLogic.SaveStartuplist(false, false);

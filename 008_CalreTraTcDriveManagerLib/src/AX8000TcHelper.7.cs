@@ -297,9 +297,7 @@ namespace CalreTra.TcDriveManagerLib
                                 !dataItem.IsReadOnly)
                             {
                                 string opModeFeedbackBased = "8";
-                                // forceSetOnSameValue makes sure the init command is created even
-                                // when the drive already holds this value.
-                                if (dataItem.SetDisplayValue(WhichValue.SetValue, opModeFeedbackBased, TcLogic.CurrentCulture,makeChangesPermanent: true,forceSetOnSameValue: true))
+                                if (dataItem.SetDisplayValue(WhichValue.SetValue, opModeFeedbackBased, TcLogic.CurrentCulture))
                                 {
                                     var result = startuplist.EnsureCoEInitCmd(dataItem, false);
                                     if (result != null)

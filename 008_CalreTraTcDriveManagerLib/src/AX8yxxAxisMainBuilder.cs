@@ -342,11 +342,11 @@ namespace CalreTra.TcDriveManagerLib
 
                     ret.DrvScalingIndex = new ScalingIndex();
 
-                    long posReso1, orgPosReso1;
+                    long posReso1 = 0, orgPosReso1 = 0;
                     // The resolution numerator is split into a base and a power. Both are used to
                     // look up the NC position and position-per-second enum values, which Verify
                     // requires to be non-empty lists.
-                    TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso1, out orgPosReso1);
+                    TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso1, ref orgPosReso1);
 
 
                     ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso1, orgPosReso1);
@@ -499,8 +499,8 @@ namespace CalreTra.TcDriveManagerLib
 
                         ret.DrvScalingIndex = new ScalingIndex();
 
-                        long posReso, orgPosReso;
-                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso, out orgPosReso);
+                        long posReso = 0, orgPosReso = 0;
+                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso, ref orgPosReso);
 
                         ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);
                         ret.DrvScalingIndex.NcVeloScalingIndex = 0;
@@ -631,14 +631,14 @@ namespace CalreTra.TcDriveManagerLib
                         // being turned into a fraction itself.
                         double dd = input.Load.FeedConstantUnitValueDic[input.Load.FeedConstantUnit];
                         int uuNum = 0, uuDenom = 0;
-                        if (DMUtil.TryGetNumDenom(dd, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(dd, ref uuNum, ref uuDenom))
                         {
                             feedConstant = input.Load.FeedConstant * uuDenom;
                         }
                         // If the feed constant has no fraction form, DrvGearRatioFb1 is not set
                         // here. The later reads of Rm and Rg then depend on it having been set
                         // elsewhere.
-                        if (DMUtil.TryGetNumDenom(feedConstant, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(feedConstant, ref uuNum, ref uuDenom))
                         {
                             ret.DrvGearRatioFb1 = new GearRatio();
                             // Gear sides are multiplied by the feed constant's numerator and
@@ -694,8 +694,8 @@ namespace CalreTra.TcDriveManagerLib
 
                         ret.DrvScalingIndex = new ScalingIndex();
 
-                        long posReso, orgPosReso;
-                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb2.Numerator, out posReso, out orgPosReso);
+                        long posReso = 0, orgPosReso = 0;
+                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb2.Numerator, ref posReso, ref orgPosReso);
 
                         ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);
                         ret.DrvScalingIndex.NcVeloScalingIndex = 0;
@@ -740,11 +740,11 @@ namespace CalreTra.TcDriveManagerLib
                         double feedConstant = input.Load.FeedConstant;
                         double dd = input.Load.FeedConstantUnitValueDic[input.Load.FeedConstantUnit];
                         int uuNum = 0, uuDenom = 0;
-                        if (DMUtil.TryGetNumDenom(dd, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(dd, ref uuNum, ref uuDenom))
                         {
                             feedConstant = input.Load.FeedConstant * uuDenom;
                         }
-                        if (DMUtil.TryGetNumDenom(feedConstant, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(feedConstant, ref uuNum, ref uuDenom))
                         {
                             ret.DrvGearRatioFb2 = new GearRatio();
                             long gearRatioLoadSide = input.Load.GearRatioLoadSide * uuNum, gearRatioMotorSide = input.Load.GearRatioMotorSide * uuDenom;
@@ -924,8 +924,8 @@ namespace CalreTra.TcDriveManagerLib
 
             ret.DrvScalingIndex = new ScalingIndex();
 
-            long posReso, orgPosReso;
-            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso, out orgPosReso);
+            long posReso = 0, orgPosReso = 0;
+            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso, ref orgPosReso);
 
 
             ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);
@@ -1137,8 +1137,8 @@ namespace CalreTra.TcDriveManagerLib
 
             ret.DrvScalingIndex = new ScalingIndex();
 
-            long posReso, orgPosReso;
-            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso, out orgPosReso);
+            long posReso = 0, orgPosReso = 0;
+            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso, ref orgPosReso);
 
 
             ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);

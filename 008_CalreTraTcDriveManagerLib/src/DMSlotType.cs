@@ -51,9 +51,9 @@ namespace CalreTra.TcDriveManagerLib
                             SlotTypeModuleIdent slotModuleIdent = (SlotTypeModuleIdent) item;
                             bool bDefault = false;
                             // A missing Default attribute means the module is not the default.
-                            if (!string.IsNullOrEmpty(slotModuleIdent.Default))
+                            if (slotModuleIdent.Default)
                             {
-                                bDefault = Extra.ParseStringToBool(slotModuleIdent.Default);
+                                bDefault = slotModuleIdent.Default;
                             }
                             uint nModuleIdent = Extra.ParseHexDecStringToUint(slotModuleIdent.Value);
                             ModuleType moduleType = paraManager?.LookupModuleType(nModuleIdent);

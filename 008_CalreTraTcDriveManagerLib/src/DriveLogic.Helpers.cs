@@ -1058,7 +1058,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         {
 
-                            tcLogic.SaveStartuplist(refreshProject : false, reRunDetection : false);
+                            tcLogic.SaveStartuplist();
 
                         }
 
