@@ -177,7 +177,7 @@ namespace CalreTra.TcDriveManagerLib
                             // The gear ratio is applied to the feedback-1 resolution. Cancelling
                             // out first keeps the DivRem remainder exact and tells whole-count
                             // modulo values apart from fractional ones.
-                            long num = input.CurPosResoFb1.Numerator * Motor;
+                            long num = (long)(input.CurPosResoFb1.Numerator * Motor);
                             long den = Load;
                             // den comes from GearRatioLoadSide; if it is zero, DivRem throws
                             // DivideByZeroException.

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalreTra.TcDriveBase;
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcBaseData.NameType;
 using System.Globalization;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;

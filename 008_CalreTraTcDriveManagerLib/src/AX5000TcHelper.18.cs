@@ -29,7 +29,7 @@ namespace CalreTra.TcDriveManagerLib
                         List<ParaData> _parameters = this.TcLogic.GetOfflineParameterlist();
                         Startuplist startuplist = this.TcLogic.Startuplist;
                         if (startuplist != null) {
-                            BrakeResistorDataSheetMapping brMapping = this.GetBrakeResistorDataSheetMapping();
+                            BrakeResistorDataSheetMapping brMapping = GetBrakeResistorDataSheetMapping();
                             if (brMapping != null && brMapping.Items.Count > 0) {
                                 //parameter in data sheet mapping
                                 List<int> soeindexlist = new List<int>();
@@ -156,7 +156,7 @@ namespace CalreTra.TcDriveManagerLib
                         Startuplist startuplist = this.TcLogic.Startuplist;
                         if (startuplist != null) {
 
-                            BrakeResistorDataSheetMapping brMapping = this.GetBrakeResistorDataSheetMapping();
+                            BrakeResistorDataSheetMapping brMapping = GetBrakeResistorDataSheetMapping();
                             //External brake resistor mode ExternalBrakeResistorMode    P-0-0043 (address offset = 0x130D)
                             SoEDataItem swdSoeData = (SoEDataItem)this.GetParamterPerDMPropName(drvTree, _parameters, "ExternalBrakeResistorMode", 0);
                             if (swdSoeData != null) {

@@ -303,7 +303,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // Removing the init command makes the drive use its own value
                                     // at startup; the count only rises when something was actually
                                     // removed.
-                                    SoEData soeData = startuplist.RemoveSoEInitCmd(nChn, soe_EncVirtualAxisChCfg);
+                                    var soeData = startuplist.RemoveSoEInitCmd(nChn, soe_EncVirtualAxisChCfg);
                                     if (soeData != null) { count++; }
                                 }
                             }
@@ -684,7 +684,7 @@ namespace CalreTra.TcDriveManagerLib
 
                             if (dataBaseModel != null && dataBaseParameters != null)
                             {
-                                FeedbackDataSheetMapping feedbackDataSheetMapping = this.GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
+                                FeedbackDataSheetMapping feedbackDataSheetMapping = GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
                                 if (feedbackDataSheetMapping != null)
                                 {
                                     if (this.MappingParaWithFeedbackDatasheet(drvChannel, _parameters, dataBaseParameters, feedbackDataSheetMapping))
@@ -735,7 +735,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                     if (dataBaseModel != null && dataBaseParameters != null)
                                     {
-                                        FeedbackDataSheetMapping feedbackDataSheetMapping = this.GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
+                                        FeedbackDataSheetMapping feedbackDataSheetMapping = GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
                                         if (feedbackDataSheetMapping != null)
                                         {
                                             if (this.MappingParaWithFeedbackDatasheet(drvChannel, _parameters, dataBaseParameters, feedbackDataSheetMapping))

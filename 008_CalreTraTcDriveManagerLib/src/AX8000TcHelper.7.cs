@@ -381,12 +381,12 @@ namespace CalreTra.TcDriveManagerLib
                 await TcLogic.UploadParameter(coeDataDataSheet);
                 // For EnDat30 the items are shifted by one, so the enable flag is item 2 and the
                 // name is item 3. For other interfaces they are items 1 and 2.
-                CoEDataItem? GeneralInformation_EnableUserNameplate = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? coeDataDataSheet.Items[2] : coeDataDataSheet.Items[1];
+                CoEDataItem? GeneralInformation_EnableUserNameplate = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? (CoEDataItem)coeDataDataSheet.Items[2] : (CoEDataItem)coeDataDataSheet.Items[1];
                 if (GeneralInformation_EnableUserNameplate != null &&
                     GeneralInformation_EnableUserNameplate.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture, true) is double isEnableUserNameplate &&
                     (int)isEnableUserNameplate == 1)
                 {
-                    CoEDataItem? GeneralInformation_UserName = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? coeDataDataSheet.Items[3] : coeDataDataSheet.Items[2];
+                    CoEDataItem? GeneralInformation_UserName = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? (CoEDataItem)coeDataDataSheet.Items[3] : (CoEDataItem)coeDataDataSheet.Items[2];
                     if (GeneralInformation_UserName != null &&
                         GeneralInformation_UserName.GetBinaryArrFromValue(WhichValue.ActValue) is byte[] CoE_Eds_DriveName)
                     {

@@ -389,12 +389,12 @@ namespace CalreTra.TcDriveManagerLib
                             CoEDataItem aVal = this.LookupCoEDataItem(_parameters, eventIdx, eventSubIdx);
                             // A probe counts as configured when either of its two objects is
                             // mapped. Each edge flag then reflects only its own object.
-                            if (diVal != null && TcLogic.ProcessData.IsEntryIncluded(diVal.Index, diVal.SubIndex ?? 0x00, negTrigger)
-                                || aVal != null && TcLogic.ProcessData.IsEntryIncluded(aVal.Index, aVal.SubIndex ?? 0x00, negTrigger))
+                            if (diVal != null && TcLogic.ProcessData.IsEntryIncluded(diVal.Index, diVal.SubIndex ?? 0x00, negTrigger) == true
+                                || aVal != null && TcLogic.ProcessData.IsEntryIncluded(aVal.Index, aVal.SubIndex ?? 0x00, negTrigger) == true)
                             {
                                 probeUnit.IsConfigured = true;
-                                probeUnit.ProbeControl.ActivePositiveEdge = diVal != null && TcLogic.ProcessData.IsEntryIncluded(diVal.Index, diVal.SubIndex ?? 0x00, negTrigger);
-                                probeUnit.ProbeControl.ActiveNegativeEdge = aVal != null && TcLogic.ProcessData.IsEntryIncluded(aVal.Index, aVal.SubIndex ?? 0x00, negTrigger);
+                                probeUnit.ProbeControl.ActivePositiveEdge = diVal != null && TcLogic.ProcessData.IsEntryIncluded(diVal.Index, diVal.SubIndex ?? 0x00, negTrigger) == true;
+                                probeUnit.ProbeControl.ActiveNegativeEdge = aVal != null && TcLogic.ProcessData.IsEntryIncluded(aVal.Index, aVal.SubIndex ?? 0x00, negTrigger) == true;
                             }
                             else
                             {

@@ -199,7 +199,7 @@ namespace CalreTra.TcDriveManagerLib
                 CalreTra.TcBaseData.ScalingOptionObject scaleObj = scalingOption.Object;
                 if (string.IsNullOrEmpty(scaleObj.Index))
                 {
-                    throw new NullReferenceException("Index in Scaling Object should not be null");
+                    throw new System.NullReferenceException("Index in Scaling Object should not be null");
                 }
 
                 List<ParaData> searches = paralist;

@@ -385,8 +385,8 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (targetDrvData.TcLink?.Info != null && sourceDrvData?.TcLink?.Info != null)
                 {
-                    uint nTargetAxisCode = targetDrvData.TcLink.Info.ProductCode;
-                    uint nsourceAxisCode = sourceDrvData.TcLink.Info.ProductCode;
+                    uint nTargetAxisCode = (uint)targetDrvData.TcLink.Info.ProductCode;
+                    uint nsourceAxisCode = (uint)sourceDrvData.TcLink.Info.ProductCode;
                     vResult.IsValid = (!string.IsNullOrEmpty(sourceDrvData?.ProductRevision) && nTargetAxisCode == nsourceAxisCode);
                 }
                 else

@@ -651,18 +651,18 @@ namespace CalreTra.TcDriveManagerLib
                                             // setup create one hardware enable, a positive and a
                                             // negative limit switch, and probe units. AX5xxx gets
                                             // one probe unit, and AX8xxx gets two.
-                                            tcInverter.HardwareEnable = this.NewHardwareEnableType(tcDM);
-                                            tcInverter.PositionLimitSwitch = new List<PositionLimitSwitchType>() { this.NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Positive), this.NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Negative) };
-                                            tcInverter.ProbeUnit = new List<ProbeUnitType>() { this.NewProbeUnit(tcDM, 0) };
+                                            tcInverter.HardwareEnable = NewHardwareEnableType(tcDM);
+                                            tcInverter.PositionLimitSwitch = new List<PositionLimitSwitchType>() { NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Positive), NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Negative) };
+                                            tcInverter.ProbeUnit = new List<ProbeUnitType>() { NewProbeUnit(tcDM, 0) };
                                             tcInverter.DiagnosticOutput = new DiagnosticOutputType();
                                         }
                                         else
                                         {
                                             if (Regex.IsMatch(tcDM.ProductRevision, AX8xxx))
                                             {
-                                                tcInverter.HardwareEnable = this.NewHardwareEnableType(tcDM);
-                                                tcInverter.PositionLimitSwitch = new List<PositionLimitSwitchType>() { this.NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Positive), this.NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Negative) };
-                                                tcInverter.ProbeUnit = new List<ProbeUnitType>() { this.NewProbeUnit(tcDM, 0), this.NewProbeUnit(tcDM, 1) };
+                                                tcInverter.HardwareEnable = NewHardwareEnableType(tcDM);
+                                                tcInverter.PositionLimitSwitch = new List<PositionLimitSwitchType>() { NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Positive), NewLimitSwitchType(tcDM, PositionLimitSwitchTypeDirection.Negative) };
+                                                tcInverter.ProbeUnit = new List<ProbeUnitType>() { NewProbeUnit(tcDM, 0), NewProbeUnit(tcDM, 1) };
                                             }
                                             if (Regex.IsMatch(tcDM.ProductRevision, ELJP72xx) || Regex.IsMatch(tcDM.ProductRevision, ELJP74xx) || Regex.IsMatch(tcDM.ProductRevision, AMI8xxx))
                                             {
@@ -690,7 +690,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     DMConfig1To2Converter.TryInitDM2BlockConfigWitDM1(this, tcInverter, 0, xmlBlockConfig, protocalType, refTcTreeItem);
                                                 }
 
-                                                tcInverter.ProbeUnit = new List<ProbeUnitType>() { this.NewProbeUnit(tcDM, 0), this.NewProbeUnit(tcDM, 1) };
+                                                tcInverter.ProbeUnit = new List<ProbeUnitType>() { NewProbeUnit(tcDM, 0), NewProbeUnit(tcDM, 1) };
                                             }
                                         }
                                     }

@@ -545,7 +545,7 @@ namespace CalreTra.TcDriveManagerLib
                                     var result = await deviceCfg.TryScanAndSetMotorDefaultPara(drvChannel, tcLogic.Letter, tcLogic.CurrentCulture);
                                     if (result.Failed)
                                     {
-                                        WriteReport(Strings.TryScanAndSetMotorDefault_Failed + "\r\n" + result.Message, ReportType.Error, this.GetReportSrc(drvChannel));
+                                        WriteReport(Strings.TryScanAndSetMotorDefault_Failed + "\r\n" + result.Message, ReportType.Error, GetReportSrc(drvChannel));
                                     }
                                     retVal = (long)result.ReturnCode;
                                 }

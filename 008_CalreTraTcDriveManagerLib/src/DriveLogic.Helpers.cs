@@ -2,6 +2,8 @@ using Privalix.TcDriveCommon.Unit;
 
 using CalreTra.TcBaseData;
 
+using NameType = CalreTra.TcBaseData.NameType;
+
 using CalreTra.TcDriveBase;
 
 using CalreTra.TcDriveBase.Models;
@@ -1085,7 +1087,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         {
 
-                            tcLogic.SaveStartuplist(refreshProject: false, reRunDetection: false);
+                            tcLogic.SaveStartuplist();
 
                         }
 
@@ -1276,7 +1278,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     {
 
-                        tcLogic.SaveStartuplist(refreshProject: false, reRunDetection: false);
+                        tcLogic.SaveStartuplist();
 
                     }
 
@@ -1471,7 +1473,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 {
 
-                    tcLogic.SaveStartuplist(refreshProject: false, reRunDetection: false);
+                    tcLogic.SaveStartuplist();
 
                 }
 

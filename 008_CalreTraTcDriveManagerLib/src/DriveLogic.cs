@@ -207,8 +207,8 @@ namespace CalreTra.TcDriveManagerLib
                                             return d.Type != null &&
                                                 !string.IsNullOrEmpty(d.Type.ProductCode) &&
                                                 !string.IsNullOrEmpty(d.Type.RevisionNo)&&
-                                                d.Type.ProductCode.ParseHexDecStringToInt() == etherCATInfo.ProductCode &&
-                                                d.Type.RevisionNo.ParseHexDecStringToInt() == etherCATInfo.RevisionNo;
+                                                Extra.ParseHexDecStringToInt(d.Type.ProductCode) == etherCATInfo.ProductCode &&
+                                                Extra.ParseHexDecStringToInt(d.Type.RevisionNo) == etherCATInfo.RevisionNo;
                                         });
                                     if (!string.IsNullOrEmpty(device?.Type?.Value))
                                     {

@@ -301,7 +301,7 @@ namespace CalreTra.TcDriveManagerLib
 							if (item.EtherCAT.Slave.SelectedPreviousPort != null)
 							{
 								int physAddr = item.EtherCAT.Slave.SelectedPreviousPort.PhysAddr;
-								var refVal = DriveLogic.LookupDriveRef(this.DMProj.DriveRefs, physAddr, item.Disabled);
+								var refVal = LookupDriveRef(this.DMProj.DriveRefs, physAddr, item.Disabled);
 								// When no drive is configured at the upstream port and this slave
 								// is enabled, the parent drive reference is used as the upstream
 								// peer.
@@ -669,13 +669,13 @@ namespace CalreTra.TcDriveManagerLib
 					if (previousModule.Key != null)
 					{
 						var previousModuleItem = previousModule.Value;
-						previousDrvRef = DriveLogic.LookupDriveRef(this.DMProj.DriveRefs, previousModuleItem.EtherCAT.Slave.Info.PhysAddr, previousModuleItem.Disabled);
+						previousDrvRef = LookupDriveRef(this.DMProj.DriveRefs, previousModuleItem.EtherCAT.Slave.Info.PhysAddr, previousModuleItem.Disabled);
 					}
 				}
 				else
 				{
 					int physAddr = treeItem.EtherCAT.Slave.SelectedPreviousPort.PhysAddr;
-					previousDrvRef = DriveLogic.LookupDriveRef(this.DMProj.DriveRefs, physAddr, treeItem.Disabled);
+					previousDrvRef = LookupDriveRef(this.DMProj.DriveRefs, physAddr, treeItem.Disabled);
 					if (previousDrvRef == null && treeItem.Disabled == false)
 					{
 						// add current refVal as peer master

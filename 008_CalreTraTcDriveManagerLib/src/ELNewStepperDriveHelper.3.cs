@@ -1,4 +1,5 @@
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcDriveBase.NameType;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 using System;

@@ -279,7 +279,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     // The index is parsed as hex or decimal, so "#x403" style text and 1027 are
                     // treated as the same index. A unit with an empty Index is ignored.
-                    if (LookupUnitTypePerIndex(unitTpye.Index.ParseHexDecStringToInt()) == null)
+                    if (LookupUnitTypePerIndex(Extra.ParseHexDecStringToInt(unitTpye.Index)) == null)
                     {
                         unitTypeList.Add(unitTpye);
                     }
@@ -289,12 +289,12 @@ namespace CalreTra.TcDriveManagerLib
 
         public UnitTypeType LookupUnitTypePerIndex(Int32 index)
         {
-            return unitTypeList.FirstOrDefault(u => !String.IsNullOrEmpty(u.Index) && u.Index.ParseHexDecStringToInt() == index);
+            return unitTypeList.FirstOrDefault(u => !String.IsNullOrEmpty(u.Index) && Extra.ParseHexDecStringToInt(u.Index) == index);
         }
 
         public UnitTypeType LookupUnitTypePerNotationIndex(Int32 nNotationIndex)
         {
-            return unitTypeList.FirstOrDefault(u => !String.IsNullOrEmpty(u.NotationIndex) && u.NotationIndex.ParseHexDecStringToInt() == nNotationIndex);
+            return unitTypeList.FirstOrDefault(u => !String.IsNullOrEmpty(u.NotationIndex) && Extra.ParseHexDecStringToInt(u.NotationIndex) == nNotationIndex);
         }
 
         #endregion
@@ -388,7 +388,7 @@ namespace CalreTra.TcDriveManagerLib
                     etherCatDevice = etherCatInfo.Descriptions.Devices.FirstOrDefault(d => d.Type != null
                         && !String.IsNullOrEmpty(d.Type.ProductCode)
                         && !String.IsNullOrEmpty(d.Type.RevisionNo)
-                        && d.Type.ProductCode.ParseHexDecStringToInt() == (Int64)nProdCode && d.Type.RevisionNo.ParseHexDecStringToInt() == (Int64)nRevNo);
+                        && Extra.ParseHexDecStringToInt(d.Type.ProductCode) == (Int64)nProdCode && Extra.ParseHexDecStringToInt(d.Type.RevisionNo) == (Int64)nRevNo);
                     IsSciDescribed = etherCatDevice?.Sci != null;
                     GetherInfoFromEtherCatDeviceType();
                 }
@@ -426,7 +426,7 @@ namespace CalreTra.TcDriveManagerLib
                                     foreach (var ut in dic.UnitTypes)
                                     {
                                         //#1452: Should be case insensitive
-                                        if (!String.IsNullOrEmpty(ut.Index) && unitTypeList.FirstOrDefault(u => u.Index.ParseHexDecStringToInt() == ut.Index.ParseHexDecStringToInt()) == null)
+                                        if (!String.IsNullOrEmpty(ut.Index) && unitTypeList.FirstOrDefault(u => Extra.ParseHexDecStringToInt(u.Index) == Extra.ParseHexDecStringToInt(ut.Index)) == null)
                                         {
                                             unitTypeList.Add(ut);
                                         }
@@ -449,7 +449,7 @@ namespace CalreTra.TcDriveManagerLib
                                             foreach (var ut in dic.UnitTypes)
                                             {
                                                 //#1452: Should be case insensitive
-                                                if (!String.IsNullOrEmpty(ut.Index) && unitTypeList.FirstOrDefault(u => u.Index.ParseHexDecStringToInt() == ut.Index.ParseHexDecStringToInt()) == null)
+                                                if (!String.IsNullOrEmpty(ut.Index) && unitTypeList.FirstOrDefault(u => Extra.ParseHexDecStringToInt(u.Index) == Extra.ParseHexDecStringToInt(ut.Index)) == null)
                                                 {
                                                     unitTypeList.Add(ut);
                                                 }

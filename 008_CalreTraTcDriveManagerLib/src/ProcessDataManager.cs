@@ -385,7 +385,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 foreach (var dataItem in coeDataInSlot.Items)
                                 {
-                                    if (CheckIfShouldInclude(dataItem, pdoTypeEnum, pdoMapPropName))
+                                    if (CheckIfShouldInclude((CoEDataItem)dataItem, pdoTypeEnum, pdoMapPropName))
                                     {
                                         var entry = new EtherCATSlavePdoEntryType();
                                         entry.Index = new EntryTypeIndex();

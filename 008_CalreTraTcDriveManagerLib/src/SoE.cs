@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcBaseData.NameType;
 using CalreTra.TcDriveBase;
 using TwinCAT.Ads;
 using System.Threading;

@@ -382,7 +382,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    SetItemsMinMaxDefaultValueFromByteArr(wv, item, valBytes, relativeData);
+                    SetItemsMinMaxDefaultValueFromByteArr(wv, (SoEDataItem)item, valBytes, relativeData);
                 }
             }
         }

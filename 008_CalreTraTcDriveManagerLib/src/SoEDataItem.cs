@@ -171,7 +171,7 @@ namespace CalreTra.TcDriveManagerLib
 				{
 					// Cached only once it is non-null, so a type with no limit is looked up again
 					// on every read.
-					minValueInFile = GetLimitValueDependsOnValueType(bMin: true);
+					minValueInFile = GetLimitValueDependsOnValueType(true);
 				}
 				return minValueInFile;
 			}
@@ -187,7 +187,7 @@ namespace CalreTra.TcDriveManagerLib
 			{
 				if (maxValueInFile == null)
 				{
-					maxValueInFile = GetLimitValueDependsOnValueType(bMin: false);
+					maxValueInFile = GetLimitValueDependsOnValueType(false);
 				}
 				return maxValueInFile;
 			}

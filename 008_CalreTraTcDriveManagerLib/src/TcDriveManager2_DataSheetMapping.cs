@@ -31,6 +31,12 @@ namespace CalreTra.TcDriveManagerLib
 
         public int	Paraset
         { get; private set; }
+
+        /// <summary>The SoE motor type parameter, which holds the motor's electric type.</summary>
+        public DataSheetMappingItem<DataNameType> AddMappingItem(string idnStr)
+        {
+            return AddMappingItem(idnStr, null, DataNameType.ElecType);
+        }
     }
 
     public class MotorBrakeDataSheetMapping : DataSheetMapping<CalreTra.TcDriveBase.DataNameType>

@@ -472,7 +472,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else if (this.smTreeItemTc3 != null)
                 {
-                    return new TcSmTreeItem(smTreeItemTc3[index]);
+                    return new TcSmTreeItem(smTreeItemTc3.get_Child(index));
                 }
             }
             catch (Exception)

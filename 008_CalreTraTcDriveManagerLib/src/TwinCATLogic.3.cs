@@ -1,5 +1,6 @@
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcBaseData.NameType;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using System;
@@ -425,7 +426,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // The sum is built from ValueInSI values, so the result is tagged with the
                     // ampere unit rather than any unit from the database.
-                    return new MDDouble(dSumAllIDevice, new Unit(new Privalix.TcDriveCommon.Unit.CurrentUnit(Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.ampere)));
+                    return new MDDouble(dSumAllIDevice, new Privalix.TcDriveCommon.Unit.CurrentUnit(Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.ampere));
                 }
 
                 // Reached only when no channel produced a current above epsilon; the device-level

@@ -483,7 +483,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else
                     {
-                        WriteReport("sysman is null or twincat project is not found.");
+                        WriteReport("sysman is null or twincat project is not found.", ReportType.Error);
                     }
 
                     if (null != ioItem && null != NcCncMcConfig)
@@ -585,7 +585,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         ResetChnNcItem(drvChn.ChnId);
                         ResetChnNcWrapper(drvChn.ChnId);
-                        WriteReport(IDriveTreeHelper.GetRootDMDrive(drvChn).Name + "has no TcLink.");
+                        WriteReport(IDriveTreeHelper.GetRootDMDrive(drvChn).Name + "has no TcLink.", ReportType.Error);
                     }
 
                     TcSmTreeItem currentDrvTcSmTreeItem = null;
@@ -605,7 +605,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             else
             {
-                WriteReport("SysMan is null or not ready. The twincat project might not be found.");
+                WriteReport("SysMan is null or not ready. The twincat project might not be found.", ReportType.Error);
                 // Without a ready system manager, the whole drive status is cleared, not just this
                 // channel.
                 RootTcDMDrive.Status.Reset();

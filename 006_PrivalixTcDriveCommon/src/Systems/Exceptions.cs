@@ -92,7 +92,7 @@ namespace Privalix.TcDriveCommon.Systems
     /// </summary>
     public class ParametrizationLowBoundException : ParametrizationException
     {
-        public ParametrizationLowBoundException(IParameterBlock parameter, uint paramIdx, double lowBound, bool lowBoundIncluded, string source, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "", [CallerLineNumber] int line = 0)
+        public ParametrizationLowBoundException(IParameterBlock parameter, uint paramIdx, double lowBound, bool lowBoundIncluded = true, string source = null, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "", [CallerLineNumber] int line = 0)
             : this(parameter, paramIdx, lowBound, lowBoundIncluded, null, source, file, callerMember, line)
         {
         }

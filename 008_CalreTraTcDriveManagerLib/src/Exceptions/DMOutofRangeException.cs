@@ -14,7 +14,7 @@ namespace CalreTra.TcDriveManagerLib.Exceptions
         /// Uses the inherited OutofRangeExceptionId as the error id. The caller attributes fill
         /// file, member and line at the call site, so callers should not pass them.
         /// </summary>
-        public DMOutofRangeException(string msg, string source, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "", [CallerLineNumber] int line = 0)
+        public DMOutofRangeException(string msg, string source = null, [CallerFilePath] string file = "", [CallerMemberName] string callerMember = "", [CallerLineNumber] int line = 0)
             : base(msg, OutofRangeExceptionId, source, file, callerMember, line)
         {
             this.msg = msg;

@@ -64,7 +64,7 @@ namespace CalreTra.TcDriveManagerLib.Exceptions
         /// explicitly, so they describe whoever built this exception, not this constructor.
         /// </summary>
         public DMNotImplementedException(string msg,
-                                        string source,
+                                        string source = null,
                                         [CallerFilePath] string file = "",
                                         [CallerMemberName] string callerMember = "",
                                         [CallerLineNumber] int line = 0)
@@ -120,7 +120,7 @@ namespace CalreTra.TcDriveManagerLib.Exceptions
         /// DMNotImplementedException does.
         /// </summary>
         public DMNotSupportedException(string msg,
-                                        string source,
+                                        string source = null,
                                         [CallerFilePath] string file = "",
                                         [CallerMemberName] string callerMember = "",
                                         [CallerLineNumber] int line = 0)
