@@ -211,7 +211,7 @@ namespace CalreTra.TcDriveManagerLib
             double? dValue = await TryGetDoubleFromPara(nChn, TcLogic.Startuplist, para, whichValue, true);
             if (dValue.HasValue)
             {
-              if (propName == Privalix.TcDriveCommon.Systems.DriveManagerParaNames.Filter_Type_n)
+              if (propName == DriveManagerParaNames.Filter_Type_n)
               {
                 // Raw values 1 to 5 select a filter type. Any other value, including 0, maps to
                 // NoFilter. The double is truncated to int before it is compared.

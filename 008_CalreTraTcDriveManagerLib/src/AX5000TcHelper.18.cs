@@ -517,7 +517,7 @@ namespace CalreTra.TcDriveManagerLib
             if (drvTree != null) {
                 var _parameters = this.TcLogic.GetOfflineParameterlist();
                 await this.UpdateHardwareEnableFunctionFromPara(drvTree, _parameters);
-                await this.UpdateProbeUnitFunctionFromPara(drvTree, _parameters);
+                await this.UpdateProbeUnitFromPara(drvTree, _parameters);
                 await this.UpdateLimitSwitchFromPara(drvTree, _parameters);
                 await this.UpdateDiagnosticOutputFromPara(drvTree, _parameters);
             }
@@ -540,7 +540,7 @@ namespace CalreTra.TcDriveManagerLib
                 if(digitalIOUsageType == DigitalIOUsageType.ProbeUnit || 
                    digitalIOUsageType == DigitalIOUsageType.ProbeUnit1)
                 {
-                    await this.UpdateProbeUnitFunctionFromPara(drvTree, _parameters);
+                    await this.UpdateProbeUnitFromPara(drvTree, _parameters);
                 }
                 if(digitalIOUsageType == DigitalIOUsageType.LimitSwitch ||
                    digitalIOUsageType == DigitalIOUsageType.NegativeLimitSwitch || //Added AX5000-1660

@@ -199,7 +199,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     catch (Exception ex)
                     {
-                        if (vr == null) vr = new CalreTra.TcMbxGatewayLib.VerifyResult();
+                        if (vr == null) vr = new VerifyResult();
                         vr.IsValid = false;
                         vr.ErrMessage = vr.ErrMessage + ex.Message + "\r\n";
                     }
@@ -224,7 +224,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     catch (Exception ex)
                     {
-                        if (vr == null) vr = new CalreTra.TcMbxGatewayLib.VerifyResult();
+                        if (vr == null) vr = new VerifyResult();
                         vr.IsValid = false;
                         vr.ErrMessage = vr.ErrMessage + ex.Message + "\r\n";
                     }
@@ -265,7 +265,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     catch (Exception ex)
                     {
-                        if (vr == null) vr = new CalreTra.TcMbxGatewayLib.VerifyResult();
+                        if (vr == null) vr = new VerifyResult();
                         vr.IsValid = false;
                         vr.ErrMessage = vr.ErrMessage + ex.Message + "\r\n";
                     }
@@ -318,7 +318,7 @@ namespace CalreTra.TcDriveManagerLib
             if (drvTree != null && drvTree is DMInverterChannelType && _parameters != null)
             {
                 DMInverterChannelType dmChannel = (DMInverterChannelType)drvTree;
-                DMInverterDriveType dmDrive = dmChannel.GetRootDMDrive();
+                TcDMDrive dmDrive = dmChannel.GetRootDMDrive();
 
                 // Edge, latch and auto-activation flags are bits 0, 1, 5 and 8 of IDN 169. Without
                 // both edge bits no probe unit is built and null is returned.

@@ -498,14 +498,14 @@ namespace CalreTra.TcDriveManagerLib
             DMAutotuningInputWrapper _autotuningInputModel = new DMAutotuningInputWrapper();
 
             // Kp
-            _autotuningInputModel.fKpI = Double.Parse(soeKpI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _autotuningInputModel.Kpi = Double.Parse(soeKpI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
             // Tn
-            _autotuningInputModel.fTnI = Double.Parse(soeTnI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // convert to [s]
+            _autotuningInputModel.Tni = Double.Parse(soeTnI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // convert to [s]
 
             //Resistance
-            _autotuningInputModel.fMotorResistance = Double.Parse(motorResistance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _autotuningInputModel.R_ph_ph = Double.Parse(motorResistance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
             //Inductance
-            _autotuningInputModel.fMotorInductance = Double.Parse(motorInductance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // We need [H]
+            _autotuningInputModel.L_ph_ph = Double.Parse(motorInductance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // We need [H]
 
             //MotorConstructionType
             bool bIsRotary = true;
@@ -513,15 +513,15 @@ namespace CalreTra.TcDriveManagerLib
             GetMotorConstructionTypeFromPara(soeDataMotorConstrutionType, nChannelNr, WhichValue.SetValue, TcLogic.CurrentCulture, out bIsRotary, out bIsPlanar);
 
             // Motor Inertia Mass
-            _autotuningInputModel.fMotorMomentOfInertia = bIsRotary ? Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 10000d // [kgm^2], i.e. to convert units from [kgcm^2] to [kgm^2].
+            _autotuningInputModel.MotorMomentInertia = bIsRotary ? Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 10000d // [kgm^2], i.e. to convert units from [kgcm^2] to [kgm^2].
                                                                                     : Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture); //[kg], for linear motor             
 
             // SpeedFilter1I_CutoffFrequency
-            _autotuningInputModel.fAutoTunSpeedFilterBandwidth = Double.Parse(motorFeedbackFilter.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _autotuningInputModel.SpeedFilterBandwidth = Double.Parse(motorFeedbackFilter.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
 
-            if (_autotuningInputModel.fMotorResistance <= 0
-                || _autotuningInputModel.fMotorInductance <= 0
-                || _autotuningInputModel.fMotorMomentOfInertia <= 0)
+            if (_autotuningInputModel.R_ph_ph <= 0
+                || _autotuningInputModel.L_ph_ph <= 0
+                || _autotuningInputModel.MotorMomentInertia <= 0)
             {
                 verifyResult.IsValid = false;
                 verifyResult.ErrMessage = string.Format("Invalid value for motor resistance (IDN: {0}), \nmotor inductance (IDN: {1}) or \nmotor inertia/mass (IDN: {2}).",

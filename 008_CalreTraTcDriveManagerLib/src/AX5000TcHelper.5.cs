@@ -539,7 +539,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // e.g. ulong uMinRes = 16;    ulong uMaxRes = 65536ul; // min/max values for AX5206-0000-0210 and AX5205-0000-0011            B.5.2.2 Tab.131 =>  min=16 ... max=2 ^ 18 (AX5205/AX5206) or 2 ^ 17 (AX5201)  (direct value stored here, no 2^x encoding)
                                     ulong uMinRes = 16;
                                     ulong uMaxRes = 4096ul;
-                                    DMDrive rootDrive = IDriveTreeHelper.GetRootDMDrive(drvChannel);
+                                    TcDMDrive rootDrive = IDriveTreeHelper.GetRootDMDrive(drvChannel);
                                     if (!string.IsNullOrEmpty(rootDrive?.ProductRevision) && Regex.IsMatch(rootDrive.ProductRevision, @"^AX5[1-2]\d\d-0{4}-021\d"))
                                     {
                                         // Only these AX5000 revisions support the 2^17 increments.

@@ -288,7 +288,7 @@ namespace CalreTra.TcDriveManagerLib
                                                                           WhichValue.ActValue,
                                                                           true);
                     AbsolutePositionInterfaceType absInterface = fbInfo.AbsItf;
-                    RelPositionInterfaceType relInterface = fbInfo.RelativeItf;
+                    RelativePositionInterfaceType relInterface = fbInfo.RelativeItf;
                     bool bIsRotary = fbInfo.IsRotary;
 
                     // Nameplate writing is refused unless the feedback reads back as the Hiperface

@@ -283,7 +283,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // The model is refreshed from the drive parameters before the
                                     // dependent checks, so the frequency and damping reads below
                                     // see current values.
-                                    UpdateModelWithPara(drvTree, _parameters, iparablock);
+                                    UpdateModelWithPara(drvTree, _parameters, iparablock, WhichValue.SetValue);
                                     if (flrType == ControllerFilterType.PhaseCorrection1stOrder)
                                     {
                                         // For a first-order phase correction, the high-pass

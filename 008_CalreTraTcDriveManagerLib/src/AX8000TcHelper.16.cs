@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 
 using CalreTra.TcDriveBase.Models;
 using CalreTra.TcBaseData;
+using CalreTra.TcDriveBase;
 using Privalix.TcDriveCommon.LinAlg;
 using TwinCAT.TypeSystem;
 using System.Text.RegularExpressions;

@@ -65,7 +65,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
                 await UpdateHardwareEnableFunctionFromPara(drvTree, _parameters);
-                await UpdateProbeUnitFunctionFromPara(drvTree, _parameters);
+                await UpdateProbeUnitsFromParaAsync(drvTree, _parameters);
                 await UpdateLimitSwitchFromPara(drvTree, _parameters);
             }
         }
@@ -85,7 +85,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 if (digitalIOUsageType == DigitalIOUsageType.ProbeUnit || digitalIOUsageType == DigitalIOUsageType.ProbeUnit1 || digitalIOUsageType == DigitalIOUsageType.ProbeUnit2)
                 {
-                    await UpdateProbeUnitFunctionFromPara(drvTree, _parameters);
+                    await UpdateProbeUnitsFromParaAsync(drvTree, _parameters);
                 }
                 if (digitalIOUsageType == DigitalIOUsageType.LimitSwitch || digitalIOUsageType == DigitalIOUsageType.NegativeLimitSwitch || digitalIOUsageType == DigitalIOUsageType.PostiveLimitSwitch)
                 {

@@ -22,14 +22,14 @@ namespace CalreTra.TcDriveManagerLib {
         /// <param name="whichValue">(in) type of value</param>
         /// <param name="nBlock"></param>
         /// <returns>found motor or null</returns>
-        public async Task<DMMotorType> GetChannelMotorFromDeviceAsync(object drvTree, List<TcCOERecord> _parameters, WhichValue whichValue, int nBlock) {
+        public async Task<DMMotorType> TryGetChannelMotorFromDevice(IDriveTree drvTree, int nBlock, List<ParaData> _parameters, WhichValue whichValue) {
             try {
                 if (drvTree is DMInverterChannelType chn) {
                     if (_parameters != null && _parameters.Count > 0 && chn != null) {
-                        List<EthernCATSlave> EccSlaves = TcLogic.Startuplist;
+                        Startuplist EccSlaves = TcLogic.Startuplist;
                         if (chn != null && EccSlaves != null) {
 
-                            TcDriveMonitor.BlockDescriptor blk = chn.Block[nBlock];
+                            DMInverterChannelTypeBlock blk = chn.Block[nBlock];
                             // Each channel's motor slot lies one slot offset further on, starting
                             // from the motor slot of channel 0.
                             int idxSlot = SlotNr_Motor + chn.ChnId * GetSlotOffsetAtAnotherChannel();
@@ -63,8 +63,8 @@ namespace CalreTra.TcDriveManagerLib {
                                 // including all flags false, falls to SYNLINEAR; a configured
                                 // asynchronous slot is always typed ASYNLINEAR here, not
                                 // ASYNROTARY.
-                                ConstrTypeType type = (isAsyn != null && isAsyn.Value ? ConstrTypeType.ASYNLINEAR :
-                                    isSynRot != null && isSynRot.Value ? ConstrTypeType.SYNROTARY : ConstrTypeType.SYNLINEAR);
+                                ConstrTypeType type = (isAsyn != null && isAsyn.Value ? ConstrTypeType.AsyncLin :
+                                    isSynRot != null && isSynRot.Value ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin);
 
                                 // get sheet with data from name
                                 var mapItem = GetMotorDataSheetMapping(type, chn.ChnId);
@@ -90,14 +90,14 @@ namespace CalreTra.TcDriveManagerLib {
                                         // with "AA" is retyped as asynchronous rotary; this must
                                         // happen before the construction type is stored and before
                                         // the switch below, which then takes no case for it.
-                                        if (type == ConstrTypeType.SYNROTARY && paraMotorTypeName.StartsWith("AA"))
-                                            type = ConstrTypeType.ASYNROTARY;
+                                        if (type == ConstrTypeType.SyncRot && paraMotorTypeName.StartsWith("AA"))
+                                            type = ConstrTypeType.AsyncRot;
 
                                         result.DatabaseType.ConstructType = type;
                                         result.DatabaseType.IsAc = true;
 
                                         switch (type) {
-                                            case ConstrTypeType.ASYNLINEAR:
+                                            case ConstrTypeType.AsyncLin:
                                                 // Set even before the control mode is read, so an
                                                 // asynchronous motor without the mode parameter
                                                 // still keeps the simulated feedback default.
@@ -120,10 +120,10 @@ namespace CalreTra.TcDriveManagerLib {
                                                     }
                                                 }
                                                 break;
-                                            case ConstrTypeType.SYNLINEAR:
+                                            case ConstrTypeType.SyncLin:
                                                 result.SynchronICtrlMode = SynchronDaldaRelMode.DaldaRelWithFeedback;
                                                 break;
-                                            case ConstrTypeType.SYNROTARY:
+                                            case ConstrTypeType.SyncRot:
                                                 result.SynchronICtrlMode = SynchronDaldaRelMode.DaldaRelWithFeedback;
                                                 nidxCmd = 13023 + 0x400 * chn.ChnId;
                                                 item = LookupCoEDataItem(_parameters, nidxCmd, 0);
@@ -147,24 +147,24 @@ namespace CalreTra.TcDriveManagerLib {
                                         if (resultingParameters != null) {
 
                                             // make sure the construction type is in the list
-                                            DSParameterType constructType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.motorConstructionType);
+                                            DSParameterType constructType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.ConstrType);
                                             // Added only when the datasheet did not supply it, so
                                             // a datasheet value is never overwritten.
                                             if (constructType == null) {
                                                 constructType = new DSParameterType {
-                                                    Name = DataNameType.motorConstructionType,
+                                                    Name = DataNameType.ConstrType,
                                                     Data = new ParameterTypeData(),
                                                 };
-                                                constructType.Data.type = DataTypeType.UDINT;
+                                                constructType.Data.type = DataTypeType.uint32;
                                                 constructType.Data.Value = ((int)type).ToString();
                                                 resultingParameters.Add(constructType);
                                             }
 
                                             // check temp sensor        
-                                            DSParameterType simuType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.motorSimulatedFeedbackType);
+                                            DSParameterType simuType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.FbType);
 
                                             // get brake
-                                            DSParameterType brakeType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.motorbrakeType);
+                                            DSParameterType brakeType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.BrakeType);
                                             if (brakeType != null) {
                                                 if (brakeType.Data != null) {
                                                     double? useBrake = DMUtil.GetDoubleValue(brakeType.Data);
@@ -178,19 +178,19 @@ namespace CalreTra.TcDriveManagerLib {
                                             }
 
                                             // determine sensor appending
-                                            DSParameterType tempEvalUnitType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.motorTemperatureEvaluationUnit);
-                                            DSParameterType tempConType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.motorTemperatureConnectionType);
+                                            DSParameterType tempEvalUnitType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorType);
+                                            DSParameterType tempConType = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorCon);
                                             // Both temperature entries are filled in when either
                                             // one is missing; an existing one keeps its entry but
                                             // gets its value overwritten below.
                                             if (tempEvalUnitType == null || tempConType == null) {
                                                 TempSensorUnitType unit;
-                                                TempSensorTypeType sensor;
-                                                TempSensorConType connect;
+                                                TempSensorTypeEnum sensor;
+                                                TempSensorConEnum connect;
 
                                                 unit = TempSensorUnitType.None;
-                                                sensor = TempSensorTypeType.None;
-                                                connect = TempSensorConType.Unknown;
+                                                sensor = TempSensorTypeEnum.Item0noswitchorsensor;
+                                                connect = TempSensorConEnum.Item0Noconnect;
 
                                                 // read the real telegram type
                                                 int nidxCmd = 12992 + 0x400 * chn.ChnId;
@@ -208,12 +208,12 @@ namespace CalreTra.TcDriveManagerLib {
                                                         case 1:
                                                         case 2:
                                                             if ((simuType != null) && (!DMUtil.IsDataEmpty(simuType))) {
-                                                                sensor = TempSensorTypeType.KTYLike;
+                                                                sensor = TempSensorTypeEnum.Item1CharacteristicsTable;
                                                                 if ((int)telegramType.Value == 1) {
-                                                                    connect = TempSensorConType.Fixed;
+                                                                    connect = TempSensorConEnum.Item1Feedbackport;
                                                                 }
                                                                 else if ((int)telegramType.Value == 2) {
-                                                                    connect = TempSensorConType.Switchable;
+                                                                    connect = TempSensorConEnum.Item2MotorCable;
                                                                 }
                                                             }
                                                             break;
@@ -221,10 +221,10 @@ namespace CalreTra.TcDriveManagerLib {
                                                         // connection, even without a detected sensor.
                                                         case 3:
                                                             if ((simuType != null) && (!DMUtil.IsDataEmpty(simuType))) {
-                                                                sensor = TempSensorTypeType.KTYLike;
+                                                                sensor = TempSensorTypeEnum.Item1CharacteristicsTable;
                                                             }
                                                             unit = TempSensorUnitType.BIT8;
-                                                            connect = TempSensorConType.Fixed;
+                                                            connect = TempSensorConEnum.Item1Feedbackport;
                                                             break;
                                                     }
                                                 }
@@ -232,15 +232,15 @@ namespace CalreTra.TcDriveManagerLib {
                                                 // the next actions need an existing parameter
                                                 if (tempEvalUnitType == null) {
                                                     tempEvalUnitType = new DSParameterType {
-                                                        Name = DataNameType.motorTemperatureEvaluationUnit,
+                                                        Name = DataNameType.TempSensorType,
                                                         Data = new ParameterTypeData(),
                                                     };
 
                                                     // Added before the data is filled in; the value is
                                                     // set right after for both new and existing entries.
                                                     resultingParameters.Add(tempEvalUnitType);
-                                                    tempEvalUnitType.Data.type = DataTypeType.UDINT;
-                                                    tempEvalUnitType.Comment = new NameType(DM2CalculationFlag);
+                                                    tempEvalUnitType.Data.type = DataTypeType.uint32;
+                                                    tempEvalUnitType.Comment = new CalreTra.TcDriveBase.NameType(DM2CalculationFlag);
                                                 }
 
                                                 // Packs sensor into the low byte and unit into the
@@ -250,13 +250,13 @@ namespace CalreTra.TcDriveManagerLib {
 
                                                 if (tempConType == null) {
                                                     tempConType = new DSParameterType {
-                                                        Name = DataNameType.motorTemperatureConnectionType,
+                                                        Name = DataNameType.TempSensorCon,
                                                         Data = new ParameterTypeData(),
                                                     };
 
                                                     resultingParameters.Add(tempConType);
-                                                    tempConType.Data.type = DataTypeType.UDINT;
-                                                    tempConType.Comment = new NameType(DM2CalculationFlag);
+                                                    tempConType.Data.type = DataTypeType.uint32;
+                                                    tempConType.Comment = new CalreTra.TcDriveBase.NameType(DM2CalculationFlag);
                                                 }
 
                                                 tempConType.Data.Value = ((int)connect).ToString();
@@ -264,15 +264,15 @@ namespace CalreTra.TcDriveManagerLib {
 
                                             // ASYNLINEAR is left out, so no constant is ever
                                             // derived for it.
-                                            if (type == ConstrTypeType.SYNROTARY || type == ConstrTypeType.ASYNROTARY ||
-                                                type == ConstrTypeType.SYNLINEAR) {
+                                            if (type == ConstrTypeType.SyncRot || type == ConstrTypeType.AsyncRot ||
+                                                type == ConstrTypeType.SyncLin) {
                                                 
                                                 DSParameterType paraVoltageConstant = null;
-                                                if (type == ConstrTypeType.SYNROTARY || type == ConstrTypeType.ASYNROTARY) {
-                                                    paraVoltageConstant = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.ratedVoltageCoefficient);
+                                                if (type == ConstrTypeType.SyncRot || type == ConstrTypeType.AsyncRot) {
+                                                    paraVoltageConstant = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.kT);
                                                 }
                                                 else {
-                                                    paraVoltageConstant = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.partnerVoltageConstant);
+                                                    paraVoltageConstant = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.kF);
                                                 }
 
                                                 // Only a missing voltage constant is computed from
@@ -292,35 +292,35 @@ namespace CalreTra.TcDriveManagerLib {
                                                         // 3.0 and factor 1.5 the result is 2.0, never a
                                                         // division by zero.
                                                         double factorKt = (amplitude.Value / velocityfactor.Value);
-                                                        if ((type == ConstrTypeType.SYNROTARY) || (type == ConstrTypeType.ASYNROTARY)) {
+                                                        if ((type == ConstrTypeType.SyncRot) || (type == ConstrTypeType.AsyncRot)) {
                                                             paraVoltageConstant = new DSParameterType {
-                                                                Name = DataNameType.ratedVoltageCoefficient,
+                                                                Name = DataNameType.kT,
                                                                 Data = new ParameterTypeData(),
                                                             };
                                                             paraVoltageConstant.Data.type = DataTypeType.real32;
                                                             paraVoltageConstant.Data.unitSiNumerator = DataSheetDataUnitType.newtonmetre;
-                                                            paraVoltageConstant.Data.unitSiDenominator = DataSheetDataUnitType.A;
+                                                            paraVoltageConstant.Data.unitSiDenominator = DataSheetDataUnitType.ampere;
                                                             // Written with the invariant culture so the stored
                                                             // value always uses a dot decimal separator,
                                                             // whatever the current culture is.
                                                             paraVoltageConstant.Data.Value = factorKt.ToString(CultureInfo.InvariantCulture);
-                                                            paraVoltageConstant.Comment = new NameType(DM2CalculationFlag);
+                                                            paraVoltageConstant.Comment = new CalreTra.TcDriveBase.NameType(DM2CalculationFlag);
                                                             resultingParameters.Add(paraVoltageConstant);
                                                         }
                                                         else {
                                                             paraVoltageConstant = new DSParameterType {
-                                                                Name = DataNameType.partnerVoltageConstant,
+                                                                Name = DataNameType.kF,
                                                                 Data = new ParameterTypeData(),
                                                             };
                                                             paraVoltageConstant.Data.type = DataTypeType.real32;
-                                                            paraVoltageConstant.Data.unitSiNumerator = DataSheetDataUnitType.N;
-                                                            paraVoltageConstant.Data.unitSiDenominator = DataSheetDataUnitType.A;
+                                                            paraVoltageConstant.Data.unitSiNumerator = DataSheetDataUnitType.newton;
+                                                            paraVoltageConstant.Data.unitSiDenominator = DataSheetDataUnitType.ampere;
                                                             paraVoltageConstant.Data.Value = factorKt.ToString(CultureInfo.InvariantCulture);
-                                                            paraVoltageConstant.Comment = new NameType(DM2CalculationFlag);
+                                                            paraVoltageConstant.Comment = new CalreTra.TcDriveBase.NameType(DM2CalculationFlag);
                                                             resultingParameters.Add(paraVoltageConstant);
                                                         }
 
-                                                        DSParameterType paraElM = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.ratedElectricalMotorConstantKE);
+                                                        DSParameterType paraElM = resultingParameters.FirstOrDefault(p => p.Name == DataNameType.kErms);
                                                         if (paraElM == null) {
                                                             itemType = LookupCoEDataItem(_parameters, 12992 + 0x400 * chn.ChnId, 13);
                                                             double? rated = await TryGetDoubleFromPara(EccSlaves, itemType, whichValue, TcLogic.CurrentCulture);
@@ -332,13 +332,13 @@ namespace CalreTra.TcDriveManagerLib {
                                                                 // voltage constant already existed.
                                                                 double valueElM = rated.Value / factorKt;
                                                                 paraElM = new DSParameterType {
-                                                                    Name = DataNameType.ratedElectricalMotorConstantKE,
+                                                                    Name = DataNameType.kErms,
                                                                     Data = new ParameterTypeData(),
                                                                 };
                                                                 paraElM.Data.type = DataTypeType.real32;
-                                                                paraElM.Data.unitSiNumerator = DataSheetDataUnitType.A;
+                                                                paraElM.Data.unitSiNumerator = DataSheetDataUnitType.ampere;
                                                                 paraElM.Data.Value = valueElM.ToString(CultureInfo.InvariantCulture);
-                                                                paraElM.Comment = new NameType(DM2CalculationFlag);
+                                                                paraElM.Comment = new CalreTra.TcDriveBase.NameType(DM2CalculationFlag);
                                                                 resultingParameters.Add(paraElM);
                                                             }
                                                         }

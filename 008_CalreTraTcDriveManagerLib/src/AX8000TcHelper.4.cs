@@ -27,13 +27,13 @@ namespace CalreTra.TcDriveManagerLib
                     SlotsManager currentStarterKitEsc = this.TcLogic.SlotsManager;
                     if (channelEx != null && currentStarterKitEsc != null)
                     {
-                        int num = base.GetFeedbackSlotNr(channelEx.ChnId, feedbackuse);
+                        int num = GetFeedbackSlotNr(channelEx.ChnId, feedbackuse);
 
                         // A slot number past the end of Slots yields an empty absolute dictionary
                         // and a null relative dictionary instead of an exception.
                         if (num < currentStarterKitEsc.Slots.Count)
                         {
-                            Slot starterKitEscSlot = currentStarterKitEsc.Slots[num];
+                            DMSlotType starterKitEscSlot = currentStarterKitEsc.Slots[num];
                             foreach (ModuleType designModule in starterKitEscSlot.ModuleList)
                             {
                                 KindType kindType = KindType.Item0Rotatory;

@@ -708,7 +708,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
 
                     //upload Status DSL access
-                    VALERR ret3 = await TcLogic.UploadParameter(coeItemDSLAccessStatus);
+                    long ret3 = await TcLogic.UploadParameter(coeItemDSLAccessStatus);
                     if (ret3 == (long)AdsErrorCode.NoError)
                     {
                         double? val1 = coeItemDSLAccessStatus.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture, true);
@@ -780,7 +780,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // The request object is read back first. If it still reports that a command is
                 // executing, nothing is written, so a running command is not overwritten.
-                VALERR ret2 = await TcLogic.UploadParameter(coeItemDSLAccessRequest);
+                long ret2 = await TcLogic.UploadParameter(coeItemDSLAccessRequest);
                 if (ret2 == (long)AdsErrorCode.NoError)
                 {
                     double? val = coeItemDSLAccessRequest.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture, true);
@@ -853,7 +853,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             if (coeItemDSLAccessResponse != null)
             {
-                VALERR ret2 = await TcLogic.UploadParameter(coeItemDSLAccessResponse);
+                long ret2 = await TcLogic.UploadParameter(coeItemDSLAccessResponse);
                 if (ret2 == (long)AdsErrorCode.NoError)
                 {
                     byte[] binArr = coeItemDSLAccessResponse.GetBinaryArrFromValue(WhichValue.ActValue);

@@ -312,7 +312,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Only the invert parameter of the feedback in use is reset to its default.
                     // The other one is never touched.
                     var axisFeedbackData1 = dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ?
-                        GetParamterPerDMPropName(axis, _parameters, nameof(DefaultParaPropName.AxisMain_InvertFeedback1), 0) as CoEDataItem : default;
+                        GetParamterPerDMPropName(axis, _parameters, "AxisMain_InvertFeedback1", 0) as CoEDataItem : default;
                     if (axisFeedbackData1 != default && !axisFeedbackData1.IsReadOnly)
                     {
                         axisFeedbackData1.SetValue = axisFeedbackData1.DefaultValue;
@@ -323,7 +323,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
                     var axisFeedbackData2 = dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback2 ?
-                        GetParamterPerDMPropName(axis, _parameters, nameof(DefaultParaPropName.AxisMain_InvertFeedback2), 0) as CoEDataItem : default;
+                        GetParamterPerDMPropName(axis, _parameters, "AxisMain_InvertFeedback2", 0) as CoEDataItem : default;
                     if (axisFeedbackData2 != default && !axisFeedbackData2.IsReadOnly)
                     {
                         axisFeedbackData2.SetValue = axisFeedbackData2.DefaultValue;
@@ -349,7 +349,7 @@ namespace CalreTra.TcDriveManagerLib
                 int nChn = axis.ChnId;
                 var reportSrc = DriveLogic.GetReportSrc(drvTree);
                 List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
-                if (GetParamterPerDMPropName(drvTree, _parameters, nameof(DefaultParaPropName.Feedback1_ElectronicNameplateConnector), 0) is CoEDataItem feedback1_ElectronicNameplateConnector)
+                if (GetParamterPerDMPropName(drvTree, _parameters, "Feedback1_ElectronicNameplateConnector", 0) is CoEDataItem feedback1_ElectronicNameplateConnector)
                 {
                     await TcLogic.DownloadParameter(feedback1_ElectronicNameplateConnector);
                     int nIndexDataSheet = 0x32E4/*13028(Axis.{x}.Param.ElectronicNameplate)*/ + (0x400/*1024(per axis_n)*/ * nChn);
@@ -409,7 +409,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             if (drvTree != default && drvTree is DMInverterChannelType axis && nameplate != null)
             {
-                byte[] bytes = Automation.CoE.Extensions.DataSheets.ElectronicDataSheet.GetBytes(nameplate);
+                byte[] bytes = ElectronicDataSheet.GetBytes(nameplate);
                 if (bytes != null &&
                     drvTree != default && drvTree is DMInverterChannelType axis2)
                 {

@@ -227,8 +227,8 @@ namespace CalreTra.TcDriveManagerLib
                 if (drvTree is DMInverterChannelType)
                 {
                     DMInverterChannelType drv = (DMInverterChannelType)drvTree;
-                    ControlParameterBlock paraBlock = drv.Block[nBlock];
-                    ChnId_t drvSubId = drv.ChnId;
+                    DMInverterChannelTypeBlock paraBlock = drv.Block[nBlock];
+                    int drvSubId = drv.ChnId;
                     // The input is always refreshed and read for block 0; nBlock and the values
                     // read into paraBlock and drvSubId do not affect the result.
                     UpdateAxisMainInput(drv, 0, _parameters);
@@ -326,7 +326,7 @@ namespace CalreTra.TcDriveManagerLib
                 AX8yxxAxisMainInput axisMainInput = (AX8yxxAxisMainInput)GetAxisMainInput(drv, 0, _parameters);
                 // A channel whose modulo storage is left at its default has no modulo, and the
                 // method returns 0.
-                if (axisMainInput.DrvModulo.ModuloDataStorage != default(AX8yxxModuloDataStorage))
+                if (axisMainInput.DrvModulo.ModuloDataStorage != default(DriveModuloDataStorageMode))
                 {
                     AxisMainVerifyResult r = AX8yxxAxisMainBuilder.Verify(axisMainInput);
                     if (r != null && r.IsValid && axisMainInput.Load != null)
@@ -358,7 +358,7 @@ namespace CalreTra.TcDriveManagerLib
                     List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
                     UpdateAxisMainInput(drv, 0, _parameters);
                     AX8yxxAxisMainInput axisMainInput = (AX8yxxAxisMainInput)GetAxisMainInput(drv, 0, _parameters);
-                    if (axisMainInput.DrvModulo.ModuloDataStorage != default(AX8yxxModuloDataStorage))
+                    if (axisMainInput.DrvModulo.ModuloDataStorage != default(DriveModuloDataStorageMode))
                     {
                         r = AX8yxxAxisMainBuilder.Verify(axisMainInput);
                         if (r != null && r.IsValid && axisMainInput.Load != null)

@@ -2012,5 +2012,32 @@ namespace CalreTra.TcDriveManagerLib
                 }
             }
         }
+
+        /// <summary>
+        /// Gives the writable mapped parameters their default values back, removes their startup
+        /// commands and resets the commands of the calculation. Returns 0, or 0x208 when nothing
+        /// was set.
+        /// </summary>
+        protected long ResetMappedParametersToDefault(IDriveTree drvTree, IEnumerable<CoEMappingParaRef> mappingRefs, DMCalcCoE calcCoE)
+        {
+            List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
+            Startuplist startuplist = TcLogic.Startuplist;
+            int nReset = 0;
+            foreach (CoEDataItem item in (mappingRefs ?? Enumerable.Empty<CoEMappingParaRef>()).Select(r => LookupCoEDataItem(_parameters, r)).Where(p => p != null && !p.IsReadOnly).Distinct())
+            {
+                byte[] defaultValue = item.GetBinaryArrFromValue(WhichValue.DefaultValue);
+                if (defaultValue == null)
+                    continue;
+                item.SetValueFromBinaryArr(WhichValue.SetValue, defaultValue, 0);
+                startuplist.RemoveCoEInitCmd(item);
+                nReset++;
+            }
+            if (calcCoE != null)
+                nReset += ResetDMCalcCoE(drvTree, calcCoE, startuplist, _parameters);
+            if (nReset == 0)
+                return 0x0208;
+            TcLogic.SaveStartuplist(false);
+            return 0;
+        }
     }
 }

@@ -97,6 +97,11 @@ namespace CalreTra.TcDriveManagerLib
         public double MotorMomentInertia { get; set; }
 
         /// <summary>
+        /// Bandwidth of the motor feedback speed filter
+        /// </summary>
+        public double SpeedFilterBandwidth { get; set; }
+
+        /// <summary>
         /// Load moment of inertia: Jl
         /// </summary>
         public double LoadMomentInertia { get; set; }

@@ -13,12 +13,12 @@ namespace CalreTra.TcDriveManagerLib
     {
         public DMScopeChartWrapper(int nChannel)
         {
-            this.Channel = nChannel;
+            this.ChannelNr = nChannel;
             this.Axes = new List<DMScopeAxisWrapper>();
         }
 
         /// <summary>Drive channel the chart belongs to.</summary>
-        public int Channel { get; private set; }
+        public int ChannelNr { get; private set; }
 
         public string Name { get; set; }
 
@@ -66,11 +66,11 @@ namespace CalreTra.TcDriveManagerLib
         /// <param name="pdoEntry">The process data entry the channel records, or null for a value that is no process data (NC).</param>
         public DMScopeChannelWrapper(EtherCATSlavePdoEntryType pdoEntry)
         {
-            this.PdoEntry = pdoEntry;
+            this.Entry = pdoEntry;
             this.ScaleFactor = 1.0;
         }
 
-        public EtherCATSlavePdoEntryType PdoEntry { get; private set; }
+        public EtherCATSlavePdoEntryType Entry { get; private set; }
 
         public string Name { get; set; }
 

@@ -304,7 +304,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Otherwise the counts must match and order does not matter: {"a", "b"} equals {"b", "a"}.
         /// Strings compare by default equality, which is ordinal and case-sensitive.
         /// </summary>
-        public static bool IsSameStringList(IEnumerable<string> strsA, IEnumerable<string> strsB)
+        public static bool IsSameStringList(this IEnumerable<string> strsA, IEnumerable<string> strsB)
         {
             if (strsA == null && strsB == null)
                 return true;
@@ -2019,6 +2019,25 @@ namespace CalreTra.TcDriveManagerLib
         /// so no new task is created each time.
         /// </summary>
         public static Task CompletedTask = Task.FromResult<bool>(false);
+
+        /// <summary>Writes a message to the trace listeners.</summary>
+        public static void WriteTrace(string message)
+        {
+            System.Diagnostics.Trace.WriteLine(message);
+        }
+
+        /// <summary>
+        /// The highest speed the synchronous motor really reaches: its maximum mechanical speed,
+        /// or the lower speed it reaches at the maximum mains voltage; null when neither is known.
+        /// </summary>
+        public static MDDouble GetSynchronAcMotorRealMaxMechnicalSpeed(SynchronAcMotorModel motorModel)
+        {
+            MDDouble maxSpeed = motorModel?.MaxMechanicalSpeed;
+            MDDouble umainSpeed = motorModel?.RmsSpeedAtMaxRmsUmain;
+            if (maxSpeed == null || (umainSpeed != null && umainSpeed.ValueInSI > double.Epsilon && umainSpeed.ValueInSI < maxSpeed.ValueInSI))
+                return umainSpeed;
+            return maxSpeed;
+        }
 
 
     }

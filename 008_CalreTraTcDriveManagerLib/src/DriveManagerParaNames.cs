@@ -364,6 +364,7 @@ namespace CalreTra.TcDriveManagerLib
         public static string WeightCounterbalance = "WeightCounterbalance";
         public static string FrictionFeedForward = "FrictionFeedForward";
         public static string CoggingCompensationFeedForward = "CoggingCompensationFeedForward";
+        public const string MotorFeedbackFilter = "MotorFeedbackFilter";
 
         /// <summary>
         /// Filter keys. The value omits the _n of the member name.

@@ -164,8 +164,8 @@ namespace CalreTra.TcDriveManagerLib
                     result.DrvGearRatioFb1.Rg = isOutputSideModulo ? input.Load.GearRatioLoadSide : 1;
                     var feedConstant = input.Load.FeedConstant;
                     //if the values of a power are larger than 4 bytes, an overflow will occur.
-                    var loadGearRatio = input.Load.GearRatioLoadSide;
-                    var motorGearRatio = input.Load.GearRatioMotorSide;
+                    long loadGearRatio = input.Load.GearRatioLoadSide;
+                    long motorGearRatio = input.Load.GearRatioMotorSide;
                     // Reducing the ratio before multiplying keeps the products small; e.g. 30:20
                     // becomes 3:2.
                     DMUtil.CancellingOut(ref loadGearRatio, ref motorGearRatio);

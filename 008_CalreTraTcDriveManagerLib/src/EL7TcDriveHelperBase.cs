@@ -332,9 +332,9 @@ namespace CalreTra.TcDriveManagerLib
         {
             try
             {
-                // The result of the relink is not checked. Failures from here on, including a null
-                // TcLink, are logged as information and do not propagate.
-                var retRelink = TcLogic.NcCncMcConfig.RelinkNcCncMcAxis(drvChannel.TcLink.IoItemPathName, drvChannel.ChnId, TcLogic.ProtocalType, RelinkNcAxisPdoEntryHints.Eraly_Return);
+                // Failures from here on, including a null TcLink, are logged as information and
+                // do not propagate. The encoder keeps its default position source (0).
+                TcLogic.NcCncMcConfig.RelinkNcCncMcAxis(drvChannel.TcLink.IoItemPathName, drvChannel.ChnId, TcLogic.ProtocalType, 0);
 
                 this.EnsureProcessEntriesWithNcVarLinks(drvChannel);
             }

@@ -1,3 +1,4 @@
+using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;

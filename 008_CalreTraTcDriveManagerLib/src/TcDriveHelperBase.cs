@@ -752,5 +752,32 @@ namespace CalreTra.TcDriveManagerLib
             }
             return false;
         }
+
+        /// <summary>Position resolution types: rotary resolutions are powers of 2, linear ones powers of 10.</summary>
+        public const int PositionResolutionTypRot = 2;
+        public const int PositionResolutionTypLin = 10;
+
+        /// <summary>
+        /// Velocity scaling of the linked NC axis: NC velocity units per motor velocity unit (the
+        /// axis' maximum velocity over the motor's) and the NC unit; null without an NC axis.
+        /// </summary>
+        public Tuple<double, string> GetNcCncMcVeloScaling(IDriveTree drvTree)
+        {
+            NcAxisDefWrapper ncAxis = TcLogic.GetNcAxisDefWrapper(drvTree);
+            if (ncAxis == null || ncAxis.MotorVmaxForNc <= double.Epsilon)
+                return null;
+            return new Tuple<double, string>(ncAxis.VmaxInNcUnit / ncAxis.MotorVmaxForNc, ncAxis.CurrentUnit);
+        }
+
+        /// <summary>
+        /// The torque over current curve (IOverI0 table) of the motor read from the drive, and
+        /// whether the drive interpolates between its points (a table of more than two points).
+        /// </summary>
+        public async System.Threading.Tasks.Task<Tuple<DSParameterType, bool>> TryGetChannelMotorMFiFromDevice(IDriveTree drvTree, int nBlock, List<ParaData> _parameters, WhichValue whichValue)
+        {
+            DMMotorType motor = await TcLogic.TryGetChannelMotorFromDevice(drvTree, nBlock, _parameters, whichValue);
+            DSParameterType mfi = motor?.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.IOverI0 && p.DataTable != null && p.DataTable.Length >= 2);
+            return new Tuple<DSParameterType, bool>(mfi, mfi != null && mfi.DataTable[0].item.Length > 2);
+        }
     }
 }

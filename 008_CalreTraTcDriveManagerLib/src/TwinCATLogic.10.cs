@@ -205,7 +205,7 @@ namespace CalreTra.TcDriveManagerLib
             bool bSupported = false;
             if (parameters != null)
             {
-                itemGainSchedulingConfig = GetParamterPerDMPropName(drvTree, parameters, DriveManagerParaNames.VelocityControl_GainSchedulingConfiguration);
+                itemGainSchedulingConfig = GetParamterPerDMPropName(drvTree, parameters, DriveManagerParaNames.VelocityControl_GainScheduling_Configuration);
             }
             bSupported = (itemGainSchedulingConfig != null);
             return bSupported;
@@ -377,7 +377,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else if (TcDriveHelper is AX8000TcHelper)
                 {
-                    return await (TcDriveHelper as AX8000TcHelper).GetAutotuningInputModel(drvTree, _parameters, nChannelNr);
+                    return await (TcDriveHelper as AX8000TcHelper).TryGetAutotuningInputData(drvTree, _parameters, nChannelNr);
                 }
             }
             return new Tuple<VerifyResult, DMAutotuningInputWrapper>(null, null);

@@ -776,7 +776,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (GetTcSmTreeItemOfIoPdoEntryAndNcVariable(drvTree, nIndex, nSubIndex, eNcAxisComponentVarSubItem, out processDataSmTreeItem, out ncSubVarSmTreeItem))
                 {
                     // link it if it is not linked yet.
-                    if (!IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, isLinkVariableSourceVserity: true))
+                    if (!IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, checkExactPath: true))
                     {
                         sysMan.LinkVariables(processDataSmTreeItem.PathName, ncSubVarSmTreeItem.PathName);
                         return true;
@@ -799,7 +799,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (GetTcSmTreeItemOfIoPdoEntryAndNcVariable(drvTree, nIndex, nSubIndex, eNcAxisComponentVarSubItem, out processDataSmTreeItem, out ncSubVarSmTreeItem))
                 {
                     // unlink it if it is linked.
-                    if (IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, isLinkVariableSourceVserity: true))
+                    if (IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, checkExactPath: true))
                     {
                         sysMan.UnLinkVariables(processDataSmTreeItem.PathName, ncSubVarSmTreeItem.PathName);
                         return true;
@@ -827,7 +827,7 @@ namespace CalreTra.TcDriveManagerLib
                 TcSmTreeItem ncSubVarSmTreeItem = null;
                 if (GetTcSmTreeItemOfIoPdoEntryAndNcVariable(drvTree, nIndex, nSubIndex, eNcAxisComponentVarSubItem, out processDataSmTreeItem, out ncSubVarSmTreeItem))
                 {
-                    ret = IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, isLinkVariableSourceVserity: true);
+                    ret = IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, checkExactPath: true);
                 }
             }
             catch (Exception ex)

@@ -183,7 +183,7 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     // List entries get their display units updated item by item,
                                     // since the units live on the sub items.
-                                    coedataGenHelper.UpdateDisplayUnits(item, finalParalist, currentCulture);
+                                    coedataGenHelper.UpdateDisplayUnits((CoEDataItem)item, finalParalist, currentCulture);
                                 }
                             }
                             else
@@ -194,7 +194,7 @@ namespace CalreTra.TcDriveManagerLib
                         else if (p is CoEDataItem)
                         {
                             CoEDataItem item = (CoEDataItem)(p as CoEDataItem);
-                            coedataGenHelper.UpdateDisplayUnits(item, finalParalist, currentCulture);
+                            coedataGenHelper.UpdateDisplayUnits((CoEDataItem)item, finalParalist, currentCulture);
                         }
                     }
                 }
@@ -676,7 +676,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (paraManager != null && paraManager.IsReady) //EtherCAT
                 {
                     if (resetBaseParaList == true)
-                        WriteReport(String.Format("------ get parameters from {0} for device {1}, which are determined by the current slots configuration ------", paraManager.DeviceDescriptionFilePath, paraManager.GetProductRevString()));
+                        WriteReport(String.Format("------ get parameters from {0} for device {1}, which are determined by the current slots configuration ------", paraManager.DeviceDescriptionFilePath, paraManager.GetProductRevString()), ReportType.Information);
                     if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE) //EtherCAT
                     {
                         if (coedataGenHelper == null)
@@ -689,7 +689,7 @@ namespace CalreTra.TcDriveManagerLib
                         finalParalist.Sort((dataA, dataB) => { return ((CoEData)dataA).Index.CompareTo(((CoEData)dataB).Index); });
                     }
                     if (resetBaseParaList == true)
-                        WriteReport("------ end of getting parameters determined by the current slots configuration ------");
+                        WriteReport("------ end of getting parameters determined by the current slots configuration ------", ReportType.Information);
                 }
 
             }

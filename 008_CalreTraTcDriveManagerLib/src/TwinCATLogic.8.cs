@@ -512,7 +512,7 @@ namespace CalreTra.TcDriveManagerLib
                         int chn = drvTree is DMInverterChannelType ? ((DMInverterChannelType)drvTree).ChnId : 0;
                         foreach (var data in list)
                         {
-                            var result = pdMgr.IsEntryIncluded(data.Item1, data.Item2, sms, forceRefresh: false, chn: chn);
+                            var result = pdMgr.IsEntryIncluded(data.Item1, data.Item2, sms, searchAllPdos: false, Chn: chn);
                             if (result.HasValue && result.Value)
                             {
                                 nExistCnt++;

@@ -400,7 +400,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // ByPassCache false lets a cached actual value be used instead of a fresh
                         // read.
-                        var dVal = await axHelper.TryGetDoubleFromPara(Startuplist, hardwareFeatureFlagPara, WhichValue.ActValue, currentCulture, ByPassCache: false);
+                        var dVal = await axHelper.TryGetDoubleFromPara(Startuplist, hardwareFeatureFlagPara, WhichValue.ActValue, currentCulture);
                         if (dVal != null)
                         {
                             // Only the two lowest bits are used: 1 turns on the internal resistor

@@ -78,6 +78,9 @@ namespace CalreTra.TcDriveManagerLib
     {
         public ProbeUnitTypeLogicLogicOperation LogicOperation { get; set; }
 
+        /// <summary>The probe input is high active (negation flag 0).</summary>
+        public bool HighActive { get; set; }
+
         [XmlIgnore]
         public List<ProbeUnitTypeLogicLogicOperation> SupportedLogicOperations { get; set; }
     }
