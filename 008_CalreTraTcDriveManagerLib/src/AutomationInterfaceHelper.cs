@@ -53,7 +53,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Returns null when the document is null or the path fails, but an empty list when nothing
         /// matches.
         /// </summary>
-        public static IEnumerable<XElement> FindElements(XDocument xDoc, string sPath)
+        public static IEnumerable<XElement> FindElements(this XDocument xDoc, string sPath)
         {
             IEnumerable<XElement> xElements = null;
 

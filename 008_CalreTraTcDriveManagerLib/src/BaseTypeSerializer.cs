@@ -73,7 +73,7 @@ namespace CalreTra.TcDriveManagerLib
             // turns that back into a flag value with FromValue.
             if (dsmotor.ShaftType != null)
             {
-                xele.Add(new XElement("ShaftType", (int)((Privalix.TcDriveCommon.Helper.EnumerationBase)dsmotor.ShaftType).Value));
+                xele.Add(new XElement("ShaftType", (int)((Privalix.TcDriveCommon.Helper.Enumeration)dsmotor.ShaftType).Value));
             }
             return xele;
         }

@@ -292,7 +292,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 if (dsParam.Data.type != DataTypeType.visibleString)
                                                 {
                                                     dsParam.Data.type = DataTypeType.real64;
-                                                    dsParam.Data.unitPrefix = default(DataSheetDataUnitPrefixType);
+                                                    dsParam.Data.unitPrefix = default(int);
                                                 }
                                             }
                                             else if (dsParam.DataTable != null)
@@ -302,7 +302,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (dttype.type != DataTypeType.visibleString1)
                                                     {
                                                         dttype.type = DataTypeType.real641;
-                                                        dttype.unitPrefix = default(DataSheetDataUnitPrefixType);
+                                                        dttype.unitPrefix = default(int);
                                                     }
                                                 }
                                             }
@@ -899,7 +899,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 dsParameter.DataTable[nTableId] = new ParameterTypeDataTable
                                                 {
                                                     type = DataTypeType.real641,
-                                                    unitPrefix = default(DataSheetDataUnitPrefixType),
+                                                    unitPrefix = default(int),
                                                 };
                                             }
 
@@ -919,7 +919,7 @@ namespace CalreTra.TcDriveManagerLib
                                             dsParameter.Data = new ParameterTypeData
                                             {
                                                 type = DataTypeType.real64,
-                                                unitPrefix = default(DataSheetDataUnitPrefixType),
+                                                unitPrefix = default(int),
                                             };
                                         }
 

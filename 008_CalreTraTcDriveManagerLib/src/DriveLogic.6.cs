@@ -503,6 +503,11 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         async public Task<Int64> TryScanAndSetMotorDefault(DMInverterChannelType drvChannel, bool bSaveNcSettings, bool bSetPowerSupplyTrack = true)
         {
+#if !DM_OTHER_VERSION
+            // The scan of another version (device default configuration, DCS tracking) is kept
+            // below; this version scans and selects the motor in ScanMotor4Safety.
+            return await ScanMotor4Safety(drvChannel, bSaveNcSettings, bSetPowerSupplyTrack);
+#else
             // -1 is returned when the channel, its parent drive or its TwinCAT logic is missing.
             Int64 retVal = -1;
             if (drvChannel != null)
@@ -580,6 +585,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
             }
             return retVal;
+#endif
         }
 
         /// <summary>
@@ -706,7 +712,7 @@ namespace CalreTra.TcDriveManagerLib
 
             if (conFb != null)
             {
-                System.Diagnostics.Debug.WriteLine("Scanned motor order code：" + conFb.DMMotorType?.OrderCode);
+                System.Diagnostics.Debug.WriteLine("Scanned motor order code：" + conFb.DMMotorType?.DatabaseType?.OrderCode);
                 DSMotorType dsMotorScanned = conFb.DMMotorType?.DatabaseType;
                 if (dsMotorScanned != null)
                 {

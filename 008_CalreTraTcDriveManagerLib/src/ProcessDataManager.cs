@@ -178,14 +178,14 @@ namespace CalreTra.TcDriveManagerLib
                                         if (moduleType != null)
                                         {
                                             var rxpdos = twinCATLogic.SlotsManager.GetPdos(slotType, moduleType, PdoTypeEnum.Rx);
-                                            if (!rxpdos.IsSamePdoArr(dmPdo.Slot.Module.RxPdo))
+                                            if (!Extra.IsSamePdoArr(rxpdos, dmPdo.Slot.Module.RxPdo))
                                             {
                                                 dmPdo.Slot.Module.RxPdo = rxpdos;
                                                 nChanges++;
                                             }
 
                                             var txpdos = twinCATLogic.SlotsManager.GetPdos(slotType, moduleType, PdoTypeEnum.Tx);
-                                            if (!txpdos.IsSamePdoArr(dmPdo.Slot.Module.TxPdo))
+                                            if (!Extra.IsSamePdoArr(txpdos, dmPdo.Slot.Module.TxPdo))
                                             {
                                                 dmPdo.Slot.Module.TxPdo = txpdos;
                                                 nChanges++;
@@ -390,9 +390,9 @@ namespace CalreTra.TcDriveManagerLib
                                         var entry = new EtherCATSlavePdoEntryType();
                                         entry.Index = new EntryTypeIndex();
                                         entry.Index.Value = dataItem.Index.ToString();
-                                        if (dataItem.SubIndex != null)
+                                        if (((CoEDataItem)dataItem).SubIndex != null)
                                         {
-                                            entry.SubIndex = dataItem.SubIndex.ToString();
+                                            entry.SubIndex = ((CoEDataItem)dataItem).SubIndex.ToString();
                                         }
                                         entry.Name = new NameType[1];
                                         entry.Name[0] = new NameType();

@@ -368,15 +368,15 @@ namespace CalreTra.TcDriveManagerLib
                         var v = ParaData.GetValueFromByteArr(bits0, item.ValueType, SoE.Encoding, startbit, item.BitSize);
                         if (wv == WhichValue.MinValue)
                         {
-                            item.MinValueInFile = v;
+                            ((SoEDataItem)item).MinValueInFile = v;
                         }
                         else if (wv == WhichValue.MaxValue)
                         {
-                            item.MaxValueInFile = v;
+                            ((SoEDataItem)item).MaxValueInFile = v;
                         }
                         else if (wv == WhichValue.DefaultValue)
                         {
-                            item.DefaultValueInFile = v;
+                            ((SoEDataItem)item).DefaultValueInFile = v;
                         }
                     }
                 }
@@ -784,7 +784,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             if (prop.Desc != null)
                             {
-                                soedataitem.UnitInFile = prop.Desc.Value;
+                                soedataitem.UnitInFile = prop.Desc;
                             }
                         }
                         else

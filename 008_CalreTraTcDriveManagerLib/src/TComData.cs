@@ -514,7 +514,7 @@ namespace CalreTra.TcDriveManagerLib
                         throw new Exceptions.DMNotSupportedException("SetValueFromBinaryArr is not implemented for Items in TComDataItem.");
                     }
 
-                    object valueObj = ParaData.GetValueFromByteArr(byteArr, this.ValueType, this.CoE.Encoding, nBitStart, this.BitSize);
+                    object valueObj = ParaData.GetValueFromByteArr(byteArr, this.ValueType, CoE.Encoding, nBitStart, this.BitSize);
 
                     this.UpdateValue(wv, valueObj);
                 }

@@ -157,7 +157,7 @@ namespace CalreTra.TcDriveManagerLib
 						List<ParaData>? parameterList = driveLogic.GetOfflineParameterlist();
 						if (parameterList != null)
 						{
-							ParaData? parameterInternalBrakeResistorOnOff = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, nameof(IDMPowerSupplyType.InternalBrakeResistorMode));
+							ParaData? parameterInternalBrakeResistorOnOff = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, "InternalBrakeResistorMode");
 							if (parameterInternalBrakeResistorOnOff != null)
 							{
 								if (driveLogic.SetInternalBrakeResistorOnOff(IDrvTree, parameterInternalBrakeResistorOnOff, enable))
@@ -202,7 +202,7 @@ namespace CalreTra.TcDriveManagerLib
 						List<ParaData>? parameterList = driveLogic.GetOfflineParameterlist();
 						if (parameterList != null)
 						{
-							ParaData? parameterExternalBrakeResistorMode = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, nameof(IDMPowerSupplyType.ExternalBrakeResistorMode));
+							ParaData? parameterExternalBrakeResistorMode = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, "ExternalBrakeResistorMode");
 							if (parameterExternalBrakeResistorMode != null)
 							{
 								ExternalBleederUsageMode ebUsageMode = ExternalBleederUsageMode.Unknown;
