@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CalreTra.TcBaseData; //kind of TcBase.dll
-using CalreTra.TcMbxGatewayLib;
-using CalreTra.TcmDriveBase;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
 
@@ -201,7 +199,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     catch (Exception ex)
                     {
-                        if (vr == null) vr = new CalreTra.TcMbxGatewayLib.VerifyResult();
+                        if (vr == null) vr = new VerifyResult();
                         vr.IsValid = false;
                         vr.ErrMessage = vr.ErrMessage + ex.Message + "\r\n";
                     }
@@ -226,7 +224,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     catch (Exception ex)
                     {
-                        if (vr == null) vr = new CalreTra.TcMbxGatewayLib.VerifyResult();
+                        if (vr == null) vr = new VerifyResult();
                         vr.IsValid = false;
                         vr.ErrMessage = vr.ErrMessage + ex.Message + "\r\n";
                     }
@@ -267,7 +265,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     catch (Exception ex)
                     {
-                        if (vr == null) vr = new CalreTra.TcMbxGatewayLib.VerifyResult();
+                        if (vr == null) vr = new VerifyResult();
                         vr.IsValid = false;
                         vr.ErrMessage = vr.ErrMessage + ex.Message + "\r\n";
                     }
@@ -320,7 +318,7 @@ namespace CalreTra.TcDriveManagerLib
             if (drvTree != null && drvTree is DMInverterChannelType && _parameters != null)
             {
                 DMInverterChannelType dmChannel = (DMInverterChannelType)drvTree;
-                DMInverterDriveType dmDrive = dmChannel.GetRootDMDrive();
+                TcDMDrive dmDrive = dmChannel.GetRootDMDrive();
 
                 // Edge, latch and auto-activation flags are bits 0, 1, 5 and 8 of IDN 169. Without
                 // both edge bits no probe unit is built and null is returned.
@@ -560,7 +558,7 @@ namespace CalreTra.TcDriveManagerLib
                             swHW.Trigger = new ProbeUnitTypeOtherConnectorType()
                             {
                                 Label = nChn == 0 ? (nProbeEnum == 8 ? "X11" : "X41") : (nProbeEnum == 9 ? "X21" : "X42"),
-                                Source = (nProbeEnum == 8 ? ProbeUnitTypeOtherConnectorSourceType.Encoder1 : ProbeUnitTypeOtherConnectorSourceType.Encoder2)
+                                Source = (nProbeEnum == 8 ? ProbeUnitTypeOtherConnectorSourceType.ReferenceSignalFeedback1 : ProbeUnitTypeOtherConnectorSourceType.ReferenceSignalFeedback2)
                             };
                             mux.SupportedSignals.Add(swHW);
                         }

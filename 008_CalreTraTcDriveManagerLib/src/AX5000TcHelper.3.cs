@@ -1,5 +1,5 @@
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,22 +71,22 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     if (rotary)
                                     {
-                                        constrType = ConstrTypeType.PMSM;
+                                        constrType = ConstrTypeType.SyncRot;
                                     }
                                     else
                                     {
-                                        constrType = ConstrTypeType.LinSM;
+                                        constrType = ConstrTypeType.SyncLin;
                                     }
                                 }
                                 else
                                 {
                                     if (rotary)
                                     {
-                                        constrType = ConstrTypeType.ASM;
+                                        constrType = ConstrTypeType.AsyncRot;
                                     }
                                     else
                                     {
-                                        constrType = ConstrTypeType.LinASM;
+                                        constrType = ConstrTypeType.AsyncLin;
                                     }
                                 }
 
@@ -110,9 +110,9 @@ namespace CalreTra.TcDriveManagerLib
                                         // MPRC10. Later branches that test for PMSM alone (control
                                         // mode, rated speed) therefore see MPRC10 for these
                                         // motors.
-                                        if (constrType == ConstrTypeType.PMSM && sOrderCode.StartsWith("AA"))
+                                        if (constrType == ConstrTypeType.SyncRot && sOrderCode.StartsWith("AA"))
                                         {
-                                            constrType = ConstrTypeType.MPRC10;
+                                            constrType = ConstrTypeType.AsyncRot;
                                         }
 
                                         dmMotor.DatabaseType.ConstructType = constrType;//同步异步或混合  直旋转
@@ -121,7 +121,7 @@ namespace CalreTra.TcDriveManagerLib
                                         dmMotor.CurrentConfigParasetId = nBlock;
                                         // The control mode is only read for ASM and PMSM, so
                                         // MPRC10 motors get neither control mode set.
-                                        if (constrType == ConstrTypeType.ASM || constrType == ConstrTypeType.PMSM)
+                                        if (constrType == ConstrTypeType.AsyncRot || constrType == ConstrTypeType.SyncRot)
                                         {
                                             //工作模式
                                             SoEDataItem soeDataCtrlModeItem = LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0451"), "eControlMode");
@@ -129,7 +129,7 @@ namespace CalreTra.TcDriveManagerLib
                                             if (dCtrlMode.HasValue)
                                             {
                                                 int nCtrlMode = (int)dCtrlMode.Value;
-                                                if (constrType == ConstrTypeType.ASM)
+                                                if (constrType == ConstrTypeType.AsyncRot)
                                                 {
                                                     // For ASM only modes 3 (U/f) and 0 (current control
                                                     // with feedback) are mapped. Any other value leaves
@@ -143,11 +143,11 @@ namespace CalreTra.TcDriveManagerLib
                                                         dmMotor.AsynchronICtrlMode = AsynchronDaldaRelMode.DaldaRelWithFeedback;
                                                     }
                                                 }
-                                                else if (constrType == ConstrTypeType.PMSM)
+                                                else if (constrType == ConstrTypeType.SyncRot)
                                                 {
                                                     // For PMSM, mode 4 gives ExternController and every
                                                     // other value gives UFControl.
-                                                    dmMotor.SynchronICtrlMode = (nCtrlMode == 4) ? SynchronDaldaRelMode.ExternController : SynchronDaldaRelMode.UFControl;
+                                                    dmMotor.SynchronICtrlMode = (nCtrlMode == 4) ? SynchronDaldaRelMode.DaldaRelWithFeedback : SynchronDaldaRelMode.Sensorless;
                                                 }
                                             }
                                         }
@@ -167,13 +167,13 @@ namespace CalreTra.TcDriveManagerLib
                                             if (brakeName == null)
                                             {
                                                 brakeName = new DSParameterType() { Name = DataNameType.BrakeType, Data = new ParameterTypeData() };
-                                                brakeName.Data.type = DataTypeType.TypeEnum;
+                                                brakeName.Data.type = DataTypeType.ENUM;
                                                 brakeName.Data.Value = ((int)constrType).ToString();
                                                 dsparas.Add(brakeName);
                                             }
 
                                             //优先取电机编号描述
-                                            DSParameterType dsparaType = dsparas.FirstOrDefault(p => p.Name == DataNameType.ElectricMotorType);
+                                            DSParameterType dsparaType = dsparas.FirstOrDefault(p => p.Name == DataNameType.ElecType);
                                             // A positive ElectricMotorType value marks the motor
                                             // as braked, and the brake name is the bracketed order
                                             // code with "-brake" added, for example
@@ -192,11 +192,11 @@ namespace CalreTra.TcDriveManagerLib
                                                 }
                                             }
 
-                                            if (constrType == ConstrTypeType.PMSM || constrType == ConstrTypeType.ASM || constrType == ConstrTypeType.MPRC10)
+                                            if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.AsyncRot || constrType == ConstrTypeType.AsyncRot)
                                             {
                                                 // The rated speed from the data sheet wins. S-x-0113
                                                 // is only read when the data sheet has no entry.
-                                                DSParameterType ratedSpeedType = dsparas.FirstOrDefault(p => p.Name == DataNameType.MotorSpeedNominal);
+                                                DSParameterType ratedSpeedType = dsparas.FirstOrDefault(p => p.Name == DataNameType.NnUnrms);
 
                                                 //需要取额定值
                                                 if (ratedSpeedType == null)
@@ -204,9 +204,9 @@ namespace CalreTra.TcDriveManagerLib
                                                     double? mSpeedNominal = await TryGetDoubleFromPara(nChn, workStartuplist, LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"S-{nBlock}-0113"), null), whichValue, true);//需要额定值
                                                     if (mSpeedNominal.HasValue)
                                                     {
-                                                        ratedSpeedType = new DSParameterType() { Name = DataNameType.MotorSpeedNominal, Data = new ParameterTypeData() };
-                                                        ratedSpeedType.Data.type = DataTypeType.TypeFloat;
-                                                        ratedSpeedType.Data.unitSiNumerator = DataSheetDataUnitType.Revolution;
+                                                        ratedSpeedType = new DSParameterType() { Name = DataNameType.NnUnrms, Data = new ParameterTypeData() };
+                                                        ratedSpeedType.Data.type = DataTypeType.real32;
+                                                        ratedSpeedType.Data.unitSiNumerator = DataSheetDataUnitType.revolution;
                                                         ratedSpeedType.Data.Value = mSpeedNominal.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                         // The DM2CalculationFlag comment marks this value as
                                                         // derived rather than imported. The same flag is
@@ -217,10 +217,10 @@ namespace CalreTra.TcDriveManagerLib
                                                     }
                                                 }
                                             }
-                                            else if (constrType == ConstrTypeType.LinSM)
+                                            else if (constrType == ConstrTypeType.SyncLin)
                                             {
                                                 //线性同步电机
-                                                DSParameterType dtRatedFreqNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.MotorFrequencyNominal);
+                                                DSParameterType dtRatedFreqNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.ASMFRQnrms);
 
                                                 //需要取额定值
                                                 if (dtRatedFreqNominal != null && dtRatedFreqNominal.Data != null)
@@ -242,9 +242,9 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // 2 gives 120 * 2 / 60 = 4, stored in m/s.
                                                                 double value = ratedSpeed.Value * dtRatedFreq.Value / 60.0;
                                                                 velocityNominal = new DSParameterType() { Name = DataNameType.VelocityMaxProfile, Data = new ParameterTypeData() };
-                                                                velocityNominal.Data.type = DataTypeType.TypeFloat;
-                                                                velocityNominal.Data.unitSiNumerator = DataSheetDataUnitType.Meter;
-                                                                velocityNominal.Data.unitSiDenominator = DataSheetDataUnitType.Second;
+                                                                velocityNominal.Data.type = DataTypeType.real32;
+                                                                velocityNominal.Data.unitSiNumerator = DataSheetDataUnitType.metre;
+                                                                velocityNominal.Data.unitSiDenominator = DataSheetDataUnitType.second;
                                                                 velocityNominal.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 velocityNominal.Comment = new NameType(DM2CalculationFlag);
 
@@ -252,7 +252,7 @@ namespace CalreTra.TcDriveManagerLib
                                                             }
                                                         }
 
-                                                        DSParameterType dmLinSMCurrentNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.MotorCurrentNominal);
+                                                        DSParameterType dmLinSMCurrentNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.Inrms);
 
                                                         if (dmLinSMCurrentNominal == null)
                                                         {
@@ -262,10 +262,10 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // Example: 3000 with a frequency of 2 gives 3000 *
                                                                 // 60 / (2 * 1000) = 90, stored as A rms.
                                                                 double current = dCurrentNominal.Value * 60.0 / (dtRatedFreq.Value * 1000);
-                                                                dmLinSMCurrentNominal = new DSParameterType() { Name = DataNameType.MotorCurrentNominal, Data = new ParameterTypeData() };
-                                                                dmLinSMCurrentNominal.Data.type = DataTypeType.TypeFloat;
-                                                                dmLinSMCurrentNominal.Data.unitSiNumerator = DataSheetDataUnitType.Ampere;
-                                                                dmLinSMCurrentNominal.Data.unitSiDenominator = DataSheetDataUnitType.RootMeanSquare;
+                                                                dmLinSMCurrentNominal = new DSParameterType() { Name = DataNameType.Inrms, Data = new ParameterTypeData() };
+                                                                dmLinSMCurrentNominal.Data.type = DataTypeType.real32;
+                                                                dmLinSMCurrentNominal.Data.unitSiNumerator = DataSheetDataUnitType.ampere;
+                                                                dmLinSMCurrentNominal.Data.unitSiDenominator = DataSheetDataUnitType.none;
                                                                 dmLinSMCurrentNominal.Data.Value = current.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dmLinSMCurrentNominal.Comment = new NameType(DM2CalculationFlag);
 
@@ -277,16 +277,16 @@ namespace CalreTra.TcDriveManagerLib
                                             }
 
                                             #region // 温度传感器类型，默认无，设置数据有几类 temperatureSensorType itemSpread
-                                            DSParameterType tempSensorTypeDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.temperatureSensorType);
-                                            DSParameterType tempConDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.temperatureSensorConnection);
+                                            DSParameterType tempSensorTypeDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.TempSensorType);
+                                            DSParameterType tempConDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.TempSensorCon);
 
                                             // The P-x-0061 code is only decoded when either the
                                             // sensor type or the connection entry is missing. When
                                             // both exist, they are kept untouched.
                                             if (tempConDSPara == null || tempSensorTypeDSPara == null)
                                             {
-                                                TempSensorTypeType tempSensorType = TempSensorTypeType.None;
-                                                TempSensorConType tempSensorCon = TempSensorConType.None;
+                                                TempSensorTypeEnum tempSensorType = TempSensorTypeEnum.Item0noswitchorsensor;
+                                                TempSensorConEnum tempSensorCon = TempSensorConEnum.Item0Noconnect;
 
                                                 DSParameterType tempRTDSPara = dsparas.FirstOrDefault(p => p.Name == DataNameType.tempSensorRTCompatible); //tempSensorRTCompatible
                                                 double? tempType = await TryGetDoubleFromPara(nChn, workStartuplist, LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0061"), null), whichValue, true);
@@ -299,38 +299,38 @@ namespace CalreTra.TcDriveManagerLib
                                                     int nType = (int)tempType.Value;
                                                     if (nType == 0)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.KTY84;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item4KTY84130;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 1)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PT1000;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item5Pt1000;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 2)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.KTY84;
-                                                        tempSensorCon = TempSensorConType.Series;
+                                                        tempSensorType = TempSensorTypeEnum.Item4KTY84130;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 3)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PTC;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 4)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.None;
-                                                        tempSensorCon = TempSensorConType.None;
+                                                        tempSensorType = TempSensorTypeEnum.Item0noswitchorsensor;
+                                                        tempSensorCon = TempSensorConEnum.Item0Noconnect;
                                                     }
                                                     else if (nType == 5)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PT1000;
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorType = TempSensorTypeEnum.Item5Pt1000;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 6)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.PTC;
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 7)
                                                     {
@@ -340,14 +340,14 @@ namespace CalreTra.TcDriveManagerLib
                                                         // cases.
                                                         if (tempRTDSPara != null && !DMUtil.IsDataEmpty(tempRTDSPara))
                                                         {
-                                                            tempSensorType = TempSensorTypeType.RTWithPT1000;
+                                                            tempSensorType = TempSensorTypeEnum.Item5Pt1000;
                                                         }
                                                         else
                                                         {
-                                                            tempSensorType = TempSensorTypeType.KTY84;
+                                                            tempSensorType = TempSensorTypeEnum.Item4KTY84130;
                                                         }
 
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 8)
                                                     {
@@ -355,20 +355,20 @@ namespace CalreTra.TcDriveManagerLib
                                                         // type at None but still sets a single connection.
                                                         if (tempRTDSPara != null && !DMUtil.IsDataEmpty(tempRTDSPara))
                                                         {
-                                                            tempSensorType = TempSensorTypeType.RTWithPT1000;
+                                                            tempSensorType = TempSensorTypeEnum.Item5Pt1000;
                                                         }
 
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 9)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.Bimetal_NC;
-                                                        tempSensorCon = TempSensorConType.Single;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                     else if (nType == 10)
                                                     {
-                                                        tempSensorType = TempSensorTypeType.Bimetal_NC;
-                                                        tempSensorCon = TempSensorConType.Chain;
+                                                        tempSensorType = TempSensorTypeEnum.Item2Temperatureswitch;
+                                                        tempSensorCon = TempSensorConEnum.Item1Feedbackport;
                                                     }
                                                 }
 
@@ -376,8 +376,8 @@ namespace CalreTra.TcDriveManagerLib
                                                 {
                                                     // An entry that already exists is reused, but its
                                                     // value is overwritten below with the decoded type.
-                                                    tempSensorTypeDSPara = new DSParameterType() { Name = DataNameType.temperatureSensorType, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
-                                                    tempSensorTypeDSPara.Data.type = DataTypeType.TypeEnum;
+                                                    tempSensorTypeDSPara = new DSParameterType() { Name = DataNameType.TempSensorType, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
+                                                    tempSensorTypeDSPara.Data.type = DataTypeType.ENUM;
                                                     dsparas.Add(tempSensorTypeDSPara);
                                                 }
 
@@ -387,8 +387,8 @@ namespace CalreTra.TcDriveManagerLib
 
                                                 if (tempConDSPara == null)
                                                 {
-                                                    tempConDSPara = new DSParameterType() { Name = DataNameType.temperatureSensorConnection, Data = new ParameterTypeData() };
-                                                    tempConDSPara.Data.type = DataTypeType.TypeEnum;
+                                                    tempConDSPara = new DSParameterType() { Name = DataNameType.TempSensorCon, Data = new ParameterTypeData() };
+                                                    tempConDSPara.Data.type = DataTypeType.ENUM;
                                                     // Only the connection entry created here is flagged
                                                     // as calculated. A created sensor type entry gets no
                                                     // flag.
@@ -410,7 +410,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 DSParameterType dTorqueOrForceNominal = null;
                                                 if (rotary)
                                                 {
-                                                    dTorqueOrForceNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.TorqueNominal);
+                                                    dTorqueOrForceNominal = dsparas.FirstOrDefault(p => p.Name == DataNameType.MnUnrms);
                                                 }
                                                 else
                                                 {
@@ -419,7 +419,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                                 if (dTorqueOrForceNominal == null)
                                                 {
-                                                    DSParameterType P_POLES = dsparas.FirstOrDefault(p => p.Name == DataNameType.PolePairNo);
+                                                    DSParameterType P_POLES = dsparas.FirstOrDefault(p => p.Name == DataNameType.PolePairs);
                                                     double? dPolePairDist = null;
                                                     if (P_POLES != null)
                                                     {
@@ -447,10 +447,10 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // Example: a rated current of 8 with 4 pole pairs
                                                                 // gives 8 / 4 = 2, stored as N per A.
                                                                 double dValueIqTCnstMaxDefW = dtCurrentRated.Value / dPolePairDist.Value;
-                                                                dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.TorqueNominal, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
-                                                                dTorqueOrForceNominal.Data.type = DataTypeType.TypeFloat;
-                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.Newton;
-                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.PerAmpere;
+                                                                dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.MnUnrms, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
+                                                                dTorqueOrForceNominal.Data.type = DataTypeType.real32;
+                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.newton;
+                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.ampere;
                                                                 dTorqueOrForceNominal.Data.Value = dValueIqTCnstMaxDefW.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dTorqueOrForceNominal.Comment = new NameType(DM2CalculationFlag);
 
@@ -467,9 +467,9 @@ namespace CalreTra.TcDriveManagerLib
                                                                 // pole pair value of 3 gives 4.
                                                                 double dValueIqTCnstMaxDefW = dtDistMaxTorque.Value / dPolePairDist.Value;
                                                                 dTorqueOrForceNominal = new DSParameterType() { Name = DataNameType.ForceNominal, Data = new ParameterTypeData() };//先设置数据，确保导入能成功
-                                                                dTorqueOrForceNominal.Data.type = DataTypeType.TypeFloat;
-                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.Ampere_Tensor;
-                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.PerAmpere;
+                                                                dTorqueOrForceNominal.Data.type = DataTypeType.real32;
+                                                                dTorqueOrForceNominal.Data.unitSiNumerator = DataSheetDataUnitType.ampere;
+                                                                dTorqueOrForceNominal.Data.unitSiDenominator = DataSheetDataUnitType.ampere;
                                                                 dTorqueOrForceNominal.Data.Value = dValueIqTCnstMaxDefW.ToString(System.Globalization.CultureInfo.InvariantCulture);
                                                                 dTorqueOrForceNominal.Comment = new NameType(DM2CalculationFlag);
 

@@ -2,33 +2,23 @@ using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using Privalix.TcDriveUiCommon;
 using System;
 using System.Threading.Tasks;
-using Privalix.TcDrivePartner;
-using static Privalix.TcDriveUiCommon.UiHelper;
 using System.Windows;
 using System.Collections.Generic;
-using ADS;
 using TwinCAT.Ads;
 using System.ComponentModel.Design;
-using Microsoft.VisualStudio;
-using Microsoft.VisualStudio.Shell;
-using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;
 using System.Linq;
 using System.Xml.Serialization;
 using Privalix.TcDriveCommon;
-using TcMbxGateway;
-using Privalix.TcDriveUiCommon.Controls;
-using Privalix.TcDriveUiCommon.Models.MessageBox;
+using Privalix.TcMbxGateway;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TCDriveCommon.TcRegistry;
 
 namespace CalreTra.TcDriveManagerLib
 {
-    public class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
+    public partial class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
     {
         /// <summary>
         /// Writes one value from the configuration tool into the matching drive parameter, then
@@ -67,15 +57,15 @@ namespace CalreTra.TcDriveManagerLib
                             // other type leaves bRes false, so nothing is stored and null is
                             // returned.
                             var mainType = (MainSupplyType)((int)dValInSI);
-                            if (mainType == MainSupplyType.PowerRegulative)
+                            if (mainType == MainSupplyType.PHASE_3_AC)
                             {
                                 bRes = soeData.SetDisplayValue(0, WhichValue.SetValue, "0", TcLogic.CurrentCulture);
                             }
-                            else if (mainType == MainSupplyType.HardVdcMeasureMixed)
+                            else if (mainType == MainSupplyType.PHASE_1_AC)
                             {
                                 bRes = soeData.SetDisplayValue(0, WhichValue.SetValue, "1", TcLogic.CurrentCulture);
                             }
-                            else if (mainType == MainSupplyType.HardVdcMeasureDC)
+                            else if (mainType == MainSupplyType.PHASE_1_DC)
                             {
                                 bRes = soeData.SetDisplayValue(0, WhichValue.SetValue, "2", TcLogic.CurrentCulture);
                             }
@@ -94,7 +84,7 @@ namespace CalreTra.TcDriveManagerLib
                             // the text, so the two cannot drift apart on a refused write.
                             iparablock.SetObjectParameter(propName, dValInSI);
 
-                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(0, soeData.GetTopPara(), false);
+                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(0, (SoEData)soeData.GetTopPara(), false);
                             // The startup list is saved only when a command was created or
                             // changed. Other results leave the saved file untouched.
                             if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
@@ -142,7 +132,7 @@ namespace CalreTra.TcDriveManagerLib
                                         SoEDataItem maxForTorqueItem = GetParamterPerDMPropName(drvTree, _parameters, propName, ivtChnBlock.Id) as SoEDataItem;
                                         if (maxForTorqueItem != null && maxForTorqueItem.SetDisplayValue(chnNo, WhichValue.SetValue, newVal.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture))
                                         {
-                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, maxForTorqueItem.GetTopPara(), bIsChnDisabled);
+                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, (SoEData)maxForTorqueItem.GetTopPara(), bIsChnDisabled);
                                             if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                             {
                                                 sucessCnt++;
@@ -168,14 +158,14 @@ namespace CalreTra.TcDriveManagerLib
                                 // The combined inertia/mass field maps to inertia for construction
                                 // types 1 and 3 and to mass for type 2. For any other type the
                                 // name passes through unchanged.
-                                if (motor.ConstructType == ConstrTypeType.ConstrType1 || motor.ConstructType == ConstrTypeType.ConstrType3)
+                                if (motor.ConstructType == ConstrTypeType.SyncRot || motor.ConstructType == ConstrTypeType.AsyncRot)
                                 {
                                     if (propName == "LoadInertiaMass")
                                     {
                                         actPropName = "LoadInertia";
                                     }
                                 }
-                                else if (motor.ConstructType == ConstrTypeType.ConstrType2)
+                                else if (motor.ConstructType == ConstrTypeType.SyncLin)
                                 {
                                     if (propName == "LoadInertiaMass")
                                     {
@@ -192,11 +182,11 @@ namespace CalreTra.TcDriveManagerLib
 
                                         // For types 1 and 3 the SI angular speed is converted to
                                         // whole rpm.
-                                        if (motor.ConstructType == ConstrTypeType.ConstrType1 || motor.ConstructType == ConstrTypeType.ConstrType3)
+                                        if (motor.ConstructType == ConstrTypeType.SyncRot || motor.ConstructType == ConstrTypeType.AsyncRot)
                                         {
-                                            eVal = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revPerMin).ConvertFromSI(dValInSI), 0);
+                                            eVal = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertFromSI(dValInSI), 0);
                                         }
-                                        else if (motor.ConstructType == ConstrTypeType.ConstrType2 && motor.PolePairLength.ValueInSI > 0)
+                                        else if (motor.ConstructType == ConstrTypeType.SyncLin && motor.PolePairLength.ValueInSI > 0)
                                         {
                                             double? rpmSpeed = ConvertMperSToRpm(motor.PolePairLength.ValueInSI, dValInSI);
                                             eVal = rpmSpeed.Value;
@@ -228,7 +218,7 @@ namespace CalreTra.TcDriveManagerLib
                                     {
                                         iparablock.SetObjectParameter(propName, dValInSI);
 
-                                        var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, drvPara.GetTopPara(), bIsChnDisabled);
+                                        var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, (SoEData)drvPara.GetTopPara(), bIsChnDisabled);
                                         if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                         {
                                             TcLogic.SaveStartuplist(false);
@@ -262,7 +252,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // drive values 0 to 5. An unmapped type leaves bRes false, and
                                 // nothing else changes.
                                 var flrType = (ControllerFilterType)((int)dValInSI);
-                                if ((int)flrType == (int)ControllerFilterTypeEnum.None)
+                                if ((int)flrType == (int)ControllerFilterType.NoFilter)
                                 {
                                     bRes = soeDataItemFilterPara.SetDisplayValue(chnNo, WhichValue.SetValue, "0", TcLogic.CurrentCulture);
                                 }
@@ -289,11 +279,11 @@ namespace CalreTra.TcDriveManagerLib
 
                                 if (bRes)
                                 {
-                                    updatePara.Add(soeDataItemFilterPara.GetTopPara());
+                                    updatePara.Add((SoEData)soeDataItemFilterPara.GetTopPara());
                                     // The model is refreshed from the drive parameters before the
                                     // dependent checks, so the frequency and damping reads below
                                     // see current values.
-                                    UpdateModelWithPara(drvTree, _parameters, iparablock);
+                                    UpdateModelWithPara(drvTree, _parameters, iparablock, WhichValue.SetValue);
                                     if (flrType == ControllerFilterType.PhaseCorrection1stOrder)
                                     {
                                         // For a first-order phase correction, the high-pass
@@ -336,13 +326,13 @@ namespace CalreTra.TcDriveManagerLib
                                                             if (updatePara.FirstOrDefault(s =>
                                                                     s.Index == soeDataItemFreqLow.Index) == null)
                                                             {
-                                                                updatePara.Add(soeDataItemFreqLow.GetTopPara());
+                                                                updatePara.Add((SoEData)soeDataItemFreqLow.GetTopPara());
                                                             }
 
                                                             if (updatePara.FirstOrDefault(s =>
                                                                     s.Index == soeDataItemFreqHigh.Index) == null)
                                                             {
-                                                                updatePara.Add(soeDataItemFreqHigh.GetTopPara());
+                                                                updatePara.Add((SoEData)soeDataItemFreqHigh.GetTopPara());
                                                             }
                                                         }
                                                     }
@@ -356,14 +346,14 @@ namespace CalreTra.TcDriveManagerLib
                                                             Math.Min(curHighPassFreqUiMax.Value,
                                                                 filter.LowPassFrequency / scl);
                                                         if (soeDataItemFreqHigh.SetDisplayValue(chnNo, WhichValue.SetValue,
-                                                            fToSet.ToString(formatProvider: TcLogic.CurrentCulture),
+                                                            fToSet.ToString(TcLogic.CurrentCulture),
                                                             TcLogic.CurrentCulture))
                                                         {
                                                             filter.HighPassFrequency = fToSet;
                                                             if (updatePara.FirstOrDefault(s =>
                                                                     s.Index == soeDataItemFreqHigh.Index) == null)
                                                             {
-                                                                updatePara.Add(soeDataItemFreqHigh.GetTopPara());
+                                                                updatePara.Add((SoEData)soeDataItemFreqHigh.GetTopPara());
                                                             }
                                                         }
                                                     }
@@ -391,7 +381,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingLow.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingLow.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingLow.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -416,7 +406,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingHigh.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingHigh.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingHigh.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -441,7 +431,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemFreqHigh.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemFreqHigh.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemFreqHigh.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -462,7 +452,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingLow.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingLow.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingLow.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -490,7 +480,7 @@ namespace CalreTra.TcDriveManagerLib
                                                     if (updatePara.FirstOrDefault(s =>
                                                             s.Index == soeDataItemDampingHigh.Index) == null)
                                                     {
-                                                        updatePara.Add(soeDataItemDampingHigh.GetTopPara());
+                                                        updatePara.Add((SoEData)soeDataItemDampingHigh.GetTopPara());
                                                     }
                                                 }
                                             }
@@ -508,7 +498,7 @@ namespace CalreTra.TcDriveManagerLib
                                     iparablock.SetObjectParameter(propName, dValInSI);
                                     if (updatePara.FirstOrDefault(s => s.Index == soeDataItemFilterPara.Index) == null)
                                     {
-                                        updatePara.Add(soeDataItemFilterPara.GetTopPara());
+                                        updatePara.Add((SoEData)soeDataItemFilterPara.GetTopPara());
                                     }
                                 }
                             }
@@ -589,7 +579,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                                 if (lstPara.FirstOrDefault(s => s.Index == soeDataItemModuloOn.Index) == null)
                                                 {
-                                                    lstPara.Add(soeDataItemModuloOn.GetTopPara());
+                                                    lstPara.Add((SoEData)soeDataItemModuloOn.GetTopPara());
                                                 }
                                             }
                                         }
@@ -614,7 +604,7 @@ namespace CalreTra.TcDriveManagerLib
                                         {
                                             iparablock.SetObjectParameter(DriveManagerParaNames.Modulo_IsOn, dValInSI);
 
-                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, soeDataItemModuloOn.GetTopPara(), bIsChnDisabled);
+                                            var retStartup = TcLogic.Startuplist.EnsureSoEInitCmd(chnNo, (SoEData)soeDataItemModuloOn.GetTopPara(), bIsChnDisabled);
                                             if (retStartup.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || retStartup.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                             {
                                                 TcLogic.SaveStartuplist(false);

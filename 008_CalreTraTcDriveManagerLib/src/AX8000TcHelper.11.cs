@@ -1,26 +1,18 @@
-using Privalix.TcDriveCommon.GeneralPara;
-using Privalix.TcDriveCommon.MotType;
-using Privalix.TcDriveCommon.SDParaCatInfo;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using CalreTra.TcDriveManagerLib.XmlParaEntities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
-using Resource = TcDriveManagerLib.TcDMResourceManager;
-using TcDMDrive = Privalix.TcDriveCommon.Systems.Drive;
 
 
 using Privalix.TcDriveCommon;
-using Privalix.AX8000_Conf;
-using CalreTra.TcEntityCreationLib;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -62,18 +54,18 @@ namespace CalreTra.TcDriveManagerLib
                         // The drive codes are 0, 1 and 2 for the three supported supply types. Any
                         // other MainSupplyType value writes nothing, but the startup command step
                         // still runs.
-                        if (type == MainSupplyType.ThreePhaseWithPCFanPumpsBrakeTransformer)
+                        if (type == MainSupplyType.PHASE_3_AC)
                         {
                             matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                    ((int)0).ToString(), TcLogic.CurrentCulture, true, true);
 
                         }
-                        else if (type == MainSupplyType.SinglePhase)
+                        else if (type == MainSupplyType.PHASE_1_AC)
                         {
                             matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                    ((int)1).ToString(), TcLogic.CurrentCulture, true, true);
                         }
-                        else if (type == MainSupplyType.ThreePhaseWithPCFanPumps)
+                        else if (type == MainSupplyType.PHASE_1_DC)
                         {
                             matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                    ((int)2).ToString(), TcLogic.CurrentCulture, true, true);
@@ -222,18 +214,18 @@ namespace CalreTra.TcDriveManagerLib
                             // code 0, 1 or 2. An unmapped type leaves flag false, so no result is
                             // produced.
                             MainSupplyType type = (MainSupplyType)(int)dValInSI;
-                            if (type == MainSupplyType.ThreePhaseWithPCFanPumpsBrakeTransformer)
+                            if (type == MainSupplyType.PHASE_3_AC)
                             {
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                        ((int)0).ToString(), TcLogic.CurrentCulture, false, true);
 
                             }
-                            else if (type == MainSupplyType.SinglePhase)
+                            else if (type == MainSupplyType.PHASE_1_AC)
                             {
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                        ((int)1).ToString(), TcLogic.CurrentCulture, false, true);
                             }
-                            else if (type == MainSupplyType.ThreePhaseWithPCFanPumps)
+                            else if (type == MainSupplyType.PHASE_1_DC)
                             {
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                        ((int)2).ToString(), TcLogic.CurrentCulture, false, true);
@@ -340,7 +332,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // SI value through unchanged.
                                 if (blk.IsMotorRotary == true)//motor rotary 
                                 {
-                                    maxApplicationSpeedRpm = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.Rpm).ConvertFromSI(dValInSI), 0);
+                                    maxApplicationSpeedRpm = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertFromSI(dValInSI), 0);
                                 }
                                 flag = matchedParaData.SetDisplayValue(WhichValue.SetValue,
                                             maxApplicationSpeedRpm.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture, false, true);

@@ -187,7 +187,7 @@ namespace CalreTra.TcDriveManagerLib
                             var treeItems = sysman.LookupTreeItem(rootPathName).GetChilds();
                             foreach (var treeItem in treeItems)
                             {
-                                if (treeItem.ItemType == (int)TcTreeItemType.CNCParameterSetList)
+                                if (treeItem.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_CNCPARAMSETLIST)
                                 {
                                     string objectId = null;
                                     // Among the CNC parameter sets, the one whose task has the
@@ -197,7 +197,7 @@ namespace CalreTra.TcDriveManagerLib
                                     var paramSets = treeItem.GetChilds();
                                     foreach (var paramSet in paramSets)
                                     {
-                                        if (paramSet.ItemType == (int)TcTreeItemType.CNCParameterSet)
+                                        if (paramSet.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_CNCPARAMSET)
                                         {
                                             var paramSetTItem = paramSet.GetTreeItem();
                                             if (paramSetTItem != null && paramSetTItem.TaskDef != null && priority > paramSetTItem.TaskDef.Priority)
@@ -588,7 +588,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             try
             {
-                if (infeedTypePowerSupplyMains.PowerSupplyType == MainSupplyType.AC400)
+                if (infeedTypePowerSupplyMains.PowerSupplyType == MainSupplyType.PHASE_3_AC)
                 {
                     // An AC400 supply uses the main voltage directly. It is reduced by the
                     // negative tolerance and 5 V, then scaled by sin(2π/3) ≈ 0.866. For example,
@@ -622,7 +622,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (tcLinkType != null && this.currentSysman != null && this.currentSysman.IsReady)
                 {
-                    if (sysmanItemType == TcLinkPathInVsSolution.IO_Item)
+                    if (sysmanItemType == TcLinkPathInVsSolution.IoItem)
                     {
                         if (!string.IsNullOrEmpty(tcLinkType.IoItemPathName) && this.currentSysman.LookupTreeItem(tcLinkType.IoItemPathName) != null)
                         {
@@ -677,7 +677,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     TcSmTreeItem smTreeItem = null;
 
-                    if (sysmanItemType == TcLinkPathInVsSolution.IO_Item)
+                    if (sysmanItemType == TcLinkPathInVsSolution.IoItem)
                     {
                         smTreeItem = !string.IsNullOrEmpty(tcLinkType.IoItemPathName) ? this.currentSysman.LookupTreeItem(tcLinkType.IoItemPathName) : null;
                     }

@@ -2,6 +2,8 @@ using Privalix.TcDriveCommon.Unit;
 
 using CalreTra.TcBaseData;
 
+using NameType = CalreTra.TcBaseData.NameType;
+
 using CalreTra.TcDriveBase;
 
 using CalreTra.TcDriveBase.Models;
@@ -523,7 +525,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
 
-                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 
@@ -649,7 +651,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
 
-                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 
@@ -753,7 +755,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
 
-                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (isVisible && paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 
@@ -880,7 +882,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         {
 
-                            if (paraUIVisibleFilter != ParaUIVisibleFilterOption.NoFilter)
+                            if (paraUIVisibleFilter != ParaUIVisibleFilterOption.WritableAndReadOnly)
 
                             {
 
@@ -1058,7 +1060,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         {
 
-                            tcLogic.SaveStartuplist(refreshProject : false, reRunDetection : false);
+                            tcLogic.SaveStartuplist();
 
                         }
 
@@ -1085,7 +1087,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         {
 
-                            tcLogic.SaveStartuplist(refreshProject: false, reRunDetection: false);
+                            tcLogic.SaveStartuplist();
 
                         }
 
@@ -1276,7 +1278,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     {
 
-                        tcLogic.SaveStartuplist(refreshProject: false, reRunDetection: false);
+                        tcLogic.SaveStartuplist();
 
                     }
 
@@ -1471,7 +1473,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 {
 
-                    tcLogic.SaveStartuplist(refreshProject: false, reRunDetection: false);
+                    tcLogic.SaveStartuplist();
 
                 }
 

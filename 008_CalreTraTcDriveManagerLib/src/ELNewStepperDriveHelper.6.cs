@@ -1,14 +1,11 @@
-using Privalix.TcDriveManagerLib;
 using System;
 using System.Linq;
-using TcDriveAppHandler;
 using Privalix.TcDriveCommon.Unit;
 using System.Collections.Generic;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using static TcDriveAppHandler.Enums;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -17,7 +14,7 @@ namespace CalreTra.TcDriveManagerLib
     /// the model block and makes sure a startup init command carries it, so the value is applied
     /// again when the terminal starts.
     /// </summary>
-    public class ELNewStepperDriveHelper : EL7TcDriveHelperBase, ITcDriveHelper
+    public partial class ELNewStepperDriveHelper : EL7TcDriveHelperBase, ITcDriveHelper
     {
         #region Set Parameter
         /// <summary>
@@ -117,7 +114,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // second and rounded to a whole number. For example, 62.8 rad/s is
                                 // about 9.995 rps, which is written as 10. For a non-rotary motor
                                 // the SI value is written as it is.
-                                valueStepperMotorMaxSpeed = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.Rps).ConvertFromSI(dValInSI), 0);
+                                valueStepperMotorMaxSpeed = Math.Round(new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerSecond).ConvertFromSI(dValInSI), 0);
                             }
                             result = citem.SetDisplayValue(WhichValue.SetValue, valueStepperMotorMaxSpeed.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture, false);
                         }

@@ -244,7 +244,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             DistanceUnit.DistanceUnitEnum distanceUnitEnum = DistanceUnit.DistanceUnitEnum.meter;
             if (unitStr == "mm")
-                distanceUnitEnum = DistanceUnit.DistanceUnitEnum.mm;
+                distanceUnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
             if (unitStr == "m")
                 distanceUnitEnum = DistanceUnit.DistanceUnitEnum.meter;
             return distanceUnitEnum;
@@ -473,21 +473,21 @@ namespace CalreTra.TcDriveManagerLib
             }
             foreach (var para in paraDefinition)
             {
-                if (para.paramType == ParameterDefinition.ParameterType.Int)
+                if (para.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     if (GetIntParameter(para.propertyName) != other.GetIntParameter(para.propertyName))
                     {
                         return false;
                     }
                 }
-                else if (para.paramType == ParameterDefinition.ParameterType.Double)
+                else if (para.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                 {
                     if (Extra.AboutEqual(GetParameter(para.propertyName), other.GetParameter(para.propertyName)) == false)
                     {
                         return false;
                     }
                 }
-                else if (para.paramType == ParameterDefinition.ParameterType.String)
+                else if (para.paramType == ParameterDefinition.ParameterType.TEXT)
                 {
                     if (String.Compare(GetTextParameter(para.propertyName), other.GetTextParameter(para.propertyName), true) != 0)
                     {
@@ -656,30 +656,30 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         private static readonly ParameterDefinition[] rotary_parameterDefinition =
         {
-                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.None,""),
-                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.None,""),
-                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.None,""),
-                new DoubleParameterDefinition("LoadInertiaMass", "Load inertia", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication torque", UnitType.Torque,""),
-                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.RotationalSpeed,""),
+                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("LoadInertiaMass", "Load inertia", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication torque", UnitType.TORQUE,""),
+                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.ROT_VELOCITY,""),
          };
 
         private static readonly ParameterDefinition[] linear_parameterDefinition =
         {
-                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.None,""),
-                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.None,""),
-                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.None,""),
-                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.MomentOfInertia,""),
-                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.None,""),
-                new DoubleParameterDefinition("LoadInertiaMass", "Load mass", UnitType.Mass,""),
-                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication force", UnitType.Force,""),
-                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.Speed,""),
+                new TextParameterDefinition("FeedConstantUnit", "Feed constant unit", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("FeedConstant", "Feed constant", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioMotorSide, "GearRatioMotorSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition(DriveManagerParaNames.GearRatioLoadSide, "GearRatioLoadSide", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("GearboxInertia", " Gearbox inertia", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("LoadInertiaMassReflectedOnGearbox", " Load inertia (reflected on gearbox)", UnitType.INERTIA,""),
+                new DoubleParameterDefinition("MaxMoveDistance", "Max move distance", UnitType.SCALAR,""),
+                new DoubleParameterDefinition("LoadInertiaMass", "Load mass", UnitType.MASS,""),
+                new DoubleParameterDefinition("MaxApplicationTorqueForce", "MaxApplication force", UnitType.FORCE,""),
+                new DoubleParameterDefinition("MaxApplicationSpeed", "MaxApplication speed", UnitType.ROT_VELOCITY,""),
 
          };
         #endregion
@@ -756,15 +756,15 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 foreach (var para in paraDefinition)
                 {
-                    if (para.paramType == ParameterDefinition.ParameterType.Int)
+                    if (para.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
                         target.SetIntParameter(para.propertyName, this.GetIntParameter(para.propertyName));
                     }
-                    else if (para.paramType == ParameterDefinition.ParameterType.Double)
+                    else if (para.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
                         target.SetParameter(para.propertyName, this.GetParameter(para.propertyName));
                     }
-                    else if (para.paramType == ParameterDefinition.ParameterType.String)
+                    else if (para.paramType == ParameterDefinition.ParameterType.TEXT)
                     {
                         target.SetTextParameter(para.propertyName, this.GetTextParameter(para.propertyName));
                     }

@@ -12,7 +12,6 @@ namespace CalreTra.TcDriveManagerLib
 
     using TcBaseData;
 
-    using Xml.Common.XMLServices.Parser.XmlParser;
 
     /// <summary>
     /// NC Axis parameter list
@@ -39,7 +38,7 @@ namespace CalreTra.TcDriveManagerLib
             InitResetItemsCurrentValue(ncItem,  hiddenChildSmTreeItems);
         }
 
-        internal void InitResetItemsCurrentValue(TcSmTreeItem ncItem, List<TcSmTreeItem> hiddenChildSmTreeItems)
+        internal void InitResetItemsCurrentValue(TcSmTreeItem ncItem, List<TcSmTreeItem> hiddenChildSmTreeItems = null)
         {
             var ncTreeItem = ncItem?.GetTreeItem();
             if (ncTreeItem is not null)

@@ -1,7 +1,4 @@
-using Privalix.TcDriveBase;
 using Privalix.TcDriveCommon;
-using Privalix.TcDriveManagerLib;
-using CalreTra.DriveBase;
 using CalreTra.TcBaseData;
 using System;
 using System.Collections.Generic;
@@ -10,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Linq;
 using TCatSysManagerLib;
-using IDriveTree = Privalix.TcDriveBase.IDriveTree;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -182,14 +178,14 @@ namespace CalreTra.TcDriveManagerLib
                                         if (moduleType != null)
                                         {
                                             var rxpdos = twinCATLogic.SlotsManager.GetPdos(slotType, moduleType, PdoTypeEnum.Rx);
-                                            if (!rxpdos.IsSamePdoArr(dmPdo.Slot.Module.RxPdo))
+                                            if (!Extra.IsSamePdoArr(rxpdos, dmPdo.Slot.Module.RxPdo))
                                             {
                                                 dmPdo.Slot.Module.RxPdo = rxpdos;
                                                 nChanges++;
                                             }
 
                                             var txpdos = twinCATLogic.SlotsManager.GetPdos(slotType, moduleType, PdoTypeEnum.Tx);
-                                            if (!txpdos.IsSamePdoArr(dmPdo.Slot.Module.TxPdo))
+                                            if (!Extra.IsSamePdoArr(txpdos, dmPdo.Slot.Module.TxPdo))
                                             {
                                                 dmPdo.Slot.Module.TxPdo = txpdos;
                                                 nChanges++;
@@ -332,7 +328,7 @@ namespace CalreTra.TcDriveManagerLib
                 return null;
 
             List<EtherCATSlavePdoEntryType> availibleEntries = new List<EtherCATSlavePdoEntryType>();
-            if (paraManager.ProtocalType >= EcProtocolType.CoE && paraManager.ProtocalType < EcProtocolType.SoE)
+            if (paraManager.ProtocalType >= EcProtocolType.CoE_DS402 && paraManager.ProtocalType < EcProtocolType.SoE)
             {
                 List<ParaData> paralist_in_slot = paralist;
                 if (Slot != null && ProcessDataManager.onlyInSlot)
@@ -389,14 +385,14 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 foreach (var dataItem in coeDataInSlot.Items)
                                 {
-                                    if (CheckIfShouldInclude(dataItem, pdoTypeEnum, pdoMapPropName))
+                                    if (CheckIfShouldInclude((CoEDataItem)dataItem, pdoTypeEnum, pdoMapPropName))
                                     {
                                         var entry = new EtherCATSlavePdoEntryType();
                                         entry.Index = new EntryTypeIndex();
                                         entry.Index.Value = dataItem.Index.ToString();
-                                        if (dataItem.SubIndex != null)
+                                        if (((CoEDataItem)dataItem).SubIndex != null)
                                         {
-                                            entry.SubIndex = dataItem.SubIndex.ToString();
+                                            entry.SubIndex = ((CoEDataItem)dataItem).SubIndex.ToString();
                                         }
                                         entry.Name = new NameType[1];
                                         entry.Name[0] = new NameType();

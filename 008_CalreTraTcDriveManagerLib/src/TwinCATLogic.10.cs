@@ -8,8 +8,7 @@ using TwinCAT.Ads;
 using System.IO.Compression;
 using BK = CalreTra;
 using System.IO;
-using CalreTra.TcDriveCommon;
-using TwinCAT.NcAxisWrapper;
+using Privalix.TcDriveCommon;
 using System.Collections;
 
 namespace CalreTra.TcDriveManagerLib
@@ -206,7 +205,7 @@ namespace CalreTra.TcDriveManagerLib
             bool bSupported = false;
             if (parameters != null)
             {
-                itemGainSchedulingConfig = GetParamterPerDMPropName(drvTree, parameters, DriveManagerParaNames.VelocityControl_GainSchedulingConfiguration);
+                itemGainSchedulingConfig = GetParamterPerDMPropName(drvTree, parameters, DriveManagerParaNames.VelocityControl_GainScheduling_Configuration);
             }
             bSupported = (itemGainSchedulingConfig != null);
             return bSupported;
@@ -378,7 +377,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else if (TcDriveHelper is AX8000TcHelper)
                 {
-                    return await (TcDriveHelper as AX8000TcHelper).GetAutotuningInputModel(drvTree, _parameters, nChannelNr);
+                    return await (TcDriveHelper as AX8000TcHelper).TryGetAutotuningInputData(drvTree, _parameters, nChannelNr);
                 }
             }
             return new Tuple<VerifyResult, DMAutotuningInputWrapper>(null, null);
@@ -821,7 +820,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // First request: the category ID is sent and a single uint member count comes
                     // back.
-                    byte[] rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)DrvItemIgIndexOffsetType.NumCategoryMembers, sizeof(uint), wBuffer);
+                    byte[] rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)IdxOff_NumCatIds, sizeof(uint), wBuffer);
                     if (rBuffer != null && rBuffer.Length > 0)
                     {
                         var numIds = BitConverter.ToUInt32(rBuffer, 0);
@@ -829,7 +828,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // Second request: the read length is count * 4 bytes, and the same
                             // category ID is sent again.
-                            rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)DrvItemIgIndexOffsetType.CategoryMember, ((int)numIds * sizeof(uint)), wBuffer);
+                            rBuffer = await adsConn.ReadWrite(IdxGrp_Categories, (uint)IdxOff_CatIdList, ((int)numIds * sizeof(uint)), wBuffer);
 
                             if (rBuffer != null && rBuffer.Length > 0)
                             {
