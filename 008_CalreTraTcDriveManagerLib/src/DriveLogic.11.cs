@@ -491,7 +491,8 @@ namespace CalreTra.TcDriveManagerLib
             var zipEntry = archive.CreateEntry(rootFolder);
 
             // read the file and write it to archive entry
-            inputStream.CopyTo(zipEntry.Open());
+            using (var entryStream = zipEntry.Open())
+                inputStream.CopyTo(entryStream);
 
             // close the file
             inputStream.Close();
