@@ -50,5 +50,24 @@ namespace Tests.DriveManagerLib
             using (var archive = ZipFile.OpenRead(zip))
                 Assert.Equal(new[] { "Drive 1 (AX8206).tcdmdrv", "Drive 2 (AX8206).tcdmdrv" }, archive.Entries.Select(e => e.FullName.TrimStart('\\')));
         }
+
+        [Fact]
+        public void DrivesOfTheSameFamilyCompareAndImportAndADriveOfAnotherTypeIsRefused()
+        {
+            var host = new Dm2Host();
+            var logic = new DriveLogic(host, Path.GetTempPath(), host);
+            TcDMDrive target = logic.LoadTcDMDrive(Data("ax8206-0200.tcdmdrv"));
+            TcDMDrive older = logic.LoadTcDMDrive(Data("ax8206-0100.tcdmdrv")), newer = logic.LoadTcDMDrive(Data("ax8206-0300.tcdmdrv"));
+            VerifyResult result = DriveLogic.VerifyIfImportableDrive(target, older, false);
+            Assert.True(result.IsValid && DriveLogic.VerifyIfComparableDrive(target, older).IsValid);
+            Assert.Null(result.WarningMessage);
+            result = DriveLogic.VerifyIfImportableDrive(target, newer, false);
+            Assert.True(result.IsValid);
+            Assert.StartsWith("AX8206-0000-0300 has new features", result.WarningMessage);
+            TcDMDrive terminal = logic.LoadTcDMDrive(Data("el7211.tcdmdrv"));
+            result = DriveLogic.VerifyIfImportableDrive(target, terminal, false);
+            Assert.False(result.IsValid || DriveLogic.VerifyIfComparableDrive(target, terminal).IsValid);
+            Assert.Equal("AX8206-0000-0200 has a different module type or motor type to that expected by EL7211-0010-0017", result.ErrMessage.Trim());
+        }
     }
 }
