@@ -405,7 +405,7 @@ namespace CalreTra.TcDriveManagerLib
                 DMAdvancedTuningOutputModel advancedTuningOutput = drive.Block[0].AdvancedTuningOutput;
 
                 // estimation tuning output
-                advancedTuningOutput = DMAdvancedTuning.Calc(advancedTuningInputModel, bodePlotModel);
+                advancedTuningOutput = DMAdvancedTuning.CalcCSharp(advancedTuningInputModel, bodePlotModel);
 
                 //MotorConstructionType
                 SoEData soeDataMotorConstrutionType = (SoEData)LookupSoEDataItem(_parameters, SoE.GetIDNfromStr("P-0-0050"));

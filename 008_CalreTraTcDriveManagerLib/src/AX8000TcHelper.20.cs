@@ -443,7 +443,7 @@ namespace CalreTra.TcDriveManagerLib
                 // This assignment replaces only the local reference. Block[0].AdvancedTuningOutput
                 // is not updated here, so GetAdvancedTuningCommandModel keeps showing the values
                 // stored in the block.
-                blockDataOutput = DMAdvancedTuning.Calc(advancedTuningInputModel, bodePlotModel);
+                blockDataOutput = DMAdvancedTuning.CalcCSharp(advancedTuningInputModel, bodePlotModel);
 
 
                 // update command model results

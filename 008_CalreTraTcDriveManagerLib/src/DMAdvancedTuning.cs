@@ -736,7 +736,7 @@ namespace CalreTra.TcDriveManagerLib
 
         const string DLLPATH = "TcDriveAdvancedTuning.dll";
 
-        private static DMAdvancedTuningOutputModel CalcCSharp(DMAdvancedTuningInputModel inputModel, DMAdvancedTuningBodePlotModel bodeModel)
+        public static DMAdvancedTuningOutputModel CalcCSharp(DMAdvancedTuningInputModel inputModel, DMAdvancedTuningBodePlotModel bodeModel)
         {
             var OutPutModel = new DMAdvancedTuningOutputModel();
             //Read analyse results

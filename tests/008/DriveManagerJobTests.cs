@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -68,6 +69,49 @@ namespace Tests.DriveManagerLib
             result = DriveLogic.VerifyIfImportableDrive(target, terminal, false);
             Assert.False(result.IsValid || DriveLogic.VerifyIfComparableDrive(target, terminal).IsValid);
             Assert.Equal("AX8206-0000-0200 has a different module type or motor type to that expected by EL7211-0010-0017", result.ErrMessage.Trim());
+        }
+
+        [Fact]
+        public void AdvancedTuningIdentifiesTheTwoMassSystemOfAMeasuredBodePlot()
+        {
+            var points = File.ReadAllLines(Data("bode.csv")).Skip(1).Select(l => l.Split(';').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray())
+                .Select(v => new BodePlotFrequencyResponse(v[0], v[1], v[2])).ToArray();
+            var bode = new DMAdvancedTuningBodePlotModel(1, points.Length) { FrequencyReponse = points };
+            var input = new DMAdvancedTuningInputModel { MotorInertiaMass = 0.0005, KpI = 20, TnI = 0.001, MotorInductance = 0.01, MotorResistance = 5 };
+            DMAdvancedTuningOutputModel output = DMAdvancedTuning.CalcCSharp(input, bode);
+            Assert.Equal(DMAdvancedTuning.MechanicStructure.TwoMassSystem, output.IdentifiedStructure);
+            Assert.InRange(output.TotalInertiaMass, 0.00147, 0.00153);
+            Assert.InRange(output.Resonances.Antiresonance1, 145, 155);
+            Assert.InRange(output.Resonances.Resonance1, 252, 268);
+            Assert.Equal(4 * output.TotalInertiaMass / output.SuggestedKp, output.SuggestedTn, 9);
+        }
+
+        [Fact]
+        public void UtilitiesComputeChecksumsTimeCommandsAndKeepTheWatchLog()
+        {
+            byte[] check = System.Text.Encoding.ASCII.GetBytes("123456789");
+            Assert.Equal(0xCBF43926u, Crc32.ComputeChecksum(check));
+            Assert.Equal(0xCBF43926u, new CRC32().calc(check));
+            Assert.Equal(0x29B1u, new CRC16_CCITT().calc(check));
+            Assert.Equal(0x29B1, Crc16Ccitt.ComputeChecksum(InitialCrcValue.NonZero1, check));
+            Assert.Equal(0xBB3D, new Crc16(Crc16Mode.Standard).ComputeChecksum(check));
+            Assert.Equal(0x2189, new Crc16(Crc16Mode.CcittKermit).ComputeChecksum(check));
+
+            string dir = NewFolder();
+            Assert.Equal(0, new StopwatchVerb().Run(new[] { Path.Combine(dir, "times.csv"), "Scan:5", "Store:1", "Scan:1" }));
+            string[] csv = File.ReadAllLines(Path.Combine(dir, "times.csv"));
+            Assert.Contains("Scan;;;;2;", csv);
+            Assert.Equal(2, csv.Count(l => l.StartsWith("-Scan[")));
+
+            var host = new Dm2Host();
+            var logic = new DriveLogic(host, dir, host);
+            logic.SaveTcDMDrive(logic.LoadTcDMDrive(Data("watchlog.tcdmdrv")), Path.Combine(dir, "copy.tcdmdrv"), false);
+            TcDMDriveWatchLog log = logic.LoadTcDMDrive(Path.Combine(dir, "copy.tcdmdrv")).WatchLog;
+            Assert.Equal(250, log.UpdateIntervalInMs);
+            Assert.Equal(new uint?[] { null, 0xFFFF, null }, log.WathLogItems.Select(i => i.ValueMask));
+            Assert.Equal("Velocity", log.WathLogItems[2].DependOn.LookupMatchedConditionWatchLogItem(9).Alias);
+            Assert.Equal(0x606C, log.WathLogItems[2].DependOn.LookupMatchedConditionWatchLogItem(9).WatchLogParaCoE.Index);
+            Assert.Null(log.WathLogItems[2].DependOn.LookupMatchedConditionWatchLogItem(1));
         }
     }
 }
