@@ -53,7 +53,7 @@ namespace Tests.DriveBase
         public void PoolsOutsideTheDeveloperRootRefuseUnsignedSheetsAndAnyRootReportsBrokenXml()
         {
             var database = RunCatalog("database");
-            Assert.Contains("signature errors: AM8031.xml, AX8206.xml, AG2250.xml, ZK4500.xml, AX2090.xml", database);
+            Assert.Contains("signature errors: AM8031.xml, AX8206.xml, EL7211.xml, AG2250.xml, ZK4500.xml, AX2090.xml", database);
             Assert.Contains("motors: AM8031-0D00-0000, AM8031-0D01-0000", database);
             Assert.Contains("drives: (none)", database);
 

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 using Examples.DriveManager;
 using Xunit;
@@ -112,6 +113,29 @@ namespace Tests.DriveManagerLib
             Assert.Equal("Velocity", log.WathLogItems[2].DependOn.LookupMatchedConditionWatchLogItem(9).Alias);
             Assert.Equal(0x606C, log.WathLogItems[2].DependOn.LookupMatchedConditionWatchLogItem(9).WatchLogParaCoE.Index);
             Assert.Null(log.WathLogItems[2].DependOn.LookupMatchedConditionWatchLogItem(1));
+        }
+
+        [Fact]
+        public void ProjectOfDrivesConfiguredByTheOlderToolTakesOverTheirMotorsBrakesStartupCommandsAndFeedbacks()
+        {
+            string dir = NewFolder(), tsproj = Data("migration.tsproj");
+            var host = new Dm2Host();
+            var logic = host.OpenProject(tsproj, dir);
+            var block = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0].Block[0];
+            Assert.Equal("AM8031-0D01-0000", block.Motor.DatabaseType.OrderCode);
+            Assert.False(block.Motor.IsManualInput);
+            Assert.Equal(BrakeTypeType.HoldingBrake, block.Brake.DatabaseType.BrakeType);
+            Assert.Equal(new[] { "#x8011:12", "#x8011:19" }, block.Motor.Calc.CoE.InitCmds.Select(c => c.Index + ":" + c.SubIndex));
+            Assert.Equal(new byte[] { 0xC8, 0, 0, 0 }, block.Motor.Calc.CoE.InitCmds[0].Data.Value);
+            Assert.Equal("FB-RES-2P", block.Feedback.Single().DatabaseType.OrderCode);
+            Assert.False(block.DM1MigrationError.NoMotorConfigFound || block.DM1MigrationError.NoFeedback1ParametersFound);
+            var manual = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0].Block[0].Motor;
+            Assert.True(manual.IsManualInput);
+            Assert.Equal("Other", manual.DatabaseType.VendorName);
+            logic.SaveProject(false);
+            var loaded = logic.LoadTcDMDrive(logic.DMProj.DriveRefs[0].FileName).Inverter.Channels[0].Block[0];
+            Assert.Equal("AM8031-0D01-0000", loaded.Motor.DatabaseType.OrderCode);
+            Assert.Equal(2, loaded.Motor.Calc.CoE.InitCmds.Count);
         }
     }
 }

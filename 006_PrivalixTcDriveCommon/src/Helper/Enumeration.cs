@@ -9,7 +9,7 @@ namespace Privalix.TcDriveCommon.Helper
     /// Base of the enumeration classes: each value is a public static readonly field of the
     /// subclass with a number and a display name.
     /// </summary>
-    public abstract class Enumeration
+    public abstract class Enumeration : IComparable
     {
         protected Enumeration() { }
 
@@ -51,6 +51,9 @@ namespace Privalix.TcDriveCommon.Helper
         }
 
         public override int GetHashCode() { return Value.GetHashCode(); }
+
+        /// <summary>Orders by number, as the sorted sets of the values (e.g. the drive pool's device types) need.</summary>
+        public int CompareTo(object obj) { return Value.CompareTo(((Enumeration)obj).Value); }
 
         public static bool operator >(Enumeration a, Enumeration b) { return a.Value > b.Value; }
 
