@@ -137,5 +137,29 @@ namespace Tests.DriveManagerLib
             Assert.Equal("AM8031-0D01-0000", loaded.Motor.DatabaseType.OrderCode);
             Assert.Equal(2, loaded.Motor.Calc.CoE.InitCmds.Count);
         }
+
+        [Fact]
+        public void NameplateBinaryIsParsedWrittenBackByteForByteAndCheckedByItsCrc()
+        {
+            string dir = NewFolder(), tsproj = Data("project.tsproj");
+            var host = new Dm2Host();
+            var logic = host.OpenProject(tsproj, dir);
+            TwinCATLogic tcLogic = host.Offline(logic, tsproj, logic.DMProj.DriveRefs[0].Data);
+            NAMEPLATE nameplate = tcLogic.LoadNamePlateFromBinFile(Data("nameplate.bin"));
+            Assert.Equal(new[] { "OrderCode", "Vendor", "Serial#", "I0rms", "Unrms", "PolePairs" }, nameplate.Items.Select(i => i.GetName()));
+            Assert.Equal("2.8", nameplate.Items[3].GetDisplayValue());
+            string copy = Path.Combine(dir, "copy.bin");
+            Assert.True(tcLogic.SaveNamePlateAsBinFile(nameplate, copy));
+            Assert.Equal(File.ReadAllBytes(Data("nameplate.bin")), File.ReadAllBytes(copy));
+            Assert.True(nameplate.Items[3].TrySetDataWithDisplayValue("3.15", 0, 0, CultureInfo.InvariantCulture));
+            Assert.True(nameplate.Items[2].TrySetDataWithDisplayValue("2026-0999-X", 0, 0, CultureInfo.InvariantCulture));
+            Assert.True(tcLogic.SaveNamePlateAsBinFile(nameplate, copy));
+            NAMEPLATE loaded = tcLogic.LoadNamePlateFromBinFile(copy);
+            Assert.Equal(new[] { "2026-0999-X", "3.15" }, new[] { loaded.Items[2].GetDisplayValue(), loaded.Items[3].GetDisplayValue() });
+            byte[] bytes = File.ReadAllBytes(copy);
+            bytes[bytes.Length - 10] ^= 1;
+            File.WriteAllBytes(copy, bytes);
+            Assert.Contains("CRC16-CCITT", Assert.ThrowsAny<Exception>(() => tcLogic.LoadNamePlateFromBinFile(copy)).Message);
+        }
     }
 }
