@@ -15,5 +15,9 @@ namespace TwinCAT.Scope2.Communications
         ULTIMATE_TRIAL = 0x0040,
         ULTIMATE = 0x0080,
         ALY_BETA = 0x1000,
+        /// <summary>
+        /// No level could be determined (as opposed to NONE, no licence).
+        /// </summary>
+        UNDEFINED = 0xFFFF,
     }
 }

@@ -12,6 +12,8 @@ using System.ComponentModel.Design.Serialization;
 using System.Security.Permissions;
 using System.Drawing;
 using Time = System.Int64;
+using TwinCAT.TargetBrowser.Utilities.Units;
+using TwinCAT.Scope2.Communications.TargetDefinitions;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {
@@ -295,7 +297,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                this.parentChannel.ParentAxis.ChartAxis.ParentChart.InsertGraph(this.parentChannel.ChartChannel, this.parentChannel.ParentAxis.ChartAxis.ParentChart.XAxes[0], this.parentChannel.ParentAxis.ChartAxis);
                // In envelope mode the min and max graphs are inserted again together with the main
                // graph.
-               if (this.parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.MinMaxEnvelope)
+               if (this.parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
                {
                   this.parentChannel.ParentAxis.ChartAxis.ParentChart.InsertGraph(this.parentChannel.ChartChannelMin, this.parentChannel.ParentAxis.ChartAxis.ParentChart.XAxes[0], this.parentChannel.ParentAxis.ChartAxis);
                   this.parentChannel.ParentAxis.ChartAxis.ParentChart.InsertGraph(this.parentChannel.ChartChannelMax, this.parentChannel.ParentAxis.ChartAxis.ParentChart.XAxes[0], this.parentChannel.ParentAxis.ChartAxis);
@@ -328,7 +330,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   // Address and port changes are accepted only at the listed product levels;
                   // ValidateFeature is checked before the scope state.
                   this.parentChannel.ParentAxis.ParentChart.ParentScope.ValidateFeature(
-                     "Change IndexGroup", Scope2ProductLevel.BASE, Scope2ProductLevel.PRO, Scope2ProductLevel.FULL, Scope2ProductLevel.SERVER, Scope2ProductLevel.ANALYTICS);
+                     "Change IndexGroup", Scope2ProductLevel.BASE, Scope2ProductLevel.PROFESSIONAL, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE);
 
                   if (this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONFIG
                       && this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONNECTED
@@ -373,7 +375,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                if (this.parentChannel != null)
                {
                   this.parentChannel.ParentAxis.ParentChart.ParentScope.ValidateFeature(
-                     "Change IndexOffset", Scope2ProductLevel.BASE, Scope2ProductLevel.PRO, Scope2ProductLevel.FULL, Scope2ProductLevel.SERVER, Scope2ProductLevel.ANALYTICS);
+                     "Change IndexOffset", Scope2ProductLevel.BASE, Scope2ProductLevel.PROFESSIONAL, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE);
 
                   if (this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONFIG
                       && this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONNECTED
@@ -523,7 +525,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                if (this.parentChannel != null)
                {
                   this.parentChannel.ParentAxis.ParentChart.ParentScope.ValidateFeature(
-                     "Change TargetPort", Scope2ProductLevel.BASE, Scope2ProductLevel.PRO, Scope2ProductLevel.FULL, Scope2ProductLevel.SERVER, Scope2ProductLevel.ANALYTICS);
+                     "Change TargetPort", Scope2ProductLevel.BASE, Scope2ProductLevel.PROFESSIONAL, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE);
 
                   if (this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONFIG
                       && this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONNECTED
@@ -614,7 +616,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                if (this.parentChannel != null)
                {
                   this.parentChannel.ParentAxis.ParentChart.ParentScope.ValidateFeature(
-                     "Change SymbolName", Scope2ProductLevel.BASE, Scope2ProductLevel.PRO, Scope2ProductLevel.FULL, Scope2ProductLevel.SERVER, Scope2ProductLevel.ANALYTICS);
+                     "Change SymbolName", Scope2ProductLevel.BASE, Scope2ProductLevel.PROFESSIONAL, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE, Scope2ProductLevel.ULTIMATE);
 
                   if (this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONFIG
                       && this.parentChannel.ParentAxis.ParentChart.ParentScope.State != ScopeViewControlStates.CONNECTED
@@ -853,7 +855,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          {
             // Recomputes the size on every read, so the description for a string channel always
             // reflects the current oversample value, whatever SetVariableSize stored last.
-            if (this.dataType == Scope2DataType.ScopeString)
+            if (this.dataType == Scope2DataType.STRING_255)
             {
                // A string channel stores its bit count in the oversample field. The byte size is
                // that count divided by 8, rounded up: 12 gives 1 remainder 4, so 2 bytes; 16 gives
@@ -868,7 +870,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // Each source type needs its own ChannelDescription constructor. Combinations not
             // listed below, such as IoTFile with a format other than Alyx, reach the throw at the
             // end.
-            if (this.dataAccess.Source == DataAccessMode.SourceType.ADS)
+            if (this.dataAccess.Source == DataAccessMode.SourceType.TwinCAT)
             {
                // Address-based access: the channel is identified by IndexGroup and IndexOffset
                // instead of the symbol name.
@@ -905,7 +907,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   description.ContextMask = this.contextMask;
                }
             }
-            else if (this.DataAccess.Source == DataAccessMode.SourceType.DB)
+            else if (this.DataAccess.Source == DataAccessMode.SourceType.DataBaseServer)
             {
                // For database, IoT file, MQTT and OPC UA sources, array oversampling is signalled
                // only when IsArray is set and oversample is above 1; a factor of 1 counts as not
@@ -914,19 +916,19 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                                     this.dbSelect, this.dbColumn, this.dbTable, this.dbTimeCol, this.dbRecords, this.sampleTime,
                                                     this.isArray && this.oversample > 1, this.oversample, this.timeOffset, this.arrayLength);
             }
-            else if (this.DataAccess.Source == DataAccessMode.SourceType.IoTFile && this.DataAccess.Format == DataAccessMode.FormatType.Alyx)
+            else if (this.DataAccess.Source == DataAccessMode.SourceType.File && this.DataAccess.Format == DataAccessMode.FormatType.TcBinary)
             {
                description = new ChannelDescription(this.dataType, this.variableSize, this.fileHandle, this.dataAccess,
                                                     this.iotFilePath, this.iotFileRecords, this.iotFileSymbolName, this.iotFileValueByteOffset,
                                                     this.isArray && this.oversample > 1, this.oversample, this.timeOffset, this.arrayLength);
             }
-            else if (this.DataAccess.Source == DataAccessMode.SourceType.MQTT && this.DataAccess.Protocoll == DataAccessMode.ProtocollType.Aly3)
+            else if (this.DataAccess.Source == DataAccessMode.SourceType.Stream && this.DataAccess.Protocoll == DataAccessMode.ProtocollType.MQTT)
             {
                description = new ChannelDescription(this.dataType, this.variableSize, this.fileHandle, this.dataAccess,
                                                     this.mqttHost, this.mqttTopic, this.mqttLayout, this.mqttRecords, this.mqttConnectionSettings, this.mqttCmdTopic, this.mqttSymbolName, this.mqttValueByteOffset,
                                                     this.isArray && this.oversample > 1, this.oversample, this.timeOffset, this.arrayLength);
             }
-            else if (this.DataAccess.Source == DataAccessMode.SourceType.OPCUA && this.DataAccess.Protocoll == DataAccessMode.ProtocollType.OPCUA)
+            else if (this.DataAccess.Source == DataAccessMode.SourceType.OpcUaServer && this.DataAccess.Protocoll == DataAccessMode.ProtocollType.OPCUA)
             {
                description = new ChannelDescription(this.dataType, this.variableSize, this.fileHandle, this.dataAccess,
                                                     this.opcUaAddress, this.opcUaSymbol,
@@ -1512,7 +1514,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
       }
       /// <summary>
-      /// The select method, if DataAccess.Source = SourceType.DB.
+      /// The select method, if DataAccess.Source = SourceType.DataBaseServer.
       /// </summary>
       public string DbSelect
       {
@@ -1554,7 +1556,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
       }
       /// <summary>
-      /// The name of the appropriate database column in the measurement, if DataAccess.Source = SourceType.DB.
+      /// The name of the appropriate database column in the measurement, if DataAccess.Source = SourceType.DataBaseServer.
       /// </summary>
       public string DbColumn
       {
@@ -1596,7 +1598,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
       }
       /// <summary>
-      /// The DbId if DataAccess.Source = SourceType.DB.
+      /// The DbId if DataAccess.Source = SourceType.DataBaseServer.
       /// </summary>
       public uint DbId
       {
@@ -1638,7 +1640,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
       }
       /// <summary>
-      /// The table of the appropriate database column in the measurement, if DataAccess.Source = SourceType.DB.
+      /// The table of the appropriate database column in the measurement, if DataAccess.Source = SourceType.DataBaseServer.
       /// </summary>
       public string DbTable
       {
@@ -1680,7 +1682,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
       }
       /// <summary>
-      /// The name of the appropriate time column in the measurement database, if DataAccess.Source = SourceType.DB.
+      /// The name of the appropriate time column in the measurement database, if DataAccess.Source = SourceType.DataBaseServer.
       /// </summary>
       public string DbTimeCol
       {
@@ -2556,44 +2558,44 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             switch (this.dataType)
             {
-               case Scope2DataType.ScopeReal64:
+               case Scope2DataType.REAL64:
                   this.parentChannel.ChartChannel = Graph<Time, System.Double>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeBool:
+               case Scope2DataType.BIT:
                   this.parentChannel.ChartChannel = Graph<Time, System.Boolean>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeInt16:
+               case Scope2DataType.INT16:
                   this.parentChannel.ChartChannel = Graph<Time, System.Int16>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeInt32:
+               case Scope2DataType.INT32:
                   this.parentChannel.ChartChannel = Graph<Time, System.Int32>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeInt64:
+               case Scope2DataType.INT64:
                   this.parentChannel.ChartChannel = Graph<Time, System.Int64>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeSByte:
+               case Scope2DataType.INT8:
                   this.parentChannel.ChartChannel = Graph<Time, System.SByte>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeReal32:
+               case Scope2DataType.REAL32:
                   this.parentChannel.ChartChannel = Graph<Time, System.Single>.GetUnconnectedInstance();
                   break;
                case Scope2DataType.ScopeTime:
                   // Time values are plotted as doubles.
                   this.parentChannel.ChartChannel = Graph<Time, System.Double>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeUInt16:
+               case Scope2DataType.UINT16:
                   this.parentChannel.ChartChannel = Graph<Time, System.UInt16>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeUInt32:
+               case Scope2DataType.UINT32:
                   this.parentChannel.ChartChannel = Graph<Time, System.UInt32>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeUInt64:
+               case Scope2DataType.UINT64:
                   this.parentChannel.ChartChannel = Graph<Time, System.UInt64>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeByte:
+               case Scope2DataType.UINT8:
                   this.parentChannel.ChartChannel = Graph<Time, System.Byte>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeString:
+               case Scope2DataType.STRING_255:
                   // String channels use a bool-valued graph.
                   this.parentChannel.ChartChannel = Graph<Time, System.Boolean>.GetUnconnectedInstance();
                   break;
@@ -2602,7 +2604,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             // Envelope charts need the separate min and max graphs; they are created only if
             // missing, so existing ones keep their pens.
-            if (this.parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.MinMaxEnvelope)
+            if (this.parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
             {
                if (this.parentChannel.ChartChannelMin == null || this.parentChannel.ChartChannelMax == null)
                {
@@ -2639,40 +2641,40 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          uint variableSize = 0;
          switch (this.dataType)
          {
-            case Scope2DataType.ScopeBool:
+            case Scope2DataType.BIT:
                variableSize = 1;
                break;
-            case Scope2DataType.ScopeInt16:
+            case Scope2DataType.INT16:
                variableSize = 2;
                break;
-            case Scope2DataType.ScopeInt32:
+            case Scope2DataType.INT32:
                variableSize = 4;
                break;
-            case Scope2DataType.ScopeInt64:
+            case Scope2DataType.INT64:
                variableSize = 8;
                break;
-            case Scope2DataType.ScopeSByte:
+            case Scope2DataType.INT8:
                variableSize = 1;
                break;
-            case Scope2DataType.ScopeReal32:
+            case Scope2DataType.REAL32:
                variableSize = 4;
                break;
-            case Scope2DataType.ScopeReal64:
+            case Scope2DataType.REAL64:
                variableSize = 8;
                break;
-            case Scope2DataType.ScopeUInt16:
+            case Scope2DataType.UINT16:
                variableSize = 2;
                break;
-            case Scope2DataType.ScopeUInt32:
+            case Scope2DataType.UINT32:
                variableSize = 4;
                break;
-            case Scope2DataType.ScopeUInt64:
+            case Scope2DataType.UINT64:
                variableSize = 8;
                break;
-            case Scope2DataType.ScopeByte:
+            case Scope2DataType.UINT8:
                variableSize = 1;
                break;
-            case Scope2DataType.ScopeString:
+            case Scope2DataType.STRING_255:
                // Strings start at 1 byte here; the Description getter recalculates their size from
                // the oversample bit count.
                variableSize = 1;
@@ -2722,7 +2724,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 && !this.parentChannel.ParentAxis.ParentChart.ParentScope.Operating.ContainsData
                 && !this.parentChannel.ParentAxis.ParentChart.ParentScope.IsLoadingConfig
                 && AdsCommunicationPool.Instance.IsInitialized
-                && (this.dataAccess.Source == DataAccessMode.SourceType.ADS)
+                && (this.dataAccess.Source == DataAccessMode.SourceType.TwinCAT)
                )
             {
                // Gets the pooled client for this NetId and port; the task list and symbol lookups
@@ -2741,12 +2743,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                      if (symbolInfo.Datatype == AdsDatatypeId.ADST_UINT8
                          && symbolInfo.Type == "BOOLEAN")
                      {
-                        this.DataType = Scope2DataType.ScopeBool;
+                        this.DataType = Scope2DataType.BIT;
                      }
                      else
                      {
                         Scope2DataType dt = DataTypeConverter.AdsToScope2Datatype(symbolInfo.Datatype);
-                        if (dt != Scope2DataType.ScopeNull)
+                        if (dt != Scope2DataType.VOID)
                         {
                            // Setting DataType here raises OnDataTypeChanged, which rebuilds the
                            // graph and recalculates VariableSize.
@@ -2812,7 +2814,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                // OnForceOversamplingChanged.
                if (this.IsArray)
                {
-                  if (this.ParentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.MinMaxEnvelope)
+                  if (this.ParentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
                   {
                      this.ForceOversampling = false;
                   }
@@ -2838,7 +2840,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
       {
          get
          {
-            if (this.dataAccess.Source == DataAccessMode.SourceType.ADS)
+            if (this.dataAccess.Source == DataAccessMode.SourceType.TwinCAT)
             {
                if (AdsCommunicationPool.Instance.IsInitialized)
                {

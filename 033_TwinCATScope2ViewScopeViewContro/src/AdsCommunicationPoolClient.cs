@@ -5,8 +5,6 @@ using System.IO;
 using System.Timers;
 using System.Collections.ObjectModel;
 using TwinCAT.TypeSystem;
-using TwinCAT.Ads.Configuration;
-using TwinCAT.Ads.Custom;
 using System.Linq;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Ads.TypeSystem;

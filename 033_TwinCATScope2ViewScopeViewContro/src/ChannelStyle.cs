@@ -4,8 +4,8 @@ using System.Drawing;
 using System.Xml.Serialization;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.View.ScopeView.Settings;
 using SeriesTypes = TwinCAT.Scope2.Communications.SeriesTypes;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {
@@ -185,10 +185,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // Bit channels switch to a filled step line, but only on this first palette
                     // assignment. Later parent changes keep whatever fill mode and series type are
                     // set.
-                    if (parentChannel.Acquisition.DataType == Scope2DataType.Bit)
+                    if (parentChannel.Acquisition.DataType == Scope2DataType.BIT)
                     {
-                        FillMode = GraphFillMode.ToTop;
-                        SeriesType = SeriesTypes.StepLine;
+                        FillMode = GraphFillMode.FromTop;
+                        SeriesType = SeriesTypes.Stair;
                     }
                 }
                 // Without a chart series yet, InitGraph runs later from
@@ -479,16 +479,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     return false;
 
                 return
-                    parentChannel.Acquisition.DataType == Scope2DataType.Bit |
+                    parentChannel.Acquisition.DataType == Scope2DataType.BIT |
                     parentChannel.Acquisition.DataType == Scope2DataType.Date |
-                    parentChannel.Acquisition.DataType == Scope2DataType.Int16 |
-                    parentChannel.Acquisition.DataType == Scope2DataType.Int32 |
-                    parentChannel.Acquisition.DataType == Scope2DataType.Int64 |
-                    parentChannel.Acquisition.DataType == Scope2DataType.Int8 |
-                    parentChannel.Acquisition.DataType == Scope2DataType.UInt16 |
-                    parentChannel.Acquisition.DataType == Scope2DataType.UInt32 |
-                    parentChannel.Acquisition.DataType == Scope2DataType.UInt64 |
-                    parentChannel.Acquisition.DataType == Scope2DataType.UInt8;
+                    parentChannel.Acquisition.DataType == Scope2DataType.INT16 |
+                    parentChannel.Acquisition.DataType == Scope2DataType.INT32 |
+                    parentChannel.Acquisition.DataType == Scope2DataType.INT64 |
+                    parentChannel.Acquisition.DataType == Scope2DataType.INT8 |
+                    parentChannel.Acquisition.DataType == Scope2DataType.UINT16 |
+                    parentChannel.Acquisition.DataType == Scope2DataType.UINT32 |
+                    parentChannel.Acquisition.DataType == Scope2DataType.UINT64 |
+                    parentChannel.Acquisition.DataType == Scope2DataType.UINT8;
             }
         }
 
@@ -914,7 +914,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 this.parentChannel.UnsavedChanges = true;
                 if (this.parentChannel.ParentAxis!=null
                     && this.parentChannel.ParentAxis.ParentChart!=null
-                    && this.parentChannel.ParentAxis.ParentChart.ChartType== scopeDisplayModes.Array)
+                    && this.parentChannel.ParentAxis.ParentChart.ChartType== scopeDisplayModes.ARRAY)
                 {
                     // In Array charts the time shift is used unconverted as the X offset of all
                     // three series. Every other chart type goes through the factor of 10 below.
@@ -1037,7 +1037,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     this.parentChannel.ChartChannelMin.XOffset = this.xOffset - 0.5 * this.xScaleFactor;
                 // In Array mode the parent axis has to be a ScopeViewControlArrayAxis. With any
                 // other type the as-cast gives null and this line throws.
-                if (parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.Array)
+                if (parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.ARRAY)
                     (this.parentChannel.ParentAxis as ScopeViewControlArrayAxis).DependentXAxis.SetXArrayRange(null);
                 SetXScalingAndXOffset();
                 parentChannel.ParentAxis.Style.Rescale();
@@ -1088,7 +1088,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 // This resets the dependent X range the same way as in OnXOffsetChanged. It has
                 // the same ArrayAxis precondition.
-                if (parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.Array)
+                if (parentChannel.ParentAxis.ParentChart.ChartType == scopeDisplayModes.ARRAY)
                     (this.parentChannel.ParentAxis as ScopeViewControlArrayAxis).DependentXAxis.SetXArrayRange(null);
                 SetXScalingAndXOffset();
                 parentChannel.ParentAxis.Style.Rescale();

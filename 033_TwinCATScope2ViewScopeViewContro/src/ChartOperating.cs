@@ -192,7 +192,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 e.Redraw = false; //don't update old chart values after use of mouse
 
                 if (e.MoveX != 0)
-                    if ((this.ParentChart.ChartType == scopeDisplayModes.display || this.ParentChart.ChartType == scopeDisplayModes.master)
+                    if ((this.ParentChart.ChartType == scopeDisplayModes.XT || this.ParentChart.ChartType == scopeDisplayModes.XT)
                         && this.ParentChart.IsMaster)
                     {
                         // Only this master path sets the flag, so only master panning records a
@@ -211,7 +211,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         this.Goto(goalPosition);
                     }
-                    else if (e.MoveX != 0 && this.ParentChart.ChartType == scopeDisplayModes.scope)
+                    else if (e.MoveX != 0 && this.ParentChart.ChartType == scopeDisplayModes.XT)
                     {
                         foreach (Axis xAxis in (sender as ChartCanvasBase).ParentChart.XAxes)
                         {
@@ -224,7 +224,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             xAxis.Autoscale = false;
                         }
                     }
-                    else if (e.MoveX != 0 && ParentChart.ChartType == scopeDisplayModes.xy)
+                    else if (e.MoveX != 0 && ParentChart.ChartType == scopeDisplayModes.XY)
                     {
                         foreach (ScopeViewControlYAxis s in ParentChart.Axes)
                         {
@@ -456,11 +456,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         ValueRange range = e.AxisRanges[axis];
                         // The lower bound of the zoomed x range becomes the new start time.
                         goalPosition = range.Min.ExplicitLong;
-                        if (ParentChart.ChartType != scopeDisplayModes.xy
-                            && ParentChart.ChartType != scopeDisplayModes.scope)
+                        if (ParentChart.ChartType != scopeDisplayModes.XY
+                            && ParentChart.ChartType != scopeDisplayModes.XT)
                             this.positionAbsolute = goalPosition;
-                        if ((this.ParentChart.ChartType == scopeDisplayModes.display ||
-                            this.ParentChart.ChartType == scopeDisplayModes.master)
+                        if ((this.ParentChart.ChartType == scopeDisplayModes.XT ||
+                            this.ParentChart.ChartType == scopeDisplayModes.XT)
                             && this.ParentChart.IsMaster)
                         {
                             // Only a master display or master chart turns the x zoom into a new
@@ -470,11 +470,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else
                         {
-                            if (ParentChart.ChartType == scopeDisplayModes.scope)
+                            if (ParentChart.ChartType == scopeDisplayModes.XT)
                             {
                                 axis.ManualRange = range;
                             }
-                            else if (ParentChart.ChartType == scopeDisplayModes.xy)
+                            else if (ParentChart.ChartType == scopeDisplayModes.XY)
                             {
                                 axis.ManualRange = range;
                                 axis.Autoscale = false;
@@ -550,8 +550,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 if (this.live)
                 {
-                    if (this.parentChart.ChartType == scopeDisplayModes.display ||
-                        this.parentChart.ChartType == scopeDisplayModes.master)
+                    if (this.parentChart.ChartType == scopeDisplayModes.XT ||
+                        this.parentChart.ChartType == scopeDisplayModes.XT)
                     {
                         if (this.parentChart.IsMaster)
                         {
@@ -952,8 +952,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // A live display or master chart gets no mouse interaction. Otherwise the mode
                 // follows the same rules as in InitChart.
                 if (this.live
-                    && (this.parentChart.ChartType == scopeDisplayModes.display ||
-                    this.parentChart.ChartType == scopeDisplayModes.master))
+                    && (this.parentChart.ChartType == scopeDisplayModes.XT ||
+                    this.parentChart.ChartType == scopeDisplayModes.XT))
                 {
                     this.ActiveMouseMode = MouseModes.NONE;
                 }
@@ -965,8 +965,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             this.ActiveMouseMode = MouseModes.PANNING_XY;
                         else
                         {
-                            if (this.parentChart.ChartType == scopeDisplayModes.display ||
-                                this.parentChart.ChartType == scopeDisplayModes.master)
+                            if (this.parentChart.ChartType == scopeDisplayModes.XT ||
+                                this.parentChart.ChartType == scopeDisplayModes.XT)
                                 this.ActiveMouseMode = MouseModes.PANNING_Y;
                             else this.ActiveMouseMode = MouseModes.PANNING_XY;
                         }
@@ -1028,43 +1028,43 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 case MouseModes.CURSOR :
                     foreach (Chart c in parentChart.ChartControl.Charts)
                     {
-                        c.Canvas.DefaultMouseMode = MouseMode.Crosshair;
+                        c.Canvas.DefaultMouseMode = MouseMode.Cursor;
                     }
                     break;
                 case MouseModes.ZOOM_X :
                     foreach (Chart c in parentChart.ChartControl.Charts)
                     {
-                        c.Canvas.DefaultMouseMode = MouseMode.ZoomX;
+                        c.Canvas.DefaultMouseMode = MouseMode.ZoomHorizontalOnly;
                     }
                     break;
                 case MouseModes.ZOOM_XY:
                     foreach (Chart c in parentChart.ChartControl.Charts)
                     {
-                        c.Canvas.DefaultMouseMode = MouseMode.ZoomXY;
+                        c.Canvas.DefaultMouseMode = MouseMode.Zoom;
                     }
                     break;
                 case MouseModes.PANNING_X :
                     foreach (Chart c in parentChart.ChartControl.Charts)
                     {
-                        c.Canvas.DefaultMouseMode = MouseMode.PanningX;
+                        c.Canvas.DefaultMouseMode = MouseMode.PanningHorizontalOnly;
                     }
                     break;
                 case MouseModes.PANNING_XY :
                     foreach (Chart c in parentChart.ChartControl.Charts)
                     {
-                        c.Canvas.DefaultMouseMode = MouseMode.PanningXY;
+                        c.Canvas.DefaultMouseMode = MouseMode.Panning;
                     }
                     break;
                 case MouseModes.PANNING_Y :
                     foreach (Chart c in parentChart.ChartControl.Charts)
                     {
-						c.Canvas.DefaultMouseMode = MouseMode.PanningY;
+						c.Canvas.DefaultMouseMode = MouseMode.PanningVerticalOnly;
                     }
                     break;
                 case MouseModes.ZOOM_Y :
                     foreach (Chart c in parentChart.ChartControl.Charts)
                     {
-                        c.Canvas.DefaultMouseMode = MouseMode.ZoomY;
+                        c.Canvas.DefaultMouseMode = MouseMode.ZoomVerticalOnly;
                     }
                     break;
             }
@@ -1213,7 +1213,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     return;
                 }
 
-                if (parentChart.ParentScope.Operating.StopMode == StopMode.Condition &&
+                if (parentChart.ParentScope.Operating.StopMode == StopMode.AutoStop &&
                     parentChart.ParentScope.Operating.State != ScopeViewControlStates.REPLY)
                 {
                     // While a stop condition is set and the scope is not replaying, the width is
@@ -1269,15 +1269,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     {
                         // Display and master charts label their x axis from 0 to the width, so
                         // labels show time relative to the left edge.
-                        if ((this.ParentChart.ChartType == scopeDisplayModes.display ||
-                            this.ParentChart.ChartType == scopeDisplayModes.master))
+                        if ((this.ParentChart.ChartType == scopeDisplayModes.XT ||
+                            this.ParentChart.ChartType == scopeDisplayModes.XT))
                             c.XAxes[0].LabelRange = new ValueRange(
                                     (long)0, displayWidth);
                     }
                 }
 
                 // Before the DISPLAY state only the labels are updated, and no data is requested.
-                if (parentChart.ParentScope.State < ScopeViewControlStates.DISPLAY)
+                if (parentChart.ParentScope.State < ScopeViewControlStates.RUNNING)
                 {
                     return;
                 }
@@ -1320,14 +1320,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         DisplayWidth = parentChart.DisplayGroup.SetFrameWidthHistorical(displayWidth, chartResolution);
                         parentChart.DisplayGroupOverview.SetDisplayWidthHistorical(parentChart.ParentScope.Operating.RecordTime, chartResolution);
                     }
-                    else if (this.parentChart.ChartType == scopeDisplayModes.display 
-                        || this.parentChart.ChartType == scopeDisplayModes.master)
+                    else if (this.parentChart.ChartType == scopeDisplayModes.XT 
+                        || this.parentChart.ChartType == scopeDisplayModes.XT)
                     {
                         DisplayWidth = parentChart.DisplayGroup.SetDisplayWidth(displayWidth, chartResolution);
 
                         parentChart.DisplayGroupOverview.SetDisplayWidth(parentChart.ParentScope.Operating.RecordTime, chartResolution);
                     }
-                    else if (this.parentChart.ChartType == scopeDisplayModes.xy)
+                    else if (this.parentChart.ChartType == scopeDisplayModes.XY)
                     {
                         // The XY limit is MaxResolution times minRecordSampleTime, or
                         // MaxResolution times 10000 when no minimum sample time is known. Only a
@@ -1346,7 +1346,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                         parentChart.DisplayGroupOverview.SetDisplayWidth(parentChart.ParentScope.Operating.RecordTime, chartResolution);
                     }
-                    else if (this.parentChart.ChartType == scopeDisplayModes.scope)
+                    else if (this.parentChart.ChartType == scopeDisplayModes.XT)
                     {
                         DisplayWidth = parentChart.DisplayGroup.SetArrayDisplayWidth(displayWidth, chartResolution);
                     }
@@ -1454,11 +1454,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         private void Errorhandler(Exception err)
         {
             if (err is TwinCAT.Scope2.ScopeClient.ScopeClientException
-                && (err as TwinCAT.Scope2.ScopeClient.ScopeClientException).ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.CHANNEL_PLUGIN_MISSING)
+                && (err as TwinCAT.Scope2.ScopeClient.ScopeClientException).ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.ChannelInvalidOperation)
             {
                 // A missing channel plugin is reported with the quoted chart name as its text.
                 err = new TwinCAT.Scope2.ScopeClient.ScopeClientException(
-                    TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.CHANNEL_PLUGIN_MISSING,
+                    TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.ChannelInvalidOperation,
                     "\"" + this.parentChart.Name + "\"");
             }
 
@@ -1467,8 +1467,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
         private void InitChart(Chart c)
         {
-            if (this.ParentChart.ChartType == scopeDisplayModes.display
-                || this.ParentChart.ChartType == scopeDisplayModes.master)
+            if (this.ParentChart.ChartType == scopeDisplayModes.XT
+                || this.ParentChart.ChartType == scopeDisplayModes.XT)
             {
                 // Display, master and scope charts handle panning and zoom here rather than
                 // letting the chart move its axes itself.
@@ -1476,13 +1476,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 c.AutoZoom = false;
                 c.ScaleAfterZoom = true;
             }
-            else if (this.ParentChart.ChartType == scopeDisplayModes.display)
+            else if (this.ParentChart.ChartType == scopeDisplayModes.XT)
             {
                 c.AutoPanning = true;
                 c.AutoZoom = true;
                 c.ScaleAfterZoom = false;
             }
-            if (this.ParentChart.ChartType == scopeDisplayModes.scope)
+            if (this.ParentChart.ChartType == scopeDisplayModes.XT)
             {
                 c.AutoPanning = false;
                 c.AutoZoom = false;
@@ -1505,8 +1505,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 this.ActiveMouseMode = MouseModes.PANNING_XY;
             else
             {
-                if (parentChart.ChartType == scopeDisplayModes.display ||
-                   parentChart.ChartType == scopeDisplayModes.master)
+                if (parentChart.ChartType == scopeDisplayModes.XT ||
+                   parentChart.ChartType == scopeDisplayModes.XT)
                     this.ActiveMouseMode = MouseModes.PANNING_Y;
                 else
                     this.ActiveMouseMode = MouseModes.PANNING_XY;
@@ -1554,7 +1554,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // Server response failures go straight to the scope error handler. All other
                 // errors pass through Errorhandler.
                 if (err is TwinCAT.Scope2.ScopeClient.ScopeClientException
-                    && (err as TwinCAT.Scope2.ScopeClient.ScopeClientException).ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.SERVER_RESPONDS_FAILED)
+                    && (err as TwinCAT.Scope2.ScopeClient.ScopeClientException).ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.ServerResponseError)
                 {
                     this.ParentChart.ParentScope.Errorhandler(err, ErrorType.Error);
                 }
@@ -1582,7 +1582,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 if (displayWidth < parentChart.DisplayGroup.LiveMinimum)
                     DisplayWidth = parentChart.DisplayGroup.LiveMinimum;
 
-                if (parentChart.ChartType == scopeDisplayModes.scope)
+                if (parentChart.ChartType == scopeDisplayModes.XT)
                 {
                     if (displayWidth < parentChart.DisplayGroup.SampleWidth)
                         DisplayWidth = parentChart.DisplayGroup.SampleWidth;
@@ -1601,15 +1601,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // again during the start.
                     displayWidth = parentChart.DisplayGroup.SetFrameWidthHistorical(displayWidth, chartResolution);
                 }
-                else if (this.parentChart.ChartType == scopeDisplayModes.display
-                    || this.parentChart.ChartType == scopeDisplayModes.master)
+                else if (this.parentChart.ChartType == scopeDisplayModes.XT
+                    || this.parentChart.ChartType == scopeDisplayModes.XT)
                 {
                     parentChart.DisplayGroupOverview.SetDisplayWidth(parentChart.ParentScope.Operating.RecordTime, chartResolution);
                     displayWidth = parentChart.DisplayGroup.SetDisplayWidth(displayWidth, chartResolution);
                 }
-                else if (this.parentChart.ChartType == scopeDisplayModes.xy)
+                else if (this.parentChart.ChartType == scopeDisplayModes.XY)
                     displayWidth = parentChart.DisplayGroup.SetXYDisplayWidth(displayWidth, parentChart.MaxResolution);
-                else if (this.parentChart.ChartType == scopeDisplayModes.scope)
+                else if (this.parentChart.ChartType == scopeDisplayModes.XT)
                     displayWidth = parentChart.DisplayGroup.SetArrayDisplayWidth(displayWidth, chartResolution);
 
                 #endregion
@@ -1618,7 +1618,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // chart, of a master, or of its configured master chart. Every other chart starts
                 // its display group normally.
                 if (parentChart.IsMaster == false &&
-                    this.parentChart.ChartType == scopeDisplayModes.master)
+                    this.parentChart.ChartType == scopeDisplayModes.XT)
                 {
                     foreach (ScopeViewControlChart c in this.parentChart.ParentScope.Charts)
                     {
@@ -1637,9 +1637,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     // The overview is started only if it is not already live.
                     if ((parentChart.DisplayGroupOverview.Live == false)
-                        && (parentChart.ChartType == scopeDisplayModes.display
-                             || this.parentChart.ChartType == scopeDisplayModes.master
-                             || parentChart.ChartType == scopeDisplayModes.xy))
+                        && (parentChart.ChartType == scopeDisplayModes.XT
+                             || this.parentChart.ChartType == scopeDisplayModes.XT
+                             || parentChart.ChartType == scopeDisplayModes.XY))
                     {
                         parentChart.DisplayGroupOverview.StartDisplay();
                     }
@@ -1672,7 +1672,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // Any exception marks the start as failed, after it has been reported.
                 failed = true;
                 if (err is TwinCAT.Scope2.ScopeClient.ScopeClientException
-                    && (err as TwinCAT.Scope2.ScopeClient.ScopeClientException).ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.SERVER_RESPONDS_FAILED)
+                    && (err as TwinCAT.Scope2.ScopeClient.ScopeClientException).ErrorCode == TwinCAT.Scope2.ScopeClient.ScopeClientErrorCode.ServerResponseError)
                 {
                     this.ParentChart.ParentScope.Errorhandler(err, ErrorType.Error);
                 }
@@ -1714,7 +1714,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             try
             {
                 // Data is requested only once the scope has reached the DISPLAY state.
-                if (this.parentChart.ParentScope.State >= ScopeViewControlStates.DISPLAY)
+                if (this.parentChart.ParentScope.State >= ScopeViewControlStates.RUNNING)
                 {
                     if (parentChart.DisplayGroup != null)
                     {
@@ -1745,7 +1745,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // Goto proceeds for a stopped chart in state DISPLAY or later. It also proceeds
                 // for a non-master chart in overwrite mode, even while live; that chart is stopped
                 // before the jump and restarted afterwards.
-                if ((this.parentChart.ParentScope.State >= ScopeViewControlStates.DISPLAY 
+                if ((this.parentChart.ParentScope.State >= ScopeViewControlStates.RUNNING 
                     && this.live == false)
                     || (this.parentChart.IsMaster == false && this.parentChart.Style.DisplayOverwriteMode))
                 #endregion
@@ -1856,7 +1856,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             try
             {
-                if (this.parentChart.ParentScope.State < ScopeViewControlStates.DISPLAY ||
+                if (this.parentChart.ParentScope.State < ScopeViewControlStates.RUNNING ||
                     this.live)
                     return;
 
@@ -1890,7 +1890,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     }
                 }
 
-                if (direction == Direction.Right)
+                if (direction == Direction.Forward)
                 {
                     if (!this.parentChart.Style.DisplayOverwriteMode)
                     {

@@ -57,8 +57,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         private Size buttonSize = new Size(16, 16);
         private float toolStripFontSize;
         private float timeStripFontSize;
-        private ButtonsEnabled enabledButtons = ButtonsEnabled.DEFAULT_BUTTONS;
-        private TimesEnabled enabledTimeLabels = TimesEnabled.ALL_TIMES;
+        private ButtonsEnabled enabledButtons = ButtonsEnabled.All;
+        private TimesEnabled enabledTimeLabels = TimesEnabled.All;
         private bool showName;
         private bool visibleOverview;
         private bool dataPointToolTip;
@@ -184,7 +184,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 this.parentChart.ChartControl.BackColor = this.borderColor;
                 this.parentChart.ChartControl.TitleLabel.Enabled = this.showName;
                 // XtY charts keep their own title colour; others take the X axis colour.
-                if (this.parentChart.ChartType != scopeDisplayModes.XtY) {
+                if (this.parentChart.ChartType != scopeDisplayModes.XYZ) {
                     this.parentChart.ChartControl.TitleLabel.Color = this.parentChart.XAxis.Style.Color;
                 }
                 this.parentChart.ChartControl.TitleLabel.Text = this.parentChart.Title;

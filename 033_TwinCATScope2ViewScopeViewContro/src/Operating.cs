@@ -70,7 +70,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         private ScopeStopAutoSave scopeStopAutoSave;
         private bool restartRecord;
 
-        private GraphicLibrary useGraphic;
+        private Communications.GraphicLibrary useGraphic;
         private string clientName;
         /// <summary>
         /// DetachClient fills this list and AttachClientIntern consumes it. Connect, StopRecord in
@@ -333,7 +333,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // The license check runs before the comparison, so it also runs when the value
                 // does not change. It is skipped while there is no parent.
                 if (parentScope != null)
-                    parentScope.ValidateFeature("Change StopMode", Scope2ProductLevel.Function, Scope2ProductLevel.Standard, Scope2ProductLevel.Professional, Scope2ProductLevel.Generator, Scope2ProductLevel.Enterprise);
+                    parentScope.ValidateFeature("Change StopMode", Scope2ProductLevel.BASE, Scope2ProductLevel.BASE, Scope2ProductLevel.PROFESSIONAL, Scope2ProductLevel.PROFESSIONAL, Scope2ProductLevel.ULTIMATE);
                 if (stopMode != value)
                 {
                     stopMode = value;
@@ -558,7 +558,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
         }
 
-        public GraphicLibrary UseGraphic
+        public Communications.GraphicLibrary UseGraphic
         {
             get { return this.useGraphic; }
             set
@@ -648,7 +648,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     bool hasTrigger = false;
                     foreach (ScopeViewControlTriggerGroup group in parentScope.TriggerModule.TriggerGroups)
                     {
-                        if (group.Enabled && group.TriggerAction == TriggerEventAction.Halt)
+                        if (group.Enabled && group.TriggerAction == TriggerEventAction.STOP_RECORD)
                             hasTrigger = true;
                     }
                     if (hasTrigger == false)
@@ -791,16 +791,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         ScopeClientException scexc = (ScopeClientException)exc;
                         switch (scexc.ErrorCode)
                         {
-                            case ScopeClientErrorCode.TargetConnectionError:
+                            case ScopeClientErrorCode.ConnectServerFailed:
                                 ScopeClientException scInnerexc;
                                 if (scexc.InnerException != null && scexc.InnerException is ScopeClientException)
                                 {
                                     scInnerexc = (ScopeClientException)scexc.InnerException;
-                                    if (scInnerexc.ErrorCode == ScopeClientErrorCode.ScopeServerNotFound_ADSError)
+                                    if (scInnerexc.ErrorCode == ScopeClientErrorCode.ScopeServerNotFound)
                                     {
                                         bVersionDependentServerNotFound1 = true;
                                     }
-                                    else if (scInnerexc.ErrorCode == ScopeClientErrorCode.LocalServerNotFound)
+                                    else if (scInnerexc.ErrorCode == ScopeClientErrorCode.LocalScopeServerNotFound)
                                     {
                                         // 64bits / .NET doesn't handle 32bits registryentrys
                                         bVersionDependentServerNotFound2 = true;
@@ -818,7 +818,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                 break;
                             // This error is reported and the connection dropped without
                             // rethrowing, so the outer handler does not report it again.
-                            case ScopeClientErrorCode.CouldntDeleteFromAttachFile:
+                            case ScopeClientErrorCode.SaveDataError:
                                 parentScope.Errorhandler(exc, ErrorType.Error);
                                 DisConnect(true); 
                                 return;
@@ -872,9 +872,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                             // which then takes the remote path. Other inner codes
                                             // are retried too. Errors without an inner
                                             // ScopeClientException go to the outer catch.
-                                            if (((ScopeClientException)((ScopeClientException)exc).InnerException).ErrorCode != ScopeClientErrorCode.ScopeServerNotFound_ADSError)
+                                            if (((ScopeClientException)((ScopeClientException)exc).InnerException).ErrorCode != ScopeClientErrorCode.ScopeServerNotFound)
                                             {
-                                                if (((ScopeClientException)((ScopeClientException)exc).InnerException).ErrorCode == ScopeClientErrorCode.LocalServerNotFound)
+                                                if (((ScopeClientException)((ScopeClientException)exc).InnerException).ErrorCode == ScopeClientErrorCode.LocalScopeServerNotFound)
                                                 {
                                                     DisConnect(true);
                                                     Connect();
@@ -925,7 +925,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                             // repeated. A different target restarts Connect so
                                             // that target is handled next. Any other error is
                                             // thrown.
-                                            if (((ScopeClientException)((ScopeClientException)exc).InnerException).ErrorCode == ScopeClientErrorCode.LocalServerNotFound)
+                                            if (((ScopeClientException)((ScopeClientException)exc).InnerException).ErrorCode == ScopeClientErrorCode.LocalScopeServerNotFound)
                                             {
                                                 if (((AmsNetId)((ScopeClientException)((ScopeClientException)exc).InnerException).Tag) != remoteAMSnetID)
                                                 {
@@ -974,8 +974,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // Connect again and warn about the outcome. Success is judged by State >=
                     // CONNECTED, which relies on the order of the state values. A repeated failure
                     // of this kind recurses again.
-                    if ((exception.ErrorCode == ScopeClientErrorCode.CommunicatorEndEOF) ||
-                            (exception.ErrorCode == ScopeClientErrorCode.CommunicatorCommandFailed))
+                    if ((exception.ErrorCode == ScopeClientErrorCode.TimeoutOnReceive) ||
+                            (exception.ErrorCode == ScopeClientErrorCode.ServerWrongResponse))
                     {
                         if (State == ScopeViewControlStates.CONNECTED)
                         {
@@ -1002,7 +1002,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 }
                 catch (ScopeClientException exception)
                 {
-                    if (exception.ErrorCode == ScopeClientErrorCode.TargetConnectionErrorBaseContextNotSupported)
+                    if (exception.ErrorCode == ScopeClientErrorCode.ChannelInvalidSampleTime)
                     {
                         bool retry = false;
                         foreach (ScopeViewControlChannel channel in parentScope.EnabledChannels)
@@ -1032,7 +1032,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         return;
                     }
-                    else if (exception.ErrorCode == ScopeClientErrorCode.TargetConnectionErrorOpcSampleTimeNotSupported)
+                    else if (exception.ErrorCode == ScopeClientErrorCode.OpcWrongRevisedSampleTime)
                     {
                         // The Tag carries the server's revised sample time in milliseconds and the
                         // description of the channel it refers to.
@@ -1328,19 +1328,19 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 switch (channel.Acquisition.DataAccess.Source)
                 {
-                    case DataAccessMode.SourceType.Symbol:
+                    case DataAccessMode.SourceType.TwinCAT:
                         containsSymbol = true;
                         break;
-                    case DataAccessMode.SourceType.Mqtt:
+                    case DataAccessMode.SourceType.Stream:
                         containsMqtt = true;
                         break;
-                    case DataAccessMode.SourceType.Iot:
+                    case DataAccessMode.SourceType.File:
                         containsIoT = true;
                         break;
-                    case DataAccessMode.SourceType.CommandOutput:
+                    case DataAccessMode.SourceType.Analytics:
                         containsCommandOutput = true;
                         break;
-                    case DataAccessMode.SourceType.OpcUa:
+                    case DataAccessMode.SourceType.OpcUaServer:
                         containsOpcUa = true;
                         break;
                     default:
@@ -1888,7 +1888,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     //set displayposition to current endtime for running records
                     //or restarts charts that was in realtime mode and that should auto start for
                     //finished records when attaching a server with already collected data
-                    if (parentScope.ScopeClient.State == ScopeClientStates.Recording)
+                    if (parentScope.ScopeClient.State == ScopeClientStates.RECORD)
                     {
                         // For a running record, only charts set to start on record restart their
                         // display. A finished record is shown at its end. Example: EndTime
@@ -2288,10 +2288,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     if (exc is ScopeClientException)
                     {
                         ScopeClientException scexc = (ScopeClientException)exc;
-                        if (scexc.ErrorCode == ScopeClientErrorCode.TargetConnectionError)
+                        if (scexc.ErrorCode == ScopeClientErrorCode.ConnectServerFailed)
                         {
                             if (scexc.InnerException != null &&
-                                ((ScopeClientException)scexc.InnerException).ErrorCode == ScopeClientErrorCode.ScopeServerNotFound_ADSError)
+                                ((ScopeClientException)scexc.InnerException).ErrorCode == ScopeClientErrorCode.ScopeServerNotFound)
                             {
                                 if (!StartLocalServer())
                                     throw;
@@ -2316,9 +2316,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                             if (((ScopeClientException)exc2).InnerException is ScopeClientException)
                                             {
                                                 if (((ScopeClientException)((ScopeClientException)exc2).InnerException).ErrorCode !=
-                                                        ScopeClientErrorCode.ScopeServerNotFound_ADSError)
+                                                        ScopeClientErrorCode.ScopeServerNotFound)
                                                 {
-                                                    if (((ScopeClientException)((ScopeClientException)exc2).InnerException).ErrorCode == ScopeClientErrorCode.LocalServerNotFound)
+                                                    if (((ScopeClientException)((ScopeClientException)exc2).InnerException).ErrorCode == ScopeClientErrorCode.LocalScopeServerNotFound)
                                                     {
                                                         DisConnect(true);
                                                         Connect();
@@ -2608,45 +2608,45 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     return false;
                 case ExportFormat.CSV:
                     featureName = "CSV-Export";
-                    productLevel.Add(Scope2ProductLevel.Professional);
-                    productLevel.Add(Scope2ProductLevel.Generator);
-                    productLevel.Add(Scope2ProductLevel.Enterprise);
-                    productLevel.Add(Scope2ProductLevel.IotLight);
-                    productLevel.Add(Scope2ProductLevel.IotPro);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
                     break;
                 case ExportFormat.TDMS:
                     featureName = "TDMS-Export";
-                    productLevel.Add(Scope2ProductLevel.Enterprise);
-                    productLevel.Add(Scope2ProductLevel.IotLight);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
                     break;
                 case ExportFormat.DAT:
                     featureName = "DAT-Export";
-                    productLevel.Add(Scope2ProductLevel.Enterprise);
-                    productLevel.Add(Scope2ProductLevel.IotLight);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
                     break;
                 case ExportFormat.BIN:
                     featureName = "BIN-Export";
-                    productLevel.Add(Scope2ProductLevel.Professional);
-                    productLevel.Add(Scope2ProductLevel.Generator);
-                    productLevel.Add(Scope2ProductLevel.Enterprise);
-                    productLevel.Add(Scope2ProductLevel.IotLight);
-                    productLevel.Add(Scope2ProductLevel.IotPro);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
                     break;
                 case ExportFormat.SVD:
                     featureName = "SVD-Export";
-                    productLevel.Add(Scope2ProductLevel.Professional);
-                    productLevel.Add(Scope2ProductLevel.Generator);
-                    productLevel.Add(Scope2ProductLevel.Enterprise);
-                    productLevel.Add(Scope2ProductLevel.IotLight);
-                    productLevel.Add(Scope2ProductLevel.IotPro);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
                     break;
-                case ExportFormat.EventBased:
+                case ExportFormat.Event:
                     featureName = "Event-Export";
-                    productLevel.Add(Scope2ProductLevel.Professional);
-                    productLevel.Add(Scope2ProductLevel.Generator);
-                    productLevel.Add(Scope2ProductLevel.Enterprise);
-                    productLevel.Add(Scope2ProductLevel.IotLight);
-                    productLevel.Add(Scope2ProductLevel.IotPro);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
+                    productLevel.Add(Scope2ProductLevel.PROFESSIONAL);
+                    productLevel.Add(Scope2ProductLevel.ULTIMATE);
                     break;
                 default:
                     break;
@@ -2672,15 +2672,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             switch (e.ErrorType)
             {
-                case TwinCAT.Scope2.Communications.ErrorType.Error:
+                case TwinCAT.Scope2.Communications.ErrorType.InternalErrors:
                     parentScope.Errorhandler(e.Exception, ErrorType.Error);
                     e.Handled = true;
                     break;
-                case TwinCAT.Scope2.Communications.ErrorType.Warning:
+                case TwinCAT.Scope2.Communications.ErrorType.ExternalErrors:
                     parentScope.Warninghandler(e.Exception.Message);
                     e.Handled = true;
                     break;
-                case TwinCAT.Scope2.Communications.ErrorType.Information:
+                case TwinCAT.Scope2.Communications.ErrorType.OperationalErrors:
                     parentScope.Informationhandler(e.Exception.Message);
                     e.Handled = true;
                     break;

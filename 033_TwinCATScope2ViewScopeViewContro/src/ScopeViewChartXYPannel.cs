@@ -31,18 +31,18 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 		{
 			// Display, scroll and go-to items need both their flag bit and a master chart; on a
 			// non-master chart they stay hidden even when the flag is set.
-			startDisplayButton.Visible	= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.StartDisplay) == (int)ScopeViewControlChart.ChartPannelButtons.StartDisplay) && ParentChart.IsMaster;
-			stopDisplayButton.Visible	= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.StopDisplay) == (int)ScopeViewControlChart.ChartPannelButtons.StopDisplay) && ParentChart.IsMaster;
-			toolStripSeparator1.Visible	= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.StartStopSeparator1) == (int)ScopeViewControlChart.ChartPannelButtons.StartStopSeparator1) && ParentChart.IsMaster;
-			displayWidthTextBox.Visible = (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.DisplayWidth) == (int)ScopeViewControlChart.ChartPannelButtons.DisplayWidth) && ParentChart.IsMaster;
-			toolStripSeparator2.Visible = (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.Separator2) == (int)ScopeViewControlChart.ChartPannelButtons.Separator2) && ParentChart.IsMaster;
-			scrollBigLeftButton.Visible = (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.ScrollBigLeft) == (int)ScopeViewControlChart.ChartPannelButtons.ScrollBigLeft) && ParentChart.IsMaster;
-			ScrollSmallLeftButton.Visible = (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.ScrollSmallLeft) == (int)ScopeViewControlChart.ChartPannelButtons.ScrollSmallLeft) && ParentChart.IsMaster;
-			scrollSmallRightButton.Visible = (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.ScrollSmallRight) == (int)ScopeViewControlChart.ChartPannelButtons.ScrollSmallRight) && ParentChart.IsMaster;
-			scrollBigRightButton.Visible= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.ScrollBigRight) == (int)ScopeViewControlChart.ChartPannelButtons.ScrollBigRight) && ParentChart.IsMaster;
-			toolStripSeparator3.Visible	= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.Separator3) == (int)ScopeViewControlChart.ChartPannelButtons.Separator3) && ParentChart.IsMaster;
-			GoToTextBox.Visible			= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.GoTo) == (int)ScopeViewControlChart.ChartPannelButtons.GoTo) && ParentChart.IsMaster;
-			toolStripSeparator4.Visible	= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.Separator4) == (int)ScopeViewControlChart.ChartPannelButtons.Separator4) && ParentChart.IsMaster;
+			startDisplayButton.Visible	= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.RunButton) == (int)Communications.ButtonsEnabled.RunButton) && ParentChart.IsMaster;
+			stopDisplayButton.Visible	= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.PauseButton) == (int)Communications.ButtonsEnabled.PauseButton) && ParentChart.IsMaster;
+			toolStripSeparator1.Visible	= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.Splitter1) == (int)Communications.ButtonsEnabled.Splitter1) && ParentChart.IsMaster;
+			displayWidthTextBox.Visible = (((int)EnabledButtons & (int)Communications.ButtonsEnabled.DisplaywidthTextBox) == (int)Communications.ButtonsEnabled.DisplaywidthTextBox) && ParentChart.IsMaster;
+			toolStripSeparator2.Visible = (((int)EnabledButtons & (int)Communications.ButtonsEnabled.Splitter2) == (int)Communications.ButtonsEnabled.Splitter2) && ParentChart.IsMaster;
+			scrollBigLeftButton.Visible = (((int)EnabledButtons & (int)Communications.ButtonsEnabled.ScrollBackBig) == (int)Communications.ButtonsEnabled.ScrollBackBig) && ParentChart.IsMaster;
+			ScrollSmallLeftButton.Visible = (((int)EnabledButtons & (int)Communications.ButtonsEnabled.ScrollBackSmall) == (int)Communications.ButtonsEnabled.ScrollBackSmall) && ParentChart.IsMaster;
+			scrollSmallRightButton.Visible = (((int)EnabledButtons & (int)Communications.ButtonsEnabled.ScrollForwardSmall) == (int)Communications.ButtonsEnabled.ScrollForwardSmall) && ParentChart.IsMaster;
+			scrollBigRightButton.Visible= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.ScrollForwardBig) == (int)Communications.ButtonsEnabled.ScrollForwardBig) && ParentChart.IsMaster;
+			toolStripSeparator3.Visible	= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.Splitter3) == (int)Communications.ButtonsEnabled.Splitter3) && ParentChart.IsMaster;
+			GoToTextBox.Visible			= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.PositionTextBox) == (int)Communications.ButtonsEnabled.PositionTextBox) && ParentChart.IsMaster;
+			toolStripSeparator4.Visible	= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.Splitter4) == (int)Communications.ButtonsEnabled.Splitter4) && ParentChart.IsMaster;
 			undoButton.Visible			= false;
 			redoButton.Visible			= false;
 			toolStripSeparator5.Visible	= false;
@@ -50,16 +50,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 			panModeButton.Visible					= false;
 			// Unlike the display and scroll items, the XY pan, XY zoom, rescale and overview
 			// buttons ignore IsMaster and follow their flag alone.
-			panModeXYButton.Visible					= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.PanModeButton) == (int)ScopeViewControlChart.ChartPannelButtons.PanModeButton);
+			panModeXYButton.Visible					= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.PanXYButton) == (int)Communications.ButtonsEnabled.PanXYButton);
 			zoomModeButton.Visible					= false;
-			zoomModeXYButton.Visible				= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.ZoomModeButton) == (int)ScopeViewControlChart.ChartPannelButtons.ZoomModeButton);
-			toolStripButtonRescale.Visible			= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.RescaleButton) == (int)ScopeViewControlChart.ChartPannelButtons.RescaleButton);
-			toolStripButton_ZoomMaxOut.Visible		= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.ZoomMaxOutButton) == (int)ScopeViewControlChart.ChartPannelButtons.ZoomMaxOutButton) && ParentChart.IsMaster;
-			toolStripButtonOverview.Visible			= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.OverviewButton) == (int)ScopeViewControlChart.ChartPannelButtons.OverviewButton);
+			zoomModeXYButton.Visible				= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.ZoomXYButton) == (int)Communications.ButtonsEnabled.ZoomXYButton);
+			toolStripButtonRescale.Visible			= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.UnzoomButton) == (int)Communications.ButtonsEnabled.UnzoomButton);
+			toolStripButton_ZoomMaxOut.Visible		= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.ZoomOutMaxButton) == (int)Communications.ButtonsEnabled.ZoomOutMaxButton) && ParentChart.IsMaster;
+			toolStripButtonOverview.Visible			= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.OverviewButton) == (int)Communications.ButtonsEnabled.OverviewButton);
 			// The inverse rule applies here: the separator and master label show only on a
 			// non-master chart, so a master chart never shows them.
-			toolStripSeparator12.Visible			= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.Separator12) == (int)ScopeViewControlChart.ChartPannelButtons.Separator12) && !ParentChart.IsMaster;
-			lMaster.Visible							= (((int)EnabledButtons & (int)ScopeViewControlChart.ChartPannelButtons.LabelMaster) == (int)ScopeViewControlChart.ChartPannelButtons.LabelMaster) && !ParentChart.IsMaster;
+			toolStripSeparator12.Visible			= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.Splitter6) == (int)Communications.ButtonsEnabled.Splitter6) && !ParentChart.IsMaster;
+			lMaster.Visible							= (((int)EnabledButtons & (int)Communications.ButtonsEnabled.MasterLabel) == (int)Communications.ButtonsEnabled.MasterLabel) && !ParentChart.IsMaster;
 			yPanModeButton.Visible					= false;
 			yZoomModeButton.Visible					= false;
 			// Runs only after every Visible value is set, so anything reacting to the event sees

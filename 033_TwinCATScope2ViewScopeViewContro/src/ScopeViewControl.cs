@@ -21,6 +21,7 @@ using TD.SandDock;
 using TD.SandDock.Rendering;
 using System.Reflection;
 using System.Diagnostics;
+using TwinCAT.Scope2.Communications.TargetDefinitions;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 	[Serializable()]
@@ -34,8 +35,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
         /// <summary>
         /// Computed once by SetProductLevel and shared by every instance in the process.
         /// </summary>
-        internal static Iteration ApplicationIteration = Iteration.Undefined;
-        internal static Iteration TwinCATIteration = Iteration.Undefined;
+        internal static Iteration ApplicationIteration = Iteration.NONE;
+        internal static Iteration TwinCATIteration = Iteration.NONE;
 
         private static ApplicationInfoService applicationInfoService;
 
@@ -426,7 +427,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
         /// </summary>
         [XmlIgnore()]
         [Obsolete("Please use ScopeViewControl.Operating.GraphicLibrary instead.", false)]
-        public GraphicLibrary UseGraphic
+        public Communications.GraphicLibrary UseGraphic
         {
             get
             {
@@ -574,7 +575,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 				SuppressMessagesChanged(this, EventArgs.Empty);
 		}
 
-		ScopeViewDetailLevel viewDetailLevel = ScopeViewDetailLevel.undefined;
+		ScopeViewDetailLevel viewDetailLevel = ScopeViewDetailLevel.Default;
 		public ScopeViewDetailLevel ViewDetailLevel {
 			get { return this.viewDetailLevel; }
 			set {
@@ -910,33 +911,33 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
             // The iterations are static and computed once per process. Assembly build numbers map
             // to ranges, for example 3105 → TCV3_1. Anything outside 2200–3199 counts as
             // VisualStudio. TwinCAT major 2 → TCV2_7; otherwise the minor version decides.
-            if (ApplicationIteration == Iteration.Undefined) {
+            if (ApplicationIteration == Iteration.NONE) {
                 System.Reflection.AssemblyName assemblyName = Assembly.GetAssembly(this.GetType()).GetName();
-                ApplicationIteration = Iteration.Undefined;
+                ApplicationIteration = Iteration.NONE;
                 if (assemblyName.Version.Build >= 2200 && assemblyName.Version.Build < 3000) {
-                    ApplicationIteration = Iteration.TCV2_7;
+                    ApplicationIteration = Iteration.TC2;
                 }
                 else if (assemblyName.Version.Build >= 3000 && assemblyName.Version.Build < 3100) {
-                    ApplicationIteration = Iteration.TCV3_0;
+                    ApplicationIteration = Iteration.TC30;
                 }
                 else if (assemblyName.Version.Build >= 3100 && assemblyName.Version.Build < 3200) {
-                    ApplicationIteration = Iteration.TCV3_1;
+                    ApplicationIteration = Iteration.TC31;
                 }
                 else {
-                    ApplicationIteration = Iteration.VisualStudio;
+                    ApplicationIteration = Iteration.TC32;
                 }
                 applicationInfoService = PlugInFramework.SingletonPlugIn<ApplicationInfoService>.Instance;
                 if (applicationInfoService.TwinCATVersion.Major == 2) {
-                    TwinCATIteration = Iteration.TCV2_7;
+                    TwinCATIteration = Iteration.TC2;
                 }
                 else if (applicationInfoService.TwinCATVersion.Minor == 0) {
-                    TwinCATIteration = Iteration.TCV3_0;
+                    TwinCATIteration = Iteration.TC30;
                 }
                 else if (applicationInfoService.TwinCATVersion.Minor == 1) {
-                    TwinCATIteration = Iteration.TCV3_1;
+                    TwinCATIteration = Iteration.TC31;
                 }
                 else {
-                    TwinCATIteration = Iteration.VisualStudio;
+                    TwinCATIteration = Iteration.TC32;
                 }
             }            
             productLevel = Scope2ProductLevel.UNDEFINED;
@@ -952,43 +953,43 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 
             // A TCV2_7 build running on TwinCAT 3 inside a full scope knows only two results:
             // NOå_LICENSE or PROFESSIONAL_LICENSE.
-            if ((ApplicationIteration == Iteration.TCV2_7) && (TwinCATIteration >= Iteration.TCV3_0) && (this.isFullScopeChild)) {
-                this.productLevel = Scope2ProductLevel.NOå_LICENSE;
+            if ((ApplicationIteration == Iteration.TC2) && (TwinCATIteration >= Iteration.TC30) && (this.isFullScopeChild)) {
+                this.productLevel = Scope2ProductLevel.NONE;
                 if (PlugInFramework.SingletonPlugIn<LicenseService>.Instance.IsProductLicensed)
-                    this.productLevel = Scope2ProductLevel.PROFESSIONAL_LICENSE;
+                    this.productLevel = Scope2ProductLevel.LICENSED;
                 
             }
-			else if (TwinCATIteration == Iteration.TCV2_7) {
+			else if (TwinCATIteration == Iteration.TC2) {
 				// 1. FullScope: DemoLicense (ja/nein)
 				if (this.isFullScopeChild) {
 					if (PlugInFramework.SingletonPlugIn<LicenseService>.Instance.IsDemoLicensed) {
 						// --> DemoLicense
 						if (PlugInFramework.SingletonPlugIn<LicenseService>.Instance.IsTimeOut) {
-							this.productLevel = Scope2ProductLevel.TIMEOUT_DEMO_LICENSE;
+							this.productLevel = Scope2ProductLevel.EXPIREDDEMO;
 						}
 						else {
-							this.productLevel = Scope2ProductLevel.DEMO_LICENSE;
+							this.productLevel = Scope2ProductLevel.DEMO;
 						}
 					}
 						// normal license
 					else if (PlugInFramework.SingletonPlugIn<LicenseService>.Instance.IsProductLicensed) {
-						this.productLevel = Scope2ProductLevel.PROFESSIONAL_LICENSE;
+						this.productLevel = Scope2ProductLevel.LICENSED;
 					}
 					else {
-						this.productLevel = Scope2ProductLevel.NOå_LICENSE;
+						this.productLevel = Scope2ProductLevel.NONE;
 					}
 				}
 					// 2. eingebettete Version
 					// check für SW-TE1302-Fullversion
 				else {					
 					if (PlugInFramework.SingletonPlugIn<LicenseService>.Instance.TryCheckRequiredSubLicense(LicenseType.AutomationInterface, 844, Scope2ViewProductName, true, ref licenseType)) {
-						this.productLevel = Scope2ProductLevel.PROFESSIONAL_LICENSE;
+						this.productLevel = Scope2ProductLevel.LICENSED;
 					}
 					else if (PlugInFramework.SingletonPlugIn<LicenseService>.Instance.TryCheckRequiredSubLicense(LicenseType.Runtime, 844, Scope2ViewProductName, true, ref licenseType)) {
-						this.productLevel = Scope2ProductLevel.DEMO_LICENSE;
+						this.productLevel = Scope2ProductLevel.DEMO;
 					}
 					else {
-						this.productLevel = Scope2ProductLevel.TIMEOUT_DEMO_LICENSE;
+						this.productLevel = Scope2ProductLevel.EXPIREDDEMO;
 					}
 				}
 			}
@@ -1006,7 +1007,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 					this.productLevel = Scope2ProductLevel.UNDEFINED;
                 else if (licenseSrv.LicenseInfos[1].IsValid) {
                     if (licenseSrv.LicenseInfos[1].Level == 596) { //TE1302
-						this.productLevel = Scope2ProductLevel.PAKET;
+						this.productLevel = Scope2ProductLevel.PROFESSIONAL_TRIAL;
                     }
                     else {
 						this.productLevel = Scope2ProductLevel.BASE;
@@ -1014,23 +1015,23 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                 }
                 else if (licenseSrv.LicenseInfos[0].IsValid) {
                     if (licenseSrv.LicenseInfos[0].Level == 596) {
-						this.productLevel = Scope2ProductLevel.PRO_SINGLE;
+						this.productLevel = Scope2ProductLevel.PROFESSIONAL;
                     }
                     else {
-						this.productLevel = Scope2ProductLevel.PRO_PAKET;
+						this.productLevel = Scope2ProductLevel.ULTIMATE;
                     }
                 }
                 else
-					this.productLevel = Scope2ProductLevel.NOå_LICENSE;
+					this.productLevel = Scope2ProductLevel.NONE;
 
             }
 
 			//Hack, there is no TwinCAT License yet (Testing with TwinCAT 4026.1, Productversion 3.4.0.44)
 			if (System.Windows.Forms.Application.CompanyName == "Privalix Automation GmbH @Verl")
-				this.productLevel = Scope2ProductLevel.PRO_PAKET;
+				this.productLevel = Scope2ProductLevel.ULTIMATE;
 
 			if (AppDomain.CurrentDomain.FriendlyName.Contains("UnitTestAdapter: Running test"))
-				this.productLevel = Scope2ProductLevel.PRO_PAKET;
+				this.productLevel = Scope2ProductLevel.ULTIMATE;
 
 			// NOå_LICENSE is a valid result and passes this check. Only a level that no branch
 			// could determine throws.
@@ -1170,7 +1171,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
             // Capacity is reset to 200 on every call, then raised above the current count if
             // needed. Example: 250 existing release infos give 200 + 250 = 450.
             group.ReleaseInfoCapacity = 200;
-            group.TriggerAction = TriggerEventAction.ReplyAction;
+            group.TriggerAction = TriggerEventAction.NONE;
             if (group.ReleaseInfoCapacity < group.ReleaseInfos.Count()) {
                 group.ReleaseInfoCapacity = group.ReleaseInfoCapacity + group.ReleaseInfos.Count();
             }
@@ -1187,7 +1188,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
             {
                 group = triggerModule.NewTriggerGroup(true);
                 group.Title = "Analytics - " + name;
-                group.Category = TriggerCategory.Image;
+                group.Category = TriggerCategory.CustomPicture;
                 group.CategoryContentValue = Path.Combine(SystemEnvironment.GetTc3ScopeFunctionFolder(), "Images", name + ".png");
                 group.Color = Color.DarkGray;
             }
@@ -1199,7 +1200,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                 // A client is disposed only when it is unconnected and not saving. A client that
                 // is still saving is left running, and a fresh client is created next to it by the
                 // check below.
-                if (ScopeClient != null && ScopeClient.State == ScopeClientStates.Unconnected && !ScopeClient.IsSaving) {
+                if (ScopeClient != null && ScopeClient.State == ScopeClientStates.INVALID && !ScopeClient.IsSaving) {
 					ScopeClient.Dispose();
 					ScopeClient = null;
 				}
@@ -1277,13 +1278,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			// for TwinCAT 3. Names are joined without a separator, for example
 			// 'PRO_SINGLE''PRO_PAKET'.
 			foreach(Scope2ProductLevel lvl in requiredLevel) {
-                if (licenseIteration <= Iteration.TCV2_7) {
-                    if (lvl <= Scope2ProductLevel.PROFESSIONAL_LICENSE) {
+                if (licenseIteration <= Iteration.TC2) {
+                    if (lvl <= Scope2ProductLevel.LICENSED) {
                         required += string.Format("'{0}'", lvl);
                     }
                 }
-                if (licenseIteration >= Iteration.TCV3_0) {
-                    if (lvl >= Scope2ProductLevel.NOå_LICENSE) {
+                if (licenseIteration >= Iteration.TC30) {
+                    if (lvl >= Scope2ProductLevel.NONE) {
                         required += string.Format("'{0}'", lvl);
                     }
                 }
@@ -1306,7 +1307,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                 productLevel = Scope2ProductLevel.UNDEFINED;
             else if (licenseSrv.LicenseInfos[1].IsValid) {
                 if (licenseSrv.LicenseInfos[1].Level == 596) { //TE1302
-                    productLevel = Scope2ProductLevel.PAKET;
+                    productLevel = Scope2ProductLevel.PROFESSIONAL_TRIAL;
                 }
                 else {
                     productLevel = Scope2ProductLevel.BASE;
@@ -1314,19 +1315,19 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
             }
             else if (licenseSrv.LicenseInfos[0].IsValid) {
                 if (licenseSrv.LicenseInfos[0].Level == 596) {
-                    productLevel = Scope2ProductLevel.PRO_SINGLE;
+                    productLevel = Scope2ProductLevel.PROFESSIONAL;
                 }
                 else {
-                    productLevel = Scope2ProductLevel.PRO_PAKET;
+                    productLevel = Scope2ProductLevel.ULTIMATE;
                 }
             }
             else
-                productLevel = Scope2ProductLevel.NOå_LICENSE;
+                productLevel = Scope2ProductLevel.NONE;
             //Hack, there is no TwinCAT License yet (Testing with TwinCAT 4026.1, Productversion 3.4.0.44)
             // Also used for Unit-Tests in TwinCAT Scope VS-Plugin
             if (System.Windows.Forms.Application.CompanyName == "Privalix Automation GmbH @Verl" ||
                 AppDomain.CurrentDomain.FriendlyName.Contains("UnitTestAdapter: Running test")) {
-                productLevel = Scope2ProductLevel.PRO_PAKET;
+                productLevel = Scope2ProductLevel.ULTIMATE;
             }
             if (productLevel == Scope2ProductLevel.UNDEFINED) {
                 throw new ScopeUnkownProductVersionException();
@@ -1340,7 +1341,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
         /// </summary>
         public static bool HasRequiredProductLevel() {
             // Only PRO_PAKET counts. GetCurrentProductLevel may throw instead of returning false.
-            if (GetCurrentProductLevel() != Scope2ProductLevel.PRO_PAKET) {
+            if (GetCurrentProductLevel() != Scope2ProductLevel.ULTIMATE) {
                 return false;
             }
             return true;
@@ -1363,40 +1364,40 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			this.ValidateContolIntegration();
 			if(this.operating.RecordTime > 3600L * 10000000) { // 1 Stunde == 36000000000 Ticks
 				this.ValidateFeature("Long term records (>60min)", new Scope2ProductLevel[]{
-																														  Scope2ProductLevel.TIMEOUT_DEMO_LICENSE,
-																														  Scope2ProductLevel.DEMO_LICENSE,
-                                                                                                                          Scope2ProductLevel.PROFESSIONAL_LICENSE,
-																														  Scope2ProductLevel.PRO_PAKET
+																														  Scope2ProductLevel.EXPIREDDEMO,
+																														  Scope2ProductLevel.DEMO,
+                                                                                                                          Scope2ProductLevel.LICENSED,
+																														  Scope2ProductLevel.ULTIMATE
 																													  });
 			}
 
 			if (this.operating.ScopeStopAutoSave.UseAutoSave) {
-				this.ValidateFeature("Use AutoStopSave", new Scope2ProductLevel[]{ Scope2ProductLevel.TIMEOUT_DEMO_LICENSE,
-																				   Scope2ProductLevel.DEMO_LICENSE,
-                                                                                   Scope2ProductLevel.PROFESSIONAL_LICENSE,
-																				   Scope2ProductLevel.PRO_SINGLE,
-																				   Scope2ProductLevel.PRO_PAKET
+				this.ValidateFeature("Use AutoStopSave", new Scope2ProductLevel[]{ Scope2ProductLevel.EXPIREDDEMO,
+																				   Scope2ProductLevel.DEMO,
+                                                                                   Scope2ProductLevel.LICENSED,
+																				   Scope2ProductLevel.PROFESSIONAL,
+																				   Scope2ProductLevel.ULTIMATE
 															});
 			}
 
 			if (this.operating.RestartRecord) {
-				this.ValidateFeature("Restart records", new Scope2ProductLevel[]{ Scope2ProductLevel.TIMEOUT_DEMO_LICENSE,
-																				   Scope2ProductLevel.DEMO_LICENSE,
-                                                                                   Scope2ProductLevel.PROFESSIONAL_LICENSE,
-																				   Scope2ProductLevel.PRO_SINGLE,
-																				   Scope2ProductLevel.PRO_PAKET
+				this.ValidateFeature("Restart records", new Scope2ProductLevel[]{ Scope2ProductLevel.EXPIREDDEMO,
+																				   Scope2ProductLevel.DEMO,
+                                                                                   Scope2ProductLevel.LICENSED,
+																				   Scope2ProductLevel.PROFESSIONAL,
+																				   Scope2ProductLevel.ULTIMATE
 															});
 			}
 
 			// Only the first trigger group with a subsequent-save action is checked, because the
 			// result is the same for the others.
 			foreach(ScopeViewControlTriggerGroup group in triggerModule.TriggerGroups) {
-				if (group.TriggerAction == TriggerEventAction.SubsequentSaveAction || group.TriggerAction == TriggerEventAction.SubsequentSaveAndMessageAction) {
-					this.ValidateFeature("SubSaveTrigger", new Scope2ProductLevel[]{ Scope2ProductLevel.TIMEOUT_DEMO_LICENSE,
-																				   Scope2ProductLevel.DEMO_LICENSE,
-                                                                                   Scope2ProductLevel.PROFESSIONAL_LICENSE,
-																				   Scope2ProductLevel.PRO_SINGLE,
-																				   Scope2ProductLevel.PRO_PAKET
+				if (group.TriggerAction == TriggerEventAction.START_SUBSAVE || group.TriggerAction == TriggerEventAction.STOP_SUBSAVE) {
+					this.ValidateFeature("SubSaveTrigger", new Scope2ProductLevel[]{ Scope2ProductLevel.EXPIREDDEMO,
+																				   Scope2ProductLevel.DEMO,
+                                                                                   Scope2ProductLevel.LICENSED,
+																				   Scope2ProductLevel.PROFESSIONAL,
+																				   Scope2ProductLevel.ULTIMATE
 																							});
 					break;
 				}
@@ -1407,46 +1408,46 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			int channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.Ads);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
-					this.ValidateFeature("Connect more than three channels to a TwinCAT Data Base Server", new Scope2ProductLevel[]{	Scope2ProductLevel.TIMEOUT_DEMO_LICENSE,
-																																	Scope2ProductLevel.DEMO_LICENSE,
-																																	Scope2ProductLevel.PROFESSIONAL_LICENSE,
-                                                                                                                                    Scope2ProductLevel.PRO_SINGLE,
-																																	Scope2ProductLevel.PRO_PAKET});
+					this.ValidateFeature("Connect more than three channels to a TwinCAT Data Base Server", new Scope2ProductLevel[]{	Scope2ProductLevel.EXPIREDDEMO,
+																																	Scope2ProductLevel.DEMO,
+																																	Scope2ProductLevel.LICENSED,
+                                                                                                                                    Scope2ProductLevel.PROFESSIONAL,
+																																	Scope2ProductLevel.ULTIMATE});
 				}
 				else {
-					this.ValidateFeature("Connect up to three channels to a TwinCAT Data Base Server", new Scope2ProductLevel[]{Scope2ProductLevel.PRO_SINGLE,
-																																	Scope2ProductLevel.PRO_PAKET});
+					this.ValidateFeature("Connect up to three channels to a TwinCAT Data Base Server", new Scope2ProductLevel[]{Scope2ProductLevel.PROFESSIONAL,
+																																	Scope2ProductLevel.ULTIMATE});
 				}
 			}
 			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.UaDataAccess);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
-					this.ValidateFeature("Connect more than three channels to an OPC UA source.", new Scope2ProductLevel[]{	Scope2ProductLevel.PRO_PAKET});
+					this.ValidateFeature("Connect more than three channels to an OPC UA source.", new Scope2ProductLevel[]{	Scope2ProductLevel.ULTIMATE});
 				}
 				else {
-					this.ValidateFeature("Connect up to three channels to an OPC UA source.", new Scope2ProductLevel[]{Scope2ProductLevel.PRO_SINGLE,
-																															Scope2ProductLevel.PRO_PAKET});
+					this.ValidateFeature("Connect up to three channels to an OPC UA source.", new Scope2ProductLevel[]{Scope2ProductLevel.PROFESSIONAL,
+																															Scope2ProductLevel.ULTIMATE});
 				}
 			}
 			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.Mqtt);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
-					this.ValidateFeature("Connect more than three channels to a MQTT target.", new Scope2ProductLevel[]{	Scope2ProductLevel.PRO_PAKET});
+					this.ValidateFeature("Connect more than three channels to a MQTT target.", new Scope2ProductLevel[]{	Scope2ProductLevel.ULTIMATE});
 				}
 				else {
-					this.ValidateFeature("Connect up to three channels to a MQTT target.", new Scope2ProductLevel[]{Scope2ProductLevel.PRO_SINGLE,
-																															Scope2ProductLevel.PRO_PAKET});
+					this.ValidateFeature("Connect up to three channels to a MQTT target.", new Scope2ProductLevel[]{Scope2ProductLevel.PROFESSIONAL,
+																															Scope2ProductLevel.ULTIMATE});
 				}
 			}
 			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.IotFile);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
-					this.ValidateFeature("Connect more than three channels to an Analytics File", new Scope2ProductLevel[] {		Scope2ProductLevel.PRO_PAKET
+					this.ValidateFeature("Connect more than three channels to an Analytics File", new Scope2ProductLevel[] {		Scope2ProductLevel.ULTIMATE
 																														});
 				}
 				else {
-					this.ValidateFeature("Connect up to three channels to an Analytics File", new Scope2ProductLevel[]{Scope2ProductLevel.PRO_SINGLE,
-																															Scope2ProductLevel.PRO_PAKET});
+					this.ValidateFeature("Connect up to three channels to an Analytics File", new Scope2ProductLevel[]{Scope2ProductLevel.PROFESSIONAL,
+																															Scope2ProductLevel.ULTIMATE});
 				}
 			}
 		}
@@ -1457,11 +1458,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 		/// Creates a new Chart with your style of graphic library
 		/// </summary>
 		/// <returns>The new chart</returns>
-		public ScopeViewControlChart NewChart(scopeDisplayModes mode = scopeDisplayModes.YT) {
+		public ScopeViewControlChart NewChart(scopeDisplayModes mode = scopeDisplayModes.XT) {
 			ScopeViewControlChart chart = null;
 			switch(this.operating.UseGraphic) {
-				case GraphicLibrary.GDI: chart = new ScopeViewControlChart(this, new TwinCAT.Scope2.Charting.ChartControlLib_GDI.ChartFactory(), mode); break;
-				case GraphicLibrary.DX: 
+				case Communications.GraphicLibrary.GDI: chart = new ScopeViewControlChart(this, new TwinCAT.Scope2.Charting.ChartControlLib_GDI.ChartFactory(), mode); break;
+				case Communications.GraphicLibrary.DirectX: 
                     chart = new ScopeViewControlChart(this, new TwinCAT.Scope2.Charting.ChartControlLib_DX.ChartFactory(), mode); break;
             }
 			// The chart factory follows Operating.UseGraphic at the time of the call; set it
@@ -1492,8 +1493,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			}
 			ScopeViewControlChart scopeChart = null; 
 			switch(this.operating.UseGraphic) {
-                case GraphicLibrary.GDI: scopeChart = new ScopeViewControlChart(new TwinCAT.Scope2.Charting.ChartControlLib_GDI.ChartFactory(), ichartSerializable, ichart.ChartType); break;
-                case GraphicLibrary.DX: scopeChart = new ScopeViewControlChart(new TwinCAT.Scope2.Charting.ChartControlLib_DX.ChartFactory(), ichartSerializable, ichart.ChartType); break;
+                case Communications.GraphicLibrary.GDI: scopeChart = new ScopeViewControlChart(new TwinCAT.Scope2.Charting.ChartControlLib_GDI.ChartFactory(), ichartSerializable, ichart.ChartType); break;
+                case Communications.GraphicLibrary.DirectX: scopeChart = new ScopeViewControlChart(new TwinCAT.Scope2.Charting.ChartControlLib_DX.ChartFactory(), ichartSerializable, ichart.ChartType); break;
             }
 
 			scopeChart.ParentScope = this;
@@ -1573,7 +1574,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                     // Display binding exists only after CONFIG. An XY channel is unbound as an X/Y
                     // pair from the main display and as two single channels from the overview.
                     if (this.state > ScopeViewControlStates.CONFIG) {
-                        if (origChart.ChartType == scopeDisplayModes.YT || origChart.ChartType == scopeDisplayModes.Zoom) {
+                        if (origChart.ChartType == scopeDisplayModes.XT || origChart.ChartType == scopeDisplayModes.XT) {
                             moveChannel.ParentAxis.ParentChart.DisplayGroup.UnbindChannel(moveChannel.ScopeClientChannel);                            
                             moveChannel.ParentAxis.ParentChart.DisplayGroupOverview.UnbindChannel(moveChannel.ScopeClientChannel);
                         }
@@ -1583,7 +1584,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                             origChart.DisplayGroupOverview.UnbindChannel(chan.XClientChannel);
                             origChart.DisplayGroupOverview.UnbindChannel(chan.ScopeClientChannel);
                         }
-                        else if (origChart.ChartType == scopeDisplayModes.Customized) {
+                        else if (origChart.ChartType == scopeDisplayModes.SingleValue) {
                             // no xTC-Device in customized charts
                             moveChannel.ParentAxis.ParentChart.DisplayGroup.UnbindChannel(moveChannel.ScopeClientChannel);
                             moveChannel.ParentAxis.ParentChart.DisplayGroupOverview.UnbindChannel(moveChannel.ScopeClientChannel);
@@ -1597,7 +1598,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                 // connect the new instance to the Display of the chart
                 if (!moveChannel.Acquisition.Disabled) {
                     if (this.state > ScopeViewControlStates.CONFIG) {
-                        if (destChart.ChartType == scopeDisplayModes.YT || destChart.ChartType == scopeDisplayModes.Zoom) {
+                        if (destChart.ChartType == scopeDisplayModes.XT || destChart.ChartType == scopeDisplayModes.XT) {
                             destChart.DisplayGroup.BindChannel(moveChannel.ScopeClientChannel);
                             destChart.DisplayGroupOverview.BindChannel(moveChannel.ScopeClientChannel);
                         }
@@ -1609,7 +1610,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                                 destChart.DisplayGroupOverview.BindChannel(chan.ScopeClientChannel);
                             }
                         }
-                        else if (destChart.ChartType == scopeDisplayModes.Customized) {
+                        else if (destChart.ChartType == scopeDisplayModes.SingleValue) {
                             destChart.DisplayGroup.BindChannel(moveChannel.ScopeClientChannel);
                             destChart.DisplayGroupOverview.BindChannel(moveChannel.ScopeClientChannel);
                         }
@@ -1733,7 +1734,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                             channelTriggerSetList.Add(moveAxis.Channels[0], triggerSetList);
 
                         if (this.state > ScopeViewControlStates.CONFIG) {
-                            if (origChart.ChartType == scopeDisplayModes.YT || origChart.ChartType == scopeDisplayModes.Zoom) {
+                            if (origChart.ChartType == scopeDisplayModes.XT || origChart.ChartType == scopeDisplayModes.XT) {
                                 origChart.DisplayGroup.UnbindChannel(moveAxis.Channels[0].ScopeClientChannel);
                                 origChart.DisplayGroupOverview.UnbindChannel(moveAxis.Channels[0].ScopeClientChannel);
                             }
@@ -1741,7 +1742,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                                 ScopeViewControlXYChannel chan = (ScopeViewControlXYChannel)moveAxis.Channels[0];
                                 origChart.DisplayGroup.UnbindChannel(chan.XClientChannel, chan.ScopeClientChannel);
                             }
-                            else if (origChart.ChartType == scopeDisplayModes.Customized) {
+                            else if (origChart.ChartType == scopeDisplayModes.SingleValue) {
                                 // no xTC-Device in customized charts
                                 origChart.DisplayGroup.UnbindChannel(moveAxis.Channels[0].ScopeClientChannel);
                                 origChart.DisplayGroupOverview.UnbindChannel(moveAxis.Channels[0].ScopeClientChannel);
@@ -1764,7 +1765,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                 if (this.state > ScopeViewControlStates.CONFIG) {
                     foreach (ScopeViewControlChannel channel in moveAxis.Channels) {
                         if (!channel.Acquisition.Disabled) {
-                            if (targetChart.ChartType == scopeDisplayModes.YT || targetChart.ChartType == scopeDisplayModes.Zoom) {
+                            if (targetChart.ChartType == scopeDisplayModes.XT || targetChart.ChartType == scopeDisplayModes.XT) {
                                 targetChart.DisplayGroup.BindChannel(channel.ScopeClientChannel);
                                 targetChart.DisplayGroupOverview.BindChannel(channel.ScopeClientChannel);
                             }
@@ -1774,7 +1775,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                                     targetChart.DisplayGroup.BindChannel(chan.XClientChannel, chan.ScopeClientChannel);
                                 }
                             }
-                            else if (targetChart.ChartType == scopeDisplayModes.Customized) {
+                            else if (targetChart.ChartType == scopeDisplayModes.SingleValue) {
                                 // no xTC-Device in customized chart
                                 targetChart.DisplayGroup.BindChannel(channel.ScopeClientChannel);
                                 targetChart.DisplayGroupOverview.BindChannel(channel.ScopeClientChannel);
@@ -2123,9 +2124,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
             {
                 switch (e.InfoType)
                 {
-                    case TwinCAT.Scope2.Communications.MessageEventArgs.MessageType.INFO: Informationhandler(e.InfoText); break;
-                    case TwinCAT.Scope2.Communications.MessageEventArgs.MessageType.WARNING: Warninghandler(e.InfoText); break;
-                    case TwinCAT.Scope2.Communications.MessageEventArgs.MessageType.ERROR: Errorhandler(new ApplicationException(e.InfoText), ErrorType.Error); break;
+                    case TwinCAT.Scope2.Communications.MessageEventArgs.MessageType.Message: Informationhandler(e.InfoText); break;
+                    case TwinCAT.Scope2.Communications.MessageEventArgs.MessageType.Warning: Warninghandler(e.InfoText); break;
+                    case TwinCAT.Scope2.Communications.MessageEventArgs.MessageType.Error: Errorhandler(new ApplicationException(e.InfoText), ErrorType.Error); break;
                 }
             }
             catch (Exception ex)
@@ -2440,17 +2441,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 		/// </summary>
 		private void ScopeClient_ScopeClientError(object sender, ClientErrorEventArgs e) {
 			switch(e.ErrorType) {
-				case TwinCAT.Scope2.Communications.ErrorType.Error:
+				case TwinCAT.Scope2.Communications.ErrorType.InternalErrors:
 					this.Errorhandler(e.Exception, ErrorType.Error);
 					// Each error type is routed to its own handler and marked handled, so the
 					// client does not report it again.
 					e.Handled = true;
 					break;
-				case TwinCAT.Scope2.Communications.ErrorType.Warning:
+				case TwinCAT.Scope2.Communications.ErrorType.ExternalErrors:
 					this.Warninghandler(e.Exception.Message);
 					e.Handled = true;
 					break;
-				case TwinCAT.Scope2.Communications.ErrorType.Information:
+				case TwinCAT.Scope2.Communications.ErrorType.OperationalErrors:
 					this.Informationhandler(e.Exception.Message);
 					e.Handled = true;
 					break;
@@ -2543,11 +2544,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			// Client states map one to one onto control states, except Config and ServerReset,
 			// which also clear the displays, and Unconnected, which also replaces the client.
 			switch(reqState) {
-				case ScopeClientStates.Unconnected:
+				case ScopeClientStates.INVALID:
 					this.State = ScopeViewControlStates.INVALID;
 					this.SetScopeClient();
 					break;
-				case ScopeClientStates.Config:
+				case ScopeClientStates.CONFIG:
                     try {
                         foreach(ScopeViewControlChart cChart in charts) {
                             cChart.ClearDisplay();
@@ -2559,13 +2560,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 					this.State = ScopeViewControlStates.CONFIG;
 					this.Refresh();
 					break;
-				case ScopeClientStates.Connected:
+				case ScopeClientStates.CONNECTED:
 					this.State = ScopeViewControlStates.CONNECTED;
 					break;
-				case ScopeClientStates.Sync:
+				case ScopeClientStates.RUNNING:
 					this.State = ScopeViewControlStates.RUNNING;
 					break;
-				case ScopeClientStates.Recording:
+				case ScopeClientStates.RECORD:
 					this.State = ScopeViewControlStates.RECORD;
 					bool chartOptActive = false;
 					// Display is started only on charts with AutoStartOnRecord. The loop stops at
@@ -2578,7 +2579,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 							break;
 					}
 					break;
-				case ScopeClientStates.AutoStop:
+				case ScopeClientStates.AUTOSTOP:
                     // Both flags are taken from the state before it is overwritten with REPLY
                     // below. Moving these lines after the state update would make them always
                     // false. A restart needs RestartRecord plus a previous AUTOSTOP or
@@ -2623,17 +2624,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 					}
 					
 					break;
-				case ScopeClientStates.RouterAutoStop:
+				case ScopeClientStates.REPLY:
 					this.Invalidate();
 					this.State = ScopeViewControlStates.AUTOSTOP;
 					break;
-				case ScopeClientStates.RouterStop: // no longer supported
+				case ScopeClientStates.ROUTERSTOP: // no longer supported
 					this.State = ScopeViewControlStates.ROUTERSTOP;
 					break;
-				case ScopeClientStates.ServerRouterStop: // no longer supported
+				case ScopeClientStates.SERVERROUTERSTOP: // no longer supported
 					this.State = ScopeViewControlStates.SERVERROUTERSTOP;
 					break;
-				case ScopeClientStates.ServerReset:
+				case ScopeClientStates.SERVERRESET:
 					if(this.state == ScopeViewControlStates.CONFIG) {
 						this.operating.DisConnect(false);
 					}
@@ -2655,16 +2656,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 						this.State = ScopeViewControlStates.CONFIG;
 					}
 					break;
-                case ScopeClientStates.ServerTriggerStop:
+                case ScopeClientStates.SERVERTRIGGERSTOP:
                     this.State = ScopeViewControlStates.SERVERTRIGGERSTOP;
 					break;
-                case ScopeClientStates.OverloadStop:
+                case ScopeClientStates.OVERLOADSTOP:
                     this.State = ScopeViewControlStates.OVERLOADSTOP;
                     break;
-                case ScopeClientStates.UnexpectedStop:
+                case ScopeClientStates.UNEXPECTEDSTOP:
                     this.State = ScopeViewControlStates.UNEXPECTEDSTOP;
                     break;
-                case ScopeClientStates.WrongProducerId:
+                case ScopeClientStates.TRIGGEROVERLOAD:
                     Errorhandler(new ApplicationException("To much Triggerevents in queue. Scope was stopped."), ErrorType.Error);					
                     break;
 			}
@@ -2685,14 +2686,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 				// AutoStop once the control is already in REPLY. Without these checks the AutoStop
 				// branch of DoStateChange would run again, repeating the auto-save and the record
 				// restart.
-				if(e.OldState == ScopeClientStates.RouterAutoStop && e.NewState == ScopeClientStates.RouterAutoStop) {
+				if(e.OldState == ScopeClientStates.REPLY && e.NewState == ScopeClientStates.REPLY) {
 					// Do nothing because data retrieval causes SVALID
 					return;
 				}
-				if (e.OldState == ScopeClientStates.AutoStop && e.NewState == ScopeClientStates.AutoStop) {
+				if (e.OldState == ScopeClientStates.AUTOSTOP && e.NewState == ScopeClientStates.AUTOSTOP) {
 					return;
 				}
-				if(this.State == ScopeViewControlStates.REPLY && e.NewState == ScopeClientStates.AutoStop) {
+				if(this.State == ScopeViewControlStates.REPLY && e.NewState == ScopeClientStates.AUTOSTOP) {
 					return;
 				}
 				if(this.InvokeRequired) {
@@ -2978,10 +2979,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 				// Host applications that are neither Scope products nor the listed IDE processes
 				// fall under this check.
 				this.ValidateFeature("Integrate ScopeViewControl in a .NET application.", new Scope2ProductLevel[]{
-																														Scope2ProductLevel.DEMO_LICENSE,
-																														Scope2ProductLevel.PROFESSIONAL_LICENSE,
-                                                                                                                        Scope2ProductLevel.PRO_SINGLE,
-																														Scope2ProductLevel.PRO_PAKET});
+																														Scope2ProductLevel.DEMO,
+																														Scope2ProductLevel.LICENSED,
+                                                                                                                        Scope2ProductLevel.PROFESSIONAL,
+																														Scope2ProductLevel.ULTIMATE});
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             DependentXAxis = new ScopeViewControlArrayXAxis(chart, this);
             // The chart constructor sets the label format directly, since ChartAxis exists once
             // the chart is given.
-            DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.ExplicitDoubleFormat;
+            DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.NumericNonScientific;
             DependentXAxis.ParentChart = chart;
             DependentXAxis.Title = Title;
             DependentXAxis.Selected += new System.EventHandler(this.DependentXAxis_Selected);
@@ -64,7 +64,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             if (DependentXAxis.ChartAxis != null)
             {
-                DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.ExplicitDoubleFormat;
+                DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.NumericNonScientific;
             }
         }
         /// <summary>

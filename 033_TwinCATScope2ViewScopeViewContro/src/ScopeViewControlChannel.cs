@@ -13,6 +13,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Tools;
 using ErrorType = TwinCAT.Scope2.Communications.ErrorType;
 using TwinCAT.Scope2.ScopeClient;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {
@@ -282,7 +283,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // Add Channel Graph to Chart
                     parentAxis.Charting.InsertGraph(chartChannel, parentAxis.Charting.XAxes[0], parentAxis.ChartAxis);
                     // Min and max graphs are added only in min/max display mode.
-                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.UseMinMaxValues)
+                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
                     {
                         parentAxis.Charting.InsertGraph(chartChannelMax, parentAxis.Charting.XAxes[0], parentAxis.ChartAxis);
                         parentAxis.Charting.InsertGraph(chartChannelMin, parentAxis.Charting.XAxes[0], parentAxis.ChartAxis);
@@ -496,7 +497,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// </summary>
         private void ChartChannel_OverwriteCanvasBorder(object sender, EventArgs e)
         {
-            ParentAxis.ParentChart.ParentScope.Errorhandler(new Exception(TwinCAT.Scope2.View.ScopeViewControlLib.Properties.Resources.Message_Text_ToSmallGDICanvas), TwinCAT.Scope2.Communications.ErrorType.Error);
+            ParentAxis.ParentChart.ParentScope.Errorhandler(new Exception(TwinCAT.Scope2.View.ScopeViewControlLib.Properties.Resources.Message_Text_ToSmallGDICanvas), ErrorType.Error);
         }
 
         /// <summary>
@@ -570,7 +571,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
                 
 
-            if (parentAxis.ParentChart.ChartType == scopeDisplayModes.Rolling || parentAxis.ParentChart.ChartType == scopeDisplayModes.Recorder)
+            if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XT || parentAxis.ParentChart.ChartType == scopeDisplayModes.XT)
             {
                 e.AllowX = false;
                 e.AllowY = true;
@@ -596,14 +597,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 e.AdditionalInfoString = string.Format("t: {0} (Time) {1}T: {2}", tft, Environment.NewLine, d.ToString("HH:mm:ss.fff dd.MM.yyyy"));
             }
-            else if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XYDiagram || parentAxis.ParentChart.ChartType == scopeDisplayModes.UseMinMaxValues)
+            else if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY || parentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
             {
                 e.AllowX = true;
                 e.AllowY = true;
                 if (Style.XResultingUnit != null)
                 {                    
                     // The X unit is shown only in the XY diagram. Min/max mode leaves it empty.
-                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XYDiagram)
+                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY)
                     {
                         e.XAdditionalInfo = string.Format("{0}", Style.XResultingUnit);
                     }
@@ -687,7 +688,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // OpcTrustServerCertDetails. The call fails even after the dialog. Cancel or
                 // declining becomes an ApplicationException. OK rethrows the original error, so
                 // the caller has to connect again.
-                if (ex.ErrorCode == ScopeServerErrorCode.SC_CRYPTED_OPC_UA_MESSAGE_SIGNATURE_ERROR)
+                if (ex.ErrorCode == ScopeServerErrorCode.OpcServerNotTrusted)
                 {
                     if (MessageBox.Show("To use a crypted Opc UA connection, you have to do some Scope Server configurations", "Configure Scope Server", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                     {
@@ -707,11 +708,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     else
                         throw new ApplicationException("Server Certificate is not trusted. Start Record not possible.", ex);          
                 }
-                else if (ex.ErrorCode == ScopeServerErrorCode.SC_CRYPTED_OPC_UA_USER_CREDENTIAL_TYPE_UNAUTHORIZED)
+                else if (ex.ErrorCode == ScopeServerErrorCode.OpcWrongCredentials)
                 {
                     // Credential errors are handled only for username identities. Errors for other
                     // identity types propagate unchanged.
-                    if (acquisition.OpcUaAddress.IdentityType != OpcUaIdentityType.Username)
+                    if (acquisition.OpcUaAddress.IdentityType != OpcUaIdentityType.UserName)
                         throw ex;
                     if (MessageBox.Show("To use a crypted Opc UA connection, you have to do some Scope Server configurations", "Configure Scope Server", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                     {
@@ -818,84 +819,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 switch (acquisition.DataType)
                 {
                     // Bit and BitArray8 samples both arrive as bool.
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannel as Graph<long, short>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannel as Graph<long, int>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannel as Graph<long, long>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannel as Graph<long, sbyte>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannel as Graph<long, float>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannel as Graph<long, double>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannel as Graph<long, ushort>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannel as Graph<long, uint>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannel as Graph<long, ulong>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannel as Graph<long, byte>).AddRange(times, valuesC);
@@ -922,84 +923,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // over its element indices. The times list is not used in this branch.
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             short[] valuesC = (short[])values[values.Count - 1];
                             (chartChannel as Graph<long, short>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             int[] valuesC = (int[])values[values.Count - 1];
                             (chartChannel as Graph<long, int>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             long[] valuesC = (long[])values[values.Count - 1];
                             (chartChannel as Graph<long, long>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             sbyte[] valuesC = (sbyte[])values[values.Count - 1];
                             (chartChannel as Graph<long, sbyte>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             float[] valuesC = (float[])values[values.Count - 1];
                             (chartChannel as Graph<long, float>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             double[] valuesC = (double[])values[values.Count - 1];
 
                             (chartChannel as Graph<long, double>).AddRange(arrayIndices, valuesC);
                         }
                         break;
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             ushort[] valuesC = (ushort[])values[values.Count - 1];
                             (chartChannel as Graph<long, ushort>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             uint[] valuesC = (uint[])values[values.Count - 1];
                             (chartChannel as Graph<long, uint>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             ulong[] valuesC = (ulong[])values[values.Count - 1];
                             (chartChannel as Graph<long, ulong>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             byte[] valuesC = (byte[])values[values.Count - 1];
                             (chartChannel as Graph<long, byte>).AddRange(arrayIndices, valuesC);
@@ -1023,84 +1024,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // scalar value
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannelOverview as Graph<long, short>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannelOverview as Graph<long, int>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannelOverview as Graph<long, long>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannelOverview as Graph<long, sbyte>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannelOverview as Graph<long, float>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannelOverview as Graph<long, double>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannelOverview as Graph<long, ushort>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannelOverview as Graph<long, uint>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannelOverview as Graph<long, ulong>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannelOverview as Graph<long, byte>).AddRange(times, valuesC);
@@ -1130,84 +1131,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // scalar value
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannel as Graph<long, short>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannel as Graph<long, int>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannel as Graph<long, long>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannel as Graph<long, sbyte>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannel as Graph<long, float>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannel as Graph<long, double>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannel as Graph<long, ushort>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannel as Graph<long, uint>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannel as Graph<long, ulong>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannel as Graph<long, byte>).InsertRange(times, valuesC);
@@ -1232,84 +1233,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             short[] valuesC = (short[])values[values.Count - 1];
                             (chartChannel as Graph<long, short>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             int[] valuesC = (int[])values[values.Count - 1];
                             (chartChannel as Graph<long, int>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             long[] valuesC = (long[])values[values.Count - 1];
                             (chartChannel as Graph<long, long>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             sbyte[] valuesC = (sbyte[])values[values.Count - 1];
                             (chartChannel as Graph<long, sbyte>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             float[] valuesC = (float[])values[values.Count - 1];
                             (chartChannel as Graph<long, float>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             double[] valuesC = (double[])values[values.Count - 1];
 
                             (chartChannel as Graph<long, double>).AddRange(arrayIndices, valuesC);
                         }
                         break;
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             ushort[] valuesC = (ushort[])values[values.Count - 1];
                             (chartChannel as Graph<long, ushort>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             uint[] valuesC = (uint[])values[values.Count - 1];
                             (chartChannel as Graph<long, uint>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             ulong[] valuesC = (ulong[])values[values.Count - 1];
                             (chartChannel as Graph<long, ulong>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             byte[] valuesC = (byte[])values[values.Count - 1];
                             (chartChannel as Graph<long, byte>).AddRange(arrayIndices, valuesC);
@@ -1329,84 +1330,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // scalar value
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannelOverview as Graph<long, short>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannelOverview as Graph<long, int>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannelOverview as Graph<long, long>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannelOverview as Graph<long, sbyte>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannelOverview as Graph<long, float>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannelOverview as Graph<long, double>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannelOverview as Graph<long, ushort>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannelOverview as Graph<long, uint>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannelOverview as Graph<long, ulong>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannelOverview as Graph<long, byte>).InsertRange(times, valuesC);
@@ -1431,84 +1432,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             short[] valuesC = (short[])values[values.Count - 1];
                             (chartChannel as Graph<long, short>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             int[] valuesC = (int[])values[values.Count - 1];
                             (chartChannel as Graph<long, int>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             long[] valuesC = (long[])values[values.Count - 1];
                             (chartChannel as Graph<long, long>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             sbyte[] valuesC = (sbyte[])values[values.Count - 1];
                             (chartChannel as Graph<long, sbyte>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             float[] valuesC = (float[])values[values.Count - 1];
                             (chartChannel as Graph<long, float>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             double[] valuesC = (double[])values[values.Count - 1];
                             (chartChannel as Graph<long, double>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             ushort[] valuesC = (ushort[])values[values.Count - 1];
                             (chartChannel as Graph<long, ushort>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             uint[] valuesC = (uint[])values[values.Count - 1];
                             (chartChannel as Graph<long, uint>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             ulong[] valuesC = (ulong[])values[values.Count - 1];
                             (chartChannel as Graph<long, ulong>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             byte[] valuesC = (byte[])values[values.Count - 1];
                             (chartChannel as Graph<long, byte>).InsertRange(arrayIndices, valuesC);
@@ -1767,7 +1768,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     switch (acquisition.DataType)
                     {
-                        case Scope2DataType.Bit:
+                        case Scope2DataType.BIT:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1786,7 +1787,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.BitArray8:
+                        case Scope2DataType.BIT_ARRAY_8:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1803,7 +1804,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Int16:
+                        case Scope2DataType.INT16:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1820,7 +1821,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Int32:
+                        case Scope2DataType.INT32:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1837,7 +1838,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Int64:
+                        case Scope2DataType.INT64:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1854,7 +1855,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.SByte:
+                        case Scope2DataType.INT8:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1871,7 +1872,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Single:
+                        case Scope2DataType.REAL32:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1890,7 +1891,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Double:
+                        case Scope2DataType.REAL64:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1907,7 +1908,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt16:
+                        case Scope2DataType.UINT16:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1924,7 +1925,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt32:
+                        case Scope2DataType.UINT32:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1941,7 +1942,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt64:
+                        case Scope2DataType.UINT64:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1958,7 +1959,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt8:
+                        case Scope2DataType.UINT8:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -2611,43 +2612,43 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             object wert = null;
             switch (acquisition.DataType)
             {
-                case Scope2DataType.Bit:
+                case Scope2DataType.BIT:
                     wert = false;
                     break;
-                case Scope2DataType.BitArray8:
+                case Scope2DataType.BIT_ARRAY_8:
                     wert = false;
                     break;
-                case Scope2DataType.Int16:
+                case Scope2DataType.INT16:
                     wert = (short)0;
                     break;
-                case Scope2DataType.Int32:
+                case Scope2DataType.INT32:
                     wert = (int)0;
                     break;
-                case Scope2DataType.Int64:
+                case Scope2DataType.INT64:
                     wert = (long)0;
                     break;
-                case Scope2DataType.SByte:
+                case Scope2DataType.INT8:
                     wert = (sbyte)0;
                     break;
-                case Scope2DataType.Single:
+                case Scope2DataType.REAL32:
                     wert = (float)0;
                     break;
-                case Scope2DataType.Double:
+                case Scope2DataType.REAL64:
                     wert = (Double)0;
                     break;
-                case Scope2DataType.UInt16:
+                case Scope2DataType.UINT16:
                     wert = (ushort)0;
                     break;
-                case Scope2DataType.UInt32:
+                case Scope2DataType.UINT32:
                     wert = (uint)0;
                     break;
-                case Scope2DataType.UInt64:
+                case Scope2DataType.UINT64:
                     wert = (ulong)0;
                     break;
-                case Scope2DataType.UInt8:
+                case Scope2DataType.UINT8:
                     wert = (byte)0;
                     break;
-                case Scope2DataType.UTF8:
+                case Scope2DataType.STRING_255:
                     wert = (Double)0;
                     break;
                 default:

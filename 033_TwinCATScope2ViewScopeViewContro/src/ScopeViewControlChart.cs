@@ -146,7 +146,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// Inital constructor.
         /// </summary>
         /// <param name="displayMode">Control sending behaviour of ScopeClient.</param>
-        private ScopeViewControlChart(scopeDisplayModes displayMode = scopeDisplayModes.scopeDisplayModeYT)
+        private ScopeViewControlChart(scopeDisplayModes displayMode = scopeDisplayModes.XT)
         {
 
 
@@ -198,7 +198,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// <param name="parent">Parent of chart. Mostly ScopeViewControl.</param>
         /// <param name="chartBuilder">Factory which builds the chart controls.</param>
         /// <param name="displayMode">Control sending behaviour of ScopeClient.</param>
-        internal ScopeViewControlChart(ScopeViewControl parent, ChartFactoryBase chartBuilder, scopeDisplayModes displayMode = scopeDisplayModes.scopeDisplayModeYT)
+        internal ScopeViewControlChart(ScopeViewControl parent, ChartFactoryBase chartBuilder, scopeDisplayModes displayMode = scopeDisplayModes.XT)
             : this(displayMode)
         {
             this.chartfactory = chartBuilder;
@@ -214,7 +214,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// <param name="chartBuilder">Factory which builds the chart controls.</param>
         /// <param name="ichart">Deserialized chart.</param>
         /// <param name="displayMode">Control sending behaviour of ScopeClient.</param>
-        internal ScopeViewControlChart(ChartFactoryBase chartBuilder, TwinCAT.Scope2.Communications.IScopeChart ichart, scopeDisplayModes displayMode = scopeDisplayModes.scopeDisplayModeYT)
+        internal ScopeViewControlChart(ChartFactoryBase chartBuilder, TwinCAT.Scope2.Communications.IScopeChart ichart, scopeDisplayModes displayMode = scopeDisplayModes.XT)
             : this(displayMode)
         {
             // No parent is assigned here. The GUI is built only once ParentScope is set later.
@@ -229,13 +229,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             ((TwinCAT.Scope2.Communications.IScopeChart)this).Style = ichart.Style;
             // XY charts keep the default X axis. Their X values come from the dependent X axis of
             // each XY axis.
-            if (displayMode != scopeDisplayModes.scopeDisplayModeXY)
+            if (displayMode != scopeDisplayModes.XY)
             {
                 ((TwinCAT.Scope2.Communications.IScopeChart)this).XAxis = ichart.XAxis;
             }
             // This must follow the Style assignment above. Otherwise the loaded style would
             // overwrite ScaleOnZoom again.
-            if (displayMode == scopeDisplayModes.scopeDisplayModeArray)
+            if (displayMode == scopeDisplayModes.ARRAY)
             {
                 //Is MinMax without XAxis. 
                 ((TwinCAT.Scope2.Communications.IScopeChart)this).Style.ScaleOnZoom = false;
@@ -300,18 +300,18 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // The display mode picks the panel class: YT, override and array use
             // ScopeViewChartPannel, XY uses the XY panel. Any other mode leaves chartPanel
             // unassigned.
-            if (this.chartType == scopeDisplayModes.scopeDisplayModeYT || this.ChartType == scopeDisplayModes.scopeDisplayModeYT_Override)
+            if (this.chartType == scopeDisplayModes.XT || this.ChartType == scopeDisplayModes.YTOverwrite)
             {
                 // SingleLine-Chart or Overwrite (A new value overwrites the previous value)
                 chartPanel = new ScopeViewChartPannel(this);
             }
             else
-                if (chartType == scopeDisplayModes.scopeDisplayModeXY)
+                if (chartType == scopeDisplayModes.XY)
                 {
                     chartPanel = new ScopeViewChartXYPannel(this);
                 }
                 else
-                    if (chartType == scopeDisplayModes.scopeDisplayModeArray)
+                    if (chartType == scopeDisplayModes.ARRAY)
                     {
                         //max, min and value inclusive time per pixel
                         chartPanel = new ScopeViewChartPannel(this);
@@ -349,7 +349,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             if (ParentScopeChanged != null) { ParentScopeChanged(this, EventArgs.Empty); }
 
             //ScopeClient.BindChannel() has thread context problems, if it is executed to early. So it is executed in SetCongiguration()
-            if (parentScope.State >= ScopeViewControlStates.FILE)
+            if (parentScope.State >= ScopeViewControlStates.CONNECTED)
             {
                 // SetSendGroup needs parentScope.ScopeClient and the panel built above.
                 SetSendGroup();
@@ -1017,9 +1017,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             int groupOverviewHandle;
             // The overview shows the whole record time, so override and XY charts get a plain YT
             // overview group. YT and array charts use their own mode for both groups.
-            if (this.chartType == scopeDisplayModes.scopeDisplayModeYT_Override || this.chartType == scopeDisplayModes.scopeDisplayModeXY)
+            if (this.chartType == scopeDisplayModes.YTOverwrite || this.chartType == scopeDisplayModes.XY)
             {
-                groupOverviewHandle = parentScope.ScopeClient.AddGroup(scopeDisplayModes.scopeDisplayModeYT);
+                groupOverviewHandle = parentScope.ScopeClient.AddGroup(scopeDisplayModes.XT);
             }
             else
             {
@@ -1044,7 +1044,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             // Only channels whose acquisition is not disabled are bound. Disabled channels receive
             // no frames.
-            if (this.chartType == scopeDisplayModes.scopeDisplayModeYT || this.chartType == scopeDisplayModes.scopeDisplayModeYT_Override)
+            if (this.chartType == scopeDisplayModes.XT || this.chartType == scopeDisplayModes.YTOverwrite)
             {
                
                 foreach (ScopeViewControlChannel channel in this.Channels)
@@ -1056,7 +1056,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     }
                 }
             }
-            else if (this.chartType == scopeDisplayModes.scopeDisplayModeXY)
+            else if (this.chartType == scopeDisplayModes.XY)
             {
                 // The explicit foreach cast requires every channel of an XY chart to be a
                 // ScopeViewControlXYChannel, otherwise an InvalidCastException is thrown. The
@@ -1072,7 +1072,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     }
                 }
             }
-            else if (this.chartType == scopeDisplayModes.scopeDisplayModeArray)
+            else if (this.chartType == scopeDisplayModes.ARRAY)
             {
                 foreach (ScopeViewControlChannel channel in this.Channels)
                 {
@@ -1091,21 +1091,21 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 displayGroupOverview.SetDisplayWidthHistorical(parentScope.Operating.RecordTime, ChartResolution);
                 displayGroup.SetFrameWidthHistorical(operating.DisplayWidth, ChartResolution);
             }
-            else if (this.chartType == scopeDisplayModes.scopeDisplayModeYT || this.chartType == scopeDisplayModes.scopeDisplayModeYT_Override)
+            else if (this.chartType == scopeDisplayModes.XT || this.chartType == scopeDisplayModes.YTOverwrite)
             {
                 //In Overview view, the displaywidth is meausured by recordtime and resolution
                 displayGroupOverview.SetDisplayWidth(parentScope.Operating.RecordTime, ChartResolution);
                 //In default view client uses chart settings.
                 displayGroup.SetDisplayWidth(operating.DisplayWidth, ChartResolution);
             }
-            else if (this.chartType == scopeDisplayModes.scopeDisplayModeXY)
+            else if (this.chartType == scopeDisplayModes.XY)
             {
                 //In Overview view, the displaywidth is meausured by recordtime and resolution
                 displayGroupOverview.SetDisplayWidth(parentScope.Operating.RecordTime, ChartResolution);
                 //In default view client uses chart settings.
                 displayGroup.SetXYDisplayWidth(operating.DisplayWidth, MaxResolution);
             }
-            else if (this.chartType == scopeDisplayModes.scopeDisplayModeArray)
+            else if (this.chartType == scopeDisplayModes.ARRAY)
             {
                 // Array charts set a frame width on the normal group only. Their overview group
                 // gets no width here.
@@ -1124,7 +1124,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 // server in OverwiewView groups do not supporting events. 
                 // Nevertheless the should be inited comparable to the default groups for XT and XYcharts. Thats why this case is excluded. 
-                if (this.chartType == scopeDisplayModes.scopeDisplayModeYT || this.chartType == scopeDisplayModes.scopeDisplayModeYT_Override || this.chartType == scopeDisplayModes.scopeDisplayModeXY)
+                if (this.chartType == scopeDisplayModes.XT || this.chartType == scopeDisplayModes.YTOverwrite || this.chartType == scopeDisplayModes.XY)
                 {
                     SetSendGroudOccured(this, EventArgs.Empty);
                 }
@@ -1180,7 +1180,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             newChart.Enabled = false;
             // Only YT charts get their own time axis here. XY and array charts receive the
             // dependent X axes of their axes during layout.
-            if (this.chartType == scopeDisplayModes.scopeDisplayModeYT || this.chartType == scopeDisplayModes.scopeDisplayModeYT_Override)
+            if (this.chartType == scopeDisplayModes.XT || this.chartType == scopeDisplayModes.YTOverwrite)
             {
                 newChart.AutoPanning = true;
                 Axis TimeAxis = new TwinCAT.Scope2.Charting.ChartingBase.Axis(System.Windows.Forms.Orientation.Horizontal);
@@ -1189,7 +1189,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 newChart.XAxes.Add(TimeAxis);
 
                 // The new time axis covers 0 to the current display width.
-                this.xAxis.Style.InitNewAxis(TimeAxis, new TwinCAT.Scope2.Charting.ChartingBase.ValueRange(0, this.ChartOperating.DisplayWidth), this.chartType == scopeDisplayModes.scopeDisplayModeArray);
+                this.xAxis.Style.InitNewAxis(TimeAxis, new TwinCAT.Scope2.Charting.ChartingBase.ValueRange(0, this.ChartOperating.DisplayWidth), this.chartType == scopeDisplayModes.ARRAY);
             }
             // The marker header space grows to the largest trigger group image size, so every
             // group's image fits.
@@ -1224,7 +1224,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 RemoveCharting();
 
-                if (chartType == scopeDisplayModes.scopeDisplayModeYT || chartType == scopeDisplayModes.scopeDisplayModeYT_Override)
+                if (chartType == scopeDisplayModes.XT || chartType == scopeDisplayModes.YTOverwrite)
                 {
                     if (style.StackedYAxes)
                     {
@@ -1235,7 +1235,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         SetUnStackedAxesLayout_YT();
                     }
                 }
-                else if (chartType == scopeDisplayModes.scopeDisplayModeArray)
+                else if (chartType == scopeDisplayModes.ARRAY)
                 {
                     if (style.StackedYAxes)
                     {
@@ -1289,7 +1289,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         if (channel.ParentAxis.ChartAxis.ParentChart != null)
                     {
                         channel.ParentAxis.ChartAxis.ParentChart.RemoveGraph(channel.ChartChannel);
-                        if (chartType == scopeDisplayModes.scopeDisplayModeArray)
+                        if (chartType == scopeDisplayModes.ARRAY)
                         {
                             channel.ParentAxis.ChartAxis.ParentChart.RemoveGraph(channel.ChartChannelMin);
                             channel.ParentAxis.ChartAxis.ParentChart.RemoveGraph(channel.ChartChannelMax);
@@ -1313,7 +1313,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     rchart.YAxes[0].Enabled = false;
                     rchart.YAxes.Remove(rchart.YAxes[0]);
                 }
-                if (chartType != scopeDisplayModes.scopeDisplayModeYT && chartType != scopeDisplayModes.scopeDisplayModeYT_Override)
+                if (chartType != scopeDisplayModes.XT && chartType != scopeDisplayModes.YTOverwrite)
                 {
                     while (rchart.XAxes.Count > 0)
                     {
@@ -1569,16 +1569,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             RemoveGraphs();
             RemoveCharting();
             ScopeViewControlYAxis axis = null;
-            if (this.ChartType == scopeDisplayModes.scopeDisplayModeYT ||
-                this.ChartType == scopeDisplayModes.scopeDisplayModeYT_Override)
+            if (this.ChartType == scopeDisplayModes.XT ||
+                this.ChartType == scopeDisplayModes.YTOverwrite)
             {
                 axis = new ScopeViewControlYAxis(this, Orientation.Vertical);
             }
-            else if (this.ChartType == scopeDisplayModes.scopeDisplayModeXY)
+            else if (this.ChartType == scopeDisplayModes.XY)
             {
                 axis = new ScopeViewControlXYAxis(this);
             }
-            else if (this.ChartType == scopeDisplayModes.scopeDisplayModeArray)
+            else if (this.ChartType == scopeDisplayModes.ARRAY)
             {
                 axis = new ScopeViewControlArrayAxis(this);
             }
@@ -1602,18 +1602,18 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             RemoveCharting();
 
             ScopeViewControlYAxis axis = null;
-            if (ChartType == scopeDisplayModes.scopeDisplayModeYT ||
-                ChartType == scopeDisplayModes.scopeDisplayModeYT_Override)
+            if (ChartType == scopeDisplayModes.XT ||
+                ChartType == scopeDisplayModes.YTOverwrite)
             {
                 axis = new ScopeViewControlYAxis(iaxis, Orientation.Vertical);
             }
-            else if (ChartType == scopeDisplayModes.scopeDisplayModeXY)
+            else if (ChartType == scopeDisplayModes.XY)
             {
                 // For XY charts the given axis must implement IScopeXYAxis, otherwise the cast
                 // throws.
                 axis = new ScopeViewControlXYAxis((IScopeXYAxis)iaxis);
             }
-            else if (ChartType == scopeDisplayModes.scopeDisplayModeArray)
+            else if (ChartType == scopeDisplayModes.ARRAY)
             {
                 axis = new ScopeViewControlArrayAxis((IScopeArrayAxis)iaxis);
             }
@@ -1766,7 +1766,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 axis.Style.Rescale();
 
                 // Array charts also return each dependent X axis to ScaleFixedAuto.
-                if (chartType == scopeDisplayModes.scopeDisplayModeArray)
+                if (chartType == scopeDisplayModes.ARRAY)
                 {
                     if (axis is ScopeViewControlArrayAxis)
                     {
@@ -1792,7 +1792,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             if (parentScope != null)
             {
-                if (chartType != scopeDisplayModes.scopeDisplayModeArray)
+                if (chartType != scopeDisplayModes.ARRAY)
                 {
                     // fullSpan is in ticks. It is rounded up to a whole unit chosen by its size:
                     // below 60 s it is rounded to seconds, below 10 min to 10 s, below 1 h to
@@ -1857,7 +1857,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     {
                         axis.Style.Rescale();
 
-                        if (chartType == scopeDisplayModes.scopeDisplayModeArray)
+                        if (chartType == scopeDisplayModes.ARRAY)
                         {
                             if (axis is ScopeViewControlArrayAxis)
                             {
@@ -1963,17 +1963,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                     switch (chartType)
                     {
-                        case scopeDisplayModes.scopeDisplayModeYT:
+                        case scopeDisplayModes.XT:
                             NewXTDisplayFrame(e);
                             break;
-                        case scopeDisplayModes.scopeDisplayModeYT_Override:
+                        case scopeDisplayModes.YTOverwrite:
                             NewXTDisplayFrameOverride(e);
                             operating.SetChartTimes(e.StartRecordTime, e.EndTime, e.DisplayStartTime);
                             break;
-                        case scopeDisplayModes.scopeDisplayModeXY:
+                        case scopeDisplayModes.XY:
                             NewXYDisplayFrame(e);
                             break;
-                        case scopeDisplayModes.scopeDisplayModeArray:
+                        case scopeDisplayModes.ARRAY:
                             NewArrayDisplayFrame(e);
                             break;
                     }
@@ -2411,9 +2411,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             // Overview graphs are reset for YT, array and XY charts. Override charts skip this
             // overview reset.
-            if (this.chartType == scopeDisplayModes.scopeDisplayModeYT ||
-                this.chartType == scopeDisplayModes.scopeDisplayModeArray ||
-                this.ChartType == scopeDisplayModes.scopeDisplayModeXY)
+            if (this.chartType == scopeDisplayModes.XT ||
+                this.chartType == scopeDisplayModes.ARRAY ||
+                this.ChartType == scopeDisplayModes.XY)
             {
                 foreach (ScopeViewControlChannel channel in this.Channels)
                 {
@@ -2514,11 +2514,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 // The chart type follows the overwrite flag first, which also flags unsaved
                 // changes.
-                ChartType = scopeDisplayModes.scopeDisplayModeYT_Override;
+                ChartType = scopeDisplayModes.YTOverwrite;
             }
             else
             {
-                ChartType = scopeDisplayModes.scopeDisplayModeYT;
+                ChartType = scopeDisplayModes.XT;
             }
             // Before SetSendGroup has run there is no group, so only the type changes.
             if (DisplayGroup == null) { return; }
@@ -2543,12 +2543,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             int grouphandle = 0;
             if (style.DisplayOverwriteMode)
             {
-                grouphandle = this.ParentScope.ScopeClient.AddGroup(scopeDisplayModes.scopeDisplayModeYT_Override);
+                grouphandle = this.ParentScope.ScopeClient.AddGroup(scopeDisplayModes.YTOverwrite);
 
             }
             else
             {
-                grouphandle = this.ParentScope.ScopeClient.AddGroup(scopeDisplayModes.scopeDisplayModeYT);
+                grouphandle = this.ParentScope.ScopeClient.AddGroup(scopeDisplayModes.XT);
 
             }
             DisplayGroup = this.parentScope.ScopeClient.GetGroup(grouphandle);
@@ -2670,7 +2670,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             else
             {
                 //remove mainteining chart for overview
-                this.ChartPanel.ChartControlOverview.Charts[0].Canvas.DefaultMouseMode = MouseMode.Display;
+                this.ChartPanel.ChartControlOverview.Charts[0].Canvas.DefaultMouseMode = MouseMode.None;
                 this.ChartPanel.ChartControlOverview.Charts[0].Canvas.UseOverviewRectangle = false;
 
             }

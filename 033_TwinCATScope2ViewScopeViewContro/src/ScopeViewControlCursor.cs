@@ -127,7 +127,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     // Outside XY and phase plots, only the first pane's cursor drives the time and
                     // channel readout, so the same position is not evaluated once per pane.
-                    if (sender == chartCursor[0] || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.PhasePlot)
+                    if (sender == chartCursor[0] || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
                     {
                         // Times are computed when any time readout is shown, or when the module is
                         // not limited to the selected cursor.
@@ -267,7 +267,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                 }
                             }
                             else
-                                if (parentCursorModule.ParentChart.ChartType == scopeDisplayModes.Normal || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.PhasePlot)
+                                if (parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XT || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
                             {
                                 foreach (ScopeViewControlChannel ch in parentCursorModule.ParentChart.Channels)
                                 {

@@ -103,7 +103,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // Category starts at No_Category, so assigning No_Category here would be seen as no
             // change and OnCategoryChanged would not run. That is why ImageSize is set by hand on
             // the next lines.
-            Category = Communications.TriggerCategory.No_Category;
+            Category = Communications.TriggerCategory.None;
             color = SystemColors.Highlight;
             // ImageSize goes through the property, so OnImageSizeChanged runs. The parent is still
             // null at this point, so no axis is updated yet.
@@ -292,7 +292,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // TriggerAction is read before the field is assigned, so this tests the old
                     // action. Leaving Subsave removes the auto-created folder, and any other old
                     // action makes sure a sub-save folder exists.
-                    if (TriggerAction == Communications.TriggerEventAction.Subsave)
+                    if (TriggerAction == Communications.TriggerEventAction.START_SUBSAVE)
                         RemoveCreatedSubSaveFolder();
                     else
                         refreshSubsaveFolder();
@@ -361,7 +361,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             switch (category)
             {
-                case Communications.TriggerCategory.No_Category:
+                case Communications.TriggerCategory.None:
                     // Setting ImageSize to 0 removes the marker placeholder from every axis.
                     this.CategoryContentValue = string.Empty;
                     this.ImageSize = 0;
@@ -399,10 +399,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     break;
                 // CustomImage keeps the current CategoryContentValue and colour. Only the marker
                 // size is reset.
-                case Communications.TriggerCategory.CustomImage:
+                case Communications.TriggerCategory.CustomPicture:
                     this.ImageSize = 16;
                     break;
-                case Communications.TriggerCategory.CustomContent:
+                case Communications.TriggerCategory.Text:
                     // CustomContent replaces any image path with the literal text "Trigger", and
                     // it needs a wider 20-pixel header.
                     this.CategoryContentValue = "Trigger";
@@ -1427,18 +1427,18 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 switch (this.triggerAction)
                 {
-                    case Communications.TriggerEventAction.Subsave:
+                    case Communications.TriggerEventAction.START_SUBSAVE:
                         StoreSubsave(e.Timestamp);
                         break;
-                    case Communications.TriggerEventAction.Stop:
+                    case Communications.TriggerEventAction.STOP_RECORD:
                         break;
-                    case Communications.TriggerEventAction.ShowText:
+                    case Communications.TriggerEventAction.REPORT_TRIGGER:
                         break;
-                    case Communications.TriggerEventAction.Report:
+                    case Communications.TriggerEventAction.REPORT_DATA:
                         break;
-                    case Communications.TriggerEventAction.CallBack:
+                    case Communications.TriggerEventAction.REPORT_DATA_TRIGGER:
                         break;
-                    case Communications.TriggerEventAction.ExecuteRecord:
+                    case Communications.TriggerEventAction.START_RECORD:
                         break;
                 }
 
@@ -1678,14 +1678,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // Only the non-chopped parts count. Example: pre 3, post 5, chopPre true, chopPost
             // false gives 5, which must not exceed the scope's RecordTime. Disabled Stop groups
             // skip the check.
-            if (this.ParentTriggerModule != null && this.triggerAction == Communications.TriggerEventAction.Stop && this.enabled)
+            if (this.ParentTriggerModule != null && this.triggerAction == Communications.TriggerEventAction.STOP_RECORD && this.enabled)
             {
                 Int64 calcTime = chopPostTrigger ? 0 : posttriggerTime;
                 calcTime += chopPreTrigger ? 0 : pretriggerTime;
                 if (parentTriggerModule.ParentScope.Operating.RecordTime < calcTime)
                     return false;
             }
-            else if (this.ParentTriggerModule != null && this.triggerAction == Communications.TriggerEventAction.Subsave)
+            else if (this.ParentTriggerModule != null && this.triggerAction == Communications.TriggerEventAction.START_SUBSAVE)
             {
                 Int64 calcTime = chopPostTrigger ? 0 : posttriggerTime;
                 calcTime += chopPreTrigger ? 0 : pretriggerTime;
@@ -1693,18 +1693,18 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // A Subsave group must fit inside the shortest sub-save length of any
                 // ExecuteRecord group. This branch ignores Enabled.
                 foreach (ScopeViewControlTriggerGroup group in this.ParentTriggerModule.TriggerGroups)
-                    if (group.TriggerAction == Communications.TriggerEventAction.ExecuteRecord)
+                    if (group.TriggerAction == Communications.TriggerEventAction.START_RECORD)
                         recordTime = group.SubSaveLength < recordTime ? group.SubSaveLength : recordTime;
 
                 if (recordTime < calcTime)
                     return false;
             }
-            else if (this.ParentTriggerModule != null && this.triggerAction == Communications.TriggerEventAction.ExecuteRecord)
+            else if (this.ParentTriggerModule != null && this.triggerAction == Communications.TriggerEventAction.START_RECORD)
             {
                 Int64 tmp = 0;
                 foreach (ScopeViewControlTriggerGroup group in this.ParentTriggerModule.TriggerGroups)
                 {
-                    if (group.TriggerAction == Communications.TriggerEventAction.Subsave)
+                    if (group.TriggerAction == Communications.TriggerEventAction.START_SUBSAVE)
                     {
                         Int64 calcTime = group.chopPostTrigger ? 0 : group.posttriggerTime;
                         calcTime += group.chopPreTrigger ? 0 : group.pretriggerTime;
@@ -1732,14 +1732,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // The question is asked only when the scope is not already in SaveChopped. Answering
             // No leaves the stop mode unchanged, and the question comes back on the next action or
             // enabled change.
-            if (this.triggerAction == Communications.TriggerEventAction.Stop
+            if (this.triggerAction == Communications.TriggerEventAction.STOP_RECORD
                 && this.enabled
-                && parentTriggerModule.ParentScope.Operating.StopMode != Communications.StopMode.SaveChopped
+                && parentTriggerModule.ParentScope.Operating.StopMode != Communications.StopMode.ClientStop
                 && DialogResult.Yes == MessageBox.Show(TwinCAT.Scope2.View.ScopeViewControlLib.Properties.Resources.Message_Text_TriggerNeedRingbuffer,
                         TwinCAT.Scope2.View.ScopeViewControlLib.Properties.Resources.Message_Caption_TriggerNeedRingbuffer,
                         MessageBoxButtons.YesNo,
                         MessageBoxIcon.Question))
-                parentTriggerModule.ParentScope.Operating.StopMode = Communications.StopMode.SaveChopped;
+                parentTriggerModule.ParentScope.Operating.StopMode = Communications.StopMode.ClientStop;
         }
 
         /// <summary>

@@ -313,7 +313,7 @@ public class ScopeViewControlXAxis : IScopeXAxis, IScopeStyled, IDisposable
 	{
 		// Requires a parent chart. The feature check runs before the state check, and adding is
 		// rejected with ScopeStateException unless the scope is in CONFIG.
-		parentChart.ParentScope.ValidateFeature("Add new channel from interface", Scope2ProductLevel.Channel, Scope2ProductLevel.Axis, Scope2ProductLevel.Chart, Scope2ProductLevel.Scope, Scope2ProductLevel.ScopeGroup);
+		parentChart.ParentScope.ValidateFeature("Add new channel from interface", Scope2ProductLevel.BASE, Scope2ProductLevel.BASE, Scope2ProductLevel.BASE, Scope2ProductLevel.BASE, Scope2ProductLevel.PROFESSIONAL);
 		if (parentChart.ParentScope.State != ScopeViewControlStates.CONFIG)
 		{
 			throw new ScopeStateException(parentChart.ParentScope.State, ScopeViewControlStates.CONFIG);

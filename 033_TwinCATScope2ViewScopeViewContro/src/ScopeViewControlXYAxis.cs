@@ -32,7 +32,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // The horizontal partner is a plain y axis turned sideways; it carries the x values of
             // every channel pair on this axis.
             DependentXAxis = new ScopeViewControlYAxis(chart, Orientation.Horizontal);
-            DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.ExplicitDoubleFormat;
+            DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.NumericNonScientific;
             DependentXAxis.ParentChart = chart;
             DependentXAxis.Title = Title;
             DependentXAxis.Selected += new System.EventHandler(this.DependentXAxis_Selected);
@@ -117,7 +117,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // next parent change.
             if (DependentXAxis.ChartAxis != null)
             {
-                DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.ExplicitDoubleFormat;
+                DependentXAxis.ChartAxis.LabelFormatType = LabelFormatType.NumericNonScientific;
             }
         }
         /// <summary>
@@ -128,11 +128,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             // Throws unless the scope runs one of the listed product levels; an empty pair is only
             // allowed there and only in CONFIG state.
-            ParentChart.ParentScope.ValidateFeature("Add new empty channel", new Scope2ProductLevel[] { Scope2ProductLevel.Standard_v3_PublicPackage
-                , Scope2ProductLevel.Standard_v3_PrivatePackage
-                , Scope2ProductLevel.Extended_v3_PublicPackage
-                , Scope2ProductLevel.Extended_v3_PrivatePackage
-                , Scope2ProductLevel.Performance });
+            ParentChart.ParentScope.ValidateFeature("Add new empty channel", new Scope2ProductLevel[] { Scope2ProductLevel.BASE
+                , Scope2ProductLevel.BASE
+                , Scope2ProductLevel.PROFESSIONAL
+                , Scope2ProductLevel.PROFESSIONAL
+                , Scope2ProductLevel.ULTIMATE });
             if (ParentChart.ParentScope.State != ScopeViewControlStates.CONFIG)
             {
                 throw new ScopeStateException(ParentChart.ParentScope.State, ScopeViewControlStates.CONFIG);

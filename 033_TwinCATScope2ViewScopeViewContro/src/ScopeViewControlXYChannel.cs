@@ -10,6 +10,7 @@ using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Ads;
 using MQTT = TwinCAT.IoT.MQTT;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {   
@@ -403,7 +404,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             switch (type_idx) 
             {
                #region BOOLEAN
-               case Scope2DataType.BOOLEAN:
+               case Scope2DataType.BIT:
                   List<bool> bools= values.ConvertAll<bool>(delegate(object v){return (bool)v;});                           
                   (this.ChartChannelXOverview as Graph<long,bool>).AddRange(times, bools, null);                                                         
                   break;
@@ -445,14 +446,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                #endregion INT8
 
                #region REAL
-               case Scope2DataType.REAL:
+               case Scope2DataType.REAL32:
                   List<Single> floats= values.ConvertAll<Single>(delegate(object v){return (Single)v;});                           
                   (this.ChartChannelXOverview as Graph<long,Single>).AddRange(times, floats, null);  
                   break;
                #endregion REAL
 
                #region DOUBLE
-               case Scope2DataType.DOUBLE:
+               case Scope2DataType.REAL64:
                   List<Double> doubles= values.ConvertAll<Double>(delegate(object v){return (Double)v;});                           
                   (this.ChartChannelXOverview as Graph<long,Double>).AddRange(times, doubles, null);
                   break;

@@ -333,7 +333,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
                 chartAxis = new TCD.Axis(this.orientation);
                 
                 // array chart needs special configuration            
-                if (parentChart.ChartType == TSC.scopeDisplayModes.Array) {
+                if (parentChart.ChartType == TSC.scopeDisplayModes.ARRAY) {
                     // Array charts always autoscale, whatever the style says.
                     chartAxis.Autoscale = true;
                 }
@@ -694,8 +694,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			// The feature check comes before the state check. Channels can only be added in CONFIG
 			// state, and a parent chart with a scope is required.
 			parentChart.ParentScope.ValidateFeature("Add new empty channel", new TSC.Scope2ProductLevel[] {
-				TSC.Scope2ProductLevel.Professional, TSC.Scope2ProductLevel.Engineering, TSC.Scope2ProductLevel.Runtime,
-				TSC.Scope2ProductLevel.Development, TSC.Scope2ProductLevel.Enterprise });
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.BASE,
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.ULTIMATE });
 			if (parentChart.ParentScope.State != ScopeViewControlStates.CONFIG) {
 				throw new ScopeStateException(parentChart.ParentScope.State, ScopeViewControlStates.CONFIG);
 			}
@@ -720,8 +720,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 		/// <returns>The added ScopeViewControlChannel</returns>
 		public ScopeViewControlChannel NewChannel(TSC.IScopeChannel iChannel) {
 			parentChart.ParentScope.ValidateFeature("Add new channel from interface", new TSC.Scope2ProductLevel[] {
-				TSC.Scope2ProductLevel.Professional, TSC.Scope2ProductLevel.Engineering, TSC.Scope2ProductLevel.Runtime,
-				TSC.Scope2ProductLevel.Development, TSC.Scope2ProductLevel.Enterprise });
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.BASE,
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.ULTIMATE });
 			if (parentChart.ParentScope.State != ScopeViewControlStates.CONFIG) {
 				throw new ScopeStateException(parentChart.ParentScope.State, ScopeViewControlStates.CONFIG);
 			}
@@ -767,8 +767,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 		/// <returns>The added ScopeViewControlChannel</returns>
 		public ScopeViewControlChannel NewChannel(TSC.IScopeChannel iChannel, TSC.SymbolAcquisitionInfo symbol) {
 			parentChart.ParentScope.ValidateFeature("Add new channel from interface", new TSC.Scope2ProductLevel[] {
-				TSC.Scope2ProductLevel.Professional, TSC.Scope2ProductLevel.Engineering, TSC.Scope2ProductLevel.Runtime,
-				TSC.Scope2ProductLevel.Development, TSC.Scope2ProductLevel.Enterprise });
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.BASE,
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.ULTIMATE });
 			if (parentChart.ParentScope.State != ScopeViewControlStates.CONFIG) {
 				throw new ScopeStateException(parentChart.ParentScope.State, ScopeViewControlStates.CONFIG);
 			}
@@ -810,8 +810,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 		/// <returns>The added ScopeViewControlChannel</returns>
 		public ScopeViewControlChannel NewChannel(string name, AmsNetId TargetNetId, int TargetPort, TcAdsSymbolInfo symbol) {
 			parentChart.ParentScope.ValidateFeature("Add new channel with parameter", new TSC.Scope2ProductLevel[] {
-				TSC.Scope2ProductLevel.Professional, TSC.Scope2ProductLevel.Engineering, TSC.Scope2ProductLevel.Runtime,
-				TSC.Scope2ProductLevel.Development, TSC.Scope2ProductLevel.Enterprise });
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.BASE,
+				TSC.Scope2ProductLevel.PROFESSIONAL, TSC.Scope2ProductLevel.ULTIMATE });
 			// Only the public entry checks the product level. NewChannelIntern checks just the
 			// state.
 			return NewChannelIntern(name, TargetNetId, TargetPort, symbol);
@@ -961,7 +961,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			foreach (ScopeViewControlYAxis axis in parentChart.Axes) {
 				if (axis == this
 					|| (parentChart.ChartType == TSC.scopeDisplayModes.XY && ((ScopeViewControlXYAxis)axis).DependentXAxis == this
-						|| parentChart.ChartType == TSC.scopeDisplayModes.Array && ((ScopeViewControlArrayAxis)axis).DependentXAxis == this)) {
+						|| parentChart.ChartType == TSC.scopeDisplayModes.ARRAY && ((ScopeViewControlArrayAxis)axis).DependentXAxis == this)) {
 					return new List<ScopeViewControlChannel>(axis.Channels);
 				}
 			}
@@ -982,7 +982,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			foreach (ScopeViewControlYAxis axis in ParentChart.Axes) {
 				bool related = axis == this
 					|| (ParentChart.ChartType == TSC.scopeDisplayModes.XY && ((ScopeViewControlXYAxis)axis).DependentXAxis == this
-						|| ParentChart.ChartType == TSC.scopeDisplayModes.Array && ((ScopeViewControlArrayAxis)axis).DependentXAxis == this);
+						|| ParentChart.ChartType == TSC.scopeDisplayModes.ARRAY && ((ScopeViewControlArrayAxis)axis).DependentXAxis == this);
 				if (!related)
 					continue;
 

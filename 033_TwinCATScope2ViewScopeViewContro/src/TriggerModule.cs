@@ -522,7 +522,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             try
             {
                 //reset trigger if scope is idle or running
-                if ((int)e.NewState <= (int)ScopeViewControlStates.IDLE)
+                if ((int)e.NewState <= (int)ScopeViewControlStates.CONFIG)
                 {
                     foreach (ScopeViewControlTriggerGroup group in triggerGroups)
                     {

@@ -312,12 +312,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     }
                     else if (tg.Category == TriggerCategory.None)
                     {
-                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Text;
+                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Titel;
                         cursor.Name = tg.CategoryContentValue;
                     }
                     else
                     {
-                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Image;
+                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Picture;
                         cursor.MissingImage += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                         cursor.Image.ImagePath = tg.CategoryContentValue;                        
                         cursor.Image.PictureSize = tg.ImageSize;
@@ -373,7 +373,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             if (this.parentChart != null)
             {
-                if (this.parentChart.ChartType == scopeDisplayModes.Recorder || this.parentChart.ChartType == scopeDisplayModes.Scope)
+                if (this.parentChart.ChartType == scopeDisplayModes.XT || this.parentChart.ChartType == scopeDisplayModes.XT)
                 {
                     bool releaseLock = false;
                     try

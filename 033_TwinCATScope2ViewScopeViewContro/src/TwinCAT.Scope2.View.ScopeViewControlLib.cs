@@ -2,48 +2,20 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
     using System;
     using System.Windows.Forms;
 
-    using TwinCAT.Scope2.View.ScopeViewControl;
-    using TwinCAT.Scope2.View.StartupPages;
     using TwinCAT.Scope2.Communications;
-    using SandDock;
     using System.Drawing.Imaging;
     using TwinCAT.Ads;
-    using SandDock.Win32;
-    using SandDock.Persistence;
 
-    using TwinCAT.Scope2.View.Controls.PropertyPages;
-    using TwinCAT.Scope2.View.Controls;
-    using TwinCAT.Scope2.View.Controls.PropertyPages.Change_Settings_Wizard;
     using System.Resources;
     using System.Collections.Generic;
-    using TwinCAT.Scope2.View.Controls.Styling;
-    using TwinCAT.Scope2.View.Tools;
     using System.Drawing;
-    using TwinCAT.Scope2.Communications.Scheduling;
     
-    using TwinCAT.Scope2.Communications.Controlling;
     using TwinCAT.TypeSystem;
-    using TwinCAT.ScopeServerIntegration;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using TwinCAT.IoT;
-    using TwinCAT.Scope2.Communications.Connectivity;
-    using TwinCAT.Scope2.Communications.Data;
-    using TwinCAT.Scope2.Communications.Data.RawData;
-    using TwinCAT.Scope2.Communications.DataInternals;
-    using TwinCAT.Scope2.Communications.Data.Evaluators;
-    using TwinCAT.Scope2.Communications.Data.Buffers;
-    using TwinCAT.Scope2.Communications.Data.EventArgs;
-    using TwinCAT.Scope2.Communications.Data.TimeSync;
-    using TwinCAT.Scope2.Communications.Disk;
-    using TwinCAT.Scope2.Communications.Monitoring;
 
-    using TimeCanvas = TwinCAT.Scope2.Communications.Scheduling.TimeCanvas;
-    using TwinCAT.Scope2.View.ScopeViewControl.LibraryScreens;
     using System.Linq;
-    using TwinCAT.Scope2.BaseLib;
-    using SandDock.Chrome;
     using System.Drawing.Drawing2D;
-    using TwinCAT.Scope2.View.Tools.Annotations;
     using System.Windows.Markup;
     using System.Windows;
     using System.Windows.Controls;

@@ -86,8 +86,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     LabelRange = range,
                     FixLabels = true,
                     Autoscale = false,
-                    ScaleMode = Charting.ScaleModes.AutoScaleAvailable,
-                    LabelFormatType = Charting.LabelFormatType.Time
+                    ScaleMode = Charting.ScaleModes.MinMax,
+                    LabelFormatType = Charting.LabelFormatType.TimeSpan
                 };
 
             return chartAxis;
@@ -111,8 +111,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             chartAxis.LabelRange = range;
             chartAxis.FixLabels = true;
             chartAxis.Autoscale = autoscale;
-            chartAxis.ScaleMode = Charting.ScaleModes.AutoScaleAvailable;
-            chartAxis.LabelFormatType = Charting.LabelFormatType.Time;
+            chartAxis.ScaleMode = Charting.ScaleModes.MinMax;
+            chartAxis.LabelFormatType = Charting.LabelFormatType.TimeSpan;
         }
 
 
@@ -153,7 +153,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     {
                         // Each attached axis is set to fixed scaling, matching GetNewXAxis.
                         axis.Autoscale = false;
-                        axis.ScaleMode = Charting.ScaleModes.AutoScaleAvailable;
+                        axis.ScaleMode = Charting.ScaleModes.MinMax;
                         axis.Color = color;
                         axis.Grid.Visible = useGrid;
                         axis.LineWidth = lineWidth;

@@ -200,7 +200,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 			{
 				if (autoscale != value)
 				{
-					if (ScaleMode == ScaleModes.ModeAspect && !value)
+					if (ScaleMode == ScaleModes.SynchronizeXY && !value)
 					{
 						throw new ScopeViewException($"Invalid property combination beteween 'ScaleMode' and the new 'AutoScale' value ({ScaleMode} / {value})");
 					}
@@ -220,9 +220,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 			{
 				if (axisMin != value)
 				{
-					if (ScaleMode == ScaleModes.ModeAspect && value != 0.0)
+					if (ScaleMode == ScaleModes.SynchronizeXY && value != 0.0)
 					{
-						throw new ScopeViewException($"The Min and Max properties can not be changed when 'ScaleMode' is {ScaleModes.ModeAspect}");
+						throw new ScopeViewException($"The Min and Max properties can not be changed when 'ScaleMode' is {ScaleModes.SynchronizeXY}");
 					}
 					axisMin = value;
 					OnAxisMinChanged();
@@ -240,9 +240,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 			{
 				if (axisMax != value)
 				{
-					if (ScaleMode == ScaleModes.ModeAspect && value != 0.0)
+					if (ScaleMode == ScaleModes.SynchronizeXY && value != 0.0)
 					{
-						throw new ScopeViewException($"The Min and Max properties can not be changed when 'ScaleMode' is {ScaleModes.ModeAspect}");
+						throw new ScopeViewException($"The Min and Max properties can not be changed when 'ScaleMode' is {ScaleModes.SynchronizeXY}");
 					}
 					axisMax = value;
 					OnAxisMaxChanged();
@@ -377,7 +377,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 			{
 				if (logarithmic != value)
 				{
-					if (ScaleMode == ScaleModes.ModeAspect && value)
+					if (ScaleMode == ScaleModes.SynchronizeXY && value)
 					{
 						throw new ScopeViewException($"Invalid property combination beteween 'ScaleMode' and the new 'Logarithmic' value ({ScaleMode} / {value})");
 					}
@@ -686,9 +686,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 					{
 						channel.ChartChannel.YGrowOnly = true;
 					}
-					if (parentAxis.ChartAxis.ScaleMode != ChartScaleModes.ModeAspect)
+					if (parentAxis.ChartAxis.ScaleMode != ChartScaleModes.SynchronizeXY)
 					{
-						parentAxis.ChartAxis.ScaleMode = ChartScaleModes.ModeStand;
+						parentAxis.ChartAxis.ScaleMode = ChartScaleModes.AutoGrowOnly;
 					}
 					parentAxis.ChartAxis.Autoscale = autoscale;
 				}
@@ -703,13 +703,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 					{
 						channel2.ChartChannel.YGrowOnly = false;
 					}
-					if (parentAxis.ChartAxis.ScaleMode != ChartScaleModes.ModeAspect)
+					if (parentAxis.ChartAxis.ScaleMode != ChartScaleModes.SynchronizeXY)
 					{
-						parentAxis.ChartAxis.ScaleMode = ChartScaleModes.ModeOptimal;
+						parentAxis.ChartAxis.ScaleMode = ChartScaleModes.MinMax;
 					}
 					parentAxis.ChartAxis.Autoscale = autoscale;
 				}
-				if (parentAxis.ChartAxis.ScaleMode != ChartScaleModes.ModeAspect)
+				if (parentAxis.ChartAxis.ScaleMode != ChartScaleModes.SynchronizeXY)
 				{
 					parentAxis.ChartAxis.ManualRange = new ValueRange(axisMin, axisMax);
 				}
@@ -918,7 +918,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 			chartAxis.SubGrid.SubDivisions = subDivisions;
 			chartAxis.Logarithmic = logarithmic;
 			chartAxis.Autoscale = autoscale;
-			if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XYCurve && chartAxis.Direction == AxisDirection.FromLeftToRight)
+			if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY && chartAxis.Direction == AxisDirection.FromLeftToRight)
 			{
 				((ScopeViewControlArrayXAxis)parentAxis).SetXArrayRange(null);
 			}

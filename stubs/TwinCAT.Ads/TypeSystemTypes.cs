@@ -386,6 +386,9 @@ namespace TwinCAT.Ads.TypeSystem
 
         public bool IsReadOnly { get; set; }
 
+        /// <summary>The task contexts whose cycle updates the symbol (bit mask).</summary>
+        public int ContextMask { get; set; }
+
         /// <summary>True when a parent symbol has the same data type.</summary>
         public bool IsRecursive
         {

@@ -313,7 +313,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             if (this.UsedAxis == ChartAxis.MainAxis)
             {
                 //not screen orientation
-                if (this.Marker.Orientation == CursorAlignment.Screen_Vertical)
+                if (this.Marker.Orientation == CursorAlignment.Vertical)
                 {
                     //get the position the difMarker should be set
                     foreach (var item in this.Marker.Values)
@@ -333,7 +333,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             }
             else if (this.UsedAxis == ChartAxis.TimeAxis)
             {
-                if (this.Marker.Orientation == CursorAlignment.Screen_Vertical)
+                if (this.Marker.Orientation == CursorAlignment.Vertical)
                 {
                     //get the position the difMarker should be set
                     DifMarkerValue = this.Marker.Position; //set the value

@@ -7,6 +7,7 @@ using System.ComponentModel.Design;
 using System.Collections.Generic;
 using TwinCAT.Scope2.View.ScopeViewControlLib;
 using TwinCAT.Scope2.View.ScopeViewControlLib.Controls;
+using TwinCAT.Measurement.ControlBaseModels;
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 {
     /// <summary>

@@ -419,7 +419,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 
             if (choosenAxis == ChartAxis.MainAxis)
             {
-                if (this.SelMarker.Orientation == CursorAlignment.Screen_Vertical)
+                if (this.SelMarker.Orientation == CursorAlignment.Vertical)
                 {
                     foreach (var item in this.SelMarker.Values)
                     {
@@ -440,7 +440,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             }
             else if (choosenAxis == ChartAxis.TimeAxis)
             {
-                if (this.SelMarker.Orientation == CursorAlignment.Screen_Vertical)
+                if (this.SelMarker.Orientation == CursorAlignment.Vertical)
                 {
                     MarkerValue = this.SelMarker.Position;
                     return;

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using TwinCAT.Measurement.WizardBase;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 {
@@ -28,7 +28,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             this.DataContext = new MarkerControlVM();
             ((MarkerControlVM)this.DataContext).GetGridWidth += new MarkerControlVM.GetWidths(GetGridWidth);
             ((MarkerControlVM)this.DataContext).SetGridWidths += new MarkerControlVM.SetWidths(SetGridWidths);
-            ((MarkerControlVM)this.DataContext).MessageEvent += new EventHandler<MessageEventArgs>(MarkerWindow_MessageEvent);
+            ((MarkerControlVM)this.DataContext).MessageEvent += new EventHandler<ModelMessageEventArgs>(MarkerWindow_MessageEvent);
         }
 
         private static void BindableColumnsPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
@@ -115,11 +115,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             this.scrollViewer.ScrollToVerticalOffset(this.scrollViewer.VerticalOffset - e.Delta / 10);
         }
         
-        private void MarkerWindow_MessageEvent(object sender, MessageEventArgs e)
+        private void MarkerWindow_MessageEvent(object sender, ModelMessageEventArgs e)
         {
             switch (e.Type)
             {
-                case MessageType.Information:
+                case MessageType.Info:
                     MessageBox.Show(e.Message, "Marker Window", MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
                 case MessageType.Warning:

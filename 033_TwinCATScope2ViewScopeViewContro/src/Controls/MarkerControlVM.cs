@@ -8,10 +8,10 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.View.ScopeViewControlLib.Properties;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 {

@@ -70,7 +70,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 			parentScope = scope;
 
 			// The overview uses its own display group, whose display events fill this chart.
-			var groupNr = scope.ScopeClient.AddGroup(scopeDisplayModes.scopeDisplayRoundTime);
+			var groupNr = scope.ScopeClient.AddGroup(scopeDisplayModes.XT);
 			dg = scope.ScopeClient.GetGroup(groupNr);
 			dg.DisplayEvent += DisplayGroupDisplayEvent;
 
@@ -394,7 +394,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 			// graph. Unlisted types add nothing.
 			switch (acq.DataType)
 			{
-				case Scope2DataType.bit:
+				case Scope2DataType.BIT:
 					List<bool> bitVal = values.ConvertAll<bool>(v => (bool)v);
 					(graph as Graph<long, bool>).AddRange(times, bitVal);
 					break;
@@ -402,43 +402,43 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 					List<bool> boolVal = values.ConvertAll<bool>(v => (bool)v);
 					(graph as Graph<long, bool>).AddRange(times, boolVal);
 					break;
-				case Scope2DataType.int16:
+				case Scope2DataType.INT16:
 					List<short> int16Val = values.ConvertAll<short>(v => (short)v);
 					(graph as Graph<long, short>).AddRange(times, int16Val);
 					break;
-				case Scope2DataType.int32:
+				case Scope2DataType.INT32:
 					List<int> int32Val = values.ConvertAll<int>(v => (int)v);
 					(graph as Graph<long, int>).AddRange(times, int32Val); 
 					break;
-				case Scope2DataType.int64:
+				case Scope2DataType.INT64:
 					List<long> int64Val = values.ConvertAll<long>(v => (long)v);
 					(graph as Graph<long, long>).AddRange(times, int64Val);
 					break;
-				case Scope2DataType.int8:
+				case Scope2DataType.INT8:
 					List<sbyte> int8Val = values.ConvertAll<sbyte>(v => (sbyte)v);
 					(graph as Graph<long, sbyte>).AddRange(times, int8Val);
 					break;
-				case Scope2DataType.real32:
+				case Scope2DataType.REAL32:
 					List<float> real32Val = values.ConvertAll<float>(v => (float)v);
 					(graph as Graph<long, float>).AddRange(times, real32Val); ;
 					break;
-				case Scope2DataType.real64:
+				case Scope2DataType.REAL64:
 					List<double> real64Val = values.ConvertAll<double>(v => (double)v);
 					(graph as Graph<long, double>).AddRange(times, real64Val);
 					break;
-				case Scope2DataType.uint16:
+				case Scope2DataType.UINT16:
 					List<ushort> uint16Val = values.ConvertAll<ushort>(v => (ushort)v);
 					(graph as Graph<long, ushort>).AddRange(times, uint16Val);
 					break;
-				case Scope2DataType.uint32:
+				case Scope2DataType.UINT32:
 					List<uint> uint32Val = values.ConvertAll<uint>(v => (uint)v);
 					(graph as Graph<long, uint>).AddRange(times, uint32Val);
 					break;
-				case Scope2DataType.uint64:
+				case Scope2DataType.UINT64:
 					List<ulong> uint64Val = values.ConvertAll<ulong>(v => (ulong)v);
 					(graph as Graph<long, ulong>).AddRange(times, uint64Val);
 					break;
-				case Scope2DataType.uint8:
+				case Scope2DataType.UINT8:
 					List<byte> uint8Val = values.ConvertAll<byte>(v => (byte)v);
 					(graph as Graph<long, byte>).AddRange(times, uint8Val);
 					break;
@@ -450,12 +450,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 		/// <summary>
 		/// Creates the chart
 		/// </summary>
-		private void CreateChart(GraphicLibrary graphLib, long RecordTime)
+		private void CreateChart(Communications.GraphicLibrary graphLib, long RecordTime)
 		{
 			chartControl.BackColor = Color.FromArgb(255, 225, 228, 232);
 			chartControl.Charts.Clear();
 
-			if (graphLib == GraphicLibrary.DirectX)
+			if (graphLib == Communications.GraphicLibrary.DirectX)
 				chartControl.Charts.Add(new Chart(chartControl, new TwinCAT.Scope2.Charting.ChartControlLib_DX.ChartFactory()));
 			else
 				chartControl.Charts.Add(new Chart(chartControl, new TwinCAT.Scope2.Charting.ChartControlLib_GDI.ChartFactory()));
@@ -463,7 +463,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 			chartControl.Charts[0].Canvas.BackColor = Color.FromArgb(255, 238, 238, 238);
 			// Overview mode lets the user pan the rectangle; the end of each panning is handled in
 			// Canvas_OverviewPanningFinished.
-			chartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.Overview;
+			chartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.Modify;
 			chartControl.Charts[0].Canvas.UseOverviewRectangle = true;			
 			chartControl.Charts[0].Canvas.OverviewPanningFinished += this.Canvas_OverviewPanningFinished;
 		
@@ -564,27 +564,27 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 			{
 				case Scope2DataType.@bool:
 					return chartControl.Charts[0].AddGraph<long, bool>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.bit:
+				case Scope2DataType.BIT:
 					return chartControl.Charts[0].AddGraph<long, bool>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.int16:
+				case Scope2DataType.INT16:
 					return chartControl.Charts[0].AddGraph<long, short>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.int32:
+				case Scope2DataType.INT32:
 					return chartControl.Charts[0].AddGraph<long, int>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.int64:
+				case Scope2DataType.INT64:
 					return chartControl.Charts[0].AddGraph<long, long>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.int8:
+				case Scope2DataType.INT8:
 					return chartControl.Charts[0].AddGraph<long, sbyte>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.real32:
+				case Scope2DataType.REAL32:
 					return chartControl.Charts[0].AddGraph<long, float>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.real64:
+				case Scope2DataType.REAL64:
 					return chartControl.Charts[0].AddGraph<long, double>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.uint16:
+				case Scope2DataType.UINT16:
 					return chartControl.Charts[0].AddGraph<long, ushort>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.uint32:
+				case Scope2DataType.UINT32:
 					return chartControl.Charts[0].AddGraph<long, uint>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.uint64:
+				case Scope2DataType.UINT64:
 					return chartControl.Charts[0].AddGraph<long, ulong>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
-				case Scope2DataType.uint8:
+				case Scope2DataType.UINT8:
 					return chartControl.Charts[0].AddGraph<long, byte>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
 			}
 			// Unlisted data types get no graph, and AddChannel then leaves the channel out of

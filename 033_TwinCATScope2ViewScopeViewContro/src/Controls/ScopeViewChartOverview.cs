@@ -525,7 +525,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                 // Any previous chart is dropped. All code in this class works on Charts[0] only.
                 this.chartControl1.Charts.Clear();
 
-                if (this.parentChart.ParentScope.Operating.UseGraphic == GraphicLibrary.directX)
+                if (this.parentChart.ParentScope.Operating.UseGraphic == Communications.GraphicLibrary.DirectX)
                 {
                     this.chartControl1.Charts.Add(new TwinCAT.Scope2.Charting.ChartingBase.Chart(this.chartControl1, new TwinCAT.Scope2.Charting.ChartControlLib_DX.ChartFactory()));
 
@@ -540,7 +540,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                 // overviews show no rectangle and ignore mouse input.
                 if (this.ParentChart.IsMaster)
                 {
-                    this.chartControl1.Charts[0].Canvas.DefaultMouseMode = MouseMode.Move | MouseMode.RangeZoomX;
+                    this.chartControl1.Charts[0].Canvas.DefaultMouseMode = MouseMode.Modify | MouseMode.Modify;
                     this.chartControl1.Charts[0].Canvas.UseOverviewRectangle = true;
                 }
                 else
@@ -557,7 +557,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                 this.chartControl1.Charts[0].XAxes[0].Visible = true;
                 this.chartControl1.Charts[0].XAxes[0].Invert = this.parentChart.XAxis.Invert;
 
-                this.chartControl1.Charts[0].XAxes[0].LabelFormatType = LabelFormatType.DateTimeCustom;
+                this.chartControl1.Charts[0].XAxes[0].LabelFormatType = LabelFormatType.DateTimeCustomFormat;
                 this.SetDateTimeCustomRange();
 
                 this.chartControl1.Charts[0].YAxes[0].Visible = false;
@@ -578,7 +578,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                 // In xyMode every channel is cast to ScopeViewControlXYChannel, so a channel of
                 // another type throws InvalidCastException here. All Y graphs are added before the
                 // X graphs.
-                if (parentChart.ChartType == scopeDisplayModes.xyMode)
+                if (parentChart.ChartType == scopeDisplayModes.XY)
                 {
                     foreach (ScopeViewControlChannel channel in this.parentChart.Channels)
                     {
@@ -635,40 +635,40 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 
             switch (channel.XAcquisition.DataType)
             {
-                case Scope2DataType.Bool:
+                case Scope2DataType.BIT:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, bool>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Bool8:
+                case Scope2DataType.BIT_ARRAY_8:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, bool>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int16:
+                case Scope2DataType.INT16:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, short>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int32:
+                case Scope2DataType.INT32:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, Int32>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int64:
+                case Scope2DataType.INT64:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, Int64>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int8:
+                case Scope2DataType.INT8:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, sbyte>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Real32:
+                case Scope2DataType.REAL32:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, float>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Real64:
+                case Scope2DataType.REAL64:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, double>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt16:
+                case Scope2DataType.UINT16:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, UInt16>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt32:
+                case Scope2DataType.UINT32:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, UInt32>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt64:
+                case Scope2DataType.UINT64:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, UInt64>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt8:
+                case Scope2DataType.UINT8:
                     channel.ChartChannelXOverview = this.chartControl1.Charts[0].AddGraph<long, byte>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
                 default:
@@ -709,40 +709,40 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             // Every graph uses long time values on the X axis. Bool8 is drawn as bool.
             switch (channel.Acquisition.DataType)
             {
-                case Scope2DataType.Bool:
+                case Scope2DataType.BIT:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, bool>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Bool8:
+                case Scope2DataType.BIT_ARRAY_8:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, bool>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int16:
+                case Scope2DataType.INT16:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, short>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int32:
+                case Scope2DataType.INT32:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, Int32>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int64:
+                case Scope2DataType.INT64:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, Int64>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Int8:
+                case Scope2DataType.INT8:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, sbyte>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Real32:
+                case Scope2DataType.REAL32:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, float>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.Real64:
+                case Scope2DataType.REAL64:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, double>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt16:
+                case Scope2DataType.UINT16:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, UInt16>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt32:
+                case Scope2DataType.UINT32:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, UInt32>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt64:
+                case Scope2DataType.UINT64:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, UInt64>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
-                case Scope2DataType.UInt8:
+                case Scope2DataType.UINT8:
                     channel.ChartChannelOverview = this.chartControl1.Charts[0].AddGraph<long, byte>(this.chartControl1.Charts[0].XAxes[0], this.chartControl1.Charts[0].YAxes[0]);
                     break;
                 // An unlisted data type creates no new graph.

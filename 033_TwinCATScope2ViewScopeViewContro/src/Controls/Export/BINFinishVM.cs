@@ -1,6 +1,5 @@
 using System;
 
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Measurement.WizardBase;
 
 using TwinCAT.Scope2.Communications;

@@ -2,10 +2,7 @@ using System;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Measurement.WizardBase;
 
-using TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export.Selector;
 
-using TwinCAT.Measurement.ExtensibilityDefinitions;
-using TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export.Selector.Properties;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {
@@ -58,10 +55,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
             {
                 // The standard header is this fixed set: every flag except the unit, unit scale
                 // factor and unit offset fields.
-                HeaderKonfig header = HeaderKonfig.Name | HeaderKonfig.Comment | HeaderKonfig.DataType | HeaderKonfig.SampleTime
+                HeaderKonfig header = HeaderKonfig.Name | HeaderKonfig.SymbolComment | HeaderKonfig.DataType | HeaderKonfig.SampleTime
                     | HeaderKonfig.VariableSize | HeaderKonfig.SymbolBased | HeaderKonfig.IndexGroup | HeaderKonfig.IndexOffset
-                    | HeaderKonfig.Symbolname | HeaderKonfig.AmsNetID | HeaderKonfig.Port | HeaderKonfig.Offset
-                    | HeaderKonfig.Scalefactor | HeaderKonfig.BitMask;
+                    | HeaderKonfig.SymbolName | HeaderKonfig.NetID | HeaderKonfig.Port | HeaderKonfig.Offset
+                    | HeaderKonfig.ScaleFactor | HeaderKonfig.BitMask;
 
                 // With a custom header the header kept from construction is used, not one edited
                 // on this page.

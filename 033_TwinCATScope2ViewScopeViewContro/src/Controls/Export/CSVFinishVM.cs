@@ -1,6 +1,5 @@
 using System;
 
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Measurement.WizardBase;
 
 using TwinCAT.Scope2.Communications;
@@ -39,7 +38,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
             {
                 // Separators up to space in enum order are shown by their enum name; those after
                 // it are shown by their character.
-                if (csv.Seperator <= CSVSeperator.space)
+                if (csv.Seperator <= CSVSeperator.Blank)
                     AddScrollData("Seperator: " + csv.Seperator.ToString());
                 else
                     AddScrollData("Seperator: " + csv.SeperatorChar.ToString());

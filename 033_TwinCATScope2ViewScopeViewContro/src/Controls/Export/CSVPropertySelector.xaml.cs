@@ -4,10 +4,7 @@ using System.Linq;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Measurement.WizardBase;
 
-using TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export.Selector;
 
-using TwinCAT.Measurement.ExtensibilityDefinitions;
-using TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export.Selector.Properties;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {
@@ -82,12 +79,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                     case HeaderKonfig.None:
                         CSVHeaderVM.SelectedPoint = (int)CSVHeader.NoHeader;
                         break;
-                    case HeaderKonfig.SelectAll:
+                    case HeaderKonfig.All:
                         CSVHeaderVM.SelectedPoint = (int)CSVHeader.FullHeader;
                         break;
                     // Must match the "Short header" flag set in InitCSVHeaderList. A header that
                     // matches no preset leaves the header list without a selection.
-                    case (HeaderKonfig.Name | HeaderKonfig.SampleTime | HeaderKonfig.SymbolBased | HeaderKonfig.Symbolname | HeaderKonfig.AmsNetID | HeaderKonfig.Port):
+                    case (HeaderKonfig.Name | HeaderKonfig.SampleTime | HeaderKonfig.SymbolBased | HeaderKonfig.SymbolName | HeaderKonfig.NetID | HeaderKonfig.Port):
                         CSVHeaderVM.SelectedPoint = (int)CSVHeader.ShortHeader;
                         break;
                     case HeaderKonfig.Name:
@@ -153,12 +150,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
         {
             CSVHeaderVM = new ListScrollControlVM();
             CSVHeaderVM.DataList.Add(new CSVHeaderScrollData(HeaderKonfig.None, "No header"));
-            CSVHeaderVM.DataList.Add(new CSVHeaderScrollData(HeaderKonfig.SelectAll, "Full header"));
+            CSVHeaderVM.DataList.Add(new CSVHeaderScrollData(HeaderKonfig.All, "Full header"));
             // The order of these entries must match the CSVHeader index values used for
             // SelectedPoint in the constructor.
-            CSVHeaderVM.DataList.Add(new CSVHeaderScrollData((HeaderKonfig.Name | HeaderKonfig.SampleTime | HeaderKonfig.SymbolBased | HeaderKonfig.Symbolname | HeaderKonfig.AmsNetID | HeaderKonfig.Port), "Short header"));
+            CSVHeaderVM.DataList.Add(new CSVHeaderScrollData((HeaderKonfig.Name | HeaderKonfig.SampleTime | HeaderKonfig.SymbolBased | HeaderKonfig.SymbolName | HeaderKonfig.NetID | HeaderKonfig.Port), "Short header"));
             CSVHeaderVM.DataList.Add(new CSVHeaderScrollData(HeaderKonfig.Name, "Name only header"));
-            CSVHeaderVM.DataList.Add(new CSVHeaderScrollData(HeaderKonfig.Custom, "Custom header"));
+            CSVHeaderVM.DataList.Add(new CSVHeaderScrollData((HeaderKonfig)int.MaxValue, "Custom header"));
             CSVHeaderVM.SelectedItemChanged += new EventHandler<ScrollDataEventArgs>(CSVHeaderVM_SelectedItemChanged);
         }
 
@@ -210,7 +207,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                 // Defaults used when nothing is selected: enum value 0 as separator, the full
                 // header and a comma as decimal mark.
                 CSVSeperator seperator = 0;
-                HeaderKonfig header = HeaderKonfig.SelectAll;
+                HeaderKonfig header = HeaderKonfig.All;
                 string decimalmark = ",";
                 bool noTimeLine = !AllTimeLines;
 
@@ -229,7 +226,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                 // nothing is selected the full header stays.
                 if (CSVHeaderVM.SelectedItem is CSVHeaderScrollData)
                 {
-                    if (((CSVHeaderScrollData)CSVHeaderVM.SelectedItem).Data != HeaderKonfig.Custom)
+                    if (((CSVHeaderScrollData)CSVHeaderVM.SelectedItem).Data != (HeaderKonfig)int.MaxValue)
                     {
                         header = ((CSVHeaderScrollData)CSVHeaderVM.SelectedItem).Data;
                     }

@@ -5,7 +5,7 @@ using System.Drawing;
 using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Measurement.WizardBase;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
+using TwinCAT.Measurement.Extensibility.Interop;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {
@@ -558,15 +558,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
             {
                 switch (data.ChartType)
                 {
-                    case scopeDisplayModes.YT:
+                    case scopeDisplayModes.XT:
                         return "ChartPicture";
                     case scopeDisplayModes.XY:
                         return "ChartXYPicture";
-                    case scopeDisplayModes.FFT:
+                    case scopeDisplayModes.MultiValuesArray:
                         // FFT charts get no icon at all, while unknown types fall back to the base
                         // icon.
                         return null;
-                    case scopeDisplayModes.DL:
+                    case scopeDisplayModes.ARRAY:
                         return "ChartArrayPicture";
                     default:
                         return base.IconName;
@@ -594,14 +594,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
             {
                 switch (data.ParentChart.ChartType)
                 {
-                    case scopeDisplayModes.YT:
+                    case scopeDisplayModes.XT:
                         return "Y_AxisPicture";
                     case scopeDisplayModes.XY:
                         return "XY_AxisPicture";
-                    case scopeDisplayModes.FFT:
+                    case scopeDisplayModes.MultiValuesArray:
                         // As for charts, FFT axes show no icon.
                         return null;
-                    case scopeDisplayModes.DL:
+                    case scopeDisplayModes.ARRAY:
                         return "ArrayAxisPicture";
                     default:
                         return base.IconName;

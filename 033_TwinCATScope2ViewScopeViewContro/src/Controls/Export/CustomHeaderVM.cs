@@ -1,8 +1,5 @@
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Logging;
-using TwinCAT.Scope2.Logging.Logger;
-using TwinCAT.Scope2.Symbolics;
 using TwinCAT.Scope2.Tools;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export

@@ -1,6 +1,4 @@
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Logging;
-using TwinCAT.Scope2.Logging.Logger;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {

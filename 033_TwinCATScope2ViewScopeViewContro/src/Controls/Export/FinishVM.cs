@@ -4,8 +4,6 @@ using System.Linq;
 using Microsoft.Win32;
 using System.Windows.Input;
 using TwinCAT.Measurement.WizardBase;
-using TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export.Selector;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
 
@@ -251,7 +249,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
             List<string> headerStrings = new List<string>();
             if ((config & HeaderKonfig.Name) != 0)
                 headerStrings.Add("Name");
-            if ((config & HeaderKonfig.Comment) != 0)
+            if ((config & HeaderKonfig.SymbolComment) != 0)
                 headerStrings.Add("Comment");
             if ((config & HeaderKonfig.DataType) != 0)
                 headerStrings.Add("Data type");
@@ -265,21 +263,21 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                 headerStrings.Add("Index Group");
             if ((config & HeaderKonfig.IndexOffset) != 0)
                 headerStrings.Add("Index Offset");
-            if ((config & HeaderKonfig.Symbolname) != 0)
+            if ((config & HeaderKonfig.SymbolName) != 0)
                 headerStrings.Add("Symbolname");
-            if ((config & HeaderKonfig.AmsNetID) != 0)
+            if ((config & HeaderKonfig.NetID) != 0)
                 headerStrings.Add("AmsNetID");
             if ((config & HeaderKonfig.Port) != 0)
                 headerStrings.Add("Port");
             if ((config & HeaderKonfig.Offset) != 0)
                 headerStrings.Add("Offset");
-            if ((config & HeaderKonfig.Scalefactor) != 0)
+            if ((config & HeaderKonfig.ScaleFactor) != 0)
                 headerStrings.Add("Scalefactor");
             if ((config & HeaderKonfig.BitMask) != 0)
                 headerStrings.Add("BitMask");
             if ((config & HeaderKonfig.Unit) != 0)
                 headerStrings.Add("Unit");
-            if ((config & HeaderKonfig.UnitScalefactor) != 0)
+            if ((config & HeaderKonfig.UnitScaleFactor) != 0)
                 headerStrings.Add("Unit-Scalefactor");
             if ((config & HeaderKonfig.UnitOffset) != 0)
                 headerStrings.Add("Unit-Offset");

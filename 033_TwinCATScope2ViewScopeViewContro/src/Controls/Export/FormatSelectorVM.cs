@@ -3,8 +3,6 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.View.ScopeViewControlLib.Properties;
 using System;
 using System.Windows.Input;
-using TwinCAT.Scope2.Logging;
-using TwinCAT.Scope2.Logging.Logger;
 
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
@@ -75,7 +73,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 
             Scope2ProductLevel Type = ScopeViewControl.GetCurrentProductLevel();
             // Only the ADS_5_FEATURES_SCOPE_ADS5_UENG level unlocks TDMS and DAT.
-            this.BtnEnabled = Type == Scope2ProductLevel.ADS_5_FEATURES_SCOPE_ADS5_UENG;
+            this.BtnEnabled = Type == Scope2ProductLevel.ULTIMATE;
             this.InformationText = Resources.Export_Wizard_FormatSelector_Info;
         }
 

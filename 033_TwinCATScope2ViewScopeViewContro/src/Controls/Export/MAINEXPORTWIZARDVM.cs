@@ -593,8 +593,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                 switch (Format)
                 {
                     case ExportFormat.CSV:
-                        CSVPropertySelectorVM csvSelectorVM = new CSVPropertySelectorVM(this.csvProperties, !(this.csvProperties.HeaderKonfiguration == HeaderKonfig.Standard || this.csvProperties.HeaderKonfiguration == HeaderKonfig.NoHeader || this.csvProperties.HeaderKonfiguration == HeaderKonfig.CSVNoBlockNameSpectrumOverviewHeader || this.csvProperties.HeaderKonfiguration == HeaderKonfig.CSVNoBlockNameHeader)); //Define Custom
-                        this.CSVPropertySelector_HeaderChanged(this, new HeaderChangedEventArgs((this.csvProperties.HeaderKonfiguration == HeaderKonfig.Standard || this.csvProperties.HeaderKonfiguration == HeaderKonfig.NoHeader || this.csvProperties.HeaderKonfiguration == HeaderKonfig.CSVNoBlockNameSpectrumOverviewHeader || this.csvProperties.HeaderKonfiguration == HeaderKonfig.CSVNoBlockNameHeader) ? HeaderKonfig.Standard : (HeaderKonfig)int.MaxValue));//Initial Custom-Header
+                        CSVPropertySelectorVM csvSelectorVM = new CSVPropertySelectorVM(this.csvProperties, !(this.csvProperties.HeaderKonfiguration == HeaderKonfig.All || this.csvProperties.HeaderKonfiguration == HeaderKonfig.None || this.csvProperties.HeaderKonfiguration == HeaderKonfig.Name || this.csvProperties.HeaderKonfiguration == HeaderKonfig.Name)); //Define Custom
+                        this.CSVPropertySelector_HeaderChanged(this, new HeaderChangedEventArgs((this.csvProperties.HeaderKonfiguration == HeaderKonfig.All || this.csvProperties.HeaderKonfiguration == HeaderKonfig.None || this.csvProperties.HeaderKonfiguration == HeaderKonfig.Name || this.csvProperties.HeaderKonfiguration == HeaderKonfig.Name) ? HeaderKonfig.All : (HeaderKonfig)int.MaxValue));//Initial Custom-Header
                         csvSelectorVM.HeaderChanged += this.CSVPropertySelector_HeaderChanged;
                         this.AddUserControl(new CSVPropertySelectorV(), csvSelectorVM);
                         break;
@@ -605,8 +605,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                         this.AddUserControl(new DATPropertySelectorV(), new DATPropertySelectorVM(this.datProperties));
                         break; 
                     case ExportFormat.BIN:
-                        BINPropertySelectorVM selectorVM = new BINPropertySelectorVM(this.binProperties, this.binProperties.Header != HeaderKonfig.Define);
-                        this.BINPropertySelector_StandardHeaderChanged(this, new BoolEventArgs(this.binProperties.Header == HeaderKonfig.Define));//Initial Custom-Header
+                        BINPropertySelectorVM selectorVM = new BINPropertySelectorVM(this.binProperties, this.binProperties.Header != HeaderKonfig.StandardBIN);
+                        this.BINPropertySelector_StandardHeaderChanged(this, new BoolEventArgs(this.binProperties.Header == HeaderKonfig.StandardBIN));//Initial Custom-Header
                         selectorVM.StandardHeaderChanged += this.BINPropertySelector_StandardHeaderChanged;
                         this.AddUserControl(new BINPropertySelectorV(), selectorVM);
                         break; 

@@ -1,11 +1,8 @@
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export.Selector;
 using TwinCAT.Scope2.Tools;
 using Microsoft.Win32;
 
-using TwinCAT.Measurement.ExtensibilityDefinitions;
-using TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export.Selector.Properties;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {

@@ -1,8 +1,6 @@
 using System;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Logging;
-using TwinCAT.Scope2.Logging.Logger;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {

@@ -4,8 +4,6 @@ using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
 using System.Windows;
-using TwinCAT.Scope2.Logging;
-using TwinCAT.Scope2.Logging.Logger;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {

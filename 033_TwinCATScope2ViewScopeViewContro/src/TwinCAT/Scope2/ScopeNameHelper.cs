@@ -128,7 +128,7 @@ namespace TwinCAT.Scope2
                         }
                     }
                     break;
-                case ScopeLevel.XYChannel:
+                case ScopeLevel.Channel:
                     pro = parent as IScopeView;
                     List<string> cNames = new List<string>();
 

@@ -307,8 +307,8 @@ namespace TwinCAT.Scope2.View
             }
 
             //Add the variable items
-            if ((cursorModule.ParentChart.ChartType == scopeDisplayModes.FIXED)
-                || (cursorModule.ParentChart.ChartType == scopeDisplayModes.ROLL)
+            if ((cursorModule.ParentChart.ChartType == scopeDisplayModes.YTOverwrite)
+                || (cursorModule.ParentChart.ChartType == scopeDisplayModes.XT)
                 )
             {
                 listViewChannelValues.Columns.Add("Channel", 100, HorizontalAlignment.Left);
@@ -727,8 +727,8 @@ namespace TwinCAT.Scope2.View
 
         private void AddXCursorChannelValues(ScopeViewControlCursor cursor)
         {
-            if ((cursorModule.ParentChart.ChartType == scopeDisplayModes.FIXED)
-                || (cursorModule.ParentChart.ChartType == scopeDisplayModes.ROLL)
+            if ((cursorModule.ParentChart.ChartType == scopeDisplayModes.YTOverwrite)
+                || (cursorModule.ParentChart.ChartType == scopeDisplayModes.XT)
                 )
             {
                 listViewChannelValues.Columns.Insert(cursor.Index + 1, cursor.Style.Name, cursor.Style.Name, 100);
@@ -814,7 +814,7 @@ namespace TwinCAT.Scope2.View
                     listViewTimes.Items["Absolute Position"].SubItems[cursor.Index + 1].Tag = cursor.StatusTimes.AbsolutePosition;
                     // SpectrumY charts show no position text, but the Tag still carries the raw
                     // position.
-                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.SpectrumY)
+                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.MultiValuesArray)
                     {
                         listViewTimes.Items["Absolute Position"].SubItems[cursor.Index + 1].Text = @"";
                     }
@@ -827,7 +827,7 @@ namespace TwinCAT.Scope2.View
                 if (cursorModule.RecordTimeVisible || !cursorModule.ShowSelectedOnly)
                 {
                     listViewTimes.Items["Record Position"].SubItems[cursor.Index + 1].Tag = cursor.StatusTimes.RelativePosition;
-                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.SpectrumY)
+                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.MultiValuesArray)
                     {
                         listViewTimes.Items["Record Position"].SubItems[cursor.Index + 1].Text = @"";
                     }
@@ -840,7 +840,7 @@ namespace TwinCAT.Scope2.View
                 if (cursorModule.ChartTimeVisible || !cursorModule.ShowSelectedOnly)
                 {
                     listViewTimes.Items["Chart Position"].SubItems[cursor.Index + 1].Tag = cursor.StatusTimes.ChartPosition;
-                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.SpectrumY)
+                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.MultiValuesArray)
                     {
                         listViewTimes.Items["Chart Position"].SubItems[cursor.Index + 1].Text = @"";
                     }
@@ -881,7 +881,7 @@ namespace TwinCAT.Scope2.View
                             {
                                 if (listViewTimes.Items["Absolute Position"].SubItems.Count > column)
                                 {
-                                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.SpectrumY)
+                                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.MultiValuesArray)
                                     {
                                         listViewTimes.Items["Absolute Position"].SubItems[column].Text = @"";
                                     }
@@ -899,7 +899,7 @@ namespace TwinCAT.Scope2.View
                             {
                                 if (listViewTimes.Items["Record Position"].SubItems.Count > column)
                                 {
-                                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.SpectrumY)
+                                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.MultiValuesArray)
                                     {
                                         listViewTimes.Items["Record Position"].SubItems[column].Text = @"";
                                     }
@@ -917,7 +917,7 @@ namespace TwinCAT.Scope2.View
                             {
                                 if (listViewTimes.Items["Chart Position"].SubItems.Count > column)
                                 {
-                                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.SpectrumY)
+                                    if (CursorModule.ParentChart.ChartType == scopeDisplayModes.MultiValuesArray)
                                     {
                                         listViewTimes.Items["Chart Position"].SubItems[column].Text = @"";
                                     }
@@ -1004,8 +1004,8 @@ namespace TwinCAT.Scope2.View
                     }
                     xValuesDirty = false;
                 }
-                else if ((cursorModule.ParentChart.ChartType == scopeDisplayModes.FIXED)
-                        || (cursorModule.ParentChart.ChartType == scopeDisplayModes.ROLL)
+                else if ((cursorModule.ParentChart.ChartType == scopeDisplayModes.YTOverwrite)
+                        || (cursorModule.ParentChart.ChartType == scopeDisplayModes.XT)
                             )
                 {
                     int i = 0;

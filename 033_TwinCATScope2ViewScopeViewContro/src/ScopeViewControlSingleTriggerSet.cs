@@ -1,0 +1,6 @@
+namespace TwinCAT.Scope2.View.ScopeViewControlLib
+{
+    public class ScopeViewControlSingleTriggerSet
+    {
+    }
+}
