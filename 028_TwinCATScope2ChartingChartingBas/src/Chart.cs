@@ -193,7 +193,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         public int MarkerXHeaderPlaceholder
         {
             get { return this.markerXHeaderPlaceholder; }
-            internal set
+            set
             {
                 if (this.markerXHeaderPlaceholder != value)
                 {

@@ -154,6 +154,21 @@ namespace TwinCAT.Scope2.Communications
             AllTimeLines = true;
         }
 
+        public TDMSProperties(bool allTimeLines, TDMSGroupBY groupBy, string author, string title, bool includeActualTime,
+            bool scaleValues, bool includeUnit, bool includeMinMax, bool includeRecStartStop)
+            : this()
+        {
+            AllTimeLines = allTimeLines;
+            GroupBy = groupBy;
+            Author = author;
+            Title = title;
+            IncludeActualTime = includeActualTime;
+            ScaleValues = scaleValues;
+            IncludeUnit = includeUnit;
+            IncludeMinMax = includeMinMax;
+            IncludeRecStartStop = includeRecStartStop;
+        }
+
         [XmlIgnore]
         public override ExportFormat Format => ExportFormat.TDMS;
 

@@ -329,6 +329,17 @@ namespace TwinCAT.Scope2.ScopeClient
 
         #endregion
 
+        /// <summary>
+        /// Exports the record with the exporter of the configuration's format; false when the
+        /// export was cancelled or failed. The owner (of a progress box) is not used: the
+        /// exporters' progress boxes stand alone.
+        /// </summary>
+        public bool Export(ExportKonfiguration konfiguration, object owner)
+        {
+            using (ScopeExporter exporter = ScopeExporter.CreateInstanze(konfiguration, this))
+                return exporter.Export();
+        }
+
         #region triggers
 
         public IClientTriggerGroup AddTriggerGroup(TriggerEventAction triggerAction)

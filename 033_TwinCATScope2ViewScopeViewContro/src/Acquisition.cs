@@ -14,6 +14,7 @@ using System.Drawing;
 using Time = System.Int64;
 using TwinCAT.TargetBrowser.Utilities.Units;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
+using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {
@@ -878,7 +879,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                {
                   description = new ChannelDescription(this.targetPort, this.dataType, this.indexGroup, this.indexOffset,
                                         this.variableSize, this.fileHandle, this.useTaskSampletime, this.forceOversampling, this.oversample,
-                                        (this.forceOversampling && this.isArray), false, this.isArray, this.timeOffset, this.arrayLength);
+                                        (this.forceOversampling && this.isArray), false, this.isArray, this.dataAccess, this.timeOffset, this.arrayLength);
                }
                else
                {
@@ -887,7 +888,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   if (this.oversample == 0)
                   {
                      description = new ChannelDescription(this.targetPort, this.dataType, this.variableSize,
-                                                        this.fileHandle, this.useTaskSampletime, this.symbolName, this.isArray, this.timeOffset, this.arrayLength);
+                                                        this.fileHandle, this.useTaskSampletime, this.symbolName, this.isArray, this.dataAccess, this.timeOffset, this.arrayLength);
                   }
                   else
                   {
@@ -896,7 +897,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                      description = new ChannelDescription(this.targetPort, this.dataType, this.variableSize,
                                                           this.fileHandle, this.useTaskSampletime, this.symbolName, true, this.oversample,
                                                           (this.forceOversampling && this.isArray), this.isSymbolBased, this.isArray,
-                                                          this.timeOffset, this.arrayLength);
+                                                          this.dataAccess, this.timeOffset, this.arrayLength);
                   }
                }
                // Only a positive mask turns on task-context sampling. The default of -1 and a
@@ -912,21 +913,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                // For database, IoT file, MQTT and OPC UA sources, array oversampling is signalled
                // only when IsArray is set and oversample is above 1; a factor of 1 counts as not
                // oversampled.
-               description = new ChannelDescription(this.dataType, this.variableSize, this.fileHandle, this.dataAccess, this.dbId,
-                                                    this.dbSelect, this.dbColumn, this.dbTable, this.dbTimeCol, this.dbRecords, this.sampleTime,
-                                                    this.isArray && this.oversample > 1, this.oversample, this.timeOffset, this.arrayLength);
+               description = new ChannelDescription(this);
             }
             else if (this.DataAccess.Source == DataAccessMode.SourceType.File && this.DataAccess.Format == DataAccessMode.FormatType.TcBinary)
             {
-               description = new ChannelDescription(this.dataType, this.variableSize, this.fileHandle, this.dataAccess,
-                                                    this.iotFilePath, this.iotFileRecords, this.iotFileSymbolName, this.iotFileValueByteOffset,
-                                                    this.isArray && this.oversample > 1, this.oversample, this.timeOffset, this.arrayLength);
+               description = new ChannelDescription(this);
             }
             else if (this.DataAccess.Source == DataAccessMode.SourceType.Stream && this.DataAccess.Protocoll == DataAccessMode.ProtocollType.MQTT)
             {
-               description = new ChannelDescription(this.dataType, this.variableSize, this.fileHandle, this.dataAccess,
-                                                    this.mqttHost, this.mqttTopic, this.mqttLayout, this.mqttRecords, this.mqttConnectionSettings, this.mqttCmdTopic, this.mqttSymbolName, this.mqttValueByteOffset,
-                                                    this.isArray && this.oversample > 1, this.oversample, this.timeOffset, this.arrayLength);
+               description = new ChannelDescription(this);
             }
             else if (this.DataAccess.Source == DataAccessMode.SourceType.OpcUaServer && this.DataAccess.Protocoll == DataAccessMode.ProtocollType.OPCUA)
             {
@@ -2579,7 +2574,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                case Scope2DataType.REAL32:
                   this.parentChannel.ChartChannel = Graph<Time, System.Single>.GetUnconnectedInstance();
                   break;
-               case Scope2DataType.ScopeTime:
+               case Scope2DataType.VOID:
                   // Time values are plotted as doubles.
                   this.parentChannel.ChartChannel = Graph<Time, System.Double>.GetUnconnectedInstance();
                   break;

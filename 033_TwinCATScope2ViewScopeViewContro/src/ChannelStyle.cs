@@ -480,7 +480,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 return
                     parentChannel.Acquisition.DataType == Scope2DataType.BIT |
-                    parentChannel.Acquisition.DataType == Scope2DataType.Date |
+                    parentChannel.Acquisition.DataType == Scope2DataType.INT64 |
                     parentChannel.Acquisition.DataType == Scope2DataType.INT16 |
                     parentChannel.Acquisition.DataType == Scope2DataType.INT32 |
                     parentChannel.Acquisition.DataType == Scope2DataType.INT64 |
@@ -1224,7 +1224,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             if (this.parentChannel != null && this.parentChannel.ChartChannel != null)
             {
                 this.parentChannel.UnsavedChanges = true;
-                this.parentChannel.ChartChannel.SeriesType = this.seriesType;
+                this.parentChannel.ChartChannel.SeriesType = (TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes)Enum.Parse(typeof(TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes), this.seriesType.ToString());
             }
             if (this.SeriesTypeChanged != null)
                 SeriesTypeChanged(this, EventArgs.Empty);
@@ -1547,7 +1547,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 this.parentChannel.ChartChannel.CapSize = (float)capSize;
                 this.parentChannel.ChartChannel.StartCap = startCap;
                 this.parentChannel.ChartChannel.EndCap = endCap;
-                this.parentChannel.ChartChannel.SeriesType = this.seriesType;
+                this.parentChannel.ChartChannel.SeriesType = (TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes)Enum.Parse(typeof(TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes), this.seriesType.ToString());
                 this.parentChannel.ChartChannel.ScaleManual = true;
             }
         }

@@ -451,7 +451,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 ignorePTChanges = true;
                 foreach (Axis axis in e.AxisRanges.Keys)
                 {
-                    if (axis.Direction == AxisDirection.XAxis)
+                    if (axis.Direction == System.Windows.Forms.Orientation.Horizontal)
                     {
                         ValueRange range = e.AxisRanges[axis];
                         // The lower bound of the zoomed x range becomes the new start time.
@@ -1315,7 +1315,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                     // Historical channels use frame widths, and this takes precedence over the
                     // chart type.
-                    if (parentChart.EnabledChannels.Any(c => c.Acquisition.DataAccess.TimeContext == DataContext.Hist))
+                    if (parentChart.EnabledChannels.Any(c => c.Acquisition.DataAccess.TimeContext == DataAccessMode.TimeContextType.Historical))
                     {
                         DisplayWidth = parentChart.DisplayGroup.SetFrameWidthHistorical(displayWidth, chartResolution);
                         parentChart.DisplayGroupOverview.SetDisplayWidthHistorical(parentChart.ParentScope.Operating.RecordTime, chartResolution);
@@ -1593,7 +1593,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 uint chartResolution = parentChart.GetChartResolution();
 
-                if (parentChart.EnabledChannels.Any(c => c.Acquisition.DataAccess.TimeContext == DataContext.Hist))
+                if (parentChart.EnabledChannels.Any(c => c.Acquisition.DataAccess.TimeContext == DataAccessMode.TimeContextType.Historical))
                 {
                     parentChart.DisplayGroupOverview.SetDisplayWidthHistorical(parentChart.ParentScope.Operating.RecordTime, chartResolution);
                     // Writes the field instead of the property, so the width returned by the
@@ -1868,7 +1868,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 // A shift that would end before the earliest sendable frame jumps to the start
                 // time instead, except during replay.
-                if (shifttime + positionOffset < theDisp.MinSendFrameTime
+                if (shifttime + positionOffset < TwinCAT.Scope2.ScopeClient.DisplayGroup.MinSendFrameTime
                     && this.parentChart.ParentScope.State != ScopeViewControlStates.REPLY)
                 {
                     //if shifting into nirvana goto first RecordTime

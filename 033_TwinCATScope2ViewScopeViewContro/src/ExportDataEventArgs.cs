@@ -120,6 +120,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// <summary>
         /// A single channel frame.
         /// </summary>
+        /// <summary>The frame of the scope client's export, its channels those of this control.</summary>
+        internal ExportDataEventArgs(TCCommunications.CommunicationsExportEventArgs e)
+            : this(e.RecordStartTime, e.RecordEndTime, e.FrameStartTime.ToFileTime(), (ExportMode)(int)e.Mode, e.FrameCount, e.FrameNumber,
+                  Array.ConvertAll(e.ChannelFrames, f => f is TCCommunications.CommunicationsExportEventArgs.XYChannelFrame
+                      ? new XYChannelFrame((TCCommunications.CommunicationsExportEventArgs.XYChannelFrame)f)
+                      : new ChannelFrame(f)))
+        {
+        }
+
         public class ChannelFrame
         {
             private ScopeViewControlChannel channel;

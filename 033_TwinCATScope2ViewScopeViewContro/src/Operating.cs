@@ -56,7 +56,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// directly.
         /// </summary>
         private string dataFileName = Application.StartupPath + @"\Save\";
-        private RunMode runMode = RunMode.Normal;
+        private RunMode runMode = RunMode.ClientStart;
         private bool serverUseFilestore = true;
         private StopMode stopMode;
         private Color color;
@@ -640,7 +640,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 this.targetConnectionIds.Clear();
 
                 // set recordmode according to enabled halting trigger groups
-                if (this.runMode != RunMode.Replay)
+                if (this.runMode != RunMode.ViewOnly)
                 {
                     // Unless the mode is exactly Replay, it is recomputed: Triggered when at least
                     // one enabled trigger group halts the record, Normal otherwise. The assignment
@@ -652,9 +652,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             hasTrigger = true;
                     }
                     if (hasTrigger == false)
-                        RunMode = RunMode.Normal;
+                        RunMode = RunMode.ClientStart;
                     else
-                        RunMode = RunMode.Triggered;
+                        RunMode = RunMode.TrigerStart;
                 }
 
                 // setup the scope client
@@ -1618,7 +1618,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     {
                         // The client gets one grace period of one second to reach Attached; if it
                         // still has not, the save fails.
-                        if (asThreadData.client.State != ScopeClientStates.Attached)
+                        if (asThreadData.client.State != ScopeClientStates.AUTOSTOP)
                         {
                             ScopeControlModule.ScopeControlTrace.TraceVerbose(
                                 String.Format("Data-Client is in invalid state '{0}' and will be interuppted for a 1000 ms.",
@@ -1626,7 +1626,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                 );
                             Thread.Sleep(1000);
                         }
-                        if (asThreadData.client.State != ScopeClientStates.Attached)
+                        if (asThreadData.client.State != ScopeClientStates.AUTOSTOP)
                         {
                             throw new ApplicationException(String.Format("Data-Client in invalid state: {0}", asThreadData.client.State));
                         }
@@ -1669,7 +1669,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                         ParentScope.Informationhandler("Auto-Saved -> " + path);
                         // shedule file for automatic deletion after configured max-timelife
-                        ScopeStopAutoSave.AutoDelete.AddFile(path);
+                        ScopeStopAutoSave.AutoDelete.AddSingleFiles(path);
                     }
                     else
                     {
@@ -1935,11 +1935,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 manualStop = false;
 
                 // a new record is no replay, so remove the replay recordmode
-                if ((this.runMode & RunMode.Replay) == RunMode.Replay)
+                if ((this.runMode & RunMode.ViewOnly) == RunMode.ViewOnly)
                 {
                     // XOR toggles the flag, so it is applied only when Replay is set. Going
                     // through RunMode marks unsaved changes.
-                    this.RunMode ^= RunMode.Replay;
+                    this.RunMode ^= RunMode.ViewOnly;
                 }
 
                 // Connect reports its own errors and disconnects, so recording starts only if the
@@ -2214,7 +2214,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     parentScope.Informationhandler(subSaveMessage);
 
                     // shedule file for automatic deletion after configured max-timelife
-                    trigGroup.AutoDelete.AddFile(path);
+                    trigGroup.AutoDelete.AddSingleFiles(path);
                 }
                 else
                     deleteFile = true;
@@ -2267,7 +2267,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             try
             {
                 // add replay to the recordmode
-                this.runMode |= RunMode.Replay;
+                this.runMode |= RunMode.ViewOnly;
 
                 // Replay always uses the local server.
                 parentScope.ScopeClient.AddTarget(AmsNetId.Local, true);
@@ -2604,7 +2604,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // IotLight. ExportFormat.Nothing returns false without a license check.
             switch (exportKonfig.Format)
             {
-                case ExportFormat.Nothing:
+                case ExportFormat.DataBaseServer:
                     return false;
                 case ExportFormat.CSV:
                     featureName = "CSV-Export";

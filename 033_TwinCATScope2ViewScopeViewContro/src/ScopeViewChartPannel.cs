@@ -288,7 +288,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             zoomModeButton = Button("Zoom X", () => ToggleMode(MouseModes.ZOOM_X));
             zoomModeXYButton = Button("Zoom XY", () => ToggleMode(MouseModes.ZOOM_XY));
             yZoomModeButton = Button("Zoom Y", () => ToggleMode(MouseModes.ZOOM_Y));
-            toolStripButtonRescale = Button("Rescale", () => { foreach (Chart c in chartControl.Charts) c.Canvas.Unzoom(); });
+            toolStripButtonRescale = Button("Rescale", () => { foreach (ScopeViewControlYAxis axis in parentChart.Axes) axis.Style.Rescale(); });
             toolStripButton_ZoomMaxOut = Button("Zoom out", () => operating.DisplayWidth = parentChart.ParentScope.Operating.RecordTime);
             toolStripButtonOverview = Button("Overview", () => parentChart.Style.VisibleOverview = !parentChart.Style.VisibleOverview);
             lMaster = new ToolStripLabel("Slave");

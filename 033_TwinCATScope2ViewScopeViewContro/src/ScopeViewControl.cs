@@ -1347,7 +1347,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
             return true;
         }
 
-		internal void ValidateFeature(string featureName, Scope2ProductLevel[] requiredLevel) {
+		internal void ValidateFeature(string featureName, params Scope2ProductLevel[] requiredLevel) {
 			// The level is recomputed before failing, so a license added since the last check is
 			// picked up.
 			if(this.productLevel == Scope2ProductLevel.UNDEFINED || !requiredLevel.Contains(this.productLevel))
@@ -1405,7 +1405,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 
 			// Each data source is counted and checked separately. Two ADS and two MQTT channels
 			// give two checks of "up to three", not one of four.
-			int channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.Ads);
+			int channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccessMode.SourceType.TwinCAT);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
 					this.ValidateFeature("Connect more than three channels to a TwinCAT Data Base Server", new Scope2ProductLevel[]{	Scope2ProductLevel.EXPIREDDEMO,
@@ -1419,7 +1419,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 																																	Scope2ProductLevel.ULTIMATE});
 				}
 			}
-			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.UaDataAccess);
+			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccessMode.SourceType.OpcUaServer);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
 					this.ValidateFeature("Connect more than three channels to an OPC UA source.", new Scope2ProductLevel[]{	Scope2ProductLevel.ULTIMATE});
@@ -1429,7 +1429,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 																															Scope2ProductLevel.ULTIMATE});
 				}
 			}
-			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.Mqtt);
+			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccessMode.SourceType.Stream);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
 					this.ValidateFeature("Connect more than three channels to a MQTT target.", new Scope2ProductLevel[]{	Scope2ProductLevel.ULTIMATE});
@@ -1439,7 +1439,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 																															Scope2ProductLevel.ULTIMATE});
 				}
 			}
-			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccess.IotFile);
+			channelCounter = this.enabledChannels.Count(c => c.Acquisition.DataAccess.Source == DataAccessMode.SourceType.File);
 			if (channelCounter > 0) {
 				if (channelCounter > 3) {
 					this.ValidateFeature("Connect more than three channels to an Analytics File", new Scope2ProductLevel[] {		Scope2ProductLevel.ULTIMATE

@@ -78,7 +78,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 // e.Containing is passed so the range covers the list as it is now;
                 // EnabledChannels may not yet show the change.
-                DependentXAxis.SetXArrayRange(e.Containing);
+                DependentXAxis.SetXArrayRange(e.Contained);
             }
         }
         /// <summary>

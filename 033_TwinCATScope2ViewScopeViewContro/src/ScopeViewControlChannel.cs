@@ -14,6 +14,7 @@ using TwinCAT.Scope2.Tools;
 using ErrorType = TwinCAT.Scope2.Communications.ErrorType;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.TargetBrowser.Utilities.Units;
+using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {
@@ -508,17 +509,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// </summary>
         void ChartChannelMin_GetAdditionalInformation(object sender, GetAdditionalInformationArgs e)
         {
-            e.AllowX = true;
-            e.AllowY = true;
+            e.XInfo.Allow = true;
+            e.YInfo.Allow = true;
             e.Header = string.Format("{0} (min)", name);
-            e.RoundX = true;
+            e.XInfo.Round = true;
             if (Style.ResultingUnit != null)
             {
-                e.YAdditionalInfo = string.Format("{0}", Style.ResultingUnit);
+                e.YInfo.AdditionalInfo = string.Format("{0}", Style.ResultingUnit);
             }
             else
             {
-                e.YAdditionalInfo = "";
+                e.YInfo.AdditionalInfo = "";
             }      
             DateTime d1 = DateTime.FromFileTime(this.parentAxis.ParentChart.ChartOperating.PositionAbsolute - this.parentAxis.ParentChart.ChartOperating.DisplayWidth);
             string s1 = TimeNDateConversions.DateToHMSFmy(d1) + d1.ToString(" dd.MM.yyyy");
@@ -533,17 +534,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// </summary>
         void ChartChannelMax_GetAdditionalInformation(object sender, GetAdditionalInformationArgs e)
         {
-            e.AllowX = true;
-            e.AllowY = true;
+            e.XInfo.Allow = true;
+            e.YInfo.Allow = true;
             e.Header = string.Format("{0} (max)", name);
-            e.RoundX = true;
+            e.XInfo.Round = true;
             if (Style.ResultingUnit != null)
             {
-                e.YAdditionalInfo = string.Format("{0}", Style.ResultingUnit);
+                e.YInfo.AdditionalInfo = string.Format("{0}", Style.ResultingUnit);
             }
             else
             {
-                e.YAdditionalInfo = "";
+                e.YInfo.AdditionalInfo = "";
             }      
             DateTime d1 = DateTime.FromFileTimeUtc(this.parentAxis.ParentChart.ChartOperating.PositionAbsolute - this.parentAxis.ParentChart.ChartOperating.DisplayWidth);
             string s1 = TimeNDateConversions.DateToHMSFmy(d1) + d1.ToString(" dd.MM.yyyy");
@@ -560,21 +561,21 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         void ChartChannel_GetAdditionalInformation(object sender, GetAdditionalInformationArgs e)
         {
             e.Header = name;
-            e.RoundX = false;
+            e.XInfo.Round = false;
             if (Style.ResultingUnit != null)
             {
-                e.YAdditionalInfo = string.Format("{0}", Style.ResultingUnit);
+                e.YInfo.AdditionalInfo = string.Format("{0}", Style.ResultingUnit);
             }
             else
             {
-                e.YAdditionalInfo = "";
+                e.YInfo.AdditionalInfo = "";
             }
                 
 
             if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XT || parentAxis.ParentChart.ChartType == scopeDisplayModes.XT)
             {
-                e.AllowX = false;
-                e.AllowY = true;
+                e.XInfo.Allow = false;
+                e.YInfo.Allow = true;
 
                 // pick time
                 long time = parentAxis.ParentChart.DisplayGroup.PickChannelTime(scopeClientChannel, e.PosIdx);
@@ -599,23 +600,23 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             else if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY || parentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
             {
-                e.AllowX = true;
-                e.AllowY = true;
+                e.XInfo.Allow = true;
+                e.YInfo.Allow = true;
                 if (Style.XResultingUnit != null)
                 {                    
                     // The X unit is shown only in the XY diagram. Min/max mode leaves it empty.
                     if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY)
                     {
-                        e.XAdditionalInfo = string.Format("{0}", Style.XResultingUnit);
+                        e.XInfo.AdditionalInfo = string.Format("{0}", Style.XResultingUnit);
                     }
                     else
                     {
-                        e.XAdditionalInfo = "";
+                        e.XInfo.AdditionalInfo = "";
                     }
                     
                 }
                 else
-                    e.XAdditionalInfo = "";
+                    e.XInfo.AdditionalInfo = "";
 
                 DateTime d = DateTime.FromFileTime(parentAxis.ParentChart.DisplayGroup.PickChannelTime(scopeClientChannel, e.PosIdx));
                 e.AdditionalInfoString = string.Format("T: {0}", d.ToString("HH:mm:ss.fff dd.MM.yyyy"));
@@ -688,7 +689,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // OpcTrustServerCertDetails. The call fails even after the dialog. Cancel or
                 // declining becomes an ApplicationException. OK rethrows the original error, so
                 // the caller has to connect again.
-                if (ex.ErrorCode == ScopeServerErrorCode.OpcServerNotTrusted)
+                if (ex.ErrorCode == ScopeClientErrorCode.OpcServerNotTrusted)
                 {
                     if (MessageBox.Show("To use a crypted Opc UA connection, you have to do some Scope Server configurations", "Configure Scope Server", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                     {
@@ -708,7 +709,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     else
                         throw new ApplicationException("Server Certificate is not trusted. Start Record not possible.", ex);          
                 }
-                else if (ex.ErrorCode == ScopeServerErrorCode.OpcWrongCredentials)
+                else if (ex.ErrorCode == ScopeClientErrorCode.OpcWrongCredentials)
                 {
                     // Credential errors are handled only for username identities. Errors for other
                     // identity types propagate unchanged.
@@ -2245,8 +2246,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             else if (attribute.Name.ToLower().Equals("baseunit"))
             {
-                eUnitBase localBaseUnit = eUnitBase.Unknown;
-                eUnitPrefix localPrefix = eUnitPrefix.None;
+                eUnitBase localBaseUnit = eUnitBase.UnitOfOne;
+                eUnitPrefix localPrefix = eUnitPrefix.none;
                 double localScale = 1;
                 double localOffset = 0;
                 System.Globalization.CultureInfo c_us = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
@@ -2280,7 +2281,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         catch (Exception)
                         {
-                            localBaseUnit = eUnitBase.Unknown;
+                            localBaseUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2305,7 +2306,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitPrefix>(properties[3], out localPrefix))
                         {
-                            localPrefix = eUnitPrefix.None;
+                            localPrefix = eUnitPrefix.none;
                         }
                     }
 
@@ -2325,11 +2326,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             else if (attribute.Name.ToLower().Equals("userunit"))
             {
-                eUnitBase localBaseUnit = eUnitBase.Unknown;
+                eUnitBase localBaseUnit = eUnitBase.UnitOfOne;
                 string localDerivedName = "";
                 string localDerivedSymbol = "";
                 double localScale = 1;
-                eUnitPrefix localPrefix = eUnitPrefix.None;
+                eUnitPrefix localPrefix = eUnitPrefix.none;
                 double localOffset = 0;
                 System.Globalization.CultureInfo c_us = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
 
@@ -2358,7 +2359,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitBase>(properties[0], out localBaseUnit))
                         {
-                            localBaseUnit = eUnitBase.Unknown;
+                            localBaseUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2387,7 +2388,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitPrefix>(properties[5], out localPrefix))
                         {
-                            localPrefix = eUnitPrefix.None;
+                            localPrefix = eUnitPrefix.none;
                         }
                     }
 
@@ -2400,7 +2401,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         // transformation set by an earlier attribute is kept when it fits.
                         if (!Style.ResultingUnit.Unit.BaseUnit.Equals(localBaseUnit))
                         {
-                            Style.ResultingUnit.Unit = new Unit(localBaseUnit, eUnitPrefix.None, 1, 0);
+                            Style.ResultingUnit.Unit = new Unit(localBaseUnit, eUnitPrefix.none, 1, 0);
                         }
                     }
 
@@ -2414,8 +2415,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             else if (attribute.Name.ToLower().Equals("unittransformation"))
             {
-                eUnitBase fromUnit = eUnitBase.Unknown;
-                eUnitBase toUnit = eUnitBase.Unknown;
+                eUnitBase fromUnit = eUnitBase.UnitOfOne;
+                eUnitBase toUnit = eUnitBase.UnitOfOne;
                 double localTransformation = 1;
                 string localTransformationName = "";
                 System.Globalization.CultureInfo c_us = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
@@ -2442,7 +2443,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitBase>(properties[0], out fromUnit))
                         {
-                            fromUnit = eUnitBase.Unknown;
+                            fromUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2455,7 +2456,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitBase>(properties[1], out toUnit))
                         {
-                            toUnit = eUnitBase.Unknown;
+                            toUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2480,7 +2481,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // transformation becomes Unknown to Unknown with factor 1. The unit is
                     // replaced only when its base differs from the source unit, and the
                     // replacement drops its prefix, scale and offset.
-                    Style.ResultingUnit.Unit = new Unit(fromUnit, eUnitPrefix.None, 1, 0);
+                    Style.ResultingUnit.Unit = new Unit(fromUnit, eUnitPrefix.none, 1, 0);
                 }
 
                 // init result unit with unit and transformation

@@ -1086,7 +1086,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             // A single enabled valueOnly channel switches both groups to historical widths. This
             // check takes precedence over the chart type.
-            if (enabledChannels.Any(c => c.Acquisition.DataAccess.TimeContext == BinaryFormatterType.valueOnly))
+            if (enabledChannels.Any(c => c.Acquisition.DataAccess.TimeContext == DataAccessMode.TimeContextType.Historical))
             {
                 displayGroupOverview.SetDisplayWidthHistorical(parentScope.Operating.RecordTime, ChartResolution);
                 displayGroup.SetFrameWidthHistorical(operating.DisplayWidth, ChartResolution);
@@ -1770,7 +1770,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     if (axis is ScopeViewControlArrayAxis)
                     {
-                        ((ScopeViewControlArrayAxis)axis).DependentXAxis.ChartAxis.ScaleMode = ScaleModes.ScaleFixedAuto;
+                        ((ScopeViewControlArrayAxis)axis).DependentXAxis.ChartAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMax;
                         ((ScopeViewControlArrayAxis)axis).DependentXAxis.Style.Rescale();
                     }
                 }
@@ -1861,7 +1861,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         {
                             if (axis is ScopeViewControlArrayAxis)
                             {
-                                ((ScopeViewControlArrayAxis)axis).DependentXAxis.ChartAxis.ScaleMode = ScaleModes.ScaleFixedAuto;
+                                ((ScopeViewControlArrayAxis)axis).DependentXAxis.ChartAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMax;
                                 ((ScopeViewControlArrayAxis)axis).DependentXAxis.Style.ResetScaleMax();
                             }
                         }

@@ -115,7 +115,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 isBusy = false;
             }
         }
-        private void chartCursor_CursorValuesChanged(object sender, CursorChangedEventArgs e)
+        private void chartCursor_CursorValuesChanged(object sender, TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs e)
         {
             try
             {
@@ -153,7 +153,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         // Channel values are read only once the scope state is Storing or later in
                         // the enum order, or always for XY charts.
-                        if ((int)parentCursorModule.ParentChart.ParentScope.State >= (int)ScopeState.Storing || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
+                        if ((int)parentCursorModule.ParentChart.ParentScope.State >= (int)ScopeViewControlStates.REPLY || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
                         {
                             List<object>
                                 yValues = new List<object>();
@@ -448,7 +448,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // Unhooking all three handlers keeps the detached cursor from driving this
                     // object after its chart is gone.
                     csr.PositionChanged -= new EventHandler(chartCursor_PositionChanged);
-                    csr.CursorValuesChanged -= new EventHandler<CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
+                    csr.CursorValuesChanged -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
                     csr.MouseClick -= new EventHandler<System.Windows.Forms.MouseEventArgs>(chartCursor_MouseClick);
                 }
             }
@@ -479,7 +479,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 chartCursor.Add(csr);
                 ch.Cursors.Add(csr);
                 csr.PositionChanged += new EventHandler(chartCursor_PositionChanged);
-                csr.CursorValuesChanged += new EventHandler<CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
+                csr.CursorValuesChanged += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
                 csr.MouseClick += new EventHandler<System.Windows.Forms.MouseEventArgs>(chartCursor_MouseClick);
                 // Taking the current position lines the new pane's cursor up with the others.
                 csr.Position = position;
@@ -581,7 +581,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     ch.Cursors.Add(csr);
                     chartCursor.Add(csr);
                     csr.PositionChanged += new EventHandler(chartCursor_PositionChanged);
-                    csr.CursorValuesChanged += new EventHandler<CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
+                    csr.CursorValuesChanged += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
                     csr.MouseClick += new EventHandler<System.Windows.Forms.MouseEventArgs>(chartCursor_MouseClick);
                 }
                 parentCursorModule.ParentChart.ChartControl.ChartAdded += new EventHandler<ChartElementEventArgs>(ChartControl_ChartAdded);

@@ -1639,7 +1639,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 // Each call creates a new server group and adds another release handler. The
                 // previous client group is not unhooked here.
-                this.clientTriggerGroup = parentTriggerModule.ParentScope.ScopeClient.AddTriggerGroup(triggerAction);
+                this.clientTriggerGroup = (ScopeClientLib.TriggerGroup)parentTriggerModule.ParentScope.ScopeClient.AddTriggerGroup(triggerAction);
 
                 this.clientTriggerGroup.TriggerReleasedEvent += new EventHandler<ScopeClientLib.TriggerReleasedEventArgs>(clientTriggerGroup_TriggerReleasedEvent);
 

@@ -6,6 +6,7 @@ using TwinCAT.Scope2.Tools;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using System.Windows.Forms;
+using ScaleModes = TwinCAT.Scope2.Communications.ScaleModes;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {
@@ -321,13 +322,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         protected void OnAspectRatioScalingChanged()
         {
             // apply factors if at least one axis is set to AspectRatio scaling
-            if (Style.ScaleMode == ScaleModes.AspectRatioY)
+            if (Style.ScaleMode == ScaleModes.SynchronizeXY)
             {
                 // The vertical axis takes ARfactorY and the horizontal partner ARfactorX, so each
                 // scales against the other's range.
                 Style.AspectRatioScaleFactor = ARfactorY;
             }
-            if (DependentXAxis.Style.ScaleMode == ScaleModes.AspectRatioY)
+            if (DependentXAxis.Style.ScaleMode == ScaleModes.SynchronizeXY)
             {
                 // dependent x axis is a customized y axis
                 DependentXAxis.Style.AspectRatioScaleFactor = ARfactorX;
@@ -420,14 +421,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0")]
         protected internal void ScaleModeChanged(object sender, EventArgs e)
         {
-            if (Style.ScaleMode == ScaleModes.AspectRatioY || DependentXAxis.Style.ScaleMode == ScaleModes.AspectRatioY)
+            if (Style.ScaleMode == ScaleModes.SynchronizeXY || DependentXAxis.Style.ScaleMode == ScaleModes.SynchronizeXY)
             {
                 // one of the axis ist set to aspect ratio scaling, the value are to be set
                 if (sender == Style)
                 {
                     // At most one of the two axes keeps AspectRatioY: the axis that just switched
                     // to it pushes the other back to Automatic.
-                    if (Style.ScaleMode == ScaleModes.AspectRatioY)
+                    if (Style.ScaleMode == ScaleModes.SynchronizeXY)
                     {
                         // Aspect ratio scaling derives its range from the other axis, so the axis
                         // autoscales, drops logarithmic mode and clears its fixed limits.
@@ -439,17 +440,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         Style.AspectRatioScaleFactor = ARfactorY;
 
                         // x axis has no fixed scalemode
-                        if (DependentXAxis.Style.ScaleMode == ScaleModes.AspectRatioY)
+                        if (DependentXAxis.Style.ScaleMode == ScaleModes.SynchronizeXY)
                         {
                             // This mode change raises ScaleModeChanged again for the partner; that
                             // call returns without changes because it is no longer AspectRatioY.
-                            DependentXAxis.Style.ScaleMode = ScaleModes.Automatic;
+                            DependentXAxis.Style.ScaleMode = ScaleModes.AutoGrowNShrink;
                         }
                     }
                 }
                 else if (sender == DependentXAxis.Style) // dependent x axis
                 {
-                    if (DependentXAxis.Style.ScaleMode == ScaleModes.AspectRatioY)
+                    if (DependentXAxis.Style.ScaleMode == ScaleModes.SynchronizeXY)
                     {
                         DependentXAxis.Style.AutoScale = true;
                         // Only this axis's logarithmic flag is cleared here; the partner's own
@@ -460,9 +461,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         DependentXAxis.Style.AspectRatioScaleFactor = ARfactorX;
 
                         // y axis has no fixed scalemode
-                        if (Style.ScaleMode == ScaleModes.AspectRatioY)
+                        if (Style.ScaleMode == ScaleModes.SynchronizeXY)
                         {
-                            Style.ScaleMode = ScaleModes.Automatic;
+                            Style.ScaleMode = ScaleModes.AutoGrowNShrink;
                         }
                     }
                 }
@@ -477,7 +478,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0")]
         void Style_LogarithmicChanged(object sender, EventArgs e)
         {
-            if (Style.ScaleMode == ScaleModes.AspectRatioY || DependentXAxis.Style.ScaleMode == ScaleModes.AspectRatioY)
+            if (Style.ScaleMode == ScaleModes.SynchronizeXY || DependentXAxis.Style.ScaleMode == ScaleModes.SynchronizeXY)
             {
                 // in aspect ratio scaling, no logarithmic yet
                 Style.Logarithmic = false;

@@ -10,6 +10,7 @@ using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Ads;
 using MQTT = TwinCAT.IoT.MQTT;
+using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
 using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
@@ -239,7 +240,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          // Refresh new Highligth-State ;-)
          SeriesTypes type = ChartChannel.SeriesType;
-         ChartChannel.SeriesType = SeriesTypes.None;
+         ChartChannel.SeriesType = SeriesTypes.InteractionShape;
          ChartChannel.SeriesType = type;
       }
       /// <summary>
@@ -267,7 +268,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          // Refresh new Highligth-State ;-)
          SeriesTypes type = ChartChannel.SeriesType;
-         ChartChannel.SeriesType = SeriesTypes.None;
+         ChartChannel.SeriesType = SeriesTypes.InteractionShape;
          ChartChannel.SeriesType = type;
       }
       #endregion Methods
@@ -404,7 +405,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             switch (type_idx) 
             {
                #region BOOLEAN
-               case Scope2DataType.BIT:
+               case Scope2DataType.BIT_ARRAY_8:
                   List<bool> bools= values.ConvertAll<bool>(delegate(object v){return (bool)v;});                           
                   (this.ChartChannelXOverview as Graph<long,bool>).AddRange(times, bools, null);                                                         
                   break;
@@ -689,7 +690,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          else if(attribute.Name.ToLower().Equals("baseunit"))
          {            
-            eUnitBase baseunit = eUnitBase.none;
+            eUnitBase baseunit = eUnitBase.UnitOfOne;
             eUnitPrefix prefix = eUnitPrefix.none;
             double scale = 1.0;
             double offset = 0.0;
@@ -721,7 +722,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[0], out baseunit))
                   {
-                     baseunit = eUnitBase.none;
+                     baseunit = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 2)
@@ -764,7 +765,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }  
          else if(attribute.Name.ToLower().Equals("userunit"))
          {
-            eUnitBase baseunit = eUnitBase.none;
+            eUnitBase baseunit = eUnitBase.UnitOfOne;
             string notation = "";
             string short_notation = "";            
             double scale = 1.0;
@@ -792,7 +793,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[0], out baseunit))
                   {
-                     baseunit = eUnitBase.none;
+                     baseunit = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 2)
@@ -880,8 +881,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          else if(attribute.Name.ToLower().Equals("unittransformation"))
          {
-            eUnitBase basesource = eUnitBase.none;
-            eUnitBase basetarget = eUnitBase.none;
+            eUnitBase basesource = eUnitBase.UnitOfOne;
+            eUnitBase basetarget = eUnitBase.UnitOfOne;
             double factor = 1.0;
             string notation = "";
             System.Globalization.CultureInfo invar = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
@@ -907,7 +908,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[0], out basesource))
                   {
-                     basesource = eUnitBase.none;
+                     basesource = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 2)
@@ -919,7 +920,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[1], out basetarget))
                   {
-                     basetarget = eUnitBase.none;
+                     basetarget = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 3)

@@ -383,7 +383,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 			// The new chart axis starts with no markers, and markers added while detached were not
 			// mirrored. All of them are therefore added here.
 			foreach (var marker in markers)
-				ChartAxis.AxesMarker.Add(marker.Marker);
+				ChartAxis.AddAxesMarker(marker.Marker);
 		} // OnParentChartChanged
 
         private void ChartAxis_DisplayRangeChanged(object sender, EventArgs e) {
@@ -1350,13 +1350,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 				case NotifyCollectionChangedAction.Add:
 					foreach (ScopeViewControlMarker item in e.NewItems)
 					{
-						chartAxis.AxesMarker.Add(item.Marker);
+						chartAxis.AddAxesMarker(item.Marker);
 					}
 					break;
 				case NotifyCollectionChangedAction.Remove:
 					foreach (ScopeViewControlMarker item in e.OldItems)
 					{
-						chartAxis.AxesMarker.Remove(item.Marker);
+						chartAxis.RemoveAxesMarker(item.Marker);
 					}
 					break;
 			}

@@ -170,7 +170,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     {
                         foreach (CursorElement cursor in marker.Cursors)
                         {
-                            cursor.MouseClick -= new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                            cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                             cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                             cursor.Visible = false;
                             cursor.Dispose();
@@ -266,7 +266,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     marker = this.markers[relInfo.ReleaseTime];
                     foreach (CursorElement cursor in marker.Cursors)
                     {
-                        cursor.MouseClick -= new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                        cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                         cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                         cursor.Visible = false;
                         cursor.Dispose();
@@ -336,7 +336,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     float coord = (float)(relInfo.ReleaseTime - start) / (float)maxCoord;
 
                     cursor.Cursor.Position =  invert ? 1 - coord : coord;
-                    cursor.MouseClick += new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                    cursor.MouseClick += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
 
 
                     marker.Cursors.Add(cursor);
@@ -475,7 +475,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             foreach (CursorElement cursor in marker.Cursors)
             {
-                cursor.MouseClick -= new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                 cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                 // The chart link may be missing, and detaching from the chart is only possible
                 // while it is still set.

@@ -881,7 +881,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 		{
 			if (parentAxis != null)
 			{
-				parentAxis.ChartAxis.ScaleMode = scaleMode;
+				parentAxis.ChartAxis.ScaleMode = (ChartScaleModes)scaleMode;
 				parentAxis.UnsavedChanges = true;
 			}
 			if (this.ScaleModeChanged != null)
@@ -918,13 +918,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 			chartAxis.SubGrid.SubDivisions = subDivisions;
 			chartAxis.Logarithmic = logarithmic;
 			chartAxis.Autoscale = autoscale;
-			if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY && chartAxis.Direction == AxisDirection.FromLeftToRight)
+			if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY && chartAxis.Direction == System.Windows.Forms.Orientation.Horizontal)
 			{
 				((ScopeViewControlArrayXAxis)parentAxis).SetXArrayRange(null);
 			}
 			else
 			{
-				chartAxis.ScaleMode = scaleMode;
+				chartAxis.ScaleMode = (ChartScaleModes)scaleMode;
 			}
 			if (!autoscale)
 			{

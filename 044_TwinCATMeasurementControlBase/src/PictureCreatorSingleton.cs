@@ -29,6 +29,12 @@ namespace TwinCAT.Measurement.ControlBase
             images[name] = image;
         }
 
+        /// <summary>Adds a WinForms image (converted).</summary>
+        public void AddImage(string name, System.Drawing.Image image)
+        {
+            AddImage(name, ToBitmapSource(image));
+        }
+
         public bool RemoveImage(string name)
         {
             return images.TryRemove(name, out _);

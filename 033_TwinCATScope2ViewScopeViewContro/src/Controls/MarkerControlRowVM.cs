@@ -146,7 +146,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             }
         }
 
-        private ChartAxis choosenAxis = null;
+        private ChartAxis choosenAxis;
         public ChartAxis ChoosenAxis
         {
             get { return this.choosenAxis; }

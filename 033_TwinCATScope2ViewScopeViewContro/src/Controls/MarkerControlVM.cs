@@ -12,6 +12,7 @@ using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.View.ScopeViewControlLib.Properties;
 using TwinCAT.Measurement.ControlBaseModels;
+using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 {

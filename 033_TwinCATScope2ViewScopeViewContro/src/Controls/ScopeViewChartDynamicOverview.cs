@@ -398,7 +398,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 					List<bool> bitVal = values.ConvertAll<bool>(v => (bool)v);
 					(graph as Graph<long, bool>).AddRange(times, bitVal);
 					break;
-				case Scope2DataType.@bool:
+				case Scope2DataType.BIT_ARRAY_8:
 					List<bool> boolVal = values.ConvertAll<bool>(v => (bool)v);
 					(graph as Graph<long, bool>).AddRange(times, boolVal);
 					break;
@@ -562,7 +562,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 		{
 			switch(acq.DataType)
 			{
-				case Scope2DataType.@bool:
+				case Scope2DataType.BIT_ARRAY_8:
 					return chartControl.Charts[0].AddGraph<long, bool>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);
 				case Scope2DataType.BIT:
 					return chartControl.Charts[0].AddGraph<long, bool>(chartControl.Charts[0].XAxes[0], chartControl.Charts[0].YAxes[0]);

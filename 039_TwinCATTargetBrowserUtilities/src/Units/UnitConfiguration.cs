@@ -10,8 +10,10 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
     /// Groups the base unit, user unit and transformation read for one symbol; the parameterless
     /// constructor gives each its defaults. The XML serializer leaves the parts out.
     /// </summary>
-    public class UnitConfiguration
+    public class UnitConfiguration : System.ComponentModel.INotifyPropertyChanged
     {
+        private double scaleResult = double.NaN;
+        private double offsetResult = double.NaN;
         private Unit _unit;
         private DerivedUnit _userUnit;
         private UnitTransformation _transformation;
@@ -36,21 +38,21 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         public Unit Unit
         {
             get { return _unit; }
-            set { _unit = value; }
+            set { _unit = value; CalculateScalingAndOffset(); }
         }
 
         [XmlIgnore]
         public DerivedUnit UserUnit
         {
             get { return _userUnit; }
-            set { _userUnit = value; }
+            set { _userUnit = value; CalculateScalingAndOffset(); }
         }
 
         [XmlIgnore]
         public UnitTransformation Transformation
         {
             get { return _transformation; }
-            set { _transformation = value; }
+            set { _transformation = value; CalculateScalingAndOffset(); }
         }
 
         /// <summary>
@@ -78,6 +80,33 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
                 if (UserUnit != null && !UserUnit.Name.Equals("None"))
                     return UserUnit.Offset * Math.Pow(10, -(int)UserUnit.Prefix);
                 return Unit.Offset * Math.Pow(10, -(int)Unit.Prefix);
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public event EventHandler UnitScaleResultChanged;
+
+        public event EventHandler UnitOffsetResultChanged;
+
+        /// <summary>
+        /// Raises the events of the results that changed since the last call (each result once
+        /// at the first call).
+        /// </summary>
+        public void CalculateScalingAndOffset()
+        {
+            double scale = UnitScaleResult, offset = UnitOffsetResult;
+            if (!scale.Equals(scaleResult))
+            {
+                scaleResult = scale;
+                UnitScaleResultChanged?.Invoke(this, EventArgs.Empty);
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(UnitScaleResult)));
+            }
+            if (!offset.Equals(offsetResult))
+            {
+                offsetResult = offset;
+                UnitOffsetResultChanged?.Invoke(this, EventArgs.Empty);
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(UnitOffsetResult)));
             }
         }
 

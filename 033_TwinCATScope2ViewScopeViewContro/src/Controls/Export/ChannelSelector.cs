@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Drawing;
@@ -6,6 +7,7 @@ using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Measurement.Extensibility.Interop;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {
@@ -244,7 +246,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                 // A node whose chart or axis is also selected is skipped; moving the parent
                 // already carries it, and moving it again would touch a node no longer in the
                 // source tree.
-                bool isParentSelected = ExcludedChannelsVM.SelectedItems.Exists(x => IsParent(x, sdata));
+                bool isParentSelected = ExcludedChannelsVM.SelectedItems.Any(x => IsParent(x, sdata));
 
                 if (!isParentSelected)
                     MoveScrollData(sdata, ExcludedChannelsVM, IncludedChannelsVM);
@@ -315,7 +317,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 
                 // Same parent check as in IncludeSelected, so a selected chart together with its
                 // own axes or channels moves only once.
-                bool isParentSelected = IncludedChannelsVM.SelectedItems.Exists(x => IsParent(x, sdata));
+                bool isParentSelected = IncludedChannelsVM.SelectedItems.Any(x => IsParent(x, sdata));
 
                 if (!isParentSelected)
                     MoveScrollData(sdata, IncludedChannelsVM, ExcludedChannelsVM);

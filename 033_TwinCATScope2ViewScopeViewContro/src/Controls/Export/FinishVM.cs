@@ -6,6 +6,7 @@ using System.Windows.Input;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {
@@ -373,7 +374,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
         {
             if (!FileName.EndsWith(FileExtension))
             {
-                foreach (string extension in Controls.MainExportWizardVM.ExportExtensions)
+                foreach (string extension in MainExportWizardVM.ExportExtensions)
                 {
                     if (FileName.EndsWith(extension))
                     {

@@ -3,6 +3,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.View.ScopeViewControlLib.Properties;
 using System;
 using System.Windows.Input;
+using TwinCAT.Measurement.ControlBaseModels;
 
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export

@@ -5,6 +5,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
     using System.Linq;
     using System.Windows.Controls;
     using TwinCAT.Measurement.WizardBase;
+    using TwinCAT.Measurement.ControlBase;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;
 
@@ -216,7 +217,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                     {
                         try
                         {
-                            System.IO.Directory.CreateDirectory(this.FilePath);
+                            System.IO.Directory.CreateDirectory(selectedFinishVM.FilePath);
                         }
                         catch
                         {
