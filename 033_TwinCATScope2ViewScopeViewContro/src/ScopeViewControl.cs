@@ -1215,6 +1215,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 
 					ScopeClient.scopeStateChangedEvent += new EventHandler<StateEventArgs>(OnClientStateChanged);
 					ScopeClient.ScopeTimesChanged += new EventHandler<StatusTimesEventArgs>(scopeClient_ScopeTimesChanged);
+					// The control takes the state that the new client starts in.
+					DoStateChange(ScopeClient.State, this);
 				}
 			}
 			catch(Exception ex) {
