@@ -1943,7 +1943,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 }
 
                 // Connect reports its own errors and disconnects, so recording starts only if the
-                // state is RUNNING afterwards.
+                // client is connected afterwards (it runs once the record starts).
                 Connect();
             }
             catch (Exception)
@@ -1953,7 +1953,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             try
             {
-                if (parentScope.State == ScopeViewControlStates.RUNNING)
+                if (parentScope.State == ScopeViewControlStates.CONNECTED)
                 {
                     foreach (ScopeViewControlChart chart in parentScope.Charts)
                         chart.Rescale();

@@ -34,13 +34,17 @@ namespace Examples.Scope
 
         public IEnumerable<ScopeServer.ScopeServer> Servers => servers;
 
-        /// <summary>Opens the configuration and connects the client; with waveforms the PLC task runs.</summary>
-        public static ScopeHost Open(string configuration, bool waveforms = true)
+        /// <summary>
+        /// Opens the configuration and connects the client (without client, only the targets
+        /// and servers are played, for a scope view that connects its own); with waveforms the
+        /// PLC task runs.
+        /// </summary>
+        public static ScopeHost Open(string configuration, bool waveforms = true, bool client = true)
         {
             var host = new ScopeHost { View = ScopeXmlSerializer.ReadScope(configuration) };
             try
             {
-                host.Connect(waveforms);
+                host.Connect(waveforms, client);
             }
             catch
             {
@@ -56,7 +60,7 @@ namespace Examples.Scope
                     .SelectMany(c => new[] { Tuple.Create((IScopeChannel)c, c.XAcquisition), Tuple.Create((IScopeChannel)c, c.Acquisition) }))
                 .Where(t => !t.Item2.Disabled);
 
-        private void Connect(bool waveforms)
+        private void Connect(bool waveforms, bool client)
         {
             var acquisitions = Acquisitions.ToList();
             foreach (var target in acquisitions.Select(a => a.Item2).GroupBy(a => new AmsAddress(new AmsNetId(a.AmsNetIdString), a.TargetPort)))
@@ -75,6 +79,18 @@ namespace Examples.Scope
             foreach (var server in acquisitions.Select(a => a.Item2.UseLocalServer ? AmsNetId.Local : new AmsNetId(a.Item2.AmsNetIdString)).Distinct())
                 servers.Add(new ScopeServer.ScopeServer(server));
 
+            if (client)
+                ConnectClient(acquisitions);
+            if (waveforms)
+            {
+                running = true;
+                task = new Thread(Run) { IsBackground = true };
+                task.Start();
+            }
+        }
+
+        private void ConnectClient(List<Tuple<IScopeChannel, IScopeChannelAcquisition>> acquisitions)
+        {
             Client = new TcAdsScopeClient();
             foreach (var a in acquisitions)
                 Client.AddTarget(new AmsNetId(a.Item2.AmsNetIdString), a.Item2.UseLocalServer);
@@ -88,12 +104,6 @@ namespace Examples.Scope
                     Channels[a.Item1] = channel;
             }
             Client.SetRecordMode(View.Operating.RecordTime);
-            if (waveforms)
-            {
-                running = true;
-                task = new Thread(Run) { IsBackground = true };
-                task.Start();
-            }
         }
 
         /// <summary>The client channel of the scope channel with the name.</summary>
