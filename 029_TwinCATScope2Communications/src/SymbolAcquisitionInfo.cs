@@ -21,7 +21,7 @@ namespace TwinCAT.Scope2.Communications
         public SymbolAcquisitionInfo(ISymbol symbol, AmsNetId netId, int port)
         {
             Name = symbol.InstancePath;
-            Comment = symbol.Comment;
+            Comment = symbol.Comment ?? string.Empty;
             Type = symbol.TypeName;
             Size = symbol.Size;
             AmsNetId = netId;

@@ -35,10 +35,7 @@ namespace Examples.Scope
                 {
                     Console.WriteLine("StartRecord refused: " + e.Message);
                 }
-                ViewSteps.StartRecord(control);
-                Ui.Pump(int.Parse(args[1]));
-                control.Operating.StopRecord();
-                Ui.Pump(3000, () => control.State == ScopeViewControlStates.REPLY);
+                ViewSteps.Record(control, int.Parse(args[1]));
 
                 ChartOperating display = control.Charts[0].ChartOperating;
                 display.StopDisplay();

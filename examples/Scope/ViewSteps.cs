@@ -54,6 +54,15 @@ namespace Examples.Scope
             Client(control).StartRecord();
         }
 
+        /// <summary>Records for the time (StartRecord past its check, StopRecord) and waits for the replay.</summary>
+        public static void Record(ScopeViewControl control, int milliseconds)
+        {
+            StartRecord(control);
+            Ui.Pump(milliseconds);
+            control.Operating.StopRecord();
+            Ui.Pump(3000, () => control.State == ScopeViewControlStates.REPLY);
+        }
+
         /// <summary>
         /// Operating.SaveData past its check: a data file (.svd) of the recorded channels, the
         /// configuration behind the data.
