@@ -123,7 +123,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     return;
                 }
-                if (e.Direction == CursorDirection.Horizontal)
+                if (e.Direction == CursorDirection.Vertical)
                 {
                     // Outside XY and phase plots, only the first pane's cursor drives the time and
                     // channel readout, so the same position is not evaluated once per pane.
@@ -656,8 +656,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     return -1;
                 }
-                // Vertical cursors are looked up in YCursor and all others in XCursor.
-                if (style.Orientation == CursorDirection.Vertical)
+                // Horizontal cursors are looked up in YCursor and all others in XCursor.
+                if (style.Orientation == CursorDirection.Horizontal)
                 {
                     for (int k = 0; k < parentCursorModule.YCursor.Count; k++)
                     {
