@@ -607,6 +607,7 @@ namespace TwinCAT.Scope2.Communications
             // streams, so it must already be in the current format.
             XmlReader xr = XmlReader.Create(new StringReader(text));
             ScopeViewSerializable s = new ScopeViewSerializable();
+            xr.ReadToDescendant(typeof(ScopeViewSerializable).Name);
 			s.ReadXml(xr);
 			return s;
         }

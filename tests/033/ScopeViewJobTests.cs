@@ -1,0 +1,227 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Examples.Scope;
+using TwinCAT.Ads;
+using TwinCAT.IoT.Communication.PayLoad.TcIoTAlySPHistoricalStream_Desc;
+using TwinCAT.IoT.MQTT;
+using TwinCAT.Scope2;
+using TwinCAT.Scope2.Communications;
+using TwinCAT.Scope2.View.ScopeViewControlLib;
+using Xunit;
+using static Tests.ScopeCommunications.ScopeCommunicationsJobTests;
+
+namespace Tests.ScopeView
+{
+    /// <summary>
+    /// The jobs of the scope view control, on line.tcscope (Level REAL64, Count INT16, Valve BIT
+    /// of a PLC played by the example's host). The control's public load, save, record and export
+    /// methods are refused by the licence stand-in; the jobs run through the steps behind them.
+    /// </summary>
+    [Collection("Scope client")]
+    public class ScopeViewJobTests
+    {
+        internal static ScopeViewControl Control() => new ScopeViewControl(new ScopeViewSerializable(ScopeXmlSerializer.ReadScope(Data("line.tcscope"))));
+
+        private static string[] Names(IScopeYAxis axis) => axis.Channels.Select(c => c.Name).ToArray();
+
+        [Fact]
+        public void ConfigurationEditedInMemoryIsSavedAndReadBack()
+        {
+            UiThread.Run(() =>
+            {
+                var control = Control();
+                ScopeViewControlChart chart = control.NewChart(scopeDisplayModes.XT);
+                chart.Name = "Counts";
+                ScopeViewControlYAxis axis = chart.NewAxis();
+                control.MoveChannel(control.Charts[0].Axes[0].Channels.First(c => c.Name == "Count"), axis);
+                control.DeleteChart(control.NewChart(scopeDisplayModes.XY));
+                int handle = 1;
+                foreach (ScopeViewControlChannel channel in control.Charts.SelectMany(c => c.Axes).SelectMany(a => a.Channels))
+                    channel.IdentHandle = handle++;
+                string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tcscope");
+                ScopeXmlSerializer.WriteScope(new ScopeViewSerializable(control), path);
+                string text = ScopeXmlSerializer.WriteScopeToString(control);
+                control.Dispose();
+
+                foreach (IScopeView back in new[] { ScopeXmlSerializer.ReadScope(path), ScopeXmlSerializer.ReadScopeFromString(text) })
+                {
+                    Assert.Equal(new[] { "Line", "Counts" }, back.Charts.Select(c => c.Name));
+                    Assert.Equal(new[] { "Level", "Valve" }, Names(back.Charts[0].YAxes[0]));
+                    Assert.Equal(new[] { "Count" }, Names(back.Charts[1].YAxes[0]));
+                    Assert.Equal(Scope2DataType.INT16, back.Charts[1].YAxes[0].Channels[0].Acquisition.DataType);
+                }
+                File.Delete(path);
+            });
+        }
+
+        [Fact]
+        public void RecordIsNavigatedAndSavedAsDataFile()
+        {
+            using (ScopeHost.Open(Data("line.tcscope"), true, false))
+                UiThread.Run(() =>
+                {
+                    var control = Control();
+                    control.ScopeError += (s, e) => e.Handled = true;
+                    Assert.Throws<ScopeInvalidProductLevel>(() => control.Operating.StartRecord());
+                    ViewSteps.Record(control, 2500);
+                    Assert.Equal(ScopeViewControlStates.REPLY, control.State);
+
+                    ChartOperating display = control.Charts[0].ChartOperating;
+                    display.StopDisplay();
+                    long start = control.Operating.StatusTimes.StartRecord;
+                    display.Goto(start + 2000000); Ui.Pump(300);
+                    display.Goto(start + 4000000); Ui.Pump(300);
+                    Assert.Equal(start + 4000000, display.PositionAbsolute);
+                    display.UndoTimePositionChange(); Ui.Pump(300);
+                    Assert.Equal(start + 2000000, display.PositionAbsolute);
+                    display.RedoTimePositionChange(); Ui.Pump(300);
+                    display.Scroll(Direction.Forward); Ui.Pump(300);
+                    Assert.Equal(start + 4000000 + display.DisplayWidth / 10, display.PositionAbsolute);
+
+                    string path = Path.GetTempFileName();
+                    Assert.True(ViewSteps.SaveData(control, path));
+                    control.Dispose();
+                    using (var file = File.OpenRead(path))
+                    {
+                        var header = new DataConfigFileHeader(file);
+                        Assert.Equal(3, header.ChannelInfos.Length);
+                        Assert.Equal(file.Length, header.ConfigStart + header.ConfigSize);
+                    }
+                    File.Delete(path);
+                });
+        }
+
+        [Fact]
+        public void RecordIsExportedAsCsv()
+        {
+            using (ScopeHost.Open(Data("line.tcscope"), true, false))
+                UiThread.Run(() =>
+                {
+                    var control = Control();
+                    control.ScopeError += (s, e) => e.Handled = true;
+                    ViewSteps.Record(control, 500);
+                    var client = ViewSteps.Client(control);
+                    string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+                    var konfiguration = new ExportKonfiguration { FilePath = path, ExportStartTime = client.StartTime, ExportEndTime = client.EndTime, Silent = true, Format_Properties = new CSVProperties() };
+                    konfiguration.Channels.AddRange(control.EnabledChannels);
+                    Assert.Throws<ScopeInvalidProductLevel>(() => control.Operating.Export(konfiguration));
+                    Assert.True(ViewSteps.Export(control, konfiguration));
+                    control.Dispose();
+                    string[] lines = File.ReadAllLines(path);
+                    Assert.Contains(lines, l => l.StartsWith("SymbolName\tMAIN.fLevel\tSymbolName\tMAIN.nCount"));
+                    Assert.True(lines.Count(l => l.Length > 0 && char.IsDigit(l[0])) >= 40);
+                    File.Delete(path);
+                });
+        }
+
+        [Fact]
+        public void TriggerReleasesAndCursorsReadTheRecordedValues()
+        {
+            using (ScopeHost.Open(Data("line.tcscope"), true, false))
+                UiThread.Run(() =>
+                {
+                    var control = Control();
+                    control.ScopeError += (s, e) => e.Handled = true;
+                    var form = new System.Windows.Forms.Form { Width = 900, Height = 600 };
+                    ViewConfigVerb.Documents(control, form);
+                    ScopeViewControlChart chart = control.Charts[0];
+                    ScopeViewControlTriggerGroup group = control.TriggerModule.NewTriggerGroup();
+                    group.TriggerAction = TriggerEventAction.NONE;
+                    ScopeViewControlSingleTriggerSet set = group.NewTriggerSet();
+                    set.ConnectedChannel = chart.Axes[0].Channels.First(c => c.Name == "Level");
+                    set.ReleaseOption = TriggerReleaseOptions.RisingEdge;
+                    set.Threshold = 150;
+                    ViewSteps.Record(control, 2500);
+                    // Level is 100 + 100 sin(2 pi t / 1 s): it rises through 150 once a second.
+                    Assert.InRange(group.ReleaseInfos.Count(), 2, 3);
+
+                    long start = control.Operating.StatusTimes.StartRecord;
+                    chart.ChartOperating.StopDisplay();
+                    chart.ChartOperating.Goto(start); Ui.Pump(300);
+                    ScopeViewControlCursor first = chart.CursorModule.NewCursor(false), second = chart.CursorModule.NewCursor(false);
+                    Ui.Pump(300);
+                    first.MoveCursor(100);
+                    second.MoveCursor(500); Ui.Pump(300);
+                    Assert.Equal(new[] { 0, 1 }, new[] { first.Index, second.Index });
+                    Assert.Equal(3, second.ChannelValues.Count);
+                    Assert.True(second.StatusTimes.AbsolutePosition - first.StatusTimes.AbsolutePosition > 0);
+                    // Each value read out is the channel's sample at the cursor's time (10 ms samples).
+                    foreach (ScopeViewControlCursor cursor in new[] { first, second })
+                        foreach (object value in cursor.ChannelValues)
+                            Assert.True(value is Tuple<long, object> && Math.Abs(((Tuple<long, object>)value).Item1 - cursor.StatusTimes.AbsolutePosition) <= 100000,
+                                value + " at " + (cursor.StatusTimes.AbsolutePosition - start));
+
+                    ScopeViewControlMarker low = chart.Axes[0].NewMarker("low", 50), high = chart.Axes[0].NewMarker("high", 150);
+                    Assert.Equal(new[] { "low", "high" }, chart.Axes[0].Markers.Select(m => m.Name));
+                    chart.Axes[0].RemoveMarker(low);
+                    chart.Axes[0].RemoveMarker(high);
+                    control.Dispose();
+                    form.Dispose();
+                });
+        }
+
+        [Fact]
+        public void ConfigurationCheckReadsTheSymbolsThroughTheCommunicationPool()
+        {
+            using (var host = ScopeHost.Open(Data("line.tcscope"), false, false))
+            using (new AdsDevice(new AmsAddress(AdsRouter.LocalNetId, (int)AmsPort.SystemService), "This system"))
+            using (new AdsDevice(new AmsAddress(new AmsNetId("192.168.31.5.1.1"), (int)AmsPort.SystemService), "PLC system"))
+                UiThread.Run(() =>
+                {
+                    var control = Control();
+                    control.ScopeError += (s, e) => e.Handled = true;
+                    Assert.Contains(control.AvailableTargets, t => t.NetId == new AmsNetId("192.168.31.5.1.1") && t.State == AdsState.Run);
+                    var channels = ViewSteps.Channels(control).ToList();
+                    foreach (var channel in channels)
+                        channel.Acquisition.DataType = Scope2DataType.UINT8;
+                    control.Operating.CheckConfiguration();
+                    Assert.Equal("REAL64 INT16 BIT", string.Join(" ", channels.Select(c => c.Acquisition.DataType)));
+                    control.Dispose();
+                });
+        }
+
+        [Fact]
+        public void SessionProviderListsTheHistoricalRecordsOfItsTopic()
+        {
+            MqttBroker broker = MqttBroker.Start("localhost", 18833);
+            var description = new TcIoTAlySPHistoricalStreamDesc();
+            description.Records.Add(new RecordTimestamps { RecordID = 1, RecordAlias = "Morning", StartTimestamp = new DateTime(2026, 12, 1, 6, 0, 0).ToFileTime(), EndTimestamp = new DateTime(2026, 12, 1, 8, 30, 0).ToFileTime() });
+            broker.Publish("Plant/Line1/Hist/1/Desc", description.ToPayload(), true);
+            broker.Publish("Other/Hist/1/Desc", new TcIoTAlySPHistoricalStreamDesc().ToPayload(), true);
+
+            var provider = new MqttHistoricalSessionProvider(new ConnectionSettings { Broker = "localhost", BrokerPort = 18833 }, "Plant/Line1");
+            var record = Assert.Single(provider.Records);
+            MqttBroker.Stop("localhost", 18833);
+            Assert.Equal("Morning", record.Alias);
+            Assert.Equal(new DateTime(2026, 12, 1, 6, 0, 0), record.TimeRange.StartTime);
+            Assert.Equal(new DateTime(2026, 12, 1, 8, 30, 0), record.TimeRange.EndTime);
+        }
+
+        [Fact]
+        public void ProductLevelQueriesAreRefusedByTheLicenceService()
+        {
+            Assert.Equal(Scope2ProductLevel.NONE, ScopeViewControl.GetCurrentProductLevel());
+            Assert.False(ScopeViewControl.HasRequiredProductLevel());
+            UiThread.Run(() =>
+            {
+                var control = new ScopeViewControl();
+                var e = Assert.Throws<ScopeInvalidProductLevel>(() => control.LoadScopeConfigFromString(File.ReadAllText(Data("line.tcscope"))));
+                Assert.Contains("Integrate ScopeViewControl", e.Message);
+                Assert.Equal(Scope2ProductLevel.NONE, control.ProductLevel);
+                control.Dispose();
+            });
+        }
+
+        [Fact]
+        public void NewNamesGetTheLowestFreeRunningNumber()
+        {
+            IScopeView view = ScopeXmlSerializer.ReadScope(Data("line.tcscope"));
+            Assert.Equal("line(1)", ScopeNameHelper.SetNameSuffix(view, "line", ScopeLevel.Chart));
+            Assert.Equal("Values(1)", ScopeNameHelper.SetNameSuffix(view, "Values", ScopeLevel.Axis));
+            Assert.Equal("Level(1)", ScopeNameHelper.SetNameSuffix(view, "Level", ScopeLevel.Channel));
+            Assert.Equal("Pressure", ScopeNameHelper.SetNameSuffix(view, "Pressure", ScopeLevel.Channel));
+        }
+    }
+}
