@@ -284,15 +284,29 @@ namespace TwinCAT.IoT.Communication.Provider
     {
         private readonly int levels;
         private readonly Dictionary<string, TcIoTAlySPHistoricalBinaryStreamClient> clients = new Dictionary<string, TcIoTAlySPHistoricalBinaryStreamClient>();
+        private TcIoTCommunication_MQTT communication;
+        private EventHandler<TcIoTAlySPHistoricalBinStreamEventArgs> receive;
 
+        /// <summary>With subscribe, the broker's streams are subscribed to once the first
+        /// listener is attached, so that the retained descriptions reach it.</summary>
         public TcIoTAlySPHistoricalStreamProvider(TcIoTCommunication_MQTT communication, int levels, bool subscribe)
         {
             this.levels = levels;
             if (subscribe)
-                communication.Subscribe("#", Receive);
+                this.communication = communication;
         }
 
-        public event EventHandler<TcIoTAlySPHistoricalBinStreamEventArgs> HistoricalBinaryStream_Receive;
+        public event EventHandler<TcIoTAlySPHistoricalBinStreamEventArgs> HistoricalBinaryStream_Receive
+        {
+            add
+            {
+                receive += value;
+                TcIoTCommunication_MQTT pending = communication;
+                communication = null;
+                pending?.Subscribe("#", Receive);
+            }
+            remove { receive -= value; }
+        }
 
         private void Receive(string topic, byte[] payload)
         {
@@ -321,7 +335,7 @@ namespace TwinCAT.IoT.Communication.Provider
             client.SetDescription(description, false);
             lock (clients)
                 clients[topic] = client;
-            HistoricalBinaryStream_Receive?.Invoke(this, new TcIoTAlySPHistoricalBinStreamEventArgs(session, client, false));
+            receive?.Invoke(this, new TcIoTAlySPHistoricalBinStreamEventArgs(session, client, false));
         }
 
         private void End(string topic, TcIoTAlySPHistoricalBinaryStreamClient client)
@@ -329,7 +343,7 @@ namespace TwinCAT.IoT.Communication.Provider
             lock (clients)
                 if (!clients.Remove(topic))
                     return;
-            HistoricalBinaryStream_Receive?.Invoke(this, new TcIoTAlySPHistoricalBinStreamEventArgs(client.Session, client, true));
+            receive?.Invoke(this, new TcIoTAlySPHistoricalBinStreamEventArgs(client.Session, client, true));
         }
     }
 }
