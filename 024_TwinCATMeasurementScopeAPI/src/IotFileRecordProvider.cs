@@ -6,17 +6,15 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Communications.SystemService;
-using TwinCAT.Scope2.Communications.Visitor;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Ads;
 using TwinCAT;
-using TwinCAT.Scope2.Communications.ManagedDataPool;
 using TwinCAT.Scope2.Communications.Properties;
 using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Utilities;
 using TwinCAT.IoT.Communication;
 using TwinCAT.IoT.Communication.File;
+using TimeRange = TwinCAT.TargetBrowser.Definition.TimeRange;
 
 namespace TwinCAT.Measurement.Scope.API
 {
@@ -82,7 +80,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// </summary>
         private void getRecords(CancellationToken cancel)
         {
-            var recs = new List<TwinCAT.TargetBrowser.Utilities.Record>();
+            var recs = new List<TwinCAT.TargetBrowser.Definition.Record>();
 
             var error = false;
 
@@ -97,7 +95,7 @@ namespace TwinCAT.Measurement.Scope.API
                         {
                             foreach (TwinCAT.IoT.Communication.Record r in iotFile.Records)
                             {
-                                recs.Add(new TwinCAT.TargetBrowser.Utilities.Record(r.ID, new TimeRange(r.StartDateTime, r.EndDateTime), r.Name));
+                                recs.Add(new TwinCAT.TargetBrowser.Definition.Record(r.ID, new TimeRange(r.StartDateTime, r.EndDateTime), r.Name));
                             }
                         }
                     }

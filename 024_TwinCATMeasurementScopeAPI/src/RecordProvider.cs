@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
+using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.Measurement.Scope.API
 {
@@ -39,6 +40,7 @@ namespace TwinCAT.Measurement.Scope.API
             this.Error = error;
         }
 
+        public List<Record> Records { get; }
         public RecordsContainer SelectedRecords { get; }
         public bool Error { get; }
     }

@@ -9,6 +9,7 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.TargetBrowser.Utilities;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
 
 namespace TwinCAT.Measurement.Scope.API
 {
@@ -142,17 +143,17 @@ namespace TwinCAT.Measurement.Scope.API
         /// Maps the detail level onto the fewer levels of the scope file. Silent and Normal both
         /// become Normal, Debug stays Debug, and every other value becomes High.
         /// </summary>
-        static private TwinCAT.Scope2.Communications.ScopeViewDetailLevel ConvertDetailLevel(Measurement.Scope.API.Model.ScopeViewDetailLevel level)
+        static private TwinCAT.Scope2.Communications.ScopeViewDetailLevel ConvertDetailLevel(Measurement.Scope.API.ScopeViewDetailLevel level)
         {
             switch (level)
             {
-                case Measurement.Scope.API.Model.ScopeViewDetailLevel.Debug:
-                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Debug;
-                case Measurement.Scope.API.Model.ScopeViewDetailLevel.Silent:
-                case Measurement.Scope.API.Model.ScopeViewDetailLevel.Normal:
-                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Normal;
+                case Measurement.Scope.API.ScopeViewDetailLevel.FullAly:
+                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Extended;
+                case Measurement.Scope.API.ScopeViewDetailLevel.ExtendedXYOnly:
+                case Measurement.Scope.API.ScopeViewDetailLevel.Default:
+                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.Default;
                 default:
-                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.High;
+                    return TwinCAT.Scope2.Communications.ScopeViewDetailLevel.ExtendedXYOnly;
             }
         }
 
@@ -166,8 +167,8 @@ namespace TwinCAT.Measurement.Scope.API
                 ServerUseFileStore = project.UseFileStore,
                 Comment = project.Comment,
                 RestartRecord = project.AutoRestartRecord,
-                UseGraphic = TwinCAT.Scope2.Communications.GraphicLibrary.Winform,
-                RunMode = project.StartMode,
+                UseGraphic = TwinCAT.Scope2.Communications.GraphicLibrary.GDI,
+                RunMode = (TwinCAT.Scope2.Communications.RunMode)project.StartMode,
                 ScopeStopAutoSave = new ScopeStopAutoSave()
                 {
 
@@ -259,7 +260,7 @@ namespace TwinCAT.Measurement.Scope.API
         {
             TwinCAT.Scope2.Communications.ScopeTriggerSingleSetSerializable sg = new ScopeTriggerSingleSetSerializable()
             {
-                CombineOption = channelTriggerSet.CombineOption,
+                CombineOption = (TwinCAT.Scope2.Communications.TriggerCombineOptions)channelTriggerSet.CombineOption,
                 Name = GetFreeName(channelTriggerSet.Name),
                 ReleaseOption = channelTriggerSet.ReleaseOption,
                 Threshold = channelTriggerSet.Threshold,
@@ -374,7 +375,7 @@ namespace TwinCAT.Measurement.Scope.API
             // always returns a non-null style.
             sChart.Style.DisplayOverwriteMode = Chart.DisplayOverwriteMode;
 
-            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.YT_Chart;
+            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.XT;
         }
 
         /// <summary>
@@ -410,7 +411,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Chart.SubMember.OfType<MarkerContainer>()
                 .SelectMany(x => x.GetUserUsableMarker()), sChart);
 
-            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.XY_Chart;
+            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.XY;
             sChart.MaxResolution = Chart.MaxResolution;
             var XAxis = Chart.SubMember.OfType<AxisGroup>().SelectMany(x => x.SubMember.OfType<Axis>()
                 .Where(y => y.Orientation == AxisOrientation.X)).FirstOrDefault();
@@ -443,7 +444,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Chart.SubMember.OfType<MarkerContainer>()
                 .SelectMany(x => x.GetUserUsableMarker()), sChart);
 
-            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.Array_BarChart;
+            sChart.ChartType = TwinCAT.Scope2.Communications.scopeDisplayModes.ARRAY;
             var XAxis = Chart.SubMember.OfType<AxisGroup>().SelectMany(x => x.SubMember.OfType<Axis>()
                 .Where(y => y.Orientation == AxisOrientation.X)).FirstOrDefault();
 
@@ -488,7 +489,7 @@ namespace TwinCAT.Measurement.Scope.API
                     TimeStripFontSize = MenuStyle.TimeStripFontSize,
                     ExtendTimeStringFormat = MenuStyle.UseLongTimeFormat,
                     EnabledButtons = (TwinCAT.Scope2.Communications.ButtonsEnabled)(int)MenuStyle.EnabledButtons,
-                    EnabledTimeLabels = MenuStyle.EnabledTimeLabels,
+                    EnabledTimeLabels = (TwinCAT.Scope2.Communications.TimesEnabled)MenuStyle.EnabledTimeLabels,
                     YZoom = ZoomStyle?.YZoom ?? true,
                     ScaleOnZoom = ZoomStyle?.ScaleOnZoom ?? true
 
@@ -567,7 +568,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Bandwidth = marker.Bandwidth,
                 Width = marker.Width,
                 ColorValue = marker.DisplayColor.ToArgb(),
-                Orientation = marker.Orientation,
+                Orientation = (TwinCAT.Scope2.Communications.CursorAlignment)marker.Orientation,
                 Locked = marker.Locked,
                 ShowPosition = marker.ShowPosition,
                 ValuePrecision = marker.ValuePrecision,
@@ -785,14 +786,11 @@ namespace TwinCAT.Measurement.Scope.API
         {
             switch (Mode)
             {
-                case ScaleModes.ALU_DLU:
-                case ScaleModes.ALU_MLS:
-                case ScaleModes.ALU_DLS:
-                    return ScaleModes.Auto;
-                case ScaleModes.MALU_MLU:
-                    return ScaleModes.Manual;
-                case ScaleModes.XPS_DLS:
-                    return ScaleModes.Auto;
+                case ScaleModes.AutoGrowNShrink:
+                case ScaleModes.AutoGrowOnly:
+                    return ScaleModes.AutoGrowNShrink;
+                case ScaleModes.MinMax:
+                    return ScaleModes.MinMax;
                 default:
                     return Mode;
             }
@@ -806,10 +804,8 @@ namespace TwinCAT.Measurement.Scope.API
         {
             switch (Mode)
             {
-                case ScaleModes.Auto:
-                case ScaleModes.Manual:
-                case ScaleModes.MALU_MLU:
-                case ScaleModes.XPS_DLS:
+                case ScaleModes.AutoGrowNShrink:
+                case ScaleModes.MinMax:
                     return true;
                 default:
                     return false;

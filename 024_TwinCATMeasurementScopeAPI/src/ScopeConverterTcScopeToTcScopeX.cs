@@ -47,7 +47,7 @@ namespace TwinCAT.Measurement.Scope.API
                 {
                     Title = scopeViewSerializable.Title,
                     ViewDetailLevel = ConvertDetailLevel(scopeViewSerializable.ViewDetailLevel),
-                    StartMode = operating.RunMode,
+                    StartMode = (RunMode)operating.RunMode,
                     StopMode = operating.StopMode,
                     AutoRestartRecord = operating.RestartRecord,
                     UseFileStore = operating.ServerUseFileStore,
@@ -59,7 +59,7 @@ namespace TwinCAT.Measurement.Scope.API
                     AutoDeleteOlderThan = autoDelete.OlderThan,
                     AutoDeleteCapacity = autoDelete.Capacity,
                     Comment = operating.Comment,
-                    HandleException = true
+                    HandleExceptions = true
                 };
 
                 // The data pool is added before StartInitalizing and before any chart. The flag
@@ -135,19 +135,19 @@ namespace TwinCAT.Measurement.Scope.API
             }
         }
 
-        private static Model.ScopeViewDetailLevel ConvertDetailLevel(Scope2.Communications.ScopeViewDetailLevel level)
+        private static ScopeViewDetailLevel ConvertDetailLevel(Scope2.Communications.ScopeViewDetailLevel level)
         {
             switch (level)
             {
                 case Scope2.Communications.ScopeViewDetailLevel.Default:
-                    return Model.ScopeViewDetailLevel.Default;
+                    return ScopeViewDetailLevel.Default;
                 case Scope2.Communications.ScopeViewDetailLevel.Extended:
-                    return Model.ScopeViewDetailLevel.Extended;
+                    return ScopeViewDetailLevel.Extended;
                 case Scope2.Communications.ScopeViewDetailLevel.ExtendedXYOnly:
-                    return Model.ScopeViewDetailLevel.ExtendedXYOnly;
+                    return ScopeViewDetailLevel.ExtendedXYOnly;
                 // Unknown detail levels fall back to Default.
                 default:
-                    return Model.ScopeViewDetailLevel.Default;
+                    return ScopeViewDetailLevel.Default;
             }
         }
 
@@ -166,22 +166,22 @@ namespace TwinCAT.Measurement.Scope.API
 
             switch (chart.ChartType)
             {
-                case Scope2.Communications.scopeDisplayModes.Y_T_Chart:
-                case Scope2.Communications.scopeDisplayModes.Y_T_Chart_Superimposed:
+                case Scope2.Communications.scopeDisplayModes.XT:
+                case Scope2.Communications.scopeDisplayModes.YTOverwrite:
                     neoChart = new Model.YTChart()
                     {
                         DisplayOverwriteMode = chart.Style.DisplayOverwriteMode
                     };
                     neoChart.AddMember(overviewChart);
                     break;
-                case Scope2.Communications.scopeDisplayModes.X_Y_Chart:
+                case Scope2.Communications.scopeDisplayModes.XY:
                     neoChart = new Model.XYChart()
                     {
                         MaxResolution = chart.MaxResolution
                     };
                     neoChart.AddMember(overviewChart);
                     break;
-                case Scope2.Communications.scopeDisplayModes.VALUE_Bar_Chart:
+                case Scope2.Communications.scopeDisplayModes.SingleValue:
                     neoChart = new Model.ArrayBarChart();
                     break;
 
@@ -231,7 +231,7 @@ namespace TwinCAT.Measurement.Scope.API
             chartMenuStyle.ToolStripFontSize = chart.Style.ToolStripFontSize;
             chartMenuStyle.VisibleTimeStrip = chart.Style.VisibleTimestrip;
             chartMenuStyle.VisibleToolStrip = chart.Style.VisibleToolstrip;
-            chartMenuStyle.EnabledTimeLabels = chart.Style.EnabledTimeLabels;
+            chartMenuStyle.EnabledTimeLabels = (TimesEnabled)chart.Style.EnabledTimeLabels;
             chartMenuStyle.UseLongTimeFormat = chart.Style.ExtendTimeStringFormat;
             chartMenuStyle.ButtonSize = chart.Style.ButtonSize;
 
@@ -406,7 +406,7 @@ namespace TwinCAT.Measurement.Scope.API
             // AxisMax and AxisMin above become the bounds.
             if (axis.Style.AutoScale == false)
             {
-                neoAxis.ScalingMode = Scope2.Communications.ScaleModes.MANUAL;
+                neoAxis.ScalingMode = Scope2.Communications.ScaleModes.MinMax;
             }
             else
             {
@@ -432,7 +432,7 @@ namespace TwinCAT.Measurement.Scope.API
             style.Precision = axis.Style.Precision;
             // The boolean ShowName maps to a title source: true shows the axis's own title, false
             // shows none.
-            style.ShowName = axis.Style.ShowName ? Model.UseTitleFrom.Axis : Model.UseTitleFrom.None;
+            style.ShowName = axis.Style.ShowName ? UseTitleFrom.True : UseTitleFrom.False;
             style.LineWidth = axis.Style.LineWidth;
             style.Visible = axis.Style.Visible;
         }
@@ -491,15 +491,15 @@ namespace TwinCAT.Measurement.Scope.API
             // Off.
             if (channel.Style.Marks)
             {
-                seriesStyle.MarkState = Model.MarkConfiguration.On;
+                seriesStyle.MarkState = MarkConfiguration.On;
             }
             else if (channel.Style.AutoMarks)
             {
-                seriesStyle.MarkState = Model.MarkConfiguration.Auto;
+                seriesStyle.MarkState = MarkConfiguration.Auto;
             }
             else
             {
-                seriesStyle.MarkState = Model.MarkConfiguration.Off;
+                seriesStyle.MarkState = MarkConfiguration.Off;
             }
 
             seriesStyle.MarkColor = System.Drawing.Color.FromArgb(channel.Style.MarkColorValue);
@@ -507,7 +507,7 @@ namespace TwinCAT.Measurement.Scope.API
             seriesStyle.FillColor = System.Drawing.Color.FromArgb(channel.Style.FillColorValue);
             // FillMode is cast by numeric value. This relies on both enums using the same
             // numbering.
-            seriesStyle.FillMode = (AxesGroup.PropertyItems.GraphFillMode)channel.Style.FillMode;
+            seriesStyle.FillMode = (GraphFillMode)channel.Style.FillMode;
             seriesStyle.LineWidth = channel.Style.LineWidth;
             seriesStyle.SeriesType = channel.Style.SeriesType;
             seriesStyle.Antialias = channel.Style.Antialias;
@@ -524,7 +524,7 @@ namespace TwinCAT.Measurement.Scope.API
             channelInterpreter.Offset = channel.Style.Offset;
             channelInterpreter.ResultingUnit = channel.Style.ResultingUnit;
             channelInterpreter.ScaleFactor = channel.Style.ScaleFactor;
-            channelInterpreter.Usage = Model.DataUsage.Y;
+            channelInterpreter.Usage = DataUsage.Y;
             neoChannel.AddMember(channelInterpreter);
 
             // This handler cancels every FillMode validation. FillMode itself was already set
@@ -543,7 +543,7 @@ namespace TwinCAT.Measurement.Scope.API
                 channelInterpreter2.Offset = channel.Style.XOffset;
                 channelInterpreter2.ResultingUnit = channel.Style.XResultingUnit;
                 channelInterpreter2.ScaleFactor = channel.Style.XScaleFactor;
-                channelInterpreter2.Usage = Model.DataUsage.X;
+                channelInterpreter2.Usage = DataUsage.X;
                 neoChannel.AddMember(channelInterpreter2);
             }
             return neoChannel;
@@ -557,10 +557,10 @@ namespace TwinCAT.Measurement.Scope.API
 
             switch (acquisition.DataAccess.Source)
             {
-                case Scope2.Communications.DataAccessMode.SourceType.ADS:
+                case Scope2.Communications.DataAccessMode.SourceType.TwinCAT:
                     // Request maps to a polled ADS acquisition, and device notification maps to a
                     // push acquisition. For push, IndexGroup is reused as SourceId.
-                    if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.Request)
+                    if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.ADS)
                     {
                         neoAcquisition = new Model.AdsAcquisition()
                         {
@@ -572,7 +572,7 @@ namespace TwinCAT.Measurement.Scope.API
                             ContextMask = acquisition.ContextMask
                         };
                     }
-                    else if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.DeviceNotifictaion)
+                    else if (acquisition.DataAccess.Protocoll == Scope2.Communications.DataAccessMode.ProtocollType.ADS_Push)
                     {
                         neoAcquisition = new Model.AdsPushAcquisition()
                         {
@@ -581,7 +581,7 @@ namespace TwinCAT.Measurement.Scope.API
                         };
                     }
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.DB:
+                case Scope2.Communications.DataAccessMode.SourceType.DataBaseServer:
                     neoAcquisition = new Model.DbAcquisition()
                     {
                         Column = acquisition.DbColumn,
@@ -592,7 +592,7 @@ namespace TwinCAT.Measurement.Scope.API
                         TimeColumn = acquisition.DbTimeCol
                     };
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.IotFile:
+                case Scope2.Communications.DataAccessMode.SourceType.Analytics:
                     neoAcquisition = new Model.IotFileAcquisition()
                     {
                         Path = acquisition.IotFilePath,
@@ -602,7 +602,7 @@ namespace TwinCAT.Measurement.Scope.API
                         ValueByteOffset = acquisition.IotFileValueByteOffset
                     };
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.Mqtt:
+                case Scope2.Communications.DataAccessMode.SourceType.Stream:
                     var mqttAcquisition = new Model.MqttAcquisition()
                     {
                         CmdTopic = acquisition.MqttCmdTopic,
@@ -617,7 +617,7 @@ namespace TwinCAT.Measurement.Scope.API
                     mqttAcquisition.ValueByteOffset = acquisition.MqttValueByteOffset;
                     neoAcquisition = mqttAcquisition;
                     break;
-                case Scope2.Communications.DataAccessMode.SourceType.OpcUa:
+                case Scope2.Communications.DataAccessMode.SourceType.OpcUaServer:
                     // If either OPC UA part is missing, an empty OPC acquisition is created. The
                     // common settings below are still applied to it.
                     if (acquisition.OpcUaSymbol is null || acquisition.OpcUaAddress is null)
@@ -690,7 +690,7 @@ namespace TwinCAT.Measurement.Scope.API
 
             var yAxis = new Model.ValueAxis()
             {
-                Orientation = Model.AxisOrientation.Y
+                Orientation = AxisOrientation.Y
             };
             // The same XY axis data supplies the Y axis. The X axis comes from DependentXAxis.
             // Both can add markers to this group's container.
@@ -698,7 +698,7 @@ namespace TwinCAT.Measurement.Scope.API
 
             var xAxis = new Model.ValueAxis()
             {
-                Orientation = Model.AxisOrientation.X
+                Orientation = AxisOrientation.X
             };
             AxisConverter(neoAxisGroup, xAxis, axis.DependentXAxis);
 
@@ -720,8 +720,8 @@ namespace TwinCAT.Measurement.Scope.API
             return new Model.AspectRatioScalingStyle()
             {
                 AspectRatioScaling = axis.AspectRatioScaling,
-                ReferenceAxis = axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.XY_WITH_YRATIO ? Model.AxisOrientation.X : Model.AxisOrientation.Y,
-                KeepAspectRatio = axis.Style.ScaleMode == Scope2.Communications.ScaleModes.XY_WITH_YRATIO || axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.XY_WITH_YRATIO
+                ReferenceAxis = axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY ? AxisOrientation.X : AxisOrientation.Y,
+                KeepAspectRatio = axis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY || axis.DependentXAxis.Style.ScaleMode == Scope2.Communications.ScaleModes.SynchronizeXY
             };
         }
 
@@ -785,7 +785,7 @@ namespace TwinCAT.Measurement.Scope.API
                 Locked = marker.Locked,
                 Title = marker.Name,
                 Name = marker.Name,
-                Orientation = marker.Orientation,
+                Orientation = (TwinCAT.Measurement.ControlBaseModels.CursorAlignment)marker.Orientation,
                 Position = marker.Position,
                 ShowPosition = marker.ShowPosition,
                 ValuePrecision = marker.ValuePrecision,
@@ -847,7 +847,7 @@ namespace TwinCAT.Measurement.Scope.API
         {
             var neoTriggerSet = new Model.ChannelTriggerSet()
             {
-                CombineOption = triggerSet.CombineOption,
+                CombineOption = (TriggerCombineOptions)triggerSet.CombineOption,
                 Enabled = triggerSet.Enabled,
                 Title = triggerSet.Name,
                 ReleaseOption = triggerSet.ReleaseOption,
@@ -896,7 +896,7 @@ namespace TwinCAT.Measurement.Scope.API
                                 // A Y interpreter always matches. An X interpreter matches only
                                 // when the set uses the X client. The X interpreter is added after
                                 // the Y one, so when both match, X is the one kept.
-                                if ((item4.Usage == Model.DataUsage.X && triggerSet.UseXScopeClient) || item4.Usage == Model.DataUsage.Y)
+                                if ((item4.Usage == DataUsage.X && triggerSet.UseXScopeClient) || item4.Usage == DataUsage.Y)
                                 {
                                     neoTriggerSet.AcquisitionInterpreterGuid = item4.Guid;
                                     neoTriggerSet.ConnectedAcquisitionInterpreter = item4;

@@ -7,15 +7,13 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Communications.SystemService;
-using TwinCAT.Scope2.Communications.Visitor;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Ads;
 using TwinCAT;
-using TwinCAT.Scope2.Communications.ManagedDataPool;
 using TwinCAT.Scope2.Communications.Properties;
 using TwinCAT.TargetBrowser.Utilities;
 using TwinCAT.Utilities;
+using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.Measurement.Scope.API
 {
@@ -63,7 +61,7 @@ namespace TwinCAT.Measurement.Scope.API
                 using (var refProject = new ScopeProject())
                 {
                     refProject.AutoConnectCharts = false;
-                    refProject.HandleException = false;
+                    refProject.HandleExceptions = false;
                     refProject.SetFromFile(RefFile);
                     // The reference project always gets ID 1; matching projects follow in
                     // directory order.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Scope2.Communications.Commands;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Scope2.Tools;
 
@@ -97,11 +96,11 @@ namespace TwinCAT.Measurement.Scope.API
         /// </summary>
         private List<SymbolInfo> CreateSubSymbolList()
         {
-            if (TypeInfo.Category == TwinCAT.TargetBrowser.Utilities.DataTypeCategory.Structure)
+            if (TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.Struct)
             {
                 return TypeInfo.SubTypes.Select(subtype => new SymbolInfo(Name + "." + subtype.Name, types[subtype.Type], TargetDefinition, types, Context, CycleTime)).ToList();
             }
-            else if (TypeInfo.Category == TwinCAT.TargetBrowser.Utilities.DataTypeCategory.EnumMultiDimensionalArray)
+            else if (TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.Array)
             {
                 // Every array element gets the array's base type, so all elements share a single
                 // TypeInfo.
@@ -120,19 +119,19 @@ namespace TwinCAT.Measurement.Scope.API
             switch (TargetDefinition)
             {
                 case TargetDefinition_IotFileInputSource simpleIotTargetDefinition:
-                    CycleTime = simpleIotTargetDefinition.CycleTime;
+                    CycleTime = (long)simpleIotTargetDefinition.CycleTime;
                     break;
 
                 case TargetDefinition_MqttInputSource mqttIotTargetDefinition:
-                    CycleTime = mqttIotTargetDefinition.CycleTime;
+                    CycleTime = (long)mqttIotTargetDefinition.CycleTime;
                     break;
 
                 case TargetDefinition_DbInputSource dbInputSource:
-                    CycleTime = dbInputSource.CycleTime;
+                    CycleTime = (long)dbInputSource.CycleTime;
                     break;
 
                 default:
-                    CycleTime = TargetDefinition.ContextCycleTimes.FirstOrDefault(x => x.Context == Context)?.CycleTime ?? TargetDefinition.ContextCycleTimes.First().CycleTime;
+                    CycleTime = (long)(TargetDefinition.ContextCycleTimes.FirstOrDefault(x => x.Context == Context)?.CycleTime ?? TargetDefinition.ContextCycleTimes.First().CycleTime);
                     break;
             }
         }

@@ -24,7 +24,7 @@ namespace TwinCAT.Scope2.Communications
             Comment = symbol.Comment ?? string.Empty;
             Type = symbol.TypeName;
             Size = symbol.Size;
-            AmsNetId = netId;
+            NetId = netId.ToString();
             Port = port;
             var adsSymbol = symbol as TwinCAT.Ads.TypeSystem.Symbol;
             if (adsSymbol != null)
@@ -36,7 +36,7 @@ namespace TwinCAT.Scope2.Communications
             IDataType type = Resolve(symbol.DataType);
             var array = type as IArrayType;
             IsArray = array != null;
-            ArrayLength = IsArray ? array.Dimensions.Aggregate(1, (n, d) => n * d.ElementCount) : 1;
+            ArrayLength = IsArray ? array.Dimensions.Aggregate(1, (n, d) => n * d.ElementCount) : 0;
             var primitive = Resolve(IsArray ? array.ElementType : type) as TwinCAT.Ads.TypeSystem.PrimitiveType;
             Datatype = primitive != null ? primitive.DataTypeId : AdsDatatypeId.ADST_BIGTYPE;
             Scope2Datatype = DataTypeConverter.AdsToScope2Datatype(Datatype);
@@ -54,8 +54,19 @@ namespace TwinCAT.Scope2.Communications
         public string Name { get; set; }
         public string Comment { get; set; }
         public string Type { get; set; }
-        public AmsNetId AmsNetId { get; set; }
+
+        /// <summary>The NetId of the target that holds the symbol.</summary>
+        public string NetId { get; set; }
+
+        /// <summary>The ADS port of the runtime that holds the symbol.</summary>
         public int Port { get; set; }
+
+        /// <summary>Whether the symbol is read by its name rather than by its address.</summary>
+        public bool IsSymbolBased { get; set; } = true;
+
+        /// <summary>How the symbol is read: as the target's default, by name or by address.</summary>
+        public ConnectionType ConnectType { get; set; }
+
         public uint IndexGroup { get; set; }
         public uint IndexOffset { get; set; }
         public int Size { get; set; }
@@ -66,6 +77,14 @@ namespace TwinCAT.Scope2.Communications
         public int ContextMask { get; set; }
         public SymbolAttributeCollection Attributes { get; set; }
         public SymbolAttributeCollection DataTypeAttributes { get; set; }
+    }
+
+    /// <summary>How a symbol is connected.</summary>
+    public enum ConnectionType
+    {
+        Default,
+        ST,
+        Offsets
     }
 
     /// <summary>A name/value attribute of a symbol or its data type.</summary>

@@ -22,6 +22,8 @@ namespace TF6420DBSrv.ADSCommunication
             public string DBConnName;
             /// <summary>The database on the database server.</summary>
             public string DBName;
+            /// <summary>The kind of database server of the connection.</summary>
+            public TF6420DBSrv.Configuration.BaseObjects.E_DatabaseType eDBType;
         }
 
         public TF6420_Config(AmsNetId netId)
@@ -201,5 +203,28 @@ namespace TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs
         public void Dispose()
         {
         }
+    }
+}
+
+namespace TF6420DBSrv.ADSCommunication.TF6420Target
+{
+    /// <summary>The states that a database server reports.</summary>
+    public enum TcDBSrvState
+    {
+        TC_DB_STATE_INIT,
+        TC_DB_STATE_RUNNING,
+        TC_DB_STATE_LOGGING,
+        TC_DB_STATE_NO_LICENCE,
+        TC_DB_STATE_NOT_RESPONDING
+    }
+
+    /// <summary>A target with a database server: whether its ADS router and server run, and the server's state.</summary>
+    public class DBServerTarget
+    {
+        public bool AdsRouterRunning { get; set; }
+
+        public bool DBServerRunning { get; set; }
+
+        public TcDBSrvState State { get; set; }
     }
 }

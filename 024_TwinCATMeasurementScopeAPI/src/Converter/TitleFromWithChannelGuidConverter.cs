@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Measurement.Scope.API.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Converter
 {
@@ -12,7 +13,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
     /// Lists the enum entries first and then the reachable channels; a chosen channel is stored by
     /// its Guid and shown by its name.
     /// </summary>
-    public abstract class TitleFromWithChannelGuidConverter<T> : ControlBaseModels.EnumConverter<T>
+    public abstract class TitleFromWithChannelGuidConverter<T> : ControlBaseModels.EnumConverter<T> where T : struct
     {
         public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
         {
@@ -60,7 +61,7 @@ namespace TwinCAT.Measurement.Scope.API.Converter
                                                 .FirstOrDefault(x => x.Contains(axisGroup, false));
                             if (chart != null)
                             {
-                                return chart.GetSubMember<AxisGroup>(x => x.Any(y => y.Contains(axisStyle, false)))
+                                return chart.GetSubMember<AxisGroup>(x => x.Any<ProjectBase.MeasurementMemberContainerBase>(y => y.Contains(axisStyle, false)))
                                                                         .OrderBySortPrioAndName()
                                                                         .SelectMany(x => x.GetSubMember<Channel>().OrderBySortPrioAndName());
                             }

@@ -11,12 +11,13 @@ using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.Scope.API.Helper;
 
-using static TwinCAT.Measurement.Scope.API.Model.ChannelExtension;
+using static TwinCAT.Measurement.Scope.API.Export.ChannelExtension;
 using TwinCAT.Measurement.ControlBaseModels.MarkerTable;
 using TwinCAT.Measurement.Scope.API.Model;
 using Channel = TwinCAT.Measurement.Scope.API.Model.Channel;
 using MarkerControlStyle = TwinCAT.Measurement.Scope.API.Model.MarkerControlStyle;
 using TwinCAT.Measurement.ProjectBase;
+using TriggerGroup = TwinCAT.Measurement.Scope.API.Model.TriggerGroup;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {
@@ -65,7 +66,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                             groupRef = item;
                 // While this group is bound, displayEventDelegate points to DisplayEvent_SetTime,
                 // so incoming frames only lower StartTime and carry no data.
-                SetDisplayGroup(scopeDisplayModes.Values);
+                SetDisplayGroup(scopeDisplayModes.SingleValue);
                 BindChannel(groupRef.ScopeChannels.First());
                 // The probe block uses a fixed 100 samples. With a reference sample time of 10000
                 // the display width is 100 * 10000 = 1,000,000.
@@ -204,11 +205,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // Any mode not listed falls through to the final return and gets a timestamp column.
             switch (IncludedTimestamps)
             {
-                case Timelines.Extended:
+                case Timelines.All:
                     return true;
-                case Timelines.Minimal:
+                case Timelines.None:
                     return false;
-                case Timelines.FewerExtended:
+                case Timelines.OnePerSampleTime:
                     // A timestamp column is written only when the sample time differs from the
                     // previous channel's. For sample times 1, 1 and 2 the results are true, false,
                     // true. Because lastSampleTime starts at 0, a first channel with sample time 0
@@ -282,7 +283,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         {
                             // Full takes every marker table in the project. Any other selection
                             // keeps only the tables whose names are listed.
-                            if (sConfig.IncludeMarkerTables == GroupSelect.Full || sConfig.MarkerTables.Contains(markerControlStyle.Name))
+                            if (sConfig.IncludeMarkerTables == GroupSelect.All || sConfig.MarkerTables.Contains(markerControlStyle.Name))
                                 MarkerTables.Add(markerControlStyle);
                         }
                     }
@@ -354,11 +355,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// </summary>
         protected virtual void WriteHeader(StreamWriter writer)
         {
-            if (header != HeaderKonfig.NoHeader) WriteCommonHeader(writer);
+            if (header != HeaderKonfig.None) WriteCommonHeader(writer);
             if (IncludeTriggerInfos) WriteTriggerInfos(writer);
             if (IncludeMarkerWindow) WriteMarkerTables(writer);
 
-            if (header != HeaderKonfig.NoHeader) WriteChannelHeader(writer);
+            if (header != HeaderKonfig.None) WriteChannelHeader(writer);
         }
 
 
@@ -537,7 +538,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             // Binary display mode is read with the array-sample request and all other modes with
             // the plain sample request.
-            if (param.dg.DisplayMode == scopeDisplayModes.Binary)
+            if (param.dg.DisplayMode == scopeDisplayModes.SingleValue)
                 return OrderArraySamples(param.dg, param.File.ReadyEvent, GetSampleTimeFromChannel(param.channel), 0.95f);
             return OrderSamples(param.dg, param.File.ReadyEvent, GetSampleTimeFromChannel(param.channel), 0.95f);
         }
@@ -566,6 +567,21 @@ namespace TwinCAT.Measurement.Scope.API.Export
             writer.WriteLine();
             writer.Flush();
         }
+        /// <summary>
+        /// One line for each single entry of the header configuration, with each channel's part
+        /// in the order of the channels; XYScaling is an option, not a line.
+        /// </summary>
+        private void WriteChannelHeader(StreamWriter writer)
+        {
+            foreach (HeaderKonfig line in Enum.GetValues(typeof(HeaderKonfig)))
+            {
+                if (line == HeaderKonfig.None || line == HeaderKonfig.XYScaling || (line & (line - 1)) != 0 || (header & line) != line)
+                    continue;
+                writer.WriteLine(string.Join(Seperator.ToString(), Channels.Select(channel => Files[channel].GetProperty(line))));
+            }
+            writer.Flush();
+        }
+
         private void WriteCommonHeaderBlankSep(StreamWriter writer)
         {
             writer.WriteLine($"Name \"{ScopeName}\" ");
@@ -661,8 +677,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
         }
         private bool CheckValue(CellValue value)
         {
-            return CheckElementSelection(value.ColumnSelector)
-                && CheckElementSelection(value.RowSelector);
+            return CheckElementSelection(value.ChannelSelector)
+                && CheckElementSelection(value.MarkerSelector);
 
         }
         private void WriteTableColumnHeader(StreamWriter writer, BaseMarkerTableVM table)
@@ -809,7 +825,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     {
                         // A binary-mode frame without timestamps cannot be exported and aborts
                         // with a server-version error.
-                        if (frame.Times.Count == 0 && DG.DisplayMode == scopeDisplayModes.Binary)
+                        if (frame.Times.Count == 0 && DG.DisplayMode == scopeDisplayModes.SingleValue)
                         {
                             throw new InvalidOperationException(Resource.Export_Error_ScopeServerVersion);
                         }

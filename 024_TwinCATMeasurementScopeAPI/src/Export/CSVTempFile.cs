@@ -10,7 +10,6 @@ using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
-using TwinCAT.Measurement.Scope.API.Extensions;
 using Logging;
 using TwinCAT.Scope2.ScopeClient;
 using System.Collections;
@@ -437,7 +436,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 ReadNewLine();
             CurrentIndex--;
             var retVal = CurrentLine;
-            if (Interpolation == InterpolationMode.Step)
+            if (Interpolation == InterpolationMode.Stair)
                 CurrentLine = emptyLine;
             return retVal;
         }
@@ -458,7 +457,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 {
                     CurrentIndex = shiftOffset;
                     shiftOffset = 0;
-                    if (Interpolation == InterpolationMode.Step)
+                    if (Interpolation == InterpolationMode.Stair)
                         NextLine = emptyLine;
                     return;
                 }

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.WizardBase;
 using System;
+using TwinCAT.Measurement.Extensibility.Interop;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {

@@ -4,7 +4,7 @@ using System.Threading;
 using TF6420DBSrv.ADSCommunication;
 using TF6420DBSrv.ADSCommunication.Tc3_Lib_FBs;
 using TF6420DBSrv.Data;
-using TF6420DBSrv.DatabaseTypes.DBFunctions;
+using TF6420DBSrv.DatabaseTypes;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Scope2.Communications;
@@ -153,7 +153,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 // Errors are logged, not rethrown, so a failed block is lost while later blocks
                 // are still written.
                 Logging.LoggingManager.LogLine(
-                        new ScopeLog(e.Message, Logging.Severity.Error, sender: this));
+                        new ScopeLog(e.Message, Logging.Severity.Error, data: this));
             }
         }
 
@@ -174,9 +174,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 int nTotalSize = (int)ParaList[0].nParaSize;
 
                 bool bReAligment =
-                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.STRING ||
-                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.WSTRING ||
-                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.BLOB_Big;
+                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.ePT_STRING ||
+                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.ePT_WSTRING ||
+                    ParaList[0].eParaType == FB_PLCDBCmd.E_ExpParameterType.ePT_Binary;
 
                 if (!bReAligment)
                     StructSize = (int)ParaList[0].nParaSize;
@@ -189,8 +189,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                     switch (ExpPara.eParaType)
                     {
-                        case FB_PLCDBCmd.E_ExpParameterType.ByteStream:
-                        case FB_PLCDBCmd.E_ExpParameterType.BLOB_Small:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_ByteArray:
                             {
                                 // Byte streams add their size without padding but may still raise
                                 // the final alignment.
@@ -198,8 +197,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 bDoAlignment = false;
                                 break;
                             }
-                        case FB_PLCDBCmd.E_ExpParameterType.STRING:
-                        case FB_PLCDBCmd.E_ExpParameterType.WSTRING:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_STRING:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_WSTRING:
                             {
                                 // Strings are not padded themselves, but the next aligned field is
                                 // padded as if a fresh record started.
@@ -207,21 +206,21 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 bDoAlignment = false;
                                 break;
                             }
-                        case FB_PLCDBCmd.E_ExpParameterType.BLOB_Big:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Binary:
                             {
                                 bReAligment = true;
                                 bDoAlignment = true;
                                 break;
                             }
-                        case FB_PLCDBCmd.E_ExpParameterType.BOOL:
-                        case FB_PLCDBCmd.E_ExpParameterType.BYTE:
-                        case FB_PLCDBCmd.E_ExpParameterType.INT:
-                        case FB_PLCDBCmd.E_ExpParameterType.DINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.LINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.UINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.UDINT:
-                        case FB_PLCDBCmd.E_ExpParameterType.REAL:
-                        case FB_PLCDBCmd.E_ExpParameterType.LREAL:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Bool:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Byte:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Int16:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Int32:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Int64:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_UInt16:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_UInt32:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Single:
+                        case FB_PLCDBCmd.E_ExpParameterType.ePT_Double:
                             {
                                 bDoAlignment = true;
                                 break;

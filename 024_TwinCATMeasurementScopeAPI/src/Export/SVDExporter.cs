@@ -10,8 +10,8 @@ using TwinCAT.Scope2.Communications;
 using System.Xml.Serialization;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.ScopeClient;
-using TwinCAT.Scope2.ScopeClient.Classes;
 using TwinCAT.Measurement.Scope.API.Properties;
+using TriggerGroup = TwinCAT.Measurement.Scope.API.Model.TriggerGroup;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {
@@ -169,7 +169,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 {
                     // With excluded images, image acquisitions are saved only the first time;
                     // otherwise on every save.
-                    marker.ImageAcquisition.SaveOption = this.properties.ExcludedImages.Count > 0 ? SaveOption.OnlyFirstTime : SaveOption.EveryTime;
+                    marker.ImageAcquisition.SaveOption = this.properties.ExcludedImages.Count > 0 ? SaveOption.ExcludeData : SaveOption.IncludeDataInSVDX;
                 }
             }
 

@@ -22,6 +22,8 @@ using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using System.Reflection.Emit;
 using System.CodeDom.Compiler;
+using TwinCAT.TargetBrowser.Utilities.Units;
+using ValidatingEventArgs = TwinCAT.Measurement.ProjectBase.ValidatingEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -235,15 +237,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
             OnPropertyAttributesChanged();
 
             // Update the time context value of the DataAccess according to IsHistorical
-            if (DataAccess.Source == DataAccessMode.SourceType.Database)
+            if (DataAccess.Source == DataAccessMode.SourceType.DataBaseServer)
             {
                 if (IsHistorical)
                 {
-                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Relative;
+                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 }
                 else
                 {
-                    DataAccess.TimeContext = DataAccessMode.TimeContextType.None;
+                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 }
             }
         }
@@ -1039,7 +1041,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             else
             {
-                this.SaveOption = SaveOption.None;
+                this.SaveOption = SaveOption.IncludeDataInSVDX;
                 this.CompressionMode = CompressionMode.NoCompression;
             }
 
@@ -1975,7 +1977,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         protected internal virtual bool OnSaveOptionValidating(SaveOption value)
         {
             // File-based saving is only accepted for image data types.
-            if ((value == SaveOption.FileBased) && (!DataTypeConverter.IsImage(this.DataType)))
+            if ((value == SaveOption.ExcludeData) && (!DataTypeConverter.IsImage(this.DataType)))
             {
                 return false;
             }
@@ -2681,7 +2683,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Any length above 0 shows the array icon unless oversampling is forced, which differs
             // from IsArray, which needs a length above 1.
             Icon = AcquisitionIconCreator.Instance.GetIcon(
-                !ForceOversampling && ArrayLength > 0 ? TwinCAT.TargetBrowser.Utilities.DataTypeCategory.Array : TwinCAT.TargetBrowser.Utilities.DataTypeCategory.Primitive,
+                !ForceOversampling && ArrayLength > 0 ? TwinCAT.TargetBrowser.Definition.DataTypeCategory.Array : TwinCAT.TargetBrowser.Definition.DataTypeCategory.Primitive,
                 DataType,
                 Area,
                 Enabled,
@@ -2895,7 +2897,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 new MenuCommand(
                     "ApplyFullSymbolName",
                     o =>  { },
-                    isEnabled: true,
+                    enabled: true,
                     visible: true,
                     isChecked: false
                     ),
@@ -3019,7 +3021,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Custom, but not while cloning or reading XML.
             if (!OnCloneOrReadXML &&
                 NameRelationInfo != null &&
-                NameRelationInfo.UsedNameType != NameType.None &&
+                NameRelationInfo.UsedNameType != NameType.Custom &&
                 !NameRelationInfo.nameIsExpected(Name, CreateName()))
             {
                 NameRelationInfo.UsedNameType = NameType.Custom;
@@ -3105,7 +3107,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // An empty string is returned when no name can be generated; callers must not treat it
             // as a name.
             if (nameRelationInfo != null &&
-                nameRelationInfo.UsedNameType != NameType.None &&
+                nameRelationInfo.UsedNameType != NameType.Custom &&
                 !string.IsNullOrEmpty(this.GetFullName()))
             {
                 return nameRelationInfo.GetGeneratedAcquisitionName(this, NameType.DetailLevel);
@@ -3159,7 +3161,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             var nameRelationInfo = sender as NameRelationInfo;
 
-            if (nameRelationInfo != null && nameRelationInfo.UsedNameType != NameType.None && !onReadXML)
+            if (nameRelationInfo != null && nameRelationInfo.UsedNameType != NameType.Custom && !onReadXML)
             {
                 UpdateName();
             }

@@ -5,11 +5,11 @@ using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Converter;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.Math;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.Communications.DataAccessMode;
+using static TwinCAT.Scope2.Communications.DataAccessMode;
 using TwinCAT.Scope2.ScopeClient;
 using System.Xml.Serialization;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -917,7 +917,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // SampleCount - MaxSampleCount.
                     if (this.SampleCount + Math.Abs(value) > 99999.0)
                     {
-                        value = (double)(this.SampleCount - this.MaxSampleCount);
+                        value = (double)(this.SampleCount - Sequence.MaxSampleCount);
                     }
                     return value;
                 }

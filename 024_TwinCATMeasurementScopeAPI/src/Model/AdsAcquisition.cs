@@ -4,11 +4,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ComponentModel;
     using System.Linq;
     using TwinCAT.Ads;
-    using TwinCAT.Measurement.Limits;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API.Converter;
     using TwinCAT.Measurement.Scope.API.Properties;
     using TwinCAT.Scope2.Communications;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
     using static TwinCAT.Measurement.Scope.API.AdsCommunicationPoolTarget;
  
  
@@ -33,10 +33,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // otherwise query the target before the address is complete. It is switched back on at
             // the end of the constructor.
             SuppressRefreshSymbol = true;
-            DataAccess.Source = DataAccessMode.SourceType.Default;  // Only symbol without values 
-            DataAccess.Protocoll = DataAccessMode.ProtocollType.Default;
+            DataAccess.Source = DataAccessMode.SourceType.TwinCAT;  // Only symbol without values 
+            DataAccess.Protocoll = DataAccessMode.ProtocollType.ADS;
             // Scope 2 opens specified ADS port and runs scope as TIME_MOD 
-            DataAccess.Format = DataAccessMode.FormatType.Default;
+            DataAccess.Format = DataAccessMode.FormatType.TcBinary;
  
             // Initial values  
             ContextMask = -1;        // Use task context no for sample time calculation 
@@ -143,7 +143,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // Only the default data source builds a description. Any other source throws
                 // below, so the description is never left null past that branch.
                 ChannelDescription description = null;
-                if (DataAccess.Source == DataAccessMode.SourceType.Default)
+                if (DataAccess.Source == DataAccessMode.SourceType.TwinCAT)
                 {
                     // A symbol-based channel is addressed by _symbolName. Otherwise it is
                     // addressed by _indexGroup and _indexOffset, and the symbol-based flag passed
@@ -736,7 +736,7 @@ protected internal virtual void OnTargetPortChanged()
                     usermode == TcOsRtUM_Mode.TCOSRTUM_MODE_SIMULATION ||
                     usermode == TcOsRtUM_Mode.TCOSRTUM_MODE_SIMULATION_EXTERNALTICK)
                 {
-                    DataAccess.TimeContext = DataAccessMode.TimeContextType.NONE;
+                    DataAccess.TimeContext = DataAccessMode.TimeContextType.Present;
                 }
             }
         }
@@ -902,7 +902,7 @@ protected internal virtual void OnTargetPortChanged()
             else
             {
                 var tmpDataType = DataTypeConverter.AdsToScope2Datatype(symbol.Datatype);
-                if (tmpDataType != Scope2DataType.unknown)
+                if (tmpDataType != Scope2DataType.VOID)
                 {
                     DataType = tmpDataType;
                 }

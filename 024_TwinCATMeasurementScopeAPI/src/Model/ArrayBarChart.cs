@@ -7,9 +7,11 @@ using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API.Properties;
-using TwinCAT.Measurement.Scope.API.Serialisation;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
+using QuestionManager = TwinCAT.Measurement.ProjectBase.QuestionManager;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -40,7 +42,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             get
             {
-                return scopeDisplayModes.ARRAYBAR;
+                return scopeDisplayModes.ARRAY;
             }
         }
 
@@ -303,7 +305,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     seriesStyle.SeriesType = SeriesTypes.Line;
                     if (!raisedUpdateMessage)
                     {
-                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.WARNING);
+                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.Warning);
                         raisedUpdateMessage = true;
                     }
                 }
@@ -348,7 +350,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     {
                         if (!_CanShowBarChannels(seriesStyle))
                         {
-                            RaiseMessage(Resource.No_Bar_With_GDI_And_Log, MessageEventArgs.MessageType.WARNING);
+                            RaiseMessage(Resource.No_Bar_With_GDI_And_Log, MessageEventArgs.MessageType.Warning);
                             e.Cancel = true;
                         }
                     }
@@ -570,7 +572,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                                     if (seriesStyle.SeriesType == SeriesTypes.Bar && !_CanShowBarChannels(seriesStyle))
                                                     {
                                                         seriesStyle.SeriesType = SeriesTypes.Line;
-                                                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.WARNING);
+                                                        RaiseMessage(Resource.No_Bar_With_GDI_And_Log_Autoresolved, MessageEventArgs.MessageType.Warning);
                                                     }
                                                 }
                                             }
@@ -659,9 +661,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // is rejected.
                     switch ((ScaleModes)e.Value)
                     {
-                        case ScaleModes.MINMAX:
-                        case ScaleModes.ZEROBASEDSYMMETRICAL:
-                        case ScaleModes.ZEROBASEDMAXIMUM:
+                        case ScaleModes.MinMax:
+                        case ScaleModes.MinMaxAbs:
+                        case ScaleModes.ZeroAutoGrowOnly:
                             break;
                         default:
                             e.Cancel = true;
@@ -699,17 +701,17 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // modes become min/max.
             if (axis is ValueAxis)
             {
-                if (axis.ScalingMode == ScaleModes.MAXIMUM)
+                if (axis.ScalingMode == ScaleModes.AutoGrowOnly)
                 {
-                    axis.ScalingMode = ScaleModes.ZEROBASEDSYMMETRICAL;
+                    axis.ScalingMode = ScaleModes.MinMaxAbs;
                 }
-                else if (axis.ScalingMode == ScaleModes.SYMMETRICAL)
+                else if (axis.ScalingMode == ScaleModes.MinMaxAbs)
                 {
-                    axis.ScalingMode = ScaleModes.ZEROBASEDMAXIMUM;
+                    axis.ScalingMode = ScaleModes.ZeroAutoGrowOnly;
                 }
-                else if (axis.ScalingMode == ScaleModes.LIMITED || axis.ScalingMode == ScaleModes.ZEROBASEDLIMITED)
+                else if (axis.ScalingMode == ScaleModes.AutoGrowOnly || axis.ScalingMode == ScaleModes.ZeroAutoGrowNShrink)
                 {
-                    axis.ScalingMode = ScaleModes.MINMAX;
+                    axis.ScalingMode = ScaleModes.MinMax;
                 }
             }
             else

@@ -9,6 +9,9 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using QuestionManager = TwinCAT.Measurement.ProjectBase.QuestionManager;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
+using TwinCAT.Measurement.ProjectBase.Helper;
+using TwinCAT.Measurement.Scope.API.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -2573,7 +2576,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 							// move.
 							chart.StartDisplay();
 						}
-						else if (this.ScopeState > ProgramState.Configure)
+						else if (this.ScopeState > ScopeViewState.Config)
 						{
 							// When not live, the display is only refreshed past Configure.
 							chart.GetDisplay(true);
@@ -2757,7 +2760,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 					// The reference axis keeps its own mode.
 					if (ars.KeepAspectRatio && axis.Orientation != ars.ReferenceAxis)
 					{
-						axis.ScalingMode = ScaleModes.AspectRatio;
+						axis.ScalingMode = ScaleModes.SynchronizeXY;
 					}
 					switch (axis.Orientation)
 					{
@@ -2786,12 +2789,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
 					{
 						if (a.Orientation != ars.ReferenceAxis)
 						{
-							a.ScalingMode = ScaleModes.AspectRatio;
+							a.ScalingMode = ScaleModes.SynchronizeXY;
 						}
-						else if (a.ScalingMode == ScaleModes.AspectRatio)
+						else if (a.ScalingMode == ScaleModes.SynchronizeXY)
 						{
 							// A reference axis found in aspect-ratio mode goes back to Yt.
-							a.ScalingMode = ScaleModes.Yt;
+							a.ScalingMode = ScaleModes.AutoGrowNShrink;
 						}
 
 						switch (a.Orientation)
@@ -3081,7 +3084,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             list.Add(new MenuCommand("AddComment", delegate(object o)
             {
                 Comment comment = this.AddComment();
-                TwinCAT.Measurement.ProjectBase.Helper.FocusHelper.RaiseFocus(this, comment);
+                FocusHelper.RaiseFocus(this, comment);
             }));
             list.Add(new MenuCommand("AddTemplateComment", delegate(object o)
             {
@@ -3089,7 +3092,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 var comment = this.AddTemplateComment(o as string);
 				if (comment != null)
 				{
-                    TwinCAT.Measurement.ProjectBase.Helper.FocusHelper.RaiseFocus(this, comment);
+                    FocusHelper.RaiseFocus(this, comment);
                 }		
             }));
             ChartType chartType = InteractionHelper.GetChartType(this);
@@ -3389,14 +3392,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
             if (sender is Axis)
             {
                 var axis = sender as Axis;
-                if (axis.ScalingMode == ScaleModes.AspectRatio)
+                if (axis.ScalingMode == ScaleModes.SynchronizeXY)
                 {
                     // Other aspect-ratio axes are reset.
                     foreach (Axis a in this.SubMember.OfType<Axis>())
                     {
-                        if (a != axis && a.ScalingMode == ScaleModes.AspectRatio)
+                        if (a != axis && a.ScalingMode == ScaleModes.SynchronizeXY)
                         {
-                            a.ScalingMode = ScaleModes.Yt;
+                            a.ScalingMode = ScaleModes.AutoGrowNShrink;
                         }
                     }
                 }
@@ -3452,15 +3455,15 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 // Every axis except the reference follows the ratio.
                                 foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation != ars.ReferenceAxis))
                                 {
-                                    axis.ScalingMode = ScaleModes.AspectRatio;
+                                    axis.ScalingMode = ScaleModes.SynchronizeXY;
                                 }
                             }
                             else
                             {
                                 // Only axes that are in aspect-ratio mode are reset.
-                                foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.ScalingMode == ScaleModes.AspectRatio))
+                                foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.ScalingMode == ScaleModes.SynchronizeXY))
                                 {
-                                    axis.ScalingMode = ScaleModes.Yt;
+                                    axis.ScalingMode = ScaleModes.AutoGrowNShrink;
                                 }
                             }
                         }
@@ -3473,13 +3476,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             {
                                 {
                                     // The reference axis leaves aspect-ratio mode.
-                                    foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation == ars.ReferenceAxis && x.ScalingMode == ScaleModes.AspectRatio))
+                                    foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation == ars.ReferenceAxis && x.ScalingMode == ScaleModes.SynchronizeXY))
                                     {
-                                        axis.ScalingMode = ScaleModes.Yt;
+                                        axis.ScalingMode = ScaleModes.AutoGrowNShrink;
                                     }
                                     foreach (var axis in this.SubMember.OfType<Axis>().Where(x => x.Orientation != ars.ReferenceAxis))
                                     {
-                                        axis.ScalingMode = ScaleModes.AspectRatio;
+                                        axis.ScalingMode = ScaleModes.SynchronizeXY;
                                     }
                                 }
                             }

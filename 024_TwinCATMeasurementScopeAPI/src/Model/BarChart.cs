@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using TwinCAT.Measurement.ProjectBase;
+using TwinCAT.Scope2.Communications;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -21,7 +22,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             HelpString = "ScopeView_SingleBarChart";
             // Mouse panning on Y is only enabled for states beyond Online; otherwise the default
             // mouse mode is kept.
-            if (ScopeState > ScopeMode.Online)
+            if (ScopeState > ScopeViewState.Invalid)
                 _activeMouseMode = MouseModes.PANNING_Y;
         }
 
@@ -38,11 +39,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Master Buttons Enable
         /// </summary>
-        protected override Definitions.ButtonsEnabled MasterButtons
+        protected override ButtonsEnabled MasterButtons
         {
             get
             {
-                return Definitions.ButtonsEnabled.AllSingleBarMaster;
+                return ButtonsEnabled.AllSingleBarMaster;
             }
         }
 
@@ -50,11 +51,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// Buttons Enable
         /// </summary>
 
-        protected override Definitions.ButtonsEnabled Buttons
+        protected override ButtonsEnabled Buttons
         {
             get
             {
-                return Definitions.ButtonsEnabled.AllSingleBar;
+                return ButtonsEnabled.AllSingleBar;
             }
         }
 
@@ -88,7 +89,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             base.OnProjectStateChanged();
             // Same rule as in the constructor, applied again whenever the project state changes.
-            if (ScopeState > ScopeMode.Online)
+            if (ScopeState > ScopeViewState.Invalid)
                 ActiveMouseMode = MouseModes.PANNING_Y;
             else
                 ActiveMouseMode = MouseModes.NONE;

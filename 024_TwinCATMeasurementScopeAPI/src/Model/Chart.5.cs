@@ -12,9 +12,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// </summary>
     public abstract partial class Chart : AnchorTimeBase, IRptCloneInformation
     {
-        abstract protected long SetDisplayWidth(DisplayGroup displayGroup);
 
-        public abstract void GetDisplay();
 
         private void AddChannelAsGhost(Chart chart, Channel channel, List<Channel> createdChannels)
         {
@@ -352,8 +350,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// </summary>
         protected virtual void UpdateScalingMode(Axis axis)
         {
-            if (axis.ScalingMode == ScaleModes.MinimumMaximum || axis.ScalingMode == ScaleModes.AutoZoom)
-                axis.ScalingMode = ScaleModes.Manual;
+            if (axis.ScalingMode == ScaleModes.MinMax || axis.ScalingMode == ScaleModes.AutoGrowNShrink)
+                axis.ScalingMode = ScaleModes.MinMax;
         }
 
         protected virtual void SetDisplayWidth()
@@ -448,9 +446,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// </summary>
         protected virtual void SetOpacityValue(ChartLayer chartLayer)
         {
-            if (chartLayer.StyleMode == GraphStyleModes.Dynamic)
+            if (chartLayer.StyleMode == StyleType.Dynamic)
             {
-                var allLayers = GetChartLayers().Where(x => x.StyleMode == GraphStyleModes.Dynamic && x != chartLayer);
+                var allLayers = GetChartLayers().Where(x => x.StyleMode == StyleType.Dynamic && x != chartLayer);
                 if (allLayers.Any())
                 {
                     var minLayerOpacity = allLayers.Min(x => x.OpacityValue) - 30;

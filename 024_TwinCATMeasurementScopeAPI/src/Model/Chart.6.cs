@@ -22,7 +22,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
 	{
 	#region -- Public Properties --
 
-        public abstract void Scroll(Direction direction, long shifttime); 
 
         #region Chart Layers
 
@@ -52,11 +51,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				// instead.
 				this.StartDisplay(true);
 			}
-			catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.ScopeIsStopped)
+			catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.GroupDisplayStopt)
 			{
 				GetDisplay();
 			}
-			catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.SqlJobNotRunning)
+			catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.ServerStateInvalid)
             {
             }
             catch (Exception exception)
@@ -73,11 +72,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // instead.
                 this.AutoStartDisplay_Async(1);
             }
-            catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.ScopeIsStopped)
+            catch (ScopeClientException stoppedCmd) when (stoppedCmd.ErrorCode == ScopeClientErrorCode.GroupDisplayStopt)
             {
                 GetDisplay();
             }
-            catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.SqlJobNotRunning)
+            catch (ScopeClientException notConected) when (notConected.ErrorCode == ScopeClientErrorCode.ServerStateInvalid)
             {
             }
             catch (Exception exception)
@@ -150,7 +149,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             var allAcquisitionInterpretersWithAcqInstance = Channels.Where(x => x.Enabled).SelectMany(x=>x.SubMember.OfType<AcquisitionInterpreter>()).Where(x=>x.Acquisition!=null);
             foreach (AcquisitionInterpreter interpreter in allAcquisitionInterpretersWithAcqInstance)
             {
-                if (interpreter.Acquisition != null && interpreter.Acquisition.DataAccess.TimeContext == Scope2.Communications.RecordTimeContext.Duration)
+                if (interpreter.Acquisition != null && interpreter.Acquisition.DataAccess.TimeContext == Scope2.Communications.DataAccessMode.TimeContextType.Historical)
                 {
                     recordDimChangeable = true;
                 }

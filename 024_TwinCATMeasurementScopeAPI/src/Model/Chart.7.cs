@@ -504,7 +504,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     chart.StartDisplay();
                 }
-                else if (ScopeState > ScopeViewState.Save + 1)
+                else if (ScopeState > ScopeViewState.Config + 1)
                     chart.GetDisplay(true);
             }
         }
@@ -736,7 +736,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // Mouse panning is only active above Save: only X when Y zoom is off, XY without a
                 // master chart, otherwise only Y.
-                if (ScopeState > ScopeViewState.Save)
+                if (ScopeState > ScopeViewState.Config)
                 {
                     if (ZoomStyle?.YZoom == false)
                         ActiveMouseMode = MouseModes.PANNING_X;
@@ -753,7 +753,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             catch (Exception err)
             {
-                Logging.LoggingManager.LogLine(new ScopeLog(Resource.Chart_OnProjectStateChanged_Error_on_Changing_ProjectState, Logging.Severity.ERROR, null, "Scope View", null, this, Namespace));
+                Logging.LoggingManager.LogLine(new ScopeLog(Resource.Chart_OnProjectStateChanged_Error_on_Changing_ProjectState, Logging.Severity.Error, null, "Scope View", null, this, Namespace));
                 Errorhandler(err);
             }
         }

@@ -3,20 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Xml.Serialization;
-using TwinCAT.Measurement.Plc;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.Helper;
 using TwinCAT.Measurement.Scope.API.Helper;
-using TwinCAT.Measurement.Scope.Helper;
-using TwinCAT.Measurement.Scope.Helper.Convert;
-using TwinCAT.Measurement.Scope.ManagedDebug;
-using TwinCAT.Measurement.Scope.ProjectExplorer.Design;
-using TwinCAT.Measurement.Scope.ProjectExplorer.Design.QuickConfig;
-using TwinCAT.Measurement.Scope.ProjectExplorer.Design.ValueMapper;
-using TwinCAT.Measurement.Scope.TransformationImport.Desigr;
-using TwinCAT.Measurement.Scope.UiExtensibility;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.TargetBrowser;
+using TwinCAT.Measurement.ProjectBase.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -438,7 +429,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Only HybridStack is refused; any other value, or a value that is not a ScaleModes,
             // passes through.
             if (content is ScaleModes scaleModes &&
-                scaleModes == ScaleModes.HybridStack)
+                scaleModes == ScaleModes.SynchronizeXY)
             {
                 e.Cancel = true;
             }

@@ -7,22 +7,13 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Threading;
 using System.Xml.Serialization;
-using ProjectSchema;
-using ProjectBaseSchema;
-using TwinCAT.Measurement.Communication.TwinCAT;
-using TwinCAT.Measurement.IoT;
-using TwinCAT.Measurement.IoT.Communication;
-using TwinCAT.Measurement.IoT.Communication.AlySP;
-using TwinCAT.Measurement.IoT.MQTT;
-using TwinCAT.Measurement.Math;
-using TwinCAT.Measurement.Math.Plotting;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.Scope.API.EventHandling;
 using TwinCAT.Measurement.Scope.API.LayerControlModels;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Scope2.Tools;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 #pragma warning disable 1591
 
@@ -78,7 +69,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // The initial mouse mode is chosen only when the project is past Initialized. Panning
             // is restricted to X when the zoom style disables Y zoom. A missing zoom style yields
             // null, which is not false, so it falls back to XY panning.
-            if (ScopeState > ScopeProjectBaseState.Initialized)
+            if (ScopeState > ScopeViewState.Invalid)
             {
                 if (ZoomStyle?.YZoom == false)
                     _activeMouseMode = MouseModes.PANNING_X;
@@ -296,7 +287,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
     public abstract partial class Chart
     {
-        GraphicLibrary _GraphicLibrary = Scope2.Communications.GraphicLibrary.Automatic;
+        GraphicLibrary _GraphicLibrary = Scope2.Communications.GraphicLibrary.GDI;
 
         [XmlIgnore]
         [Browsable(false)]
@@ -326,7 +317,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     SelectMany(x => x.SubMember.OfType<DynamicStyleContainer>()).
                     SelectMany(x => x.SubMember.OfType<DynamicStyle>()).
                     Any(x => ((x.Linestate & Linestate.Colored) != 0) || ((x.Linestate & Linestate.Dashed) != 0))){
-                    RaiseMessage(Properties.Resource.Chart_OnGraphicLibraryChanged_Colored_and_Dashed_Linestates_are_ignored_if_GDI__Library_is_selected_, MessageEventArgs.MessageType.WARNING);
+                    RaiseMessage(Properties.Resource.Chart_OnGraphicLibraryChanged_Colored_and_Dashed_Linestates_are_ignored_if_GDI__Library_is_selected_, MessageEventArgs.MessageType.Warning);
                 }
             }
         }
@@ -1013,7 +1004,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             // while not live, and when a previous width exists. Changes made
                             // during setup, in live mode or from a zero width are applied but
                             // cannot be undone.
-                            if (base.ScopeState >= ScopeProjectBaseState.AcquisitionInitialized
+                            if (base.ScopeState >= ScopeViewState.Config
                                 && !Live
                                 && _displayWidth != 0)
                             {

@@ -1,6 +1,5 @@
 namespace TwinCAT.Measurement.Scope.API.Model
 {
-    using ADSCommunication;
     using Properties;
     using Scope2.Communications;
     using Scope2.ScopeClient;
@@ -8,7 +7,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
-    using Types;
+    using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Scope2.Export;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.WizardBase;
@@ -106,7 +105,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                     {
                                         // The window end is DisplayStartTime plus the collector's
                                         // layer width, for example 5000 plus 2000 gives 7000.
-                                        this.AddDataToChannelLayer(frame, e.Forward ? Direction.Forward : Direction.Backward,
+                                        this.AddDataToChannelLayer(frame, e.Forward ? Direction.Forward : Direction.Reverse,
                                             e.ClearDisplay,
                                             e.DisplayStartTime, e.DisplayStartTime + this.CalcLayerDisplayWidth(rdc),
                                             chLayer);

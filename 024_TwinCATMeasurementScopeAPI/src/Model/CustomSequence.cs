@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using TwinCAT.Measurement.Scope.API;
-using TwinCAT.Measurement.Scope.API.Design;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Measurement.ProjectBase;
@@ -29,7 +28,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // New sequences hold 64-bit floating point samples; the base may convert the default
             // value to this type when it fills new samples.
-            DataType = Scope2DataType.Ieee64;
+            DataType = Scope2DataType.REAL64;
             // Default sample time for a custom sequence; the recorded-file sequence uses the same
             // figure as its fallback cycle time.
             SampleTime = 10000;
@@ -313,7 +312,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         public override double MinStartIndex()
         {
             // Becomes negative while SampleCount is below MaxSampleCount.
-            return this.SampleCount - this.MaxSampleCount;
+            return this.SampleCount - Sequence.MaxSampleCount;
         }
 
         /// <summary>

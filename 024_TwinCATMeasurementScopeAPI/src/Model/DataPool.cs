@@ -10,13 +10,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ServiceProcess;
     using TwinCAT.IoT.Communication;
     using TwinCAT.IoT.Communication.File;
-    using TwinCAT.IoT.Communication.SymbolImporter;
     using TwinCAT.Measurement.ProjectBase;
-    using TwinCAT.Measurement.ProjectBase.Helper;
-    using TwinCAT.Measurement.ProjectBase.QuestionManager;
+        using TwinCAT.Measurement.ProjectBase.QuestionManager;
     using TwinCAT.Measurement.Scope.API.Properties;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;
+    using TwinCAT.Measurement.ProjectBase.Helper;
 
     /// <summary>
     /// Class <see cref="DataPool"/>.
@@ -310,7 +309,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         // no timing of its own.
                         csvSeq.SampleTime = 10000; // necessary to set to enable write access
                         csvSeq.Name = channelName;
-                        csvSeq.DataType = Scope2DataType.TcLReal;
+                        csvSeq.DataType = Scope2DataType.REAL64;
                         csvSeqs.Add(csvSeq);
 
                         elements.Add(csvSeq, new List<object>());
@@ -492,7 +491,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         internal IEnumerable<SavedExternalInformation> CollectFilledExternalImageInformations()
         {
-            foreach (var histImgAcq in this.GetSubMember<Acquisition>(x => x.DataType.IsImage() && x.SaveOption == SaveOption.ToFile))
+            foreach (var histImgAcq in this.GetSubMember<Acquisition>(x => x.DataType.IsImage() && x.SaveOption == SaveOption.IncludeDataInSVDX))
             {
                 foreach (var externalInfo in histImgAcq.GetSubMember<SavedExternalInformation>(x => !string.IsNullOrWhiteSpace(x.ExternalFilePath)))
                 {
@@ -599,7 +598,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             if (Element is string)
             {
                 // While an import is still being processed, every drop onto the pool is refused.
-                if (this.ProjectState == ProjectState.WaitForImportingProcessingEnds)
+                if (this.ScopeState == ScopeViewState.WaitForImportingProcessingEnds)
                     return InteractionType.Denied;
 
                 // A dropped string is treated as serialized acquisition XML; see _Copy.
@@ -607,14 +606,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             else if (Element is Sequence)
             {
-                if (this.ProjectState == ProjectState.WaitForImportingProcessingEnds)
+                if (this.ScopeState == ScopeViewState.WaitForImportingProcessingEnds)
                     return InteractionType.Denied;
 
                 return InteractionType.Cut;
             }
             else if (Element is Acquisition)
             {
-                if (this.ProjectState == ProjectState.WaitForImportingProcessingEnds)
+                if (this.ScopeState == ScopeViewState.WaitForImportingProcessingEnds)
                     return InteractionType.Denied;
 
                 // outord should only be move to another namespace

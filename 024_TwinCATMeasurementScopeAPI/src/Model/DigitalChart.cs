@@ -4,6 +4,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Linq;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Scope2.ScopeClient;
+    using TwinCAT.Scope2.Communications;
 
     public class DigitalChart : SingleValuesChart
     {
@@ -93,7 +94,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         private protected override void InitDefault()
         {
             // User default settings are copied in first, so the base defaults run on top of them.
-            if (UseUserSettings)
+            if (ScopeProjectBase.UseUserSettings)
             {
                 this._SetCopy(ScopeUserSettings.Instance.DigitalChart);
             }

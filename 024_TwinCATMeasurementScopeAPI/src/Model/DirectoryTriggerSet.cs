@@ -45,7 +45,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		[Browsable(true)]
 		[ResourceDisplayName("DirectoryTriggerSet.ObservedPath", null)]
 		[ResourceDescription("DirectoryTriggerSet.ObservedPath", null)]
-		[TypeConverter(typeof(Model.PathEditor))]
+		[TypeConverter(typeof(PathEditor))]
 		[ResourceCategory("Directory", null)]
 		public string ObservedPath {
 			get { return _ObservedPath; }
@@ -495,7 +495,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		protected override void OnBeforeClientTriggerSetChanged() {
 			base.OnBeforeClientTriggerSetChanged();
 			if (ClientTriggerSet != null) {
-				var dirSet = ClientTriggerSet as ScopeClient.TcAdsScopeClientSingleTriggerSet_Directory;
+				var dirSet = ClientTriggerSet as TcAdsScopeClientSingleTriggerSet_Directory;
 				if (dirSet != null) {
 					// Unsubscribe before the client set is replaced so the old set stops
 					// delivering images here.
@@ -507,7 +507,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		protected override void OnClientTriggerSetChanged() {
 			base.OnClientTriggerSetChanged();
 			if (ClientTriggerSet != null) {
-				var dirSet = ClientTriggerSet as ScopeClient.TcAdsScopeClientSingleTriggerSet_Directory;
+				var dirSet = ClientTriggerSet as TcAdsScopeClientSingleTriggerSet_Directory;
 				if (dirSet != null) {
 					dirSet.ImageReleased += DirSet_ImageReleased;
 				}
@@ -533,12 +533,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
 			// The watcher exists only from Online through Running and only for local observation;
 			// outside that range it is stopped, detached and disposed.
-			if (ScopeState >= ScopeViewState.Online &&
+			if (ScopeState >= ScopeViewState.Connected &&
 				ScopeState <= ScopeViewState.Running &&
 				directoryWatcher == null &&
 				!UseServerFileSystem) {
 				InitWatcher();
-			} else if (ScopeState < ScopeViewState.Online ||
+			} else if (ScopeState < ScopeViewState.Connected ||
 				ScopeState > ScopeViewState.Running) {
 				if (directoryWatcher != null) {
 					directoryWatcher.StopWatching();

@@ -3,7 +3,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Xml;
 using TwinCAT.TargetBrowser.Utilities;
-using TwinCAT.Scope2.Communications.DataAccessMode;
+using static TwinCAT.Scope2.Communications.DataAccessMode;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;
@@ -55,7 +55,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         [RefreshProperties(RefreshProperties.All)]
         [ReadOnly(false), Browsable(false)]
         [ResourceDisplayName("UpdateOtherAcq")]
-        [ResourceDescription(Resources.HistoricalAcquisition.UpdateOtherAcqDescription)]
+        [ResourceDescription("UpdateOtherAcq")]
         [ResourceCategory("Misc")]
 		[XmlIgnore]
 		public bool UpdateOtherAcq
@@ -533,9 +533,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				IsHistorical = true;
 				// Only the first selection sets the time range. Any further selections do not
 				// affect DataAccess.TimeRange.
-				DataAccess.TimeContext = TimeContextType.History;
+				DataAccess.TimeContext = TimeContextType.Historical;
 				// Select *first* time range from records container
-				TimeRange firstTimeRange = _records.Selections.FirstOrDefault();
+				var firstTimeRange = _records.SelectMany(x => x.Selections).FirstOrDefault();
 				// Sanity check
 				if (firstTimeRange != null)
 				{
@@ -551,7 +551,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				// With no records the acquisition falls back to live data. DataAccess.TimeRange is
 				// not reset, so it keeps its last historical value.
 				IsHistorical = false;
-				DataAccess.TimeContext = TimeContextType.Live;
+				DataAccess.TimeContext = TimeContextType.Present;
 			}
 		}
 
@@ -568,8 +568,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			// stack.
 			if (pInfo.Name == "Records")
 			{
-				RecordsContainer rc = new RecordsContainer();
-				rc.ReadXml(reader);
+				RecordsContainer rc = new RecordsContainer((System.Collections.Generic.List<RecordTimeRange>)Helper.SerializationHelper.Deserialize(typeof(System.Collections.Generic.List<RecordTimeRange>), reader, name));
 				// assign internal record
 				Records = rc;
 			}

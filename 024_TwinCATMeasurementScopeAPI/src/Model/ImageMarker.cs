@@ -14,6 +14,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.ProjectBase.QuestionManager;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.ScopeClient;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     /// <summary>
     /// Class of an image marker
@@ -699,7 +700,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             // When nothing is cached, the image is fetched from the display group at the marker
             // time. This only happens once the scope is at least online.
-            if (this.ScopeState >= ScopeViewState.Online)
+            if (this.ScopeState >= ScopeViewState.Connected)
             {
                 Tuple<long, object> value = this.GetValue(this.TimePosition);
                 if (value != null)
@@ -729,7 +730,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 ByteImage image = this.GetCurrentImageData();
                 if (image != null)
                 {
-                    return image.ImageData.ConvertToBitmap();
+                    return Helper.ConvertHelper.ConvertToBitmap(image.ImageData);
                 }
             }
             catch (Exception err)

@@ -495,7 +495,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			{
 				IEnumerable<AcquisitionInterpreter> aqis = chn.SubMember.OfType<AcquisitionInterpreter>().Where(x => x.Acquisition != null);
 				foreach (AcquisitionInterpreter aqi in aqis)
-					if (aqi.Acquisition.DataAccess.TimeContext == (Communications.scopeTimeContextFlag.GetHistorical | Communications.scopeTimeContextFlag.GetHistoricalMinMax) || aqi.Acquisition.DataAccess.TimeContext == Communications.scopeTimeContextFlag.SpotValues)
+					if (aqi.Acquisition.DataAccess.TimeContext == Communications.DataAccessMode.TimeContextType.Historical || aqi.Acquisition.DataAccess.TimeContext == Communications.DataAccessMode.TimeContextType.Present)
 						return true;
 			}
 			return false;
@@ -592,6 +592,18 @@ namespace TwinCAT.Measurement.Scope.API.Model
 		public event EventHandler<long> RecordTimeChanged;
 		#endregion
 
+		/// <summary>
+		/// Starts the live display of the overview's group while the overview is shown.
+		/// </summary>
+		public void StartDisplay()
+		{
+			if (this.OverviewVisible && DisplayGroupOverview != null)
+			{
+				this.SetDisplayWidth();
+				DisplayGroupOverview.StartDisplay();
+			}
+		}
+
 		#region public methodes - public void StopDisplay()
 		public void StopDisplay()
 		{
@@ -609,7 +621,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			// suspended. Below Measure it starts live display unless it is already live.
 			if (this.OverviewVisible)
 				if (DisplayGroupOverview != null)
-					if (this.ScopeState >= ScopeViewState.Measure)
+					if (this.ScopeState >= ScopeViewState.Running)
                         if (this._SuspendGetData)
                            this._RefreshAfterSuspend = true;
                         else
@@ -719,8 +731,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				foreach (Channel chn in this._Channels.Where(x => x.Enabled))
 				{
 					foreach (ScopeClient.DisplayFrameEventArgs.ChannelFrame cf in e.ChannelFrames)
-						chn.AddOverviewData(new AddDataYTEventArgs(cf, e.Forward ? Direction.Forward : Direction.Backward,
-							e.ClearDisplay, startTime: this.StartTime, endTime: this.StartTime + GetDisplayWidth(), sourceID: SourceID));
+						chn.AddOverviewData(new AddDataYTEventArgs(cf, e.Forward ? Direction.Forward : Direction.Reverse,
+							e.ClearDisplay, this.StartTime, this.StartTime + GetDisplayWidth(), SourceID));
 				}
 
 				if (this.DisplayFrameEnded != null)

@@ -8,6 +8,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.Scope.API.Converter;
     using System.IO;
     using TwinCAT.Scope2.Communications;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
     
     public partial class ScopeProject : ScopeProjectBase, IScopeMemberInternal
     {
@@ -362,7 +363,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // is copied straight into _ImageAutoDelete, without validation or an undo entry.
                 if (this._ImageAutoDelete.AutoDeleteModeChangeChanges(this.AutoDeleteMode) && this.AutoDeleteValidatingMessage())
                 {
-                    this.ImagesDeleteMode = this._ImageAutoDelete.AutoDeleteMode;
+                    this.ImagesDeleteMode = (ImagesAutoDeleteMode)this._ImageAutoDelete.AutoDeleteMode;
                 }
                 else
                 {
@@ -726,7 +727,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 // The image enum value is cast implicitly by assignment into the deleter's
                 // AutoDeleteMode, using the same numeric value.
-                this._ImageAutoDelete.AutoDeleteMode = this.ImagesDeleteMode;
+                this._ImageAutoDelete.AutoDeleteMode = (AutoDeleteMode)this.ImagesDeleteMode;
             }
         }
         #endregion

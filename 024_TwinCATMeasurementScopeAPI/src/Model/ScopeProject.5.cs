@@ -23,6 +23,7 @@ using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API.Helper.Linq;
 using TwinCAT.Measurement.Scope.API.Export;
 using BinaryWriter = System.IO.BinaryWriter;
+using ScopeExporter = TwinCAT.Measurement.Scope.API.Export.ScopeExporter;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -45,7 +46,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // product; other products skip it.
             if (SingletonPlugIn<ApplicationInfoService>.Instance.ProductName == TC3ScopeServerProductName)
             {
-                if (!TryValidateFeature(ScopeServerProductLevel.Server))
+                if (!TryValidateFeature(ScopeServerProductLevel.TC3_SERVER))
                 {
                     return false;
                 }
@@ -312,9 +313,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     // A client in RecordProcessing is only marked Detached instead of being
                     // stopped.
-                    if (ScopeClient.State == ScopeClientStates.RecordProcessing) //ScopeServer would complain
+                    if (ScopeClient.State == ScopeClientStates.RECORD) //ScopeServer would complain
                     {
-                        SetProjectState(ScopeViewState.Detached);
+                        SetProjectState((int)ScopeViewState.Detached);
                     }
                     else
                     {
@@ -325,7 +326,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     // A WrongServerState error that reports the server already at Stopped or later
                     // means the record has ended, so it is not rethrown.
-                    if (!(ex.ErrorCode == ScopeClientErrorCode.WrongServerState && ex.Tag is ScopeClientStates tag && tag >= ScopeClientStates.Stopped))
+                    if (!(ex.ErrorCode == ScopeClientErrorCode.ServerStateInvalid && ex.Tag is ScopeClientStates tag && tag >= ScopeClientStates.AUTOSTOP))
                     {
                         throw ex;
                     }
@@ -450,7 +451,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 // isDisconnecting stays set until the finally block.
                 isDisconnecting = true;
-                LoggingManager.LogLine(new ScopeLog(string.Format(Properties.Resource.ScopeProject_Disconnect_, Dispose), Severity.Debug, null, "Scope View", null, this, Namespace));
+                LoggingManager.LogLine(new ScopeLog(string.Format(Properties.Resource.ScopeProject_Disconnect_, Dispose), Severity.Verbose, null, "Scope View", null, this, Namespace));
                 _StopRecord();
                 ReceivedBytes = 0;
                 if (ScopeClient != null)
@@ -459,7 +460,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // logs any still pending as a warning and goes on.
                     for (int i = 0; i < 20; i++)
                     {
-                        if (!LogPendingAsyncSubSaves(Severity.Debug))
+                        if (!LogPendingAsyncSubSaves(Severity.Verbose))
                             break;
                         Thread.Sleep(100);
                     }
@@ -501,7 +502,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         // dropped, so the save can finish on its own.
                         if (ScopeClient.IsSaving)
                         {
-                            LoggingManager.LogLine(new ScopeLog(Properties.Resource.ScopeProject_Disconnect_DisConnect_does_not_destroy_the_current_Scope_Client__because_its_saving_data_, Severity.Debug, null, "Scope View", null, this, Namespace));
+                            LoggingManager.LogLine(new ScopeLog(Properties.Resource.ScopeProject_Disconnect_DisConnect_does_not_destroy_the_current_Scope_Client__because_its_saving_data_, Severity.Verbose, null, "Scope View", null, this, Namespace));
                             if (Dispose)
                             {
                                 ScopeClient = null;
@@ -575,7 +576,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 isDisconnecting = false;
             }
-            LoggingManager.LogLine(new ScopeLog($"Leaving disconnect with disposing = '{Dispose}'.", Severity.Debug, null, "Scope View", null, this, Namespace));
+            LoggingManager.LogLine(new ScopeLog($"Leaving disconnect with disposing = '{Dispose}'.", Severity.Verbose, null, "Scope View", null, this, Namespace));
         }
 
         private bool LogPendingAsyncSubSaves(Severity severity)
@@ -661,7 +662,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     {
                         foreach (var ac in project.DataPool.SubMember.OfType<Acquisition>().Where(x => DataTypeConverter.IsImage(x.DataType)))
                         {
-                            ac.SaveOption = SaveOption.Disabled;
+                            ac.SaveOption = SaveOption.ExcludeData;
                         }
                     }
                 }
@@ -773,7 +774,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         private bool ContainsStartRecordTrigger()
         {
-            return this.TriggerModule?.Any((TriggerGroup x) => x.Enabled && x.TriggerAction == TriggerEventAction.StartRecord) ?? false;
+            return this.TriggerModule?.Any((TriggerGroup x) => x.Enabled && x.TriggerAction == TriggerEventAction.START_RECORD) ?? false;
         }
 
         #region IScopeExporter

@@ -13,6 +13,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Scope2.ScopeClient;
     using TwinCAT.TargetBrowser.Definition;
     using TwinCAT.TargetBrowser.Utilities;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
+    using QuestionManager = TwinCAT.Measurement.ProjectBase.QuestionManager;
 
     public partial class ScopeProject : ScopeProjectBase, IScopeMemberInternal
     {
@@ -49,7 +51,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                     try
                     {
-                        Logging.LoggingManager.LogLine(new ScopeLog("Enter Detach with disposing from DisconnectClient.", Logging.Severity.VERBOSE, scope: this, namespc: this.Namespace));
+                        Logging.LoggingManager.LogLine(new ScopeLog("Enter Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, data: this, nameSpace: this.Namespace));
 
                         // A detach is refused while sub-saves or a save are still pending. The
                         // exception is passed to Errorhandler, but the finally block still resets
@@ -88,7 +90,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         {
                             TGroup.ClearTriggerReleaseInfos();
                         }
-                        Logging.LoggingManager.LogLine(new ScopeLog("Leaving Detach with disposing from DisconnectClient.", Logging.Severity.VERBOSE, scope: this, namespc: this.Namespace));
+                        Logging.LoggingManager.LogLine(new ScopeLog("Leaving Detach with disposing from DisconnectClient.", Logging.Severity.Verbose, data: this, nameSpace: this.Namespace));
                     }
                     catch (Exception ex)
                     {
@@ -109,7 +111,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
                     // This runs even when the try block failed, so the project always ends up in
                     // Detached state here.
-                    this.RaiseMessage(Resource.ScopeProject_DetachClient_Detached_from_ScopeServer_, MessageEventArgs.MessageType.INFO);
+                    this.RaiseMessage(Resource.ScopeProject_DetachClient_Detached_from_ScopeServer_, MessageEventArgs.MessageType.Info);
                     this.ScopeState = ScopeViewState.Detached;
                 }
             }
@@ -265,7 +267,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         {
                             // Acquisitions that use the local server are routed through the
                             // headless server.
-                            this.ScopeClient.AddTarget(Acq.AmsNetId, this.HeadlessServer, targetConnection);
+                            this.ScopeClient.AddTarget(Acq.AmsNetId, true, targetConnection);
                         }
                         else
                         {
@@ -273,7 +275,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         }
                     }
 
-                    this.ScopeClient.AttachClient(this.StartMode, this.StopMode, "default", this.UseFileStore, this.FilePath, this.RecordTime, isShaddow);
+                    this.ScopeClient.AttachClient((TwinCAT.Scope2.Communications.RunMode)this.StartMode, this.StopMode, "default", this.UseFileStore, this.FilePath, this.RecordTime, isShaddow);
                     // Only a shadow writes its current config back to the server, and only when
                     // WriteConfig is true.
                     if (isShaddow && WriteConfig)
@@ -333,7 +335,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
 
                     this.InitProjectMarker();
-                    this.RaiseMessage(Resource.ScopeProject_AttachClient_Reattached_to_ScopeServer_, MessageEventArgs.MessageType.INFO);
+                    this.RaiseMessage(Resource.ScopeProject_AttachClient_Reattached_to_ScopeServer_, MessageEventArgs.MessageType.Info);
                 }
                 // This also returns true when SetScopeClient left the client null, even though
                 // nothing was attached.
@@ -487,7 +489,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
         }
 
-        public TwinCAT.TargetBrowser.Utilities.Record CreateRecord(int ID = 0)
+        public TwinCAT.TargetBrowser.Definition.Record CreateRecord(int ID = 0)
         {
             // Only valid on SVDX projects in Reply or Config that hold data. The record times are
             // file times.
@@ -499,7 +501,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             ITagCollection tagCollection = CollectionInitializer.CreateTagCollection();
             tagCollection.Add(new Tag("FilePath", base.FilePath));
 
-            return new TwinCAT.TargetBrowser.Utilities.Record(ID, new TimeRange(DateTime.FromFileTime(this.StartRecordTime), DateTime.FromFileTime(this.EndRecordTime)), this.FileName, tagCollection);
+            return new TwinCAT.TargetBrowser.Definition.Record(ID, new TimeRange(DateTime.FromFileTime(this.StartRecordTime), DateTime.FromFileTime(this.EndRecordTime)), this.FileName, tagCollection);
         }
 
         public IEnumerable<string> GetImageDataFiles()
@@ -634,7 +636,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             // states it must overlap the record range.
                             if ((((highlightChannelRangeDD = HighlightChannelRangeDD.Generate(xmlData)) != null) && ((this.ScopeState == ScopeViewState.Config) || ((highlightChannelRangeDD.StartPosition < this.EndRecordTime) && (highlightChannelRangeDD.EndPosition > this.StartRecordTime)))))
                             {
-                                return InteractionType.MOVE;
+                                return InteractionType.Move;
                             }
 
                             break;
@@ -654,12 +656,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                         Acquisition acquisition;
                                         if (((acquisition = this.AcquisitionByGuid(acquisitionInterpreter.AcquisitionGUID)) == null) || acquisition.DataType.IsString())
                                         {
-                                            return InteractionType.NONE;
+                                            return InteractionType.None;
                                         }
                                     }
                                 }
                             }
-                            return InteractionType.MOVE;
+                            return InteractionType.Move;
                         }
                 }
             }
@@ -671,12 +673,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // Trigger groups can be moved only when they already belong to this project.
                     if (this.Contains(triggerGroup, true))
                     {
-                        return InteractionType.MOVE;
+                        return InteractionType.Move;
                     }
                 }
                 else if (Element is Sequence)
                 {
-                    return InteractionType.NONE;
+                    return InteractionType.None;
                 }
             }
 
@@ -740,7 +742,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                         else
                                         {
                                             //event occured outside of record range
-                                            this.RaiseMessage(Resource.ScopeProject__Copy_Event_occured_outside_of_the_RecordRange, MessageEventArgs.MessageType.WARNING);
+                                            this.RaiseMessage(Resource.ScopeProject__Copy_Event_occured_outside_of_the_RecordRange, MessageEventArgs.MessageType.Warning);
                                         }
                                     }
                                 }
@@ -798,7 +800,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 case "StopRecord":
                     // This relies on the enum order: valid states lie strictly between Running and
                     // Busy.
-                    return this.ScopeState > ScopeViewState.Running && this.ScopeState < ScopeViewState.Busy;
+                    return this.ScopeState > ScopeViewState.Running && this.ScopeState < ScopeViewState.AutoStop;
                 case "StartRecord":
                     return !this.ContainsData;
                 case "SaveToSvdx":
@@ -835,12 +837,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 QuestionManager.IAnswer answer = null;
                 if (!this.SuppressMessages)
                 {
-                    answer = QuestionManager.QuestionerManager.Instance[typeof(ScopeProject)].AskQuestion(new QuestionManager.YesNoQuestion(Resource.Message_ScopeProject_GetMailAttachments_Title, Resource.Message_ScopeProject_GetMailAttachments_Message, "SaveSvdxForMail", QuestionManager.StandardAnswers.YES));
+                    answer = QuestionManager.QuestionerManager.Instance[typeof(ScopeProject)].AskQuestion(new QuestionManager.YesNoQuestion(Resource.Message_ScopeProject_GetMailAttachments_Title, Resource.Message_ScopeProject_GetMailAttachments_Message, "SaveSvdxForMail", QuestionManager.StandardAnswers.Yes));
                 }
 
                 // With messages suppressed the SVDX is always saved without asking. If saving
                 // fails, null is returned.
-                if (this.SuppressMessages || ((answer as QuestionManager.StandardAnswer)?.Result == QuestionManager.StandardAnswers.YES))
+                if (this.SuppressMessages || ((answer as QuestionManager.StandardAnswer)?.Result == QuestionManager.StandardAnswers.Yes))
                 {
                     try
                     {
@@ -857,7 +859,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
                     catch (Exception ex)
                     {
-                        this.RaiseMessage(Resource.ScopeProject_GetMailAttachments_Failed_to_create_Scope_Data_File___ + ex.Message, MessageEventArgs.MessageType.ERROR);
+                        this.RaiseMessage(Resource.ScopeProject_GetMailAttachments_Failed_to_create_Scope_Data_File___ + ex.Message, MessageEventArgs.MessageType.Error);
                         return null;
                     }
                 }

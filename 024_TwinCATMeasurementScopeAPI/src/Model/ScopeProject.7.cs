@@ -8,29 +8,13 @@ using System.Threading;
 using System.Xml.Linq;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.Helper;
-using TwinCAT.Measurement.ProjectBase.Session;
-using TwinCAT.Measurement.Scope.API.Capture;
 using TwinCAT.Measurement.Scope.API.Export;
-using TwinCAT.Measurement.Scope.API.MemberProvider;
-using TwinCAT.Measurement.Scope.API.ReportActions;
-using TwinCAT.Measurement.Scope.API.Reporting;
-using TwinCAT.Measurement.Scope.API.Reporting.Model;
-using TwinCAT.Measurement.Scope.API.Tools;
-using TwinCAT.Measurement.Scope.API.Tools.MarkerWindow;
-using TwinCAT.Measurement.Scope.API.Tools.SyncWindow;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Scope2.ScopeClient.Communications;
 using TwinCAT.TargetBrowser.Utilities;
-using TwinCAT.TcDataSource.Scope2.Service;
-using TwinCAT.TcDataSource.Scope2.Service.Communications.Ads;
 using Logging;
-using TwinCAT.Measurement.ProjectBase.Projects;
 using TwinCAT.Utilities;
-using TwinCAT.Scope2.Communications.Collections;
-using TwinCAT.Remoting.Scope2.Communications.Ads;
-using TwinCAT.Remoting;
 using TwinCAT.Scope2.ScopeClient;
+using TwinCAT.Measurement.ProjectBase.Helper;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -159,7 +143,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 else
                 {
-                    this._ImageAutoDelete.AutoDeleteMode = ImagesDeleteMode;
+                    this._ImageAutoDelete.AutoDeleteMode = (AutoDeleteMode)ImagesDeleteMode;
                 }
 
                 this._headlesSeverConnectionId = other.HeadlessServerConnectionId;
@@ -389,9 +373,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             // The age limit is editable only when the FloatingWindow flag is set, and the file
             // count only when the NumberOfFiles flag is set.
-            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.FloatingWindow) == AutoDeleteMode.FloatingWindow)
+            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.OlderThan) == AutoDeleteMode.OlderThan)
                 , nameof(AutoDeleteOlderThan));
-            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.NumberOfFiles) == AutoDeleteMode.NumberOfFiles)
+            this.SetReadOnly(!((AutoDeleteMode & AutoDeleteMode.Capacity) == AutoDeleteMode.Capacity)
                 , nameof(AutoDeleteCapacity));
             this.SetReadOnly(!InteractionHelper.IsDisconnectableState(this)
                 , nameof(StopMode), nameof(AutoRestartRecord), nameof(UseAutoSave), nameof(UseFileStore),
@@ -406,13 +390,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // or Diadem exports that include images.
             if ((AutoSaveMode == AutoSaveModes.SVDX ||
                     (AutoSaveMode == AutoSaveModes.Export && AutoSaveExportConfiguration != null &&
-                        ((AutoSaveExportConfiguration.Format == ExportFormat.Excel) || (AutoSaveExportConfiguration.Format == ExportFormat.Diadem)) && (AutoSaveExportConfiguration.IncludeAllImages || AutoSaveExportConfiguration.Images.Count > 0))))
+                        ((AutoSaveExportConfiguration.Format == ExportFormat.CSV) || (AutoSaveExportConfiguration.Format == ExportFormat.DAT)) && (AutoSaveExportConfiguration.IncludeAllImages || AutoSaveExportConfiguration.Images.Count > 0))))
             {
                 if (DataPool != null)
                 {
                     // The settings only matter when at least one image acquisition is cleared
                     // after saving.
-                    if (DataPool.SubMember.OfType<Acquisition>().Any(x => DataTypeConverter.IsImage(x.DataType) && x.SaveOption == SaveOption.Clear))
+                    if (DataPool.SubMember.OfType<Acquisition>().Any(x => DataTypeConverter.IsImage(x.DataType) && x.SaveOption == SaveOption.ExcludeData))
                     {
                         this.SetBrowsable(ImagesDeleteMode == ImagesAutoDeleteMode.Capacity || ImagesDeleteMode == ImagesAutoDeleteMode.CapacityOrOlderThan, nameof(ImageAutoDeleteCapacity));
                         this.SetBrowsable(ImagesDeleteMode == ImagesAutoDeleteMode.OlderThan || ImagesDeleteMode == ImagesAutoDeleteMode.CapacityOrOlderThan, nameof(ImageAutoDeleteOlderThan));
@@ -420,7 +404,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         this.SetBrowsable(ImagesDeleteMode == ImagesAutoDeleteMode.Capacity
                             || ImagesDeleteMode == ImagesAutoDeleteMode.OlderThan
                             || ImagesDeleteMode == ImagesAutoDeleteMode.CapacityOrOlderThan
-                            || (ImagesDeleteMode == ImagesAutoDeleteMode.SameSettingLikeData && AutoDeleteMode != AutoDeleteMode.None)
+                            || (ImagesDeleteMode == ImagesAutoDeleteMode.SameSettingLikeData && AutoDeleteMode != AutoDeleteMode.Disabled)
                                 , nameof(KeepPreviousImageExports));
                         this.SetBrowsable(true, nameof(ImagesDeleteMode));
                     }
@@ -442,7 +426,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 this.SetBrowsable(false, nameof(ImagesDeleteMode), nameof(ImageAutoDeleteCapacity), nameof(ImageAutoDeleteOlderThan));
             }
             // Keeping previous exports is offered only when some data auto delete mode is active.
-            this.SetBrowsable(!(AutoDeleteMode == AutoDeleteMode.None), nameof(KeepPreviousExports));
+            this.SetBrowsable(!(AutoDeleteMode == AutoDeleteMode.Disabled), nameof(KeepPreviousExports));
         }
         /// <inheritdoc/>
         public override MenuCommand[] GetCommands()
@@ -492,7 +476,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     }
                 }));
             }
-            commands.Add(new MenuCommand(nameof(ChangeAmsNetId), o => this.ChangeAmsNetID(o), true, ScopeState.IsDisconnectable(), false));
+            commands.Add(new MenuCommand(nameof(ChangeAmsNetId), o => this.ChangeAmsNetID(o as AmsNetId), true, ScopeState.IsDisconnectable(), false));
             commands.Add(new MenuCommand("NewYTChart", o => AddMember(new YTChart())));
             commands.Add(new MenuCommand("NewABChart", o => AddMember(new ArrayBarChart())));
             commands.Add(new MenuCommand("NewXYChart", o => AddMember(new XYChart())));

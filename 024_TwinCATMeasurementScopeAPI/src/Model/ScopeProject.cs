@@ -8,20 +8,13 @@ using System.Drawing.Design;
 using System.ComponentModel.Design;
 using System.IO;
 using TwinCAT.Measurement.Scope.API.Converter;
-using TwinCAT.TcAdsClient.Scope;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
-using TwinCAT.Measurement.Scope.API.ADSCommunication;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ControlBaseModels;
-using TwinCAT.Measurement.Scope.API.Messaging;
-using TwinCAT.Measurement.Extensibility.Interop;
-using TwinCAT.Scope.BaseModels;
-using TwinCAT.Logging;
+using ProjectObserver = TwinCAT.Measurement.Extensibility.Interop.ProjectObserver;
 using TwinCAT.Ads;
-using TwinCAT.Parameters;
-using TwinCAT.Measurement.Scope.API.Analytic;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -78,6 +71,22 @@ namespace TwinCAT.Measurement.Scope.API.Model
         private string _analyticsEngineConfig;
         private bool _AutoConnectCharts;
         private bool _DisableNameCheck;
+
+        [XmlIgnore]
+        [Browsable(false)]
+        public bool DisableNameCheck
+        {
+            get { return _DisableNameCheck; }
+            set { _DisableNameCheck = value; }
+        }
+
+        internal event EventHandler RequestDisconnect;
+
+        event EventHandler IScopeMemberInternal.RequestDisconnect
+        {
+            add { RequestDisconnect += value; }
+            remove { RequestDisconnect -= value; }
+        }
         private bool _AutoLoadSVDXData = true;
 
         #endregion
@@ -302,7 +311,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // declared between Record_SVDX and Reply_SVDX counts as holding sub-save data.
                 return this.ScopeState == ScopeViewState.Record ||
                     this.ScopeState == ScopeViewState.Reply ||
-                    (this.ScopeState >= ScopeViewState.Record_SVDX && this.ScopeState <= ScopeViewState.Reply_SVDX);
+                    (this.ScopeState >= ScopeViewState.Reply && this.ScopeState <= ScopeViewState.Reply_SVDX);
             }
         }
 

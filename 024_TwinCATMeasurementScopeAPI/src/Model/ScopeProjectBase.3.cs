@@ -6,6 +6,7 @@ using TwinCAT.Ads;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;
 using Logging;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -358,7 +359,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                         List<Acquisition> acqs = null;
                                         try
                                         {
-                                            acqs = Acquisition.AcquisitionsFromXml(s, bRawDataDefault: false);
+                                            acqs = Acquisition.AcquisitionsFromXml(s, preferSequence: false);
                                         }
                                         catch (Exception ex)
                                         {

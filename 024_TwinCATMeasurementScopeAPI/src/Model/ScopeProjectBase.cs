@@ -2,11 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using TwinCAT.Ads;
-using TwinCAT.Measurement.Scope.API.Data;
 
-using TwinCAT.Measurement.Scope.API.EnvDTE;
-using TwinCAT.Measurement.Scope.API.Files;
-using TwinCAT.Measurement.Scope.API.IO;
 
 
 using TwinCAT.Scope2.Communications;
@@ -14,23 +10,16 @@ using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Scope2.Tools;
 
 
-using TwinCAT.Measurement.Scope.API.Model.Internal;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.ProjectBase;
 using System.Windows.Forms;
-using TwinCAT.Measurement.ControlBaseModels.RelationInfo;
 using TwinCAT.Utilities;
-using TwinCAT.Measurement.ControlBaseModels.AcqIndication;
 
 
-using TwinCAT.Measurement.Scope.API.IoT;
-using TwinCAT.Measurement.Scope.API.IOT.File;
-using TwinCAT.Measurement.Scope.Model;
 
 
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ControlBaseModels.MarkerTable;
-using TwinCAT.Measurement.Scope.API.Diadem;
 
 namespace TwinCAT.Measurement.Scope.API.Model
 {
@@ -39,6 +28,49 @@ namespace TwinCAT.Measurement.Scope.API.Model
 	/// </summary>
 	public abstract partial class ScopeProjectBase : MeasurementProjectBase, IScopeMember, IDisposable
   {
+    /// <summary>
+    /// A project of the given file version; it hears of the members that join or leave any
+    /// container below it.
+    /// </summary>
+    protected ScopeProjectBase(Version version, bool handleExceptions)
+      : base(version, handleExceptions)
+    {
+      SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
+    }
+
+    protected ScopeProjectBase(ScopeProjectBase org)
+      : base(org)
+    {
+      SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
+    }
+
+    private bool _SuppressMessages;
+
+    /// <summary>
+    /// Whether questions and messages of the project and its members are answered silently.
+    /// </summary>
+    [System.Xml.Serialization.XmlIgnore]
+    [System.ComponentModel.Browsable(false)]
+    public bool SuppressMessages
+    {
+      get { return _SuppressMessages; }
+      set
+      {
+        if (value != _SuppressMessages)
+        {
+          _SuppressMessages = value;
+          ScopeMemberContainerBase.OnSuppressMessagesChanged(this);
+        }
+      }
+    }
+
+    [System.Xml.Serialization.XmlIgnore]
+    [System.ComponentModel.Browsable(false)]
+    public string HelpString
+    {
+      get { return "ScopeView_ScopeNode"; }
+    }
+
     #region Event_Handler
 
     #region Validationn Events
@@ -50,7 +82,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// colour, enable and fill-mode hooks, registers the channel in the global marker tables and
     /// adds it to auto tables for its chart or axis group.
     /// </summary>
-    protected virtual void AddedChannel(ControlBaseModels.Channel channel)
+    protected virtual void AddedChannel(Channel channel)
     {
       ValidateFeatureInter(Features.NewChannel);
       // Plum is the "no colour chosen" value, so such a channel gets a free colour. Any other
@@ -132,7 +164,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     /// An chan was added completed. An chan is added by file or be tried to add by security reason completed.
     /// </summary>
     /// <param name="Channel"></param>
-    protected virtual void AddedChannelCompleted(ControlBaseModels.Channel Channel)
+    protected virtual void AddedChannelCompleted(Channel Channel)
     {
       // Releases the temporary validation hooks attached in AddedChannel. While they were
       // attached, enabling a channel and changing its fill mode were always cancelled.
@@ -144,13 +176,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
       }
     }
 
-    protected virtual void CheckAddedChannel(ControlBaseModels.Channel channel)
+    protected virtual void CheckAddedChannel(Channel channel)
     {
       // A channel is disabled only after loading has finished (state past Loaded) and only when
       // its chart rejects it. Channels that are already disabled, or that belong to no chart, are
       // left alone.
       var chart = this.SubMember.OfType<Chart>().Where(x => x.Contains(channel, true)).FirstOrDefault();
-      if (chart != null && channel.Enabled && ScopeState > ScopeState.Loaded && !chart.TryValidate(channel))
+      if (chart != null && channel.Enabled && ScopeState > ScopeViewState.Invalid && !chart.TryValidate(channel))
       {
         channel.Enabled = false;
       }
@@ -335,7 +367,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
     #region Marker
 
-    protected virtual void AddedMarker(ControlBaseModels.MarkerTable.Marker marker)
+    protected virtual void AddedMarker(Marker marker)
     {
       // Markers draw from their own pool of free colours. Unlike channels, a given marker colour
       // is not recorded as used here.
@@ -425,7 +457,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       }
     }
 
-    protected virtual void AddedMarkerTableContainer(ControlBaseModels.MarkerTable.MarkerTable_Container container)
+    protected virtual void AddedMarkerTableContainer(MarkerTable_Container container)
     {
       container.ElementGuidChanged += Container_ElementGuidChanged;
       // Resolves any element Guids the container already holds, right after the lookup hook is
@@ -433,18 +465,18 @@ namespace TwinCAT.Measurement.Scope.API.Model
       _RefreshMarkerTableContainer(container);
     }
 
-    void Container_ElementGuidChanged(object sender, ControlBaseModels.MarkerTable.ElementGUIDEventArgs e)
+    void Container_ElementGuidChanged(object sender, ElementGUIDEventArgs e)
     {
       // Resolves a Guid to an element by searching the whole project tree. The lookup can return
       // nothing.
-      e.Element = FindElement(this, e.ElementGuid);
+      e.Element = InteractionHelper.FindElement(this, e.ElementGuid);
     }
 
     #endregion Marker
 
     #region MarkerControl
 
-    protected virtual void AddedMarkerControlStyle(ControlBaseModels.MarkerControlStyle markerControlStyle)
+    protected virtual void AddedMarkerControlStyle(MarkerControlStyle markerControlStyle)
     {
       // Re-links the style only when its stored reference is missing or stale. The last chart or
       // axis group found with a matching Guid wins.
@@ -583,7 +615,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
           }
         }
       }
-      foreach (var member in this.GetAllMarker<ControlBaseModels.MarkerTable.TimeMarker>(true, true))
+      foreach (var member in this.GetAllMarker<TimeMarker>(true, true))
       {
         if (anchorTimeBaseMember._RefreshMemberIfEqual(member))
         {
@@ -600,7 +632,128 @@ namespace TwinCAT.Measurement.Scope.API.Model
     }
 
     #region BaseOverride
-    protected override void OnSubMemberRemoved(ControlBaseModels.MeasurementMemberBase Removed)
+    /// <summary>
+    /// A member that joins the project directly is announced with all the members below it.
+    /// </summary>
+    protected override void OnSubMemberAdded(MeasurementMemberBase Added)
+    {
+      base.OnSubMemberAdded(Added);
+      AddedWithSubMembers(Added);
+    }
+
+    /// <summary>
+    /// Members that join or leave a container below the project are announced to the project
+    /// as if they were its own, each with the members below it.
+    /// </summary>
+    private void ScopeProjectBase_SubMemberContentChanged(object sender, SubContentChangedEventArgs<MeasurementMemberContainerBase, MeasurementMemberBase> e)
+    {
+      foreach (var removed in e.Removed)
+      {
+        if (e.Container != this)
+        {
+          OnSubMemberRemoved(removed);
+        }
+        foreach (var member in (removed as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+        {
+          OnSubMemberRemoved(member);
+        }
+      }
+      if (e.Container != this)
+      {
+        foreach (var added in e.Added)
+        {
+          AddedWithSubMembers(added);
+        }
+      }
+    }
+
+    private void AddedWithSubMembers(MeasurementMemberBase Added)
+    {
+      AddedMember(Added);
+      foreach (var member in (Added as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+      {
+        AddedMember(member);
+      }
+    }
+
+    /// <summary>
+    /// Hands a member that joined the project to the handler of its kind; the counterpart of
+    /// <see cref="OnSubMemberRemoved"/>.
+    /// </summary>
+    private void AddedMember(MeasurementMemberBase Added)
+    {
+      Added.NameValidating += new EventHandler<ValidatingEventArgs>(Member_NameValidating);
+      if (Added is AnchorTimeBase anchorTimeMember)
+      {
+        AddedAnchorTimeMember(anchorTimeMember);
+      }
+      if (Added is Chart)
+      {
+        AddedChart(Added as Chart);
+      }
+      else if (Added is OverviewChart)
+      {
+        AddedOverviewChart(Added as OverviewChart);
+      }
+      else if (Added is Acquisition)
+      {
+        AddedAcquisition(Added as Acquisition);
+      }
+      else if (Added is AcquisitionInterpreter)
+      {
+        AddedAcquisitionInterpreter(Added as AcquisitionInterpreter);
+      }
+      else if (Added is Channel)
+      {
+        AddedChannel(Added as Channel);
+        CheckAddedChannel(Added as Channel);
+        AddedChannelCompleted(Added as Channel);
+      }
+      else if (Added is DigitalStyle)
+      {
+        AddedDigitalStyle(Added as DigitalStyle);
+      }
+      else if (Added is MarkerTable_Container)
+      {
+        AddedMarkerTableContainer(Added as MarkerTable_Container);
+      }
+      else if (Added is MarkerControlStyle)
+      {
+        AddedMarkerControlStyle(Added as MarkerControlStyle);
+      }
+      else if (Added is Marker)
+      {
+        AddedMarker(Added as Marker);
+      }
+      else if (Added is ScopeShape)
+      {
+        AddedShape(Added as ScopeShape);
+      }
+      else if (Added is AxisGroup)
+      {
+        AddedAxisGroup(Added as AxisGroup);
+      }
+      else if (Added is ChartLayer)
+      {
+        AddedChartLayer(Added as ChartLayer);
+      }
+      else if (Added is DataPool)
+      {
+        AddedDataPool(Added as DataPool);
+      }
+    }
+
+    /// <summary>
+    /// Wires a chart that joined the project to it; <see cref="RemovedChart"/> unwires it.
+    /// </summary>
+    protected virtual void AddedChart(Chart chart)
+    {
+      chart.MasterChartChanged += Chart_MasterChartChanged;
+      chart.AddToMarkerWindow += Member_AddToMarkerWindow;
+      chart.CollectAllMarker += Member_CollectAllMarker;
+    }
+
+    protected override void OnSubMemberRemoved(MeasurementMemberBase Removed)
     {
       // Only the outermost removal takes the lock, so nested removals during this call leave empty
       // acquisitions for the outer call to clean up once.
@@ -623,9 +776,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
           removedLayer.LayerWindowModel?.Dispose();
         }
       }
-      if (Removed is ControlBaseModels.Chart)
+      if (Removed is Chart)
       {
-        RemovedChart(Removed as ControlBaseModels.Chart);
+        RemovedChart(Removed as Chart);
       }
       else if (Removed is Acquisition)
       {

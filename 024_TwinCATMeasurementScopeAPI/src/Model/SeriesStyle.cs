@@ -8,6 +8,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API.Converter;
     using TwinCAT.Scope2.Communications;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     /// <summary>
     /// Represents Series Style information
@@ -43,7 +44,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             FillMode = GraphFillMode.None;
             LineWidth = 2;
             Antialias = true;
-            SeriesType = SeriesTypes.Plot;
+            SeriesType = SeriesTypes.MarksOnly;
             _MarkSize = 2;
             Suffix = ".svstyle";
 
@@ -626,7 +627,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             // The Enum type is always refused. No message is raised, so the setter silently keeps
             // the previous type.
-            if (value == SeriesTypes.Enum)
+            if (value == SeriesTypes.Stair)
             {
                 return false;
             }

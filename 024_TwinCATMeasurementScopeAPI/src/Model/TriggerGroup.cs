@@ -11,8 +11,6 @@ using System.Timers;
 #endif
 using System.Xml.Serialization;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.Scope.API.Connector;
-using TwinCAT.Measurement.Scope.API.Controller;
 using TwinCAT.Measurement.Scope.API.Converter;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.Scope.API.Helper;
@@ -21,6 +19,8 @@ using TwinCAT.Measurement.Scope.API.Model.Reporting;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
+using TriggerEventActionConverter = TwinCAT.Measurement.Scope.API.Converter.TriggerEventActionConverter;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 #endregion
 
@@ -43,7 +43,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			LockTriggerReleaseInfos = new object();
 			triggerReleaseInfos = new List<TriggerReleaseInfo>();
             DisplayColor = SystemColors.Highlight;
-            _category = TriggerCategory.Normal;
+            _category = TriggerCategory.None;
             _categoryContentValue = "";
             _UsePostTrigger = true;
             _UsePreTrigger = true;
@@ -56,7 +56,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             _restartRecord = false;
             _subSaveLength = 600000000;
             _subSavePath = "";
-            _triggerAction = TriggerEventAction.Normal;
+            _triggerAction = TriggerEventAction.NONE;
             _triggerPrePercent = 0;
             _autoDelete = new AutoDelete();
             _autoDelete.AddPreviousFiles += _autoDelete_AddPreviousFiles;
@@ -164,7 +164,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				{
 				    CategoryContentValue = value;
 				}				
-                else if (!UseServerFileSystem && Category == TriggerCategory.Graphic)
+                else if (!UseServerFileSystem && Category == TriggerCategory.CustomPicture)
                 {
                     CategoryContentValue = GetRelativePath(FolderPath, value);
                 }
@@ -231,7 +231,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         void RaiseTimeTriggerWarning()
         {
-            RaiseMessage(Resource.TriggerGroup_TimeTrigger_StartRecord_Error + ".", MessageEventArgs.MessageType.WARNING);
+            RaiseMessage(Resource.TriggerGroup_TimeTrigger_StartRecord_Error + ".", MessageEventArgs.MessageType.Warning);
         }
 
         [RefreshProperties(RefreshProperties.All), ResourceCategory("Trigger Group", null), 
@@ -251,6 +251,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         #region Namespace -  Misc
         private AutoDelete _autoDelete;
         const string ImagesDirectoryName = "Images";
+        internal delegate bool DelIsShaddow();
         internal DelIsShaddow IsShaddow;
 
         [RefreshProperties(RefreshProperties.All),
@@ -475,7 +476,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             EventHandler temp = CategoryChanged;
 	        switch (Category)
             {
-                case TriggerCategory.Normal:
+                case TriggerCategory.None:
                     CategoryContentValue = string.Empty;
                     break;
                 case TriggerCategory.Alert:
@@ -496,19 +497,19 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     if (ImageSize < 16)
                         ImageSize = 16;
                     break;
-                case TriggerCategory.Information:                    
+                case TriggerCategory.Info:                    
                     this.AbsoluteSinglePicturePath = Path.Combine(ScopeProjectBase.ScopeViewFunctionsFolder, ImagesDirectoryName, "%Trigger_Information.png");
                     this.DisplayColor = Color.LightBlue;
                     if (ImageSize < 16)
                         ImageSize = 16;
                     break;
-                case TriggerCategory.Graphic:
+                case TriggerCategory.CustomPicture:
                     this.ImageSize = 16;
                     _RefreshContentPath();
                     if (!File.Exists(AbsoluteSinglePicturePath))
                         AbsoluteSinglePicturePath = Path.Combine(ScopeProjectBase.ScopeViewFunctionsFolder, ImagesDirectoryName, "%Trigger_Information.png");
                     break;
-                case TriggerCategory.GraphicLibrary:
+                case TriggerCategory.CustomFolder:
                     if (!Directory.Exists(AbsoluteSinglePicturePath))
                     {
                         if (File.Exists(AbsoluteSinglePicturePath))
@@ -627,7 +628,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 var tempImgDir = ImageDirPath;
                                 if (!Directory.Exists(tempImgDir))
                                     Directory.CreateDirectory(tempImgDir);
-                                if (File.Exists(AbsoluteSinglePicturePath) && !UseServerFileSystem && Category == TriggerCategory.Graphic
+                                if (File.Exists(AbsoluteSinglePicturePath) && !UseServerFileSystem && Category == TriggerCategory.CustomPicture
                                     && !AbsoluteSinglePicturePath.StartsWith(tempImgDir))
                                 {
                                     ImageCache.Instance.RemoveImage(AbsoluteSinglePicturePath, false);
@@ -639,7 +640,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             }
                             catch (Exception e)
                             {
-                                RaiseMessage(e.Message, MessageEventArgs.MessageType.ERROR);
+                                RaiseMessage(e.Message, MessageEventArgs.MessageType.Error);
                             }
                             return;
                         }
@@ -779,12 +780,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         #endregion Export
 		#region Report
-        bool _IncludeTriggerWindow;
-        bool _IncludeMarkerWindow;
-        bool _IncludeCommentWindow;
-        ReportChartBackground _ReportChartBackground;
-        TriggerExportTimeModes _ReportingTimeMode;
-        long _ReportingTimeRange;
         private ScopeObservableCollection<ReportingConfigTriplet> _ReportingTripletValue = new ScopeObservableCollection<ReportingConfigTriplet>();
 		#endregion Report
         #endregion Namespace - Namespace_Export
@@ -795,9 +790,6 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         #region Namespace - Group UI
 
-        private ObservableValidateCollection<Chart> _ConnectedCharts;
-        private ObservableValidateCollection<Guid> _DisconnectedChartGuids;
-        bool _SubSaveOnlyConnectedCharts;
         bool _AddComment;
 		
         #endregion Namespace - Group UI

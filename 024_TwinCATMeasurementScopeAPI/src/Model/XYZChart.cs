@@ -5,13 +5,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.ComponentModel;
     using TCMS = Scope2.ScopeClient;
     using System.Linq;
-    using Communications.Model;
     using ProjectBase;
     using Scope2.Communications;
     using Scope2.ScopeClient;
     using Scope2.Tools;
     using Properties;
-    using Acquisitions.TE1200.Acquisition;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     public class XYZChart : ConnectableChart
     {
@@ -62,7 +61,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Three signals make up one channel in this chart, matching ChannelDimensions.
         /// </summary>
-        protected override scopeDisplayModes _DisplayMode => scopeDisplayModes.scopeDisplayXYZ;
+        protected override scopeDisplayModes _DisplayMode => scopeDisplayModes.XYZ;
 
         public override int ChannelDimensions => 3;
 
