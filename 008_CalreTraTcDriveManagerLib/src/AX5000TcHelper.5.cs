@@ -276,7 +276,7 @@ namespace CalreTra.TcDriveManagerLib
                     int idn_EncVirtualAxisChCfg = 0;
                     // Any other feedback use leaves the IDN at 0, so nothing is reset and the
                     // result is 0x300.
-                    if (feedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (feedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         idn_EncVirtualAxisChCfg = SoE.GetIDNfromStr("P-0-0150");
                     }
@@ -303,7 +303,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // Removing the init command makes the drive use its own value
                                     // at startup; the count only rises when something was actually
                                     // removed.
-                                    SoEData soeData = startuplist.RemoveSoEInitCmd(nChn, soe_EncVirtualAxisChCfg);
+                                    var soeData = startuplist.RemoveSoEInitCmd(nChn, soe_EncVirtualAxisChCfg);
                                     if (soeData != null) { count++; }
                                 }
                             }
@@ -471,10 +471,10 @@ namespace CalreTra.TcDriveManagerLib
                     // resolver. Every other combination leaves the parameters untouched.
                     if (dmMotor != null && dmMotor.SynchronAcMotorDatabase != null &&
                         dmFeedback != null && dmFeedback.FeedbackDatabaseModel != null &&
-                        dmMotor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Linear &&
-                        dmFeedback.FeedbackDatabaseModel.Kind == KindType.TranslatoricReal &&
-                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.NoAbsInterface &&
-                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.ResolverInterface)
+                        dmMotor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin &&
+                        dmFeedback.FeedbackDatabaseModel.Kind == KindType.Item1Linear &&
+                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface &&
+                        dmFeedback.FeedbackDatabaseModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item8Resolver)
                     {
                         double dPolePairDistance_m = dmMotor.SynchronAcMotorDatabase.PolePairLength.ValueInSI;
                         CalculateAndAjustParameterForLinearMotorWithLinearFeedback(drvChannel, nBlock, startuplist, _parameters, dmFeedback, dPolePairDistance_m);
@@ -507,7 +507,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Any use other than Feedback1 selects the Feedback2 parameter set (0180,
                     // 0182, 0183); nBlock selects the parameter block in the IDN string.
-                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         soe_fbCfg = (SoEData)LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0150"));
                     }
@@ -539,7 +539,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // e.g. ulong uMinRes = 16;    ulong uMaxRes = 65536ul; // min/max values for AX5206-0000-0210 and AX5205-0000-0011            B.5.2.2 Tab.131 =>  min=16 ... max=2 ^ 18 (AX5205/AX5206) or 2 ^ 17 (AX5201)  (direct value stored here, no 2^x encoding)
                                     ulong uMinRes = 16;
                                     ulong uMaxRes = 4096ul;
-                                    DMDrive rootDrive = IDriveTreeHelper.GetRootDMDrive(drvChannel);
+                                    TcDMDrive rootDrive = IDriveTreeHelper.GetRootDMDrive(drvChannel);
                                     if (!string.IsNullOrEmpty(rootDrive?.ProductRevision) && Regex.IsMatch(rootDrive.ProductRevision, @"^AX5[1-2]\d\d-0{4}-021\d"))
                                     {
                                         // Only these AX5000 revisions support the 2^17 increments.
@@ -589,7 +589,7 @@ namespace CalreTra.TcDriveManagerLib
                                         }
 
                                         SoEData soeDatafbGearNum;
-                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                                         {
                                             soeDatafbGearNum = (SoEData)LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0152"));
                                         }
@@ -609,7 +609,7 @@ namespace CalreTra.TcDriveManagerLib
                                         }
 
                                         SoEData soeDatafbGearDenum;
-                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                                         {
                                             soeDatafbGearDenum = (SoEData)LookupSoEDataItem(_parameters, SoE.GetIDNfromStr($"P-{nBlock}-0153"));
                                         }
@@ -684,7 +684,7 @@ namespace CalreTra.TcDriveManagerLib
 
                             if (dataBaseModel != null && dataBaseParameters != null)
                             {
-                                FeedbackDataSheetMapping feedbackDataSheetMapping = this.GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
+                                FeedbackDataSheetMapping feedbackDataSheetMapping = GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
                                 if (feedbackDataSheetMapping != null)
                                 {
                                     if (this.MappingParaWithFeedbackDatasheet(drvChannel, _parameters, dataBaseParameters, feedbackDataSheetMapping))
@@ -735,7 +735,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                     if (dataBaseModel != null && dataBaseParameters != null)
                                     {
-                                        FeedbackDataSheetMapping feedbackDataSheetMapping = this.GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
+                                        FeedbackDataSheetMapping feedbackDataSheetMapping = GetFeedbackDataSheetMapping(dataBaseModel.AbsolutePositionInterface, dataBaseModel.RelativePositionInterface, feedbackUse, dmFeedback.DatabaseType.IsRotary, drvChannel.ChnId);
                                         if (feedbackDataSheetMapping != null)
                                         {
                                             if (this.MappingParaWithFeedbackDatasheet(drvChannel, _parameters, dataBaseParameters, feedbackDataSheetMapping))

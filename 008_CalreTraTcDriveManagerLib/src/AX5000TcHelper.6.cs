@@ -74,11 +74,11 @@ namespace CalreTra.TcDriveManagerLib
                                         // BaseException reports carry the exception's own message.
                                         // The last argument differs from the generic catch below,
                                         // which reports without it.
-                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (Exception)null, true);
+                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (string)null, true);
                                     }
                                     catch
                                     {
-                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name), ReportType.Error, (Exception)null, false);
+                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
                                     }
                                 }
                                 else if (feedbackParameterType.DataTable != null)
@@ -114,15 +114,15 @@ namespace CalreTra.TcDriveManagerLib
                                                             SendList.Add((SoEData)soeDataItem.GetTopPara());
                                                     }
                                                     else
-                                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (Exception)null, false);
+                                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
                                                 }
                                                 catch (BaseException ex)
                                                 {
-                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (Exception)null, true);
+                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (string)null, true);
                                                 }
                                                 catch
                                                 {
-                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (Exception)null, false);
+                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
                                                 }
                                             }
                                         }
@@ -142,7 +142,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // Unexpected failures are logged only as Information, with the full exception
                 // text, and the method returns false.
-                this.WriteReport(ex.ToString(), ReportType.Information, (Exception)null, false);
+                this.WriteReport(ex.ToString(), ReportType.Information, (string)null, false);
             }
             return false;
         }
@@ -199,11 +199,11 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // If soeDataItem is null, SetDisplayValue is never called, so no
                             // exception can reach these handlers with a null item.
-                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "': " + ex.OwnMessage, ReportType.Error, (Exception)null, true);
+                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "': " + ex.OwnMessage, ReportType.Error, (string)null, true);
                         }
                         catch
                         {
-                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "'.", ReportType.Error, (Exception)null, false);
+                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "'.", ReportType.Error, (string)null, false);
                         }
                     }
                 }
@@ -213,7 +213,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             catch (Exception ex)
             {
-                this.WriteReport(ex.Message, ReportType.Information, (Exception)null, false);
+                this.WriteReport(ex.Message, ReportType.Information, (string)null, false);
             }
             return false;
         }
@@ -274,7 +274,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 SoEDataItem soeDataItem1 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "eFeedbackUse");
                 // eFeedbackUse is written as "0" for Feedback1 and "1" for any other use.
-                if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1 ? "0" : "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath)) == null)
+                if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ? "0" : "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath)) == null)
                     SendList.Add(soeDataItem1);
             }
             // nullable1 is the process interface, nullable2 is the parameter interface, nullable3
@@ -418,7 +418,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             // The velocity observer (P-0-0514 eMode = 1) is considered only for feedback 1.
             bool flag = false;
-            if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+            if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
             {
                 string orderText = IDriveTreeHelper.GetRootDMDrive((IDriveTree)invChannel).ProductRevision;
                 // On drives whose product revision matches this pattern, any non-zero parameter

@@ -44,7 +44,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             IpeakToIn = 1.5;
             this.IsAc = true;
-            this.ConstructType = ConstrTypeType.Asynchronous;
+            this.ConstructType = ConstrTypeType.AsyncRot;
         }
 
         // Additional parameters so we get closer to the properties of a synchronous one
@@ -229,8 +229,8 @@ namespace CalreTra.TcDriveManagerLib
                 if (paras != null)
                 {
                     ConstrTypeType constrType =
-                         (ConstrTypeType)MotorPool.GetIntFromParameterlist(paras, DataNameType.MotorType);
-                    if (constrType == ConstrTypeType.Asynchronous)
+                         (ConstrTypeType)MotorPool.GetIntFromParameterlist(paras, DataNameType.ElecType);
+                    if (constrType == ConstrTypeType.AsyncRot)
                     {
                         motorModel = new AsynchronousMotorType();
                         motorModel.ConstructType = constrType;
@@ -241,7 +241,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             SynchronAcMotorModel.EnsureDSParameterTypeUnit(para);
 
-                            if (para.Name == DataNameType.MotorManufacturer)
+                            if (para.Name == DataNameType.Vendor)
                             {
                                 motorModel.VendorName = para.Data == null ? string.Empty : para.Data.Value;
                             }
@@ -249,7 +249,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 motorModel.OrderCode = para.Data == null ? string.Empty : para.Data.Value;
                             }
-                            if (para.Name == DataNameType.DataVersion)
+                            if (para.Name == DataNameType.Version)
                             {
                                 motorModel.DataVersion = para.Data == null ? string.Empty : para.Data.Value;
                             }
@@ -263,17 +263,17 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                             }
 
-                            if (para.Name == DataNameType.NominalVoltageRMS)
+                            if (para.Name == DataNameType.Unrms)
                             {
                                 motorModel.NominalVoltage = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalCurrentRMS)
+                            if (para.Name == DataNameType.Inrms)
                             {
                                 motorModel.NominalCurrent = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalPower)
+                            if (para.Name == DataNameType.ASMPnrms)
                             {
                                 motorModel.NominalPower = UnitUtil.CreateMDDouble(para.Data);
                             }
@@ -283,12 +283,12 @@ namespace CalreTra.TcDriveManagerLib
                                 motorModel.PowerFactor = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalSpeed)
+                            if (para.Name == DataNameType.NnUnrms)
                             {
                                 motorModel.NominalSpeed = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.NominalFrequency)
+                            if (para.Name == DataNameType.ASMFRQnrms)
                             {
                                 motorModel.NominalFrequency = UnitUtil.CreateMDDouble(para.Data);
                             }
@@ -298,17 +298,17 @@ namespace CalreTra.TcDriveManagerLib
                                 peakCurrent = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.MaxMechSpeed)
+                            if (para.Name == DataNameType.Nmax)
                             {
                                 motorModel.MaxMechanicalSpeed = UnitUtil.CreateMDDouble(para.Data);
                             }
 
-                            if (para.Name == DataNameType.MotorBrakeKind)
+                            if (para.Name == DataNameType.BrakeType)
                             {
                                 if (Int32.TryParse(para.Data.Value, out int val))
                                 {
                                     motorModel.MotorBrakeKind = (BrakeTypeType)val;
-                                    if (motorModel.MotorBrakeKind != BrakeTypeType.None)
+                                    if (motorModel.MotorBrakeKind != BrakeTypeType.NoBrake)
                                     {
                                         //set motor brake type
                                         motorModel.MotorbrakeType = motorModel.OrderCode + "-brake";
@@ -321,19 +321,19 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (motorModel.NominalFrequency != null && motorModel.NominalSpeed != null)
                         {
-                            ((AngularSpeedUnit)motorModel.NominalSpeed.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.per_minute;
+                            ((AngularSpeedUnit)motorModel.NominalSpeed.Unit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute;
                             int nPolePairs = (int)(60 * motorModel.NominalFrequency.ValueInSI / motorModel.NominalSpeed.ValueInUnit);
                             motorModel.PolePairs = new MDDouble() { ValueInSI = nPolePairs };
 
                             double nNominalSpeed = motorModel.NominalSpeed.ValueInUnit;
-                            motorModel.MaxSynchronSpeed = new MDDouble(nNominalSpeed, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.per_minute));
+                            motorModel.MaxSynchronSpeed = new MDDouble(nNominalSpeed, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute));
 
                             double nMaxSpeedAtMaxTorque = nNominalSpeed;
                             if (motorModel.NominalVoltage != null && motorModel.ConnectionType == AsynchronousMotorTypeConnectionType.DeltaConnection)
                             {
                                 nMaxSpeedAtMaxTorque = Math.Round(nNominalSpeed * 400 / motorModel.NominalVoltage.ValueInSI); // formula given by Product Management
                             }
-                            motorModel.MaxSpeedAtMaxTorque = new MDDouble(nMaxSpeedAtMaxTorque, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.per_minute));
+                            motorModel.MaxSpeedAtMaxTorque = new MDDouble(nMaxSpeedAtMaxTorque, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute));
 
                             if (motorModel.NominalPower != null)
                             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CalreTra.TcDrive.TcMarketplace;
 using System.Text.RegularExpressions;
 using CalreTra.TcDriveManagerLib.Culture;
 
@@ -386,8 +385,8 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (targetDrvData.TcLink?.Info != null && sourceDrvData?.TcLink?.Info != null)
                 {
-                    uint nTargetAxisCode = targetDrvData.TcLink.Info.ProductCode;
-                    uint nsourceAxisCode = sourceDrvData.TcLink.Info.ProductCode;
+                    uint nTargetAxisCode = (uint)targetDrvData.TcLink.Info.ProductCode;
+                    uint nsourceAxisCode = (uint)sourceDrvData.TcLink.Info.ProductCode;
                     vResult.IsValid = (!string.IsNullOrEmpty(sourceDrvData?.ProductRevision) && nTargetAxisCode == nsourceAxisCode);
                 }
                 else

@@ -1,6 +1,4 @@
-using CalreTra.DMXmlDocument;
 using CalreTra.TcDriveManagerLib.Culture;
-using CalreTra.TcDriveSvrLib;
 using System.Collections.Generic;
 using System.Text;
 using System;
@@ -168,7 +166,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Channel id 0 reads the channel A axis state; any other id reads channel B.
                     int nAxisState = chnType.ChnId == 0 ? RootTcDMDrive.Status.AxisStateChnA : RootTcDMDrive.Status.AxisStateChnB;
                     // Protocols from TCOM up to, but not including, MCI use this axis-state test.
-                    if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                    if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                     {
                         // Configurable unless the axis state equals this value.
                         return nAxisState != 7;
@@ -398,7 +396,7 @@ namespace CalreTra.TcDriveManagerLib
                             // Only the numerator of the resolution is used; the denominator is
                             // ignored.
                             dDrvResolution = scaleFac.Numerator;
-                            if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                            if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                             {
                                 CoEDataItem coedataMaxPosRng = (CoEDataItem)GetParamterPerDMPropName(drvTree, _parameters,
                                     DriveManagerParaNames.Modulo_MaxPositionRange, 0);
@@ -584,8 +582,8 @@ namespace CalreTra.TcDriveManagerLib
                                 UInt32 nRefSys = await NcAds.GetNcEncoderReferencSystem(ncAdsClinet, nNcAxisId);
                                 // Encoder-range checks run only when modulo is off and the
                                 // reference system is neither tachometer nor analog.
-                                if (nErr == 0 && nRefSys != (UInt32)EnNC_REFERENCESYSTEM.TACHOMETER
-                                    && nRefSys != (UInt32)EnNC_REFERENCESYSTEM.ANALOG
+                                if (nErr == 0 && nRefSys != (UInt32)NcEncReferenceSystemEnum.TACHOMETER
+                                    && nRefSys != (UInt32)NcEncReferenceSystemEnum.ANALOG
                                     && !bModuloOn)
                                 {
                                     var strBuilder = new StringBuilder();
@@ -659,7 +657,7 @@ namespace CalreTra.TcDriveManagerLib
                                     double dPosInNcAfterOffsetIsSet = ncAxisOnline.fPosIst + dPosDeltaInNc;
                                     // Soft-end limits are checked only for the tachometer and
                                     // analog reference systems.
-                                    if (nRefSys == (UInt32)EnNC_REFERENCESYSTEM.TACHOMETER || nRefSys == (UInt32)EnNC_REFERENCESYSTEM.ANALOG)
+                                    if (nRefSys == (UInt32)NcEncReferenceSystemEnum.TACHOMETER || nRefSys == (UInt32)NcEncReferenceSystemEnum.ANALOG)
                                     {
                                         if (ncAxisPara.bEncEnableSoftEndMaxControl != 0 && dPosInNcAfterOffsetIsSet > ncAxisPara.fEncSoftEndMax)
                                         {
@@ -708,7 +706,7 @@ namespace CalreTra.TcDriveManagerLib
                                                 }
                                             }
                                         }
-                                        else if (nRefSys == (uint)EnNC_REFERENCESYSTEM.TACHOMETER || nRefSys == (uint)EnNC_REFERENCESYSTEM.ANALOG)
+                                        else if (nRefSys == (uint)NcEncReferenceSystemEnum.TACHOMETER || nRefSys == (uint)NcEncReferenceSystemEnum.ANALOG)
                                         {
                                             // Absolute encoder,
                                             drvNewOffsetdrv = DMUtil.MODABS(drvNewOffsetdrv, Math.Pow(2, 32) - 1);
@@ -793,7 +791,7 @@ namespace CalreTra.TcDriveManagerLib
                     long nMinPosRng = 0;
                     long nMaxPosRng = 0;
                     UInt32 RESOLUTION31Bit = (UInt32)Math.Pow(2, 31);
-                    if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                    if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                     {
                         CoEDataItem coedataMaxPosRng = (CoEDataItem)GetParamterPerDMPropName(drvTree, _parameters,
                             DriveManagerParaNames.Modulo_MaxPositionRange, 0);
@@ -853,7 +851,7 @@ namespace CalreTra.TcDriveManagerLib
                     // nErr is always 0 here; only the resolution guards this block.
                     if (nErr == 0 && dResolution > 0)
                     {
-                        if (ProtocalType >= EcProtocolType.TCOM && ProtocalType < EcProtocolType.MCI)
+                        if (ProtocalType >= EcProtocolType.CoE_DS402 && ProtocalType < EcProtocolType.SoE)
                         {
                             // Values at exactly plus or minus 2^31 are accepted unchanged.
                             if (dFinalNewOffsetDrv > RESOLUTION31Bit || dFinalNewOffsetDrv < -RESOLUTION31Bit)
