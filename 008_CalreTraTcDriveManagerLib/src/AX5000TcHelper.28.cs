@@ -92,7 +92,6 @@ namespace CalreTra.TcDriveManagerLib
             List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
             int count = ResetDMCalcSoE(dmChannel, motor.Calc.SoE, startuplist, _parameters);
             motor.Calc.SoE.InitCmds.Clear();
-            SetParasetParameter(dmChannel, startuplist, _parameters);
             if (count == 0)
                 return 0x0208;
             TcLogic.SaveStartuplist();
