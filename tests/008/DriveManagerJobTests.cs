@@ -161,5 +161,23 @@ namespace Tests.DriveManagerLib
             File.WriteAllBytes(copy, bytes);
             Assert.Contains("CRC16-CCITT", Assert.ThrowsAny<Exception>(() => tcLogic.LoadNamePlateFromBinFile(copy)).Message);
         }
+
+        [Fact]
+        public void ScopeChannelSetsOfADriveChannelAndItsLinkedNcAxis()
+        {
+            string dir = NewFolder(), tsproj = Data("project.tsproj");
+            var host = new Dm2Host();
+            var logic = host.OpenProject(tsproj, dir);
+            var channel = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0];
+            TwinCATLogic tcLogic = logic.GetTwinCATLogic(channel);
+            DMScopeChartWrapper drive = tcLogic.GetDriveScopeChartWrapper(channel).Result;
+            Assert.Equal(new[] { "Position", "Velocity", "Lag", "Torque" }, drive.Axes.Select(a => a.Name));
+            DMScopeChartWrapper nc = tcLogic.GetNcScopeChartWrapper(channel);
+            Assert.Equal(new[] { "Position [mm]", "Velocity [mm/s]", "Lag [mm]", "Torque" }, nc.Axes.Select(a => a.Caption));
+            var actPos = nc.Axes[0].Channels.First(c => c.Name == "ACTPOS");
+            Assert.Equal(new object[] { 0x4100u + 12, 0x10002u, 501, "127.0.0.1.1.1" }, new object[] { actPos.IndexGroup, actPos.IndexOffset, actPos.TargetPort, actPos.AmsNetId.ToString() });
+            var unlinked = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
+            Assert.Null(logic.GetTwinCATLogic(unlinked).GetNcScopeChartWrapper(unlinked));
+        }
     }
 }
