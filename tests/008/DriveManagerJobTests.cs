@@ -73,8 +73,15 @@ namespace Tests.DriveManagerLib
         }
 
         [Fact]
-        public void AdvancedTuningIdentifiesTheTwoMassSystemOfAMeasuredBodePlot()
+        public void SpeedControllerIsSuggestedFromTheMotorAndTunedFromTheTwoMassSystemOfAMeasuredBodePlot()
         {
+            var logic = new Dm2Host().OpenProject(Data("migration.tsproj"), NewFolder());
+            var channel = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0];
+            float kp = 0, tn = 0;
+            Assert.True(logic.GetTwinCATLogic(channel).SuggestVCtrlKpTn(channel, 0, ref kp, ref tn));
+            Assert.Equal(0.000087 / ((2 * 0.707 + 1) * 0.0001875) * 0.4 / 0.9, kp, 5);
+            Assert.Equal(0.015, tn, 6);
+
             var points = File.ReadAllLines(Data("bode.csv")).Skip(1).Select(l => l.Split(';').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray())
                 .Select(v => new BodePlotFrequencyResponse(v[0], v[1], v[2])).ToArray();
             var bode = new DMAdvancedTuningBodePlotModel(1, points.Length) { FrequencyReponse = points };
