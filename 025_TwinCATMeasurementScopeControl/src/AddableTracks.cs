@@ -1,5 +1,4 @@
 using System;
-using TwinCAT.Measurement.Scope.Models;
 
 namespace TwinCAT.Measurement.Scope.Control
 {

@@ -11,6 +11,7 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control.Presenter;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using Chart = TwinCAT.Measurement.Scope.API.Model.Chart;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
 
 namespace TwinCAT.Measurement.Scope.Control
 {

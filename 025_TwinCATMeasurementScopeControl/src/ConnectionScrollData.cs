@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.WizardBase;
-using TwinCAT.Measurement.WizardBase.Helper;
 using TwinCAT.Scope2.Communications;
 
 namespace TwinCAT.Measurement.Scope.Control

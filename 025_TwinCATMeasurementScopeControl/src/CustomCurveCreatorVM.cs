@@ -5,13 +5,10 @@ namespace TwinCAT.Measurement.Scope.Control
     using System.Linq;
     using System.Threading.Tasks;
     using TwinCAT.Analytics.DataScout;
-    using TwinCAT.Analytics.DataScout.ExportData;
     using TwinCAT.Measurement.ControlBaseModels;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Measurement.Scope.API.Model;
-    using TwinCAT.Measurement.Scope.API.ProjectConvert.TSF;
-    using TwinCAT.Measurement.Scope.Export.ExportAlyFile;
 
     using static TwinCAT.Measurement.Scope.API.Helper.AllMembersFindExtension;
 

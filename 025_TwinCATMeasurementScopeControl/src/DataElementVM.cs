@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using TwinCAT.Analytics.DataScout;
 using TwinCAT.Measurement.ControlBaseModels;
-using TwinCAT.Measurement.Scope.API.ViewModel;
 using TwinCAT.Scope2.Tools;
 
 namespace TwinCAT.Measurement.Scope.Control

@@ -11,7 +11,6 @@ using TwinCAT.Analytics.DataScout;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.ViewModel;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 
@@ -50,7 +49,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		/// and _Colors are created before ChartControl is assigned, because that assignment builds
 		/// the chart and sets the zoom mode.
 		/// </summary>
-		public DataScoutChartVM(GraphicLibrary graphicLibrary = GraphicLibrary.GDI_Plus, Action<Exception> dxError = null)
+		public DataScoutChartVM(GraphicLibrary graphicLibrary = GraphicLibrary.GDI, Action<Exception> dxError = null)
 		{
 			_DXError = dxError;
 			_GraphicLibrary = graphicLibrary;

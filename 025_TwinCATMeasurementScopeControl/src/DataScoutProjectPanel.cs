@@ -8,7 +8,6 @@ namespace TwinCAT.Measurement.Scope.Control
     using TD.SandDock;
     using TwinCAT.Analytics.DataScout;
     using TwinCAT.Measurement.ProjectBase;
-    using TwinCAT.Measurement.Scope.API.Forms;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using TwinCAT.Scope2.Communications;
 

@@ -4,7 +4,6 @@ using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.Control;
 using TwinCAT.Measurement.WizardBase;
-using TwinCAT.Measurement.WizardBase.Helper;
 
 namespace TwinCAT.Measurement.Scope.Control
 {

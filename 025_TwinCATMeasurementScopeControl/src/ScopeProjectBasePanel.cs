@@ -11,18 +11,18 @@ namespace TwinCAT.Measurement.Scope.Control
     using System.Windows.Forms;
 
     using TD.SandDock;
-    using TD.SandDock.Docking;
     
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.ProjectBase.QuestionManager;
+    using TwinCAT.Measurement.ControlBaseModels;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;
 
-    using TwinMOT.AnalyticsQuery;
     using TwinCAT.Measurement.Scope.Control.Properties;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
+    using Chart = TwinCAT.Measurement.Scope.API.Model.Chart;
 
     public class ScopeProjectBasePanel : UserControl
     {
@@ -158,7 +158,7 @@ namespace TwinCAT.Measurement.Scope.Control
         /// <param name="scopeProject">sp</param>
         /// <param name="GraphicLib">gl</param>
         /// <param name="DXMemoryError">Action</param>
-        protected ScopeProjectBasePanel(ScopeProjectBase scopeProject, GraphicLibrary GraphicLib = GraphicLibrary.GDIGraphicLib, Action<Exception> DXMemoryError = null)
+        protected ScopeProjectBasePanel(ScopeProjectBase scopeProject, GraphicLibrary GraphicLib = GraphicLibrary.GDI, Action<Exception> DXMemoryError = null)
         : this()
         {
             this.DXMemoryError = DXMemoryError;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TD.SandDock;
-using TwinCAT.Measurement.Scope.API.Forms;
 using TwinCAT.Measurement.Scope.API.Model;
 
 namespace TwinCAT.Measurement.Scope.Control

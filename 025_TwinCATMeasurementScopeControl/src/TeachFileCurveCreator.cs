@@ -9,7 +9,6 @@ using TwinCAT.IoT.Communication.Stream;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.Layout;
 
 namespace TwinCAT.Measurement.Scope.Control {
 	public class TeachFileCurveCreator:CurveCreatorVM {

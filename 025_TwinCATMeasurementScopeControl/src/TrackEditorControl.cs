@@ -7,7 +7,6 @@ namespace TwinCAT.Measurement.Scope.Control
     using System.Windows.Media;
     using System.Windows.Media.Effects;
     using TwinCAT.Analytics.DataScout;
-    using TwinCAT.Measurement.Scope.API.Block;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using TwinCAT.Scope2.Communications;
 

@@ -89,18 +89,18 @@ namespace TwinCAT.Measurement.ControlBaseModels
 
         public SolidColorBrush TextBrush => new SolidColorBrush(TextColor);
 
-        protected virtual void OnTextColorChanged()
+        protected internal virtual void OnTextColorChanged()
         {
             RaisePropertyChanged(nameof(TextColor));
             RaisePropertyChanged(nameof(TextBrush));
         }
 
-        protected virtual void OnBackgroundColorChanged()
+        protected internal virtual void OnBackgroundColorChanged()
         {
             RaisePropertyChanged(nameof(BackgroundColor));
         }
 
-        protected virtual void OnEditorColorChanged()
+        protected internal virtual void OnEditorColorChanged()
         {
             RaisePropertyChanged(nameof(EditorColor));
         }

@@ -15,6 +15,7 @@ namespace TD.SandDock
         private readonly List<DockControl> _controls = new List<DockControl>();
         private TabControl _tabs;
         private Control _container;
+        private string _layout;
 
         /// <summary>Product activation of the library: this stand-in holds no licence and refuses every key.</summary>
         public static bool ActivateProduct(string licenseKey) => false;
@@ -35,13 +36,28 @@ namespace TD.SandDock
 
         public bool SerializeTabbedDocuments { get; set; }
 
+        public TD.SandDock.Rendering.BorderStyle BorderStyle { get; set; }
+
+        /// <summary>Raised when the user has moved a window; tabs here are not moved, so never raised by the stand-in itself.</summary>
+        public event EventHandler DockingFinished;
+
+        public TD.SandDock.Rendering.RendererBase Renderer { get; set; } = new TD.SandDock.Rendering.WhidbeyRenderer();
+
+        /// <summary>The document on the selected tab.</summary>
+        public DockControl ActiveTabbedDocument => _controls.FirstOrDefault(c => c.IsOpen && c is TabbedDocument && Tabs.SelectedTab == c.Page);
+
+        public event EventHandler ActiveTabbedDocumentChanged;
+
         /// <summary>The tabs that show the open documents, made when the first one opens.</summary>
         internal TabControl Tabs
         {
             get
             {
                 if (_tabs == null)
+                {
                     _tabs = new TabControl { Dock = DockStyle.Fill, Parent = _container };
+                    _tabs.SelectedIndexChanged += (s, e) => ActiveTabbedDocumentChanged?.Invoke(this, EventArgs.Empty);
+                }
                 return _tabs;
             }
         }
@@ -63,8 +79,16 @@ namespace TD.SandDock
         }
 
         /// <summary>Opens, closes, orders and selects the known documents as the layout lists them.</summary>
+        /// <summary>Applies the layout last set again (e.g. to documents created since).</summary>
+        public void LoadLayout()
+        {
+            if (_layout != null)
+                SetLayout(_layout);
+        }
+
         public void SetLayout(string layout)
         {
+            _layout = layout;
             DockControl selected = null;
             foreach (XElement item in XElement.Parse(layout).Elements("Document"))
             {

@@ -13,7 +13,6 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Charting.ChartingBase;
-    using TwinCAT.Measurement.Scope.Control.ExportWizard.Vision;
 
     /// <summary>
     /// Interaction logic for TimeSelectorV.xaml

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.Control.Common;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.LayerControlModels;
-using TwinCAT.Measurement.ProjectBase.Extension;
 using TwinCAT.Measurement.Scope.API;
 
 namespace TwinCAT.Measurement.Scope.Control.LayerControl

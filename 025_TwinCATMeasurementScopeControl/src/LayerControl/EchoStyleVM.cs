@@ -1,9 +1,8 @@
 using System;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.Control.Internal;
-using TwinCAT.Measurement.Scope.Control.Internal.UI;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Tools;
+using Chart = TwinCAT.Measurement.Scope.API.Model.Chart;
 
 namespace TwinCAT.Measurement.Scope.Control.LayerControl
 {

@@ -13,6 +13,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
+    using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+    using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 
     /// <summary>
     /// Binds one axis group to a Chart: creates its chart axes, inserts channel and layer graphs,

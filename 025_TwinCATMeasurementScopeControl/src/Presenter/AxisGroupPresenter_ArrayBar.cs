@@ -3,6 +3,8 @@ using System.Linq;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {
     // ReSharper disable once InconsistentNaming

@@ -8,6 +8,7 @@ using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Scope2.Charting;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using Orientation = System.Windows.Forms.Orientation;
+using Model = TwinCAT.Measurement.Scope.API.Model;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TwinCAT.Measurement.ControlBaseModels;
-using TwinCAT.Measurement.ControlBaseModels.Adapters;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using Axis = TwinCAT.Measurement.Scope.API.Model.Axis;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter;
 

@@ -7,6 +7,8 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase.Chart3D;
 using TwinCAT.Scope2.Charting.ChartingBase;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+using Axis = TwinCAT.Measurement.Scope.API.Model.Axis;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

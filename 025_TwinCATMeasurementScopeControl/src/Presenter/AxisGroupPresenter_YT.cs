@@ -9,6 +9,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using Axis = TwinCAT.Measurement.Scope.API.Model.Axis;
 using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

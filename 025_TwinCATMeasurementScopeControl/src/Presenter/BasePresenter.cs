@@ -1,14 +1,10 @@
 using System;
 using System.Threading;
 using TwinCAT.Ads;
-using TwinCAT.Measurement.ControlBase.Nodes;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
-using TwinCAT.Measurement.Scope.Control.Nodes;
-using TwinCAT.Measurement.Scope.Control.Controls;
 using TwinCAT.Scope2.ScopeClient;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Measurement.Scope.Control.Dialogs;
 using System.Windows.Threading;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter

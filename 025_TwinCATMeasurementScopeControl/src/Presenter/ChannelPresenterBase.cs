@@ -7,6 +7,7 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.ScopeClient;
+using LinestateIndexPair = TwinCAT.Scope2.Charting.ChartingBase.LinestateIndexPair;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -10,6 +10,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using API;
     using API.Model;
     using Scope2.Charting.ChartingBase;
+    using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
     /// <summary>
     /// Shows one channel's latest value as a single point at x = channelPosition in its own chart
     /// slot, with optional min/max markers spanning one unit either side.

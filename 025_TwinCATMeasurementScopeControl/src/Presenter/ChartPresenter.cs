@@ -14,6 +14,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using TwinCAT.Scope2.Communications;
+    using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
 
     #endregion Using Directives
 

@@ -5,11 +5,11 @@ using TwinCAT.Measurement.ControlBase;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
-using TwinCAT.Measurement.Scope.API.Data;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.API.ScopeProject;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
 using TwinCAT.Measurement.ControlBaseModels;
-using TwinCAT.Measurement.Scope.API.Data;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.API.Modules;
-using TwinCAT.Measurement.Scope.API.ScopeProject;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using CD = TwinCAT.Scope2.Charting.ChartingBase;
+using TwinCAT.Measurement.ProjectBase;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -9,10 +9,11 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Charting.Open_GL;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
-using TwinCAT.Measurement.Scope.API.Wrap;
 using TwinCAT.Scope2.Tools;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Analytics.DataScout;
+using MarkerContainer = TwinCAT.Measurement.Scope.API.Model.MarkerContainer;
+using ChartControl = TwinCAT.Scope2.Charting.ChartingBase.Chart3D.ChartControl;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 

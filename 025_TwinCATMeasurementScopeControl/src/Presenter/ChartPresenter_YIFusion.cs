@@ -11,6 +11,7 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using Timer = System.Windows.Forms.Timer;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

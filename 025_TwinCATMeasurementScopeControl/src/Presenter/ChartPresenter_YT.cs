@@ -6,9 +6,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using System.Windows.Forms;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API;
-    using TwinCAT.Measurement.Scope.API.Connection;
     using TwinCAT.Measurement.Scope.API.Model;
-    using TwinCAT.Measurement.Scope.Control.Theme;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
 

@@ -4,8 +4,6 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
-    using TwinCAT.Measurement.Scope.Control.Presenter.Chart;
-    using TwinCAT.Measurement.Scope.Control.Presenter.ChartLayer;
     using TwinCAT.Scope2.Charting.ChartingBase;
 
     /// <summary>

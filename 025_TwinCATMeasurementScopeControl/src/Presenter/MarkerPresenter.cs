@@ -7,6 +7,7 @@ using TwinCAT.Measurement.ProjectBase;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

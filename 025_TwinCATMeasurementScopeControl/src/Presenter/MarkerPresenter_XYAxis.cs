@@ -9,6 +9,7 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

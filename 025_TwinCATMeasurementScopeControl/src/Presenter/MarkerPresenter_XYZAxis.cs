@@ -7,6 +7,7 @@ using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Charting.ChartingBase.Chart3D;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -6,7 +6,6 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using TwinCAT.Scope2.Charting.ChartingBase;
     using Measurement.Scope.API.Model;
     using TwinCAT.Measurement.Scope.API;
-    using TwinCAT.Measurement.Scope.ControlBase.UILines;
     using TwinCAT.Scope2.Communications;
 
     /// <summary>

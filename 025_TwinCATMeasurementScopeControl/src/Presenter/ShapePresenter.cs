@@ -3,6 +3,7 @@ using System.Linq;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
+using GraphFillMode = TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -9,7 +9,6 @@ using TwinCAT.Measurement.ControlBase;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Images;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.Models;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Charting.ChartingBase.Chart3D;
 using TwinCAT.Scope2.Communications;

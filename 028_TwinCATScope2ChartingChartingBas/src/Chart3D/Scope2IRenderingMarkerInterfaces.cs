@@ -48,7 +48,15 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
         /// <summary>
         /// Displays all helpers
         /// </summary>
-        All = AllPoints | AllLines
+        All = AllPoints | AllLines,
+
+        Symbol = HighlightDataPoint,
+        Line = AllLines,
+        Highlight = HighlightPointOn2DChart | HighlightPointOnAxis,
+        Horizontal = 0x00000020,
+        Vertical = 0x00000040,
+        Depth = 0x00000080,
+        Plane = 0x00000100
     }
 
     /// <summary>

@@ -10,8 +10,6 @@ using System.Windows.Media.Imaging;
 using System.IO;
 using Microsoft.Win32;
 using TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel;
-using TwinCAT.Measurement.Scope.Control.CommentWindow.Converter;
-using TwinCAT.Measurement.Scope.Control.Helper;
 
 namespace TwinCAT.Measurement.Scope.Control.CommentWindow.View
 {

@@ -4,8 +4,6 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
     using System.Collections.Generic;
     using System.Linq;
     using TwinCAT.Measurement.Scope.API.Model;
-    using TwinCAT.Measurement.Scope.Control.Export.ViewModel;
-    using TwinCAT.Measurement.Scope.Control.Model;
     using TwinCAT.Measurement.ProjectBase;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using TwinCAT.Measurement.UI.Wizards.Extensibility;
 
 namespace TwinCAT.Measurement.Extensibility.Interop
 {
