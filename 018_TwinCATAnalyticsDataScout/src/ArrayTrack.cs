@@ -12,6 +12,7 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.TargetBrowser.Utilities;
+using DataTypeCategory = TwinCAT.TargetBrowser.Definition.DataTypeCategory;
 
 namespace TwinCAT.Analytics.DataScout
 {

@@ -869,7 +869,7 @@ namespace TwinCAT.Analytics.DataScout
 				return new Variable(fullName ? symbol.Name : symbol.ShortName(), type, symbol.TypeInfo.StringLength);
 			}
 			DataType type2 = TypeManager.Instance.GetDataType(symbol);
-			return new ContainerVariable(fullName ? symbol.Name : symbol.ShortName(), type2, symbol.TypeInfo.Name, symbol.TypeInfo.StringLength, symbol.TypeInfo.Category == TwinCAT.TargetBrowser.Utilities.DataTypeCategory.Struct);
+			return new ContainerVariable(fullName ? symbol.Name : symbol.ShortName(), type2, symbol.TypeInfo.Name, symbol.TypeInfo.StringLength, symbol.TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.Struct);
 		}
 
 		/// <summary>
@@ -1475,7 +1475,7 @@ namespace TwinCAT.Analytics.DataScout
 		/// Set the graph colors from given color list
 		/// </summary>
 		/// <param name="colors"><see cref="TwinCAT.Measurement.ControlBaseModels.ColorList"/></param>
-		public virtual void SetGraphColors(TwinCAT.Measurement.ControlBaseModels.ColorList colors)
+		public virtual void SetGraphColors(TwinCAT.Measurement.Scope.API.Model.ColorList colors)
 		{
 		}
 
@@ -1702,7 +1702,7 @@ namespace TwinCAT.Analytics.DataScout
 		public override void Delete(long from, long to, bool onlyVisible)
 		{
 			// Does nothing unless the Track_Editor feature validates.
-			if (TwinCAT.Measurement.Scope.API.Model.ScopeProjectBase.TryValidateFeature(TwinCAT.Measurement.Scope.API.Features.Track_Editor))
+			if (TwinCAT.Measurement.Scope.API.Model.ScopeProjectBase.TryValidateFeature(TwinCAT.Measurement.Scope.API.Features.DataTrackEditor))
 			{
 				// Marks a delete in progress. While it is set, SetElementPositions keeps the old
 				// positions and UpdateChartData raises nothing, so every overlap test below uses

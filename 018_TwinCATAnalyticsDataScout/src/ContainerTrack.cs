@@ -14,6 +14,7 @@ using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Scope2.Communications;
 using System.Drawing.Imaging;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Analytics.DataScout
 {
@@ -51,7 +52,7 @@ namespace TwinCAT.Analytics.DataScout
 
       // An array symbol becomes an array container with a derived element type; any other symbol
       // with children becomes a structure named after its type.
-      if (symbol.TypeInfo.Category == TwinCAT.TargetBrowser.Utilities.DataTypeCategory.Array)
+      if (symbol.TypeInfo.Category == TwinCAT.TargetBrowser.Definition.DataTypeCategory.Array)
       {
         ContainerType = ContainerTypes.Array;
         ArrayType = TypeManager.Instance.GetArrayType(symbol);
@@ -524,7 +525,7 @@ namespace TwinCAT.Analytics.DataScout
 
       if (track != null && _trackValues != null)
       {
-        if (e.RedirectedAction == RedirectValueEventArgs.EventType.AddValue)
+        if (e.RedirectedAction == RedirectValueEventArgs.EventType.CachValue)
         {
           lock (_cacheLock)
           {

@@ -1,4 +1,3 @@
-using DataScoutGui.GuiData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -143,7 +142,7 @@ namespace TwinCAT.Analytics.DataScout
             // If the validity check rewrites the name, the original assignment is cancelled and
             // the setter is re-entered with the corrected name. That recursive call records its
             // own undo command, and the outer call then returns false.
-            DataScoutGui.GuiData.TrackEditorHelper.CheckNameValidity(ref newValue);
+            TrackEditorHelper.CheckNameValidity(ref newValue);
             if (newValue != value)
             {
                 e.Cancel = true;
@@ -233,7 +232,7 @@ namespace TwinCAT.Analytics.DataScout
                     this.StructName = this.Name;
                 }
                 string newStructName = StructName;
-                DataScoutGui.GuiData.TrackEditorHelper.CheckNameValidity(structures.Keys, ref newStructName);
+                TrackEditorHelper.CheckNameValidity(structures.Keys, ref newStructName);
                 if (newStructName != StructName)
                 {
                     StructName = newStructName;

@@ -1,11 +1,7 @@
-using TwinCAT.IoT.Communication.Encoding;
-using TwinCAT.Measurement.Compatibility.API.Scope;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
-using TwinCAT.Scope2.Communications.APIs;
 using TwinCAT.Scope2.Communications.Properties;
-using TwinCAT.Scope2.ScopeClient.API;
 
 namespace TwinCAT.Analytics.DataScout
 {

@@ -155,7 +155,7 @@ namespace TwinCAT.Analytics.DataScout
                         break;
                     // Unknown export leaves the channel as neither struct nor array; its variables
                     // below are then added as plain members.
-                    case MultiExport.Unk:
+                    case MultiExport.Parentless:
                     default:
                         break;
                 }
@@ -225,7 +225,7 @@ namespace TwinCAT.Analytics.DataScout
                 var mTrack = subTrack as MultiTrack;
                 // A multi-track with unknown export is flattened: its variables are added directly
                 // instead of becoming one nested channel.
-                if (mTrack != null && mTrack.ExportAs == MultiExport.Unk)
+                if (mTrack != null && mTrack.ExportAs == MultiExport.Parentless)
                 {
                     if (_isArray)
                     {

@@ -10,7 +10,6 @@ namespace TwinCAT.Analytics.DataScout
     using System.Threading.Tasks;
     using TwinCAT.IoT.Communication.File;
     using TwinCAT.IoT.Communication.Stream;
-    using TwinCAT.IoT.DataBase;
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Communications;
@@ -33,8 +32,8 @@ namespace TwinCAT.Analytics.DataScout
             Name = GetNameFromPath(Path);
             // Only the first record's time range is used, so an acquisition with no records throws
             // here.
-            StartTime = acq.Records[0].Record.TimeRange.StartTime.ToFileTime();
-            EndTime = acq.Records[0].Record.TimeRange.EndTime.ToFileTime();
+            StartTime = acq.Records.First().Record.TimeRange.StartTime.ToFileTime();
+            EndTime = acq.Records.First().Record.TimeRange.EndTime.ToFileTime();
             SampleTime = acq.SampleTime;
         }
 

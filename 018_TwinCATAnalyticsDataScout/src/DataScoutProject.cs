@@ -120,9 +120,9 @@ namespace TwinCAT.Analytics.DataScout
             // Acquisition strings cannot be dropped directly into this project.
             if (Element is string str)
             {
-                switch (InteractionHelper.GetStringType(str))
+                switch (InteractionHelper.GetStringType(str, out var dropped))
                 {
-                    case StringType.Acquisition:
+                    case StringType.MemberBaseXML when dropped is Acquisition:
                         return InteractionType.Nothing;
                 }
             }
@@ -214,11 +214,11 @@ namespace TwinCAT.Analytics.DataScout
                     }
                     var outax = new FusionAxisGroup();
                     outc.AddMember(outax);
-                    foreach (var chan in ax.SubMember.OfType<Channel>())
+                    foreach (var axChan in ax.SubMember.OfType<Channel>())
                     {
-                        var chart = InteractionHelper.GetChart(chan);
+                        var chart = InteractionHelper.GetChart(axChan);
                         if (chart != null)
-                            outax.ChannelToSequence(chan, chart);
+                            outax.ChannelToSequence(axChan, chart);
                     }
 
                     done = true;
@@ -264,7 +264,7 @@ namespace TwinCAT.Analytics.DataScout
         /// <inheritdoc/>
         protected override Chart CreateChart(ChartType type)
         {
-            if(type == ChartType.Fusion)
+            if(type == ChartType.YIFusion)
                 return new YIFusionChart();
             return base.CreateChart(type);
         }
@@ -272,7 +272,7 @@ namespace TwinCAT.Analytics.DataScout
         /// <inheritdoc/>
         protected override AxisGroup CreateAxisGroup(ChartType type)
         {
-            if (type == ChartType.Fusion)
+            if (type == ChartType.YIFusion)
                 return new FusionAxisGroup();
             return base.CreateAxisGroup(type);
         }

@@ -165,7 +165,7 @@ namespace TwinCAT.Analytics.DataScout
             {
                 // Splitted multitracks give one channel per variable. Every other track gives one
                 // channel.
-                if(track is MultiTrack multiTrack && multiTrack.ExportAs == MultiTrackExportChannels.Splitted)
+                if(track is MultiTrack multiTrack && multiTrack.ExportAs == MultiExport.Parentless)
                 {
                     foreach (var variable in multiTrack.TrackVariables)
                     {
@@ -440,6 +440,37 @@ namespace TwinCAT.Analytics.DataScout
                 _time += DataScout.CycleTime;
                 _sample++;
             }
+        }
+
+        /// <summary>
+        /// Every track is read, as in InitRead, so the rows are those of the other overload.
+        /// </summary>
+        public IEnumerable<object[]> ReadRowValues(CancellationToken Token, IChannel[] channels, InterpolationMode interpolation)
+        {
+            return ReadRowValues(Token, interpolation);
+        }
+
+        /// <summary>
+        /// Columns are not read (CanHandleColumn is 0).
+        /// </summary>
+        public IEnumerable<object> ReadColumnValues(IChannel Channel, long StartTime, long EndTime, CancellationToken Token)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Writes every row of the selected channels to the sink.
+        /// </summary>
+        public void PushValues(ISink Sink, long StartTime, long EndTime)
+        {
+            var startWithTime = false;
+            var channels = SelectedChannels.ToArray();
+            InitRead(channels, StartTime, EndTime, ref startWithTime);
+            foreach (var row in ReadRowValues(CancellationToken.None, InterpolationMode.Stair))
+            {
+                Sink.WriteDataRow(channels, row);
+            }
+            CompleteRead();
         }
         #endregion
 

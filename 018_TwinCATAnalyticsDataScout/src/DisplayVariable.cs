@@ -7,7 +7,6 @@ namespace TwinCAT.Analytics.DataScout
     using System.Drawing;
     using TwinCAT.Measurement.ProjectBase;
 
-    using TwinCATInterfaces;
 
     /// <summary>
     /// Class DisplayVariable.

@@ -18,9 +18,9 @@ namespace TwinCAT.Analytics.DataScout
         {
             // The axis is fixed to relative, non-inverted and linear scaling; the validators below
             // reject any other value.
-            VSHierarchySettings = HierarchyVisibility.All;
-            this.Orientation = AxisOrientation.Left;
-            ScalingMode = ScaleModes.Relative;
+            VSHierarchySettings = TwinCAT.Measurement.ProjectBase.HierarchyVisibility.Always;
+            this.Orientation = AxisOrientation.Y;
+            ScalingMode = ScaleModes.AutoGrowNShrink;
         }
 
 
@@ -60,8 +60,8 @@ namespace TwinCAT.Analytics.DataScout
         /// <inheritdoc/>
         protected override bool OnScalingModeValidating(ScaleModes value)
         {
-            // Only Relative passes, and only if the base also accepts it.
-            return value == ScaleModes.Relative && base.OnScalingModeValidating(value);
+            // Only AutoGrowNShrink passes, and only if the base also accepts it.
+            return value == ScaleModes.AutoGrowNShrink && base.OnScalingModeValidating(value);
         }
 
         /// <inheritdoc/>

@@ -80,7 +80,7 @@ namespace TwinCAT.Analytics.DataScout
             var res = new FusionChannel();
             var seq = new AcquisitionSequence();
             var acq = new AcquisitionInterpreter(seq);
-            acq.Usage = DataUsage.Tertiary;
+            acq.Usage = DataUsage.Y;
             res.AddMember(acq);
             if (original.DynamicStyles != null)
             {
@@ -173,7 +173,7 @@ namespace TwinCAT.Analytics.DataScout
         {
             if (Element is string str)
             {
-                if (InteractionHelper.GetStringType(str, out var member) == StringType.Acquisition)
+                if (InteractionHelper.GetStringType(str, out var member) == StringType.MemberBaseXML && member is Acquisition)
                     return InteractionType.Nothing;
             }
             else if (Element is Channel channel)

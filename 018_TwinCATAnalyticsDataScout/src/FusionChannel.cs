@@ -417,7 +417,7 @@ namespace TwinCAT.Analytics.DataScout
             var elem = Element as string;
             // Value strings are excluded from interaction. Everything else goes to the base
             // handling.
-            if (elem != null && TwinCAT.Measurement.Scope.API.InteractionHelper.GetStringType(elem) == StringType.Value)
+            if (elem != null && TwinCAT.Measurement.Scope.API.InteractionHelper.GetStringType(elem) == StringType.None)
                 return InteractionType.None;
 
             return base._PrepaireInteraction(Element, KeyState);

@@ -8,7 +8,6 @@ using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Export.Utilities;
-using LoggingManager;
 
 namespace TwinCAT.Analytics.DataScout
 {

@@ -13,6 +13,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.IoT.Communication;
 using TwinCAT.Measurement.Export.Utilities;
 using TwinCAT.TargetBrowser.Utilities;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Analytics.DataScout
 {
@@ -407,7 +408,7 @@ namespace TwinCAT.Analytics.DataScout
       }
     }
 
-    void SetGraphColors(Variable variable, Measurement.ControlBaseModels.ColorList colors)
+    void SetGraphColors(Variable variable, Measurement.Scope.API.Model.ColorList colors)
     {
       DisplayVariable display = variable as DisplayVariable;
       if (display != null)
@@ -530,7 +531,7 @@ namespace TwinCAT.Analytics.DataScout
       base.Clear();
     }
 
-    public override void SetGraphColors(TwinCAT.Measurement.ControlBaseModels.ColorList colors)
+    public override void SetGraphColors(TwinCAT.Measurement.Scope.API.Model.ColorList colors)
     {
       foreach (Variable trackvar in this.TrackVariables)
         SetGraphColors(trackvar, colors);
@@ -621,7 +622,7 @@ namespace TwinCAT.Analytics.DataScout
     public override IEnumerable<Variable> ConvertToVariables()
     {
       // Separate returns the live read-only list rather than a copy.
-      if (this.ExportAs == MultiExport.Separate)
+      if (this.ExportAs == MultiExport.Parentless)
       {
         return TrackVariables;
       }

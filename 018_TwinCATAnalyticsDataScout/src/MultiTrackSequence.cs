@@ -74,7 +74,7 @@ namespace TwinCAT.Analytics.DataScout
       {
         this.Name = ReferenceVariable.Name;
         // Uses double when the variable has no data type.
-        DataType = ReferenceVariable.DataType?.ScopeType ?? Scope2DataType.double_;
+        DataType = ReferenceVariable.DataType?.ScopeType ?? Scope2DataType.REAL64;
       }
       this.ReferenceVariableChanged?.Invoke(this, EventArgs.Empty);
       RaisePropertyChanged("ReferenceVariable", true);

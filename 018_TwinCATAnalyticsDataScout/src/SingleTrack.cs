@@ -555,7 +555,7 @@ namespace TwinCAT.Analytics.DataScout
 
                     if (sourceEventArgs.SourceFound)
                     {
-                        var variable = ParseVariable(symbols[0]);
+                        var variable = ParseVariable(symbols[0], true);
                         if (variable != null)
                         {
                             var element = new DataElement(variable, sourceEventArgs.Source,
@@ -670,7 +670,7 @@ namespace TwinCAT.Analytics.DataScout
         /// <param name="colors">
         ///     The color list.
         /// </param>
-        public override void SetGraphColors(ColorList colors)
+        public override void SetGraphColors(TwinCAT.Measurement.Scope.API.Model.ColorList colors)
         {
             base.SetGraphColors(colors);
             // An existing colour is kept, so each call only consumes a colour from the list for

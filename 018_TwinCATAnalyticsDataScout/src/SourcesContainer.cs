@@ -54,7 +54,7 @@ namespace TwinCAT.Analytics.DataScout
             {
                 // An existing source is reused when its target matches under the
                 // historical-references comparison, so one target never gets two sources.
-                source = _sources.FirstOrDefault(x => x.TargetInfo.Compare(target, TargetDefinitionContentSettings.HistoricalReferencesSize));
+                source = _sources.FirstOrDefault(x => x.TargetInfo.Compare(target, TargetDefinitionContentSettings.IgnoreRecords));
                 if (source == null)
                 {
                     // The colour is chosen before the source is added, so it is compared only
@@ -93,7 +93,7 @@ namespace TwinCAT.Analytics.DataScout
                     RecordTimeRange rtr = id.Records.FirstOrDefault();
                     if (rtr != null)
                     {
-                        TargetBrowser.Utilities.TimeRange trange = rtr.Selections.FirstOrDefault();
+                        TargetBrowser.Definition.TimeRange trange = rtr.Selections.FirstOrDefault();
                         if (trange != null)
                         {
                             endTime = trange.EndTime.ToFileTime();

@@ -3,6 +3,7 @@ using TwinCAT.IoT.Communication.File;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.TargetBrowser.Utilities;
+using TwinCAT.TargetBrowser.Definition;
 
 namespace TwinCAT.Analytics.DataScout
 {
@@ -38,7 +39,7 @@ namespace TwinCAT.Analytics.DataScout
                     var header = f.GetFirstHeader();
                     if (header != null)
                     {
-                        td.Compression = header.CompressionMethod.ToString();
+                        td.Compression = header.Compression.ToString();
                         td.CycleTime = header.CycleTime;
                     }
                 }

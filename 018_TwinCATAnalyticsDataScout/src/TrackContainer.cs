@@ -990,6 +990,36 @@ namespace TwinCAT.Analytics.DataScout
             }
         }
 
+        /// <summary>
+        /// True when the symbols of every target match the variables of data elements in the
+        /// tracks below; then a new data element of each target is added to those tracks.
+        /// </summary>
+        protected bool SymbolsCombinable(SymbolInfoCollection symbols)
+        {
+            var groups = symbols.GroupBy(x => x.TargetDefinition).ToList();
+            foreach (var group in groups)
+            {
+                var find = TrackEditorHelper.ParseVariables(group, true);
+                foreach (BaseTrack track in SubTracks)
+                {
+                    track.SymbolsCombinable(ref find);
+                }
+                if (find.Count > 0)
+                {
+                    return false;
+                }
+            }
+            foreach (var group in groups)
+            {
+                var variables = TrackEditorHelper.ParseVariables(group, true);
+                foreach (BaseTrack track in SubTracks)
+                {
+                    track.CombineSymbols(ref variables, group.Key, group.First().CycleTime);
+                }
+            }
+            return groups.Count > 0;
+        }
+
         internal virtual void Track_FindSource(object sender, FindSourceEventArgs e)
         {
             if (FindSource != null)

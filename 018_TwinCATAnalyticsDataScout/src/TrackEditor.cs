@@ -13,6 +13,8 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Xml;
 using C = System.Drawing.Color;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
+
 namespace TwinCAT.Analytics.DataScout
 {
 	public class TrackEditor : TrackContainer
@@ -91,12 +93,12 @@ namespace TwinCAT.Analytics.DataScout
         {
             // The handler is detached from the old collection before the reference is replaced, so
             // an old collection does not keep calling this editor.
-            this._projectSources.Sources.CollectionChanged -= new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.TrackProject_CollectionChanged);
+            ((System.Collections.Specialized.INotifyCollectionChanged)this._projectSources.Sources).CollectionChanged -= new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.TrackProject_CollectionChanged);
         }
         protected virtual void OnProjectSourcesChanged()
         {
             if (this._projectSources != null)
-                this._projectSources.Sources.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.TrackProject_CollectionChanged);
+                ((System.Collections.Specialized.INotifyCollectionChanged)this._projectSources.Sources).CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.TrackProject_CollectionChanged);
         }
         [ReadOnly(true)]
         [Browsable(false)]
@@ -171,7 +173,7 @@ namespace TwinCAT.Analytics.DataScout
                 this.TimeTracksVisible(false);
             else if (this.SourceTimesBehaviour == TimeTrackCreation.VisibleTracks)
                 this.TimeTracksVisible(true);
-            else if (this.SourceTimesBehaviour == TimeTrackCreation.None)
+            else if (this.SourceTimesBehaviour == TimeTrackCreation.NoTracks)
                 this.RemoveTimeTracks();
             this.UpdateTimeTracks();
         }
@@ -236,7 +238,7 @@ namespace TwinCAT.Analytics.DataScout
         [DisplayName("Start time")]
         [Description("Start time of the new time line")]
         [Category("Timeline")]
-        [TypeConverter(typeof(TimestampTypeConverter))]
+        [TypeConverter(typeof(TwinCAT.Measurement.Scope.API.Converter.TimeStampConverter))]
         public long StartTime
         {
             get { return this._startTime; }
@@ -816,7 +818,7 @@ namespace TwinCAT.Analytics.DataScout
         {
             // No rebuild while suppressed, while subtracks are being changed (done once when that
             // flag clears), or when source times are disabled.
-            if (this.SuppressTimeTrackUpdate || this.SubTracksChanging || this.SourceTimesBehaviour == TimeTrackCreation.None)
+            if (this.SuppressTimeTrackUpdate || this.SubTracksChanging || this.SourceTimesBehaviour == TimeTrackCreation.NoTracks)
                 return;
             List<IEnumerable<DataElement>> ChangesNeeded = new List<IEnumerable<DataElement>>();
             List<TimeTrack> TimeTracks = new List<TimeTrack>();
@@ -1207,7 +1209,7 @@ namespace TwinCAT.Analytics.DataScout
 
         public void AddMarker(TrackMarker marker)
         {
-            if (marker is CutTrackMarker && !ScopeProjectBase.TryValidateFeature(Features.CutMarkers))
+            if (marker is CutTrackMarker && !ScopeProjectBase.TryValidateFeature(Features.DataTrackEditor))
                 return;
             if (marker.MarkerColor.IsEmpty)
                 marker.MarkerColor = this.GetFreeMarkerColor();
@@ -1527,7 +1529,7 @@ namespace TwinCAT.Analytics.DataScout
             // Export jobs count as members, in addition to the tracks the base class checks.
             bool ret = member == this;
             if (!ret)
-                ret = Exports.Contains<MeasurementMemberBase>(member);
+                ret = Exports.Any(x => (object)x == member);
             if (!ret)
                 return base.Contains(member, recursive);
             return ret;
@@ -1546,7 +1548,7 @@ namespace TwinCAT.Analytics.DataScout
         {
             // The whole delete, including marker handling, only runs when the cut marker feature
             // validates. Otherwise nothing changes.
-            if (ScopeProjectBase.TryValidateFeature(Features.CutMarkers))
+            if (ScopeProjectBase.TryValidateFeature(Features.DataTrackEditor))
             {
                 // Time track rebuilding is held back while samples are removed and is done once
                 // afterwards. Both toggles are recorded as undoable commands.

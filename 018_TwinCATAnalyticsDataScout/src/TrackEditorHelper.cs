@@ -11,6 +11,8 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Communications.TargetDefinitions;
 using TwinCAT.Scope2.Tools;
 using TwinCAT.TargetBrowser.Utilities;
+using DataTypeCategory = TwinCAT.TargetBrowser.Definition.DataTypeCategory;
+using SymbolInfo = TwinCAT.Measurement.Scope.API.SymbolInfo;
 
 namespace TwinCAT.Analytics.DataScout
 {
@@ -207,7 +209,7 @@ namespace TwinCAT.Analytics.DataScout
                 type = TypeManager.Instance.GetSingleType(elementTypeCode);
             }
 
-            var arrayVariable = new ArrayVariable(fullName ? symbol.Name : symbol.ShortName, dims.TotalElementCount, 0, type, stringLength);
+            var arrayVariable = new ArrayVariable(fullName ? symbol.Name : symbol.ShortName, (uint)dims.TotalElementCount, 0, type, stringLength);
             return arrayVariable;
         }
 
@@ -349,7 +351,7 @@ namespace TwinCAT.Analytics.DataScout
         /// </summary>
         public static bool IsSingleArray(SymbolInfo symbol)
         {
-            if (symbol.TypeInfo.ArrayLength > 0 && symbol.TypeInfo.ArrayInfos.Count == 1 && symbol.TypeInfo.ScopeType != Scope2DataType.None && symbol.TypeInfo.ScopeType != Scope2DataType.WString)
+            if (symbol.TypeInfo.ArrayLength > 0 && symbol.TypeInfo.ArrayInfos.Count == 1 && symbol.TypeInfo.ScopeType != Scope2DataType.VOID && symbol.TypeInfo.ScopeType != Scope2DataType.STRING_VAR)
             {
                 return true;
             }

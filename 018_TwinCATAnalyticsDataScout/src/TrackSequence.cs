@@ -16,7 +16,6 @@ using System.Xml.Linq;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.TargetBrowser.Utilities;
 using OSC = TwinCAT.Scope2.Communications;
-using TwinCAT.IoT.Database.Entities;
 
 namespace TwinCAT.Analytics.DataScout
 {
@@ -97,7 +96,7 @@ namespace TwinCAT.Analytics.DataScout
                 // type. A null reference leaves both unchanged.
                 Name = _reference.Name;
                 if (_reference is SingleTrack s)
-                    DataType = s.DataType?.ScopeType ?? Scope2DataType.OSCTYPE_DOUBLE;
+                    DataType = s.DataType?.ScopeType ?? Scope2DataType.REAL64;
             }
 
             if (ReferenceChanged != null)
@@ -293,7 +292,7 @@ namespace TwinCAT.Analytics.DataScout
         }
         private static void CreateArray(ref TwinCGO.Stream.TcIoTSymbolStream symStream, ArrayTrack track, List<ArrayTrackSequence> sequences, string fullName, ref Dictionary<Sequence, string> dataSymbolNames, out string dataType, out uint dataTypeSize)
         {
-            dataType = symStream.CreateArray(Acquisition.FromScopeDataType(track.BaseType?.ScopeType ?? Scope2DataType.OSCTYPE_DOUBLE), track.ArrayLength, -1);
+            dataType = symStream.CreateArray(Acquisition.FromScopeDataType(track.BaseType?.ScopeType ?? Scope2DataType.REAL64), track.ArrayLength, -1);
             dataTypeSize = (uint)symStream.GetTypeByteSize(dataType);
             // Element i maps to the i-th sequence in the list, not to the sequence's own variable.
             for (int i = 0; i < sequences.Count; i++)
@@ -373,7 +372,7 @@ namespace TwinCAT.Analytics.DataScout
             {
                 if (employedSequence != null)
                     dataSymbolNames[employedSequence] = parentName + "." + variable.ShortName;
-                return new TwinCPTO.TcJsonValue(variable.ShortName, 0, Acquisition.FromScopeDataType(variable.DataType?.ScopeType ?? Scope2DataType.OSCTYPE_DOUBLE), "", false);
+                return new TwinCPTO.TcJsonValue(variable.ShortName, 0, Acquisition.FromScopeDataType(variable.DataType?.ScopeType ?? Scope2DataType.REAL64), "", false);
             }
         }
         private static void CreateArrayStructure(ref TwinCGO.Stream.TcIoTSymbolStream symStream, Variable variable, List<MultiTrackSequence> sequences, string parentName, ref Dictionary<Sequence, string> dataSymbolNames, ref Dictionary<Variable, int> arrayStartIndexe, ref List<TwinCSTO.TcIoTArrayInfo> arrayInfos, ref string baseType, uint level)
@@ -405,7 +404,7 @@ namespace TwinCAT.Analytics.DataScout
             }
             else
             {
-                baseType = Acquisition.FromScopeDataType(variable.DataType?.ScopeType ?? Scope2DataType.OSCTYPE_DOUBLE);
+                baseType = Acquisition.FromScopeDataType(variable.DataType?.ScopeType ?? Scope2DataType.REAL64);
             }
         }
         private static void LinkVariables(Variable variable, int arrayIndex, bool isArray, List<MultiTrackSequence> sequences, string parentName, ref Dictionary<Sequence, string> dataSymbolNames, ref Dictionary<Variable, int> arrayStartIndexe)
@@ -565,11 +564,11 @@ namespace TwinCAT.Analytics.DataScout
                         TwinCGO.Stream.TcIoTBinaryStreamHeader.AnalyticsStreamHeaderFlags headerFlags = TwinCGO.Stream.TcIoTBinaryStreamHeader.AnalyticsStreamHeaderFlags.FormatHeaderUncompressed;
                         // The header format is selected by the IncludeLocation flag, while the
                         // data compression below is selected separately by the Compression flag.
-                        if (exportOptions.HasFlag(SequenceExportOptions.IncludeLocation))
+                        if (exportOptions.HasFlag(SequenceExportOptions.HeadTimeStamp))
                             headerFlags = TwinCGO.Stream.TcIoTBinaryStreamHeader.AnalyticsStreamHeaderFlags.FormatHeaderCompressed;
 
                         TwinCGO.Stream.TcIoTBinaryStreamHeader.AnalyticsCompressionMethod compressionMethod = TwinCGO.Stream.TcIoTBinaryStreamHeader.AnalyticsCompressionMethod.None;
-                        if (exportOptions.HasFlag(SequenceExportOptions.Compression))
+                        if (exportOptions.HasFlag(SequenceExportOptions.Compressed))
                             compressionMethod = TwinCGO.Stream.TcIoTBinaryStreamHeader.AnalyticsCompressionMethod.Lz4;
 
                         // The cycle time is 10000 in FILETIME ticks of 100 ns, so samples are
@@ -582,7 +581,7 @@ namespace TwinCAT.Analytics.DataScout
                             // the loop runs on a null writer.
                             if (dataWriter == null)
                             {
-                                if (exportOptions.HasFlag(SequenceExportOptions.Compression))
+                                if (exportOptions.HasFlag(SequenceExportOptions.Compressed))
                                 {
                                     header.StreamStartTime = startTime;
                                     dataWriter = fileDataWriter.CreateDataFileCompressWriter($"Acquisition-{DateTime.FromFileTime(startTime).ToString("yyyy-MM-ddTHH-mm-ss-fff")}#{"Record0"}.tay", header, "Record0", TwinCGO.Stream.TcIoTBinaryStreamHeader.AnalyticsCompressionMethod.Lz4, 8, -1);

@@ -9,6 +9,8 @@ using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ControlBaseModels.MarkerTable;
 using TwinCAT.Scope2.ScopeClient;
+using TwinCAT.Scope2.Communications;
+using TriggerGroup = TwinCAT.Measurement.Scope.API.Model.TriggerGroup;
 
 namespace TwinCAT.Analytics.DataScout
 {
@@ -71,7 +73,7 @@ namespace TwinCAT.Analytics.DataScout
         {
             get
             {
-                return ChartType.Fusion;
+                return ChartType.YIFusion;
             }
         }
 
@@ -149,7 +151,7 @@ namespace TwinCAT.Analytics.DataScout
             RaisePropertyChanging("MaxDisplayWidth");
             // Remembers that the view was showing the full width. When the maximum changes, the
             // view then follows it instead of staying at the old size.
-            if (DisplayWidth == MaxDisplayWidth && ActiveMouseMode != MouseModes.Default)
+            if (DisplayWidth == MaxDisplayWidth && ActiveMouseMode != MouseModes.NONE)
             {
                 _setToMax = true;
             }
@@ -287,7 +289,7 @@ namespace TwinCAT.Analytics.DataScout
         private void CreateXMarker()
         {
             Marker marker = new Marker();
-            ((BaseMarker)marker).Orientation = CursorAlignment.Vertical;
+            ((BaseMarker)marker).Orientation = TwinCAT.Measurement.ControlBaseModels.CursorAlignment.Vertical;
             _GetMarkerContainer().AddMember(marker);
             // A position of 0 means the container did not place the marker, so it is centred in
             // the visible range.
@@ -333,7 +335,7 @@ namespace TwinCAT.Analytics.DataScout
         {
             get
             {
-                return ButtonsEnabled.ChartMenu | ButtonsEnabled.DisplayScrollSpeed | ButtonsEnabled.MaxDisplayWidth | ButtonsEnabled.Scroll | ButtonsEnabled.Position | ButtonsEnabled.DisplayWidth | ButtonsEnabled.ViewScroll | ButtonsEnabled.ViewZoomX | ButtonsEnabled.ViewPlusMinus | ButtonsEnabled.ViewZoom2 | ButtonsEnabled.ViewSquare | ButtonsEnabled.ViewZoom | ButtonsEnabled.ViewCursor | ButtonsEnabled.ViewHand | ButtonsEnabled.ActualValue | ButtonsEnabled.TimeStrip;
+                return ButtonsEnabled.AllFusionYIMaster;
             }
         }
 
@@ -341,7 +343,7 @@ namespace TwinCAT.Analytics.DataScout
         {
             get
             {
-                return ButtonsEnabled.MeasurementRecord | ButtonsEnabled.MeasurementStop | ButtonsEnabled.FillModeBlock | ButtonsEnabled.FillModeCircular;
+                return ButtonsEnabled.AllFusionYI;
             }
         }
 
@@ -363,7 +365,7 @@ namespace TwinCAT.Analytics.DataScout
             switch (Element)
             {
                 case string str:
-                    if (InteractionHelper.GetStringType(str) == StringType.Axis)
+                    if (InteractionHelper.GetStringType(str, out var member) == StringType.MemberBaseXML && member is Axis)
                     {
                         return InteractionType.None;
                     }
@@ -508,7 +510,7 @@ namespace TwinCAT.Analytics.DataScout
             // Clamping applies only outside the default mouse mode. The allowed range is
             // MinPosition through MinPosition + MaxDisplayWidth. An out-of-range value is replaced
             // by the nearest bound, and false rejects the original assignment.
-            if (ActiveMouseMode != MouseModes.Default)
+            if (ActiveMouseMode != MouseModes.NONE)
             {
                 if (value < MinPosition)
                 {
@@ -657,9 +659,9 @@ namespace TwinCAT.Analytics.DataScout
                         }
                     }
                     // Each group needs a vertical value axis for the channel values.
-                    if (!axisGr.SubMember.Any(x => x is ValueAxis && ((ValueAxis)x).Orientation == AxisOrientation.Vertical))
+                    if (!axisGr.SubMember.Any(x => x is ValueAxis && ((ValueAxis)x).Orientation == AxisOrientation.Y))
                     {
-                        axisGr.AddMember(new ValueAxis(AxisOrientation.Vertical));
+                        axisGr.AddMember(new ValueAxis(AxisOrientation.Y));
                     }
                     axisGr.CreateAcquisition += AxisGroup_CreateAcquisition;
                     break;
@@ -707,7 +709,7 @@ namespace TwinCAT.Analytics.DataScout
                 case AcquisitionInterpreter ai:
                     // Selected interpreters are always plotted as Y, because the x values come
                     // from the sample index.
-                    if (ai.Usage != DataUsage.NotSelected)
+                    if (ai.Usage != DataUsage.NONE)
                         ai.Usage = DataUsage.Y;
                     break;
                 default:
@@ -810,19 +812,14 @@ namespace TwinCAT.Analytics.DataScout
                 foreach (FusionChannel channel in axis.SubMember.OfType<FusionChannel>())
                 {
                     // Reloads each channel's sequence data on the client, discarding the old data.
-                    channel.AddSequenceData(new UpdateDataSequenceEventArgs(DataModifyOptions.DiscardOld | DataModifyOptions.InClient));
+                    channel.AddSequenceData(new UpdateDataSequenceEventArgs(DataModifyOptions.Clear));
                 }
             }
         }
 
         protected override IEnumerable<GraphFillMode> GetSupportedFillModes()
         {
-            return new List<GraphFillMode>(base.GetSupportedFillModes())
-            {
-                GraphFillMode.PointsSpline,
-                GraphFillMode.PointsSpline3D,
-                GraphFillMode.Points3D
-            };
+            return new List<GraphFillMode>(base.GetSupportedFillModes());
         }
 
         protected override ButtonsEnabled _CreateEnabledButtons()
@@ -830,7 +827,7 @@ namespace TwinCAT.Analytics.DataScout
             ButtonsEnabled ret = base._CreateEnabledButtons();
             if (!EnabledSpacingFunction)
             {
-                ret = (ButtonsEnabled)(ret - ButtonsEnabled.FillModeSweep);
+                ret = (ButtonsEnabled)(ret - ButtonsEnabled.SpacingButton);
             }
             return ret;
         }

@@ -26,6 +26,14 @@ namespace TwinCAT.IoT.Communication.File
         public TcIoTBinaryStream Data { get; }
     }
 
+    /// <summary>The library's reader of a recording kept in its local database; here it reads the same folder.</summary>
+    public class TcIoTSqLiteFile : TcIoTFile
+    {
+        public TcIoTSqLiteFile(string path, bool readOnly, bool cacheSamples) : base(path, false, readOnly, cacheSamples, false, -1L)
+        {
+        }
+    }
+
     public partial class TcIoTFile : IDisposable
     {
         private List<TcIoTFile_Data> dataList;

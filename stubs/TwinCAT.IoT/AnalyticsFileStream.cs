@@ -27,7 +27,8 @@ namespace TwinCAT.IoT.Communication.Stream
             Uncompressed = none,
             RLE = 1,
             ZLIB = 2,
-            Gzip = 3
+            Gzip = 3,
+            Lz4 = ZLIB
         }
 
         [Flags]
@@ -39,7 +40,9 @@ namespace TwinCAT.IoT.Communication.Stream
             /// <summary>Each time stamp as the difference to the one before.</summary>
             RelativeTimestamps = 2,
             SenderAbsoluteCycleCycleTimes = AbsoluteTimestamps,
-            SenderRelativeCycleCycleTimes = RelativeTimestamps
+            SenderRelativeCycleCycleTimes = RelativeTimestamps,
+            FormatHeaderUncompressed = AbsoluteTimestamps,
+            FormatHeaderCompressed = RelativeTimestamps
         }
 
         public TcIoTBinaryStreamHeader(ushort revision, ushort version, uint dataSize, AnalyticsCompressionMethod compression, AnalyticsStreamHeaderFlags flags, uint cycleTime, uint hash)
@@ -107,6 +110,7 @@ namespace TwinCAT.IoT.Communication.Stream
 
         public long Timestamp { get; }
         public byte[] Data { get; }
+        public byte[] SampleData => Data;
 
         /// <summary>The bytes of the symbol in this sample.</summary>
         public byte[] GetValue(TcIoTSymbol symbol)

@@ -55,6 +55,21 @@ namespace TwinCAT.IoT.Communication.PayLoad
 
 namespace TwinCAT.IoT.Communication.Stream
 {
+    /// <summary>One dimension of an array type: its nesting level (0 outermost), length and lower bound.</summary>
+    public class TcIoTArrayInfo
+    {
+        public TcIoTArrayInfo(uint level, uint length, int lowerBound)
+        {
+            Level = level;
+            Length = length;
+            LowerBound = lowerBound;
+        }
+
+        public uint Level { get; }
+        public uint Length { get; }
+        public int LowerBound { get; }
+    }
+
     /// <summary>Dimensions of an array symbol; no array has 0 elements.</summary>
     public class ArrayDimensions
     {
@@ -197,7 +212,7 @@ namespace TwinCAT.IoT.Communication.Stream
     }
 
     /// <summary>The layout of one sample: data types and symbols at byte offsets.</summary>
-    public class TcIoTSymbolStream
+    public class TcIoTSymbolStream : IDisposable
     {
         private static readonly Regex ArrayName = new Regex(@"^ARRAY\s*\[\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*\]\s*OF\s+(.+)$", RegexOptions.IgnoreCase);
         private static readonly Regex StringName = new Regex(@"^(W?STRING)\s*\(\s*(\d+)\s*\)$", RegexOptions.IgnoreCase);
@@ -230,6 +245,9 @@ namespace TwinCAT.IoT.Communication.Stream
         }
 
         public bool Packed { get; }
+
+        /// <summary>Holds no resources here.</summary>
+        public void Dispose() { }
 
         public TcIoTSymbolStreamHeader Header { get; } = new TcIoTSymbolStreamHeader();
 
@@ -281,6 +299,17 @@ namespace TwinCAT.IoT.Communication.Stream
 
         /// <summary>"ARRAY [0..length-1] OF elementType".</summary>
         public void CreateArray(string elementType, uint length) => AddArray(elementType, 0, (int)length - 1);
+
+        /// <summary>The array type's name; the last argument (the library's alignment) is taken and not needed.</summary>
+        public string CreateArray(string elementType, uint length, int alignment) => AddArray(elementType, 0, (int)length - 1).Name;
+
+        /// <summary>An array of arrays, one dimension an info, the first the outermost.</summary>
+        public string CreateArray(string elementType, List<TcIoTArrayInfo> dimensions, int alignment)
+        {
+            foreach (var d in dimensions.OrderByDescending(x => x.Level))
+                elementType = AddArray(elementType, d.LowerBound, d.LowerBound + (int)d.Length - 1).Name;
+            return elementType;
+        }
 
         private TcIoTDataType AddArray(string elementType, int lower, int upper)
         {
