@@ -6,6 +6,7 @@ namespace TwinCAT.Measurement.Scope.Control
     using TwinCAT.Analytics.DataScout;
     using TwinCAT.Measurement.Scope.Control.Properties;
     using TwinCAT.Scope2.Charting.ChartingBase;
+    using TwinCAT.Measurement.ControlBaseModels;
 
     /// <summary>
     /// Provides the editable properties of a <see cref="ContainerTrack"/>.

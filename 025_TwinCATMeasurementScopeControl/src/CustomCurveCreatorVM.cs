@@ -10,7 +10,6 @@ namespace TwinCAT.Measurement.Scope.Control
     using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Measurement.Scope.API.Model;
 
-    using static TwinCAT.Measurement.Scope.API.Helper.AllMembersFindExtension;
 
     /// <summary>
     /// View model for a blank custom curve: builds a one-channel chart in the background and

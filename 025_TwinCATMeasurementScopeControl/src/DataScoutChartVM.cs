@@ -13,6 +13,8 @@ using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
+using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 
 namespace TwinCAT.Measurement.Scope.Control
 {

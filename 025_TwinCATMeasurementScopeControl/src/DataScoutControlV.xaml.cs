@@ -1,5 +1,7 @@
 namespace TwinCAT.Measurement.Scope.Control
 {
+    using TwinCAT.Measurement.ControlBaseModels;
+
     /// <summary>
     /// Interaction logic for DataScoutControlV.xaml
     /// </summary>

@@ -3,6 +3,7 @@ namespace TwinCAT.Measurement.Scope.Control
     using System;
     using System.Windows.Media;
     using TwinCAT.Analytics.DataScout;
+    using TwinCAT.Measurement.ControlBaseModels;
 
     /// <summary>
     /// View model for one track segment; Width and Position are pixel values derived from the
