@@ -27,7 +27,7 @@ namespace TwinCAT.Measurement.Scope.Control
 
         public bool CanBeModified { get; }
 
-        public bool IsSelectable { get; }
+        public bool IsSelectable { get; set; }
 
         public bool IsSelected
         {

@@ -376,11 +376,11 @@ namespace TwinCAT.Measurement.Scope.Control
                     // The chart decides the effect from the dragged object and the modifier keys
                     // in KeyState.
                     var interactionType = this.Chart.PrepaireInteraction(new List<object>() { guid }, (uint)e.KeyState);
-                    e.Effect = interactionType;
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(interactionType);
                 }
                 else if (e.Data.GetDataPresent("Configurations"))
                 {
-                    e.Effect = Chart.PrepaireInteraction(InteractionHelper.GetConfigurations(e.Data), (uint)e.KeyState);
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(Chart.PrepaireInteraction(InteractionHelper.GetConfigurations(e.Data), (uint)e.KeyState));
                 }
                 // If multiple GUIDs are dragged - may be Measurements or Channels
                 else if (e.Data.GetDataPresent("GUIDS"))
@@ -396,7 +396,7 @@ namespace TwinCAT.Measurement.Scope.Control
                         }
 
                         var interactionType = this.Chart.PrepaireInteraction(moveList, (uint)e.KeyState);
-                        e.Effect = interactionType;
+                        e.Effect = (System.Windows.Forms.DragDropEffects)(interactionType);
                     }
                 }
                 // if a TextString dragged
@@ -404,7 +404,7 @@ namespace TwinCAT.Measurement.Scope.Control
                 {
                     var s = (string)e.Data.GetData(System.Windows.Forms.DataFormats.UnicodeText);
                     var interactionType = this.Chart.PrepaireInteraction(new List<object>() { s }, (uint)e.KeyState);
-                    e.Effect = interactionType;
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(interactionType);
                 }
                 else
                     e.Effect = DragDropEffects.None;
@@ -1080,7 +1080,7 @@ namespace TwinCAT.Measurement.Scope.Control
             try
             {
                 // backward => left
-                this.Chart.ScrollBig(Direction.backward);
+                this.Chart.ScrollBig(Direction.Reverse);
             }
             catch (Exception err)
             {
@@ -1096,7 +1096,7 @@ namespace TwinCAT.Measurement.Scope.Control
             try
             {
                 // forward => right
-                this.Chart.ScrollBig(Direction.forward);
+                this.Chart.ScrollBig(Direction.Forward);
             }
             catch (Exception err)
             {
@@ -1122,7 +1122,7 @@ namespace TwinCAT.Measurement.Scope.Control
                 // reset
                 positionChanged = false;
                 // backward => left
-                this.Chart.Scroll(Direction.backward);
+                this.Chart.Scroll(Direction.Reverse);
             }
             else
                 Application.DoEvents();
@@ -1141,7 +1141,7 @@ namespace TwinCAT.Measurement.Scope.Control
                 // reset
                 positionChanged = false;
                 // forward => right
-                this.Chart.Scroll(Direction.forward);
+                this.Chart.Scroll(Direction.Forward);
             }
             else
                 Application.DoEvents();

@@ -36,6 +36,9 @@ namespace TwinCAT.Measurement.Scope.Control
 
         public event EventHandler<MeasurementMemberBase> Member_Clicked;
 
+        /// <summary>Raised when the chart asks for exactly spaced samples (see the curve creators).</summary>
+        public event EventHandler<ExactSpacingArgs> StartExactSpacingChanges;
+
         /// <summary>The chart shown; setting another one replaces the view, null removes it.</summary>
         public Chart ModelChart
         {

@@ -14,6 +14,7 @@ namespace TwinCAT.Measurement.Scope.Control
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Charting.ChartingBase;
+    using Chart = TwinCAT.Measurement.Scope.API.Model.Chart;
 
     #endregion Using directives
 
@@ -1033,7 +1034,7 @@ namespace TwinCAT.Measurement.Scope.Control
             // makes no difference.
             if (this.LegendItems.Any(x => !x.Visible))
             {
-                IAnswer answ = QuestionerManager.Instance[connectedQuestionerType].AskQuestion(new Question<StandardAnswers>("Visible Export Handling", "Export only visible channels?", StandardAnswers.Cancel, "ExportOnlyVisibleCC", "", StandardAnswers.Ok));
+                IAnswer answ = QuestionerManager.Instance[connectedQuestionerType].AskQuestion(new Question<StandardAnswers>("Visible Export Handling", "Export only visible channels?", StandardAnswers.Cancel, "ExportOnlyVisibleCC", "", StandardAnswers.OK));
                 // Answer value 1 turns ExportOnlyVisible on; any other answer turns it off. The
                 // flag stays as it was when every legend item is visible, since no question is
                 // asked then.

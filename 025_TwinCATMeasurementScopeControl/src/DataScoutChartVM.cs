@@ -221,7 +221,7 @@ namespace TwinCAT.Measurement.Scope.Control
 				// The chart is created inside the control and must exist before SetZoomMode, which
 				// writes to Chart.Canvas.
 				Chart = CreateChartHelper.AddChart(_chartControl, _GraphicLibrary, null, _DXError);
-				SetZoomMode(MouseMode.ZoomX);
+				SetZoomMode(MouseMode.ZoomHorizontalOnly);
 			}
 			RaisePropertyChanged(nameof(ChartControl));
 			ChartControlChanged?.Invoke(this, EventArgs.Empty);
@@ -403,7 +403,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		{
 			if (XZoom)
 			{
-				SetZoomMode(MouseMode.ZoomX);
+				SetZoomMode(MouseMode.ZoomHorizontalOnly);
 			}
 			RaisePropertyChanged(nameof(XZoom));
 		}
@@ -428,7 +428,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		{
 			if (YZoom)
 			{
-				SetZoomMode(MouseMode.ZoomY);
+				SetZoomMode(MouseMode.ZoomVerticalOnly);
 			}
 			RaisePropertyChanged(nameof(YZoom));
 		}
@@ -453,7 +453,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		{
 			if (XYZoom)
 			{
-				SetZoomMode(MouseMode.ZoomXY);
+				SetZoomMode(MouseMode.Zoom);
 			}
 			RaisePropertyChanged(nameof(XYZoom));
 		}
@@ -818,9 +818,9 @@ namespace TwinCAT.Measurement.Scope.Control
 			// The canvas mode is set first. The three flag setters then keep the toggle buttons
 			// bound to them in sync with the canvas.
 			Chart.Canvas.DefaultMouseMode = MouseMode;
-			XZoom = MouseMode == MouseMode.ZoomX;
-			YZoom = MouseMode == MouseMode.ZoomY;
-			XYZoom = MouseMode == MouseMode.ZoomXY;
+			XZoom = MouseMode == MouseMode.ZoomHorizontalOnly;
+			YZoom = MouseMode == MouseMode.ZoomVerticalOnly;
+			XYZoom = MouseMode == MouseMode.Zoom;
 		}
         #endregion
 

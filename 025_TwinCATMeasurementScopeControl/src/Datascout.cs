@@ -458,27 +458,27 @@ namespace TwinCAT.Measurement.Scope.Control
             {
                 switch (Input.DataType)
                 {
-                    case Scope2DataType.Bool:
+                    case Scope2DataType.BIT:
                         return Graph<long, bool>.GetUnconnectedInstance();
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         return Graph<long, short>.GetUnconnectedInstance();
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         return Graph<long, int>.GetUnconnectedInstance();
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         return Graph<long, long>.GetUnconnectedInstance();
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         return Graph<long, sbyte>.GetUnconnectedInstance();
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         return Graph<long, float>.GetUnconnectedInstance();
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         return Graph<long, double>.GetUnconnectedInstance();
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         return Graph<long, ushort>.GetUnconnectedInstance();
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         return Graph<long, uint>.GetUnconnectedInstance();
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         return Graph<long, ulong>.GetUnconnectedInstance();
-                    case Scope2DataType.Byte:
+                    case Scope2DataType.UINT8:
                         return Graph<long, byte>.GetUnconnectedInstance();
                 }
             }

@@ -14,6 +14,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
 using Cursor = TwinCAT.Scope2.Charting.ChartingBase.Cursor;
 using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
 
 namespace TwinCAT.Measurement.Scope.Control
 {
@@ -394,7 +395,7 @@ namespace TwinCAT.Measurement.Scope.Control
             }
             else
             {
-                chartingChartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.Undefined;
+                chartingChartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.None;
                 chartingChartControl.Charts[0].Canvas.UseOverviewRectangle = false;
             }
         }

@@ -23,6 +23,7 @@ namespace TwinCAT.Measurement.Scope.Control
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
     using Chart = TwinCAT.Measurement.Scope.API.Model.Chart;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     public class ScopeProjectBasePanel : UserControl
     {
@@ -605,17 +606,17 @@ namespace TwinCAT.Measurement.Scope.Control
                     // The unboxing cast throws if the "System.GUID" data is not a Guid.
                     Guid tempGuid = (Guid)e.Data.GetData("System.GUID");
 
-                    e.Effect = this.ScopeProject.PrepaireInteraction(new List<object> { tempGuid }, (uint)e.KeyState);                    
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(this.ScopeProject.PrepaireInteraction(new List<object> { tempGuid }, (uint)e.KeyState));                    
                 }
                 else if (e.Data.GetDataPresent(DataFormats.UnicodeText))
                 {
                     string GuidString = (String)e.Data.GetData(DataFormats.UnicodeText);
 
-                    e.Effect = this.ScopeProject.PrepaireInteraction(new List<object> { GuidString }, (uint)e.KeyState);
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(this.ScopeProject.PrepaireInteraction(new List<object> { GuidString }, (uint)e.KeyState));
                 }
                 else if (e.Data.GetDataPresent("Configurations"))
                 {
-                    e.Effect = this.ScopeProject.PrepaireInteraction(InteractionHelper.GetConfigurations(e.Data), (uint)e.KeyState);
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(this.ScopeProject.PrepaireInteraction(InteractionHelper.GetConfigurations(e.Data), (uint)e.KeyState));
 
                 }
                 else if (e.Data.GetDataPresent("HighlightChannelRangeDD"))
@@ -623,7 +624,7 @@ namespace TwinCAT.Measurement.Scope.Control
                     List<object> dragedMembers = e.Data.GetData("HighlightChannelRangeDD") as List<object>;
                     if (dragedMembers != null)
                     {
-                        e.Effect = ScopeProject.PrepaireInteraction(dragedMembers, (uint)e.KeyState);
+                        e.Effect = (System.Windows.Forms.DragDropEffects)(ScopeProject.PrepaireInteraction(dragedMembers, (uint)e.KeyState));
                     }
                 }
             }

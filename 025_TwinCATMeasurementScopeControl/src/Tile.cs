@@ -65,7 +65,7 @@ namespace TwinCAT.Measurement.Scope.Control
 
         private void Channel_NewData(object sender, AddDataEventArgs e)
         {
-            object last = e.Frame?.Values?.LastOrDefault();
+            object last = e.Frame.Values?.LastOrDefault();
             if (last == null)
                 return;
             double value;

@@ -197,13 +197,13 @@ namespace TwinCAT.Measurement.Scope.Control
                 {
                     // NONE and ALL are checked before the parameter, so they hide or show every
                     // field regardless of which name is passed.
-                    if(time == TimesEnabled.NONE)
+                    if(time == TimesEnabled.None)
                     {
                         return System.Windows.Visibility.Collapsed;
                     }
 
 
-                    if(time == TimesEnabled.ALL)
+                    if(time == TimesEnabled.All)
                     {
                         return System.Windows.Visibility.Visible;
                     }
@@ -213,39 +213,39 @@ namespace TwinCAT.Measurement.Scope.Control
                     // an unknown name falls through to Visible.
                     if (param.Equals("Time"))
                     {
-                        return ((time & TimesEnabled.TIME) == TimesEnabled.TIME) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.AbsTimeLabel) == TimesEnabled.AbsTimeLabel) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("Date"))
                     {
-                        return ((time & TimesEnabled.DATE) == TimesEnabled.DATE) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.DateLabel) == TimesEnabled.DateLabel) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("EndTime"))
                     {
-                        return ((time & TimesEnabled.ENDTIME) == TimesEnabled.ENDTIME) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.EndTimeLabel) == TimesEnabled.EndTimeLabel) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("Position"))
                     {
-                        return ((time & TimesEnabled.POS) == TimesEnabled.POS) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.PositionLabel) == TimesEnabled.PositionLabel) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("StartTime"))
                     {
-                        return ((time & TimesEnabled.STARTTIME) == TimesEnabled.STARTTIME) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.StartTimeLabel) == TimesEnabled.StartTimeLabel) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("Splitter1"))
                     {
-                        return ((time & TimesEnabled.SPLITTER1) == TimesEnabled.SPLITTER1) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.Splitter1) == TimesEnabled.Splitter1) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("Splitter2"))
                     {
-                        return ((time & TimesEnabled.SPLITTER2) == TimesEnabled.SPLITTER2) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.Splitter2) == TimesEnabled.Splitter2) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("Splitter3"))
                     {
-                        return ((time & TimesEnabled.SPLITTER3) == TimesEnabled.SPLITTER3) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.Splitter3) == TimesEnabled.Splitter3) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else if (param.Equals("Splitter4"))
                     {
-                        return ((time & TimesEnabled.SPLITTER4) == TimesEnabled.SPLITTER4) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return ((time & TimesEnabled.Splitter4) == TimesEnabled.Splitter4) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                 }
             }

@@ -87,6 +87,21 @@ namespace TwinCAT.Measurement.ControlBaseModels
             set { if (selectedColor != value) { selectedColor = value; RaisePropertyChanged(nameof(SelectedColor)); } }
         }
 
+        private Color inactiveTextColor = Colors.Gray;
+        private Color normalColor = Colors.White;
+
+        public Color InactiveTextColor
+        {
+            get { return inactiveTextColor; }
+            set { if (inactiveTextColor != value) { inactiveTextColor = value; RaisePropertyChanged(nameof(InactiveTextColor)); } }
+        }
+
+        public Color NormalColor
+        {
+            get { return normalColor; }
+            set { if (normalColor != value) { normalColor = value; RaisePropertyChanged(nameof(NormalColor)); } }
+        }
+
         public SolidColorBrush TextBrush => new SolidColorBrush(TextColor);
 
         protected internal virtual void OnTextColorChanged()

@@ -26,6 +26,9 @@ namespace TD.SandDock
 
         public SandDockManager Manager { get; }
 
+        /// <summary>The control shown in the window.</summary>
+        public Control ActiveControl => Controls.Count > 0 ? Controls[0] : null;
+
         public Guid Guid { get; set; }
 
         public bool AllowClose { get; set; }

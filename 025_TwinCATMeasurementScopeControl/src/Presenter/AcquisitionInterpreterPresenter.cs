@@ -67,10 +67,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                 switch (Interpreter.Usage)
                 {
-                    case DataUsage.xAxis:
+                    case DataUsage.X:
                         Interpreter.PropertyChanged += XAcquisitionInterpreter_PropertyChanged;
                         break;
-                    case DataUsage.yAxis:
+                    case DataUsage.Y:
                         Interpreter.PropertyChanged += YAcquisitionInterpreter_PropertyChanged;
                         break;
                 }
@@ -123,10 +123,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                 switch (IndexScaling.Orientation)
                 {
-                    case AxisOrientation.xAxis:
+                    case AxisOrientation.X:
                         IndexScaling.PropertyChanged += XIndexScaling_PropertyChanged;
                         break;
-                    case AxisOrientation.yAxis:
+                    case AxisOrientation.Y:
                         IndexScaling.PropertyChanged += YIndexScaling_PropertyChanged;
                         break;
                 }
@@ -154,10 +154,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             switch (Interpreter.Usage)
             {
-                case DataUsage.xAxis:
+                case DataUsage.X:
                     SetXScaleAcquisitionInterpreter(graph);
                     break;
-                case DataUsage.yAxis:
+                case DataUsage.Y:
                     SetYScaleAcquisitionInterpreter(graph);
                     break;
             }
@@ -166,10 +166,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 switch (IndexScaling.Orientation)
                 {
-                    case AxisOrientation.xAxis:
+                    case AxisOrientation.X:
                         SetXScaleIndexScaling(graph);
                         break;
-                    case AxisOrientation.yAxis:
+                    case AxisOrientation.Y:
                         SetYScaleIndexScaling(graph);
                         break;
                 }
@@ -434,11 +434,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             switch (Interpreter.Usage)
             {
-                case DataUsage.xAxis:
+                case DataUsage.X:
                     Interpreter.PropertyChanged += XAcquisitionInterpreter_PropertyChanged;
                     Interpreter.PropertyChanged -= YAcquisitionInterpreter_PropertyChanged;
                     break;
-                case DataUsage.yAxis:
+                case DataUsage.Y:
                     Interpreter.PropertyChanged -= XAcquisitionInterpreter_PropertyChanged;
                     Interpreter.PropertyChanged += YAcquisitionInterpreter_PropertyChanged;
                     break;
@@ -454,11 +454,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             switch (IndexScaling.Orientation)
             {
-                case AxisOrientation.xAxis:
+                case AxisOrientation.X:
                     IndexScaling.PropertyChanged += XIndexScaling_PropertyChanged;
                     IndexScaling.PropertyChanged -= YIndexScaling_PropertyChanged;
                     break;
-                case AxisOrientation.yAxis:
+                case AxisOrientation.Y:
                     IndexScaling.PropertyChanged -= XIndexScaling_PropertyChanged;
                     IndexScaling.PropertyChanged += YIndexScaling_PropertyChanged;
                     break;

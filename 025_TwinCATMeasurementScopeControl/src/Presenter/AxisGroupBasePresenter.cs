@@ -197,7 +197,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (interactionType != InteractionType.None)
             {
-                e.Effect = interactionType;
+                e.Effect = (System.Windows.Forms.DragDropEffects)(interactionType);
                 e.Handled = true;
             }
         }

@@ -213,12 +213,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             foreach (AxisPresenter axisPresenter in AxisPresenter)
             {
-                if (axisPresenter.Axis.Orientation == AxisOrientation.YAxis && markerPresenter.IndeedOrientation == CursorAlignment.YAxis)
+                if (axisPresenter.Axis.Orientation == AxisOrientation.Y && markerPresenter.IndeedOrientation == CursorAlignment.YAxis)
                 {
                     return axisPresenter.GetDisplayRange();
                 }
 
-                if (axisPresenter.Axis.Orientation == AxisOrientation.XAxis && markerPresenter.IndeedOrientation == CursorAlignment.XAxis)
+                if (axisPresenter.Axis.Orientation == AxisOrientation.X && markerPresenter.IndeedOrientation == CursorAlignment.XAxis)
                 {
                     return axisPresenter.GetDisplayRange();
                 }
@@ -234,13 +234,13 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             foreach (AxisPresenter axisPresenter in AxisPresenter)
             {
-                if (axisPresenter.Axis.Orientation == AxisOrientation.YAxis
+                if (axisPresenter.Axis.Orientation == AxisOrientation.Y
                     && marker.Orientation == CursorAlignment.YAxis)
                 {
                     return axisPresenter.Axis is API.Model.TimeAxis;
                 }
 
-                if (axisPresenter.Axis.Orientation == AxisOrientation.XAxis
+                if (axisPresenter.Axis.Orientation == AxisOrientation.X
                     && marker.Orientation == CursorAlignment.XAxis)
                 {
                     return axisPresenter.Axis is API.Model.TimeAxis;
@@ -254,12 +254,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             foreach (AxisPresenter axisPresenter in this.AxisPresenter)
             {
-                if (axisPresenter.Axis.Orientation == AxisOrientation.YAxis
+                if (axisPresenter.Axis.Orientation == AxisOrientation.Y
                     && markerConnector.IndeedOrientation == CursorAlignment.YAxis)
                 {
                     axisPresenter.AddChartingMarker(markerConnector.ChartingMarker);
                 }
-                else if (axisPresenter.Axis.Orientation == AxisOrientation.XAxis
+                else if (axisPresenter.Axis.Orientation == AxisOrientation.X
                     && markerConnector.IndeedOrientation == CursorAlignment.XAxis)
                 {
                     axisPresenter.AddChartingMarker(markerConnector.ChartingMarker);
@@ -274,7 +274,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             foreach (AxisPresenter axisPresenter in this.AxisPresenter)
             {
-                if (axisPresenter.Axis.Orientation == AxisOrientation.YAxis)
+                if (axisPresenter.Axis.Orientation == AxisOrientation.Y)
                 {
                     axisPresenter.AddChartingMarker(commentPresenter.ChartingMarker);
                 }
@@ -373,12 +373,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             foreach (AxisPresenter axisPresenter in this.AxisPresenter)
             {
-                if (axisPresenter.Axis.Orientation == AxisOrientation.YAxis
+                if (axisPresenter.Axis.Orientation == AxisOrientation.Y
                     && markerConnector.IndeedOrientation == CursorAlignment.YAxis)
                 {
                     axisPresenter.RemoveChartingMarker(markerConnector.ChartingMarker);
                 }
-                else if (axisPresenter.Axis.Orientation == AxisOrientation.XAxis
+                else if (axisPresenter.Axis.Orientation == AxisOrientation.X
                     && markerConnector.IndeedOrientation == CursorAlignment.XAxis)
                 {
                     axisPresenter.RemoveChartingMarker(markerConnector.ChartingMarker);
@@ -396,7 +396,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             foreach (AxisPresenter axisPresenter in this.AxisPresenter)
             {
-                if (axisPresenter.Axis.Orientation == AxisOrientation.YAxis)
+                if (axisPresenter.Axis.Orientation == AxisOrientation.Y)
                 {
                     axisPresenter.RemoveChartingMarker(commentPresenter.ChartingMarker);
                 }
@@ -495,7 +495,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                             // Comments that already exist are attached to a Y axis added later,
                             // which matches AddChartingMarker for comments.
-                            if (axisConnector.Axis.Orientation == AxisOrientation.YAxis)
+                            if (axisConnector.Axis.Orientation == AxisOrientation.Y)
                             {
                                 foreach (CommentPresenterSingleAxis cpp in this.Comments.OfType<CommentPresenterSingleAxis>())
                                 {
@@ -738,8 +738,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 {
                     // A marker is repositioned only for an axis of its own orientation, the same
                     // rule used when attaching it.
-                    if ((axisConnector.Axis.Orientation == AxisOrientation.YAxis && commentConnector.IndeedOrientation == CursorAlignment.YAxis)
-                        || (axisConnector.Axis.Orientation == AxisOrientation.XAxis && commentConnector.IndeedOrientation == CursorAlignment.XAxis))
+                    if ((axisConnector.Axis.Orientation == AxisOrientation.Y && commentConnector.IndeedOrientation == CursorAlignment.YAxis)
+                        || (axisConnector.Axis.Orientation == AxisOrientation.X && commentConnector.IndeedOrientation == CursorAlignment.XAxis))
                     {
                         commentConnector.RefreshChartingMarkerPosition(e);
                     }

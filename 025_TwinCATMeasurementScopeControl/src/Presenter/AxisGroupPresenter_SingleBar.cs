@@ -119,14 +119,14 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             Axis axis = null;
             switch (axisOrientation)
             {
-                case AxisOrientation.Time:
+                case AxisOrientation.X:
                     axis = new Axis(Orientation.Horizontal);
                     foreach (var c in ChannelPresenters.OfType<ChannelPresenter_SingleBar>())
                     {
                         c.Chart.XAxes.Add(axis);
                     }
                     break;
-                case AxisOrientation.Value:
+                case AxisOrientation.Y:
                     axis = new Axis(Orientation.Vertical);
                     foreach (var c in ChannelPresenters.OfType<ChannelPresenter_SingleBar>())
                     {
@@ -147,7 +147,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 return null;
             }
-            if (AxisPresenter.Where(x => x.Axis.Orientation == AxisOrientation.Value).Count() != 1)
+            if (AxisPresenter.Where(x => x.Axis.Orientation == AxisOrientation.Y).Count() != 1)
             {
                 return null;
             }
@@ -416,7 +416,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             Axis axis = new Axis(Orientation.Vertical);
             chart.YAxes.Add(axis);
-            var valAxis = AxisPresenter.FirstOrDefault(x => x.Axis.Orientation == AxisOrientation.Value);
+            var valAxis = AxisPresenter.FirstOrDefault(x => x.Axis.Orientation == AxisOrientation.Y);
             if (valAxis != null)
             {
                 AxisPresenter_ValueAxis_SingleBar avas = valAxis as AxisPresenter_ValueAxis_SingleBar;

@@ -198,14 +198,14 @@ internal class AxisGroupPresenter_XY : AxisGroupPresenter_C
 
     internal override void AddChartLayerGraphs(SequenceChartLayerPresenter updatePresenter)
     {
-        var xInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.XData);
-        var yInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.YData);
+        var xInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.X);
+        var yInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.Y);
 
         // An XY graph needs both an X and a Y acquisition with known data types; otherwise the
         // layer keeps whatever graph it already has.
         if (xInter != null && yInter != null && xInter.Acquisition != null && yInter.Acquisition != null &&
-            xInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.UNKNOWN &&
-            yInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.UNKNOWN)
+            xInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.VOID &&
+            yInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.VOID)
         {
             // Each graph dimension takes the type code of the CLR type mapped from the acquisition
             // data type, so X and Y can differ.

@@ -11,6 +11,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using Axis = TwinCAT.Measurement.Scope.API.Model.Axis;
 using Marker = TwinCAT.Scope2.Charting.ChartingBase.Marker;
+using ScaleModes = TwinCAT.Scope2.Communications.ScaleModes;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -414,13 +414,13 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             e.YInfo.Allow = false;
 
             AcquisitionInterpreter yAxis;
-            if (this.Channel.Find(x => x.Usage == DataUsage.YAxis, out yAxis))
+            if (this.Channel.Find(x => x.Usage == DataUsage.Y, out yAxis))
             {
                 this.SetInformation(yAxis, e.YInfo);
             }
 
             AcquisitionInterpreter xAxis;
-            if (this.Channel.Find(x => x.Usage == DataUsage.XAxis, out xAxis))
+            if (this.Channel.Find(x => x.Usage == DataUsage.X, out xAxis))
             {
                 this.SetInformation(xAxis, e.XInfo);
             }
@@ -598,11 +598,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                         foreach (var graphPresenter in updatePresenters)
                         {
-                            if (subMember.Usage == DataUsage.XAxis)
+                            if (subMember.Usage == DataUsage.X)
                             {
                                 addGraph(createGraph(xType, yType, true), graphPresenter);
                             }
-                            else if (subMember.Usage == DataUsage.YAxis)
+                            else if (subMember.Usage == DataUsage.Y)
                             {
                                 addGraph(createGraph(xType, yType, false), graphPresenter);
                             }
@@ -612,12 +612,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     // With two acquisitions, values are plotted against values. A graph is built
                     // only when both an X and a Y interpreter have a defined data type.
                     case 2:
-                        Scope2DataType? xscope = Channel.SubMember.OfType<AcquisitionInterpreter>().Where(x => x.Usage == DataUsage.XAxis && x.Acquisition != null).FirstOrDefault()?.Acquisition.DataType;
-                        Scope2DataType? yscope = Channel.SubMember.OfType<AcquisitionInterpreter>().Where(x => x.Usage == DataUsage.YAxis && x.Acquisition != null).FirstOrDefault()?.Acquisition.DataType;
+                        Scope2DataType? xscope = Channel.SubMember.OfType<AcquisitionInterpreter>().Where(x => x.Usage == DataUsage.X && x.Acquisition != null).FirstOrDefault()?.Acquisition.DataType;
+                        Scope2DataType? yscope = Channel.SubMember.OfType<AcquisitionInterpreter>().Where(x => x.Usage == DataUsage.Y && x.Acquisition != null).FirstOrDefault()?.Acquisition.DataType;
 
                         if (xscope != null && yscope != null)
                         {
-                            if (xscope != Scope2DataType.Undefined_Type && yscope != Scope2DataType.Undefined_Type)
+                            if (xscope != Scope2DataType.VOID && yscope != Scope2DataType.VOID)
                             {
                                 xType = Type.GetTypeCode(DataTypeConverter.Scope2ToType(xscope.Value));
                                 yType = Type.GetTypeCode(DataTypeConverter.Scope2ToType(yscope.Value));
@@ -702,7 +702,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // the swapped main graph.
                 var subMember = Channel.FirstOrDefault<AcquisitionInterpreter>();
 
-                if (subMember.Usage == DataUsage.XAxis)
+                if (subMember.Usage == DataUsage.X)
                 {
                     var graph = ChartLibAdapter.Graph<double, Int64>.GetUnconnectedInstance();
                     graph.ScaleManual = false;
@@ -713,7 +713,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                     return graph;
                 }
-                else if (subMember.Usage == DataUsage.YAxis)
+                else if (subMember.Usage == DataUsage.Y)
                 {
                     var graph = ChartLibAdapter.Graph<Int64, double>.GetUnconnectedInstance();
                     graph.ScaleManual = false;

@@ -492,7 +492,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 			// Setting ChannelView to a new graph detaches and announces the removal of the old
 			// one. If any of X, Y or Z has no type, or the channel is disabled, the graph becomes
 			// null and nothing is drawn.
-			this.ChannelView = this.CreateGraph(GetTypeCode(DataUsage.PositionX), GetTypeCode(DataUsage.PositionY), GetTypeCode(DataUsage.PositionZ));
+			this.ChannelView = this.CreateGraph(GetTypeCode(DataUsage.X), GetTypeCode(DataUsage.Y), GetTypeCode(DataUsage.Z));
 
 		}
 
@@ -643,9 +643,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                     // A graph exists only when all three usages had a type, so each First is
                     // expected to find its interpreter. First throws if a usage is missing.
-                    SingleChannelFrame FrameValueX = e.Frame.SingleFrames[this.ChannelModel.SubMember.OfType<AcquisitionInterpreter>().First(y => y.Usage == DataUsage.PositionX).Acquisition.ScopeClientChannel];
-                    SingleChannelFrame FrameValueY = e.Frame.SingleFrames[this.ChannelModel.SubMember.OfType<AcquisitionInterpreter>().First(y => y.Usage == DataUsage.PositionY).Acquisition.ScopeClientChannel];
-                    SingleChannelFrame FrameValueZ = e.Frame.SingleFrames[this.ChannelModel.SubMember.OfType<AcquisitionInterpreter>().First(y => y.Usage == DataUsage.PositionZ).Acquisition.ScopeClientChannel];
+                    SingleChannelFrame FrameValueX = e.Frame.SingleFrames[this.ChannelModel.SubMember.OfType<AcquisitionInterpreter>().First(y => y.Usage == DataUsage.X).Acquisition.ScopeClientChannel];
+                    SingleChannelFrame FrameValueY = e.Frame.SingleFrames[this.ChannelModel.SubMember.OfType<AcquisitionInterpreter>().First(y => y.Usage == DataUsage.Y).Acquisition.ScopeClientChannel];
+                    SingleChannelFrame FrameValueZ = e.Frame.SingleFrames[this.ChannelModel.SubMember.OfType<AcquisitionInterpreter>().First(y => y.Usage == DataUsage.Z).Acquisition.ScopeClientChannel];
 
                     // An empty frame adds nothing. This check also guards the Times[0] and
                     // last-index reads below.

@@ -39,7 +39,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     {
                         // With Y-axis usage the index runs along Y, so the Y extreme is set;
                         // otherwise X.
-                        if (intp.Usage == DataUsage.YAxis)
+                        if (intp.Usage == DataUsage.Y)
                             graph.YExtreme = new ValueRange(si.MinIndex, si.MaxIndex);
                         else
                             graph.XExtreme = new ValueRange(si.MinIndex, si.MaxIndex);
@@ -88,7 +88,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                             if (intp != null)
                             {
-                                if (intp.Usage == DataUsage.YAxis)
+                                if (intp.Usage == DataUsage.Y)
                                 {
                                     // With Y-axis usage values are passed first and indices
                                     // second, so bars run horizontally.
@@ -158,18 +158,18 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         AcquisitionInterpreter intp = Channel.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault();
                         // The graph casts choose the argument order; a graph of the other shape
                         // makes the call a no-op.
-                        if (intp.Usage == DataUsage.YAxis) 
+                        if (intp.Usage == DataUsage.Y) 
                             (graphPresenter.MinGraph as Graph<double, long>)?.AddRange(Min_Value, Channel.arrayIndicesMinMax);
-                        else if (intp.Usage == DataUsage.XAxis)
+                        else if (intp.Usage == DataUsage.X)
                             (graphPresenter.MinGraph as Graph<long, double>)?.AddRange(Channel.arrayIndicesMinMax, Min_Value);
                     }
                 if (graphPresenter.MaxGraphInitialized && graphPresenter.MaxGraph != null && graphPresenter.MMStyle != null && graphPresenter.MMStyle.ShowMax)
                     if (channel.Enabled)
                     {
                         AcquisitionInterpreter intp = Channel.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault();
-                        if (intp.Usage == DataUsage.YAxis)
+                        if (intp.Usage == DataUsage.Y)
                             (graphPresenter.MaxGraph as Graph<double, long>)?.AddRange(Max_Value, Channel.arrayIndicesMinMax);
-                        else if (intp.Usage == DataUsage.XAxis)
+                        else if (intp.Usage == DataUsage.X)
                             (graphPresenter.MaxGraph as Graph<long, double>)?.AddRange(Channel.arrayIndicesMinMax, Max_Value);
                     }
             }
@@ -277,7 +277,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             AcquisitionInterpreter intp = Channel.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault();
             // Y-axis usage gives horizontal bars; anything else, including no interpreter, gives
             // vertical bars.
-            if (intp != null && intp.Usage == DataUsage.YAxis)
+            if (intp != null && intp.Usage == DataUsage.Y)
             {
                 return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.BarMinMaxHorizontal;
             }
@@ -290,7 +290,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // depending on direction.
             if (seriesType == TwinCAT.Scope2.Communications.SeriesTypes.IEC)
             {
-                if (direction == DataUsage.XAxis)
+                if (direction == DataUsage.X)
                 {
                     return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.XMonotone;
                 }
@@ -304,7 +304,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (seriesTypes == TwinCAT.Scope2.Communications.SeriesTypes.IEC)
             {
-                if (direction == DataUsage.XAxis)
+                if (direction == DataUsage.X)
                 {
                     return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.BarMinMaxVertical;
                 }
@@ -321,7 +321,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 return intp.Usage;
             }
             // With no interpreter the index is treated as lying on the X axis.
-            return DataUsage.XAxis;
+            return DataUsage.X;
         }
 
         private void _RefreshSeriesStyle(GraphPresenter graphPresenter)

@@ -6,6 +6,7 @@ using TwinCAT.Analytics.DataScout;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
+using LinestateIndexPair = TwinCAT.Scope2.Charting.ChartingBase.LinestateIndexPair;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

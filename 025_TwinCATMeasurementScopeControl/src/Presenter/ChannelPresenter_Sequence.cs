@@ -9,6 +9,9 @@ using TwinCAT.Measurement.Scope.API;
 using System.Drawing;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Charting.ChartControlLib_GDI;
+using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
+using Linestate = TwinCAT.Scope2.Charting.ChartingBase.Linestate;
+using LinestateIndexPair = TwinCAT.Scope2.Charting.ChartingBase.LinestateIndexPair;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

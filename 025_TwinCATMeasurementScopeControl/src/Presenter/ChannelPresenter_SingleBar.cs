@@ -11,6 +11,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using API.Model;
     using Scope2.Charting.ChartingBase;
     using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
+    using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
     /// <summary>
     /// Shows one channel's latest value as a single point at x = channelPosition in its own chart
     /// slot, with optional min/max markers spanning one unit either side.
@@ -124,7 +125,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // still respond.
             if (interactionType != InteractionType.None)
             {
-                e.Effect = interactionType;
+                e.Effect = (System.Windows.Forms.DragDropEffects)(interactionType);
                 e.Handled = true;
             }
         }

@@ -364,7 +364,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // Add an axis to the new chart.
             switch (orientation)
             {
-                case TwinCAT.Measurement.Scope.API.AxisOrientation.Horizontal:
+                case TwinCAT.Measurement.Scope.API.AxisOrientation.X:
 
                     if (this.chartingChartControl.Charts[ChartCount].XAxes.Count > 0)
                     {
@@ -376,7 +376,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         this.chartingChartControl.Charts[ChartCount].XAxes.Add(newXAxis);
                     }
                     break;
-                case TwinCAT.Measurement.Scope.API.AxisOrientation.Vertical:
+                case TwinCAT.Measurement.Scope.API.AxisOrientation.Y:
                     if (this.chartingChartControl.Charts[ChartCount].YAxes.Count > 0)
                     {
                         newXAxis = this.chartingChartControl.Charts[ChartCount].YAxes[0];
@@ -495,60 +495,60 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 switch (Mode)
                 {
-                    case MouseModes.XZoom:
+                    case MouseModes.ZOOM_X:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.ZoomX;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.ZoomHorizontalOnly;
                             }
                             break;
                         }
 
-                    case MouseModes.YZoom:
+                    case MouseModes.ZOOM_Y:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
 
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.ZoomY;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.ZoomVerticalOnly;
 
                             }
 
                             break;
                         }
 
-                    case MouseModes.XYZoom:
+                    case MouseModes.ZOOM_XY:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
 
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.ZoomXY;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.Zoom;
                             }
                             break;
                         }
 
-                    case MouseModes.XPan:
+                    case MouseModes.PANNING_X:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.PanX;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.PanningHorizontalOnly;
                             }
                             break;
                         }
 
-                    case MouseModes.YPan:
+                    case MouseModes.PANNING_Y:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.PanY;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.PanningVerticalOnly;
                             }
                             break;
                         }
 
-                    case MouseModes.XYPan:
+                    case MouseModes.PANNING_XY:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.PanXY;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.Panning;
                             }
                             break;
                         }
@@ -1457,7 +1457,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             try
             {
-                this.Chart.ActiveMouseMode = MouseModes.YPan;
+                this.Chart.ActiveMouseMode = MouseModes.PANNING_Y;
             }
             catch (Exception ex)
             {
@@ -1477,7 +1477,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 {
                     this.ZoomStyle.YZoom = true;
 
-                    this.Chart.ActiveMouseMode = MouseModes.YZoom;
+                    this.Chart.ActiveMouseMode = MouseModes.ZOOM_Y;
                 }
             }
             catch (Exception ex)
@@ -1497,7 +1497,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 if (ZoomStyle != null)
                 {
                     ZoomStyle.YZoom = false;
-                    this.Chart.ActiveMouseMode = MouseModes.XPan;
+                    this.Chart.ActiveMouseMode = MouseModes.PANNING_X;
                     this.RescaleAxis();
                 }
             }
@@ -1518,7 +1518,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 if (ZoomStyle != null)
                 {
                     ZoomStyle.YZoom = false;
-                    this.Chart.ActiveMouseMode = MouseModes.XZoom;
+                    this.Chart.ActiveMouseMode = MouseModes.ZOOM_X;
                     this.RescaleAxis();
                 }
             }
@@ -1539,7 +1539,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 if (ZoomStyle != null)
                 {
                     ZoomStyle.YZoom = true;
-                    this.Chart.ActiveMouseMode = MouseModes.XYPan;
+                    this.Chart.ActiveMouseMode = MouseModes.PANNING_XY;
                 }
             }
             catch (Exception ex)
@@ -1559,7 +1559,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 if (ZoomStyle != null)
                 {
                     ZoomStyle.YZoom = true;
-                    this.Chart.ActiveMouseMode = MouseModes.XYZoom;
+                    this.Chart.ActiveMouseMode = MouseModes.ZOOM_XY;
                 }
             }
             catch (Exception ex)
@@ -1889,8 +1889,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     e.Redraw = false;
                     this.RefreshXAchesAfterPanning(sender as ChartCanvasBase, e.RelativeMoveX);
 
-                    if (this.Chart.ActiveMouseMode == MouseModes.YPan ||
-                        this.Chart.ActiveMouseMode == MouseModes.XYPan)
+                    if (this.Chart.ActiveMouseMode == MouseModes.PANNING_Y ||
+                        this.Chart.ActiveMouseMode == MouseModes.PANNING_XY)
                     {
                         if (ZoomStyle?.ScaleOnZoom ?? true)
                         {

@@ -10,6 +10,8 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
+using CursorAlignment = TwinCAT.Measurement.ControlBaseModels.CursorAlignment;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {
@@ -436,7 +438,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         private void addIndexMarker(IndexAxis indexAxis, MeasurementMemberContainerBase markerContainerParent, Single xValue, Single yValue)
         {
             // The click coordinate along the index axis direction sets the marker position.
-            if (indexAxis.Orientation == AxisOrientation.Xaxis)
+            if (indexAxis.Orientation == AxisOrientation.X)
             {
                 this.addXMarker(markerContainerParent, xValue);
             }

@@ -6,6 +6,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using CD = TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Measurement.ProjectBase;
+using ScaleModes = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -7,6 +7,7 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
+using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -94,8 +94,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter {
         /// </summary>
         private void RefreshChannelValues(long timeStamp, Channel channel, CursorPoint cursorPoint) {
 
-            var xAxis = channel.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault(x => x.Usage == DataUsage.XAxis);
-            var yAxis = channel.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault(x => x.Usage == DataUsage.YAxis);
+            var xAxis = channel.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault(x => x.Usage == DataUsage.X);
+            var yAxis = channel.SubMember.OfType<AcquisitionInterpreter>().FirstOrDefault(x => x.Usage == DataUsage.Y);
             if (xAxis != null && xAxis.Acquisition != null && yAxis != null && yAxis.Acquisition != null) {
                 var xData = Chart.GetAcquisitionData(timeStamp, xAxis.Acquisition);
                 object xPosition = xData != null ? xData.Item2 : (object)0;
@@ -132,8 +132,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter {
         /// </summary>
         private void AddTriggerCursor(TriggerMarkerPresenter triggerMarkerPresenter, AxisGroupPresenter_XY axisGroupPresenter, ChannelPresenter channelPresenter) {
             if (triggerMarkerPresenter != null && axisGroupPresenter != null && channelPresenter != null) {
-                var xAxis = axisGroupPresenter.AxisPresenter.OfType<AxisPresenter_SingleChartingAxis>().FirstOrDefault(x => x.Axis.Orientation == AxisOrientation.XAxis);
-                var yAxis = axisGroupPresenter.AxisPresenter.OfType<AxisPresenter_SingleChartingAxis>().FirstOrDefault(x => x.Axis.Orientation == AxisOrientation.YAxis);
+                var xAxis = axisGroupPresenter.AxisPresenter.OfType<AxisPresenter_SingleChartingAxis>().FirstOrDefault(x => x.Axis.Orientation == AxisOrientation.X);
+                var yAxis = axisGroupPresenter.AxisPresenter.OfType<AxisPresenter_SingleChartingAxis>().FirstOrDefault(x => x.Axis.Orientation == AxisOrientation.Y);
                 if (xAxis != null && yAxis != null && xAxis.ChartingAxis != null && yAxis.ChartingAxis != null) {
                     var cursorPoint = new TwinCAT.Scope2.Charting.ChartingBase.CursorPoint(xAxis.ChartingAxis, yAxis.ChartingAxis) {
                         LineWidth = 2,
@@ -437,7 +437,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter {
         /// </summary>
         protected override void RefreshXAchesAfterPanning(ChartCanvasBase canvas, float relativeMoveX) {
 
-            var xAxes = axisGroups.SelectMany(x => x.AxisPresenter).OfType<AxisPresenter_ValueAxis>().Where(x => x.Axis.Orientation == AxisOrientation.XAxis);
+            var xAxes = axisGroups.SelectMany(x => x.AxisPresenter).OfType<AxisPresenter_ValueAxis>().Where(x => x.Axis.Orientation == AxisOrientation.X);
             foreach (var axis in xAxes) {
                 double xMove = axis.ChartingAxis.DisplayRange.Difference * relativeMoveX * -1;
 

@@ -14,6 +14,7 @@ using TwinCAT.Scope2.Communications;
 using TwinCAT.Analytics.DataScout;
 using MarkerContainer = TwinCAT.Measurement.Scope.API.Model.MarkerContainer;
 using ChartControl = TwinCAT.Scope2.Charting.ChartingBase.Chart3D.ChartControl;
+using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 

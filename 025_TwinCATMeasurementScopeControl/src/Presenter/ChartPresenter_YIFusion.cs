@@ -12,6 +12,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using Timer = System.Windows.Forms.Timer;
 using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
+using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {
@@ -377,7 +378,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (Chart != null)
             {
-                Chart.ActiveMouseMode = MouseModes.ModifyGraphs;
+                Chart.ActiveMouseMode = MouseModes.MODIFY;
             }
         }
 
@@ -387,7 +388,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (Chart != null)
             {
-                Chart.ActiveMouseMode = MouseModes.SelectRange;
+                Chart.ActiveMouseMode = MouseModes.SELECT;
             }
         }
 

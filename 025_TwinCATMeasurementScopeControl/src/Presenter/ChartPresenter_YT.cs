@@ -9,6 +9,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
+    using Marker = TwinCAT.Scope2.Charting.ChartingBase.Marker;
 
     internal class ChartPresenter_YT : ChartPresenter
     {

@@ -9,6 +9,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Charting.ChartingBase;
+    using GraphFillMode = TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode;
 
     /// <summary>
     /// Adds channel style handling: splits a ChannelStyle into its cap, min/max and series parts

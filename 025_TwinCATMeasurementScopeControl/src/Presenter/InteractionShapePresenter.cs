@@ -2,6 +2,7 @@ using System;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
+using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

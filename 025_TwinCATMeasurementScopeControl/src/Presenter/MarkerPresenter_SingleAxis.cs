@@ -370,7 +370,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // header. Both add the extra content only when a title or position is shown.
                 if (this.Marker is ImageMarker)
                 {
-                    this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.Image : HeaderType.None;
+                    this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.Picture : HeaderType.None;
                 }
                 else
                 {
@@ -544,7 +544,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     case "ShowPosition":
                         if (this.Marker is ImageMarker)
                         {
-                            this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.Image : HeaderType.None;
+                            this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.Picture : HeaderType.None;
                         }
                         else
                         {

@@ -7,6 +7,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     using Measurement.Scope.API.Model;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Scope2.Communications;
+    using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
+    using GraphFillMode = TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode;
 
     /// <summary>
     /// Overview chart for a channel with one graph per acquisition interpreter, where each incoming
@@ -28,7 +30,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             // No graph is made for an interpreter without an acquisition or with an unknown data
             // type, so a connector's Graph may be null.
-            if (ai.Acquisition != null && ai.Acquisition.DataType != Scope2DataType.unknown)
+            if (ai.Acquisition != null && ai.Acquisition.DataType != Scope2DataType.VOID)
             {
                 TypeCode IndexType = Type.GetTypeCode(typeof(long));
                 TypeCode ValueType = Type.GetTypeCode(DataTypeConverter.Scope2ToType(ai.Acquisition.DataType));

@@ -158,7 +158,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             // The YnAxis usage supplies the X values and Y1Axis supplies the Y values.
             var xAcquisition = _GetAcquisition(API.DataUsage.YnAxis);
-            var yAcquisition = _GetAcquisition(API.DataUsage.Y1Axis);
+            var yAcquisition = _GetAcquisition(API.DataUsage.Y);
 
             CollectData(xAcquisition, yAcquisition, out xValues, out yValues);
         }
@@ -213,7 +213,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (Graph != null)
             {
                 var xAcquisition = _GetAcquisition(API.DataUsage.YnAxis);
-                var yAcquisition = _GetAcquisition(API.DataUsage.Y1Axis);
+                var yAcquisition = _GetAcquisition(API.DataUsage.Y);
 
                 bool isNewData = true;
 

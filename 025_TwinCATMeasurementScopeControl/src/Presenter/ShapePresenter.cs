@@ -4,6 +4,7 @@ using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using GraphFillMode = TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode;
+using Linestate = TwinCAT.Scope2.Charting.ChartingBase.Linestate;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {

@@ -267,7 +267,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             switch (Category)
             {
                 case TriggerCategory.Empty:
-                    marker.HeaderType = HeaderType.Empty;
+                    marker.HeaderType = HeaderType.None;
                     return;
                 case TriggerCategory.Camera:
                 case TriggerCategory.Curve:
@@ -275,7 +275,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 case TriggerCategory.Image:
                 case TriggerCategory.Screenshot:
                 case TriggerCategory.Video:
-                    marker.HeaderType = HeaderType.Image;
+                    marker.HeaderType = HeaderType.Picture;
                     // The thumbnail is loaded only when the release reports its image as present.
                     // A missing image hides the picture and keeps the previous path and size.
                     marker.Image.Visible = !TriggerReleaseInfo.ImageMissing();
@@ -287,7 +287,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     }
                     return;
                 case TriggerCategory.Text:
-                    marker.HeaderType = HeaderType.Text;
+                    marker.HeaderType = HeaderType.Titel;
                     marker.Name = TriggerReleaseInfo.ContentValue;
                     return;
             }
