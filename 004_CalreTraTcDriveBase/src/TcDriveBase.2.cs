@@ -336,6 +336,10 @@ namespace CalreTra.TcDriveBase
 
         /// <remarks/>
         TypeOfConstruction,
+        // Objects of the drives' feedback settings that the drive manager maps and no name above stands for.
+        ParamDSParaUnsignedMfrSpecAd, ParamDSParaUnsignedMfrSpecAd_hr, ParamDSParaPositionEncoder_0, ParaEncPosEncoResoGeber_FeedbAbsolutePositionType,
+        ParaEncPosEncoResoGeber_FeedbAbsPosInfoBits, ParaEncPosEncoSingleTurnPolling, ParaEncPosEncoMultiTurnPolling, ParaPosEncoProtWord,
+        ParaSSICode, ParaInductosynProperty, ABS_LENGTH, GearRatio,
     }
 
     /// <remarks/>
@@ -829,6 +833,40 @@ namespace CalreTra.TcDriveBase
         StallCurrentLinearV4,
         TemperaturCoefficienCopper,
         Tolerance,
+        // Names of the drive manager's data-sheet mappings (CoE/SoE objects), its electronic
+        // nameplate items and its older configurations that no name above stands for.
+        Acceleration, Amplification_factor_N, ApCCategoryMaxCurrent, AsyncRotorMomentOfInertia, AsyncTorqueConstant,
+        AxisM_JLS, AxisM_MtrFluxConst, AxisM_MtrMaxCoil_1_0_a, AxisM_MtrNomCoil_1_0_a, AxisM_MtrNomFieldVoltage,
+        AxisM_MtrPh2InvParPlInd, AxisM_MtrPolePitch, AxisM_MtrTemperatureMode, BrakeCurrent, BrakeFiringAngle,
+        BrakeIDynamic, BrakeIH, BrakeIN, BrakeIStatic, BrakeResistance, BrakeState, BrakeTokenAvailable,
+        BrakeVoltage, CEDEGRESIST, CEJEXT, CTRL_FACTOR_ENC, CTRL_FACTOR_GEAR, CoilMaximumCurrent,
+        CompCon_MaxAcceleration, CompCon_MecMechPerformance, CompCon_PeakPower, CompCon_STO, CompCon_Weight,
+        CompInterFace_EncSignalType, CompInterFace_EncType, CompInterFace_EncafetyType, CompMotFB_GearBoxType,
+        CompMotFB_GearRatio, CompMotFB_SensorResolution, CompMotFB_SensorType, CompMotMain_MagnFluxDensity,
+        CompMotMain_PoleNumber, CompName, ControlFirmwareRevision, ControlType, CoolingTemperatureMax, Ctrlmode,
+        Current, CurrentControllerTn, CurrentController_Tn, CurrentController_n, DRVVELOMAXIDC, DRVVELOMAXIQC,
+        DataSetId, DateOfManufacturing, Deceleration, DriveCoolingSystem, DriveImax, DriveImaxRedTime,
+        DriveManufacturer, DriveName, DriveRefereceMotorTorque, DriveStallCurrent, DriveType, Embergency, Feedback,
+        Feedback2, Feedback2Kind, Feedback2Type, FeedbackKind, ForceNominal, GainQuantityExchange,
+        HighestOperatingVelocity, IOverI0, IndMachineTempSensor, IndTempExtern, IndTempIntegration, KLSPEICHER,
+        LastModificationDate, LastServiceDate, ListerOrderNumberBuildingBrick, LocationOfSensorSystem, Luft,
+        MOT_NR_GEAR_INERT, MOT_NR_POLE, Maccodetype, MainCurrent1IdependMFCorve, MainCurrentIdependMFCorve,
+        MamplifierMotorTemperatureSource, ManufacturerSpecificInformation, MaxCurrentPeak,
+        MaximalAngularAcceleration, MaximalAxialMotorLoad, MaximalMotorMoment, MaximalTorsionalMotorLoad,
+        MaximumAmpElectricalRotary, MaximumDCbusVoltages, MaximumFrequencyLimit, MaximumLeQ,
+        MaximumLimitOfFieldWeakening, MaximumModTorque, MaximumPhaseCurrent, MaximumRadialMotorLoad,
+        MaximumSpeedControllerUpperLimit, MaximumVelocity, MdriveCFB_source_typeType, MinimumControllerInd,
+        MinimumFrequencyLimit, Mlin_offsetType, MotorConnectType, MotorEncoderCommutation, MotorIdent,
+        MotorInductionCoefficient, MotorModel, MotorRmsCurrentAtSyncmotorVoltage, MotorTempSensor,
+        MotorTorqueAtSyncmotorVoltage, MotorbrakeBit, Mrev_maxType, OffLoadForceCurve, ParaBrakeClosingDelayExtChk,
+        ParaBrakeClosingDelayOperEnOff, ParaMasterTorqueTol, ParaMotorTemperatureMode, PhaseCurrent, Position, Power,
+        PowerFactorMin, PowerRatingType, PrincipleRotorType, ProductLine, ProductType, ProtectionClassType,
+        QBrakeMotor, RatedAirGapFlux, RatedPower, RatedPowerUnitCurrent, RatedPrimaryInputFrequency,
+        RatedSlipFrequencyAtFullLoad, ReleasingMaximumSpeed, RequiredPower, Resolution, RotorTorqueConstant,
+        SP_ELECTRONIC_DATA_SHEET_TYPE, SignafromSourceBrakeReleasing, SincOffset, Speed, Speed2Rated, TempSensor,
+        TempSensorCharacteristic, TemperaturDetectionMode, TemperatureSensorCount, ThermalClassType,
+        TimeConstantI2tParameter, Torque, Type, VelocityMaxProfile, Weight, Win32_InArchivProductLine,
+        Win32_MotorBrakeConfigured, cMOTOR_CURRENT_REDUCTION, tempSensorRTCompatible,
     }
 
     /// <remarks/>
@@ -926,6 +964,9 @@ namespace CalreTra.TcDriveBase
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("visibleString[]")]
         visibleString1 = 96,
+        // Types of the drive manager's electronic nameplate and data sheets that no code above stands for.
+        ENUM = 97, PTR = 98, PARAMETER_DATATYPE_UNICODE16 = 99, PARAMETER_DATATYPE_UNICODE32 = 100, PARAMETER_DATATYPE_DT = 101,
+        PARAMETER_DATATYPE_TIME = 102, PARAMETER_DATATYPE_BIT128 = 103, PARAMETER_DATATYPE_DATE = 104, TwinCAT_Drive_7000 = 105,
     }
 
     /// <remarks/>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -25,7 +25,7 @@ namespace CalreTra.TcDriveManagerLib
         SoEData soeDataDrvReso;
 
         NcAxisDefWrapper ncwrapper;
-        public AX5000DrvUIConverter(CultureInfo curCulture, SoEData soeDataMotorConstrutionType, SoEData soeDataPolePairDistance, SoEData soeDataDrvReso, double? onlineMainsVoltage, NcAxisDefWrapper ncwrapper)
+        public AX5000DrvUIConverter(CultureInfo curCulture, SoEData soeDataMotorConstrutionType, SoEData soeDataPolePairDistance, SoEData soeDataDrvReso, double? onlineMainsVoltage, NcAxisDefWrapper ncwrapper = null)
         {
             this.curCulture = curCulture;
             this.soeDataMotorConstrutionType = soeDataMotorConstrutionType;

@@ -1,6 +1,5 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveBase.Extra;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using System;
@@ -47,10 +46,10 @@ namespace CalreTra.TcDriveManagerLib
                                 // DC; any other code becomes UNKNOWN.
                                 if (propName == "PowerSupplyType")
                                 {
-                                    MainSupplyType supplyType = MainSupplyType.UNKNOWN;
-                                    if (dVal == 0) supplyType = MainSupplyType.THREE_PHASE;
-                                    else if (dVal == 1) supplyType = MainSupplyType.ONE_PHASE;
-                                    else if (dVal == 2) supplyType = MainSupplyType.DC_SUPPLY;
+                                    MainSupplyType supplyType = MainSupplyType.NONE;
+                                    if (dVal == 0) supplyType = MainSupplyType.PHASE_3_AC;
+                                    else if (dVal == 1) supplyType = MainSupplyType.PHASE_1_AC;
+                                    else if (dVal == 2) supplyType = MainSupplyType.PHASE_1_DC;
                                     if (infeedPowMains.PowerSupplyType != supplyType)
                                     {
                                         infeedPowMains.PowerSupplyType = supplyType;
@@ -124,10 +123,10 @@ namespace CalreTra.TcDriveManagerLib
                                 // one-phase, 2 DC, anything else UNKNOWN.
                                 if (propName == "PowerSupplyRegeneratorPowerSupplyType")
                                 {
-                                    MainSupplyType supplyType = MainSupplyType.UNKNOWN;
-                                    if (dVal == 0) supplyType = MainSupplyType.THREE_PHASE;
-                                    else if (dVal == 1) supplyType = MainSupplyType.ONE_PHASE;
-                                    else if (dVal == 2) supplyType = MainSupplyType.DC_SUPPLY;
+                                    MainSupplyType supplyType = MainSupplyType.NONE;
+                                    if (dVal == 0) supplyType = MainSupplyType.PHASE_3_AC;
+                                    else if (dVal == 1) supplyType = MainSupplyType.PHASE_1_AC;
+                                    else if (dVal == 2) supplyType = MainSupplyType.PHASE_1_DC;
                                     if (regenPowMains.PowerSupplyType != supplyType)
                                     {
                                         regenPowMains.PowerSupplyType = supplyType;
@@ -270,7 +269,7 @@ namespace CalreTra.TcDriveManagerLib
                                             // For rotary motors the stored speed is in RPM and is
                                             // converted to SI with 5 decimals; linear motors keep
                                             // the value as read.
-                                            dOutVal = Math.Round((new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM)).ConvertToSI(dVal.Value), 5);
+                                            dOutVal = Math.Round((new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute)).ConvertToSI(dVal.Value), 5);
                                         }
                                         // Uses a tolerance argument of 3 here, unlike the other
                                         // comparisons.
@@ -440,11 +439,11 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // The parameter type decides whether the value is stored truncated
                                 // to an integer or as a double.
-                                if (paradef.paramType == ParameterDefinition.ParameterType.INT)
+                                if (paradef.paramType == ParameterDefinition.ParameterType.INTERGER)
                                 {
                                     posOffset.SetIntParameter(paradef.propertyName, (int)dVal.Value);
                                 }
-                                if (paradef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                                if (paradef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                                 {
                                     posOffset.SetParameter(paradef.propertyName, dVal.Value);
                                 }
@@ -643,7 +642,7 @@ namespace CalreTra.TcDriveManagerLib
                     rootDrive,
                     bloackIdx,
                     CurrentSettingType.In,
-                    MainSupplyType.THREE_PHASE,
+                    MainSupplyType.PHASE_3_AC,
                     mainVoltage, null, null, mainSupplyIsDC);
                 if (currVal != null && currVal.ValueInSI > double.Epsilon)
                 {

@@ -1,17 +1,6 @@
-using Privalix.AMD.DM.API;
-using Privalix.AMD.DM.API.Intf;
-using Privalix.AMD.DM.API.Service;
-using Privalix.AMD.DM.Model.Features;
-using Privalix.AMD.DM.Model.Nodes;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
-using CalreTra.TcDmLoad;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveIo;
-using CalreTra.TcDrvHmi;
-using CalreTra.TcMdpDataTypes;
-using CalreTra.TcMdpModels;
-using CalreTra.TcMdpRwSupport;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,7 +80,7 @@ namespace CalreTra.TcDriveManagerLib
 
             // A linear motor combined with a rotary second feedback is rejected before any
             // resolution lookup.
-            if (!input.MotorModel.IsRotary && input.DMFeedback2 != null && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcROTFEEDBACK)
+            if (!input.MotorModel.IsRotary && input.DMFeedback2 != null && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item0Rotatory)
             {
                 //当前并未支持的组合：TcDMLinear + TC_ROT_FEEDBACK
                 ret.ErrId = AxisMainVerifyResult.Err_LinSynWithRotFb2NotSupported;
@@ -129,10 +118,10 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (input.MotorModel.IsRotary)
                 {
-                    if (input.SyncMotorModel.ConstructType == ConstrTypeType.TcLinear)
+                    if (input.SyncMotorModel.ConstructType == ConstrTypeType.SyncLin)
                     {
                         // 同步直线驱动器，不支持模零。这已经是一个系统不允许的约束。
-                        if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                        if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                         {
                             ret.IsValid = false;
                             ret.ErrId = AxisMainVerifyResult.Err_ModuloIsNotSupportedForSyncLinActor;
@@ -159,9 +148,9 @@ namespace CalreTra.TcDriveManagerLib
 
                     if (input.DMFeedback2.UsedInController)
                     {
-                        if (input.FeedbackModel2.Kind == KindType.TcROTFEEDBACK)
+                        if (input.FeedbackModel2.Kind == KindType.Item0Rotatory)
                         {
-                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                             {
                                 ret.IsValid = false;
                                 ret.ErrId = AxisMainVerifyResult.Err_ModuloIsButNotSupported;
@@ -171,9 +160,9 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         // This is a second if, not an else-if, so IsValid set by the rotary branch
                         // above stays unless this branch also runs.
-                        if (input.FeedbackModel2.Kind == KindType.TcLINFEEDBACK)
+                        if (input.FeedbackModel2.Kind == KindType.Item1Linear)
                         {
-                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                            if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                             {
                                 ret.IsValid = false;
                                 ret.ErrId = AxisMainVerifyResult.Err_ModuloIsButNotSupported;
@@ -213,7 +202,7 @@ namespace CalreTra.TcDriveManagerLib
                         return ret;
                     }
 
-                    if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off)
+                    if (input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                     {
                         //线性电机，反馈也是线性的，可以直接传递。不能管用模零。
                         ret.IsValid = false;
@@ -353,11 +342,11 @@ namespace CalreTra.TcDriveManagerLib
 
                     ret.DrvScalingIndex = new ScalingIndex();
 
-                    long posReso1, orgPosReso1;
+                    long posReso1 = 0, orgPosReso1 = 0;
                     // The resolution numerator is split into a base and a power. Both are used to
                     // look up the NC position and position-per-second enum values, which Verify
                     // requires to be non-empty lists.
-                    TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso1, out orgPosReso1);
+                    TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso1, ref orgPosReso1);
 
 
                     ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso1, orgPosReso1);
@@ -426,7 +415,7 @@ namespace CalreTra.TcDriveManagerLib
                 ret.DrvGearRatioFb2 = new GearRatio();
                 ret.DrvPosResoFb2 = input.DefaultRotaryPosReso.Clone();
             }
-            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcROTFEEDBACK))
+            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item0Rotatory))
             {
                 /*情形3：
                     3.1.4	Syn	            Rot	                Rot	                1
@@ -456,7 +445,7 @@ namespace CalreTra.TcDriveManagerLib
                         ret.DrvPosResoFb2 = new ScalingFactor();
                         ret.DrvGearRatioFb2 = new GearRatio();
 
-                        bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off;
+                        bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled;
 
                         //2、取最大值
                         double maxPosReso = ret.DrvPossiblePosResos.Keys.Max();
@@ -510,8 +499,8 @@ namespace CalreTra.TcDriveManagerLib
 
                         ret.DrvScalingIndex = new ScalingIndex();
 
-                        long posReso, orgPosReso;
-                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso, out orgPosReso);
+                        long posReso = 0, orgPosReso = 0;
+                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso, ref orgPosReso);
 
                         ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);
                         ret.DrvScalingIndex.NcVeloScalingIndex = 0;
@@ -565,7 +554,7 @@ namespace CalreTra.TcDriveManagerLib
                         ret.McVeloScaling = 600000 * factorTcMdp1Rev / twoPow20 / 1;
                         ret.NcVeloScaling = ret.McVeloScaling * ncVeloBase;
 
-                        if(input.MotorModel.ConstructType== ConstrTypeType.TcLinear)
+                        if(input.MotorModel.ConstructType== ConstrTypeType.SyncLin)
                         {
                             //同步直线驱动器，不支持模零。这已经是一个系统不允许的约束。
 
@@ -621,7 +610,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
             }
-            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcLINFEEDBACK))
+            else if ((input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item1Linear))
             {
                 /*情形4：
                     3.1.6	Syn	            Rot	                Lin	                3
@@ -642,14 +631,14 @@ namespace CalreTra.TcDriveManagerLib
                         // being turned into a fraction itself.
                         double dd = input.Load.FeedConstantUnitValueDic[input.Load.FeedConstantUnit];
                         int uuNum = 0, uuDenom = 0;
-                        if (DMUtil.TryGetNumDenom(dd, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(dd, ref uuNum, ref uuDenom))
                         {
                             feedConstant = input.Load.FeedConstant * uuDenom;
                         }
                         // If the feed constant has no fraction form, DrvGearRatioFb1 is not set
                         // here. The later reads of Rm and Rg then depend on it having been set
                         // elsewhere.
-                        if (DMUtil.TryGetNumDenom(feedConstant, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(feedConstant, ref uuNum, ref uuDenom))
                         {
                             ret.DrvGearRatioFb1 = new GearRatio();
                             // Gear sides are multiplied by the feed constant's numerator and
@@ -705,8 +694,8 @@ namespace CalreTra.TcDriveManagerLib
 
                         ret.DrvScalingIndex = new ScalingIndex();
 
-                        long posReso, orgPosReso;
-                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb2.Numerator, out posReso, out orgPosReso);
+                        long posReso = 0, orgPosReso = 0;
+                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb2.Numerator, ref posReso, ref orgPosReso);
 
                         ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);
                         ret.DrvScalingIndex.NcVeloScalingIndex = 0;
@@ -751,11 +740,11 @@ namespace CalreTra.TcDriveManagerLib
                         double feedConstant = input.Load.FeedConstant;
                         double dd = input.Load.FeedConstantUnitValueDic[input.Load.FeedConstantUnit];
                         int uuNum = 0, uuDenom = 0;
-                        if (DMUtil.TryGetNumDenom(dd, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(dd, ref uuNum, ref uuDenom))
                         {
                             feedConstant = input.Load.FeedConstant * uuDenom;
                         }
-                        if (DMUtil.TryGetNumDenom(feedConstant, out uuNum, out uuDenom))
+                        if (DMUtil.TryGetNumDenom(feedConstant, ref uuNum, ref uuDenom))
                         {
                             ret.DrvGearRatioFb2 = new GearRatio();
                             long gearRatioLoadSide = input.Load.GearRatioLoadSide * uuNum, gearRatioMotorSide = input.Load.GearRatioMotorSide * uuDenom;
@@ -791,7 +780,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
             }
-            else if ((!input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.TcLINFEEDBACK))
+            else if ((!input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item1Linear))
             {
                 /*情形6：
                     Syn	            Lin	                Lin                     
@@ -871,7 +860,7 @@ namespace CalreTra.TcDriveManagerLib
             ret.DrvPosResoFb1 = new ScalingFactor();
             ret.DrvPossiblePosResos = GetRotReasonablePosResos(input);
 
-            bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != ModuloDataStorage.Off;
+            bool isModuloEnabled = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled;
 
             // Max throws on an empty sequence, so at least one reasonable rotary resolution is
             // required.
@@ -935,8 +924,8 @@ namespace CalreTra.TcDriveManagerLib
 
             ret.DrvScalingIndex = new ScalingIndex();
 
-            long posReso, orgPosReso;
-            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso, out orgPosReso);
+            long posReso = 0, orgPosReso = 0;
+            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso, ref orgPosReso);
 
 
             ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);
@@ -1003,7 +992,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         static void SetNcIfSyncLinActuator(AX8yxxAxisMainInput input, AX8yxxAxisMainResult ret)
         {
-            if (input.MotorModel.ConstructType == ConstrTypeType.TcLinear)
+            if (input.MotorModel.ConstructType == ConstrTypeType.SyncLin)
             {
                 //同步直线驱动器，不支持模零。这已经是一个系统不允许的约束。
                 ret.NcEncReferenceSystem = AxisMainResult.AbsoluteNcEncReferenceSystem;
@@ -1028,10 +1017,10 @@ namespace CalreTra.TcDriveManagerLib
                             //TwinCAT中只支持matter(M,MM),imperial(IN,FT)这2种分类，imperial种类是以MM为存储的基础的。
                             if (input.Load.FeedConstantUnit=="mm")
                             {
-                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.MM;
+                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                             }else if (input.Load.FeedConstantUnit == "m")
                             {
-                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.M;
+                                distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                             }
 
                             double valueConvertedFromSI = distanceUnit.ConvertFromSI(valueInSI);
@@ -1057,11 +1046,11 @@ namespace CalreTra.TcDriveManagerLib
                     //TwinCAT中只支持matter(M,MM),imperial(IN,FT)这2种分类，imperial种类是以MM为存储的基础的。
                     if (input.Load.FeedConstantUnit == "mm")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.MM;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                     }
                     else if (input.Load.FeedConstantUnit == "m")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.M;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                     }
 
                     double valueConvertedFromSI = distanceUnit.ConvertFromSI(valueInSI);
@@ -1079,11 +1068,11 @@ namespace CalreTra.TcDriveManagerLib
                     //TwinCAT中只支持matter(M,MM),imperial(IN,FT)这2种分类，imperial种类是以MM为存储的基础的。
                     if (input.Load.FeedConstantUnit == "mm")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.MM;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                     }
                     else if (input.Load.FeedConstantUnit == "m")
                     {
-                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.M;
+                        distanceUnit.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                     }
 
                     double valueConvertedFromSI = distanceUnit.ConvertFromSI(valueInSI);
@@ -1148,8 +1137,8 @@ namespace CalreTra.TcDriveManagerLib
 
             ret.DrvScalingIndex = new ScalingIndex();
 
-            long posReso, orgPosReso;
-            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, out posReso, out orgPosReso);
+            long posReso = 0, orgPosReso = 0;
+            TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso, ref orgPosReso);
 
 
             ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);

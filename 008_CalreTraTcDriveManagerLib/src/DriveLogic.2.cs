@@ -3,7 +3,6 @@ using Privalix.TcDriveCommon.Helper.Exchange;
 using Privalix.TcMbxGateway;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveManagerLib.IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -255,7 +254,7 @@ namespace CalreTra.TcDriveManagerLib
 		/// <param name="bStoreInTc"></param>
 		/// <param name="bSaveAsFile"></param>
 		/// <returns></returns>
-		private bool SaveAndStore(TcDMDrive dmdrv, string fileName, bool bStoreInTc, bool bSaveAsFile)
+		private bool SaveAndStore(TcDMDrive dmdrv, string fileName = null, bool bStoreInTc = true, bool bSaveAsFile = false)
 		{
 			try
 			{
@@ -339,7 +338,7 @@ namespace CalreTra.TcDriveManagerLib
 							{
 								// The file gets the whole tree item document, including the
 								// container with the drive entries.
-								using (System.IO.FileStream fs = LongPathFile.Open(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+								using (System.IO.FileStream fs = System.IO.File.Open(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
 								{
 									xDoc.Save(fs);
 								}

@@ -127,7 +127,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Modulo counts as active only when a modulo object exists and its storage is
                     // not ModuloNone.
                     bool isOutputSideModulo = input.DrvModulo != null && input.DrvModulo.ModuloDataStorage !=
-                                              ModuloDataStorageEnum.ModuloNone;
+                                              DriveModuloDataStorageMode.Disabled;
                     result.DrvPosResoFb1 = new ScalingFactor();
                     if (isOutputSideModulo)
                     {
@@ -164,8 +164,8 @@ namespace CalreTra.TcDriveManagerLib
                     result.DrvGearRatioFb1.Rg = isOutputSideModulo ? input.Load.GearRatioLoadSide : 1;
                     var feedConstant = input.Load.FeedConstant;
                     //if the values of a power are larger than 4 bytes, an overflow will occur.
-                    var loadGearRatio = input.Load.GearRatioLoadSide;
-                    var motorGearRatio = input.Load.GearRatioMotorSide;
+                    long loadGearRatio = input.Load.GearRatioLoadSide;
+                    long motorGearRatio = input.Load.GearRatioMotorSide;
                     // Reducing the ratio before multiplying keeps the products small; e.g. 30:20
                     // becomes 3:2.
                     DMUtil.CancellingOut(ref loadGearRatio, ref motorGearRatio);
@@ -217,7 +217,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     result.McVeloScaling = 0.256;
 
-                    if (input.MotorModel.ConstructType == ConstrTypeType.ROTARY)
+                    if (input.MotorModel.ConstructType == ConstrTypeType.SyncRot)
                     {
                         result.NcEncReferenceSystem = AxisMainResult.AbsoluteNcEncReferenceSystem;
                         if (input.IsDrvConsiderEncOffset)

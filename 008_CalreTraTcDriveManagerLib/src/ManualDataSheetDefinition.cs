@@ -60,7 +60,7 @@ namespace CalreTra.TcDriveManagerLib
 
         //Ensure Parameter Wrapper
         public ManualDataSheetItemWrapper EnsureDoubleItemWrapper(string propname, string displayname
-                                                                    , UnitType unitType = UnitType.NoDimension
+                                                                    , UnitType unitType = UnitType.SCALAR
                                                                     , double defaultvalue = 0.0, int configMode = 0)
         {
             ParameterDefinition pd = HasParameter(propname) ? GetParameterDefinition(propname) : null;
@@ -99,7 +99,7 @@ namespace CalreTra.TcDriveManagerLib
         /// widened in DefaultValue and narrowed again by AddChild.
         /// </summary>
         public ManualDataSheetItemWrapper EnsureIntItemWrapper(string propname, string displayname
-                                                                , UnitType unitType = UnitType.NoDimension
+                                                                , UnitType unitType = UnitType.SCALAR
                                                                 , int defaultvalue = 0, int configMode = 0)
         {
             ParameterDefinition pd = HasParameter(propname) ? GetParameterDefinition(propname) : null;
@@ -204,7 +204,7 @@ namespace CalreTra.TcDriveManagerLib
         /// so a resize from 3 to 4 loses all three old entries.
         /// </summary>
         public ManualDataSheetItemWrapper EnsureDoubleArrayItemWrapper(string propname, string displayname, int nSize
-                                                                    , UnitType unitType = UnitType.NoDimension
+                                                                    , UnitType unitType = UnitType.SCALAR
                                                                     , double defaultvalue = 0.0,int configMode = 0)
         {
             ParameterDefinition pd = HasParameter(propname) ? GetParameterDefinition(propname) : null;
@@ -277,11 +277,11 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         childParaCollection.EnsureTextItemWrapper(w.ParaDef.propertyName, w.ParaDef.name, w.DefaultText, w.ConfigMode);
                     }
-                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
                         childParaCollection.EnsureDoubleItemWrapper(w.ParaDef.propertyName, w.ParaDef.name, w.ParaDef.unit, w.DefaultValue, w.ConfigMode);
                     }
-                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.INT)
+                    if (w.ParaDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
                         // The int default was stored as a double in the wrapper, so the cast
                         // restores it exactly.
@@ -345,22 +345,22 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                         {
-                            parameterType.Data.type = DataTypeType.STRING_TYPE;
+                            parameterType.Data.type = DataTypeType.visibleString;
                             parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                         }
-                        else if (paraDef.paramType == ParameterDefinition.ParameterType.INT
-                            || paraDef.paramType == ParameterDefinition.ParameterType.ENUM)
+                        else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER
+                            || paraDef.paramType == ParameterDefinition.ParameterType.ENUMERATION)
                         {
                             // Enum selections are exported as their integer index, typed as a
                             // real.
-                            parameterType.Data.type = DataTypeType.REAL_TYPE;
+                            parameterType.Data.type = DataTypeType.real32;
 
                             var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                             parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         }
-                        else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                        else if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                         {
-                            parameterType.Data.type = DataTypeType.REAL_TYPE;
+                            parameterType.Data.type = DataTypeType.real32;
 
                             var value = unit.ConvertFromSI(GetParameter(paraDef.propertyName));
                             parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -379,7 +379,7 @@ namespace CalreTra.TcDriveManagerLib
             var bInvalidValue = false;
             var strMsg = string.Empty;
             var paraDef = itemWrapper.ParaDef;
-            if (paraDef.paramType != ParameterDefinition.ParameterType.ARRAY)
+            if (paraDef.paramType != ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
             {
                 if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                 {
@@ -391,7 +391,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
 
                 //Amplification factor N is allowed to be zero
-                if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                 {
                     if (paraDef.propertyName != DataNameType.Amplification_factor_N.ToString())
                     {
@@ -403,7 +403,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
 
-                if (paraDef.paramType == ParameterDefinition.ParameterType.INT)
+                if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     bInvalidValue = GetIntParameter(paraDef.propertyName) <= 0;
                     if (bInvalidValue)
@@ -450,19 +450,19 @@ namespace CalreTra.TcDriveManagerLib
                     parameterType.Data.unitSiDenominatorSpecified = unitSiFraction.Denominator != default(uint);
                     if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                     {
-                        parameterType.Data.type = DataTypeType.T_STRING;
+                        parameterType.Data.type = DataTypeType.visibleString;
                         parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INT)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
                         var value = unit.ConvertFromSI(GetParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
@@ -497,20 +497,20 @@ namespace CalreTra.TcDriveManagerLib
                     parameterType.Data.unitSiDenominatorSpecified = unitSiFraction.Denominator != default(uint);
                     if (paraDef.paramType == ParameterDefinition.ParameterType.TEXT)
                     {
-                        parameterType.Data.type = DataTypeType.T_STRING;
+                        parameterType.Data.type = DataTypeType.visibleString;
                         parameterType.Data.Value = GetTextParameter(paraDef.propertyName);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INT
-                        || paraDef.paramType == ParameterDefinition.ParameterType.ENUM)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER
+                        || paraDef.paramType == ParameterDefinition.ParameterType.ENUMERATION)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetIntParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    else if (paraDef.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                    else if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                     {
-                        parameterType.Data.type = DataTypeType.T_REAL;
+                        parameterType.Data.type = DataTypeType.real32;
 
                         var value = unit.ConvertFromSI(GetParameter(paraDef.propertyName));
                         parameterType.Data.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -553,17 +553,17 @@ namespace CalreTra.TcDriveManagerLib
                     if (string.Compare(GetTextParameter(pd.propertyName), dso.GetTextParameter(pd.propertyName)) != 0)
                         return false;
                 }
-                else if (pd.paramType == ParameterDefinition.ParameterType.INT)
+                else if (pd.paramType == ParameterDefinition.ParameterType.INTERGER)
                 {
                     if (GetIntParameter(pd.propertyName) != dso.GetIntParameter(pd.propertyName))
                         return false;
                 }
-                else if (pd.paramType == ParameterDefinition.ParameterType.DOUBLE)
+                else if (pd.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                 {
                     if (Math.Abs(GetParameter(pd.propertyName) - dso.GetParameter(pd.propertyName)) > double.Epsilon)
                         return false;
                 }
-                else if (pd.paramType == ParameterDefinition.ParameterType.ARRAY)
+                else if (pd.paramType == ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
                 {
                     if (GetVectorParameter(pd.propertyName) != dso.GetVectorParameter(pd.propertyName))
                         return false;

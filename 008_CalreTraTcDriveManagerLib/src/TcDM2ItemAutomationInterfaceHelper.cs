@@ -1,11 +1,10 @@
 namespace CalreTra.TcDriveManagerLib
 {
 	using System;
+	using TwinCAT.Ads;
 	using CalreTra.TcDriveManagerLib;
-	using CalreTra.TcLinkCommonClient;
 	using CalreTra.TcBaseData;
 	using System.Collections.Generic;
-	using CalreTra.TcDriveCommon;
 	/// <summary>
 	/// Wraps one drive tree node for automation calls. Every method returns a numeric code: 1 when
 	/// DrvLogic or the tree node is missing or the node is not the required kind, 2 when an
@@ -158,7 +157,7 @@ namespace CalreTra.TcDriveManagerLib
 						List<ParaData>? parameterList = driveLogic.GetOfflineParameterlist();
 						if (parameterList != null)
 						{
-							ParaData? parameterInternalBrakeResistorOnOff = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, nameof(IDMPowerSupplyType.InternalBrakeResistorMode));
+							ParaData? parameterInternalBrakeResistorOnOff = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, "InternalBrakeResistorMode");
 							if (parameterInternalBrakeResistorOnOff != null)
 							{
 								if (driveLogic.SetInternalBrakeResistorOnOff(IDrvTree, parameterInternalBrakeResistorOnOff, enable))
@@ -203,7 +202,7 @@ namespace CalreTra.TcDriveManagerLib
 						List<ParaData>? parameterList = driveLogic.GetOfflineParameterlist();
 						if (parameterList != null)
 						{
-							ParaData? parameterExternalBrakeResistorMode = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, nameof(IDMPowerSupplyType.ExternalBrakeResistorMode));
+							ParaData? parameterExternalBrakeResistorMode = driveLogic.TcDriveHelper.GetParamterPerDMPropName(IDrvTree, parameterList, "ExternalBrakeResistorMode");
 							if (parameterExternalBrakeResistorMode != null)
 							{
 								ExternalBleederUsageMode ebUsageMode = ExternalBleederUsageMode.Unknown;
@@ -216,7 +215,7 @@ namespace CalreTra.TcDriveManagerLib
 								}
 								catch { }
 								nErr = driveLogic.SetExternalBrakeResistorSettings(IDrvTree, parameterExternalBrakeResistorMode, enable, ebUsageMode);
-								if (nErr == RESULT.ADS_S_OK)
+								if (nErr == (long)AdsErrorCode.NoError)
 								{
 									// The max DC link voltage of the power supply and all its
 									// followers depends on the external resistor settings, so it
@@ -263,7 +262,7 @@ namespace CalreTra.TcDriveManagerLib
 							if (DriveLogic.IsExternalBrakeResistorPossibleForDrive(external.DatabaseType, driveModule, lowerLimit, upperLimit))
 							{
 								nErr = DrvLogic.SelectExternalBrakeResistor(twincatLogic, IDrvTree, external);
-								if (nErr == RESULT.ADS_S_OK)
+								if (nErr == (long)AdsErrorCode.NoError)
 								{
 									// Selecting the resistor type alone does not switch it on;
 									// enabling goes through the same path as
@@ -304,7 +303,7 @@ namespace CalreTra.TcDriveManagerLib
 					if (twincatLogic!=null)
 					{
 						nErr = DrvLogic.ResetExternalBrakeResistor(twincatLogic, IDrvTree, true);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							// After the reset the resistor is also marked as not in use, with
 							// usage mode 0.
@@ -339,7 +338,7 @@ namespace CalreTra.TcDriveManagerLib
                     // NC parameters are only written when the motor step succeeded and both a
                     // positive feed constant and a unit name were given; otherwise the motor
                     // result is returned as is.
-                    if ((nErr == RESULT.ADS_S_OK) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
+                    if ((nErr == (long)AdsErrorCode.NoError) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
                     {
                         // A zero or negative acceleration time is replaced by 1 before the NC
                         // parameters are written.
@@ -380,7 +379,7 @@ namespace CalreTra.TcDriveManagerLib
 						// Parameter set 0 is used for NC parameters in ScanMotor and
 						// SetNcParameters, but the caller's set here.
 						nErr = DrvLogic.SelectMotor(TcLogic, drvChannel, parameterSet, motorLibrary, null, null, true, true);
-						if ((nErr == RESULT.ADS_S_OK) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
+						if ((nErr == (long)AdsErrorCode.NoError) && (feedconstant > Double.Epsilon) && (!String.IsNullOrEmpty(ncunit)))
 						{
 							if (accelTimeIns <= Double.Epsilon)
 								accelTimeIns = 1;
@@ -414,7 +413,7 @@ namespace CalreTra.TcDriveManagerLib
 					if (TcLogic != null)
 					{
 						nErr = DrvLogic.ResetMotor(TcLogic, drvChannel, parameterSet, true, shouldResetSlot);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							DrvLogic.SaveDriveData(DrvRef);
 							DrvLogic.NotifyFieldbusConnectivityChanged(drvChannel);
@@ -446,7 +445,7 @@ namespace CalreTra.TcDriveManagerLib
 					if ((feedbackLibrary != null) && (TcLogic != null))
 					{
 						nErr = DrvLogic.SelectFeedback(TcLogic, drvChannel, 0, fbUse, feedbackLibrary);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							DrvLogic.SaveDriveData(DrvRef);
 							DrvLogic.NotifyFieldbusConnectivityChanged(drvChannel);
@@ -477,7 +476,7 @@ namespace CalreTra.TcDriveManagerLib
 					if (TcLogic != null)
 					{
 						nErr = DrvLogic.ResetFeedbeck(TcLogic, drvChannel, parameterSet, FeedbackTypeFeedbackUse.Commutation, true, shouldResetSlot);
-						if (nErr == RESULT.ADS_S_OK)
+						if (nErr == (long)AdsErrorCode.NoError)
 						{
 							DrvLogic.SaveDriveData(DrvRef);
 							DrvLogic.NotifyFieldbusConnectivityChanged(drvChannel);
@@ -504,7 +503,7 @@ namespace CalreTra.TcDriveManagerLib
 					// Values are passed through without the feed constant, unit or acceleration
 					// checks used by ScanMotor and LoadMotor.
 					nErr = DrvLogic.TrySetNcParameters(drvChannel, 0, feedconstant, ncunit, accelTimeIns);
-					if (nErr == RESULT.ADS_S_OK)
+					if (nErr == (long)AdsErrorCode.NoError)
 					{
 						DrvLogic.SaveDriveData(DrvRef);
 						DrvLogic.NotifyDataContentChanged(drvChannel);

@@ -5,11 +5,8 @@ using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.FcnParse;
-using Privalix.TcDriveManager;
 using CalreTra.TcDriveBase;
-using CalreTra.TcCfgBase;
 using CalreTra.TcBaseData;
-using Privalix.TcDriveManagerLib;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -34,6 +31,12 @@ namespace CalreTra.TcDriveManagerLib
 
         public int	Paraset
         { get; private set; }
+
+        /// <summary>The SoE motor type parameter, which holds the motor's electric type.</summary>
+        public DataSheetMappingItem<DataNameType> AddMappingItem(string idnStr)
+        {
+            return AddMappingItem(idnStr, null, DataNameType.ElecType);
+        }
     }
 
     public class MotorBrakeDataSheetMapping : DataSheetMapping<CalreTra.TcDriveBase.DataNameType>
@@ -139,7 +142,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             // Protocol values from CanOpen up to 99 all count as CoE-style. The item must then get
             // a CoEMappingParaRef, or the cast below fails.
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 DataSheetMappingItem<T> item = new DataSheetMappingItem<T>(ProtocalType);
 
@@ -177,7 +180,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public virtual DataSheetMappingItem<T> AddMappingItem(int nIndex, int nSubIndex, T dataname,int nTable,int  iElement, double dFactor = 1.0)
         {
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 DataSheetMappingItem<T> item = new DataSheetMappingItem<T>(ProtocalType);
 
@@ -220,7 +223,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public virtual DataSheetMappingItem<T> LookupMappingItem(int nIndex, int nSubIndex)
         {
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 return Items.FirstOrDefault(m =>
                 {
@@ -275,7 +278,7 @@ namespace CalreTra.TcDriveManagerLib
             Factor = 1.0;
             // Neither CoE nor SoE leaves ParaRef null. AddMappingItem only creates items for those
             // protocols.
-            if (((int)ProtocalType >= (int)EcProtocolType.CanOpen) && ((int)ProtocalType < 100))
+            if (((int)ProtocalType >= (int)EcProtocolType.CoE_DS402) && ((int)ProtocalType < 100))
             {
                 ParaRef = new CoEMappingParaRef();
             }

@@ -10,14 +10,8 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Privalix.TcMbxGateway;
-using CalreTra.Tc2AdsLogger;
 using CalreTra.TcBaseData;
-using CalreTra.TcDMWrapper;
-using CalreTra.TcReportingDotNet;
 using Tc2AIWrapper;
-using TcDriveManager;
-using TcReportingManager;
-using TcStd;
 using TwinCAT.Ads;
 
 
@@ -623,7 +617,7 @@ namespace CalreTra.TcDriveManagerLib
                 return this.isReady;
             }
         }
-        public void InitReset(IDriveTree drvTree, bool bRaiseNotification)
+        public void InitReset(IDriveTree drvTree, bool bRaiseNotification = true)
         {
             // isReady is cleared first and set true only after every InitReset step below has run,
             // so any early exit leaves the instance not ready.

@@ -6,12 +6,9 @@ using TwinCAT.Ads;
 
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
-using CalreTra.TcAdsConnector;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveManager;
-using CalreTra.TcDriveManagerLib.TwinCATNc;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -28,7 +25,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <param name="umains"></param>
         /// <param name="defaultSynDrvIpeakToIn"></param>
         /// <returns>maximum current in A</returns>
-        internal double? GetMaxConfigurableCurrent(DMInverterChannelType drvChannel, DMInverterChannelTypeBlock workBlock, CurrentSettingType currentSettingType, MainSupplyType mainSupplyType, MDDouble umains, double defaultSynDrvIpeakToIn, bool considerIpeakToIn)
+        internal double? GetMaxConfigurableCurrent(DMInverterChannelType drvChannel, DMInverterChannelTypeBlock workBlock, CurrentSettingType currentSettingType, MainSupplyType mainSupplyType, MDDouble umains, double defaultSynDrvIpeakToIn, bool considerIpeakToIn = false)
         {
             // Any exception is swallowed and the caller gets null, the same as for a missing
             // channel, block or motor.
@@ -43,7 +40,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Imax limits against the rated current and Ipeak against the peak current.
                     // The first motor database found wins, in the order synchronous, asynchronous,
                     // stepper.
-                    if (CurrentSettingType.Imax == currentSettingType /* Imax */)
+                    if (CurrentSettingType.Ipeak == currentSettingType /* Imax */)
                     {
                         if (null != workBlock.Motor?.SynchronAcMotorDatabase)
                         {
@@ -434,7 +431,7 @@ namespace CalreTra.TcDriveManagerLib
         # endregion
 
         # region Scan/Detect connected feedback (TcDriveHelper as facade class)
-        public async Task<List<ConnectedFeedback>> DetectConnectedFeedbackAtChn(IDriveTree drvTree, FeedbackTypeFeedbackUse feedbackUse, int? nConnector)
+        public async Task<List<ConnectedFeedback>> DetectConnectedFeedbackAtChn(IDriveTree drvTree, FeedbackTypeFeedbackUse feedbackUse, int? nConnector = null)
         {
             try
             {
@@ -486,7 +483,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else
                     {
-                        WriteReport("sysman is null or twincat project is not found.");
+                        WriteReport("sysman is null or twincat project is not found.", ReportType.Error);
                     }
 
                     if (null != ioItem && null != NcCncMcConfig)
@@ -588,7 +585,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         ResetChnNcItem(drvChn.ChnId);
                         ResetChnNcWrapper(drvChn.ChnId);
-                        WriteReport(IDriveTreeHelper.GetRootDMDrive(drvChn).Name + "has no TcLink.");
+                        WriteReport(IDriveTreeHelper.GetRootDMDrive(drvChn).Name + "has no TcLink.", ReportType.Error);
                     }
 
                     TcSmTreeItem currentDrvTcSmTreeItem = null;
@@ -608,7 +605,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             else
             {
-                WriteReport("SysMan is null or not ready. The twincat project might not be found.");
+                WriteReport("SysMan is null or not ready. The twincat project might not be found.", ReportType.Error);
                 // Without a ready system manager, the whole drive status is cleared, not just this
                 // channel.
                 RootTcDMDrive.Status.Reset();
@@ -779,7 +776,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (GetTcSmTreeItemOfIoPdoEntryAndNcVariable(drvTree, nIndex, nSubIndex, eNcAxisComponentVarSubItem, out processDataSmTreeItem, out ncSubVarSmTreeItem))
                 {
                     // link it if it is not linked yet.
-                    if (!IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, isLinkVariableSourceVserity: true))
+                    if (!IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, checkExactPath: true))
                     {
                         sysMan.LinkVariables(processDataSmTreeItem.PathName, ncSubVarSmTreeItem.PathName);
                         return true;
@@ -802,7 +799,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (GetTcSmTreeItemOfIoPdoEntryAndNcVariable(drvTree, nIndex, nSubIndex, eNcAxisComponentVarSubItem, out processDataSmTreeItem, out ncSubVarSmTreeItem))
                 {
                     // unlink it if it is linked.
-                    if (IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, isLinkVariableSourceVserity: true))
+                    if (IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, checkExactPath: true))
                     {
                         sysMan.UnLinkVariables(processDataSmTreeItem.PathName, ncSubVarSmTreeItem.PathName);
                         return true;
@@ -830,7 +827,7 @@ namespace CalreTra.TcDriveManagerLib
                 TcSmTreeItem ncSubVarSmTreeItem = null;
                 if (GetTcSmTreeItemOfIoPdoEntryAndNcVariable(drvTree, nIndex, nSubIndex, eNcAxisComponentVarSubItem, out processDataSmTreeItem, out ncSubVarSmTreeItem))
                 {
-                    ret = IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, isLinkVariableSourceVserity: true);
+                    ret = IsVariableLinked(ncSubVarSmTreeItem, processDataSmTreeItem.PathName, checkExactPath: true);
                 }
             }
             catch (Exception ex)
@@ -860,7 +857,7 @@ namespace CalreTra.TcDriveManagerLib
             return hiddenSmTreeItemList;
         }
 
-        public NcAxisDefWrapper GetNcAxisDefWrapper(IDriveTree drvTree, int nBlock)
+        public NcAxisDefWrapper GetNcAxisDefWrapper(IDriveTree drvTree, int nBlock = 0)
         {
             int nChn = 0;
             if (drvTree is DMInverterChannelType)

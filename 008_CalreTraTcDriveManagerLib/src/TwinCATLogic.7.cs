@@ -54,7 +54,7 @@ namespace CalreTra.TcDriveManagerLib
                         if (null != this.diagManager.DiagMessageColBase) this.diagManager.DiagMessageColBase = null;
                         if (null == this.diagManager.ChnDiagMessageColsDic) this.diagManager.ChnDiagMessageColsDic = new Dictionary<int, DMDiagMessageColBase>();
                     }
-                    else if (this.ProtocalType >= EcProtocolType.EC_PROTOCOL_COE && this.ProtocalType < EcProtocolType.EC_PROTOCOL_NONE)
+                    else if (this.ProtocalType >= EcProtocolType.CoE_DS402 && this.ProtocalType < EcProtocolType.SoE)
                     {
                         this.diagManager.IsLatestMessageOnTop = false;
                         if (null == this.diagManager.DiagMessageColBase) this.diagManager.DiagMessageColBase = new DMDiagMessageColBase();
@@ -87,7 +87,7 @@ namespace CalreTra.TcDriveManagerLib
             }
         }
 
-        public List<DMDiagMessageType> SortDMDiagMessages(DMDiagMessageColBase diagMessageColModel, bool isLatestMessageOnTop, bool onlyNewMessages, bool onlyActualMessages)
+        public List<DMDiagMessageType> SortDMDiagMessages(DMDiagMessageColBase diagMessageColModel, bool isLatestMessageOnTop, bool onlyNewMessages, bool onlyActualMessages = false)
         {
             // Messages are only sorted when the log holds at least one item and no more items than
             // MessageCount; otherwise the result is null, not an empty list.
@@ -185,8 +185,8 @@ namespace CalreTra.TcDriveManagerLib
                     List<DMDiagMessageType> actualDiagMessages = new List<DMDiagMessageType>();
                     foreach (DMDiagMessageType diagMessage in diagMessages)
                     {
-                        if (diagMessage.DiagCode == (uint)DiagRelatedConst.NoDiagMessage) break;// clear messages
-                        if (diagMessage.DiagCode == (uint)DiagRelatedConst.DiscDriveMessage) break;// clear messages
+                        if (diagMessage.DiagCode == (uint)Const.NoDiagMessage) break;// clear messages
+                        if (diagMessage.DiagCode == (uint)Const.DiscDriveMessage) break;// clear messages
                         actualDiagMessages.Add(diagMessage);
                     }
                     return actualDiagMessages;
@@ -230,7 +230,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (!this.IsTargetTwinCATStarted() || !this.RootTcDMDrive.Status.IsDriveOnline) return false;
                 List<ParaData> _parameters = this.GetOfflineParameterlist();
-                if (this.ProtocalType >= EcProtocolType.EC_PROTOCOL_COE && this.ProtocalType < EcProtocolType.EC_PROTOCOL_NONE)
+                if (this.ProtocalType >= EcProtocolType.CoE_DS402 && this.ProtocalType < EcProtocolType.SoE)
                 {
                     // Object 0x10F3 is read fresh, then the value of subindex 2 is written into
                     // subindex 3 to acknowledge messages.
@@ -307,7 +307,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     // Other helpers take the first motor database parameter named Inom or I_peak,
                     // whichever comes first in the list.
-                    motorMFi = await this.TryGetChannelMotorParameterTypeFromDevice(drvTree, nBlock, _parameters, whichValue, DataNameType.Inom, DataNameType.I_peak);
+                    motorMFi = await this.TryGetChannelMotorParameterTypeFromDevice(drvTree, nBlock, _parameters, whichValue, DataNameType.Inrms, DataNameType.Iprms);
                 }
             }
             return new Tuple<DSParameterType, bool>(motorMFi, bHasInterpolation);
@@ -546,7 +546,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             ulong uOldDriveControlDWord = Extra.ParseHexDecStringToUlong(drive.DrvParam.DriveControlDWord);
                             ulong uTargetDriveControlDWord = 0;
-                            if (NcDriveFollowingErrorMode.None == eDrvFollingErrorMode)
+                            if (NcDriveFollowingErrorMode.Intern == eDrvFollingErrorMode)
                             {
                                 // Clearing 0x100 turns the following-error check off. Example:
                                 // 0x00000107 & 0xFFFFFEFF = 0x00000007; every other bit stays as

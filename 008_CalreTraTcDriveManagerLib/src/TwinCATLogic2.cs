@@ -12,15 +12,7 @@ using TwinCAT;
 using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 
-using Privalix.TcDrive;
-using Privalix.TcDriveAdmin;
-using Privalix.TcDriveAdmin.Drives;
-using Privalix.TcDriveCommon.Server;
 using CalreTra.TcBaseData;
-using Privalix.TcDriveManager;
-using Privalix.TcDriveManager.SafetySettings;
-using Privalix.TcDriveManager.SafetySettings.Model;
-using Privalix.TcDriveManager.multax;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -628,7 +620,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Returns null when no NC tree item is mapped to the channel or the item has no
         /// IsgAxisDef.
         /// </summary>
-        public IsgAxisDefWrapper GetIsgAxisDefWrapper(IDriveTree drvTree, int nBlock)
+        public IsgAxisDefWrapper GetIsgAxisDefWrapper(IDriveTree drvTree, int nBlock = 0)
         {
             IsgAxisDefWrapper retVal = null;
             var drvTreeIdtType = drvTree as DMInverterChannelType;
@@ -772,7 +764,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 try
                 {
-                    if (ioItem != null && protocalType == EcProtocolType.None)
+                    if (ioItem != null && protocalType == EcProtocolType.Unknown)
                     {
                         var ioTreeItem = ioItem.GetTreeItem();
                         protocalType = TryGetProtocolType(ioTreeItem, Reporter);

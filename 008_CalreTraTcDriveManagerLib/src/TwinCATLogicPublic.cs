@@ -6,15 +6,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway.Log;
 using Microsoft.Win32;
 using TwinCAT.Ads;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
 using System.Text.RegularExpressions;
-using TwinCAT.Ads.Logging;
 using TwinCAT.Ads.TypeSystem;
-using TwinCAT.Ads.TcpRouter;
 using System.Drawing;
 
 namespace CalreTra.TcDriveManagerLib
@@ -403,7 +400,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // ByPassCache false lets a cached actual value be used instead of a fresh
                         // read.
-                        var dVal = await axHelper.TryGetDoubleFromPara(Startuplist, hardwareFeatureFlagPara, WhichValue.ActValue, currentCulture, ByPassCache: false);
+                        var dVal = await axHelper.TryGetDoubleFromPara(Startuplist, hardwareFeatureFlagPara, WhichValue.ActValue, currentCulture);
                         if (dVal != null)
                         {
                             // Only the two lowest bits are used: 1 turns on the internal resistor
@@ -475,7 +472,7 @@ namespace CalreTra.TcDriveManagerLib
                 TcDriveHelper.CheckIfExternalDCLinkConnected(drvTree, paraData, whichvalue);
         }
 
-        public async Task<Tuple<ExternalBleederUsageMode, bool>> CheckExternalBrakeResistorStatus(IDriveTree drvTree, ParaData paraData, WhichValue whichvalue)
+        public async Task<Tuple<ExternalBleederUsageMode, bool>> CheckExternalBrakeResistorStatus(IDriveTree drvTree, ParaData paraData, WhichValue whichvalue = WhichValue.SetValue)
         {
             // When offline the actual value is reported as (Unknown, false), the same as an
             // unsupported node.
@@ -574,7 +571,7 @@ namespace CalreTra.TcDriveManagerLib
 
             // With no helper, the result is AC mains with an unknown voltage (null), not a
             // measured value.
-            return new Tuple<MainSupplyType, double?>(MainSupplyType.ACMAINS, null);
+            return new Tuple<MainSupplyType, double?>(MainSupplyType.PHASE_3_AC, null);
         }
 
         internal bool SetChannelContinousAndPeakCurrent(IDriveTree drvTree, MainSupplyType mainSupplyType, MDDouble mainsVoltage, bool compareOldCurrent)

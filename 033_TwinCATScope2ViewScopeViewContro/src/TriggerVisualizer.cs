@@ -170,7 +170,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     {
                         foreach (CursorElement cursor in marker.Cursors)
                         {
-                            cursor.MouseClick -= new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                            cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                             cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                             cursor.Visible = false;
                             cursor.Dispose();
@@ -266,7 +266,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     marker = this.markers[relInfo.ReleaseTime];
                     foreach (CursorElement cursor in marker.Cursors)
                     {
-                        cursor.MouseClick -= new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                        cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                         cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                         cursor.Visible = false;
                         cursor.Dispose();
@@ -312,12 +312,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     }
                     else if (tg.Category == TriggerCategory.None)
                     {
-                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Text;
+                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Titel;
                         cursor.Name = tg.CategoryContentValue;
                     }
                     else
                     {
-                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Image;
+                        cursor.HeaderType = TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Picture;
                         cursor.MissingImage += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                         cursor.Image.ImagePath = tg.CategoryContentValue;                        
                         cursor.Image.PictureSize = tg.ImageSize;
@@ -336,7 +336,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     float coord = (float)(relInfo.ReleaseTime - start) / (float)maxCoord;
 
                     cursor.Cursor.Position =  invert ? 1 - coord : coord;
-                    cursor.MouseClick += new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                    cursor.MouseClick += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
 
 
                     marker.Cursors.Add(cursor);
@@ -373,7 +373,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         {
             if (this.parentChart != null)
             {
-                if (this.parentChart.ChartType == scopeDisplayModes.Recorder || this.parentChart.ChartType == scopeDisplayModes.Scope)
+                if (this.parentChart.ChartType == scopeDisplayModes.XT || this.parentChart.ChartType == scopeDisplayModes.XT)
                 {
                     bool releaseLock = false;
                     try
@@ -475,7 +475,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             foreach (CursorElement cursor in marker.Cursors)
             {
-                cursor.MouseClick -= new EventHandler<HandledMouseEventArgs>(Cursor_MouseClick);
+                cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                 cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
                 // The chart link may be missing, and detaching from the chart is only possible
                 // while it is still set.

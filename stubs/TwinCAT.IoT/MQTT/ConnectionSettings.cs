@@ -16,6 +16,7 @@ namespace TwinCAT.IoT.MQTT
         {
             Broker = string.Empty;
             BrokerPort = DefaultBrokerPort;
+            UserID = PasswordCrypted = CA_Certificate = Cert_Certificate = Key_Certificate = Key_PwdCrypted = string.Empty;
         }
 
         public string Broker { get; set; }
