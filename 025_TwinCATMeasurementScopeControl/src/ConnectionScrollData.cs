@@ -55,10 +55,10 @@ namespace TwinCAT.Measurement.Scope.Control
             // Only Recording and Replay set an icon. Any other state keeps the base default.
             switch (data.State)
             {
-                case ScopeServerState.Recording:
+                case ScopeServerState.RECORD:
                     IconName = "ProjectStateRecord";
                     break;
-                case ScopeServerState.Replay:
+                case ScopeServerState.REPLY:
                     IconName = "ProjectStateReply";
                     break;
             }
