@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using TwinCAT.DriveManager2.Core;
 
 namespace TwinCAT.DriveManager2.Automation
 {

@@ -6,10 +6,6 @@ using System.Runtime.InteropServices;
 using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveCommon;
 using TCatSysManagerLib;
-using TwinCAT.DriveManager2.Core;
-using TwinCAT.DriveManager2.Tracing;
-using TcDriveManager2Lib;
-using TwinCAT.DriveManager2.Base;
 
 namespace TwinCAT.DriveManager2.Automation
 {
@@ -144,13 +140,13 @@ namespace TwinCAT.DriveManager2.Automation
         }
 
         /// <summary>
-        /// Returns a DMErrorCode as a number. The default is DM_E_NO_SOLUTION, which is what comes
+        /// Returns a DMErrorCode as a number. The default is SearchDrives_TwinCATProjectpathIsEmpty, which is what comes
         /// back when no system manager has been set or an exception is thrown before another code
         /// is chosen.
         /// </summary>
         public long SearchDrives(int selEtherCATId = 0)
         {
-            DMErrorCode nErr = DMErrorCode.DM_E_NO_SOLUTION;
+            DMErrorCode nErr = DMErrorCode.SearchDrives_TwinCATProjectpathIsEmpty;
 
             try
             {
@@ -185,7 +181,7 @@ namespace TwinCAT.DriveManager2.Automation
                         {
                             // Only non-negative indexes are expected here; with three masters and
                             // selEtherCATId 3 or more, no master is chosen and the result is
-                            // DM_E_NO_ETHERCAT_MASTER_SELECTED_BY_USER.
+                            // SearchDrives_NoEtherCATMasterIsAssigned.
                             if (selEtherCATId < ecMasters.Count)
                             {
                                 preferencedEtherCATMaster = ecMasters[selEtherCATId];
@@ -196,7 +192,7 @@ namespace TwinCAT.DriveManager2.Automation
                             }
                             if (preferencedEtherCATMaster == null)
                             {
-                                nErr = DMErrorCode.DM_E_NO_ETHERCAT_MASTER_SELECTED_BY_USER;
+                                nErr = DMErrorCode.SearchDrives_NoEtherCATMasterIsAssigned;
                             }
                         }
                         //Search the Drives underneath the chosen EtherCAT master
@@ -206,7 +202,7 @@ namespace TwinCAT.DriveManager2.Automation
                             if (driveRefs != null && driveRefs.Count > 0)
                             {
                                 curDriveLogic.DMProj.DriveRefs.AddRange(driveRefs);
-                                nErr = DMErrorCode.DM_E_OK;
+                                nErr = DMErrorCode.NoError;
                             }
                             else
                             {
@@ -215,7 +211,7 @@ namespace TwinCAT.DriveManager2.Automation
                                 {
                                     dmMsgReporter.OutputMessage(message, null);
                                 }
-                                nErr = DMErrorCode.DM_E_NO_DRIVES_IN_ONLINE_TREE;
+                                nErr = DMErrorCode.SearchDrives_NoSupportedDrivesAreFound;
                             }
                         }
                     }
@@ -226,7 +222,7 @@ namespace TwinCAT.DriveManager2.Automation
                         {
                             dmMsgReporter.OutputMessage(message, null);
                         }
-                        nErr = DMErrorCode.DM_E_NO_ETHERCAT_MASTER_IN_SOLUTION;
+                        nErr = DMErrorCode.SearchDrives_NoEtherCATMasterIsFound;
                     }
                 }
             }catch
@@ -313,7 +309,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.AdjustStartuplist(startupXml);
@@ -386,7 +382,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.SetPowerSettings(mainsvoltageInV, mainstype, utolerancePostiveInPercent, utoleranceNegtiveInPercent);
@@ -398,7 +394,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (int)DMErrorCode.DM_E_FAILED;
+                return (int)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.AddPdoEntries(pdoEntriesXml);
@@ -419,7 +415,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
             return dm2AIHelper.EnableInternalBrakeResistor(enable);
         }
@@ -428,7 +424,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
             return dm2AIHelper.SetExternalBrakeResistorInUse(enable, usagemode);
         }
@@ -437,7 +433,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
             return dm2AIHelper.LoadAndEnableExternalBrakeResistor(type, usagemode);
         }
@@ -446,7 +442,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
             return dm2AIHelper.ResetExternalBrakeResistor();
         }
@@ -488,7 +484,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
             return dm2AIHelper.ScanMotor(feedconstant, ncunit, accelTimeIns, parameterSet);
         }
@@ -497,7 +493,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.LoadMotor(TcLogic,motorOrderCode, feedconstant, ncunit, accelTimeIns, parameterSet);
@@ -507,7 +503,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.ResetMotor(TcLogic,parameterSet, shouldResetSlot);
@@ -517,7 +513,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.LoadMotorFeedback(TcLogic,feedbackOrderCode);
@@ -527,7 +523,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.ResetMotorFeedback(TcLogic,parameterSet, shouldResetSlot);
@@ -537,7 +533,7 @@ namespace TwinCAT.DriveManager2.Automation
         {
             if (dm2AIHelper == null)
             {
-                return (long)DMErrorCode.DM_E_FAILED;
+                return (long)DMErrorCode.DMNotReady;
             }
 
             return dm2AIHelper.SetNcParameters(feedconstant, ncunit, accelTimeIns);

@@ -164,4 +164,28 @@ namespace DM2TCatSysManagerLib {
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)]
         string GetSpecialFolderOrFilePath([System.Runtime.InteropServices.In()] uint idFileFolder, [System.Runtime.InteropServices.In()] [System.Runtime.InteropServices.Optional()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object vInfo);
     }
+    /// <summary>
+    /// The config manager handed to Init3; the extension only passes it on and tests it for
+    /// ITcSysManager5 and ITcSysManagerFileFolder.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsDual)]
+    [System.Runtime.InteropServices.GuidAttribute("E4C51D1E-5C2B-4D43-9A62-4F1E3A7C2B01")]
+    public interface ITcSysManager2 {
+    }
+
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsDual)]
+    [System.Runtime.InteropServices.GuidAttribute("E4C51D1E-5C2B-4D43-9A62-4F1E3A7C2B05")]
+    public interface ITcSysManager5 : DM2TCatSysManagerLib.ITcSysManager2 {
+    }
+
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [System.Runtime.InteropServices.GuidAttribute("E4C51D1E-5C2B-4D43-9A62-4F1E3A7C2B10")]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+    public interface ITcSmExtensionOwner {
+    }
 }
