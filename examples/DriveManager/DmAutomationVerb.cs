@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using TCatSysManagerLib;
 using TwinCAT.DriveManager2.Automation;
@@ -10,8 +11,8 @@ namespace Examples.DriveManager
     /// Plays a script over the automation object of 012: hands it the XAE stand-in's system manager
     /// with the configuration, searches the drives (under the EtherCAT master of the index given),
     /// prints the drive tree with the item types, then runs each step "path|Method|arg|..." on the
-    /// item that LookupDMTreeItem finds, calling the method by name as a script does, and prints the
-    /// returned code with its error text.
+    /// item that LookupDMTreeItem finds, calling the method by name as a script does ("@file" passes
+    /// the file's text), and prints the returned code with its error text.
     /// </summary>
     public class DmAutomationVerb : IVerb
     {
@@ -20,6 +21,7 @@ namespace Examples.DriveManager
 
         public int Run(string[] args)
         {
+            Catalogue.Use(true);
             var sysMan = new TcSysManagerClass();
             sysMan.OpenConfiguration(args[0]);
             var dm = new TcDriveManagerStandalone();
@@ -40,6 +42,7 @@ namespace Examples.DriveManager
                 }
                 var method = item.GetType().GetMethod(parts[1]);
                 var p = method.GetParameters();
+                parts = parts.Select(a => a.StartsWith("@") ? File.ReadAllText(a.Substring(1)) : a).ToArray();
                 var values = p.Select((x, i) => i + 2 < parts.Length
                     ? Convert.ChangeType(parts[i + 2], x.ParameterType == typeof(object) ? typeof(double) : x.ParameterType, CultureInfo.InvariantCulture)
                     : x.DefaultValue).ToArray();
