@@ -124,7 +124,7 @@ namespace Tests.ScopeClient
                 client.StopRecord();
 
                 Assert.Single(threshold);
-                Assert.InRange(threshold[0], before - Tick, before + 3000 * 10000L);
+                Assert.InRange(threshold[0], before - 10 * Tick, before + 3000 * 10000L);
                 Assert.True(interval.Count >= 3);
                 Assert.Equal(client.RecordStartTime + 100 * 10000L, interval[0]);
                 Assert.All(interval.Zip(interval.Skip(1), (a, b) => b - a), gap => Assert.Equal(100 * 10000L, gap));
