@@ -11,9 +11,10 @@ using TwinCAT.Analytics.DataScout;
 using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.ViewModel;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
+using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 
 namespace TwinCAT.Measurement.Scope.Control
 {
@@ -50,7 +51,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		/// and _Colors are created before ChartControl is assigned, because that assignment builds
 		/// the chart and sets the zoom mode.
 		/// </summary>
-		public DataScoutChartVM(GraphicLibrary graphicLibrary = GraphicLibrary.GDI_Plus, Action<Exception> dxError = null)
+		public DataScoutChartVM(GraphicLibrary graphicLibrary = GraphicLibrary.GDI, Action<Exception> dxError = null)
 		{
 			_DXError = dxError;
 			_GraphicLibrary = graphicLibrary;
@@ -220,7 +221,7 @@ namespace TwinCAT.Measurement.Scope.Control
 				// The chart is created inside the control and must exist before SetZoomMode, which
 				// writes to Chart.Canvas.
 				Chart = CreateChartHelper.AddChart(_chartControl, _GraphicLibrary, null, _DXError);
-				SetZoomMode(MouseMode.ZoomX);
+				SetZoomMode(MouseMode.ZoomHorizontalOnly);
 			}
 			RaisePropertyChanged(nameof(ChartControl));
 			ChartControlChanged?.Invoke(this, EventArgs.Empty);
@@ -402,7 +403,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		{
 			if (XZoom)
 			{
-				SetZoomMode(MouseMode.ZoomX);
+				SetZoomMode(MouseMode.ZoomHorizontalOnly);
 			}
 			RaisePropertyChanged(nameof(XZoom));
 		}
@@ -427,7 +428,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		{
 			if (YZoom)
 			{
-				SetZoomMode(MouseMode.ZoomY);
+				SetZoomMode(MouseMode.ZoomVerticalOnly);
 			}
 			RaisePropertyChanged(nameof(YZoom));
 		}
@@ -452,7 +453,7 @@ namespace TwinCAT.Measurement.Scope.Control
 		{
 			if (XYZoom)
 			{
-				SetZoomMode(MouseMode.ZoomXY);
+				SetZoomMode(MouseMode.Zoom);
 			}
 			RaisePropertyChanged(nameof(XYZoom));
 		}
@@ -817,9 +818,9 @@ namespace TwinCAT.Measurement.Scope.Control
 			// The canvas mode is set first. The three flag setters then keep the toggle buttons
 			// bound to them in sync with the canvas.
 			Chart.Canvas.DefaultMouseMode = MouseMode;
-			XZoom = MouseMode == MouseMode.ZoomX;
-			YZoom = MouseMode == MouseMode.ZoomY;
-			XYZoom = MouseMode == MouseMode.ZoomXY;
+			XZoom = MouseMode == MouseMode.ZoomHorizontalOnly;
+			YZoom = MouseMode == MouseMode.ZoomVerticalOnly;
+			XYZoom = MouseMode == MouseMode.Zoom;
 		}
         #endregion
 
