@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveCommon;
 using TCatSysManagerLib;
@@ -24,9 +26,22 @@ namespace Examples.DriveManager
             {
                 sysman = new TcSysManagerClass();
                 sysman.OpenConfiguration(tcPrjPath);
+                if (EtherCATCache != null)
+                    sysman.SetSpecialFolderOrFilePath(201, EtherCATCache);
                 projects[tcPrjPath] = sysman;
             }
             return sysman;
+        }
+
+        /// <summary>The EtherCAT cache that XAE reports for the projects opened from now on (its special file 201).</summary>
+        public string EtherCATCache { get; private set; }
+
+        /// <summary>Builds the EtherCAT cache of a folder of device descriptions in the out folder, as XAE keeps one.</summary>
+        public void UseDescriptions(string esiFolder, string outDir)
+        {
+            Directory.CreateDirectory(outDir);
+            EtherCATCache = Path.Combine(Path.GetFullPath(outDir), "EtherCATCache.xml");
+            EtherCATDevicePool.Instance.SetESIFilesLocation(Path.GetFullPath(esiFolder), EtherCATCache);
         }
 
         public ITcRemoteManager GetTcPrjRemoteManObject(string tcPrjPath) => GetTcPrjSysMan14Object(tcPrjPath) as ITcRemoteManager;
