@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using CalreTra.TcDriveManagerLib;
+using Privalix.TcDriveCommon.Systems;
 
 namespace Examples.DriveManager
 {
@@ -39,11 +40,16 @@ namespace Examples.DriveManager
                     : step[0] == "resistor" ? drive.LoadAndEnableExternalBrakeResistor(step[1], int.Parse(step[2]))
                     : step[0] == "nc" ? axis.SetNcParameters(double.Parse(step[1]), step[2], double.Parse(step[3]))
                     : step[0] == "reset" ? axis.ResetMotor(tcLogic, 0, false) : -1;
-                Console.WriteLine(string.Join(":", step) + " -> " + code + (code == 0 ? "" : " " + drive.GetErrorMessage(code)));
+                Console.WriteLine(string.Join(":", step) + " -> " + code + (code == 0 ? "" : " " + drive.GetErrorMessage(code)) + ", start-up list: "
+                    + (tcLogic.Startuplist.CoEInitCmdList.Count + tcLogic.Startuplist.SoEInitCmdList.Count) + " commands");
             }
             Console.WriteLine("start-up list:");
             foreach (XElement cmd in tcLogic.Startuplist.CoEInitCmdList.Select(c => c.GetXElement()).Concat(tcLogic.Startuplist.SoEInitCmdList.Select(c => c.GetXElement())))
                 Console.WriteLine("  " + cmd.ToString(SaveOptions.DisableFormatting));
+            Console.WriteLine("parameters set:");
+            foreach (CoEDataItem item in tcLogic.GetOfflineParameterlist().OfType<CoEData>().SelectMany(d => d.Items.Count == 0 ? new[] { (CoEDataItem)d } : d.Items.Cast<CoEDataItem>()))
+                if (item.SetValue != null && !item.SetValue.Equals(item.DefaultValue))
+                    Console.WriteLine("  {0:X4}:{1} {2} = {3}", item.Index, item.SubIndex ?? 0, item.Name, item.GetDisplayValue(WhichValue.SetValue));
             Console.WriteLine("process data:");
             foreach (var group in tcLogic.ProcessData.PdoGroups)
                 Console.WriteLine("  " + group.Key + ": " + group.Value);
