@@ -824,7 +824,7 @@ namespace TwinCAT.Measurement.Scope.Control
             {
                 // Only unlocked time markers from the project are listed, ordered by sort priority
                 // and then name.
-                foreach (var timeMarker in ContentStringComparer.OrderBySortPrioAndName(markerContainerContainerBase.GetUnlockedUserUsableMarker().OfType<TimeMarker>()))
+                foreach (var timeMarker in API.Helper.IEnumerableExtension.OrderBySortPrioAndName(markerContainerContainerBase.GetUnlockedUserUsableMarker().OfType<TimeMarker>()))
                 {
                     addTimeMarkerItemToParentItem(updatePosItem, newTimestamp, timeMarker);
                 }
@@ -861,10 +861,10 @@ namespace TwinCAT.Measurement.Scope.Control
                     // between openings.
                     if (onlyUnlocked)
                     {
-                        return ContentStringComparer.OrderBySortPrioAndName(markerContainer.GetUnlockedUserUsableMarker());
+                        return API.Helper.IEnumerableExtension.OrderBySortPrioAndName(markerContainer.GetUnlockedUserUsableMarker());
                     }
 
-                    return ContentStringComparer.OrderBySortPrioAndName(markerContainer.GetUserUsableMarker());
+                    return API.Helper.IEnumerableExtension.OrderBySortPrioAndName(markerContainer.GetUserUsableMarker());
                 }
             }
             return Enumerable.Empty<TimeMarker>();
@@ -956,7 +956,7 @@ namespace TwinCAT.Measurement.Scope.Control
             var markerContainerContainerBase = Chart?.GetMarkerContainerFromProject?.Invoke(false);
             if (markerContainerContainerBase != null)
             {
-                foreach (var timeMarker in ContentStringComparer.OrderBySortPrioAndName(markerContainerContainerBase.GetUserUsableMarker().OfType<TimeMarker>()))
+                foreach (var timeMarker in API.Helper.IEnumerableExtension.OrderBySortPrioAndName(markerContainerContainerBase.GetUserUsableMarker().OfType<TimeMarker>()))
                 {
                     addTimeMarkerItemToParentItem_GotoMarker(gotoPosItem, timeMarker);
                 }

@@ -483,9 +483,9 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             if (this._chartPanel != null)
             {
-                this._chartPanel.TextColor = this.ConvertColor(this.TextColor);
-                this._chartPanel.TextBoxBackColor = this.ConvertColor(this.EditorColor);
-                this._chartPanel.BackColor = this.ConvertColor(this.BackgroundColor);
+                this._chartPanel.TextColor = ConvertColor(this.TextColor);
+                this._chartPanel.TextBoxBackColor = ConvertColor(this.EditorColor);
+                this._chartPanel.BackColor = ConvertColor(this.BackgroundColor);
                 this._chartPanel.GridSplitColor = ConvertColor(this.GridSplitColor);
                 this._chartPanel.HotColor = ConvertColor(this.HotColor);
                 this._chartPanel.SelectedColor = ConvertColor(this.SelectedColor);
@@ -1015,7 +1015,7 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             IAnswer answer = QuestionerManager.Instance[typeof(ScopeProject)].AskQuestion(new Question<SequenceExportLocations>(
                 "Export to",
-                "Channels will be exported as analytics files.\r\nWhere do you want to save the files?", SequenceExportLocations.Default ,"CurveCreatorExport", "", SequenceExportLocations.NewFile));
+                "Channels will be exported as analytics files.\r\nWhere do you want to save the files?", SequenceExportLocations.ProjectPath ,"CurveCreatorExport", "", SequenceExportLocations.CustomPath));
             // Compares the numeric value of the answer with 1 rather than an enum member; only
             // that value keeps the original path, every other answer yields an empty string.
             if ((int)answer.Result == 1)
@@ -1277,7 +1277,7 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             // Legend rows are selectable only while some chart is in channel-select mode. This
             // throws if Project is null; every caller in this class checks for a project first.
-            this.LegendSelectable = this.Project.Any<Chart>(x => x.ActiveMouseMode == MouseModes.ChannelSelect);
+            this.LegendSelectable = this.Project.Any<Chart>(x => x.ActiveMouseMode == MouseModes.SELECT);
         }
         #endregion eventHandler
     }

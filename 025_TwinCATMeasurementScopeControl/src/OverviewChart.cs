@@ -390,7 +390,7 @@ namespace TwinCAT.Measurement.Scope.Control
             // mouse interaction.
             if (isMaster)
             {
-                chartingChartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.PanZoom;
+                chartingChartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.Panning;
                 chartingChartControl.Charts[0].Canvas.UseOverviewRectangle = true;
             }
             else
@@ -412,7 +412,7 @@ namespace TwinCAT.Measurement.Scope.Control
             chartingChartControl.Charts.Clear();
             CreateChartHelper.AddChart(chartingChartControl, GraphicLib, ChartCreateErrorHandler);
             chartingChartControl.Charts[0].Canvas.BackColor = CanvasColor;
-            chartingChartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.PanZoom;
+            chartingChartControl.Charts[0].Canvas.DefaultMouseMode = MouseMode.Panning;
             chartingChartControl.Charts[0].Canvas.UseOverviewRectangle = true;
             chartingChartControl.Charts[0].Canvas.OverviewPanningFinished += Canvas_OverviewPanningFinished;
             // The mouse wheel is off, so the visible range changes only by dragging the rectangle.
@@ -445,7 +445,7 @@ namespace TwinCAT.Measurement.Scope.Control
 
         public void CreateChart()
         {
-            CreateChart(LabelFormatType.timeFormatSubSec);
+            CreateChart(LabelFormatType.TimeSpan);
         }
 
         private static void ChartCreateErrorHandler(Exception ex)
@@ -582,7 +582,7 @@ namespace TwinCAT.Measurement.Scope.Control
                     pres = new MarkerPresenter_SingleAxis(marker);
                 }
                 pres.InsideOverview = true;
-                pres.ChartingMarker.HeaderType = HeaderType.PreText;
+                pres.ChartingMarker.HeaderType = HeaderType.Titel;
                 // Validation is always cancelled, so the header type stays PreText inside the
                 // overview.
                 pres.HeaderTypeValidating += Pres_HeaderTypeValidating;
@@ -689,7 +689,7 @@ namespace TwinCAT.Measurement.Scope.Control
             if (ChartCreated)
             {
                 AttachableMarker marker = tmp.CreateMarker();
-                marker.HeaderType = HeaderType.PreText;
+                marker.HeaderType = HeaderType.Titel;
                 chartingChartControl.Charts[0].XAxes.First().AddAxesMarker(marker);
                 // The cursor needs its parent chart, because RemoveTriggerCursor finds the axis
                 // through ParentChart.

@@ -280,12 +280,12 @@ namespace TwinCAT.Measurement.Scope.Control
                     if (selectionDiff > 0)
                     {
                         // Selection is right to the clicked image
-                        Select(API.Direction.Right, Math.Abs(selectionDiff));
+                        Select(API.Direction.Forward, Math.Abs(selectionDiff));
                     }
                     else if (selectionDiff < 0)
                     {
                         // Selection is left to clicked Image
-                        Select(API.Direction.Left, Math.Abs(selectionDiff));
+                        Select(API.Direction.Reverse, Math.Abs(selectionDiff));
                     }
                 }
             }
@@ -324,7 +324,7 @@ namespace TwinCAT.Measurement.Scope.Control
                 lastSelection = Images.ElementAt(SelectedImage);
             }
 
-            if (selectionDirection == API.Direction.Right)
+            if (selectionDirection == API.Direction.Forward)
             {
                 if (SelectedImage - amount >= 0)
                 {
@@ -340,11 +340,11 @@ namespace TwinCAT.Measurement.Scope.Control
                         // CleanUpLists. Without a handler, the selection moves but no position is
                         // reported.
                         blockedAnimation = true;
-                        SlideImages(this, new SlideEventArgs(API.Direction.Left, Speed.Normal, amount));
+                        SlideImages(this, new SlideEventArgs(API.Direction.Reverse, Speed.Normal, amount));
                     }
                 }
             }
-            else if (selectionDirection == API.Direction.Left)
+            else if (selectionDirection == API.Direction.Reverse)
             {
                 if (SelectedImage + amount < Images.Count)
                 {
@@ -357,7 +357,7 @@ namespace TwinCAT.Measurement.Scope.Control
                     if (SlideImages != null)
                     {
                         blockedAnimation = true;
-                        SlideImages(this, new SlideEventArgs(API.Direction.Right, Speed.Normal, amount));
+                        SlideImages(this, new SlideEventArgs(API.Direction.Forward, Speed.Normal, amount));
                     }
                 }
             }

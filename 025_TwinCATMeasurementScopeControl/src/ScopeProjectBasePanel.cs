@@ -169,7 +169,7 @@ namespace TwinCAT.Measurement.Scope.Control
 
         protected virtual void ScopeProject_MemberContentChanged(object sender, ContentChangedArgs<MeasurementMemberBase> e)
         {
-            foreach (Chart chart in e.Added.OrderedTypeOf<Chart>())
+            foreach (Chart chart in API.Helper.IEnumerableExtension.OrderBySortPrioAndName(e.Added.OfType<Chart>()))
             {
                 AddChartControl(chart);
             }
@@ -683,7 +683,7 @@ namespace TwinCAT.Measurement.Scope.Control
                 // Charts are only suspended and stopped here when the project is already
                 // triggered. startChartsAsync later clears the suspension again and restarts the
                 // auto-start charts.
-                bool triggered = ScopeProject.ScopeState == ScopeViewState.Triggered;
+                bool triggered = ScopeProject.ScopeState == ScopeViewState.AutoStop;
                 // First Add all Elements which are already Positioned in Layoutstring
                 foreach (Chart chart in _scopeProject.GetOrderedSubMember<Chart>())
                 {

@@ -23,7 +23,7 @@ namespace TwinCAT.Measurement.Scope.Control
         /// Extension that creates a chart with the chosen backend and also adds it to the control's
         /// Charts collection.
         /// </summary>
-        internal static Scope2.Charting.ChartingBase.Chart AddChart(this ChartControl chartControl, GraphicLibrary graphicLibrary, Action<Exception> DxErrorHandler, Action<Exception> DxMemoryError) {
+        internal static Scope2.Charting.ChartingBase.Chart AddChart(this ChartControl chartControl, GraphicLibrary graphicLibrary, Action<Exception> DxErrorHandler, Action<Exception> DxMemoryError = null) {
 
             var chart = CreateChart(chartControl, graphicLibrary, DxErrorHandler, DxMemoryError);
             chartControl.Charts.Add(chart);
@@ -31,7 +31,7 @@ namespace TwinCAT.Measurement.Scope.Control
             
         }
 
-        internal static Scope2.Charting.ChartingBase.Chart CreateChart(this ChartControl chartControl, GraphicLibrary graphicLibrary, Action<Exception> DxErrorHandler, Action<Exception> DxMemoryError) {
+        internal static Scope2.Charting.ChartingBase.Chart CreateChart(this ChartControl chartControl, GraphicLibrary graphicLibrary, Action<Exception> DxErrorHandler, Action<Exception> DxMemoryError = null) {
 
             Scope2.Charting.ChartingBase.Chart result = null;
             // GDI and DirectX are matched explicitly; any other library value falls through to the

@@ -193,7 +193,7 @@ namespace TwinCAT.Measurement.Scope.Control {
 						var sequencePath = FindFolderPath(ProjectDirectory);
 						if (Directory.Exists(sequencePath)) {
 							foreach(var sequence in Sequences) {
-								sequence.ExportOptions = SequenceExportOptions.Local;
+								sequence.ExportOptions = SequenceExportOptions.None;
 								var data = new IotFileSequenceData();
 								var alyPath = sequence.NewDataAlyFilePath(sequencePath);
 								if (sequence.ExportToAlyFile(alyPath, 10000u)) {
@@ -225,7 +225,7 @@ namespace TwinCAT.Measurement.Scope.Control {
 
 					if (Sequences.OfType<IotFileSequence>().Any() && Directory.Exists(FolderPath)) {
 						foreach(var sequence in Sequences.OfType<IotFileSequence>()) {
-							sequence.ExportOptions = Scope.API.SequenceExportOptions.Local;
+							sequence.ExportOptions = Scope.API.SequenceExportOptions.None;
 							var data = new IotFileSequenceData();
 							sequence.DataFilePath = FolderPath;
 							sequence.LocalData = true;

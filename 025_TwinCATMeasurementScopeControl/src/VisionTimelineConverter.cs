@@ -8,6 +8,7 @@ namespace TwinCAT.Measurement.Scope.Control
     using TwinCAT.Measurement.Scope;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Scope2.Tools;
+    using TwinCAT.Scope2.Communications;
 
     /// <summary>
     /// Class TimeConverter.
@@ -303,52 +304,52 @@ namespace TwinCAT.Measurement.Scope.Control
 
                         if (param.Equals("Start"))
                         {
-                            return ((buttons & ButtonsEnabled.START) == ButtonsEnabled.START) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.RunButton) == ButtonsEnabled.RunButton) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("Pause"))
                         {
-                            return ((buttons & ButtonsEnabled.PAUSE) == ButtonsEnabled.PAUSE) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.PauseButton) == ButtonsEnabled.PauseButton) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("BigBack"))
                         {
-                            return ((buttons & ButtonsEnabled.BIGBACKWARD) == ButtonsEnabled.BIGBACKWARD) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.ScrollBackBig) == ButtonsEnabled.ScrollBackBig) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("Back"))
                         {
-                            return ((buttons & ButtonsEnabled.BACKWARD) == ButtonsEnabled.BACKWARD) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.ScrollBackSmall) == ButtonsEnabled.ScrollBackSmall) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("Next"))
                         {
-                            return ((buttons & ButtonsEnabled.FORWARD) == ButtonsEnabled.FORWARD) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.ScrollForwardSmall) == ButtonsEnabled.ScrollForwardSmall) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("BigNext"))
                         {
-                            return ((buttons & ButtonsEnabled.BIGFORWARD) == ButtonsEnabled.BIGFORWARD) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.ScrollForwardBig) == ButtonsEnabled.ScrollForwardBig) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("Position"))
                         {
-                            return ((buttons & ButtonsEnabled.POSITION) == ButtonsEnabled.POSITION) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.PositionTextBox) == ButtonsEnabled.PositionTextBox) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("Timeline"))
                         {
-                            return ((buttons & ButtonsEnabled.TIMELINE) == ButtonsEnabled.TIMELINE) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.TimelineButton) == ButtonsEnabled.TimelineButton) ? fullAlpha : lowAlpha;
                         }
                         else if (param.Equals("CopyClipboard"))
                         {
-                            return ((buttons & ButtonsEnabled.COPYCLIPBOARD) == ButtonsEnabled.COPYCLIPBOARD) ? fullAlpha : lowAlpha;
+                            return ((buttons & ButtonsEnabled.CopyToClipboard) == ButtonsEnabled.CopyToClipboard) ? fullAlpha : lowAlpha;
                         }
                     }
                     else if (targetType == typeof(bool) || targetType == typeof(object))
                     {
                         // NONE and ALL short-circuit the bool result before the name is looked at,
                         // so even an unknown name gives false or true in those cases.
-                        if (buttons == ButtonsEnabled.NONE)
+                        if (buttons == ButtonsEnabled.None)
                         {
                             return false;
                         }
 
 
-                        if (buttons == ButtonsEnabled.ALL)
+                        if (buttons == ButtonsEnabled.All)
                         {
                             return true;
                         }
@@ -356,39 +357,39 @@ namespace TwinCAT.Measurement.Scope.Control
 
                         if (param.Equals("Start"))
                         {
-                            return (buttons & ButtonsEnabled.START) == ButtonsEnabled.START;
+                            return (buttons & ButtonsEnabled.RunButton) == ButtonsEnabled.RunButton;
                         }
                         else if (param.Equals("Pause"))
                         {
-                            return (buttons & ButtonsEnabled.PAUSE) == ButtonsEnabled.PAUSE;
+                            return (buttons & ButtonsEnabled.PauseButton) == ButtonsEnabled.PauseButton;
                         }
                         else if (param.Equals("BigBack"))
                         {
-                            return (buttons & ButtonsEnabled.BIGBACKWARD) == ButtonsEnabled.BIGBACKWARD;
+                            return (buttons & ButtonsEnabled.ScrollBackBig) == ButtonsEnabled.ScrollBackBig;
                         }
                         else if (param.Equals("Back"))
                         {
-                            return (buttons & ButtonsEnabled.BACKWARD) == ButtonsEnabled.BACKWARD;
+                            return (buttons & ButtonsEnabled.ScrollBackSmall) == ButtonsEnabled.ScrollBackSmall;
                         }
                         else if (param.Equals("Next"))
                         {
-                            return (buttons & ButtonsEnabled.FORWARD) == ButtonsEnabled.FORWARD;
+                            return (buttons & ButtonsEnabled.ScrollForwardSmall) == ButtonsEnabled.ScrollForwardSmall;
                         }
                         else if (param.Equals("BigNext"))
                         {
-                            return (buttons & ButtonsEnabled.BIGFORWARD) == ButtonsEnabled.BIGFORWARD;
+                            return (buttons & ButtonsEnabled.ScrollForwardBig) == ButtonsEnabled.ScrollForwardBig;
                         }
                         else if (param.Equals("Position"))
                         {
-                            return (buttons & ButtonsEnabled.POSITION) == ButtonsEnabled.POSITION;
+                            return (buttons & ButtonsEnabled.PositionTextBox) == ButtonsEnabled.PositionTextBox;
                         }
                         else if (param.Equals("Timeline"))
                         {
-                            return ((buttons & ButtonsEnabled.TIMELINE) == ButtonsEnabled.TIMELINE);
+                            return ((buttons & ButtonsEnabled.TimelineButton) == ButtonsEnabled.TimelineButton);
                         }
                         else if (param.Equals("CopyClipboard"))
                         {
-                            return ((buttons & ButtonsEnabled.COPYCLIPBOARD) == ButtonsEnabled.COPYCLIPBOARD);
+                            return ((buttons & ButtonsEnabled.CopyToClipboard) == ButtonsEnabled.CopyToClipboard);
                         }
                     }
                 }

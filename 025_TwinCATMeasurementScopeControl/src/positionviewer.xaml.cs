@@ -46,15 +46,15 @@ namespace TwinCAT.Measurement.Scope.Control
                     // played to the left.
                     switch (e.direction) // go in the other direction when view mode is inverted
                     {
-                        case API.Direction.Left: SlideToRight(e.speed, e.amount);break;
-                        case API.Direction.Right: SlideToLeft(e.speed, e.amount);break;
+                        case API.Direction.Reverse: SlideToRight(e.speed, e.amount);break;
+                        case API.Direction.Forward: SlideToLeft(e.speed, e.amount);break;
                     }
                 }
                 else
                     switch (e.direction)
                     {
-                        case API.Direction.Left: SlideToLeft(e.speed, e.amount); break;
-                        case API.Direction.Right: SlideToRight(e.speed, e.amount); break;
+                        case API.Direction.Reverse: SlideToLeft(e.speed, e.amount); break;
+                        case API.Direction.Forward: SlideToRight(e.speed, e.amount); break;
                     }
             }
         }

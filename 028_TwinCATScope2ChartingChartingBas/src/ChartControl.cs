@@ -305,6 +305,17 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         }
 
         /// <summary>
+        /// The control as drawn on screen, in a bitmap of its size at the given resolution.
+        /// </summary>
+        public Bitmap ToBitmap(double xDpi, double yDpi)
+        {
+            Bitmap bitmap = new Bitmap(Math.Max(1, Width), Math.Max(1, Height));
+            bitmap.SetResolution((float)xDpi, (float)yDpi);
+            DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+            return bitmap;
+        }
+
+        /// <summary>
         /// Measures the charts, lines their canvases up and gives each its region.
         /// </summary>
         private void LayoutAll()

@@ -107,7 +107,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase {
 	/// Offset here is separate from Interactions.Offset. The two enums have different values.
 	/// </summary>
 	public enum Transformations { 
-		None, Curve, Offset 
+		None, Curve, Offset, Height
 	}
 
 	#endregion
@@ -166,7 +166,12 @@ namespace TwinCAT.Scope2.Charting.ChartingBase {
 		/// <summary>
 		/// In the case continuing a transformation, previous settings may stay
 		/// </summary>
-		ContinueTransform
+		ContinueTransform,
+		/// <summary>
+		/// Moves, cuts and extends of a selection, and the modifications of a fusion graph.
+		/// </summary>
+		Up, Down, Left, Right, Cut, Extend,
+		ModifyShiftPhase, ModifyShiftSelection, ModifyPhase, ModifyPulse, ModifySelection, ModifyAddOffset, ModifyFillAmplitude
 	};
 
 	#endregion

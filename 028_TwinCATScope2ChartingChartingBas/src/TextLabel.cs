@@ -205,6 +205,20 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             MeasureText();
         }
 
+        /// <summary>
+        /// When the label offers its text as tool tip: never, when the text is cut, or always.
+        /// </summary>
+        public ShowToolTip UseToolTip { get; set; } = ShowToolTip.Invisible;
+
+        public override TooltipInformation GetToolTipText(Point location)
+        {
+            bool show = UseToolTip == ShowToolTip.AlwaysVisible
+                || (UseToolTip == ShowToolTip.VisibleIfSpaceToSmall && PreferredSize.Width > ClientRectangle.Width);
+            if (show && Visible && text.Length > 0 && ClientRectangle.Contains(location))
+                return new TooltipInformation(text, location);
+            return base.GetToolTipText(location);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);

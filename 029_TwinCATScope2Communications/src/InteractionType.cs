@@ -12,7 +12,10 @@ namespace TwinCAT.Scope2.Communications
         Offset,
         MoveSelectionStart,
         MoveSelectionEnd,
-        ContinueTransform
+        ContinueTransform,
+        Cut,
+        Extend,
+        Enhanced
     }
 
     /// <summary>

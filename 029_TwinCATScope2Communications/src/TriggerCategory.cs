@@ -15,5 +15,6 @@ namespace TwinCAT.Scope2.Communications
         Text = 7,
         AeTapeMonitoring = 8,
         Graph = 9,
+        TCatScopeView = 10,
     }
 }

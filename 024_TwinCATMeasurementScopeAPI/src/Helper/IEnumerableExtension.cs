@@ -4,12 +4,12 @@ using TcBase = TwinCAT.Measurement.ProjectBase;
 
 namespace TwinCAT.Measurement.Scope.API.Helper
 {
-    internal static class IEnumerableExtension
+    public static class IEnumerableExtension
     {
         /// <summary>
         /// The members in the order they are shown: by sort priority, then by name.
         /// </summary>
-        internal static IEnumerable<T> OrderBySortPrioAndName<T>(this IEnumerable<T> members) where T : TcBase.MeasurementMemberBase
+        public static IEnumerable<T> OrderBySortPrioAndName<T>(this IEnumerable<T> members) where T : TcBase.MeasurementMemberBase
         {
             return members.OrderBy(x => x.SortPriority).ThenBy(x => x.Name, System.StringComparer.CurrentCulture);
         }

@@ -34,7 +34,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 if (_showName != value)
                 {
-                    Change(nameof(ShowName), _showName, value, v => { RaisePropertyChanging(nameof(ShowName)); _showName = v; RaisePropertyChanged(nameof(ShowName), true); });
+                    Change(nameof(ShowName), _showName, value, v => { RaisePropertyChanging(nameof(ShowName)); _showName = v; RaisePropertyChanged(nameof(ShowName), true); ShowNameChanged?.Invoke(this, System.EventArgs.Empty); });
                 }
             }
         }
@@ -74,10 +74,29 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 if (_stackedAxes != value)
                 {
-                    Change(nameof(StackedAxes), _stackedAxes, value, v => { RaisePropertyChanging(nameof(StackedAxes)); _stackedAxes = v; RaisePropertyChanged(nameof(StackedAxes), true); });
+                    Change(nameof(StackedAxes), _stackedAxes, value, v => { RaisePropertyChanging(nameof(StackedAxes)); _stackedAxes = v; RaisePropertyChanged(nameof(StackedAxes), true); StackedAxesChanged?.Invoke(this, System.EventArgs.Empty); });
                 }
             }
         }
+
+        private float _gradientBackground = 1f;
+
+        /// <summary>
+        /// Share of the back colour in the background shade (0..1); 1 draws a plain background.
+        /// </summary>
+        public float GradientBackground
+        {
+            get { return _gradientBackground; }
+            set
+            {
+                if (_gradientBackground != value)
+                {
+                    Change(nameof(GradientBackground), _gradientBackground, value, v => { RaisePropertyChanging(nameof(GradientBackground)); _gradientBackground = v; RaisePropertyChanged(nameof(GradientBackground), true); GradientBackgroundChanged?.Invoke(this, System.EventArgs.Empty); });
+                }
+            }
+        }
+
+        public event System.EventHandler ShowNameChanged, StackedAxesChanged, GradientBackgroundChanged;
 
         /// <summary>
         /// Which of the style's properties the chart offers.
@@ -92,6 +111,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 _showName = source._showName;
                 _toolTipEnabled = source._toolTipEnabled;
                 _stackedAxes = source._stackedAxes;
+                _gradientBackground = source._gradientBackground;
             }
         }
     }

@@ -35,6 +35,21 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 sequence.RefreshData();
             }
+            RefreshData?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler RefreshData;
+
+        /// <summary>
+        /// The samples of the sequence that fit in the layer, when the chart gives the layer's length.
+        /// </summary>
+        public int SampleCount(Sequence sequence)
+        {
+            var args = new LayerLengthArgs();
+            GetLayerLength?.Invoke(this, args);
+            if (!args.UseLayerLength || sequence.SampleTime == 0)
+                return sequence.SampleCount;
+            return (int)Math.Min(sequence.SampleCount, args.LayerLength / sequence.SampleTime + 1);
         }
     }
 }

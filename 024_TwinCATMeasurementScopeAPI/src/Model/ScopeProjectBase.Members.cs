@@ -240,9 +240,17 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     _Layout = value;
                     RaisePropertyChanged(nameof(Layout), true);
+                    LayoutChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
+
+        public event EventHandler LayoutChanged;
+
+        /// <summary>
+        /// Asks the view to let the user choose a folder.
+        /// </summary>
+        public event EventHandler<DirectoryDiagArgs> SelectDictionary;
 
         /// <summary>
         /// Asks the view to write its current layout into <see cref="Layout"/>.

@@ -1191,7 +1191,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 			return this.Data.Count;
 		}
 
-		public virtual void Import(SequenceDataSource export, bool loadSampleTimeFromFile)
+		public virtual void Import(SequenceDataSource export, bool loadSampleTimeFromFile = true)
 		{
 			if (export is RefAcquisitionSequenceData)
 			{

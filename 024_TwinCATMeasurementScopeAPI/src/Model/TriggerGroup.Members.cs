@@ -74,6 +74,22 @@ namespace TwinCAT.Measurement.Scope.API.Model
         }
 
         /// <summary>
+        /// The releases of the group from start to end, both included.
+        /// </summary>
+        public IEnumerable<TriggerReleaseInfo> GetReleaseInfoRange(long start, long end)
+        {
+            return GetTriggerReleaseInfos().Where(x => x.ReleaseTime >= start && x.ReleaseTime <= end);
+        }
+
+        /// <summary>
+        /// Tells the views to take the highlight off every release.
+        /// </summary>
+        public void RaiseDehighlightAllTriggerInfos()
+        {
+            DehighlightAllTriggerInfos?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Removes the releases outside the time range.
         /// </summary>
         internal void TrimmTriggerRealesInfos(long start, long end)

@@ -102,7 +102,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         /// </summary>
         public static readonly DependencyProperty LayerLicenseStateProperty =
             DependencyProperty.Register("LayerLicenseState", typeof(LayerLicenseState), typeof(TimeStampChooser),
-                SetDefaultFrameworkPropertyMetadata(LayerLicenseState.Valid));
+                SetDefaultFrameworkPropertyMetadata(LayerLicenseState.Full));
 
         /// <summary>
         /// Shared metadata factory: two-way binding by default, with the source updated on every

@@ -245,8 +245,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if ((mainGraph != null) && (mainGraph != graph))
             {
-                if (mainGraph.SeriesType == SeriesTypes.HistogramBar ||
-                    mainGraph.SeriesType == SeriesTypes.RangeBar)
+                if (mainGraph.SeriesType == SeriesTypes.Bar ||
+                    mainGraph.SeriesType == SeriesTypes.Bar_Horizontal)
                 {
                     return IndexScaling.Offset - IndexScaling.ScaleFactor / 2;
                 }

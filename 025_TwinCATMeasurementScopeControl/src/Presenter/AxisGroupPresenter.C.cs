@@ -79,7 +79,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             get
             {
-                return CanUseSequenceChartLayer && this.GetCurrentLayerLicense?.Invoke() == LayerLicenseState.Valid;
+                return CanUseSequenceChartLayer && this.GetCurrentLayerLicense?.Invoke() == LayerLicenseState.Full;
             }
         }
 
@@ -308,9 +308,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // Image markers and other markers use different visible header types; in both
                 // cases the header is hidden when the title is not shown.
                 if (markerPresenter.Marker is ImageMarker)
-                    markerPresenter.ChartingMarker.HeaderType = IsMarkerTitleVisible(markerPresenter) ? HeaderType.ImageMarker : HeaderType.None;
+                    markerPresenter.ChartingMarker.HeaderType = IsMarkerTitleVisible(markerPresenter) ? HeaderType.Picture : HeaderType.None;
                 else
-                    markerPresenter.ChartingMarker.HeaderType = IsMarkerTitleVisible(markerPresenter) ? HeaderType.Cursor : HeaderType.None;
+                    markerPresenter.ChartingMarker.HeaderType = IsMarkerTitleVisible(markerPresenter) ? HeaderType.Titel : HeaderType.None;
             }
 
         }
@@ -324,7 +324,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (!MarkerHeaderVisible)
                 return false;
 
-            if (markerPresenter?.Marker != null && markerPresenter.Marker.ShowTitle == ShowTitleFrom.Off)
+            if (markerPresenter?.Marker != null && markerPresenter.Marker.ShowTitle == ShowTitleFrom.None)
                 return false;
 
             return true;
@@ -338,7 +338,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             return markerPresenter.Marker != null
                 && !AxisGroup.Contains(markerPresenter.Marker, true)
-                && markerPresenter.IndeedOrientation == CursorAlignment.XAxis;
+                && markerPresenter.IndeedOrientation == CursorAlignment.Vertical;
         }
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 // The title shows only when the group does not turn it off and the presenter
                 // allows titles; CanShowTitle starts false.
-                bool showTitle = AxisGroup.ShowTitle != UseTitleFrom.Off && CanShowTitle;
+                bool showTitle = AxisGroup.ShowTitle != UseTitleFrom.False && CanShowTitle;
                 Chart.TitelLabel.ShowText = showTitle;
                 Chart.TitelLabel.Visible = showTitle;
                 Chart.TitelLabel.Enabled = showTitle;

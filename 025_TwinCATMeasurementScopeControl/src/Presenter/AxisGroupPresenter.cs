@@ -213,12 +213,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             foreach (AxisPresenter axisPresenter in AxisPresenter)
             {
-                if (axisPresenter.Axis.Orientation == AxisOrientation.Y && markerPresenter.IndeedOrientation == CursorAlignment.YAxis)
+                if (axisPresenter.Axis.Orientation == AxisOrientation.Y && markerPresenter.IndeedOrientation == CursorAlignment.Horizontal)
                 {
                     return axisPresenter.GetDisplayRange();
                 }
 
-                if (axisPresenter.Axis.Orientation == AxisOrientation.X && markerPresenter.IndeedOrientation == CursorAlignment.XAxis)
+                if (axisPresenter.Axis.Orientation == AxisOrientation.X && markerPresenter.IndeedOrientation == CursorAlignment.Vertical)
                 {
                     return axisPresenter.GetDisplayRange();
                 }
@@ -235,13 +235,13 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             foreach (AxisPresenter axisPresenter in AxisPresenter)
             {
                 if (axisPresenter.Axis.Orientation == AxisOrientation.Y
-                    && marker.Orientation == CursorAlignment.YAxis)
+                    && marker.Orientation == CursorAlignment.Horizontal)
                 {
                     return axisPresenter.Axis is API.Model.TimeAxis;
                 }
 
                 if (axisPresenter.Axis.Orientation == AxisOrientation.X
-                    && marker.Orientation == CursorAlignment.XAxis)
+                    && marker.Orientation == CursorAlignment.Vertical)
                 {
                     return axisPresenter.Axis is API.Model.TimeAxis;
                 }
@@ -255,12 +255,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             foreach (AxisPresenter axisPresenter in this.AxisPresenter)
             {
                 if (axisPresenter.Axis.Orientation == AxisOrientation.Y
-                    && markerConnector.IndeedOrientation == CursorAlignment.YAxis)
+                    && markerConnector.IndeedOrientation == CursorAlignment.Horizontal)
                 {
                     axisPresenter.AddChartingMarker(markerConnector.ChartingMarker);
                 }
                 else if (axisPresenter.Axis.Orientation == AxisOrientation.X
-                    && markerConnector.IndeedOrientation == CursorAlignment.XAxis)
+                    && markerConnector.IndeedOrientation == CursorAlignment.Vertical)
                 {
                     axisPresenter.AddChartingMarker(markerConnector.ChartingMarker);
                 }
@@ -374,12 +374,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             foreach (AxisPresenter axisPresenter in this.AxisPresenter)
             {
                 if (axisPresenter.Axis.Orientation == AxisOrientation.Y
-                    && markerConnector.IndeedOrientation == CursorAlignment.YAxis)
+                    && markerConnector.IndeedOrientation == CursorAlignment.Horizontal)
                 {
                     axisPresenter.RemoveChartingMarker(markerConnector.ChartingMarker);
                 }
                 else if (axisPresenter.Axis.Orientation == AxisOrientation.X
-                    && markerConnector.IndeedOrientation == CursorAlignment.XAxis)
+                    && markerConnector.IndeedOrientation == CursorAlignment.Vertical)
                 {
                     axisPresenter.RemoveChartingMarker(markerConnector.ChartingMarker);
                 }
@@ -738,8 +738,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 {
                     // A marker is repositioned only for an axis of its own orientation, the same
                     // rule used when attaching it.
-                    if ((axisConnector.Axis.Orientation == AxisOrientation.Y && commentConnector.IndeedOrientation == CursorAlignment.YAxis)
-                        || (axisConnector.Axis.Orientation == AxisOrientation.X && commentConnector.IndeedOrientation == CursorAlignment.XAxis))
+                    if ((axisConnector.Axis.Orientation == AxisOrientation.Y && commentConnector.IndeedOrientation == CursorAlignment.Horizontal)
+                        || (axisConnector.Axis.Orientation == AxisOrientation.X && commentConnector.IndeedOrientation == CursorAlignment.Vertical))
                     {
                         commentConnector.RefreshChartingMarkerPosition(e);
                     }
@@ -832,7 +832,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             // Unlike OnDisplayWidthChanged, this also covers Configuring. Each time axis is reset
             // to start at 0 and span DisplayWidth.
-            if (AxisGroup.ScopeState == ScopeViewState.Offline || AxisGroup.ScopeState == ScopeViewState.Configuring)
+            if (AxisGroup.ScopeState == ScopeViewState.Offline || AxisGroup.ScopeState == ScopeViewState.Config)
             {
                 foreach (AxisPresenter_TimeAxis ac in this.AxisPresenter.Where(x => x.Axis is API.Model.TimeAxis))
                 {

@@ -175,7 +175,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 chart.XAxes.Add(xAxis);
                 SetXAxisSettings();
                 xAxis.TitleLabel.Text = channel.Name;
-                xAxis.TitleLabel.UseToolTip = ShowToolTip.TwoRows;
+                xAxis.TitleLabel.UseToolTip = ShowToolTip.VisibleIfSpaceToSmall;
                 Axis yAxis = CreateYAxis(chart);
                 cpsb = new ChannelPresenter_SingleBar(channel, displayWidth, resolution, chart);
 
@@ -364,7 +364,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     e.higherChart.XAxes.Add(xAxis);
                     SetXAxisSettings();
                     xAxis.TitleLabel.Text = cpsb.Channel.Name;
-                    xAxis.TitleLabel.UseToolTip = ShowToolTip.TwoRows;
+                    xAxis.TitleLabel.UseToolTip = ShowToolTip.VisibleIfSpaceToSmall;
                     Axis yAxis = CreateYAxis(e.higherChart);
 
                     foreach (var graph in cpsb.GetGraphs())

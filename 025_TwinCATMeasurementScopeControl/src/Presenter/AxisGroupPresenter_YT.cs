@@ -58,7 +58,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // has an acquisition, so the layer keeps whatever graph it had.
             TypeCode xSourceDataType = TypeCode.Empty;
             TypeCode ySourceDataType = TypeCode.Empty;
-            var dataCollecotorChannel = updatePresenter.RefDataCollector.FirstOrDefault(x => x.Acquisition != null);
+            var dataCollecotorChannel = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Acquisition != null);
             if (dataCollecotorChannel != null)
             {
                 // The x source is always typed as long because the x axis of a YT chart is a time

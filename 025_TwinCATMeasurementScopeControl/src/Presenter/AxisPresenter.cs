@@ -333,7 +333,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 this.UpdateAxisTitle(axis);
                 // The manual range is pushed only in Manual scaling mode, so other modes keep the
                 // chart's own range.
-                if (this.Axis.ScalingMode == ScaleModes.Manual)
+                if (this.Axis.ScalingMode == ScaleModes.MinMax)
                 {
                     axis.ManualRange = new ValueRange(this.Axis.ManualMin, this.Axis.ManualMax);
                 }
@@ -352,7 +352,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (this.Style != null)
             {
-                if (this.Style.ShowName != UseTitleFrom.None)
+                if (this.Style.ShowName != UseTitleFrom.False)
                 {
                     yield return this.Axis.ActualTitle ?? string.Empty;
                 }
@@ -372,7 +372,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             // This must match GetTitleParts, so the label is hidden exactly when the title would
             // be empty; it requires Style to be non-null.
-            return this.Style.ShowName != UseTitleFrom.None || (this.Style.ShowUnit != UseUnitFrom.None && !(string.IsNullOrEmpty(this.Axis.ActualUnit)));
+            return this.Style.ShowName != UseTitleFrom.False || (this.Style.ShowUnit != UseUnitFrom.None && !(string.IsNullOrEmpty(this.Axis.ActualUnit)));
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 ChartingAxis.MinDecimalPlaces = (int)this.Style.Precision;
                 // Subgrid
                 ChartingAxis.SubGrid.Visible = this.Style.SubGrid;
-                ChartingAxis.BaseTicks = (double)this.Style.GridDivisions;
+                ChartingAxis.BaseTicks = (int)this.Style.GridDivisions;
                 ChartingAxis.SubGrid.SubDivisions = (int)this.Style.SubGridDivisions;
                 UpdateLabelFormatType(ChartingAxis);
             }
@@ -448,7 +448,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     case "ManualMin":
                         // Manual min/max edits are ignored outside Manual mode so they do not
                         // override autoscale or other scaling.
-                        if (this.Axis.ScalingMode != ScaleModes.Manual)
+                        if (this.Axis.ScalingMode != ScaleModes.MinMax)
                         {
                             return;
                         }
@@ -504,7 +504,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         ChartingAxis.SubGrid.Visible = this.Style.SubGrid;
                         break;
                     case "GridDivisions":
-                        ChartingAxis.BaseTicks = (double)this.Style.GridDivisions;
+                        ChartingAxis.BaseTicks = (int)this.Style.GridDivisions;
                         break;
                     case "SubGridDivisions":
                         ChartingAxis.SubGrid.SubDivisions = (int)this.Style.SubGridDivisions;
@@ -606,11 +606,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // With no style, scientific notation is the default.
                 if (this.Style == null || this.Style.UseScientificNotation)
                 {
-                    chartingAxis.LabelFormatType = TwinCAT.Scope2.Charting.ChartingBase.LabelFormatType.ScientificNotation;
+                    chartingAxis.LabelFormatType = TwinCAT.Scope2.Charting.ChartingBase.LabelFormatType.NumericLarge;
                 }
                 else
                 {
-                    chartingAxis.LabelFormatType = TwinCAT.Scope2.Charting.ChartingBase.LabelFormatType.TIMECFGFORMAT;
+                    chartingAxis.LabelFormatType = TwinCAT.Scope2.Charting.ChartingBase.LabelFormatType.NumericNonScientific;
                 }
             }
         }
@@ -743,7 +743,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // These properties carry no display settings, so they are filtered out before the
             // style switch.
             if (e.PropertyName == nameof(Axis.UnsavedChanges) || e.PropertyName == nameof(Axis.ProjectState) ||
-                e.PropertyName == nameof(Axis.AxisValueMin) || e.PropertyName == nameof(Axis.AxisValueMax))
+                e.PropertyName == nameof(Axis.ManualMin) || e.PropertyName == nameof(Axis.ManualMax))
             {
                 // This will be fully handled in the MinMaxRangeAxis Model Item itself
                 return;

@@ -139,14 +139,14 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // colour here.
                 AxisView.SubGridColor = Style.GridColor;
                 AxisView.LabelPrecision = Style.Precision;
-                AxisView.LabelFormat = (Style.UseScientificNotation) ? LabelFormat.Scientific : LabelFormat.General;
+                AxisView.LabelFormat = (Style.UseScientificNotation) ? 1 : 0;
                 AxisView.Divisions = Style.GridDivisions;
                 AxisView.SubDivisions = Style.SubGridDivisions;
                 // Grid is cast to bool, so a null Grid value would throw here.
                 AxisView.ShowGrid = (bool)Style.Grid;
                 AxisView.ShowSubGrid = Style.SubGrid;
                 AxisView.TitleColor = Style.SelectedColor;
-                AxisView.ShowTitle = (Style.ShowName != AppearanceOfName.DoNotShow);
+                AxisView.ShowTitle = (Style.ShowName != API.UseTitleFrom.False);
                 // Reads AxisModel without a null check; this runs only with a non-null Style,
                 // which in practice comes from a model's sub-members.
                 AxisView.Title = AxisModel.ActualTitle;
@@ -173,18 +173,18 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // member; any unlisted value falls back to Auto.
                 switch (AxisModel.ScalingMode)
                 {
-                    case TwinCAT.Scope2.Communications.ScaleModes.Auto:
-                        AxisView.ScaleMode = API.Control.ScaleModes.Auto; break;
-                    case TwinCAT.Scope2.Communications.ScaleModes.AutoZero:
-                        AxisView.ScaleMode = API.Control.ScaleModes.AutoZero; break;
-                    case TwinCAT.Scope2.Communications.ScaleModes.Manual:
-                        AxisView.ScaleMode = API.Control.ScaleModes.Manual; break;
-                    case TwinCAT.Scope2.Communications.ScaleModes.AspectRatio:
-                        AxisView.ScaleMode = API.Control.ScaleModes.AspectRatio; break;
-                    case TwinCAT.Scope2.Communications.ScaleModes.Fixed:
-                        AxisView.ScaleMode = API.Control.ScaleModes.Fixed; break;
+                    case TwinCAT.Scope2.Communications.ScaleModes.AutoGrowNShrink:
+                        AxisView.ScaleMode = (int)TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.AutoGrowNShrink; break;
+                    case TwinCAT.Scope2.Communications.ScaleModes.ZeroAutoGrowNShrink:
+                        AxisView.ScaleMode = (int)TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.ZeroAutoGrowNShrink; break;
+                    case TwinCAT.Scope2.Communications.ScaleModes.MinMax:
+                        AxisView.ScaleMode = (int)TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMax; break;
+                    case TwinCAT.Scope2.Communications.ScaleModes.SynchronizeXY:
+                        AxisView.ScaleMode = (int)TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.SynchronizeXY; break;
+                    case TwinCAT.Scope2.Communications.ScaleModes.MinMaxAbs:
+                        AxisView.ScaleMode = (int)TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMaxAbs; break;
                     default:
-                        AxisView.ScaleMode = API.Control.ScaleModes.Auto; break;
+                        AxisView.ScaleMode = (int)TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.AutoGrowNShrink; break;
                 }
             }
         }

@@ -76,7 +76,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             Invoke(new MethodInvoker(() => {
                 if (Axis != null && ChartingAxis != null)
                 {
-                    if (Axis.ScalingMode == ScaleModes.Manual || !CanAutoscale)
+                    if (Axis.ScalingMode == ScaleModes.MinMax || !CanAutoscale)
                     {
                         ChartingAxis.Autoscale = false;
                         ChartingAxis.ManualRange = new ValueRange(Axis.ManualMin, Axis.ManualMax);
@@ -101,15 +101,15 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 switch (Axis.ScalingMode)
                 {
-                    case ScaleModes.AutoMax:
-                    case ScaleModes.AutoMin:
-                    case ScaleModes.PeriodMax:
-                    case ScaleModes.PeriodMin:
-                    case ScaleModes.PeriodMinMin:
+                    case ScaleModes.AutoGrowOnly:
+                    case ScaleModes.AutoGrowNShrink:
+                    case ScaleModes.MinMaxGrowOnly:
+                    case ScaleModes.ZeroAutoGrowNShrink:
+                    case ScaleModes.ZeroAutoGrowOnly:
                         ChartingAxis.Autoscale = true;
                         break;
 
-                    case ScaleModes.Manual:
+                    case ScaleModes.MinMax:
                         // Scaling mode was set to manually. Therefore propagate min/max to chart
                         ChartingAxis.Autoscale = false;
                         ChartingAxis.ManualRange = new ValueRange(Axis.ManualMin, Axis.ManualMax);
@@ -136,7 +136,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             axis.DragOver += Axis_DragOver;
             // The chart's own scale mode is always Manual for an index axis, and autoscaling is
             // controlled only through the Autoscale flag.
-            axis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.Manual;
+            axis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMax;
         }
 
         /// <summary>
@@ -149,18 +149,18 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (ChartingAxis != null && Axis != null && CanAutoscale)
             {
                 base.UpdateAxis();
-                ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.Manual;
+                ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMax;
                 switch (Axis.ScalingMode)
                 {
-                    case ScaleModes.AutoMax:
-                    case ScaleModes.AutoMin:
-                    case ScaleModes.PeriodMax:
-                    case ScaleModes.PeriodMin:
-                    case ScaleModes.PeriodMinMin:
+                    case ScaleModes.AutoGrowOnly:
+                    case ScaleModes.AutoGrowNShrink:
+                    case ScaleModes.MinMaxGrowOnly:
+                    case ScaleModes.ZeroAutoGrowNShrink:
+                    case ScaleModes.ZeroAutoGrowOnly:
                         ChartingAxis.Autoscale = true;
                         break;
 
-                    case ScaleModes.Manual:
+                    case ScaleModes.MinMax:
                         ChartingAxis.Autoscale = false;
                         break;
                 }

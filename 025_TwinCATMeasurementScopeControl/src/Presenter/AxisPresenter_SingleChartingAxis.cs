@@ -110,7 +110,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         internal override void SetDefaultScaling()
         {
             Invoke(new MethodInvoker(() => {
-                if (Axis.ScalingMode == ScaleModes.Manual)
+                if (Axis.ScalingMode == ScaleModes.MinMax)
                 {
                     ChartingAxis.Autoscale = false;
                     ChartingAxis.ManualRange = new ValueRange(Axis.ManualMin, Axis.ManualMax);

@@ -42,7 +42,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             }
             base.AddChartingAxis(axis);
             // Time axes are never autoscaled. Their range is set from outside.
-            axis.ScaleMode = ScaleModes.Manual;
+            axis.ScaleMode = ScaleModes.MinMax;
             axis.Autoscale = false;
         }
 
@@ -90,9 +90,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 TimeAxis tAxis = Axis as TimeAxis;
                 if (tAxis != null)
                 {
-                    if (tAxis.ShowAbsoluteTimes != TimesAbsoluteTypes.Off)
+                    if (tAxis.ShowAbsoluteTimes != TimesAbsoluteTypes.None)
                     {
-                        if (tAxis.ScopeState >= MemberState.Playing) // after configuration use absolute axis
+                        if (tAxis.ScopeState >= ScopeViewState.Running) // after configuration use absolute axis
                         {
                             chartingAxis.LabelFormatType = LabelFormatType.DateTime;
                             _UpdateDateTimeLabelFormat(chartingAxis, displayWidth);
@@ -103,7 +103,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                             return;
                         }
                     }
-                    chartingAxis.LabelFormatType = LabelFormatType.Double;
+                    chartingAxis.LabelFormatType = LabelFormatType.NumericShort;
                     chartingAxis.FixLabels = true;
                     // Labels are fixed to the range 0..displayWidth, whatever the axis's actual
                     // values are.
@@ -144,11 +144,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (tAxis != null)
             {
                 // A User format string is returned exactly as it is.
-                if (tAxis.ShowAbsoluteTimes == TimesAbsoluteTypes.User)
+                if (tAxis.ShowAbsoluteTimes == TimesAbsoluteTypes.Custom)
                 {
                     return tAxis.AbsoluteTimesFormat;
                 }
-                if (tAxis.ShowAbsoluteTimes == TimesAbsoluteTypes.Dynamic)
+                if (tAxis.ShowAbsoluteTimes == TimesAbsoluteTypes.Default)
                 {
                     int gridDivisions = 10;
                     if (tAxis.Style != null)
@@ -201,8 +201,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         protected override void UpdateSingleStyleValue(string propertyName)
         {
             // don't update ManualMin/ManualMax -  is managed by DocumentPresenter/the corresponding time stamp
-            if (propertyName == nameof(AxisStyle.ManualMin) 
-             || propertyName == nameof(AxisStyle.ManualMax)
+            if (propertyName == nameof(API.Model.Axis.ManualMin) 
+             || propertyName == nameof(API.Model.Axis.ManualMax)
             )
             {
                 return;

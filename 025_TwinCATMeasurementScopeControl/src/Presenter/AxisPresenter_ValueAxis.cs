@@ -78,37 +78,37 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // update ScaleMode and Autoscale setting
                 switch (Axis.ScalingMode)
                 {
-                    case ScaleModes.AutoMax:
-                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.AutoMax;
+                    case ScaleModes.AutoGrowOnly:
+                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.AutoGrowOnly;
                         ChartingAxis.Autoscale = true;
                         break;
 
-                    case ScaleModes.AutoMin:
-                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.AutoMin;
+                    case ScaleModes.AutoGrowNShrink:
+                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.AutoGrowNShrink;
                         ChartingAxis.Autoscale = true;
                         break;
 
-                    case ScaleModes.PeriodMax:
-                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.PeriodMax;
+                    case ScaleModes.MinMaxGrowOnly:
+                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMaxGrowOnly;
                         ChartingAxis.Autoscale = true;
                         break;
 
-                    case ScaleModes.PeriodMin:
-                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.PeriodMin;
+                    case ScaleModes.ZeroAutoGrowNShrink:
+                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.ZeroAutoGrowNShrink;
                         ChartingAxis.Autoscale = true;
                         break;
 
-                    case ScaleModes.Manual:
+                    case ScaleModes.MinMax:
                         // Scaling mode was set to manually. Therefore propagate min/max to chart
-                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.Manual;
+                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.MinMax;
                         ChartingAxis.Autoscale = false;
                         // Only the manual mode copies the min and max, because the auto modes
                         // compute their range themselves.
                         ChartingAxis.ManualRange = new ValueRange(Axis.ManualMin, Axis.ManualMax);
                         break;
 
-                    case ScaleModes.PeriodMinMin:
-                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.PeriodMinMin;
+                    case ScaleModes.ZeroAutoGrowOnly:
+                        ChartingAxis.ScaleMode = TwinCAT.Scope2.Charting.ChartingBase.ScaleModes.ZeroAutoGrowOnly;
                         ChartingAxis.Autoscale = true;
                         break;
                 }
@@ -142,18 +142,18 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // This assigns the model's mode to the chart's ScaleMode without the case-by-case
                 // mapping used in Axis_ScalingModeChanged. Unlike that handler, it also leaves
                 // ManualRange untouched in manual mode.
-                ChartingAxis.ScaleMode = Axis.ScalingMode;
+                ChartingAxis.ScaleMode = (TwinCAT.Scope2.Charting.ChartingBase.ScaleModes)Axis.ScalingMode;
                 switch (Axis.ScalingMode)
                 {
-                    case ScaleModes.AutoMax:
-                    case ScaleModes.AutoMin:
-                    case ScaleModes.PeriodMax:
-                    case ScaleModes.PeriodMin:
-                    case ScaleModes.PeriodMinMin:
+                    case ScaleModes.AutoGrowOnly:
+                    case ScaleModes.AutoGrowNShrink:
+                    case ScaleModes.MinMaxGrowOnly:
+                    case ScaleModes.ZeroAutoGrowNShrink:
+                    case ScaleModes.ZeroAutoGrowOnly:
                         ChartingAxis.Autoscale = true;
                         break;
 
-                    case ScaleModes.Manual:
+                    case ScaleModes.MinMax:
                         ChartingAxis.Autoscale = false;
                         break;
                 }

@@ -88,20 +88,20 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 				// FastAutomatic; Manual takes the model's own limits and skips the range refresh.
 				switch (base.Axis.ScalingMode)
 				{
-				case ScaleModes.Extend:
-				case ScaleModes.Automatic:
-					chartingAxis.ScaleMode = ChartScaleModes.Automatic;
+				case ScaleModes.MinMaxGrowOnly:
+				case ScaleModes.AutoGrowNShrink:
+					chartingAxis.ScaleMode = ChartScaleModes.AutoGrowNShrink;
 					chartingAxis.ManualRange = ConnectedRangeScaled;
 					RefreshAxisRange(chartingAxis);
 					break;
-				case ScaleModes.Fixed:
-				case ScaleModes.FastAutomatic:
-					chartingAxis.ScaleMode = ChartScaleModes.FastAutomatic;
+				case ScaleModes.MinMaxAbs:
+				case ScaleModes.AutoGrowOnly:
+					chartingAxis.ScaleMode = ChartScaleModes.AutoGrowOnly;
 					chartingAxis.ManualRange = ConnectedRangeScaled;
 					RefreshAxisRange(chartingAxis);
 					break;
-				case ScaleModes.Manual:
-					chartingAxis.ScaleMode = ChartScaleModes.Manual;
+				case ScaleModes.MinMax:
+					chartingAxis.ScaleMode = ChartScaleModes.MinMax;
 					chartingAxis.ManualRange = new ValueRange(base.Axis.ManualMin, base.Axis.ManualMax);
 					break;
 				}
@@ -264,7 +264,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 				foreach (Axis chartingAxis2 in ChartingAxes)
 				{
 					// This reads base.Axis without the null check used above.
-					if (base.Axis.ScalingMode == ScaleModes.Manual)
+					if (base.Axis.ScalingMode == ScaleModes.MinMax)
 					{
 						chartingAxis2.ManualRange = new ValueRange(base.Axis.ManualMin, base.Axis.ManualMax);
 					}
@@ -320,7 +320,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 		private void Axis_ConnectedRangeChanged(object sender, EventArgs e)
 		{
 			// In Manual mode the model's limits take precedence, so data ranges are ignored.
-			if (base.Axis.ScalingMode != ScaleModes.Manual)
+			if (base.Axis.ScalingMode != ScaleModes.MinMax)
 			{
 				RefreshAxisRange(sender as Axis);
 			}
@@ -339,16 +339,16 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 		{
 			switch (base.Axis.ScalingMode)
 			{
-			case ScaleModes.Extend:
-			case ScaleModes.Automatic:
+			case ScaleModes.MinMaxGrowOnly:
+			case ScaleModes.AutoGrowNShrink:
 				// These modes only grow the range; for example, 0..5 merged with -2..3 gives
 				// -2..5, and it never shrinks.
 				ExtendConnectedRange(currentAxis.ConnectedRange);
 				break;
-			case ScaleModes.Manual:
+			case ScaleModes.MinMax:
 				break;
-			case ScaleModes.Fixed:
-			case ScaleModes.FastAutomatic:
+			case ScaleModes.MinMaxAbs:
+			case ScaleModes.AutoGrowOnly:
 				// These modes rebuild the range from all axes, so it can shrink; if every axis
 				// range is empty, the old range is kept.
 				if (TryCalculateConnectedRange(out var range))

@@ -175,10 +175,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 switch (Direction)
                 {
                     // X axis appends the samples; Y axis inserts them into the existing range.
-                    case Direction.XAxis:
+                    case Direction.Forward:
                         _graph.AddRange(Times, Values.ConvertAll(ValueConverter), linestateIndexPairs);
                         break;
-                    case Direction.YAxis:
+                    case Direction.Reverse:
                         _graph.InsertRange(Times, Values.ConvertAll(ValueConverter), linestateIndexPairs);
                         break;
                 }

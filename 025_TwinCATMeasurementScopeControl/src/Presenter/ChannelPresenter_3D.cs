@@ -603,7 +603,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // These casts copy enum values by number. The model and chart enums must keep
                 // matching numeric values.
                 this.ChannelView.MarkMode = (int)SStyle.MarkState;
-                this.ChannelView.SeriesType = (Scope2.Charting.ChartingBase.Chart3D.ETChartSeries_3D)SStyle.SeriesType;
+                this.ChannelView.SeriesType = (Scope2.Charting.ChartingBase.SeriesTypes)SStyle.SeriesType;
                 this.ChannelView.FillColor = SStyle.FillColor;
                 this.ChannelView.FillMode = (int)SStyle.FillMode;
             }

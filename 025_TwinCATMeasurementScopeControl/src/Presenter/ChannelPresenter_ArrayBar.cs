@@ -111,7 +111,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // Non-IEC series use one index per min/max entry; IEC series use one more, so the last
             // value is repeated to close the final step. For example, 4 values give indices 0 to
             // 4.
-            if (Channel.arrayIndicesMinMax == null || (graphPresenter.SStyle.SeriesType != TwinCAT.Scope2.Communications.SeriesTypes.IEC && Channel.arrayIndicesMinMax.Length != valuesMin.Length))
+            if (Channel.arrayIndicesMinMax == null || (graphPresenter.SStyle.SeriesType != TwinCAT.Scope2.Communications.SeriesTypes.Stair && Channel.arrayIndicesMinMax.Length != valuesMin.Length))
             {
                 // The index array lives on the channel and is rebuilt only when its length no
                 // longer fits, so unchanged frames reuse it.
@@ -122,7 +122,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 }
             }
 
-            else if (Channel.arrayIndicesMinMax == null || (graphPresenter.SStyle.SeriesType == TwinCAT.Scope2.Communications.SeriesTypes.IEC && Channel.arrayIndicesMinMax.Length != valuesMin.Length+1))
+            else if (Channel.arrayIndicesMinMax == null || (graphPresenter.SStyle.SeriesType == TwinCAT.Scope2.Communications.SeriesTypes.Stair && Channel.arrayIndicesMinMax.Length != valuesMin.Length+1))
             {
                 Channel.arrayIndicesMinMax = new long[valuesMin.Length+1];
                 for (int arrayInd = 0; arrayInd < Channel.arrayIndicesMinMax.Length; arrayInd++)
@@ -279,20 +279,20 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // vertical bars.
             if (intp != null && intp.Usage == DataUsage.Y)
             {
-                return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.BarMinMaxHorizontal;
+                return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Bar_Horizontal;
             }
-            return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.BarMinMaxVertical;
+            return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Bar;
         }
 
         private TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes GetMainSeriesType(TwinCAT.Scope2.Communications.SeriesTypes seriesType, DataUsage direction)
         {
             // IEC is not a chart type itself; it is mapped to a monotone X series or a line,
             // depending on direction.
-            if (seriesType == TwinCAT.Scope2.Communications.SeriesTypes.IEC)
+            if (seriesType == TwinCAT.Scope2.Communications.SeriesTypes.Stair)
             {
                 if (direction == DataUsage.X)
                 {
-                    return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.XMonotone;
+                    return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Stair_YBased;
                 }
                 return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Line;
             }
@@ -302,13 +302,13 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
         private TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes GetMinMaxSeriesType(TwinCAT.Scope2.Communications.SeriesTypes seriesTypes, DataUsage direction)
         {
-            if (seriesTypes == TwinCAT.Scope2.Communications.SeriesTypes.IEC)
+            if (seriesTypes == TwinCAT.Scope2.Communications.SeriesTypes.Stair)
             {
                 if (direction == DataUsage.X)
                 {
-                    return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.BarMinMaxVertical;
+                    return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Bar;
                 }
-                return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.BarMinMaxHorizontal;
+                return TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.Bar_Horizontal;
             }
             return (TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes)seriesTypes;
         }

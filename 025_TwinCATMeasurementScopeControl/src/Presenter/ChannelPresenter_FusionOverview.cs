@@ -45,7 +45,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     Sequence sequenz = fchannel.ContainedAcquisitions.OfType<Sequence>().FirstOrDefault();
                     // Add notifications are ignored; every other change redraws the whole
                     // sequence.
-                    if (sequenz != null && e.ModifyOption != DataModifyOptions.Add)
+                    if (sequenz != null && e.ModifyOption != DataModifyOptions.Insert)
                     {
                         if (sequenz.Data.Count > 0)
                         {

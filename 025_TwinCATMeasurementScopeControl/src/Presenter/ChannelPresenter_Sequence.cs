@@ -184,7 +184,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
         protected internal virtual void OnPositionAbsoluteChanged()
         {
-            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Reset));
+            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Init));
         }
         public bool Modifying
         {
@@ -746,7 +746,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 }
                 if (_transformOrigin != null)
                 {
-                    _transformOrigin.SeriesType = SeriesTypes.Invisible;
+                    _transformOrigin.SeriesType = SeriesTypes.Line;
                     // The reference uses the live graph's color with an alpha 200 lower, but never
                     // below 20. For example, an alpha of 255 gives 55 and an alpha of 100 gives
                     // 20.
@@ -788,7 +788,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         {
                             // Every point gets a line state that always draws and forces drawing
                             // from behind.
-                            linestates[i] = new LinestateIndexPair(i, new Linestate[] { Linestate.Always | Linestate.ForceFromBehind });
+                            linestates[i] = new LinestateIndexPair(i, new Linestate[] { Linestate.NormalLineNMark });
                         }
 
                         _transformOrigin.ClearValues();
@@ -843,7 +843,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         { 
             // Both start and move are refused through e.Cancel when the TransformSelection feature
             // does not validate.
-            if(ScopeProjectBase.TryValidateFeature(Features.TransformSelection))
+            if(ScopeProjectBase.TryValidateFeature(Features.Transform))
             {
                 lastArgs = e;
                 // The hit marker Y is placed in display units, which means the raw value scaled
@@ -852,7 +852,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                 // Freehand leaves the captured arrays alone, so PerformTransform keeps using
                 // whatever was captured before, or does nothing if nothing was.
-                if (Transformation != Transformations.Freehand)
+                if (Transformation != Transformations.Curve)
                 {
                     _transformYValues = ((Graph<double, ChartValue>)e.Graph).YValues.ToArray();
                     _transformXValues = ((Graph<double, ChartValue>)e.Graph).XValues.ToArray();
@@ -867,7 +867,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
         public void MoveTransform(TransformMouseEventArgs e)
         {
-            if (ScopeProjectBase.TryValidateFeature(Features.TransformSelection))
+            if (ScopeProjectBase.TryValidateFeature(Features.Transform))
             {
                 lastArgs = e;
                 PerformTransform(e);
@@ -1042,7 +1042,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                                 break;
                             // Moves every selected sample by the same amount.
-                            case Transformations.Shift:
+                            case Transformations.Offset:
 
                                 for (int i = start; i <= end; i++)
                                 {
@@ -1080,7 +1080,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // away the preview.
             if(e.Cancel)
             {
-                UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.None));
+                UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Replace));
             }
             else
             {
@@ -1131,7 +1131,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
         protected override void RefreshGraphData(object sender, EventArgs e)
         {
-            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.None));
+            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Replace));
         }
         protected override void GraphPresenter_GetAdditionalGraphInfo(object sender, GetAdditionalInformationArgs e)
         {
@@ -1142,7 +1142,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         protected override void OnDisplayWidthChanged()
         {
             base.OnDisplayWidthChanged();
-            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Reset));
+            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Init));
         }
 
 
@@ -1183,7 +1183,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // Data is loaded only when a sequence actually holds values.
                 if (f.ContainedAcquisitions.OfType<Sequence>().Where(x => x.Data.Count > 0).Any())
                 {
-                    UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.None));
+                    UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Replace));
                 }
             }
         }
@@ -1324,11 +1324,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
         private void Channel_StartOffsetChanged(object sender, EventArgs e)
         {
-            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.FullRange));
+            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Replace));
         }
         private void Channel_IndexSpacingChanged(object sender, EventArgs e)
         {
-            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.FullRange));
+            UpdateGraph(new UpdateDataSequenceEventArgs(DataModifyOptions.Replace));
         }
         private void Graph_ModifyingChanged(object sender, EventArgs e)
         {

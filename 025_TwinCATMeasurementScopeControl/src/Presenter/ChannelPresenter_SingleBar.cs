@@ -482,12 +482,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                 switch (e.PropertyName)
                 {
-                    case nameof(MMStyle.ShowMinFullWidth):
+                    case nameof(MinMaxStyle.ShowMin):
                         // Toggling full width redraws the markers from the stored min/max, without
                         // waiting for new data.
                         this.AddSingleValuesMinMax(gp, this.Min_Value.First(), this.Max_Value.First());
                         break;
-                    case nameof(MMStyle.ShowMaxFullWidth):
+                    case nameof(MinMaxStyle.ShowMax):
                         this.AddSingleValuesMinMax(gp, this.Min_Value.First(), this.Max_Value.First());
                         break;
                     default:
@@ -513,7 +513,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (graph != null && this.Chart != null && !this.Chart.Graphs.Contains(graph))
             {
                 // Values are drawn as points. A single sample would not show as a line.
-                graph.SeriesType = SeriesTypes.Points;
+                graph.SeriesType = SeriesTypes.MarksOnly;
 
                 this.Chart.InsertGraph(graph, this.Chart.XAxes.First(), this.Chart.YAxes.First());
             }
@@ -525,7 +525,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (graphPresenter.MinGraph != null && this.Chart != null && !this.Chart.Graphs.Contains(graphPresenter.MinGraph))
             {
                 // Markers use automatic series type, so their two-point range is drawn as a line.
-                graphPresenter.MinGraph.SeriesType = SeriesTypes.Auto;
+                graphPresenter.MinGraph.SeriesType = SeriesTypes.Line;
 
                 this.Chart.InsertGraph(graphPresenter.MinGraph, this.Chart.XAxes.First(), this.Chart.YAxes.First());
             }
@@ -535,7 +535,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             base.CreateMaxGraph(graphPresenter);
             if (graphPresenter.MaxGraph != null && this.Chart != null && !this.Chart.Graphs.Contains(graphPresenter.MaxGraph))
             {
-                graphPresenter.MaxGraph.SeriesType = SeriesTypes.Auto;
+                graphPresenter.MaxGraph.SeriesType = SeriesTypes.Line;
 
                 this.Chart.InsertGraph(graphPresenter.MaxGraph, this.Chart.XAxes.First(), this.Chart.YAxes.First());
             }

@@ -61,7 +61,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                             }
                             else
                             {
-                                if (e.Direction == Direction.RightToLeft)
+                                if (e.Direction == Direction.Reverse)
                                 {
                                     // Scrolling right to left drops the tail back to the first
                                     // incoming point, then cuts the oldest samples so that count
@@ -71,7 +71,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                                     graphPresenter.Graph.RemoveEndToPoint(valuesX[0], valuesY[0], valuesX.Count * 2);
                                     graphPresenter.Graph.RemoveBeginRange((int)(graphPresenter.Graph.Count - args.SamplesPerDisplay + e.Frame.Times.Count));
                                 }
-                                else if (e.Direction == Direction.LeftToRight && (graphPresenter.Graph.Count + e.Frame.Times.Count) > args.SamplesPerDisplay)
+                                else if (e.Direction == Direction.Forward && (graphPresenter.Graph.Count + e.Frame.Times.Count) > args.SamplesPerDisplay)
                                 {
                                     // Left to right mirrors this, trimming only once old plus new
                                     // samples would exceed the display.
@@ -88,11 +88,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                             // The direction decides whether new points go after the existing ones
                             // or in front of them.
-                            if (e.Direction == Direction.RightToLeft)
+                            if (e.Direction == Direction.Reverse)
                             {
                                 (graphPresenter.Graph as Graph<ChartValue, ChartValue>).AddRange(valuesX, valuesY, linestateZip);
                             }
-                            else if (e.Direction == Direction.LeftToRight)
+                            else if (e.Direction == Direction.Forward)
                             {
                                 (graphPresenter.Graph as Graph<ChartValue, ChartValue>).InsertRange(valuesX, valuesY, linestateZip);
                             }

@@ -71,7 +71,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         }
                         else
                         {
-                            if (e.Direction == Direction.RightToLeft)
+                            if (e.Direction == Direction.Reverse)
                             {
                                 // When the new frame starts at or before the display start, none
                                 // of the old trace is kept. Otherwise samples older than the

@@ -33,7 +33,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             this.GraphicLib = GraphicLib;
             this.chartScrollControl = new ChartScrollControl();
             // Charts are placed side by side and laid out in columns.
-            this.chartingChartControl.AlignChartCanvas = CanvasAlignment.SideBySide;
+            this.chartingChartControl.AlignChartCanvas = CanvasAlignment.Left | CanvasAlignment.Right;
             this.chartingChartControl.DragOver += this.ChartingChartControl_DragOver;
             this.chartingChartControl.DragDrop += this.ChartingChartControl_DragDrop;
             this.chartingChartControl.MouseClick += this.ChartingChartControl_MouseClick;
@@ -552,16 +552,16 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                             }
                             break;
                         }
-                    case MouseModes.DefaultMouseMode:
+                    case MouseModes.CURSOR:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.Default;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.Cursor;
                             }
 
                             break;
                         }
-                    case MouseModes.MarkerMode:
+                    case MouseModes.SELECT:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
@@ -569,28 +569,28 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                             }
                             break;
                         }
-                    case MouseModes.MagnifyMode:
+                    case MouseModes.MODIFY:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.MagnifyPlot;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.Modify;
                             }
 
                             break;
                         }
-                    case MouseModes.Annotation:
+                    case MouseModes.TRANSFORM:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.Annotate;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.Transform;
                             }
                             break;
                         }
-                    case MouseModes.LiveScroll:
+                    case MouseModes.NONE:
                         {
                             foreach (var chart in this.chartingChartControl.Charts.Where(chart => !chart.Disposed))
                             {
-                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.MouseWheel;
+                                chart.Canvas.DefaultMouseMode = TwinCAT.Scope2.Charting.ChartingBase.MouseMode.None;
                             }
                             break;
                         }
@@ -630,14 +630,14 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             switch (this.Chart.TimeRefreshMode)
             {
-                case TimeRefreshMode.Sync:
+                case TimeRefreshMode.ParentTimeOffset:
 
                     // In Sync mode the shown times follow the negated time offset, not the
                     // requested position.
                     this.RefreshAGShownTimes(this.Chart.TimeOffset * -1);
                     break;
 
-                case TimeRefreshMode.Free:
+                case TimeRefreshMode.Explicit:
                 default:
 
                     // In Free mode the shown times are only refreshed when the requested position
@@ -1116,7 +1116,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 {
                     // Axes in Stretch mode stop autoscaling; every other mode turns autoscaling on
                     // before the rescale.
-                    presenter.ChartingAxis.Autoscale = !(presenter.Axis.ScalingMode == TwinCAT.Scope2.Communications.ScaleModes.Stretch);
+                    presenter.ChartingAxis.Autoscale = !(presenter.Axis.ScalingMode == TwinCAT.Scope2.Communications.ScaleModes.MinMax);
                     presenter.ChartingAxis?.ReScale();
                 }
             });
@@ -1825,8 +1825,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 {
                     if (this.chartingChartControl.Charts.Count > 0)
                     {
-                        Area markerXheader = this.chartingChartControl.Charts[0].MarkerXHeaderPlaceholder;
-                        Area markerYheader = this.chartingChartControl.Charts[0].MarkerYHeaderPlaceholder;
+                        int markerXheader = this.chartingChartControl.Charts[0].MarkerXHeaderPlaceholder;
+                        int markerYheader = this.chartingChartControl.Charts[0].MarkerYHeaderPlaceholder;
                     }
 
                     // Live display is stopped while the charts are rebuilt and restarted in
@@ -1857,9 +1857,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     {
                         this.Chart.StartDisplay();
                     }
-                    else if (this.Chart.ScopeState == ScopeViewState.Completed
-                        || this.Chart.ScopeState == ScopeViewState.Triggered
-                        || this.Chart.ScopeState == ScopeViewState.Cancelled)
+                    else if (this.Chart.ScopeState == ScopeViewState.Reply
+                        || this.Chart.ScopeState == ScopeViewState.AutoStop
+                        || this.Chart.ScopeState == ScopeViewState.Reply_SVDX)
                     {
                         this.Chart.RenewDisplay();
                         foreach (var trigger in this.triggerGroups)

@@ -208,7 +208,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     {
                         // Markers owned by the group itself are left to the base logic; markers
                         // hidden by the user are not touched.
-                        if (!agp.AxisGroup.Contains(mp.Marker, Recursively: true) &&
+                        if (!agp.AxisGroup.Contains(mp.Marker, recursive: true) &&
                             mp.Marker.Visible)
                         {
                             mp.ChartingMarker.Visible = visible && IsMarkerInsideView(mp.Marker);
@@ -277,7 +277,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         private Boolean IsProjectContainer(MarkerContainer markerContainer)
         {
             // A container not directly held by the chart is treated as a project container.
-            return markerContainer != null && Chart != null && !Chart.Contains(markerContainer, Recursively: false);
+            return markerContainer != null && Chart != null && !Chart.Contains(markerContainer, recursive: false);
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     {
                         // Markers reported as added but not held directly by the sender are
                         // skipped.
-                        if (markerContainer.Contains(marker, Recursively: false))
+                        if (markerContainer.Contains(marker, recursive: false))
                         {
                             this.AddMarker(marker, InvertOrientation);
                         }
@@ -393,7 +393,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             // Axis ranges are changed on the UI thread; charts following a master chart are not
             // panned here.
-            Invoke(new Action(() =>
+            Invoke(new System.Windows.Forms.MethodInvoker(() =>
             {
                 if (Chart.MasterChart == Guid.Empty)
                 {

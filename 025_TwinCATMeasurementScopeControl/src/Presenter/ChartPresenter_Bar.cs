@@ -76,9 +76,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             base.ReScale();
 
             // Index axes along X use their range as the maximum scale after each rescale.
-            foreach (AxisPresenter_IndexAxis indexAxisPresenter in axisGroups.SelectMany(x => x.AxisPresenter).OfType<AxisPresenter_IndexAxis>().Where(x => x.Axis.Orientation == AxisOrientation.Xaxis))
+            foreach (AxisPresenter_IndexAxis indexAxisPresenter in axisGroups.SelectMany(x => x.AxisPresenter).OfType<AxisPresenter_IndexAxis>().Where(x => x.Axis.Orientation == TwinCAT.Measurement.Scope.API.AxisOrientation.X))
             {
-                indexAxisPresenter.ChartingAxis.ScaleMode = ScaleModes.UseAsMaximumScale;
+                indexAxisPresenter.ChartingAxis.ScaleMode = ScaleModes.MinMaxGrowOnly;
             }
         }
         #endregion

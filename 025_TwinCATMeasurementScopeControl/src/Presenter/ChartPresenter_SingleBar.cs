@@ -212,7 +212,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // The offset counts the enabled channels of the groups ordered before this one that
             // already have a presenter. Example: two earlier groups with 3 and 2 enabled channels
             // give an offset of 5.
-            foreach (AxisGroup axisGroup in ContentStringComparer.GetOrderedSubMember<AxisGroup>(this.Chart))
+            foreach (AxisGroup axisGroup in this.Chart.GetOrderedSubMember<AxisGroup>())
             {
                 // Only groups before this one count. If the group is not in the ordered list,
                 // every presented group is summed.

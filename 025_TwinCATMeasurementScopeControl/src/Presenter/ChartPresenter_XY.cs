@@ -138,7 +138,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter {
                     var cursorPoint = new TwinCAT.Scope2.Charting.ChartingBase.CursorPoint(xAxis.ChartingAxis, yAxis.ChartingAxis) {
                         LineWidth = 2,
                         Color = triggerMarkerPresenter.TriggerReleaseInfo.DisplayColor,
-                        MarkerType = triggerMarkerPresenter.TriggerReleaseInfo.Highlight ? TwinCAT.Scope2.Charting.ChartingBase.MarkerType.BigCircle : TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Circle,
+                        MarkerType = triggerMarkerPresenter.TriggerReleaseInfo.Highlight ? TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Circle | TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Fill : TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Circle,
                     };
                     RefreshChannelValues(triggerMarkerPresenter.TriggerReleaseInfo.ReleaseTime, channelPresenter.Channel, cursorPoint);
                     triggerMarkerPresenter.AddCursor(cursorPoint, channelPresenter);

@@ -369,14 +369,14 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             canvas.HighlightSelectedPoint = ((XYZChart)Chart).UsePointZoom;
             if (((XYZChart)Chart).UseDefaultOrbit)
             {
-                canvas.CameraMode = CameraMoveMode.DEFAULT;
+                canvas.CameraMode = CameraMoveMode.Default;
 
             }
             else
             {
                 // The enum value and the ZOOM_CIRCLE flag are added to form a combined camera
                 // mode, which is used when the default orbit is off.
-                canvas.CameraMode = CameraMoveMode.DEFAULT + (int)CameraMoveMode.ZOOM_CIRCLE;
+                canvas.CameraMode = CameraMoveMode.Orbit | CameraMoveMode.Panning | CameraMoveMode.DefaultPanning;
 
             }
         }

@@ -183,7 +183,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 {
                     foreach (Axis a in e.AxisRanges.Keys)
                     {
-                        if (a.Direction == Axis.Directions.XAxis)
+                        if (a.Direction == Orientation.Horizontal)
                         {
                             // A changed width means a real zoom, so the position follows the
                             // zoomed range. With an unchanged width, only the X axis range is set
@@ -405,7 +405,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (Chart != null)
             {
-                Chart.ActiveMouseMode = MouseModes.MoveGraphs;
+                Chart.ActiveMouseMode = MouseModes.MODIFY;
             }
         }
 
@@ -464,7 +464,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         /// </summary>
         private void Canvas_BeginSelect(object sender, BeginSelectionEventArgs e)
         {
-            if (ScopeProjectBase.TryValidateFeature(Features.fusion_select) && e.SelectedGraph != null)
+            if (ScopeProjectBase.TryValidateFeature(Features.DataTrackEditor) && e.SelectedGraph != null)
             {
                 var AllChannels = axisGroups.SelectMany(x => x.ChannelPresenters.OfType<ChannelPresenter_Sequence>());
 
@@ -806,11 +806,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (Chart != null)
             {
                 long newPos = (long)(Chart.DisplayWidth * e.MoveStart);
-                if (e.Direction == MoveAxisRangeEventArgs.MoveDirection.Negative)
+                if (e.Direction == MoveAxisRangeEventArgs.MoveDirection.Backward)
                 {
                     Chart.PositionAbsolute += newPos;
                 }
-                else if (e.Direction == MoveAxisRangeEventArgs.MoveDirection.Positive)
+                else if (e.Direction == MoveAxisRangeEventArgs.MoveDirection.Forward)
                 {
                     Chart.PositionAbsolute -= newPos;
                 }

@@ -284,7 +284,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 this.ignorePTChanges = true;
                 foreach (var axis in e.AxisRanges.Keys)
                 {
-                    if (axis.Direction == AxisDirection.Horizontal)
+                    if (axis.Direction == System.Windows.Forms.Orientation.Horizontal)
                     {
                         ValueRange xAxisRange = e.AxisRanges[axis];
 

@@ -267,7 +267,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 // The chart is built once per control, and before the handler is attached, so
                 // rectangle events only reach a control that already has a chart.
-                _overviewControl.CreateChart(LabelFormatType.Custom);
+                _overviewControl.CreateChart(LabelFormatType.DateTimeCustomFormat);
                 _overviewControl.SuppressInvoke = false;
                 _overviewControl.AutoInvokeDisplayControl = AutoInvokeDisplayControl;
                 _overviewControl.OverViewRectangleChanged += new System.EventHandler<OverViewRectangleChangedEventArgs>(this.OverviewControl_OverViewRectangleChanged);
@@ -366,7 +366,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             // A pure move keeps the chart's width and only shifts the start. Any other mode, such
             // as a resize, takes the width from the dragged rectangle.
-            if (e.Mode != OverviewPanningArgs.PanningMode.MoveVisibleChartame)
+            if (e.Mode != OverviewPanningArgs.PanningMode.Move)
                 ChartModel.DisplayWidth = e.RectangleEnd - e.RectangleStart;
             // Setting the position raises PositionAbsoluteChanged, which recomputes the range and
             // moves the overview window back through the chart model.

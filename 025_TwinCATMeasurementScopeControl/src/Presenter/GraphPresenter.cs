@@ -196,13 +196,13 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         else
                             switch ( this.SStyle.MarkState )
                             {
-                                case MarkConfiguration.noMarks:
+                                case MarkConfiguration.Off:
                                     this.Graph.Marks = false;
                                     break;
-                                case MarkConfiguration.allMarks:
+                                case MarkConfiguration.On:
                                     this.Graph.Marks = true;
                                     break;
-                                case MarkConfiguration.autoMarks:
+                                case MarkConfiguration.Auto:
                                     // Auto marks are decided by RefreshAutoMarks listeners, so
                                     // Marks is left unchanged here.
                                     this.RaiseRefreshAutoMarks( );
@@ -210,8 +210,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                             }
                         this.Graph.Antialias = this.SStyle.Antialias;
                         this.Graph.FillColor = this.SStyle.FillColor;
-                        this.Graph.FillMode = this.SStyle.FillMode;
-                        this.Graph.SeriesType = this.SStyle.SeriesType;
+                        this.Graph.FillMode = (TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode)this.SStyle.FillMode;
+                        this.Graph.SeriesType = (TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes)this.SStyle.SeriesType;
                         this.Graph.LineWidth = this.SStyle.LineWidth;
                     }
                     else
@@ -222,7 +222,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         this.Graph.Marks = false;
                         this.Graph.Antialias = true;
                         this.Graph.FillMode = GraphFillMode.None;
-                        this.Graph.SeriesType = SeriesTypes.Normal;
+                        this.Graph.SeriesType = SeriesTypes.Line;
                         this.Graph.LineWidth = 1;
                     }
                     if ( this.CStyle != null )
@@ -251,7 +251,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     // Min and max curves are always plain static lines with no fill, marks or
                     // caps; only antialias and line width follow the series style.
                     graph.FillMode = GraphFillMode.None;
-                    graph.SeriesType = SeriesTypes.Static;
+                    graph.SeriesType = SeriesTypes.Line;
                     graph.Marks = false;
                     graph.EndCap = false;
                     graph.StartCap = false;
@@ -337,7 +337,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     if ( this.Graph != null )
                     {
                         this.Graph.MarkSize = (Single)this.SStyle.MarkSize;
-                        if ( this.SStyle.MarkState == MarkConfiguration.autoMarks )
+                        if ( this.SStyle.MarkState == MarkConfiguration.Auto )
                             this.RaiseRefreshAutoMarks( );
                     }
                     break;
@@ -350,15 +350,15 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         else
                             switch ( this.SStyle.MarkState )
                             {
-                                case MarkConfiguration.noMarks:
+                                case MarkConfiguration.Off:
                                     this.Graph.Marks = false;
                                     break;
 
-                                case MarkConfiguration.allMarks:
+                                case MarkConfiguration.On:
                                     this.Graph.Marks = true;
                                     break;
 
-                                case MarkConfiguration.autoMarks:
+                                case MarkConfiguration.Auto:
                                     this.RaiseRefreshAutoMarks( );
                                     break;
                             }
@@ -381,18 +381,18 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                 case "FillMode":
                     if ( this.Graph != null )
-                        this.Graph.FillMode = this.SStyle.FillMode;
+                        this.Graph.FillMode = (TwinCAT.Scope2.Charting.ChartingBase.GraphFillMode)this.SStyle.FillMode;
                     break;
 
                 case "SeriesType":
                     if ( this.Graph != null )
-                        this.Graph.SeriesType = this.SStyle.SeriesType;
+                        this.Graph.SeriesType = (TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes)this.SStyle.SeriesType;
                     // Min and max curves are set to Normal here, while UpdateStyle makes them
                     // Static.
                     if ( this.MinGraph != null )
-                        this.MinGraph.SeriesType = SeriesTypes.Normal;
+                        this.MinGraph.SeriesType = SeriesTypes.Line;
                     if ( this.MaxGraph != null )
-                        this.MaxGraph.SeriesType = SeriesTypes.Normal;
+                        this.MaxGraph.SeriesType = SeriesTypes.Line;
                     break;
 
                 case "LineWidth":

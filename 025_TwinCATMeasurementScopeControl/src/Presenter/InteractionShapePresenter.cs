@@ -28,32 +28,32 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             switch (interaction)
             {
-                case InteractionTypes.Annotate:
+                case InteractionTypes.SetStart:
                     
-                    return Interactions.Annotate;
+                    return Interactions.SetStart;
 
-                case InteractionTypes.Cursor:
+                case InteractionTypes.SetEnd:
                     
-                    return Interactions.Cursor;
+                    return Interactions.SetEnd;
 
-                case InteractionTypes.Draw:
+                case InteractionTypes.Stretch:
                     
-                    return Interactions.Draw;
+                    return Interactions.Stretch;
 
-                case InteractionTypes.MeasureSignalDistance:
+                case InteractionTypes.Offset:
                     
-                    return Interactions.MeasureSignalDistance;
+                    return Interactions.Offset;
 
-                case InteractionTypes.Units:
+                case InteractionTypes.MoveSelectionStart:
 
-                    return Interactions.Units;
+                    return Interactions.MoveSelectionStart;
 
-                case InteractionTypes.Fusion:
+                case InteractionTypes.MoveSelectionEnd:
 
-                    return Interactions.Fusion;
+                    return Interactions.MoveSelectionEnd;
 
-                case InteractionTypes.MeasureSignalFrequency:
-                    return Interactions.MeasureSignalFrequency;
+                case InteractionTypes.ContinueTransform:
+                    return Interactions.ContinueTransform;
 
                 // Any value without a case maps to None, so a new member must be added to both
                 // switches or its mode turns into None.
@@ -66,30 +66,30 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             switch (interaction)
             {
-                case Interactions.Annotate:
+                case Interactions.SetStart:
                     
-                    return InteractionTypes.Annotate;
+                    return InteractionTypes.SetStart;
 
-                case Interactions.Cursor:
+                case Interactions.SetEnd:
                     
-                    return InteractionTypes.Cursor;
+                    return InteractionTypes.SetEnd;
 
-                case Interactions.Draw:
+                case Interactions.Stretch:
                     
-                    return InteractionTypes.Draw;
+                    return InteractionTypes.Stretch;
 
-                case Interactions.MeasureSignalDistance:
+                case Interactions.Offset:
                     
-                    return InteractionTypes.MeasureSignalDistance;
+                    return InteractionTypes.Offset;
 
-                case Interactions.Units:
-                    return InteractionTypes.Units;
+                case Interactions.MoveSelectionStart:
+                    return InteractionTypes.MoveSelectionStart;
 
-                case Interactions.Fusion:
-                    return InteractionTypes.Fusion;
+                case Interactions.MoveSelectionEnd:
+                    return InteractionTypes.MoveSelectionEnd;
 
-                case Interactions.MeasureSignalFrequency:
-                    return InteractionTypes.MeasureSignalFrequency;
+                case Interactions.ContinueTransform:
+                    return InteractionTypes.ContinueTransform;
 
                 default:
 
@@ -167,7 +167,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (Graph != null)
             {
                 // The overlay is drawn as a cursor series and kept in front of the other series.
-                Graph.SeriesType = SeriesTypes.Cursor;
+                Graph.SeriesType = SeriesTypes.InteractionShape;
 
                 Graph.BringToFront();
             }

@@ -59,7 +59,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 			// A new delegate removes the earlier one because delegates compare equal on target and
 			// method.
 			this.Marker.PropertyChanged -= new PropertyChangedEventHandler(Marker_PropertyChanged);
-			this.Marker.HighlightEvent -= new EventHandler(Marker_HighlightEvent);
+			this.Marker.HighlightRequested -= new EventHandler(Marker_HighlightEvent);
 		}
 		//--------------------------------------------------------------------------------
 		protected virtual void OnMarkerChanged()
@@ -67,7 +67,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 			if (Marker != null)
 			{
 				Marker.PropertyChanged += new PropertyChangedEventHandler(Marker_PropertyChanged);
-				Marker.HighlightEvent += new EventHandler(Marker_HighlightEvent);
+				Marker.HighlightRequested += new EventHandler(Marker_HighlightEvent);
 			}
 		}
 		//--------------------------------------------------------------------------------

@@ -225,7 +225,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         protected internal virtual void OnInvertOrientationChanged()
         {
             // Requires ChartingMarker to be non-null when InvertOrientation changes.
-            this.ChartingMarker.Orientation = this.IndeedOrientation;
+            this.ChartingMarker.Orientation = (CursorDirection)this.IndeedOrientation;
             if (this.InvertOrientationChanged != null)
                 this.InvertOrientationChanged(this, EventArgs.Empty);
         }
@@ -354,7 +354,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             this.ChartingMarker.Color = new SolidBrush(this.Marker.DisplayColor);
             this.ChartingMarker.Locked = this.Marker.Locked;
 
-            this.ChartingMarker.Orientation = this.IndeedOrientation;
+            this.ChartingMarker.Orientation = (CursorDirection)this.IndeedOrientation;
             RefreshChartingMarkerPosition();
 
             ChartingMarker.LineWidth = (float)this.Marker.Width;
@@ -370,11 +370,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // header. Both add the extra content only when a title or position is shown.
                 if (this.Marker is ImageMarker)
                 {
-                    this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.Picture : HeaderType.None;
+                    this.HeaderType = this.ShowMarkerTitle ? HeaderType.Titel | HeaderType.Picture : HeaderType.None;
                 }
                 else
                 {
-                    this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.ShortHeader : HeaderType.None;
+                    this.HeaderType = this.ShowMarkerTitle ? HeaderType.Titel : HeaderType.None;
                 }
             }
             UpdateText();
@@ -400,7 +400,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (this.ChartingMarker.IsMouseClicked)
                 return;
             this.ChartingMarker.ShowNameInHeader = this.Marker.ShowTitle != ShowTitleFrom.None;
-            ChartingMarker.Name = this.Marker.ActualTitle;
+            ChartingMarker.Name = this.Marker.Title;
             this.ChartingMarker.AdditionalHeaderText = this._GenerateAdditionalHeaderText();
         }
 
@@ -445,7 +445,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         /// </summary>
         internal void RefreshChartingMarkerPosition()
         {
-            bool hasAdditionlaHeader = ((this.ChartingMarker.HeaderType & TwinCAT.Scope2.Charting.ChartingBase.HeaderType.AdditionalHeaderContent) == TwinCAT.Scope2.Charting.ChartingBase.HeaderType.AdditionalHeaderContent);
+            bool hasAdditionlaHeader = ((this.ChartingMarker.HeaderType & TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Titel) == TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Titel);
             if (hasAdditionlaHeader)
             {
                 UpdateText();
@@ -457,7 +457,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         /// </summary>
         internal void RefreshChartingMarkerPosition(ValueRange displayRange)
         {
-            bool hasAdditionlaHeader = ((this.ChartingMarker.HeaderType & TwinCAT.Scope2.Charting.ChartingBase.HeaderType.AdditionalHeaderContent) == TwinCAT.Scope2.Charting.ChartingBase.HeaderType.AdditionalHeaderContent);
+            bool hasAdditionlaHeader = ((this.ChartingMarker.HeaderType & TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Titel) == TwinCAT.Scope2.Charting.ChartingBase.HeaderType.Titel);
             if (hasAdditionlaHeader)
             {
                 UpdateText();
@@ -529,7 +529,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                             this.ChartingMarker.Locked = this.Marker.Locked;
                         break;
                     case "Orientation":
-                        this.ChartingMarker.Orientation = this.IndeedOrientation;
+                        this.ChartingMarker.Orientation = (CursorDirection)this.IndeedOrientation;
                         break;
                     case "Position":
                         this.RefreshChartingMarkerPosition();
@@ -544,11 +544,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     case "ShowPosition":
                         if (this.Marker is ImageMarker)
                         {
-                            this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.Picture : HeaderType.None;
+                            this.HeaderType = this.ShowMarkerTitle ? HeaderType.Titel | HeaderType.Picture : HeaderType.None;
                         }
                         else
                         {
-                            this.HeaderType = this.ShowMarkerTitle ? HeaderType.AdditionalHeaderContent | HeaderType.ShortHeader : HeaderType.None;
+                            this.HeaderType = this.ShowMarkerTitle ? HeaderType.Titel : HeaderType.None;
                         }
                         this.UpdateText();
                         break;
@@ -632,7 +632,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (this.ChartingMarker != null && this.Marker != null)
             {
-                this.Marker.UpdateActualTitle(ChartingMarker.Name);
+                this.Marker.Title = ChartingMarker.Name;
             }
         }
 

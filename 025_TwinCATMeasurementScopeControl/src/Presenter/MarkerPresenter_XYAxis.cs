@@ -98,7 +98,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                             if (Marker is TimeMarker)
                             {
-                                cursorPoint.MarkerType = (Marker as TimeMarker).MarkerType;
+                                cursorPoint.MarkerType = (TwinCAT.Scope2.Charting.ChartingBase.MarkerType)(Marker as TimeMarker).MarkerType;
                             }
 
                             cursorPoint.YAxisChanged += CursorPoint_YAxisChanged;
@@ -328,7 +328,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                                 continue;
                             }
 
-                            value.MarkerType = marker.MarkerType;
+                            value.MarkerType = (TwinCAT.Scope2.Charting.ChartingBase.MarkerType)marker.MarkerType;
                             break;
                         case "Visible":
                             value.Visible = Marker.Visible;

@@ -84,7 +84,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
         private void ChartingMarker_MoveMarkerPosition(object sender, MoveMarkerArgs e)
         {
-            RaiseMoveMarker(Marker, e.MoveForward ? MoveDirection.Right : MoveDirection.Left);
+            RaiseMoveMarker(Marker, e.MoveForward ? MoveDirection.next : MoveDirection.back);
         }
 
         protected override void Marker_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -114,7 +114,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                             break;
                         }
 
-                        ChartingMarker.VisibleMarkerParts = marker1.Marker3DType;
+                        ChartingMarker.VisibleMarkerParts = (Scope2.Charting.ChartingBase.Chart3D.MarkerParts)marker1.Marker3DType;
                         break;
                     case "LineStyle":
                         ChartingMarker.LineStyle = Marker.LineStyle;
@@ -135,7 +135,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 ChartingMarker.LineStyle = Marker.LineStyle;
                 if (Marker is TimeMarker)
                 {
-                    ChartingMarker.VisibleMarkerParts = (Marker as TimeMarker).Marker3DType;
+                    ChartingMarker.VisibleMarkerParts = (Scope2.Charting.ChartingBase.Chart3D.MarkerParts)(Marker as TimeMarker).Marker3DType;
                 }
             }
         }

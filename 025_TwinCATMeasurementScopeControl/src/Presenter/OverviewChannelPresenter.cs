@@ -50,7 +50,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             Graph.Antialias = false;
 
             Graph.FillMode = GraphFillMode.None;
-            Graph.SeriesType = SeriesTypes.Lines;
+            Graph.SeriesType = SeriesTypes.Line;
             Graph.Color = Channel.DisplayColor;
             Graph.LineWidth = 1;
             Graph.Marks = false;
@@ -84,7 +84,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         }
                         else
                         {
-                            if (e.Direction == Direction.RightToLeft)
+                            if (e.Direction == Direction.Reverse)
                             {
                                 // Unlike the time chart, the overview trims exactly at the window
                                 // edges with no extra margin.
@@ -92,7 +92,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                                 //Remove last Meas samples
                                 curEvent.RemoveEndGreaterOrEqualX(e.Frame.Times[0]);
                             }
-                            else if (e.Direction == Direction.LeftToRight)
+                            else if (e.Direction == Direction.Forward)
                             {
                                 curEvent.RemoveBeginSmallerOrEqualX(e.Frame.Times[e.Frame.Times.Count - 1]);
                                 curEvent.RemoveEndGreaterX(y.DisplayEndTime);

@@ -286,7 +286,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (OverviewModel != null)
             {
-                if (OverviewModel.ScopeState == ScopeViewState.ProjectLoaded || OverviewModel.ScopeState == ScopeViewState.Running)
+                if (OverviewModel.ScopeState == ScopeViewState.Reply || OverviewModel.ScopeState == ScopeViewState.Running)
                 {
                     if (OverviewModel.GetRecordTime is not null)
                         _OverviewControl.RecordLength = OverviewModel.GetRecordTime();

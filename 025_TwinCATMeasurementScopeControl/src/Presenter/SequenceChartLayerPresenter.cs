@@ -192,7 +192,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (this.Graph != null)
             {
-                var yInterpreter = this.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.XY); // search first acquisition interpreter
+                var yInterpreter = this.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.Y); // search first acquisition interpreter
 
                 if (yInterpreter != null)
                 {
@@ -300,7 +300,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
         protected virtual void CollectData(out object xValues, out object yValues)
         {
-            var yInterpreter = this.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.XY); // search first acquisition interpreter
+            var yInterpreter = this.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.Y); // search first acquisition interpreter
             if (yInterpreter != null)
             {
                 var sequence = yInterpreter.Acquisition as Sequence;

@@ -148,7 +148,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
         private API.Model.Sequence _GetAcquisition(API.DataUsage dataUsage)
         {
-            return RefDataCollector.FirstOrDefault((x) => x.Usage == dataUsage)?.Acquisition as API.Model.Sequence;
+            return RefDataCollector.FirstOrDefault<API.Model.AcquisitionInterpreter>((x) => x.Usage == dataUsage)?.Acquisition as API.Model.Sequence;
         }
 
 
@@ -157,7 +157,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         protected override void CollectData(out object xValues, out object yValues)
         {
             // The YnAxis usage supplies the X values and Y1Axis supplies the Y values.
-            var xAcquisition = _GetAcquisition(API.DataUsage.YnAxis);
+            var xAcquisition = _GetAcquisition(API.DataUsage.X);
             var yAcquisition = _GetAcquisition(API.DataUsage.Y);
 
             CollectData(xAcquisition, yAcquisition, out xValues, out yValues);
@@ -212,7 +212,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (Graph != null)
             {
-                var xAcquisition = _GetAcquisition(API.DataUsage.YnAxis);
+                var xAcquisition = _GetAcquisition(API.DataUsage.X);
                 var yAcquisition = _GetAcquisition(API.DataUsage.Y);
 
                 bool isNewData = true;

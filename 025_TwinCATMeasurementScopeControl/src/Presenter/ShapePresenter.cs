@@ -215,8 +215,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 case ShapeFillMode.None:
                     return GraphFillMode.None;
-                case ShapeFillMode.TransparentWithNoShadow:
-                    return GraphFillMode.TransparentWithNoShadow;
+                case ShapeFillMode.FromFirst:
+                    return GraphFillMode.FromSource;
                 default:
                     return GraphFillMode.None;
             }
@@ -232,11 +232,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     // connected lines.
                     if (this.modelShape is RoundShape)
                     {
-                        this.graph.SeriesType = SeriesTypes.PointSeries;
+                        this.graph.SeriesType = SeriesTypes.RoundShape;
                     }
                     else
                     {
-                        this.graph.SeriesType = SeriesTypes.LineSeries;
+                        this.graph.SeriesType = SeriesTypes.Line;
                     }
 
                     ShapeStyle style = this.modelShape.SubMember.OfType<ShapeStyle>().FirstOrDefault();

@@ -186,8 +186,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     // with all three axis lines. Otherwise the points use the automatic type and
                     // the 3D markers show only the plane.
                     cursorPoint.MarkerType = trgInfo.Highlight
-                         ? TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Dot
-                         : TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Auto;
+                         ? TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Circle | TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Fill
+                         : TwinCAT.Scope2.Charting.ChartingBase.MarkerType.Marker;
                 }
 
                 foreach (IReferenceMarker marker in this.cursor3DMarker)
@@ -266,15 +266,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // Categories not listed here leave the marker header as it is.
             switch (Category)
             {
-                case TriggerCategory.Empty:
+                case TriggerCategory.None:
                     marker.HeaderType = HeaderType.None;
                     return;
-                case TriggerCategory.Camera:
-                case TriggerCategory.Curve:
-                case TriggerCategory.Description:
-                case TriggerCategory.Image:
-                case TriggerCategory.Screenshot:
-                case TriggerCategory.Video:
+                case TriggerCategory.CustomPicture:
+                case TriggerCategory.CustomFolder:
+                case TriggerCategory.Graph:
                     marker.HeaderType = HeaderType.Picture;
                     // The thumbnail is loaded only when the release reports its image as present.
                     // A missing image hides the picture and keeps the previous path and size.

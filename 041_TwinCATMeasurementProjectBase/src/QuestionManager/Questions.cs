@@ -62,7 +62,7 @@ namespace TwinCAT.Measurement.ProjectBase.QuestionManager
 
     public class YesNoQuestion : Question<StandardAnswers>
     {
-        public YesNoQuestion(string title, string text, string id, StandardAnswers defaultAnswer)
+        public YesNoQuestion(string title, string text, string id, StandardAnswers defaultAnswer = StandardAnswers.None)
             : base(title, text, StandardAnswers.YesNo, id, string.Empty, defaultAnswer)
         {
         }

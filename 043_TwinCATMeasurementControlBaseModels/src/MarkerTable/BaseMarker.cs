@@ -297,6 +297,16 @@ namespace TwinCAT.Measurement.ControlBaseModels.MarkerTable
         }
 
         /// <summary>
+        /// A copy of the values of the crossed members.
+        /// </summary>
+        public Dictionary<MeasurementMemberBase, object> GetAllValues()
+        {
+            valueDictLockObject.EnterReadLock();
+            try { return new Dictionary<MeasurementMemberBase, object>(ValueDict); }
+            finally { valueDictLockObject.ExitReadLock(); }
+        }
+
+        /// <summary>
         /// The values of the crossed members as text, one "name: value" a line, in the order of
         /// the members' titles.
         /// </summary>
