@@ -164,6 +164,7 @@ namespace TwinCAT.Analytics.DataScout
         #region CycleTime
         private long _cycleTime;
 
+        [MeasurementSerializable]
         public long CycleTime
         {
             get { return _cycleTime; }

@@ -21,17 +21,22 @@ namespace TwinCAT.Analytics.DataScout
 
         public SourcesContainer()
         {
-            _sources = new ObservableCollection<Source>();
-            _readOnlySources = new ReadOnlyObservableCollection<Source>(_sources);
-            _colors = new ColorCollection();
+            CreateCollections();
         }
 
         /// <summary>
-        /// The copy constructor does not create the collections, so a copy relies on them being set
-        /// up elsewhere before use.
+        /// The collections are created in _SetCopy, which the base constructor calls before this
+        /// body runs.
         /// </summary>
         public SourcesContainer(SourcesContainer org) : base(org)
         {
+        }
+
+        private void CreateCollections()
+        {
+            _sources = new ObservableCollection<Source>();
+            _readOnlySources = new ReadOnlyObservableCollection<Source>(_sources);
+            _colors = new ColorCollection();
         }
 
         private ReadOnlyObservableCollection<Source> _readOnlySources;
@@ -154,6 +159,8 @@ namespace TwinCAT.Analytics.DataScout
         protected override void _SetCopy(MeasurementMemberBase org)
         {
             base._SetCopy(org);
+            if (_sources == null)
+                CreateCollections();
             SourcesContainer sourcesContainer = org as SourcesContainer;
             if (sourcesContainer != null)
             {

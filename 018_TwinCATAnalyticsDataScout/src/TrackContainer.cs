@@ -16,6 +16,17 @@ namespace TwinCAT.Analytics.DataScout
     /// </summary>
     public abstract class TrackContainer : MeasurementMemberContainerBase
     {
+        /// <summary>
+        /// Made by the default constructor, which sets up the collections that _SetCopy fills (the
+        /// copy constructors leave them to it).
+        /// </summary>
+        public override object Clone()
+        {
+            var copy = (TrackContainer)Activator.CreateInstance(GetType(), true);
+            copy._SetCopy(this);
+            return copy;
+        }
+
         #region Fields
 
         private ObservableCollection<BaseTrack> _subTracks;
@@ -992,7 +1003,7 @@ namespace TwinCAT.Analytics.DataScout
 
         /// <summary>
         /// True when the symbols of every target match the variables of data elements in the
-        /// tracks below; then a new data element of each target is added to those tracks.
+        /// tracks below and the user agrees; then a new data element of each target is added to those tracks.
         /// </summary>
         protected bool SymbolsCombinable(SymbolInfoCollection symbols)
         {
@@ -1009,6 +1020,18 @@ namespace TwinCAT.Analytics.DataScout
                     return false;
                 }
             }
+            if (groups.Count == 0)
+            {
+                return false;
+            }
+            var answer = TwinCAT.Measurement.ProjectBase.QuestionManager.QuestionerManager.Instance[typeof(DataScoutProject)].AskQuestion(
+                new TwinCAT.Measurement.ProjectBase.QuestionManager.YesNoQuestion(Properties.Resources.TrackContainer_SymbolsCombinable_Add_to_existing,
+                    Properties.Resources.TrackContainer_SymbolsCombinable_Do_you_want_to_add_these_symbols_to_the_existing_tracks,
+                    "SymbolsCombinable", TwinCAT.Measurement.ProjectBase.QuestionManager.StandardAnswers.Yes)) as TwinCAT.Measurement.ProjectBase.QuestionManager.StandardAnswer;
+            if (answer != null && answer.Result == TwinCAT.Measurement.ProjectBase.QuestionManager.StandardAnswers.No)
+            {
+                return false;
+            }
             foreach (var group in groups)
             {
                 var variables = TrackEditorHelper.ParseVariables(group, true);
@@ -1017,7 +1040,7 @@ namespace TwinCAT.Analytics.DataScout
                     track.CombineSymbols(ref variables, group.Key, group.First().CycleTime);
                 }
             }
-            return groups.Count > 0;
+            return true;
         }
 
         internal virtual void Track_FindSource(object sender, FindSourceEventArgs e)

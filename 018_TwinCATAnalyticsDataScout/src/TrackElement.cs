@@ -13,6 +13,17 @@ namespace TwinCAT.Analytics.DataScout
     public class TrackElement
         : MeasurementMemberContainerBase
     {
+        /// <summary>
+        /// Made by the default constructor, which sets up the collections that _SetCopy fills (the
+        /// copy constructors leave them to it).
+        /// </summary>
+        public override object Clone()
+        {
+            var copy = (TrackElement)Activator.CreateInstance(GetType(), true);
+            copy._SetCopy(this);
+            return copy;
+        }
+
         #region .ctor
         public TrackElement()
         {

@@ -13,6 +13,17 @@ namespace TwinCAT.Analytics.DataScout
     /// </summary>
     public class Variable : MeasurementMemberContainerBase
     {
+        /// <summary>
+        /// Made by the default constructor, which sets up the collections that _SetCopy fills (the
+        /// copy constructors leave them to it).
+        /// </summary>
+        public override object Clone()
+        {
+            var copy = (Variable)Activator.CreateInstance(GetType(), true);
+            copy._SetCopy(this);
+            return copy;
+        }
+
         private DataType _dataType;
 
         private UInt32 _stringLength;

@@ -173,6 +173,10 @@ namespace TwinCAT.Measurement.ProjectBase
             return d;
         }
 
+        /// <summary>The setter, also a private one of a base class (which the derived type's property does not show).</summary>
+        private static MethodInfo SetMethod(PropertyInfo p) =>
+            p.GetSetMethod(true) ?? p.DeclaringType.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.GetSetMethod(true);
+
         internal static bool IsSerializable(PropertyInfo p)
         {
             if (!p.CanRead || p.GetGetMethod() == null || p.Name == "SubMember")
@@ -181,7 +185,7 @@ namespace TwinCAT.Measurement.ProjectBase
                 return false;
             bool forced = p.IsDefined(typeof(MeasurementSerializableAttribute), true);
             if (forced)
-                return p.GetSetMethod(true) != null;
+                return SetMethod(p) != null;
             if (p.GetSetMethod() == null || p.IsDefined(typeof(XmlIgnoreAttribute), true))
                 return false;
             var visible = (VisibleAttribute)Attribute.GetCustomAttribute(p, typeof(VisibleAttribute), true);
@@ -251,7 +255,7 @@ namespace TwinCAT.Measurement.ProjectBase
             try
             {
                 object value = ReadValue(reader, pInfo.PropertyType, pInfo.GetValue(this, null));
-                pInfo.GetSetMethod(true).Invoke(this, new[] { value });
+                SetMethod(pInfo).Invoke(this, new[] { value });
             }
             catch (Exception ex) when (ex is FormatException || ex is InvalidOperationException || ex is ArgumentException || ex is OverflowException || ex is TargetInvocationException)
             {
