@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using Examples.Analytics;
+using TwinCAT.Analytics.DataScout;
+using TwinCAT.Measurement.Export.Utilities;
+using Xunit;
+
+namespace Tests.DataScout
+{
+    public class DataScoutTests : IDisposable
+    {
+        private readonly string temp = Path.Combine(Path.GetTempPath(), "scout-" + Guid.NewGuid().ToString("N"));
+
+        public DataScoutTests()
+        {
+            Directory.CreateDirectory(temp);
+            File.WriteAllText(Path.Combine(temp, "axis.csv"), Tests.Export.ExportJobTests.Axis);
+            Assert.Equal(0, new Examples.Scope.IotExportVerb().Run(new[] { Path.Combine(temp, "axis.csv"), Recording, "1000" }));
+        }
+
+        public void Dispose() { Directory.Delete(temp, true); }
+
+        private string Recording => Path.Combine(temp, "recording");
+
+        internal static string Symbols
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!Directory.Exists(Path.Combine(dir.FullName, "examples", "Analytics", "data")))
+                    dir = dir.Parent;
+                return Path.Combine(dir.FullName, "examples", "Analytics", "data", "axis-symbols.xml");
+            }
+        }
+
+        private TrackEditor Editor()
+        {
+            var editor = new TrackEditor();
+            new DataScoutProject().AddMember(editor);
+            editor.AddTrack(ScoutData.Symbols(Symbols, Recording), false);
+            return editor;
+        }
+
+        // Job 1: a project with a track editor is saved as .tcscout and loads with its tracks,
+        // their data elements resolved to the recording.
+        [Fact]
+        public void ProjectLoadsWithTracksAndSources()
+        {
+            var project = new DataScoutProject();
+            var editor = new TrackEditor();
+            project.AddMember(editor);
+            editor.AddTrack(ScoutData.Symbols(Symbols, Recording), false);
+            string file = Path.Combine(temp, "scout.tcscout");
+            project.SaveToFile(file);
+
+            var loaded = new DataScoutProject();
+            loaded.SetFromFile(file);
+            var back = loaded.SubMember.OfType<TrackEditor>().Single();
+            Assert.Equal(6, back.MaxSampleCount);
+            Assert.Equal(editor.StartTime, back.StartTime);
+            var tracks = back.SubTracks.SelectMany(t => t.SubTracks).OfType<SingleTrack>().Where(t => !(t is TimeTrack)).ToList();
+            Assert.Equal(new[] { "fPos", "nState", "bOn" }, tracks.Select(t => t.Name));
+            Assert.All(tracks.SelectMany(t => t.DataElements), e => Assert.Same(back.ProjectSources.Sources.Single(), e.Target));
+        }
+
+        // Job 3 and the export job: the track editor's data set goes to CSV through the job,
+        // which starts itself and ends Finished.
+        [Fact]
+        public void ExportJobWritesTheDataSetToCsv()
+        {
+            var editor = Editor();
+            Assert.True(editor.CheckExportPossible(out _));
+            string csv = Path.Combine(temp, "out.csv");
+            var job = editor.Export(new CSVSinkConfiguration { DestinationPath = csv, Seperator = ';', DecimalMark = ".", TimeFormat = CSVSinkConfiguration.TimeStampFormat.MS_SINCE_START, Interpolation = InterpolationMode.Stair });
+            Assert.Contains(job, editor.Exports);
+            job.ExportTask.Wait();
+            Assert.Equal(ExportState.Finished, job.State);
+            var rows = File.ReadAllLines(csv).Where(l => l.Length > 0).Select(l => l.Split(';')).ToList();
+            Assert.Equal(7, rows.Count);
+            Assert.Equal(new[] { "2", "2", "2", "0" }, rows[2].Take(4));
+            Assert.Equal(new[] { "6", "5", "0", "0" }, rows[6].Take(4));
+        }
+
+        // The job's error path: a sink that cannot write ends the job in Error with its message.
+        [Fact]
+        public void ExportJobThatCannotWriteEndsInError()
+        {
+            var editor = Editor();
+            var job = editor.Export(new CSVSinkConfiguration { DestinationPath = Path.Combine(temp, "missing", "out.csv") });
+            job.ExportTask.Wait();
+            Assert.Equal(ExportState.Error, job.State);
+            Assert.False(string.IsNullOrEmpty(job.FailedMessage));
+        }
+    }
+}
