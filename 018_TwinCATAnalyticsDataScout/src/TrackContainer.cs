@@ -799,6 +799,7 @@ namespace TwinCAT.Analytics.DataScout
                 track.Name = CheckTrackName(track, track.Name);
                 track.NameValidating += new EventHandler<ValidatingEventArgs>(Track_NameValidating);
                 track.UpdateGraphs();
+                track.Namespace = Namespace;
                 _subTracks.Add(track);
                 if (TrackAdded != null)
                 {

@@ -236,7 +236,7 @@ namespace TwinCAT.Measurement.ProjectBase
         public string Namespace
         {
             get { return memberNamespace; }
-            internal set
+            protected internal set
             {
                 if (memberNamespace != value)
                 {

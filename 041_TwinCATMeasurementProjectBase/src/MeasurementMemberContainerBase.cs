@@ -377,7 +377,7 @@ namespace TwinCAT.Measurement.ProjectBase
         protected override void OnNamespaceChanged()
         {
             base.OnNamespaceChanged();
-            foreach (var sub in subMember)
+            foreach (var sub in subMember.Concat(GetAdditionalSubMember()).ToArray())
                 sub.Namespace = Namespace;
         }
 

@@ -92,5 +92,34 @@ namespace Tests.DataScout
             Assert.Equal(ExportState.Error, job.State);
             Assert.False(string.IsNullOrEmpty(job.FailedMessage));
         }
+
+        // Job 2: tracks built from the browser's symbols are edited: an element copied in and
+        // removed again, a data type changed, undone and redone on the editor's undo stack.
+        [Fact]
+        public void TracksAreEditedWithUndoAndRedo()
+        {
+            var editor = Editor();
+            var axis = editor.SubTracks.Single(t => t.Name == "Axis");
+            var fPos = (SingleTrack)axis.SubTracks.Single(t => t.Name == "fPos");
+            Assert.Equal(new[] { "fPos", "nState", "bOn" }, axis.SubTracks.Select(t => t.Name));
+            Assert.Equal("LREAL", fPos.DataType.Name);
+
+            fPos.InsertDataElement((DataElement)fPos.DataElements[0].Clone(), 1);
+            Assert.Equal(2, fPos.DataElements.Count);
+            Assert.Equal(fPos.DataElements[0].TrackStartPosition + fPos.DataElements[0].SampleCount + 1, fPos.DataElements[1].TrackStartPosition);
+            Assert.Equal(13, editor.MaxSampleCount);
+            fPos.RemoveDataElement(fPos.DataElements[1]);
+            Assert.Equal(6, editor.MaxSampleCount);
+
+            var stack = (TwinCAT.Measurement.ProjectBase.UndoRedoStack)TwinCAT.Measurement.ProjectBase.UndoRedoManager.Instance[editor.Namespace];
+            int before = stack.UndoCount;
+            fPos.DataType = TypeManager.Instance.GetSingleType(TypeCode.Int32);
+            int commands = stack.UndoCount - before;
+            Assert.True(commands > 0);
+            stack.Undo(commands);
+            Assert.Equal("LREAL", fPos.DataType.Name);
+            stack.Redo(commands);
+            Assert.Equal("DINT", fPos.DataType.Name);
+        }
     }
 }
