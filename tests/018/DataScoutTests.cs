@@ -121,5 +121,35 @@ namespace Tests.DataScout
             stack.Redo(commands);
             Assert.Equal("DINT", fPos.DataType.Name);
         }
+
+        // Job 3: the records, time range and cycle time of a recording are read from its folder.
+        [Fact]
+        public void RecordingFolderGivesRecordsAndCycleTime()
+        {
+            var target = new TwinCAT.Scope2.Communications.TargetDefinitions.TargetDefinition_IotFileInputSource();
+            target.SetFromAlyFile(Recording);
+            Assert.Equal(Recording, target.FilePath);
+            Assert.Equal(10000UL, target.CycleTime);
+            var record = target.Records.Single();
+            var range = record.Selections.Single();
+            Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20, DateTimeKind.Utc), range.StartTime.ToUniversalTime());
+            Assert.Equal(TimeSpan.FromMilliseconds(6), range.EndTime - range.StartTime);
+        }
+
+        // Job 3: raw sample bytes are decoded at their offset, little-endian; strings end at the
+        // first NUL or their length.
+        [Fact]
+        public void ExtractorsDecodeSampleBytesAtTheirOffset()
+        {
+            var bytes = new byte[] { 0xFF, 0x02, 0x03, 0x04, 0x05, 0, 0, 0, 0, 0, 0, 0x04, 0x40 };
+            Assert.Equal(0x05040302, new IntExtractor().ReadFromByteArray(bytes, 1));
+            Assert.Equal(-1, new SByteExtractor().ReadFromByteArray(bytes, 0));
+            Assert.Equal(2.5, new DoubleExtractor().ReadFromByteArray(bytes, 5));
+            Assert.True(new BoolExtractor().ReadFromByteArray(bytes, 1));
+            var text = System.Text.Encoding.ASCII.GetBytes("xAxis\0AB");
+            Assert.Equal("Axis", new Utf8StringExtractor(8).ReadFromByteArray(text, 1));
+            Assert.Equal("Ax", new Utf8StringExtractor(2).ReadFromByteArray(text, 1));
+            Assert.Equal("Ax", new UnicodeStringExtractor(4).ReadFromByteArray(new byte[] { 0x41, 0, 0x78, 0, 0x69, 0 }, 0));
+        }
     }
 }
