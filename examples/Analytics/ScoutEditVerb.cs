@@ -65,6 +65,7 @@ namespace Examples.Analytics
                 }
                 if (p[0] != "undo" && p[0] != "redo")
                     steps.Push(stack.UndoCount - before);
+                Console.WriteLine("{0}: {1} samples, selection {2}..{3}", step, editor.MaxSampleCount, editor.SelectionStart, editor.SelectionEnd);
                 ScoutData.Print(editor, "  ");
                 Console.WriteLine("  types: {0}", string.Join(", ", Tracks(editor).OfType<SingleTrack>().Select(t => t.Name + ":" + t.DataType?.Name)));
             }

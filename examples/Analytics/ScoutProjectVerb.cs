@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using TwinCAT.Analytics.DataScout;
+using TwinCAT.Measurement.Scope.API.Model;
 
 namespace Examples.Analytics
 {
@@ -18,6 +19,7 @@ namespace Examples.Analytics
         public int Run(string[] args)
         {
             var project = new DataScoutProject();
+            project.AddMember(new DataPool());
             var editor = new TrackEditor();
             project.AddMember(editor);
             editor.AddTrack(ScoutData.Symbols(args[0], args[1]), false);

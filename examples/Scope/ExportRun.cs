@@ -7,7 +7,7 @@ namespace Examples.Scope
     /// <summary>
     /// The export job's steps for a source the host has opened: the sink takes the source's
     /// properties and channels, then pulls the data of the time range. (The job itself,
-    /// ExportJob, belongs to the data scout 018, which is not built yet.)
+    /// ExportJob, belongs to the data scout 018 and exports a track editor.)
     /// </summary>
     public static class ExportRun
     {

@@ -110,6 +110,13 @@ namespace Tests.DataScout
             Assert.Equal(13, editor.MaxSampleCount);
             fPos.RemoveDataElement(fPos.DataElements[1]);
             Assert.Equal(6, editor.MaxSampleCount);
+            // Cutting and deleting need the data track editor's licence, which is refused here.
+            editor.AddMarker(new CutTrackMarker(1));
+            editor.AddMarker(new CutTrackMarker(3));
+            editor.CutMarker(false);
+            editor.DeleteEndDiff(false);
+            Assert.Empty(editor.Markers);
+            Assert.Equal(6, editor.MaxSampleCount);
 
             var stack = (TwinCAT.Measurement.ProjectBase.UndoRedoStack)TwinCAT.Measurement.ProjectBase.UndoRedoManager.Instance[editor.Namespace];
             int before = stack.UndoCount;
