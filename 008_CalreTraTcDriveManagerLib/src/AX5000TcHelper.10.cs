@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Converter;
-using CalreTra.TcDriveBaseExt.DriveInterface;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using static CalreTra.TcBaseData.Extra;
@@ -20,7 +18,7 @@ namespace CalreTra.TcDriveManagerLib
     /// true when the block was written, which for most blocks means the value differed from the
     /// model value. Block types not listed here are left unchanged and return false.
     /// </summary>
-    private async Task<bool> TryUpdateDMParaWithDrivePara(IDriveTree drvTree, List<ParaData> _parameters, Privalix.TcDriveCommon.Systems.IParameterBlock iparablock, string propName, Privalix.TcDriveCommon.Systems.WhichValue whichValue)
+    private async Task<bool> TryUpdateDMParaWithDrivePara(IDriveTree drvTree, List<ParaData> _parameters, Privalix.TcDriveCommon.Systems.IParameterBlock iparablock, string propName, WhichValue whichValue)
     {
       // Channel 0 is used for any tree node that is not an inverter channel.
       int nChn = 0;
@@ -45,13 +43,13 @@ namespace CalreTra.TcDriveManagerLib
               if (propName == "PowerSupplyType")
               {
                 // Any drive value other than 0, 1 or 2 falls back to _3_OR_4_PHASE_MAINS_SUPPLY.
-                MainSupplyType type = MainSupplyType._3_OR_4_PHASE_MAINS_SUPPLY;
+                MainSupplyType type = MainSupplyType.PHASE_3_AC;
                 if (dValue == 0)
-                  type = MainSupplyType._1_OR_3_PHASE_MAINS_SUPPLY;
+                  type = MainSupplyType.PHASE_3_AC;
                 if (dValue == 1)
-                  type = MainSupplyType.DC_MAINS_SUPPLY;
+                  type = MainSupplyType.PHASE_1_AC;
                 if (dValue == 2)
-                  type = MainSupplyType._3_PHASE_MAINS_SUPPLY;
+                  type = MainSupplyType.PHASE_1_DC;
 
                 // The model is only written, and true only returned, when the value actually
                 // changes, so callers count changed parameters rather than parameters read.
@@ -63,7 +61,7 @@ namespace CalreTra.TcDriveManagerLib
               }
               else
               {
-                if (!HasMinimalDifference(infeedPowMains.GetParameter(propName), dValue.Value))
+                if (!Extra.HasMinimalDifference(infeedPowMains.GetParameter(propName), dValue.Value))
                 {
                   infeedPowMains.SetObjectParameter(propName, dValue.Value);
                   bRet = true;
@@ -81,8 +79,8 @@ namespace CalreTra.TcDriveManagerLib
           DMInverterChannelTypeBlock dmInverterChnTypeBlock = (DMInverterChannelTypeBlock)load.Parent;
           DSMotorType motorDSType = (dmInverterChnTypeBlock.Motor != null ? dmInverterChnTypeBlock.Motor.DatabaseType : null);
           SynchronAcMotorModel motorModel = null;
-          if ((motorDSType != null) && (motorDSType.ConstructType == ConstrTypeType.Synchron_Standard || motorDSType.ConstructType == ConstrTypeType.Synchron_Tubular
-          || motorDSType.ConstructType == ConstrTypeType.Synchron_Linear))
+          if ((motorDSType != null) && (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLinActuator
+          || motorDSType.ConstructType == ConstrTypeType.SyncLin))
             motorModel = dmInverterChnTypeBlock.Motor.SynchronAcMotorDatabase;
 
           // The load block is only updated for synchronous standard, tubular or linear motors; for
@@ -107,7 +105,7 @@ namespace CalreTra.TcDriveManagerLib
                 // Torque limit = torque/force constant (SI) * channel peak current * relative
                 // limit in percent / 100. Example: 2.0 * 10 * 150 / 100 = 30.
                 double newVal = motorModel.TorqueForceConstant.ValueInSI * dIdev_peak.Value * dTorque_limit_rel.Value / 100.0;
-                if (!HasMinimalDifference(load.MaxApplicationTorqueForce, newVal))
+                if (!Extra.HasMinimalDifference(load.MaxApplicationTorqueForce, newVal))
                 {
                   load.MaxApplicationTorqueForce = newVal;
                   bRet = true;
@@ -119,7 +117,7 @@ namespace CalreTra.TcDriveManagerLib
               string tempPropName = propName;
               // Standard and tubular synchronous motors read LoadInertia; every other type that
               // reaches here (only linear, by the check above) reads LoadMass.
-              if (motorDSType.ConstructType == ConstrTypeType.Synchron_Standard || motorDSType.ConstructType == ConstrTypeType.Synchron_Tubular)
+              if (motorDSType.ConstructType == ConstrTypeType.SyncRot || motorDSType.ConstructType == ConstrTypeType.SyncLinActuator)
               {
                 if (propName == "LoadInertiaMass")
                   tempPropName = "LoadInertia";
@@ -142,7 +140,7 @@ namespace CalreTra.TcDriveManagerLib
                     // example 25000 becomes 2.5. The stored value is rounded to 5 decimals, but
                     // the comparison uses the unrounded value.
                     double dValI = dDriverValue.Value / 10000.0;
-                    if (!HasMinimalDifference(load.LoadInertiaMass, dValI))
+                    if (!Extra.HasMinimalDifference(load.LoadInertiaMass, dValI))
                     {
                       load.LoadInertiaMass = Math.Round(dValI, 5);
                       bRet = true;
@@ -150,7 +148,7 @@ namespace CalreTra.TcDriveManagerLib
                   }
                   else if (tempPropName == "LoadMass")
                   {
-                    if (!HasMinimalDifference(load.LoadInertiaMass, dDriverValue.Value))
+                    if (!Extra.HasMinimalDifference(load.LoadInertiaMass, dDriverValue.Value))
                     {
                       load.LoadInertiaMass = Math.Round(dDriverValue.Value, 5);
                       bRet = true;
@@ -175,7 +173,7 @@ namespace CalreTra.TcDriveManagerLib
                     double dSpLmt = dSpeedLmt;
                     if (load.IsMotorRotary)
                     {
-                      dSpLmt = Math.Round(new Privalix.TcDriveCommon.Unit.AngularSpeedUnit(Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum.RPM).ConvertToSI(dSpeedLmt), 5);
+                      dSpLmt = Math.Round(new Privalix.TcDriveCommon.Unit.AngularSpeedUnit(Privalix.TcDriveCommon.Unit.AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute).ConvertToSI(dSpeedLmt), 5);
                     }
                     else if (motorModel.PolePairLength.ValueInSI > 0)
                     {
@@ -188,7 +186,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Speed is compared with a tolerance argument of 3, unlike the other
                     // comparisons, which use the default.
-                    if (!HasMinimalDifference(load.MaxApplicationSpeed, dSpLmt, 3))
+                    if (!Extra.HasMinimalDifference(load.MaxApplicationSpeed, dSpLmt, 3))
                     {
                       load.MaxApplicationSpeed = dSpLmt;
                       bRet = true;
@@ -213,7 +211,7 @@ namespace CalreTra.TcDriveManagerLib
             double? dValue = await TryGetDoubleFromPara(nChn, TcLogic.Startuplist, para, whichValue, true);
             if (dValue.HasValue)
             {
-              if (propName == Privalix.TcDriveCommon.Systems.DriveManagerParaNames.Filter_Type_n)
+              if (propName == DriveManagerParaNames.Filter_Type_n)
               {
                 // Raw values 1 to 5 select a filter type. Any other value, including 0, maps to
                 // NoFilter. The double is truncated to int before it is compared.
@@ -237,7 +235,7 @@ namespace CalreTra.TcDriveManagerLib
               }
               else
               {
-                if (!HasMinimalDifference(filter.GetParameter(propName), dValue.Value))
+                if (!Extra.HasMinimalDifference(filter.GetParameter(propName), dValue.Value))
                 {
                   filter.SetObjectParameter(propName, dValue.Value);
                   bRet = true;
@@ -331,14 +329,14 @@ namespace CalreTra.TcDriveManagerLib
     /// <summary>
     /// Uses the offline parameter list as the source.
     /// </summary>
-    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, IParameterBlock iparablock, Privalix.TcDriveCommon.Systems.WhichValue whichValue)
+    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, IParameterBlock iparablock, WhichValue whichValue)
     {
       List<ParaData> lAds = TcLogic.GetOfflineParameterlist();
       return await UpdateModelWithPara(drvTree, lAds, iparablock, whichValue);
     }
 
     // copy the parameter data to the driver model ... could be changed?!
-    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, List<ParaData> _parameters, IParameterBlock iparablock, Privalix.TcDriveCommon.Systems.WhichValue whichValue)
+    public async Task<bool> UpdateModelWithPara(IDriveTree drvTree, List<ParaData> _parameters, IParameterBlock iparablock, WhichValue whichValue)
     {
       int nChn = 0;
       if (drvTree is DMInverterChannelType)

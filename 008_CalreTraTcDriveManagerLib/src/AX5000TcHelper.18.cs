@@ -1,10 +1,7 @@
-using CalreTra.TcArtec;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveDataSheetManager;
-using CalreTra.TcMbxGateway;
-using CalreTra.TcMotorManager.Common;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace CalreTra.TcDriveManagerLib
 {
-    public class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
+    public partial class AX5000TcHelper : TcDriveHelperBase, ITcDriveHelper
     {
         /// <summary>
         /// reset downloaded external brake resistor data and setting at device
@@ -32,7 +29,7 @@ namespace CalreTra.TcDriveManagerLib
                         List<ParaData> _parameters = this.TcLogic.GetOfflineParameterlist();
                         Startuplist startuplist = this.TcLogic.Startuplist;
                         if (startuplist != null) {
-                            BrakeResistorDataSheetMapping brMapping = this.GetBrakeResistorDataSheetMapping();
+                            BrakeResistorDataSheetMapping brMapping = GetBrakeResistorDataSheetMapping();
                             if (brMapping != null && brMapping.Items.Count > 0) {
                                 //parameter in data sheet mapping
                                 List<int> soeindexlist = new List<int>();
@@ -159,7 +156,7 @@ namespace CalreTra.TcDriveManagerLib
                         Startuplist startuplist = this.TcLogic.Startuplist;
                         if (startuplist != null) {
 
-                            BrakeResistorDataSheetMapping brMapping = this.GetBrakeResistorDataSheetMapping();
+                            BrakeResistorDataSheetMapping brMapping = GetBrakeResistorDataSheetMapping();
                             //External brake resistor mode ExternalBrakeResistorMode    P-0-0043 (address offset = 0x130D)
                             SoEDataItem swdSoeData = (SoEDataItem)this.GetParamterPerDMPropName(drvTree, _parameters, "ExternalBrakeResistorMode", 0);
                             if (swdSoeData != null) {
@@ -239,7 +236,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dspara.Name = mappingItem.DataName;
                                 dspara.Data = new DataType();
                                 if (soeDataItem.ValueType != typeof(string)) {
-                                    dspara.Data.type = DataTypeType.REAL;
+                                    dspara.Data.type = DataTypeType.real32;
                                     double? dvalue = await this.TryGetDoubleFromPara(nChn, startuplist, soeDataItem, whichValue, bUploaded);
                                     if (dvalue != null) {
                                         double? dbvalue = mappingItem.GetDataBaseValue(dvalue.Value);
@@ -248,7 +245,7 @@ namespace CalreTra.TcDriveManagerLib
                                             // decimal separator does not depend on the user's
                                             // locale.
                                             dspara.Data.Value = dbvalue.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                                            if(dspara.Name == BrakeResistanceDataNameType.Power) {
+                                            if(dspara.Name == BrakeResistanceDataNameType.NominalPower) {
                                                 dPn = dbvalue.Value;
                                                 UnitFraction u = BrakeResistanceModel.GetDefaultParameterUnit(mappingItem.DataName);
                                                 dspara.Data.unitSiNumerator = u.Numerator;
@@ -258,7 +255,7 @@ namespace CalreTra.TcDriveManagerLib
                                     }
                                 }
                                 else {
-                                    dspara.Data.type = DataTypeType.STRING;
+                                    dspara.Data.type = DataTypeType.visibleString;
                                     dspara.Data.Value = await this.TryGetTextFromPara(nChn, startuplist, soeDataItem, whichValue, bUploaded);
                                 }
                                 // Single values whose text stays null or empty are dropped from
@@ -305,7 +302,7 @@ namespace CalreTra.TcDriveManagerLib
                         for (int i = 0; i < nTableCount; i++) {
                             dspara.DataTable[i] = new DataTableType();
                             DataTableType table = dspara.DataTable[i];
-                            table.type = DataTypeType.STRING_LIST;
+                            table.type = DataTypeType.visibleString1;
                             table.item = new string[nElementCount];
                         }
 
@@ -379,12 +376,12 @@ namespace CalreTra.TcDriveManagerLib
                         // always have the same length.
                         if(nSetCount == dPercents.Length) {
                             BrakeResistanceParameterType brPara = new BrakeResistanceParameterType();
-                            brPara.Name = BrakeResistanceDataNameType.SwitchoffThresholdTable;
+                            brPara.Name = BrakeResistanceDataNameType.MaxDCLinkVoltage;
                             brPara.DataTable = new DataTableType[2];
                             for(int i=0; i<2; i++) {
                                 brPara.DataTable[i] = new DataTableType();
                                 DataTableType table = brPara.DataTable[i];
-                                table.type = DataTypeType.STRING_LIST;
+                                table.type = DataTypeType.visibleString1;
                                 table.item = new string[nSetCount];
                                 for (int j = 0; j<nSetCount; j++) {
                                     if (i == 0)
@@ -520,7 +517,7 @@ namespace CalreTra.TcDriveManagerLib
             if (drvTree != null) {
                 var _parameters = this.TcLogic.GetOfflineParameterlist();
                 await this.UpdateHardwareEnableFunctionFromPara(drvTree, _parameters);
-                await this.UpdateProbeUnitFunctionFromPara(drvTree, _parameters);
+                await this.UpdateProbeUnitFromPara(drvTree, _parameters);
                 await this.UpdateLimitSwitchFromPara(drvTree, _parameters);
                 await this.UpdateDiagnosticOutputFromPara(drvTree, _parameters);
             }
@@ -543,7 +540,7 @@ namespace CalreTra.TcDriveManagerLib
                 if(digitalIOUsageType == DigitalIOUsageType.ProbeUnit || 
                    digitalIOUsageType == DigitalIOUsageType.ProbeUnit1)
                 {
-                    await this.UpdateProbeUnitFunctionFromPara(drvTree, _parameters);
+                    await this.UpdateProbeUnitFromPara(drvTree, _parameters);
                 }
                 if(digitalIOUsageType == DigitalIOUsageType.LimitSwitch ||
                    digitalIOUsageType == DigitalIOUsageType.NegativeLimitSwitch || //Added AX5000-1660

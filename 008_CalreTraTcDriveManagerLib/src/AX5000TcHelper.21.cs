@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveBaseExt;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveHelper;
+using Privalix.TcDriveCommon;
 using static CalreTra.TcBaseData.Extra;
 
 namespace CalreTra.TcDriveManagerLib
@@ -108,7 +106,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     var item = new StartuplistItemPresetting()
                     {
-                        Action = TcLogic.Startuplist?.SoEInitCmdList?.FirstOrDefault(s => s.IDN == scData.Index) == null ? PrecesstingActionOption.Add : PrecesstingActionOption.Change,
+                        Action = TcLogic.Startuplist?.SoEInitCmdList?.FirstOrDefault(s => s.IDN == scData.Index) == null ? PrecesstingActionOption.Add : PrecesstingActionOption.ChangeLink,
                         Parameter = scData,
                         IsSeleted = true,
                     };
@@ -155,7 +153,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             switch (probeUnitType.OperationOption)
                             {
-                                case ProbeUnitOperationOption.Default:
+                                case ProbeUnitOperationOption.ExtendedNcProbeUnit:
                                 case ProbeUnitOperationOption.ManualOperation:
                                     {
                                         // Default and manual mode only unlink 134 and 135 from
@@ -331,7 +329,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // The group of each item picks which PDO it belongs to: AT for the
                                 // AT group, and MDT for everything else.
-                                DMPdoType pdo = p.Group == PdoGroup.AT ? AT : MDT;
+                                DMPdoType pdo = p.Group == ProcessDataItemPresetting.PdoGroup.AT ? AT : MDT;
                                 int nIndex = p.Parameter.Index;
                                 if (p.Action == PrecesstingActionOption.Delete
                                     && pdo.ExcludeEntry(nIndex, 0))

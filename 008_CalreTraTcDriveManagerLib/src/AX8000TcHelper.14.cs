@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcBaseData.NameType;
 using CalreTra.TcDriveBase;
 
 namespace CalreTra.TcDriveManagerLib
@@ -382,8 +383,8 @@ namespace CalreTra.TcDriveManagerLib
                                 bool bRot = true;
                                 if (drvChannelBlock.Motor != null && drvChannelBlock.Motor.SynchronAcMotorDatabase != null)
                                 {
-                                    bRot = ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.rotat_AC_servomot ||
-                                    ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.rotat_progr_DC_servomot;
+                                    bRot = ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.SyncRot ||
+                                    ((DSMotorType)drvChannelBlock.Motor.SynchronAcMotorDatabase).ConstructType == ConstrTypeType.BLDCRot;
 
                                     if (drvChannelBlock.Motor.SynchronAcMotorDatabase.ContinousStallTorqueForce != null)
                                     {

@@ -2,15 +2,13 @@ namespace CalreTra.TcDriveManagerLib
 {
 
     using System;
+    using TwinCAT.Ads;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Privalix.TcDriveCommon.DriveNode;
     using Privalix.TcDriveCommon.Unit;
-    using Privalix.TcDriveManager.Common;
     using CalreTra.TcBaseData;
     using CalreTra.TcDriveBase;
-    using TcAds2Wrapper;
 
     public partial class AX8000TcHelper : CoETcDriveHelperBase, ITcDriveHelper
     {
@@ -22,7 +20,7 @@ namespace CalreTra.TcDriveManagerLib
         /// only if its type is known and IsModuleFeedbackScannable accepts it, whatever the value
         /// of onlyScannable.
         /// </summary>
-        private List<ModuleType> GetModuleTypesInSlot(int nSlotNr, bool onlyScannable)
+        private List<ModuleType> GetModuleTypesInSlot(int nSlotNr, bool onlyScannable = false)
         {
             try
             {
@@ -140,7 +138,7 @@ namespace CalreTra.TcDriveManagerLib
             if (coeDataCounter != null)
             {
                 long nErr = await TcLogic.UploadParameter(coeDataCounter);
-                if (nErr == (long)Ads.NoErr)
+                if (nErr == (long)AdsErrorCode.NoError)
                 {
                     int counterCnt = Convert.ToInt32(((CoEDataItem)coeDataCounter.Items[0]).ActValue);
                     // A count that does not fit inside Items gives null rather than a partial
@@ -545,7 +543,7 @@ namespace CalreTra.TcDriveManagerLib
                             dmDrive.HasDualUseInfo = true;
                             long nErr1 = await TcLogic.UploadParameter(coeDataItem);
 
-                            if (nErr1 == (long)Ads.NoErr)
+                            if (nErr1 == (long)AdsErrorCode.NoError)
                             {
                                 double? value = coeDataItem.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture);
                                 if (value.HasValue)
@@ -584,7 +582,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         long nErr = await TcLogic.UploadParameter(coeData);
 
-                        if (nErr == (long)Ads.NoErr)
+                        if (nErr == (long)AdsErrorCode.NoError)
                         {
                             string paraValue = coeData.GetDisplayValue(WhichValue.ActValue, 1033);
                             listExtraInfos.Add(new Tuple<string, string>(coeData.GetDisplayPath(TcLogic.CurrentCulture), paraValue));
@@ -602,7 +600,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             long nErr = await TcLogic.UploadParameter(coeData);
 
-                            if (nErr == (long)Ads.NoErr)
+                            if (nErr == (long)AdsErrorCode.NoError)
                             {
                                 if (coeData.Items?.Count > 0)
                                 {
@@ -625,7 +623,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             long nErr = await TcLogic.UploadParameter(coeData);
 
-                            if (nErr == (long)Ads.NoErr)
+                            if (nErr == (long)AdsErrorCode.NoError)
                             {
                                 string paraValue = coeData.GetDisplayValue(WhichValue.ActValue, 1033);
                                 listExtraInfos.Add(new Tuple<string, string>(coeData.GetDisplayPath(TcLogic.CurrentCulture), paraValue));
@@ -637,7 +635,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             long nErr = await TcLogic.UploadParameter(coeData);
 
-                            if (nErr == (long)Ads.NoErr)
+                            if (nErr == (long)AdsErrorCode.NoError)
                             {
                                 if (coeData.Items?.Count > 0)
                                 {
@@ -712,7 +710,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public async Task<Tuple<CalreTra.TcDriveBase.MainSupplyType, double?>> GetInfeedOnlineMainsTypeAndVoltage(IDriveTree drvTree)
         {
-            CalreTra.TcDriveBase.MainSupplyType onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.None;
+            CalreTra.TcDriveBase.MainSupplyType onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.NONE;
             double? onlineMainsVoltage = null;
 
             if (drvTree is TcDMDrive)
@@ -730,11 +728,11 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             int nValue = (int)value.Value;
                             if (nValue == 0)
-                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.ThreePhasesAC;
+                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.PHASE_3_AC;
                             else if (nValue == 1)
-                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.DC;
+                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.PHASE_1_DC;
                             else if (nValue == 2)
-                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.SinglePhaseAC;
+                                onlineMainsType = CalreTra.TcDriveBase.MainSupplyType.PHASE_1_AC;
                         }
                     }
 
@@ -780,7 +778,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // The CRC state is captured before the startup list changes, and
                                 // the CRC is refreshed only when an entry was created or updated.
                                 bool bCrcOn = TcLogic.CanRefreshCRC();
-                                var returnSet = TcLogic.Startuplist.EnsureCoEInitCmd(coeDataItem as ParaData, false);
+                                var returnSet = TcLogic.Startuplist.EnsureCoEInitCmd(coeDataItem as CoEDataItem, false);
                                 if (returnSet.Item2 == Startuplist.EnsureInitCmdRet.CreateNew || returnSet.Item2 == Startuplist.EnsureInitCmdRet.UpdateExisted)
                                 {
                                     TcLogic.SaveStartuplist(false, false);

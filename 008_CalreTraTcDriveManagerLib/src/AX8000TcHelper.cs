@@ -4,17 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
 using System.Xml.Serialization;
-using Mbxgw;
 using CalreTra.TcDriveBase;
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveCommon.Xml.CoE;
-using CalreTra.TcDriveCommon;
-using System.Windows.Forms;
-using CalreTra.TcDriveBase.TcControlInterface.TcCtrlIf;
-using CalreTra.TcDriveBase.TcControlInterface.TcCtrlIf.AX8000;
-using CalreTra.TcDriveBase.TcControlInterface;
+using Privalix.TcDriveCommon;
 using CalreTra.TcDriveManagerLib.Culture;
-using CalreTra.TcDriveManagerLib.Forms;
 using TwinCAT.TypeSystem;
 using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
@@ -76,17 +69,17 @@ namespace CalreTra.TcDriveManagerLib
                 // move by 0x400 per channel in the 0x3xxx range and by 0x800 per channel in the
                 // 0x6xxx range; channel 1 gives 0x32C0 + 0x400 = 0x36C0 and 0x6075 + 0x800 =
                 // 0x6875.
-                if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncLinear || constrType == ConstrTypeType.cSyncTorque)
+                if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncLin || constrType == ConstrTypeType.SyncRot)
                 {
                     dsMapper = new MotorDataSheetMapping(EcProtocolType.CoE_DS402, constrType, nChn, 0); ;
                     int nGroupIndex = 0x32C0 + 0x400 * nChn;
-                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.MaximumMotorCoilTemperature);
+                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.TMotorLimit);
                     // Torque motors use the rotary item names here and below; only the linear type
                     // gets its own names for current and pole distance.
-                    if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncTorque)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncRot)
                     {
-                        dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.NominalCurrent);
-                        dsMapper.AddMappingItem(nGroupIndex, 11, DataNameType.Maximumcurrent);
+                        dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.Inrms);
+                        dsMapper.AddMappingItem(nGroupIndex, 11, DataNameType.Iprms);
                         dsMapper.AddMappingItem(nGroupIndex, 14, DataNameType.AxisM_MtrPh2InvParPlInd);
                         dsMapper.AddMappingItem(nGroupIndex, 23, DataNameType.AxisM_MtrPolePitch);
                     }
@@ -94,40 +87,40 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.AxisM_MtrNomCoil_1_0_a);
                         dsMapper.AddMappingItem(nGroupIndex, 11, DataNameType.AxisM_MtrMaxCoil_1_0_a);
-                        dsMapper.AddMappingItem(nGroupIndex, 23, DataNameType.AxisM_MtrPlDistance);
+                        dsMapper.AddMappingItem(nGroupIndex, 23, DataNameType.PolePairDist);
                     }
                     dsMapper.AddMappingItem(nGroupIndex, 3, DataNameType.DataSetId);
-                    dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.InternalResistance);
-                    dsMapper.AddMappingItem(nGroupIndex, 5, DataNameType.InductivityUd);
-                    dsMapper.AddMappingItem(nGroupIndex, 6, DataNameType.InductivityUq);
+                    dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.R);
+                    dsMapper.AddMappingItem(nGroupIndex, 5, DataNameType.Ld);
+                    dsMapper.AddMappingItem(nGroupIndex, 6, DataNameType.Lq);
                     dsMapper.AddMappingItem(nGroupIndex, 7, DataNameType.MaximumAmpElectricalRotary);
                     dsMapper.AddMappingItem(nGroupIndex, 8, DataNameType.MinimumControllerInd);
-                    dsMapper.AddMappingItem(nGroupIndex, 9, DataNameType.AxisM_MtrNomSpeed);
+                    dsMapper.AddMappingItem(nGroupIndex, 9, DataNameType.NnUnrms);
                     dsMapper.AddMappingItem(nGroupIndex, 10, DataNameType.AxisM_JLS);
-                    dsMapper.AddMappingItem(nGroupIndex, 16, DataNameType.NominalVoltageMotor);
+                    dsMapper.AddMappingItem(nGroupIndex, 16, DataNameType.Unrms);
 
                     nGroupIndex = 0x32C8 + 0x400 * nChn;
                     // The extra argument is a factor passed to the mapping item for this entry.
-                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.AxisM_MtrVoltageConst, 60.0);
+                    dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.kErms, 60.0);
                     dsMapper.AddMappingItem(nGroupIndex, 2, DataNameType.AxisM_MtrFluxConst, 2.0 / 3.0);
 
                     // The 0x6xxx objects step by 0x800 per channel, not 0x400 like the 0x32xx
                     // objects.
                     nGroupIndex = 0x6075 + 0x800 * nChn;
-                    dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.AxisM_MtrRatedCurrent);
+                    dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.Inrms);
 
                     nGroupIndex = 0x6080 + 0x800 * nChn;
-                    if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncTorque)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncRot)
                     {
-                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.RatedSpeedMotor);
+                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.NnUnrms);
                     }
                     else
                     {
-                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.AxisM_MtrMaxVelocity);
+                        dsMapper.AddMappingItem(nGroupIndex, 0, DataNameType.Nmax);
                     }
 
                     nGroupIndex = 0x32C2 + 0x400 * nChn;
-                    if (constrType == ConstrTypeType.cSyncRotary || constrType == ConstrTypeType.cSyncTorque)
+                    if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncRot)
                     {
                         // Subindexes 1..6 map onto one data name, indexed as two groups of three
                         // by the last two arguments: (0,1), (0,4), (0,9), then (1,1), (1,4),
@@ -176,22 +169,22 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     motorMappingList.Add(dsMapper);
                 }
-                else if (constrType == ConstrTypeType.cAsyncRotary || constrType == ConstrTypeType.cAsyncLinear)
+                else if (constrType == ConstrTypeType.AsyncRot || constrType == ConstrTypeType.AsyncLin)
                 {
-                    if (constrType == ConstrTypeType.cAsyncRotary)
+                    if (constrType == ConstrTypeType.AsyncRot)
                     {
                         dsMapper = new MotorDataSheetMapping(EcProtocolType.CoE_DS402, constrType, nChn, 0);
                         int nGroupIndex = 0x32C0 + 0x400 * nChn;
-                        dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.MaximumMotorCoilTemperature);
+                        dsMapper.AddMappingItem(nGroupIndex, 1, DataNameType.TMotorLimit);
                         dsMapper.AddMappingItem(nGroupIndex, 20, DataNameType.TemperaturDetectionMode);
-                        dsMapper.AddMappingItem(nGroupIndex, 18, DataNameType.AxisM_MtrNomVoltage);
+                        dsMapper.AddMappingItem(nGroupIndex, 18, DataNameType.Unrms);
                         // 24693 is 0x6075 and 24704 is 0x6080, so these use the same 0x800
                         // per-channel stride as the synchronous entries.
                         dsMapper.AddMappingItem(24693 + 0x800 * nChn, 0, DataNameType.AxisM_MtrNomFieldVoltage);
                         dsMapper.AddMappingItem(nGroupIndex, 3, DataNameType.DataSetId);
-                        dsMapper.AddMappingItem(nGroupIndex, 12, DataNameType.AxisM_MtrTorqueConst);
-                        dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.AxisM_MtrMaxCurrent);
-                        dsMapper.AddMappingItem(24704 + 0x800 * nChn, 0, DataNameType.RatedSpeedMotor);
+                        dsMapper.AddMappingItem(nGroupIndex, 12, DataNameType.kT);
+                        dsMapper.AddMappingItem(nGroupIndex, 4, DataNameType.Iprms);
+                        dsMapper.AddMappingItem(24704 + 0x800 * nChn, 0, DataNameType.NnUnrms);
 
                         MotorTemeratureSensorDataSheetMapping motTempSensorMapping = GetMotorTemperatureSensorDataSheetMapping(nChn);
                         if (motTempSensorMapping != null && motTempSensorMapping.Items != null && motTempSensorMapping.Items.Count > 0)
@@ -264,30 +257,30 @@ namespace CalreTra.TcDriveManagerLib
                 // returned.
                 if (isRotary)
                 {
-                    if (absInterface == AbsolutePositionInterfaceType.HIPERFACE22BitEnc)
+                    if (absInterface == AbsolutePositionInterfaceType.Item7HiperfaceDSL)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
                         // Feedback 2 objects sit 0x20 above feedback 1 within the same channel
                         // block, so channel 0 uses 0x32E1 and 0x3301.
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
-                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 9, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_n);
+                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 9, FeedbackDataNameType.AbsolutePositionData_ResolutionSinglePos);
                         // Expr converts a database value to the parameter value as 2^x. BackExpr
                         // converts back with a base 2 logarithm; for example, 2^12 = 4096 and back
                         // gives 12.
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
-                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 10, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_r);
+                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 10, FeedbackDataNameType.AbsolutePositionData_ResolutionMultiPos);
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
                         dsMapper.AddMappingItem(nGroupIndex, 18, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd);
                         dsMapper.AddMappingItem(nGroupIndex, 17, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd_hr);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.EnDAT21)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item2EnDat21)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -295,17 +288,17 @@ namespace CalreTra.TcDriveManagerLib
                         dsMapper.AddMappingItem(nGroupIndex, 63, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd_hr);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.BiSS26_32BitC ||
-                             absInterface == AbsolutePositionInterfaceType.BiSS32_44BitC)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                             absInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
-                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 3, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_n);
+                        DataSheetMappingItem<FeedbackDataNameType> dsItem = dsMapper.AddMappingItem(nGroupIndex, 3, FeedbackDataNameType.AbsolutePositionData_ResolutionSinglePos);
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
-                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 4, FeedbackDataNameType.ParamDSParaUnsignPoSt_0_r);
+                        dsItem = dsMapper.AddMappingItem(nGroupIndex, 4, FeedbackDataNameType.AbsolutePositionData_ResolutionMultiPos);
                         dsItem.Expr = string.Format("2^{0}", dsItem.DatabaseVariable);
                         dsItem.BackExpr = string.Format("logX({0};2)", dsItem.ParaVariable);
                         dsMapper.AddMappingItem(nGroupIndex, 9, FeedbackDataNameType.ParamDSParaPositionEncoder_0);
@@ -315,34 +308,34 @@ namespace CalreTra.TcDriveManagerLib
                         dsMapper.AddMappingItem(nGroupIndex, 13, FeedbackDataNameType.ParaEncPosEncoMultiTurnPolling);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.HIPERFACE12BitEnc)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item4Hiperface)
                     {
                         // For HIPERFACE12BitEnc the mapping is created and cached without any
                         // items; the computed group index is not used.
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E2 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.NoAbsoluteEncoder &&
-                             (relInterface == RelativePositionInterfaceType.QuadratureA ||
-                              relInterface == RelativePositionInterfaceType.QuadratureB))
+                    else if (absInterface == AbsolutePositionInterfaceType.Item0Nointerface &&
+                             (relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
+                              relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V))
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.NoAbsoluteEncoder, relInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.Item0Nointerface, relInterface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
-                        dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.ParaEncPosEncoIncPerRevMotor);
+                        dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.RelativePositonData_ResolutionPerRotation);
                         dsMapper.AddMappingItem(nGroupIndex, 7, FeedbackDataNameType.ParaEncPosEncoResoGeber_FeedbAbsolutePositionType);
                         feedbackMappingList.Add(dsMapper);
                     }//for other cases, do nothing
                 }
                 else
                 {
-                    if (absInterface == AbsolutePositionInterfaceType.EnDAT21)
+                    if (absInterface == AbsolutePositionInterfaceType.Item2EnDat21)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E1 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -350,10 +343,10 @@ namespace CalreTra.TcDriveManagerLib
                         dsMapper.AddMappingItem(nGroupIndex, 63, FeedbackDataNameType.ParamDSParaUnsignedMfrSpecAd_hr);
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.BiSS26_32BitC ||
-                             absInterface == AbsolutePositionInterfaceType.BiSS32_44BitC)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                             absInterface == AbsolutePositionInterfaceType.Item5BiSSC)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32EF + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
@@ -373,27 +366,27 @@ namespace CalreTra.TcDriveManagerLib
                     // This chain starts a separate if, not an else-if; it only matches interfaces
                     // that the branch above does not handle, so it acts as a continuation of that
                     // branch.
-                    if (absInterface == AbsolutePositionInterfaceType.HIPERFACE12BitEnc)
+                    if (absInterface == AbsolutePositionInterfaceType.Item4Hiperface)
                     {
-                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.InvalidRelativePosInterface, feedbackUse, isRotary, nChn);
+                        dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, absInterface, RelativePositionInterfaceType.Item0Nointerface, feedbackUse, isRotary, nChn);
                         int nGroupIndex = 0x32E2 + 0x400 * nChn;
                         if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                             nGroupIndex += 0x20;
                         feedbackMappingList.Add(dsMapper);
                     }
-                    else if (absInterface == AbsolutePositionInterfaceType.NoAbsoluteEncoder)
+                    else if (absInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                     {
-                        if (relInterface == RelativePositionInterfaceType.QuadratureA ||
-                         relInterface == RelativePositionInterfaceType.QuadratureB)
+                        if (relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
+                         relInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V)
                         {
-                            dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.NoAbsoluteEncoder, relInterface, feedbackUse, isRotary, nChn);
+                            dsMapper = new FeedbackDataSheetMapping(EcProtocolType.CoE_DS402, AbsolutePositionInterfaceType.Item0Nointerface, relInterface, feedbackUse, isRotary, nChn);
                             int nGroupIndex = 0x32EF + 0x400 * nChn;
                             if (feedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                                 nGroupIndex += 0x20;
                             // For linear quadrature encoders, subindex 6 holds the increment
                             // resolution, not increments per revolution, and the position-type
                             // entry is at subindex 8 instead of 7.
-                            dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.ParaEncPosEncoIncrResolution);
+                            dsMapper.AddMappingItem(nGroupIndex, 6, FeedbackDataNameType.RelativePositonData_LengthPerSignalPeriod);
                             dsMapper.AddMappingItem(nGroupIndex, 8, FeedbackDataNameType.ParaEncPosEncoResoGeber_FeedbAbsolutePositionType);
                             feedbackMappingList.Add(dsMapper);
                         }
@@ -417,14 +410,14 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     // The brake resistor objects have fixed indexes with no per-channel offset.
                     int nGroupIndex = 0x8000;
-                    dsMapper.AddMappingItem(nGroupIndex, 0x0b, BrakeResistanceDataNameType.HardwareBrakeResistance);
-                    dsMapper.AddMappingItem(nGroupIndex, 0x0c, BrakeResistanceDataNameType.Pcbr2Pn);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x0b, BrakeResistanceDataNameType.Resistance);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x0c, BrakeResistanceDataNameType.OverloadFactor);
                 }
                 else if (protocolType == EcProtocolType.CoE_MDPZero)
                 {
                     int nGroupIndex = 0x2c17;
-                    dsMapper.AddMappingItem(nGroupIndex, 0x33, BrakeResistanceDataNameType.HardwareBrakeResistance);
-                    dsMapper.AddMappingItem(nGroupIndex, 0x34, BrakeResistanceDataNameType.Pcbr2Pn);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x33, BrakeResistanceDataNameType.Resistance);
+                    dsMapper.AddMappingItem(nGroupIndex, 0x34, BrakeResistanceDataNameType.OverloadFactor);
                 }
                 dsBRmappingList.Add(dsMapper);
             }

@@ -1,7 +1,6 @@
 using Privalix.TcDriveCommon.Exceptions;
-using Privalix.TcDriveManager;
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 using CalreTra.TcDriveManagerLib;
 using System;
 using System.Collections.Generic;
@@ -52,7 +51,7 @@ namespace CalreTra.TcDriveManagerLib
                                     if (dbValue != null)
                                     {
                                         CalreTra.TcDriveBase.DSParameterType dspara = EnsureDSParameterWithData(dsParameterTypeList, mappingItem.DataName);
-                                        dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_DOUBLE;
+                                        dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.real64;
                                         // Numbers are stored with the invariant culture so the
                                         // datasheet reads the same on every machine, while
                                         // parameter text uses TcLogic.CurrentCulture.
@@ -69,7 +68,7 @@ namespace CalreTra.TcDriveManagerLib
                                 if (!string.IsNullOrEmpty(lwValue))
                                 {
                                     CalreTra.TcDriveBase.DSParameterType dspara = EnsureDSParameterWithData(dsParameterTypeList, mappingItem.DataName);
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_ST;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.visibleString;
                                     dspara.Data.Value = lwValue;
                                 }
                             }
@@ -117,7 +116,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             dspara.DataTable[i] = new CalreTra.TcDriveBase.ParameterTypeDataTable();
                             CalreTra.TcDriveBase.ParameterTypeDataTable dt = dspara.DataTable[i];
-                            dt.type = CalreTra.TcDriveBase.DataTypeType.DataType_ARRAY_OF_SINT;
+                            dt.type = CalreTra.TcDriveBase.DataTypeType.int81;
                             dt.item = new double[elementCount];
                             // Table 0 gets the X unit and every later table gets the Y unit.
                             CalreTra.TcDriveBase.UnitFraction dtUnit = i == 0 ? dtUnits.X_Unit : dtUnits.Y_Unit;
@@ -187,7 +186,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dspara.Data = new CalreTra.TcDriveBase.DataType();
                                 if (coeDataItem.ValueType != typeof(string))
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_DOUBLE;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.real64;
                                     double? axValue = await TryGetDoubleFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture, true);
                                     if (axValue != null)
                                     {
@@ -203,7 +202,7 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 else
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_ST;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.visibleString;
                                     dspara.Data.Value = await TryGetTextFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture);
                                 }
                                 // The entry is kept only when it got a value; a number that cannot
@@ -252,7 +251,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             dspara.DataTable[i] = new CalreTra.TcDriveBase.DataTableType();
                             CalreTra.TcDriveBase.DataTableType dt = dspara.DataTable[i];
-                            dt.type = CalreTra.TcDriveBase.DataTypeType.DataType_ARRAY_OF_SINT;
+                            dt.type = CalreTra.TcDriveBase.DataTypeType.int81;
                             dt.item = new string[elementCount];
                         }
                         int nSetCount = 0;
@@ -313,7 +312,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dspara.Data = new CalreTra.TcDriveBase.DataType();
                                 if (coeDataItem.ValueType != typeof(string))
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_DOUBLE;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.real64;
                                     double? axValue = await TryGetDoubleFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture, true);
                                     if (axValue != null)
                                     {
@@ -329,7 +328,7 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 else
                                 {
-                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.DataType_ST;
+                                    dspara.Data.type = CalreTra.TcDriveBase.DataTypeType.visibleString;
                                     dspara.Data.Value = await TryGetTextFromPara(startuplist, coeDataItem, whichValue, TcLogic.CurrentCulture);
                                 }
                                 if (!string.IsNullOrEmpty(dspara.Data.Value))
@@ -376,7 +375,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             dspara.DataTable[i] = new CalreTra.TcDriveBase.DataTableType();
                             CalreTra.TcDriveBase.DataTableType dt = dspara.DataTable[i];
-                            dt.type = CalreTra.TcDriveBase.DataTypeType.DataType_ARRAY_OF_SINT;
+                            dt.type = CalreTra.TcDriveBase.DataTypeType.int81;
                             dt.item = new string[elementCount];
                         }
                         int nSetCount = 0;
@@ -1296,7 +1295,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         /// <param name="coeDataItem">The selected CoE data item.</param>
         /// <returns>If successfull, the parameter contains an actual value, otherwise null.</returns>
-        internal async Task<double?> TryGetDoubleFromPara(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist)
+        internal async Task<double?> TryGetDoubleFromPara(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist = false)
         {
             // 2020-07-26: always upload basis parameters if device access is online:
             if (coeDataItem != null)
@@ -1318,7 +1317,7 @@ namespace CalreTra.TcDriveManagerLib
             return TryGetDoubleFromParaOffline(startuplist, coeDataItem, whichValue, culture, useScalingIfExist);
         }
 
-        internal double? TryGetDoubleFromParaOffline(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist)
+        internal double? TryGetDoubleFromParaOffline(Startuplist startuplist, CoEDataItem coeDataItem, WhichValue whichValue, CultureInfo culture, bool useScalingIfExist = false)
         {
             if (coeDataItem != null)
             {
@@ -2012,6 +2011,33 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Gives the writable mapped parameters their default values back, removes their startup
+        /// commands and resets the commands of the calculation. Returns 0, or 0x208 when nothing
+        /// was set.
+        /// </summary>
+        protected long ResetMappedParametersToDefault(IDriveTree drvTree, IEnumerable<CoEMappingParaRef> mappingRefs, DMCalcCoE calcCoE)
+        {
+            List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
+            Startuplist startuplist = TcLogic.Startuplist;
+            int nReset = 0;
+            foreach (CoEDataItem item in (mappingRefs ?? Enumerable.Empty<CoEMappingParaRef>()).Select(r => LookupCoEDataItem(_parameters, r)).Where(p => p != null && !p.IsReadOnly).Distinct())
+            {
+                byte[] defaultValue = item.GetBinaryArrFromValue(WhichValue.DefaultValue);
+                if (defaultValue == null)
+                    continue;
+                item.SetValueFromBinaryArr(WhichValue.SetValue, defaultValue, 0);
+                startuplist.RemoveCoEInitCmd(item);
+                nReset++;
+            }
+            if (calcCoE != null)
+                nReset += ResetDMCalcCoE(drvTree, calcCoE, startuplist, _parameters);
+            if (nReset == 0)
+                return 0x0208;
+            TcLogic.SaveStartuplist(false);
+            return 0;
         }
     }
 }

@@ -198,7 +198,7 @@ namespace CalreTra.TcDriveManagerLib
             writer.WriteAttributeString("IsManualMFiInput", XmlConvert.ToString(IsManualMFiInput));
             if (HasSimulationFeedbackAsDefault)
                 writer.WriteAttributeString("HasSimulationFeedbackAsDefault", XmlConvert.ToString(HasSimulationFeedbackAsDefault));
-            if (DataSource != DMDataSource.UI) //Only add the DataSource attribute if it is diffetrent from UI as default
+            if (DataSource != DMDataSource.Unknown) //Only add the DataSource attribute if it is diffetrent from UI as default
                 writer.WriteAttributeString("DataSource", ((int)this.DataSource).ToString());
 
             if (!String.IsNullOrEmpty(SerialNo))
@@ -209,8 +209,8 @@ namespace CalreTra.TcDriveManagerLib
 
             if (this.DatabaseType != null)
             {
-                DatabaseType.IsAc = (DatabaseType.ConstructType == ConstrTypeType.ACInduction || DatabaseType.ConstructType == ConstrTypeType.ACPM
-                        || DatabaseType.ConstructType == ConstrTypeType.ACPMRotaryStepper || DatabaseType.ConstructType == ConstrTypeType.ACReluctance);
+                DatabaseType.IsAc = (DatabaseType.ConstructType == ConstrTypeType.AsyncRot || DatabaseType.ConstructType == ConstrTypeType.SyncRot
+                        || DatabaseType.ConstructType == ConstrTypeType.StepperRot || DatabaseType.ConstructType == ConstrTypeType.StepperRot);
                 BaseTypeSerializer.GetXElement(this.DatabaseType, "DatabaseType").WriteTo(writer);
             }
             if (this.DatabaseParameters != null && this.DatabaseParameters.Count > 0)
@@ -279,16 +279,16 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (this.DatabaseType != null && this.DatabaseType.ConstructType == ConstrTypeType.ACStepper)
+                    if (this.DatabaseType != null && this.DatabaseType.ConstructType == ConstrTypeType.StepperRot)
                     {
                         DSParameterType dSParameterType = this.DatabaseParameters.FirstOrDefault(d => d.Name == DataNameType.Ctrlmode);
                         if (dSParameterType != null && dSParameterType.Data != null)
                         {
-                            dSParameterType.Data.Value = ((int)StepperControlType.VF).ToString();
+                            dSParameterType.Data.Value = ((int)StepperControlType.Standard).ToString();
                         }
                         else
                         {
-                            var parameter = new DSParameterType() { Name = DataNameType.Ctrlmode, Data = new ParameterTypeData { type = DataTypeType.INT32, Value = ((int)StepperControlType.VF).ToString() } };
+                            var parameter = new DSParameterType() { Name = DataNameType.Ctrlmode, Data = new ParameterTypeData { type = DataTypeType.int32, Value = ((int)StepperControlType.Standard).ToString() } };
                             this.DatabaseParameters.Add(parameter);
                         }
                     }

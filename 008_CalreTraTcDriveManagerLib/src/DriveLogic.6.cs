@@ -14,7 +14,6 @@ using System.ComponentModel;
 using Privalix.TcDriveCommon.Unit;
 using TwinCAT.Ads;
 using System.Runtime.InteropServices;
-using CalreTra.TcDriveTopologyInterface;
 using System.Text.RegularExpressions;
 using CalreTra.TcDriveBase.Models;
 
@@ -37,7 +36,7 @@ namespace CalreTra.TcDriveManagerLib
             try
             {
                 if (drvChannel != null && dmMotorType != null
-                    && dmMotorType.DatabaseType?.ConstructType == ConstrTypeType.Linear)
+                    && dmMotorType.DatabaseType?.ConstructType == ConstrTypeType.SyncLin)
                 {
                     if (drvChannel.TcLink == null || string.IsNullOrEmpty(drvChannel.TcLink?.NcItemPathName?.Value))
                     {
@@ -96,7 +95,7 @@ namespace CalreTra.TcDriveManagerLib
                 // Otherwise it returns a string, empty when both sums are within the rating.
                 if (tcLogic.HasConfiguredChannelCurrents(dMDrive))
                 {
-                    MainSupplyType mainSupplyType = MainSupplyType.Unknown;
+                    MainSupplyType mainSupplyType = MainSupplyType.NONE;
                     MDDouble mainSupplyVoltage = new MDDouble(0, new VoltageUnit());
                     double tempValue = 0;
                     // The true flag and the ref outputs fill the supply type and voltage that
@@ -272,12 +271,12 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // Unparsable XML also lands here, because the parser returns null
                                 // on any exception.
-                                retVal = (Int64)DMErrorCode.DM_AdjustStartuplistListIsEmpty;
+                                retVal = (Int64)DMErrorCode.DM_StartuplistXmlIsNotValid;
                             }
                         }
 
                         // Listeners are notified only after the helper reports success.
-                        if (retVal == (Int64)DMErrorCode.EcNoErr)
+                        if (retVal == (Int64)DMErrorCode.NoError)
                         {
                             tcLogic.NotifyContentChanged();
                         }
@@ -476,8 +475,8 @@ namespace CalreTra.TcDriveManagerLib
         /// <summary>
         /// Gets or sets the default move mode
         /// </summary>
-        [DefaultValue(MoveStyle.Speed)]
-        public static MoveStyle DefaultLoadMoveStyle { get; set; } = MoveStyle.Speed;
+        [DefaultValue(MoveStyle.Linear)]
+        public static MoveStyle DefaultLoadMoveStyle { get; set; } = MoveStyle.Linear;
 
         /// <summary>
         /// Gets or sets the default feed constant unit for translatory loads
@@ -504,6 +503,11 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         async public Task<Int64> TryScanAndSetMotorDefault(DMInverterChannelType drvChannel, bool bSaveNcSettings, bool bSetPowerSupplyTrack = true)
         {
+#if !DM_OTHER_VERSION
+            // The scan of another version (device default configuration, DCS tracking) is kept
+            // below; this version scans and selects the motor in ScanMotor4Safety.
+            return await ScanMotor4Safety(drvChannel, bSaveNcSettings, bSetPowerSupplyTrack);
+#else
             // -1 is returned when the channel, its parent drive or its TwinCAT logic is missing.
             Int64 retVal = -1;
             if (drvChannel != null)
@@ -546,7 +550,7 @@ namespace CalreTra.TcDriveManagerLib
                                     var result = await deviceCfg.TryScanAndSetMotorDefaultPara(drvChannel, tcLogic.Letter, tcLogic.CurrentCulture);
                                     if (result.Failed)
                                     {
-                                        WriteReport(Strings.TryScanAndSetMotorDefault_Failed + "\r\n" + result.Message, ReportType.Error, this.GetReportSrc(drvChannel));
+                                        WriteReport(Strings.TryScanAndSetMotorDefault_Failed + "\r\n" + result.Message, ReportType.Error, GetReportSrc(drvChannel));
                                     }
                                     retVal = (long)result.ReturnCode;
                                 }
@@ -581,6 +585,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
             }
             return retVal;
+#endif
         }
 
         /// <summary>
@@ -594,7 +599,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 // A null error code from WriteSlaveState counts as failure, the same as any code
                 // other than EcNoErr.
-                bool retVal = err.HasValue && err.Value == (long)DMErrorCode.EcNoErr;
+                bool retVal = err.HasValue && err.Value == (long)DMErrorCode.NoError;
                 if (retVal)
                 {
                     // The wait loop polls every 500 ms for up to 10000 ms, so about 20 reads at
@@ -707,7 +712,7 @@ namespace CalreTra.TcDriveManagerLib
 
             if (conFb != null)
             {
-                System.Diagnostics.Debug.WriteLine("Scanned motor order code：" + conFb.DMMotorType?.OrderCode);
+                System.Diagnostics.Debug.WriteLine("Scanned motor order code：" + conFb.DMMotorType?.DatabaseType?.OrderCode);
                 DSMotorType dsMotorScanned = conFb.DMMotorType?.DatabaseType;
                 if (dsMotorScanned != null)
                 {
@@ -794,13 +799,13 @@ namespace CalreTra.TcDriveManagerLib
                                 // An OrderNumber parameter is added from the catalogue order code
                                 // only when the list is non-empty and lacks one. An empty or null
                                 // list stays as it is.
-                                DSParameterType orderPara = retVal.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.OrderNumber);
+                                DSParameterType orderPara = retVal.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.OrderCode);
                                 if (orderPara == null)
                                 {
                                     orderPara = new DSParameterType()
                                     {
-                                        Name = DataNameType.OrderNumber,
-                                        Data = new ParameterTypeData { type = DataTypeType.STRING, Value = dsMotorInDatabase.OrderCode }
+                                        Name = DataNameType.OrderCode,
+                                        Data = new ParameterTypeData { type = DataTypeType.visibleString, Value = dsMotorInDatabase.OrderCode }
                                     };
 
                                     retVal.DatabaseParameters.Add(orderPara);
@@ -819,7 +824,7 @@ namespace CalreTra.TcDriveManagerLib
                         // feedback could not be resolved.
                         if (regardedFeedback != null)
                         {
-                            verifyResult.ErrId = (Int64)DMErrorCode.MT_ConnectedPositionInterfaceDatabaseError;
+                            verifyResult.ErrId = (Int64)DMErrorCode.Motor_Scanned_ButFeedbackInterfaceNotConsistentWithDatabase;
                             verifyResult.ErrMessage = String.Format(Strings.Inconsistent_data_a_motor_with_the_same_order_code_0_is_found_but_feedback_interface_not_same,
                                 dsMotorScanned.OrderCode,
                                 DMUtil.GetXmlEnumName<AbsolutePositionInterfaceType>(regardedFeedback.AbsolutePositionInterface), 
@@ -829,7 +834,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // This message is only chosen when bMatchedPosIF is false and
                             // regardedFeedback is null.
-                            verifyResult.ErrId = (Int64)DMErrorCode.MT_ConnectedPositionInterfaceDatabaseError;
+                            verifyResult.ErrId = (Int64)DMErrorCode.Motor_Scanned_ButFeedbackInterfaceNotConsistentWithDatabase;
                             verifyResult.ErrMessage = String.Format(Strings.Inconsistent_data_a_motor_with_the_same_order_code_0_is_found_in_database_but_no_feedback,
                                 dsMotorScanned.OrderCode,
                                 DMUtil.GetXmlEnumName<AbsolutePositionInterfaceType>(conFb.AbsPositionInterface));
@@ -838,13 +843,13 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    verifyResult.ErrId = (Int64)DMErrorCode.MT_NotSupportedFeedback;
+                    verifyResult.ErrId = (Int64)DMErrorCode.Feedback_Type_NotSupported;
                     verifyResult.ErrMessage = String.Format(Strings.Feedback_with_interface_0_is_f, DMUtil.GetXmlEnumName<AbsolutePositionInterfaceType>(conFb.AbsPositionInterface));
                 }
             }
             else
             {
-                verifyResult.ErrId = (Int64)DMErrorCode.DM_NoConnectedFeedback;
+                verifyResult.ErrId = (Int64)DMErrorCode.Feedback_Scan_Failed;
                 verifyResult.ErrMessage = Strings.No_motor_is_found_please_check_wiring;
             }
             return retVal;

@@ -1,3 +1,4 @@
+using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
@@ -62,7 +63,7 @@ namespace CalreTra.TcDriveManagerLib
             Startuplist startuplist, List<ParaData> _parameters, MotorDataSheetMapping dsMapping, MDDouble umain)
         {
             //write CommutationOffs to CoE only when CommutationOffs not included in motor database
-            if (dmMotorType != null && dmMotorType.DatabaseParameters != null && dmMotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.DF_CommutationOffs) == null)
+            if (dmMotorType != null && dmMotorType.DatabaseParameters != null && dmMotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MechComOffs) == null)
             {
                 var pCommutationOffs = GetParamterPerDMPropName(drvTree, _parameters, "CommutationOffs") as CoEDataItem;
                 if (pCommutationOffs != null && !pCommutationOffs.IsReadOnly)
@@ -429,8 +430,8 @@ namespace CalreTra.TcDriveManagerLib
                                 // Only the output and NC-input PDO groups are searched. Both
                                 // required and unrequired indices are matched by the parsed hex or
                                 // decimal index string.
-                                if ((pdoGroup.Key == (int)ProcessDataDirection.OutputsToEthercat)
-                                || (pdoGroup.Key == (int)ProcessDataDirection.InputsToNC))
+                                if ((pdoGroup.Key == (int)ProcessDataGroupEnum.Outputs)
+                                || (pdoGroup.Key == (int)ProcessDataGroupEnum.Inputs))
                                 {
                                     // check and modify PDOs
                                     foreach (var nPdoIndex in pdoIndexListRequired)
@@ -502,7 +503,7 @@ namespace CalreTra.TcDriveManagerLib
                             var pKp = GetParamterPerDMPropName(drvTree, lstParameters, "VelocityControl_Kp") as CoEDataItem;
                             if (pKp != null && !pKp.IsReadOnly)
                             {
-                                var copyKp = pKp.Clone() as CoEDataItem;
+                                var copyKp = pKp.Clone(null) as CoEDataItem;
                                 string valStr = Kp.ToString(TcLogic.CurrentCulture);
 
                                 bSuccess = copyKp.SetDisplayValue(WhichValue.SetValue, valStr, TcLogic.CurrentCulture);
@@ -589,11 +590,11 @@ namespace CalreTra.TcDriveManagerLib
                             int iChn = drvChannel.ChnId;
                             var workBlock = drvChannel.Block[nBlock];
 
-                            AbsolutePositionInterfaceType absFbInterfaceType = AbsolutePositionInterfaceType.NotApplicable;
-                            RelativePositionInterfaceType relFbInterfaceType = RelativePositionInterfaceType.NotApplicable;
+                            AbsolutePositionInterfaceType absFbInterfaceType = AbsolutePositionInterfaceType.Item0Nointerface;
+                            RelativePositionInterfaceType relFbInterfaceType = RelativePositionInterfaceType.Item0Nointerface;
 
                             bool bIsRotary = true;
-                            KindType kind = bIsRotary ? KindType.Rotary : KindType.Translatory;
+                            KindType kind = bIsRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
 
                             GetSupportedFeedbackInterfaces(drvChannel, feedbackUse, out Dictionary<KindType, List<AbsolutePositionInterfaceType>> absPosInterfaceDict, out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceDict);
 
@@ -622,14 +623,14 @@ namespace CalreTra.TcDriveManagerLib
                                             // Any other value picks the single supported one.
                                             relFbInterfaceType =
                                                 (encoder_type != 0 && encoder_type != 7) ?
-                                                (relPosInterfaceDict[kind].First()) : RelativePositionInterfaceType.NotApplicable;
+                                                (relPosInterfaceDict[kind].First()) : RelativePositionInterfaceType.Item0Nointerface;
                                         }
                                     }
                                 }
                             }
 
-                            if (absFbInterfaceType != AbsolutePositionInterfaceType.NotApplicable
-                            || relFbInterfaceType != RelativePositionInterfaceType.NotApplicable)
+                            if (absFbInterfaceType != AbsolutePositionInterfaceType.Item0Nointerface
+                            || relFbInterfaceType != RelativePositionInterfaceType.Item0Nointerface)
                             {
                                 var dbParams = await TryGetFeedbackParameterTypeListFromDevice(
                                 _parameters,
@@ -768,7 +769,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // The rotary servo constructor type selects the datasheet mapping for this
                         // rotary stepper.
-                        ConstrTypeType constrType = ConstrTypeType.RotaryServoMotor; //rotary stepper
+                        ConstrTypeType constrType = ConstrTypeType.SyncRot; //rotary stepper
                         var dsMapping = GetMotorDataSheetMapping(TcLogic.ProtocalType, constrType, drvChannel.ChnId);
                         DMMotorType dmMotor = await TryGetChannelStepperRotMotorFromDevice(drvTree, nBlock,
                             _parameters, whichValue, dsMapping);

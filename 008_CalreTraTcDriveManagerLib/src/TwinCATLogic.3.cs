@@ -1,14 +1,8 @@
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Ui.WinForms;
+using NameType = CalreTra.TcBaseData.NameType;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBase.Models.Xml;
-using CalreTra.TcDriveManagerLib.BuildIn;
-using CalreTra.TcDriveManagerLib.DataBaseMapping;
-using CalreTra.TcDriveManagerLib.DriveError;
-using CalreTra.TcDriveManagerLib.ObjectTable;
-using CalreTra.TcMbxGateway.TcObjectTableLib;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 using TwinCAT.Ads;
 
@@ -199,7 +192,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 // Filtering by read-only state runs only on parameters that passed the slot check,
                 // so it can hide but never re-show a parameter hidden there.
-                if (isVisible && (paraUIVisibleFilter != DriveLogic.ParaUIVisibleFilterOption.All))
+                if (isVisible && (paraUIVisibleFilter != DriveLogic.ParaUIVisibleFilterOption.WritableAndReadOnly))
                 {
                     isVisible = (paraUIVisibleFilter == DriveLogic.ParaUIVisibleFilterOption.OnlyReadOnly && coeData.IsReadOnly)
                                 || (paraUIVisibleFilter == DriveLogic.ParaUIVisibleFilterOption.OnlyWritable && !coeData.IsReadOnly);
@@ -378,7 +371,7 @@ namespace CalreTra.TcDriveManagerLib
                 MotorAddCoolingDefinition? bAddCooling = null;
                 if (IsFanApplied(drvDrive))
                 {
-                    bAddCooling = MotorAddCoolingDefinition.Fan;
+                    bAddCooling = MotorAddCoolingDefinition.Item1FanCooling;
                 }
 
                 double dSumAllIDevice = 0;
@@ -433,7 +426,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // The sum is built from ValueInSI values, so the result is tagged with the
                     // ampere unit rather than any unit from the database.
-                    return new MDDouble(dSumAllIDevice, new Unit(new Privalix.TcDriveCommon.Unit.CurrentUnit(Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.A)));
+                    return new MDDouble(dSumAllIDevice, new Privalix.TcDriveCommon.Unit.CurrentUnit(Privalix.TcDriveCommon.Unit.CurrentUnit.CurrentUnitEnum.ampere));
                 }
 
                 // Reached only when no channel produced a current above epsilon; the device-level
@@ -471,7 +464,7 @@ namespace CalreTra.TcDriveManagerLib
                 // cooling choice to the database lookup.
                 if (IsFanApplied(drvDrive))
                 {
-                    bAddCooling = MotorAddCoolingDefinition.Fan;
+                    bAddCooling = MotorAddCoolingDefinition.Item1FanCooling;
                 }
 
                 MDDouble chnCurrent = LookupChannelCurrentInDatabase(drvDrive, chn, settingType, mainSupplyType, umains, bAddCooling, channelFreq);

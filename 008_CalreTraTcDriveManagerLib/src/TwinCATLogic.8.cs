@@ -1,6 +1,5 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcMbxGateway.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -254,7 +253,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Tx then Rx PDOs are searched first, then each slot module's Tx then Rx PDOs. The first
         /// match wins. Returns null when no entry matches.
         /// </summary>
-        public static TcSmTreeItem GetCoEProcessDataEntryTcSmTreeItem(TcSysManager currentSysman, TcSmTreeItem smItem, int nIndex, int? nSubIndex)
+        public static TcSmTreeItem GetCoEProcessDataEntryTcSmTreeItem(TcSysManager currentSysman, TcSmTreeItem smItem, int nIndex, int? nSubIndex = null)
         {
             try
             {
@@ -513,7 +512,7 @@ namespace CalreTra.TcDriveManagerLib
                         int chn = drvTree is DMInverterChannelType ? ((DMInverterChannelType)drvTree).ChnId : 0;
                         foreach (var data in list)
                         {
-                            var result = pdMgr.IsEntryIncluded(data.Item1, data.Item2, sms, forceRefresh: false, chn: chn);
+                            var result = pdMgr.IsEntryIncluded(data.Item1, data.Item2, sms, searchAllPdos: false, Chn: chn);
                             if (result.HasValue && result.Value)
                             {
                                 nExistCnt++;
@@ -530,7 +529,7 @@ namespace CalreTra.TcDriveManagerLib
                             SaveProcessData(false);
                             // Success only when every pair was newly added. If some already
                             // existed, the result is still reported as partial.
-                            nDevErrNr = nSucceedCnt == list.Count ? DMErrorCode.DMOk : DMErrorCode.AdvancedEntriesAllAddedPartially;
+                            nDevErrNr = nSucceedCnt == list.Count ? DMErrorCode.NoError : DMErrorCode.DM_AddPdoEntriesIsNotAllExcuted;
                             if (raiseNodification)
                             {
                                 NotifyContentChanged();
@@ -540,7 +539,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // Reported as all existing only when every pair was already present.
                             // Any mix of existing and failed pairs counts as all failed.
-                            nDevErrNr = nExistCnt == list.Count ? DMErrorCode.AdvancedEntriesAllExists : DMErrorCode.AdvancedEntriesAllFailed;
+                            nDevErrNr = nExistCnt == list.Count ? DMErrorCode.DM_AddPdoEntriesIsAlreadyIncluded : DMErrorCode.DM_AddPdoEntries_Failed;
                         }
                     }
                 }

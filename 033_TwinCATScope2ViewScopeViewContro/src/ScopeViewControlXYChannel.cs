@@ -10,6 +10,8 @@ using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Ads;
 using MQTT = TwinCAT.IoT.MQTT;
+using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
+using TwinCAT.TargetBrowser.Utilities.Units;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {   
@@ -238,7 +240,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          // Refresh new Highligth-State ;-)
          SeriesTypes type = ChartChannel.SeriesType;
-         ChartChannel.SeriesType = SeriesTypes.None;
+         ChartChannel.SeriesType = SeriesTypes.InteractionShape;
          ChartChannel.SeriesType = type;
       }
       /// <summary>
@@ -266,7 +268,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          // Refresh new Highligth-State ;-)
          SeriesTypes type = ChartChannel.SeriesType;
-         ChartChannel.SeriesType = SeriesTypes.None;
+         ChartChannel.SeriesType = SeriesTypes.InteractionShape;
          ChartChannel.SeriesType = type;
       }
       #endregion Methods
@@ -403,7 +405,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             switch (type_idx) 
             {
                #region BOOLEAN
-               case Scope2DataType.BOOLEAN:
+               case Scope2DataType.BIT_ARRAY_8:
                   List<bool> bools= values.ConvertAll<bool>(delegate(object v){return (bool)v;});                           
                   (this.ChartChannelXOverview as Graph<long,bool>).AddRange(times, bools, null);                                                         
                   break;
@@ -445,14 +447,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                #endregion INT8
 
                #region REAL
-               case Scope2DataType.REAL:
+               case Scope2DataType.REAL32:
                   List<Single> floats= values.ConvertAll<Single>(delegate(object v){return (Single)v;});                           
                   (this.ChartChannelXOverview as Graph<long,Single>).AddRange(times, floats, null);  
                   break;
                #endregion REAL
 
                #region DOUBLE
-               case Scope2DataType.DOUBLE:
+               case Scope2DataType.REAL64:
                   List<Double> doubles= values.ConvertAll<Double>(delegate(object v){return (Double)v;});                           
                   (this.ChartChannelXOverview as Graph<long,Double>).AddRange(times, doubles, null);
                   break;
@@ -688,7 +690,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          else if(attribute.Name.ToLower().Equals("baseunit"))
          {            
-            eUnitBase baseunit = eUnitBase.none;
+            eUnitBase baseunit = eUnitBase.UnitOfOne;
             eUnitPrefix prefix = eUnitPrefix.none;
             double scale = 1.0;
             double offset = 0.0;
@@ -720,7 +722,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[0], out baseunit))
                   {
-                     baseunit = eUnitBase.none;
+                     baseunit = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 2)
@@ -763,7 +765,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }  
          else if(attribute.Name.ToLower().Equals("userunit"))
          {
-            eUnitBase baseunit = eUnitBase.none;
+            eUnitBase baseunit = eUnitBase.UnitOfOne;
             string notation = "";
             string short_notation = "";            
             double scale = 1.0;
@@ -791,7 +793,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[0], out baseunit))
                   {
-                     baseunit = eUnitBase.none;
+                     baseunit = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 2)
@@ -879,8 +881,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
          }
          else if(attribute.Name.ToLower().Equals("unittransformation"))
          {
-            eUnitBase basesource = eUnitBase.none;
-            eUnitBase basetarget = eUnitBase.none;
+            eUnitBase basesource = eUnitBase.UnitOfOne;
+            eUnitBase basetarget = eUnitBase.UnitOfOne;
             double factor = 1.0;
             string notation = "";
             System.Globalization.CultureInfo invar = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
@@ -906,7 +908,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[0], out basesource))
                   {
-                     basesource = eUnitBase.none;
+                     basesource = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 2)
@@ -918,7 +920,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                   }
                   else if (!Enum.TryParse(attributes[1], out basetarget))
                   {
-                     basetarget = eUnitBase.none;
+                     basetarget = eUnitBase.UnitOfOne;
                   }
                }
                if (attributes.Length >= 3)

@@ -11,6 +11,8 @@ using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Communications;
 using Timer = System.Windows.Forms.Timer;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
+using Axis = TwinCAT.Scope2.Charting.ChartingBase.Axis;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter
 {
@@ -376,7 +378,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (Chart != null)
             {
-                Chart.ActiveMouseMode = MouseModes.ModifyGraphs;
+                Chart.ActiveMouseMode = MouseModes.MODIFY;
             }
         }
 
@@ -386,7 +388,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (Chart != null)
             {
-                Chart.ActiveMouseMode = MouseModes.SelectRange;
+                Chart.ActiveMouseMode = MouseModes.SELECT;
             }
         }
 

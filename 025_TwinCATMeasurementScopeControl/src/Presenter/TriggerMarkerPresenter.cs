@@ -9,7 +9,6 @@ using TwinCAT.Measurement.ControlBase;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Images;
 using TwinCAT.Measurement.Scope.API.Model;
-using TwinCAT.Measurement.Scope.Models;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Charting.ChartingBase.Chart3D;
 using TwinCAT.Scope2.Communications;
@@ -268,7 +267,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             switch (Category)
             {
                 case TriggerCategory.Empty:
-                    marker.HeaderType = HeaderType.Empty;
+                    marker.HeaderType = HeaderType.None;
                     return;
                 case TriggerCategory.Camera:
                 case TriggerCategory.Curve:
@@ -276,7 +275,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 case TriggerCategory.Image:
                 case TriggerCategory.Screenshot:
                 case TriggerCategory.Video:
-                    marker.HeaderType = HeaderType.Image;
+                    marker.HeaderType = HeaderType.Picture;
                     // The thumbnail is loaded only when the release reports its image as present.
                     // A missing image hides the picture and keeps the previous path and size.
                     marker.Image.Visible = !TriggerReleaseInfo.ImageMissing();
@@ -288,7 +287,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     }
                     return;
                 case TriggerCategory.Text:
-                    marker.HeaderType = HeaderType.Text;
+                    marker.HeaderType = HeaderType.Titel;
                     marker.Name = TriggerReleaseInfo.ContentValue;
                     return;
             }
