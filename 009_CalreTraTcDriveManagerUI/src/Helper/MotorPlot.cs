@@ -12,7 +12,6 @@ using CalreTra.TcDriveManagerLib;
 using CalreTra.TcMotionDesignerUI.Helper;
 using Privalix.TcDriveUICommon.ViewModels;
 using System.Windows.Media;
-using CalreTra.TcDriveManagerLib.ViewModels;
 
 namespace CalreTra.TcDriveManagerUI.Helper
 

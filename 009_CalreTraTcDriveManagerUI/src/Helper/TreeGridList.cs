@@ -11,13 +11,12 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Input;
 using System.Dynamic;
-using CalreTra.TcDriveManagerUI.CommandGeneration;
 using System.Drawing.Imaging;
 using System.Windows.Interop;
 using CalreTra.TcDriveManagerUI.ViewModels;
-using CalreTra.TcDriveManagerUI.Controls;
 using CalreTra.TcDriveManagerUI.Helper;
 using System.Windows.Threading;
+using Privalix.TcDriveUICommon.ViewModels;
 
 namespace CalreTra.TcDriveManagerUI.Helper
 {

@@ -1,5 +1,4 @@
 using CalreTra.TcBaseData;
-using CalreTra.TcDriveCommon;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Views;
 using System;

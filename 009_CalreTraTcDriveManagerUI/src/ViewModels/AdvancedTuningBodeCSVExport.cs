@@ -1,5 +1,4 @@
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerUI.Berger;
 using System;
 using System.Text;
 

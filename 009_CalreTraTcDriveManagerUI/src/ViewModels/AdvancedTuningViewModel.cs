@@ -1,6 +1,6 @@
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.TwinCATLogic;
+using static CalreTra.TcDriveManagerLib.TwinCATLogic;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
 using CalreTra.TcDriveManagerUI.Views;

@@ -7,15 +7,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using CalreTra.TcDriveBaseExt.Common;
-using CalreTra.TcDriveBaseExt.Logic;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerUI.Adapter;
 using CalreTra.TcDriveManagerUI.Helper;
-using CalreTra.TcDriveManagerUI.Properties;
 using static CalreTra.TcDriveManagerLib.DMAutotuningWrapper;
 using static CalreTra.TcDriveManagerUI.ViewModels.AutotuningBodeplotComparatorViewModel;
-using static TwinCAT.Ads.AdsStatus;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -12,7 +12,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     /// Builds and rebuilds the grouped setting editors of the autotuning page. It fills them from
     /// AutotuningWrapper and the bode plot adapter, and sets units, visibility and editability.
     /// </summary>
-    public class AutotuningViewModel : DMBaseViewModel
+    public partial class AutotuningViewModel : DMBaseViewModel
     {
         /// <summary>
         /// Every group is unsubscribed, cleared and refilled on each call, so the method can run

@@ -1,16 +1,12 @@
 using System;
 using Privalix.TcMbxGateway;
-using Privalix.TcMbxGateway.EcCatprodTypes;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
-using CalreTra.TcDriveManagerUI.ViewContracts;
 using Privalix.TcDriveUICommon.ViewModels;
-using CalreTra.TcDriveManagerUI.ParaViewModels;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using System.Windows;
-using CalreTra.TcDriveManagerUI.ParaDefModels;
 
 
 #pragma warning disable 1591

@@ -1,8 +1,6 @@
-using Privalix.TcMbxGateway.EcCatprodTypes;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
-using CalreTra.TcDriveManagerUI.Tracing;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

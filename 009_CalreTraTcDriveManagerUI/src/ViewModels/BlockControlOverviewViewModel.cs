@@ -1,9 +1,7 @@
 using Privalix.TcMbxGateway;
-using Privalix.TcMbxGateway.EcCatprodTypes;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
-using CalreTra.TcDriveManagerUI.ParaViewModels;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Controls;
-using Privalix.TcDriveManagerScopeApiAdapter.Entities;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using CalreTra.TcDriveManagerUI.ViewModels;
-using NativeScopeUICommon.ViewModels;
-using Privalix.TcDriveManagerScopeApiAdapter.Adapter;
 using CalreTra.TcDriveManagerUI.Views;
-using NatScopeInterface.MathLib;
 using System.Collections.ObjectModel;
 using CalreTra.TcDriveManagerUI.Culture;
 

@@ -1,6 +1,5 @@
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.Drm.TcDMBase;
 using System.Text;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

@@ -1,6 +1,5 @@
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.Drm.TcDMBase;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Views;
 using System;

@@ -107,7 +107,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 ExternalBrakeResistorType onlineExtBR = null;
                 if (checkSoftwareConfigViewModel.DrvData.Status.IsDriveOnline)
                 {
-                    onlineExtBR = await tcLogic.TryGetExternalBrakeResistorFromDevice(dmDrive, _parameters, WhichValue.Online);
+                    onlineExtBR = await tcLogic.TryGetExternalBrakeResistorFromDevice(dmDrive, _parameters, WhichValue.ActValue);
                 }
                 SetType(this, onlineExtBR, CompareSourceEnum.Online);
                 // The online column is updated in place, and only when Compare has already built

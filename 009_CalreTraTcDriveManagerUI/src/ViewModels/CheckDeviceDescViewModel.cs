@@ -1,4 +1,3 @@
-using CalreTra.TcAdsWrapper;
 using CalreTra.TcDriveManagerLib;
 using System;
 using System.Threading;
@@ -10,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Collections;
 using System.Threading.Tasks;
+using Privalix.TcDriveUICommon.ViewModels;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -134,7 +134,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // SetType.
                 if (checkSoftwareConfigViewModel.DrvData.Status.IsDriveOnline)
                 {
-                    onlineFeedbackType = await tcLogic.TryGetChannelFeedbackFromDevice(drvChn, nBlock, _parameters, feedbackUse, WhichValue.Online);
+                    onlineFeedbackType = await tcLogic.TryGetChannelFeedbackFromDevice(drvChn, nBlock, _parameters, feedbackUse, WhichValue.ActValue);
                 }
                 SetType(this, onlineFeedbackType, CompareSourceEnum.Online);
 

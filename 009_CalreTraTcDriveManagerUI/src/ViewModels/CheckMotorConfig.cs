@@ -368,7 +368,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (tcLogic != null && this.drvChn != null
                     && checkSoftwareConfigViewModel.DrvData.Status.IsDriveOnline)
                 {
-                    DMMotorType dbm = await tcLogic.TryGetChannelMotorFromDevice(this.drvChn, nBlock, _parameters, WhichValue.Online);
+                    DMMotorType dbm = await tcLogic.TryGetChannelMotorFromDevice(this.drvChn, nBlock, _parameters, WhichValue.ActValue);
 
                     this.SetType(dbm, CompareSourceEnum.Online);
 

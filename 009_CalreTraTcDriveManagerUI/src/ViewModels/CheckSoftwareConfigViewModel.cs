@@ -1,6 +1,5 @@
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
-using CalreTra.TcDriveManagerUI.Enums;
 using CalreTra.TcDriveManagerUI.Helper;
 using System;
 using System.Collections.Generic;

@@ -16,7 +16,6 @@ using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
-using TcDriveManagerScopeApiAdapter;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {
@@ -487,8 +486,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // The value is always loaded into the StartupList slot and read back from
                     // there, whatever the source; only the unit choice below depends on the
                     // source.
-                    TwinCATLogic.SetParaValueWithInitCmd(coeDataClone, coeDataItemClone, initcmd, WhichValue.StartupList, culture);
-                    string v = coeDataItemClone.GetDisplayValue(WhichValue.StartupList, culture.LCID, true, false);
+                    TwinCATLogic.SetParaValueWithInitCmd(coeDataClone, coeDataItemClone, initcmd, WhichValue.Startuplist, culture);
+                    string v = coeDataItemClone.GetDisplayValue(WhichValue.Startuplist, culture.LCID, true, false);
                     // Online rows show the actual display unit, all other sources show the
                     // configured display unit.
                     string unitDisplay = compareSourceEnum == CompareSourceEnum.Online ? coeDataItemClone.DisplayUnitAct : coeDataItemClone.DisplayUnit;
@@ -685,10 +684,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // This call writes the value into the channel of the clone, and for a sub
                         // item path the value is then read from the item looked up in that clone.
-                        soeDataClone.SetValueFromStartuplistBinaryArr(nChn, WhichValue.StartupList, initcmd.Data, culture);
+                        soeDataClone.SetValueFromStartuplistBinaryArr(nChn, WhichValue.Startuplist, initcmd.Data, culture);
                         if (string.IsNullOrEmpty(subItemPath))
                         {
-                            string v = soeDataClone.GetDisplayValue(nChn, WhichValue.StartupList, culture.LCID, false);
+                            string v = soeDataClone.GetDisplayValue(nChn, WhichValue.Startuplist, culture.LCID, false);
                             string unitDisplay = compareSourceEnum == CompareSourceEnum.Online ? soeDataClone.GetChnUnitAct(nChn) : soeDataClone.GetChnUnit(nChn);
                             return string.Format("{0} {1}", v, unitDisplay);
                         }
@@ -696,7 +695,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             if(soeDataItemClone != null)
                             {
-                                string v = soeDataItemClone.GetDisplayValue(nChn, WhichValue.StartupList, culture.LCID, false);
+                                string v = soeDataItemClone.GetDisplayValue(nChn, WhichValue.Startuplist, culture.LCID, false);
                                 string unitDisplay = compareSourceEnum == CompareSourceEnum.Online ? soeDataItemClone.GetChnUnitAct(nChn) : soeDataItemClone.GetChnUnit(nChn);
                                 return string.Format("{0} {1}", v, unitDisplay);
                             }

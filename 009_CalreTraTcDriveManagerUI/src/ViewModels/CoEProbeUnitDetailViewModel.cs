@@ -6,10 +6,6 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     using System.Linq;
     using System.Threading.Tasks;
 	using System.Windows;
-    using CalreTra.TcDriveManagerUI.UICommon;
-    using DriveManagerUI.CommonUI.General;
-    using global::TcDriveManagerUI.DataSaveRestore_Converter_Classes_Funcs;
-    using TcDriveCommon.Interfaces;
 	
 	
 	

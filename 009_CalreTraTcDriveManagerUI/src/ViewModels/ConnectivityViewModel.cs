@@ -8,7 +8,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using CalreTra.TcBaseData;
 using System.Windows.Input;
-using CalreTra.TcDriveManagerLib.DriveLogic;
+using static CalreTra.TcDriveManagerLib.DriveLogic;
 using System.Threading.Tasks;
 using System.Linq;
 using CalreTra.TcDriveManagerUI.Views;

@@ -77,7 +77,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             base.ChangeToCompatibleType(state);
 
-            if (state == ChangeToCompatibleTypeState.BeforeConnectionEstablished)
+            if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 if (_parameters != null)
                     _parameters.Clear();
@@ -131,7 +131,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             });
         }
 
-        private async Task UpdateFiltersDefData(WhichValue wv = WhichValue.Current)
+        private async Task UpdateFiltersDefData(WhichValue wv = WhichValue.ActValue)
         {
             if (DrvChannel != null)
             {
@@ -146,7 +146,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     if (dicFiltersPara?.Count > 0)
                     {
-                        if (wv == WhichValue.Online)
+                        if (wv == WhichValue.ActValue)
                         {
                             // Upload parameter for current working block
                             await TcLogic.UploadParameters(dicFiltersPara.Values.ToList(), DrvChannel.ChnId);
@@ -183,7 +183,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 inverterChnBlock.Controller.Filters.Add(filter);
                             }
 
-                            await TcLogic.UpdateModelWithPara(DrvChannel, _parameters, filter, WhichValue.Current);
+                            await TcLogic.UpdateModelWithPara(DrvChannel, _parameters, filter, WhichValue.ActValue);
                         }
 
                         // Sorted by id so page order and plot order stay stable regardless of the
@@ -202,7 +202,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         internal List<ParaData> Parameterlist { get { return _parameters; } }
 
-        internal async Task RefreshFilterConfigViewModels(WhichValue wv = WhichValue.Current)
+        internal async Task RefreshFilterConfigViewModels(WhichValue wv = WhichValue.ActValue)
         {
             try
             {
@@ -334,7 +334,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
         }
 
-        public async Task<List<FilterConfigViewModel>> GetFilterConfigVMs(WhichValue wv = WhichValue.Current)
+        public async Task<List<FilterConfigViewModel>> GetFilterConfigVMs(WhichValue wv = WhichValue.ActValue)
         {
             List<FilterConfigViewModel> FilterVMs = null;
             if ((PageViewModels == null || PageViewModels.Count == 0))
@@ -432,7 +432,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             if (pvm is FilterConfigViewModel)
                             {
                                 FilterConfigViewModel filterVM = pvm as FilterConfigViewModel;
-                                if (filterVM.Filter != null && filterVM.Filter.FilterType != ControllerFilterType.None)
+                                if (filterVM.Filter != null && filterVM.Filter.FilterType != ControllerFilterType.NoFilter)
                                 {
                                     try
                                     {
@@ -635,13 +635,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     if (filter != null)
                     {
-                        if (filter.FilterType == ControllerFilterType.LowPassFilter || filter.FilterType == ControllerFilterType.NotchPassFilter)
+                        if (filter.FilterType == ControllerFilterType.LowPass1stOrder || filter.FilterType == ControllerFilterType.LowPass2ndOrder || filter.FilterType == ControllerFilterType.Notch)
                         {
-                            // Low-pass and notch filters use one focus frequency; band-pass
+                            // Low-pass and notch filters use one focus frequency; phase-correction
                             // filters get a window around both edges.
                             FillIntensiveFrequencyList(fRangeList, filter.LowPassFrequency, minf, maxf, fTotalIntensive);
                         }
-                        else if (filter.FilterType == ControllerFilterType.BandPassFilter)
+                        else if (filter.FilterType == ControllerFilterType.PhaseCorrection1stOrder || filter.FilterType == ControllerFilterType.PhaseCorrection2ndOrder)
                         {
                             FillIntensiveFrequencyList(fRangeList, filter.LowPassFrequency, minf, maxf, fTotalIntensive);
                             FillIntensiveFrequencyList(fRangeList, filter.HighPassFrequency, minf, maxf, fTotalIntensive);

@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         List<ParaData> offlineData = TcLogic.GetOfflineParameterlist();
 
-                        var output = await TcLogic.TryGetChannelMotorMFiFromDevice(DrvTree, DrvChannel.CurrentBlockId, offlineData, WhichValue.Actual);
+                        var output = await TcLogic.TryGetChannelMotorMFiFromDevice(DrvTree, DrvChannel.CurrentBlockId, offlineData, WhichValue.ActValue);
                         DSParameterType mfiPara = output.Item1;
                         bool isInterpolateIq = output.Item2;
 

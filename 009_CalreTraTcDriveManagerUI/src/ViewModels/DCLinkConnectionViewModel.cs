@@ -3,7 +3,6 @@ using CalreTra.TcDriveManagerUI.Views;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using TcBaseData;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

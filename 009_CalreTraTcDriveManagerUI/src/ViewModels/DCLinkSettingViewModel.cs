@@ -84,7 +84,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // Loads the current parameter values into the device model before the editors and
                 // the combo selection read them.
-                await this.TcLogic.UpdateModelWithPara(idrvTree, this.invertDevice, WhichValue.Current);
+                await this.TcLogic.UpdateModelWithPara(idrvTree, this.invertDevice, WhichValue.ActValue);
 
                 this.InitResetEditors();
             }
@@ -246,7 +246,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // Reads the live value from the drive into the model first, so the
                         // returned value is current rather than cached.
-                        await this.TcLogic.TryUpdateDMParaWithDrivePara(this.DrvTree, this.invertDevice, def.propertyName, WhichValue.Current);
+                        await this.TcLogic.TryUpdateDMParaWithDrivePara(this.DrvTree, this.invertDevice, def.propertyName, WhichValue.ActValue);
                         object value = this.invertDevice.GetObjectParameter(dmPropName);
                         return Convert.ToDouble(value);
                     }
@@ -367,7 +367,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (this.TcLogic != null && this.invertDevice != null && eRequestMode != TcDMRefreshMode.AutoUpload)
             {
-                await this.TcLogic.UpdateModelWithPara(this.DrvTree, this.invertDevice, WhichValue.Current);
+                await this.TcLogic.UpdateModelWithPara(this.DrvTree, this.invertDevice, WhichValue.ActValue);
 
                 foreach (DMComplexEditorViewModel editor in this.mdEditors)
                 {

@@ -311,7 +311,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     return;
                 }
 
-                if (state == ChangeToCompatibleTypeState.Started)
+                if (state == ChangeToCompatibleTypeState.Bigining)
                 {
                     if (drvStatusCheckTimer != null && drvStatusCheckTimer.IsEnabled)
                     {

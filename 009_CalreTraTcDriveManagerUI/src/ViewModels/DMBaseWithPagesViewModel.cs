@@ -1,4 +1,3 @@
-using Privalix.TcDriveCommon.DMScope;
 using Privalix.TcDriveUICommon.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
-using Privalix.TcDriveUICommon.Interaction;
 using Microsoft.Win32;
 using System.Windows;
 using CalreTra.TcDriveManagerUI.Culture;

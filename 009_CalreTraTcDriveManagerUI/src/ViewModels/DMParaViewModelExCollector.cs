@@ -1,5 +1,4 @@
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerUI.Controls;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
 using System;

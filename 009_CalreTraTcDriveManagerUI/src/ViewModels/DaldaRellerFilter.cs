@@ -1,5 +1,4 @@
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerUI.ViewModels.DataViewModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -8,9 +7,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     public interface DaldaRellerFilter
     {
         /// <summary>
-        /// Defaults to online values when no WhichValue is passed.
+        /// Defaults to the actual (online) values when no WhichValue is passed.
         /// </summary>
-        Task<List<FilterConfigViewModel>> GetFilterConfigVMs(WhichValue wv = WhichValue.Online);
+        Task<List<FilterConfigViewModel>> GetFilterConfigVMs(WhichValue wv = WhichValue.ActValue);
         FilterConfigViewModel GetSelectedFilterConfigVM();
     }
 }

@@ -1,5 +1,4 @@
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcMotion.TcDriveCommon;
 using System.Threading.Tasks;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

@@ -1,7 +1,5 @@
 using Privalix.TcDriveUICommon;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.MessageDisplay;
-using CalreTra.TcDriveManagerUI.Converters;
 using CalreTra.TcDriveManagerUI.Culture;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,7 @@
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.AppExtension;
 using CalreTra.TcDriveManagerLib.Exceptions;
-using CalreTra.TcDriveManagerLib.TwinCATLogic;
+using static CalreTra.TcDriveManagerLib.TwinCATLogic;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
 using System;

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using CalreTra.TcDriveManagerLib;
-using Privalix.TcDriveUICommon.Interaction;
 using Microsoft.Win32;
 using System.IO;
 using System.Windows;
@@ -14,7 +13,6 @@ using Privalix.TcDriveUICommon.ViewModels;
 using System.Windows.Controls;
 using CalreTra.TcDriveManagerUI.Views;
 using System.Text.RegularExpressions;
-using Privalix.TcDriveUICommon.WPFPageTransition;
 using CalreTra.TcDriveManagerUI.Culture;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

@@ -1,4 +1,3 @@
-using CalreTra.TcDriveManagerUI.ViewModels.DataViewModels;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;

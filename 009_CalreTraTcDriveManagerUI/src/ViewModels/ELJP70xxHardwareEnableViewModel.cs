@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcMotion.TcDriveCommon;
 using System.Threading.Tasks;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

@@ -1,7 +1,7 @@
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.TwinCATLogic;
+using static CalreTra.TcDriveManagerLib.TwinCATLogic;
 using CalreTra.TcDriveManagerUI.Helper;
 using CalreTra.TcDriveManagerUI.Views;
 using Microsoft.Win32;

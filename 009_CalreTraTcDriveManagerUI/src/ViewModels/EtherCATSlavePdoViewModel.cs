@@ -1,6 +1,5 @@
 using CalreTra.TcBaseData;
 using Privalix.TcDriveUICommon.ViewModels;
-using Privalix.TcDriveUICommon.ApplicationContracts;
 using System.Xml.Serialization;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

@@ -2,7 +2,6 @@ using Privalix.TcDriveCommon.Unit;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveBase.Models;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.Drm.TcDMBase;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Views;
 using System;

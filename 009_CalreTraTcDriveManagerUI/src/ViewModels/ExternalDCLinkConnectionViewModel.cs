@@ -1,7 +1,5 @@
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.Drm.TcDMBase;
-using CalreTra.TcDriveManagerLib.TcDMBase;
 using System.Threading.Tasks;
 using System.Windows;
 

@@ -14,7 +14,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     {
         #region Construction
         public Feedback1SettingViewModel() : this(null) { }
-        public Feedback1SettingViewModel(DMBaseViewModel parentVM) : base(parentVM, FeedbackTypeFeedbackUse.Fbk1)
+        public Feedback1SettingViewModel(DMBaseViewModel parentVM) : base(parentVM, FeedbackTypeFeedbackUse.Commutation)
         {
             Name = Strings.Feedback_1_U;
         }

@@ -10,7 +10,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     {
         #region Construction
         public Feedback2SettingViewModel() : this(null) { }
-        public Feedback2SettingViewModel(DMBaseViewModel parentVM) : base(parentVM, FeedbackTypeFeedbackUse.Fbk2)
+        public Feedback2SettingViewModel(DMBaseViewModel parentVM) : base(parentVM, FeedbackTypeFeedbackUse.Feedback2)
         {
             Name = Strings.Feedback_2_U;
             // Unlike feedback 1, this page shows the select, scan and reset buttons.

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using Privalix.TcDriveUICommon.ViewModels;
 using Privalix.TcDriveUICommon;
 using CalreTra.TcDriveManagerLib;
+using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcDriveManagerUI.Helper;
 using Color = System.Drawing.Color;
 
@@ -73,7 +74,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 			}
 
 			// A null Filter is shown as FltNotActive so the type selector always has a value.
-			SelectedFilterType = (Filter != null) ? Filter.FilterType : ControllerFilterType.FltNotActive;
+			SelectedFilterType = (Filter != null) ? Filter.FilterType : ControllerFilterType.NoFilter;
 
 			await this.RefreshConfigEditorsDisplayValue();
 			this.RefreshFilerSet();
@@ -128,7 +129,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				}
 				// An inactive filter also writes its type parameter on its own before the filter
 				// parameter group is written.
-				if (Filter.FilterType == ControllerFilterType.FltNotActive)
+				if (Filter.FilterType == ControllerFilterType.NoFilter)
 				{
 					string sFilterName = DriveManagerParaNames.Filter_Type_n + nFilterId.ToString();
 					ParaData para = TcLogic.GetParamterPerDMPropName(DrvTree, Parameterlist, sFilterName);
@@ -167,7 +168,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				if (value == null)
 				{
 
-					this.filter.FilterType = ControllerFilterType.FltNotActive;
+					this.filter.FilterType = ControllerFilterType.NoFilter;
 					value = this.filter;
 				}
 
@@ -258,7 +259,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 			}
 			catch (Exception ex)
 			{
-				WriteReport(ex.ToString());
+				WriteReport(ex);
 			}
 		}
 
@@ -269,7 +270,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 		{
 			get
 			{
-				bool bRet = (this.SelectedFilterType != ControllerFilterType.FltNotActive);
+				bool bRet = (this.SelectedFilterType != ControllerFilterType.NoFilter);
 				return bRet;
 			}
 		}
@@ -555,18 +556,18 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				int nFilterId = this.Filter.Id;
 
 				// The LP_HP types use both the low-pass and high-pass rows.
-				bool hasHighPass = this.SelectedFilterType == ControllerFilterType.FltIIR1_LP_HP
-									|| this.SelectedFilterType == ControllerFilterType.FltIIR2_LP_HP;
+				bool hasHighPass = this.SelectedFilterType == ControllerFilterType.PhaseCorrection1stOrder
+									|| this.SelectedFilterType == ControllerFilterType.PhaseCorrection2ndOrder;
 
 				this.paraViewExColl.AddParaViewModelEx(
 					FilterType = new ParaViewModelEx(DriveManagerParaNames.Filter_Type_n + nFilterId.ToString(), channelId, 0, false, true, false));
 
-				if (SelectedFilterType != ControllerFilterType.FltNotActive)
+				if (SelectedFilterType != ControllerFilterType.NoFilter)
 				{
 					this.paraViewExColl.AddParaViewModelEx(
 						new ParaViewModelEx(DriveManagerParaNames.Filter_LowPassFrequency_n + nFilterId.ToString(), channelId, 0, false, true, false));
 				}
-				if (SelectedFilterType == ControllerFilterType.FltIIR2_LP
+				if (SelectedFilterType == ControllerFilterType.LowPass2ndOrder
 					|| hasHighPass
 					)
 				{
@@ -574,7 +575,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 						new ParaViewModelEx(DriveManagerParaNames.Filter_LowPassDamping_n + nFilterId.ToString(), channelId, 0, false, true, false));
 				}
 
-				if (SelectedFilterType == ControllerFilterType.FltIIR1_HP
+				if (SelectedFilterType == ControllerFilterType.PhaseCorrection1stOrder
 					|| hasHighPass
 					)
 				{

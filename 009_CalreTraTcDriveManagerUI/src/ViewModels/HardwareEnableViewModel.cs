@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcMotion.TcDriveCommon;
 using System.Threading.Tasks;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

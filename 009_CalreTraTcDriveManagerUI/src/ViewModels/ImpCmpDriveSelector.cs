@@ -4,10 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using CalreTra.TcDriveCommon;
 using CalreTra.TcDriveManagerLib;
-using Privalix.TcDriveUICommon.Models;
-using Privalix.TcDriveUICommon.Converters;
 using Privalix.TcDriveUICommon.ViewModels;
 using System.Collections.ObjectModel;
 

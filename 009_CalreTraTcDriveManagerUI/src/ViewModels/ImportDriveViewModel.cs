@@ -3,7 +3,6 @@ using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcMbxGateway;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Views;
 using System;

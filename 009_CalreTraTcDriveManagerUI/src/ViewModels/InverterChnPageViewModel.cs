@@ -3,11 +3,9 @@ using System.Threading.Tasks;
 using Privalix.TcDriveUICommon.ViewModels;
 using System.Windows.Input;
 using System.Windows.Documents;
-using Privalix.TcDriveUICommon.Models;
 using System.Windows;
 using System.Linq;
 using System;
-using CalreTra.TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {
@@ -172,7 +170,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (DrvChannel != null && runMotor != null)
             {
                 // The run-motor page is shown only when the channel is linked to a real NC axis.
-                runMotor.Visibility = DrvChannel.TcLink != null && DrvChannel.TcLink.NcItemPathName != null && DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.Real ?
+                runMotor.Visibility = DrvChannel.TcLink != null && DrvChannel.TcLink.NcItemPathName != null && DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.NC ?
                     Visibility.Visible : Visibility.Collapsed;
 
                 // Moves away from the run-motor page if it has just become hidden while open.

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveUICommon.Infrastructures;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerUI.Views;
 using System.Text.RegularExpressions;

@@ -1,11 +1,9 @@
 using Privalix.TcDriveCommon.LinAlg;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveUICommon.Culture;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
-using CalreTra.TcDriveManagerUI.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@ using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using Privalix.TcDriveCommon.Exceptions;
 using Privalix.TcDriveCommon.Helper.Exchange;
-using Privalix.TcDriveCommon.Helper.Exchange.Base;
 using Privalix.TcDriveCommon.Unit;
 using Privalix.TcDriveUICommon.ViewModels;
 using Microsoft.Win32;

@@ -5,23 +5,15 @@ using System.Globalization;
 using System.Windows.Data;
 
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveCommon.Systems.ActivationParameter;
 using static Privalix.TcDriveCommon.Systems.ParameterDefinition;
-using Privalix.TcDriveCommon.Systems.UnitsAndConverter;
-using Privalix.TcDriveCommon.Systems.Validator;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Models;
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models;
-using Calretra.Tcdrivemanagerapiadapter;
-using Privalix.TcDriveManagerScopeApiAdapter;
-using CalreTra.TcDriveUICommon.Culture;
 using System.Windows;
 
 using Privalix.TcDriveUICommon.ViewModels;
 
 using Privalix.TcDriveCommon.Helper;
-using static Privalix.TcDriveUICommon.ViewModels.DataActivationViewModel;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

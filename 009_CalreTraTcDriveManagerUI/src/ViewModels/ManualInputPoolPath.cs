@@ -1,4 +1,3 @@
-using CalreTra.TcDriveManagerUI.Logic;
 using System.IO;
 using System.Reflection;
 using System;

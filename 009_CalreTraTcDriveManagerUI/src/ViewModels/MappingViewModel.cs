@@ -5,7 +5,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -1,5 +1,4 @@
 using Privalix.TcDriveUICommon.ViewModels;
-using CalreTra.TcAdsWrapper;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;

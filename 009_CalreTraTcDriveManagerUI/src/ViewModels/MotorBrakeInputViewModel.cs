@@ -1,4 +1,3 @@
-using Privalix.TcDriveUICommon.Culture;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerUI.Dialogs;
 using Privalix.TcDriveCommon.Unit;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

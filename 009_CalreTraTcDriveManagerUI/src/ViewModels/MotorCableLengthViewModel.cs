@@ -8,7 +8,6 @@ using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using Privalix.TcDriveUICommon.ViewModels;
 using System.Windows;
-using CalreTra.TcDriveManagerUI.Dialogs;
 using Privalix.TcDriveCommon.Systems;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

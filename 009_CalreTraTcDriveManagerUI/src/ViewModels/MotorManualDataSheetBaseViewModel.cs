@@ -5,14 +5,11 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using Privalix.TcDriveCommon.Extensions;
 using Privalix.TcDriveCommon.LinAlg;
 using Privalix.TcDriveCommon.Systems;
-using Privalix.TcDriveUICommon.Culture;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBase.Utilities;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
@@ -341,7 +338,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 foreach (var groupManualInput in this.GroupedManualInputs)
                 {
-                    if (groupManualInput.Group == ManualDataSheetItemGroup.Motor)
+                    if (groupManualInput.Group == ManualDataSheetItemGroup.Basic)
                     {
                         if (add)
                         {

@@ -8,12 +8,10 @@ using System.Windows;
 using System.Windows.Input;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.TwinCATLogic;
+using static CalreTra.TcDriveManagerLib.TwinCATLogic;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
-using CalreTra.TcDriveManagerUI.Service;
 using CalreTra.TcDriveManagerUI.Views;
-using TcBaseData;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -11,13 +11,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     using Privalix.TcDriveCommon.Unit;
     using Privalix.TcDriveUICommon.ViewModels;
     using CalreTra.TcDriveManagerLib;
-    using CalreTra.TcDriveManagerScpAdptLib;
     using CalreTra.TcDriveManagerUI.Culture;
     using CalreTra.TcDriveManagerUI.Views;
               
     using System.Text.RegularExpressions;
-    using CalreTra.TcDriveBaseExt;
-    using TcDriveManagerScopeApiAdapter;
     using System.Windows;
     using System.Windows.Media;
     
@@ -99,7 +96,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // The start-up list motor must be read before the curve and the info text are
                 // updated, because both compare against it.
-                this.startuplistMotorType = await this.DrvLogic.TryGetMotorTypeFromDrive(this.TcLogic, (DMInverterChannelType)this.DrvTree, this.Id, WhichValue.Online);
+                this.startuplistMotorType = await this.DrvLogic.TryGetMotorTypeFromDrive(this.TcLogic, (DMInverterChannelType)this.DrvTree, this.Id, WhichValue.ActValue);
 
                 // The curve update may move the tab selection, and the info update sets
                 // CanConfigTemperatureSensor, which may move it again; keep this order so the last

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Privalix.TcDriveUICommon.Culture;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
 

@@ -409,7 +409,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         String valueToSet = (i < newList.Count) ? newList[i].ToString() : "0";
                         // A null ChannelId maps to channel 0, as it does everywhere else in this
                         // class.
-                        soEDataItem.SetDisplayValue(this.ChannelId.HasValue ? this.ChannelId.Value : 0, WhichValue.Set, valueToSet, CultureInfo.InvariantCulture, true);
+                        soEDataItem.SetDisplayValue(this.ChannelId.HasValue ? this.ChannelId.Value : 0, WhichValue.SetValue, valueToSet, CultureInfo.InvariantCulture, true);
                     }
                     this.RaisePropertyChanged("SetValue");
                     // Rebuilds both lists from the values just written, so the popup shows what
@@ -429,7 +429,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     SoEDataItem item1 = item as SoEDataItem;
                     try
                     {
-                        object value = item1.GetValueObject(this.ChannelId.HasValue ? ChannelId.Value : 0, WhichValue.Set);
+                        object value = item1.GetValueObject(this.ChannelId.HasValue ? ChannelId.Value : 0, WhichValue.SetValue);
                         if (value != null)
                         {
                             int iKey = Convert.ToInt32(value);
@@ -567,12 +567,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // The actual value of a CoE item is always formatted with LCID 1033, not with
                     // curCulture. The set value below uses curCulture.
-                    value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.Act, 1033);
+                    value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.ActValue, 1033);
                 }
                 else if (this.paraData is SoEDataItem)
                 {
                     uChnId = this.ChannelId.HasValue ? ChannelId.Value : 0;
-                    value = (this.paraData as SoEDataItem).GetDisplayValue(uChnId, WhichValue.Act, curCulture.LCID);
+                    value = (this.paraData as SoEDataItem).GetDisplayValue(uChnId, WhichValue.ActValue, curCulture.LCID);
                 }
                 else
                 {
@@ -582,7 +582,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // The converter only receives non-empty strings. Null or empty device values
                     // reach the UI unconverted.
-                    DMDrvUIConverter.FromDeviceToUIValue(uChnId, this.paraData, WhichValue.Act, ref value);
+                    DMDrvUIConverter.FromDeviceToUIValue(uChnId, this.paraData, WhichValue.ActValue, ref value);
                 }
 
                 // Update de/active unit
@@ -631,12 +631,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 int uChnId = 0;
                 if (this.paraData is CoEDataItem)
                 {
-                    value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.Set, curCulture.LCID);
+                    value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.SetValue, curCulture.LCID);
                 }
                 else if (this.paraData is SoEDataItem)
                 {
                     uChnId = this.ChannelId.HasValue ? ChannelId.Value : 0;
-                    value = (this.paraData as SoEDataItem).GetDisplayValue(uChnId, WhichValue.Set, curCulture.LCID);
+                    value = (this.paraData as SoEDataItem).GetDisplayValue(uChnId, WhichValue.SetValue, curCulture.LCID);
                 }
                 else
                 {
@@ -644,7 +644,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
                 if (!string.IsNullOrEmpty(value) && DMDrvUIConverter != null)
                 {
-                    DMDrvUIConverter.FromDeviceToUIValue(uChnId, this.paraData, WhichValue.Set, ref value);
+                    DMDrvUIConverter.FromDeviceToUIValue(uChnId, this.paraData, WhichValue.SetValue, ref value);
                 }
                 this.UpdateUnit();
             }
@@ -683,7 +683,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // User input is converted to device form before it is parsed. It is then
                         // parsed with curCulture, so a converter must produce text in that
                         // culture.
-                        DMDrvUIConverter.FromUIToDeviceValue(uChId, this.paraData, WhichValue.Set, ref userInputValue);
+                        DMDrvUIConverter.FromUIToDeviceValue(uChId, this.paraData, WhichValue.SetValue, ref userInputValue);
                     }
 
                     // for CoE parameters
@@ -712,7 +712,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // A false result means the value was rejected. The range message is built only
                 // when both minimum and maximum exist; otherwise Info is set to empty and no error
                 // shows.
-                bool bOK = coeDataItem.SetDisplayValue(WhichValue.Set, value, this.curCulture);
+                bool bOK = coeDataItem.SetDisplayValue(WhichValue.SetValue, value, this.curCulture);
                 this.OnPropertyChanged(nameof(this.SetValue));
                 if (!bOK)
                 {
@@ -720,7 +720,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (coeDataItem.MinValue != null && coeDataItem.MaxValue != null)
                     {
                         str = string.Format(Strings._0_is_out_of_range_of_1_and_2
-                            , value, coeDataItem.GetDisplayValue(WhichValue.Min, 1033), coeDataItem.GetDisplayValue(WhichValue.Max, 1033));
+                            , value, coeDataItem.GetDisplayValue(WhichValue.MinValue, 1033), coeDataItem.GetDisplayValue(WhichValue.MaxValue, 1033));
                     }
                     this.Info = str;
                 }
@@ -735,7 +735,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (coeDataItem.MinValue != null && coeDataItem.MaxValue != null)
                     {
                         str = string.Format(Strings._0_is_out_of_range_of_1_and_2
-                            , value, coeDataItem.GetDisplayValue(WhichValue.Min, 1033), coeDataItem.GetDisplayValue(WhichValue.Max, 1033));
+                            , value, coeDataItem.GetDisplayValue(WhichValue.MinValue, 1033), coeDataItem.GetDisplayValue(WhichValue.MaxValue, 1033));
                     }
                 }
                 this.Info = str;
@@ -746,12 +746,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             SoEDataItem soeDataItem = this.paraData as SoEDataItem;
             try
             {
-                bool bOK = soeDataItem.SetDisplayValue(nChn, WhichValue.Set, value, this.curCulture);
+                bool bOK = soeDataItem.SetDisplayValue(nChn, WhichValue.SetValue, value, this.curCulture);
                 this.OnPropertyChanged(nameof(this.SetValue));
                 if (!bOK)
                 {
                     String str = string.Empty;
-                    if (soeDataItem.GetValueObject(nChn, WhichValue.Min) != null && soeDataItem.GetValueObject(nChn, WhichValue.Max) != null)
+                    if (soeDataItem.GetValueObject(nChn, WhichValue.MinValue) != null && soeDataItem.GetValueObject(nChn, WhichValue.MaxValue) != null)
                     {
                         // The bounds in the message come from the MinValue and MaxValue
                         // properties, so they are converted to UI form. Only the existence check
@@ -766,7 +766,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 string str = ex.Message;
                 if (ex is DMOutofRangeException || ex is System.OverflowException)
                 {
-                    if (soeDataItem.GetValueObject(nChn, WhichValue.Min) != null && soeDataItem.GetValueObject(nChn, WhichValue.Max) != null)
+                    if (soeDataItem.GetValueObject(nChn, WhichValue.MinValue) != null && soeDataItem.GetValueObject(nChn, WhichValue.MaxValue) != null)
                     {
                         str = string.Format(Strings._0_is_out_of_range_of_1_and_2, value, this.MinValue, this.MaxValue);
                     }
@@ -858,17 +858,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     string value = null;
                     if (this.paraData is CoEDataItem)
                     {
-                        value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.Default, 1033);
+                        value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.DefaultValue, 1033);
                     }
                     else if (this.paraData is SoEDataItem)
                     {
                         SoEDataItem soeDataItem = this.paraData as SoEDataItem;
                         uChn = this.ChannelId.HasValue ? ChannelId.Value : 0;
-                        value = soeDataItem.GetDisplayValue(uChn, WhichValue.Default, 1033);
+                        value = soeDataItem.GetDisplayValue(uChn, WhichValue.DefaultValue, 1033);
                     }
                     if (!string.IsNullOrEmpty(value) && DMDrvUIConverter != null)
                     {
-                        DMDrvUIConverter.FromDeviceToUIValue(uChn, this.paraData, WhichValue.Default, ref value);
+                        DMDrvUIConverter.FromDeviceToUIValue(uChn, this.paraData, WhichValue.DefaultValue, ref value);
                     }
                     return value;
                 }
@@ -892,17 +892,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     string value = null;
                     if (this.paraData is CoEDataItem)
                     {
-                        value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.Min, 1033);
+                        value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.MinValue, 1033);
                     }
                     else if (this.paraData is SoEDataItem)
                     {
                         SoEDataItem soeDataItem = this.paraData as SoEDataItem;
                         uChn = this.ChannelId.HasValue ? ChannelId.Value : 0;
-                        value = soeDataItem.GetDisplayValue(uChn, WhichValue.Min, 1033);
+                        value = soeDataItem.GetDisplayValue(uChn, WhichValue.MinValue, 1033);
                     }
                     if (!string.IsNullOrEmpty(value) && DMDrvUIConverter != null)
                     {
-                        DMDrvUIConverter.FromDeviceToUIValue(uChn, this.paraData, WhichValue.Min, ref value);
+                        DMDrvUIConverter.FromDeviceToUIValue(uChn, this.paraData, WhichValue.MinValue, ref value);
                     }
                     return value;
                 }
@@ -926,17 +926,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     string value = null;
                     if (this.paraData is CoEDataItem)
                     {
-                        value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.Max, 1033);
+                        value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.MaxValue, 1033);
                     }
                     else if (this.paraData is SoEDataItem)
                     {
                         SoEDataItem soeDataItem = this.paraData as SoEDataItem;
                         uChn = this.ChannelId.HasValue ? ChannelId.Value : 0;
-                        value = soeDataItem.GetDisplayValue(uChn, WhichValue.Max, 1033);
+                        value = soeDataItem.GetDisplayValue(uChn, WhichValue.MaxValue, 1033);
                     }
                     if (!string.IsNullOrEmpty(value) && DMDrvUIConverter != null)
                     {
-                        DMDrvUIConverter.FromDeviceToUIValue(uChn, this.paraData, WhichValue.Max, ref value);
+                        DMDrvUIConverter.FromDeviceToUIValue(uChn, this.paraData, WhichValue.MaxValue, ref value);
                     }
                     return value;
                 }
@@ -1093,7 +1093,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
                 if (DMDrvUIConverter != null)
                 {
-                    DMDrvUIConverter.FromDeviceToUIUnit(uChn, this.paraData, WhichValue.Set, ref curUnit);
+                    DMDrvUIConverter.FromDeviceToUIUnit(uChn, this.paraData, WhichValue.SetValue, ref curUnit);
                 }
             }
             else
@@ -1132,7 +1132,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
                 if (DMDrvUIConverter != null)
                 {
-                    DMDrvUIConverter.FromDeviceToUIUnit(uChn, this.paraData, WhichValue.Act, ref curUnitOnline);
+                    DMDrvUIConverter.FromDeviceToUIUnit(uChn, this.paraData, WhichValue.ActValue, ref curUnitOnline);
                 }
             }
             else

@@ -1,6 +1,4 @@
 using Privalix.TcDriveUICommon.ViewModels;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveCommon.TcDrive;
 using CalreTra.TcDriveManagerUI.Helper;
 using CalreTra.TcDriveManagerUI.Resources;
 using System;

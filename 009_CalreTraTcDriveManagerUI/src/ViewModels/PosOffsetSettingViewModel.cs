@@ -1,6 +1,5 @@
 using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveUICommon.ViewModels;
-using CalreTra.TcDriveManagerUI.WpfControls;
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;

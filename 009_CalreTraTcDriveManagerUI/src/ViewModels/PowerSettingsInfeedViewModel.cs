@@ -14,8 +14,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveBaseExt;
-using CalreTra.TcDriveBaseExt.DbModel;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Threading;

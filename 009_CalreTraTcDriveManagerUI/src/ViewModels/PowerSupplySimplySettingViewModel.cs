@@ -5,12 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveCommon.GlobalService;
 using CalreTra.TcDriveBase;
 
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.HWModuleNoFunction;
 
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;

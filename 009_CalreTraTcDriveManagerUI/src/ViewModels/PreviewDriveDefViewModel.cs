@@ -1,7 +1,3 @@
-using CalreTra.MotionManagerUI.Adapter;
-using CalreTra.MotionManagerUI.Filter;
-using CalreTra.MotionManagerUI.Util;
-using CalreTra.TcDriveManagerUI.Properties;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -233,7 +233,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (linkedNcItem != null)
             {
                 string prefix = string.Empty;
-                if (linkedNcItem.AxisType != NcCncMcAxisType.None)
+                if (linkedNcItem.AxisType != NcCncMcAxisType.Unknown)
                 {
                     prefix = string.Format("{0}: ", linkedNcItem.AxisType);
                 }

@@ -205,39 +205,39 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // When offline it is always black, so a stale online value never shows as a
                 // difference.
                 IsPosEdgeSetOn = TcLogic != null && PosEdgeProbeEnabled != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, PosEdgeProbeEnabled.ParaData, WhichValue.SetValue) : false;
-                var isPosEdgeOnlie = TcLogic != null && PosEdgeProbeEnabled != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, PosEdgeProbeEnabled.ParaData, WhichValue.OnlineValue) : false;
+                var isPosEdgeOnlie = TcLogic != null && PosEdgeProbeEnabled != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, PosEdgeProbeEnabled.ParaData, WhichValue.ActValue) : false;
                 // The comparison uses DrvData.Status directly. DrvData and its Status must
                 // therefore be non-null whenever TcLogic is non-null.
                 this.IsPosEdgeOnBrush = DrvData.Status.IsDriveOnline == true && IsPosEdgeSetOn != isPosEdgeOnlie ? Brushes.Red : Brushes.Black;
 
                 IsNegEdgeSetOn = TcLogic != null && NegEdgeProbeEnabled != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, NegEdgeProbeEnabled.ParaData, WhichValue.SetValue) : false;
-                var isNegEdgeOnlie = TcLogic != null && NegEdgeProbeEnabled != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, NegEdgeProbeEnabled.ParaData, WhichValue.OnlineValue) : false;
+                var isNegEdgeOnlie = TcLogic != null && NegEdgeProbeEnabled != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, NegEdgeProbeEnabled.ParaData, WhichValue.ActValue) : false;
                 this.IsNegEdgeOnBrush = DrvData.Status.IsDriveOnline == true && IsNegEdgeSetOn != isNegEdgeOnlie ? Brushes.Red : Brushes.Black;
 
                 IsProbeUnitEnabledSetOn = TcLogic != null && EnableProbeUnit != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, EnableProbeUnit.ParaData, WhichValue.SetValue) : false;
-                var isProbeUnitEnabledOnline = TcLogic != null && EnableProbeUnit != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, EnableProbeUnit.ParaData, WhichValue.OnlineValue) : false;
+                var isProbeUnitEnabledOnline = TcLogic != null && EnableProbeUnit != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, EnableProbeUnit.ParaData, WhichValue.ActValue) : false;
                 this.IsProbeUnitEnabledOnBrush = DrvData.Status.IsDriveOnline == true && IsProbeUnitEnabledSetOn != isProbeUnitEnabledOnline ? Brushes.Red : Brushes.Black;
 
                 IsMux1UsedSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index1, ProbeUnitLogic.ParaData, WhichValue.SetValue) : false;
-                var isMux1UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index1, ProbeUnitLogic.ParaData, WhichValue.OnlineValue) : false;
+                var isMux1UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index1, ProbeUnitLogic.ParaData, WhichValue.ActValue) : false;
                 this.IsMux1UsedBrush = DrvData.Status.IsDriveOnline == true && IsMux1UsedSet != isMux1UsedOnlineSet ? Brushes.Red : Brushes.Black;
 
                 // The high/low-active state of a mux is only evaluated when that mux is used. An
                 // unused mux reports neither high nor low active, and its brush stays black unless
                 // the online read differs.
                 IsMux1WithHighActiveUsedSet = IsMux1UsedSet && Mux1SignalNeg != null ? TcLogic.CheckIfProbeUnitMuxHightActive(DrvTree, Mux1SignalNeg.ParaData, WhichValue.SetValue) : false;
-                var isMux1WithHighActiveUsedOnlineSet = IsMux1UsedSet && Mux1SignalNeg != null ? TcLogic.CheckIfProbeUnitMuxHightActive(DrvTree, Mux1SignalNeg.ParaData, WhichValue.OnlineValue) : false;
+                var isMux1WithHighActiveUsedOnlineSet = IsMux1UsedSet && Mux1SignalNeg != null ? TcLogic.CheckIfProbeUnitMuxHightActive(DrvTree, Mux1SignalNeg.ParaData, WhichValue.ActValue) : false;
                 this.IsMux1WithHighActiveUsedBrush = DrvData.Status.IsDriveOnline == true && IsMux1WithHighActiveUsedSet != isMux1WithHighActiveUsedOnlineSet ? Brushes.Red : Brushes.Black;
                 // Low active is derived as the inverse of high active, but only for a used mux.
                 // Used with high active false gives low active true. Unused gives both false.
                 IsMux1WithLowActiveUsedSet = IsMux1UsedSet == true ? (!IsMux1WithHighActiveUsedSet) : false;
 
                 IsMux2UsedSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index2, ProbeUnitLogic.ParaData, WhichValue.SetValue) : false;
-                var isMux2UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index2, ProbeUnitLogic.ParaData, WhichValue.OnlineValue) : false;
+                var isMux2UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index2, ProbeUnitLogic.ParaData, WhichValue.ActValue) : false;
                 this.IsMux2UsedBrush = DrvData.Status.IsDriveOnline == true && IsMux2UsedSet != isMux2UsedOnlineSet ? Brushes.Red : Brushes.Black;
 
                 IsMux2WithHighActiveUsedSet = IsMux2UsedSet && Mux2SignalNeg != null ? TcLogic.CheckIfProbeUnitMuxHightActive(DrvTree, Mux2SignalNeg.ParaData, WhichValue.SetValue) : false;
-                var isMux2WithHighActiveUsedOnlineSet = IsMux2UsedSet && Mux2SignalNeg != null ? TcLogic.CheckIfProbeUnitMuxHightActive(DrvTree, Mux2SignalNeg.ParaData, WhichValue.OnlineValue) : false;
+                var isMux2WithHighActiveUsedOnlineSet = IsMux2UsedSet && Mux2SignalNeg != null ? TcLogic.CheckIfProbeUnitMuxHightActive(DrvTree, Mux2SignalNeg.ParaData, WhichValue.ActValue) : false;
                 this.IsMux2WithHighActiveUsedBrush = DrvData.Status.IsDriveOnline == true && IsMux2WithHighActiveUsedSet != isMux2WithHighActiveUsedOnlineSet ? Brushes.Red : Brushes.Black;
                 IsMux2WithLowActiveUsedSet = IsMux2UsedSet == true ? (!IsMux2WithHighActiveUsedSet) : false;
 
@@ -245,7 +245,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // That matches the field's initial value of true, so the view shows high active by
                 // default.
                 IsProbeUnitLogicHighActiveSet = TcLogic != null && ProbeUnitLogicNeg != null ? TcLogic.CheckIfProbeUnitLogicHighActive(DrvTree, ProbeUnitLogicNeg.ParaData, WhichValue.SetValue) : true;
-                var isProbeUnitLogicHighActiveOnlineSet = TcLogic != null && ProbeUnitLogicNeg != null ? TcLogic.CheckIfProbeUnitLogicHighActive(DrvTree, ProbeUnitLogicNeg.ParaData, WhichValue.OnlineValue) : true;
+                var isProbeUnitLogicHighActiveOnlineSet = TcLogic != null && ProbeUnitLogicNeg != null ? TcLogic.CheckIfProbeUnitLogicHighActive(DrvTree, ProbeUnitLogicNeg.ParaData, WhichValue.ActValue) : true;
                 this.IsProbeUnitLogicHighActiveBrush = DrvData.Status.IsDriveOnline == true && IsProbeUnitLogicHighActiveSet != isProbeUnitLogicHighActiveOnlineSet ? Brushes.Red : Brushes.Black;
             }
         }

@@ -5,7 +5,6 @@ using System.Linq;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using System.Text.RegularExpressions;
-using CalreTra.TcBaseData.Composite;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -1,7 +1,6 @@
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
-using CalreTra.TcDriveManagerUI.Helpers;
 using Privalix.TcDriveUICommon.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using CalreTra.TcMotion.TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

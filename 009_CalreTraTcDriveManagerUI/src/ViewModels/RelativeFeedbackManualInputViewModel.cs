@@ -4,19 +4,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 
 using CalreTra.TcDriveManagerLib;
-using Calretra.Tcdrivemanagerapiadapter;
-using Privalix.TcDriveManagerScopeApiAdapter;
 using Privalix.TcDriveCommon.Systems;
 using static Privalix.TcDriveCommon.Systems.ParameterDefinition;
-using Privalix.TcDriveCommon.Systems.ActivationParameter;
-using Privalix.TcDriveCommon.Systems.UnitsAndConverter;
-using Privalix.TcDriveCommon.Systems.Validator;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveUICommon.Culture;
 using Privalix.TcDriveUICommon.ViewModels;
-using CalreTra.Controls;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -1,5 +1,3 @@
-using Privalix.TcDriveCommon.Common;
-using Privalix.TcDriveManagerScopeApiAdapter;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;

@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -13,10 +14,8 @@ using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Privalix.TcDriveManager2.ScopeAdapter;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerUI.Annotations;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
 using CalreTra.TcDriveManagerUI.Views;

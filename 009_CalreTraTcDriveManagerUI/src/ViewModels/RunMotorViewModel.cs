@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
-using CalreTra.TcDriveManagerUI.Helpers;
 using CalreTra.TcDriveManagerUI.Resources;
 using System.Windows;
 using Privalix.TcDriveUICommon.ViewModels;

@@ -2,7 +2,6 @@ using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveManagerLib.Localization;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Resources;
 using CalreTra.TcDriveManagerUI.Views;

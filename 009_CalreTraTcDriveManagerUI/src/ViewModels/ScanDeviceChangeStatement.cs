@@ -8,7 +8,6 @@ using System.Reflection; //Type informations for C# class, methods and their inv
 using System.Collections; //Used  for list of items
 using System.ComponentModel; // Used for object memvers
 using System.Windows.Controls; //  Getting user controls
-using CalreTra.TcDriveManagerLib.ApiAdapterInterfaces;
 using System.Windows;
 using System.Collections.ObjectModel;
 

@@ -718,7 +718,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         var parentName = childInf.Parent.Name;
                         if (String.Compare(drvname, parentName, true) != 0)
                         {
-                            item.FileName = LongPathDirectory.GetDirectoryName(driveRef.FileName) + "\\" + drvname + "\\" + Path.GetFileName(item.FileName);
+                            item.FileName = Path.GetDirectoryName(driveRef.FileName) + "\\" + drvname + "\\" + Path.GetFileName(item.FileName);
                         }
                     }
                 }

@@ -157,7 +157,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             
                             if (drvPowerSupplyMain?.DatabaseModel != null)
                             {
-                                await tcLogic.UpdateModelWithPara(drvRef.Data, drvPowerSupplyMain, WhichValue.Default);
+                                await tcLogic.UpdateModelWithPara(drvRef.Data, drvPowerSupplyMain, WhichValue.DefaultValue);
                                 
                                 // For AX5xxx drives that report a voltage but no type, the type is
                                 // inferred: 48 V or less gives AC1, and 400 V or more gives AC3.
@@ -250,7 +250,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             
                             if (drvRegenMains?.DatabaseModel != null)
                             {
-                                await tcLogic.UpdateModelWithPara(drvRef.Data, drvRegenMains, WhichValue.Default);
+                                await tcLogic.UpdateModelWithPara(drvRef.Data, drvRegenMains, WhichValue.DefaultValue);
 
                                 RegeneratorSimplySettingViewModel regenSetting = new RegeneratorSimplySettingViewModel();
 
@@ -291,7 +291,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         if (dminverter != null && tcLogic != null)
                         {
-                            await tcLogic.UpdateModelWithPara(drvRef.Data, dminverter.Device, WhichValue.Default);
+                            await tcLogic.UpdateModelWithPara(drvRef.Data, dminverter.Device, WhichValue.DefaultValue);
 
                             InvertDClinkSimplySettingViewModel dminverterdcSetting = new InvertDClinkSimplySettingViewModel();
 

@@ -16,10 +16,8 @@ using Privalix.TcDriveUICommon.ViewModels;
 
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
-using CalreTra.TcDriveManagerUI.Interfaces;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Helper;
-using CalreTra.TcDriveBase.Factories;
 using CalreTra.TcDriveBase.Models;
 using System.Collections.ObjectModel;
 

@@ -1,12 +1,10 @@
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveManager2.Manager;
 using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Helper;
 using CalreTra.TcDriveManagerUI.Views;
-using CalreTra.TcDriveManagerWScopeAdapter;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Privalix.TcDriveManager.Communication;
-using Privalix.TcDriveManagerScopeApiAdapter;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
 using System.Globalization;
-using Privalix.TcDriveManager.Utilities;
 
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

@@ -264,11 +264,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (coeInitCmd.CompleteAccess)
                 {
                     CoEData dataTop = (CoEData)item.GetTopPara();
-                    bData = dataTop.GetStartuplistBinaryArrFromValue(WhichValue.Actual); 
+                    bData = dataTop.GetStartuplistBinaryArrFromValue(WhichValue.ActValue); 
                 }
                 else
                 {
-                    bData = item.GetBinaryArrFromValue(WhichValue.Actual);
+                    bData = item.GetBinaryArrFromValue(WhichValue.ActValue);
                 }
 
                 if (bData != null)
@@ -287,7 +287,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 var item = ((SoEData)(this.ParaData));
                 // A missing channel id is encoded as drive 0.
-                byte[] bData = item.GetStartuplistBinaryArrFromValue(this.ChannelId.HasValue ? this.ChannelId.Value : 0, WhichValue.Actual);
+                byte[] bData = item.GetStartuplistBinaryArrFromValue(this.ChannelId.HasValue ? this.ChannelId.Value : 0, WhichValue.ActValue);
 
                 if (bData != null)
                 {

@@ -1,7 +1,5 @@
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveUICommon.ViewModelBase;
-using static CalreTra.TcDriveManagerLib.ManualDataSheetViewModelBase;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

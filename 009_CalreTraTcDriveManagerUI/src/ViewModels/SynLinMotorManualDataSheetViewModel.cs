@@ -1,8 +1,6 @@
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Unit.AbstractUnitSystems;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
-using CalreTra.TcDriveUICommon.ViewModelBase;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Globalization;
 using Microsoft.Xaml.Behaviors;
-using Microsoft.Xaml.Behaviors.Core;
 using System.Windows.Controls;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
@@ -12,10 +11,7 @@ using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveCommon.Systems;
 using CalreTra.TcDriveBase.Models;
 using Privalix.TcDriveCommon.LinAlg;
-using CalreTra.TcDriveManagerUI.API;
-using Privalix.TcDriveCommon.Math.NumericalFunction;
 using Privalix.TcDriveCommon;
-using Privalix.TcDriveUICommon.Message;
 using Vector = Privalix.TcDriveCommon.LinAlg.Vector;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels

@@ -2,7 +2,6 @@ using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using System.Collections.Generic;
 using System.Linq;
-using TcDriveCommon.Systems;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveBase.Models;

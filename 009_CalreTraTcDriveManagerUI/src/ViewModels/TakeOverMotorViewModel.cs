@@ -10,12 +10,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     using CalreTra.TcDriveBase.Models;
     using CalreTra.TcDriveManagerLib;
     using CalreTra.TcDriveManagerUI.Culture;
-    using CalreTra.TcDriveManagerUI.Wpf;
     using Privalix.TcDriveCommon;
     using Privalix.TcDriveCommon.Unit;
-    using Privalix.TcDriveUICommon.Helper;
     using Privalix.TcDriveUICommon.ViewModels;
-    using CalreTra.TcDriveBaseExt;
     using System.Text.RegularExpressions;
     using System.Text;
 

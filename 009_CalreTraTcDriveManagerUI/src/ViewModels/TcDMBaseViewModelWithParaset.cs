@@ -2,13 +2,11 @@ using Privalix.TcDriveUICommon.ViewModels;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;
-using CalreTra.TcDriveManagerUI.Properties;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CalreTra.TcDriveManagerUI.Helper.DriveSetup.DriveSetupView;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 

@@ -3,7 +3,6 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Privalix.TcDriveCommon.Tracing;
 using CalreTra.TcDriveBase.Models;
 using TcDriveManagerLib;
 using TcDriveManagerUI.Resources;

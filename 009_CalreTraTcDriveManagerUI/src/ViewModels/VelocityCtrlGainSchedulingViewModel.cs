@@ -1,7 +1,5 @@
 using Privalix.TcDriveCommon.LinAlg;
-using Adapter.ViewModels;
 using Privalix.TcDriveUICommon.ViewModels;
-using CalreTra.Helper;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Helper;

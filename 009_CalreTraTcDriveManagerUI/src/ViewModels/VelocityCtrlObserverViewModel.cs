@@ -1,4 +1,3 @@
-using Adapter.ViewModels;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using System;

@@ -8,12 +8,10 @@ using System.Windows;
 using System.Windows.Input;
 
 using Privalix.TcDriveUICommon.ViewModels;
-using Privalix.TcDriveUICommon.Views;
 
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.Culture;
 using CalreTra.TcDriveManagerUI.Views;
-using Microsoft.Xaml.Behaviors.Core;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {

@@ -11,7 +11,6 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     using System.Windows.Threading;
     using Privalix.TcDriveUICommon.ViewModels;
     using Culture;
-    using Threading;
     using TcDriveManagerLib;
     /// <summary>
     /// Watch Log View Model

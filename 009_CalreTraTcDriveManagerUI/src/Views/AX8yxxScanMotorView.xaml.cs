@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using CalreTra.TcDriveManagerUI.ViewModel;
 
 namespace CalreTra.TcDriveManagerUI.Views
 {

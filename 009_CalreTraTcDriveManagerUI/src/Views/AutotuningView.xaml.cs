@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using CalreTra.TcDriveManagerUI.ViewModel;
 
 namespace CalreTra.TcDriveManagerUI.Views
 {

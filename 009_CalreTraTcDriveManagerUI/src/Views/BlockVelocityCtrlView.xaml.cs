@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using CalreTra.TcDriveManagerUI.ViewModel;
 using CalreTra.TcDriveManagerUI.ViewModels;
 
 namespace CalreTra.TcDriveManagerUI.Views

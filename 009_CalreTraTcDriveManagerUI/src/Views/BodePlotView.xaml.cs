@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using CalreTra.TcDriveManagerUI;
-using CalreTra.TcDriveManagerUI.ViewModel;
 
 namespace CalreTra.TcDriveManagerUI.Views
 {

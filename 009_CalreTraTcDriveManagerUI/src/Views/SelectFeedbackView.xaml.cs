@@ -1,4 +1,3 @@
-using CalreTra.TcDriveManagerScopeApiAdapter.Logic;
 using System.Windows;
 using System.Windows.Controls;
 using CalreTra.TcDriveManagerUI.Helper;

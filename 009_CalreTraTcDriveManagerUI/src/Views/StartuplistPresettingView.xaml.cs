@@ -1,4 +1,3 @@
-using CalreTra.TcDriveManagerModel;
 using CalreTra.TcDriveManagerUI.ViewModels;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -77,7 +77,7 @@ namespace CalreTra.TcMotionDesignerUI.Helper
             Tuple<Vector, Vector> Curve_max = curves.MaximalCurve;
             // The speed values are scaled by the SI value of 1 rad/s before being passed to the
             // calculator.
-            MDDouble speedConverter = new MDDouble(1, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadianProSecond));
+            MDDouble speedConverter = new MDDouble(1, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
             return new SafetyFactorCalculator(new Tuple<Vector, Vector>(Curve_nom.Item1 * speedConverter.ValueInSI, Curve_nom.Item2),
                                               new Tuple<Vector, Vector>(Curve_max.Item1 * speedConverter.ValueInSI, Curve_max.Item2));
         }
@@ -136,7 +136,7 @@ namespace CalreTra.TcMotionDesignerUI.Helper
             // and torques as well.
             Tuple<Vector, Vector> Curve_nom = gearboxNominalCharacteristicCurve(gb, true);
             Tuple<Vector, Vector> Curve_max = gearboxMaximalCharacteristicCurve(gb, true);
-            MDDouble speedConverter = new MDDouble(1, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadianProSecond));
+            MDDouble speedConverter = new MDDouble(1, new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond));
             return new SafetyFactorCalculator(new Tuple<Vector, Vector>(Curve_nom.Item1 * speedConverter.ValueInSI, Curve_nom.Item2),
                                               new Tuple<Vector, Vector>(Curve_max.Item1 * speedConverter.ValueInSI, Curve_max.Item2));
         }
@@ -161,7 +161,7 @@ namespace CalreTra.TcMotionDesignerUI.Helper
             try
             {
                 
-                // Without field weakening, or in any mode other than PowerOutput, the plain
+                // Without field weakening, or in any mode other than Basic (power output), the plain
                 // constant torque line from the configured current is used.
                 if ((FWSettings == null) || (!FWSettings.IsSupported))
                 {
@@ -169,9 +169,9 @@ namespace CalreTra.TcMotionDesignerUI.Helper
                 }
                 else
                 {
-                    if (FWSettings.SelectedMode == FieldWeakeningSetting.Mode.PowerOutput)
+                    if (FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Basic)
                     {
-                        // In PowerOutput mode the configured channel current is passed as both
+                        // In Basic (power output) mode the configured channel current is passed as both
                         // current limits, with a fixed 200 points.
                         outCurve_FW = SychronMotorCalHelper.CalculateFieldWeakeningMotorCurve(smObj, FWSettings.Umain,
                                                                           MaxDclinkVoltage, FWSettings.IdLim,
@@ -216,7 +216,7 @@ namespace CalreTra.TcMotionDesignerUI.Helper
                 }
                 else
                 {
-                    if (FWSettings.SelectedMode == FieldWeakeningSetting.Mode.PowerOutput)
+                    if (FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Basic)
                     {
                         outCurve_FW = SychronMotorCalHelper.CalculateFieldWeakeningMotorCurve(smObj, FWSettings.Umain,
                                                                           MaxDclinkVoltage, FWSettings.IdLim,

@@ -76,7 +76,7 @@ namespace CalreTra.TcMotionDesignerUI.Helper
                 testAngle = Math.Atan2(yTest[testPointIndex], xTest[testPointIndex]);
                 // First curve point whose angle exceeds the test angle marks the right end of the
                 // enclosing segment.
-                int right = (int)angleSource.find(tmp => tmp > testAngle, 1, SearchDirection.FROM_BEGINNING)[0];
+                int right = (int)angleSource.find(tmp => tmp > testAngle, 1, SearchDirection.FORWARD)[0];
                 int left = right - 1;
                 // A test angle below every curve angle wraps to the last point, closing the curve
                 // across the angle seam.
@@ -100,7 +100,7 @@ namespace CalreTra.TcMotionDesignerUI.Helper
                 {
                     rhs[0] = xSource[left];
                     rhs[1] = ySource[left];
-                    tmpFactor =  Matrix.solveLinearEquation(equationsystem, rhs, LinearEquationSolver.COLPAV)[1];
+                    tmpFactor =  Matrix.solveLinearEquation(equationsystem, rhs, LinearEquationSolver.LU_DECOMPOSITION)[1];
                 }
                 returnValue = Math.Min(returnValue, tmpFactor);
 

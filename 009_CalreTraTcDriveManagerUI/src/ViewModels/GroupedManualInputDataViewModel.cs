@@ -1,0 +1,84 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveManagerUI.Culture;
+using Privalix.TcDriveUICommon.ViewModels;
+
+namespace CalreTra.TcDriveManagerUI.ViewModels
+{
+    /// <summary>
+    /// A group of a manual data sheet: one editor row per item of its parameter collection. A change of a
+    /// row is passed on through <see cref="PropertyChangedEventHandler"/>.
+    /// </summary>
+    public class GroupedManualInputDataViewModel : ObservableObject
+    {
+        private bool headerVisible = true;
+
+        public GroupedManualInputDataViewModel(ManualDataSheetItemGroup group, ManualDataSheetParameterCollection manualDataSheetParaCol, MDEditorViewModel.DriveUnitGroup driveUnitGroup)
+        {
+            Group = group;
+            ManualDataSheetParaCol = manualDataSheetParaCol;
+            DriveUnitGroup = driveUnitGroup;
+            MDEditors = new ObservableCollection<MDEditorViewModel>();
+        }
+
+        /// <summary>Raised when a row of the group changes.</summary>
+        public event PropertyChangedEventHandler PropertyChangedEventHandler;
+
+        public ManualDataSheetItemGroup Group { get; }
+        public ManualDataSheetParameterCollection ManualDataSheetParaCol { get; protected set; }
+        public MDEditorViewModel.DriveUnitGroup DriveUnitGroup { get; }
+        public ObservableCollection<MDEditorViewModel> MDEditors { get; }
+        public string Header => Group.ToString();
+
+        public bool HeaderVisible
+        {
+            get { return headerVisible; }
+            set { SetProperty(ref headerVisible, value); }
+        }
+
+        /// <summary>Builds one row per item of the collection.</summary>
+        internal virtual void RefreshView()
+        {
+            foreach (var editor in MDEditors)
+                editor.PropertyChanged -= Editor_PropertyChanged;
+            MDEditors.Clear();
+            if (ManualDataSheetParaCol == null)
+                return;
+            foreach (var item in ManualDataSheetParaCol.ItemWrappers)
+            {
+                var editor = MDEditorViewModel.createEditor(item.ParaDef, ManualDataSheetParaCol, item.ConfigMode, item.ParaDef.unit, DriveUnitGroup);
+                editor.Comment = item.Comment;
+                editor.PropertyChanged += Editor_PropertyChanged;
+                MDEditors.Add(editor);
+            }
+        }
+
+        /// <summary>Each editable row (config mode 0) must hold a value above 0; a failing row shows why.</summary>
+        internal virtual bool Validate(bool bSilentValidation = false)
+        {
+            bool valid = true;
+            foreach (var editor in MDEditors)
+            {
+                if (editor.ConfigLevel != 0)
+                    continue;
+                if (editor.ValueInSI <= double.Epsilon)
+                {
+                    valid = false;
+                    if (!bSilentValidation)
+                        editor.ErrorInfo = Strings.Value_should_be_greater_than_0;
+                }
+                else if (!bSilentValidation)
+                {
+                    editor.ErrorInfo = string.Empty;
+                }
+            }
+            return valid;
+        }
+
+        protected void Editor_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            PropertyChangedEventHandler?.Invoke(sender, e);
+        }
+    }
+}
