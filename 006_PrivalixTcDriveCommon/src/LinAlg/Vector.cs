@@ -94,6 +94,19 @@ namespace Privalix.TcDriveCommon.LinAlg
           res.Add(i);
       return new Vector(res.ToArray());
     }
+
+    /// <summary>Indices of the first (forward) or last (backward) count elements for which the condition holds.</summary>
+    public Vector find(Func<double, bool> condition, int count, SearchDirection direction)
+    {
+      var res = new List<double>();
+      for (int k = 0; k < matrix.Length && res.Count < count; k++)
+      {
+        int i = direction == SearchDirection.FORWARD ? k : matrix.Length - 1 - k;
+        if (condition(matrix[i]))
+          res.Add(i);
+      }
+      return new Vector(res.ToArray());
+    }
     #endregion
 
     #region Slices and order

@@ -344,7 +344,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (changeStatements != null)
             {
-                var sc = changeStatements.FirstOrDefault(s => s.ChangeState != ScanDeviceChangeState.NoChange);
+                var sc = changeStatements.FirstOrDefault(s => s.ChangeState != ScanDeviceChangeState.NoChnage);
                 if (sc != null)
                 {
                     string deviceFullName = null;
@@ -375,7 +375,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         builder.AppendFormat("{0} is ", deviceFullName);
                         foreach (var changeItem in changeStatements)
                         {
-                            if (changeItem.ChangeState != ScanDeviceChangeState.NoChange)
+                            if (changeItem.ChangeState != ScanDeviceChangeState.NoChnage)
                             {
                                 builder.AppendFormat("{0}; ", changeItem.ChangeState.ToString());
                             }
