@@ -9,6 +9,7 @@ using System.Windows.Threading;
 
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 {
@@ -145,7 +146,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             }
         }
 
-        private ChartAxis choosenAxis = null;
+        private ChartAxis choosenAxis;
         public ChartAxis ChoosenAxis
         {
             get { return this.choosenAxis; }

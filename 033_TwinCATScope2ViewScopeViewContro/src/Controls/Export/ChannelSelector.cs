@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Drawing;
@@ -5,7 +6,8 @@ using System.Drawing;
 using TwinCAT.Scope2.Communications;
 
 using TwinCAT.Measurement.WizardBase;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
+using TwinCAT.Measurement.Extensibility.Interop;
+using TwinCAT.Measurement.ControlBaseModels;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 {
@@ -244,7 +246,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
                 // A node whose chart or axis is also selected is skipped; moving the parent
                 // already carries it, and moving it again would touch a node no longer in the
                 // source tree.
-                bool isParentSelected = ExcludedChannelsVM.SelectedItems.Exists(x => IsParent(x, sdata));
+                bool isParentSelected = ExcludedChannelsVM.SelectedItems.Any(x => IsParent(x, sdata));
 
                 if (!isParentSelected)
                     MoveScrollData(sdata, ExcludedChannelsVM, IncludedChannelsVM);
@@ -315,7 +317,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
 
                 // Same parent check as in IncludeSelected, so a selected chart together with its
                 // own axes or channels moves only once.
-                bool isParentSelected = IncludedChannelsVM.SelectedItems.Exists(x => IsParent(x, sdata));
+                bool isParentSelected = IncludedChannelsVM.SelectedItems.Any(x => IsParent(x, sdata));
 
                 if (!isParentSelected)
                     MoveScrollData(sdata, IncludedChannelsVM, ExcludedChannelsVM);
@@ -558,15 +560,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
             {
                 switch (data.ChartType)
                 {
-                    case scopeDisplayModes.YT:
+                    case scopeDisplayModes.XT:
                         return "ChartPicture";
                     case scopeDisplayModes.XY:
                         return "ChartXYPicture";
-                    case scopeDisplayModes.FFT:
+                    case scopeDisplayModes.MultiValuesArray:
                         // FFT charts get no icon at all, while unknown types fall back to the base
                         // icon.
                         return null;
-                    case scopeDisplayModes.DL:
+                    case scopeDisplayModes.ARRAY:
                         return "ChartArrayPicture";
                     default:
                         return base.IconName;
@@ -594,14 +596,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls.Export
             {
                 switch (data.ParentChart.ChartType)
                 {
-                    case scopeDisplayModes.YT:
+                    case scopeDisplayModes.XT:
                         return "Y_AxisPicture";
                     case scopeDisplayModes.XY:
                         return "XY_AxisPicture";
-                    case scopeDisplayModes.FFT:
+                    case scopeDisplayModes.MultiValuesArray:
                         // As for charts, FFT axes show no icon.
                         return null;
-                    case scopeDisplayModes.DL:
+                    case scopeDisplayModes.ARRAY:
                         return "ArrayAxisPicture";
                     default:
                         return base.IconName;
