@@ -36,7 +36,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     /// <remarks>Used the given template and update the data (plot limits, taken parameter (KP, KPN, TNN))</remarks>
     public class AdvancedTuningBodeProjectExport : AdvancedTuningBodeExport
     {
-        private const string sBodeTemplate = "ScopeTemplates\\Bode Project.tcbodeproj";
+        private static readonly string sBodeTemplate = Path.Combine("ScopeTemplates", "Bode Project.tcbodeproj");
         private float fKp;
         private float fTn;
 
