@@ -11,18 +11,19 @@ namespace TwinCAT.Measurement.Scope.Control
     using System.Windows.Forms;
 
     using TD.SandDock;
-    using TD.SandDock.Docking;
     
     using TwinCAT.Measurement.ProjectBase;
     using TwinCAT.Measurement.ProjectBase.QuestionManager;
+    using TwinCAT.Measurement.ControlBaseModels;
     using TwinCAT.Scope2.Charting.ChartingBase;
     using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;
 
-    using TwinMOT.AnalyticsQuery;
     using TwinCAT.Measurement.Scope.Control.Properties;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
+    using Chart = TwinCAT.Measurement.Scope.API.Model.Chart;
+    using MessageEventArgs = TwinCAT.Measurement.ProjectBase.MessageEventArgs;
 
     public class ScopeProjectBasePanel : UserControl
     {
@@ -158,7 +159,7 @@ namespace TwinCAT.Measurement.Scope.Control
         /// <param name="scopeProject">sp</param>
         /// <param name="GraphicLib">gl</param>
         /// <param name="DXMemoryError">Action</param>
-        protected ScopeProjectBasePanel(ScopeProjectBase scopeProject, GraphicLibrary GraphicLib = GraphicLibrary.GDIGraphicLib, Action<Exception> DXMemoryError = null)
+        protected ScopeProjectBasePanel(ScopeProjectBase scopeProject, GraphicLibrary GraphicLib = GraphicLibrary.GDI, Action<Exception> DXMemoryError = null)
         : this()
         {
             this.DXMemoryError = DXMemoryError;
@@ -605,17 +606,17 @@ namespace TwinCAT.Measurement.Scope.Control
                     // The unboxing cast throws if the "System.GUID" data is not a Guid.
                     Guid tempGuid = (Guid)e.Data.GetData("System.GUID");
 
-                    e.Effect = this.ScopeProject.PrepaireInteraction(new List<object> { tempGuid }, (uint)e.KeyState);                    
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(this.ScopeProject.PrepaireInteraction(new List<object> { tempGuid }, (uint)e.KeyState));                    
                 }
                 else if (e.Data.GetDataPresent(DataFormats.UnicodeText))
                 {
                     string GuidString = (String)e.Data.GetData(DataFormats.UnicodeText);
 
-                    e.Effect = this.ScopeProject.PrepaireInteraction(new List<object> { GuidString }, (uint)e.KeyState);
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(this.ScopeProject.PrepaireInteraction(new List<object> { GuidString }, (uint)e.KeyState));
                 }
                 else if (e.Data.GetDataPresent("Configurations"))
                 {
-                    e.Effect = this.ScopeProject.PrepaireInteraction(InteractionHelper.GetConfigurations(e.Data), (uint)e.KeyState);
+                    e.Effect = (System.Windows.Forms.DragDropEffects)(this.ScopeProject.PrepaireInteraction(InteractionHelper.GetConfigurations(e.Data), (uint)e.KeyState));
 
                 }
                 else if (e.Data.GetDataPresent("HighlightChannelRangeDD"))
@@ -623,7 +624,7 @@ namespace TwinCAT.Measurement.Scope.Control
                     List<object> dragedMembers = e.Data.GetData("HighlightChannelRangeDD") as List<object>;
                     if (dragedMembers != null)
                     {
-                        e.Effect = ScopeProject.PrepaireInteraction(dragedMembers, (uint)e.KeyState);
+                        e.Effect = (System.Windows.Forms.DragDropEffects)(ScopeProject.PrepaireInteraction(dragedMembers, (uint)e.KeyState));
                     }
                 }
             }

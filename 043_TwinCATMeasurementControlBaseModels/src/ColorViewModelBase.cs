@@ -87,20 +87,35 @@ namespace TwinCAT.Measurement.ControlBaseModels
             set { if (selectedColor != value) { selectedColor = value; RaisePropertyChanged(nameof(SelectedColor)); } }
         }
 
+        private Color inactiveTextColor = Colors.Gray;
+        private Color normalColor = Colors.White;
+
+        public Color InactiveTextColor
+        {
+            get { return inactiveTextColor; }
+            set { if (inactiveTextColor != value) { inactiveTextColor = value; RaisePropertyChanged(nameof(InactiveTextColor)); } }
+        }
+
+        public Color NormalColor
+        {
+            get { return normalColor; }
+            set { if (normalColor != value) { normalColor = value; RaisePropertyChanged(nameof(NormalColor)); } }
+        }
+
         public SolidColorBrush TextBrush => new SolidColorBrush(TextColor);
 
-        protected virtual void OnTextColorChanged()
+        protected internal virtual void OnTextColorChanged()
         {
             RaisePropertyChanged(nameof(TextColor));
             RaisePropertyChanged(nameof(TextBrush));
         }
 
-        protected virtual void OnBackgroundColorChanged()
+        protected internal virtual void OnBackgroundColorChanged()
         {
             RaisePropertyChanged(nameof(BackgroundColor));
         }
 
-        protected virtual void OnEditorColorChanged()
+        protected internal virtual void OnEditorColorChanged()
         {
             RaisePropertyChanged(nameof(EditorColor));
         }
