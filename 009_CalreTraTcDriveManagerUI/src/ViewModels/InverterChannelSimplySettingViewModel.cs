@@ -54,7 +54,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     var motor = InverterChannel?.Block?.FirstOrDefault()?.Motor;
                     double len = motor != null && motor.MotorCableLength.HasValue ? motor.MotorCableLength.Value : 0.0;
-                    motorCableLengthEditor = new MDEditorViewModel("MotorCableLength", Strings.Motor_cable_length, len, UnitType.Length, 0, MDEditorViewModel.DriveUnitGroup.Normal);
+                    motorCableLengthEditor = new MDEditorViewModel("MotorCableLength", Strings.Motor_cable_length, len, UnitType.POSITION, 0, MDEditorViewModel.DriveUnitGroup.Normal);
                     motorCableLengthEditor.CurrentDisplayUnit = "m";
                     motorCableLengthEditor.DescriptionSymbolVisibility = Visibility.Collapsed;
                     motorCableLengthEditor.ColCalculatorWidth = 0;

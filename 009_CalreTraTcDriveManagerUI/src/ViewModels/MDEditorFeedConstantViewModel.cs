@@ -24,7 +24,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             this.paraBlock = curload = paraBlock;
             TextBoxVisibility = Visibility.Visible;
             // With no load, the row falls back to the linear move style and an empty unit list.
-            curMoveStyle = curload == null ? MoveStyle.MoveStyleLinear : curload.MoveStyle;
+            curMoveStyle = curload == null ? MoveStyle.Linear : curload.MoveStyle;
             setComboBoxItems();
         }
 

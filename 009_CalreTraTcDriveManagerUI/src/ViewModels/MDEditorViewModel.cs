@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Privalix.TcDriveCommon.LinAlg;
+using Vector = Privalix.TcDriveCommon.LinAlg.Vector;
 using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using Privalix.TcDriveUICommon.ViewModels;

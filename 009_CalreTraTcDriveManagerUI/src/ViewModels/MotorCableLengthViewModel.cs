@@ -50,8 +50,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             IsVoltageCompensationAvailible = TcLogic?.IsVoltageCompensationAvailible(DrvChannel) == true;
             // Set and reset are both suppressed when TwinCAT logic is missing or the channel
             // cannot do voltage compensation, whatever the requirement says.
-            NeedToSetVoltageCompensation = vcmpdMotorCable == DriveLogic.VCmpd4MotorCableReq.Set && IsVoltageCompensationAvailible;
-            NeedToResetVoltageCompensation = vcmpdMotorCable == DriveLogic.VCmpd4MotorCableReq.Reset && IsVoltageCompensationAvailible;
+            NeedToSetVoltageCompensation = vcmpdMotorCable == DriveLogic.VCmpd4MotorCableReq.ShouldDo && IsVoltageCompensationAvailible;
+            NeedToResetVoltageCompensation = vcmpdMotorCable == DriveLogic.VCmpd4MotorCableReq.ShouldReset && IsVoltageCompensationAvailible;
             // The user is asked for a length only when compensation will be set and no positive
             // length is stored yet. An existing length of 0 counts as unset.
             NeedToConfigMotorCableLength = NeedToSetVoltageCompensation && initMotorCableLen_m <= double.Epsilon;
@@ -86,7 +86,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // reads. It starts from the stored length shown in metres.
                 if (motorCableLengthEditor == null)
                 {
-                    motorCableLengthEditor = new MDEditorViewModel("MotorCableLength", Strings.Motor_cable_length, initMotorCableLen_m, UnitType.Length, 0, MDEditorViewModel.DriveUnitGroup.Normal);
+                    motorCableLengthEditor = new MDEditorViewModel("MotorCableLength", Strings.Motor_cable_length, initMotorCableLen_m, UnitType.POSITION, 0, MDEditorViewModel.DriveUnitGroup.Normal);
                     motorCableLengthEditor.CurrentDisplayUnit = "m";
                     motorCableLengthEditor.DescriptionSymbolVisibility = Visibility.Collapsed;
                     motorCableLengthEditor.ColDescriptionWidth = 100;
