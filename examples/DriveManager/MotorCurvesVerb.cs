@@ -30,6 +30,7 @@ namespace Examples.DriveManager
             }
             var umain = new MDDouble(double.Parse(args[1], CultureInfo.InvariantCulture), new VoltageUnit());
             Console.WriteLine("{0} at {1} V (speed rpm:torque Nm)", motor.OrderCode, CurvesVerb.Fmt(umain.ValueInSI));
+            Print("maximal characteristic", CharacteristicCurveCalc.motorMaximalCharacteristicCurve(motor, umain, false, 8));
             var bounds = CharacteristicCurveCalc.motorBoundaryCurves(motor, umain, false, 8);
             Print("boundary nominal", bounds.NominalCurve);
             Print("boundary maximal", bounds.MaximalCurve);

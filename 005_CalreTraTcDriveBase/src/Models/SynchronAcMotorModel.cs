@@ -943,10 +943,10 @@ namespace CalreTra.TcDriveBase.Models
             if (CheckIfPointsValid(ref lqCurrentPoints))
             {
                 var firstp = lqCurrentPoints[0];
-                // After x cancels, the expression reduces to y0 + (L − y0) / 2, which is the mean
-                // of the first Lq point and the phase-to-phase winding inductance. With L = 10 mH
-                // and y0 = 6 mH, the result is 8 mH. Only the first table point contributes.
-                return new MDDouble((firstp.x.ValueInSI * firstp.y.ValueInSI + firstp.x.ValueInSI * (WindingInductancePh2Ph.ValueInSI - firstp.y.ValueInSI) / 2.0) / firstp.x.ValueInSI, new InductanceUnit());
+                // The value is y0 + (L − y0) / 2, the mean of the first Lq point and the
+                // phase-to-phase winding inductance (x cancels, so a first point at 0 A counts too).
+                // With L = 10 mH and y0 = 6 mH, the result is 8 mH. Only the first table point contributes.
+                return new MDDouble(firstp.y.ValueInSI + (WindingInductancePh2Ph.ValueInSI - firstp.y.ValueInSI) / 2.0, new InductanceUnit());
             }
             // When there is no valid Lq table, the plain winding inductance is returned.
             return WindingInductancePh2Ph;
