@@ -52,6 +52,9 @@ namespace CalreTra.TcDriveManagerLib
         
         private MbxGatewaySettings mbxGatewaySettings;
 
+        /// <summary>The mailbox gateway that an ENI file's drives are reached through.</summary>
+        public MbxGatewaySettings MbxGatewaySettings { get => mbxGatewaySettings; set => mbxGatewaySettings = value; }
+
         KeyValuePair<string, TcSmTreeItem> tcFullPathEtherCATMasterPair;
 
         private ITcDM2Solution dm2Solution;

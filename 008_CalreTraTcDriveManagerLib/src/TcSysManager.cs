@@ -115,7 +115,7 @@ namespace CalreTra.TcDriveManagerLib
                             // and IsReady then stays false.
                             try
                             {
-                                string strXmlNodeName = XDocument.Load(tcPrjPath).Root.Value;
+                                string strXmlNodeName = XDocument.Load(tcPrjPath).Root.Name.LocalName;
                                 if (strXmlNodeName == "EtherCATConfig")
                                     tcVersion = TwinCATVersion.ENI;
                             }

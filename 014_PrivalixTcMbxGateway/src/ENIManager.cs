@@ -168,7 +168,7 @@ namespace Privalix.TcMbxGateway
             if (slave != null)
             {
                 this.Name = Comment = slave.Info?.Name;
-                this.ItemType = 6;
+                this.ItemType = 5; // a box, as the drive manager looks slaves up
                 this.ItemSubType = 9099;
                 this.ItemSubTypeName = slave.Info?.ProductRevision;
                 this.PathName = Parent.PathName + "^" + this.Name;

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using CalreTra.TcDriveManagerLib;
+using Examples.DriveManager;
+using Privalix.TcMbxGateway;
+using Xunit;
+
+namespace Tests.DriveManagerOnline
+{
+    /// <summary>The drive manager's online and XAE jobs, on the example's projects and stand-ins.</summary>
+    [Collection("MbxGateway")]
+    public class DriveManagerOnlineTests
+    {
+        internal static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", name);
+
+        internal static DriveLogic NewLogic()
+        {
+            Catalogue.Use(true);
+            var settings = new MbxGatewaySettings { GatewayIP = IPAddress.Parse("127.0.98.1"), LocalIP = IPAddress.Parse("127.0.98.2"), ESIFilesFolder = Data("") };
+            return new DriveLogic(new XaeSolution(), Path.GetTempPath(), null) { MbxGatewaySettings = settings };
+        }
+
+        [Fact]
+        public void ScanFindsTheDrivesOfTheDatabaseUnderTheMasterOfAProjectAndOfAnEniFile()
+        {
+            foreach (var (file, master, drive) in new[] { ("plant.tsproj", "TIID^Device 1 (EtherCAT)", "Drive 3 (AX8206)"), ("plant-eni.xml", "TIID^ENI", "Drive 1 (AX8206)") })
+            {
+                var logic = NewLogic();
+                var masters = logic.GetEtherCATMasters(Data(file));
+                Assert.Equal(new[] { master }, masters.Select(m => m.PathName));
+                var drives = logic.GetDriveRefsFromTwinCATEtherCATMaster(Data(file), masters[0], false);
+                Assert.Equal(new[] { drive }, drives.Select(d => d.Data.Name));
+                Assert.Equal(master + "^" + drive, drives[0].Data.TcLink.IoItemPathName);
+            }
+            Assert.True(DriveLogic.IsDM2SupportedDriveType(2, 537813010, 200 << 16, 0));
+            Assert.False(DriveLogic.IsDM2SupportedDriveType(2, 65810514, 17 << 16, 0));
+        }
+    }
+}
