@@ -37,5 +37,29 @@ namespace Tests.DriveManagerOnline
             Assert.True(DriveLogic.IsDM2SupportedDriveType(2, 537813010, 200 << 16, 0));
             Assert.False(DriveLogic.IsDM2SupportedDriveType(2, 65810514, 17 << 16, 0));
         }
+    
+        [Fact]
+        public void ADriveGoesOnlineOverAdsTakesTheSlaveStateAskedForAndReportsTheAdsErrorOfAMissingMaster()
+        {
+            string project = Data("plant.tsproj");
+            var solution = new XaeSolution();
+            solution.Open(project).StartRestartTwinCAT();
+            var logic = new DriveLogic(solution, Path.GetDirectoryName(project), null);
+            TcDMDrive drive = logic.GetDriveRefsFromTwinCATEtherCATMaster(project, logic.GetEtherCATMasters(project)[0], false)[0].Data;
+            using (var devices = new DriveDevices(drive))
+            {
+                TwinCATLogic tc = logic.GetTwinCATLogic(drive);
+                tc.UpdateTcSysState(drive).Wait();
+                Assert.Equal(EcProtocolType.CoE_DS402, tc.ProtocalType);
+                Assert.True(tc.IsOnline());
+                Assert.Equal(2, tc.ReadSlaveState().Result);
+                Assert.Equal(0L, tc.WriteSlaveState(8).Result);
+                Assert.Equal(8, tc.ReadSlaveState().Result);
+                Assert.Equal(new byte[] { 8, 0 }, devices.Master.Read(DriveDevices.SlaveState, 1003, 2));
+                devices.Master.Dispose();
+                Assert.Equal((long)TwinCAT.Ads.AdsErrorCode.TargetPortNotFound, tc.WriteSlaveState(4).Result);
+                logic.ResetTwinCATLogic(drive);
+            }
+        }
     }
 }

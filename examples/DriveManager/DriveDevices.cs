@@ -1,0 +1,39 @@
+using System;
+using System.Linq;
+using CalreTra.TcDriveManagerLib;
+using TwinCAT.Ads;
+
+namespace Examples.DriveManager
+{
+    /// <summary>
+    /// The devices behind an XAE project's drive, as the runtime would hold them: the target's
+    /// system service, the EtherCAT master (slave state and identity by the drive's port) and the
+    /// drive's CoE objects (SDO index group, one object per index and subindex).
+    /// </summary>
+    public sealed class DriveDevices : IDisposable
+    {
+        public const uint Sdo = 0xF302, SlaveState = 0x9, SlaveIdentity = 0x11;
+        public readonly AdsDevice System, Master, Drive;
+
+        /// <summary>Starts the devices for the drive (its TcLink gives the address and the identity) in PREOP.</summary>
+        public DriveDevices(TcDMDrive drive, string netId = "127.0.0.1.2.1", int port = 1003)
+        {
+            System = new AdsDevice(new AmsAddress("127.0.0.1.1.1", 10000), "System Service", AdsState.Run);
+            Master = new AdsDevice(new AmsAddress(netId, 0xFFFF), "EtherCAT master");
+            Drive = new AdsDevice(new AmsAddress(netId, port), drive.Name);
+            Master.ObjectGroups.Add(SlaveState);
+            Master.ObjectGroups.Add(SlaveIdentity);
+            Drive.ObjectGroups.Add(Sdo);
+            var info = drive.TcLink.Info;
+            Master.Write(SlaveIdentity, (uint)port, new[] { info.VendorId, info.ProductCode, info.RevisionNo, info.SerialNo }.SelectMany(BitConverter.GetBytes).ToArray());
+            Master.Write(SlaveState, (uint)port, BitConverter.GetBytes((ushort)2));
+        }
+
+        public void Dispose()
+        {
+            Drive.Dispose();
+            Master.Dispose();
+            System.Dispose();
+        }
+    }
+}
