@@ -61,5 +61,22 @@ namespace Tests.DriveManagerOnline
                 logic.ResetTwinCATLogic(drive);
             }
         }
+    
+        [Fact]
+        public void AnNcAxisIsCreatedInTheNcTaskAndALinkWritesTheDriveChannelIntoTheAxisDefinition()
+        {
+            string project = Data("plant.tsproj");
+            var solution = new XaeSolution();
+            var logic = new DriveLogic(solution, Path.GetDirectoryName(project), null);
+            TcDMDrive drive = logic.GetDriveRefsFromTwinCATEtherCATMaster(project, logic.GetEtherCATMasters(project)[0], false)[0].Data;
+            var nc = new NcCncMcConfig(logic.GetTcSysManager(project), null);
+            Assert.Equal("TINC^NC-Task 1^Axes^Axis 2", nc.NewNcCncMcAxis("Axis 2", NcCncMcAxisType.NC, null).PathName);
+            nc.LinkNcCncMcAxis("TINC^NC-Task 1^Axes^Axis 1", drive.TcLink.IoItemPathName, 0, EcProtocolType.CoE_DS402);
+            var link = Assert.Single(solution.Consumed);
+            Assert.Equal("TINC^NC-Task 1^Axes^Axis 1", link.Key);
+            var def = System.Xml.Linq.XElement.Parse(solution.Open(project).LookupTreeItem(link.Key).ProduceXml()).Element("NcAxisDef");
+            Assert.Equal("CANopen-DS402", (string)def.Element("AxisIoType"));
+            Assert.Equal(drive.TcLink.IoItemPathName, (string)def.Element("IoItem").Element("PathName"));
+        }
     }
 }
