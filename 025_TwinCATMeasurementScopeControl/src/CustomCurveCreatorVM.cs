@@ -5,15 +5,11 @@ namespace TwinCAT.Measurement.Scope.Control
     using System.Linq;
     using System.Threading.Tasks;
     using TwinCAT.Analytics.DataScout;
-    using TwinCAT.Analytics.DataScout.ExportData;
     using TwinCAT.Measurement.ControlBaseModels;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Measurement.Scope.API.Model;
-    using TwinCAT.Measurement.Scope.API.ProjectConvert.TSF;
-    using TwinCAT.Measurement.Scope.Export.ExportAlyFile;
 
-    using static TwinCAT.Measurement.Scope.API.Helper.AllMembersFindExtension;
 
     /// <summary>
     /// View model for a blank custom curve: builds a one-channel chart in the background and

@@ -5,6 +5,16 @@ using System.Drawing;
 
 namespace TD.SandDock.Rendering
 {
+    public enum BorderStyle
+    {
+        None,
+        Flat,
+        RaisedThin,
+        RaisedThick,
+        SunkenThin,
+        SunkenThick
+    }
+
     public abstract class RendererBase : IDisposable
     {
         public bool IsDisposed { get; private set; }

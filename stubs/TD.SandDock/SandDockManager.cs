@@ -36,6 +36,11 @@ namespace TD.SandDock
 
         public bool SerializeTabbedDocuments { get; set; }
 
+        public TD.SandDock.Rendering.BorderStyle BorderStyle { get; set; }
+
+        /// <summary>Raised when the user has moved a window; tabs here are not moved, so never raised by the stand-in itself.</summary>
+        public event EventHandler DockingFinished;
+
         public TD.SandDock.Rendering.RendererBase Renderer { get; set; } = new TD.SandDock.Rendering.WhidbeyRenderer();
 
         /// <summary>The document on the selected tab.</summary>
