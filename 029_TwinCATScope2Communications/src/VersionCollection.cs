@@ -45,6 +45,12 @@ namespace TwinCAT.Scope2.Communications
             // Reading replaces the contents rather than appending to them.
             _Values.Clear();
 
+            // An empty wrapper element holds no versions.
+            if (reader.NodeType == System.Xml.XmlNodeType.Element && reader.Name != "Version" && reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
             bool child = false;
             // When positioned on a wrapper element rather than on a Version element, the wrapper
             // is entered and closed again at the end.

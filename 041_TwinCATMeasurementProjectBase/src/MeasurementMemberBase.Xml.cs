@@ -46,7 +46,12 @@ namespace TwinCAT.Measurement.ProjectBase
                 writer.WriteAttributeString(AssemblyAttribute, GetType().Assembly.GetName().Name);
             WriteAttributes(writer);
             foreach (var p in GetSerializableProperties(GetType()))
-                WriteProperty(p.Name, p.PropertyType, p.GetValue(this, null), writer);
+            {
+                // A property without a value writes no element.
+                object val = p.GetValue(this, null);
+                if (val != null)
+                    WriteProperty(p.Name, p.PropertyType, val, writer);
+            }
             WriteContent(writer);
             writer.WriteEndElement();
         }

@@ -603,9 +603,18 @@ namespace TwinCAT.Measurement.ProjectBase
                     continue;
                 }
                 var member = (MeasurementMemberBase)Activator.CreateInstance(type, true);
-                // The member reads itself in this container's project, so its messages reach it.
-                member.Namespace = Namespace;
-                member.ReadXml(reader);
+                // The member reads itself outside any project (namespace "Empty") and joins this
+                // container's project when it is added; its messages meanwhile pass through here.
+                EventHandler<MessageEventArgs> forward = (o, e) => RaiseMessage(e.Message, e.Type);
+                member.MessageEvent += forward;
+                try
+                {
+                    member.ReadXml(reader);
+                }
+                finally
+                {
+                    member.MessageEvent -= forward;
+                }
                 AddMember(member);
             }
             if (reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth)

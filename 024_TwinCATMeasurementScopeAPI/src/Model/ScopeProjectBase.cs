@@ -35,12 +35,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
     protected ScopeProjectBase(Version version, bool handleExceptions)
       : base(version, handleExceptions)
     {
+      ProjectTable.Instance[Namespace] = this;
       SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
     }
 
     protected ScopeProjectBase(ScopeProjectBase org)
       : base(org)
     {
+      ProjectTable.Instance[Namespace] = this;
       SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
     }
 
@@ -220,6 +222,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
     {
       if (dataPool != null)
       {
+        _DataPool = dataPool;
         // Lets the pool ask the project whether an acquisition is still in use before it drops it.
         dataPool.IsAcquisitionUsed += new DataPool.DelIsAcquisitionUsed(IsAcquisitionUsed);
       }
@@ -653,7 +656,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
           OnSubMemberRemoved(removed);
         }
-        foreach (var member in (removed as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+        foreach (var member in Below(removed))
         {
           OnSubMemberRemoved(member);
         }
@@ -670,9 +673,19 @@ namespace TwinCAT.Measurement.Scope.API.Model
     private void AddedWithSubMembers(MeasurementMemberBase Added)
     {
       AddedMember(Added);
-      foreach (var member in (Added as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+      foreach (var member in Below(Added))
       {
         AddedMember(member);
+      }
+    }
+
+    private static System.Collections.Generic.IEnumerable<MeasurementMemberBase> Below(MeasurementMemberBase member)
+    {
+      foreach (var sub in (member as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+      {
+        yield return sub;
+        foreach (var inner in Below(sub))
+          yield return inner;
       }
     }
 
