@@ -37,7 +37,13 @@ namespace Examples.Scope
         /// <summary>Opens the configuration and connects the client; with waveforms the PLC task runs.</summary>
         public static ScopeHost Open(string configuration, bool waveforms = true)
         {
-            var host = new ScopeHost { View = ScopeXmlSerializer.ReadScope(configuration) };
+            return Open(ScopeXmlSerializer.ReadScope(configuration), waveforms);
+        }
+
+        /// <summary>Plays the targets and servers of a configuration already read and connects the client.</summary>
+        public static ScopeHost Open(IScopeView view, bool waveforms)
+        {
+            var host = new ScopeHost { View = view };
             try
             {
                 host.Connect(waveforms);

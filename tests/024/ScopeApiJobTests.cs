@@ -2,9 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using TwinCAT.Ads;
+using Examples.Scope;
+using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
 using Xunit;
+using static Tests.ScopeCommunications.ScopeCommunicationsJobTests;
 
 namespace Tests.ScopeApi
 {
@@ -49,6 +52,41 @@ namespace Tests.ScopeApi
             var acquisitions = loaded.DataPool.SubMember.OfType<AdsAcquisition>().ToList();
             Assert.Equal(acquisitions, channels.Select(c => c.SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition));
             Assert.Equal(project.SaveToString(), loaded.SaveToString());
+        }
+    
+
+        // Job 2: .tcscope into a project and back; a recorded .svd into .svdx and back, its data kept.
+        [Fact]
+        public void OlderFilesAreConverted()
+        {
+            string dir = TempDir();
+            var project = ScopeConverterTcScopeToTcScopeX.ConvertTcScopeToNewBase(Data("press-1.0.0.3.tcscope"));
+            Assert.Equal("Press line", project.Title);
+            var yt = project.SubMember.OfType<YTChart>().Single().SubMember.OfType<AxisGroup>().Single();
+            Assert.Equal(new[] { "fPressure", "nStrokes", "fForce", "nSpare", "fOilTemp" },
+                yt.SubMember.OfType<Channel>().Select(c => c.SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition.Name));
+            var xy = project.SubMember.OfType<XYChart>().Single().SubMember.OfType<AxisGroup>().Single().SubMember.OfType<Channel>().Single();
+            Assert.Equal(new[] { "fCushionForce", "fCushionPos" }, xy.SubMember.OfType<AcquisitionInterpreter>().Select(x => x.Acquisition.Name).OrderBy(x => x));
+
+            string tcscope = Path.Combine(dir, "back.tcscope");
+            ScopeConverterSVProjectToTcScope.ConvertScopeProjectToTcScope(project, tcscope);
+            var scope = ScopeXmlSerializer.ReadScope(tcscope);
+            Assert.Equal(new[] { "MAIN.fPressure", "MAIN.nStrokes", "MAIN.fForce", "MAIN.nSpare", "HYD.fOilTemp" },
+                scope.Charts.First().YAxes.SelectMany(a => a.Channels).Select(c => c.Acquisition.SymbolName));
+            Assert.Equal("MAIN.fCushionPos", scope.Charts.Last().XYAxes.Single().XYChannels.Single().XAcquisition.SymbolName);
+
+            string svd = Path.Combine(dir, "press.svd"), svdx = Path.Combine(dir, "press.svdx"), back = Path.Combine(dir, "back.svd");
+            new SvdFileVerb().Run(new[] { Data("press-1.0.0.3.tcscope"), svd });
+            Assert.True(ScopeConverterSVDToSVDX.ConvertSvdToSvdx(svd, svdx));
+            var configuration = new ScopeProject { AutoLoadSVDXData = false };
+            configuration.SetFromFile(svdx);
+            Assert.Equal(7, configuration.DataPool.SubMember.OfType<AdsAcquisition>().Count());
+            using (ScopeHost.Open(ScopeConverterSVProjectToTcScope.CreateSerializableScope(configuration), false))
+                Assert.True(ScopeConverterSvdxToSvd.ConvertSvdxToSvd(svdx, back));
+            byte[] a = File.ReadAllBytes(svd), b = File.ReadAllBytes(back);
+            long dataLength = BitConverter.ToInt64(a, 0);
+            Assert.Equal(a.Take((int)dataLength), b.Take((int)dataLength));
+            Assert.Equal(5, ScopeXmlSerializer.ReadScope(back).Charts.First().YAxes.SelectMany(x => x.Channels).Count());
         }
     }
 }

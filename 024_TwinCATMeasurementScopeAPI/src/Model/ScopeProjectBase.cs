@@ -672,11 +672,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
     private void AddedWithSubMembers(MeasurementMemberBase Added)
     {
-      AddedMember(Added);
-      foreach (var member in Below(Added))
+      // The members below come first, so a channel is checked with its interpreters bound.
+      foreach (var member in (Added as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
       {
-        AddedMember(member);
+        AddedWithSubMembers(member);
       }
+      AddedMember(Added);
     }
 
     private static System.Collections.Generic.IEnumerable<MeasurementMemberBase> Below(MeasurementMemberBase member)
