@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TwinCAT.Ads;
 using Examples.Scope;
+using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.TargetBrowser.Control;
+using TwinCAT.TargetBrowser.Definition;
+using TwinCAT.TargetBrowser.Utilities;
 using Xunit;
 using static Tests.ScopeCommunications.ScopeCommunicationsJobTests;
 
@@ -87,6 +92,65 @@ namespace Tests.ScopeApi
             long dataLength = BitConverter.ToInt64(a, 0);
             Assert.Equal(a.Take((int)dataLength), b.Take((int)dataLength));
             Assert.Equal(5, ScopeXmlSerializer.ReadScope(back).Charts.First().YAxes.SelectMany(x => x.Channels).Count());
+        }
+    
+
+        // Job 3: the target browser's export of dragged PLC symbols is parsed into symbols and acquisitions.
+        [Fact]
+        public void TargetBrowserExportBecomesAcquisitions()
+        {
+            string plc = Path.Combine(TempDir(), "plc.txt");
+            File.WriteAllLines(plc, new[]
+            {
+                "struct ST_Axis fPos:LREAL nState:INT",
+                "symbol MAIN.stAxis ST_Axis",
+                "symbol MAIN.nCount DINT",
+            });
+            string xml;
+            using (var device = PlcFile.Load(plc))
+            {
+                var extension = new AdsTargetBrowserExtension();
+                extension.Init();
+                xml = new SymbolExportInfoProvider(extension).ExportInfo(extension.Model.TargetInfo, null,
+                    new[] { "MAIN.nCount", "MAIN.stAxis" }.Select(p => (ISymbol)new AdsSymbolAdaptor(device.FindSymbol(p))).ToArray());
+            }
+            Assert.True(InteractionHelper.IsTargetBrowserXML(xml));
+            var info = new TargetBrowserExportInfo(xml);
+            Assert.Equal(new[] { "MAIN.nCount", "MAIN.stAxis" }, info.SymbolInfos.Select(x => x.Name));
+            Assert.Contains(info.DataTypes, t => t.Name == "ST_Axis");
+
+            var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
+            questioner.AskUser = q => StandardAnswers.Yes;
+            var acquisitions = Acquisition.AcquisitionsFromXml(xml).Cast<AdsAcquisition>().ToList();
+            questioner.AskUser = null;
+            Assert.Equal(new[] { "MAIN.nCount", "MAIN.stAxis.fPos", "MAIN.stAxis.nState" }, acquisitions.Select(x => x.SymbolName));
+            Assert.Equal(new[] { "INT32", "REAL64", "INT16" }, acquisitions.Select(x => x.DataType.ToString()));
+            Assert.All(acquisitions, x => Assert.Equal("10.1.2.3.1.1", x.AmsNetId.ToString()));
+            Assert.Equal(10u, acquisitions[0].IndexOffset);
+        }
+    
+
+        // Job 4: analytics files (written by the IoT stand-in's sink) load as sequences, again after the project is saved.
+        [Fact]
+        public void AnalyticsFilesLoadAsSequences()
+        {
+            string dir = TempDir(), csv = Path.Combine(dir, "t.csv"), folder = Path.Combine(dir, "aly");
+            File.WriteAllLines(csv, new[] { "time;Axis.fPos:LREAL;Axis.nState:DINT" }
+                .Concat(Enumerable.Range(0, 6).Select(i => (1700000000 + i * 0.25).ToString(System.Globalization.CultureInfo.InvariantCulture) + ";" + (i * 1.5).ToString(System.Globalization.CultureInfo.InvariantCulture) + ";" + i)));
+            Assert.Equal(0, new IotExportVerb().Run(new[] { csv, folder, "4" }));
+
+            var project = new ScopeProject { HandleExceptions = false };
+            project.AddMember(new DataPool());
+            var sequences = project.DataPool.AddIotFileSequence(folder, new List<string> { "Axis.fPos", "Axis.nState" });
+            Assert.Equal(new object[] { 0.0, 1.5, 3.0, 4.5, 6.0, 7.5 }, sequences[0].Data.ToArray());
+            Assert.Equal(new object[] { 0, 1, 2, 3, 4, 5 }, sequences[1].Data.ToArray());
+            Assert.Equal(2500000u, sequences[0].SampleTime);
+
+            string file = Path.Combine(dir, "seq.tcscopex");
+            project.SaveToFile(file);
+            var loaded = ScopeProject.LoadScopeProject(file).DataPool.SubMember.OfType<IotFileSequence>().ToList();
+            Assert.Equal(sequences[0].Data.ToArray(), loaded[0].Data.ToArray());
+            Assert.Equal(6, loaded[1].SampleCount);
         }
     }
 }
