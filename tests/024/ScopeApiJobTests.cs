@@ -152,5 +152,55 @@ namespace Tests.ScopeApi
             Assert.Equal(sequences[0].Data.ToArray(), loaded[0].Data.ToArray());
             Assert.Equal(6, loaded[1].SampleCount);
         }
+    
+
+        // Job 5: statistics of a project, editing it by XML through the observer, options and user settings saved and loaded.
+        [Fact]
+        public void StatisticsObserverAndUserSettings()
+        {
+            string dir = TempDir(), file = Path.Combine(dir, "p.tcscopex");
+            Project("MAIN.a", "MAIN.b", "MAIN.c").SaveToFile(file);
+            var statistics = new TwinCAT.Measurement.Scope.API.Statistics.StatisticsModel(ScopeProject.LoadScopeProject(file));
+            Assert.Equal(1, statistics.General.ChartCount);
+            Assert.Equal(3, statistics.General.ChannelCountEnabledYT);
+            Assert.Equal(3, statistics.DataTypes.TotalVariables);
+
+            var observer = ScopeProjectObserver.Instance;
+            observer.CreateProject(File.ReadAllText(file));
+            var project = (ScopeProject)observer._ScopeProjects.Last();
+            var chart = project.SubMember.OfType<YTChart>().Single();
+            string seen = null;
+            observer.AddNotification(chart.Guid, "Title", (Guid id, object value) => seen = (string)value);
+            observer.UpdateProperty(chart.Guid, "Title", "Renamed");
+            Assert.Equal("Renamed", chart.Title);
+            Assert.Equal("Renamed", seen);
+            observer.AddElement(project.Guid, typeof(YTChart), "<YTChart><Name>Added</Name></YTChart>");
+            var added = project.SubMember.OfType<YTChart>().Last();
+            Assert.Equal("Added", added.Name);
+            Assert.Contains("<Name>Added</Name>", observer.GetElementConfiguration(added.Guid));
+            observer.RemoveElement(added.Guid);
+            Assert.Single(project.SubMember.OfType<YTChart>());
+
+            var settings = ScopeUserSettings.Instance;
+            ScopeProjectBase.ScopeUserSettingsFolder = Path.Combine(dir, "settings");
+            try
+            {
+                settings.Invalidate();
+                settings.GeneralOptions.SpeedFactor = 2;
+                settings.GeneralOptions.SpeedFactor = 9;
+                settings.ScopeOptions.RecordTime = 420000000;
+                settings.Save();
+                settings.Invalidate();
+                Assert.Equal(2, settings.GeneralOptions.SpeedFactor);
+                ScopeProjectBase.UseUserSettings = true;
+                Assert.Equal(420000000, new ScopeProject().RecordTime);
+            }
+            finally
+            {
+                ScopeProjectBase.UseUserSettings = false;
+                ScopeProjectBase.ScopeUserSettingsFolder = null;
+                settings.Invalidate();
+            }
+        }
     }
 }

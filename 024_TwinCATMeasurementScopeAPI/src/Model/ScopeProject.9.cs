@@ -248,7 +248,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         _ImageAutoDelete.Dispose();
                     }
 
-                    foreach (var colItem in DataPool.GetSubMember<IotFileSequence>())
+                    // A project without a data pool (such as the user settings' one) has no files open.
+                    foreach (var colItem in DataPool?.GetSubMember<IotFileSequence>() ?? Enumerable.Empty<IotFileSequence>())
                     {
                         colItem.ClearFileRefs();
                     }
