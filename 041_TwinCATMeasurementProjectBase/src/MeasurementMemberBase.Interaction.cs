@@ -78,14 +78,24 @@ namespace TwinCAT.Measurement.ProjectBase
         /// </summary>
         public bool IsMoving { get; private set; }
 
+        /// <summary>
+        /// Marks the member and the members below it as moving (StopMoving ends it).
+        /// </summary>
         public void StartMoving()
         {
-            IsMoving = true;
+            SetMoving(true);
         }
 
         public void StopMoving()
         {
-            IsMoving = false;
+            SetMoving(false);
+        }
+
+        private void SetMoving(bool moving)
+        {
+            IsMoving = moving;
+            foreach (var member in (this as MeasurementMemberContainerBase)?.GetSubMember() ?? Enumerable.Empty<MeasurementMemberBase>())
+                member.SetMoving(moving);
         }
 
         public virtual void Copy(List<object> Elements, bool UseOneParent = false, int SortPriority = -1)

@@ -503,13 +503,34 @@ namespace TwinCAT.Measurement.ProjectBase
 
         public void Move(MeasurementMemberContainerBase SourceParent, MeasurementMemberBase Element, int SortPriority = -1)
         {
-            Grouped("Move " + Element.Title, () => _Move(SourceParent, Element, SortPriority));
+            Grouped("Move " + Element.Title, () => Moving(Element, () => _Move(SourceParent, Element, SortPriority)));
         }
 
         protected virtual void _Move(List<Tuple<MeasurementMemberContainerBase, MeasurementMemberBase>> Pairs, bool UseOneParent = false, int SortPriority = -1)
         {
             foreach (var pair in Pairs)
-                _Move(pair.Item1, pair.Item2, SortPriority >= 0 ? SortPriority++ : -1);
+            {
+                int priority = SortPriority >= 0 ? SortPriority++ : -1;
+                Moving(pair.Item2, () => _Move(pair.Item1, pair.Item2, priority));
+            }
+        }
+
+        /// <summary>
+        /// Runs a move of the element with it (and the members below it) marked as moving.
+        /// </summary>
+        private static void Moving(MeasurementMemberBase Element, Action move)
+        {
+            bool moving = Element.IsMoving;
+            Element.StartMoving();
+            try
+            {
+                move();
+            }
+            finally
+            {
+                if (!moving)
+                    Element.StopMoving();
+            }
         }
 
         protected virtual void _Move(MeasurementMemberContainerBase SourceParent, MeasurementMemberBase Element, int SortPriorty = -1)

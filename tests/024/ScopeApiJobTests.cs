@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using TwinCAT.Ads;
 using Examples.Scope;
+using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
@@ -201,6 +202,47 @@ namespace Tests.ScopeApi
                 ScopeProjectBase.ScopeUserSettingsFolder = null;
                 settings.Invalidate();
             }
+        }
+    
+
+        // Job 6: undo and redo of edits; a channel copied, moved (keeping its acquisition) and linked, the move undone.
+        [Fact]
+        public void EditsAreUndoneAndMembersCopiedMovedAndLinked()
+        {
+            var project = Project("MAIN.a", "MAIN.b", "MAIN.c");
+            var first = project.SubMember.OfType<YTChart>().Single().SubMember.OfType<AxisGroup>().Single();
+            var chart = new YTChart();
+            project.AddMember(chart);
+            var second = new AxisGroup();
+            chart.AddMember(second);
+            var channels = first.SubMember.OfType<Channel>().ToList();
+            var acquisitions = project.DataPool.SubMember.OfType<Acquisition>().ToList();
+            first.RemoveMember(channels[2]);
+            UndoRedoManager.Instance[project.Namespace].Clear();
+
+            channels[0].Name = "Renamed";
+            project.RecordTime = 20000000;
+            project.Undo(2);
+            Assert.Equal("a", channels[0].Name);
+            Assert.Equal(6000000000, project.RecordTime);
+            project.Redo(2);
+            Assert.Equal("Renamed", channels[0].Name);
+            Assert.Equal(20000000, project.RecordTime);
+
+            second.Copy(new List<object> { channels[0] });
+            var copy = second.SubMember.OfType<Channel>().Single();
+            Assert.NotSame(channels[0], copy);
+            Assert.Same(acquisitions[0], copy.SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition);
+            second.Move(first, channels[1]);
+            Assert.True(second.Contains(channels[1], false));
+            Assert.Same(acquisitions[1], channels[1].SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition);
+            copy.Link(new List<object> { acquisitions[2] });
+            Assert.Equal(new[] { acquisitions[0], acquisitions[2] }, copy.SubMember.OfType<AcquisitionInterpreter>().Select(x => x.Acquisition));
+
+            project.Undo(2);
+            Assert.Single(copy.SubMember.OfType<AcquisitionInterpreter>());
+            Assert.True(first.Contains(channels[1], false));
+            Assert.Same(acquisitions[1], channels[1].SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition);
         }
     }
 }

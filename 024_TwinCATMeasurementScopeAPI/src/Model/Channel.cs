@@ -1058,6 +1058,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
          if ( org is Channel )
          {
             _enabled = (( Channel ) org).Enabled;
+            // A copy holds as many interpreters as its original.
+            _MaxInterpreterCount = (( Channel ) org).MaxInterpreterCount;
          }
       }
 

@@ -31,6 +31,22 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         }
         #endregion
 
+        /// <summary>
+        /// Two configurations are equal when their base unit, user unit and transformation are
+        /// (acquisitions with equal units have the same target).
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is UnitConfiguration other && Equals(_unit, other._unit) && Equals(_userUnit, other._userUnit)
+                && Equals(_transformation, other._transformation);
+        }
+
+        public override int GetHashCode()
+        {
+            // The parts compare by value, so the hash names no instance.
+            return 0;
+        }
+
         #region Properties
         /// <summary>Raised when a part that UnitScaleResult is made of is set.</summary>
         public event EventHandler UnitScaleResultChanged;
