@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Privalix.TcDriveCommon.IOCTL;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Fileformats;
 using Privalix.TcDriveCommon;
 using System.Globalization;
 using CalreTra.TcBaseData;
@@ -142,7 +140,7 @@ namespace CalreTra.TcDriveManagerLib
                     int nControlMode;
                     // Default mode 3 is kept for any ICtrlMode other than the two handled below.
                     nControlMode = 3;
-                    if (workBlock.Controller.Asynchron.ICtrlMode == AsynchronDaldaRelMode.DaldaRelNoFeedback)
+                    if (workBlock.Controller.Asynchron.ICtrlMode == AsynchronDaldaRelMode.UFControl)
                     {
                         nControlMode = 3;
                         // The no-feedback mode also sets P-x-0103 and the P-x-0356 command mode

@@ -45,7 +45,7 @@ namespace CalreTra.TcDriveManagerLib
                             if (soeDataItemFbUse != null)
                             {
                                 // Position maps to "0"; every other use maps to "1".
-                                if (soeDataItemFbUse.SetDisplayValue(nChn, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Position ? "0" : "1", TcLogic.CurrentCulture, true))
+                                if (soeDataItemFbUse.SetDisplayValue(nChn, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ? "0" : "1", TcLogic.CurrentCulture, true))
                                 {
                                     // Index plus sub-item path identifies an entry. The check
                                     // keeps each entry once in the list passed on.
@@ -61,7 +61,7 @@ namespace CalreTra.TcDriveManagerLib
                         bool bSetVeloObserver = false;
                         // The velocity observer is only considered when this feedback is used for
                         // position.
-                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Position)
+                        if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                         {
                             // Drives whose product revision matches the AX51xx/AX52xx -0000-021x
                             // pattern enable the observer for any usable absolute or relative
@@ -70,16 +70,16 @@ namespace CalreTra.TcDriveManagerLib
                             if ((!String.IsNullOrEmpty(driveProductRev)) &&
                                (Regex.IsMatch(driveProductRev, "^AX5[1-2]\\d\\d-0{4}-021\\d")))
                             {
-                                bSetVeloObserver = (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.NotAvailable) &&
-                                                        (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Sine_cosine_increment_without_commutation_evaluation);
+                                bSetVeloObserver = (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface) &&
+                                                        (feedbackDB.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface);
                                 if (!bSetVeloObserver)
                                 {
-                                    bSetVeloObserver = feedbackDB.RelativePositionInterface != RelPositionInterfaceType.NotAvailable;
+                                    bSetVeloObserver = feedbackDB.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface;
                                 }
                             }
                             else
                             {
-                                bSetVeloObserver = feedbackDB.AbsolutePositionInterface == AbsolutePositionInterfaceType.Sine_cosine_with_Hiperface___SinCos;
+                                bSetVeloObserver = feedbackDB.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item4Hiperface;
                             }
                         }
 
@@ -170,11 +170,11 @@ namespace CalreTra.TcDriveManagerLib
                 // The double is truncated toward zero before it is compared with the import codes.
                 int nConnectorType = (int)((double)dConnector);
                 if (nConnectorType == (int)ImportConnectorType.DL_port_1)
-                    nConnector = (nChn == 0) ? (int)ConnectorType.DL_port_1a : (int)ConnectorType.DL_port_2a;
+                    nConnector = (nChn == 0) ? (int)AX5000FeedbackConnector.DL_port_1a : (int)AX5000FeedbackConnector.DL_port_2a;
                 else if (nConnectorType == (int)ImportConnectorType.DL_port_2)
-                    nConnector = (nChn == 0) ? (int)ConnectorType.DL_port_1b : (int)ConnectorType.DL_port_2b;
+                    nConnector = (nChn == 0) ? (int)AX5000FeedbackConnector.DL_port_1b : (int)AX5000FeedbackConnector.DL_port_2b;
                 else if (nConnectorType == (int)ImportConnectorType.Optional_encoder)
-                    nConnector = (nChn == 0) ? (int)ConnectorType.Optional_encoder_1 : (int)ConnectorType.Optional_encoder_2;
+                    nConnector = (nChn == 0) ? (int)AX5000FeedbackConnector.Optional_encoder_1 : (int)AX5000FeedbackConnector.Optional_encoder_2;
                 else if (nConnectorType == (int)ImportConnectorType.Double_SM_Opt_enc)
                     nConnector = (nChn == 0) ? 41 : 42;
                 else
@@ -288,12 +288,12 @@ namespace CalreTra.TcDriveManagerLib
                                                                           WhichValue.ActValue,
                                                                           true);
                     AbsolutePositionInterfaceType absInterface = fbInfo.AbsItf;
-                    RelPositionInterfaceType relInterface = fbInfo.RelativeItf;
+                    RelativePositionInterfaceType relInterface = fbInfo.RelativeItf;
                     bool bIsRotary = fbInfo.IsRotary;
 
                     // Nameplate writing is refused unless the feedback reads back as the Hiperface
                     // SinCos interface.
-                    if (absInterface != AbsolutePositionInterfaceType.Sine_cosine_with_Hiperface___SinCos)
+                    if (absInterface != AbsolutePositionInterfaceType.Item4Hiperface)
                     {
                         verifyRet = new VerifyResult() { IsValid = false, ErrMessage = "The feedback with OCT interface is required." };
                     }
@@ -575,8 +575,8 @@ namespace CalreTra.TcDriveManagerLib
                         // Load inertia is added only for rotary and U-profile linear motors, or
                         // for yoke types whose pole-pair length is positive. Other types keep
                         // Jload = 0.
-                        if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_rotary_motor) ||
-                           (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_two_sided_primary_part_in_U_profile_laminate))
+                        if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncRot) ||
+                           (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin))
                         {
                             double? dLoadMomentOfInertia_kg_m2 = GetDoubleValue(nChn, WhichValue.SetValue, _parameters,
                                                                                 "P-0-0071",
@@ -589,7 +589,7 @@ namespace CalreTra.TcDriveManagerLib
                                 Jload = ((double)dLoadMomentOfInertia_kg_m2) / 10000.0;
                             }
                         }
-                        else if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_yoke_Silde_type) &&
+                        else if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin) &&
                                 (motorModel.PolePairLength != null) &&
                                 (motorModel.PolePairLength.ValueInSI > 0))
                         {
@@ -607,8 +607,8 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_rotary_motor) ||
-                        (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_two_sided_primary_part_in_U_profile_laminate))
+                    if ((((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncRot) ||
+                        (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin))
                     {
                         Jmot = motorModel.Inertia.ValueInSI;
                         // Jres is the reference inertia. The larger value below applies to
@@ -616,7 +616,7 @@ namespace CalreTra.TcDriveManagerLib
                         Jres = 0.0001875;
 
                         if (dmFeedback1 != null && dmFeedback1.FeedbackDatabaseModel != null &&
-                            dmFeedback1.FeedbackDatabaseModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Sine_cosine_increment_without_commutation_evaluation)
+                            dmFeedback1.FeedbackDatabaseModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                         {
                             Jres = 0.0003125;
                         }
@@ -643,7 +643,7 @@ namespace CalreTra.TcDriveManagerLib
 
                         Kp_InUnit = (float)v_opt;
 
-                        if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_rotary_motor)
+                        if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncRot)
                         {
                             // rotary motor
                             // Parallel	AL_ControlMode[2] = 4  refers to Kp=Kp/2
@@ -658,7 +658,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                     }
-                    else if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.Synchronous_linear_motor_with_yoke_Silde_type)
+                    else if (((DSMotorType)motorModel).ConstructType == ConstrTypeType.SyncLin)
                     {
 
                         if (SetVKpInNmPerRadPerS(drvChannel, _parameters, true))

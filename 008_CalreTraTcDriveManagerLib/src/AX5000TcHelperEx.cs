@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using TwinCAT.Ads;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
-using CalreTra.TcDriveCommon;
+using Privalix.TcDriveCommon;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -350,7 +350,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             int wIDNDetectedFeedback = 0;
             int wIDNDetectStatus = 0;
-            if(feedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+            if(feedbackUse == FeedbackTypeFeedbackUse.Commutation)
             {
                 wIDNDetectedFeedback = SoE.GetIDNfromStr("P-0-0163");
                 wIDNDetectStatus = SoE.GetIDNfromStr("P-0-0151");
@@ -376,7 +376,7 @@ namespace CalreTra.TcDriveManagerLib
                         AX5yxxConnectedFeedback conFb = await GetScanEnc(nChn, _parameters, feedbackUse, soeDataScannedFeedback);
                         // Feedback 2 returns the scan result as it is, without any motor
                         // identification.
-                        if(feedbackUse != FeedbackTypeFeedbackUse.Feedback1)
+                        if(feedbackUse != FeedbackTypeFeedbackUse.Commutation)
                         {
                             return conFb;
                         }
@@ -468,7 +468,7 @@ namespace CalreTra.TcDriveManagerLib
                                                                     // sheet does not already carry that entry.
                                                                     if (dsEncoderInfo == null)
                                                                     {
-                                                                        dsEncoderInfo = new DSParameterType() { Name = DataNameType.SP_ELECTRONIC_DATA_SHEET_TYPE, Data = new ParameterTypeData() { type = DataTypeType.UINT16} };
+                                                                        dsEncoderInfo = new DSParameterType() { Name = DataNameType.SP_ELECTRONIC_DATA_SHEET_TYPE, Data = new ParameterTypeData() { type = DataTypeType.uint16} };
                                                                         dsEncoderInfo.Data.Value = "2";
                                                                         dsPars.Add(dsEncoderInfo);
                                                                         dmMotor.DatabaseType.Parameter = dsPars.ToArray();
@@ -521,7 +521,7 @@ namespace CalreTra.TcDriveManagerLib
                     bool bIsRotary = feedbackInfo.IsRotary;  
                     // A feedback counts as found when either the absolute or the relative
                     // interface reports something.
-                    if (eAbsFbInterfaceType != AbsolutePositionInterfaceType.EmptyConfig || eRelFbInterfaceType != RelativePositionInterfaceType.EmptyRelativeFeedback)
+                    if (eAbsFbInterfaceType != AbsolutePositionInterfaceType.Item0Nointerface || eRelFbInterfaceType != RelativePositionInterfaceType.Item0Nointerface)
                     {
                         DMFeedbackType dmfeedback = new DMFeedbackType() { DataSource = DMDataSource.FeedbackMemory, FeedbackUse = feedbackUse};
                         dmfeedback.DatabaseType = new FeedbackType() { IsRotary = bIsRotary, AbsolutePosInterface = eAbsFbInterfaceType, RelativePosInterface = eRelFbInterfaceType};
@@ -577,7 +577,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // A clone is used so the shared parameter object is not changed. The
                             // clone is reset to defaults and then filled with the scanned values.
-                            defaultDSLEncData = (SoEData)(object)depDefDataIndexTypedObj.Clone();
+                            defaultDSLEncData = (SoEData)(object)depDefDataIndexTypedObj.Clone(null);
                             if(defaultDSLEncData != null)
                             {
                                 defaultDSLEncData.SetValueFromStartuplistBinaryArr(nChn, WhichValue.SetValue, depDefDataIndexTypedObj.GetStartuplistBinaryArrFromValue(nChn, WhichValue.DefaultValue), TcLogic.CurrentCulture);
@@ -589,7 +589,7 @@ namespace CalreTra.TcDriveManagerLib
                             AbsPositionInterface = eAbsFbInterfaceType,
                             DMFeedbackType = dmfeedback,
                             IsRotary = bIsRotary,
-                            IsDefault = eAbsFbInterfaceType == AbsolutePositionInterfaceType.NoFeedback,
+                            IsDefault = eAbsFbInterfaceType == AbsolutePositionInterfaceType.Item0Nointerface,
                             ScannedFeedbackParameter = defaultDSLEncData,
                         };
                         if(iConnector != null)
@@ -630,7 +630,7 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     // Any process interface other than Resolver is treated as
                                     // SinCos 1 Vss.
-                                    if ((int)dValInterface == (int)ProcessChannelInterfaceType.Resolver)
+                                    if ((int)dValInterface == (int)FeedbackTypeProcessChannelInterface.Resolver)
                                         CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stProcessCh.uData.stResolver"), tgtSoeData);
                                     else
                                         CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stProcessCh.uData.stSinCos1Vss"), tgtSoeData);
@@ -659,20 +659,20 @@ namespace CalreTra.TcDriveManagerLib
                                     int nPIntType = (int)dValInterface;
                                     switch (nPIntType)
                                     {
-                                        case (int)ParaChannelInterfaceType.Ss1BlockOneWay:
-                                        case (int)ParaChannelInterfaceType.Ss1BlockTwoWay:
-                                        case (int)ParaChannelInterfaceType.Ss1LinkOneWay:
+                                        case (int)FeedbackTypeParameterChannelInterface.BiSS:
+                                        case (int)FeedbackTypeParameterChannelInterface.BiSSCmode:
+                                        case (int)FeedbackTypeParameterChannelInterface.MES:
                                             CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stBiSS"), tgtSoeData);
                                             break;
 
                                         default:
                                             // Parameter interfaces not listed here copy no union
                                             // data.
-                                            if(nPIntType == (int)ParaChannelInterfaceType.EnDat || nPIntType == (int)ParaChannelInterfaceType.EnDatPlus)
+                                            if(nPIntType == (int)FeedbackTypeParameterChannelInterface.EnDat21 || nPIntType == (int)FeedbackTypeParameterChannelInterface.EnDat22)
                                                 CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stEnDat"), tgtSoeData);
-                                            else if (nPIntType == (int)ParaChannelInterfaceType.Hiperface)
+                                            else if (nPIntType == (int)FeedbackTypeParameterChannelInterface.Hiperface)
                                                 CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stHiperface"), tgtSoeData);
-                                            else if (nPIntType == (int)ParaChannelInterfaceType.HiperfaceDSL)
+                                            else if (nPIntType == (int)FeedbackTypeParameterChannelInterface.Digitalcommutationchannel)
                                                 CopyPerSubItemPath(nChn, soeFstItem.LookupSubItem("stParaCh.uData.stHiperfaceDSL"), tgtSoeData);
                                             break;
                                     }

@@ -6,7 +6,6 @@ using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.CanOpen.Gp;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -41,7 +40,7 @@ namespace CalreTra.TcDriveManagerLib
             // list and the calculated CoE data unchanged.
             switch (workBlock.Motor.SynchronICtrlMode)
             {
-                case SynchronDaldaRelMode.Foc:
+                case SynchronDaldaRelMode.DaldaRelWithFeedback:
                     {
                         //DaldaRelMode=8
                         SetValueInStartuplistAndDMCalcCoE(motorCalcCoE, startuplist, _parameters, 24672 + 2048 * drvChannel.ChnId, 0, "8");
@@ -145,7 +144,7 @@ namespace CalreTra.TcDriveManagerLib
                                             // enabled value keeps the default of the new
                                             // DSBrakeType.
                                             if ((int)dVal.Value == (int)Brake.External)
-                                                drvBrake.DatabaseType.BrakeType = BrakeTypeType.External; //24 V external
+                                                drvBrake.DatabaseType.BrakeType = BrakeTypeType.HoldingBrake; //24 V external
                                             drvBrake.DatabaseParameters = databaseParameters;
                                         }
                                         return drvBrake;
@@ -225,11 +224,11 @@ namespace CalreTra.TcDriveManagerLib
                                 case (int)IDriveMotorBrakeStatus.Closed:
                                     switch ((int)doubleMotorBrakeControl.Value)
                                     {
-                                        case (int)IDriveMotorBrakeControl.Auto:
+                                        case (int)MotorBrakeForceControlEnum.Automatic:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.AutomaticLocked;
                                             break;
-                                        case (int)IDriveMotorBrakeControl.OpenImmediately:
-                                        case (int)IDriveMotorBrakeControl.CloseImmediately:
+                                        case (int)MotorBrakeForceControlEnum.ForceUnlock:
+                                        case (int)MotorBrakeForceControlEnum.ForceLock:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.ForceLocked;
                                             break;
                                     }
@@ -238,11 +237,11 @@ namespace CalreTra.TcDriveManagerLib
                                 case (int)IDriveMotorBrakeStatus.De_energized:
                                     switch ((int)doubleMotorBrakeControl.Value)
                                     {
-                                        case (int)IDriveMotorBrakeControl.Auto:
+                                        case (int)MotorBrakeForceControlEnum.Automatic:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.AutomaticUnlocked;
                                             break;
-                                        case (int)IDriveMotorBrakeControl.OpenImmediately:
-                                        case (int)IDriveMotorBrakeControl.CloseImmediately:
+                                        case (int)MotorBrakeForceControlEnum.ForceUnlock:
+                                        case (int)MotorBrakeForceControlEnum.ForceLock:
                                             motorBrakeForceStatus = MotorBrakeForceStatusEnum.ForceUnlocked;
                                             break;
                                     }

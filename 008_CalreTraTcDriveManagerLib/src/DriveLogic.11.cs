@@ -316,7 +316,7 @@ namespace CalreTra.TcDriveManagerLib
                     // In case when communication profile is selected, Resetting the feedback in hardware 
                     // is not enough. Performing an InitReset after SetChannelFeedback call, will set the 
                     // required parameter as specifed in the DriveTree into hardware.
-                    if ((Regex.IsMatch(drvData.ProductRevision, ELJP74xx) || Regex.IsMatch(drvData.ProductRevision, EL7062)) && feedbackUse == FeedbackTypeFeedbackUse.PrimaryFeedback)
+                    if ((Regex.IsMatch(drvData.ProductRevision, ELJP74xx) || Regex.IsMatch(drvData.ProductRevision, EL7062)) && feedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         if (tcLogic != null)
                         {
@@ -491,7 +491,8 @@ namespace CalreTra.TcDriveManagerLib
             var zipEntry = archive.CreateEntry(rootFolder);
 
             // read the file and write it to archive entry
-            inputStream.CopyTo(zipEntry.Open());
+            using (var entryStream = zipEntry.Open())
+                inputStream.CopyTo(entryStream);
 
             // close the file
             inputStream.Close();

@@ -12,34 +12,18 @@ using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-using CalreTra.Tc2AIWrapper;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Extension;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveCommon.Exceptions;
+using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Helper;
 using Privalix.TcDriveCommon.Helper.Exchange;
 using Privalix.TcMbxGateway;
-using Privalix.TcDriveCommon.Helper.Exchange.AMI8000;
-using CalreTra.TcDriveManagerLib.Helper;
-using Privalix.TcDriveCommon.Const;
-using CalreTra.TcDriveCommon.Helper;
-using CalreTra.TcDriveManager;
-using CalreTra.TcDriveBase.Models.Common;
-using CalreTra.TcDriveManagerLib.Properties;
-using Privalix.TcDriveCommon.Helper.Exchange.AX5000;
-using Privalix.TcDriveCommon.Helper.Exchange.AX8000;
-using Privalix.TcDriveCommon.Helper.MotorCoupling;
+using Privalix.TcDriveCommon.Helper;
 using Privalix.TcDriveCommon.Unit;
 using CultureInfo = System.Globalization.CultureInfo;
-using CalreTra.TcDriveBase.Models.ConfigRules;
-using CalreTra.TcDriveBase.Models.SMI;
 using Tc2AIWrapper;
-using CalreTra.TcDriveBase.Models.Enums;
-using Privalix.Tc3.Tc3ProductFactory;
 
 
 namespace CalreTra.TcDriveManagerLib
@@ -163,7 +147,7 @@ namespace CalreTra.TcDriveManagerLib
             bool bIsDM2SupportedDrive = false;
             try
             {
-                if (smTreeItem != null && smTreeItem.ItemType == (int)TreeItemType.Box)
+                if (smTreeItem != null && smTreeItem.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_BOX)
                 {
                     TreeItem treeItem = this.LookupTcSmTreeItemTreeItemKeyValuePair(smTreeItem).Value;
                     if (treeItem?.EtherCAT?.Slave?.Info != null)
@@ -223,8 +207,8 @@ namespace CalreTra.TcDriveManagerLib
                                             return d.Type != null &&
                                                 !string.IsNullOrEmpty(d.Type.ProductCode) &&
                                                 !string.IsNullOrEmpty(d.Type.RevisionNo)&&
-                                                d.Type.ProductCode.ParseHexDecStringToInt() == etherCATInfo.ProductCode &&
-                                                d.Type.RevisionNo.ParseHexDecStringToInt() == etherCATInfo.RevisionNo;
+                                                Extra.ParseHexDecStringToInt(d.Type.ProductCode) == etherCATInfo.ProductCode &&
+                                                Extra.ParseHexDecStringToInt(d.Type.RevisionNo) == etherCATInfo.RevisionNo;
                                         });
                                     if (!string.IsNullOrEmpty(device?.Type?.Value))
                                     {
@@ -382,7 +366,7 @@ namespace CalreTra.TcDriveManagerLib
                     // umain is compared in SI units, so 480 V on a supply other than High300V_450V
                     // gives ShouldDo, while 400 V gives ShouldReset. A null umain also gives
                     // ShouldReset.
-                    if (umain != null && umain.ValueInSI > 410 && mainSupply != MainSupplyType.High300V_450V)
+                    if (umain != null && umain.ValueInSI > 410 && mainSupply != MainSupplyType.PHASE_1_DC)
                     {
                         cableReq = VCmpd4MotorCableReq.ShouldDo;
                     }
@@ -609,7 +593,7 @@ namespace CalreTra.TcDriveManagerLib
             loadTreeItem = null;
             try
             {
-                using (FileStream stream = LongPathFile.Open(fileName, FileMode.Open, FileAccess.Read))
+                using (FileStream stream = System.IO.File.Open(fileName, FileMode.Open, FileAccess.Read))
                 {
                     XDocument doc = XDocument.Load(stream);
                     XElement drvElement = null;
@@ -751,17 +735,17 @@ namespace CalreTra.TcDriveManagerLib
         {
             try
             {
-                string strDir = LongPathDirectory.GetDirectoryName(drvRef.FileName);
-                if (!string.IsNullOrEmpty(strDir) && !LongPathDirectory.Exists(strDir))
+                string strDir = System.IO.Path.GetDirectoryName(drvRef.FileName);
+                if (!string.IsNullOrEmpty(strDir) && !System.IO.Directory.Exists(strDir))
                 {
                     try
                     {
-                        LongPathDirectory.Create(strDir);
+                        System.IO.Directory.CreateDirectory(strDir);
                         Stopwatch stopwatch = new Stopwatch();
                         stopwatch.Start();
                         // Waits up to 10 s for the new directory to become visible. Any failure is
                         // only reported, and bDirExists below then decides what still gets saved.
-                        while (!LongPathDirectory.Exists(strDir))
+                        while (!System.IO.Directory.Exists(strDir))
                         {
                             if (stopwatch.ElapsedMilliseconds > 10000)
                             {
@@ -774,7 +758,7 @@ namespace CalreTra.TcDriveManagerLib
                         WriteReport(ex, null, false);
                     }
                 }
-                bool bDirExists = !string.IsNullOrEmpty(strDir) && LongPathDirectory.Exists(strDir);
+                bool bDirExists = !string.IsNullOrEmpty(strDir) && System.IO.Directory.Exists(strDir);
                 // The drive data is saved when its directory exists or when it is to be stored in
                 // TwinCAT.
                 if (bDirExists | bStoreInTC)

@@ -1,10 +1,7 @@
-using Privalix.TcDriveCommon.CommandManagement;
-using Privalix.TcDriveCommon.Diag;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveManagerLib.Contracts.v1x0;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,36 +33,36 @@ namespace CalreTra.TcDriveManagerLib
         {
             if (dsparas != null)
             {
-                FeedbackParameterType feedbackKind = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.FB_KIND);
+                FeedbackParameterType feedbackKind = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.Kind);
                 if (feedbackKind == null)
                 {
                     feedbackKind = new FeedbackParameterType()
                     {
-                        Name = FeedbackDataNameType.FB_KIND,
+                        Name = FeedbackDataNameType.Kind,
                         Data = new DataType()
                     };
                     feedbackKind.Data.type = DataTypeType.ENUM;
                     feedbackKind.Data.Value = ((int)eFbKind).ToString();
                     dsparas.Add(feedbackKind);
                 }
-                FeedbackParameterType feedbackAbsInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.FB_ABSOLUTEPOSITIONINTERFACETYPE);
+                FeedbackParameterType feedbackAbsInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.AbsolutePositionInterface);
                 if (feedbackAbsInterfaceType == null)
                 {
                     feedbackAbsInterfaceType = new FeedbackParameterType()
                     {
-                        Name = FeedbackDataNameType.FB_ABSOLUTEPOSITIONINTERFACETYPE,
+                        Name = FeedbackDataNameType.AbsolutePositionInterface,
                         Data = new DataType()
                     };
                     feedbackAbsInterfaceType.Data.type = DataTypeType.ENUM;
                     feedbackAbsInterfaceType.Data.Value = ((int)absInterfaceType).ToString();
                     dsparas.Add(feedbackAbsInterfaceType);
                 }
-                FeedbackParameterType feedbackRelInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.FB_RELATIVEPOSITIONINTERFACETYPE);
+                FeedbackParameterType feedbackRelInterfaceType = dsparas.FirstOrDefault(p => p.Name == FeedbackDataNameType.RelativePositionInterface);
                 if (feedbackRelInterfaceType == null)
                 {
                     feedbackRelInterfaceType = new FeedbackParameterType()
                     {
-                        Name = FeedbackDataNameType.FB_RELATIVEPOSITIONINTERFACETYPE,
+                        Name = FeedbackDataNameType.RelativePositionInterface,
                         Data = new DataType()
                     };
                     feedbackRelInterfaceType.Data.type = DataTypeType.ENUM;
@@ -201,9 +198,9 @@ namespace CalreTra.TcDriveManagerLib
 
                 //正旋 带 绝对值 编码器的标准机 无论限制是什么，都应该小于机械最大转速
                 if ((
-                     (fbModel.Kind == KindType.ABSOLUTE && (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS))
+                     (fbModel.Kind == KindType.Item0Rotatory && (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator))
                      ||
-                     (fbModel.Kind == KindType.INCREMETAL && syncModel.ConstructType == ConstrTypeType.HYBRID_T1628)
+                     (fbModel.Kind == KindType.Item1Linear && syncModel.ConstructType == ConstrTypeType.SyncLin)
                     ))
                 {
                     vmax = GetMinNullableDouble(vmax, vMaxFb);
@@ -216,11 +213,11 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         // The drive limit is read in rpm for rotary units and in mm/s for linear
                         // ones, so the value taken below is in those units.
-                        vMaxDrv.Unit.UnitEnumByUint = (uint)AngularSpeedUnit.AngularSpeedUnitEnum.rpm;
+                        vMaxDrv.Unit.UnitEnumByUint = (uint)AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute;
                     }
                     else if (vMaxDrv.Unit is LinearSpeedUnit)
                     {
-                        vMaxDrv.Unit.UnitEnumByUint = (uint)LinearSpeedUnit.LinearSpeedUnitEnum.mm_per_s;
+                        vMaxDrv.Unit.UnitEnumByUint = (uint)LinearSpeedUnit.LinearSpeedUnitEnum.millimetersPerSecond;
                     }
 
                     double? vMaxDrvByVdcUdc = vMaxDrv.ValueInUnit;
@@ -228,9 +225,9 @@ namespace CalreTra.TcDriveManagerLib
                     if (vMaxDrvByVdcUdc > double.Epsilon)
                     {
                         if ((
-                             (fbModel.Kind == KindType.ABSOLUTE && (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS))
+                             (fbModel.Kind == KindType.Item0Rotatory && (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator))
                              ||
-                             (fbModel.Kind == KindType.INCREMETAL && syncModel.ConstructType == ConstrTypeType.HYBRID_T1628)
+                             (fbModel.Kind == KindType.Item1Linear && syncModel.ConstructType == ConstrTypeType.SyncLin)
                             ))
                         {
                             vmax = GetMinNullableDouble(vmax, vMaxDrvByVdcUdc);
@@ -243,7 +240,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // For standard construct types the SI application speed is converted to rpm; for
                 // other types it is used as given.
-                double? maxAppSpeed = (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                double? maxAppSpeed = (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                 vmax = GetMinNullableDouble(vmax, maxAppSpeed);
             }
 
@@ -306,7 +303,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (rotStepperMotorModel != null && umain != null)
                 {
-                    if (controlMode == StepperControlType.OpenLoop)
+                    if (controlMode == StepperControlType.Standard)
                     {
                         double iPhase = rotStepperMotorModel.NominalCurrent.ValueInSI;
                         double phasePhaseInd = rotStepperMotorModel.InductancePh2Ph.ValueInSI;
@@ -320,7 +317,7 @@ namespace CalreTra.TcDriveManagerLib
                     else if (controlMode == StepperControlType.FOCwithEnc)
                     {
                         //calculate according to KeMotor
-                        VoltageConstantUnit voltageConstantUnitRmsLLpKrpm = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.V_rms_l_l_p_krpm);
+                        VoltageConstantUnit voltageConstantUnitRmsLLpKrpm = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.milliVoltPerRpm);
 
                         // With encoder, the speed is the supply voltage divided by the voltage
                         // constant expressed per krpm, so the quotient is in krpm.
@@ -351,7 +348,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (vMaxFb > double.Epsilon)
                     {
                         //正旋 带 绝对值 编码器的标准机 无论限制是什么，都应该小于机械最大转速
-                        if (((fbModel.Kind == KindType.ABSOLUTE && bldcModel.ConstructType == ConstrTypeType.BLDC) || (fbModel.Kind == KindType.INCREMETAL && bldcModel.ConstructType == ConstrTypeType.BLDC_IRON_FREE))
+                        if (((fbModel.Kind == KindType.Item0Rotatory && bldcModel.ConstructType == ConstrTypeType.BLDCRot) || (fbModel.Kind == KindType.Item1Linear && bldcModel.ConstructType == ConstrTypeType.BLDCLin))
                             )
                         {
                             vmax = GetMinNullableDouble(vmax, vMaxFb);
@@ -362,7 +359,7 @@ namespace CalreTra.TcDriveManagerLib
 
             if (load.MaxApplicationSpeed > 0)
             {
-                double? maxAppSpeed = (bldcModel.ConstructType == ConstrTypeType.BLDC) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                double? maxAppSpeed = (bldcModel.ConstructType == ConstrTypeType.BLDCRot) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                 vmax = GetMinNullableDouble(vmax, maxAppSpeed);
             }
             return vmax;
@@ -376,11 +373,11 @@ namespace CalreTra.TcDriveManagerLib
         protected virtual double? GetNcPositionUnitConvertFactor(IDriveTree drvTree, SynchronAcMotorModel syncModel)
         {
             double? mPerRpmRes = null;
-            if (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS)
+            if (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator)
             {
                 mPerRpmRes = 60;
             }
-            else if (syncModel.ConstructType == ConstrTypeType.HYBRID_T1628)
+            else if (syncModel.ConstructType == ConstrTypeType.SyncLin)
             {
                 var drvRoot = IDriveTreeHelper.GetRootDMDrive(drvTree);
                 var orderCode = drvRoot.DataBaseType.OrderCode;
@@ -460,7 +457,7 @@ namespace CalreTra.TcDriveManagerLib
                 ncwrapper.SetParameter(NcAxisDefWrapper.Encoder_EncParam_ModuloFactor, NcAxisDefWrapper.NCWhichValue.NewValue, axisMainRet.NcEncModuloFactor.Value);
             }
 
-            bool selected = axisMainInput.MotorModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS;
+            bool selected = axisMainInput.MotorModel.ConstructType == ConstrTypeType.SyncLinActuator;
             // The extra encoder entries are shown when the old reference system was absolute and
             // the new one differs, or always for linear synchronous motors.
             bool visible = (axisMainRet.NcEncReferenceSystem != oldMaxRefSystem && oldMaxRefSystem == AxisMainResult.AbsoluteNcEncReferenceSystem);
@@ -556,7 +553,7 @@ namespace CalreTra.TcDriveManagerLib
                 var dmFeedback = blkVal.Feedback != null ? blkVal.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation) : null;
                 if (motorType != null && motorType.DatabaseType != null && load != null && umain != null)
                 {
-                    var angularVeloUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.rpm);
+                    var angularVeloUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
                     double nGearFactor = 0;
 
                     double fFeedConstant = load.FeedConstant;
@@ -579,7 +576,7 @@ namespace CalreTra.TcDriveManagerLib
                         // ThermalMax is chosen only when at least one RMS operating point has a
                         // supply voltage at or below umain; with no points, or none reachable at
                         // this voltage, the option falls back to NoLimit.
-                        load.SyncMotorVmaxForNcFavoriteOption = (vlimitArray == null || vlimitArray.FirstOrDefault(p => p.RmsUmain?.ValueInSI <= umain.ValueInSI) == null) ? SyncMotorVmaxForNcFavoriteOptionEnum.NoLimit : SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax;
+                        load.SyncMotorVmaxForNcFavoriteOption = (vlimitArray == null || vlimitArray.FirstOrDefault(p => p.RmsUmain?.ValueInSI <= umain.ValueInSI) == null) ? SyncMotorVmaxForNcFavoriteOptionEnum.VmaxComplex : SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax;
                         ncwrapper.MotorVLimitForNc = GetSyncMotorVLimitInRpmOrMpersForNc(drvTree, syncModel, umain, dmFeedback, load, angularVeloUnit);
 
                         MDDouble imax = null;
@@ -595,7 +592,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                         double dVLimitTmp = ncwrapper.MotorVLimitForNc ?? 0;
-                        if (syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS)
+                        if (syncModel.ConstructType == ConstrTypeType.SyncLinActuator)
                         {
                             dVLimitTmp = ncwrapper.MotorVLimitForNc ?? 0;
                         }
@@ -605,14 +602,14 @@ namespace CalreTra.TcDriveManagerLib
                             // Only rotary synchronous motors may be capped by the thermal maximum;
                             // the linear-motor branch keeps the plain speed limit even when
                             // ThermalMax is selected.
-                            if (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax && ncwrapper.MotorVThermalMaxForNc != null)
+                            if (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax && ncwrapper.MotorVThermalMaxForNc != null)
                             {
                                 dVLimitTmp = Math.Min((double)ncwrapper.MotorVThermalMaxForNc, dVLimitTmp);
                             }
                         }
                         ncwrapper.MotorVmaxForNc = Math.Round(dVLimitTmp, 3);
 
-                        ncwrapper.MotorVeloUnit = (syncModel.ConstructType == ConstrTypeType.STANDARD || syncModel.ConstructType == ConstrTypeType.STANDARD_FOR_SYNCHRONOUS_LINEAR_MOTORS) ? "rpm" : "m/s";
+                        ncwrapper.MotorVeloUnit = (syncModel.ConstructType == ConstrTypeType.SyncRot || syncModel.ConstructType == ConstrTypeType.SyncLinActuator) ? "rpm" : "m/s";
 
                         double? mPerRpmRes = GetNcPositionUnitConvertFactor(drvTree, syncModel);
                         if (mPerRpmRes != null)
@@ -638,13 +635,13 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (load.MaxApplicationSpeed > 0)
                         {
-                            double maxAppSpeed = (asyncModel.ConstructType == ConstrTypeType.SPINDLE) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                            double maxAppSpeed = (asyncModel.ConstructType == ConstrTypeType.AsyncRot) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                             dAsyMechMaxSpeed = Math.Min(dAsyMechMaxSpeed, maxAppSpeed);
                         }
 
                         ncwrapper.MotorVmaxForNc = Math.Round(dAsyMechMaxSpeed, 3);
                         ncwrapper.MotorVThermalMaxForNc = ncwrapper.MotorVmaxForNc;
-                        ncwrapper.MotorVeloUnit = (asyncModel.ConstructType == ConstrTypeType.SPINDLE) ? "rpm" : "m/s";
+                        ncwrapper.MotorVeloUnit = (asyncModel.ConstructType == ConstrTypeType.AsyncRot) ? "rpm" : "m/s";
 
                         // The asynchronous maximum is taken as rpm and divided by 60, even for
                         // construct types whose unit is shown as m/s.
@@ -656,12 +653,12 @@ namespace CalreTra.TcDriveManagerLib
 
                         return nGearFactor > double.Epsilon;
                     }
-                    else if (bldcModel != null && bldcModel.ConstructType == ConstrTypeType.BLDC)
+                    else if (bldcModel != null && bldcModel.ConstructType == ConstrTypeType.BLDCRot)
                     {
                         ncwrapper.MotorVLimitForNc = GetBLDCMotorVLimitInRpmOrMpersForNc(bldcModel, umain, dmFeedback, load, angularVeloUnit);
                         ncwrapper.MotorVThermalMaxForNc = bldcModel.GetMotorVThermalMaxForNcInRpm(umain);
 
-                        double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
+                        double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
                         ncwrapper.MotorVmaxForNc = Math.Round(dMotorVLimitForNc, 3);
 
                         ncwrapper.MotorVeloUnit = "rpm";
@@ -695,8 +692,8 @@ namespace CalreTra.TcDriveManagerLib
                                     if (dFbVmaxInRpm > double.Epsilon)
                                     {
                                         if (
-                                            (fbModel.Kind == KindType.ABSOLUTE && rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ||
-                                            (fbModel.Kind == KindType.INCREMETAL && rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_TermIndex) //增量编码器里面还涉及index脉冲的最大转速限值
+                                            (fbModel.Kind == KindType.Item0Rotatory && rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ||
+                                            (fbModel.Kind == KindType.Item1Linear && rotStepperMotorModel.ConstructType == ConstrTypeType.StepperLin) //增量编码器里面还涉及index脉冲的最大转速限值
                                         )
                                         {
                                             motorVmaxForNc = Math.Min(motorVmaxForNc, dFbVmaxInRpm);
@@ -707,21 +704,21 @@ namespace CalreTra.TcDriveManagerLib
 
                             if (load.MaxApplicationSpeed > 0)
                             {
-                                double maxAppSpeed = (rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
+                                double maxAppSpeed = (rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ? angularVeloUnit.ConvertFromSI(load.MaxApplicationSpeed) : load.MaxApplicationSpeed;
                                 motorVmaxForNc = Math.Min(motorVmaxForNc, maxAppSpeed);
                             }
 
                             ncwrapper.MotorVmaxForNc = Math.Round(motorVmaxForNc, 3);
-                            ncwrapper.MotorVeloUnit = (rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ? "rpm" : "m/s";
+                            ncwrapper.MotorVeloUnit = (rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ? "rpm" : "m/s";
 
                             // Only STEPPER_ASycSER_MOTOR gets an NC velocity; other stepper types
                             // get 0 and so return false.
-                            nGearFactor = (rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ? (motorVmaxForNc * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide)) : 0;
+                            nGearFactor = (rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ? (motorVmaxForNc * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide)) : 0;
 
                             nGearFactor = Math.Round(nGearFactor, 3);
 
                             double? currVeloRef = (
-                                rotStepperMotorModel.ConstructType == ConstrTypeType.STEPPER_ASycSER_MOTOR) ?
+                                rotStepperMotorModel.ConstructType == ConstrTypeType.StepperRot) ?
                                 ((double)dRefMotorSpeedInRpmOrMperS) * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide) :
                                 0;
                             currVeloRef = Math.Round(currVeloRef.Value, 3);
@@ -739,7 +736,7 @@ namespace CalreTra.TcDriveManagerLib
                             // change the result.
                             ncwrapper.MotorVLimitForNc = ncwrapper.MotorVThermalMaxForNc = motorVmaxForNc;
 
-                            double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.ThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
+                            double dMotorVLimitForNc = (load.SyncMotorVmaxForNcFavoriteOption == SyncMotorVmaxForNcFavoriteOptionEnum.VThermalMax && ncwrapper.MotorVThermalMaxForNc != null) ? (double)ncwrapper.MotorVThermalMaxForNc : ncwrapper.MotorVLimitForNc ?? 0;
                             ncwrapper.MotorVmaxForNc = Math.Round(dMotorVLimitForNc, 3);
                             ncwrapper.MotorVeloUnit = "rpm";
                             nGearFactor = dMotorVLimitForNc * fFeedConstant * gearRatioLoadSide / (60 * gearRatioMotorSide);
@@ -754,6 +751,33 @@ namespace CalreTra.TcDriveManagerLib
             {
             }
             return false;
+        }
+
+        /// <summary>Position resolution types: rotary resolutions are powers of 2, linear ones powers of 10.</summary>
+        public const int PositionResolutionTypRot = 2;
+        public const int PositionResolutionTypLin = 10;
+
+        /// <summary>
+        /// Velocity scaling of the linked NC axis: NC velocity units per motor velocity unit (the
+        /// axis' maximum velocity over the motor's) and the NC unit; null without an NC axis.
+        /// </summary>
+        public Tuple<double, string> GetNcCncMcVeloScaling(IDriveTree drvTree)
+        {
+            NcAxisDefWrapper ncAxis = TcLogic.GetNcAxisDefWrapper(drvTree);
+            if (ncAxis == null || ncAxis.MotorVmaxForNc <= double.Epsilon)
+                return null;
+            return new Tuple<double, string>(ncAxis.VmaxInNcUnit / ncAxis.MotorVmaxForNc, ncAxis.CurrentUnit);
+        }
+
+        /// <summary>
+        /// The torque over current curve (IOverI0 table) of the motor read from the drive, and
+        /// whether the drive interpolates between its points (a table of more than two points).
+        /// </summary>
+        public async System.Threading.Tasks.Task<Tuple<DSParameterType, bool>> TryGetChannelMotorMFiFromDevice(IDriveTree drvTree, int nBlock, List<ParaData> _parameters, WhichValue whichValue)
+        {
+            DMMotorType motor = await TcLogic.TryGetChannelMotorFromDevice(drvTree, nBlock, _parameters, whichValue);
+            DSParameterType mfi = motor?.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.IOverI0 && p.DataTable != null && p.DataTable.Length >= 2);
+            return new Tuple<DSParameterType, bool>(mfi, mfi != null && mfi.DataTable[0].item.Length > 2);
         }
     }
 }

@@ -1,3 +1,8 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using TwinCAT.Ads;
+using TwinCAT.TypeSystem;
+
 namespace TwinCAT.Scope2.Communications
 {
     /// <summary>
@@ -5,15 +10,50 @@ namespace TwinCAT.Scope2.Communications
     /// </summary>
     public class SymbolAcquisitionInfo
     {
+        public SymbolAcquisitionInfo()
+        {
+        }
+
+        /// <summary>
+        /// The symbol of a device at the NetId and port: an array gives its element type and
+        /// element count; the attributes of the symbol and of its data type are kept.
+        /// </summary>
+        public SymbolAcquisitionInfo(ISymbol symbol, AmsNetId netId, int port)
+        {
+            Name = symbol.InstancePath;
+            Comment = symbol.Comment ?? string.Empty;
+            Type = symbol.TypeName;
+            Size = symbol.Size;
+            NetId = netId.ToString();
+            Port = port;
+            var adsSymbol = symbol as TwinCAT.Ads.TypeSystem.Symbol;
+            if (adsSymbol != null)
+            {
+                IndexGroup = adsSymbol.IndexGroup;
+                IndexOffset = adsSymbol.IndexOffset;
+                ContextMask = adsSymbol.ContextMask;
+            }
+            IDataType type = Resolve(symbol.DataType);
+            var array = type as IArrayType;
+            IsArray = array != null;
+            ArrayLength = IsArray ? array.Dimensions.Aggregate(1, (n, d) => n * d.ElementCount) : 0;
+            var primitive = Resolve(IsArray ? array.ElementType : type) as TwinCAT.Ads.TypeSystem.PrimitiveType;
+            Datatype = primitive != null ? primitive.DataTypeId : AdsDatatypeId.ADST_BIGTYPE;
+            Scope2Datatype = DataTypeConverter.AdsToScope2Datatype(Datatype);
+            Attributes = new SymbolAttributeCollection(symbol.Attributes);
+            DataTypeAttributes = symbol.DataType == null ? null : new SymbolAttributeCollection(symbol.DataType.Attributes);
+        }
+
+        private static IDataType Resolve(IDataType type)
+        {
+            while (type is IAliasType)
+                type = ((IAliasType)type).BaseType;
+            return type;
+        }
+
         public string Name { get; set; }
         public string Comment { get; set; }
-        public uint IndexGroup { get; set; }
-        public uint IndexOffset { get; set; }
-        public int Size { get; set; }
-        public Scope2DataType Scope2Datatype { get; set; }
-        public bool IsArray { get; set; }
-        public int ArrayLength { get; set; }
-        public int ContextMask { get; set; }
+        public string Type { get; set; }
 
         /// <summary>The NetId of the target that holds the symbol.</summary>
         public string NetId { get; set; }
@@ -24,40 +64,19 @@ namespace TwinCAT.Scope2.Communications
         /// <summary>Whether the symbol is read by its name rather than by its address.</summary>
         public bool IsSymbolBased { get; set; } = true;
 
-        /// <summary>The ADS type of the symbol, its type name and its attributes.</summary>
-        public TwinCAT.Ads.AdsDatatypeId Datatype { get; set; }
-        public string Type { get; set; }
-        public System.Collections.ObjectModel.ReadOnlyCollection<TwinCAT.TypeSystem.ITypeAttribute> Attributes { get; set; }
-
         /// <summary>How the symbol is read: as the target's default, by name or by address.</summary>
         public ConnectionType ConnectType { get; set; }
 
-        public SymbolAcquisitionInfo()
-        {
-        }
-
-        /// <summary>
-        /// The information of a symbol of the target's symbol table.
-        /// </summary>
-        public SymbolAcquisitionInfo(TwinCAT.TypeSystem.ISymbol symbol, TwinCAT.Ads.AmsNetId netId, int port)
-        {
-            Name = symbol.InstancePath;
-            Comment = symbol.Comment;
-            Size = symbol.ByteSize;
-            if (symbol is TwinCAT.Ads.TypeSystem.Symbol adsSymbol)
-            {
-                IndexGroup = adsSymbol.IndexGroup;
-                IndexOffset = adsSymbol.IndexOffset;
-            }
-            IsArray = symbol.Category == TwinCAT.TypeSystem.DataTypeCategory.Array;
-            Scope2Datatype = DataTypeConverter.FromString(symbol.TypeName);
-            ArrayLength = IsArray && Scope2Datatype != Scope2DataType.VOID && Scope2Datatype.Size() > 0 ? Size / Scope2Datatype.Size() : 0;
-            Type = symbol.TypeName;
-            Datatype = symbol.DataType is TwinCAT.Ads.TypeSystem.PrimitiveType primitive ? primitive.DataTypeId : TwinCAT.Ads.AdsDatatypeId.ADST_BIGTYPE;
-            Attributes = symbol.Attributes;
-            NetId = netId.ToString();
-            Port = port;
-        }
+        public uint IndexGroup { get; set; }
+        public uint IndexOffset { get; set; }
+        public int Size { get; set; }
+        public AdsDatatypeId Datatype { get; set; }
+        public Scope2DataType Scope2Datatype { get; set; }
+        public bool IsArray { get; set; }
+        public int ArrayLength { get; set; }
+        public int ContextMask { get; set; }
+        public SymbolAttributeCollection Attributes { get; set; }
+        public SymbolAttributeCollection DataTypeAttributes { get; set; }
     }
 
     /// <summary>How a symbol is connected.</summary>
@@ -66,5 +85,31 @@ namespace TwinCAT.Scope2.Communications
         Default,
         ST,
         Offsets
+    }
+
+    /// <summary>A name/value attribute of a symbol or its data type.</summary>
+    public class SymbolAttribute
+    {
+        public SymbolAttribute()
+        {
+        }
+
+        public SymbolAttribute(string name, string value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class SymbolAttributeCollection : Collection<SymbolAttribute>
+    {
+        public SymbolAttributeCollection(System.Collections.Generic.IEnumerable<ITypeAttribute> attributes)
+        {
+            foreach (var attribute in attributes)
+                Add(new SymbolAttribute(attribute.Name, attribute.Value));
+        }
     }
 }

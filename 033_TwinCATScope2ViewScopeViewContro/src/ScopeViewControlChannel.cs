@@ -13,6 +13,8 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 using TwinCAT.Scope2.Tools;
 using ErrorType = TwinCAT.Scope2.Communications.ErrorType;
 using TwinCAT.Scope2.ScopeClient;
+using TwinCAT.TargetBrowser.Utilities.Units;
+using SeriesTypes = TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib
 {
@@ -282,7 +284,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // Add Channel Graph to Chart
                     parentAxis.Charting.InsertGraph(chartChannel, parentAxis.Charting.XAxes[0], parentAxis.ChartAxis);
                     // Min and max graphs are added only in min/max display mode.
-                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.UseMinMaxValues)
+                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
                     {
                         parentAxis.Charting.InsertGraph(chartChannelMax, parentAxis.Charting.XAxes[0], parentAxis.ChartAxis);
                         parentAxis.Charting.InsertGraph(chartChannelMin, parentAxis.Charting.XAxes[0], parentAxis.ChartAxis);
@@ -496,7 +498,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// </summary>
         private void ChartChannel_OverwriteCanvasBorder(object sender, EventArgs e)
         {
-            ParentAxis.ParentChart.ParentScope.Errorhandler(new Exception(TwinCAT.Scope2.View.ScopeViewControlLib.Properties.Resources.Message_Text_ToSmallGDICanvas), TwinCAT.Scope2.Communications.ErrorType.Error);
+            ParentAxis.ParentChart.ParentScope.Errorhandler(new Exception(TwinCAT.Scope2.View.ScopeViewControlLib.Properties.Resources.Message_Text_ToSmallGDICanvas), ErrorType.Error);
         }
 
         /// <summary>
@@ -507,17 +509,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// </summary>
         void ChartChannelMin_GetAdditionalInformation(object sender, GetAdditionalInformationArgs e)
         {
-            e.AllowX = true;
-            e.AllowY = true;
+            e.XInfo.Allow = true;
+            e.YInfo.Allow = true;
             e.Header = string.Format("{0} (min)", name);
-            e.RoundX = true;
+            e.XInfo.Round = true;
             if (Style.ResultingUnit != null)
             {
-                e.YAdditionalInfo = string.Format("{0}", Style.ResultingUnit);
+                e.YInfo.AdditionalInfo = string.Format("{0}", Style.ResultingUnit);
             }
             else
             {
-                e.YAdditionalInfo = "";
+                e.YInfo.AdditionalInfo = "";
             }      
             DateTime d1 = DateTime.FromFileTime(this.parentAxis.ParentChart.ChartOperating.PositionAbsolute - this.parentAxis.ParentChart.ChartOperating.DisplayWidth);
             string s1 = TimeNDateConversions.DateToHMSFmy(d1) + d1.ToString(" dd.MM.yyyy");
@@ -532,17 +534,17 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// </summary>
         void ChartChannelMax_GetAdditionalInformation(object sender, GetAdditionalInformationArgs e)
         {
-            e.AllowX = true;
-            e.AllowY = true;
+            e.XInfo.Allow = true;
+            e.YInfo.Allow = true;
             e.Header = string.Format("{0} (max)", name);
-            e.RoundX = true;
+            e.XInfo.Round = true;
             if (Style.ResultingUnit != null)
             {
-                e.YAdditionalInfo = string.Format("{0}", Style.ResultingUnit);
+                e.YInfo.AdditionalInfo = string.Format("{0}", Style.ResultingUnit);
             }
             else
             {
-                e.YAdditionalInfo = "";
+                e.YInfo.AdditionalInfo = "";
             }      
             DateTime d1 = DateTime.FromFileTimeUtc(this.parentAxis.ParentChart.ChartOperating.PositionAbsolute - this.parentAxis.ParentChart.ChartOperating.DisplayWidth);
             string s1 = TimeNDateConversions.DateToHMSFmy(d1) + d1.ToString(" dd.MM.yyyy");
@@ -559,21 +561,21 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         void ChartChannel_GetAdditionalInformation(object sender, GetAdditionalInformationArgs e)
         {
             e.Header = name;
-            e.RoundX = false;
+            e.XInfo.Round = false;
             if (Style.ResultingUnit != null)
             {
-                e.YAdditionalInfo = string.Format("{0}", Style.ResultingUnit);
+                e.YInfo.AdditionalInfo = string.Format("{0}", Style.ResultingUnit);
             }
             else
             {
-                e.YAdditionalInfo = "";
+                e.YInfo.AdditionalInfo = "";
             }
                 
 
-            if (parentAxis.ParentChart.ChartType == scopeDisplayModes.Rolling || parentAxis.ParentChart.ChartType == scopeDisplayModes.Recorder)
+            if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XT || parentAxis.ParentChart.ChartType == scopeDisplayModes.XT)
             {
-                e.AllowX = false;
-                e.AllowY = true;
+                e.XInfo.Allow = false;
+                e.YInfo.Allow = true;
 
                 // pick time
                 long time = parentAxis.ParentChart.DisplayGroup.PickChannelTime(scopeClientChannel, e.PosIdx);
@@ -596,25 +598,25 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 e.AdditionalInfoString = string.Format("t: {0} (Time) {1}T: {2}", tft, Environment.NewLine, d.ToString("HH:mm:ss.fff dd.MM.yyyy"));
             }
-            else if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XYDiagram || parentAxis.ParentChart.ChartType == scopeDisplayModes.UseMinMaxValues)
+            else if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY || parentAxis.ParentChart.ChartType == scopeDisplayModes.Fusion)
             {
-                e.AllowX = true;
-                e.AllowY = true;
+                e.XInfo.Allow = true;
+                e.YInfo.Allow = true;
                 if (Style.XResultingUnit != null)
                 {                    
                     // The X unit is shown only in the XY diagram. Min/max mode leaves it empty.
-                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XYDiagram)
+                    if (parentAxis.ParentChart.ChartType == scopeDisplayModes.XY)
                     {
-                        e.XAdditionalInfo = string.Format("{0}", Style.XResultingUnit);
+                        e.XInfo.AdditionalInfo = string.Format("{0}", Style.XResultingUnit);
                     }
                     else
                     {
-                        e.XAdditionalInfo = "";
+                        e.XInfo.AdditionalInfo = "";
                     }
                     
                 }
                 else
-                    e.XAdditionalInfo = "";
+                    e.XInfo.AdditionalInfo = "";
 
                 DateTime d = DateTime.FromFileTime(parentAxis.ParentChart.DisplayGroup.PickChannelTime(scopeClientChannel, e.PosIdx));
                 e.AdditionalInfoString = string.Format("T: {0}", d.ToString("HH:mm:ss.fff dd.MM.yyyy"));
@@ -687,7 +689,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // OpcTrustServerCertDetails. The call fails even after the dialog. Cancel or
                 // declining becomes an ApplicationException. OK rethrows the original error, so
                 // the caller has to connect again.
-                if (ex.ErrorCode == ScopeServerErrorCode.SC_CRYPTED_OPC_UA_MESSAGE_SIGNATURE_ERROR)
+                if (ex.ErrorCode == ScopeClientErrorCode.OpcServerNotTrusted)
                 {
                     if (MessageBox.Show("To use a crypted Opc UA connection, you have to do some Scope Server configurations", "Configure Scope Server", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                     {
@@ -707,11 +709,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     else
                         throw new ApplicationException("Server Certificate is not trusted. Start Record not possible.", ex);          
                 }
-                else if (ex.ErrorCode == ScopeServerErrorCode.SC_CRYPTED_OPC_UA_USER_CREDENTIAL_TYPE_UNAUTHORIZED)
+                else if (ex.ErrorCode == ScopeClientErrorCode.OpcWrongCredentials)
                 {
                     // Credential errors are handled only for username identities. Errors for other
                     // identity types propagate unchanged.
-                    if (acquisition.OpcUaAddress.IdentityType != OpcUaIdentityType.Username)
+                    if (acquisition.OpcUaAddress.IdentityType != OpcUaIdentityType.UserName)
                         throw ex;
                     if (MessageBox.Show("To use a crypted Opc UA connection, you have to do some Scope Server configurations", "Configure Scope Server", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                     {
@@ -818,84 +820,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 switch (acquisition.DataType)
                 {
                     // Bit and BitArray8 samples both arrive as bool.
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannel as Graph<long, short>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannel as Graph<long, int>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannel as Graph<long, long>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannel as Graph<long, sbyte>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannel as Graph<long, float>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannel as Graph<long, double>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannel as Graph<long, ushort>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannel as Graph<long, uint>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannel as Graph<long, ulong>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannel as Graph<long, byte>).AddRange(times, valuesC);
@@ -922,84 +924,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // over its element indices. The times list is not used in this branch.
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             short[] valuesC = (short[])values[values.Count - 1];
                             (chartChannel as Graph<long, short>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             int[] valuesC = (int[])values[values.Count - 1];
                             (chartChannel as Graph<long, int>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             long[] valuesC = (long[])values[values.Count - 1];
                             (chartChannel as Graph<long, long>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             sbyte[] valuesC = (sbyte[])values[values.Count - 1];
                             (chartChannel as Graph<long, sbyte>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             float[] valuesC = (float[])values[values.Count - 1];
                             (chartChannel as Graph<long, float>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             double[] valuesC = (double[])values[values.Count - 1];
 
                             (chartChannel as Graph<long, double>).AddRange(arrayIndices, valuesC);
                         }
                         break;
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             ushort[] valuesC = (ushort[])values[values.Count - 1];
                             (chartChannel as Graph<long, ushort>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             uint[] valuesC = (uint[])values[values.Count - 1];
                             (chartChannel as Graph<long, uint>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             ulong[] valuesC = (ulong[])values[values.Count - 1];
                             (chartChannel as Graph<long, ulong>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             byte[] valuesC = (byte[])values[values.Count - 1];
                             (chartChannel as Graph<long, byte>).AddRange(arrayIndices, valuesC);
@@ -1023,84 +1025,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // scalar value
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannelOverview as Graph<long, short>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannelOverview as Graph<long, int>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannelOverview as Graph<long, long>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannelOverview as Graph<long, sbyte>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannelOverview as Graph<long, float>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannelOverview as Graph<long, double>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannelOverview as Graph<long, ushort>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannelOverview as Graph<long, uint>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannelOverview as Graph<long, ulong>).AddRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannelOverview as Graph<long, byte>).AddRange(times, valuesC);
@@ -1130,84 +1132,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // scalar value
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannel as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannel as Graph<long, short>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannel as Graph<long, int>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannel as Graph<long, long>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannel as Graph<long, sbyte>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannel as Graph<long, float>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannel as Graph<long, double>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannel as Graph<long, ushort>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannel as Graph<long, uint>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannel as Graph<long, ulong>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannel as Graph<long, byte>).InsertRange(times, valuesC);
@@ -1232,84 +1234,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             short[] valuesC = (short[])values[values.Count - 1];
                             (chartChannel as Graph<long, short>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             int[] valuesC = (int[])values[values.Count - 1];
                             (chartChannel as Graph<long, int>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             long[] valuesC = (long[])values[values.Count - 1];
                             (chartChannel as Graph<long, long>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             sbyte[] valuesC = (sbyte[])values[values.Count - 1];
                             (chartChannel as Graph<long, sbyte>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             float[] valuesC = (float[])values[values.Count - 1];
                             (chartChannel as Graph<long, float>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             double[] valuesC = (double[])values[values.Count - 1];
 
                             (chartChannel as Graph<long, double>).AddRange(arrayIndices, valuesC);
                         }
                         break;
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             ushort[] valuesC = (ushort[])values[values.Count - 1];
                             (chartChannel as Graph<long, ushort>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             uint[] valuesC = (uint[])values[values.Count - 1];
                             (chartChannel as Graph<long, uint>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             ulong[] valuesC = (ulong[])values[values.Count - 1];
                             (chartChannel as Graph<long, ulong>).AddRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             byte[] valuesC = (byte[])values[values.Count - 1];
                             (chartChannel as Graph<long, byte>).AddRange(arrayIndices, valuesC);
@@ -1329,84 +1331,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // scalar value
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             List<bool> valuesC = values.ConvertAll<bool>(v => (bool)v);
                             (chartChannelOverview as Graph<long, bool>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             List<short> valuesC = values.ConvertAll<short>(v => (short)v);
                             (chartChannelOverview as Graph<long, short>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             List<int> valuesC = values.ConvertAll<int>(v => (int)v);
                             (chartChannelOverview as Graph<long, int>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             List<long> valuesC = values.ConvertAll<long>(v => (long)v);
                             (chartChannelOverview as Graph<long, long>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             List<sbyte> valuesC = values.ConvertAll<sbyte>(v => (sbyte)v);
                             (chartChannelOverview as Graph<long, sbyte>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             List<float> valuesC = values.ConvertAll<float>(v => (float)v);
                             (chartChannelOverview as Graph<long, float>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             List<double> valuesC = values.ConvertAll<double>(v => (double)v);
                             (chartChannelOverview as Graph<long, double>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             List<ushort> valuesC = values.ConvertAll<ushort>(v => (ushort)v);
                             (chartChannelOverview as Graph<long, ushort>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             List<uint> valuesC = values.ConvertAll<uint>(v => (uint)v);
                             (chartChannelOverview as Graph<long, uint>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             List<ulong> valuesC = values.ConvertAll<ulong>(v => (ulong)v);
                             (chartChannelOverview as Graph<long, ulong>).InsertRange(times, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             List<byte> valuesC = values.ConvertAll<byte>(v => (byte)v);
                             (chartChannelOverview as Graph<long, byte>).InsertRange(times, valuesC);
@@ -1431,84 +1433,84 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 switch (acquisition.DataType)
                 {
-                    case Scope2DataType.Bit:
+                    case Scope2DataType.BIT:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.BitArray8:
+                    case Scope2DataType.BIT_ARRAY_8:
                         {
                             bool[] valuesC = (bool[])values[values.Count - 1];
                             (chartChannel as Graph<long, bool>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int16:
+                    case Scope2DataType.INT16:
                         {
                             short[] valuesC = (short[])values[values.Count - 1];
                             (chartChannel as Graph<long, short>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int32:
+                    case Scope2DataType.INT32:
                         {
                             int[] valuesC = (int[])values[values.Count - 1];
                             (chartChannel as Graph<long, int>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Int64:
+                    case Scope2DataType.INT64:
                         {
                             long[] valuesC = (long[])values[values.Count - 1];
                             (chartChannel as Graph<long, long>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.SByte:
+                    case Scope2DataType.INT8:
                         {
                             sbyte[] valuesC = (sbyte[])values[values.Count - 1];
                             (chartChannel as Graph<long, sbyte>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Single:
+                    case Scope2DataType.REAL32:
                         {
                             float[] valuesC = (float[])values[values.Count - 1];
                             (chartChannel as Graph<long, float>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.Double:
+                    case Scope2DataType.REAL64:
                         {
                             double[] valuesC = (double[])values[values.Count - 1];
                             (chartChannel as Graph<long, double>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt16:
+                    case Scope2DataType.UINT16:
                         {
                             ushort[] valuesC = (ushort[])values[values.Count - 1];
                             (chartChannel as Graph<long, ushort>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt32:
+                    case Scope2DataType.UINT32:
                         {
                             uint[] valuesC = (uint[])values[values.Count - 1];
                             (chartChannel as Graph<long, uint>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt64:
+                    case Scope2DataType.UINT64:
                         {
                             ulong[] valuesC = (ulong[])values[values.Count - 1];
                             (chartChannel as Graph<long, ulong>).InsertRange(arrayIndices, valuesC);
                         }
                         break;
 
-                    case Scope2DataType.UInt8:
+                    case Scope2DataType.UINT8:
                         {
                             byte[] valuesC = (byte[])values[values.Count - 1];
                             (chartChannel as Graph<long, byte>).InsertRange(arrayIndices, valuesC);
@@ -1767,7 +1769,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     switch (acquisition.DataType)
                     {
-                        case Scope2DataType.Bit:
+                        case Scope2DataType.BIT:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1786,7 +1788,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.BitArray8:
+                        case Scope2DataType.BIT_ARRAY_8:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1803,7 +1805,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Int16:
+                        case Scope2DataType.INT16:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1820,7 +1822,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Int32:
+                        case Scope2DataType.INT32:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1837,7 +1839,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Int64:
+                        case Scope2DataType.INT64:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1854,7 +1856,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.SByte:
+                        case Scope2DataType.INT8:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1871,7 +1873,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Single:
+                        case Scope2DataType.REAL32:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1890,7 +1892,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.Double:
+                        case Scope2DataType.REAL64:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1907,7 +1909,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt16:
+                        case Scope2DataType.UINT16:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1924,7 +1926,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt32:
+                        case Scope2DataType.UINT32:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1941,7 +1943,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt64:
+                        case Scope2DataType.UINT64:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -1958,7 +1960,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             }
                             break;
 
-                        case Scope2DataType.UInt8:
+                        case Scope2DataType.UINT8:
                             {
                                 if (val.GetType().IsArray)
                                 {
@@ -2244,8 +2246,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             else if (attribute.Name.ToLower().Equals("baseunit"))
             {
-                eUnitBase localBaseUnit = eUnitBase.Unknown;
-                eUnitPrefix localPrefix = eUnitPrefix.None;
+                eUnitBase localBaseUnit = eUnitBase.UnitOfOne;
+                eUnitPrefix localPrefix = eUnitPrefix.none;
                 double localScale = 1;
                 double localOffset = 0;
                 System.Globalization.CultureInfo c_us = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
@@ -2279,7 +2281,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         catch (Exception)
                         {
-                            localBaseUnit = eUnitBase.Unknown;
+                            localBaseUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2304,7 +2306,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitPrefix>(properties[3], out localPrefix))
                         {
-                            localPrefix = eUnitPrefix.None;
+                            localPrefix = eUnitPrefix.none;
                         }
                     }
 
@@ -2324,11 +2326,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             else if (attribute.Name.ToLower().Equals("userunit"))
             {
-                eUnitBase localBaseUnit = eUnitBase.Unknown;
+                eUnitBase localBaseUnit = eUnitBase.UnitOfOne;
                 string localDerivedName = "";
                 string localDerivedSymbol = "";
                 double localScale = 1;
-                eUnitPrefix localPrefix = eUnitPrefix.None;
+                eUnitPrefix localPrefix = eUnitPrefix.none;
                 double localOffset = 0;
                 System.Globalization.CultureInfo c_us = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
 
@@ -2357,7 +2359,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitBase>(properties[0], out localBaseUnit))
                         {
-                            localBaseUnit = eUnitBase.Unknown;
+                            localBaseUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2386,7 +2388,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitPrefix>(properties[5], out localPrefix))
                         {
-                            localPrefix = eUnitPrefix.None;
+                            localPrefix = eUnitPrefix.none;
                         }
                     }
 
@@ -2399,7 +2401,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         // transformation set by an earlier attribute is kept when it fits.
                         if (!Style.ResultingUnit.Unit.BaseUnit.Equals(localBaseUnit))
                         {
-                            Style.ResultingUnit.Unit = new Unit(localBaseUnit, eUnitPrefix.None, 1, 0);
+                            Style.ResultingUnit.Unit = new Unit(localBaseUnit, eUnitPrefix.none, 1, 0);
                         }
                     }
 
@@ -2413,8 +2415,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             else if (attribute.Name.ToLower().Equals("unittransformation"))
             {
-                eUnitBase fromUnit = eUnitBase.Unknown;
-                eUnitBase toUnit = eUnitBase.Unknown;
+                eUnitBase fromUnit = eUnitBase.UnitOfOne;
+                eUnitBase toUnit = eUnitBase.UnitOfOne;
                 double localTransformation = 1;
                 string localTransformationName = "";
                 System.Globalization.CultureInfo c_us = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
@@ -2441,7 +2443,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitBase>(properties[0], out fromUnit))
                         {
-                            fromUnit = eUnitBase.Unknown;
+                            fromUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2454,7 +2456,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         else if (!Enum.TryParse<eUnitBase>(properties[1], out toUnit))
                         {
-                            toUnit = eUnitBase.Unknown;
+                            toUnit = eUnitBase.UnitOfOne;
                         }
                     }
 
@@ -2479,7 +2481,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // transformation becomes Unknown to Unknown with factor 1. The unit is
                     // replaced only when its base differs from the source unit, and the
                     // replacement drops its prefix, scale and offset.
-                    Style.ResultingUnit.Unit = new Unit(fromUnit, eUnitPrefix.None, 1, 0);
+                    Style.ResultingUnit.Unit = new Unit(fromUnit, eUnitPrefix.none, 1, 0);
                 }
 
                 // init result unit with unit and transformation
@@ -2611,43 +2613,43 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             object wert = null;
             switch (acquisition.DataType)
             {
-                case Scope2DataType.Bit:
+                case Scope2DataType.BIT:
                     wert = false;
                     break;
-                case Scope2DataType.BitArray8:
+                case Scope2DataType.BIT_ARRAY_8:
                     wert = false;
                     break;
-                case Scope2DataType.Int16:
+                case Scope2DataType.INT16:
                     wert = (short)0;
                     break;
-                case Scope2DataType.Int32:
+                case Scope2DataType.INT32:
                     wert = (int)0;
                     break;
-                case Scope2DataType.Int64:
+                case Scope2DataType.INT64:
                     wert = (long)0;
                     break;
-                case Scope2DataType.SByte:
+                case Scope2DataType.INT8:
                     wert = (sbyte)0;
                     break;
-                case Scope2DataType.Single:
+                case Scope2DataType.REAL32:
                     wert = (float)0;
                     break;
-                case Scope2DataType.Double:
+                case Scope2DataType.REAL64:
                     wert = (Double)0;
                     break;
-                case Scope2DataType.UInt16:
+                case Scope2DataType.UINT16:
                     wert = (ushort)0;
                     break;
-                case Scope2DataType.UInt32:
+                case Scope2DataType.UINT32:
                     wert = (uint)0;
                     break;
-                case Scope2DataType.UInt64:
+                case Scope2DataType.UINT64:
                     wert = (ulong)0;
                     break;
-                case Scope2DataType.UInt8:
+                case Scope2DataType.UINT8:
                     wert = (byte)0;
                     break;
-                case Scope2DataType.UTF8:
+                case Scope2DataType.STRING_255:
                     wert = (Double)0;
                     break;
                 default:

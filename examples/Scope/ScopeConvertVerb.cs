@@ -38,7 +38,7 @@ namespace Examples.Scope
                 case "svdx-to-svd":
                     // Opening a data file replays it through the scope servers of its targets.
                     bool converted;
-                    using (ScopeHost.Open(ScopeConverterSVProjectToTcScope.CreateSerializableScope(Configuration(args[1])), false))
+                    using (ScopeHost.Open(ScopeConverterSVProjectToTcScope.CreateSerializableScope(Configuration(args[1])), false, false))
                         converted = ScopeConverterSvdxToSvd.ConvertSvdxToSvd(args[1], args[2]);
                     if (!converted)
                         return 2;

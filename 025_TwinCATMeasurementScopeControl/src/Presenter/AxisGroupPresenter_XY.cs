@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TwinCAT.Measurement.ControlBaseModels;
-using TwinCAT.Measurement.ControlBaseModels.Adapters;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Charting.ChartingBase;
 using Axis = TwinCAT.Measurement.Scope.API.Model.Axis;
+using Marker = TwinCAT.Measurement.Scope.API.Model.Marker;
+using Chart = TwinCAT.Scope2.Charting.ChartingBase.Chart;
 
 namespace TwinCAT.Measurement.Scope.Control.Presenter;
 
@@ -197,14 +198,14 @@ internal class AxisGroupPresenter_XY : AxisGroupPresenter_C
 
     internal override void AddChartLayerGraphs(SequenceChartLayerPresenter updatePresenter)
     {
-        var xInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.XData);
-        var yInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.YData);
+        var xInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.X);
+        var yInter = updatePresenter.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.Y);
 
         // An XY graph needs both an X and a Y acquisition with known data types; otherwise the
         // layer keeps whatever graph it already has.
         if (xInter != null && yInter != null && xInter.Acquisition != null && yInter.Acquisition != null &&
-            xInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.UNKNOWN &&
-            yInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.UNKNOWN)
+            xInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.VOID &&
+            yInter.Acquisition.DataType != Scope2.Communications.Scope2DataType.VOID)
         {
             // Each graph dimension takes the type code of the CLR type mapped from the acquisition
             // data type, so X and Y can differ.

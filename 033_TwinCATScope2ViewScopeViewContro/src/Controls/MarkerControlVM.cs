@@ -8,10 +8,11 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using TwinCAT.Measurement.ExtensibilityDefinitions;
 using TwinCAT.Measurement.WizardBase;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.View.ScopeViewControlLib.Properties;
+using TwinCAT.Measurement.ControlBaseModels;
+using CursorAlignment = TwinCAT.Scope2.Communications.CursorAlignment;
 
 namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 {
