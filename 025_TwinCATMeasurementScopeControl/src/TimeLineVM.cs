@@ -732,7 +732,7 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             if (this.ScopeMember != null)
             {
-                if (this.ScopeMember.ProjectState == AdsState.Reset)
+                if (this.ScopeMember.ProjectState == (int)API.ScopeViewState.Config)
                 {
                     if (this.Images != null)
                     {
@@ -754,7 +754,7 @@ namespace TwinCAT.Measurement.Scope.Control
                     this._UpdateViewerImages();
 
                     this._UpdateImagesAsync();
-                    if (this.ScopeMember.ProjectState == AdsState.Stop)
+                    if (this.ScopeMember.ProjectState == (int)API.ScopeViewState.Reply)
                     {
                         // After stopping, a marker past the recorded end is pulled back to it
                         // unless the magnifier selection is already centred.
@@ -1103,7 +1103,7 @@ namespace TwinCAT.Measurement.Scope.Control
                                 // This relies on the numeric order of AdsState. While the scope is
                                 // not yet stopped, slots past the recorded end are not created in
                                 // this pass.
-                                if (this.ImageMarker.ScopeState < AdsState.Stop)
+                                if (this.ImageMarker.ScopeState < API.ScopeViewState.Reply)
                                 {
                                     return;
                                 }

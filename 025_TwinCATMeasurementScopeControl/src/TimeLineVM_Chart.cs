@@ -92,7 +92,7 @@ namespace TwinCAT.Measurement.Scope.Control
             _CleanOutOfRangeImages();
             // Images are reloaded only for a recorded (not live) chart past Init_Error with a
             // position above zero, so scrolling a live chart only cleans images.
-            if(ScopeChart != null && !ScopeChart.Live && ScopeChart.ScopeState >= API.ScopeViewState.Init_Error && ScopeChart.PositionAbsolute > 0)
+            if(ScopeChart != null && !ScopeChart.Live && ScopeChart.ScopeState >= API.ScopeViewState.Connected && ScopeChart.PositionAbsolute > 0)
             {
                 _UpdateImagesAsync();
             }
@@ -106,7 +106,7 @@ namespace TwinCAT.Measurement.Scope.Control
         private void ScopeChart_StartTimeChanged(object sender, EventArgs e)
         {
             RaisePropertyChanged(nameof(RecordStartTime));
-            if (ScopeChart != null && !ScopeChart.Live && ScopeChart.ScopeState >= API.ScopeViewState.Init_Error && ScopeChart.StartTime > 0)
+            if (ScopeChart != null && !ScopeChart.Live && ScopeChart.ScopeState >= API.ScopeViewState.Connected && ScopeChart.StartTime > 0)
             {
                 _UpdateImagesAsync();
             }

@@ -25,7 +25,7 @@ namespace TwinCAT.Measurement.Scope.Control
         /// Before Start the configured RecordTime is the width; once running, the span actually
         /// recorded is used.
         /// </summary>
-        public override long DisplayWidth => ScopeProject == null ? 0 : ( ScopeProject.ScopeState < API.ScopeViewState.Start ? ScopeProject.RecordTime : ScopeProject.EndRecordTime - ScopeProject.StartRecordTime );
+        public override long DisplayWidth => ScopeProject == null ? 0 : ( ScopeProject.ScopeState < API.ScopeViewState.Running ? ScopeProject.RecordTime : ScopeProject.EndRecordTime - ScopeProject.StartRecordTime );
 
         public override long PositionAbsolute => RecordStartTime;
 
@@ -130,7 +130,7 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             // Only entering Start changes the DisplayWidth source, so other state changes need no
             // refresh.
-            if(ScopeProject != null && ScopeProject.ScopeState == API.ScopeViewState.Start )
+            if(ScopeProject != null && ScopeProject.ScopeState == API.ScopeViewState.Running )
             {
                 refreshTimeContext();
             }

@@ -305,13 +305,27 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         }
 
         /// <summary>
-        /// The control as drawn on screen, in a bitmap of its size at the given resolution.
+        /// The control with its canvases as drawn on screen, in a bitmap of its size at the given resolution.
         /// </summary>
         public Bitmap ToBitmap(double xDpi, double yDpi)
         {
             Bitmap bitmap = new Bitmap(Math.Max(1, Width), Math.Max(1, Height));
             bitmap.SetResolution((float)xDpi, (float)yDpi);
             DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+            // The canvases are child controls: each is drawn onto the picture at its place.
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                foreach (Control child in Controls)
+                {
+                    if (!child.Visible || child.Width <= 0 || child.Height <= 0)
+                        continue;
+                    using (var part = new Bitmap(child.Width, child.Height))
+                    {
+                        child.DrawToBitmap(part, new Rectangle(Point.Empty, part.Size));
+                        g.DrawImage(part, child.Location);
+                    }
+                }
+            }
             return bitmap;
         }
 

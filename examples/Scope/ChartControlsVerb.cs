@@ -8,7 +8,7 @@ using TwinCAT.Scope2.Communications;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 2: each chart type of the model through ChartControlFactory, shown in a
+    /// Scope control job 2: each chart type of the model, with an axis group, through ChartControlFactory, shown in a
     /// window and drawn to a bitmap; prints the presenter, the bitmap size and how many pixels
     /// differ from the top left one.
     /// </summary>
@@ -22,6 +22,8 @@ namespace Examples.Scope
             var charts = new Chart[] { new YTChart(), new XYChart(), new ArrayBarChart(), new DigitalChart(), new BarChart(), new TwinCAT.Analytics.DataScout.YIFusionChart(), new XYZChart() };
             foreach (Chart chart in charts)
             {
+                chart.AddMember(chart is TwinCAT.Analytics.DataScout.YIFusionChart ? new TwinCAT.Analytics.DataScout.FusionAxisGroup() : new AxisGroup());
+                chart.Validate();
                 ChartControlBase control = ChartControlFactory.GetChartControl(chart, GraphicLibrary.GDI);
                 control.Chart = chart;
                 using (var form = new Form { Width = 640, Height = 400, Text = chart.GetType().Name })

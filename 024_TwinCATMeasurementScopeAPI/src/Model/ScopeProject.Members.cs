@@ -62,10 +62,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     {
                         throw new ArgumentOutOfRangeException(nameof(RecordTime), value, "The record time must be positive.");
                     }
-                    Change(nameof(RecordTime), _recordTime, value, v => { RaisePropertyChanging(nameof(RecordTime)); _recordTime = v; RaisePropertyChanged(nameof(RecordTime), true); });
+                    Change(nameof(RecordTime), _recordTime, value, v => { RaisePropertyChanging(nameof(RecordTime)); _recordTime = v; RaisePropertyChanged(nameof(RecordTime), true); RecordTimeChanged?.Invoke(this, EventArgs.Empty); });
                 }
             }
         }
+
+        public event EventHandler RecordTimeChanged;
 
         /// <summary>
         /// The record time that the project runs with: one minute for a licence without long-term

@@ -1,0 +1,51 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Examples.Scope;
+using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Measurement.Scope.Control;
+using TwinCAT.Scope2.Communications;
+using Xunit;
+
+namespace Tests.ScopeControl
+{
+    /// <summary>
+    /// Each chart type of the model through ChartControlFactory (job 2): the presenter for its type,
+    /// shown in a window and drawn to a bitmap.
+    /// </summary>
+    public class ChartControlTests
+    {
+        [Fact]
+        public void EachChartTypeGetsItsPresenterAndDrawsToABitmap()
+        {
+            UiThread.Run(() =>
+            {
+                // The digital view's tiles are child controls, which Mono does not draw into a bitmap.
+                var charts = new (Chart chart, string presenter, bool drawn)[]
+                {
+                    (new YTChart(), "ChartPresenter_YT", true), (new XYChart(), "ChartPresenter_XY", true), (new ArrayBarChart(), "ChartPresenter_ArrayBar", true),
+                    (new BarChart(), "ChartPresenter_SingleBar", true), (new TwinCAT.Analytics.DataScout.YIFusionChart(), "ChartPresenter_YIFusion", true),
+                    (new DigitalChart(), "ChartPresenter_Digital", false),
+                };
+                foreach (var (chart, presenter, drawn) in charts)
+                {
+                    chart.AddMember(chart is TwinCAT.Analytics.DataScout.YIFusionChart ? new TwinCAT.Analytics.DataScout.FusionAxisGroup() : new AxisGroup());
+                    chart.Validate();
+                    ChartControlBase control = ChartControlFactory.GetChartControl(chart, GraphicLibrary.GDI);
+                    Assert.Equal(presenter, control.GetType().Name);
+                    control.Chart = chart;
+                    using (var form = new Form { Width = 500, Height = 300 })
+                    {
+                        control.UserControl.Dock = DockStyle.Fill;
+                        form.Controls.Add(control.UserControl);
+                        form.Show();
+                        Application.DoEvents();
+                        using (Bitmap bitmap = control.DrawToBitmap())
+                            Assert.True(!drawn || ChartControlsVerb.Drawn(bitmap) > 0, presenter + " drew nothing");
+                        form.Controls.Remove(control.UserControl);
+                    }
+                }
+            });
+        }
+    }
+}
