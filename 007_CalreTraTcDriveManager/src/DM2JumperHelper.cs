@@ -625,7 +625,7 @@ namespace CalreTra.TcDriveManager
                     // The item is expanded and selected first, then command 0x2 of the hierarchy
                     // window command group is run on it.
                     this.solutionVsUiWnd.ExpandItem(tmpVsUiHier, neededItemId.Value, EXPANDFLAGS.EXPF_SelectItem);
-                    Guid menuId = VsMenus.guidVsUIHierarchyWindowCmds;
+                    Guid menuId = Microsoft.VisualStudio.Project.VsMenus.guidVsUIHierarchyWindowCmds;
                     uint cmdId = 0x2;
                     IntPtr vararg = IntPtr.Zero;
                     IntPtr vararg_out = IntPtr.Zero;

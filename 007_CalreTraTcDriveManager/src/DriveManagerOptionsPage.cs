@@ -24,13 +24,13 @@ namespace CalreTra.TcDriveManager
         /// key, named after its property.
         /// </summary>
         private static readonly string DM2OptionRegistrypath = @"Software\Privalix\TE5950\Options";
-        private MoveStyle defaultLoadMoveStyle = MoveStyle.LinearStyle;
+        private MoveStyle defaultLoadMoveStyle = MoveStyle.Linear;
         /// <summary>
         /// Each default is built with its own move style, so the linear and the rotary default each
         /// start from the unit set of that style.
         /// </summary>
-        private LoadFeedConstantValueUnit defaultTranslatoryFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.LinearStyle);
-        private LoadFeedConstantValueUnit defaultRotatoryFeedConstantValueUnit    = new LoadFeedConstantValueUnit(MoveStyle.RotatoryStyle);
+        private LoadFeedConstantValueUnit defaultTranslatoryFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.Linear);
+        private LoadFeedConstantValueUnit defaultRotatoryFeedConstantValueUnit    = new LoadFeedConstantValueUnit(MoveStyle.Rotary);
         private bool silentSearch = false;
         /// <summary>
         /// Zero is used when nothing is stored. These two Ids are only shown in the grid while
@@ -42,7 +42,7 @@ namespace CalreTra.TcDriveManager
         [Category("Load")]
         [DisplayName("Default movement style")]
         [Description("Favorite default movement style: linear or rotary.")]
-        [DefaultValue(MoveStyle.LinearStyle)]
+        [DefaultValue(MoveStyle.Linear)]
         public MoveStyle DefaultLoadMoveStyle
         {
             get { return defaultLoadMoveStyle; }
@@ -297,7 +297,7 @@ namespace CalreTra.TcDriveManager
                 string[] strFeedConstantWithUnit = (value as string).Split(' ');
                 double feedConstant = double.Parse(strFeedConstantWithUnit[0], culture);
                 string feedUnit = strFeedConstantWithUnit[1];
-                LoadFeedConstantValueUnit linearLoadFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.LinearStyle);
+                LoadFeedConstantValueUnit linearLoadFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.Linear);
                 // Linear units are checked first, so a unit found in both lists gives a linear
                 // value.
                 if (linearLoadFeedConstantValueUnit.FeedConstantUnits.Contains(feedUnit))
@@ -307,7 +307,7 @@ namespace CalreTra.TcDriveManager
 
                     return linearLoadFeedConstantValueUnit;
                 }
-                LoadFeedConstantValueUnit rotatoryLoadFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.RotatoryStyle);
+                LoadFeedConstantValueUnit rotatoryLoadFeedConstantValueUnit = new LoadFeedConstantValueUnit(MoveStyle.Rotary);
                 if (rotatoryLoadFeedConstantValueUnit.FeedConstantUnits.Contains(feedUnit))
                 {
                     rotatoryLoadFeedConstantValueUnit.FeedConstant = feedConstant;

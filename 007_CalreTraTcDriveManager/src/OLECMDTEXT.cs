@@ -28,11 +28,11 @@ namespace CalreTra.TcDriveManager
             Microsoft.VisualStudio.OLE.Interop.OLECMDTEXT pCmdText = (Microsoft.VisualStudio.OLE.Interop.OLECMDTEXT)
                 Marshal.PtrToStructure(pCmdTextInt, typeof(Microsoft.VisualStudio.OLE.Interop.OLECMDTEXT));
 
-            if ((pCmdText.cmdtextf & (uint)tagOLECMDTEXTF.OLECMDTEXTF_NAME) != 0)
+            if ((pCmdText.cmdtextf & (uint)Microsoft.VisualStudio.OLE.Interop.OLECMDTEXTF.OLECMDTEXTF_NAME) != 0)
             {
                 return OLECMDTEXTF.OLECMDTEXTF_NAME;
             }
-            if ((pCmdText.cmdtextf & (uint)tagOLECMDTEXTF.OLECMDTEXTF_STATUS) != 0)
+            if ((pCmdText.cmdtextf & (uint)Microsoft.VisualStudio.OLE.Interop.OLECMDTEXTF.OLECMDTEXTF_STATUS) != 0)
             {
                 return OLECMDTEXTF.OLECMDTEXTF_STATUS;
             }

@@ -57,7 +57,7 @@ namespace CalreTra.TcDriveManager
             // IGNORED is what comes back when a master is found but nothing is rescanned, for
             // example when keepCurEtherCATMaster is set and the current master is no longer in the
             // list.
-            dMError = DMErrorCode.IGNORED;
+            dMError = DMErrorCode.SearchDrives_NoChangIsFound;
 
             DriveLogic newDriveLogic = null;
 
@@ -73,7 +73,7 @@ namespace CalreTra.TcDriveManager
                     reporter?.OutputMessage(msg);
 
                 bCanceled = true;
-                dMError = DMErrorCode.WRONG_DRIVE_LOGIC;
+                dMError = DMErrorCode.SearchDrives_DriveLogicIsNull;
 
                 return newDriveLogic;
             }
@@ -88,7 +88,7 @@ namespace CalreTra.TcDriveManager
                     reporter?.OutputMessage(msg);
 
                 bCanceled = true;
-                dMError = DMErrorCode.WRONG_TCPROJECT_PATH;
+                dMError = DMErrorCode.SearchDrives_TwinCATProjectpathIsEmpty;
 
                 return newDriveLogic;
             }
@@ -115,7 +115,7 @@ namespace CalreTra.TcDriveManager
                     reporter?.OutputMessage(msg);
 
                 bCanceled = true;
-                dMError = DMErrorCode.WRONG_ETHERCATMASTER;
+                dMError = DMErrorCode.SearchDrives_NoEtherCATMasterIsFound;
 
                 return newDriveLogic;
             }
@@ -150,7 +150,7 @@ namespace CalreTra.TcDriveManager
                 if (targetEtherCATMaster is null)
                 {
                     bCanceled = true;
-                    dMError = DMErrorCode.NO_ETHERCATMASTER_SELECTED;
+                    dMError = DMErrorCode.SearchDrives_NoEtherCATMasterIsAssigned;
 
                     return newDriveLogic;
                 }
@@ -238,7 +238,7 @@ namespace CalreTra.TcDriveManager
                         {
                             // Same project and same master path: nothing changed, so success is
                             // reported with a null result.
-                            dMError = DMErrorCode.None;
+                            dMError = DMErrorCode.NoError;
                             return newDriveLogic;
                         }
                     }
@@ -255,7 +255,7 @@ namespace CalreTra.TcDriveManager
                         newDriveLogic = new DriveLogic(new TcDM2DTEAdapter(dte, package), curDriveLogic.ProjectDirectory, reporter);
                         newDriveLogic.DMProj.DriveRefs.AddRange(drvRefs);
 
-                        dMError = DMErrorCode.None;
+                        dMError = DMErrorCode.NoError;
                     } else
                     {
                         string msg = string.Format("No supported drives are found in TwinCAT project '{0}'", tcfullpath);
@@ -266,7 +266,7 @@ namespace CalreTra.TcDriveManager
                             reporter?.OutputMessage(msg);
 
                         bCanceled = true;
-                        dMError = DMErrorCode.NO_SUPPORTED_DRIVE_IN_TC;
+                        dMError = DMErrorCode.SearchDrives_NoSupportedDrivesAreFound;
                     }
                 }
             }

@@ -23,7 +23,7 @@ namespace CalreTra.TcDriveManager
     public class ProjPropertyPage : DMSettingsPage
     {
         private string tcFileFullPath = null;
-        private TwinCATVersion tcVersion = TwinCATVersion.None;
+        private TwinCATVersion tcVersion = TwinCATVersion.Unknown;
 
         public ProjPropertyPage()
         {
@@ -63,7 +63,7 @@ namespace CalreTra.TcDriveManager
 
                 if (!String.IsNullOrEmpty(projNode.Tc2ProjectPath) && System.IO.File.Exists(projNode.Tc2ProjectPath))
                 {
-                    this.tcVersion = TwinCATVersion.TwinCAT2;
+                    this.tcVersion = TwinCATVersion.V2x;
                     this.tcFileFullPath = projNode.Tc2ProjectPath;
                 } else
                 {
@@ -71,7 +71,7 @@ namespace CalreTra.TcDriveManager
 
                     if (tc3Proj != null)
                     {
-                        this.tcVersion = TwinCATVersion.TwinCAT3;
+                        this.tcVersion = TwinCATVersion.V3x;
                         this.tcFileFullPath = tc3Proj.FullName;
                     }
                 }

@@ -479,7 +479,7 @@ namespace CalreTra.TcDriveManager
 
                 // Every failure here is swallowed, so a missing DTE or property simply leaves the
                 // setting unchanged.
-                foreach (Property property in dte.get_Properties("Environment", "ProjectsAndSolution"))
+                foreach (EnvDTE.Property property in dte.get_Properties("Environment", "ProjectsAndSolution"))
                 {
                     if (property.Name == "TrackFileSelectionInExplorer")
                     {
