@@ -41,7 +41,13 @@ namespace Examples.Scope
         /// </summary>
         public static ScopeHost Open(string configuration, bool waveforms = true, bool client = true)
         {
-            var host = new ScopeHost { View = ScopeXmlSerializer.ReadScope(configuration) };
+            return Open(ScopeXmlSerializer.ReadScope(configuration), waveforms, client);
+        }
+
+        /// <summary>Plays the targets and servers of a configuration already read and connects the client.</summary>
+        public static ScopeHost Open(IScopeView view, bool waveforms, bool client = true)
+        {
+            var host = new ScopeHost { View = view };
             try
             {
                 host.Connect(waveforms, client);
