@@ -7,7 +7,7 @@ namespace Examples.DriveManager
     /// <summary>
     /// Opens a drive manager project (.tcdmproj) as Visual Studio's project factory does: the package's project
     /// node, sited in no shell, loads the file, and its drive files become drive nodes with their inverter
-    /// channels below. Prints the hierarchy (item id, node kind, caption).
+    /// channels below. Prints the hierarchy (item id, node kind, caption, tree item type).
     /// </summary>
     public class Dm2OpenVerb : IVerb
     {
@@ -26,7 +26,8 @@ namespace Examples.DriveManager
 
         private static void Print(HierarchyNode node, int depth)
         {
-            Console.WriteLine(new string(' ', depth * 2) + node.ID + " " + node.GetType().Name + " " + node.Caption);
+            Console.WriteLine(new string(' ', depth * 2) + node.ID + " " + node.GetType().Name + " " + node.Caption
+                + (node is TwinCAT.DriveManager2.Automation.ITcDMTreeItem item ? " " + item.GetTcDMTreeItemType() : ""));
             for (var child = node.FirstChild; child != null; child = child.NextSibling) Print(child, depth + 1);
         }
     }

@@ -26,6 +26,8 @@ namespace Tests.DriveProject
             Assert.Equal("Channel A", channel.Caption);
             Assert.Same(axis.Drive.Inverter.Channels[0], channel.IDrvTree);
             Assert.Same(channel, project.NodeFromItemId(channel.ID));
+            Assert.Same(channel, project.LookupDMTreeItem("Drive 1 (AX8206)^Channel A"));
+            Assert.Equal(TwinCAT.DriveManager2.Automation.TcDMTreeItemType.TCDMTITDRIVEINVERTCHANNEL, channel.GetTcDMTreeItemType());
             var terminal = Assert.IsType<DriveFileNode>(axis.NextSibling);
             Assert.Null(terminal.FirstChild);
             var drives = project.GetEnumerator();
