@@ -90,7 +90,7 @@ namespace CalreTra.TcDriveManager
         {
             if (DriveLogic == null) return (long)DMErrorCode.SearchDrives_DriveLogicIsNull;
             if (ethercatMasterId == 0 && DefaultEtherCATMasterId == 0) return (long)DMErrorCode.SearchDrives_NoEtherCATMasterIsAssigned;
-            reporter.OutputError("The drive search needs the scan dialogs, which are not built yet.", "SearchDrives");
+            reporter.OutputError("Searching drives needs the project controller and its scan dialogs.", "SearchDrives");
             return (long)DMErrorCode.SearchDrives_Failed;
         }
 
