@@ -130,7 +130,7 @@ namespace Examples.Scope
             }
         }
 
-        private static byte[] Bytes(Scope2DataType type, double value)
+        internal static byte[] Bytes(Scope2DataType type, double value)
         {
             switch (type)
             {

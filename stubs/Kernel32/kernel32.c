@@ -21,3 +21,11 @@ EXPORT int QueryPerformanceCounter(int64_t *count)
     *count = (int64_t)now.tv_sec * 1000000000LL + now.tv_nsec;
     return 1;
 }
+
+/* Stand-in for user32's DestroyIcon, which TwinCAT.Scope2.Tools (IconHelper) calls after
+   Icon.FromHandle(Bitmap.GetHicon()); its dllmap points that one entry of user32.dll here. Mono's
+   icons keep their image in the managed Icon, so no window-system handle is left to free. */
+EXPORT int DestroyIcon(void *icon)
+{
+    return icon != 0;
+}

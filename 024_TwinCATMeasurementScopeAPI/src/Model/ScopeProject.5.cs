@@ -217,12 +217,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
         #region External
 
         /// <summary>
-        /// States up to Reply have nothing to stop. In Running the record has not started yet, so
+        /// States below Running have nothing to stop. In Running the record has not started yet, so
         /// only a disconnect is needed; if the lock cannot be taken in time it disconnects anyway.
         /// </summary>
         public virtual void StopRecord()
         {
-            if (ScopeState <= ScopeViewState.Reply)
+            if (ScopeState < ScopeViewState.Running)
             {
                 return;
             }
@@ -313,7 +313,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 {
                     // A client in RecordProcessing is only marked Detached instead of being
                     // stopped.
-                    if (ScopeClient.State == ScopeClientStates.RECORD) //ScopeServer would complain
+                    if (ScopeClient.State == ScopeClientStates.REPLY) //ScopeServer would complain
                     {
                         SetProjectState((int)ScopeViewState.Detached);
                     }

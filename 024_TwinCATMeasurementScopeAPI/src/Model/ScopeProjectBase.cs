@@ -35,12 +35,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
     protected ScopeProjectBase(Version version, bool handleExceptions)
       : base(version, handleExceptions)
     {
+      ProjectTable.Instance[Namespace] = this;
       SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
     }
 
     protected ScopeProjectBase(ScopeProjectBase org)
       : base(org)
     {
+      ProjectTable.Instance[Namespace] = this;
       SubMemberContentChanged += ScopeProjectBase_SubMemberContentChanged;
     }
 

@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using System.Threading;
+using TwinCAT.Measurement.Scope.API.Model;
+
+namespace Examples.Scope
+{
+    /// <summary>
+    /// Records a scope project (024) through the Scope Server stand-in: starts the record, writes the
+    /// values into the PLC one after the other (a pause of the given time each), starts all charts,
+    /// stops the record and prints the states, the record times and the samples per channel. With
+    /// <c>detach</c> the client detaches during the record and attaches again.
+    /// </summary>
+    public class ApiRecordVerb : IVerb
+    {
+        public string Name => "apirecord";
+        public string Usage => "<net id> <ms per value> <symbol:TYPE=v1,v2,...>... [detach]  (scope project record)";
+
+        public int Run(string[] args)
+        {
+            var channels = args.Skip(2).Where(a => a.Contains("=")).ToList();
+            using (var host = new ApiHost(args[0], channels.Select(c => c.Split('=')[0])))
+            {
+                var project = host.Project;
+                project.ProjectStateChanged += (s, e) => Console.WriteLine("state " + project.ScopeState);
+                project.StartRecord();
+                project.StartAllCharts(false);
+                var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
+                for (int i = 0; i < values.Max(v => v.Item2.Length); i++)
+                {
+                    foreach (var v in values.Where(v => i < v.Item2.Length))
+                        host.Write(v.Item1, v.Item2[i]);
+                    Thread.Sleep(int.Parse(args[1]));
+                    if (i == 0 && args.Last() == "detach")
+                    {
+                        project.DetachClient();
+                        project.AttachClient();
+                    }
+                }
+                project.StopRecord();
+                Console.WriteLine("record: " + (project.EndRecordTime - project.StartRecordTime) / 10000 + " ms");
+                foreach (var acq in project.DataPool.GetSubMember<Acquisition>())
+                    Console.WriteLine("  " + acq.Name + ": " + acq.ScopeClientChannel?.Name);
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Threading;
+using Examples.Scope;
+using TwinCAT.Measurement.Scope.API;
+using Xunit;
+
+namespace Tests.ScopeRecord
+{
+    /// <summary>The record of a scope project through the Scope Server stand-in (example's host).</summary>
+    [Collection("Scope client")]
+    public class RecordTests
+    {
+        [Fact]
+        public void RecordStartsAndStopsOnTheServer()
+        {
+            using (var host = new ApiHost("10.1.1.1.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.nCount:INT16" }))
+            {
+                var states = new List<ScopeViewState>();
+                var errors = new List<string>();
+                host.Project.ProjectStateChanged += (s, e) => states.Add(host.Project.ScopeState);
+                host.Project.ProjectMessage += (s, e) => { if (e.Type == TwinCAT.Measurement.ProjectBase.MessageEventArgs.MessageType.Error) errors.Add(e.Message); };
+                host.Project.StartRecord();
+                host.Write("MAIN.fLevel", 2.5);
+                Thread.Sleep(200);
+                host.Project.StopRecord();
+                for (int t = 0; t < 50 && host.Project.ScopeState == ScopeViewState.Record; t++) Thread.Sleep(20);
+                Assert.Empty(errors);
+                Assert.Equal("Connected Running Record", string.Join(" ", states.GetRange(0, 3)));
+                // a stopped record is kept for its data, not detached from the server
+                Assert.Equal(ScopeViewState.AutoStop, host.Project.ScopeState);
+                Assert.True(host.Project.EndRecordTime - host.Project.StartRecordTime >= 2000000);
+            }
+        }
+    }
+}
