@@ -306,7 +306,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
             if (channel.IsArrayChannel())
                 return scopeDisplayModes.ARRAY;
-            return scopeDisplayModes.SingleValue;
+            return scopeDisplayModes.XT;
         }
 
         protected IEnumerable<ClientChannel> FindClientChannels(Channel channel)

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using TwinCAT.Measurement.Scope.API.Export;
+using TwinCAT.Scope2.Communications;
+
+namespace Examples.Scope
+{
+    /// <summary>
+    /// Records a scope project (the values written into the PLC one after the other, a pause of the
+    /// given time each), stops and exports all its channels through <c>ScopeProject.Export</c> in the
+    /// format (CSV, BIN, DAT, TDMS, SVD, Event, JPEG); prints the files written (CSV and DAT in full).
+    /// </summary>
+    public class ApiExportVerb : IVerb
+    {
+        public string Name => "apiexport";
+        public string Usage => "<net id> <ms per value> <CSV|BIN|DAT|TDMS|SVD|Event|JPEG> <out file> <symbol:TYPE=v1,v2,...>...  (scope project export)";
+
+        public int Run(string[] args)
+        {
+            var channels = args.Skip(4).ToList();
+            string path = Path.GetFullPath(args[3]);
+            bool done;
+            using (var host = new ApiHost(args[0], channels.Select(c => c.Split('=')[0])))
+            {
+                Record(host, int.Parse(args[1]), channels);
+                var config = new ExportConfiguration
+                {
+                    Format_Properties = FormatProperties.GetFormatProperties((ExportFormat)Enum.Parse(typeof(ExportFormat), args[2])),
+                    FilePath = path,
+                    IncludeAllChannels = true,
+                    Silent = true,
+                };
+                done = host.Project.Export(config);
+                Console.WriteLine(args[2] + " export: " + (done ? "done" : "failed"));
+            }
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "*").OrderBy(f => f))
+            {
+                Console.WriteLine(Path.GetFileName(file) + ": " + new FileInfo(file).Length + " bytes");
+                if (file.EndsWith(".csv") || file.EndsWith(".dat"))
+                    Console.Write(File.ReadAllText(file));
+            }
+            return done ? 0 : 2;
+        }
+
+        /// <summary>Records while the PLC takes the values of each <c>symbol:TYPE=v1,v2,...</c> in turn.</summary>
+        public static void Record(ApiHost host, int pause, System.Collections.Generic.IList<string> channels)
+        {
+            var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
+            foreach (var v in values) host.Write(v.Item1, v.Item2[0]);
+            host.Project.StartRecord();
+            for (int i = 0; i < values.Max(v => v.Item2.Length); i++)
+            {
+                foreach (var v in values.Where(v => i < v.Item2.Length))
+                    host.Write(v.Item1, v.Item2[i]);
+                Thread.Sleep(pause);
+            }
+            host.Project.StopRecord();
+            for (int t = 0; t < 100 && host.Project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record; t++)
+                Thread.Sleep(10);
+        }
+    }
+}

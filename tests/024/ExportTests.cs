@@ -1,0 +1,32 @@
+using System.IO;
+using System.Linq;
+using Examples.Scope;
+using TwinCAT.Measurement.Scope.API.Export;
+using TwinCAT.Scope2.Communications;
+using Xunit;
+
+namespace Tests.ScopeRecord
+{
+    /// <summary>Exports of a recorded scope project through ScopeProject.Export.</summary>
+    [Collection("Scope client")]
+    public class ExportTests
+    {
+        [Fact]
+        public void CsvExportHoldsTheRecordedValuesInTimeOrder()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "apiexport-test.csv");
+            File.Delete(path);
+            using (var host = new ApiHost("10.1.1.3.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.nCount:INT16" }))
+            {
+                ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.nCount:INT16=5,6,7" });
+                var config = new ExportConfiguration { Format_Properties = new CSVProperties(), FilePath = path, IncludeAllChannels = true, Silent = true };
+                Assert.True(host.Project.Export(config));
+            }
+            var rows = File.ReadAllLines(path).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')).ToList();
+            Assert.True(rows.Count > 30);
+            // each channel's values follow one another as written, and the two channels change together
+            var pairs = rows.Select(r => r[1] + "/" + r[3]).Aggregate(new System.Collections.Generic.List<string>(), (l, p) => { if (l.Count == 0 || l[l.Count - 1] != p) l.Add(p); return l; });
+            Assert.Equal(new[] { "1/5", "2/6", "3/7" }, pairs);
+        }
+    }
+}
