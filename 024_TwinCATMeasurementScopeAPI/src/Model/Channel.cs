@@ -54,6 +54,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
       public Channel(Channel channel)
          : base(channel)
       {
+         _MaxInterpreterCount = channel._MaxInterpreterCount;
       }
 
       protected internal Channel(Acquisition acquisition)
