@@ -58,7 +58,7 @@ namespace CalreTra.TcDriveManagerLib
             if (input.MotorModel.IsRotary == false
                 && input.DMFeedback2 != null
                 && input.FeedbackModel2 != null
-                && input.FeedbackModel2.Kind == KindType.Rotarian
+                && input.FeedbackModel2.Kind == KindType.Item0Rotatory
                 )
             {
                 result.ErrId = AxisMainVerifyResult.Err_LinSynWithRotFb2NotSupported;
@@ -110,7 +110,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else if (input.DMFeedback2.UsedInController)
                     {
-                        if (input.FeedbackModel2.Kind == KindType.Rotarian)
+                        if (input.FeedbackModel2.Kind == KindType.Item0Rotatory)
                         {
                             result.IsValid = true;
                         }
@@ -177,7 +177,7 @@ namespace CalreTra.TcDriveManagerLib
                             // The gear ratio is applied to the feedback-1 resolution. Cancelling
                             // out first keeps the DivRem remainder exact and tells whole-count
                             // modulo values apart from fractional ones.
-                            long num = input.CurPosResoFb1.Numerator * Motor;
+                            long num = (long)(input.CurPosResoFb1.Numerator * Motor);
                             long den = Load;
                             // den comes from GearRatioLoadSide; if it is zero, DivRem throws
                             // DivideByZeroException.
@@ -354,7 +354,7 @@ namespace CalreTra.TcDriveManagerLib
                             result.McEncMask = 0x7fff_ffff;
                         }
                         // FeedCons2 Calculation
-                        if (input.FeedbackModel2!=null && input.FeedbackModel2.Kind == KindType.Translatorian && input.Load!=null && input.Load.MoveStyle== Privalix.TcDriveCommon.Unit.MoveStyle.Rotatory) 
+                        if (input.FeedbackModel2!=null && input.FeedbackModel2.Kind == KindType.Item1Linear && input.Load!=null && input.Load.MoveStyle== Privalix.TcDriveCommon.Unit.MoveStyle.Rotary) 
                         {
                             DistanceUnit du = new DistanceUnit { Text = input.Load.FeedConstantUnit };
                             long z1 = input.Load.GearRatioLoadSide;
@@ -364,7 +364,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         // STM motors use the absolute reference system, and their offsets and soft
                         // limits are given in the load's feed constant unit.
-                        if (input.MotorModel.ConstructType == ConstrTypeType.STM)
+                        if (input.MotorModel.ConstructType == ConstrTypeType.StepperRot)
                         {
                             result.NcEncReferenceSystem = AxisMainResult.AbsoluteNcEncReferenceSystem;
                             // When the drive already applies the encoder offset, the controller
@@ -384,11 +384,11 @@ namespace CalreTra.TcDriveManagerLib
                                     // keep their own setting.
                                     if (input.Load.FeedConstantUnit == "mm")
                                     {
-                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.Millimeters;
+                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                                     }
                                     else if (input.Load.FeedConstantUnit == "m")
                                     {
-                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.Meters;
+                                        du.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                                     }
                                     double v_inUnit = du.ConvertFromSI(v_mm);
                                     result.NcEncOffset = v_inUnit;
@@ -410,11 +410,11 @@ namespace CalreTra.TcDriveManagerLib
                                 DistanceUnit du = input.SyncMotorModel.MinPosLin.Unit as DistanceUnit;
                                 if (input.Load.FeedConstantUnit == "mm")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Millimeters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                                 }
                                 else if (input.Load.FeedConstantUnit == "m")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Meters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                                 }
                                 double v_inUnit = du.ConvertFromSI(v_mm);
                                 result.NcEncSoftEndMinControl = new NcAxisDefTypeEncoderEncParamSoftEndMinControl()
@@ -429,11 +429,11 @@ namespace CalreTra.TcDriveManagerLib
                                 DistanceUnit du = input.SyncMotorModel.MaxPosLin.Unit as DistanceUnit;
                                 if (input.Load.FeedConstantUnit == "mm")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Millimeters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.millimeter;
                                 }
                                 else if (input.Load.FeedConstantUnit == "m")
                                 {
-                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.Meters;
+                                    du.UnitEnum = DistanceUnit.DistanceUnitEnum.meter;
                                 }
                                 double v_inUnit = du.ConvertFromSI(v_mm);
                                 result.NcEncSoftEndMaxControl = new NcAxisDefTypeEncoderEncParamSoftEndMaxControl()
@@ -474,7 +474,7 @@ namespace CalreTra.TcDriveManagerLib
                     // Mask for one feedback-1 revolution, e.g. 1048575 for a resolution of
                     // 1048576.
                     result.NcEncSubMask = (ulong)input.CurPosResoFb1.Numerator - 1;
-                    DrivePositionDataScaling posScal = input.DrvPosDataScalingType;
+                    ushort posScal = input.DrvPosDataScalingType;
                     // These flags are tested by masking bit fields of the drive scaling words, so
                     // other bits in the same word do not affect them.
                     bool isPosCountWork = (posScal & DrivePositionDataScaling.PosScalingTypeMask) == DrivePositionDataScaling.CountScaling;

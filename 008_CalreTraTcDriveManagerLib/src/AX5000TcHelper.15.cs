@@ -4,17 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalreTra.TcDriveBase;
 using CalreTra.TcBaseData;
+using NameType = CalreTra.TcBaseData.NameType;
 using System.Globalization;
-using CalreTra.TcDriveCommon;
-using CalreTra.TcDriveCommon.ProcessDataManager;
-using CalreTra.TcDriveBaseExt;
-using CalreTra.TcBaseData.FileManager;
+using Privalix.TcDriveCommon;
 using Privalix.TcDriveCommon.Unit;
-using CalreTra.TcDriveCommon.Extension;
-using CalreTra.TcDriveCommon.FileManagerBase;
-using CalreTra.TcDriveCommon.FileManagerHelper;
-using CalreTra.TcDriveCommon.TcHelpers;
-using CalreTra.TcDriveCommon.PluginBase;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -42,7 +35,7 @@ namespace CalreTra.TcDriveManagerLib
                         int nBlockId = 0;
                         DMInverterChannelTypeBlock workBlock = inverterChnType.Block[nBlockId];
                         int nChannel = inverterChnType.ChnId;
-                        bool flag_isModulo = (inverterChnType.Modulo != null) && (inverterChnType.Modulo.ModuloDataStorage != ModuloDataStorageType.None);
+                        bool flag_isModulo = (inverterChnType.Modulo != null) && (inverterChnType.Modulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled);
                         var parameters = TcLogic.GetOfflineParameterlist();
                         // Keep one chart per channel number, created on first use and reused
                         // afterwards.
@@ -128,7 +121,7 @@ namespace CalreTra.TcDriveManagerLib
                                     // Rotative and tubular motors give torque in Nm. Any other
                                     // construction type gives force in N. With no motor database
                                     // the unit stays Nm.
-                                    isForTorque = workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Rotative || workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Tubular;
+                                    isForTorque = workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncRot || workBlock.Motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin;
                                     // P-0-0092 is used only when P-0-0094 gave no usable
                                     // (positive) value. Its current is then converted into torque
                                     // or force through the motor database.
@@ -228,13 +221,13 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                         ProcessDataManager procDataMan = TcLogic.ProcessData;
-                        TcLogic.UpdateProcessDataWithParameters(parameters, (int)ProcessDataDirection.Up, (int)ProcessDataDirection.Down);
+                        TcLogic.UpdateProcessDataWithParameters(parameters, (int)ProcessDataGroupEnum.Inputs, (int)ProcessDataGroupEnum.Outputs);
                         // Since the New ATCPI is 2.12.090 , Index offset should be used.
                         int nPdoIndex = 16 + PdoIndexOffsetForSoEChannel * nChannel;
-                        DMPdoType soePdo1 = procDataMan.PdoGroups[(int)ProcessDataPdoGroups.Sercos_Master_to_Slave].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
+                        DMPdoType soePdo1 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Inputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
                         // Since the New ATCPI is 2.12.090 , Index offset should be used.
                         nPdoIndex = 24 + PdoIndexOffsetForSoEChannel * nChannel;
-                        DMPdoType soePdo2 = procDataMan.PdoGroups[(int)ProcessDataPdoGroups.Sercos_Slave_to_Master].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
+                        DMPdoType soePdo2 = procDataMan.PdoGroups[(int)ProcessDataGroupEnum.Outputs].AllPdos.FirstOrDefault(p => Extra.ParseHexDecStringToInt(p.Pdo.Index.Value) == nPdoIndex);
                         if( soePdo1 != null && soePdo2 != null)
                         {
                             DMPdoType[] dmPdos = { soePdo1, soePdo2 };
@@ -358,7 +351,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (soeDataStatus != null)
                     {
                         long hr = await TcLogic.UploadParameter(soeDataStatus, nChannel);
-                        if (hr == (int)ErrorCodeEnum.NoError)
+                        if (hr == (int)DMErrorCode.NoError)
                         {
                             // Only the NC state bits of the status word are returned. Any failure
                             // or exception returns 0.
@@ -434,7 +427,7 @@ namespace CalreTra.TcDriveManagerLib
                 if (soeDataS436 != null)
                 {
                     long hr = await TcLogic.UploadParameter(soeDataS436, nChn);
-                    if (hr == (int)ErrorCodeEnum.NoError)
+                    if (hr == (int)DMErrorCode.NoError)
                     {
                         double? s436Value = soeDataS436.TryGetDoubleValueInUnit(nChn, WhichValue.ActValue, TcLogic.CurrentCulture);
                         if (s436Value.HasValue)
@@ -467,7 +460,7 @@ namespace CalreTra.TcDriveManagerLib
             if (soeDataErrCounter != null && soeDataErrCounter.Items != null && soeDataErrCounter.Items.Count > 0)
             {
                 long hr = await TcLogic.UploadParameter(soeDataErrCounter, nChn);
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     List<DMErrorCounter> dmErrorCounters = new List<DMErrorCounter>();
                     foreach (SoEDataItem item in soeDataErrCounter.Items)
@@ -509,7 +502,7 @@ namespace CalreTra.TcDriveManagerLib
                         if (soeDataS390 != null)
                         {
                             long hr = await TcLogic.UploadParameter(soeDataS390, nChn);
-                            if (hr == (int)ErrorCodeEnum.NoError)
+                            if (hr == (int)DMErrorCode.NoError)
                             {
                                 double? s390Value = soeDataS390.TryGetDoubleValueInUnit(nChn, WhichValue.ActValue, TcLogic.CurrentCulture);
                                 if (s390Value.HasValue)
@@ -521,7 +514,7 @@ namespace CalreTra.TcDriveManagerLib
                                     if (soeDataS95 != null)
                                     {
                                         hr = await TcLogic.UploadParameter(soeDataS95, nChn);
-                                        if (hr == (int)ErrorCodeEnum.NoError)
+                                        if (hr == (int)DMErrorCode.NoError)
                                         {
                                             // The message text is always read with LCID 1033, not
                                             // the current culture.
@@ -550,7 +543,7 @@ namespace CalreTra.TcDriveManagerLib
                         if (soeDataS375 != null)
                         {
                             long hr = await TcLogic.UploadParameter(soeDataS375, nChn);
-                            if (hr == (int)ErrorCodeEnum.NoError)
+                            if (hr == (int)DMErrorCode.NoError)
                             {
                                 int count375 = soeDataS375.Items.Count;
                                 for (int i = 0; i < count375; i++)
@@ -594,7 +587,7 @@ namespace CalreTra.TcDriveManagerLib
                         foreach (SoEData soeDataForInvalid in listSoEDataForInvalid)
                         {
                             long hr = await TcLogic.UploadParameter(soeDataForInvalid, nChn);
-                            if (hr == (int)ErrorCodeEnum.NoError)
+                            if (hr == (int)DMErrorCode.NoError)
                             {
                                 InvalidOperationDataListModel model = null;
                                 int count = soeDataForInvalid.Items.Count;
@@ -652,7 +645,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 //Get S-0-0435 (Operat Time Since Product. Finish)
                 long hr = await TcLogic.UploadParameter(soeDataS435, 0); //global attribute
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     double? s435Value = soeDataS435.TryGetDoubleValueInUnit(0, WhichValue.ActValue, TcLogic.CurrentCulture);
                     if (s435Value.HasValue)
@@ -664,11 +657,11 @@ namespace CalreTra.TcDriveManagerLib
                 //logbook
                 //Get P-0-0300 (Error code logbook)
                 hr = await TcLogic.UploadParameter(soeDataErrCode, nChn);
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     //Get P-0-0301 (Error time logbook)
                     hr = await TcLogic.UploadParameter(soeDataErrTime, nChn);
-                    if (hr == (int)ErrorCodeEnum.NoError)
+                    if (hr == (int)DMErrorCode.NoError)
                     {
                         // The code and time logbooks are paired by position, so they are only read
                         // when both have the same number of entries. Otherwise the whole logbook
@@ -723,7 +716,7 @@ namespace CalreTra.TcDriveManagerLib
             if (soeDataS436 != null)
             {
                 long hr = await TcLogic.UploadParameter(soeDataS436, nChn);
-                if (hr == (int)ErrorCodeEnum.NoError)
+                if (hr == (int)DMErrorCode.NoError)
                 {
                     double? s436Value = soeDataS436.TryGetDoubleValueInUnit(nChn, WhichValue.ActValue, TcLogic.CurrentCulture);
                     if (s436Value.HasValue)

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 
 using CalreTra.TcDriveBase.Models;
 using CalreTra.TcBaseData;
+using CalreTra.TcDriveBase;
 using Privalix.TcDriveCommon.LinAlg;
 using TwinCAT.TypeSystem;
 using System.Text.RegularExpressions;
@@ -399,7 +400,7 @@ namespace CalreTra.TcDriveManagerLib
             DMErrorCode lrc = DMErrorCode.DMNotReady;
             if (extBRpara == null)
             {
-                return (long)DMErrorCode.General_ParameterNotAvailable;
+                return (long)DMErrorCode.Dataset_Parameters_NotAvailable;
             }
 
             if (drvTree is TcDMDrive)
@@ -462,7 +463,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    return (long)DMErrorCode.General_ParameterNotAvailable;
+                    return (long)DMErrorCode.Dataset_Parameters_NotAvailable;
                 }
             }
 

@@ -1,6 +1,4 @@
 using Privalix.TcDriveCommon.Unit;
-using CalreTra.Automation.CoE;
-using CalreTra.Automation.CoE.Extensions.DataSheets;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
@@ -8,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static CalreTra.TcDriveBase.AxisPropertyPageDefinitions;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -27,39 +24,39 @@ namespace CalreTra.TcDriveManagerLib
                 // This is the fallback for interfaces not listed below. It also covers NA with a
                 // relative interface other than TTL, so those configure the OCT rotary module.
                 uint feedbackModuleId = ModuleId_Feedback_OCT_Rotary;
-                if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.OCT)
+                if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item30Privalixinternal)
                 {
                     feedbackModuleId = ModuleId_Feedback_OCT_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_OCT_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.EnDat22)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item3EnDat22)
                 {
                     feedbackModuleId = ModuleId_Feedback_EnDat22_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_EnDat22_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC ||
-                         feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC_MultiTRAC)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                         feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item6BiSSCunidirectional)
                 {
                     feedbackModuleId = ModuleId_Feedback_BiSSC_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_BiSSC_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.EnDat30)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item12EnDat302wire)
                 {
                     feedbackModuleId = ModuleId_Feedback_EnDat30_Rotary;
-                    if (feedback.Kind == KindType.Linear)
+                    if (feedback.Kind == KindType.Item1Linear)
                         feedbackModuleId = ModuleId_Feedback_EnDat30_Linear;
                 }
-                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.NA)
+                else if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                 {
-                    if (feedback.RelativePositionInterface == RelativePositionInterfaceType.TTL ||
-                        feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
+                    if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
+                        feedback.RelativePositionInterface == RelativePositionInterfaceType.Item6IncrementalHTL)
                     {
                         feedbackModuleId = ModuleId_Feedback_Incremental_Rotary;
 
-                        if (feedback.Kind == KindType.Linear)
+                        if (feedback.Kind == KindType.Item1Linear)
                             feedbackModuleId = ModuleId_Feedback_Incremental_Linear;
                     }
                 }
@@ -148,13 +145,13 @@ namespace CalreTra.TcDriveManagerLib
                     // by an earlier run are dropped and only this run's values remain.
                     dmFeedback.Calc = new DMCalc() { CoE = new DMCalcCoE() };
 
-                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         // AqB counts as no absolute interface, so such an encoder gets the command
                         // only if it has a relative interface.
-                        bool isAbsFBUsed = feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.NA &&
-                            feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.AqB;
-                        bool isIncFBUsed = feedback.RelativePositionInterface != RelativePositionInterfaceType.NA;
+                        bool isAbsFBUsed = feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface &&
+                            feedback.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface;
+                        bool isIncFBUsed = feedback.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface;
                         if (isAbsFBUsed || isIncFBUsed)
                         {
                             int feedbackIndex = 0x3143 + (0x400 * axis.ChnId);//0x3143(Axis.{x}.Param.Command1) + (0x400 * axis_n)
@@ -171,9 +168,9 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC ||
-                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSC_MultiTRAC ||
-                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.SSI)
+                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item6BiSSCunidirectional ||
+                        feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item10SSIbinary)
                     {
                         // Feedback2 sits 0x20 above Feedback1. For example, channel 1 with
                         // Feedback2 gives 0x32EF + 0x400 + 0x20 = 0x370F.
@@ -183,10 +180,10 @@ namespace CalreTra.TcDriveManagerLib
 
                         // The encoder is treated as powered from the interface only for the
                         // SINECOS supply. Every other supply writes 0.
-                        int value_IsPowerFromIF = (int)(feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.SINECOS ? 1 : 0);
+                        int value_IsPowerFromIF = (int)(feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.Item35Vwithoutsense ? 1 : 0);
                         SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 2, value_IsPowerFromIF.ToString());
 
-                        if (feedback.Kind == KindType.Rotary)
+                        if (feedback.Kind == KindType.Item0Rotatory)
                         {
                             // This dereferences PowerManagement and AbsolutePositionData without
                             // null checks. A missing section throws, which is different from the
@@ -205,20 +202,20 @@ namespace CalreTra.TcDriveManagerLib
                             // The padding goes into the subindex next to the part that is sent
                             // last. Only the two listed layouts write anything. Any other layout
                             // leaves subindices 5 to 7 unchanged.
-                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.MultiTurnHighSinglTurnLow)
+                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item0Msbfirstleftalignedmultipositionsinglepositionstatuscrcmcd)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 5, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, multiTurnAddBits.ToString());
                             }
-                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.SinglTurnHighMultiTurnLow)
+                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item1Msbfirstrightalignedmultipositionsinglepositionstautscrc)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 5, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, multiTurnAddBits.ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, (0).ToString());
                             }
                         }
-                        else if (feedback.Kind == KindType.Linear)
+                        else if (feedback.Kind == KindType.Item1Linear)
                         {
                             int resolutionSinglePos = feedback.AbsolutePositionData.ResolutionSinglePos != default ? (int)feedback.AbsolutePositionData.ResolutionSinglePos.ValueInSI : 0;
                             int numberOfClockCyclesForSinglePos = feedback.AbsolutePositionData.NumberOfClockCyclesForSinglePos != default ? (int)feedback.AbsolutePositionData.NumberOfClockCyclesForSinglePos.ValueInSI : 0;
@@ -229,13 +226,13 @@ namespace CalreTra.TcDriveManagerLib
 
                             // Linear encoders use subindices 6 to 8 instead of the rotary 5 to 7.
                             // The layout rule for where the padding goes is the same.
-                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.MultiTurnHighSinglTurnLow)
+                            if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item0Msbfirstleftalignedmultipositionsinglepositionstatuscrcmcd)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 8, multiTurnAddBits.ToString());
                             }
-                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.SinglTurnHighMultiTurnLow)
+                            else if (feedback.AbsolutePositionData.BiSS.DataLayout == FeedbackDataLayoutType.Item1Msbfirstrightalignedmultipositionsinglepositionstautscrc)
                             {
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 6, (0).ToString());
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 7, multiTurnAddBits.ToString());
@@ -244,10 +241,10 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.NA)
+                    if (feedback.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item0Nointerface)
                     {
-                        if (feedback.RelativePositionInterface == RelativePositionInterfaceType.TTL ||
-                            feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
+                        if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item2IncrementalTTL5V ||
+                            feedback.RelativePositionInterface == RelativePositionInterfaceType.Item6IncrementalHTL)
                         {
                             int detailIndex = 0x32EF + (0x400 * axis.ChnId);//0x32EF(Feedback1.Detail) and 0x330F(Feedback2.Detail) + (0x400 * axis_n)
                             if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback2)
@@ -257,7 +254,7 @@ namespace CalreTra.TcDriveManagerLib
                             int subIndex = 3;
                             string value = "0";//INDUSTRIAL_INC_ENC(0) / Analog_Hall(2)
                             // Open-collector TTL selects source 1. Plain TTL keeps 0.
-                            if (feedback.RelativePositionInterface == RelativePositionInterfaceType.TTLOpenCollector)
+                            if (feedback.RelativePositionInterface == RelativePositionInterfaceType.Item6IncrementalHTL)
                                 value = "1";//DIGITAL_Hall(1)
 
                             SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, subIndex, value);
@@ -266,9 +263,9 @@ namespace CalreTra.TcDriveManagerLib
                             if (feedback.PowerManagement != null)
                             {
                                 int value_PowerSource = 0;//No calc
-                                if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.SINECOS)
+                                if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.Item35Vwithoutsense)
                                     value_PowerSource = 1;//Supplied by interface(SinCos)
-                                else if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.ExternalSupply)
+                                else if (feedback.PowerManagement.PowerSupply == FeedbackPowerSupplyType.Item0Novoltage)
                                     value_PowerSource = 2;//Externally
 
                                 SetValueInStartuplistAndDMCalcCoE(dmFeedback.Calc.CoE, startuplist, _parameters, detailIndex, 2, value_PowerSource.ToString());
@@ -288,7 +285,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
 
-                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1)
+                    if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                     {
                         var displayOperationModes = GetOperationModeParameters(axis, _parameters);
                         if (displayOperationModes != default)
@@ -300,9 +297,7 @@ namespace CalreTra.TcDriveManagerLib
                                 !dataItem.IsReadOnly)
                             {
                                 string opModeFeedbackBased = "8";
-                                // forceSetOnSameValue makes sure the init command is created even
-                                // when the drive already holds this value.
-                                if (dataItem.SetDisplayValue(WhichValue.SetValue, opModeFeedbackBased, TcLogic.CurrentCulture,makeChangesPermanent: true,forceSetOnSameValue: true))
+                                if (dataItem.SetDisplayValue(WhichValue.SetValue, opModeFeedbackBased, TcLogic.CurrentCulture))
                                 {
                                     var result = startuplist.EnsureCoEInitCmd(dataItem, false);
                                     if (result != null)
@@ -316,8 +311,8 @@ namespace CalreTra.TcDriveManagerLib
                     
                     // Only the invert parameter of the feedback in use is reset to its default.
                     // The other one is never touched.
-                    var axisFeedbackData1 = dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback1 ?
-                        GetParamterPerDMPropName(axis, _parameters, nameof(DefaultParaPropName.AxisMain_InvertFeedback1), 0) as CoEDataItem : default;
+                    var axisFeedbackData1 = dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ?
+                        GetParamterPerDMPropName(axis, _parameters, "AxisMain_InvertFeedback1", 0) as CoEDataItem : default;
                     if (axisFeedbackData1 != default && !axisFeedbackData1.IsReadOnly)
                     {
                         axisFeedbackData1.SetValue = axisFeedbackData1.DefaultValue;
@@ -328,7 +323,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
                     var axisFeedbackData2 = dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback2 ?
-                        GetParamterPerDMPropName(axis, _parameters, nameof(DefaultParaPropName.AxisMain_InvertFeedback2), 0) as CoEDataItem : default;
+                        GetParamterPerDMPropName(axis, _parameters, "AxisMain_InvertFeedback2", 0) as CoEDataItem : default;
                     if (axisFeedbackData2 != default && !axisFeedbackData2.IsReadOnly)
                     {
                         axisFeedbackData2.SetValue = axisFeedbackData2.DefaultValue;
@@ -354,7 +349,7 @@ namespace CalreTra.TcDriveManagerLib
                 int nChn = axis.ChnId;
                 var reportSrc = DriveLogic.GetReportSrc(drvTree);
                 List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
-                if (GetParamterPerDMPropName(drvTree, _parameters, nameof(DefaultParaPropName.Feedback1_ElectronicNameplateConnector), 0) is CoEDataItem feedback1_ElectronicNameplateConnector)
+                if (GetParamterPerDMPropName(drvTree, _parameters, "Feedback1_ElectronicNameplateConnector", 0) is CoEDataItem feedback1_ElectronicNameplateConnector)
                 {
                     await TcLogic.DownloadParameter(feedback1_ElectronicNameplateConnector);
                     int nIndexDataSheet = 0x32E4/*13028(Axis.{x}.Param.ElectronicNameplate)*/ + (0x400/*1024(per axis_n)*/ * nChn);
@@ -386,12 +381,12 @@ namespace CalreTra.TcDriveManagerLib
                 await TcLogic.UploadParameter(coeDataDataSheet);
                 // For EnDat30 the items are shifted by one, so the enable flag is item 2 and the
                 // name is item 3. For other interfaces they are items 1 and 2.
-                CoEDataItem? GeneralInformation_EnableUserNameplate = absItf == AbsolutePositionInterfaceType.EnDat30 ? coeDataDataSheet.Items[2] : coeDataDataSheet.Items[1];
+                CoEDataItem? GeneralInformation_EnableUserNameplate = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? (CoEDataItem)coeDataDataSheet.Items[2] : (CoEDataItem)coeDataDataSheet.Items[1];
                 if (GeneralInformation_EnableUserNameplate != null &&
                     GeneralInformation_EnableUserNameplate.TryGetDoubleValueInUnit(WhichValue.ActValue, TcLogic.CurrentCulture, true) is double isEnableUserNameplate &&
                     (int)isEnableUserNameplate == 1)
                 {
-                    CoEDataItem? GeneralInformation_UserName = absItf == AbsolutePositionInterfaceType.EnDat30 ? coeDataDataSheet.Items[3] : coeDataDataSheet.Items[2];
+                    CoEDataItem? GeneralInformation_UserName = absItf == AbsolutePositionInterfaceType.Item12EnDat302wire ? (CoEDataItem)coeDataDataSheet.Items[3] : (CoEDataItem)coeDataDataSheet.Items[2];
                     if (GeneralInformation_UserName != null &&
                         GeneralInformation_UserName.GetBinaryArrFromValue(WhichValue.ActValue) is byte[] CoE_Eds_DriveName)
                     {
@@ -414,7 +409,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             if (drvTree != default && drvTree is DMInverterChannelType axis && nameplate != null)
             {
-                byte[] bytes = Automation.CoE.Extensions.DataSheets.ElectronicDataSheet.GetBytes(nameplate);
+                byte[] bytes = ElectronicDataSheet.GetBytes(nameplate);
                 if (bytes != null &&
                     drvTree != default && drvTree is DMInverterChannelType axis2)
                 {

@@ -222,7 +222,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <param name="allowedPowerRange"></param>
         /// <param name="isStrict"></param>
         /// <returns></returns>
-        public static bool IsExternalBrakeResistorPossibleForDrive(TcDriveBase.BrakeResistanceType br, TcDriveBase.Models.DriveModule drvMdule, Tuple<double, double> allowedResistanceRange, Tuple<double, double> allowedPowerRange, bool isStrict)
+        public static bool IsExternalBrakeResistorPossibleForDrive(TcDriveBase.BrakeResistanceType br, TcDriveBase.Models.DriveModule drvMdule, Tuple<double, double> allowedResistanceRange, Tuple<double, double> allowedPowerRange, bool isStrict = false)
         {
             bool res = false;
             if (drvMdule != null && br != null)
@@ -487,7 +487,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // feedback. The value is written back to blk.Motor too, because
                                 // the block holds the same object that was passed in.
                                 if (dmMotorType.SynchronICtrlMode == SynchronDaldaRelMode.Sensorless &&
-                                    dsm.ConstructType != TcDriveBase.ConstrTypeType.BestPossiblePMSM)
+                                    dsm.ConstructType != TcDriveBase.ConstrTypeType.SyncRot)
                                 {// use feedback for essential types
                                     dmMotorType.SynchronICtrlMode = SynchronDaldaRelMode.DaldaRelWithFeedback;
                                     blk.Motor.SynchronICtrlMode = dmMotorType.SynchronICtrlMode;
@@ -497,7 +497,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // is needed either when an asynchronous motor defaults to
                                 // simulation and is sensorless, or whenever the synchronous mode
                                 // is sensorless.
-                                if (dmMotorType.HasSimulationFeedbackAsDefault && dmMotorType.AsynchronICtrlMode == AsynchronDaldaRelMode.Sensorless || // i*frequency only
+                                if (dmMotorType.HasSimulationFeedbackAsDefault && dmMotorType.AsynchronICtrlMode == AsynchronDaldaRelMode.UFControl || // i*frequency only
                                     dmMotorType.SynchronICtrlMode == SynchronDaldaRelMode.Sensorless) // psi*cosphi
                                 {
                                     DMFeedbackType comFb = blk.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
@@ -579,7 +579,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dmb.DatabaseType = b;
                                 dmb.DatabaseParameters = GetBrakeDatabaseParameters(dmMotorType.DatabaseParameters);
                                 TcDriveBase.DSParameterType dsp = dmb.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.BrakeType);
-                                TcDriveBase.BrakeTypeType btt = TcDriveBase.BrakeTypeType.ControlVoltageSwitchedBrake;
+                                TcDriveBase.BrakeTypeType btt = TcDriveBase.BrakeTypeType.HoldingBrake;
                                 if (dsp != null && dsp.Data != null)
                                 {
                                     double? ubt = DMUtil.GetDoubleValue(dsp.Data);
@@ -604,13 +604,13 @@ namespace CalreTra.TcDriveManagerLib
                             this.AdjustLoad(rootDrv, blk, true); // Handle with CARE!
                             if (tcLogic != null)
                             {
-                                TcDriveBase.MainSupplyType mst = TcDriveBase.MainSupplyType.SingleAC;
+                                TcDriveBase.MainSupplyType mst = TcDriveBase.MainSupplyType.PHASE_1_AC;
                                 double domp = 0;
                                 GetPowerSupplySettings(drvChannel, ref domp, ref mst, true);
                                 MDDouble effUmain = GetEffectiveUmainForMotorControl(drvChannel);
                                 // The DC link voltage from the power supply settings is passed in
                                 // millivolts. For example, domp = 600000 means 600 V.
-                                ret = tcLogic.SetChannelMotor(drvChannel, nBlock, mst, new MDDouble(domp, new VoltageUnit(VoltageUnit.VoltageUnitEnum.mV)), effUmain);
+                                ret = tcLogic.SetChannelMotor(drvChannel, nBlock, mst, new MDDouble(domp, new VoltageUnit(VoltageUnit.VoltageUnitEnum.millivolt)), effUmain);
                                 if (ret == 0)
                                 {
                                     SaveAndStore(rootDrv, null, true, false);

@@ -1,27 +1,18 @@
 using Privalix.TcDriveCommon.Unit;
-using Privalix.TcDriveCommon.Master;
 using Privalix.TcDriveCommon.Systems;
-using CalreTra.TcAppDriveWrapper;
 using CalreTra.TcBaseData;
-using CalreTra.TcBaseData.Tools;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveBase.Models;
-using CalreTra.TcDriveBaseExt.ExternalBrakingResistorFunction;
-using CalreTra.TcDriveManagerGatewayScanProcess;
-using CalreTra.TcDriveManagerInterfaceLib;
 using CalreTra.TcDriveManagerLib.Culture;
-using CalreTra.TcMbxGateway;
+using Privalix.TcMbxGateway;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using TwinCAT.Ads;
 using System.Data;
-using CalreTra.TcDriveManagerAppDriveHelperLib;
-using CalreTra.Helper;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -341,9 +332,9 @@ namespace CalreTra.TcDriveManagerLib
         {
             try
             {
-                // The result of the relink is not checked. Failures from here on, including a null
-                // TcLink, are logged as information and do not propagate.
-                var retRelink = TcLogic.NcCncMcConfig.RelinkNcCncMcAxis(drvChannel.TcLink.IoItemPathName, drvChannel.ChnId, TcLogic.ProtocalType, RelinkNcAxisPdoEntryHints.Eraly_Return);
+                // Failures from here on, including a null TcLink, are logged as information and
+                // do not propagate. The encoder keeps its default position source (0).
+                TcLogic.NcCncMcConfig.RelinkNcCncMcAxis(drvChannel.TcLink.IoItemPathName, drvChannel.ChnId, TcLogic.ProtocalType, 0);
 
                 this.EnsureProcessEntriesWithNcVarLinks(drvChannel);
             }
@@ -2220,7 +2211,7 @@ namespace CalreTra.TcDriveManagerLib
                 EL7ServoAxisMainInput axisMainInput = GetAxisMainInput(drvChannel, 0, _parameters) as EL7ServoAxisMainInput;
                 // axisMainInput is dereferenced without a null check here. The catch turns any
                 // failure, including a non-channel drvTree, into a result of 0.
-                if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuleModuloDataStorageType.NoData)
+                if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                 {
                     AxisMainVerifyResult axisMainRet = EL7ServoAxisMainBuilder.Verify(axisMainInput);
                     if (axisMainRet != null && axisMainRet.IsValid && axisMainInput.Load != null)
@@ -2262,7 +2253,7 @@ namespace CalreTra.TcDriveManagerLib
                     UpdateAxisMainInput(drvChannel, 0, _parameters);
                     EL7ServoAxisMainInput axisMainInput = GetAxisMainInput(drvChannel, 0, _parameters) as EL7ServoAxisMainInput;
 
-                    if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuleModuloDataStorageType.NoData)
+                    if (axisMainInput.DrvModulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled)
                     {
                         verifyRet = EL7ServoAxisMainBuilder.Verify(axisMainInput);
                         if (verifyRet != null && verifyRet.IsValid && axisMainInput.Load != null)
@@ -2350,7 +2341,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (workBlock.Motor.SynchronAcMotorDatabase != null)
                     {
                         axisMainInput.MotorModel = workBlock.Motor.SynchronAcMotorDatabase;
-                        var dsPara = workBlock.Motor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.Win32_FeedbackDataRelatedEncoderOffset);
+                        var dsPara = workBlock.Motor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.EncPosOff);
                         if (dsPara != null && dsPara.Data != null)
                         {
                             axisMainInput.EncPosOff = UnitUtil.CreateMDDouble(dsPara.Data);
@@ -2692,7 +2683,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     bool bEnableManual = false;
                     int nValue = 0;
-                    if (motorBrakeForceEnum == MotorBrakeForceControlEnum.Reset)
+                    if (motorBrakeForceEnum == MotorBrakeForceControlEnum.Automatic)
                     {
                         // Reset only switches the override off; the state in sub-index 2 is left
                         // as it is.

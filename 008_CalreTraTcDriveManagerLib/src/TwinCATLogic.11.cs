@@ -132,7 +132,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 // FindAll on a null child list yields null, and ForEach below
                                 // would then throw.
-                                var dynamicContanier = subTreeItem.GetChilds()?.FindAll(p => (TwinCatSysManagerItemType)p.ItemType == TwinCatSysManagerItemType.IXxRContainer);
+                                var dynamicContanier = subTreeItem.GetChilds()?.FindAll(p => p.ItemType == (int)TCatSysManagerLib.TREEITEMTYPES.TREEITEMTYPE_IXXRCONTAINER);
                                 // ObjectId is taken as a hex string after its first two
                                 // characters, e.g. "#x03010020" gives 0x03010020. A malformed id
                                 // throws from uint.Parse, which this method does not catch.
@@ -206,7 +206,7 @@ namespace CalreTra.TcDriveManagerLib
                             }
                         }
                     }
-                    else if (ProtocalType >= EcProtocolType.CoE && (int)ProtocalType < 100)
+                    else if (ProtocalType >= EcProtocolType.CoE_DS402 && (int)ProtocalType < 100)
                     {
                         CoEData coeData = para as CoEData;
                         // A list entry counts as writable when at least one of its items is
@@ -444,7 +444,7 @@ namespace CalreTra.TcDriveManagerLib
             return null;
         }
 
-        public bool IsFanApplied(IDriveTree drvTree, ParaData paraData)
+        public bool IsFanApplied(IDriveTree drvTree, ParaData paraData = null)
         {
             if (drvTree != null)
             {
@@ -555,7 +555,7 @@ namespace CalreTra.TcDriveManagerLib
             return false;
         }
 
-        public bool SetVoltageCompensationForMotorCable(IDriveTree drvTree, DMInverterChannelTypeBlock workBlock, MainSupplyType mainSupplyType, Unit.MDDouble umains, double? motorCableLen_m)
+        public bool SetVoltageCompensationForMotorCable(IDriveTree drvTree, DMInverterChannelTypeBlock workBlock, MainSupplyType mainSupplyType, Privalix.TcDriveCommon.Unit.MDDouble umains, double? motorCableLen_m)
         {
             try
             {

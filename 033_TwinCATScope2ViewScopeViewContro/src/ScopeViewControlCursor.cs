@@ -115,7 +115,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 isBusy = false;
             }
         }
-        private void chartCursor_CursorValuesChanged(object sender, CursorChangedEventArgs e)
+        private void chartCursor_CursorValuesChanged(object sender, TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs e)
         {
             try
             {
@@ -123,11 +123,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     return;
                 }
-                if (e.Direction == CursorDirection.Horizontal)
+                if (e.Direction == CursorDirection.Vertical)
                 {
                     // Outside XY and phase plots, only the first pane's cursor drives the time and
                     // channel readout, so the same position is not evaluated once per pane.
-                    if (sender == chartCursor[0] || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.PhasePlot)
+                    if (sender == chartCursor[0] || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
                     {
                         // Times are computed when any time readout is shown, or when the module is
                         // not limited to the selected cursor.
@@ -153,7 +153,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         }
                         // Channel values are read only once the scope state is Storing or later in
                         // the enum order, or always for XY charts.
-                        if ((int)parentCursorModule.ParentChart.ParentScope.State >= (int)ScopeState.Storing || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
+                        if ((int)parentCursorModule.ParentChart.ParentScope.State >= (int)ScopeViewControlStates.REPLY || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
                         {
                             List<object>
                                 yValues = new List<object>();
@@ -267,7 +267,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                 }
                             }
                             else
-                                if (parentCursorModule.ParentChart.ChartType == scopeDisplayModes.Normal || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.PhasePlot)
+                                if (parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XT || parentCursorModule.ParentChart.ChartType == scopeDisplayModes.XY)
                             {
                                 foreach (ScopeViewControlChannel ch in parentCursorModule.ParentChart.Channels)
                                 {
@@ -448,7 +448,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     // Unhooking all three handlers keeps the detached cursor from driving this
                     // object after its chart is gone.
                     csr.PositionChanged -= new EventHandler(chartCursor_PositionChanged);
-                    csr.CursorValuesChanged -= new EventHandler<CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
+                    csr.CursorValuesChanged -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
                     csr.MouseClick -= new EventHandler<System.Windows.Forms.MouseEventArgs>(chartCursor_MouseClick);
                 }
             }
@@ -479,7 +479,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 chartCursor.Add(csr);
                 ch.Cursors.Add(csr);
                 csr.PositionChanged += new EventHandler(chartCursor_PositionChanged);
-                csr.CursorValuesChanged += new EventHandler<CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
+                csr.CursorValuesChanged += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
                 csr.MouseClick += new EventHandler<System.Windows.Forms.MouseEventArgs>(chartCursor_MouseClick);
                 // Taking the current position lines the new pane's cursor up with the others.
                 csr.Position = position;
@@ -581,7 +581,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     ch.Cursors.Add(csr);
                     chartCursor.Add(csr);
                     csr.PositionChanged += new EventHandler(chartCursor_PositionChanged);
-                    csr.CursorValuesChanged += new EventHandler<CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
+                    csr.CursorValuesChanged += new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.CursorChangedEventArgs>(chartCursor_CursorValuesChanged);
                     csr.MouseClick += new EventHandler<System.Windows.Forms.MouseEventArgs>(chartCursor_MouseClick);
                 }
                 parentCursorModule.ParentChart.ChartControl.ChartAdded += new EventHandler<ChartElementEventArgs>(ChartControl_ChartAdded);
@@ -656,8 +656,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     return -1;
                 }
-                // Vertical cursors are looked up in YCursor and all others in XCursor.
-                if (style.Orientation == CursorDirection.Vertical)
+                // Horizontal cursors are looked up in YCursor and all others in XCursor.
+                if (style.Orientation == CursorDirection.Horizontal)
                 {
                     for (int k = 0; k < parentCursorModule.YCursor.Count; k++)
                     {
