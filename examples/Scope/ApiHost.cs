@@ -12,7 +12,7 @@ namespace Examples.Scope
     /// <summary>
     /// The host's part for the scope API verbs, as the scope view does it: it names itself the scope
     /// view and registers the scope view's licence functions (the licence stand-in refuses them), plays
-    /// the PLC (an in-process ADS device at the NetId, port 851, with the symbols given as
+    /// the PLC (an in-process ADS device at the NetId or another, port 851, with the symbols given as
     /// <c>name:TYPE</c>, TYPE a <see cref="Scope2DataType"/> name) and the Scope Server stand-in on that
     /// target, and creates a scope project with one ADS acquisition per symbol in its data pool and a YT
     /// chart whose axis group holds a channel for each.
@@ -27,14 +27,15 @@ namespace Examples.Scope
         public ScopeServer.ScopeServer Server => server;
         public YTChart Chart { get; }
 
-        public ApiHost(string netId, IEnumerable<string> symbolTypes)
+        /// <param name="plcNetId">Where the PLC runs when not at the project's NetId.</param>
+        public ApiHost(string netId, IEnumerable<string> symbolTypes, string plcNetId = null)
         {
             ApplicationInfoService.Instance.ProductName = "TwinCAT Scope View";
             ApplicationInfoService.Instance.SetLicenseLevels(new List<FunctionLicenseInfo> {
                 new FunctionLicenseInfo(new Guid("4989A799-AEEA-4FEE-88EF-666B99EEFB45"), "TE1301"),
                 new FunctionLicenseInfo(new Guid("83332D4C-05C6-41B2-A67D-BB73AC3F1C90"), "TE1302") });
             var id = new AmsNetId(netId);
-            plc = new AdsDevice(new AmsAddress(id, 851), "PLC");
+            plc = new AdsDevice(new AmsAddress(new AmsNetId(plcNetId ?? netId), 851), "PLC");
             server = new ScopeServer.ScopeServer(AdsRouter.LocalNetId);
             uint offset = 0;
             Project = new ScopeProject { Name = "Record" };

@@ -14,14 +14,17 @@ namespace Examples.Scope
     public class ApiRecordVerb : IVerb
     {
         public string Name => "apirecord";
-        public string Usage => "<net id> <ms per value> <symbol:TYPE=v1,v2,...>... [detach]  (scope project record)";
+        public string Usage => "<net id> <ms per value> <symbol:TYPE=v1,v2,...>... [plc=<net id>] [detach]  (scope project record; the project's NetId changed to the PLC's)";
 
         public int Run(string[] args)
         {
-            var channels = args.Skip(2).Where(a => a.Contains("=")).ToList();
-            using (var host = new ApiHost(args[0], channels.Select(c => c.Split('=')[0])))
+            var channels = args.Skip(2).Where(a => a.Contains(":")).ToList();
+            string plc = args.FirstOrDefault(a => a.StartsWith("plc="))?.Substring(4);
+            using (var host = new ApiHost(args[0], channels.Select(c => c.Split('=')[0]), plc))
             {
                 var project = host.Project;
+                if (plc != null)
+                    project.ChangeAmsNetID(new TwinCAT.Ads.AmsNetId(plc));
                 project.ProjectStateChanged += (s, e) => Console.WriteLine("state " + project.ScopeState);
                 project.StartRecord();
                 project.StartAllCharts(false);

@@ -31,5 +31,23 @@ namespace Tests.ScopeRecord
                 Assert.True(host.Project.EndRecordTime - host.Project.StartRecordTime >= 2000000);
             }
         }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RecordReachesThePlcOnlyAfterTheNetIdChange(bool change)
+        {
+            using (var host = new ApiHost("10.1.1.7.1.1", new[] { "MAIN.fLevel:REAL64" }, "10.1.1.8.1.1"))
+            {
+                var errors = new List<string>();
+                host.Project.ProjectMessage += (s, e) => { if (e.Type == TwinCAT.Measurement.ProjectBase.MessageEventArgs.MessageType.Error) errors.Add(e.Message); };
+                if (change)
+                    host.Project.ChangeAmsNetID(new TwinCAT.Ads.AmsNetId("10.1.1.8.1.1"));
+                host.Project.StartRecord();
+                Thread.Sleep(100);
+                host.Project.StopRecord();
+                Assert.Equal(change, errors.Count == 0);
+            }
+        }
     }
 }
