@@ -8,7 +8,6 @@ using System.Reflection; //Type informations for C# class, methods and their inv
 using System.Collections; //Used  for list of items
 using System.ComponentModel; // Used for object memvers
 using System.Windows.Controls; //  Getting user controls
-using CalreTra.TcDriveManagerLib.ApiAdapterInterfaces;
 using System.Windows;
 using System.Collections.ObjectModel;
 
@@ -345,7 +344,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (changeStatements != null)
             {
-                var sc = changeStatements.FirstOrDefault(s => s.ChangeState != ScanDeviceChangeState.NoChange);
+                var sc = changeStatements.FirstOrDefault(s => s.ChangeState != ScanDeviceChangeState.NoChnage);
                 if (sc != null)
                 {
                     string deviceFullName = null;
@@ -376,7 +375,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         builder.AppendFormat("{0} is ", deviceFullName);
                         foreach (var changeItem in changeStatements)
                         {
-                            if (changeItem.ChangeState != ScanDeviceChangeState.NoChange)
+                            if (changeItem.ChangeState != ScanDeviceChangeState.NoChnage)
                             {
                                 builder.AppendFormat("{0}; ", changeItem.ChangeState.ToString());
                             }

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using CalreTra.TcDriveManagerLib;
+using Examples.DriveManager;
+using Privalix.TcMbxGateway;
+using Xunit;
+
+namespace Tests.DriveManagerOnline
+{
+    /// <summary>The drive manager's online and XAE jobs, on the example's projects and stand-ins.</summary>
+    [Collection("MbxGateway")]
+    public class DriveManagerOnlineTests
+    {
+        internal static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", name);
+
+        internal static DriveLogic NewLogic()
+        {
+            Catalogue.Use(true);
+            var settings = new MbxGatewaySettings { GatewayIP = IPAddress.Parse("127.0.98.1"), LocalIP = IPAddress.Parse("127.0.98.2"), ESIFilesFolder = Data("") };
+            return new DriveLogic(new XaeSolution(), Path.GetTempPath(), null) { MbxGatewaySettings = settings };
+        }
+
+        [Fact]
+        public void ScanFindsTheDrivesOfTheDatabaseUnderTheMasterOfAProjectAndOfAnEniFile()
+        {
+            foreach (var (file, master, drive) in new[] { ("plant.tsproj", "TIID^Device 1 (EtherCAT)", "Drive 3 (AX8206)"), ("plant-eni.xml", "TIID^ENI", "Drive 1 (AX8206)") })
+            {
+                var logic = NewLogic();
+                var masters = logic.GetEtherCATMasters(Data(file));
+                Assert.Equal(new[] { master }, masters.Select(m => m.PathName));
+                var drives = logic.GetDriveRefsFromTwinCATEtherCATMaster(Data(file), masters[0], false);
+                Assert.Equal(new[] { drive }, drives.Select(d => d.Data.Name));
+                Assert.Equal(master + "^" + drive, drives[0].Data.TcLink.IoItemPathName);
+            }
+            Assert.True(DriveLogic.IsDM2SupportedDriveType(2, 537813010, 200 << 16, 0));
+            Assert.False(DriveLogic.IsDM2SupportedDriveType(2, 65810514, 17 << 16, 0));
+        }
+    
+        [Fact]
+        public void ADriveGoesOnlineOverAdsTakesTheSlaveStateAskedForAndReportsTheAdsErrorOfAMissingMaster()
+        {
+            string project = Data("plant.tsproj");
+            var solution = new XaeSolution();
+            solution.Open(project).StartRestartTwinCAT();
+            var logic = new DriveLogic(solution, Path.GetDirectoryName(project), null);
+            TcDMDrive drive = logic.GetDriveRefsFromTwinCATEtherCATMaster(project, logic.GetEtherCATMasters(project)[0], false)[0].Data;
+            using (var devices = new DriveDevices(drive))
+            {
+                TwinCATLogic tc = logic.GetTwinCATLogic(drive);
+                tc.UpdateTcSysState(drive).Wait();
+                Assert.Equal(EcProtocolType.CoE_DS402, tc.ProtocalType);
+                Assert.True(tc.IsOnline());
+                Assert.Equal(2, tc.ReadSlaveState().Result);
+                Assert.Equal(0L, tc.WriteSlaveState(8).Result);
+                Assert.Equal(8, tc.ReadSlaveState().Result);
+                Assert.Equal(new byte[] { 8, 0 }, devices.Master.Read(DriveDevices.SlaveState, 1003, 2));
+                devices.Master.Dispose();
+                Assert.Equal((long)TwinCAT.Ads.AdsErrorCode.TargetPortNotFound, tc.WriteSlaveState(4).Result);
+                logic.ResetTwinCATLogic(drive);
+            }
+        }
+    
+        [Fact]
+        public void AnNcAxisIsCreatedInTheNcTaskAndALinkWritesTheDriveChannelIntoTheAxisDefinition()
+        {
+            string project = Data("plant.tsproj");
+            var solution = new XaeSolution();
+            var logic = new DriveLogic(solution, Path.GetDirectoryName(project), null);
+            TcDMDrive drive = logic.GetDriveRefsFromTwinCATEtherCATMaster(project, logic.GetEtherCATMasters(project)[0], false)[0].Data;
+            var nc = new NcCncMcConfig(logic.GetTcSysManager(project), null);
+            Assert.Equal("TINC^NC-Task 1^Axes^Axis 2", nc.NewNcCncMcAxis("Axis 2", NcCncMcAxisType.NC, null).PathName);
+            nc.LinkNcCncMcAxis("TINC^NC-Task 1^Axes^Axis 1", drive.TcLink.IoItemPathName, 0, EcProtocolType.CoE_DS402);
+            var link = Assert.Single(solution.Consumed);
+            Assert.Equal("TINC^NC-Task 1^Axes^Axis 1", link.Key);
+            var def = System.Xml.Linq.XElement.Parse(solution.Open(project).LookupTreeItem(link.Key).ProduceXml()).Element("NcAxisDef");
+            Assert.Equal("CANopen-DS402", (string)def.Element("AxisIoType"));
+            Assert.Equal(drive.TcLink.IoItemPathName, (string)def.Element("IoItem").Element("PathName"));
+        }
+    }
+}
