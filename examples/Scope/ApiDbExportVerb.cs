@@ -31,7 +31,7 @@ namespace Examples.Scope
                 table.Columns.AddRange(channels.Select(c => c.Split(':')[0].Split('.').Last()).Select(n => new DataBaseColumnDefintion(n, n)));
                 properties.Tables.Add(table);
                 var config = new ExportConfiguration { Format_Properties = properties, IncludeAllChannels = true, Silent = true };
-                Console.WriteLine(args[2] + " database export: " + (host.Project.Export(config) ? "done" : "failed"));
+                Console.WriteLine(args[2] + " database export: " + (ApiSteps.ExportBehindCheck(host.Project, config) ? "done" : "failed"));
                 if (csv)
                     foreach (string file in Directory.GetFiles(args[3], args[4] + "*"))
                         Console.Write(Path.GetFileName(file) + ":\n" + File.ReadAllText(file));

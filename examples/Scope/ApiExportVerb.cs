@@ -32,7 +32,7 @@ namespace Examples.Scope
                     IncludeAllChannels = true,
                     Silent = true,
                 };
-                done = host.Project.Export(config);
+                done = ApiSteps.ExportBehindCheck(host.Project, config);
                 Console.WriteLine(args[2] + " export: " + (done ? "done" : "failed"));
             }
             foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "*").OrderBy(f => f))
@@ -44,12 +44,12 @@ namespace Examples.Scope
             return done ? 0 : 2;
         }
 
-        /// <summary>Records while the PLC takes the values of each <c>symbol:TYPE=v1,v2,...</c> in turn.</summary>
-        public static void Record(ApiHost host, int pause, System.Collections.Generic.IList<string> channels)
+        /// <summary>Records while the PLC takes the values of each <c>symbol:TYPE=v1,v2,...</c> in turn; the start's refusal.</summary>
+        public static string Record(ApiHost host, int pause, System.Collections.Generic.IList<string> channels)
         {
             var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
             foreach (var v in values) host.Write(v.Item1, v.Item2[0]);
-            host.Project.StartRecord();
+            string refusal = ApiSteps.StartRecordBehindCheck(host.Project);
             for (int i = 0; i < values.Max(v => v.Item2.Length); i++)
             {
                 foreach (var v in values.Where(v => i < v.Item2.Length))
@@ -59,6 +59,7 @@ namespace Examples.Scope
             host.Project.StopRecord();
             for (int t = 0; t < 100 && host.Project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record; t++)
                 Thread.Sleep(10);
+            return refusal;
         }
     }
 }

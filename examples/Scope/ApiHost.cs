@@ -5,13 +5,12 @@ using TwinCAT.Ads;
 using TwinCAT.Ads.TypeSystem;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
-using TwinCAT.Services;
 
 namespace Examples.Scope
 {
     /// <summary>
-    /// The host's part for the scope API verbs, as the scope view does it: it names itself the scope
-    /// view and registers the scope view's licence functions (the licence stand-in refuses them), plays
+    /// The host's part for the scope API verbs, a .NET program of its own (the scope project
+    /// registers its licence functions, which the licence stand-in refuses; see ApiSteps): it plays
     /// the PLC (an in-process ADS device at the NetId or another, port 851, with the symbols given as
     /// <c>name:TYPE</c>, TYPE a <see cref="Scope2DataType"/> name) and the Scope Server stand-in on that
     /// target, and creates a scope project with one ADS acquisition per symbol in its data pool and a YT
@@ -30,10 +29,6 @@ namespace Examples.Scope
         /// <param name="plcNetId">Where the PLC runs when not at the project's NetId.</param>
         public ApiHost(string netId, IEnumerable<string> symbolTypes, string plcNetId = null)
         {
-            ApplicationInfoService.Instance.ProductName = "TwinCAT Scope View";
-            ApplicationInfoService.Instance.SetLicenseLevels(new List<FunctionLicenseInfo> {
-                new FunctionLicenseInfo(new Guid("4989A799-AEEA-4FEE-88EF-666B99EEFB45"), "TE1301"),
-                new FunctionLicenseInfo(new Guid("83332D4C-05C6-41B2-A67D-BB73AC3F1C90"), "TE1302") });
             var id = new AmsNetId(netId);
             plc = new AdsDevice(new AmsAddress(new AmsNetId(plcNetId ?? netId), 851), "PLC");
             server = new ScopeServer.ScopeServer(AdsRouter.LocalNetId);

@@ -6,9 +6,9 @@ using TwinCAT.Measurement.Scope.API.Model;
 namespace Examples.Scope
 {
     /// <summary>
-    /// The licence and feature gate of the scope API in the scope view host (the licence stand-in
-    /// refuses every licence): prints the scope licence and whether each feature is allowed or the
-    /// API's answer when it is not; then, during a record, writes the analytics parameters
+    /// The licence and feature gate of the scope API in a .NET host (the licence stand-in refuses
+    /// every licence): prints the scope licence and whether each feature is allowed or the API's
+    /// answer when it is not; then, during a record (refused, run behind the check), writes the analytics parameters
     /// (<c>symbol=value</c>) through the Scope Server stand-in and prints what the server holds.
     /// </summary>
     public class ApiLicenseVerb : IVerb
@@ -36,7 +36,7 @@ namespace Examples.Scope
                 if (parameters.Count == 0)
                     return 0;
                 host.Project.AnalyticsEngineConfig = "analytics";
-                host.Project.StartRecord();
+                ApiSteps.StartRecordBehindCheck(host.Project);
                 foreach (var p in parameters)
                     Console.WriteLine("write " + p + ": " + host.Project.WriteAnalyticsParameter(p.Split('=')[0], p.Split('=')[1]));
                 host.Project.StopRecord();

@@ -26,7 +26,7 @@ namespace Examples.Scope
                 if (plc != null)
                     project.ChangeAmsNetID(new TwinCAT.Ads.AmsNetId(plc));
                 project.ProjectStateChanged += (s, e) => Console.WriteLine("state " + project.ScopeState);
-                project.StartRecord();
+                ApiSteps.StartRecordBehindCheck(project);
                 project.StartAllCharts(false);
                 var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
                 for (int i = 0; i < values.Max(v => v.Item2.Length); i++)

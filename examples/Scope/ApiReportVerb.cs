@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using TwinCAT.Measurement.ProjectBase;
+using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.CommentWindow;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.API.Model.Reporting;
@@ -29,6 +30,8 @@ namespace Examples.Scope
         {
             using (var host = new ApiHost("10.1.1.4.1.1", new[] { "MAIN.fLevel:REAL64" }))
             {
+                // the licence stand-in refuses reporting; it gates a record with reporting trigger actions, not these calls
+                Console.WriteLine("reporting feature: " + (ScopeProjectBase.TryValidateFeature(Features.Reporting) ? "allowed" : "refused"));
                 foreach (var name in args.TakeWhile(a => a != "--"))
                     host.Project.SetManualReportConfiguration(new ScopeReportingConfiguration { Name = name });
                 Console.WriteLine("report configuration: " + host.Project.GetManualReportConfiguration()?.Name + ", configurations: " + host.Project.SubMember.OfType<ManualReportConfiguration>().Count());

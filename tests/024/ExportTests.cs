@@ -18,9 +18,14 @@ namespace Tests.ScopeRecord
             File.Delete(path);
             using (var host = new ApiHost("10.1.1.3.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.nCount:INT16" }))
             {
-                ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.nCount:INT16=5,6,7" });
+                Assert.NotNull(ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.nCount:INT16=5,6,7" }));
                 var config = new ExportConfiguration { Format_Properties = new CSVProperties(), FilePath = path, IncludeAllChannels = true, Silent = true };
                 Assert.True(host.Project.Export(config));
+                // DAT needs a licence level that is refused; its exporter runs behind the check
+                var dat = new ExportConfiguration { Format_Properties = new DATProperties(), FilePath = Path.ChangeExtension(path, ".dat"), IncludeAllChannels = true, Silent = true };
+                Assert.NotNull(ApiSteps.Refusal(host.Project, () => host.Project.Export(dat)));
+                Assert.True(ApiSteps.Export(host.Project, dat));
+                Assert.StartsWith("DIAEXTENDED", File.ReadAllText(dat.FilePath));
             }
             var rows = File.ReadAllLines(path).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')).ToList();
             Assert.True(rows.Count > 30);

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.ScopeRecord
 {
-    /// <summary>The feature gate of the scope view host with every licence refused by the stand-in.</summary>
+    /// <summary>The feature gate of a .NET host with every licence refused by the stand-in.</summary>
     [Collection("Scope client")]
     public class LicenseTests
     {
@@ -18,8 +18,9 @@ namespace Tests.ScopeRecord
                 Assert.True(ScopeProjectBase.TryValidateFeature(Features.ExportADS));
                 Assert.False(ScopeProjectBase.TryValidateFeature(Features.ExportDiadem));
                 Assert.Throws<InvalidProductLevelException>(() => ScopeProjectBase.ValidateFeature(Features.Reporting));
+                Assert.Throws<InvalidProductLevelException>(() => ScopeProjectBase.ValidateFeature(Features.ControlIntegration));
                 host.Project.AnalyticsEngineConfig = "analytics";
-                host.Project.StartRecord();
+                Assert.NotNull(ApiSteps.StartRecordBehindCheck(host.Project));
                 Assert.Equal("2.5", host.Project.WriteAnalyticsParameter("MAIN.fGain", "2.5"));
                 host.Project.StopRecord();
                 Assert.Equal("2.5", host.Server.AnalyticsParameters["MAIN.fGain"]);

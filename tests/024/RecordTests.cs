@@ -19,7 +19,9 @@ namespace Tests.ScopeRecord
                 var errors = new List<string>();
                 host.Project.ProjectStateChanged += (s, e) => states.Add(host.Project.ScopeState);
                 host.Project.ProjectMessage += (s, e) => { if (e.Type == TwinCAT.Measurement.ProjectBase.MessageEventArgs.MessageType.Error) errors.Add(e.Message); };
-                host.Project.StartRecord();
+                // refused at the licence check (a .NET integration); the steps behind it record
+                Assert.NotNull(ApiSteps.Refusal(host.Project, host.Project.StartRecord));
+                ApiSteps.StartRecord(host.Project);
                 host.Write("MAIN.fLevel", 2.5);
                 Thread.Sleep(200);
                 host.Project.StopRecord();
@@ -43,7 +45,7 @@ namespace Tests.ScopeRecord
                 host.Project.ProjectMessage += (s, e) => { if (e.Type == TwinCAT.Measurement.ProjectBase.MessageEventArgs.MessageType.Error) errors.Add(e.Message); };
                 if (change)
                     host.Project.ChangeAmsNetID(new TwinCAT.Ads.AmsNetId("10.1.1.8.1.1"));
-                host.Project.StartRecord();
+                ApiSteps.StartRecordBehindCheck(host.Project);
                 Thread.Sleep(100);
                 host.Project.StopRecord();
                 Assert.Equal(change, errors.Count == 0);

@@ -16,6 +16,7 @@ namespace Tests.ScopeRecord
         {
             using (var host = new ApiHost("10.1.1.5.1.1", new[] { "MAIN.fLevel:REAL64" }))
             {
+                Assert.False(TwinCAT.Measurement.Scope.API.Model.ScopeProjectBase.TryValidateFeature(TwinCAT.Measurement.Scope.API.Features.Reporting));
                 host.Project.SetManualReportConfiguration(new ScopeReportingConfiguration { Name = "first" });
                 host.Project.SetManualReportConfiguration(new ScopeReportingConfiguration { Name = "second" });
                 Assert.Equal("second", host.Project.GetManualReportConfiguration().Name);

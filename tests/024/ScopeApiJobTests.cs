@@ -17,6 +17,7 @@ using static Tests.ScopeCommunications.ScopeCommunicationsJobTests;
 
 namespace Tests.ScopeApi
 {
+    [Collection("Scope client")]
     public class ScopeApiJobTests
     {
         internal static string TempDir()

@@ -23,7 +23,7 @@ namespace Tests.ScopeRecord
                 var set = new ChannelTriggerSet { Threshold = 5 };
                 group.AddMember(set);
                 set.ConnectedAcquisitionInterpreter = host.Chart.SubMember.OfType<AxisGroup>().First().SubMember.OfType<Channel>().First().SubMember.OfType<AcquisitionInterpreter>().First();
-                ApiExportVerb.Record(host, 200, new[] { "MAIN.fLevel:REAL64=1,2,8,9,10,11" });
+                Assert.NotNull(ApiExportVerb.Record(host, 200, new[] { "MAIN.fLevel:REAL64=1,2,8,9,10,11" }));
                 Assert.Equal(ScopeViewState.ServerTriggerStop, host.Project.ScopeState);
                 Assert.Single(group.GetTriggerReleaseInfos());
                 Assert.True(host.Project.EndRecordTime - host.Project.StartRecordTime < 10000000);
