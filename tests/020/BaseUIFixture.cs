@@ -17,8 +17,8 @@ namespace Tests.BaseUI
         }
     }
 
-    /// <summary>The splash screen and the plug-ins are process-wide, so these tests run one after another.</summary>
-    [CollectionDefinition("BaseUI")]
+    /// <summary>The splash screen, the plug-ins and the application info are process-wide, so these tests run one after another and apart from the others.</summary>
+    [CollectionDefinition("BaseUI", DisableParallelization = true)]
     public class BaseUICollection : ICollectionFixture<BaseUIFixture>
     {
     }
