@@ -8,7 +8,7 @@ namespace TwinCAT.Measurement.Scope.Control
     using TwinCAT.Measurement.Scope;
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Scope2.Tools;
-    using TwinCAT.Scope2.Communications;
+    using ButtonsEnabled = TwinCAT.Scope2.Communications.ButtonsEnabled;
 
     /// <summary>
     /// Class TimeConverter.
