@@ -146,13 +146,13 @@ namespace TwinCAT.Measurement.Scope.Control
 
         /// <summary>
         /// A job can be cancelled only with a token source that is not cancelled yet and a state
-        /// before SuccessFinished, which relies on the enum order of ExportState.
+        /// before Finished, which relies on the enum order of ExportState.
         /// </summary>
         private void UpdateCanCancel()
         {
             if (Model?.CancelTokenSource != null)
             {
-                CanBeCanceled = !Model.CancelTokenSource.IsCancellationRequested && Model.State < TcAnalytics.ExportState.SuccessFinished;
+                CanBeCanceled = !Model.CancelTokenSource.IsCancellationRequested && Model.State < TcAnalytics.ExportState.Finished;
             }
             else
             {
@@ -190,14 +190,14 @@ namespace TwinCAT.Measurement.Scope.Control
 
         /// <summary>
         /// Only one error line exists, found by its description; it is added or updated while the
-        /// state is Failed and removed for any other state.
+        /// state is Error and removed for any other state.
         /// </summary>
         private void UpdateErrorInfo()
         {
             if (Model != null)
             {
                 TextInfoElementVM? errorInfo = InfoElements.OfType<TextInfoElementVM>().FirstOrDefault(x => x.Description == _errorInfoDescription);
-                if (Model.State == TcAnalytics.ExportState.Failed)
+                if (Model.State == TcAnalytics.ExportState.Error)
                 {
                     if (errorInfo == null)
                     {
