@@ -272,10 +272,14 @@ namespace TwinCAT.Measurement.ProjectBase
             set { isFileBased = value; }
         }
 
+        /// <summary>
+        /// The file of the member; a member that is not kept in a file of its own gives the file
+        /// of its parent in the project (the project file), against which its data paths resolve.
+        /// </summary>
         [ReadOnly(true), XmlIgnore]
         public string FilePath
         {
-            get { return filePath; }
+            get { return filePath.Length == 0 && !IsFileBased ? ParentInProject()?.FilePath ?? filePath : filePath; }
             set
             {
                 if (filePath != (value ?? string.Empty))
@@ -288,7 +292,7 @@ namespace TwinCAT.Measurement.ProjectBase
         }
 
         [Browsable(false), XmlIgnore]
-        public string FileName => string.IsNullOrEmpty(FilePath) ? Name + Suffix : System.IO.Path.GetFileName(FilePath);
+        public string FileName => string.IsNullOrEmpty(filePath) ? Name + Suffix : System.IO.Path.GetFileName(filePath);
 
         /// <summary>
         /// Title with the characters that a file name cannot hold replaced by '_'.

@@ -1,6 +1,6 @@
 // Stand-in for the writer of the IoT communication library's analytics files
 // (TwinCAT.IoT.Communication.File: TcIoTFileWriter, TcIoTFileDataWriter). A folder holds the
-// symbol layout (Layout.xml, see TcIoTSymbolStream) and the data files written with it (see
+// symbol layout (Analytics.tas, as XML; see TcIoTSymbolStream) and the data files written with it (see
 // TcIoTBinaryStream for their layout); with appendLayoutFolder each layout gets its own sub-folder
 // named after its hash.
 using System;
@@ -11,7 +11,7 @@ namespace TwinCAT.IoT.Communication.File
 {
     public class TcIoTFileWriter : IDisposable
     {
-        internal const string LayoutFileName = "Layout.xml";
+        internal const string LayoutFileName = "Analytics.tas";
 
         private readonly TcIoTSymbolStream symbols;
 
