@@ -18,6 +18,7 @@ using System.Collections.Generic;
 
         public ScopeAxisAdapter(ScopeProjectPanel scopeProjectPanel, AxisGroup axisGroup)
         {
+            this.scopeProjectPanel = scopeProjectPanel;
             this.axisGroup = axisGroup;
         }
 

@@ -43,20 +43,20 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
             {
                 try
                 {
-                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Init)
-                        return TcDM2ScopeViewState.Init;
-                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Idle)
-                        return TcDM2ScopeViewState.Idle;
-                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Preparing)
-                        return TcDM2ScopeViewState.Preparing;
+                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Config)
+                        return TcDM2ScopeViewState.Config;
+                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Connected)
+                        return TcDM2ScopeViewState.Connected;
+                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Record)
+                        return TcDM2ScopeViewState.Record;
                     if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Running)
                         return TcDM2ScopeViewState.Running;
-                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Stopped)
-                        return TcDM2ScopeViewState.Stopped;
+                    if (scopeProjectPanel.ScopeProject.ScopeState == ScopeViewState.Reply)
+                        return TcDM2ScopeViewState.Reply;
                 }
                 catch
                 { }
-                return TcDM2ScopeViewState.NotAvailable;
+                return TcDM2ScopeViewState.Unknown;
             }
         }
 
@@ -127,7 +127,7 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                 this.StopRecord();
                 // Disconnect is skipped in Init, the state in which StartRecord still has to
                 // connect.
-                if (this.scopeProjectPanel.ScopeProject.ScopeState != ScopeViewState.Init)
+                if (this.scopeProjectPanel.ScopeProject.ScopeState != ScopeViewState.Config)
                     this.scopeProjectPanel.ScopeProject.Disconnect();
 
                 var chartMembers = this.scopeProjectPanel.ScopeProject.SubMember
@@ -198,12 +198,12 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                                     .OfType<ValueAxis>().First();
 
                                 va.Title = dmAxisWrapper.Name;
-                                va.ScalingMode = ScaleModes.Auto;
+                                va.ScalingMode = ScaleModes.AutoGrowNShrink;
 
                                 AxisStyle axisStyle = va.SubMember
                                     .OfType<AxisStyle>().First();
 
-                                axisStyle.ShowName = UseTitleFrom.Title;
+                                axisStyle.ShowName = UseTitleFrom.True;
                                 axisStyle.DisplayColor = Color.FromArgb(dmAxisWrapper.ColorValue);
                             }
 
@@ -255,7 +255,7 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                                 // name is kept only as a label.
                                 aac.SymbolBased = false;
                                 aac.SymbolName = dmChannelWrapper.SymbolName;
-                                aac.DataType = dmChannelWrapper.DataType;
+                                aac.DataType = (Scope2DataType)dmChannelWrapper.DataType;
                                 aac.VariableSize = dmChannelWrapper.VariableSize;
 
                                 channel.SubMember
@@ -290,18 +290,18 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
             {
                 // A stopped recording must be disconnected before a new one can start; without
                 // this step the Init branch below would not run.
-                if (this.scopeProjectPanel?.ScopeProject?.ScopeState == ScopeViewState.Stopped)
+                if (this.scopeProjectPanel?.ScopeProject?.ScopeState == ScopeViewState.Reply)
                 {
                     scopeProjectPanel.ScopeProject.Disconnect(false);
                 }
                 // The three checks run in order and each reads the state again, so a project that
                 // moves from Init to Idle during StartRecord also gets its charts started in the
                 // same call.
-                if (this.scopeProjectPanel?.ScopeProject?.ScopeState == ScopeViewState.Init)
+                if (this.scopeProjectPanel?.ScopeProject?.ScopeState == ScopeViewState.Config)
                 {
                     scopeProjectPanel.ScopeProject.StartRecord();
                 }
-                if (this.scopeProjectPanel?.ScopeProject?.ScopeState == ScopeViewState.Idle)
+                if (this.scopeProjectPanel?.ScopeProject?.ScopeState == ScopeViewState.Connected)
                 {
                     scopeProjectPanel.ScopeProject.StartAllCharts(true);
                 }
