@@ -377,7 +377,7 @@ namespace TwinCAT.Measurement.ProjectBase
         protected override void OnNamespaceChanged()
         {
             base.OnNamespaceChanged();
-            foreach (var sub in subMember)
+            foreach (var sub in subMember.Concat(GetAdditionalSubMember()).ToArray())
                 sub.Namespace = Namespace;
         }
 
@@ -503,13 +503,34 @@ namespace TwinCAT.Measurement.ProjectBase
 
         public void Move(MeasurementMemberContainerBase SourceParent, MeasurementMemberBase Element, int SortPriority = -1)
         {
-            Grouped("Move " + Element.Title, () => _Move(SourceParent, Element, SortPriority));
+            Grouped("Move " + Element.Title, () => Moving(Element, () => _Move(SourceParent, Element, SortPriority)));
         }
 
         protected virtual void _Move(List<Tuple<MeasurementMemberContainerBase, MeasurementMemberBase>> Pairs, bool UseOneParent = false, int SortPriority = -1)
         {
             foreach (var pair in Pairs)
-                _Move(pair.Item1, pair.Item2, SortPriority >= 0 ? SortPriority++ : -1);
+            {
+                int priority = SortPriority >= 0 ? SortPriority++ : -1;
+                Moving(pair.Item2, () => _Move(pair.Item1, pair.Item2, priority));
+            }
+        }
+
+        /// <summary>
+        /// Runs a move of the element with it (and the members below it) marked as moving.
+        /// </summary>
+        private static void Moving(MeasurementMemberBase Element, Action move)
+        {
+            bool moving = Element.IsMoving;
+            Element.StartMoving();
+            try
+            {
+                move();
+            }
+            finally
+            {
+                if (!moving)
+                    Element.StopMoving();
+            }
         }
 
         protected virtual void _Move(MeasurementMemberContainerBase SourceParent, MeasurementMemberBase Element, int SortPriorty = -1)
@@ -603,9 +624,18 @@ namespace TwinCAT.Measurement.ProjectBase
                     continue;
                 }
                 var member = (MeasurementMemberBase)Activator.CreateInstance(type, true);
-                // The member reads itself in this container's project, so its messages reach it.
-                member.Namespace = Namespace;
-                member.ReadXml(reader);
+                // The member reads itself outside any project (namespace "Empty") and joins this
+                // container's project when it is added; its messages meanwhile pass through here.
+                EventHandler<MessageEventArgs> forward = (o, e) => RaiseMessage(e.Message, e.Type);
+                member.MessageEvent += forward;
+                try
+                {
+                    member.ReadXml(reader);
+                }
+                finally
+                {
+                    member.MessageEvent -= forward;
+                }
                 AddMember(member);
             }
             if (reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth)
