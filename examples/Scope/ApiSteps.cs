@@ -18,7 +18,7 @@ namespace Examples.Scope
     {
         private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-        private static object Call(Type type, object target, string name, params object[] args)
+        internal static object Call(Type type, object target, string name, params object[] args)
         {
             try
             {

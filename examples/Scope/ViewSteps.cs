@@ -28,17 +28,7 @@ namespace Examples.Scope
         public static IEnumerable<ScopeViewControlChannel> Channels(ScopeViewControl control) =>
             (IEnumerable<ScopeViewControlChannel>)typeof(ScopeViewControl).GetProperty("Channels", Any).GetValue(control);
 
-        private static object Call(object target, string name, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(name, Any, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
-        }
+        private static object Call(object target, string name, params object[] args) => ApiSteps.Call(target.GetType(), target, name, args);
 
         /// <summary>Operating.StartRecord past its check: connect the client and start recording.</summary>
         public static void StartRecord(ScopeViewControl control)
