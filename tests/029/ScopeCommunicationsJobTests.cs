@@ -166,12 +166,14 @@ namespace Tests.ScopeCommunications
             var now = DateTime.Now;
             foreach (int days in new[] { 5, 4, 3, 2, 0 })
                 File.WriteAllText(Path.Combine(dir, "rec" + days + ".svdx"), "");
-            using (var autoDelete = new AutoDelete { Capacity = 4, OlderThan = 60 * 60 * 60, AutoDeleteMode = AutoDeleteMode.CapacityOrOlderThan })
+            using (var autoDelete = new AutoDelete { Capacity = 4, AutoDeleteMode = AutoDeleteMode.CapacityOrOlderThan })
             {
                 foreach (int days in new[] { 5, 4, 3, 2, 0 })
                     autoDelete.AddFiles(now.AddDays(-days), Path.Combine(dir, "rec" + days + ".svdx"));
                 Assert.False(File.Exists(Path.Combine(dir, "rec5.svdx")));
-                for (int i = 0; i < 100 && Directory.GetFiles(dir).Length > 2; i++)
+                // The age timer starts only now, so it does not race the adds above.
+                autoDelete.OlderThan = 60 * 60 * 60;
+                for (int i = 0; i < 300 && Directory.GetFiles(dir).Length > 2; i++)
                     Thread.Sleep(100);
             }
             Assert.Equal(new[] { "rec0.svdx", "rec2.svdx" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
