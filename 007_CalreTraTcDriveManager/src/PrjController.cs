@@ -283,15 +283,15 @@ namespace CalreTra.TcDriveManager
                 // Enabled masters come first, with higher TreeItemId first; disabled masters
                 // follow, with lower id first. A pair where either id is missing counts as equal.
                 etherCATMasters.Sort(delegate (TcSmTreeItem x, TcSmTreeItem y) {
-                    if (x.Disabled == DISABLED_STATE.SMDT_DISABLED_OFF) {
-                        if (y.Disabled != DISABLED_STATE.SMDT_DISABLED_OFF)
+                    if (x.Disabled == DISABLED_STATE.SMDS_NOT_DISABLED) {
+                        if (y.Disabled != DISABLED_STATE.SMDS_NOT_DISABLED)
                             return -1;
                         else
                             return (x.TreeItemId == null || y.TreeItemId == null) ? 0 : y.TreeItemId.Value.CompareTo(x.TreeItemId.Value);
                     }
                     else
                     {
-                        if (y.Disabled == DISABLED_STATE.SMDT_DISABLED_OFF)
+                        if (y.Disabled == DISABLED_STATE.SMDS_NOT_DISABLED)
                             return 1;
                         else {
                             return (x.TreeItemId == null || y.TreeItemId == null) ? 0 : x.TreeItemId.Value.CompareTo(y.TreeItemId.Value);
@@ -308,7 +308,7 @@ namespace CalreTra.TcDriveManager
                     StringBuilder prefix = new StringBuilder();
                     prefix.Append(etherMasterItem.Name);
 
-                    if (etherMasterItem.Disabled != DISABLED_STATE.SMDT_DISABLED_OFF)
+                    if (etherMasterItem.Disabled != DISABLED_STATE.SMDS_NOT_DISABLED)
                         prefix.Append(" [Disabled]");
 
                     if (curSelEtherCATMaster != null && curSelEtherCATMaster.PathName == etherMasterItem.PathName)
@@ -415,6 +415,7 @@ namespace CalreTra.TcDriveManager
             try
             {
                 bool? dlgRet = false;
+#if SCAN_RESULT_VIEW
                 var scanResultVM = new ScanDeviceResultConfigViewModel();
                 var task = scanResultVM.Init(targetDrvLogic, targetDrvRef);
                 // Awaits the view model's initialisation on the UI dispatcher before the window is
@@ -436,13 +437,18 @@ namespace CalreTra.TcDriveManager
                     win.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                     // Owned by the native main window through interop, since a WPF Owner property
                     // cannot point to a Win32 handle.
-                    IntPtr windowHandle = new IntPtr(dte.MainWindow.HWnd);
+                    IntPtr windowHandle = (IntPtr)dte.MainWindow.HWnd;
                     new System.Windows.Interop.WindowInteropHelper(win).Owner = windowHandle;
                     scanResultVM.SelfAsDialog = win;    // both side reference before show modal
                     dlgRet = win.ShowDialog();
                 }
                 else
                     dlgRet = true;
+#else
+                // The scan result view of 009 is not built yet: no decision.
+                reporter?.OutputMessage(dialogTitle + " The first settings after the search need the scan result view.");
+                dlgRet = null;
+#endif
 
                 return dlgRet;
             } catch(Exception ex)
