@@ -129,6 +129,7 @@ namespace CalreTra.TcDriveManager
         {
             // Ask for IVsSolution in Package.ServiceProvider
             _solution = GetService(typeof(SVsSolution)) as IVsSolution;
+            LoadSolutionCompleted += (sender, e) => ResetDM2Jumper();
             if (_solution != null)
             {
                 _solutionEventsHandler = new SolutionEventsHandler(this);

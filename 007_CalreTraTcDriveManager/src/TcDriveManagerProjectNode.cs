@@ -39,9 +39,9 @@ namespace CalreTra.TcDriveManager
 
         public override bool CanFileNodesHaveChilds => true;
 
-        public DriveLogic DriveLogic => driveLogic ?? (driveLogic = new DriveLogic(Solution, ProjectFolder, reporter));
+        public DriveLogic DriveLogic => driveLogic ?? (driveLogic = new DriveLogic(Solution ?? (Solution = new TcDM2DTEAdapter(Site?.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE, package as TcDriveManagerPackage)), ProjectFolder, reporter));
 
-        /// <summary>The solution the drive logic reaches the linked automation projects through.</summary>
+        /// <summary>The solution the drive logic reaches the linked automation projects through (the package's DTE adapter unless set).</summary>
         public ITcDM2Solution Solution { get; set; }
 
         /// <summary>The TwinCAT 2 project file the drive project is linked to (project property Tc2ProjectPath).</summary>
@@ -85,13 +85,35 @@ namespace CalreTra.TcDriveManager
             return node as ITcDMTreeItem;
         }
 
-        /// <summary>Searches drives under the EtherCAT master of the linked automation project; the error code as number.</summary>
+        /// <summary>
+        /// Searches drives under the EtherCAT master (by its index) of the solution's TwinCAT project (the default
+        /// one of the options), without asking: a new project or master gives the drives found, the same master the
+        /// drives of the compare step (what the search finds now). The drive files are saved and become the drive
+        /// nodes. Returns the error code as number.
+        /// </summary>
         public long SearchDrives(int ethercatMasterId)
         {
-            if (DriveLogic == null) return (long)DMErrorCode.SearchDrives_DriveLogicIsNull;
-            if (ethercatMasterId == 0 && DefaultEtherCATMasterId == 0) return (long)DMErrorCode.SearchDrives_NoEtherCATMasterIsAssigned;
-            reporter.OutputError("Searching drives needs the project controller and its scan dialogs.", "SearchDrives");
-            return (long)DMErrorCode.SearchDrives_Failed;
+            var controller = new PrjController(Site?.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE, package as TcDriveManagerPackage);
+            var tcPaths = DriveLogic.GetTcPathsInSolution();
+            string tcPath = tcPaths != null && DefaultTwinCATProjetId < tcPaths.Count ? tcPaths[DefaultTwinCATProjetId] : null;
+            DriveLogic found = controller.GetCompleteNewDriveLogic(DriveLogic, tcPath, ethercatMasterId, true, false, true, out _, out DMErrorCode error);
+            var drives = found?.DMProj.DriveRefs;
+            if (found == null && error == DMErrorCode.NoError)
+            {
+                var changes = controller.GetDefaultChanges(DriveLogic, tcPath, true);
+                if (changes == null) return (long)DMErrorCode.SearchDrives_NoChangIsFound;
+                reporter.OutputMessage(CalreTra.TcDriveManagerUI.ViewModels.ScanDeviceDrivesCompareViewModel.GetDifferenceReport(changes), "SearchDrives");
+                drives = changes.Where(c => c.NewDrvRefType != null).Select(c => c.NewDrvRefType).ToList();
+            }
+            if (drives == null) return (long)error;
+            foreach (var node in Children(this).OfType<DriveFileNode>().ToList()) node.Remove(false);
+            DriveLogic.DMProj.DriveRefs.Clear();
+            DriveLogic.DMProj.DriveRefs.AddRange(drives);
+            controller.ShowFirstSettingsAfterScan(DriveLogic, true);
+            DriveLogic.SaveProject(false);
+            foreach (var drive in drives)
+                AddItemNode(new ProjectElement(this, DMUtil.GetRelativePath(drive.FileName, ProjectFolder), "Content"));
+            return (long)DMErrorCode.NoError;
         }
 
         /// <summary>The automation objects of the drive nodes.</summary>

@@ -152,7 +152,7 @@ namespace Microsoft.VisualStudio.Project
             foreach (var sink in sinks.Values.ToList()) raise(sink);
         }
 
-        private void AddItemNode(ProjectElement element)
+        protected void AddItemNode(ProjectElement element)
         {
             string include = element.Include.Replace('/', '\\');
             switch (element.ItemName)
