@@ -15,6 +15,7 @@ namespace CalreTra.TcDriveManager
             projectNode = root;
             Drive = root.DriveLogic.LoadTcDMDrive(Url);
             DrvRef = root.DriveLogic.LookupDriveRef(Url);
+            if (DrvRef == null && Drive != null) root.DriveLogic.DMProj.DriveRefs.Add(DrvRef = new DriveRefType { FileName = Url });
             if (DrvRef != null && DrvRef.Data == null) DrvRef.Data = Drive;
             if (Drive?.Inverter?.Channels != null)
                 foreach (DMInverterChannelType chn in Drive.Inverter.Channels)

@@ -50,7 +50,7 @@ namespace CalreTra.TcDriveManager
         /// <summary>The TwinCAT 3 project (.tsproj) of the solution, the first one when there are several.</summary>
         public EnvDTE.Project GetCurrentTC3Project()
         {
-            var dte = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
+            var dte = Site?.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
             if (dte?.Solution?.Projects == null) return null;
             foreach (EnvDTE.Project project in dte.Solution.Projects)
                 if (project.FullName != null && project.FullName.EndsWith(".tsproj", StringComparison.OrdinalIgnoreCase)) return project;

@@ -36,10 +36,7 @@ namespace Examples.DriveManager
             shell.OpenSolution();
             if (args.Length > 0)
             {
-                var factory = shell.ProjectTypes[typeof(TcDriveManagerProjectFactory).GUID];
-                Guid iid = typeof(IVsHierarchy).GUID;
-                Marshal.ThrowExceptionForHR(factory.CreateProject(args[0], null, null, 0, ref iid, out IntPtr unknown, out _));
-                var project = (TcDriveManagerProjectNode)Marshal.GetObjectForIUnknown(unknown);
+                var project = Open(shell, args[0]);
                 Console.WriteLine("project " + project.Caption + " sited " + (project.Site == shell));
                 for (HierarchyNode node = project.FirstChild; node != null; node = node.NextSibling) Console.WriteLine("  " + node.Caption);
             }
@@ -53,6 +50,14 @@ namespace Examples.DriveManager
             foreach (var type in shell.ServiceTypes) ((IServiceContainer)package).AddService(type, shell);
             typeof(TcDriveManagerPackage).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(package, null);
             return package;
+        }
+
+        /// <summary>The project opened by the project factory that the package registered.</summary>
+        public static TcDriveManagerProjectNode Open(VsShell shell, string file)
+        {
+            Guid iid = typeof(IVsHierarchy).GUID;
+            Marshal.ThrowExceptionForHR(shell.ProjectTypes[typeof(TcDriveManagerProjectFactory).GUID].CreateProject(file, null, null, 0, ref iid, out IntPtr unknown, out _));
+            return (TcDriveManagerProjectNode)Marshal.GetObjectForIUnknown(unknown);
         }
     }
 }

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using CalreTra.TcDriveManager;
+using Microsoft.VisualStudio.Project;
+using TwinCAT.DriveManager2.Automation;
+
+namespace Examples.DriveManager
+{
+    /// <summary>
+    /// Searches the drives of a drive manager project as a script does through the project's automation object
+    /// (SearchDrives, GetErrorMessage, LookupDMTreeItem, the drive enumeration). The project and the TwinCAT
+    /// project it links are copied to the out folder first; the solution holds the TwinCAT project.
+    /// </summary>
+    public class Dm2SearchVerb : IVerb
+    {
+        public string Name => "dm2search";
+        public string Usage => "<project.tcdmproj> <linked.tsproj> <out dir> [EtherCAT master index] [item path]";
+
+        public int Run(string[] args)
+        {
+            var project = Open(args[0], args[1], args[2], new Dm2Host());
+            var automation = (ITcDriveManagerProj2)project.GetAutomationObject();
+            long result = automation.SearchDrives(args.Length > 3 ? int.Parse(args[3]) : 0);
+            Console.WriteLine("SearchDrives " + result + ": " + automation.GetErrorMessage(result));
+            foreach (EnvDTE.ProjectItem item in automation)
+                Console.WriteLine("drive " + ((ITcDMTreeItem)item.Object).GetPathName() + " " + ((ITcDMTreeItem)item.Object).GetTcDMTreeItemType());
+            for (HierarchyNode node = project.FirstChild; node != null; node = node.NextSibling) Console.WriteLine("node " + node.Caption + " " + node.Url);
+            if (args.Length > 4) Console.WriteLine("lookup " + automation.LookupDMTreeItem(args[4])?.GetPathName());
+            return 0;
+        }
+
+        /// <summary>The project and its linked TwinCAT project copied to the folder, opened with the solution holding the latter.</summary>
+        public static TcDriveManagerProjectNode Open(string tcdmproj, string tsproj, string outDir, Dm2Host host)
+        {
+            Catalogue.Use(true);
+            Directory.CreateDirectory(outDir);
+            string dir = Path.GetDirectoryName(Path.GetFullPath(tcdmproj));
+            foreach (var file in Directory.GetFiles(dir, "*.tcdmdrv")) File.Copy(file, Path.Combine(outDir, Path.GetFileName(file)), true);
+            File.Copy(tcdmproj, Path.Combine(outDir, Path.GetFileName(tcdmproj)), true);
+            File.Copy(tsproj, Path.Combine(outDir, Path.GetFileName(tsproj)), true);
+            host.GetTcPrjSysMan14Object(Path.GetFullPath(Path.Combine(outDir, Path.GetFileName(tsproj))));
+            var project = new TcDriveManagerProjectNode(null) { Solution = host };
+            Guid iid = Guid.Empty;
+            project.Load(Path.Combine(outDir, Path.GetFileName(tcdmproj)), null, null, 0, ref iid, out _);
+            return project;
+        }
+    }
+}
