@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Tests.DriveProject
 {
-    /// <summary>A drive manager project opened as the project factory opens it.</summary>
+    /// <summary>A drive manager project opened as the project factory opens it (the drive files are opened one reader at a time).</summary>
+    [Collection("Drive manager project files")]
     public class DriveProjectTests
     {
         [Fact]

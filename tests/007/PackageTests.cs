@@ -1,0 +1,115 @@
+using System;
+using System.ComponentModel.Design;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.InteropServices;
+using CalreTra.TcDriveManager;
+using Examples.DriveManager;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Project;
+using TwinCAT.DriveManager2.Automation;
+using Xunit;
+
+namespace Tests.DriveProject
+{
+    /// <summary>The drive manager package loaded by a shell as Visual Studio loads it, and what it registers.</summary>
+    [Collection("Drive manager project files")]
+    public class PackageTests
+    {
+        private static readonly string ProjectFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", "drives.tcdmproj");
+
+        [Fact]
+        public void InitializeRegistersTheFactoriesCommandsOutputPaneAndSolutionEvents()
+        {
+            var shell = new VsShell();
+            var package = Dm2PackageVerb.Load(shell);
+
+            Assert.IsType<TcDriveManagerProjectFactory>(shell.ProjectTypes[typeof(TcDriveManagerProjectFactory).GUID]);
+            Assert.IsType<EditorFactory>(shell.Editors[typeof(EditorFactory).GUID]);
+            Assert.Equal("TwinCAT Drive Manager 2", Assert.Single(shell.Panes).Value.Name);
+            var commands = (IMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
+            Assert.NotNull(commands.FindCommand(new CommandID(Dm2PackageVerb.CommandSet, 256)));
+            Assert.IsAssignableFrom<Microsoft.VisualStudio.Shell.OleMenuCommand>(commands.FindCommand(new CommandID(Dm2PackageVerb.CommandSet, 5376)));
+            bool loaded = false;
+            package.LoadSolutionCompleted += (s, e) => loaded = true;
+            shell.OpenSolution();
+            Assert.True(loaded);
+
+            var project = Dm2PackageVerb.Open(shell, ProjectFile);
+            Assert.Same(shell, project.Site);
+            Assert.Equal("Drive 1 (AX8206)", project.FirstChild.Caption);
+        }
+
+        [Fact]
+        public void TheScriptingObjectLooksUpAndEnumeratesTheDrivesAndNamesErrors()
+        {
+            var shell = new VsShell();
+            Dm2PackageVerb.Load(shell);
+            var automation = (ITcDriveManagerProj2)Dm2PackageVerb.Open(shell, ProjectFile).GetAutomationObject();
+
+            var channel = automation.LookupDMTreeItem("drive 1 (ax8206)^Channel A");
+            Assert.Equal(TcDMTreeItemType.TCDMTITDRIVEINVERTCHANNEL, channel.GetTcDMTreeItemType());
+            Assert.Null(automation.LookupDMTreeItem("Drive 1 (AX8206)^Channel B"));
+            var drives = automation.Cast<EnvDTE.ProjectItem>().Select(i => (ITcDMTreeItem)i.Object).ToList();
+            Assert.Equal(TcDMTreeItemType.TCDMTITCOMBINEDAXISDRIVE, drives[0].GetTcDMTreeItemType());
+            Assert.Equal(TcDMTreeItemType.TCDMTITUNKNOWN, drives[1].GetTcDMTreeItemType());
+            Assert.Equal("TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)", drives[0].GetPathName());
+            Assert.Equal("No supported drives are found in the selected EtherCAT master in the TwinCAT project.", automation.GetErrorMessage(84));
+        }
+
+        [Fact]
+        public void TheEditorFactoryMakesTheDocumentDataOfTheNodeAndWantsAnOpenFileRequest()
+        {
+            var shell = new VsShell();
+            Dm2PackageVerb.Load(shell);
+            var project = Dm2PackageVerb.Open(shell, ProjectFile);
+            var channel = (InverterChannelNode)project.LookupDMTreeItem("Drive 1 (AX8206)^Channel A");
+            var factory = (EditorFactory)shell.Editors[typeof(EditorFactory).GUID];
+
+            Assert.Equal(VSConstants.E_INVALIDARG, factory.CreateEditorInstance(0, channel.Url, null, project, channel.ID, IntPtr.Zero, out _, out _, out _, out _, out _));
+            Assert.Equal(VSConstants.S_OK, factory.CreateEditorInstance(VSConstants.CEF_OPENFILE, channel.Url, null, project, channel.ID, IntPtr.Zero, out _, out IntPtr docData, out _, out _, out _));
+            var data = (DriveDocumentData)Marshal.GetObjectForIUnknown(docData);
+            Assert.Same(project.DriveLogic, data.DrvLogic);
+            Assert.Same(channel.Channel, data.IDrvTree);
+            Assert.Same(((DriveFileNode)channel.Parent).Drive, data.DrvRef.Data);
+        }
+
+        [Fact]
+        public void ThePropertyPageShowsTheTwinCAT2ProjectOnlyWhenItsFileExists()
+        {
+            var shell = new VsShell();
+            Dm2PackageVerb.Load(shell);
+            var project = Dm2PackageVerb.Open(shell, ProjectFile);
+            var page = new ProjPropertyPage();
+
+            project.SetProjectProperty("Tc2ProjectPath", Path.Combine(project.ProjectFolder, "missing.tsm"));
+            page.SetObjects(1, new object[] { project.NodeProperties });
+            Assert.Equal(CalreTra.TcDriveManagerLib.TwinCATVersion.Unknown, page.TwinCATVersion);
+            project.SetProjectProperty("Tc2ProjectPath", ProjectFile);
+            page.SetObjects(1, new object[] { project.NodeProperties });
+            Assert.Equal(CalreTra.TcDriveManagerLib.TwinCATVersion.V2x, page.TwinCATVersion);
+            Assert.Equal(ProjectFile, page.TwinCATProjectFile);
+        }
+
+        [Fact]
+        public void IconsArePlacedMergedAndReadBackAndVariantAssembliesResolve()
+        {
+            var small = IconHelper.setIconPosition(SystemIcons.Information, 50, 50, 50);
+            Assert.Equal(0, small.ToBitmap().GetPixel(0, 0).A);
+            Assert.NotEqual(0, small.ToBitmap().GetPixel(12, 12).A);
+            var back = IconHelper.bytesToIcon(IconHelper.iconToBytes(IconHelper.mergeIcons(SystemIcons.Warning, small)));
+            Assert.Equal(16, back.Width);
+
+            string root = Path.Combine(Path.GetTempPath(), "dm2variants-" + Guid.NewGuid().ToString("N"));
+            var name = new AssemblyName("DriveVariantTest") { Version = new Version(2, 1, 0, 7) };
+            string folder = Path.Combine(root, "AssemblyVariants", name.Name, "V2.1.0.7");
+            Directory.CreateDirectory(folder);
+            AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Save, folder).Save(name.Name + ".dll");
+            AssemblyResolverBase.CreateInstance(root);
+            Assert.Equal(Path.Combine(folder, name.Name + ".dll"), Assembly.Load(name.FullName).Location);
+        }
+    }
+}
