@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CalreTra.TcDriveManagerLib;
+using Privalix.TcDriveCommon.Systems;
 using TwinCAT.Ads;
 
 namespace Examples.DriveManager
@@ -24,9 +26,17 @@ namespace Examples.DriveManager
             Master.ObjectGroups.Add(SlaveState);
             Master.ObjectGroups.Add(SlaveIdentity);
             Drive.ObjectGroups.Add(Sdo);
+            Drive.PadObjects = false;
             var info = drive.TcLink.Info;
             Master.Write(SlaveIdentity, (uint)port, new[] { info.VendorId, info.ProductCode, info.RevisionNo, info.SerialNo }.SelectMany(BitConverter.GetBytes).ToArray());
             Master.Write(SlaveState, (uint)port, BitConverter.GetBytes((ushort)2));
+        }
+
+        /// <summary>Gives the drive the objects of its parameter list (CoE items) with their default values, as a new drive holds them.</summary>
+        public void Hold(IEnumerable<ParaData> parameters)
+        {
+            foreach (CoEDataItem item in parameters.OfType<CoEDataItem>().SelectMany(d => d.Items.Count == 0 ? new[] { d } : d.Items.Cast<CoEDataItem>()))
+                Drive.Write(Sdo, (uint)(item.Index << 16 | (item.SubIndex ?? 0)), item.GetBinaryArrFromValue(WhichValue.DefaultValue));
         }
 
         public void Dispose()

@@ -142,6 +142,9 @@ namespace TwinCAT.Ads
         /// bytes: each offset keeps the bytes last written to it; a longer read is padded with zeros.</summary>
         public HashSet<uint> ObjectGroups { get; } = new HashSet<uint>();
 
+        /// <summary>False: a read of an object gives the bytes kept, no more (as a CoE SDO upload gives the object's size).</summary>
+        public bool PadObjects { get; set; } = true;
+
         public ReadOnlySymbolCollection Symbols
         {
             get { lock (sync) return new ReadOnlySymbolCollection(symbols.Cast<ISymbol>().ToList()); }
@@ -214,7 +217,7 @@ namespace TwinCAT.Ads
             if (ObjectGroups.Contains(indexGroup))
             {
                 if (!blocks.TryGetValue(indexOffset, out var value)) return false;
-                data = new byte[length];
+                data = new byte[PadObjects ? length : Math.Min(length, value.Length)];
                 Array.Copy(value, data, Math.Min(length, value.Length));
                 return true;
             }
