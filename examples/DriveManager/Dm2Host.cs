@@ -60,9 +60,9 @@ namespace Examples.DriveManager
         /// A drive manager project in the folder with the drives of the project's (first) EtherCAT
         /// master, as the package makes it when the drive manager is added to a TwinCAT project.
         /// </summary>
-        public DriveLogic OpenProject(string tsproj, string dir)
+        public DriveLogic OpenProject(string tsproj, string dir, Privalix.TcMbxGateway.MbxGatewaySettings gateway = null)
         {
-            var logic = new DriveLogic(this, dir, this);
+            var logic = new DriveLogic(this, dir, this) { MbxGatewaySettings = gateway };
             logic.DMProj.DriveRefs.AddRange(logic.GetDriveRefsFromTwinCATEtherCATMaster(tsproj, logic.GetEtherCATMasters(tsproj).First(), false));
             return logic;
         }

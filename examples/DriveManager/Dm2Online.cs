@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using CalreTra.TcDriveManagerLib;
+using EtherCATMailboxGateway;
+using Privalix.TcMbxGateway;
 using Privalix.TcDriveCommon.Systems;
 using TCatSysManagerLib;
 
@@ -11,6 +13,8 @@ namespace Examples.DriveManager
     /// The first drive of a TwinCAT project taken online as the package does it: the host with the
     /// folder of device descriptions as its EtherCAT cache, TwinCAT started, the devices behind the
     /// drive (system service, EtherCAT master, drive) and the drive's logic with its state read.
+    /// An ENI file (.xml) is opened over the mailbox gateway stand-in instead, its slaves holding
+    /// the objects of a mailbox file.
     /// </summary>
     public sealed class Dm2Online : IDisposable
     {
@@ -18,19 +22,31 @@ namespace Examples.DriveManager
         public readonly DriveLogic Logic;
         public readonly DriveRefType DriveRef;
         public readonly DriveDevices Devices;
+        public readonly GatewayDevice Gateway;
         public readonly TwinCATLogic Tc;
 
-        public Dm2Online(string tsproj, string esiFolder, string outDir)
+        public Dm2Online(string tsproj, string esiFolder, string outDir, string mailboxFile = null)
         {
             Catalogue.Use(true);
             tsproj = Path.GetFullPath(tsproj);
             Host.UseDescriptions(esiFolder, outDir);
-            ((TcSysManagerClass)Host.GetTcPrjSysMan14Object(tsproj)).StartRestartTwinCAT();
-            Logic = Host.OpenProject(tsproj, Path.GetFullPath(outDir));
+            MbxGatewaySettings settings = null;
+            if (mailboxFile != null)
+            {
+                settings = MailboxFile.Settings();
+                settings.ESIFilesFolder = Path.GetFullPath(esiFolder);
+                Gateway = MailboxFile.Start(mailboxFile, settings);
+            }
+            else
+                ((TcSysManagerClass)Host.GetTcPrjSysMan14Object(tsproj)).StartRestartTwinCAT();
+            Logic = Host.OpenProject(tsproj, Path.GetFullPath(outDir), settings);
             DriveRef = Logic.DMProj.DriveRefs[0];
-            Devices = new DriveDevices(DriveRef.Data);
+            if (Gateway == null)
+                Devices = new DriveDevices(DriveRef.Data);
             Tc = Logic.GetTwinCATLogic(DriveRef.Data);
-            Devices.Hold(Tc.GetOfflineParameterlist());
+            Devices?.Hold(Tc.GetOfflineParameterlist());
+            foreach (CoEDataItem item in Gateway == null ? new CoEDataItem[0] : DriveDevices.Items(Tc.GetOfflineParameterlist()))
+                Gateway.SetCoE((ushort)DriveRef.Data.TcLink.Info.PhysAddr, (ushort)item.Index, (byte)(item.SubIndex ?? 0), item.GetBinaryArrFromValue(WhichValue.DefaultValue));
             Tc.UpdateTcSysState(DriveRef.Data).Wait();
         }
 
@@ -39,14 +55,14 @@ namespace Examples.DriveManager
         {
             string[] a = address.Split(':');
             int index = MailboxFile.Number<int>(a[0]), sub = a.Length > 1 ? int.Parse(a[1]) : 0;
-            return Tc.GetOfflineParameterlist().OfType<CoEDataItem>().SelectMany(d => new[] { d }.Concat(d.Items.Cast<CoEDataItem>()))
-                .FirstOrDefault(i => i.Index == index && (i.SubIndex ?? 0) == sub && (a.Length == 1 || i.SubIndex.HasValue));
+            return DriveDevices.Items(Tc.GetOfflineParameterlist()).FirstOrDefault(i => i.Index == index && (i.SubIndex ?? 0) == sub);
         }
 
         public void Dispose()
         {
             Logic.ResetTwinCATLogic(DriveRef.Data);
-            Devices.Dispose();
+            Devices?.Dispose();
+            Gateway?.Dispose();
         }
     }
 }

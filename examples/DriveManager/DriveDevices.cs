@@ -35,9 +35,13 @@ namespace Examples.DriveManager
         /// <summary>Gives the drive the objects of its parameter list (CoE items) with their default values, as a new drive holds them.</summary>
         public void Hold(IEnumerable<ParaData> parameters)
         {
-            foreach (CoEDataItem item in parameters.OfType<CoEDataItem>().SelectMany(d => d.Items.Count == 0 ? new[] { d } : d.Items.Cast<CoEDataItem>()))
+            foreach (CoEDataItem item in Items(parameters))
                 Drive.Write(Sdo, (uint)(item.Index << 16 | (item.SubIndex ?? 0)), item.GetBinaryArrFromValue(WhichValue.DefaultValue));
         }
+
+        /// <summary>The CoE objects without items and the items of the others.</summary>
+        public static IEnumerable<CoEDataItem> Items(IEnumerable<ParaData> parameters) =>
+            parameters.OfType<CoEDataItem>().SelectMany(d => d.Items.Count == 0 ? new[] { d } : d.Items.Cast<CoEDataItem>());
 
         public void Dispose()
         {

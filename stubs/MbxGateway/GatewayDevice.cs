@@ -41,6 +41,12 @@ namespace EtherCATMailboxGateway
             lock (coe) coe[(slave, index, subIndex)] = value;
         }
 
+        /// <summary>The bytes the slave keeps at the CoE index and subindex; null if none.</summary>
+        public byte[] GetCoE(ushort slave, ushort index, byte subIndex)
+        {
+            lock (coe) return coe.TryGetValue((slave, index, subIndex), out var value) ? value : null;
+        }
+
         public void SetSoE(ushort slave, byte driveNo, ushort idn, byte[] value)
         {
             lock (soe) soe[(slave, driveNo, idn)] = value;

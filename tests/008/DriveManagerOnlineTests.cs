@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -77,6 +78,41 @@ namespace Tests.DriveManagerOnline
             var def = System.Xml.Linq.XElement.Parse(solution.Open(project).LookupTreeItem(link.Key).ProduceXml()).Element("NcAxisDef");
             Assert.Equal("CANopen-DS402", (string)def.Element("AxisIoType"));
             Assert.Equal(drive.TcLink.IoItemPathName, (string)def.Element("IoItem").Element("PathName"));
+        }
+            [Fact]
+        public void ParametersDownloadedOverAdsAreUploadedBackAndAStoppedDriveGivesItsAdsError()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2params")))
+            {
+                Assert.True(online.Tc.IsOnline());
+                var kp = online.Find("0x3140:1");
+                var supply = online.Find("0x8000:4");
+                kp.SetDisplayValue(WhichValue.SetValue, "0.05", System.Globalization.CultureInfo.InvariantCulture);
+                supply.SetDisplayValue(WhichValue.SetValue, "3", System.Globalization.CultureInfo.InvariantCulture);
+                online.Tc.DownloadParameters(new List<ParaData> { kp, supply }).Wait();
+                Assert.Equal(BitConverter.GetBytes(0.05f), online.Devices.Drive.Read(DriveDevices.Sdo, 0x31400001, 4));
+                Assert.True(online.Tc.UploadParameters(new List<ParaData> { kp, supply }, null).Result);
+                Assert.Equal(0.05f, kp.ActValue);
+                Assert.Equal(3f, supply.ActValue);
+                Assert.Equal(0L, online.Tc.UploadParameter(online.Find("0x3000:1")).Result);
+                online.Devices.Drive.Dispose();
+                Assert.Equal((long)TwinCAT.Ads.AdsErrorCode.TargetPortNotFound, online.Tc.UploadParameter(kp).Result);
+            }
+        }
+            [Fact]
+        public void TheNameplateWrittenToTheDriveIsReadBackWithItsItems()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2nameplate")))
+            {
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                NAMEPLATE nameplate = online.Tc.LoadNamePlateFromBinFile(Data("nameplate.bin"));
+                Assert.True(online.Tc.WriteNamePlate(channel, online.Tc.GetOfflineParameterlist(), nameplate).Result.IsValid);
+                Assert.Equal(File.ReadAllBytes(Data("nameplate.bin")), online.Devices.Drive.Read(DriveDevices.Sdo, 0x32E40002, 256));
+                NAMEPLATE read = online.Tc.ReadNamePlate(channel).Result;
+                Assert.Equal(nameplate.Items.Select(i => i.GetName() + "=" + i.GetDisplayValue()), read.Items.Select(i => i.GetName() + "=" + i.GetDisplayValue()));
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x32E40001, new byte[2]);
+                Assert.Null(online.Tc.ReadNamePlate(channel).Result);
+            }
         }
     }
 }
