@@ -114,5 +114,27 @@ namespace Tests.DriveManagerOnline
                 Assert.Null(online.Tc.ReadNamePlate(channel).Result);
             }
         }
+            [Fact]
+        public void TheDiagnosisHistoryAndTheActualValuesOfTheDriveAreReadIntoTheDiagManager()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2diag")))
+            {
+                // the drive logs a channel message (channel B, error, text 0x4101, 2.5 s) as its first history entry
+                var message = new byte[] { 0x02, 0xE0, 2, 0, 2, 0, 0x01, 0x41 }.Concat(BitConverter.GetBytes(2500000000UL)).ToArray();
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30006, message);
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30000, new byte[] { 6 });
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30002, BitConverter.GetBytes(6));
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x30000001, BitConverter.GetBytes(48.5f));
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                online.Tc.UpdateDiagManager(channel).Wait();
+                var col = online.Tc.DiagManager.DiagMessageColBase;
+                Assert.Equal(1, col.MessageCount);
+                var logged = Assert.Single(col.LogDiagItems);
+                Assert.Equal((0x4101, (ushort?)1, 2, 2.5), ((int)logged.CoeDiagType.TextID, logged.CoeDiagType.ChannelNr, (int)logged.CoeDiagType.Flags.DiagType, logged.TimeStamp.TotalSeconds));
+                var item = online.Find("0x3000:1");
+                online.Tc.UpdateActValues(new List<ParaData> { item }).Wait();
+                Assert.Equal(48.5f, item.ActValue);
+            }
+        }
     }
 }
