@@ -136,5 +136,21 @@ namespace Tests.DriveManagerOnline
                 Assert.Equal(48.5f, item.ActValue);
             }
         }
+            [Fact]
+        public void TheAutomationStepsOfADriveAreWrittenIntoTheStartupListOfItsTreeItem()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2auto")))
+            {
+                var drive = new TcDM2ItemAutomationInterfaceHelper(online.Logic, online.DriveRef, online.DriveRef.Data);
+                Assert.Equal(0L, drive.AdjustStartuplist(File.ReadAllText(Data("startup.xml"))));
+                Assert.Equal(0L, drive.SetPowerSettings(400, 3));
+                Assert.Equal((long)DMErrorCode.DM_StartuplistXmlIsNotValid, drive.AdjustStartuplist("<AddPdoEntries />"));
+                var item = System.Xml.Linq.XElement.Parse(online.Logic.GetTcSysManager(Data("plant.tsproj")).LookupTreeItem(online.DriveRef.Data.TcLink.IoItemPathName).ProduceXml());
+                var cmds = item.Element("EtherCAT").Element("Slave").Element("Mailbox").Element("CoE").Element("InitCmds").Elements("InitCmd")
+                    .ToDictionary(c => (string)c.Element("Index") + ":" + (string)c.Element("SubIndex"), c => (string)c.Element("Data"));
+                Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(0.05f)).Replace(" ", ""), cmds["12608:1"]);
+                Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(400f)).Replace(" ", ""), cmds["32768:6"]);
+            }
+        }
     }
 }
