@@ -152,5 +152,31 @@ namespace Tests.DriveManagerOnline
                 Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(400f)).Replace(" ", ""), cmds["32768:6"]);
             }
         }
+            [Fact]
+        public void TheNcParametersOfTheLinkedAxisAreReadOnlineFromTheNc()
+        {
+            using (var online = new Dm2Online(Data("plant-nc.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2nc")))
+            {
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                online.Logic.GetTwinCATLogic(channel);
+                var (wrapper, axis) = online.Tc.UpdateNcAxisDefWrapperConfig(channel, 0, online.Logic.GetEffectiveUmainForMotorControl(channel), false);
+                Assert.Equal("TINC^NC-Task 1^Axes^Axis 1", axis.PathName);
+                using (var nc = new TwinCAT.Ads.AdsDevice(new TwinCAT.Ads.AmsAddress("127.0.0.1.1.1", 501), "NC"))
+                {
+                    uint parameters = NcAds.NCIDXG_AXPARMS + (uint)axis.ItemId, drive = NcAds.NCIDXG_DRIVEPARMS + (uint)axis.ItemId;
+                    nc.ObjectGroups.Add(parameters);
+                    nc.ObjectGroups.Add(drive);
+                    var block = new byte[1024];
+                    BitConverter.GetBytes(2000.0).CopyTo(block, 120);
+                    nc.Write(parameters, 0, block);
+                    nc.Write(parameters, 10, BitConverter.GetBytes(1500.0));
+                    nc.Write(drive, 261, BitConverter.GetBytes(0.5));
+                    online.Tc.UpdateNcAxisDefWrapperOnlineValue(wrapper, axis).Wait();
+                }
+                string Online(string path) => wrapper.Items.Single(i => i.Path == path).GetDisplayValue(NcAxisDefWrapper.NCWhichValue.OnlineValue, System.Globalization.CultureInfo.InvariantCulture);
+                Assert.Equal(new[] { "2000", "1500", "0.5" }, new[] { Online(NcAxisDefWrapper.AxisParam_Velo_Maximum), Online(NcAxisDefWrapper.AxisParam_Velo_Fast), Online(NcAxisDefWrapper.Drive_DrvParam_Analog_VeloScale) });
+                Assert.Equal("1000", wrapper.Items.Single(i => i.Path == NcAxisDefWrapper.AxisParam_Velo_Maximum).GetDisplayValue(NcAxisDefWrapper.NCWhichValue.CurrentValue, System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
     }
 }
