@@ -14,7 +14,9 @@ namespace Tests.DmAutomation
     {
         private const string Drive = "TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)";
 
-        private static TcDriveManagerStandalone Open(Func<XElement, XElement> edit = null)
+        private static TcSysManagerClass sysMan;
+
+        private static TcDriveManagerStandalone Open(Func<XElement, XElement> edit = null, bool descriptions = false)
         {
             Catalogue.Use(true);
             var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "xae-drives.xml");
@@ -24,8 +26,14 @@ namespace Tests.DmAutomation
                 file = Path.GetTempFileName();
                 edit(config).Save(file);
             }
-            var sysMan = new TcSysManagerClass();
+            sysMan = new TcSysManagerClass();
             sysMan.OpenConfiguration(file);
+            if (descriptions)
+            {
+                var host = new Dm2Host();
+                host.UseDescriptions(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", "esi"), Path.Combine(Path.GetTempPath(), "dmauto-" + Guid.NewGuid().ToString("N")));
+                sysMan.SetSpecialFolderOrFilePath(201, host.EtherCATCache);
+            }
             var dm = new TcDriveManagerStandalone();
             dm.SetSystemManager(sysMan);
             return dm;
@@ -50,6 +58,34 @@ namespace Tests.DmAutomation
             Assert.Equal("The device is not chopper module.", drive.GetErrorMessage(1874));
             Assert.Equal(0, ((ITcDmInverterChannel)channel).LoadMotor("AM8031-0D00-0000", 0, null, 0, 0));
             Assert.Equal(518, ((ITcDmInverterChannel)channel).LoadMotor("AM9999-0000-0000", 0, null, 0, 0));
+        }
+
+        [Fact]
+        public void TheStepsOverTheDriveDescriptionWriteTheStartupListAndTheProcessDataOfTheBox()
+        {
+            var project = Open(descriptions: true).DriveManagerProject;
+            Assert.Equal(0, project.SearchDrives());
+            var drive = (ITcDMTreeItem3)project.LookupDMTreeItem(Drive);
+            var channel = (ITcDmInverterChannel)project.LookupDMTreeItem(Drive + "#0");
+
+            Assert.Equal(0, drive.AdjustStartuplist(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm-startup.xml"))));
+            var box = XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml());
+            var cmd = Assert.Single(box.Descendants("InitCmd"), c => (int)c.Element("Index") == 0x3140);
+            Assert.Equal("3333B33E", (string)cmd.Element("Data"));
+            Assert.Equal(1536, drive.AdjustStartuplist("<AdjustStartuplist><Parameter><CoE><Index>#x8011</Index><SubIndex>1</SubIndex><DataUDINT>1</DataUDINT></CoE></Parameter></AdjustStartuplist>"));
+            Assert.Equal(1537, drive.AdjustStartuplist("<AdjustStartuplist />"));
+
+            string pdo = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm-pdo.xml"));
+            Assert.Equal(0, drive.AddPdoEntries(pdo));
+            box = XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml());
+            Assert.Equal("3", (string)box.Descendants("TxPdo").Single(p => (string)p.Element("Index") == "#x1a01").Attribute("Sm"));
+            Assert.Equal(1621, drive.AddPdoEntries(pdo));
+
+            Assert.Equal(0, channel.LoadMotor("AM8031-0D00-0000", 0, null, 0, 0));
+            int motorCmds = XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml()).Descendants("InitCmd").Count();
+            Assert.Equal(0, channel.ResetMotor(0, false));
+            Assert.True(XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml()).Descendants("InitCmd").Count() < motorCmds);
+            Assert.Equal(257, channel.LoadMotorFeedback("FB-NONE"));
         }
 
         [Fact]
