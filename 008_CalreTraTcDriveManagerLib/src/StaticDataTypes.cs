@@ -16,11 +16,14 @@ namespace CalreTra.TcDriveManagerLib
         public double fProcessPhase;
 
         /// <summary>
-        /// The params constructor has an empty body, so values passed here are not stored in the
-        /// fields.
+        /// The values in the order of the fields (frequency, closed loop, open loop, process); fewer
+        /// values leave the later fields 0.
         /// </summary>
         public BodeResultValue(params double[] _args)
         {
+            double At(int i) => i < _args.Length ? _args[i] : 0;
+            fFrequency = At(0); fClosedLoopGain = At(1); fClosedLoopPhase = At(2); fOpenLoopGain = At(3);
+            fOpenLoopPhase = At(4); fProcessGain = At(5); fProcessPhase = At(6);
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Drawing.Drawing2D;
 using TwinCAT.Ads;
 using CalreTra.TcDriveManagerLib;
@@ -6,8 +7,8 @@ using CalreTra.TcDriveManagerLib;
 namespace Privalix.TcDriveManager2.ScopeAdapter
 {
     /// <summary>
-    /// Inherits the throwing members of the base class and adds its own, so this type cannot be
-    /// used as a working plot yet.
+    /// The Bode plot of autotuning: a frequency response handed in by the tuning becomes a record
+    /// set, and the filtered response of an autotuning output another one.
     /// </summary>
     public class AutotuningBodePlotAdapter : BodePlotAdapter, ITcDM2AutotuningBodePlot
     {
@@ -29,31 +30,30 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         #region Methods
 
 
-        /// <summary>
-        /// The constructor itself throws, so no instance of this type can be created.
-        /// </summary>
         public AutotuningBodePlotAdapter()
         {
-            throw new Exception("not implemented");
         }
 
 
         #region Public
 
 
+        /// <summary>A copy of the frequency response of the last record set (an empty one without sets).</summary>
         public DMAutotuningBodePlotFrequencyResponseWrapper GetAutotuningBodePlotFrequencyResponseWrapper()
         {
-            throw new Exception("not implemented");
+            return sets.Count > 0 ? (DMAutotuningBodePlotFrequencyResponseWrapper)sets[sets.Count - 1].Response.Clone() : new DMAutotuningBodePlotFrequencyResponseWrapper();
         }
 
         public void SetBodeRecordSet(DMAutotuningBodePlotFrequencyResponseWrapper frequencyResponse, string sName = "")
         {
-            throw new Exception("not implemented");
+            AddBodeSet((DMAutotuningBodePlotFrequencyResponseWrapper)frequencyResponse.Clone(), sName);
         }
 
+        /// <summary>The Bode result of a valid autotuning output (with its filters) as a record set.</summary>
         public void AddFilterSet(DMAutotuningOutputWrapper outputWrapper)
         {
-            throw new Exception("not implemented");
+            if (outputWrapper?.IsOutputValid == true && outputWrapper.AutotuningOutput.aBodeResultValues?.Count > 0)
+                AddBodeSet(new DMAutotuningBodePlotFrequencyResponseWrapper { FrequencyResponse = outputWrapper.AutotuningOutput.aBodeResultValues.ToList() }, "Filter");
         }
 
 

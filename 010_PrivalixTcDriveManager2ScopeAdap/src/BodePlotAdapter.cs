@@ -1,15 +1,20 @@
 using System;
 using System.Drawing;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using TwinCAT.Ads;
 using CalreTra.TcDriveManagerLib;
 
 namespace Privalix.TcDriveManager2.ScopeAdapter
 {
     /// <summary>
-    /// Every method here throws on call; only the properties hold values, so callers can set and
-    /// read settings but cannot run, reset or export a plot through this class.
+    /// Bode plot of the drive manager: keeps the record sets (frequency responses), the markers
+    /// and comments, finds bandwidth, gain and phase margins of a set and exports the plot. The
+    /// measurement itself runs in the drive, which nothing here reaches, so StartPlot reports that
+    /// it did not start.
     /// </summary>
     public class BodePlotAdapter : ITcDM2BodePlot
     {
@@ -47,7 +52,8 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         /// Getter only and never assigned in this class, so it stays null unless a derived class
         /// sets a backing value.
         /// </summary>
-        public Dictionary<TcDM2BodeplotSignalGenerator, TcDM2BodeplotSignalGeneratorSettings> SignalGeneratorSettings { get; }
+        public Dictionary<TcDM2BodeplotSignalGenerator, TcDM2BodeplotSignalGeneratorSettings> SignalGeneratorSettings { get; } =
+            Enum.GetValues(typeof(TcDM2BodeplotSignalGenerator)).Cast<TcDM2BodeplotSignalGenerator>().ToDictionary(g => g, g => new TcDM2BodeplotSignalGeneratorSettings());
         public double PositionMonitoringWindow { get; set; }
         public double UserDeadTime { get; set; }
         public double MeasureTime { get; set; }
@@ -61,9 +67,55 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         public TcDM2BodeplotError BodePlotError { get; set; }
         #endregion
 
+        /// <summary>A record set of the plot: its frequency response and how it is shown.</summary>
+        protected class BodeSet
+        {
+            public string Name;
+            public string Comment;
+            public Color Color;
+            public int Visibility;
+            public DMAutotuningBodePlotFrequencyResponseWrapper Response;
+        }
+
+        /// <summary>A marker at a frequency.</summary>
+        protected class BodeMarker
+        {
+            public double Frequency;
+            public string Name;
+            public string Title;
+            public Color Color = MarkerColors[0];
+            public System.Drawing.Drawing2D.DashStyle LineStyle;
+            public int Visibility = 1;
+        }
+
+        protected readonly List<BodeSet> sets = new List<BodeSet>();
+        protected readonly List<BodeMarker> markers = new List<BodeMarker>();
+        private Color? defaultSetColor;
+        private int defaultSetVisibility = 1;
+        private string comment;
+
         #region Methods
 
+        /// <summary>Adds a record set with the default color and visibility (the set colors in turn without one).</summary>
+        protected void AddBodeSet(DMAutotuningBodePlotFrequencyResponseWrapper response, string sName)
+        {
+            sets.Add(new BodeSet
+            {
+                Name = string.IsNullOrEmpty(sName) ? "Bode " + (sets.Count + 1) : sName,
+                Color = defaultSetColor ?? BodeSetColors[sets.Count % BodeSetColors.Length],
+                Visibility = defaultSetVisibility,
+                Response = response
+            });
+        }
 
+        /// <summary>The open-loop points of a set, frequency ascending, the phase unwrapped so that it runs on below -180 degrees.</summary>
+        private List<BodeResultValue> OpenLoop(int setIdx)
+        {
+            var points = sets[setIdx].Response.FrequencyResponse.OrderBy(v => v.fFrequency).Select(v => new BodeResultValue { fFrequency = v.fFrequency, fOpenLoopGain = v.fOpenLoopGain, fOpenLoopPhase = v.fOpenLoopPhase }).ToList();
+            for (int i = 1; i < points.Count; i++)
+                points[i].fOpenLoopPhase -= 360 * Math.Round((points[i].fOpenLoopPhase - points[i - 1].fOpenLoopPhase) / 360);
+            return points;
+        }
 
         #region Public
 
@@ -73,132 +125,157 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         /// </summary>
         public void Dispose()
         {
-            throw new Exception("not implemented");
+            sets.Clear();
+            markers.Clear();
         }
 
 
         public void ResetPlot()
         {
-            throw new Exception("not implemented");
+            sets.Clear();
+            markers.Clear();
+            comment = null;
+            BodePlotError = TcDM2BodeplotError.None;
         }
 
 
         public void RemoveBodeSet(int nIndex)
         {
-            throw new Exception("not implemented");
+            sets.RemoveAt(nIndex);
         }
 
         public void SetBodeSetColor(int setIdx, Color color)
         {
-            throw new Exception("not implemented");
+            sets[setIdx].Color = color;
         }
 
 
         public void SetDefaultBodeSetColor(Color color)
         {
-            throw new Exception("not implemented");
+            defaultSetColor = color;
         }
 
 
         public void SetBodeSetVisibility(int setIdx, int visibilityMode)
         {
-            throw new Exception("not implemented");
+            sets[setIdx].Visibility = visibilityMode;
         }
 
         public void SetDefaultBodeSetVisibility(int visibilityMode)
         {
-            throw new Exception("not implemented");
+            defaultSetVisibility = visibilityMode;
         }
 
 
         public int GetBodeSetCount()
         {
-            throw new Exception("not implemented");
+            return sets.Count;
         }
 
 
+        /// <summary>The excitation current is measured with the plot in the drive; without a measurement there is none.</summary>
         public bool GetExcitationCurrent(out double maxCurrent, out double meanCurrent)
         {
-            throw new Exception("not implemented");
+            maxCurrent = meanCurrent = 0;
+            return false;
         }
 
 
+        /// <summary>The frequency at which the closed-loop gain first falls to -3 dB, interpolated on the frequency axis; null if it never does.</summary>
         public double? DetectBandwidth(int setIdx)
         {
-            throw new Exception("not implemented");
+            var points = sets[setIdx].Response.FrequencyResponse.OrderBy(v => v.fFrequency).ToList();
+            for (int i = 1; i < points.Count; i++)
+                if (points[i].fClosedLoopGain <= -3 && points[i - 1].fClosedLoopGain > -3)
+                    return points[i - 1].fFrequency + (points[i].fFrequency - points[i - 1].fFrequency) * (points[i - 1].fClosedLoopGain + 3) / (points[i - 1].fClosedLoopGain - points[i].fClosedLoopGain);
+            return null;
         }
 
 
+        /// <summary>At the first sample whose open-loop phase reaches -180 degrees: the gain margin (minus the gain, dB) and the phase there; null if the phase never gets there.</summary>
         public Tuple<double, double> DetectGainMargin(int setIdx)
         {
-            throw new Exception("not implemented");
+            var point = OpenLoop(setIdx).FirstOrDefault(v => v.fOpenLoopPhase <= -180);
+            return point == null ? null : Tuple.Create(-point.fOpenLoopGain, point.fOpenLoopPhase);
         }
 
 
+        /// <summary>At the first sample whose open-loop gain falls to 0 dB: the phase margin (180 degrees plus the phase) and the gain there; null if the gain never gets there.</summary>
         public Tuple<double, double> DetectPhaseMargin(int setIdx)
         {
-            throw new Exception("not implemented");
+            var point = OpenLoop(setIdx).FirstOrDefault(v => v.fOpenLoopGain <= 0);
+            return point == null ? null : Tuple.Create(180 + point.fOpenLoopPhase, point.fOpenLoopGain);
         }
 
         public TcDM2BodePlotCharacteristics DetectCharacteristics(int setIdx)
         {
-            throw new Exception("not implemented");
+            return new TcDM2BodePlotCharacteristics { Bandwidth = DetectBandwidth(setIdx), GainMargin = DetectGainMargin(setIdx), PhaseMargin = DetectPhaseMargin(setIdx) };
         }
 
 
         public int AddMarker(double fFrequency, string sName, string sTitle = "")
         {
-            throw new Exception("not implemented");
+            markers.Add(new BodeMarker { Frequency = fFrequency, Name = sName, Title = sTitle, Color = MarkerColors[markers.Count % MarkerColors.Length] });
+            return markers.Count - 1;
         }
 
         public void RemoveMarker(int nIndex)
         {
-            throw new Exception("not implemented");
+            markers.RemoveAt(nIndex);
         }
 
 
         public void SetMarkerStyle(int markerIdx, Color color, System.Drawing.Drawing2D.DashStyle lineStyle = System.Drawing.Drawing2D.DashStyle.Solid)
         {
-            throw new Exception("not implemented");
+            markers[markerIdx].Color = color;
+            markers[markerIdx].LineStyle = lineStyle;
         }
 
 
         public void SetMarkerVisibility(int markerIdx, int visibilityMode)
         {
-            throw new Exception("not implemented");
+            markers[markerIdx].Visibility = visibilityMode;
         }
 
 
         public void AddCommentToRecordSet(int nIndex, string sComment)
         {
-            throw new Exception("not implemented");
+            sets[nIndex].Comment = sComment;
         }
 
         public void AddCommentToBodePlot(string sComment)
         {
-            throw new Exception("not implemented");
+            comment = sComment;
         }
 
 
+        /// <summary>Writes the plot as XML: its comment, each record set with its points and each marker.</summary>
         public void Export(string sFileName)
         {
-            throw new Exception("not implemented");
+            new XElement("BodeGroup", new XAttribute("Comment", comment ?? ""),
+                sets.Select(b => new XElement("BodeSet", new XAttribute("Name", b.Name), new XAttribute("Comment", b.Comment ?? ""), new XAttribute("Color", ColorTranslator.ToHtml(b.Color)), new XAttribute("Visibility", b.Visibility),
+                    b.Response.FrequencyResponse.Select(v => new XElement("Point", new XAttribute("Frequency", v.fFrequency), new XAttribute("ClosedLoopGain", v.fClosedLoopGain), new XAttribute("ClosedLoopPhase", v.fClosedLoopPhase),
+                        new XAttribute("OpenLoopGain", v.fOpenLoopGain), new XAttribute("OpenLoopPhase", v.fOpenLoopPhase), new XAttribute("ProcessGain", v.fProcessGain), new XAttribute("ProcessPhase", v.fProcessPhase))))),
+                markers.Select(m => new XElement("Marker", new XAttribute("Frequency", m.Frequency), new XAttribute("Name", m.Name ?? ""), new XAttribute("Title", m.Title ?? ""), new XAttribute("Color", ColorTranslator.ToHtml(m.Color)), new XAttribute("Visibility", m.Visibility))))
+                .Save(sFileName);
         }
 
 
         /// <summary>
-        /// Marked async, yet it throws before any await, so the exception surfaces when the
-        /// returned task is awaited, not at the call.
+        /// The measurement runs in the drive at TargetAbsoluteAmsNetId; no drive answers here, so
+        /// the plot does not start.
         /// </summary>
-        public async Task<VerifyResult> StartPlot()
+        public Task<VerifyResult> StartPlot()
         {
-            throw new Exception("not implemented");
+            BodePlotError = TcDM2BodeplotError.NotStarted;
+            return Task.FromResult(new VerifyResult { IsValid = false, ErrMessage = string.Format("The Bode plot cannot be measured: no drive at {0} runs it.", TargetAbsoluteAmsNetId) });
         }
 
 
         public void StopPlot()
         {
-            throw new Exception("not implemented");
+            if (BodePlotError == TcDM2BodeplotError.None && sets.Count == 0)
+                BodePlotError = TcDM2BodeplotError.Aborted;
         }
 
 

@@ -1,4 +1,9 @@
+using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
+using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveManager2.ScopeAdapter;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Model;
@@ -34,6 +39,43 @@ namespace Tests.ScopeAdapter
             var read = axis.GetChannels().Single();
             Assert.Equal(new object[] { "ACTVELO", "127.0.0.1.1.1", 501, 0x4100u + 12, 0x10003u, 0.5 },
                 new object[] { read.Name, read.AmsNetId, read.TargetPort, read.IndexGroup, read.IndexOffset, read.ScaleFactor });
+        }
+    
+        private static DMAutotuningBodePlotFrequencyResponseWrapper Loop(Func<double, double> phase)
+        {
+            var response = new DMAutotuningBodePlotFrequencyResponseWrapper();
+            foreach (var v in File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", "bode-loop.csv")).Skip(1).Select(l => l.Split(';').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray()))
+                response.SetBodePlotFrequencyResponse(v[0], v[1], v[2], v[3], phase(v[4]), 0, 0);
+            return response;
+        }
+
+        [Fact]
+        public void BodePlotFindsBandwidthAndMarginsOfALoopResponseAndExportsIt()
+        {
+            var plot = new AutotuningBodePlotAdapter();
+            plot.SetBodeRecordSet(Loop(p => p), "loop");
+            // the same response with the phase wrapped into -180..180, as a measurement gives it
+            plot.SetBodeRecordSet(Loop(p => p < -180 ? p + 360 : p));
+            var first = plot.DetectCharacteristics(0);
+            Assert.Equal(519.2, first.Bandwidth.Value, 1);
+            Assert.Equal(new[] { 8.72, -180.16 }, new[] { Math.Round(first.GainMargin.Item1, 2), Math.Round(first.GainMargin.Item2, 2) });
+            Assert.Equal(new[] { 39.16, -0.24 }, new[] { Math.Round(first.PhaseMargin.Item1, 2), Math.Round(first.PhaseMargin.Item2, 2) });
+            Assert.Equal(first.GainMargin, plot.DetectGainMargin(1));
+
+            // a response that ends before the phase reaches -180 degrees has no gain margin
+            plot.SetBodeRecordSet(new DMAutotuningBodePlotFrequencyResponseWrapper { FrequencyResponse = Loop(p => p).FrequencyResponse.Take(30).ToList() });
+            Assert.Null(plot.DetectGainMargin(2));
+            Assert.Null(plot.DetectBandwidth(2));
+            Assert.Equal(30, plot.GetAutotuningBodePlotFrequencyResponseWrapper().FrequencyResponse.Count);
+            plot.RemoveBodeSet(2);
+
+            plot.AddMarker(first.Bandwidth.Value, "Bandwidth");
+            string file = Path.GetTempFileName();
+            plot.Export(file);
+            var group = XElement.Load(file);
+            Assert.Equal(new[] { "loop", "Bode 2" }, group.Elements("BodeSet").Select(b => (string)b.Attribute("Name")));
+            Assert.Equal(61, group.Element("BodeSet").Elements("Point").Count());
+            Assert.Equal("Bandwidth", (string)group.Element("Marker").Attribute("Name"));
         }
     }
 }
