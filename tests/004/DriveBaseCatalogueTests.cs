@@ -11,7 +11,8 @@ using Xunit;
 namespace Tests.DriveBase
 {
     /// <summary>
-    /// The drive base's tests share the process-wide pools and start the example as a child process;
+    /// The drive base's tests, and those of the drive manager over it, share the process-wide pools, files and
+    /// settings and start the example as a child process;
     /// they run on their own, after the parallel tests, so as not to load the machine beside them.
     /// </summary>
     [CollectionDefinition("Drive base catalogue", DisableParallelization = true)]

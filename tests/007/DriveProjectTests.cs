@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.DriveProject
 {
     /// <summary>A drive manager project opened as the project factory opens it (the drive files are opened one reader at a time).</summary>
-    [Collection("Drive manager project files")]
+    [Collection("Drive base catalogue")]
     public class DriveProjectTests
     {
         [Fact]

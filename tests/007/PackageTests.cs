@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.DriveProject
 {
     /// <summary>The drive manager package loaded by a shell as Visual Studio loads it, and what it registers.</summary>
-    [Collection("Drive manager project files")]
+    [Collection("Drive base catalogue")]
     public class PackageTests
     {
         private static readonly string ProjectFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", "drives.tcdmproj");

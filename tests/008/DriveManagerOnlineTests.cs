@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.DriveManagerOnline
 {
     /// <summary>The drive manager's online and XAE jobs, on the example's projects and stand-ins.</summary>
-    [Collection("MbxGateway")]
+    [Collection("Drive base catalogue")]
     public class DriveManagerOnlineTests
     {
         internal static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", name);

@@ -16,6 +16,7 @@ namespace Tests.ScopeAdapter
     /// channel's ADS address and scale factor. The adapter's own panel cannot be created under Mono, so
     /// the group is built in the scope model and handed to the axis adapter as GetAxes hands it on.
     /// </summary>
+    [Collection("Drive base catalogue")]
     public class ScopeAdapterTests
     {
         [Fact]

@@ -8,6 +8,7 @@ using Xunit;
 namespace Tests.SmExtension
 {
     /// <summary>The tree-item extension initialised from a box of the XAE stand-in, as XAE does.</summary>
+    [Collection("Drive base catalogue")]
     public class SmExtensionTests
     {
         private const string Box = "TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)";

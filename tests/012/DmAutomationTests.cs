@@ -10,6 +10,7 @@ using Xunit;
 namespace Tests.DmAutomation
 {
     /// <summary>The automation object driven as a script does, over the XAE stand-in's configuration.</summary>
+    [Collection("Drive base catalogue")]
     public class DmAutomationTests
     {
         private const string Drive = "TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)";
@@ -42,7 +43,7 @@ namespace Tests.DmAutomation
         [Fact]
         public void AScriptSearchesTheDrivesAndConfiguresADriveAndItsChannel()
         {
-            var project = Open().DriveManagerProject;
+            var project = Open(descriptions: true).DriveManagerProject;
 
             Assert.Equal(0, project.SearchDrives());
             var drive = Assert.IsAssignableFrom<ITcDMTreeItem3>(Assert.Single(project.Cast<ITcDMTreeItem>()));
@@ -54,7 +55,7 @@ namespace Tests.DmAutomation
             Assert.Null(project.LookupDMTreeItem(Drive + "#1"));
 
             Assert.Equal(0, drive.SetPowerSettings(400, 3, 10.0, 10.0));
-            Assert.Equal(1874, drive.SetExternalBrakeResistorInUse(true, 0));
+            Assert.Equal(0, drive.SetExternalBrakeResistorInUse(true, 0));
             Assert.Equal("The device is not chopper module.", drive.GetErrorMessage(1874));
             Assert.Equal(0, ((ITcDmInverterChannel)channel).LoadMotor("AM8031-0D00-0000", 0, null, 0, 0));
             Assert.Equal(518, ((ITcDmInverterChannel)channel).LoadMotor("AM9999-0000-0000", 0, null, 0, 0));

@@ -41,11 +41,8 @@ namespace Tests.TcMbxGateway
         }
     }
 
-    [CollectionDefinition("MbxGateway")]
-    public class MbxGatewayCollection { }
-
     /// <summary>One test for each job of the mailbox gateway library, on the example's input files.</summary>
-    [Collection("MbxGateway")]
+    [Collection("Drive base catalogue")]
     public class MbxGatewayJobTests
     {
         internal static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.TcMbxGateway
 {
     /// <summary>The rules the gateway jobs rest on: header fields, SDO transfer forms, aborts, SoE routing, the ENI tree.</summary>
-    [Collection("MbxGateway")]
+    [Collection("Drive base catalogue")]
     public class MbxGatewayRuleTests
     {
         [Fact]
