@@ -177,7 +177,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
         /// <summary>
         /// Adds a channel of the target to its server. The data type of the description chooses the
-        /// sample type; a file handle of 0 or more replaces the channel's own.
+        /// sample type; a file handle above 0 (one read from a data file) replaces the channel's own.
         /// </summary>
         public ClientChannel AddChannel(string name, AmsNetId target, bool useLocalServer, ChannelDescription description, long sampleTime, int fileHandle = -1)
         {
@@ -189,7 +189,7 @@ namespace TwinCAT.Scope2.ScopeClient
             Type sampleType = SampleType(description.DataType) ?? throw new ScopeClientException(ScopeClientErrorCode.ChannelInvalidDatatype, description.DataType);
             var channel = (ClientChannel)Activator.CreateInstance(typeof(ClientChannel<>).MakeGenericType(sampleType),
                 BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { name, target, server, description, sampleTime }, null);
-            if (fileHandle >= 0)
+            if (fileHandle > 0)
                 channel.FileHandle = fileHandle;
             channel.ServerHandle = single.AddChannel(channel);
             Channels.Add(channel);

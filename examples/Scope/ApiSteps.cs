@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Scope2.Communications;
 
 namespace Examples.Scope
 {
@@ -102,6 +104,38 @@ namespace Examples.Scope
                 project.Errorhandler(ex);
             }
             return false;
+        }
+
+        /// <summary>
+        /// SaveData past its check: the header of the distinct acquisitions' file handles, their
+        /// record data from the servers behind it, the configuration of a copy of the project at
+        /// the end, and the header again with the places.
+        /// </summary>
+        public static void SaveData(ScopeProject project, string path)
+        {
+            using (var copy = (ScopeProject)Call(typeof(ScopeProject), project, "_CloneForExport"))
+            {
+                var client = (TwinCAT.Scope2.ScopeClient.TcAdsScopeClient)typeof(ScopeProject).GetProperty("ScopeClient", Any).GetValue(project);
+                var header = new DataConfigFileHeader(copy.DataRowCount);
+                Call(typeof(ScopeProject), copy, "SetExternalPathes", path, client);
+                using (var stream = File.Create(path))
+                {
+                    int i = 0;
+                    foreach (var acquisition in (IEnumerable<TwinCAT.Measurement.Scope.API.Model.Acquisition>)Call(typeof(ScopeProject), copy, "CollectDifferentAcquisitions"))
+                        header.ChannelInfos[i++].Handle = acquisition.FileHandle;
+                    header.ToStream(new BinaryWriter(stream));
+                    client.SaveData(stream, null, null, header.ChannelInfos.Select(x => x.Handle).ToList());
+                    stream.Seek(0, SeekOrigin.Begin);
+                    header = new DataConfigFileHeader(stream);
+                    header.ConfigStart = stream.Length;
+                    stream.Seek(0, SeekOrigin.End);
+                    copy.FilePath = path;
+                    copy.SaveToStream(stream);
+                    header.ConfigSize = stream.Position - header.ConfigStart;
+                    stream.Seek(0, SeekOrigin.Begin);
+                    header.ToStream(stream);
+                }
+            }
         }
 
         /// <summary>Export, refused at its check for the formats that the licence does not cover (printed) and run behind it.</summary>

@@ -36,9 +36,9 @@ namespace Examples.Scope
                     ScopeProjectVerb.Print(Configuration(args[2]), "");
                     return 0;
                 case "svdx-to-svd":
-                    // Opening a data file replays it through the scope servers of its targets.
+                    // Opening a data file replays it through the local scope server.
                     bool converted;
-                    using (ScopeHost.Open(ScopeConverterSVProjectToTcScope.CreateSerializableScope(Configuration(args[1])), false, false))
+                    using (new ScopeServer.ScopeServer(TwinCAT.Ads.AmsNetId.Local))
                         converted = ScopeConverterSvdxToSvd.ConvertSvdxToSvd(args[1], args[2]);
                     if (!converted)
                         return 2;

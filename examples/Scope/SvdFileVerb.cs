@@ -31,6 +31,7 @@ namespace Examples.Scope
                     var samples = Enumerable.Range(0, 50).Select(n => new DataPoint<double>(n * sampleTime, Math.Sin(n / 5.0) * (i + 1)));
                     byte[] block = new DataBlock<double>((uint)i, samples, 0, 50 * sampleTime, sampleTime, ops).ToAdsBuffer();
                     header.ChannelInfos[i].Handle = i + 1;
+                    channels[i].Acquisition.FileHandle = i + 1;
                     header.ChannelInfos[i].ChannelStart = file.Position;
                     header.ChannelInfos[i].ChannelSize = block.Length;
                     writer.Write(block);

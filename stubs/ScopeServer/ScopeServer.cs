@@ -4,7 +4,7 @@
 // the messages of the scope communications (029) a client sends: connect, status notification,
 // channels, record properties, start and stop of a record, send groups with their channels, live
 // display, ordered data, marker picks, trigger groups and their notifications, saving of record
-// and sub data, record info, detached configuration, attach and detach, analytics parameters.
+// and sub data, replay of a saved data file (a view-only connection whose work folder is the file), record info, detached configuration, attach and detach, analytics parameters.
 // While recording it samples each channel's value from the target device (ADS stand-in) at the
 // channel's sample time, on its own clock (FILETIME, 100 ns), and answers with data blocks and
 // display frames. Index offsets: the connection id for connection commands, the send group handle
@@ -110,13 +110,19 @@ namespace ScopeServer
                         }
                         c.Info = w;
                         c.Attached = true;
+                        if (Replay(c)) c.State = ScopeServerState.REPLY;
                         return new ConnectScopeReadData(c.Id).ToAdsBuffer();
                     }
                 case IG.ADDSTATUSNOTIFICATION:
                     writes.Add(Status(Conn(io)));
                     return BitConverter.GetBytes(StatusNotificationSample.BufferLength);
                 case IG.ADDCHANNEL:
-                    return BitConverter.GetBytes(AddChannel(Conn(io), new ChannelDescription(data)));
+                    {
+                        var c = Conn(io);
+                        int handle = AddChannel(c, new ChannelDescription(data));
+                        if (Replay(c)) writes.Add(Status(c));
+                        return BitConverter.GetBytes(handle);
+                    }
                 case IG.SETRECORDPROPERTIES:
                     {
                         var c = Conn(io);
@@ -340,6 +346,15 @@ namespace ScopeServer
             if (SampleType(d.DataType) == null)
                 throw Error(ScopeServerErrorCode.InputTypeNotSupported, handle);
             var ch = new Channel(handle, d, c.Target);
+            if (Replay(c))
+            {
+                ch.Load(c.Info.ServerWorkFolder);
+                c.Channels.Add(handle, ch);
+                var times = c.Channels.Values.SelectMany(x => x.Samples).Select(x => x.Time).DefaultIfEmpty().ToList();
+                c.RunStart = c.RecordStart = times.Min();
+                c.End = times.Max();
+                return handle;
+            }
             try
             {
                 ch.Connect();
@@ -355,6 +370,9 @@ namespace ScopeServer
             c.Channels.Add(handle, ch);
             return handle;
         }
+
+        /// <summary>A view-only connection replays the data file named as its work folder (.svdx).</summary>
+        private static bool Replay(Connection c) => (c.Info.StartMode & RunMode.ViewOnly) != 0 && File.Exists(c.Info.ServerWorkFolder);
 
         private static PickChannelValuesResponse Pick(Connection c, PickChannelValuesRequest req)
         {
@@ -628,6 +646,27 @@ namespace ScopeServer
             }
 
             public void Close() => client?.Dispose();
+
+            /// <summary>Replay: the samples of the data block that the file's header places under the description's file handle (none without one).</summary>
+            public void Load(string file)
+            {
+                using (var stream = File.OpenRead(file))
+                {
+                    var header = new DataConfigFileHeader(stream);
+                    if (!header.FindChannelConfigInfo(Description.FileHandle, out var info))
+                        return;
+                    stream.Position = info.ChannelStart;
+                    typeof(Channel).GetMethod(nameof(TypedLoad), BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(SampleType(Description.DataType))
+                        .Invoke(this, new object[] { new BinaryReader(stream) });
+                }
+            }
+
+            private void TypedLoad<T>(BinaryReader reader)
+            {
+                var block = new DataBlock<T>(reader, SampleOperations.InitSampleOperations<T>());
+                SampleTime = block.SampleTime;
+                Samples.AddRange(block.Samples.Select(p => new Sample { Time = p.xTime, Value = p.yValue }));
+            }
 
             /// <summary>The samples from start to end as a data block of 029 (absolute times).</summary>
             public byte[] Block(long start, long end)

@@ -28,8 +28,8 @@ namespace Tests.ScopeRecord
                 for (int t = 0; t < 50 && host.Project.ScopeState == ScopeViewState.Record; t++) Thread.Sleep(20);
                 Assert.Empty(errors);
                 Assert.Equal("Connected Running Record", string.Join(" ", states.GetRange(0, 3)));
-                // a stopped record is kept for its data, not detached from the server
-                Assert.Equal(ScopeViewState.AutoStop, host.Project.ScopeState);
+                // a stopped record is kept for its data (the client's final stop state), not detached from the server
+                Assert.Equal(ScopeViewState.Reply, host.Project.ScopeState);
                 Assert.True(host.Project.EndRecordTime - host.Project.StartRecordTime >= 2000000);
             }
         }

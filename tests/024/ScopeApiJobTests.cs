@@ -88,7 +88,8 @@ namespace Tests.ScopeApi
             var configuration = new ScopeProject { AutoLoadSVDXData = false };
             configuration.SetFromFile(svdx);
             Assert.Equal(7, configuration.DataPool.SubMember.OfType<AdsAcquisition>().Count());
-            using (ScopeHost.Open(ScopeConverterSVProjectToTcScope.CreateSerializableScope(configuration), false, false))
+            // opening the .svdx replays its data through the local scope server
+            using (new ScopeServer.ScopeServer(AmsNetId.Local))
                 Assert.True(ScopeConverterSvdxToSvd.ConvertSvdxToSvd(svdx, back));
             byte[] a = File.ReadAllBytes(svd), b = File.ReadAllBytes(back);
             long dataLength = BitConverter.ToInt64(a, 0);

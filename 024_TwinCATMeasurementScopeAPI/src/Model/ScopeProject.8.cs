@@ -350,10 +350,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         ScopeState = ScopeViewState.Record;
                         break;
                     case ScopeClientStates.REPLY:
-                        ScopeState = ScopeViewState.Reply;
+                        ScopeState = ScopeViewState.AutoStop;
                         break;
                     case ScopeClientStates.AUTOSTOP:
-                        ScopeState = ScopeViewState.AutoStop;
+                        ScopeState = ScopeViewState.Reply;
                         break;
                     case ScopeClientStates.ROUTERSTOP:
                         RaiseMessage(Resource.Message_RouterStop, MessageEventArgs.MessageType.Warning);

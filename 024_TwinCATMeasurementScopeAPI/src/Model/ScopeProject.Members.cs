@@ -410,14 +410,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
         }
 
         /// <summary>
-        /// Loads the recorded data of the data file: the project connects to the scope server with
-        /// the file and replays it.
+        /// Loads the recorded data of the data file: the project connects view-only to the local
+        /// scope server with the file, which replays it.
         /// </summary>
         public void LoadData()
         {
             if (ScopeState == ScopeViewState.Config_SVDX && File.Exists(FilePath))
             {
-                Connect(false);
+                Connect(false, FilePath);
                 ScopeState = ScopeViewState.Reply;
             }
         }
@@ -426,18 +426,19 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// Connects the project to the scope server: each target, each acquisition as a channel,
         /// the trigger groups; the project then runs.
         /// </summary>
-        private void Connect(bool isShaddow)
+        private void Connect(bool isShaddow, string dataFile = null)
         {
             SetScopeClient();
             IsShaddow = isShaddow;
             foreach (Acquisition acquisition in CollectDifferentAcquisitions())
             {
-                ScopeClient.AddTarget(acquisition.AmsNetId, acquisition.UseLocalServer);
+                ScopeClient.AddTarget(acquisition.AmsNetId, dataFile != null || acquisition.UseLocalServer);
             }
 
-            ScopeClient.ConnectServer((TwinCAT.Scope2.Communications.RunMode)StartMode, StopMode, "default", UseFileStore, FilePath ?? Name);
+            var runMode = (TwinCAT.Scope2.Communications.RunMode)StartMode | (dataFile != null ? TwinCAT.Scope2.Communications.RunMode.ViewOnly : 0);
+            ScopeClient.ConnectServer(runMode, StopMode, dataFile ?? "default", UseFileStore, FilePath ?? Name);
             ScopeClient.SetRecordMode(UseRecordTime);
-            ReConnectAcquisitions(CollectDifferentAcquisitions());
+            ReConnectAcquisitions(CollectDifferentAcquisitions(), dataFile != null);
             SetTimeTriggerChannels();
             TriggerModule?.BindTrigger(ScopeClient);
             ScopeState = ScopeViewState.Running;
@@ -446,11 +447,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Adds each acquisition as a channel of the scope client.
         /// </summary>
-        private void ReConnectAcquisitions(IEnumerable<Acquisition> acquisitions)
+        private void ReConnectAcquisitions(IEnumerable<Acquisition> acquisitions, bool local = false)
         {
             foreach (Acquisition acquisition in acquisitions)
             {
-                acquisition.ScopeClientChannel = ScopeClient.AddChannel(acquisition.Name, acquisition.AmsNetId, acquisition.UseLocalServer, acquisition.Description, acquisition.SampleTime, acquisition.FileHandle);
+                acquisition.ScopeClientChannel = ScopeClient.AddChannel(acquisition.Name, acquisition.AmsNetId, local || acquisition.UseLocalServer, acquisition.Description, acquisition.SampleTime, acquisition.FileHandle);
+                acquisition.FileHandle = acquisition.ScopeClientChannel.FileHandle;
             }
         }
 

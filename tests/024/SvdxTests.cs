@@ -1,0 +1,39 @@
+using System.IO;
+using System.Linq;
+using Examples.Scope;
+using TwinCAT.Measurement.Scope.API;
+using TwinCAT.Measurement.Scope.API.Export;
+using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Scope2.Communications;
+using Xunit;
+
+namespace Tests.ScopeRecord
+{
+    /// <summary>A record saved as .svdx and opened again: its data replayed by the local Scope Server stand-in.</summary>
+    [Collection("Scope client")]
+    public class SvdxTests
+    {
+        [Fact]
+        public void SavedRecordLoadsBackWithItsValues()
+        {
+            string path = Path.Combine(ScopeApi.ScopeApiJobTests.TempDir(), "rec.svdx"), csv = Path.ChangeExtension(path, ".csv");
+            using (var host = new ApiHost("10.1.1.4.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.nCount:INT16" }))
+            {
+                ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.nCount:INT16=5,6,7" });
+                Assert.Equal(ScopeViewState.Reply, host.Project.ScopeState);
+                // a .NET integration: refused at the licence check; the steps behind it save
+                Assert.NotNull(ApiSteps.Refusal(host.Project, () => host.Project.SaveData(path)));
+                ApiSteps.SaveData(host.Project, path);
+                using (var loaded = new ScopeProject { HandleExceptions = false })
+                {
+                    loaded.SetFromFile(path);
+                    Assert.Equal(ScopeViewState.Reply_SVDX, loaded.ScopeState);
+                    Assert.True(loaded.Export(new ExportConfiguration { Format_Properties = new CSVProperties(), FilePath = csv, IncludeAllChannels = true, Silent = true }));
+                }
+            }
+            var rows = File.ReadAllLines(csv).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')).ToList();
+            var pairs = rows.Select(r => r[1] + "/" + r[3]).Where((p, n) => n == 0 || rows[n - 1][1] + "/" + rows[n - 1][3] != p);
+            Assert.Equal(new[] { "1/5", "2/6", "3/7" }, pairs);
+        }
+    }
+}
