@@ -46,6 +46,7 @@ namespace TwinCAT.Scope2.Communications
                 case ExportFormat.SVD: return new SVDProperties();
                 case ExportFormat.Event: return new EventProperties();
                 case ExportFormat.DataBaseServer: return new DataBaseProperties();
+                case ExportFormat.JPEG: return new JPEGProperties();
                 default: return new CSVProperties();
             }
         }
@@ -330,6 +331,31 @@ namespace TwinCAT.Scope2.Communications
         }
     }
     #endregion Event
+
+    #region JPEG
+    /// <summary>
+    /// Export of the images of image channels and markers as JPEG files into a folder: the path
+    /// names the folder, without an extension.
+    /// </summary>
+    public class JPEGProperties : FormatProperties
+    {
+        [XmlIgnore]
+        public override ExportFormat Format => ExportFormat.JPEG;
+
+        [XmlIgnore]
+        public override string Extension => string.Empty;
+
+        public override void ReadXml(XmlReader reader) =>
+            ReadElements(reader, "JPEGProperties", (name, value) => { if (name == "ScaleValues") ScaleValues = ReadBool(value, ScaleValues); });
+
+        public override void WriteXML(XmlWriter writer)
+        {
+            writer.WriteStartElement("JPEGProperties");
+            writer.WriteElementString("ScaleValues", ScaleValues.ToString());
+            writer.WriteEndElement();
+        }
+    }
+    #endregion JPEG
 
     #region DataBase tables
     /// <summary>

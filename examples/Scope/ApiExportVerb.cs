@@ -10,7 +10,8 @@ namespace Examples.Scope
     /// <summary>
     /// Records a scope project (the values written into the PLC one after the other, a pause of the
     /// given time each), stops and exports all its channels through <c>ScopeProject.Export</c> in the
-    /// format (CSV, BIN, DAT, TDMS, SVD, Event, JPEG); prints the files written (CSV and DAT in full).
+    /// format (CSV, BIN, DAT, TDMS, SVD, Event, JPEG); prints the files written (CSV and DAT in full)
+    /// and the frames that the Event export hands to the project's ExportEvent.
     /// </summary>
     public class ApiExportVerb : IVerb
     {
@@ -25,6 +26,7 @@ namespace Examples.Scope
             using (var host = new ApiHost(args[0], channels.Select(c => c.Split('=')[0])))
             {
                 Record(host, int.Parse(args[1]), channels);
+                host.Project.ExportEvent += (s, e) => { foreach (var f in e.ChannelFrames) Console.WriteLine("event frame " + e.FrameNumber + " " + f.Channel.Name + ": " + string.Join(",", f.Values)); };
                 var config = new ExportConfiguration
                 {
                     Format_Properties = FormatProperties.GetFormatProperties((ExportFormat)Enum.Parse(typeof(ExportFormat), args[2])),

@@ -33,5 +33,23 @@ namespace Tests.ScopeRecord
             var pairs = rows.Select(r => r[1] + "/" + r[3]).Aggregate(new System.Collections.Generic.List<string>(), (l, p) => { if (l.Count == 0 || l[l.Count - 1] != p) l.Add(p); return l; });
             Assert.Equal(new[] { "1/5", "2/6", "3/7" }, pairs);
         }
+
+        [Fact]
+        public void EventExportHandsEachChannelsValuesToTheProject()
+        {
+            var values = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<object>>();
+            using (var host = new ApiHost("10.1.1.2.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.nCount:INT16" }))
+            {
+                ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.nCount:INT16=5,6,7" });
+                host.Project.ExportEvent += (s, e) => { foreach (var f in e.ChannelFrames) { if (!values.ContainsKey(f.Channel.Name)) values[f.Channel.Name] = new System.Collections.Generic.List<object>(); values[f.Channel.Name].AddRange(f.Values); } };
+                var config = new ExportConfiguration { Format_Properties = new EventProperties(), IncludeAllChannels = true, Silent = true };
+                // the Event export needs the DIAdem export's level: refused; its exporter runs behind the check
+                Assert.NotNull(ApiSteps.Refusal(host.Project, () => host.Project.Export(config)));
+                Assert.True(ApiSteps.Export(host.Project, config));
+            }
+            string Changes(string name) => string.Join(",", values[name].Select(System.Convert.ToDouble).Where((v, n) => n == 0 || System.Convert.ToDouble(values[name][n - 1]) != v));
+            Assert.Equal("1,2,3", Changes("fLevel"));
+            Assert.Equal("5,6,7", Changes("nCount"));
+        }
     }
 }

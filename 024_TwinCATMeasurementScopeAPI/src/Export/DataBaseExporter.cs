@@ -380,7 +380,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 ChannelCount++;
                             }
                         }
-                        dpl.BindChannel(ch);
+                        dpl.BindChannel(new[] { ch });
                         Channels.Add(ch);
                         Indicees.Add(col.Index);
                         DataTypes.Add(acq.DataType);

@@ -192,8 +192,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 if (value != _DirectoryName)
                 {
                     _DirectoryName = value;
-                    // FilePath needs a directory part. For a bare file name GetDirectoryName
-                    // returns an empty string, which CreateDirectory rejects.
+                    // The folder of FilePath; a bare file name lies in the current folder.
                     if (!Directory.Exists(DirectoryName))
                         Directory.CreateDirectory(DirectoryName);
                 }
@@ -251,7 +250,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         protected internal virtual void OnFilePathChanged()
         {
             FileName = Path.GetFileNameWithoutExtension(FilePath);
-            DirectoryName = Path.GetDirectoryName(FilePath);
+            DirectoryName = new FileInfo(FilePath).DirectoryName;
             if (FilePathChanged != null)
                 FilePathChanged(this, EventArgs.Empty);
         }
