@@ -26,7 +26,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private readonly List<TriggerGroup> triggerGroups = new List<TriggerGroup>();
         private ConnectScopeWriteData settings;
         private long subSaveStart, subSaveLength, subStart, subEnd;
-        private bool subSaveRunning, subDataReady;
+        private bool subSaveRunning, subDataReady, reattached;
 
         /// <summary>Where errors of all scope clients are traced as well (none when null).</summary>
         public static TcTraceSource ErrorTrace { get; set; }
@@ -109,6 +109,7 @@ namespace TwinCAT.Scope2.ScopeClient
             RecordLength = recordTime;
             ConnectServer(runMode, stopMode, workFolder, useFileStore, clientName);
             settings.IsShaddow = isShaddow;
+            reattached = true;
         }
 
         /// <summary>Leaves the records running on the servers and returns their connections.</summary>
@@ -151,6 +152,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private void Forget()
         {
             Channels.Clear();
+            reattached = false;
             foreach (var single in SingleClients) single.Channels.Clear();
             State = ScopeClientStates.CONFIG;
         }
@@ -181,7 +183,8 @@ namespace TwinCAT.Scope2.ScopeClient
         /// </summary>
         public ClientChannel AddChannel(string name, AmsNetId target, bool useLocalServer, ChannelDescription description, long sampleTime, int fileHandle = -1)
         {
-            State.ValidateStoppedOr(ScopeClientStates.CONNECTED);
+            // After an attach the channels of the running record are added again.
+            State.Validate(reattached || State.IsStopped(), ScopeClientStates.CONNECTED);
             AmsNetId server = useLocalServer ? AmsNetId.Local : target;
             var single = FindSingleClient(c => c.TargetNetId == target && c.ServerAddress == server);
             if (single == null || !single.Connected)
@@ -235,6 +238,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 foreach (var group in triggerGroups)
                     group.StartByTriggerArmed = (settings.StartMode & RunMode.TrigerStart) != 0;
             State = ScopeClientStates.RUNNING;
+            reattached = false;
             try
             {
                 foreach (var single in SingleClients.Where(c => c.Connected).ToList())

@@ -337,7 +337,8 @@ namespace ScopeServer
 
         private int AddChannel(Connection c, ChannelDescription d)
         {
-            var same = c.Channels.Values.FirstOrDefault(x => x.Description.ToAdsBuffer().SequenceEqual(d.ToAdsBuffer()));
+            // the same channel again (an attach), whatever file handle the client gives it now
+            var same = c.Channels.Values.FirstOrDefault(x => x.Description.ToAdsBuffer().SequenceEqual(new ChannelDescription(d) { FileHandle = x.Description.FileHandle }.ToAdsBuffer()));
             if (same != null)
                 return same.Handle;
             int handle = nextChannel++;
@@ -345,7 +346,7 @@ namespace ScopeServer
                 throw Error(ScopeServerErrorCode.ArrayTypeIsNotSupported, handle);
             if (SampleType(d.DataType) == null)
                 throw Error(ScopeServerErrorCode.InputTypeNotSupported, handle);
-            var ch = new Channel(handle, d, c.Target);
+            var ch = new Channel(handle, d, c.Target) { Next = Now };
             if (Replay(c))
             {
                 ch.Load(c.Info.ServerWorkFolder);

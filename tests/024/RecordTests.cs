@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Examples.Scope;
 using TwinCAT.Measurement.Scope.API;
@@ -50,6 +51,35 @@ namespace Tests.ScopeRecord
                 host.Project.StopRecord();
                 Assert.Equal(change, errors.Count == 0);
             }
+        }
+
+        [Fact]
+        public void DetachedRecordRunsOnTheServerAndIsAttachedAgain()
+        {
+            string csv = System.IO.Path.Combine(Tests.ScopeApi.ScopeApiJobTests.TempDir(), "detach.csv");
+            using (var host = new ApiHost("10.1.1.5.1.1", new[] { "MAIN.fLevel:REAL64" }))
+            {
+                var states = new List<ScopeViewState>();
+                host.Project.ProjectStateChanged += (s, e) => states.Add(host.Project.ScopeState);
+                host.Write("MAIN.fLevel", 1);
+                ApiSteps.StartRecord(host.Project);
+                Thread.Sleep(200);
+                host.Project.DetachClient();
+                Assert.Equal(ScopeViewState.Detached, host.Project.ScopeState);
+                host.Write("MAIN.fLevel", 2);
+                Thread.Sleep(300);
+                host.Project.AttachClient();
+                Assert.Equal(ScopeViewState.Record, host.Project.ScopeState);
+                host.Write("MAIN.fLevel", 3);
+                Thread.Sleep(200);
+                host.Project.StopRecord();
+                for (int t = 0; t < 50 && host.Project.ScopeState == ScopeViewState.Record; t++) Thread.Sleep(20);
+                Assert.Equal(ScopeViewState.Reply, host.Project.ScopeState);
+                Assert.True(host.Project.Export(new TwinCAT.Measurement.Scope.API.Export.ExportConfiguration { Format_Properties = new TwinCAT.Scope2.Communications.CSVProperties(), FilePath = csv, IncludeAllChannels = true, Silent = true }));
+            }
+            // the value written while the client was detached was recorded by the server
+            var values = System.IO.File.ReadAllLines(csv).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')[1]).Distinct();
+            Assert.Equal(new[] { "1", "2", "3" }, values);
         }
     }
 }
