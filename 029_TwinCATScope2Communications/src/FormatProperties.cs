@@ -412,7 +412,7 @@ namespace TwinCAT.Scope2.Communications
                     Columns.Add(new DataBaseColumnDefintion(reader.GetAttribute("ChannelName"), reader.GetAttribute("Title"))
                     {
                         Direction = reader.GetAttribute("Direction"),
-                        Index = int.TryParse(reader.GetAttribute("Index"), out int index) ? index : 0
+                        Index = int.TryParse(reader.GetAttribute("Index"), out int index) ? index : -1
                     });
                     reader.Skip();
                 }
@@ -456,7 +456,8 @@ namespace TwinCAT.Scope2.Communications
         /// Which data of the channel (e.g. X or Y of an XY channel); null for the channel's own.
         /// </summary>
         public string Direction { get; set; }
-        public int Index { get; set; }
+        /// <summary>The element of an array channel; -1 for a channel that is no array.</summary>
+        public int Index { get; set; } = -1;
     }
     #endregion DataBase tables
 }

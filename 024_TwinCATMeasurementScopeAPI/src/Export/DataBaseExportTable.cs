@@ -334,8 +334,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
         protected internal virtual void StartExport()
         {
             // EndBlockTime stays 0 until this runs, so BlockTime must be set first and this must
-            // run before frames are added.
-            this.EndBlockTime = StartBlockTime + BlockTime;
+            // run before frames are added. An export shorter than a block ends with its first.
+            this.EndBlockTime = Math.Min(StartBlockTime + BlockTime, EndExportTime);
         }
 
 		internal void Stop()
