@@ -46,6 +46,7 @@ namespace TwinCAT.Scope2.Communications
                 case ExportFormat.SVD: return new SVDProperties();
                 case ExportFormat.Event: return new EventProperties();
                 case ExportFormat.DataBaseServer: return new DataBaseProperties();
+                case ExportFormat.JPEG: return new JPEGProperties();
                 default: return new CSVProperties();
             }
         }
@@ -331,6 +332,31 @@ namespace TwinCAT.Scope2.Communications
     }
     #endregion Event
 
+    #region JPEG
+    /// <summary>
+    /// Export of the images of image channels and markers as JPEG files into a folder: the path
+    /// names the folder, without an extension.
+    /// </summary>
+    public class JPEGProperties : FormatProperties
+    {
+        [XmlIgnore]
+        public override ExportFormat Format => ExportFormat.JPEG;
+
+        [XmlIgnore]
+        public override string Extension => string.Empty;
+
+        public override void ReadXml(XmlReader reader) =>
+            ReadElements(reader, "JPEGProperties", (name, value) => { if (name == "ScaleValues") ScaleValues = ReadBool(value, ScaleValues); });
+
+        public override void WriteXML(XmlWriter writer)
+        {
+            writer.WriteStartElement("JPEGProperties");
+            writer.WriteElementString("ScaleValues", ScaleValues.ToString());
+            writer.WriteEndElement();
+        }
+    }
+    #endregion JPEG
+
     #region DataBase tables
     /// <summary>
     /// A table of a database export: its title and one column per exported channel.
@@ -386,7 +412,7 @@ namespace TwinCAT.Scope2.Communications
                     Columns.Add(new DataBaseColumnDefintion(reader.GetAttribute("ChannelName"), reader.GetAttribute("Title"))
                     {
                         Direction = reader.GetAttribute("Direction"),
-                        Index = int.TryParse(reader.GetAttribute("Index"), out int index) ? index : 0
+                        Index = int.TryParse(reader.GetAttribute("Index"), out int index) ? index : -1
                     });
                     reader.Skip();
                 }
@@ -430,7 +456,8 @@ namespace TwinCAT.Scope2.Communications
         /// Which data of the channel (e.g. X or Y of an XY channel); null for the channel's own.
         /// </summary>
         public string Direction { get; set; }
-        public int Index { get; set; }
+        /// <summary>The element of an array channel; -1 for a channel that is no array.</summary>
+        public int Index { get; set; } = -1;
     }
     #endregion DataBase tables
 }

@@ -26,7 +26,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private readonly List<TriggerGroup> triggerGroups = new List<TriggerGroup>();
         private ConnectScopeWriteData settings;
         private long subSaveStart, subSaveLength, subStart, subEnd;
-        private bool subSaveRunning, subDataReady;
+        private bool subSaveRunning, subDataReady, reattached;
 
         /// <summary>Where errors of all scope clients are traced as well (none when null).</summary>
         public static TcTraceSource ErrorTrace { get; set; }
@@ -109,6 +109,7 @@ namespace TwinCAT.Scope2.ScopeClient
             RecordLength = recordTime;
             ConnectServer(runMode, stopMode, workFolder, useFileStore, clientName);
             settings.IsShaddow = isShaddow;
+            reattached = true;
         }
 
         /// <summary>Leaves the records running on the servers and returns their connections.</summary>
@@ -151,6 +152,7 @@ namespace TwinCAT.Scope2.ScopeClient
         private void Forget()
         {
             Channels.Clear();
+            reattached = false;
             foreach (var single in SingleClients) single.Channels.Clear();
             State = ScopeClientStates.CONFIG;
         }
@@ -177,11 +179,12 @@ namespace TwinCAT.Scope2.ScopeClient
 
         /// <summary>
         /// Adds a channel of the target to its server. The data type of the description chooses the
-        /// sample type; a file handle of 0 or more replaces the channel's own.
+        /// sample type; a file handle above 0 (one read from a data file) replaces the channel's own.
         /// </summary>
         public ClientChannel AddChannel(string name, AmsNetId target, bool useLocalServer, ChannelDescription description, long sampleTime, int fileHandle = -1)
         {
-            State.ValidateStoppedOr(ScopeClientStates.CONNECTED);
+            // After an attach the channels of the running record are added again.
+            State.Validate(reattached || State.IsStopped(), ScopeClientStates.CONNECTED);
             AmsNetId server = useLocalServer ? AmsNetId.Local : target;
             var single = FindSingleClient(c => c.TargetNetId == target && c.ServerAddress == server);
             if (single == null || !single.Connected)
@@ -189,7 +192,7 @@ namespace TwinCAT.Scope2.ScopeClient
             Type sampleType = SampleType(description.DataType) ?? throw new ScopeClientException(ScopeClientErrorCode.ChannelInvalidDatatype, description.DataType);
             var channel = (ClientChannel)Activator.CreateInstance(typeof(ClientChannel<>).MakeGenericType(sampleType),
                 BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { name, target, server, description, sampleTime }, null);
-            if (fileHandle >= 0)
+            if (fileHandle > 0)
                 channel.FileHandle = fileHandle;
             channel.ServerHandle = single.AddChannel(channel);
             Channels.Add(channel);
@@ -235,6 +238,7 @@ namespace TwinCAT.Scope2.ScopeClient
                 foreach (var group in triggerGroups)
                     group.StartByTriggerArmed = (settings.StartMode & RunMode.TrigerStart) != 0;
             State = ScopeClientStates.RUNNING;
+            reattached = false;
             try
             {
                 foreach (var single in SingleClients.Where(c => c.Connected).ToList())
