@@ -16,6 +16,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
     {
         public ChannelPresenter_YT(Channel Channel, long DisplayWidth, long Resolution) :base(Channel,DisplayWidth, Resolution)
         {
+            // The limit lines span the display window: two points each, set on every frame.
+            Min_Index = new long[2]; Max_Index = new long[2]; Min_Value = new double[2]; Max_Value = new double[2];
 
         }
 
