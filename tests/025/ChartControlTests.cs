@@ -13,6 +13,7 @@ namespace Tests.ScopeControl
     /// Each chart type of the model through ChartControlFactory (job 2): the presenter for its type,
     /// shown in a window and drawn to a bitmap.
     /// </summary>
+    [Collection("Scope client")]
     public class ChartControlTests
     {
         [Fact]
