@@ -4,6 +4,7 @@ using TwinCAT.Measurement.ControlBaseModels;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.ProjectBase.Helper;
 using TwinCAT.Measurement.Scope.Control.Properties;
+using FileHelper = TwinCAT.Measurement.Scope.API.Helper.FileHelper;
 
 namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
 {

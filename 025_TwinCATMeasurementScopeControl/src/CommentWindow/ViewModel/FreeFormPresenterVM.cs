@@ -7,6 +7,7 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
     using System.Windows;
 
     using TwinCAT.Measurement.ProjectBase;
+    using TwinCAT.Measurement.Scope.API.Helper;
     using TwinCAT.Measurement.Scope.API.Model;
 
     /// <summary>
