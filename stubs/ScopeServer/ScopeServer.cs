@@ -39,7 +39,7 @@ namespace ScopeServer
         public ScopeServer(AmsNetId netId)
         {
             device = new AdsDevice(new AmsAddress(netId, Port), "Scope Server");
-            foreach (IG g in new[] { IG.READSERVERSTATUS, IG.GETDISP, IG.ADDTRIGGERNOTIFICATION })
+            foreach (IG g in new[] { IG.READSERVERSTATUS, IG.GETDISP, IG.ADDTRIGGERNOTIFICATION, IG.CONNECTIONS, IG.DETACHEDCONFING })
                 device.ObjectGroups.Add((uint)g);
             device.ReadWriteHandler = Handle;
             thread = new Thread(Run) { IsBackground = true, Name = "Scope Server" };
@@ -84,7 +84,10 @@ namespace ScopeServer
             var writes = new List<Tuple<uint, uint, byte[]>>();
             byte[] answer;
             lock (sync)
+            {
                 answer = Dispatch((IG)indexGroup, (int)indexOffset, data ?? new byte[0], readLength, writes);
+                ListConnections(writes);
+            }
             Flush(writes);
             return answer;
         }
@@ -378,6 +381,23 @@ namespace ScopeServer
 
         private Tuple<uint, uint, byte[]> Status(Connection c) =>
             Tuple.Create((uint)IG.READSERVERSTATUS, (uint)c.Id, new StatusNotificationSample(c.State, c.Times, c.ReceivedBytes, 1).ToAdsBuffer());
+
+        /// <summary>
+        /// The connection list that clients read: its length at offset 0, the i-th connection at
+        /// offset i + 1 (its index is the connection id), and its detached configuration at that id.
+        /// </summary>
+        private void ListConnections(List<Tuple<uint, uint, byte[]>> writes)
+        {
+            writes.Add(Tuple.Create((uint)IG.CONNECTIONS, 0u, BitConverter.GetBytes(connections.Count)));
+            int i = 0;
+            foreach (var c in connections.Values)
+            {
+                byte[] config = Encoding.UTF8.GetBytes(c.DetachedConfig ?? string.Empty);
+                writes.Add(Tuple.Create((uint)IG.CONNECTIONS, (uint)++i, new ScopeServerConnectionInfo(c.Id, c.Target.ToString(),
+                    c.Info?.NetIDString ?? string.Empty, c.State, c.Attached, config.Length, Guid.Empty, c.RunStart, c.End).ToAdsBuffer()));
+                writes.Add(Tuple.Create((uint)IG.DETACHEDCONFING, (uint)c.Id, config));
+            }
+        }
 
         private void Flush(List<Tuple<uint, uint, byte[]>> writes)
         {
