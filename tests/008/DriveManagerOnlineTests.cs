@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -77,6 +78,105 @@ namespace Tests.DriveManagerOnline
             var def = System.Xml.Linq.XElement.Parse(solution.Open(project).LookupTreeItem(link.Key).ProduceXml()).Element("NcAxisDef");
             Assert.Equal("CANopen-DS402", (string)def.Element("AxisIoType"));
             Assert.Equal(drive.TcLink.IoItemPathName, (string)def.Element("IoItem").Element("PathName"));
+        }
+            [Fact]
+        public void ParametersDownloadedOverAdsAreUploadedBackAndAStoppedDriveGivesItsAdsError()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2params")))
+            {
+                Assert.True(online.Tc.IsOnline());
+                var kp = online.Find("0x3140:1");
+                var supply = online.Find("0x8000:4");
+                kp.SetDisplayValue(WhichValue.SetValue, "0.05", System.Globalization.CultureInfo.InvariantCulture);
+                supply.SetDisplayValue(WhichValue.SetValue, "3", System.Globalization.CultureInfo.InvariantCulture);
+                online.Tc.DownloadParameters(new List<ParaData> { kp, supply }).Wait();
+                Assert.Equal(BitConverter.GetBytes(0.05f), online.Devices.Drive.Read(DriveDevices.Sdo, 0x31400001, 4));
+                Assert.True(online.Tc.UploadParameters(new List<ParaData> { kp, supply }, null).Result);
+                Assert.Equal(0.05f, kp.ActValue);
+                Assert.Equal(3f, supply.ActValue);
+                Assert.Equal(0L, online.Tc.UploadParameter(online.Find("0x3000:1")).Result);
+                online.Devices.Drive.Dispose();
+                Assert.Equal((long)TwinCAT.Ads.AdsErrorCode.TargetPortNotFound, online.Tc.UploadParameter(kp).Result);
+            }
+        }
+            [Fact]
+        public void TheNameplateWrittenToTheDriveIsReadBackWithItsItems()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2nameplate")))
+            {
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                NAMEPLATE nameplate = online.Tc.LoadNamePlateFromBinFile(Data("nameplate.bin"));
+                Assert.True(online.Tc.WriteNamePlate(channel, online.Tc.GetOfflineParameterlist(), nameplate).Result.IsValid);
+                Assert.Equal(File.ReadAllBytes(Data("nameplate.bin")), online.Devices.Drive.Read(DriveDevices.Sdo, 0x32E40002, 256));
+                NAMEPLATE read = online.Tc.ReadNamePlate(channel).Result;
+                Assert.Equal(nameplate.Items.Select(i => i.GetName() + "=" + i.GetDisplayValue()), read.Items.Select(i => i.GetName() + "=" + i.GetDisplayValue()));
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x32E40001, new byte[2]);
+                Assert.Null(online.Tc.ReadNamePlate(channel).Result);
+            }
+        }
+            [Fact]
+        public void TheDiagnosisHistoryAndTheActualValuesOfTheDriveAreReadIntoTheDiagManager()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2diag")))
+            {
+                // the drive logs a channel message (channel B, error, text 0x4101, 2.5 s) as its first history entry
+                var message = new byte[] { 0x02, 0xE0, 2, 0, 2, 0, 0x01, 0x41 }.Concat(BitConverter.GetBytes(2500000000UL)).ToArray();
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30006, message);
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30000, new byte[] { 6 });
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30002, BitConverter.GetBytes(6));
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x30000001, BitConverter.GetBytes(48.5f));
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                online.Tc.UpdateDiagManager(channel).Wait();
+                var col = online.Tc.DiagManager.DiagMessageColBase;
+                Assert.Equal(1, col.MessageCount);
+                var logged = Assert.Single(col.LogDiagItems);
+                Assert.Equal((0x4101, (ushort?)1, 2, 2.5), ((int)logged.CoeDiagType.TextID, logged.CoeDiagType.ChannelNr, (int)logged.CoeDiagType.Flags.DiagType, logged.TimeStamp.TotalSeconds));
+                var item = online.Find("0x3000:1");
+                online.Tc.UpdateActValues(new List<ParaData> { item }).Wait();
+                Assert.Equal(48.5f, item.ActValue);
+            }
+        }
+            [Fact]
+        public void TheAutomationStepsOfADriveAreWrittenIntoTheStartupListOfItsTreeItem()
+        {
+            using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2auto")))
+            {
+                var drive = new TcDM2ItemAutomationInterfaceHelper(online.Logic, online.DriveRef, online.DriveRef.Data);
+                Assert.Equal(0L, drive.AdjustStartuplist(File.ReadAllText(Data("startup.xml"))));
+                Assert.Equal(0L, drive.SetPowerSettings(400, 3));
+                Assert.Equal((long)DMErrorCode.DM_StartuplistXmlIsNotValid, drive.AdjustStartuplist("<AddPdoEntries />"));
+                var item = System.Xml.Linq.XElement.Parse(online.Logic.GetTcSysManager(Data("plant.tsproj")).LookupTreeItem(online.DriveRef.Data.TcLink.IoItemPathName).ProduceXml());
+                var cmds = item.Element("EtherCAT").Element("Slave").Element("Mailbox").Element("CoE").Element("InitCmds").Elements("InitCmd")
+                    .ToDictionary(c => (string)c.Element("Index") + ":" + (string)c.Element("SubIndex"), c => (string)c.Element("Data"));
+                Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(0.05f)).Replace(" ", ""), cmds["12608:1"]);
+                Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(400f)).Replace(" ", ""), cmds["32768:6"]);
+            }
+        }
+            [Fact]
+        public void TheNcParametersOfTheLinkedAxisAreReadOnlineFromTheNc()
+        {
+            using (var online = new Dm2Online(Data("plant-nc.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2nc")))
+            {
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                online.Logic.GetTwinCATLogic(channel);
+                var (wrapper, axis) = online.Tc.UpdateNcAxisDefWrapperConfig(channel, 0, online.Logic.GetEffectiveUmainForMotorControl(channel), false);
+                Assert.Equal("TINC^NC-Task 1^Axes^Axis 1", axis.PathName);
+                using (var nc = new TwinCAT.Ads.AdsDevice(new TwinCAT.Ads.AmsAddress("127.0.0.1.1.1", 501), "NC"))
+                {
+                    uint parameters = NcAds.NCIDXG_AXPARMS + (uint)axis.ItemId, drive = NcAds.NCIDXG_DRIVEPARMS + (uint)axis.ItemId;
+                    nc.ObjectGroups.Add(parameters);
+                    nc.ObjectGroups.Add(drive);
+                    var block = new byte[1024];
+                    BitConverter.GetBytes(2000.0).CopyTo(block, 120);
+                    nc.Write(parameters, 0, block);
+                    nc.Write(parameters, 10, BitConverter.GetBytes(1500.0));
+                    nc.Write(drive, 261, BitConverter.GetBytes(0.5));
+                    online.Tc.UpdateNcAxisDefWrapperOnlineValue(wrapper, axis).Wait();
+                }
+                string Online(string path) => wrapper.Items.Single(i => i.Path == path).GetDisplayValue(NcAxisDefWrapper.NCWhichValue.OnlineValue, System.Globalization.CultureInfo.InvariantCulture);
+                Assert.Equal(new[] { "2000", "1500", "0.5" }, new[] { Online(NcAxisDefWrapper.AxisParam_Velo_Maximum), Online(NcAxisDefWrapper.AxisParam_Velo_Fast), Online(NcAxisDefWrapper.Drive_DrvParam_Analog_VeloScale) });
+                Assert.Equal("1000", wrapper.Items.Single(i => i.Path == NcAxisDefWrapper.AxisParam_Velo_Maximum).GetDisplayValue(NcAxisDefWrapper.NCWhichValue.CurrentValue, System.Globalization.CultureInfo.InvariantCulture));
+            }
         }
     }
 }
