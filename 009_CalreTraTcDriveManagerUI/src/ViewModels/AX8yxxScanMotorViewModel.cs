@@ -132,7 +132,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 List<ParaData> parasNode = TcLogic.GetOfflineParameterlist();
                 actFpgaConfig = await aX8000TcHelper.GetCurrentFPGAScanEncConfig(parasNode);
-                availabeCombination = aX8000TcHelper.GetNextFPGAScanEncCombinations(DrvChannel, FeedbackTypeFeedbackUse.Scntype_Fb1);
+                availabeCombination = aX8000TcHelper.GetNextFPGAScanEncCombinations(DrvChannel, FeedbackTypeFeedbackUse.Commutation);
                 state = ScanProcessState.CheckNextCombination;
                 // This recursive call already handles CheckNextCombination, which moves state to
                 // ConfigSlotAndAskForPowerCycling or Completed, so the checks below find no
@@ -175,7 +175,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 Info = Strings.Scanning_Please_wait;
                 IsCancelButtonVisible = false;
                 // scanAll is false, so only the Fb1 scan type is probed on this channel.
-                var feedbacks = await aX8000TcHelper?.DetectConnectedFeedbackAtChn(DrvChannel, FeedbackTypeFeedbackUse.Scntype_Fb1, scanAll: false);
+                var feedbacks = await aX8000TcHelper?.DetectConnectedFeedbackAtChn(DrvChannel, FeedbackTypeFeedbackUse.Commutation, scanAll: false);
                 connectedFbs = feedbacks;
                 IsCancelButtonVisible = true;
                 // Null or empty result counts as not found and moves on to the next combination,

@@ -34,7 +34,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 basicGroupedManualInput.RefreshView(); //do not need raisedFromMotorChanged
             }
 
-            TcDriveManagerLib.TempSensorTypeEnum senType = TcDriveManagerLib.TempSensorTypeEnum.None;
+            TcDriveManagerLib.TempSensorTypeEnum senType = TcDriveManagerLib.TempSensorTypeEnum.Item0noswitchorsensor;
             TcDriveManagerLib.TempSensorConEnum senCon = default(TcDriveManagerLib.TempSensorConEnum);
             bool sensorExist = false;
 
@@ -82,15 +82,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // sensor type is checked against the panel's current values. If they do not match,
                 // Custom is shown instead, so the displayed type does not disagree with the
                 // values.
-                if (!sensorExist && senType != TcDriveManagerLib.TempSensorTypeEnum.None)  //if no accurate sensor data, give it other value
+                if (!sensorExist && senType != TcDriveManagerLib.TempSensorTypeEnum.Item0noswitchorsensor)  //if no accurate sensor data, give it other value
                 {
                     if (!(senGroupedManualInput as TemperatureSensorInputViewModel).IsTempSensorTypeMatchsCurrentValues(senType))
-                        senType = TcDriveManagerLib.TempSensorTypeEnum.Custom;
+                        senType = TcDriveManagerLib.TempSensorTypeEnum.Item1CharacteristicsTable;
                
                     (senGroupedManualInput as TemperatureSensorInputViewModel).SelectedTemperatureSensorType = TcDriveManagerLib.DMUtil.GetXmlEnumName<TcDriveManagerLib.TempSensorTypeEnum>(senType);
                 }
 
-                (senGroupedManualInput as TemperatureSensorInputViewModel).HasTemperatureSensorSwitch = (senType != TcDriveManagerLib.TempSensorTypeEnum.None);
+                (senGroupedManualInput as TemperatureSensorInputViewModel).HasTemperatureSensorSwitch = (senType != TcDriveManagerLib.TempSensorTypeEnum.Item0noswitchorsensor);
                 (senGroupedManualInput as TemperatureSensorInputViewModel).SelectedTempSensorConEnum = senCon;
             }
 
@@ -169,16 +169,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 this.asynBasicDataSheetParaCol.EnsureEnumItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorConType.ToString(), "Connection type",
                     Enum.GetNames(typeof(TcDriveManagerLib.AsynchronousMotorTypeConnectionType)).ToList(),
                     initmotorType.AsynchronAcMotorDatabase.ConnectionType.ToString());
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.IpeakVsIn.ToString(), "Ipeak/In", UnitType.NOUNIT, initmotorType.AsynchronAcMotorDatabase.IpeakToIn);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.IpeakVsIn.ToString(), "Ipeak/In", UnitType.SCALAR, initmotorType.AsynchronAcMotorDatabase.IpeakToIn);
                 // A missing quantity becomes 0 in SI units. A 0 rated current then prevents the
                 // peak current from being derived later.
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorUn.ToString(), "Rated voltage", UnitType.VOLTAGE, initmotorType.AsynchronAcMotorDatabase.NominalVoltage != null ? initmotorType.AsynchronAcMotorDatabase.NominalVoltage.ValueInSI : 0);
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorIn.ToString(), "Rated current", UnitType.CURRENT, initmotorType.AsynchronAcMotorDatabase.NominalCurrent != null ? initmotorType.AsynchronAcMotorDatabase.NominalCurrent.ValueInSI : 0);
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorPn.ToString(), "Rated power", UnitType.POWER, initmotorType.AsynchronAcMotorDatabase.NominalPower != null ? initmotorType.AsynchronAcMotorDatabase.NominalPower.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorNn.ToString(), "Rated speed", UnitType.ROTATION_FREQ, initmotorType.AsynchronAcMotorDatabase.NominalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.NominalSpeed.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorFn.ToString(), "Rated frequency", UnitType.MECHANICAL_FREQ, initmotorType.AsynchronAcMotorDatabase.NominalFrequency != null ? initmotorType.AsynchronAcMotorDatabase.NominalFrequency.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorSin.ToString(), "cos phi", UnitType.NOUNIT, initmotorType.AsynchronAcMotorDatabase.PowerFactor != null ? initmotorType.AsynchronAcMotorDatabase.PowerFactor.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMSecondFrequency.ToString(), "Max. mechanical speed", UnitType.ROTATION_FREQ, initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorNn.ToString(), "Rated speed", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.NominalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.NominalSpeed.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorFn.ToString(), "Rated frequency", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.NominalFrequency != null ? initmotorType.AsynchronAcMotorDatabase.NominalFrequency.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorSin.ToString(), "cos phi", UnitType.SCALAR, initmotorType.AsynchronAcMotorDatabase.PowerFactor != null ? initmotorType.AsynchronAcMotorDatabase.PowerFactor.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMSecondFrequency.ToString(), "Max. mechanical speed", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0);
             }
             else
             { 
@@ -188,14 +188,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                      Enum.GetNames(typeof(TcDriveManagerLib.AsynchronousMotorTypeConnectionType)).ToList());
                 // With no database entry, Ipeak/In defaults to 1.5. Example: a rated current of 4
                 // A then yields a peak current of 6 A.
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.IpeakVsIn.ToString(), "Ipeak/In", UnitType.NOUNIT, 1.5);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.IpeakVsIn.ToString(), "Ipeak/In", UnitType.SCALAR, 1.5);
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorUn.ToString(), "Rated voltage", UnitType.VOLTAGE);
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorIn.ToString(), "Rated current", UnitType.CURRENT);
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorPn.ToString(), "Rated power", UnitType.POWER);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorNn.ToString(), "Rated speed", UnitType.ROTATION_FREQ);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorFn.ToString(), "Rated frequency", UnitType.MECHANICAL_FREQ);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorSin.ToString(), "cos phi", UnitType.NOUNIT);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMSecondFrequency.ToString(), "Max. mechanical speed", UnitType.ROTATION_FREQ);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorNn.ToString(), "Rated speed", UnitType.FREQUENCY);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorFn.ToString(), "Rated frequency", UnitType.FREQUENCY);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorSin.ToString(), "cos phi", UnitType.SCALAR);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMSecondFrequency.ToString(), "Max. mechanical speed", UnitType.FREQUENCY);
             }
         }
 

@@ -166,17 +166,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 DMBodeSettingsComplexEditors.Clear();
 
                 // The frequency bounds use the Hz unit type, and the step count is unitless.
-                MaxFrequencyEditor = NewEditor(sMaxFrequencyEditorName, UnitType.HZ);
+                MaxFrequencyEditor = NewEditor(sMaxFrequencyEditorName, UnitType.FREQUENCY);
                 MaxFrequencyEditor.Description = Culture.Strings.MaxFrequency;
                 RaisePropertyChanged(nameof(MaxFrequencyEditor));
                 DMBodeSettingsComplexEditors.Add(MaxFrequencyEditor);
 
-                MinFrequencyEditor = NewEditor(sMinFrequencyEditorName, UnitType.HZ);
+                MinFrequencyEditor = NewEditor(sMinFrequencyEditorName, UnitType.FREQUENCY);
                 MinFrequencyEditor.Description = Culture.Strings.MinFrequency;
                 RaisePropertyChanged(nameof(MinFrequencyEditor));
                 DMBodeSettingsComplexEditors.Add(MinFrequencyEditor);
 
-                FrequencyStepsEditor = NewEditor(sFrequencyStepsEditorName, UnitType.COUNT);
+                FrequencyStepsEditor = NewEditor(sFrequencyStepsEditorName, UnitType.SCALAR);
                 FrequencyStepsEditor.Description = Culture.Strings.FrequencySteps;
                 RaisePropertyChanged(nameof(FrequencyStepsEditor));
                 DMBodeSettingsComplexEditors.Add(FrequencyStepsEditor);
@@ -272,7 +272,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // The maximum steps per response apply only to the stepwise generator. For every
                 // other generator the editor stays read-only.
-                MaxStepsPerResponseEditor = NewEditor(sMaxStepsPerResponseEditorName, UnitType.COUNT);
+                MaxStepsPerResponseEditor = NewEditor(sMaxStepsPerResponseEditorName, UnitType.SCALAR);
                 MaxStepsPerResponseEditor.Description = Culture.Strings.MaxStepsPerResponse;
                 MaxStepsPerResponseEditor.IsEditorable = autotuningBodePlotAdapter.SignalGenerator == TcDM2BodeplotSignalGenerator.Stepwise;
                 RaisePropertyChanged(nameof(MaxStepsPerResponseEditor));
@@ -313,7 +313,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 RaisePropertyChanged(nameof(SmoothingEditor));
                 DMBodeSettingsComplexEditors.Add(SmoothingEditor);
 
-                SmoothingDiameterEditor = NewEditor(sSmoothingDiameterEditorName, UnitType.COUNT);
+                SmoothingDiameterEditor = NewEditor(sSmoothingDiameterEditorName, UnitType.SCALAR);
                 SmoothingDiameterEditor.Description = Culture.Strings.SmootingDiameter;
                 SmoothingDiameterEditor.IsEditorable = autotuningBodePlotAdapter.SignalGenerator != TcDM2BodeplotSignalGenerator.Chirp;
                 SmoothingDiameterEditor.IsVisible = IsAutotuningExpertSettingsVisible;
@@ -415,34 +415,34 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // initialize value editors
 
-                AccuracyEditor = NewEditor(sAccuracyEditorName, UnitType.COUNT);
+                AccuracyEditor = NewEditor(sAccuracyEditorName, UnitType.SCALAR);
                 AccuracyEditor.Description = Culture.Strings.Accuracy;
                 RaisePropertyChanged(nameof(AccuracyEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(AccuracyEditor);
 
                 // The optimization frequency bounds are counted values with fixed English
                 // descriptions, not localized strings.
-                MinOptimizationFrequencyEditor = NewEditor(sMinOptimizationFrequencyEditorName, UnitType.COUNT);
+                MinOptimizationFrequencyEditor = NewEditor(sMinOptimizationFrequencyEditorName, UnitType.SCALAR);
                 MinOptimizationFrequencyEditor.Description = "Min. optimization frequency";
                 RaisePropertyChanged(nameof(MinOptimizationFrequencyEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(MinOptimizationFrequencyEditor);
 
-                MaxOptimizationFrequencyEditor = NewEditor(sMaxOptimizationFrequencyEditorName, UnitType.COUNT);
+                MaxOptimizationFrequencyEditor = NewEditor(sMaxOptimizationFrequencyEditorName, UnitType.SCALAR);
                 MaxOptimizationFrequencyEditor.Description = "Max. optimization frequency";
                 RaisePropertyChanged(nameof(MaxOptimizationFrequencyEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(MaxOptimizationFrequencyEditor);
 
-                RelaxationMaximumClgEditor = NewEditor(sRelaxationMaximumClgEditorName, UnitType.COUNT);
+                RelaxationMaximumClgEditor = NewEditor(sRelaxationMaximumClgEditorName, UnitType.SCALAR);
                 RelaxationMaximumClgEditor.Description = "Relaxation max. cl-gain";
                 RaisePropertyChanged(nameof(RelaxationMaximumClgEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(RelaxationMaximumClgEditor);
 
-                RelaxationGainMarginEditor = NewEditor(sRelaxationGainMarginEditorName, UnitType.COUNT);
+                RelaxationGainMarginEditor = NewEditor(sRelaxationGainMarginEditorName, UnitType.SCALAR);
                 RelaxationGainMarginEditor.Description = "Relaxation gain margin";
                 RaisePropertyChanged(nameof(RelaxationGainMarginEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(RelaxationGainMarginEditor);
 
-                RelaxationPhaseMarginEditor = NewEditor(sRelaxationPhaseMarginEditorName, UnitType.COUNT);
+                RelaxationPhaseMarginEditor = NewEditor(sRelaxationPhaseMarginEditorName, UnitType.SCALAR);
                 RelaxationPhaseMarginEditor.Description = "Relaxation phase margin";
                 RaisePropertyChanged(nameof(RelaxationPhaseMarginEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(RelaxationPhaseMarginEditor);
@@ -474,32 +474,32 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 RaisePropertyChanged(nameof(TnUpperBoundEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(TnUpperBoundEditor);
 
-                ChangeLimitEditor = NewEditor(sChangeLimitEditorName, UnitType.COUNT);
+                ChangeLimitEditor = NewEditor(sChangeLimitEditorName, UnitType.SCALAR);
                 ChangeLimitEditor.Description = "Change limit";
                 RaisePropertyChanged(nameof(ChangeLimitEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(ChangeLimitEditor);
 
-                FilterBandwidthToleranceEditor = NewEditor(sFilterBandwidthToleranceEditorName, UnitType.COUNT);
+                FilterBandwidthToleranceEditor = NewEditor(sFilterBandwidthToleranceEditorName, UnitType.SCALAR);
                 FilterBandwidthToleranceEditor.Description = "Filter bandwidth tolerance";
                 RaisePropertyChanged(nameof(FilterBandwidthToleranceEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(FilterBandwidthToleranceEditor);
 
-                FilterCtrlToleranceEditor = NewEditor(sFilterCtrlToleranceEditorName, UnitType.COUNT);
+                FilterCtrlToleranceEditor = NewEditor(sFilterCtrlToleranceEditorName, UnitType.SCALAR);
                 FilterCtrlToleranceEditor.Description = "Filter ctrl tolerance";
                 RaisePropertyChanged(nameof(FilterCtrlToleranceEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(FilterCtrlToleranceEditor);
 
-                Filter1MinFrequencyEditor = NewEditor(sFilter1MinFrequencyEditorName, UnitType.COUNT);
+                Filter1MinFrequencyEditor = NewEditor(sFilter1MinFrequencyEditorName, UnitType.SCALAR);
                 Filter1MinFrequencyEditor.Description = "Filter 1 min. frequency";
                 RaisePropertyChanged(nameof(Filter1MinFrequencyEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(Filter1MinFrequencyEditor);
 
-                Filter1KpToleranceEditor = NewEditor(sFilter1KpToleranceEditorName, UnitType.COUNT);
+                Filter1KpToleranceEditor = NewEditor(sFilter1KpToleranceEditorName, UnitType.SCALAR);
                 Filter1KpToleranceEditor.Description = "Filter 1 Kp tolerance";
                 RaisePropertyChanged(nameof(Filter1KpToleranceEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(Filter1KpToleranceEditor);
 
-                Filter1TnToleranceEditor = NewEditor(sFilter1TnToleranceEditorName, UnitType.COUNT);
+                Filter1TnToleranceEditor = NewEditor(sFilter1TnToleranceEditorName, UnitType.SCALAR);
                 Filter1TnToleranceEditor.Description = "Filter 1 Tn tolerance";
                 RaisePropertyChanged(nameof(Filter1TnToleranceEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(Filter1TnToleranceEditor);
@@ -512,7 +512,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 RaisePropertyChanged(nameof(Filter2MaximumClgEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(Filter2MaximumClgEditor);
 
-                Filter2RelaxationMaximumClgEditor = NewEditor(sFilter2RelaxationMaximumClgEditorName, UnitType.COUNT);
+                Filter2RelaxationMaximumClgEditor = NewEditor(sFilter2RelaxationMaximumClgEditorName, UnitType.SCALAR);
                 Filter2RelaxationMaximumClgEditor.Description = "Filter 2 relaxation max. cl-gain";
                 RaisePropertyChanged(nameof(Filter2RelaxationMaximumClgEditor));
                 DMAutotuningExpertSettingsComplexEditors.Add(Filter2RelaxationMaximumClgEditor);

@@ -133,39 +133,39 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     rmsOperationPoint = initmotorType.BLDCMotorDatabase.RmsOperationPoints[0];
                 }
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Nominal voltage", UnitType.Voltage, rmsOperationPoint != null ? rmsOperationPoint.RmsUmain.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Nominal speed", UnitType.AngularSpeed, rmsOperationPoint != null ? rmsOperationPoint.RmsSpeed.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.RatedCurrent.ToString(), "Nominal current", UnitType.Current, initmotorType.BLDCMotorDatabase.RmsCurrent != null ? initmotorType.BLDCMotorDatabase.RmsCurrent.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Nominal torque", UnitType.Torque, rmsOperationPoint != null ? rmsOperationPoint.RmsTorqueForce.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.PeakCurrent.ToString(), "Peak current", UnitType.Current, initmotorType.BLDCMotorDatabase.PeakCurrent != null ? initmotorType.BLDCMotorDatabase.PeakCurrent.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechanicalSpeed.ToString(), "Max. mechanical speed", UnitType.AngularSpeed, initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TorqueForceConstant.ToString(), "Torque constant", UnitType.TorqueOrForceConst, initmotorType.BLDCMotorDatabase.TorqueForceConstant != null ? initmotorType.BLDCMotorDatabase.TorqueForceConstant.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltageConstant.ToString(), "Voltage constant", UnitType.VoltageConstant, initmotorType.BLDCMotorDatabase.VoltageConstant != null ? initmotorType.BLDCMotorDatabase.VoltageConstant.ValueInSI : 0, 1);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Nominal voltage", UnitType.VOLTAGE, rmsOperationPoint != null ? rmsOperationPoint.RmsUmain.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Nominal speed", UnitType.ROT_VELOCITY, rmsOperationPoint != null ? rmsOperationPoint.RmsSpeed.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.RatedCurrent.ToString(), "Nominal current", UnitType.CURRENT, initmotorType.BLDCMotorDatabase.RmsCurrent != null ? initmotorType.BLDCMotorDatabase.RmsCurrent.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Nominal torque", UnitType.TORQUE, rmsOperationPoint != null ? rmsOperationPoint.RmsTorqueForce.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.PeakCurrent.ToString(), "Peak current", UnitType.CURRENT, initmotorType.BLDCMotorDatabase.PeakCurrent != null ? initmotorType.BLDCMotorDatabase.PeakCurrent.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechanicalSpeed.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TorqueForceConstant.ToString(), "Torque constant", UnitType.TORQUE_DIVIDED_BY_CURRENT, initmotorType.BLDCMotorDatabase.TorqueForceConstant != null ? initmotorType.BLDCMotorDatabase.TorqueForceConstant.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, initmotorType.BLDCMotorDatabase.VoltageConstant != null ? initmotorType.BLDCMotorDatabase.VoltageConstant.ValueInSI : 0, 1);
                 // The cast truncates toward zero, so a stored 3.9 becomes 3 pole pairs.
-                bldcBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.PolePairNo, initmotorType.BLDCMotorDatabase.PolePairs != null ? (int)initmotorType.BLDCMotorDatabase.PolePairs.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MotorInertia.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia, initmotorType.BLDCMotorDatabase.Inertia != null ? initmotorType.BLDCMotorDatabase.Inertia.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.SCALAR, initmotorType.BLDCMotorDatabase.PolePairs != null ? (int)initmotorType.BLDCMotorDatabase.PolePairs.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MotorInertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, initmotorType.BLDCMotorDatabase.Inertia != null ? initmotorType.BLDCMotorDatabase.Inertia.ValueInSI : 0, 0);
                 // The stored thermal time constant is treated as milliseconds and converted to
                 // seconds, for example 2000 becomes 2 s. The i²t time constant below is passed
                 // through as read.
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ThermalTimeConstant.ToString(), "Motor thermal time constant", UnitType.Time, timeUnit.ConvertToSI(GetInitDouble(DataNameType.ThermalTimeConstant, initmotorType.DatabaseParameters)), 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ITimeConstant.ToString(), "Time constant i²t", UnitType.Time, GetInitDouble(DataNameType.ITimeConstant, initmotorType.DatabaseParameters), 1);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ThermalTimeConstant.ToString(), "Motor thermal time constant", UnitType.TIME, timeUnit.ConvertToSI(GetInitDouble(DataNameType.ThermalTimeConstant, initmotorType.DatabaseParameters)), 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ITimeConstant.ToString(), "Time constant i²t", UnitType.TIME, GetInitDouble(DataNameType.ITimeConstant, initmotorType.DatabaseParameters), 1);
             }
             else
             {
                 bldcBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorName.ToString(), "Vendor", null, 0);
                 bldcBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCode.ToString(), "Order code", null, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Nominal voltage", UnitType.Voltage, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Nominal speed", UnitType.AngularSpeed, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.RatedCurrent.ToString(), "Nominal current", UnitType.Current, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Nominal torque", UnitType.Torque, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.PeakCurrent.ToString(), "Peak current", UnitType.Current, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechanicalSpeed.ToString(), "Max. mechanical speed", UnitType.AngularSpeed, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TorqueForceConstant.ToString(), "Torque constant", UnitType.TorqueOrForceConst, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltageConstant.ToString(), "Voltage constant", UnitType.VoltageConstant, 0.0d, 1);
-                bldcBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.PolePairNo, 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MotorInertia.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ThermalTimeConstant.ToString(), "Motor thermal time constant", UnitType.Time, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ITimeConstant.ToString(), "Time constant i²t", UnitType.Time, 0.0d, 1);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Nominal voltage", UnitType.VOLTAGE, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Nominal speed", UnitType.ROT_VELOCITY, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.RatedCurrent.ToString(), "Nominal current", UnitType.CURRENT, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Nominal torque", UnitType.TORQUE, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.PeakCurrent.ToString(), "Peak current", UnitType.CURRENT, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechanicalSpeed.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TorqueForceConstant.ToString(), "Torque constant", UnitType.TORQUE_DIVIDED_BY_CURRENT, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0.0d, 1);
+                bldcBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.SCALAR, 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MotorInertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ThermalTimeConstant.ToString(), "Motor thermal time constant", UnitType.TIME, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ITimeConstant.ToString(), "Time constant i²t", UnitType.TIME, 0.0d, 1);
             }
         }
 
@@ -184,13 +184,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (initmotorType != null && initmotorType.BLDCMotorDatabase != null)
             {
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.Resistance, initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0, 0);
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingInductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.Inductance, initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingInductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0, 0);
             }
             else
             {
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.Resistance, 0.0, 0);
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingInductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.Inductance, 0.0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingInductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0, 0);
             }
         }
 
@@ -212,13 +212,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // source starts both at 0.
             if (initmotortype != null && initmotortype.BLDCMotorDatabase != null && initmotortype.BLDCMotorDatabase.ConstructType == ConstrTypeType.Isa)
             {
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeRelease.ToString(), "Release delay time", UnitType.Time, GetInitDouble(DataNameType.DelayTimeRelease, initmotortype.DatabaseParameters), 0);
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeApplication.ToString(), "Application delay time", UnitType.Time, GetInitDouble(DataNameType.DelayTimeApplication, initmotortype.DatabaseParameters), 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeRelease.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.DelayTimeRelease, initmotortype.DatabaseParameters), 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeApplication.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.DelayTimeApplication, initmotortype.DatabaseParameters), 0);
             }
             else
             {
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeRelease.ToString(), "Release delay time", UnitType.Time, 0.0, 0);
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeApplication.ToString(), "Application delay time", UnitType.Time, 0.0, 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeRelease.ToString(), "Release delay time", UnitType.TIME, 0.0, 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeApplication.ToString(), "Application delay time", UnitType.TIME, 0.0, 0);
             }
         }
         #endregion

@@ -118,20 +118,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.MaxDCLinkVoltage.ToString(), "Max DC link voltage", CalreTra.TcDriveCommon.Systems.UnitType.Volt, maxDCLinkVoltage);
                 // Resistance and nominal power are read without a null check, unlike the voltage
                 // and cycle time, so the model must provide both.
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", CalreTra.TcDriveCommon.Systems.UnitType.Resistance, initextBR.BrakeResistanceModel.Resistance.ValueInSI);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", CalreTra.TcDriveCommon.Systems.UnitType.RESISTANCE, initextBR.BrakeResistanceModel.Resistance.ValueInSI);
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.NominalPower.ToString(), "Continous power", CalreTra.TcDriveCommon.Systems.UnitType.Power, initextBR.BrakeResistanceModel.NominalPower.ValueInSI);
                 // A missing cycle time falls back to 120 for existing data, while the empty branch
                 // starts at 0.
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", CalreTra.TcDriveCommon.Systems.UnitType.Time, initextBR.BrakeResistanceModel.OverloadBaseTime != null ? initextBR.BrakeResistanceModel.OverloadBaseTime.ValueInSI : 120).Comment = Strings.A_typical_cycle_time_for_a_res;
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", CalreTra.TcDriveCommon.Systems.UnitType.TIME, initextBR.BrakeResistanceModel.OverloadBaseTime != null ? initextBR.BrakeResistanceModel.OverloadBaseTime.ValueInSI : 120).Comment = Strings.A_typical_cycle_time_for_a_res;
             }
             else
             {
                 this.manualDataSheetParaCol.EnsureTextItemWrapper("Vendor", "Vendor", null);
                 this.manualDataSheetParaCol.EnsureTextItemWrapper(nameof(initextBR.DatabaseType.OrderCode), "Order code", null);
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.MaxDCLinkVoltage.ToString(), "Max DC link voltage", CalreTra.TcDriveCommon.Systems.UnitType.Volt, 0);
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", CalreTra.TcDriveCommon.Systems.UnitType.Resistance, 0);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", CalreTra.TcDriveCommon.Systems.UnitType.RESISTANCE, 0);
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.NominalPower.ToString(), "Continous power", CalreTra.TcDriveCommon.Systems.UnitType.Power, 0);
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", CalreTra.TcDriveCommon.Systems.UnitType.Time, 0).Comment = Strings.A_typical_cycle_time_for_a_res;
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", CalreTra.TcDriveCommon.Systems.UnitType.TIME, 0).Comment = Strings.A_typical_cycle_time_for_a_res;
             }
 
             // init dataTable

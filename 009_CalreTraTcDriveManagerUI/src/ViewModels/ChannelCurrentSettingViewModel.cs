@@ -173,12 +173,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // The editor is chosen from the opposite quantity: in peak mode the rated-current
             // parameter is edited, and in rated mode the peak one. For any other SettingType no
             // editor is created, and ConfiguredChnCurrentVM stays null.
-            if (currentSettingVM.SettingType == CurrentSettingType.CST_PeakCurrValue)
+            if (currentSettingVM.SettingType == CurrentSettingType.Ipeak)
             {
                 ConfiguredChnCurrentVM = new ParaViewModelEx("ConfiguredChannelRatedCurrent", nChId);
                 ConfiguredChnCurrentVM.DisplayNameVisibility = System.Windows.Visibility.Collapsed;
             }
-            else if (currentSettingVM.SettingType == CurrentSettingType.CST_RatedCurrValue)
+            else if (currentSettingVM.SettingType == CurrentSettingType.In)
             {
                 ConfiguredChnCurrentVM = new ParaViewModelEx("ConfiguredChannelPeakCurrent", nChId);
                 ConfiguredChnCurrentVM.DisplayNameVisibility = System.Windows.Visibility.Collapsed;

@@ -54,7 +54,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     // Reads the offline (startup list) values of the resistor through the offline
                     // parameter list loaded in the constructor.
-                    ExternalBrakeResistorType startuplistExtBR = await tcLogic.TryGetExternalBrakeResistorFromDevice(dmDrive, _parameters, WhichValue.Offline);
+                    ExternalBrakeResistorType startuplistExtBR = await tcLogic.TryGetExternalBrakeResistorFromDevice(dmDrive, _parameters, WhichValue.SetValue);
 
                     ExternalBrakeResistorType dbExtBR = null;
 

@@ -161,7 +161,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (onlineParalist != null)
                 {
                     infoMsg = Culture.Strings.Succeeded_to_get_online_parame;
-                    WriteReport(infoMsg, ReportType.Info);
+                    WriteReport(infoMsg, ReportType.Information);
                     if (wraperVM != null)
                         wraperVM.CurrentStatusText = infoMsg;
 
@@ -228,7 +228,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (cts.Token.IsCancellationRequested)
                     {
                         infoMsg = Culture.Strings.Compare_online_and_xml_device_;
-                        WriteReport(infoMsg, ReportType.Info);
+                        WriteReport(infoMsg, ReportType.Information);
                         if (wraperVM != null)
                         {
                             wraperVM.StatusColor = Brushes.Gray;
@@ -238,7 +238,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     else
                     {
                         infoMsg = Culture.Strings.Failed_to_get_online_parameters;
-                        WriteReport(infoMsg, ReportType.Info);
+                        WriteReport(infoMsg, ReportType.Information);
                         if (wraperVM != null)
                         {
                             wraperVM.StatusColor = Brushes.Red;
@@ -259,7 +259,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             catch (OperationCanceledException)
             {
                 string infoMsg = Culture.Strings.Compare_online_and_xml_device_;
-                WriteReport(infoMsg, ReportType.Info);
+                WriteReport(infoMsg, ReportType.Information);
                 if (wraperVM != null)
                 {
                     wraperVM.StatusColor = Brushes.Gray;

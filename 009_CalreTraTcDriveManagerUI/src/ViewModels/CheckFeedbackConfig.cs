@@ -53,7 +53,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// Construction
         /// </summary>
         public CheckFeedbackConfig(CheckSoftwareConfigViewModel checkSoftwareConfigViewModel, int nBlock, FeedbackTypeFeedbackUse feedbackUse) :
-            base(feedbackUse == FeedbackTypeFeedbackUse.MotorFeedback ? CheckTypeEnum.MotorFeedback : CheckTypeEnum.LoadFeedback)
+            base(feedbackUse == FeedbackTypeFeedbackUse.Commutation ? CheckTypeEnum.MotorFeedback : CheckTypeEnum.LoadFeedback)
         {
             this.feedbackUse = feedbackUse;
             this.checkSoftwareConfigViewModel = checkSoftwareConfigViewModel;

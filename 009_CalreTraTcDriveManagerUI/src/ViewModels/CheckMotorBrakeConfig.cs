@@ -54,7 +54,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     var configuratedDMBrakeMotor = GetConfiguratedWorkMotorBrakeType();
 
-                    var startUpListMotor = await tcLogic.TryGetChannelMotorBrakeFromDrive(drvChn, nBlock, _parameters, WhichValue.Startup);
+                    var startUpListMotor = await tcLogic.TryGetChannelMotorBrakeFromDrive(drvChn, nBlock, _parameters, WhichValue.Startuplist);
 
                     DMBrakeType databaseMotorBrake = null;
 

@@ -546,7 +546,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // matches the motor, and also when a linear motor meets a load that allows more
                 // than linear movement.
                 bool recreateLoad = drvChn.Block[nBlock].Load == null || drvChn.Block[nBlock].Load.IsMotorRotary != newMotorType.DatabaseType.IsRotary;
-                if (newMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
+                if (newMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
                 {
                     recreateLoad = true;
                 }
@@ -554,7 +554,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // The second argument asks for a linear-only load for any non-rotary or
                     // linear-construction motor.
-                    drvChn.Block[nBlock].CreateLoad(newMotorType.DatabaseType.IsRotary, !newMotorType.DatabaseType.IsRotary || newMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR);
+                    drvChn.Block[nBlock].CreateLoad(newMotorType.DatabaseType.IsRotary, !newMotorType.DatabaseType.IsRotary || newMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin);
                 }
                 // AdjustLoad runs after the load is possibly recreated, so it always works on the
                 // load matching the new motor.
@@ -682,13 +682,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
 
                             bool recreateLoad = drvChn.Block[nBlock].Load == null || drvChn.Block[nBlock].Load.IsMotorRotary != dmMotorType.DatabaseType.IsRotary;
-                            if (dmMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
+                            if (dmMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
                             {
                                 recreateLoad = true;
                             }
                             if (recreateLoad)
                             {
-                                drvChn.Block[nBlock].CreateLoad(dmMotorType.DatabaseType.IsRotary, !dmMotorType.DatabaseType.IsRotary || dmMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR);
+                                drvChn.Block[nBlock].CreateLoad(dmMotorType.DatabaseType.IsRotary, !dmMotorType.DatabaseType.IsRotary || dmMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin);
                             }
                             drvLogic.AdjustLoad(drvChn.GetRootDMDrive(), drvChn.Block[nBlock], false);
 

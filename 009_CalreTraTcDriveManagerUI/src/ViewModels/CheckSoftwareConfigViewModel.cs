@@ -168,11 +168,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     await chkMotor.Init();
                     CheckItems.Add(chkMotor);
 
-                    CheckFeedbackConfig chkFb1 = new CheckFeedbackConfig(this, nBlock, FeedbackTypeFeedbackUse.FB_MOTOR);
+                    CheckFeedbackConfig chkFb1 = new CheckFeedbackConfig(this, nBlock, FeedbackTypeFeedbackUse.Commutation);
                     await chkFb1.Init();
                     CheckItems.Add(chkFb1);
 
-                    CheckFeedbackConfig chkFb2 = new CheckFeedbackConfig(this, nBlock, FeedbackTypeFeedbackUse.FB_MACHINERY);
+                    CheckFeedbackConfig chkFb2 = new CheckFeedbackConfig(this, nBlock, FeedbackTypeFeedbackUse.External);
                     await chkFb2.Init();
                     CheckItems.Add(chkFb2);
 

@@ -309,7 +309,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     CurrentSettingViewModel ratedCurrentVM = new CurrentSettingViewModel(this)
                     {
-                        SettingType = CurrentSettingType.Rated,
+                        SettingType = CurrentSettingType.In,
                         MaxChnSumCurrentWidth = width
                     };
                     ratedCurrentVM.Init(this.DrvLogic, this.DrvData);
@@ -321,7 +321,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         CurrentSettingViewModel peakCurrentVM = new CurrentSettingViewModel(this)
                         {
-                            SettingType = CurrentSettingType.Peak
+                            SettingType = CurrentSettingType.Ipeak
                         };
                         peakCurrentVM.Init(this.DrvLogic, this.DrvData);
                         // Peak bar width is scaled from the rated bar by the ratio of the two
@@ -400,7 +400,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         public CurrentSettingType SettingType { get; internal set; }
 
         System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.InvariantCulture;
-        MainSupplyType mainSupplyType = MainSupplyType.ThreePhase;
+        MainSupplyType mainSupplyType = MainSupplyType.PHASE_3_AC;
         Privalix.TcDriveCommon.Unit.MDDouble umains = new Privalix.TcDriveCommon.Unit.MDDouble(0, new Privalix.TcDriveCommon.Unit.VoltageUnit());
 
         public override void Init(DriveLogic driveLogic, IDriveTree idrvTree)
@@ -413,7 +413,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             try
             {
                 // caption
-                Name = SettingType == CurrentSettingType.Rated ?
+                Name = SettingType == CurrentSettingType.In ?
                     Culture.Strings.Configured_channel_rated_curre : Culture.Strings.Configured_channel_peak_currents;
 
                 UpdatePowerSetting();
@@ -465,17 +465,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         // current parameter
         public string SettingCaption
         {
-            get { return (SettingType == CurrentSettingType.Rated) ? Culture.Strings.Configured_channel_rated_curre + ":" : Culture.Strings.Configured_channel_peak_currents + ":"; }
+            get { return (SettingType == CurrentSettingType.In) ? Culture.Strings.Configured_channel_rated_curre + ":" : Culture.Strings.Configured_channel_peak_currents + ":"; }
         }
 
         public string ConfiguredCurrentCaption
         {
-            get { return (SettingType == CurrentSettingType.Rated) ? Culture.Strings.Configured_In : Culture.Strings.Configured_Ipeak; }
+            get { return (SettingType == CurrentSettingType.In) ? Culture.Strings.Configured_In : Culture.Strings.Configured_Ipeak; }
         }
 
         public string ConfigurableCurrentLimitCaption
         {
-            get { return (SettingType == CurrentSettingType.Rated) ? Culture.Strings.Max_configurable_In : Culture.Strings.Max_configurable_Ipeak; }
+            get { return (SettingType == CurrentSettingType.In) ? Culture.Strings.Max_configurable_In : Culture.Strings.Max_configurable_Ipeak; }
         }
 
         public string ConfigurableCurrentLimitInfo
@@ -485,23 +485,23 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public string ChnCurrentLimitCaption
         {
-            get { return (SettingType == CurrentSettingType.Rated) ? Culture.Strings.Max_channel_In : Culture.Strings.Max_channel_Ipeak; }
+            get { return (SettingType == CurrentSettingType.In) ? Culture.Strings.Max_channel_In : Culture.Strings.Max_channel_Ipeak; }
         }
 
         public string ChnMotorCurrentCaption
         {
-            get { return (SettingType == CurrentSettingType.Rated) ? Culture.Strings.Motor_In : Culture.Strings.Motor_Ipeak; }
+            get { return (SettingType == CurrentSettingType.In) ? Culture.Strings.Motor_In : Culture.Strings.Motor_Ipeak; }
         }
 
         // current parameters for channel
         public string ChnMotorMorFCaption
         {
-            get { return SettingType == CurrentSettingType.Rated ? Culture.Strings.Motor_MnFn : Culture.Strings.Motor_MpeakFpeak; }
+            get { return SettingType == CurrentSettingType.In ? Culture.Strings.Motor_MnFn : Culture.Strings.Motor_MpeakFpeak; }
         }
 
         public string ConfiguredChnMotorMorFCaption
         {
-            get { return SettingType == CurrentSettingType.Rated ? Culture.Strings.Configured_MnFn : Culture.Strings.Configured_MpeakFpeak; }
+            get { return SettingType == CurrentSettingType.In ? Culture.Strings.Configured_MnFn : Culture.Strings.Configured_MpeakFpeak; }
         }
 
         public string ConfiguredChnMotorMorFInfo
@@ -706,8 +706,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     if (synchronMotor != null)
                     {
-                        chnSetting.ChnMotorCurrent = SettingType == CurrentSettingType.Rated ? synchronMotor.ContinousStallCurrent.ValueInSI
-                            : SettingType == CurrentSettingType.Peak ? synchronMotor.PeakCurrent.ValueInSI : 0;
+                        chnSetting.ChnMotorCurrent = SettingType == CurrentSettingType.In ? synchronMotor.ContinousStallCurrent.ValueInSI
+                            : SettingType == CurrentSettingType.Ipeak ? synchronMotor.PeakCurrent.ValueInSI : 0;
 
                         // Configured torque or force is the configured current times the motor's
                         // torque or force constant. Example: 2 A at 1.5 Nm/A gives 3.00 Nm.
@@ -729,8 +729,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // Asynchronous peak current is the nominal current times the motor's
                         // Ipeak/In ratio.
-                        chnSetting.ChnMotorCurrent = SettingType == CurrentSettingType.Rated ? asynchronMotor.NominalCurrent.ValueInSI
-                            : SettingType == CurrentSettingType.Peak ? asynchronMotor.NominalCurrent.ValueInSI * asynchronMotor.IpeakToIn : 0;
+                        chnSetting.ChnMotorCurrent = SettingType == CurrentSettingType.In ? asynchronMotor.NominalCurrent.ValueInSI
+                            : SettingType == CurrentSettingType.Ipeak ? asynchronMotor.NominalCurrent.ValueInSI * asynchronMotor.IpeakToIn : 0;
 
                         // For asynchronous motors the value shown is the motor's nominal torque,
                         // independent of the configured current.
@@ -741,8 +741,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // For stepper motors the peak current is taken to equal the nominal
                         // current, a factor of 1.
-                        chnSetting.ChnMotorCurrent = SettingType == CurrentSettingType.Rated ? rotaryStepperMotor.NominalCurrent.ValueInSI
-                            : SettingType == CurrentSettingType.Peak ? rotaryStepperMotor.NominalCurrent.ValueInSI * 1 : 0;
+                        chnSetting.ChnMotorCurrent = SettingType == CurrentSettingType.In ? rotaryStepperMotor.NominalCurrent.ValueInSI
+                            : SettingType == CurrentSettingType.Ipeak ? rotaryStepperMotor.NominalCurrent.ValueInSI * 1 : 0;
 
                         // Torque per ampere is taken as standstill torque over nominal current,
                         // then scaled by the configured current. Example: 4 A configured, 2 Nm at

@@ -178,7 +178,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 var cfvm = ctrlBlockVM.TorqueCtrlFilterVM;
                 if (cfvm != null)
                 {
-                    await cfvm.RefreshFilterConfigViewModels(WhichValue.Offline);
+                    await cfvm.RefreshFilterConfigViewModels(WhichValue.SetValue);
 
                     if (cfvm.PageViewModels != null && cfvm.PageViewModels.Count > 0)
                     {

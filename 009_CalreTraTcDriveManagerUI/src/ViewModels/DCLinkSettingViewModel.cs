@@ -519,7 +519,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (this.TcLogic != null)
             {
                 // The online value is always matched against the 400 V supply class.
-                MainSupplyType mainType = MainSupplyType.Class_400V;
+                MainSupplyType mainType = MainSupplyType.PHASE_3_AC;
                 double? voltage = await this.TcLogic.GetAxisModuleOnlineDcLinkVoltage(this.invertDevice);
 
                 // Maps the raw measured voltage onto one of the listed options, or null if no

@@ -92,7 +92,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         sourceFixFeedback = sourceFeedbacks.FirstOrDefault(f =>
                         {
-                            return f.FeedbackUse == FeedbackTypeFeedbackUse._0_Motor &&
+                            return f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation &&
                                    f.DatabaseType != null &&
                                    f.DatabaseType.OrderCode == sourceMotor.DatabaseType.MotorfeedbackType;
                         });

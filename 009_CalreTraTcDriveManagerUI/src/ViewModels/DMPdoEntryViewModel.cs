@@ -150,7 +150,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     string dataType = this.agentPdoEntry.DataType.Value;
                     string bitLength = this.agentPdoEntry.BitLen.ToString();
 
-                    if (this.dmpdoVM.ProtocalType == EcProtocolType.SoEOverEC)
+                    if (this.dmpdoVM.ProtocalType == EcProtocolType.SoE)
                     {
                         ret = string.Format("{2} {0} ({1}; {3}; {4}bit)", name, SoE.GetIDNstr((ushort)ind),
                                             this.dmpdoVM.SoEChannelString, dataType, bitLength);

@@ -112,7 +112,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // SoE channel objects put both channels in one index range: indices below the
                     // offset are channel A, the rest channel B, and the offset is subtracted to
                     // get the parameter number.
-                    if (ProtocalType == EcProtocolType.SoEChannels)
+                    if (ProtocalType == EcProtocolType.SoE)
                     {
                         // An index exactly equal to the offset counts as channel B here, yet it is
                         // not reduced on the next line, so the IDN is built from the full index.

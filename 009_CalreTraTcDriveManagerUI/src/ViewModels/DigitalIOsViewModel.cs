@@ -145,7 +145,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             base.ChangeToCompatibleType(state);
 
-            if (state == ChangeToCompatibleTypeState.Start)
+            if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 // Only a timer that is running is remembered, so it can be restarted once the type
                 // change finishes. No status polling happens while the drive type is being

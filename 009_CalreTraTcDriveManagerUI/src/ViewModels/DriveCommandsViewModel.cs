@@ -292,9 +292,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         CurrentCommandStatusText = Strings.The_command_is_executing_Pleas;
                         CommandStatusColor = System.Windows.Media.Brushes.Gray;
                         UpdateProgressbar(true);
-                        WriteReport($"Start command '{selectedDMCommand.CommandPara.Name}'...", ReportType.Info);
+                        WriteReport($"Start command '{selectedDMCommand.CommandPara.Name}'...", ReportType.Information);
                         verifyRet = await TcLogic.ExecuteDriveCommand(selectedDMCommand, channelNr, bStart);
-                        WriteReport($"...End of command '{selectedDMCommand.CommandPara.Name}'", ReportType.Info);
+                        WriteReport($"...End of command '{selectedDMCommand.CommandPara.Name}'", ReportType.Information);
                     }
                 }
 

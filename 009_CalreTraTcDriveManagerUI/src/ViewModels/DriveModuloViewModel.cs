@@ -252,7 +252,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     if (vret.IsValid)
                     {
-                        AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(TcLogic, DrvChannel, 0, AxisMainBuilderCause.Modulo_On, Strings.Drive_modulo);
+                        AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(TcLogic, DrvChannel, 0, AxisMainBuilderCause.DriveModulo_OnOff, Strings.Drive_modulo);
                     }
                     else
                     {
@@ -325,7 +325,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     if(vret.IsValid)
                     {
-                        AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(TcLogic, DrvChannel, 0, AxisMainBuilderCause.Modulo_DataStorageMode, Strings.Drive_modulo_data_storage_mode);
+                        AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(TcLogic, DrvChannel, 0, AxisMainBuilderCause.DriveModulo_StorageMode, Strings.Drive_modulo_data_storage_mode);
 
                         SelectedModuloDataStorage = await GetSelectedModuloDataStorage();
                         // Raised so the view rebinds the list against the reread selection.

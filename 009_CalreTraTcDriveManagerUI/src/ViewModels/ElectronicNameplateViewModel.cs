@@ -733,9 +733,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // twice.
                         IsSaveE2PROMEnabled = !bStart;
                         StatusText = "The command is executing. Please wait...";
-                        WriteReport("Start command '" + saveNamePlateDMCommand.CommandPara.Name + "'...", ReportType.Info);
+                        WriteReport("Start command '" + saveNamePlateDMCommand.CommandPara.Name + "'...", ReportType.Information);
                         verifyRet = await TcLogic.ExecuteDriveCommand(saveNamePlateDMCommand, channelNr, bStart);
-                        WriteReport("...End of command '" + saveNamePlateDMCommand.CommandPara.Name + "'", ReportType.Info);
+                        WriteReport("...End of command '" + saveNamePlateDMCommand.CommandPara.Name + "'", ReportType.Information);
                     }
                 }
                 if (verifyRet != null)

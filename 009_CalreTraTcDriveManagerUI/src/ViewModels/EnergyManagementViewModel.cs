@@ -156,7 +156,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             // The timer is paused while the type changes and restarted afterwards only if it was
             // running at the start.
-            if (state == ChangeToCompatibleTypeState.Start)
+            if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 // Backup the cs update watch log timer state.
                 if (this.updateWatchLogTimer != null && updateWatchLogTimer.IsEnabled)

@@ -105,7 +105,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // Item1 is the wiring mode and Item2 says whether the resistor is in use. The
                     // mode is only taken over while the resistor is in use, so an unused resistor
                     // keeps the last chosen mode.
-                    Tuple<ExternalBleederUsageMode, bool> res = await this.TcLogic.CheckExternalBrakeResistorStatus(this.DrvTree, this.ExtBRMode.ParaData, CalreTra.TcDriveManagerLib.WhichValue.OnlineOnly);
+                    Tuple<ExternalBleederUsageMode, bool> res = await this.TcLogic.CheckExternalBrakeResistorStatus(this.DrvTree, this.ExtBRMode.ParaData, CalreTra.TcDriveManagerLib.WhichValue.ActValue);
                     this.IsInUse = res.Item2;
                     if (this.IsInUse)
                     {

@@ -52,7 +52,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The state is read from online values only, so the switch shows what the device
                 // actually has and not the offline configuration.
-                this.IsInUse = this.TcLogic.CheckIfExternalDCLinkConnected(this.DrvTree, this.ExtDCLinkCon.ParaData, CalreTra.TcDriveManagerLib.WhichValue.OnlineOnly);
+                this.IsInUse = this.TcLogic.CheckIfExternalDCLinkConnected(this.DrvTree, this.ExtDCLinkCon.ParaData, CalreTra.TcDriveManagerLib.WhichValue.ActValue);
             }
 
             return true;

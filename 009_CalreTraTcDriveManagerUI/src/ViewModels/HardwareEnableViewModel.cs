@@ -85,7 +85,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Selected only when this input is the enable input and the configuration is
                 // Enable; any other configuration reads as unselected.
-                isSelected = model != null && model.InputNumber == DigIOVM.Id && model.Configuration==HardwareEnableTypeConfiguration.Enable;
+                isSelected = model != null && model.InputNumber == DigIOVM.Id && model.Configuration==HardwareEnableTypeConfiguration.HighActive;
                 return isSelected;
             }
             set
@@ -105,7 +105,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // the model has one input number. An existing non-off configuration is kept.
                     model.InputNumber = (this.DigIOVM.Id);
                     if (model.Configuration == HardwareEnableTypeConfiguration.NoHardwareEnable)
-                        model.Configuration = HardwareEnableTypeConfiguration.Enable;
+                        model.Configuration = HardwareEnableTypeConfiguration.HighActive;
                     TcLogic.TrySetDigitalIOFunction(DrvTree, model);
                 }
                 else

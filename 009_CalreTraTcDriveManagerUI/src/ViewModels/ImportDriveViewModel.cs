@@ -344,7 +344,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     bool bSynchronous = (isSynchronousRotaModuleConfigured != null && isSynchronousRotaModuleConfigured.Value) || (isSynchronousLinearModuleConfigured != null && isSynchronousLinearModuleConfigured.Value);
                     bool bRota = (isSynchronousRotaModuleConfigured != null && isSynchronousRotaModuleConfigured.Value) || (isAsynchronousRotaModuleConfigured != null && isAsynchronousRotaModuleConfigured.Value);
-                    var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.synchronousrotary : ConstrTypeType.synchronouslinear) : (bRota ? ConstrTypeType.asynchronousrotary : ConstrTypeType.undefined);
+                    var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRota ? ConstrTypeType.AsyncRot : ConstrTypeType.undefined);
                     // The mapping is always built for the target channel id, whichever side
                     // supplied the data.
                     motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, motorConstructionWithNBlockType);
@@ -363,13 +363,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // update motor and generate feedback mapping
                     if (motorType != null)
                     {
-                        AX5000TcHelper.GetMotorConstructionTypeFromPara(motorType, nSelChannel, WhichValue.startup, tclogic.CurrentCulture, out bRota, out bSynchronous);
-                        var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.synchronousrotary : ConstrTypeType.synchronouslinear) : (bRota ? ConstrTypeType.asynchronousrotary : ConstrTypeType.undefined);
+                        AX5000TcHelper.GetMotorConstructionTypeFromPara(motorType, nSelChannel, WhichValue.Startuplist, tclogic.CurrentCulture, out bRota, out bSynchronous);
+                        var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRota ? ConstrTypeType.AsyncRot : ConstrTypeType.undefined);
                         motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, motorConstructionWithNBlockType, nBlock);
                     }
                     else if (nBlock > 0 && (SoEData)(paradataList.FirstOrDefault(p => p.Index == SoE.GetIDNfromStr($"P-{nBlock}-0051"))) != null) // update the second motor at AX5206
                     {
-                        var motorConstructionWithNBlockType_Sec = ConstrTypeType.asynchronousrotary;
+                        var motorConstructionWithNBlockType_Sec = ConstrTypeType.AsyncRot;
                         motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, motorConstructionWithNBlockType_Sec, nBlock);
                     }
                 }
@@ -387,7 +387,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     //ELM7231-95xx(1026) EP7231_Expansion, Online, 1 channel, sin / cos, 5 V, preconfigured for ELT's Tamagawa serial PANATERM protocol
                     //EL7342-0000(1011) EP7342_Expansion, Online, 2 channels, 24 VDC, 5.0 A per phase
                     //ELM7342-0000(1012) EP7342_Expansion, Online, 2 channels, 24 VDC, 5.0 A per phase
-                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.synchronousrotary);
+                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.SyncRot);
                 }
                 else if (tclogic.TcDriveHelper is EL74xxTcHelper)
                 {
@@ -396,7 +396,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 else if (tclogic.TcDriveHelper is ELNewStepperDriveHelper)
                 {
 
-                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.Stepper);
+                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.StepperRot);
                 }
             }
 
@@ -724,11 +724,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                                     // Motor feedback uses slot 55 and load feedback uses slot 56.
                                     // Any other feedback use is skipped.
-                                    if (feedbackDMConfig.FeedbackUse == FeedbackTypeFeedbackUse.MOTORFEEDBACK)
+                                    if (feedbackDMConfig.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
                                     {
                                         nSlotId = 55;
                                     }
-                                    else if (feedbackDMConfig.FeedbackUse == FeedbackTypeFeedbackUse.LOAD)
+                                    else if (feedbackDMConfig.FeedbackUse == FeedbackTypeFeedbackUse.External)
                                     {
                                         nSlotId = 56;
                                     }
@@ -1104,7 +1104,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (motorsImporting != null && motorsImporting.Count > 0)
                     {
                         double Umain = 0;
-                        MainSupplyType mainSupplyType = MainSupplyType.DCLink;
+                        MainSupplyType mainSupplyType = MainSupplyType.PHASE_1_DC;
                         if (curDrvLogic.GetPowerSupplySettings(targetDrvChannel, ref Umain, ref mainSupplyType, false))
                         {
                             foreach (DMMotorType motor in motorsImporting)
@@ -2254,8 +2254,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     // After removal, the startup value is reset by copying the
                                     // factory setting bytes into it for the same drive number.
-                                    byte[] targetValueByArr = clonedData.GetStartuplistBinaryArrFromValue(findSoEInitCmd.DriveNo, WhichValue.factorysetting);
-                                    clonedData.SetValueFromStartuplistBinaryArr(findSoEInitCmd.DriveNo, WhichValue.startup, targetValueByArr, targetTcLogic.CurrentCulture);
+                                    byte[] targetValueByArr = clonedData.GetStartuplistBinaryArrFromValue(findSoEInitCmd.DriveNo, WhichValue.DefaultValue);
+                                    clonedData.SetValueFromStartuplistBinaryArr(findSoEInitCmd.DriveNo, WhichValue.Startuplist, targetValueByArr, targetTcLogic.CurrentCulture);
                                 }
                             }
                         }
@@ -2329,8 +2329,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         dmSlot.ConfigSlot.Module.ModuleIdent = selSlot.Type.ModuleIdent;
                         // The RX and TX PDOs are taken from the slots manager for the chosen
                         // module, so the slot's PDOs follow its new module.
-                        dmSlot.ConfigSlot.Module.RxPdo = soltsMan.GetPdos(dmSlot, selSlot, PdoTypeEnum.TypeProcessDataOutputs);
-                        dmSlot.ConfigSlot.Module.TxPdo = soltsMan.GetPdos(dmSlot, selSlot, PdoTypeEnum.TypeProcessDataInputs);
+                        dmSlot.ConfigSlot.Module.RxPdo = soltsMan.GetPdos(dmSlot, selSlot, PdoTypeEnum.Rx);
+                        dmSlot.ConfigSlot.Module.TxPdo = soltsMan.GetPdos(dmSlot, selSlot, PdoTypeEnum.Tx);
 
                         return true;
                     }

@@ -57,7 +57,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // The current link is read before the axis type is set, because the type and the
                 // project are taken from it. A channel with no link falls back to NC.
                 CurrentNcCncItem = new NcCncAxisViewModel(twinCATLogic, twinCATLogic.NcCncMcConfig.GetLinkedNcCncMcAxis(drvChannel.TcLink.IoItemPathName, drvChannel.ChnId));
-                if (curNcCncItem != null && curNcCncItem.Type != NcCncMcAxisType.none)
+                if (curNcCncItem != null && curNcCncItem.Type != NcCncMcAxisType.Unknown)
                 {
                     // While curNcCncMcAxisType still holds its NC default, a linked NC axis
                     // changes nothing through this setter, so no refresh runs here; UpateUI covers

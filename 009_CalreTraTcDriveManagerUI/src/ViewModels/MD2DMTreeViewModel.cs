@@ -339,9 +339,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         if (feedbackDs != null)
                         {
                             var feedback = new TcDriveManagerLib.DMFeedbackType();
-                            feedback.FeedbackUse = TcDriveManagerLib.FeedbackTypeFeedbackUse.FeedbackUseMotor;
+                            feedback.FeedbackUse = TcDriveManagerLib.FeedbackTypeFeedbackUse.Commutation;
                             feedback.DataSource = TcDriveManagerLib.DMDataSource.DataBase;
-                            feedback.FeedbackUse = TcDriveManagerLib.FeedbackTypeFeedbackUse.FeedbackUseMotor;
+                            feedback.FeedbackUse = TcDriveManagerLib.FeedbackTypeFeedbackUse.Commutation;
                             feedback.DatabaseType = feedbackDs.Feedbacks.FirstOrDefault(f => f.OrderCode == dsmotor.MotorfeedbackType);
                             feedback.DatabaseParameters = TcDriveManagerLib.DriveLogic.GetFeedbackDatabaseParameters(dsmotor.MotorfeedbackType);
 

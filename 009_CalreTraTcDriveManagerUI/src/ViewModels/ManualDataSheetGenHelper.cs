@@ -53,9 +53,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // linbldc, or anything unlisted) end with a null sheet.
             currentMotorManualDataSheet = null;
             
-            if (constrType == ConstrTypeType.rotsyncyl || constrType == ConstrTypeType.linsyncyl || constrType == ConstrTypeType.lacside)
+            if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncLin || constrType == ConstrTypeType.lacside)
             {
-                if (constrType == ConstrTypeType.rotsyncyl)
+                if (constrType == ConstrTypeType.SyncRot)
                 {
                     if (synRotManualDataSheetVM == null)
                     {
@@ -64,7 +64,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     
                     currentMotorManualDataSheet = synRotManualDataSheetVM;
                 }
-                else if (constrType == ConstrTypeType.linsyncyl)
+                else if (constrType == ConstrTypeType.SyncLin)
                 {
                     if (synLinManualDataSheetVM == null)
                     {
@@ -83,9 +83,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     currentMotorManualDataSheet = synLinActuatorManualDataSheetVM;
                 }
             }
-            else if (constrType == ConstrTypeType.rotasynsq || constrType == ConstrTypeType.linasynsq)
+            else if (constrType == ConstrTypeType.AsyncRot || constrType == ConstrTypeType.AsyncLin)
             {
-                if (constrType == ConstrTypeType.rotasynsq)
+                if (constrType == ConstrTypeType.AsyncRot)
                 {
                     if (asynRotManualDataSheetVM == null)
                     {
@@ -94,9 +94,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     currentMotorManualDataSheet = asynRotManualDataSheetVM;
                 }
             }
-            else if (constrType == ConstrTypeType.rotstep || constrType == ConstrTypeType.rotheap)
+            else if (constrType == ConstrTypeType.StepperRot || constrType == ConstrTypeType.rotheap)
             {
-                if (constrType == ConstrTypeType.rotstep)
+                if (constrType == ConstrTypeType.StepperRot)
                 {
                     if (stepperRotManualDataSheetVM == null)
                     {
@@ -105,9 +105,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     currentMotorManualDataSheet = stepperRotManualDataSheetVM;
                 }
             }
-            else if (constrType == ConstrTypeType.rotbldc || constrType == ConstrTypeType.linbldc)
+            else if (constrType == ConstrTypeType.BLDCRot || constrType == ConstrTypeType.BLDCLin)
             {
-               if (constrType == ConstrTypeType.rotbldc)
+               if (constrType == ConstrTypeType.BLDCRot)
                 {
                     if (bldcRotManualDataSheetVM == null)
                     {

@@ -64,19 +64,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 foreach(var inverterChnTypeBlk in inverterChnType.Block)
                 {
-                    MotorDataSheetMapping rotmapping = DriveLogic.GetMotorDataSheetMapping(TcLogic, inverterChnType.ChnId, ConstrTypeType.rotsyncyl, inverterChnTypeBlk.Id);
+                    MotorDataSheetMapping rotmapping = DriveLogic.GetMotorDataSheetMapping(TcLogic, inverterChnType.ChnId, ConstrTypeType.SyncRot, inverterChnTypeBlk.Id);
                     if (rotmapping != null)
                     {
                         MotorDataSheetMappingVMs.Add(new MotorDataSheetMappingViewModel(rotmapping));
                     }
 
-                    MotorDataSheetMapping linmapping = DriveLogic.GetMotorDataSheetMapping(TcLogic, inverterChnType.ChnId, ConstrTypeType.linsyncyl, inverterChnTypeBlk.Id);
+                    MotorDataSheetMapping linmapping = DriveLogic.GetMotorDataSheetMapping(TcLogic, inverterChnType.ChnId, ConstrTypeType.SyncLin, inverterChnTypeBlk.Id);
                     if (linmapping != null)
                     {
                         MotorDataSheetMappingVMs.Add(new MotorDataSheetMappingViewModel(linmapping));
                     }
 
-                    MotorDataSheetMapping rotasynmapping = DriveLogic.GetMotorDataSheetMapping(TcLogic, inverterChnType.ChnId, ConstrTypeType.rotasynsq, inverterChnTypeBlk.Id);
+                    MotorDataSheetMapping rotasynmapping = DriveLogic.GetMotorDataSheetMapping(TcLogic, inverterChnType.ChnId, ConstrTypeType.AsyncRot, inverterChnTypeBlk.Id);
                     if (rotasynmapping != null)
                     {
                         MotorDataSheetMappingVMs.Add(new MotorDataSheetMappingViewModel(rotasynmapping));
@@ -139,13 +139,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // For construct types other than the four named here, the label falls back to the data
             // sheet source name.
             string sConstrType = dsmapping.DataSheetSource.ToString();
-            if (dsmapping.MotorConstructType == ConstrTypeType.rotsyncyl || dsmapping.MotorConstructType == ConstrTypeType.rotasynsq)
+            if (dsmapping.MotorConstructType == ConstrTypeType.SyncRot || dsmapping.MotorConstructType == ConstrTypeType.AsyncRot)
             {
-                sConstrType = dsmapping.MotorConstructType == ConstrTypeType.rotsyncyl ? "rotary synchronous motor" : "rotary asynchronous motor";
+                sConstrType = dsmapping.MotorConstructType == ConstrTypeType.SyncRot ? "rotary synchronous motor" : "rotary asynchronous motor";
             }
-            else if(dsmapping.MotorConstructType == ConstrTypeType.linsyncyl || dsmapping.MotorConstructType == ConstrTypeType.linasynsq)
+            else if(dsmapping.MotorConstructType == ConstrTypeType.SyncLin || dsmapping.MotorConstructType == ConstrTypeType.AsyncLin)
             {
-                sConstrType = dsmapping.MotorConstructType == ConstrTypeType.linsyncyl ? "linear synchronous motor" : "linear asynchronous motor";
+                sConstrType = dsmapping.MotorConstructType == ConstrTypeType.SyncLin ? "linear synchronous motor" : "linear asynchronous motor";
             }
 
             Info = string.Format("Mapping between the parameters and the {0} data @paraset {1}", sConstrType, dsmapping.Paraset);

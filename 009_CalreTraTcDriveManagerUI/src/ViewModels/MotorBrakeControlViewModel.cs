@@ -153,7 +153,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         public override void ChangeToCompatibleType(ChangeToCompatibleTypeState state)
         {
             base.ChangeToCompatibleType(state);
-            if (state == ChangeToCompatibleTypeState.Entering)
+            if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 // The timer is paused while in compatible mode. The flag remembers that it was
                 // running so that leaving the mode can restart it.

@@ -72,7 +72,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (dmMotor?.DatabaseType != null)
                 {
                     DriveLogic.VCmpd4MotorCableReq vcmpdReq = DriveLogic.GetVoltageCompensationForMotorCableRequirement(DrvChannel.GetRootDMDrive(), dmMotor.DatabaseType, mainSupply, umains);
-                    if (vcmpdReq == DriveLogic.VCmpd4MotorCableReq.Required)
+                    if (vcmpdReq == DriveLogic.VCmpd4MotorCableReq.ShouldDo)
                     {
                         Visibility = Visibility.Visible;
                     }
@@ -108,7 +108,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (MotorCableLengthEditor == null)
             {
-                MotorCableLengthEditor = new DMComplexEditorViewModel(Privalix.TcDriveCommon.Systems.UnitType.Length)
+                MotorCableLengthEditor = new DMComplexEditorViewModel(Privalix.TcDriveCommon.Systems.UnitType.POSITION)
                 {
                     Name = "MotorCableLength",
                     Description = Strings.Motor_cable_length,

@@ -320,7 +320,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 FWSettings.SupportedModes.AddRange(SupportedModes);
                 if (!SupportedModes.Contains(FWSettings.SelectedMode))
                 {
-                    FWSettings.SelectedMode = FieldWeakeningSetting.Mode.OFF;
+                    FWSettings.SelectedMode = FieldWeakeningSetting.Mode.Disabled;
                 }
             }
         }

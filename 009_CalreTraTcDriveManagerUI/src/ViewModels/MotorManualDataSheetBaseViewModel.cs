@@ -212,7 +212,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     Fixed = true,
                 };
                 this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString(), Strings.Temperature, 10, Privalix.TcDriveCommon.Systems.UnitType.K, 0.0);
-                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_R.ToString(), Strings.Resistance, 10, Privalix.TcDriveCommon.Systems.UnitType.Ohm, 0.0);
+                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_R.ToString(), Strings.Resistance, 10, Privalix.TcDriveCommon.Systems.UnitType.RESISTANCE, 0.0);
             }
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
             {

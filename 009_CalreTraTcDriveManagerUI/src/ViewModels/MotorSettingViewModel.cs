@@ -352,14 +352,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Configured modes are read from offline values, so the dialog shows the
                     // project configuration rather than the live drive.
-                    vm.SelectedStepperControlMode = await TcLogic.GetConfiguredStepperControlMode(DrvTree, WhichValue.OfflineValue);
+                    vm.SelectedStepperControlMode = await TcLogic.GetConfiguredStepperControlMode(DrvTree, WhichValue.SetValue);
                 }
                 else if (!(TcLogic.TcDriveHelper is EL74xxTcHelper) && !(TcLogic.TcDriveHelper is EL70xxTcHelper))
                 {
                     var AvailableAsyncControlModes = TcLogic.GetAvailableAsynchronControlModes(DrvTree, this.currentBlockId);
-                    var asynMode = await TcLogic.GetConfiguredAsynchronDaldaRelMode(DrvTree, this.currentBlockId, WhichValue.OfflineValue);
+                    var asynMode = await TcLogic.GetConfiguredAsynchronDaldaRelMode(DrvTree, this.currentBlockId, WhichValue.SetValue);
                     var AvailableSyncControlModes = TcLogic.GetAvailableSynchronControlModes(DrvTree);
-                    var syncMode = await TcLogic.GetConfiguredSynchronDaldaRelMode(DrvTree, WhichValue.OfflineValue);
+                    var syncMode = await TcLogic.GetConfiguredSynchronDaldaRelMode(DrvTree, WhichValue.SetValue);
 
                     vm.AvailableParametersets = GetAvailableParasets();
                     vm.AvailableAsyncControlModes = AvailableAsyncControlModes;
@@ -460,7 +460,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // An unsupported electric cylinder ends the check with no option to go on,
                     // unlike the current check further down.
-                    if (dmMotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.ElectricCylinder && !TcLogic.IsElectricCylinderAAxxSupported(DrvTree))
+                    if (dmMotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLinActuator && !TcLogic.IsElectricCylinderAAxxSupported(DrvTree))
                     {
                         StringBuilder notSupportedInfo = new StringBuilder();
                         if (isScanned)
@@ -532,7 +532,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (blCanUse)
             {
                 double voltage = 0;
-                MainSupplyType mainSupply = MainSupplyType.UNDEFINED;
+                MainSupplyType mainSupply = MainSupplyType.NONE;
 
                 // The last argument is false and the result is written into voltage and
                 // mainSupply; when nothing is set they keep 0 and UNDEFINED.
@@ -598,7 +598,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 					// The cursor is reset before this call because it may show its own output
 					// window.
 					AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(
-                        TcLogic, DrvChannel, currentBlockId, AxisMainBuilderCause.SelectMotor, "motor selection");
+                        TcLogic, DrvChannel, currentBlockId, AxisMainBuilderCause.Motor_Select, "motor selection");
 
                     Mouse.OverrideCursor = Cursors.Wait;
 
@@ -755,7 +755,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 								    Mouse.OverrideCursor = _previousCursor;
 
                                     AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(
-                                        TcLogic, DrvChannel, selectedBlockVM.Id, AxisMainBuilderCause.ResetMotorSetting, "motor settings");
+                                        TcLogic, DrvChannel, selectedBlockVM.Id, AxisMainBuilderCause.Motor_Reset, "motor settings");
                                     var setComplete = this.SubBasicSettingVMCol.FirstOrDefault(m => ((MotorSetttingBlockViewModel)m).SelectedMotor != null);
                                     this.CurrentBlockId = setComplete != null ? ((MotorSetttingBlockViewModel)setComplete).Id : 0;
                                 }

@@ -221,7 +221,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         private void InitResetConfiguedTempSenGroupedManualInputs(DMMotorType initmotorType)
         {
-            TempSensorTypeEnum initsenType = TempSensorTypeEnum.None;
+            TempSensorTypeEnum initsenType = TempSensorTypeEnum.Item0noswitchorsensor;
             TempSensorConEnum initsenCon = TempSensorConEnum.X32_X36;
             if (initmotorType != null && initmotorType.DatabaseParameters != null)
             {
@@ -264,13 +264,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // values just loaded from the motor's table.
                 this.configuredTempSenGroup.RefreshView();
 
-                if (initsenType != TempSensorTypeEnum.None)
+                if (initsenType != TempSensorTypeEnum.Item0noswitchorsensor)
                 {
                     // If the stored sensor type no longer matches the current table values, the
                     // selection is shown as Manual instead of the stored type.
                     if (!this.configuredTempSenGroup.IsTempSensorTypeMatchsCurrentValues(initsenType))
                     {
-                        initsenType = TempSensorTypeEnum.Manual;
+                        initsenType = TempSensorTypeEnum.Item1CharacteristicsTable;
                     }
                     
                     this.configuredTempSenGroup.SelectedTemperatureSensorType = DMUtil.GetXmlEnumName(initsenType);
@@ -278,7 +278,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // The sensor switch is on exactly when the motor names any sensor type other than
                 // None.
-                this.configuredTempSenGroup.HasTemperatureSensorSwitch = initsenType != TempSensorTypeEnum.None;
+                this.configuredTempSenGroup.HasTemperatureSensorSwitch = initsenType != TempSensorTypeEnum.Item0noswitchorsensor;
                 this.configuredTempSenGroup.SelectedTempSensorConEnum = initsenCon;
             }
         }
@@ -294,8 +294,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     Name = Strings.Temperature_sensor,
                     Fixed = true,
                 };
-                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString(), Strings.Temperature, 10, Privalix.TcDriveCommon.Systems.UnitType.GenericUnit_degreeCelsius, 0.0, 0);
-                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_R.ToString(), Strings.Resistance, 10, Privalix.TcDriveCommon.Systems.UnitType.GenericUnit_ohm, 0.0, 0);
+                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString(), Strings.Temperature, 10, Privalix.TcDriveCommon.Systems.UnitType.TEMPERATURE, 0.0, 0);
+                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_R.ToString(), Strings.Resistance, 10, Privalix.TcDriveCommon.Systems.UnitType.RESISTANCE, 0.0, 0);
             }
 
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
@@ -398,7 +398,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         else if (this.selectedMotor.DMMotor.DatabaseType != null
                                  && string.Compare(this.selectedMotor.DMMotor.DatabaseType.VendorName, "Privalix", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            this.CanConfigTemperatureSensor = this.selectedMotor.DMMotor.DatabaseType.ConstructType == ConstrTypeType.Synchronous
+                            this.CanConfigTemperatureSensor = this.selectedMotor.DMMotor.DatabaseType.ConstructType == ConstrTypeType.SyncRot
                                                               && DriveLogic.IsALTempSensorOptionAvailable(this.selectedMotor.DMMotor.DatabaseType);
                         }
                         else
@@ -576,7 +576,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     double initVpp = 0;
                     double initDTC = 0;
-                    MainSupplyType initPSOption = MainSupplyType.Unknown;
+                    MainSupplyType initPSOption = MainSupplyType.NONE;
 
                     // If the power supply settings cannot be read, the curve and its text keep
                     // their previous state.
@@ -600,7 +600,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             sb1.Append("AC");
                         }
-                        else if (initPSOption == MainSupplyType.DCLink)
+                        else if (initPSOption == MainSupplyType.PHASE_1_DC)
                         {
                             sb1.Append("DC");
                         }
@@ -612,8 +612,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // after it still use TcLogic.
                         var offlineParaList = this.TcLogic != null ? this.TcLogic.GetOfflineParameterlist() : new List<ParaData>();
 
-                        var configedChannelRmsCurrent = this.TcLogic.GetConfiguredPeakOrRatedChannelCurrent(this.DrvChannel, offlineParaList, CurrentSettingType.Rated, this.Id);
-                        var configedChannelPeakCurrent = this.TcLogic.GetConfiguredPeakOrRatedChannelCurrent(this.DrvChannel, offlineParaList, CurrentSettingType.Peak, this.Id);
+                        var configedChannelRmsCurrent = this.TcLogic.GetConfiguredPeakOrRatedChannelCurrent(this.DrvChannel, offlineParaList, CurrentSettingType.In, this.Id);
+                        var configedChannelPeakCurrent = this.TcLogic.GetConfiguredPeakOrRatedChannelCurrent(this.DrvChannel, offlineParaList, CurrentSettingType.Ipeak, this.Id);
 
                         var deviceMaxDCLinkVoltage = this.TcLogic.GetDeviceMaxDCLinkVoltage(this.DrvTree, offlineParaList);
 
@@ -749,7 +749,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             double initVpp = 0;
             double initDTC = 0;
-            MainSupplyType initPSOption = MainSupplyType.Unknown;
+            MainSupplyType initPSOption = MainSupplyType.NONE;
 
             if (this.DrvLogic.GetPowerSupplySettings(this.DrvChannel, ref initVpp, ref initPSOption, ref initDTC))
             {

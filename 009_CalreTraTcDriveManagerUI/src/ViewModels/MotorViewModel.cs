@@ -32,9 +32,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 this.isRotary = dsMotor.IsRotary;
                 // The three permanent magnet synchronous construct types count as synchronous;
                 // Info below tests the same three, so keep both lists in step.
-                this.isSynchron = (dsMotor.ConstructType == ConstrTypeType.PmSynchronous ||
-                                   dsMotor.ConstructType == ConstrTypeType.PmSynchronousSinCos ||
-                                   dsMotor.ConstructType == ConstrTypeType.PmSynchronousTrapezoidal);
+                this.isSynchron = (dsMotor.ConstructType == ConstrTypeType.SyncRot ||
+                                   dsMotor.ConstructType == ConstrTypeType.SyncRot ||
+                                   dsMotor.ConstructType == ConstrTypeType.BLDCRot);
                 this.isAcMotor = dsMotor.IsAc;
                 this.hasMotorBrake = dsMotor.HasBrake;
                 this.FillTechnicalData();
@@ -131,9 +131,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     if (this.dsMotor.IsAc)
                     {
-                        if (this.dsMotor.ConstructType == ConstrTypeType.PmSynchronous ||
-                            this.dsMotor.ConstructType == ConstrTypeType.PmSynchronousTrapezoidal ||
-                            this.dsMotor.ConstructType == ConstrTypeType.PmSynchronousSinCos)
+                        if (this.dsMotor.ConstructType == ConstrTypeType.SyncRot ||
+                            this.dsMotor.ConstructType == ConstrTypeType.BLDCRot ||
+                            this.dsMotor.ConstructType == ConstrTypeType.SyncRot)
                         {
                             if (this.dsMotor.IsRotary)
                             {
@@ -144,8 +144,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 return Strings.Linear_synchronous_AC_motor;
                             }
                         }
-                        else if ((this.dsMotor.ConstructType == ConstrTypeType.AsynchronousCage ||
-                                 this.dsMotor.ConstructType == ConstrTypeType.AsynchronousWoundRotor) &&
+                        else if ((this.dsMotor.ConstructType == ConstrTypeType.AsyncRot ||
+                                 this.dsMotor.ConstructType == ConstrTypeType.AsyncRot) &&
                                  this.dsMotor.IsRotary)
                         {
                             string connectionTypeStr = null;
@@ -167,7 +167,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                     else
                     {
-                       if(this.dsMotor.ConstructType == ConstrTypeType.PmBrushlessDc)
+                       if(this.dsMotor.ConstructType == ConstrTypeType.BLDCRot)
                        {
                            if (this.dsMotor.IsRotary)
                            {

@@ -289,7 +289,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 						// block.
 						int blockNum = ((this.curLoad.Parent is DMInverterChannelTypeBlock) ? ((DMInverterChannelTypeBlock)this.curLoad.Parent).Id : 0);
 
-						AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(this.localTcLogic, this.drvChannel, blockNum, AxisMainBuilderCause.NcFeedConstantEditorChanged, editor.Name);
+						AxisMainBuilderHelper.ShowAxisMainResultOutputAndConfigAxisMain(this.localTcLogic, this.drvChannel, blockNum, AxisMainBuilderCause.PositionResolution_Changed, editor.Name);
 
 						DMBaseViewModel dmFeedbackVm = parentVM != null ? parentVM.LookupTargetParentVM(typeof(BasicSettingsViewModel)) : null;
 						if (dmFeedbackVm != null)
@@ -426,7 +426,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 			{
 				// An integrated linear motor on block 0 disables the gear ratio even when the load
 				// reports a rotary motor; any missing link in the chain counts as not linear.
-				bool bIsLinearIntegrated = (this.drvChannel?.Block?[0]?.Motor?.DatabaseType?.ConstructType == ConstrTypeType.Linear);
+				bool bIsLinearIntegrated = (this.drvChannel?.Block?[0]?.Motor?.DatabaseType?.ConstructType == ConstrTypeType.SyncLin);
 				return (this.curLoad != null)
 					&& this.curLoad.IsMotorRotary == true
 					&& bIsLinearIntegrated == false;

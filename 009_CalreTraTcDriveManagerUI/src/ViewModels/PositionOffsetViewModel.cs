@@ -182,7 +182,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             base.ChangeToCompatibleType(state);
 
-            if (state == ChangeToCompatibleTypeState.Begin)
+            if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 if (this.ncAxisStateChecker != null
                     && this.ncAxisStateChecker.IsEnabled)
@@ -256,11 +256,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 bool isNcAxisAvailable = false;
                 if (this.DrvChannel != null && this.DrvChannel.TcLink.NcItemPathName != null)
                 {
-                    if (this.DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.NcAxis)
+                    if (this.DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.NC)
                     {
                         // True only if the link path and the resolved wrapper both name a plain NC
                         // axis; CNC and other axis types give false.
-                        return this.NCWrapper != null && this.ncWrapper.AxisType == NcCncMcAxisType.NcAxis;
+                        return this.NCWrapper != null && this.ncWrapper.AxisType == NcCncMcAxisType.NC;
                     }
                 }
 
@@ -744,7 +744,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 && this.TcLogic.IsTargetTwinCATStarted()
                 && this.ncItem != null
                 && this.nNcAxisId != -1
-                && this.TcLogic.NcCncMcConfig.GetNcCncMcAxisType(ncItem, out string mcSecOrMlkLongText) == NcCncMcAxisType.NcAxis)
+                && this.TcLogic.NcCncMcConfig.GetNcCncMcAxisType(ncItem, out string mcSecOrMlkLongText) == NcCncMcAxisType.NC)
                 return true;
             else
                 return false;

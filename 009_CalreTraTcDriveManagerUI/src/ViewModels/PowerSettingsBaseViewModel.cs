@@ -127,7 +127,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         case MainSupplyType.AC3Ph:
                             sb.Append(Strings._3_Phase_AC);
                             break;
-                        case MainSupplyType.DC:
+                        case MainSupplyType.PHASE_1_DC:
                             sb.Append(Strings.DC);
                             break;
                     }
@@ -299,7 +299,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 this.AC1PhVisibility = (((powerSupply) &
                     MainSupplyType.AC1Ph) > 0) ? Visibility.Visible
                     : Visibility.Collapsed;
-                this.DCVisibility = (((powerSupply) & MainSupplyType.DC) > 0) ? Visibility.Visible
+                this.DCVisibility = (((powerSupply) & MainSupplyType.PHASE_1_DC) > 0) ? Visibility.Visible
                     : Visibility.Collapsed;
 
                 // Regenerator pages use their own parameter names for the same three settings.
@@ -453,15 +453,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             get
             {
-                return PowerSupplyType == MainSupplyType.DC;
+                return PowerSupplyType == MainSupplyType.PHASE_1_DC;
             }
             set
             {
-                if (PowerSupplyType == MainSupplyType.DC != value)
+                if (PowerSupplyType == MainSupplyType.PHASE_1_DC != value)
                 {
                     if (value)
                     {
-                        PowerSupplyType = MainSupplyType.DC;
+                        PowerSupplyType = MainSupplyType.PHASE_1_DC;
                     }
 
                     this.OnPropertyChanged(nameof(IsDC));
@@ -581,7 +581,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             else if (p == nameof(IsAC1Phase))
                 newType = MainSupplyType.AC1Ph;
             else if (p == nameof(IsDC))
-                newType = MainSupplyType.DC;
+                newType = MainSupplyType.PHASE_1_DC;
 
             // Compares against the overridable MainSupplyType, not PowerSupplyType. Choosing the
             // type that is already active writes nothing.

@@ -499,7 +499,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 //TMC8100 has already limit the power supply types, e.g. you can select only high voltage for 1x 115V, You will be not allowed to select Grid 2p pv etc.
 
-                await TcLogic.UpdateModelWithPara(DrvTree, parameterBlockDrvPowerSupplyMain as IParameterBlock, WhichValue.ModelValue);
+                await TcLogic.UpdateModelWithPara(DrvTree, parameterBlockDrvPowerSupplyMain as IParameterBlock, WhichValue.SetValue);
                 var messages = new List<DriveLogic.DMMessage>();
 
                 // After the model is updated from the parameter block, the stored settings are

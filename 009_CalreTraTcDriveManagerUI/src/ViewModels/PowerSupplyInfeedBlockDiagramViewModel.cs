@@ -109,7 +109,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // The type counts as recognized only when a voltage was also returned and the type
                 // is not NoDefaultSetting.
                 IsMainTypeRecognized = infeedMainVolt.HasValue && infeedMainType != MainSupplyType.NoDefaultSetting;
-                IsAc3Phase = IsMainTypeRecognized ? infeedMainType == MainSupplyType.AC3hase : false;
+                IsAc3Phase = IsMainTypeRecognized ? infeedMainType == MainSupplyType.PHASE_3_AC : false;
 
                 string acdcTextNew = string.Empty;
 
@@ -119,15 +119,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     switch (infeedMainType)
                     {
-                        case MainSupplyType.AC1Phase:
-                        case MainSupplyType.AC3hase:
+                        case MainSupplyType.PHASE_1_AC:
+                        case MainSupplyType.PHASE_3_AC:
                             acdcTextNew = "AC/DC";
                             break;
                     }
                 }
                 else
                 {
-                    acdcTextNew = infeedMainType == MainSupplyType.DC ? "DC/DC" : string.Empty;
+                    acdcTextNew = infeedMainType == MainSupplyType.PHASE_1_DC ? "DC/DC" : string.Empty;
                 }
 
                 ACDCText = acdcTextNew;

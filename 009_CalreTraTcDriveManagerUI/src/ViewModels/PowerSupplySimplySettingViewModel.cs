@@ -28,7 +28,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         private TwinCATLogic tcLogic = null;
 
         private Dictionary<MainSupplyType, string> dicPowerSupplyTypeDescription;
-        private MainSupplyType selectedPowerSupplyTyp = MainSupplyType.Undefined;
+        private MainSupplyType selectedPowerSupplyTyp = MainSupplyType.NONE;
 
         private double selMainVoltage;
         private double inputMainVoltage;
@@ -75,7 +75,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // A stored configuration counts only if it has a defined supply type and a
                 // positive voltage. A zero voltage means nothing usable was stored.
-                IsExistedConfigAvailible = null != drvPowerSupplyMain && drvPowerSupplyMain.PowerSupplyType != MainSupplyType.Undefined && drvPowerSupplyMain.MainVoltage > double.Epsilon;
+                IsExistedConfigAvailible = null != drvPowerSupplyMain && drvPowerSupplyMain.PowerSupplyType != MainSupplyType.NONE && drvPowerSupplyMain.MainVoltage > double.Epsilon;
 
                 configureWithExistedConfig = null != preferConfigWithExisted ? (bool)preferConfigWithExisted : IsExistedConfigAvailible;
 
@@ -87,13 +87,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // tested as a flag, so several can be present at once.
                 var allowedPowerSupply = drvPowerSupplyMain.DatabaseModel.getAllowedMainsSupply();
 
-                if ((allowedPowerSupply & MainSupplyType.ThreePhase) > 0)
-                    dicPowerSupplyTypeDescription.Add(MainSupplyType.ThreePhase, Culture.Strings._3_Phase_AC);
+                if ((allowedPowerSupply & MainSupplyType.PHASE_3_AC) > 0)
+                    dicPowerSupplyTypeDescription.Add(MainSupplyType.PHASE_3_AC, Culture.Strings._3_Phase_AC);
                 // TwoPhase is shown to the user as single-phase AC.
                 if ((allowedPowerSupply & MainSupplyType.TwoPhase) > 0)
                     dicPowerSupplyTypeDescription.Add(MainSupplyType.TwoPhase, Culture.Strings._1_Phase_AC);
-                if ((allowedPowerSupply & MainSupplyType.DC) > 0)
-                    dicPowerSupplyTypeDescription.Add(MainSupplyType.DC, Culture.Strings.DC);
+                if ((allowedPowerSupply & MainSupplyType.PHASE_1_DC) > 0)
+                    dicPowerSupplyTypeDescription.Add(MainSupplyType.PHASE_1_DC, Culture.Strings.DC);
 
                 SetMainVoltageCommand = new RelayCommand(
                     p =>
@@ -388,9 +388,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                     else
                     {
-                        await tcLogic.UpdateModelWithPara(dmDrive, drvPowerSupplyMain, WhichValue.OnlyOffline);
+                        await tcLogic.UpdateModelWithPara(dmDrive, drvPowerSupplyMain, WhichValue.SetValue);
 
-                        MainSupplyType currentMainsType = MainSupplyType.Undefined;
+                        MainSupplyType currentMainsType = MainSupplyType.NONE;
                         double? currentMainsVoltage = null;
                         // When the drive is offline, type stays Undefined and voltage null, and
                         // the default combination is chosen from the product revision alone.
@@ -416,7 +416,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             if (umainSettingCombination.UToleranceNegative > double.Epsilon)
                                 dmDrive.Infeed.PowerSupplyMains.UToleranceNegative = umainSettingCombination.UToleranceNegative;
                             // Phase-error detection is switched on only for three-phase supply.
-                            dmDrive.Infeed.PowerSupplyMains.UmainsPhaseErrDetection = currentMainsType == MainSupplyType.ThreePhase ? 1U : 0U;
+                            dmDrive.Infeed.PowerSupplyMains.UmainsPhaseErrDetection = currentMainsType == MainSupplyType.PHASE_3_AC ? 1U : 0U;
                         }
                         else
                             await tcLogic.UpdateModelWithPara(dmDrive, drvPowerSupplyMain, WhichValue.FlashOrOnline);

@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             double delayTimeAfterPowerUp = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.PowerManagement?.DelayTimeAfterPowerUp != null ?
                 initDMFeedback.FeedbackDatabaseModel.PowerManagement.DelayTimeAfterPowerUp.ValueInSI : 0.0;
             this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.DelayTimeAfterPowerUp.ToString(),
-                "Delay time after power up", UnitType.TIME_S, delayTimeAfterPowerUp, 0);
+                "Delay time after power up", UnitType.TIME, delayTimeAfterPowerUp, 0);
 
             // Rotary and linear feedbacks get different resolution fields, and max speed is given
             // in rad/s for rotary and m/s for linear.
@@ -87,20 +87,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 double signalPeriodPerRotation = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.RelativePositionData?.ResolutionPerRotation != null ?
                     initDMFeedback.FeedbackDatabaseModel.RelativePositionData.ResolutionPerRotation.ValueInSI : 0.0;
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.SignalPeriodsPerRotation.ToString(),
-                    "Signal period per rotation", UnitType.DIRECTIONLESS, signalPeriodPerRotation, 0);
+                    "Signal period per rotation", UnitType.SCALAR, signalPeriodPerRotation, 0);
                 double maxConOpSpeed = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.MaxContinousOperationSpeed != null ?
                     initDMFeedback.FeedbackDatabaseModel.MaxContinousOperationSpeed.ValueInSI : 0.0;
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.MaxContinousOperationSpeed.ToString(),
-                    "Max continous operation speed", UnitType.ANGULARVELOCITY_radPERs, maxConOpSpeed, 0);
+                    "Max continous operation speed", UnitType.ROT_VELOCITY, maxConOpSpeed, 0);
             } else {/*Linear case*/
                 double lengthPerSignalPeriod = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.RelativePositionData?.LengthPerSignalPeriod != null ?
                     initDMFeedback.FeedbackDatabaseModel.RelativePositionData.LengthPerSignalPeriod.ValueInSI : 0.0;
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.LengthPerSignalPeriod.ToString(),
-                    "Length per signal period", UnitType.LENGTH_m, lengthPerSignalPeriod, 0);
+                    "Length per signal period", UnitType.POSITION, lengthPerSignalPeriod, 0);
                 double maxConOpSpeed = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.MaxContinousOperationSpeed != null ?
                     initDMFeedback.FeedbackDatabaseModel.MaxContinousOperationSpeed.ValueInSI : 0.0;
                 this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.MaxContinousOperationSpeed.ToString(),
-                    "Max continous operation speed", UnitType.VELOCITY_mPERs, maxConOpSpeed, 0);
+                    "Max continous operation speed", UnitType.VELOCITY, maxConOpSpeed, 0);
             }
             RefreshView();
         }

@@ -430,7 +430,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         public override void ChangeToCompatibleType(ChangeToCompatibleTypeState state)
         {
             base.ChangeToCompatibleType(state);
-            if (state == ChangeToCompatibleTypeState.STARTING)
+            if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 // The timer is paused during a type change only if it was running. The flag
                 // records this, so the timer is resumed when any later state arrives.
@@ -1143,7 +1143,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     string refMessage;
                     var type = this.TcLogic.NcCncMcConfig.GetNcCncMcAxisType(ncItem, out refMessage);
-                    return type == NcCncMcAxisType.Ncaxis;
+                    return type == NcCncMcAxisType.NC;
                 }
 
                 return false;

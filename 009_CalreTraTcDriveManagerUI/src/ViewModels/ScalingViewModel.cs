@@ -312,7 +312,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
 					if (motor != null && motor.SynchronAcMotorDatabase != null)
 					{
-						this.IsExtraInfoVisible = motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.linear;
+						this.IsExtraInfoVisible = motor.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin;
 						if (this.IsExtraInfoVisible)
 						{
 							this.ExtraInfos.Clear();
@@ -393,7 +393,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 			// update for 74xx(51xx)
 			if (Regex.IsMatch(this.DrvData.ProductRevision, DriveLogic.ELJP74xx))
 			{
-				var bldcType = ((EL74xxTcHelper)this.TcLogic.TcDriveHelper).GetBLDCCommutationType(this.DrvChannel, WhichValue.Offline);
+				var bldcType = ((EL74xxTcHelper)this.TcLogic.TcDriveHelper).GetBLDCCommutationType(this.DrvChannel, WhichValue.SetValue);
 				// Only the two 128/3 commutation types allow a free resolution entry; all others
 				// use the fixed list.
 				this.IsFixedPosResolutionList = (bldcType != EL74xxTcHelper.BLDCCommutationType.Hamming128Div3 && bldcType != EL74xxTcHelper.BLDCCommutationType.Inband_Delta_Sin_128_Div3);
@@ -1384,11 +1384,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				psinfo.Append(" V ");
 				// Single- and three-phase AC both show as "AC"; other supply types show only the
 				// voltage.
-				if (psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.AC || psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.ThreePhaseAC)
+				if (psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.AC || psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.PHASE_3_AC)
 				{
 					psinfo.Append("AC");
 				}
-				else if (psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.DC)
+				else if (psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.PHASE_1_DC)
 				{
 					psinfo.Append("DC");
 				}

@@ -162,12 +162,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 // For AX5xxx drives that report a voltage but no type, the type is
                                 // inferred: 48 V or less gives AC1, and 400 V or more gives AC3.
                                 // Values in between stay NotSet.
-                                if(Regex.IsMatch(drvRef.Data.ProductRevision, DriveLogic.AX5xxx) && drvPowerSupplyMain.MainVoltage > Double.Epsilon && drvPowerSupplyMain.PowerSupplyType == MainSupplyType.NotSet)
+                                if(Regex.IsMatch(drvRef.Data.ProductRevision, DriveLogic.AX5xxx) && drvPowerSupplyMain.MainVoltage > Double.Epsilon && drvPowerSupplyMain.PowerSupplyType == MainSupplyType.NONE)
                                 {
                                     if (drvPowerSupplyMain.MainVoltage <= 48)
-                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.AC1;
+                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.PHASE_1_AC;
                                     else if (drvPowerSupplyMain.MainVoltage >= 400)
-                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.AC3;
+                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.PHASE_3_AC;
                                 }
 
                                 PowerSupplySimplySettingViewModel powSupplySetting = new PowerSupplySimplySettingViewModel();
@@ -875,7 +875,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         var enVcmpdReq = DriveLogic.GetVoltageCompensationForMotorCableRequirement(IDriveTreeHelper.GetRootDMDrive(dmchnSimpleSettingVM.InverterChannel), motor?.DatabaseType, mainSupply, umains);
 
-                        dmchnSimpleSettingVM.NeedToConfigMotorCableLength = enVcmpdReq == DriveLogic.VCmpd4MotorCableReq.NeedConfigMotorCableLength;
+                        dmchnSimpleSettingVM.NeedToConfigMotorCableLength = enVcmpdReq == DriveLogic.VCmpd4MotorCableReq.ShouldDo;
 
                         dmchnSimpleSettingVM.MotorCableLengthEditor.Formula = dDist.ToString(CultureInfo.InvariantCulture);
 
@@ -1007,7 +1007,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             // Phase error detection is on (1) only for three-phase AC mains; every other supply
             // type writes 0.
-            drvPowerSupplyMain.UmainsPhaseErrDetection = powSupplySetting.SelectedPowerSupplyType == MainSupplyType.AC3 ? 1 : 0;
+            drvPowerSupplyMain.UmainsPhaseErrDetection = powSupplySetting.SelectedPowerSupplyType == MainSupplyType.PHASE_3_AC ? 1 : 0;
             
             drvPowerSupplyMain.MainVoltage = powSupplySetting.InputMainVoltage;
 

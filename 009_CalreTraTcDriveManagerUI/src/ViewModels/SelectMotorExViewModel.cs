@@ -91,9 +91,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 drvLogic.GetPowerSupplySettings(dmChannel, ref voltageInV, ref mainSupplyType);
                 this.maxDcLinkVoltage = drvLogic.GetMaxDclinkVoltageBasedonPowerSupply(dmChannel);
                 umain = drvLogic.GetEffectiveUmainForMotorControl(dmChannel);
-                drvDatabaseChnIcont = tcLogic.GetDatabaseChannelCurrent(DrvData, dmChannel.ChnId, CurrentSettingType.Nominal, this.mainSupplyType, umain);
+                drvDatabaseChnIcont = tcLogic.GetDatabaseChannelCurrent(DrvData, dmChannel.ChnId, CurrentSettingType.In, this.mainSupplyType, umain);
                 drvSupportsVoltageCompensation = tcLogic.IsVoltageCompensationAvailible(dmChannel);
-                TcLogic.GetSupportedFeedbackInterfaces(dmChannel, FeedbackTypeFeedbackUse.MotorEncoder, out supportedAbsInterfaces, out supportedRelativeInterfaces);
+                TcLogic.GetSupportedFeedbackInterfaces(dmChannel, FeedbackTypeFeedbackUse.Commutation, out supportedAbsInterfaces, out supportedRelativeInterfaces);
                 culture = this.TcLogic.CurrentCulture;
                 protocalType = this.TcLogic.ProtocalType;
             }            
@@ -182,7 +182,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     shaft = selDSMotorType.ShaftType;
                     // A shaft filter applies only to rotary synchronous motors; any other
                     // construct type, or a missing shaft, resets to Unknown.
-                    if (shaft == null || (isPrivalix && selDSMotorType.ConstructType != ConstrTypeType.SyncMotorRot)) 
+                    if (shaft == null || (isPrivalix && selDSMotorType.ConstructType != ConstrTypeType.SyncRot)) 
                     { 
                         shaft = PrivalixMotorShaft.Unknown;
                     }
@@ -267,38 +267,38 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (this.TcLogic.TcDriveHelper is EL74xxTcHelper)
             {
-                this.selectedConstructType = ConstrTypeType.Synchron;   //definion mismatch asynchr/synchron
+                this.selectedConstructType = ConstrTypeType.SyncRot;   //definion mismatch asynchr/synchron
                 RaisePropertyChanged("SelectedConstructType");
 
                 SupportedConstructDic = new Dictionary<ConstrTypeType, string>
                 {
-                    { ConstrTypeType.Synchron, Strings.ConstrTypeType_BLDCRot }
+                    { ConstrTypeType.SyncRot, Strings.ConstrTypeType_BLDCRot }
                 };
             }
             else if (this.TcLogic.TcDriveHelper is EL70xxTcHelper || this.TcLogic.TcDriveHelper is ELNewStepperDriveHelper)
             {
-                this.selectedConstructType = ConstrTypeType.StepperMotorRot;
+                this.selectedConstructType = ConstrTypeType.StepperRot;
                 RaisePropertyChanged("SelectedConstructType");
 
                 SupportedConstructDic = new Dictionary<ConstrTypeType, string>
                 {
-                    { ConstrTypeType.StepperMotorRot, Strings.ConstrTypeType_StepperRot }
+                    { ConstrTypeType.StepperRot, Strings.ConstrTypeType_StepperRot }
                 };
             }
             else
             {
                 var beforeSelectedConstructType = this.selectedConstructType;
-                this.selectedConstructType = ConstrTypeType.SyncMotorRot;
+                this.selectedConstructType = ConstrTypeType.SyncRot;
                 RaisePropertyChanged("SelectedConstructType");
 
                 SupportedConstructDic = new Dictionary<ConstrTypeType, string>
                 {
-                    { ConstrTypeType.SyncMotorRot, Strings.ConstrTypeType_SyncRot }
+                    { ConstrTypeType.SyncRot, Strings.ConstrTypeType_SyncRot }
                 };
 
                 if (TcLogic.IsLinearSynMotorSupported(DrvChannel))
                 {
-                    SupportedConstructDic.Add(ConstrTypeType.SyncMotorLin, Strings.ConstrTypeType_SyncLin);
+                    SupportedConstructDic.Add(ConstrTypeType.SyncLin, Strings.ConstrTypeType_SyncLin);
                 }
 
                 // The linear actuator type is offered only in maker mode or for developers, and
@@ -313,7 +313,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 if (TcLogic.IsAsynchronMotorSupported(DrvChannel))
                 {
-                    SupportedConstructDic.Add(ConstrTypeType.AsyncMotorRot, Strings.ConstrTypeType_AsyncRot);
+                    SupportedConstructDic.Add(ConstrTypeType.AsyncRot, Strings.ConstrTypeType_AsyncRot);
                 }
 
                 // The previous construct type is restored only if the rebuilt dictionary still
@@ -371,7 +371,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The previous brake choice is restored only for rotary synchronous motors and
                 // linear actuators; every other construct type stays on All.
-                if (this.selectedConstructType == ConstrTypeType.SyncMotorRot || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
+                if (this.selectedConstructType == ConstrTypeType.SyncRot || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
                 {
                     if (beforeSelectedMotorBrake != this.selectedMotorBrake && this.SupportedMotorBrakeDict.ContainsKey(beforeSelectedMotorBrake))
                     {
@@ -415,7 +415,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             SupportedPrivalixSerieDict = new Dictionary<PrivalixMotorSeriesEnum, string>();
             if(this.IsPrivalixProduct)
             {
-                if (this.selectedConstructType == ConstrTypeType.SyncMotorRot)
+                if (this.selectedConstructType == ConstrTypeType.SyncRot)
                 {
                     if (DrvLogic.IsSelectAM8xxxSupported(DrvData))
                     {
@@ -437,7 +437,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         this.SupportedPrivalixSerieDict.Add(PrivalixMotorSeriesEnum.AMI8xxx, "AMI8xxx");
                     }
                 }
-                else if (this.selectedConstructType == ConstrTypeType.SyncMotorLin)
+                else if (this.selectedConstructType == ConstrTypeType.SyncLin)
                 {
                     SupportedPrivalixSerieDict.Add(PrivalixMotorSeriesEnum.AL2xxx, "AL2xxx");
                     SupportedPrivalixSerieDict.Add(PrivalixMotorSeriesEnum.AL8xxx, "AL8xxx");
@@ -446,7 +446,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     SupportedPrivalixSerieDict.Add(PrivalixMotorSeriesEnum.AAxxxx, "AAxxxx");
                 }
-                else if (this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+                else if (this.selectedConstructType == ConstrTypeType.StepperRot)
                 {
                     if (DrvLogic.IsSelectASI8xxxSupported(DrvData))
                     {
@@ -476,7 +476,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // linear motors when that series is offered.
             if (SupportedPrivalixSerieDict?.Count > 2)
             {
-                if (this.selectedConstructType == ConstrTypeType.SyncMotorRot)
+                if (this.selectedConstructType == ConstrTypeType.SyncRot)
                 {
                     if (beforeSelectedPrivalixSerie != PrivalixMotorSeriesEnum.All)
                     {
@@ -494,7 +494,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     return;
                 }
-                if (this.selectedConstructType == ConstrTypeType.SyncMotorLin)
+                if (this.selectedConstructType == ConstrTypeType.SyncLin)
                 {
                     if (beforeSelectedPrivalixSerie != PrivalixMotorSeriesEnum.All)
                     {
@@ -589,7 +589,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // Only the AM8, AM3 and AMP8 series get design choices. Every other series or
             // construct type ends with an empty dictionary, a hidden filter and the selection at
             // Unknown.
-            if (this.selectedConstructType == ConstrTypeType.SyncMotorRot)
+            if (this.selectedConstructType == ConstrTypeType.SyncRot)
             {
                 if (selectedPrivalixSerie == PrivalixMotorSeriesEnum.AM8xxx || selectedPrivalixSerie == PrivalixMotorSeriesEnum.AM3xxx || selectedPrivalixSerie == PrivalixMotorSeriesEnum.AMP8xxx)
                 {
@@ -683,7 +683,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 var kindType = this.GetKindType(this.selectedConstructType);
 
-                if (this.selectedConstructType == ConstrTypeType.SyncMotorRot || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
+                if (this.selectedConstructType == ConstrTypeType.SyncRot || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
                 {
                     if (this.supportedAbsInterfaces != null && supportedAbsInterfaces.Count > 0)
                     {
@@ -706,7 +706,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                             if (feedbackAbs.Contains(AbsolutePositionInterfaceType.SinCosOct))
                             {
-                                if (selectedConstructType == ConstrTypeType.SyncMotorRot)
+                                if (selectedConstructType == ConstrTypeType.SyncRot)
                                 {
                                     PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.AllOct18Bit, "OCT 18Bit");
                                     PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.AllOct23Bit, "OCT 23Bit");
@@ -736,7 +736,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
                     }
                 }
-                else if (this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+                else if (this.selectedConstructType == ConstrTypeType.StepperRot)
                 {
                     if (this.supportedRelativeInterfaces != null && supportedRelativeInterfaces.Count > 0)
                     {
@@ -859,7 +859,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             RaisePropertyChanged("ShaftType");
 
             PrivalixShaftDict = new Dictionary<PrivalixMotorShaft, string>();
-            if (this.selectedConstructType == ConstrTypeType.SyncMotorRot)
+            if (this.selectedConstructType == ConstrTypeType.SyncRot)
             {
                 if (selectedPrivalixSerie == PrivalixMotorSeriesEnum.AM8xxx || selectedPrivalixSerie == PrivalixMotorSeriesEnum.AM3xxx || selectedPrivalixSerie == PrivalixMotorSeriesEnum.AMP8xxx)
                 {
@@ -897,7 +897,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 this.IsMotorCableLengthVisible = false;
                 this.UpateManualInputUI(raisedFromBrake, raisedFromMotorChanged);
-                if (this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+                if (this.selectedConstructType == ConstrTypeType.StepperRot)
                 {
                     // With a null tree item, ELJP70xx drives are offered open loop only.
                     RefreshStepperDeviceSettings(null);
@@ -1204,8 +1204,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     
                     if (listOfDSMotors.Count > 0)
                     {
-                        if (this.selectedConstructType == ConstrTypeType.SyncMotorRot 
-                            || this.selectedConstructType == ConstrTypeType.SyncMotorLin
+                        if (this.selectedConstructType == ConstrTypeType.SyncRot 
+                            || this.selectedConstructType == ConstrTypeType.SyncLin
                             || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
                         {
                             Dictionary<string, Tuple<bool, string>> electronicMotorTypeMotorInfoDic = new Dictionary<string, Tuple<bool, string>>();
@@ -1385,7 +1385,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 }
                             }
                         }
-                        else if (this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+                        else if (this.selectedConstructType == ConstrTypeType.StepperRot)
                         {
                             // Other stepper drive revisions skip the curve filter and keep every
                             // catalogue motor.
@@ -1489,11 +1489,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             switch(constrType)
             {
-                case ConstrTypeType.SyncMotorRot:
+                case ConstrTypeType.SyncRot:
                 case ConstrTypeType.SyncLinActuator:
-                case ConstrTypeType.AsyncMotorRot:
-                case ConstrTypeType.Synchron:
-                case ConstrTypeType.StepperMotorRot:
+                case ConstrTypeType.AsyncRot:
+                case ConstrTypeType.SyncRot:
+                case ConstrTypeType.StepperRot:
                     return KindType.Rot;
                 default:
                     return KindType.Lin;
@@ -1879,11 +1879,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             var motorTreeSelected = this.GetSelectedMotorTree();
             IsOkButtonEnabled = motorTreeSelected != null;
-            if(this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+            if(this.selectedConstructType == ConstrTypeType.StepperRot)
             {
                 this.RefreshStepperDeviceSettings(motorTreeSelected);
             }
-            else if(this.selectedConstructType == ConstrTypeType.SyncMotorLin)
+            else if(this.selectedConstructType == ConstrTypeType.SyncLin)
             {
                 this.IsALTempSensorOptionVisible = motorTreeSelected != null ? DriveLogic.IsALTempSensorOptionAvailable(motorTreeSelected.Motor) : false;
                 if(this.IsALTempSensorOptionVisible)
@@ -1892,7 +1892,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     RaisePropertyChanged("ALTemperatureSensorTypes");
                     // Defaults to the first offered sensor type, or RTD1000 if the dictionary is
                     // null.
-                    this.SelectedALTemperatureSensorType = this.ALTemperatureSensorTypes != null ? this.ALTemperatureSensorTypes.First().Key : TempSensorTypeEnum.RTD1000;
+                    this.SelectedALTemperatureSensorType = this.ALTemperatureSensorTypes != null ? this.ALTemperatureSensorTypes.First().Key : TempSensorTypeEnum.Item5Pt1000;
                 }
             }
 
@@ -1931,17 +1931,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             {
                                 item.IsExpanded = true;
                                 item.IsSelected = true;
-                                if(this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+                                if(this.selectedConstructType == ConstrTypeType.StepperRot)
                                 {
                                     this.RefreshStepperDeviceSettings(item);
                                 }
-                                else if(this.selectedConstructType == ConstrTypeType.SyncMotorLin)
+                                else if(this.selectedConstructType == ConstrTypeType.SyncLin)
                                 {
                                     this.IsALTempSensorOptionVisible = DriveLogic.IsALTempSensorOptionAvailable(item.Motor);
                                     if (this.IsALTempSensorOptionVisible)
                                     {
                                         this.ALTemperatureSensorTypes = DriveLogic.GetALTemperatureSensorTypes(item.Motor);
-                                        this.SelectedALTemperatureSensorType = this.ALTemperatureSensorTypes != null ? this.ALTemperatureSensorTypes.First().Key : TempSensorTypeEnum.RTD1000;
+                                        this.SelectedALTemperatureSensorType = this.ALTemperatureSensorTypes != null ? this.ALTemperatureSensorTypes.First().Key : TempSensorTypeEnum.Item5Pt1000;
                                         RaisePropertyChanged("ALTemperatureSensorTypes");
                                     }
                                 }
@@ -1970,14 +1970,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     if (selDMMotorType != null && DrvData != null)
                     {
-                        if (this.selectedConstructType == ConstrTypeType.AsyncMotorRot)
+                        if (this.selectedConstructType == ConstrTypeType.AsyncRot)
                         {
                             selDMMotorType.CurrentConfigParasetId = SelectedParameterset;
                             selDMMotorType.AsynchronICtrlMode = SelectedAsyncControlMode;
                             //now we change the FOC as default, but there must be also be a possibility to change it. This is V2
                             selDMMotorType.HasSimulationFeedbackAsDefault = Regex.IsMatch(DrvData.ProductRevision, DriveLogic.AX8xxx) || Regex.IsMatch(DrvData.ProductRevision, DriveLogic.AMP8xxx) || Regex.IsMatch(DrvData.ProductRevision, DriveLogic.MD8xxx);
                         }
-                        else if (this.selectedConstructType == ConstrTypeType.SyncMotorRot || this.selectedConstructType == ConstrTypeType.SyncMotorLin)
+                        else if (this.selectedConstructType == ConstrTypeType.SyncRot || this.selectedConstructType == ConstrTypeType.SyncLin)
                         {
                             selDMMotorType.SynchronICtrlMode = SelectedSyncControlMode;
                         }
@@ -1996,20 +1996,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             selDMMotorType = new DMMotorType();
                             selDMMotorType.DatabaseType = selectedMotor;
                             selDMMotorType.DatabaseParameters = DriveLogic.GetDatabaseParameters(selectedMotor);
-                            if (this.selectedConstructType == ConstrTypeType.AsyncMotorRot)
+                            if (this.selectedConstructType == ConstrTypeType.AsyncRot)
                             {
                                 selDMMotorType.CurrentConfigParasetId = SelectedParameterset;
                                 selDMMotorType.AsynchronICtrlMode = SelectedAsyncControlMode;
                                 //now we change the FOC as default, but there must be also be a possibility to change it. This is V2
                                 selDMMotorType.HasSimulationFeedbackAsDefault = Regex.IsMatch(DrvData.ProductRevision, DriveLogic.AX8xxx) || Regex.IsMatch(DrvData.ProductRevision, DriveLogic.AMP8xxx) || Regex.IsMatch(DrvData.ProductRevision, DriveLogic.MD8xxx);
                             }
-                            else if (this.selectedConstructType == ConstrTypeType.SyncMotorRot || this.selectedConstructType == ConstrTypeType.SyncMotorLin || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
+                            else if (this.selectedConstructType == ConstrTypeType.SyncRot || this.selectedConstructType == ConstrTypeType.SyncLin || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
                             {
                                 // BLDC is chosen only for rotary or actuator catalogue motors with
                                 // no integrated drive and no feedback type, and only when BLDC is
                                 // offered; every other synchronous motor gets MRAC.
                                 if (
-                                    (this.selectedConstructType == ConstrTypeType.SyncMotorRot || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
+                                    (this.selectedConstructType == ConstrTypeType.SyncRot || this.selectedConstructType == ConstrTypeType.SyncLinActuator)
                                     && string.IsNullOrEmpty(selectedMotor.IntegratedServoDrive)
                                     && string.IsNullOrEmpty(selectedMotor.MotorfeedbackType)
                                     && this.AvailableSyncControlModes != null
@@ -2058,7 +2058,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     selDMMotorType.MotorCableLength = MotorCableLengthEditor.ValueInSI;
                                 }
                             }
-                            else if (this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+                            else if (this.selectedConstructType == ConstrTypeType.StepperRot)
                             {
                                 selDMMotorType.StepperControlMode = SelectedStepperControlMode;
                             }
@@ -2088,7 +2088,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             var vCmpd4MCReq = DriveLogic.GetVoltageCompensationForMotorCableRequirement(this.DrvData, dSMotor, this.mainSupplyType, this.umain);
             // The cable length is shown only if the drive supports voltage compensation, umain is
             // known and the selected motor requires it.
-            this.IsMotorCableLengthVisible = drvSupportsVoltageCompensation && umain != null && vCmpd4MCReq == DriveLogic.VCmpd4MotorCableReq.Required;
+            this.IsMotorCableLengthVisible = drvSupportsVoltageCompensation && umain != null && vCmpd4MCReq == DriveLogic.VCmpd4MotorCableReq.ShouldDo;
         }
 
         ObservableCollection<StepperControlType> availableStepperControlModes;
@@ -2112,7 +2112,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         }
         public bool IsStepperControlModeVisible
         {
-            get { return this.selectedConstructType == ConstrTypeType.StepperMotorRot && this.AvailableStepperControlModes?.Count > 0; }
+            get { return this.selectedConstructType == ConstrTypeType.StepperRot && this.AvailableStepperControlModes?.Count > 0; }
         }
 
         /// <summary>
@@ -2165,7 +2165,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The parameter set choice appears only for asynchronous motors with more than one
                 // set.
-                return AvailableParametersets?.Count > 1 && selectedConstructType == ConstrTypeType.AsyncMotorRot;
+                return AvailableParametersets?.Count > 1 && selectedConstructType == ConstrTypeType.AsyncRot;
             }
         }
 
@@ -2184,7 +2184,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             get
             {
                 // Shown only in manual input with more than one mode.
-                return this.IsManualInput && selectedConstructType == ConstrTypeType.AsyncMotorRot && AvailableAsyncControlModes?.Count > 1;
+                return this.IsManualInput && selectedConstructType == ConstrTypeType.AsyncRot && AvailableAsyncControlModes?.Count > 1;
             }
         }
 
@@ -2203,7 +2203,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             get
             {
-                return this.IsManualInput && selectedConstructType == ConstrTypeType.SyncMotorRot && AvailableSyncControlModes?.Count > 1;
+                return this.IsManualInput && selectedConstructType == ConstrTypeType.SyncRot && AvailableSyncControlModes?.Count > 1;
             }
         }
 
@@ -2224,7 +2224,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Takes initMotorCableLen_m only on first access; later changes to that field
                     // do not reach the editor.
-                    motorCableLengthEditor = new MDEditorViewModel("MotorCableLength", Strings.Total_motor_cable_length, initMotorCableLen_m, UnitType.Length, 0);
+                    motorCableLengthEditor = new MDEditorViewModel("MotorCableLength", Strings.Total_motor_cable_length, initMotorCableLen_m, UnitType.POSITION, 0);
                     motorCableLengthEditor.DescriptionSymbolVisibility = Visibility.Collapsed;
                     motorCableLengthEditor.CurrentDisplayUnit = "m";
                     motorCableLengthEditor.ColCalculatorWidth = 0;
@@ -2243,7 +2243,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public Dictionary<TempSensorTypeEnum, string> ALTemperatureSensorTypes { get; private set; }
 
-        TempSensorTypeEnum selALTemperatureSensorType = TempSensorTypeEnum.RTD1000;
+        TempSensorTypeEnum selALTemperatureSensorType = TempSensorTypeEnum.Item5Pt1000;
 
         public TempSensorTypeEnum SelectedALTemperatureSensorType
         {
@@ -2338,7 +2338,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             else
             {
                 this.ManualMotorCurveIsRefreshNeeded = true;
-                this.IsManualMotorCurveVMVisible = !(this.selectedConstructType == ConstrTypeType.StepperMotorRot);
+                this.IsManualMotorCurveVMVisible = !(this.selectedConstructType == ConstrTypeType.StepperRot);
             }
 
             OnPropertyChanged("ManualMotorCurveVM");
@@ -2391,7 +2391,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // example, voltageInV 400 with Vdc600V gives "<order code>@ 400 V AC".
                     builderSupplyText.Append(voltageInV.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     builderSupplyText.Append(" V ");
-                    if (mainSupplyType == MainSupplyType.Vdc300V || mainSupplyType == MainSupplyType.Vdc600V)
+                    if (mainSupplyType == MainSupplyType.PHASE_1_DC || mainSupplyType == MainSupplyType.PHASE_1_DC)
                     {
                         builderSupplyText.Append("AC");
                     }
@@ -2406,9 +2406,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // stay null.
                     ControllerType ctrlType = new ControllerType(this.nBlock)
                     {
-                        Synchron = (this.selectedConstructType == ConstrTypeType.SyncMotorRot || this.selectedConstructType == ConstrTypeType.SyncMotorLin || this.selectedConstructType == ConstrTypeType.SyncLinActuator) ? new ControllerTypeSynchron { DaldaRelMode = selectedSyncControlMode } : null,
-                        Asynchron = (this.selectedConstructType == ConstrTypeType.AsyncMotorRot || this.selectedConstructType == ConstrTypeType.AsyncMtrLin) ? new ControllerTypeAsynchron(this.nBlock) { ICtrlMode = this.SelectedAsyncControlMode } : null,
-                        Stepper = (this.selectedConstructType == ConstrTypeType.StepperMotorRot || this.selectedConstructType == ConstrTypeType.StepperMotorLin) ? new ControllerTypeStepper { ControlMode = this.selectedStepperControlMode } : null,
+                        Synchron = (this.selectedConstructType == ConstrTypeType.SyncRot || this.selectedConstructType == ConstrTypeType.SyncLin || this.selectedConstructType == ConstrTypeType.SyncLinActuator) ? new ControllerTypeSynchron { DaldaRelMode = selectedSyncControlMode } : null,
+                        Asynchron = (this.selectedConstructType == ConstrTypeType.AsyncRot || this.selectedConstructType == ConstrTypeType.AsyncLin) ? new ControllerTypeAsynchron(this.nBlock) { ICtrlMode = this.SelectedAsyncControlMode } : null,
+                        Stepper = (this.selectedConstructType == ConstrTypeType.StepperRot || this.selectedConstructType == ConstrTypeType.StepperLin) ? new ControllerTypeStepper { ControlMode = this.selectedStepperControlMode } : null,
                     };
 
                     motorCurveVM.UpdateChart(dmMotor, null, DrvData, ctrlType, null, null, null);
@@ -2574,7 +2574,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             var motorgp = GetSelectedMotorTree();
 
-            if (this.selectedConstructType == ConstrTypeType.StepperMotorRot)
+            if (this.selectedConstructType == ConstrTypeType.StepperRot)
             {
                 this.RefreshStepperDeviceSettings(motorgp);
             }

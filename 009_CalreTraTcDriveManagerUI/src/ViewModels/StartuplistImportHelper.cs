@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         startupImportEntryPairList.AddRange(coeStartupImportEntryPairList);
                     }
                 }
-                else if (targetTcLogic.ProtocalType == EcProtocolType.SERCOS_over_EtherCAT)
+                else if (targetTcLogic.ProtocalType == EcProtocolType.SoE)
                 {
                     List<StartupSoEImportEntryPairViewModel> soeStartupImportEntryPairList = this.GetSoEStartupImportEntryPairlist(curSlotGroupId, impSlotGroupId,curStartuplist, impStartuplist);
                     if (soeStartupImportEntryPairList != null && soeStartupImportEntryPairList.Count > 0)
@@ -139,7 +139,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // sources. They stay null for other helpers, and then feedback adjustment is never
             // flagged.
             Tuple<int, int> srcLinkedFeedbackConnectorTuple1 = sourceAX8000TcHelper?.GetFeedbackConnectorIndexSubIndex((int)selSourceChannel, FeedbackTypeFeedbackUse.SetEncoderFeedback);
-            Tuple<int, int> srcLinkedFeedbackConnectorTuple2 = sourceAX8000TcHelper?.GetFeedbackConnectorIndexSubIndex((int)selSourceChannel, FeedbackTypeFeedbackUse.SetMotorFeedback);
+            Tuple<int, int> srcLinkedFeedbackConnectorTuple2 = sourceAX8000TcHelper?.GetFeedbackConnectorIndexSubIndex((int)selSourceChannel, FeedbackTypeFeedbackUse.Commutation);
             foreach (EthernCATSlaveMailboxCoEInitCmd srcInitCmd in impStartuplist.CoEInitCmdList)
             {
                 int? targetSlotGroupId = null;
@@ -215,7 +215,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         if (srcParaItem != null)
                         {
 
-                            TwinCATLogic.SetParaValueWithInitCmd(srcArrayParaWithoutSelect, srcParaItem, targetPara, WhichValue.BaseValue, currentCulture);
+                            TwinCATLogic.SetParaValueWithInitCmd(srcArrayParaWithoutSelect, srcParaItem, targetPara, WhichValue.SetValue, currentCulture);
                             bool needAdjust = false;
                             if (isImportAllowed)
                             {
@@ -225,7 +225,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 if ((srcLinkedFeedbackConnectorTuple1 != null && srcParaItem.Index == srcLinkedFeedbackConnectorTuple1.Item1 && srcParaItem.SubIndex != null && srcParaItem.SubIndex.Value == srcLinkedFeedbackConnectorTuple1.Item2)
                                     || (srcLinkedFeedbackConnectorTuple2 != null && srcParaItem.Index == srcLinkedFeedbackConnectorTuple2.Item1 && srcParaItem.SubIndex != null && srcParaItem.SubIndex.Value == srcLinkedFeedbackConnectorTuple2.Item2))
                                 {
-                                    double? doubleValue = srcParaItem.TryGetDoubleValueInUnit(WhichValue.BaseValue, currentCulture, true);
+                                    double? doubleValue = srcParaItem.TryGetDoubleValueInUnit(WhichValue.SetValue, currentCulture, true);
                                     needAdjust = doubleValue != null && doubleValue.Value > 0;
                                 }
                             }
@@ -301,7 +301,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         if (targetParaItem != null)
                         {
-                            TwinCATLogic.SetParaValueWithInitCmd(targetArrayParaWithoutSelect, targetParaItem, impInitCmd, WhichValue.BaseValue, currentCulture);
+                            TwinCATLogic.SetParaValueWithInitCmd(targetArrayParaWithoutSelect, targetParaItem, impInitCmd, WhichValue.SetValue, currentCulture);
                             // Matching first by source key lets a current entry sit beside the
                             // import entry that was shifted onto the same index.
                             StartupCoEImportEntryPairViewModel impPair = importEntryPairList.FirstOrDefault(p => p.IsSameEntry(targetIndex, targetSubIndex, ImportEntryPairSearch.SearchInSource));
@@ -364,7 +364,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     StartupCoEImportEntryPairViewModel entryPair = GetEntryPair(importEntryPairList, mPRef.Index, mPRef.SubIndex);
                     if (entryPair != null && entryPair.SourceEntryViewModel.ParaData is CoEDataItem)
                     {
-                        return (entryPair.SourceEntryViewModel.ParaData as CoEDataItem).TryGetDoubleValueInUnit(WhichValue.BaseValue, currentCulture, true);
+                        return (entryPair.SourceEntryViewModel.ParaData as CoEDataItem).TryGetDoubleValueInUnit(WhichValue.SetValue, currentCulture, true);
                     }
                 }
             }
@@ -385,13 +385,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 double? iPeakFromSource = null;
                 // Undefined and Unknown construction types use the rotary rated value Mn. Linear
                 // uses Fn. Any other type leaves the rated value null, so no clamping is done.
-                if (sourceDSMapping.MotorConstructType == ConstrTypeType.Rotary || sourceDSMapping.MotorConstructType == ConstrTypeType.Undefined
+                if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot || sourceDSMapping.MotorConstructType == ConstrTypeType.Undefined
                     || sourceDSMapping.MotorConstructType == ConstrTypeType.Unknown)
                 {
                     var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Mn);
                     iRatedFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingItem);
                 }
-                else if (sourceDSMapping.MotorConstructType == ConstrTypeType.Linear)
+                else if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncLin)
                 {
                     var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Fn);
                     iRatedFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingItem);
@@ -400,7 +400,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 iPeakFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingPeakCurrentItem);
                 if (iRatedFromSource != null && iPeakFromSource != null)
                 {
-                    MainSupplyType mSupplyType = MainSupplyType.MainSupply380_500V;
+                    MainSupplyType mSupplyType = MainSupplyType.PHASE_3_AC;
                     double driveMSVoltage = 0;
                     targetDrvLogic.GetPowerSupplySettings(targetDrvTree, ref driveMSVoltage, ref mSupplyType, true);
                     // Pass 0 handles the rated current and pass 1 handles the peak current. Each
@@ -426,7 +426,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             if (emtryPair != null)
                             {
                                 CoEDataItem srcParaItem = emtryPair.SourceEntryViewModel.ParaData as CoEDataItem;
-                                double? doubleValue = srcParaItem.TryGetDoubleValueInUnit(WhichValue.BaseValue, currentCulture, true);
+                                double? doubleValue = srcParaItem.TryGetDoubleValueInUnit(WhichValue.SetValue, currentCulture, true);
                                 // A missing value or one no larger than double.Epsilon is treated
                                 // as unset and is replaced with the limit. For example, with a
                                 // limit of 8.0, the values 0 and 12.5 both become 8.0, while 6.0
@@ -435,18 +435,18 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     // The original display text is captured before SetDisplayValue
                                     // so the message can show the old value.
-                                    string sOrigDngValue = srcParaItem.GetDisplayValue(WhichValue.BaseValue, targetTcLogic.CurrentCulture.LCID, true, false);
+                                    string sOrigDngValue = srcParaItem.GetDisplayValue(WhichValue.SetValue, targetTcLogic.CurrentCulture.LCID, true, false);
                                     // The message and binary data are updated only when setting
                                     // the value succeeds. Otherwise the entry keeps its imported
                                     // value.
-                                    if (srcParaItem.SetDisplayValue(WhichValue.BaseValue, allowedMaxCurrentFromTarget.Value.ToString(currentCulture), currentCulture, true, true))
+                                    if (srcParaItem.SetDisplayValue(WhichValue.SetValue, allowedMaxCurrentFromTarget.Value.ToString(currentCulture), currentCulture, true, true))
                                     {
                                             emtryPair.AdjustedMessage = "The value of '" + srcParaItem.GetObjectIndexString() + " (" + ((ParaData)srcParaItem).GetCultureName(currentCulture.LCID) + ")' is modified from '"
                                             + sOrigDngValue + " " + srcParaItem.DisplayUnit + "' to '"
                                             + allowedMaxCurrentFromTarget.Value.ToString(currentCulture) + " " + srcParaItem.DisplayUnit + "' according to the target device's allowed limit.";
                                         emtryPair.OriginalSourceValue = sOrigDngValue;
                                         emtryPair.IsSourceEntryAdjustedForImport = true; 
-                                        ((DeviceTypeMailboxCoEInitCmd)emtryPair.SourceEntry).Data.Value = srcParaItem.GetBinaryArrFromValue( WhichValue.BaseValue);
+                                        ((DeviceTypeMailboxCoEInitCmd)emtryPair.SourceEntry).Data.Value = srcParaItem.GetBinaryArrFromValue( WhichValue.SetValue);
                                     }
                                 }
                             }
@@ -515,7 +515,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         string impMessage = null;
                         // The value is decoded for the command's own DriveNo, so the binary data
                         // is read in the layout of that channel.
-                        srcArrayParaWithoutSelect.SetValueFromStartuplistBinaryArr(srcInitCmd.DriveNo, WhichValue.BaseValue, srcInitCmd.Data, currentCulture);
+                        srcArrayParaWithoutSelect.SetValueFromStartuplistBinaryArr(srcInitCmd.DriveNo, WhichValue.SetValue, srcInitCmd.Data, currentCulture);
                         if (isImportAllowed)
                         {
                             // The feedback connectors are remapped to the selected target channel.
@@ -526,8 +526,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             {
                                 impMessage = adjustDataPair.Item2;
                                 srcSelectParaItem = (SoEData)srcArrayPara.Clone();
-                                srcSelectParaItem.SetValueFromStartuplistBinaryArr(srcInitCmd.DriveNo, WhichValue.BaseValue, srcInitCmd.Data, currentCulture);
-                                targetPara.Data = srcArrayParaWithoutSelect.GetStartuplistBinaryArrFromValue(srcInitCmd.DriveNo, WhichValue.BaseValue);
+                                srcSelectParaItem.SetValueFromStartuplistBinaryArr(srcInitCmd.DriveNo, WhichValue.SetValue, srcInitCmd.Data, currentCulture);
+                                targetPara.Data = srcArrayParaWithoutSelect.GetStartuplistBinaryArrFromValue(srcInitCmd.DriveNo, WhichValue.SetValue);
                             }
                         }
                         StartupSoEImportEntryPairViewModel srcPair = new StartupSoEImportEntryPairViewModel(this.isImportAllowed)
@@ -562,7 +562,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         EthernCATSlaveMailboxSoEInitCmd impInitCmd = targetInitCmd.Clone();
                         SoEData targetArrayParaWithoutSelect = (SoEData)targetArrayPara.Clone();
-                        targetArrayParaWithoutSelect.SetValueFromStartuplistBinaryArr(targetInitCmd.DriveNo, WhichValue.BaseValue, targetInitCmd.Data, currentCulture);
+                        targetArrayParaWithoutSelect.SetValueFromStartuplistBinaryArr(targetInitCmd.DriveNo, WhichValue.SetValue, targetInitCmd.Data, currentCulture);
                         StartupSoEImportEntryPairViewModel impPair = importEntryPairList.FirstOrDefault(p => p.IsSameEntry(targetIndex, 0, ImportEntryPairSearch.SearchInSource));
                         if (impPair == null)
                         {
@@ -599,7 +599,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         && e.SourceEntry.IDN == mPRef.Index);
                     if (entryPair != null && entryPair.SourceEntryViewModel.ParaData is SoEData)
                     {
-                        return (entryPair.SourceEntryViewModel.ParaData as SoEData).TryGetDoubleValueInUnit(entryPair.SourceEntry.DriveNo, WhichValue.BaseValue, currentCulture);
+                        return (entryPair.SourceEntryViewModel.ParaData as SoEData).TryGetDoubleValueInUnit(entryPair.SourceEntry.DriveNo, WhichValue.SetValue, currentCulture);
                     }
                 }
             }
@@ -618,13 +618,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 double? iRatedFromSource = null;
                 double? iPeakFromSource = null;
-                if (sourceDSMapping.MotorConstructType == ConstrTypeType.Rotary || sourceDSMapping.MotorConstructType == ConstrTypeType.Undefined
+                if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot || sourceDSMapping.MotorConstructType == ConstrTypeType.Undefined
                     || sourceDSMapping.MotorConstructType == ConstrTypeType.Unknown)
                 {
                     var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Mn);
                     iRatedFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingItem);
                 }
-                else if (sourceDSMapping.MotorConstructType == ConstrTypeType.Linear)
+                else if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncLin)
                 {
                     // A linear motor may map Fn to several parameters. The first one that yields a
                     // value is used.
@@ -644,7 +644,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 iPeakFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingPeakCurrentItem);
                 if (iRatedFromSource != null && iPeakFromSource != null)
                 {
-                    MainSupplyType mSupplyType = MainSupplyType.MainSupply380_500V;
+                    MainSupplyType mSupplyType = MainSupplyType.PHASE_3_AC;
                     double driveMSVoltage = 0;
                     // The last flag here is false, whereas the AX8000 path passes true.
                     targetDrvLogic.GetPowerSupplySettings(targetDrvTree, ref driveMSVoltage, ref mSupplyType, false);
@@ -670,7 +670,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             {
                                 SoEData srcArrayPara = emtryPair.SourceEntryViewModel.ParaData as SoEData; 
                                 int driveNo = emtryPair.SourceEntry.DriveNo;
-                                double? doubleValue = srcArrayPara.TryGetDoubleValueInUnit(driveNo, WhichValue.BaseValue, sourceTcLogic.CurrentCulture);
+                                double? doubleValue = srcArrayPara.TryGetDoubleValueInUnit(driveNo, WhichValue.SetValue, sourceTcLogic.CurrentCulture);
                                 // Zero or negative values, and values that cannot be read, are
                                 // replaced with the limit.
                                 if (doubleValue == null || (doubleValue.Value <= 0 || doubleValue.Value > allowedMaxCurrentFromTarget.Value))
@@ -678,14 +678,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     // A clone is made before the change so the message and the
                                     // original view show the old value and unit.
                                     SoEData orignalSrcArrayPara = (SoEData)srcArrayPara.Clone();
-                                    if (srcArrayPara.SetDisplayValue(driveNo, WhichValue.BaseValue, allowedMaxCurrentFromTarget.Value.ToString(currentCulture), currentCulture, true))
+                                    if (srcArrayPara.SetDisplayValue(driveNo, WhichValue.SetValue, allowedMaxCurrentFromTarget.Value.ToString(currentCulture), currentCulture, true))
                                     {
                             
                                         emtryPair.AdjustedMessage = "The value of '"+ srcArrayPara.GetDisplayPath(currentCulture) + "' is modified from '"
-                                            + orignalSrcArrayPara.GetDisplayValue(driveNo, WhichValue.BaseValue, currentCulture.LCID, false) + " " + orignalSrcArrayPara.GetChnUnit(driveNo) + "' to '"
+                                            + orignalSrcArrayPara.GetDisplayValue(driveNo, WhichValue.SetValue, currentCulture.LCID, false) + " " + orignalSrcArrayPara.GetChnUnit(driveNo) + "' to '"
                                             + allowedMaxCurrentFromTarget.Value.ToString(currentCulture)+" "+ orignalSrcArrayPara.GetChnUnit(driveNo) + "' according to the target device's allowed limit.";
                                         emtryPair.OriginalSourceEntryViewModel = new ParaViewModel(orignalSrcArrayPara, driveNo, true);
-                                        ((DeviceTypeMailboxSoEInitCmd)emtryPair.SourceEntry).Data = srcArrayPara.GetStartuplistBinaryArrFromValue(driveNo, WhichValue.BaseValue);
+                                        ((DeviceTypeMailboxSoEInitCmd)emtryPair.SourceEntry).Data = srcArrayPara.GetStartuplistBinaryArrFromValue(driveNo, WhichValue.SetValue);
                                     }
                                 }
                             }

@@ -129,9 +129,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
                 this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.DS_0x8012_00.ToString(), "Order code", order);
 
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_StandstillTorque.ToString(), "Still stand torque/holding torque", UnitType.Torque,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_StandstillTorque.ToString(), "Still stand torque/holding torque", UnitType.TORQUE,
                     initmotorType.RotaryStepperMotorDatabase.StandstillTorque != null ? initmotorType.RotaryStepperMotorDatabase.StandstillTorque.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BreakdownTorque.ToString(), "Pull out /break down torque", UnitType.Torque,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BreakdownTorque.ToString(), "Pull out /break down torque", UnitType.TORQUE,
                     initmotorType.RotaryStepperMotorDatabase.BreakdownTorque != null ? initmotorType.RotaryStepperMotorDatabase.BreakdownTorque.ValueInSI : 0.0);
 
                 // Nominal voltage is read from the generic database parameters, not from the
@@ -150,27 +150,27 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
                     }
                 }
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageNominal.ToString(), "Nominal Voltage", UnitType.Voltage,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageNominal.ToString(), "Nominal Voltage", UnitType.VOLTAGE,
                     nominalVoltage);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageMax.ToString(), "Max Voltage", UnitType.Voltage,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageMax.ToString(), "Max Voltage", UnitType.VOLTAGE,
                     initmotorType.RotaryStepperMotorDatabase.MaxDcLinkVoltage != null ? initmotorType.RotaryStepperMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_NominalCurrent.ToString(), "Rated current", UnitType.Current,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_NominalCurrent.ToString(), "Rated current", UnitType.CURRENT,
                     initmotorType.RotaryStepperMotorDatabase.NominalCurrent != null ? initmotorType.RotaryStepperMotorDatabase.NominalCurrent.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_VoltageConstant.ToString(), "Voltage constant", UnitType.VoltageConstant,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY,
                     initmotorType.RotaryStepperMotorDatabase.VoltageConstant != null ? initmotorType.RotaryStepperMotorDatabase.VoltageConstant.ValueInSI : 0.0);
                 // Resistance and inductance are only placed in the basic group when online
                 // evaluation is off; otherwise InitOnlineEvaluableDataSheetParaCol holds them, so
                 // each value is shown in exactly one group.
                 if (!this.SupportOnlineEvaluate)
                 {
-                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.Resistance,
+                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE,
                     initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph.ValueInSI : 0.0);
-                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.Inductance,
+                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE,
                         initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph.ValueInSI : 0.0);
                 }
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_Inertia.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_Inertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA,
                     initmotorType.RotaryStepperMotorDatabase.Inertia != null ? initmotorType.RotaryStepperMotorDatabase.Inertia.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.DS_StepsPerRotation.ToString(), "Steps", UnitType.NoUnit,
+                this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.DS_StepsPerRotation.ToString(), "Steps", UnitType.SCALAR,
                     initmotorType.RotaryStepperMotorDatabase.StepsPerRotation);
                 return;
             }
@@ -179,21 +179,21 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // so the group always shows the same set of inputs.
             this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.DS_VendorName.ToString(), "Vendor", null);
             this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.DS_0x8012_00.ToString(), "Order code", null);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_StandstillTorque.ToString(), "Still stand torque/holding torque", UnitType.Torque, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BreakdownTorque.ToString(), "Pull out /break down torque", UnitType.Torque, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageNominal.ToString(), "Nominal Voltage", UnitType.Voltage, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageMax.ToString(), "Max Voltage", UnitType.Voltage, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_NominalCurrent.ToString(), "Rated current", UnitType.Current, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_VoltageConstant.ToString(), "Voltage constant", UnitType.VoltageConstant, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_StandstillTorque.ToString(), "Still stand torque/holding torque", UnitType.TORQUE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BreakdownTorque.ToString(), "Pull out /break down torque", UnitType.TORQUE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageNominal.ToString(), "Nominal Voltage", UnitType.VOLTAGE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageMax.ToString(), "Max Voltage", UnitType.VOLTAGE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_NominalCurrent.ToString(), "Rated current", UnitType.CURRENT, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0.0);
             // Same split as above for the empty entries: without online evaluation the winding
             // values belong to the basic group.
             if (!this.SupportOnlineEvaluate)
             {
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.Resistance, 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.Inductance, 0.0);
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0);
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0);
             }
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_Inertia.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.DS_StepsPerRotation.ToString(), "Steps", UnitType.NoUnit, 0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_Inertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.DS_StepsPerRotation.ToString(), "Steps", UnitType.SCALAR, 0);
         }
 
         private void InitOnlineEvaluableDataSheetParaCol(DMMotorType initmotorType)
@@ -206,14 +206,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             if (initmotorType != null && initmotorType.RotaryStepperMotorDatabase != null)
             {
-                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.Resistance,
+                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE,
                     initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph.ValueInSI : 0.0);
-                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.Inductance,
+                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE,
                     initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph.ValueInSI : 0.0);
                 return;
             }
-            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.Resistance, 0.0);
-            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.Inductance, 0.0);
+            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0);
+            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0);
         }
 
         protected override void InitHoldingBrakeDataSheetParaCol(DMMotorType initmotortype)
@@ -231,13 +231,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // when a stepper database is present; otherwise both start at 0.0.
             if (initmotortype != null && initmotortype.RotaryStepperMotorDatabase != null)
             {
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeReleaseDelay.ToString(), "Release delay time", UnitType.Time, GetInitDouble(DataNameType.DS_BrakeReleaseDelay, initmotortype.DatabaseParameters));
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeApplyDelay.ToString(), "Application delay time", UnitType.Time, GetInitDouble(DataNameType.DS_BrakeApplyDelay, initmotortype.DatabaseParameters));
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeReleaseDelay.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.DS_BrakeReleaseDelay, initmotortype.DatabaseParameters));
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeApplyDelay.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.DS_BrakeApplyDelay, initmotortype.DatabaseParameters));
             }
             else
             {
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeReleaseDelay.ToString(), "Release delay time", UnitType.Time, 0.0);
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeApplyDelay.ToString(), "Application delay time", UnitType.Time, 0.0);
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeReleaseDelay.ToString(), "Release delay time", UnitType.TIME, 0.0);
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeApplyDelay.ToString(), "Application delay time", UnitType.TIME, 0.0);
             }
         }
 
@@ -298,7 +298,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         ElectricMotorType = nominalType,
                         VendorName = vendor,
                         IsAc = true,
-                        ConstructType = ConstrTypeType.StepperMotor,
+                        ConstructType = ConstrTypeType.StepperRot,
                         MotorbrakeType = brakeType,
                     }; ;
                     selDMMotorType.DatabaseParameters = paramList;

@@ -13,7 +13,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             // The construction type is set after the base constructor has run, so anything the
             // base initializes during construction still sees the base type.
-            constrType = TcDriveBase.ConstrTypeType.LinearActuator;
+            constrType = TcDriveBase.ConstrTypeType.SyncLinActuator;
         }
 
         protected override void InitBasicDataSheetParaCol(DMMotorType initmotorType, bool raisedFromTakeOver)
@@ -35,19 +35,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.ThreadLead.ToString(),
                     "Thread lead",
-                    Privalix.TcDriveCommon.Systems.UnitType.LinearFeedConstantUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.LINEAR_FEED_CONSTANT,
                     initmotorType.SynchronAcMotorDatabase.ThreadLead != null ? linearFeedConstantUnitModel.ConvertToSI(GetInitDouble(TcDriveBase.DataNameType.ThreadLead, initmotorType.DatabaseParameters)) : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.OutputMaxForce.ToString(),
                     "Output max force",
-                    Privalix.TcDriveCommon.Systems.UnitType.ForceUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.FORCE,
                     initmotorType.SynchronAcMotorDatabase.OutputMaxForce != null ? initmotorType.SynchronAcMotorDatabase.OutputMaxForce.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.OutputMaxSpeed.ToString(),
                     "Output max speed",
-                    Privalix.TcDriveCommon.Systems.UnitType.VelocityUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.VELOCITY,
                     initmotorType.SynchronAcMotorDatabase.OutputMaxSpeed != null ? initmotorType.SynchronAcMotorDatabase.OutputMaxSpeed.ValueInSI : 0.0);
 
                 // The trailing 1 is passed only for the minimum position and not for the maximum.
@@ -55,14 +55,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.MinPosLin.ToString(),
                     "Minimal position for software limit",
-                    Privalix.TcDriveCommon.Systems.UnitType.LengthUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.POSITION,
                     initmotorType.SynchronAcMotorDatabase.MinPosLin != null ? initmotorType.SynchronAcMotorDatabase.MinPosLin.ValueInSI : 0.0,
                     1);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.MaxPosLin.ToString(),
                     "Maximal position for software limit",
-                    Privalix.TcDriveCommon.Systems.UnitType.LengthUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.POSITION,
                     initmotorType.SynchronAcMotorDatabase.MaxPosLin != null ? initmotorType.SynchronAcMotorDatabase.MaxPosLin.ValueInSI : 0.0);
             }
             else
@@ -72,28 +72,28 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                 TcDriveBase.DataNameType.ThreadLead.ToString(),
                 "Thread lead",
-                Privalix.TcDriveCommon.Systems.UnitType.LinearFeedConstantUnit,
+                Privalix.TcDriveCommon.Systems.UnitType.LINEAR_FEED_CONSTANT,
                 0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.OutputMaxForce.ToString(),
                     "Output max force",
-                    Privalix.TcDriveCommon.Systems.UnitType.ForceUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.FORCE,
                     0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.OutputMaxSpeed.ToString(),
                     "Output max speed",
-                    Privalix.TcDriveCommon.Systems.UnitType.VelocityUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.VELOCITY,
                     0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.MinPosLin.ToString(),
                     "Minimal position for software limit",
-                    Privalix.TcDriveCommon.Systems.UnitType.LengthUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.POSITION,
                     0.0,
                     1);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                     TcDriveBase.DataNameType.MaxPosLin.ToString(),
                     "Maximal position for software limit",
-                    Privalix.TcDriveCommon.Systems.UnitType.LengthUnit,
+                    Privalix.TcDriveCommon.Systems.UnitType.POSITION,
                     0.0);
             }
         }

@@ -11,7 +11,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     /// </summary>
     public class SynLinMotorManualDataSheetViewModel : SynMotorManualDataSheetViewModel
     {
-        public SynLinMotorManualDataSheetViewModel() : base(ConstrTypeType.PreSelectLinearMotor)
+        public SynLinMotorManualDataSheetViewModel() : base(ConstrTypeType.SyncLin)
         {
         }
 
@@ -35,7 +35,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // nor the init_empty branch. In that case no rows are ensured, and an existing
             // collection keeps its earlier values.
             if (!init_empty && initmotorType.SynchronAcMotorDatabase != null &&
-                initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.PreSelectLinearMotor)
+                initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin)
             {
                 synBasicDataSheetParaCol.EnsureTextItemWrapper(
                         CalreTra.TcDriveBase.DataNameType.Vendor.ToString(),
@@ -293,7 +293,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (holdingBrakeDataSheetParaCol == null)
                 holdingBrakeDataSheetParaCol = new ManualDataSheetParameterCollection { Name = HoldingBrakeGroupName, Fixed = true };
 
-            if (initmotortype != null && initmotortype.SynchronAcMotorDatabase != null && initmotortype.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.PreSelectLinearMotor)
+            if (initmotortype != null && initmotortype.SynchronAcMotorDatabase != null && initmotortype.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin)
             {
                 // Delay times are taken from DatabaseParameters without unit conversion. The keys
                 // end in Ms, so the value is passed on as stored.

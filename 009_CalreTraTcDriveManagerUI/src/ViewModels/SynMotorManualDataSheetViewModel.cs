@@ -133,22 +133,22 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         protected override void InitMiFieDataSheetParaCol(DMMotorType initmotortype)
         {
             //Torque vs Current (MiFi_I, MiFi_MorF)
-            if ((constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE))
+            if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))
             {
                 mifiDataSheetParaCol = new ManualDataSheetParameterCollection() { Name = "Torque vs current charactistic", Fixed = true };
-                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_I.ToString(), "Current", 10, UnitType.ElectricCurrent, 0.0, 0);
-                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_MorF.ToString(), "Torque", 10, UnitType.Torque);
+                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_I.ToString(), "Current", 10, UnitType.CURRENT, 0.0, 0);
+                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_MorF.ToString(), "Torque", 10, UnitType.TORQUE);
             }
             else
             {
                 mifiDataSheetParaCol = new ManualDataSheetParameterCollection() { Name = "Force vs current characteristics", Fixed = true };
-                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_I.ToString(), "Current", 10, UnitType.ElectricCurrent, 0.0, 0);
-                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_MorF.ToString(), "Force", 10, UnitType.Force);
+                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_I.ToString(), "Current", 10, UnitType.CURRENT, 0.0, 0);
+                mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_MorF.ToString(), "Force", 10, UnitType.FORCE);
             }
 
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
             {
-                DataNameType mifiName = ((constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
+                DataNameType mifiName = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
                 DSParameterType curPara = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == mifiName);
 
                 if (curPara == null && synBasicDataSheetParaCol != null)
@@ -158,7 +158,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     UnitFractionPair defaultUnit = SynchronAcMotorModel.GetDefaultParameterTableUnits(curPara.Name);
 
                     int sampleCount = 10;
-                    if ((constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE))//电流-转矩
+                    if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))//电流-转矩
                     {
                         double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
                         double m0 = synBasicDataSheetParaCol.GetParameter(MotorDataNameTypeExtra.M0.ToString());
@@ -250,7 +250,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 int sampleCount = 10;
                 DSParameterType dsMiFiPara = new DSParameterType();
-                dsMiFiPara.Name = ((constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
+                dsMiFiPara.Name = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
                 dsList.Add(dsMiFiPara);
 
                 List<ParameterTypeDataTable> dsTables = new List<ParameterTypeDataTable>();
@@ -259,7 +259,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 //如果允许自动生成
                 if ((miFiInput.AutomaticGenerateMiFiCurve) && (!raisedFromTakeOver))
                 {
-                    if ((constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE))//电流-转矩
+                    if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))//电流-转矩
                     {
                         double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
                         double m0 = synBasicDataSheetParaCol.GetParameter(MotorDataNameTypeExtra.M0.ToString());
@@ -378,8 +378,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (sampleCount == curPara.DataTable[1].item.Length)
                     {
                         lqiDataSheetParaCol = new ManualDataSheetParameterCollection() { Name = "Inductance vs current characteristics", Fixed = true };
-                        lqiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.Lqi_I.ToString(), "Current", sampleCount, UnitType.ElectricCurrent, 0.0, 0);
-                        lqiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.Lqi_Lq.ToString(), "Inductance", sampleCount, UnitType.Inductance);
+                        lqiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.Lqi_I.ToString(), "Current", sampleCount, UnitType.CURRENT, 0.0, 0);
+                        lqiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.Lqi_Lq.ToString(), "Inductance", sampleCount, UnitType.INDUCTANCE);
                         lqiDataSheetParaCol.SetVectorParameter(MotorDataNameTypeExtra.Lqi_I.ToString(), (Vector)curPara.DataTable[0].item);
                         lqiDataSheetParaCol.SetVectorParameter(MotorDataNameTypeExtra.Lqi_Lq.ToString(), (Vector)curPara.DataTable[1].item);
                     }
@@ -462,7 +462,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             bool mifiCurveAvailable = true;
             if (initmotorType != null && raisedFromTakeOver)//load电机时候，电机没有该section则不需要输入也不需要显示该section
             {
-                DataNameType mifiName = ((constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
+                DataNameType mifiName = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
                 DSParameterType curPara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == mifiName);
                 mifiCurveAvailable = (curPara != null && !DMUtil.IsDataEmpty(curPara));
             }
@@ -476,7 +476,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     mifiInput = new MiFiInputViewModel(mifiDataSheetParaCol, MDEditorViewModel.DriveUnitGroup.Normal);
                     GroupedManualInputs.Add(mifiInput);
                 }
-                (mifiInput as MiFiInputViewModel).InitReset(mifiDataSheetParaCol, (constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE));
+                (mifiInput as MiFiInputViewModel).InitReset(mifiDataSheetParaCol, (constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE));
                 if (initmotorType != null)
                 {
                     (mifiInput as MiFiInputViewModel).AutomaticGenerateMiFiCurve = !initmotorType.IsManualMFiInput;
@@ -509,7 +509,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             bool nomPointAvailable = true;
             if (initmotorType != null && raisedFromTakeOver)
             {
-                if ((constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE))
+                if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))
                 {
                     var curPara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.RmsPointsCurrent);
                     var torquePara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.RmsPointsTorque);
@@ -526,7 +526,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     if (synNominalPointsDataSheetParaCol != null)
                     {
-                        nomPointInput = new RmsPointsInputViewModel(synNominalPointsDataSheetParaCol, (constrType == ConstrTypeType.ROTARY) || (constrType == ConstrTypeType.LINEAR_TORQUE), MDEditorViewModel.DriveUnitGroup.Normal);
+                        nomPointInput = new RmsPointsInputViewModel(synNominalPointsDataSheetParaCol, (constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE), MDEditorViewModel.DriveUnitGroup.Normal);
                         GroupedManualInputs.Add(nomPointInput);
                     }
                 }
@@ -544,7 +544,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 tempSensorAvailable = (tempSensorSwitch != null && !DMUtil.IsDataEmpty(tempSensorSwitch));
             }
 
-            TempSensorTypeEnum tempSensorType = TempSensorTypeEnum.None;
+            TempSensorTypeEnum tempSensorType = TempSensorTypeEnum.Item0noswitchorsensor;
             TempSensorConEnum tempSensorConnection = TempSensorConEnum.None;
 
             if (initmotorType != null)
@@ -588,17 +588,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 tempSensorInput.RefreshView();
 
-                if (tempSensorType != TempSensorTypeEnum.None)
+                if (tempSensorType != TempSensorTypeEnum.Item0noswitchorsensor)
                 {
                     if (tempSensorAvailable && !(tempSensorInput as TemperatureSensorInputViewModel).IsTempSensorTypeMatchsCurrentValues(tempSensorType))
                     {
-                        tempSensorType = TempSensorTypeEnum.PT1000;
+                        tempSensorType = TempSensorTypeEnum.Item5Pt1000;
                     }
 
                     (tempSensorInput as TemperatureSensorInputViewModel).SelectedTemperatureSensorType =
                            DMUtil.GetXmlEnumName(tempSensorType);
                 }
-                (tempSensorInput as TemperatureSensorInputViewModel).HasTemperatureSensorSwitch = tempSensorType != TempSensorTypeEnum.None;
+                (tempSensorInput as TemperatureSensorInputViewModel).HasTemperatureSensorSwitch = tempSensorType != TempSensorTypeEnum.Item0noswitchorsensor;
                 (tempSensorInput as TemperatureSensorInputViewModel).SelectedTempSensorConEnum = tempSensorConnection;
             }
 

@@ -10,7 +10,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 {
 	public class SynRotMotorManualDataSheetViewModel : SynMotorManualDataSheetViewModel
 	{
-		public SynRotMotorManualDataSheetViewModel() : base(ConstrTypeType.Type_Rotative) { }
+		public SynRotMotorManualDataSheetViewModel() : base(ConstrTypeType.SyncRot) { }
 
 		protected override void InitBasicDataSheetParaCol(DMMotorType initmotorType, bool raisedFromTakeOver = false)
 		{
@@ -34,7 +34,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 			// other or missing motor gets an empty sheet with zeros. The null-conditional checks
 			// mean a null motor type falls to the else branch, so the unguarded accesses inside
 			// are reached only with a non-null database entry.
-			if ((initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.Type_Rotative) || (initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.Type_Undefined))
+			if ((initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.SyncRot) || (initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.Type_Undefined))
 			{
 				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorType.ToString(), "Vendor", initmotorType.SynchronAcMotorDatabase.VendorName);
 				string sOrderCode = initmotorType.SynchronAcMotorDatabase.OrderCode;
@@ -48,49 +48,49 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				// Each database value that is missing becomes 0.0, so the sheet always has every
 				// item even for incomplete database entries.
 				double dContiStallMoT = (initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce.ValueInSI : 0.0;
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.Torque, dContiStallMoT);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.TORQUE, dContiStallMoT);
 				double dContiStallCur = (initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent != null) ? initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent.ValueInSI : 0.0;
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.ElecCurrent, dContiStallCur);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.ElecCurrent, (initmotorType.SynchronAcMotorDatabase.RmsCurrent != null) ? initmotorType.SynchronAcMotorDatabase.RmsCurrent.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.Torque, (initmotorType.SynchronAcMotorDatabase.PeakTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.PeakTorqueForce.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.ElecCurrent, (initmotorType.SynchronAcMotorDatabase.PeakCurrent != null) ? initmotorType.SynchronAcMotorDatabase.PeakCurrent.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.RotationalVelocityRPM, (initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed != null) ? initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.ElecPotential, (initmotorType.SynchronAcMotorDatabase.NomRmsUmain != null) ? initmotorType.SynchronAcMotorDatabase.NomRmsUmain.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.ElecPotential, (initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage != null) ? initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VoltageConstRMS, (initmotorType.SynchronAcMotorDatabase.VoltageConstant != null) ? initmotorType.SynchronAcMotorDatabase.VoltageConstant.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.CURRENT, dContiStallCur);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.CURRENT, (initmotorType.SynchronAcMotorDatabase.RmsCurrent != null) ? initmotorType.SynchronAcMotorDatabase.RmsCurrent.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.TORQUE, (initmotorType.SynchronAcMotorDatabase.PeakTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.PeakTorqueForce.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.CURRENT, (initmotorType.SynchronAcMotorDatabase.PeakCurrent != null) ? initmotorType.SynchronAcMotorDatabase.PeakCurrent.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, (initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed != null) ? initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.VOLTAGE, (initmotorType.SynchronAcMotorDatabase.NomRmsUmain != null) ? initmotorType.SynchronAcMotorDatabase.NomRmsUmain.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.VOLTAGE, (initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage != null) ? initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, (initmotorType.SynchronAcMotorDatabase.VoltageConstant != null) ? initmotorType.SynchronAcMotorDatabase.VoltageConstant.ValueInSI : 0.0);
 				// Pole pairs are stored as a double in the database and truncated to an int here.
-				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.Cardinal, (initmotorType.SynchronAcMotorDatabase.PolePairs != null) ? (int)initmotorType.SynchronAcMotorDatabase.PolePairs.ValueInSI : 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.ElecResistance, (initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.ElecInductance, (initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia, (initmotorType.SynchronAcMotorDatabase.Inertia != null) ? initmotorType.SynchronAcMotorDatabase.Inertia.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.Temperature, (initmotorType.SynchronAcMotorDatabase.WarningTemerature != null) ? initmotorType.SynchronAcMotorDatabase.WarningTemerature.ValueInSI : 0.0, 1);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.Temperature, GetInitDouble(DataNameType.ShutdownTempMotorType, initmotorType.DatabaseParameters), 1);
+				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.SCALAR, (initmotorType.SynchronAcMotorDatabase.PolePairs != null) ? (int)initmotorType.SynchronAcMotorDatabase.PolePairs.ValueInSI : 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, (initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.INDUCTANCE, (initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, (initmotorType.SynchronAcMotorDatabase.Inertia != null) ? initmotorType.SynchronAcMotorDatabase.Inertia.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.TEMPERATURE, (initmotorType.SynchronAcMotorDatabase.WarningTemerature != null) ? initmotorType.SynchronAcMotorDatabase.WarningTemerature.ValueInSI : 0.0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.TEMPERATURE, GetInitDouble(DataNameType.ShutdownTempMotorType, initmotorType.DatabaseParameters), 1);
 				// The thermal time constant read from the parameters is converted from
 				// milliseconds into SI seconds before it is stored.
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.Time, timeUnit.ConvertToSI(GetInitDouble(DataNameType.THTConstType, initmotorType.DatabaseParameters)));
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.Time, GetInitDouble(DataNameType.THTConstUnitType, initmotorType.DatabaseParameters), 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.TIME, timeUnit.ConvertToSI(GetInitDouble(DataNameType.THTConstType, initmotorType.DatabaseParameters)));
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.TIME, GetInitDouble(DataNameType.THTConstUnitType, initmotorType.DatabaseParameters), 1);
 			}
 			else
 			{
 				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorType.ToString(), "Vendor", null);
 				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCodeType.ToString(), "Order code", null);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.Torque, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.ElecCurrent, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.ElecCurrent, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.Torque, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.ElecCurrent, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.RotationalVelocityRPM, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.ElecPotential, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.ElecPotential, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VoltageConstRMS, 0);
-				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.Cardinal, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.ElecResistance, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.ElecInductance, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.Inertia, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.Temperature, 0, 1);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.Temperature, 0, 1);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.Time, 0); //sec
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.Time, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.TORQUE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.CURRENT, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.CURRENT, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.TORQUE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.CURRENT, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.VOLTAGE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.VOLTAGE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0);
+				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.SCALAR, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.INDUCTANCE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.TEMPERATURE, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.TEMPERATURE, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.TIME, 0); //sec
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.TIME, 0, 1);
 			}
 		}
 
@@ -110,16 +110,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				bool isMotorTypeNull = (initmotorType == null) || (initmotorType.SynchronAcMotorDatabase == null);
 
 				if (!isMotorTypeNull
-					&& ((initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Type_Rotative)
+					&& ((initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncRot)
 					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints != null
 					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints.Count > 0))
 				{
 					foreach (var op in initmotorType.SynchronAcMotorDatabase.RmsOperationPoints)
 					{
 						ManualDataSheetParameterCollection manDataSheetAddparaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
-						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.ElecPotential, op.RmsUmain.ValueInSI);
-						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.RotationalVelocityRPM, op.RmsSpeed.ValueInSI);
-						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.Torque, op.RmsTorqueForce.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.VOLTAGE, op.RmsUmain.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.ROT_VELOCITY, op.RmsSpeed.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.TORQUE, op.RmsTorqueForce.ValueInSI);
 
 						synNominalPointsDataSheetParaCol.Childs.Add(manDataSheetAddparaCol);
 					}
@@ -130,9 +130,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 					ManualDataSheetParameterCollection manDataSheetAddparaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
 					AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM);
 
-					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.ElecPotential, 0);
-					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.RotationalVelocityRPM, 0);
-					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.Torque, 0);
+					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.VOLTAGE, 0);
+					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.ROT_VELOCITY, 0);
+					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.TORQUE, 0);
 
 					synNominalPointsDataSheetParaCol.Childs.Add(manDataSheetAddparaCol);
 				}
@@ -143,16 +143,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				// unlike the first call, no zero row is added when nothing can be taken over, so
 				// the group may stay empty.
 				synNominalPointsDataSheetParaCol.Childs.Clear();
-				if ((initmotorType != null) && (initmotorType.SynchronAcMotorDatabase != null) && (initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Type_Rotative)
+				if ((initmotorType != null) && (initmotorType.SynchronAcMotorDatabase != null) && (initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncRot)
 					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints != null
 					&& initmotorType.SynchronAcMotorDatabase.RmsOperationPoints.Count > 0)
 				{
 					foreach (var op in initmotorType.SynchronAcMotorDatabase.RmsOperationPoints)
 					{
 						ManualDataSheetParameterCollection manDataSheetAddparaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
-						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.ElecPotential, op.RmsUmain.ValueInSI);
-						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.RotationalVelocityRPM, op.RmsSpeed.ValueInSI);
-						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.Torque, op.RmsTorqueForce.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.VOLTAGE, op.RmsUmain.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.ROT_VELOCITY, op.RmsSpeed.ValueInSI);
+						manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Rated torque", UnitType.TORQUE, op.RmsTorqueForce.ValueInSI);
 
 						synNominalPointsDataSheetParaCol.Childs.Add(manDataSheetAddparaCol);
 					}
@@ -262,19 +262,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
 			// Brake data is taken from the database parameters only for a rotative motor;
 			// otherwise every brake item is reset to zero.
-			if ((initmotortype != null) && (initmotortype.SynchronAcMotorDatabase != null) && (initmotortype.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.Type_Rotative))
+			if ((initmotortype != null) && (initmotortype.SynchronAcMotorDatabase != null) && (initmotortype.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncRot))
 			{
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.Torque, GetInitDouble(DataNameType.HoldingTorqueType, initmotortype.DatabaseParameters));
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.Time, GetInitDouble(DataNameType.BrakeOpenTimeType, initmotortype.DatabaseParameters));
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.Time, GetInitDouble(DataNameType.BrakeActTimeType, initmotortype.DatabaseParameters));
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.ElecCurrent, GetInitDouble(DataNameType.BrakeCurrentType, initmotortype.DatabaseParameters), 1);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.TORQUE, GetInitDouble(DataNameType.HoldingTorqueType, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.BrakeOpenTimeType, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.BrakeActTimeType, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT, GetInitDouble(DataNameType.BrakeCurrentType, initmotortype.DatabaseParameters), 1);
 			}
 			else
 			{
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.Torque, 0);
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.Time, 0);
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.Time, 0);
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.ElecCurrent, 0, 1);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.TORQUE, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.TIME, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.TIME, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT, 0, 1);
 			}
 		}
 	}

@@ -73,7 +73,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // Non-stepper motors always show the curve. Steppers show it only when the drive
                 // revision matches DriveLogic.EL7062 and position control is selected.
-                if(selectedConstructType != ConstrTypeType.stepper && selectedConstructType != ConstrTypeType.stepper_manual_inputs)
+                if(selectedConstructType != ConstrTypeType.StepperRot && selectedConstructType != ConstrTypeType.StepperRot)
                 {
                     isManualMotorCurveVMVisible = true;                   
                 }
@@ -180,19 +180,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // id.
                 if (selDMMotorType != null)
                 {
-                    if (selectedConstructType == ConstrTypeType.asynchron_manual_inputs || selectedConstructType == ConstrTypeType.asynchron_edit)
+                    if (selectedConstructType == ConstrTypeType.AsyncRot || selectedConstructType == ConstrTypeType.AsyncRot)
                     {
                         selDMMotorType.CurrentConfigParasetId = SelectedParameterset;
                         selDMMotorType.AsynchronICtrlMode = SelectedAsynchronMode;
                     }
-                    else if (selectedConstructType == ConstrTypeType.synchron_manual_inputs ||
-                             selectedConstructType == ConstrTypeType.linear_motor_manual_inputs ||
-                             selectedConstructType == ConstrTypeType.synchronmotor_edit )
+                    else if (selectedConstructType == ConstrTypeType.SyncRot ||
+                             selectedConstructType == ConstrTypeType.SyncLin ||
+                             selectedConstructType == ConstrTypeType.SyncRot )
                     {
                         selDMMotorType.SynchronICtrlMode = SelectedSynchronMode;
                     }
-                    else if (selectedConstructType == ConstrTypeType.stepper ||
-                             selectedConstructType == ConstrTypeType.stepper_manual_inputs)
+                    else if (selectedConstructType == ConstrTypeType.StepperRot ||
+                             selectedConstructType == ConstrTypeType.StepperRot)
                     {
                         selDMMotorType.StepperControlMode = SelectedStepperMode;
                     }
@@ -393,8 +393,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     // Any other supply type leaves the text ending in "V " with no AC/DC suffix.
                     if (mainSupplyType == MainSupplyType.ACSupply
-                        || mainSupplyType == MainSupplyType.ThreePhaseSupply) { sbPowerSupplyText.Append("AC"); }
-                    else if (mainSupplyType == MainSupplyType.DCSupply) { sbPowerSupplyText.Append("DC"); }
+                        || mainSupplyType == MainSupplyType.PHASE_3_AC) { sbPowerSupplyText.Append("AC"); }
+                    else if (mainSupplyType == MainSupplyType.PHASE_1_DC) { sbPowerSupplyText.Append("DC"); }
 
                     motorCurveVM.PowerSupplyText = sbPowerSupplyText.ToString();
                     #endregion
@@ -403,10 +403,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // construct type. The others stay null. nBlock passes the selected parameter
                     // set.
                     ControllerType controllerType = new ControllerType(nBlock);
-                    controllerType.Synchron = ((selectedConstructType == ConstrTypeType.synchron_manual_inputs || selectedConstructType == ConstrTypeType.linear_motor_manual_inputs || selectedConstructType == ConstrTypeType.synchronmotor_edit) ? new ControllerTypeSynchron() { DaldaRelMode = this.SelectedSynchronMode } : null);
-                    controllerType.Asynchron = ((selectedConstructType == ConstrTypeType.asynchron_manual_inputs || selectedConstructType == ConstrTypeType.asynchron_edit) ? new ControllerTypeAsynchron(nBlock) { ICtrlMode = this.SelectedAsynchronMode } : null);
-                    controllerType.Stepper = ((selectedConstructType == ConstrTypeType.stepper ||
-                                               selectedConstructType == ConstrTypeType.stepper_manual_inputs) ? new ControllerTypeStepper() { ControlMode = this.SelectedStepperMode } : null);
+                    controllerType.Synchron = ((selectedConstructType == ConstrTypeType.SyncRot || selectedConstructType == ConstrTypeType.SyncLin || selectedConstructType == ConstrTypeType.SyncRot) ? new ControllerTypeSynchron() { DaldaRelMode = this.SelectedSynchronMode } : null);
+                    controllerType.Asynchron = ((selectedConstructType == ConstrTypeType.AsyncRot || selectedConstructType == ConstrTypeType.AsyncRot) ? new ControllerTypeAsynchron(nBlock) { ICtrlMode = this.SelectedAsynchronMode } : null);
+                    controllerType.Stepper = ((selectedConstructType == ConstrTypeType.StepperRot ||
+                                               selectedConstructType == ConstrTypeType.StepperRot) ? new ControllerTypeStepper() { ControlMode = this.SelectedStepperMode } : null);
 
                     #region Update the curve with the controller type
 

@@ -47,7 +47,7 @@ using Privalix.TcDriveCommon.Systems;
         /// </summary>
         internal void InitResetGroupedManualInputs(TcDriveManagerLib.DMMotorType initmotorType)
         {
-            TcDriveManagerLib.TempSensorTypeEnum sensorType = TcDriveManagerLib.TempSensorTypeEnum.NotAvailable;
+            TcDriveManagerLib.TempSensorTypeEnum sensorType = TcDriveManagerLib.TempSensorTypeEnum.Item0noswitchorsensor;
             TcDriveManagerLib.TempSensorConEnum sensorCon = TcDriveManagerLib.TempSensorConEnum.Limit;
 
             if (initmotorType != null && initmotorType.DatabaseParameters!=null)
@@ -87,16 +87,16 @@ using Privalix.TcDriveCommon.Systems;
                 tempSenGroup.RefreshView();
                 // A known type whose table no longer matches its standard values is shown as
                 // Custom, so edited curves are not labelled as a standard sensor.
-                if (sensorType != TcDriveManagerLib.TempSensorTypeEnum.NotAvailable)
+                if (sensorType != TcDriveManagerLib.TempSensorTypeEnum.Item0noswitchorsensor)
                 {
                     if (!tempSenGroup.IsTempSensorTypeMatchsCurrentValues(sensorType))
                     {
-                        sensorType = TcDriveManagerLib.TempSensorTypeEnum.Custom;
+                        sensorType = TcDriveManagerLib.TempSensorTypeEnum.Item1CharacteristicsTable;
                     }
                     tempSenGroup.SelectedTemperatureSensorType = TcDriveManagerLib.DMUtil.GetXmlEnumName(sensorType);
                 }
                 // The sensor switch follows the loaded type: NotAvailable turns it off.
-                tempSenGroup.HasTemperatureSensorSwitch = sensorType != TcDriveManagerLib.TempSensorTypeEnum.NotAvailable;
+                tempSenGroup.HasTemperatureSensorSwitch = sensorType != TcDriveManagerLib.TempSensorTypeEnum.Item0noswitchorsensor;
                 tempSenGroup.SelectedTempSensorConEnum = sensorCon;
             }
         }

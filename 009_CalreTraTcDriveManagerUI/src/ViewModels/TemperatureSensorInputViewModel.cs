@@ -31,7 +31,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // loads its default temperature and resistance table.
                     if (hasTemperatureSensorSwitch && selTempSensorTypeEnum == TempSensorTypeEnum.Unknown)
                     {
-                        SelectedTemperatureSensorType = DMUtil.GetXmlEnumName(TempSensorTypeEnum.KTY84_130);
+                        SelectedTemperatureSensorType = DMUtil.GetXmlEnumName(TempSensorTypeEnum.Item4KTY84130);
                     }
                 }
                 RaisePropertyChanged("HasTemperatureSensorSwitch");

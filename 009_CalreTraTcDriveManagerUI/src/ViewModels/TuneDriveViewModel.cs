@@ -149,7 +149,7 @@ using CalreTra.TcDriveManagerUI.Culture;
                                 && inverterChannel.Block.FirstOrDefault(b =>
                                                                                     b.Motor != null
                                                                                     && b.Motor.AsynchronAcMotorDatabase != null
-                                                                                    && b.Motor.AsynchronICtrlMode == AsynchronDaldaRelMode.U_F
+                                                                                    && b.Motor.AsynchronICtrlMode == AsynchronDaldaRelMode.UFControl
                                                                                     ) != null;
                     }
                     vfControlVM.Visibility = visb ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;

@@ -75,7 +75,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     foreach (DMInverterChannelTypeBlock block in DrvChannel.Block)
                     {
                         //only async-motors allowed and only DB-motors are shown
-                        if (block.Motor != null && block.Motor.AsynchronAcMotorDatabase != null && block.Motor.AsynchronICtrlMode == AsynchronDaldaRelMode.NoWithoutPosEncoder)
+                        if (block.Motor != null && block.Motor.AsynchronAcMotorDatabase != null && block.Motor.AsynchronICtrlMode == AsynchronDaldaRelMode.UFControl)
                             AvailibleParametersets.Add(block.Id);
                     }
 

@@ -77,7 +77,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The model is filled from offline values before the enable flags are read from
                 // it.
-                await this.TcLogic.UpdateModelWithPara(DrvTree, this.controlAsynchron, WhichValue.OfflineValue);
+                await this.TcLogic.UpdateModelWithPara(DrvTree, this.controlAsynchron, WhichValue.SetValue);
 
                 // These properties have no notifying setter, so the change is raised by hand after
                 // each assignment.

@@ -179,7 +179,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             base.ChangeToCompatibleType(state);
             // Remembers whether polling was running before the type change so that it can be
             // resumed once the change ends.
-            if (state == ChangeToCompatibleTypeState.BEGINING)
+            if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 if (this.updateWatchLogTimer != null && this.updateWatchLogTimer.IsEnabled)
                 {
