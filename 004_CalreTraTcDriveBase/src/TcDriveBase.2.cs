@@ -866,7 +866,7 @@ namespace CalreTra.TcDriveBase
         SP_ELECTRONIC_DATA_SHEET_TYPE, SignafromSourceBrakeReleasing, SincOffset, Speed, Speed2Rated, TempSensor,
         TempSensorCharacteristic, TemperaturDetectionMode, TemperatureSensorCount, ThermalClassType,
         TimeConstantI2tParameter, Torque, Type, VelocityMaxProfile, Weight, Win32_InArchivProductLine,
-        Win32_MotorBrakeConfigured, cMOTOR_CURRENT_REDUCTION, tempSensorRTCompatible,
+        Win32_MotorBrakeConfigured, cMOTOR_CURRENT_REDUCTION, tempSensorRTCompatible, RmsPointsCurrent, RmsPointsTorque,
     }
 
     /// <remarks/>

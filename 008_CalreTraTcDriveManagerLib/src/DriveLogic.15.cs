@@ -10,7 +10,7 @@ namespace CalreTra.TcDriveManagerLib
         /// (rotary or linear). A load of the other kind is made anew when bRecreate is set, and
         /// reported as invalid otherwise. A block without a catalogue motor is left as it is.
         /// </summary>
-        internal VerifyResult AdjustLoad(TcDMDrive root, DMInverterChannelTypeBlock block, bool bRecreate)
+        public VerifyResult AdjustLoad(TcDMDrive root, DMInverterChannelTypeBlock block, bool bRecreate)
         {
             DSMotorType motor = block?.Motor?.DatabaseType;
             if (motor == null)

@@ -17,6 +17,15 @@ namespace CalreTra.TcDriveManagerLib
         {
         }
 
+        /// <summary>
+        /// The terminal of a product revision ("EL7041" of "EL7041-0000-0019") that the stepper motor
+        /// curves name in their terminal column.
+        /// </summary>
+        public static string GetTerminalCodeForMotorCurve(string productRevision)
+        {
+            return (productRevision ?? string.Empty).Split('-')[0];
+        }
+
         /// <summary>The stepper motor mapping (MDP742, channel 0); every revision has the same motor objects.</summary>
         public static MotorDataSheetMapping GetMotorDataSheetMapping(string productRevision)
         {

@@ -763,11 +763,11 @@ namespace CalreTra.TcDriveManagerUI.Helper
             string strNumerator = "";
             string strDenominator = "";
 
-            if (unitSiNumerator != DataSheetDataUnitType.currentSI_Unknown)
+            if (unitSiNumerator != DataSheetDataUnitType.none)
             {
                 strNumerator = GetUnitSymbol(unitSiNumerator);
             }
-            if (unitSiDenominator != DataSheetDataUnitType.currentSI_Unknown)
+            if (unitSiDenominator != DataSheetDataUnitType.none)
             {
                 strDenominator = GetUnitSymbol(unitSiDenominator);
             }
@@ -798,24 +798,24 @@ namespace CalreTra.TcDriveManagerUI.Helper
         {
             switch (dsUnitType)
             {
-                case DataSheetDataUnitType.currentSI_A: return "A";
-                case DataSheetDataUnitType.voltageSI: return "V";
-                case DataSheetDataUnitType.velocityAngularSI_mySi: return "s";
-                case DataSheetDataUnitType.torqueSI: return "Nm";
-                case DataSheetDataUnitType.velocityAngularSI: return "rpm";
-                case DataSheetDataUnitType.resistanceSI: return "Ω";
-                case DataSheetDataUnitType.inductanceSI: return "H";
-                case DataSheetDataUnitType.frequencyElectricalSI: return "Hz";
-                case DataSheetDataUnitType.positionMechanicalSI: return "°";
-                case DataSheetDataUnitType.velocitySI: return "min";
-                case DataSheetDataUnitType.temperatureSI: return "°C";
-                case DataSheetDataUnitType.powerSI_Watt: return "W";
-                case DataSheetDataUnitType.accelerationSI: return "m/s²";
-                case DataSheetDataUnitType.forceSI: return "N";
-                case DataSheetDataUnitType.inertiaSI: return "kg·m²";
-                case DataSheetDataUnitType.massSI: return "kg";
-                case DataSheetDataUnitType.lengthSI: return "m";
-                case DataSheetDataUnitType.velocityDriveMin_mySi: return "m/s";
+                case DataSheetDataUnitType.ampere: return "A";
+                case DataSheetDataUnitType.volt: return "V";
+                case DataSheetDataUnitType.second: return "s";
+                case DataSheetDataUnitType.newtonmetre: return "Nm";
+                case DataSheetDataUnitType.revolutionsminuterpm: return "rpm";
+                case DataSheetDataUnitType.ohm: return "Ω";
+                case DataSheetDataUnitType.henry: return "H";
+                case DataSheetDataUnitType.hertz: return "Hz";
+                case DataSheetDataUnitType.degreeangle: return "°";
+                case DataSheetDataUnitType.minutetime: return "min";
+                case DataSheetDataUnitType.degreeCelsius: return "°C";
+                case DataSheetDataUnitType.watt: return "W";
+                case DataSheetDataUnitType.meterpersquaresecond: return "m/s²";
+                case DataSheetDataUnitType.newton: return "N";
+                case DataSheetDataUnitType.momentofinertia: return "kg·m²";
+                case DataSheetDataUnitType.kilogram: return "kg";
+                case DataSheetDataUnitType.metre: return "m";
+                case DataSheetDataUnitType.velocitymetresecond: return "m/s";
                 // Unmapped unit types fall back to the enum member name.
                 default:
                     return dsUnitType.ToString();

@@ -749,7 +749,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
         // The d-axis current limit is the negative peak current. Field weakening drives negative
         // d-current.
         this.FWSettings.IdLim = new MDDouble(-this.FWSettings.ILim.ValueInSI, this.FWSettings.ILim.Unit);
-        if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.DriveCurve)
+        if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Compatibility)
         {
           //This is the case for ETG for FW calculation
           this.FWSettings.ILim = smModel.RmsCurrent.Clone();
@@ -757,7 +757,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
           plotBounds.motorBoundFW = CharacteristicCurveCalc.fieldWeakeningMotorBoundaryCurves(smModel, this.deviceMaxDCLinkVoltage, this.FWSettings, this.fourQuadrant,
             200);
         }
-        else if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.ManualMotorCurve)
+        else if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Basic)
         {
           //This is the case for motor Curve for FW calculation
           this.FWSettings.Umain = new MDDouble(this.umain.ValueInSI * this.FWSettings.UMainFactor, this.umain.Unit);
@@ -797,7 +797,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
       // Reduced supply voltage: for example, 400 V with a factor of 0.1 gives 360 V.
       MDDouble voltageTolerance = new MDDouble(this.umain.ValueInSI * (1.0 - this.UMainNegVoltageToleranceFactor), this.umain.Unit);
       plotBounds.negativeVoltageToleranceMotorBound = CharacteristicCurveCalc.motorBoundaryCurves(smModel, voltageTolerance, this.fourQuadrant, 200);
-      if (this.FWSettings != null && this.FWSettings.IsSupported && this.deviceMaxDCLinkVoltage != null && this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.ManualMotorCurve)
+      if (this.FWSettings != null && this.FWSettings.IsSupported && this.deviceMaxDCLinkVoltage != null && this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Basic)
       {
         // FWSettings.Umain is changed temporarily for the reduced-voltage calculation and restored
         // afterwards, so the later drive curves see the manual-mode value again.
@@ -916,7 +916,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
       else
       {
         this.scatterViewModel.AddAxes(nAxisId, "Velocity ω [rpm]", "Torque T [Nm]", (nAxisId == 0) ? null : Brushes.DarkGray, null);
-        rotaryDivider = (new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadPerSek)).ConvertFromSI(1.0);
+        rotaryDivider = (new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond)).ConvertFromSI(1.0);
       }
 
       #region MotorBoundaryCurvesFW
@@ -925,7 +925,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
       if (this.CombinedCurves == false)
       {
         BoundaryCurves driveCurve = null;
-        if (this.FWSettings != null && this.FWSettings.IsSupported && this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.ManualMotorCurve)
+        if (this.FWSettings != null && this.FWSettings.IsSupported && this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Basic)
         {
           driveCurve = plotBounds.driveCurveFW;
         }
@@ -975,7 +975,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
         #region Voltage Tolerance
         if (this.PlotNegativeVoltageTolerance == true)
         {
-          if (this.FWSettings != null && this.FWSettings.IsSupported && this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.ManualMotorCurve && plotBounds.negativeVoltageToleranceMotorBoundFW != null && plotBounds.negativeVoltageToleranceMotorBoundFW.MaximalCurve != null)
+          if (this.FWSettings != null && this.FWSettings.IsSupported && this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Basic && plotBounds.negativeVoltageToleranceMotorBoundFW != null && plotBounds.negativeVoltageToleranceMotorBoundFW.MaximalCurve != null)
           {
             if (this.CombinedCurves == true)
             {
@@ -1100,7 +1100,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
         #region MotorBoundaryCurvesFW
         if (this.FWSettings != null && this.FWSettings.IsSupported && plotBounds.motorBoundFW != null)
         {
-          if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.ManualMotorCurve)
+          if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Basic)
           {
             if (plotBounds.motorBoundFW != null && plotBounds.motorBoundFW.NominalCurve != null && plotBounds.motorBoundFW.MaximalCurve != null)
             {
@@ -1153,7 +1153,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
               }
             }
           }
-          else if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.DriveCurve)
+          else if (this.FWSettings.SelectedMode == FieldWeakeningSetting.Mode.Compatibility)
           {
             // Drive-curve mode has no separate FW motor curve. Only the nominal FW curve is drawn,
             // and only when a drive nominal curve exists.
@@ -1466,7 +1466,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
             Boolean drvWithEncoder = false;
             if (this.Controller?.Stepper != null)
             {
-              drvWithEncoder = (this.Controller.Stepper.ControlMode == StepperControlType.FOC);
+              drvWithEncoder = (this.Controller.Stepper.ControlMode == StepperControlType.FOCwithEnc);
               drvCtrl = motorCurve.WithEncoder == drvWithEncoder;
             }
             if (drvCtrl == false)
@@ -1497,7 +1497,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
             {
               if (this.configedDMMotor != null) //get the synchronous model to check
               {
-                if (this.Controller?.Stepper != null && this.Controller.Stepper.ControlMode == StepperControlType.FOC)
+                if (this.Controller?.Stepper != null && this.Controller.Stepper.ControlMode == StepperControlType.FOCwithEnc)
                 {
                   SynchronAcMotorModel synchMotorModel = DMUtil.ConvertToSychronAcMotorModel(this.configedDMMotor.RotaryStepperMotorDatabase);
                   Double Umain = this.umain.ValueInSI;

@@ -88,7 +88,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // A null ChannelId falls back to channel 0 when building the
                             // startup-list bytes.
                             var channelId = sourceEntryViewModel.ChannelId ?? 0;
-                            (soeEntryPair.SourceEntry as DeviceTypeMailboxSoEInitCmd).Data = soeTopPara.GetStartuplistBinaryArrFromValue(channelId, WhichValue.PrimOrSecOrDefault);
+                            (soeEntryPair.SourceEntry as DeviceTypeMailboxSoEInitCmd).Data = soeTopPara.GetStartuplistBinaryArrFromValue(channelId, WhichValue.SetValue);
                         }
                     }
 
@@ -104,7 +104,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // The CoE path writes into the existing Data.Value holder, while the
                             // SoE path replaces the Data array outright.
                             var coeDataItem = (CoEDataItem)paraData;
-                            (coeEntryPair.SourceEntry as DeviceTypeMailboxCoEInitCmd).Data.Value = coeDataItem.GetBinaryArrFromValue(WhichValue.PrimOrSecOrDefault);
+                            (coeEntryPair.SourceEntry as DeviceTypeMailboxCoEInitCmd).Data.Value = coeDataItem.GetBinaryArrFromValue(WhichValue.SetValue);
                         }
                     }
                 }

@@ -40,7 +40,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (initmotorType != null && initmotorType.DatabaseParameters != null)
             {
-                var sensorType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.DrvMTemperatureSensorType);
+                var sensorType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TempSensorType);
                 if (sensorType != null)
                 {
                     var tmpVal = TcDriveManagerLib.DMUtil.GetDoubleValue(sensorType.Data);
@@ -53,7 +53,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                 }
  
-                var sensorCon = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.DrvMTemperatureSensorConstructionType);
+                var sensorCon = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TempSensorCon);
                 if (sensorCon != null)
                 {
                     var tmpVal = TcDriveManagerLib.DMUtil.GetDoubleValue(sensorCon.Data);
@@ -65,7 +65,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // Only the presence of this entry counts, not its value. Its presence means the
                 // sensor settings from the database are kept as they are.
-                sensorExist = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.HasIndustrialMeasuringEquipment) != null;
+                sensorExist = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.IndMachineTempSensor) != null;
             }
             InitTemperatureSensorDataSheetParaCol(initmotorType);
             GroupedManualInputDataViewModel senGroupedManualInput = GroupedManualInputs.FirstOrDefault(g => g.Group == ManualDataSheetItemGroup.TemperatureSensor);
@@ -103,7 +103,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // no effect.
                 if (initmotorType?.DatabaseParameters != null)
                 {
-                    var brakType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.DrvMBrakeType);
+                    var brakType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.BrakeType);
                     if (brakType != null && brakType.Data != null)
                     {
                         var tmpValue = TcDriveManagerLib.DMUtil.GetDoubleValue(brakType.Data);
@@ -133,7 +133,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (brakeGroupedManualInput != null)
             {
-                (brakeGroupedManualInput as MotorBrakeInputViewModel).HasHoldingBrake = (holdBreakType == TcDriveBase.BrakeTypeType.Holdingbrake); //make sure this should be called before RefreshView() to let visibile of brake groupedManualInput be corrected.
+                (brakeGroupedManualInput as MotorBrakeInputViewModel).HasHoldingBrake = (holdBreakType == TcDriveBase.BrakeTypeType.HoldingBrake); //make sure this should be called before RefreshView() to let visibile of brake groupedManualInput be corrected.
                 brakeGroupedManualInput.RefreshView(); 
             }
         }
@@ -153,10 +153,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 };
             }
 
-            AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM);
+            AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
             if (initmotorType != null && initmotorType.AsynchronAcMotorDatabase != null)
             {
-                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.DrvMVendor.ToString(), "Vendor", initmotorType.AsynchronAcMotorDatabase.VendorName);
+                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.Vendor.ToString(), "Vendor", initmotorType.AsynchronAcMotorDatabase.VendorName);
 
                 var code = initmotorType.AsynchronAcMotorDatabase.OrderCode;
                 if (string.IsNullOrEmpty(code))
@@ -165,37 +165,37 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // field is not left blank when the database has only a type name.
                     code = initmotorType.DatabaseType?.ElectricMotorType;
                 }
-                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.DrvMOrderCode.ToString(), "Order code", code);
-                this.asynBasicDataSheetParaCol.EnsureEnumItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorConType.ToString(), "Connection type",
+                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.OrderCode.ToString(), "Order code", code);
+                this.asynBasicDataSheetParaCol.EnsureEnumItemWrapper(TcDriveBase.DataNameType.ASMConType.ToString(), "Connection type",
                     Enum.GetNames(typeof(TcDriveManagerLib.AsynchronousMotorTypeConnectionType)).ToList(),
                     initmotorType.AsynchronAcMotorDatabase.ConnectionType.ToString());
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.IpeakVsIn.ToString(), "Ipeak/In", UnitType.SCALAR, initmotorType.AsynchronAcMotorDatabase.IpeakToIn);
                 // A missing quantity becomes 0 in SI units. A 0 rated current then prevents the
                 // peak current from being derived later.
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorUn.ToString(), "Rated voltage", UnitType.VOLTAGE, initmotorType.AsynchronAcMotorDatabase.NominalVoltage != null ? initmotorType.AsynchronAcMotorDatabase.NominalVoltage.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorIn.ToString(), "Rated current", UnitType.CURRENT, initmotorType.AsynchronAcMotorDatabase.NominalCurrent != null ? initmotorType.AsynchronAcMotorDatabase.NominalCurrent.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorPn.ToString(), "Rated power", UnitType.POWER, initmotorType.AsynchronAcMotorDatabase.NominalPower != null ? initmotorType.AsynchronAcMotorDatabase.NominalPower.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorNn.ToString(), "Rated speed", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.NominalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.NominalSpeed.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorFn.ToString(), "Rated frequency", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.NominalFrequency != null ? initmotorType.AsynchronAcMotorDatabase.NominalFrequency.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorSin.ToString(), "cos phi", UnitType.SCALAR, initmotorType.AsynchronAcMotorDatabase.PowerFactor != null ? initmotorType.AsynchronAcMotorDatabase.PowerFactor.ValueInSI : 0);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMSecondFrequency.ToString(), "Max. mechanical speed", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMUnrms.ToString(), "Rated voltage", UnitType.VOLTAGE, initmotorType.AsynchronAcMotorDatabase.NominalVoltage != null ? initmotorType.AsynchronAcMotorDatabase.NominalVoltage.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMInrms.ToString(), "Rated current", UnitType.CURRENT, initmotorType.AsynchronAcMotorDatabase.NominalCurrent != null ? initmotorType.AsynchronAcMotorDatabase.NominalCurrent.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMPnrms.ToString(), "Rated power", UnitType.POWER, initmotorType.AsynchronAcMotorDatabase.NominalPower != null ? initmotorType.AsynchronAcMotorDatabase.NominalPower.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMNnrms.ToString(), "Rated speed", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.NominalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.NominalSpeed.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMFRQnrms.ToString(), "Rated frequency", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.NominalFrequency != null ? initmotorType.AsynchronAcMotorDatabase.NominalFrequency.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMCosFi.ToString(), "cos phi", UnitType.SCALAR, initmotorType.AsynchronAcMotorDatabase.PowerFactor != null ? initmotorType.AsynchronAcMotorDatabase.PowerFactor.ValueInSI : 0);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.Nmax.ToString(), "Max. mechanical speed", UnitType.FREQUENCY, initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.AsynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0);
             }
             else
             { 
-                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.DrvMVendor.ToString(), "Vendor");
-                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.DrvMOrderCode.ToString(), "Order code");
-                this.asynBasicDataSheetParaCol.EnsureEnumItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorConType.ToString(), "Connection type",
+                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.Vendor.ToString(), "Vendor");
+                this.asynBasicDataSheetParaCol.EnsureTextItemWrapper(TcDriveBase.DataNameType.OrderCode.ToString(), "Order code");
+                this.asynBasicDataSheetParaCol.EnsureEnumItemWrapper(TcDriveBase.DataNameType.ASMConType.ToString(), "Connection type",
                      Enum.GetNames(typeof(TcDriveManagerLib.AsynchronousMotorTypeConnectionType)).ToList());
                 // With no database entry, Ipeak/In defaults to 1.5. Example: a rated current of 4
                 // A then yields a peak current of 6 A.
                 this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.IpeakVsIn.ToString(), "Ipeak/In", UnitType.SCALAR, 1.5);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorUn.ToString(), "Rated voltage", UnitType.VOLTAGE);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorIn.ToString(), "Rated current", UnitType.CURRENT);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorPn.ToString(), "Rated power", UnitType.POWER);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorNn.ToString(), "Rated speed", UnitType.FREQUENCY);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorFn.ToString(), "Rated frequency", UnitType.FREQUENCY);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMAsynAcMotorSin.ToString(), "cos phi", UnitType.SCALAR);
-                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMSecondFrequency.ToString(), "Max. mechanical speed", UnitType.FREQUENCY);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMUnrms.ToString(), "Rated voltage", UnitType.VOLTAGE);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMInrms.ToString(), "Rated current", UnitType.CURRENT);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMPnrms.ToString(), "Rated power", UnitType.POWER);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMNnrms.ToString(), "Rated speed", UnitType.FREQUENCY);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMFRQnrms.ToString(), "Rated frequency", UnitType.FREQUENCY);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.ASMCosFi.ToString(), "cos phi", UnitType.SCALAR);
+                this.asynBasicDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.Nmax.ToString(), "Max. mechanical speed", UnitType.FREQUENCY);
             }
         }
 
@@ -218,27 +218,27 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             if (initmotortype != null && initmotortype.AsynchronAcMotorDatabase != null)
             {
-                if (initmotortype.AsynchronAcMotorDatabase.ConstructType == TcDriveBase.ConstrTypeType.Type1)
+                if (initmotortype.AsynchronAcMotorDatabase.ConstructType == TcDriveBase.ConstrTypeType.AsyncRot)
                 {
-                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeTorque.ToString(), "Holding torque",
-                        UnitType.TORQUE, GetInitDouble(TcDriveBase.DataNameType.DrvMBrakeTorque, initmotortype.DatabaseParameters));
+                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.MBrake.ToString(), "Holding torque",
+                        UnitType.TORQUE, GetInitDouble(TcDriveBase.DataNameType.MBrake, initmotortype.DatabaseParameters));
 
-                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeReleasingTime.ToString(), "Release delay time",
-                            UnitType.TIME, GetInitDouble(TcDriveBase.DataNameType.DrvMBrakeReleasingTime, initmotortype.DatabaseParameters));
-                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeApplicationTime.ToString(), "Application delay time",
-                            UnitType.TIME, GetInitDouble(TcDriveBase.DataNameType.DrvMBrakeApplicationTime, initmotortype.DatabaseParameters));
-                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeMinCurrent.ToString(), "Min. motor brake current for brake monitoring",
-                            UnitType.CURRENT, GetInitDouble(TcDriveBase.DataNameType.DrvMBrakeMinCurrent, initmotortype.DatabaseParameters));
+                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.TBrakeOff.ToString(), "Release delay time",
+                            UnitType.TIME, GetInitDouble(TcDriveBase.DataNameType.TBrakeOff, initmotortype.DatabaseParameters));
+                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.TBrakeOn.ToString(), "Application delay time",
+                            UnitType.TIME, GetInitDouble(TcDriveBase.DataNameType.TBrakeOn, initmotortype.DatabaseParameters));
+                    this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.IBrakeMin.ToString(), "Min. motor brake current for brake monitoring",
+                            UnitType.CURRENT, GetInitDouble(TcDriveBase.DataNameType.IBrakeMin, initmotortype.DatabaseParameters));
                     // This returns early so the empty-item fallback below does not run for a
                     // prefilled Type1 motor.
                     return;
                 }
             }
 
-            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeTorque.ToString(), "Holding torque", UnitType.TORQUE);
-            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeReleasingTime.ToString(), "Release delay time", UnitType.TIME);
-            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeApplicationTime.ToString(), "Application delay time", UnitType.TIME);
-            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.DrvMBrakeMinCurrent.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT);
+            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.MBrake.ToString(), "Holding torque", UnitType.TORQUE);
+            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.TBrakeOff.ToString(), "Release delay time", UnitType.TIME);
+            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.TBrakeOn.ToString(), "Application delay time", UnitType.TIME);
+            this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(TcDriveBase.DataNameType.IBrakeMin.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT);
  
         }
 
@@ -256,9 +256,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // Each FirstOrDefault is dereferenced directly, so a list lacking the order
                     // code, identifier or vendor entry throws. The catch below then reports it and
                     // the method returns false.
-                    string orderCode = motorDSParaList.FirstOrDefault(d => d.Name == TcDriveBase.DataNameType.DrvMOrderCode).Data.Value;
-                    string electricMotorType = motorDSParaList.FirstOrDefault(d => d.Name == TcDriveBase.DataNameType.DrvMIdentifier).Data.Value;
-                    string vendorName = motorDSParaList.FirstOrDefault(d => d.Name == TcDriveBase.DataNameType.DrvMVendor).Data.Value;
+                    string orderCode = motorDSParaList.FirstOrDefault(d => d.Name == TcDriveBase.DataNameType.OrderCode).Data.Value;
+                    string electricMotorType = motorDSParaList.FirstOrDefault(d => d.Name == TcDriveBase.DataNameType.ElecType).Data.Value;
+                    string vendorName = motorDSParaList.FirstOrDefault(d => d.Name == TcDriveBase.DataNameType.Vendor).Data.Value;
                     string motorBrakeIdentifier = null;
 
                     MotorBrakeInputViewModel brakeGroupedManualInput = GroupedManualInputs.FirstOrDefault(g => g.Group == ManualDataSheetItemGroup.Brake) as MotorBrakeInputViewModel;
@@ -296,7 +296,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         ElectricMotorType = electricMotorType,
                         VendorName = vendorName,
                         IsAc = true,
-                        ConstructType = TcDriveBase.ConstrTypeType.Type1,
+                        ConstructType = TcDriveBase.ConstrTypeType.AsyncRot,
                         MotorbrakeType = motorBrakeIdentifier
                     };
                     selDMMotorType.DatabaseParameters = motorDSParaList;
@@ -331,9 +331,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Peak current is derived only when the collection does not already carry an
                 // explicit DrvMIpeak entry. Example: Ipeak/In 1.5 and rated current 4 A give
                 // DrvMIpeak 6.
-                if (dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.DrvMIpeak) == null)
+                if (dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.Iprms) == null)
                 {
-                    var In = this.asynBasicDataSheetParaCol.GetParameter(TcDriveBase.DataNameType.DrvMAsynAcMotorIn.ToString());
+                    var In = this.asynBasicDataSheetParaCol.GetParameter(TcDriveBase.DataNameType.ASMInrms.ToString());
                     double ToIn = this.asynBasicDataSheetParaCol.GetParameter(MotorDataNameTypeExtra.IpeakVsIn.ToString());
 
                     // Both factors must be strictly positive. A zero or unset rated current or
@@ -341,10 +341,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (ToIn > double.Epsilon && In > double.Epsilon)
                     {
                         var dsIPeak = new TcDriveBase.DSParameterType();
-                        dsIPeak.Name = TcDriveBase.DataNameType.DrvMIpeak;
+                        dsIPeak.Name = TcDriveBase.DataNameType.Iprms;
                         dsIPeak.Data = new TcDriveBase.ParameterTypeData()
                         {
-                            type = TcDriveBase.DataTypeType.REAL,
+                            type = TcDriveBase.DataTypeType.real32,
                             Value = (ToIn * In).ToString(CultureInfo.InvariantCulture)
                         };
                         dsParameterTypeList.Add(dsIPeak);
@@ -354,29 +354,29 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // When no identifier was entered, it is cloned from the order code entry.
                 // TryGetInputDMMotorType reads DrvMIdentifier unconditionally, so this keeps that
                 // lookup populated whenever an order code is present.
-                if (dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.DrvMIdentifier) == null)
+                if (dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.ElecType) == null)
                 {
-                    var dsOrder = dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.DrvMOrderCode);
+                    var dsOrder = dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.OrderCode);
                     if (dsOrder != null)
                     {
                         // The copy takes the order code's data and is then renamed, so the
                         // identifier carries the order code's value under a new name and comment.
                         var dsIdentifier = new TcDriveBase.DSParameterType(dsOrder);
                         dsIdentifier.Comment = new TcDriveBase.NameType() { Value = "Electric motor type", LcId = "1033" };
-                        dsIdentifier.Name = TcDriveBase.DataNameType.DrvMIdentifier;
+                        dsIdentifier.Name = TcDriveBase.DataNameType.ElecType;
                         dsParameterTypeList.Add(dsIdentifier);
                     }
                 }
 
                 // The control identifier is always appended with the value 1 when absent, so every
                 // manual asynchronous motor description carries one.
-                if (dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.DrvMAsynAcMotorCtrlIdentifier) == null)
+                if (dsParameterTypeList.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.ControlType) == null)
                 {
                     var dsCtrlIdt = new TcDriveBase.DSParameterType();
-                    dsCtrlIdt.Name = TcDriveBase.DataNameType.DrvMAsynAcMotorCtrlIdentifier;
+                    dsCtrlIdt.Name = TcDriveBase.DataNameType.ControlType;
                     dsCtrlIdt.Data = new TcDriveBase.ParameterTypeData()
                     {
-                        type = TcDriveBase.DataTypeType.REAL,
+                        type = TcDriveBase.DataTypeType.real32,
                         Value = (1).ToString()
                     };
                     dsParameterTypeList.Add(dsCtrlIdt);

@@ -65,7 +65,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 OnlineEvaluableGroup.RefreshView();
             }
 
-            BrakeTypeType brakeTypeValue = BrakeTypeType.None;
+            BrakeTypeType brakeTypeValue = BrakeTypeType.NoBrake;
             if (initmotorType != null && initmotorType.DatabaseParameters != null)
             {
                 DSParameterType param = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.BrakeType);
@@ -108,14 +108,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 bldcBasicDataSheetParaCol = new ManualDataSheetParameterCollection { Fixed = true, Name = BasicInputGroupName };
             }
 
-            AngularSpeedUnit nSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RadianPerSecond);
-            VoltageConstantUnit voltConstUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.VoltPerMeterPerSecond);
-            InertiaUnit inertiaUnit = new InertiaUnit(InertiaUnit.InertiaUnitEnum.KGMeter2);
-            TimeUnit timeUnit = new TimeUnit(TimeUnit.TimeUnitEnum.MilliSecond);
+            AngularSpeedUnit nSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.radiansPerSecond);
+            VoltageConstantUnit voltConstUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRadPerS);
+            InertiaUnit inertiaUnit = new InertiaUnit(InertiaUnit.InertiaUnitEnum.kilogramSquareMeter);
+            TimeUnit timeUnit = new TimeUnit(TimeUnit.TimeUnitEnum.ms);
 
             if (initmotorType != null && initmotorType.BLDCMotorDatabase != null)
             {
-                bldcBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorName.ToString(), "Vendor", initmotorType.BLDCMotorDatabase.VendorName, 0);
+                bldcBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.Vendor.ToString(), "Vendor", initmotorType.BLDCMotorDatabase.VendorName, 0);
 
                 string orderCode = initmotorType.BLDCMotorDatabase.OrderCode;
                 // The electric motor type is the fallback for an empty order code and may itself
@@ -135,37 +135,37 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
                 bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Nominal voltage", UnitType.VOLTAGE, rmsOperationPoint != null ? rmsOperationPoint.RmsUmain.ValueInSI : 0, 0);
                 bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Nominal speed", UnitType.ROT_VELOCITY, rmsOperationPoint != null ? rmsOperationPoint.RmsSpeed.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.RatedCurrent.ToString(), "Nominal current", UnitType.CURRENT, initmotorType.BLDCMotorDatabase.RmsCurrent != null ? initmotorType.BLDCMotorDatabase.RmsCurrent.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Inrms.ToString(), "Nominal current", UnitType.CURRENT, initmotorType.BLDCMotorDatabase.RmsCurrent != null ? initmotorType.BLDCMotorDatabase.RmsCurrent.ValueInSI : 0, 0);
                 bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Nominal torque", UnitType.TORQUE, rmsOperationPoint != null ? rmsOperationPoint.RmsTorqueForce.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.PeakCurrent.ToString(), "Peak current", UnitType.CURRENT, initmotorType.BLDCMotorDatabase.PeakCurrent != null ? initmotorType.BLDCMotorDatabase.PeakCurrent.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechanicalSpeed.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TorqueForceConstant.ToString(), "Torque constant", UnitType.TORQUE_DIVIDED_BY_CURRENT, initmotorType.BLDCMotorDatabase.TorqueForceConstant != null ? initmotorType.BLDCMotorDatabase.TorqueForceConstant.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, initmotorType.BLDCMotorDatabase.VoltageConstant != null ? initmotorType.BLDCMotorDatabase.VoltageConstant.ValueInSI : 0, 1);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Iprms.ToString(), "Peak current", UnitType.CURRENT, initmotorType.BLDCMotorDatabase.PeakCurrent != null ? initmotorType.BLDCMotorDatabase.PeakCurrent.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Nmax.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.BLDCMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kT.ToString(), "Torque constant", UnitType.TORQUE_DIVIDED_BY_CURRENT, initmotorType.BLDCMotorDatabase.TorqueForceConstant != null ? initmotorType.BLDCMotorDatabase.TorqueForceConstant.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kEMF.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, initmotorType.BLDCMotorDatabase.VoltageConstant != null ? initmotorType.BLDCMotorDatabase.VoltageConstant.ValueInSI : 0, 1);
                 // The cast truncates toward zero, so a stored 3.9 becomes 3 pole pairs.
                 bldcBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.SCALAR, initmotorType.BLDCMotorDatabase.PolePairs != null ? (int)initmotorType.BLDCMotorDatabase.PolePairs.ValueInSI : 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MotorInertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, initmotorType.BLDCMotorDatabase.Inertia != null ? initmotorType.BLDCMotorDatabase.Inertia.ValueInSI : 0, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.J.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, initmotorType.BLDCMotorDatabase.Inertia != null ? initmotorType.BLDCMotorDatabase.Inertia.ValueInSI : 0, 0);
                 // The stored thermal time constant is treated as milliseconds and converted to
                 // seconds, for example 2000 becomes 2 s. The i²t time constant below is passed
                 // through as read.
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ThermalTimeConstant.ToString(), "Motor thermal time constant", UnitType.TIME, timeUnit.ConvertToSI(GetInitDouble(DataNameType.ThermalTimeConstant, initmotorType.DatabaseParameters)), 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ITimeConstant.ToString(), "Time constant i²t", UnitType.TIME, GetInitDouble(DataNameType.ITimeConstant, initmotorType.DatabaseParameters), 1);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mtc.ToString(), "Motor thermal time constant", UnitType.TIME, timeUnit.ConvertToSI(GetInitDouble(DataNameType.Mtc, initmotorType.DatabaseParameters)), 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Ti2t.ToString(), "Time constant i²t", UnitType.TIME, GetInitDouble(DataNameType.Ti2t, initmotorType.DatabaseParameters), 1);
             }
             else
             {
-                bldcBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorName.ToString(), "Vendor", null, 0);
+                bldcBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.Vendor.ToString(), "Vendor", null, 0);
                 bldcBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCode.ToString(), "Order code", null, 0);
                 bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Nominal voltage", UnitType.VOLTAGE, 0.0d, 0);
                 bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Nominal speed", UnitType.ROT_VELOCITY, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.RatedCurrent.ToString(), "Nominal current", UnitType.CURRENT, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Inrms.ToString(), "Nominal current", UnitType.CURRENT, 0.0d, 0);
                 bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Mn.ToString(), "Nominal torque", UnitType.TORQUE, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.PeakCurrent.ToString(), "Peak current", UnitType.CURRENT, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechanicalSpeed.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TorqueForceConstant.ToString(), "Torque constant", UnitType.TORQUE_DIVIDED_BY_CURRENT, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0.0d, 1);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Iprms.ToString(), "Peak current", UnitType.CURRENT, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Nmax.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kT.ToString(), "Torque constant", UnitType.TORQUE_DIVIDED_BY_CURRENT, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kEMF.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0.0d, 1);
                 bldcBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.SCALAR, 0, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MotorInertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ThermalTimeConstant.ToString(), "Motor thermal time constant", UnitType.TIME, 0.0d, 0);
-                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ITimeConstant.ToString(), "Time constant i²t", UnitType.TIME, 0.0d, 1);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.J.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mtc.ToString(), "Motor thermal time constant", UnitType.TIME, 0.0d, 0);
+                bldcBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Ti2t.ToString(), "Time constant i²t", UnitType.TIME, 0.0d, 1);
             }
         }
 
@@ -184,13 +184,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (initmotorType != null && initmotorType.BLDCMotorDatabase != null)
             {
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0, 0);
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingInductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph != null ? initmotorType.BLDCMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0, 0);
             }
             else
             {
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0, 0);
-                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WindingInductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0, 0);
+                onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0, 0);
             }
         }
 
@@ -210,15 +210,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             // The delay times are read from the database only for Isa construction. Every other
             // source starts both at 0.
-            if (initmotortype != null && initmotortype.BLDCMotorDatabase != null && initmotortype.BLDCMotorDatabase.ConstructType == ConstrTypeType.Isa)
+            if (initmotortype != null && initmotortype.BLDCMotorDatabase != null && initmotortype.BLDCMotorDatabase.ConstructType == ConstrTypeType.BLDCRot)
             {
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeRelease.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.DelayTimeRelease, initmotortype.DatabaseParameters), 0);
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeApplication.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.DelayTimeApplication, initmotortype.DatabaseParameters), 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOff.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.TBrakeOff, initmotortype.DatabaseParameters), 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOn.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.TBrakeOn, initmotortype.DatabaseParameters), 0);
             }
             else
             {
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeRelease.ToString(), "Release delay time", UnitType.TIME, 0.0, 0);
-                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DelayTimeApplication.ToString(), "Application delay time", UnitType.TIME, 0.0, 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOff.ToString(), "Release delay time", UnitType.TIME, 0.0, 0);
+                holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOn.ToString(), "Application delay time", UnitType.TIME, 0.0, 0);
             }
         }
         #endregion
@@ -244,36 +244,36 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Each derived entry is added only when its name is absent, so calling this more
                 // than once never adds duplicates. ConstructType is fixed to Isa, matching the
                 // DSMotorType built in TryGetInputDMMotorType.
-                if (paramList.FirstOrDefault(p => p.Name == DataNameType.ConstructType) is null)
+                if (paramList.FirstOrDefault(p => p.Name == DataNameType.ConstrType) is null)
                 {
                     DSParameterType differentiationParam = new DSParameterType();
-                    differentiationParam.Name = DataNameType.ConstructType;
-                    differentiationParam.Data = new ParameterTypeData { type = DataTypeType.WORD, Value = ((int)ConstrTypeType.Isa).ToString() };
+                    differentiationParam.Name = DataNameType.ConstrType;
+                    differentiationParam.Data = new ParameterTypeData { type = DataTypeType.uint16, Value = ((int)ConstrTypeType.BLDCRot).ToString() };
                     paramList.Add(differentiationParam);
                 }
 
                 // VariantCode is a copy of the OrderCode entry under another name. When OrderCode
                 // is absent, no VariantCode is added.
-                if (paramList.FirstOrDefault(p => p.Name == DataNameType.VariantCode) is null)
+                if (paramList.FirstOrDefault(p => p.Name == DataNameType.ProductType) is null)
                 {
                     DSParameterType orderCodeParam = paramList.FirstOrDefault(p => p.Name == DataNameType.OrderCode);
                     if (orderCodeParam != null)
                     {
                         DSParameterType eLmtTypeParam = new DSParameterType(orderCodeParam);
                         eLmtTypeParam.Comment = new NameType { Value = "Electric motor type", LcId = "1033" };
-                        eLmtTypeParam.Name = DataNameType.VariantCode;
+                        eLmtTypeParam.Name = DataNameType.ProductType;
                         paramList.Add(eLmtTypeParam);
                     }
                 }
 
-                DSParameterType ratedCurrent = paramList.FirstOrDefault(p => p.Name == DataNameType.RatedCurrent);
+                DSParameterType ratedCurrent = paramList.FirstOrDefault(p => p.Name == DataNameType.Inrms);
                 if (ratedCurrent != null)
                 {
                     // MaxCurrent is copied from the rated current, so both carry the same value.
-                    if (paramList.FirstOrDefault(p => p.Name == DataNameType.MaxCurrent) is null)
+                    if (paramList.FirstOrDefault(p => p.Name == DataNameType.MaxCurrentPeak) is null)
                     {
                         DSParameterType maxCurrent = new DSParameterType(ratedCurrent);
-                        maxCurrent.Name = DataNameType.MaxCurrent;
+                        maxCurrent.Name = DataNameType.MaxCurrentPeak;
                         paramList.Add(maxCurrent);
                     }
                 }
@@ -311,12 +311,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (unVal0 > 0 && tnVal1 > 0 && nnVal2 > 0)
                 {
                     int pkCnt = 1;
-                    DataNameType dataname = DataNameType.NonirVoltTable;
+                    DataNameType dataname = DataNameType.NominalMainVoltageCurveRMS;
                     for (int i = 0; i < 2; ++i)
                     {
                         if (i == 1)
                         {
-                            dataname = DataNameType.NonliVoltTable;
+                            dataname = DataNameType.NominalMainVoltageCurveSpek;
                         }
 
                         DSParameterType dSParameterType = paramList.FirstOrDefault(p => p.Name == dataname);
@@ -337,7 +337,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 ParameterTypeDataTable paraTable = new ParameterTypeDataTable();
                                 paramTableList.Add(paraTable);
 
-                                paraTable.type = DataTypeType.DataTable;
+                                paraTable.type = DataTypeType.real64;
                                 UnitFraction unitFraction = j == 0 ? uFPair.X_Unit : uFPair.Y_Unit;
                                 unitList.Add(UnitUtil.GetUnitFromNumDenom(unitFraction.Numerator, unitFraction.Denominator));
                                 paraTable.unitSiNumerator = unitFraction.Numerator;
@@ -350,11 +350,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // units. X is always the nominal voltage. Y is the nominal torque for
                             // NonirVoltTable and the nominal speed for NonliVoltTable.
                             dSParameterType.DataTable[0].item[0] = unitList[0].ConvertFromSI(unVal0);
-                            if (dataname == DataNameType.NonirVoltTable)
+                            if (dataname == DataNameType.NominalMainVoltageCurveRMS)
                             {
                                 dSParameterType.DataTable[1].item[0] = unitList[1].ConvertFromSI(tnVal1);
                             }
-                            else if (dataname == DataNameType.NonliVoltTable)
+                            else if (dataname == DataNameType.NominalMainVoltageCurveSpek)
                             {
                                 dSParameterType.DataTable[1].item[0] = unitList[1].ConvertFromSI(nnVal2);
                             }
@@ -397,9 +397,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // returns false.
                     string orderCode = parameterTypelist.FirstOrDefault(d => d.Name == DataNameType.OrderCode).Data.Value;
 
-                    string vEleType = parameterTypelist.FirstOrDefault(d => d.Name == DataNameType.VariantCode).Data.Value;
+                    string vEleType = parameterTypelist.FirstOrDefault(d => d.Name == DataNameType.ProductType).Data.Value;
 
-                    string vendor = parameterTypelist.FirstOrDefault(d => d.Name == DataNameType.VendorName).Data.Value;
+                    string vendor = parameterTypelist.FirstOrDefault(d => d.Name == DataNameType.Vendor).Data.Value;
 
                     string brakeTypeTextForCalLeftSideMHeader = null;
 
@@ -432,7 +432,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         ElectricMotorType = vEleType,
                         VendorName = vendor,
                         IsAc = false,
-                        ConstructType = ConstrTypeType.Isa,
+                        ConstructType = ConstrTypeType.BLDCRot,
                         MotorbrakeType = brakeTypeTextForCalLeftSideMHeader
                     };
                     selDMMotorType.DatabaseParameters = parameterTypelist;

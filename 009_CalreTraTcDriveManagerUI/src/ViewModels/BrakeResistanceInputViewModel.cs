@@ -166,7 +166,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             foreach (ManualDataSheetItemWrapper msiw in this.ManualDataSheetParaCol.ItemWrappers)
             {
-                if ((msiw.ParaDef.paramType == ParameterDefinition.ParameterType.Vector))
+                if ((msiw.ParaDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR))
                 {
                     if (msiw.ParaDef.propertyName == BrakeResistanceDataNameTypeExtra.OverloadFactor_DutyCycleInPercent.ToString())
                     {

@@ -174,8 +174,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     Name = BrakeResistanceDataNameType.OverloadFactor_DutyCycle,
                     DataTable = new DataTableType[]
                      {
-                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.Unitless, false, DataSheetDataUnitType.Unitless),
-                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.Unitless, false, DataSheetDataUnitType.Unitless)
+                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none),
+                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)
                      }
                 };
                 // Default overload curve with two points: the first table holds duty cycle values

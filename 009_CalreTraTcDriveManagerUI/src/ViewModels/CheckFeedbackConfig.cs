@@ -53,7 +53,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// Construction
         /// </summary>
         public CheckFeedbackConfig(CheckSoftwareConfigViewModel checkSoftwareConfigViewModel, int nBlock, FeedbackTypeFeedbackUse feedbackUse) :
-            base(feedbackUse == FeedbackTypeFeedbackUse.Commutation ? CheckTypeEnum.MotorFeedback : CheckTypeEnum.LoadFeedback)
+            base(feedbackUse == FeedbackTypeFeedbackUse.Commutation ? CheckTypeEnum.Feedback1 : CheckTypeEnum.Feedback2)
         {
             this.feedbackUse = feedbackUse;
             this.checkSoftwareConfigViewModel = checkSoftwareConfigViewModel;
@@ -83,7 +83,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     DMFeedbackType configuratedDMFeedback = GetConfiguratedWorkFeedbackType();
                     // The startup list is read even when nothing is configured. Any exception from
                     // these reads makes Init return false without filling any column.
-                    DMFeedbackType startupListFeedbackType = await tcLogic.TryGetChannelFeedbackFromDevice(drvChn, nBlock, _parameters, feedbackUse);
+                    DMFeedbackType startupListFeedbackType = await tcLogic.TryGetChannelFeedbackFromDevice(drvChn, nBlock, _parameters, feedbackUse, WhichValue.Startuplist);
                     DMFeedbackType databaseFeedbackType = null;
 
                     if (configuratedDMFeedback != null && configuratedDMFeedback.DatabaseType != null)

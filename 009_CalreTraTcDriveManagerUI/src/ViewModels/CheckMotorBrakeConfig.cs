@@ -78,7 +78,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 // because the DSBrakeType built from the motor gets it explicitly
                                 // assigned here.
                                 var dbp = databaseMotorBrake.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.BrakeType);
-                                var brakeType = BrakeTypeType.none;
+                                var brakeType = BrakeTypeType.NoBrake;
                                 if(dbp != null && dbp.Data != null)
                                 {
                                     double? dTmp = DMUtil.GetDoubleValue(dbp.Data);
@@ -122,9 +122,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // cleared.
                     if (checkSoftwareConfigViewModel.DrvData.Status.IsDriveOnline)
                     {
-                        // WhichValue.Configured reads the values currently active on the drive,
+                        // WhichValue.SetValue reads the values currently active on the drive,
                         // unlike Init, which reads the startup list.
-                        onlineMotorBrake = await tcLogic.TryGetChannelMotorBrakeFromDrive(drvChn, nBlock, _parameters, WhichValue.Configured);
+                        onlineMotorBrake = await tcLogic.TryGetChannelMotorBrakeFromDrive(drvChn, nBlock, _parameters, WhichValue.SetValue);
                         SetType(this, onlineMotorBrake, CompareSourceEnum.Online);
                         if (onlineMotorBrake != null && this.CompareResultItems != null)
                         {
@@ -146,9 +146,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (this.OnlineType != null)
             {
-                if (this.OnlineType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MountedMotorOrderCode) == null)
+                if (this.OnlineType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.OrderCode) == null)
                 {
-                    var oc = this.CompareResultItems.FirstOrDefault(r => r.Name == DataNameType.MountedMotorOrderCode.ToString());
+                    var oc = this.CompareResultItems.FirstOrDefault(r => r.Name == DataNameType.OrderCode.ToString());
                     if (oc != null)
                     {
                         oc.OnlineData = this.OnlineType != null && this.OnlineType.DatabaseType != null ? this.OnlineType.DatabaseType.OrderCode : "";
@@ -221,10 +221,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // When the parameter list carries no mounted-motor order code, a row is
                 // synthesized from each source's DatabaseType.OrderCode so the order code is still
                 // compared. Missing sources show as empty strings.
-                if (dmBrakeType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MountedMotorOrderCode) == null)
+                if (dmBrakeType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.OrderCode) == null)
                 {
                     CompareResultItem citem = new CompareResultItem(this, false);
-                    citem.Name = DataNameType.MountedMotorOrderCode.ToString();
+                    citem.Name = DataNameType.OrderCode.ToString();
                     citem.ConfiguredData = this.ConfiguredType != null && this.ConfiguredType.DatabaseType != null ? this.ConfiguredType.DatabaseType.OrderCode : "";
                     citem.StartuplistData = this.StartuplistType != null && this.StartuplistType.DatabaseType != null ? this.StartuplistType.DatabaseType.OrderCode : "";
                     citem.DatabaseData = this.DatabaseType != null && this.DatabaseType.DatabaseType != null ? this.DatabaseType.DatabaseType.OrderCode : "";

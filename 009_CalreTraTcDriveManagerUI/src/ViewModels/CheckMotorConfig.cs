@@ -304,7 +304,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     DMMotorType configuratedDMMotor = GetConfiguratedWorkMotorType();
 
-                    var resutlMotor = await tcLogic.TryGetChannelMotorFromDevice(drvChn, nBlock, _parameters, WhichValue.OfflineTree);
+                    var resutlMotor = await tcLogic.TryGetChannelMotorFromDevice(drvChn, nBlock, _parameters, WhichValue.SetValue);
 
                     DMMotorType databaseMotor = null;
                     if (configuratedDMMotor != null && configuratedDMMotor.DatabaseType != null)
@@ -325,7 +325,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 databaseMotor.DatabaseType = dsm;
                                 databaseMotor.DatabaseParameters = DriveLogic.GetDatabaseParameters(dsm);
 
-                                var motDataVersion = databaseMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MotDataVersion);
+                                var motDataVersion = databaseMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.Version);
                                 // A data-version parameter is added from the sheet only when the
                                 // database parameters lack one and the sheet has a non-empty
                                 // version, so it is compared like any other row.
@@ -333,9 +333,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     motDataVersion = new DSParameterType()
                                     {
-                                        Name = DataNameType.MotDataVersion,
+                                        Name = DataNameType.Version,
                                         Comment = new NameType("Data version"),
-                                        Data = new ParameterTypeData { type = DataTypeType.DT_STRING, Value = mds.DataVersion }
+                                        Data = new ParameterTypeData { type = DataTypeType.visibleString, Value = mds.DataVersion }
                                     };
                                     databaseMotor.DatabaseParameters.Add(motDataVersion);
                                 }
@@ -345,9 +345,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     // All sources are set before Compare, because Compare reads every source for
                     // each row.
-                    this.SetType(configuratedDMMotor, CompareSourceEnum.ScanedOrSelected);
-                    this.SetType(resutlMotor, CompareSourceEnum.Startuplist);
-                    this.SetType(databaseMotor, CompareSourceEnum.Database);
+                    this.SetType(this, configuratedDMMotor, CompareSourceEnum.ScanedOrSelected);
+                    this.SetType(this, resutlMotor, CompareSourceEnum.Startuplist);
+                    this.SetType(this, databaseMotor, CompareSourceEnum.Database);
 
                     this.Compare();
 
@@ -370,7 +370,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     DMMotorType dbm = await tcLogic.TryGetChannelMotorFromDevice(this.drvChn, nBlock, _parameters, WhichValue.ActValue);
 
-                    this.SetType(dbm, CompareSourceEnum.Online);
+                    this.SetType(this, dbm, CompareSourceEnum.Online);
 
                     // The rows are updated only when the device delivered a motor; a failed read
                     // leaves the shown online column as it was.
@@ -619,7 +619,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // DC-link voltage updated to fit the new motor.
                             if (comErr == 0)
                             {
-                                drvLogic.SetPowerSupplyAndAllFollowersMaxDclinkVoltage(drvChn, forOEM: false, forcesetAsSuggested: false);
+                                drvLogic.SetPowerSupplyAndAllFollowersMaxDclinkVoltage(drvChn, false, false);
                             }
                             else
                             {

@@ -104,12 +104,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         Dictionary<KindType, List<AbsolutePositionInterfaceType>> absInterfaceTypes;
                         Dictionary<KindType, List<RelativePositionInterfaceType>> relInterfaceTypes;
-                        TcLogic.GetSupportedFeedbackInterfaces(this.DrvTree, FeedbackTypeFeedbackUse.FeedbackTypeFeedbackUse_Undefined, out absInterfaceTypes, out relInterfaceTypes);
+                        TcLogic.GetSupportedFeedbackInterfaces(this.DrvTree, FeedbackTypeFeedbackUse.Commutation, out absInterfaceTypes, out relInterfaceTypes);
                         if (absInterfaceTypes != null)
                         {
                             foreach (KeyValuePair<KindType, List<AbsolutePositionInterfaceType>> val in absInterfaceTypes)
                             {
-                                if (val.Value.Contains(AbsolutePositionInterfaceType.AbsolutePositionInterfaceType_FSoE))
+                                if (val.Value.Contains(AbsolutePositionInterfaceType.Item7HiperfaceDSL))
                                 {
                                     this.PageViewModels.Add(this.dslErrorLog = new DSLErrorLogViewModel(this));
                                     // Stops after the first match so the DSL page is added only

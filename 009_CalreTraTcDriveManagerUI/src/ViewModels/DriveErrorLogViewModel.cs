@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -49,8 +50,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         }
 
         /// <summary>Writes the log as a table: type, diagnostic code and message, each cell followed by the delimiter.</summary>
-        internal void WriteToTextWriter(string delimiter, TextWriter txtwriter)
+        internal async Task WriteToTextWriter(List<ParaData> parameters, string delimiter, TextWriter txtwriter)
         {
+            await Task.Yield();
             if (txtwriter == null || DiagMessageVMs.Count == 0)
                 return;
             txtwriter.WriteLine("---------- Error log --------");

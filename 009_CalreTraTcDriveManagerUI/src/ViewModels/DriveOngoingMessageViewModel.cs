@@ -301,7 +301,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         string key = string.Format("0x{0:X4}", paraPair.Key);
                         // For this protocol type the hex key is replaced by the SoE IDN string,
                         // and the key is cast to ushort first.
-                        if (protocolType == EcProtocolType.ethoerCAT)
+                        if (protocolType == EcProtocolType.SoE)
                         {
                             key = SoE.GetIDNstr((ushort)paraPair.Key);
                         }

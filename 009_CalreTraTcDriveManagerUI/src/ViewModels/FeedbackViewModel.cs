@@ -59,13 +59,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         StringBuilder sb = new StringBuilder();
                         string sAbsolutePosInterface = DMUtil.GetXmlEnumName(databaseType.AbsolutePositionInterface);
-                        if (databaseType.AbsolutePositionInterface != TcDriveBase.AbsolutePositionInterfaceType.NotAvailable)
+                        if (databaseType.AbsolutePositionInterface != TcDriveBase.AbsolutePositionInterfaceType.Item0Nointerface)
                             sb.Append(sAbsolutePosInterface + "; ");
                         string sRelativePosInterface = DMUtil.GetXmlEnumName(databaseType.RelativePositionInterface);
-                        if (databaseType.RelativePositionInterface != TcDriveBase.RelativePositionInterfaceType.NotAvailable)
+                        if (databaseType.RelativePositionInterface != TcDriveBase.RelativePositionInterfaceType.Item0Nointerface)
                             sb.Append(sRelativePosInterface + "; ");
                         sb.Append(databaseType.GeneralOrderCode + "; ");
-                        isRotary = databaseType.Kind == TcDriveBase.KindType.Rotary;
+                        isRotary = databaseType.Kind == TcDriveBase.KindType.Item0Rotatory;
                         string sLinearRotary = isRotary ?
                             TcDriveManagerUI.Culture.Strings.Rotary_1 : TcDriveManagerUI.Culture.Strings.Linear_Upercase;
                         sb.Append(sLinearRotary + "; ");
@@ -80,13 +80,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         Info = sb.ToString();
 
                         sb.Clear();
-                        if (databaseType.AbsolutePositionInterface == AbsolutePositionInterfaceType.Resolver)
+                        if (databaseType.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item8Resolver)
                             sb.Append("Resolver; ");
-                        else if (databaseType.AbsolutePositionInterface == AbsolutePositionInterfaceType.OCT)
+                        else if (databaseType.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item30Privalixinternal)
                             sb.Append("OCT; ");
-                        else if (databaseType.AbsolutePositionInterface != AbsolutePositionInterfaceType.NotAvailable)
+                        else if (databaseType.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface)
                             sb.Append(DMUtil.GetXmlEnumName(databaseType.AbsolutePositionInterface) + "; ");
-                        if (databaseType.RelativePositionInterface != RelativePositionInterfaceType.NotAvailable)
+                        if (databaseType.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface)
                             sb.Append(sRelativePosInterface + "; ");
                         sb.Append(sLinearRotary);
 

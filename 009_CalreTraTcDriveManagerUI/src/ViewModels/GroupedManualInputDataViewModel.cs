@@ -13,6 +13,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     public class GroupedManualInputDataViewModel : ObservableObject
     {
         private bool headerVisible = true;
+        private string info;
+        protected ManualDataSheetParameterCollection manualDataSheetParaCol;
 
         public GroupedManualInputDataViewModel(ManualDataSheetItemGroup group, ManualDataSheetParameterCollection manualDataSheetParaCol, MDEditorViewModel.DriveUnitGroup driveUnitGroup)
         {
@@ -26,10 +28,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         public event PropertyChangedEventHandler PropertyChangedEventHandler;
 
         public ManualDataSheetItemGroup Group { get; }
-        public ManualDataSheetParameterCollection ManualDataSheetParaCol { get; protected set; }
+        public ManualDataSheetParameterCollection ManualDataSheetParaCol { get { return manualDataSheetParaCol; } protected set { manualDataSheetParaCol = value; } }
         public MDEditorViewModel.DriveUnitGroup DriveUnitGroup { get; }
         public ObservableCollection<MDEditorViewModel> MDEditors { get; }
-        public string Header => Group.ToString();
+        public string GroupName => Group.ToString();
+
+        /// <summary>Why the group's input is not valid; empty or null when it is.</summary>
+        public string Info
+        {
+            get { return info; }
+            set { SetProperty(ref info, value); }
+        }
 
         public bool HeaderVisible
         {

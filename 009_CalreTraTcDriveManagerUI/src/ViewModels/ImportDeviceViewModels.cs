@@ -69,7 +69,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     };
 
                     // fill values
-                    if (paramDefinition.paramType == ParameterDefinition.ParameterType.ptInt || paramDefinition.paramType == ParameterDefinition.ParameterType.ptUInt16)
+                    if (paramDefinition.paramType == ParameterDefinition.ParameterType.INTERGER || paramDefinition.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
                         double? targetValue = null;
                         double? sourceValue = null;
@@ -94,7 +94,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // value next to the unit text.
                             if (targetParaUnit is AngularSpeedUnit)
                             {
-                                (targetParaUnit as AngularSpeedUnit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.rpm;
+                                (targetParaUnit as AngularSpeedUnit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute;
                                 targetUnit = targetParaUnit.Text;
                                 if (targetValue != null)
                                 {
@@ -114,7 +114,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             if (sourceParaUnit is AngularSpeedUnit)
                             {
-                                (sourceParaUnit as AngularSpeedUnit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.rpm;
+                                (sourceParaUnit as AngularSpeedUnit).UnitEnum = AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute;
                                 sourceUnit = sourceParaUnit.Text;
                                 if (sourceValue != null)
                                 {
@@ -131,7 +131,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         setItemImportPrompt(tmpObj);
                         importEntryPairBases.Add(tmpObj);
                     }
-                    else if (paramDefinition.paramType == ParameterDefinition.ParameterType.ptString)
+                    else if (paramDefinition.paramType == ParameterDefinition.ParameterType.TEXT)
                     {
                         tmpObj.TargetValue = (TargetEntry != null) ? TargetEntry.GetTextParameter(paramDefinition.propertyName) : null;
                         tmpObj.SourceValue = (SourceEntry != null) ? SourceEntry.GetTextParameter(paramDefinition.propertyName) : null;
@@ -342,7 +342,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     // For filters, only the Filter_Type_n integer and the UInt16 parameters are
                     // listed. The filter type is shown by its enum name.
-                    if (paramDefinition.paramType == ParameterDefinition.ParameterType.ptInt &&
+                    if (paramDefinition.paramType == ParameterDefinition.ParameterType.INTERGER &&
                         paramDefinition.propertyName == DriveManagerParaNames.Filter_Type_n)
                     {
                         DMConfigImportEntryPairViewModel<ParameterDefinition> tmpObj = new DMConfigImportEntryPairViewModel<ParameterDefinition>(IsImportAllowed)
@@ -355,7 +355,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         setItemImportPrompt(tmpObj);
                         importEntryPairBases.Add(tmpObj);
                     }
-                    else if (paramDefinition.paramType == ParameterDefinition.ParameterType.ptUInt16)
+                    else if (paramDefinition.paramType == ParameterDefinition.ParameterType.INTERGER)
                     {
                         DMConfigImportEntryPairViewModel<ParameterDefinition> tmpObj = new DMConfigImportEntryPairViewModel<ParameterDefinition>(IsImportAllowed)
                         {
@@ -514,7 +514,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     ImportPrompt = (TargetEntryViewModel.IsChangeable) ?
                                         CalreTra.TcDriveManagerUI.ViewModels.ImportPrompt.DeleteTarget :
-                                        CalreTra.TcDriveManagerUI.ViewModels.ImportPrompt.DeleteTargetFixed;
+                                        CalreTra.TcDriveManagerUI.ViewModels.ImportPrompt.DeleteTarget;
                 }
                 else if (!TargetEntryViewModel.IsChangeable)
                 {

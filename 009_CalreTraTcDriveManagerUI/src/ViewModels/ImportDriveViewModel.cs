@@ -344,7 +344,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     bool bSynchronous = (isSynchronousRotaModuleConfigured != null && isSynchronousRotaModuleConfigured.Value) || (isSynchronousLinearModuleConfigured != null && isSynchronousLinearModuleConfigured.Value);
                     bool bRota = (isSynchronousRotaModuleConfigured != null && isSynchronousRotaModuleConfigured.Value) || (isAsynchronousRotaModuleConfigured != null && isAsynchronousRotaModuleConfigured.Value);
-                    var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRota ? ConstrTypeType.AsyncRot : ConstrTypeType.undefined);
+                    var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRota ? ConstrTypeType.AsyncRot : ConstrTypeType.AsyncLin);
                     // The mapping is always built for the target channel id, whichever side
                     // supplied the data.
                     motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, motorConstructionWithNBlockType);
@@ -364,7 +364,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (motorType != null)
                     {
                         AX5000TcHelper.GetMotorConstructionTypeFromPara(motorType, nSelChannel, WhichValue.Startuplist, tclogic.CurrentCulture, out bRota, out bSynchronous);
-                        var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRota ? ConstrTypeType.AsyncRot : ConstrTypeType.undefined);
+                        var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRota ? ConstrTypeType.AsyncRot : ConstrTypeType.AsyncLin);
                         motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, motorConstructionWithNBlockType, nBlock);
                     }
                     else if (nBlock > 0 && (SoEData)(paradataList.FirstOrDefault(p => p.Index == SoE.GetIDNfromStr($"P-{nBlock}-0051"))) != null) // update the second motor at AX5206

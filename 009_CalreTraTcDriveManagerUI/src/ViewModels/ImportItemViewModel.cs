@@ -34,7 +34,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// </summary>
         public bool HasAnyChange()
         {
-            if (GetValueState() != ValueStateEnum.Same)
+            if (GetValueState() != ValueStateEnum.None)
             {
                 return true;
             }
@@ -52,7 +52,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 foreach (var item in items)
                 {
-                    if (item.GetValueState() != ValueStateEnum.Same)
+                    if (item.GetValueState() != ValueStateEnum.None)
                     {
                         return true;
                     }

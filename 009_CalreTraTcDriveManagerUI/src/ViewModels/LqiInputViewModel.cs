@@ -179,11 +179,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Only vector parameters produce rows. Any vector whose name is neither the
                 // current nor the inductance parameter is skipped.
-                if (ipt.ParaDef.paramType == Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.Vector)
+                if (ipt.ParaDef.paramType == Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
                 {
                     if (ipt.ParaDef.propertyName == MotorDataNameTypeExtra.Lqi_I.ToString())
                     {
-                        this.currentUnit = ipt.ParaDef.unit.GetUnitFromUnitType();
+                        this.currentUnit = UnitHelper.GetUnitFromUnitType(ipt.ParaDef.unit);
                         this.CurrentDisplayUnits = this.currentUnit.GetUnitDisplayList();
                         // One row per array element, so the number of rows follows the parameter's
                         // ArraySize. For example, an ArraySize of 10 gives rows I[0] to I[9].
@@ -198,7 +198,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     if (ipt.ParaDef.propertyName == MotorDataNameTypeExtra.Lqi_Lq.ToString())
                     {
-                        this.inductanceUnit = ipt.ParaDef.unit.GetUnitFromUnitType();
+                        this.inductanceUnit = UnitHelper.GetUnitFromUnitType(ipt.ParaDef.unit);
                         this.InductanceDisplayUnits = this.inductanceUnit.GetUnitDisplayList();
                         for (int idx = 0; idx < ipt.ArraySize; idx++)
                         {

@@ -340,7 +340,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             var feedback = new TcDriveManagerLib.DMFeedbackType();
                             feedback.FeedbackUse = TcDriveManagerLib.FeedbackTypeFeedbackUse.Commutation;
-                            feedback.DataSource = TcDriveManagerLib.DMDataSource.DataBase;
+                            feedback.DataSource = TcDriveManagerLib.DMDataSource.Database;
                             feedback.FeedbackUse = TcDriveManagerLib.FeedbackTypeFeedbackUse.Commutation;
                             feedback.DatabaseType = feedbackDs.Feedbacks.FirstOrDefault(f => f.OrderCode == dsmotor.MotorfeedbackType);
                             feedback.DatabaseParameters = TcDriveManagerLib.DriveLogic.GetFeedbackDatabaseParameters(dsmotor.MotorfeedbackType);
@@ -360,7 +360,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // The load is created before the Load properties are assigned below; it is
                     // linear for linear motors and for direct drives.
                     newChnBlock.CreateLoad(dsmotor.IsRotary, !dsmotor.IsRotary ||
-                        dsmotor.ConstructType == TcDriveBase.ConstrTypeType.DirectDrive);
+                        dsmotor.ConstructType == TcDriveBase.ConstrTypeType.SyncLinActuator);
                     if (md2dmAxis.HasLinearKinematics && md2dmAxis.Feedconstant != null)
                     {
                         ParseNode fdParseNode = md2dmAxis.Feedconstant;
@@ -373,11 +373,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         if (md2dmAxis.FeedconstantUnit is Privalix.TcDriveCommon.Unit.LinearFeedConstantUnit)
                         {
-                            newChnBlock.Load.MoveStyle = Privalix.TcDriveCommon.Unit.MoveStyle.MoveStyleLinear;
+                            newChnBlock.Load.MoveStyle = Privalix.TcDriveCommon.Unit.MoveStyle.Linear;
                             var unit = md2dmAxis.FeedconstantUnit as Privalix.TcDriveCommon.Unit.LinearFeedConstantUnit;
                             // The unit enum is changed on the axis's own unit object, so the axis
                             // keeps the mm-per-motor-revolution setting after this call.
-                            unit.UnitEnum = Privalix.TcDriveCommon.Unit.LinearFeedConstantUnit.LinearFeedConstantUnitEnum.LinearFeedConstantUnitEnum_mm_per_motorrev;
+                            unit.UnitEnum = Privalix.TcDriveCommon.Unit.LinearFeedConstantUnit.LinearFeedConstantUnitEnum.millimeterPerRev;
 
                             // Converts from the unit in the sizing data to the target unit text
                             // just set.
@@ -387,7 +387,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
                         else if (md2dmAxis.FeedconstantUnit is Privalix.TcDriveCommon.Unit.RotaryFeedConstantUnit)
                         {
-                            newChnBlock.Load.MoveStyle = Privalix.TcDriveCommon.Unit.MoveStyle.MoveStyleRotary;
+                            newChnBlock.Load.MoveStyle = Privalix.TcDriveCommon.Unit.MoveStyle.Rotary;
                             var unit = md2dmAxis.FeedconstantUnit as Privalix.TcDriveCommon.Unit.RotaryFeedConstantUnit;
                             unit.UnitEnum = Privalix.TcDriveCommon.Unit.RotaryFeedConstantUnit.RotaryFeedConstantUnitEnum.RotaryFeedConstantUnitEnum_Userdefined;
 

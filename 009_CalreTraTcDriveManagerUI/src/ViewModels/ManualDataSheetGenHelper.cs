@@ -53,7 +53,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // linbldc, or anything unlisted) end with a null sheet.
             currentMotorManualDataSheet = null;
             
-            if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncLin || constrType == ConstrTypeType.lacside)
+            if (constrType == ConstrTypeType.SyncRot || constrType == ConstrTypeType.SyncLin || constrType == ConstrTypeType.SyncLinActuator)
             {
                 if (constrType == ConstrTypeType.SyncRot)
                 {
@@ -73,7 +73,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                    
                     currentMotorManualDataSheet = synLinManualDataSheetVM;
                 }
-                else if (constrType == ConstrTypeType.lacside)
+                else if (constrType == ConstrTypeType.SyncLinActuator)
                 {
                     if (synLinActuatorManualDataSheetVM == null)
                     {
@@ -94,7 +94,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     currentMotorManualDataSheet = asynRotManualDataSheetVM;
                 }
             }
-            else if (constrType == ConstrTypeType.StepperRot || constrType == ConstrTypeType.rotheap)
+            else if (constrType == ConstrTypeType.StepperRot || constrType == ConstrTypeType.StepperLin)
             {
                 if (constrType == ConstrTypeType.StepperRot)
                 {

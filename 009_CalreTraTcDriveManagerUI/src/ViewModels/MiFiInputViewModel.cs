@@ -83,7 +83,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             TorqueForceMDEditors.Clear();
             foreach (ManualDataSheetItemWrapper itemWrapper in ManualDataSheetParaCol.ItemWrappers)
             {
-                if (itemWrapper.ParaDef.paramType == ParameterDefinition.ParameterType.Vector)
+                if (itemWrapper.ParaDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
                 {
                     if (itemWrapper.ParaDef.propertyName == MotorDataNameTypeExtra.MiFi_I.ToString())
                     {

@@ -52,7 +52,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (initDatabaseParameters != null)
             {
                 var parameter = initDatabaseParameters.FirstOrDefault(p => p.Name == dt);
-                if (parameter != null && parameter.Data != null && parameter.Data.type == DataTypeType.factory_text)
+                if (parameter != null && parameter.Data != null && parameter.Data.type == DataTypeType.visibleString)
                 {
                     return parameter.Data.Value;
                 }
@@ -70,7 +70,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (initDatabaseParameters != null)
             {
                 var parameter = initDatabaseParameters.FirstOrDefault(p => p.Name == dt);
-                if (parameter != null && parameter.Data != null && parameter.Data.type != DataTypeType.factory_text)
+                if (parameter != null && parameter.Data != null && parameter.Data.type != DataTypeType.visibleString)
                 {
                     return Double.Parse(parameter.Data.Value, CultureInfo.InvariantCulture);
                 }
@@ -87,7 +87,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (initDatabaseParameters != null)
             {
                 var parameter = initDatabaseParameters.FirstOrDefault(p => p.Name == dt);
-                if (parameter != null && parameter.Data != null && parameter.Data.type != DataTypeType.factory_text)
+                if (parameter != null && parameter.Data != null && parameter.Data.type != DataTypeType.visibleString)
                 {
                     return Int32.Parse(parameter.Data.Value, CultureInfo.InvariantCulture);
                 }
@@ -123,7 +123,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         if (bShowErrorMessagebox)
                         {
-                            MessageBox.Show(App.Current.MainWindow, String.Format(Strings._0_is_not_valid, g.GroupName));
+                            MessageBox.Show(Application.Current.MainWindow, String.Format(Strings._0_is_not_valid, g.GroupName));
                         }
                         return false;
                     }
@@ -187,10 +187,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 dsParameterTypeList = holdingBrakeDataSheetParaCol.GetDSParameterTypeList(true);
                 if (dsParameterTypeList != null) 
                 {
-                    if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.MotorBrake_BrakeType) == null)
+                    if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.BrakeType) == null)
                     {
                         DSParameterType dsp = new DSParameterType();
-                        dsp.Name = DataNameType.MotorBrake_BrakeType;
+                        dsp.Name = DataNameType.BrakeType;
                         dsp.Data = new ParameterTypeData() { type = DataTypeType.int32, Value = (1).ToString() };
                         dsParameterTypeList.Add(dsp);
                     }
@@ -211,12 +211,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     Name = TemperatureSensorGroupName,
                     Fixed = true,
                 };
-                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString(), Strings.Temperature, 10, Privalix.TcDriveCommon.Systems.UnitType.K, 0.0);
+                this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString(), Strings.Temperature, 10, Privalix.TcDriveCommon.Systems.UnitType.TEMPERATURE, 0.0);
                 this.temperatureSensorDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_R.ToString(), Strings.Resistance, 10, Privalix.TcDriveCommon.Systems.UnitType.RESISTANCE, 0.0);
             }
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
             {
-                var dt = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MotorTemperatureSensor_DataTable);
+                var dt = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorCharacteristic);
                 // Loaded only when the table has exactly two rows, with row 0 as temperature and
                 // row 1 as resistance. Any other shape keeps the current values.
                 if (dt != null && dt.DataTable != null && dt.DataTable.Length == 2)
@@ -241,14 +241,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     dsParameterTypeList = new List<DSParameterType>();
                     DSParameterType dsp1 = new DSParameterType();
-                    dsp1.Name = DataNameType.TempSensor_Type;
+                    dsp1.Name = DataNameType.TempSensorType;
                     var tempSensorVal = 0;
                     // The inner check is already known to be true here. When the selected type is
                     // not a defined TempSensorTypeType value, 1 is used instead.
                     if (vm.HasTemperatureSensorSwitch)
                     {
                         tempSensorVal = (int)vm.SelectedTempSensorTypeEnum;
-                        if (!Enum.IsDefined(typeof(TempSensorTypeType), tempSensorVal))
+                        if (!Enum.IsDefined(typeof(TempSensorTypeEnum), tempSensorVal))
                         {
                             tempSensorVal = 1;
                         }
@@ -257,12 +257,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     dsParameterTypeList.Add(dsp1);
 
                     DSParameterType dsp2 = new DSParameterType();
-                    dsp2.Name = DataNameType.TempSensor_Con;
+                    dsp2.Name = DataNameType.TempSensorCon;
                     dsp2.Data = new ParameterTypeData() { type = DataTypeType.int16, Value = ((int)vm.SelectedTempSensorConEnum).ToString() };
                     dsParameterTypeList.Add(dsp2);
 
                     DSParameterType dsp3 = new DSParameterType();
-                    dsp3.Name = DataNameType.MotorTemperatureSensor_DataTable;
+                    dsp3.Name = DataNameType.TempSensorCharacteristic;
                     // The output table always has 10 columns. Each source vector must hold at
                     // least 10 elements, or the indexing below throws.
                     int tableLength = 10;
@@ -277,7 +277,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         var dataTableEntry = new ParameterTypeDataTable();
                         dataTableEntryList.Add(dataTableEntry);
-                        dataTableEntry.type = DataTypeType.vector;
+                        dataTableEntry.type = DataTypeType.real64;
 
                         // Row 0 uses the table's X unit for temperature and row 1 uses the Y unit
                         // for resistance. Each stored SI value is converted into that unit.

@@ -84,8 +84,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 foreach (DSParameterType parameter in dmMotor.DatabaseParameters)
                 {
                     // These parameters are never listed as technical data items.
-                    if (parameter.Name == DataNameType.PeakCurrent ||
-                        parameter.Name == DataNameType.RatedCurrent ||
+                    if (parameter.Name == DataNameType.Iprms ||
+                        parameter.Name == DataNameType.Inrms ||
                         parameter.Name == DataNameType.RatedTorque ||
                         parameter.Name == DataNameType.RatedTorqueFieldWeak ||
                         parameter.Name == DataNameType.SpeedAtConstantPower ||

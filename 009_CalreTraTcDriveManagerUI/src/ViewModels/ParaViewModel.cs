@@ -88,7 +88,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// Create and Initialize the ParaViewModel with ParaData defined in <paramref name="paraData"/>
         /// </summary>
         /// <param name="paraData">The paradata</param>
-        public ParaViewModel(ParaData paraData, int? channelId, bool isParaReallyExisted = true)
+        public ParaViewModel(ParaData paraData, int? channelId = null, bool isParaReallyExisted = true)
         {
             this.paraData = paraData;
             this.ChannelId = channelId;

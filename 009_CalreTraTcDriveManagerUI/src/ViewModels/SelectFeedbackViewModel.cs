@@ -146,7 +146,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // This is the same rule as at the end of UpdateFilteredFeedbacks, recomputed here
                 // for a stored manual feedback before the manual UI is restored.
-                IsManualInputPossible = selAbsoluteInterface == AbsolutePositionInterfaceType.noEncoder &&
+                IsManualInputPossible = selAbsoluteInterface == AbsolutePositionInterfaceType.Item0Nointerface &&
                                         (selRelativeInterface == RelativePositionInterfaceType.PowerStageEncoder || selRelativeInterface == RelativePositionInterfaceType.ConstantFrequency);
                 IsManualInput = IsManualInputPossible && dmfeedback.IsManualInput;
                 if (IsManualInput == true)
@@ -680,7 +680,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // update for ok button
             IsOkButtonEnabled = GetSelectedFeedbackTree() != null;
 
-            IsManualInputPossible = selAbsoluteInterface == AbsolutePositionInterfaceType.noEncoder && 
+            IsManualInputPossible = selAbsoluteInterface == AbsolutePositionInterfaceType.Item0Nointerface && 
                                     (selRelativeInterface == RelativePositionInterfaceType.PowerStageEncoder || selRelativeInterface == RelativePositionInterfaceType.ConstantFrequency);
             // The manual pool list is refreshed only while manual input is possible. Otherwise it
             // keeps its last contents.
@@ -829,7 +829,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 else
                 {
                     // if no absolute possible and relative available, "show also it" f.e. for tamagawa 10 bit interpolation
-                    ret = fd.AbsolutePosInterface == AbsolutePositionInterfaceType.noEncoder &&
+                    ret = fd.AbsolutePosInterface == AbsolutePositionInterfaceType.Item0Nointerface &&
                           supportedRelInterfaces != null &&
                           supportedRelInterfaces.ContainsKey(checkKind) &&
                           supportedRelInterfaces[checkKind].Contains(fd.RelativePosInterface);

@@ -714,7 +714,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.AllOct24Bit, "OCT 24Bit (SIL2)");
                             }
 
-                            if (feedbackAbs.Contains(AbsolutePositionInterfaceType.Hiperface))
+                            if (feedbackAbs.Contains(AbsolutePositionInterfaceType.Item4Hiperface))
                             {
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.AllHiperfaceSkX, "HiperfaceSkX");
                             }
@@ -724,7 +724,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.ALLEnDat21, "EnDat2.1");
                             }
 
-                            if (feedbackAbs.Contains(AbsolutePositionInterfaceType.BiSS_C))
+                            if (feedbackAbs.Contains(AbsolutePositionInterfaceType.Item5BiSSC))
                             {
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.ALLBissB, "Biss B");
                             }

@@ -277,7 +277,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     ImportPrompt = (TargetEntry.Fixed == true)
                         ? ImportPrompt.Fixed
-                        : ImportPrompt.Remove;
+                        : ImportPrompt.DeleteTarget;
                 }
                 else
                 { 
@@ -325,12 +325,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
 
                             ImportPrompt = bSame
-                                ? ImportPrompt.OK
-                                : ImportPrompt.Change;
+                                ? ImportPrompt.NoChange
+                                : ImportPrompt.Overwrite;
                         }
                         else
                         {
-                            ImportPrompt = ImportPrompt.Change;
+                            ImportPrompt = ImportPrompt.Overwrite;
                         }
                     }
                 } // else of if (null == SourceEntry)

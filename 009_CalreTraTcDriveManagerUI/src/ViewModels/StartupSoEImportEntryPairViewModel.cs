@@ -326,7 +326,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     ImportPrompt = TargetEntry.Fixed
                         ? ImportPrompt.Fixed
-                        : ImportPrompt.Remove;
+                        : ImportPrompt.DeleteTarget;
                 }
                 else
                 {
@@ -372,12 +372,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
 
                             ImportPrompt = bSame
-                                ? ImportPrompt.OK
-                                : ImportPrompt.Change;
+                                ? ImportPrompt.NoChange
+                                : ImportPrompt.Overwrite;
                         }
                         else
                         {
-                            ImportPrompt = ImportPrompt.Change;
+                            ImportPrompt = ImportPrompt.Overwrite;
                         }
                     }
                 }

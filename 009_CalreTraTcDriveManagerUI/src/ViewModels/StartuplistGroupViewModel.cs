@@ -104,8 +104,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 int sourceIndex = 0;
 
                 //SoE/Es drives
-                if (targetTcLogic.ProtocalType >= EcProtocolType.SercosOrCanOpenDS301
-                    && targetTcLogic.ProtocalType < EcProtocolType.EthernetOverEtherCAT)
+                if (targetTcLogic.ProtocalType >= EcProtocolType.SoE
+                    && targetTcLogic.ProtocalType <= EcProtocolType.SoE)
                 {
                     if (this.selTargetChannel.HasValue)
                     {
@@ -121,7 +121,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                 }
                 //EtherCAT drive
-                else if (targetTcLogic.ProtocalType == EcProtocolType.EtherCAT)
+                else if (targetTcLogic.ProtocalType < EcProtocolType.SoE)
                 {
                     if (this.selTargetChannel.HasValue)
                     {

@@ -138,7 +138,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // These are the source channel's feedback connector objects, looked up only for AX8000
             // sources. They stay null for other helpers, and then feedback adjustment is never
             // flagged.
-            Tuple<int, int> srcLinkedFeedbackConnectorTuple1 = sourceAX8000TcHelper?.GetFeedbackConnectorIndexSubIndex((int)selSourceChannel, FeedbackTypeFeedbackUse.SetEncoderFeedback);
+            Tuple<int, int> srcLinkedFeedbackConnectorTuple1 = sourceAX8000TcHelper?.GetFeedbackConnectorIndexSubIndex((int)selSourceChannel, FeedbackTypeFeedbackUse.External);
             Tuple<int, int> srcLinkedFeedbackConnectorTuple2 = sourceAX8000TcHelper?.GetFeedbackConnectorIndexSubIndex((int)selSourceChannel, FeedbackTypeFeedbackUse.Commutation);
             foreach (EthernCATSlaveMailboxCoEInitCmd srcInitCmd in impStartuplist.CoEInitCmdList)
             {
@@ -202,7 +202,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         CoEDataItem srcParaItem = null;
                         // The parameter is cloned so that setting values from the init command
                         // does not change the shared offline parameter list.
-                        CoEData srcArrayParaWithoutSelect = (CoEData)srcArrayPara.Clone();
+                        CoEData srcArrayParaWithoutSelect = (CoEData)srcArrayPara.Clone(null);
                         srcParaItem = srcArrayParaWithoutSelect;
                         // For list objects with subindex above 0, the matching item is used. If
                         // that subindex does not exist, srcParaItem becomes null and the command
@@ -291,7 +291,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (isImportAccepted)
                     {
                         EthernCATSlaveMailboxCoEInitCmd impInitCmd = targetInitCmd.Clone();
-                        targetArrayParaWithoutSelect = (CoEData)targetArrayPara.Clone();
+                        targetArrayParaWithoutSelect = (CoEData)targetArrayPara.Clone(null);
                         targetParaItem = targetArrayParaWithoutSelect;
 
                         if (targetSubIndex > 0 && targetArrayParaWithoutSelect.IsList)
@@ -385,18 +385,18 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 double? iPeakFromSource = null;
                 // Undefined and Unknown construction types use the rotary rated value Mn. Linear
                 // uses Fn. Any other type leaves the rated value null, so no clamping is done.
-                if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot || sourceDSMapping.MotorConstructType == ConstrTypeType.Undefined
-                    || sourceDSMapping.MotorConstructType == ConstrTypeType.Unknown)
+                if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot || sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot
+                    || sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot)
                 {
-                    var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Mn);
+                    var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.NominalTorque);
                     iRatedFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingItem);
                 }
                 else if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncLin)
                 {
-                    var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Fn);
+                    var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.ForceNominal);
                     iRatedFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingItem);
                 }
-                var dsMappingPeakCurrentItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Ipk);
+                var dsMappingPeakCurrentItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Iprms);
                 iPeakFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingPeakCurrentItem);
                 if (iRatedFromSource != null && iPeakFromSource != null)
                 {
@@ -510,7 +510,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         && importEntryPairList.FirstOrDefault(p => p.IsSameEntry(srcIndex, 0, ImportEntryPairSearch.SearchInSource)) == null)
                     {
                         EthernCATSlaveMailboxSoEInitCmd targetPara = srcInitCmd.Clone();
-                        SoEData srcArrayParaWithoutSelect = (SoEData)srcArrayPara.Clone();
+                        SoEData srcArrayParaWithoutSelect = (SoEData)srcArrayPara.Clone(null);
                         SoEData srcSelectParaItem = null;
                         string impMessage = null;
                         // The value is decoded for the command's own DriveNo, so the binary data
@@ -525,7 +525,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             if (adjustDataPair.Item1)
                             {
                                 impMessage = adjustDataPair.Item2;
-                                srcSelectParaItem = (SoEData)srcArrayPara.Clone();
+                                srcSelectParaItem = (SoEData)srcArrayPara.Clone(null);
                                 srcSelectParaItem.SetValueFromStartuplistBinaryArr(srcInitCmd.DriveNo, WhichValue.SetValue, srcInitCmd.Data, currentCulture);
                                 targetPara.Data = srcArrayParaWithoutSelect.GetStartuplistBinaryArrFromValue(srcInitCmd.DriveNo, WhichValue.SetValue);
                             }
@@ -561,7 +561,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (targetArrayPara.IsDeviceParameter || targetInitCmd.DriveNo == curSlotGroupId)
                     {
                         EthernCATSlaveMailboxSoEInitCmd impInitCmd = targetInitCmd.Clone();
-                        SoEData targetArrayParaWithoutSelect = (SoEData)targetArrayPara.Clone();
+                        SoEData targetArrayParaWithoutSelect = (SoEData)targetArrayPara.Clone(null);
                         targetArrayParaWithoutSelect.SetValueFromStartuplistBinaryArr(targetInitCmd.DriveNo, WhichValue.SetValue, targetInitCmd.Data, currentCulture);
                         StartupSoEImportEntryPairViewModel impPair = importEntryPairList.FirstOrDefault(p => p.IsSameEntry(targetIndex, 0, ImportEntryPairSearch.SearchInSource));
                         if (impPair == null)
@@ -618,17 +618,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 double? iRatedFromSource = null;
                 double? iPeakFromSource = null;
-                if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot || sourceDSMapping.MotorConstructType == ConstrTypeType.Undefined
-                    || sourceDSMapping.MotorConstructType == ConstrTypeType.Unknown)
+                if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot || sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot
+                    || sourceDSMapping.MotorConstructType == ConstrTypeType.SyncRot)
                 {
-                    var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Mn);
+                    var dsMappingItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.NominalTorque);
                     iRatedFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingItem);
                 }
                 else if (sourceDSMapping.MotorConstructType == ConstrTypeType.SyncLin)
                 {
                     // A linear motor may map Fn to several parameters. The first one that yields a
                     // value is used.
-                    var dsMappingList = sourceDSMapping.Items.Where(e => e.DataName == DataNameType.Fn);
+                    var dsMappingList = sourceDSMapping.Items.Where(e => e.DataName == DataNameType.ForceNominal);
                     if (dsMappingList != null && dsMappingList.Count() > 0)
                     {
                         foreach (DataSheetMappingItem<DataNameType> mappingItem in dsMappingList)
@@ -640,7 +640,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
 
                 }
-                var dsMappingPeakCurrentItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Ipk);
+                var dsMappingPeakCurrentItem = sourceDSMapping.Items.FirstOrDefault(e => e.DataName == DataNameType.Iprms);
                 iPeakFromSource = GetDoubleFromEntryPair(importEntryPairList, dsMappingPeakCurrentItem);
                 if (iRatedFromSource != null && iPeakFromSource != null)
                 {
@@ -677,7 +677,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     // A clone is made before the change so the message and the
                                     // original view show the old value and unit.
-                                    SoEData orignalSrcArrayPara = (SoEData)srcArrayPara.Clone();
+                                    SoEData orignalSrcArrayPara = (SoEData)srcArrayPara.Clone(null);
                                     if (srcArrayPara.SetDisplayValue(driveNo, WhichValue.SetValue, allowedMaxCurrentFromTarget.Value.ToString(currentCulture), currentCulture, true))
                                     {
                             

@@ -58,7 +58,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Edits go to a clone so the parameter passed in keeps its stored value, which
                     // OldValue reflects, while NewValue follows the edited copy.
-                    var soeData2 = (SoEData) soeData.Clone();
+                    var soeData2 = (SoEData) soeData.Clone(null);
 
                     this.ParaData = soeData2;
 
@@ -129,7 +129,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // The clone starts from the top object rather than the given entry, so a
                     // complete-access command can later encode the whole object from its root
                     // while the original stays untouched.
-                    var coeData = (CoEData ) ((CoEData) oriParaData.GetTopPara()).Clone();
+                    var coeData = (CoEData ) ((CoEData) oriParaData.GetTopPara()).Clone(null);
 
                     CoEDataItem item;
 

@@ -76,7 +76,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             BrakeTypeType hasBreak = default(BrakeTypeType);
             if (initmotorType != null && initmotorType.DatabaseParameters != null)
             {
-                var param = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.DS_BrakeType);
+                var param = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.BrakeType);
                 if ((param != null) && (param.Data != null))
                 {
                     var iBrakeType = DMUtil.GetDoubleValue(param.Data);
@@ -109,16 +109,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 this.stepperMotorBasicDataSheetParaCol = new ManualDataSheetParameterCollection() { Name = BasicInputGroupName, Fixed = true };
             }
 
-            AngularSpeedUnit rtpmAngularUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RTPM);
-            VoltageConstantUnit voltConstUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.VOLTSPERURTPM);
-            InertiaUnit inertiaUnitKgDm2 = new InertiaUnit(InertiaUnit.InertiaUnitEnum.KGDM2);
-            TimeUnit timeunitMs = new TimeUnit(TimeUnit.TimeUnitEnum.MS);
+            AngularSpeedUnit rtpmAngularUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
+            VoltageConstantUnit voltConstUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.milliVoltPerRpm);
+            InertiaUnit inertiaUnitKgDm2 = new InertiaUnit(InertiaUnit.InertiaUnitEnum.kilogramSquareCentimeter);
+            TimeUnit timeunitMs = new TimeUnit(TimeUnit.TimeUnitEnum.ms);
 
             // With a stepper database, entries are filled from it and the method returns early;
             // every missing value becomes 0.0 or null.
             if (initmotorType != null && initmotorType.RotaryStepperMotorDatabase != null)
             {
-                this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.DS_VendorName.ToString(), "Vendor",
+                this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.Vendor.ToString(), "Vendor",
                     initmotorType.RotaryStepperMotorDatabase.VendorName);
                 string order = initmotorType.RotaryStepperMotorDatabase.OrderCode;
                 // When the stepper database has no order code, the electric motor type of the
@@ -127,11 +127,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     order = initmotorType.DatabaseType?.ElectricMotorType;
                 }
-                this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.DS_0x8012_00.ToString(), "Order code", order);
+                this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCode.ToString(), "Order code", order);
 
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_StandstillTorque.ToString(), "Still stand torque/holding torque", UnitType.TORQUE,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.M0.ToString(), "Still stand torque/holding torque", UnitType.TORQUE,
                     initmotorType.RotaryStepperMotorDatabase.StandstillTorque != null ? initmotorType.RotaryStepperMotorDatabase.StandstillTorque.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BreakdownTorque.ToString(), "Pull out /break down torque", UnitType.TORQUE,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mpullout.ToString(), "Pull out /break down torque", UnitType.TORQUE,
                     initmotorType.RotaryStepperMotorDatabase.BreakdownTorque != null ? initmotorType.RotaryStepperMotorDatabase.BreakdownTorque.ValueInSI : 0.0);
 
                 // Nominal voltage is read from the generic database parameters, not from the
@@ -140,7 +140,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 double nominalVoltage = 0.0;
                 if (initmotorType.DatabaseParameters != null)
                 {
-                    var nomVolt = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.DS_MotorVoltageNominal);
+                    var nomVolt = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.Unrms);
                     if (nomVolt != null && nomVolt.Data != null)
                     {
                         var mdDouble = UnitUtil.CreateMDDouble(nomVolt.Data);
@@ -150,50 +150,50 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
                     }
                 }
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageNominal.ToString(), "Nominal Voltage", UnitType.VOLTAGE,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Unrms.ToString(), "Nominal Voltage", UnitType.VOLTAGE,
                     nominalVoltage);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageMax.ToString(), "Max Voltage", UnitType.VOLTAGE,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Umaxrms.ToString(), "Max Voltage", UnitType.VOLTAGE,
                     initmotorType.RotaryStepperMotorDatabase.MaxDcLinkVoltage != null ? initmotorType.RotaryStepperMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_NominalCurrent.ToString(), "Rated current", UnitType.CURRENT,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Inrms.ToString(), "Rated current", UnitType.CURRENT,
                     initmotorType.RotaryStepperMotorDatabase.NominalCurrent != null ? initmotorType.RotaryStepperMotorDatabase.NominalCurrent.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kEMF.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY,
                     initmotorType.RotaryStepperMotorDatabase.VoltageConstant != null ? initmotorType.RotaryStepperMotorDatabase.VoltageConstant.ValueInSI : 0.0);
                 // Resistance and inductance are only placed in the basic group when online
                 // evaluation is off; otherwise InitOnlineEvaluableDataSheetParaCol holds them, so
                 // each value is shown in exactly one group.
                 if (!this.SupportOnlineEvaluate)
                 {
-                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE,
+                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE,
                     initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph.ValueInSI : 0.0);
-                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE,
+                    this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE,
                         initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph.ValueInSI : 0.0);
                 }
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_Inertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA,
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.J.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA,
                     initmotorType.RotaryStepperMotorDatabase.Inertia != null ? initmotorType.RotaryStepperMotorDatabase.Inertia.ValueInSI : 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.DS_StepsPerRotation.ToString(), "Steps", UnitType.SCALAR,
+                this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.SteppsPerRot.ToString(), "Steps", UnitType.SCALAR,
                     initmotorType.RotaryStepperMotorDatabase.StepsPerRotation);
                 return;
             }
 
             // Without a stepper database, the same entries are ensured with empty or zero values
             // so the group always shows the same set of inputs.
-            this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.DS_VendorName.ToString(), "Vendor", null);
-            this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.DS_0x8012_00.ToString(), "Order code", null);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_StandstillTorque.ToString(), "Still stand torque/holding torque", UnitType.TORQUE, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BreakdownTorque.ToString(), "Pull out /break down torque", UnitType.TORQUE, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageNominal.ToString(), "Nominal Voltage", UnitType.VOLTAGE, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_MotorVoltageMax.ToString(), "Max Voltage", UnitType.VOLTAGE, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_NominalCurrent.ToString(), "Rated current", UnitType.CURRENT, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_VoltageConstant.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.Vendor.ToString(), "Vendor", null);
+            this.stepperMotorBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCode.ToString(), "Order code", null);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.M0.ToString(), "Still stand torque/holding torque", UnitType.TORQUE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mpullout.ToString(), "Pull out /break down torque", UnitType.TORQUE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Unrms.ToString(), "Nominal Voltage", UnitType.VOLTAGE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Umaxrms.ToString(), "Max Voltage", UnitType.VOLTAGE, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Inrms.ToString(), "Rated current", UnitType.CURRENT, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kEMF.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0.0);
             // Same split as above for the empty entries: without online evaluation the winding
             // values belong to the basic group.
             if (!this.SupportOnlineEvaluate)
             {
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0);
-                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0);
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0);
+                this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0);
             }
-            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_Inertia.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0.0);
-            this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.DS_StepsPerRotation.ToString(), "Steps", UnitType.SCALAR, 0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.J.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0.0);
+            this.stepperMotorBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.SteppsPerRot.ToString(), "Steps", UnitType.SCALAR, 0);
         }
 
         private void InitOnlineEvaluableDataSheetParaCol(DMMotorType initmotorType)
@@ -206,14 +206,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             if (initmotorType != null && initmotorType.RotaryStepperMotorDatabase != null)
             {
-                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE,
+                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE,
                     initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.ResistancePh2Ph.ValueInSI : 0.0);
-                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE,
+                this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE,
                     initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph != null ? initmotorType.RotaryStepperMotorDatabase.InductancePh2Ph.ValueInSI : 0.0);
                 return;
             }
-            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_ResistancePh2Ph.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0);
-            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_InductancePh2Ph.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0);
+            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0.0);
+            this.onlineEvaluableDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance Lq Ph-Ph 20°C", UnitType.INDUCTANCE, 0.0);
         }
 
         protected override void InitHoldingBrakeDataSheetParaCol(DMMotorType initmotortype)
@@ -231,13 +231,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // when a stepper database is present; otherwise both start at 0.0.
             if (initmotortype != null && initmotortype.RotaryStepperMotorDatabase != null)
             {
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeReleaseDelay.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.DS_BrakeReleaseDelay, initmotortype.DatabaseParameters));
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeApplyDelay.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.DS_BrakeApplyDelay, initmotortype.DatabaseParameters));
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOff.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.TBrakeOff, initmotortype.DatabaseParameters));
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOn.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.TBrakeOn, initmotortype.DatabaseParameters));
             }
             else
             {
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeReleaseDelay.ToString(), "Release delay time", UnitType.TIME, 0.0);
-                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.DS_BrakeApplyDelay.ToString(), "Application delay time", UnitType.TIME, 0.0);
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOff.ToString(), "Release delay time", UnitType.TIME, 0.0);
+                this.holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOn.ToString(), "Application delay time", UnitType.TIME, 0.0);
             }
         }
 
@@ -268,9 +268,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // Assumes the order code, stepper motor type and vendor entries exist in
                     // paramList; a missing one throws NullReferenceException, which the catch
                     // below turns into a message box and a false return.
-                    var dataOrder = paramList.FirstOrDefault(d => d.Name == DataNameType.DS_0x8012_00).Data.Value;
-                    var nominalType = paramList.FirstOrDefault(d => d.Name == DataNameType.StepperMotorType).Data.Value;
-                    var vendor = paramList.FirstOrDefault(d => d.Name == DataNameType.DS_VendorName).Data.Value;
+                    var dataOrder = paramList.FirstOrDefault(d => d.Name == DataNameType.OrderCode).Data.Value;
+                    var nominalType = paramList.FirstOrDefault(d => d.Name == DataNameType.ProductType).Data.Value;
+                    var vendor = paramList.FirstOrDefault(d => d.Name == DataNameType.Vendor).Data.Value;
                     string brakeType = null;
                     var brakeGroup = this.GroupedManualInputs.FirstOrDefault(g => g.Group == ManualDataSheetItemGroup.Brake) as MotorBrakeInputViewModel;
                     // Brake parameters are only appended when the brake group is present and
@@ -322,36 +322,36 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (this.stepperMotorBasicDataSheetParaCol != null)
             {
-                var paramList = this.stepperMotorBasicDataSheetParaCol.GetDSParameterTypeList(shouldVerifyAllItem: true);
+                var paramList = this.stepperMotorBasicDataSheetParaCol.GetDSParameterTypeList(shouldVarifyItem: true);
                 if (paramList == null)
                     return null;
 
                 // If no stepper motor type entry is present, one is cloned from the order code
                 // entry under the StepperMotorType name, so the lookup of StepperMotorType in
                 // TryGetInputDMMotorType finds a value whenever an order code was entered.
-                var nomMotorType = paramList.FirstOrDefault(p => p.Name == DataNameType.StepperMotorType);
+                var nomMotorType = paramList.FirstOrDefault(p => p.Name == DataNameType.ProductType);
                 if (nomMotorType == null)
                 {
-                    var dataOrder = paramList.FirstOrDefault(p => p.Name == DataNameType.DS_0x8012_00);
+                    var dataOrder = paramList.FirstOrDefault(p => p.Name == DataNameType.OrderCode);
                     if (dataOrder != null)
                     {
                         DSParameterType param = new DSParameterType(dataOrder);
                         param.Comment = new NameType() { Value = "Electric motor type", LcId = "1033" };
-                        param.Name = DataNameType.StepperMotorType;
+                        param.Name = DataNameType.ProductType;
                         paramList.Add(param);
                     }
                 }
-                // A DS_BrakeType entry is always added when absent, set to BrakeTypeType.None as
+                // A DS_BrakeType entry is always added when absent, set to BrakeTypeType.NoBrake as
                 // an INT16, so the built motor carries an explicit brake type.
-                var brakeType = paramList.FirstOrDefault(p => p.Name == DataNameType.DS_BrakeType);
+                var brakeType = paramList.FirstOrDefault(p => p.Name == DataNameType.BrakeType);
                 if (brakeType == null)
                 {
                     DSParameterType param = new DSParameterType();
-                    param.Name = DataNameType.DS_BrakeType;
+                    param.Name = DataNameType.BrakeType;
                     param.Data = new ParameterTypeData()
                     {
-                        type = DataTypeType.DT_INT16,
-                        Value = ((int)BrakeTypeType.None).ToString(),
+                        type = DataTypeType.int16,
+                        Value = ((int)BrakeTypeType.NoBrake).ToString(),
                     };
                     paramList.Add(param);
                 }

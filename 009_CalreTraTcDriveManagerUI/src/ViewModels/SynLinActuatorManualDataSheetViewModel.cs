@@ -22,7 +22,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // basic collection after them.
             base.InitBasicDataSheetParaCol(initmotorType, raisedFromTakeOver);
 
-            LinearFeedConstantUnit linearFeedConstantUnitModel = new LinearFeedConstantUnit(LinearFeedConstantUnit.LinearFeedConstantUnitEnum.Default);
+            LinearFeedConstantUnit linearFeedConstantUnitModel = new LinearFeedConstantUnit(LinearFeedConstantUnit.LinearFeedConstantUnitEnum.millimeterPerRev);
 
             // When a database entry is present, each value is filled separately. A missing field
             // becomes 0.0 instead of failing, so a partly filled entry still produces every row.
@@ -39,13 +39,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     initmotorType.SynchronAcMotorDatabase.ThreadLead != null ? linearFeedConstantUnitModel.ConvertToSI(GetInitDouble(TcDriveBase.DataNameType.ThreadLead, initmotorType.DatabaseParameters)) : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                    TcDriveBase.DataNameType.OutputMaxForce.ToString(),
+                    TcDriveBase.DataNameType.Fpeak.ToString(),
                     "Output max force",
                     Privalix.TcDriveCommon.Systems.UnitType.FORCE,
                     initmotorType.SynchronAcMotorDatabase.OutputMaxForce != null ? initmotorType.SynchronAcMotorDatabase.OutputMaxForce.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                    TcDriveBase.DataNameType.OutputMaxSpeed.ToString(),
+                    TcDriveBase.DataNameType.Vmax.ToString(),
                     "Output max speed",
                     Privalix.TcDriveCommon.Systems.UnitType.VELOCITY,
                     initmotorType.SynchronAcMotorDatabase.OutputMaxSpeed != null ? initmotorType.SynchronAcMotorDatabase.OutputMaxSpeed.ValueInSI : 0.0);
@@ -75,12 +75,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 Privalix.TcDriveCommon.Systems.UnitType.LINEAR_FEED_CONSTANT,
                 0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                    TcDriveBase.DataNameType.OutputMaxForce.ToString(),
+                    TcDriveBase.DataNameType.Fpeak.ToString(),
                     "Output max force",
                     Privalix.TcDriveCommon.Systems.UnitType.FORCE,
                     0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                    TcDriveBase.DataNameType.OutputMaxSpeed.ToString(),
+                    TcDriveBase.DataNameType.Vmax.ToString(),
                     "Output max speed",
                     Privalix.TcDriveCommon.Systems.UnitType.VELOCITY,
                     0.0);

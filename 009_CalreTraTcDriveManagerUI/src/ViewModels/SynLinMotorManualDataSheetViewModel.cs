@@ -1,3 +1,4 @@
+using Privalix.TcDriveCommon.Systems;
 using Privalix.TcDriveCommon.Unit;
 using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
@@ -26,7 +27,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (synBasicDataSheetParaCol == null)
                 synBasicDataSheetParaCol = new ManualDataSheetParameterCollection { Name = BasicInputGroupName, Fixed = true };
 
-            TimeUnit timeUnitModel = new TimeUnit(TimeUnit.TimeUnitEnum.Default);
+            TimeUnit timeUnitModel = new TimeUnit(TimeUnit.TimeUnitEnum.sec);
 
             // init_empty covers a missing motor and a motor without synchronous database data. The
             // repeated null check in the next condition is already implied by !init_empty.
@@ -61,90 +62,90 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                         MotorDataNameTypeExtra.F0.ToString(),
                         "Standstill force",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                        UnitType.FORCE,
                         f0);
 
                 double standstillCurrent = initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent != null ? initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent.ValueInSI : 0.0;
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.ContinousStallCurrent.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.I0rms.ToString(),
                         "Standstill current",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        UnitType.CURRENT,
                         standstillCurrent);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.RmsCurrent.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Inrms.ToString(),
                         "Rated current",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        UnitType.CURRENT,
                         initmotorType.SynchronAcMotorDatabase.RmsCurrent != null ? initmotorType.SynchronAcMotorDatabase.RmsCurrent.ValueInSI : 0.0);
 
                 // Peak force is stored under the OutputMaxForce key and read from PeakTorqueForce.
                 // For linear motors this key therefore holds the peak force.
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.OutputMaxForce.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Fpeak.ToString(),
                         "Peak force",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                        UnitType.FORCE,
                        initmotorType.SynchronAcMotorDatabase.PeakTorqueForce != null ? initmotorType.SynchronAcMotorDatabase.PeakTorqueForce.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.PeakCurrent.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Iprms.ToString(),
                         "Peak current",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        UnitType.CURRENT,
                         initmotorType.SynchronAcMotorDatabase.PeakCurrent != null ? initmotorType.SynchronAcMotorDatabase.PeakCurrent.ValueInSI : 0.0);
 
                 // Max. mechanical speed is stored under the OutputMaxSpeed key, which is the same
                 // key the actuator uses for output max speed.
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.OutputMaxSpeed.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Vmax.ToString(),
                         "Max. mechanical speed",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedUnit,
+                        UnitType.VELOCITY,
                         initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed != null ? initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.NomRmsUmain.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Unrms.ToString(),
                         "Max. rated mains voltage",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                        UnitType.VOLTAGE,
                         initmotorType.SynchronAcMotorDatabase.NomRmsUmain != null ? initmotorType.SynchronAcMotorDatabase.NomRmsUmain.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.MaxDcLinkVoltage.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Umaxrms.ToString(),
                         "Max. DC-Link voltage",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                        UnitType.VOLTAGE,
                        initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage != null ? initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.VoltageConstant.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.kEMF.ToString(),
                         "Voltage constant",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedVoltageConstantUnit,
+                        UnitType.VOLTAGE_DIVIDED_BY_VELOCITY,
                         initmotorType.SynchronAcMotorDatabase.VoltageConstant != null ? initmotorType.SynchronAcMotorDatabase.VoltageConstant.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.PolePairLength.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.PolePairDist.ToString(),
                         "Pole pair distance",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLengthUnit,
+                        UnitType.POSITION,
                         initmotorType.SynchronAcMotorDatabase.PolePairLength != null ? initmotorType.SynchronAcMotorDatabase.PolePairLength.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.WindingResistancePh2Ph.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.R.ToString(),
                         "Winding resistance R Ph-Ph 20°C",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualResistanceUnit,
+                        UnitType.RESISTANCE,
                         initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph != null ? initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                       CalreTra.TcDriveBase.DataNameType.WindingInductancePh2Ph.ToString(),
+                       CalreTra.TcDriveBase.DataNameType.Lq.ToString(),
                        "Winding inductance L Ph-Ph 20°C",
-                       CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualInductanceUnit,
+                       UnitType.INDUCTANCE,
                        initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph != null ? initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                         CalreTra.TcDriveBase.DataNameType.CoilMass.ToString(),
                         "Motor coil mass",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualMassUnit,
+                        UnitType.MASS,
                         initmotorType.SynchronAcMotorDatabase.CoilMass != null ? initmotorType.SynchronAcMotorDatabase.CoilMass.ValueInSI : 0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.WarningTemerature.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.TMotorWarn.ToString(),
                         "Motor warning temperature",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
+                        UnitType.TEMPERATURE,
                         initmotorType.SynchronAcMotorDatabase.WarningTemerature != null ? initmotorType.SynchronAcMotorDatabase.WarningTemerature.ValueInSI : 0.0,
                         1);
 
@@ -152,25 +153,25 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // time constant come from DatabaseParameters through GetInitDouble, not from typed
                 // properties. So they are not null-guarded here.
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.MaxTemperature.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.TMotorLimit.ToString(),
                         "Motor shut down temperature",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
-                        GetInitDouble(DataNameType.MaxTemperature, initmotorType.DatabaseParameters),
+                        UnitType.TEMPERATURE,
+                        GetInitDouble(DataNameType.TMotorLimit, initmotorType.DatabaseParameters),
                         1);
 
                 // Only the thermal time constant is converted from the default time unit to SI.
                 // The i²t time constant below is passed as read, so the two may be in different
                 // units.
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.TimeConstantWThCoil.ToString(),
+                        DataNameType.Mtc.ToString(),
                         "Motor thermal time constant",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
-                        timeUnitModel.ConvertToSI(GetInitDouble(DataNameType.TimeConstantWThCoil, initmotorType.DatabaseParameters)));
+                        UnitType.TIME,
+                        timeUnitModel.ConvertToSI(GetInitDouble(DataNameType.Mtc, initmotorType.DatabaseParameters)));
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.TimeConstantI2t.ToString(),
+                        DataNameType.Ti2t.ToString(),
                         "Time constant i²t",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
-                        GetInitDouble(DataNameType.TimeConstantI2t, initmotorType.DatabaseParameters),
+                        UnitType.TIME,
+                        GetInitDouble(DataNameType.Ti2t, initmotorType.DatabaseParameters),
                         1);
             }
 
@@ -190,90 +191,90 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                         MotorDataNameTypeExtra.F0.ToString(),
                         "Standstill force",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                        UnitType.FORCE,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.ContinousStallCurrent.ToString(),
+                        DataNameType.I0rms.ToString(),
                         "Standstill current",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        UnitType.CURRENT,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.RmsCurrent.ToString(),
+                        DataNameType.Inrms.ToString(),
                         "Rated current",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        UnitType.CURRENT,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.OutputMaxForce.ToString(),
+                        DataNameType.Fpeak.ToString(),
                         "Peak force",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLinearForceStandStillUnit,
+                        UnitType.FORCE,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.PeakCurrent.ToString(),
+                        DataNameType.Iprms.ToString(),
                         "Peak current",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                        UnitType.CURRENT,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.OutputMaxSpeed.ToString(),
+                        DataNameType.Vmax.ToString(),
                         "Max. mechanical speed",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedUnit,
+                        UnitType.VELOCITY,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.NomRmsUmain.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Unrms.ToString(),
                         "Max. rated mains voltage",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                        UnitType.VOLTAGE,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        CalreTra.TcDriveBase.DataNameType.MaxDcLinkVoltage.ToString(),
+                        CalreTra.TcDriveBase.DataNameType.Umaxrms.ToString(),
                         "Max. DC-Link voltage",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualVoltageUnit,
+                        UnitType.VOLTAGE,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.VoltageConstant.ToString(),
+                        DataNameType.kEMF.ToString(),
                         "Voltage constant",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualSpeedVoltageConstantUnit,
+                        UnitType.VOLTAGE_DIVIDED_BY_VELOCITY,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.PolePairLength.ToString(),
+                        DataNameType.PolePairDist.ToString(),
                         "Pole pair distance",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualLengthUnit,
+                        UnitType.POSITION,
                         0.0);
 
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.WindingResistancePh2Ph.ToString(),
+                        DataNameType.R.ToString(),
                         "Winding resistance R Ph-Ph 20°C",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualResistanceUnit,
+                        UnitType.RESISTANCE,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                       DataNameType.WindingInductancePh2Ph.ToString(),
+                       DataNameType.Lq.ToString(),
                        "Winding inductance L Ph-Ph 20°C",
-                       CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualInductanceUnit,
+                       UnitType.INDUCTANCE,
                        0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
                         DataNameType.CoilMass.ToString(),
                         "Motor coil mass",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualMassUnit,
+                        UnitType.MASS,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.WarningTemerature.ToString(),
+                        DataNameType.TMotorWarn.ToString(),
                         "Motor warning temperature",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
+                        UnitType.TEMPERATURE,
                         0.0,
                         1);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.MaxTemperature.ToString(),
+                        DataNameType.TMotorLimit.ToString(),
                         "Motor shut down temperature",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTemperatureUnit,
+                        UnitType.TEMPERATURE,
                         0.0,
                         1);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.TimeConstantWThCoil.ToString(),
+                        DataNameType.Mtc.ToString(),
                         "Motor thermal time constant",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        UnitType.TIME,
                         0.0);
                 synBasicDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.TimeConstantI2t.ToString(),
+                        DataNameType.Ti2t.ToString(),
                         "Time constant i²t",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        UnitType.TIME,
                         0.0,
                         1);
             }
@@ -298,22 +299,22 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Delay times are taken from DatabaseParameters without unit conversion. The keys
                 // end in Ms, so the value is passed on as stored.
                 holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.ReleaseDelayTimeMs.ToString(),
+                        DataNameType.TBrakeOff.ToString(),
                         "Release delay time",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
-                        GetInitDouble(DataNameType.ReleaseDelayTimeMs, initmotortype.DatabaseParameters),
+                        UnitType.TIME,
+                        GetInitDouble(DataNameType.TBrakeOff, initmotortype.DatabaseParameters),
                         0);
                 holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.ApplicationDelayTimeMs.ToString(),
+                        DataNameType.TBrakeOn.ToString(),
                         "Application delay time",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
-                        GetInitDouble(DataNameType.ApplicationDelayTimeMs, initmotortype.DatabaseParameters),
+                        UnitType.TIME,
+                        GetInitDouble(DataNameType.TBrakeOn, initmotortype.DatabaseParameters),
                         0);
                 holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.MinHoldingBrakeCurrent.ToString(),
+                        DataNameType.IBrakeMin.ToString(),
                         "Min. motor brake current for brake monitoring",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
-                        GetInitDouble(DataNameType.MinHoldingBrakeCurrent, initmotortype.DatabaseParameters),
+                        UnitType.CURRENT,
+                        GetInitDouble(DataNameType.IBrakeMin, initmotortype.DatabaseParameters),
                         1);
 
                 // The early return keeps the zero defaults below from overwriting the prefilled
@@ -324,21 +325,21 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // The zero defaults use the same keys, units and trailing arguments as the prefilled
             // rows, so the collection has identical rows in both paths.
             holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
-                        DataNameType.ReleaseDelayTimeMs.ToString(),
+                        DataNameType.TBrakeOff.ToString(),
                         "Release delay time",
-                        CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                        UnitType.TIME,
                         0.0,
                         0);
             holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
-                    DataNameType.ApplicationDelayTimeMs.ToString(),
+                    DataNameType.TBrakeOn.ToString(),
                     "Application delay time",
-                    CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualTimeConstantUnit,
+                    UnitType.TIME,
                     0.0,
                     0);
             holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(
-                    DataNameType.MinHoldingBrakeCurrent.ToString(),
+                    DataNameType.IBrakeMin.ToString(),
                     "Min. motor brake current for brake monitoring",
-                    CalreTra.TcDriveManagerLib.ViewModels.UnitProperties.VisualRmsCurrentUnit,
+                    UnitType.CURRENT,
                     0.0,
                     1);
 

@@ -42,33 +42,33 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     return null;
                 }
 
-                if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.MotorType) == null) //无"MotorType"参数
+                if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.ElecType) == null) //无"MotorType"参数
                 {
-                    DSParameterType dsFeedbackTypeInTable = dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.FeedbackType);
+                    DSParameterType dsFeedbackTypeInTable = dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.FbType);
                     if (dsFeedbackTypeInTable != null)
                     {
                         DSParameterType dsMotorType = new DSParameterType(dsFeedbackTypeInTable);
                         dsMotorType.Comment = new NameType() { Value = "Electric motor type", LcId = "1033" };
-                        dsMotorType.Name = DataNameType.MotorType;
+                        dsMotorType.Name = DataNameType.ElecType;
                         dsParameterTypeList.Add(dsMotorType);
                     }
                 }
 
-                if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.ConstructionType) == null) //无"ConstructionType"参数
+                if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.ConstrType) == null) //无"ConstructionType"参数
                 {
                     DSParameterType dsConstrType = new DSParameterType();
-                    dsConstrType.Name = DataNameType.ConstructionType;
-                    dsConstrType.Data = new ParameterTypeData() { type = DataTypeType.REAL64, Value = ((int)constrType).ToString() };
+                    dsConstrType.Name = DataNameType.ConstrType;
+                    dsConstrType.Data = new ParameterTypeData() { type = DataTypeType.real64, Value = ((int)constrType).ToString() };
                     dsParameterTypeList.Add(dsConstrType);
                 }
 
-                if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.FeedbackRevolutionWithoutMultiturn) == null) //无"FeedbackRevolutionWithoutMultiturn"参数
+                if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.Resolution) == null) //无"FeedbackRevolutionWithoutMultiturn"参数
                 {
-                    DSParameterType dsPoleDistanceInTable = dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.PoleDistance);
+                    DSParameterType dsPoleDistanceInTable = dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.PolePairDist);
                     if (dsPoleDistanceInTable != null)
                     {
                         DSParameterType dsPitch = BaseTypeSerializer.Clone(dsPoleDistanceInTable);
-                        dsPitch.Name = DataNameType.FeedbackRevolutionWithoutMultiturn;
+                        dsPitch.Name = DataNameType.Resolution;
                         dsParameterTypeList.Add(dsPitch);
                     }
                 }
@@ -82,15 +82,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         if (paraNameType == MotorDataNameTypeExtra.M0)
                         {
                             double m0 = synBasicDataSheetParaCol.GetParameter(paraNameType.ToString());
-                            double idle = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
+                            double idle = synBasicDataSheetParaCol.GetParameter(DataNameType.I0rms.ToString());
                             if (idle > Double.Epsilon && m0 > Double.Epsilon)
                             {
                                 double motorConst = m0 / idle;
                                 DSParameterType dsESPType = new DSParameterType();
                                 dsParameterTypeList.Add(dsESPType);
-                                dsESPType.Name = DataNameType.ElectricTorqueConstant;
+                                dsESPType.Name = DataNameType.kT;
                                 dsESPType.Comment = new NameType("Motor torque constant");
-                                dsESPType.Data = new ParameterTypeData() { type = DataTypeType.REAL64 };
+                                dsESPType.Data = new ParameterTypeData() { type = DataTypeType.real64 };
                                 UnitFraction unitFraction = SynchronAcMotorModel.GetDefaultParameterUnit(dsESPType.Name);
                                 Unit defaultUnit = UnitUtil.GetUnitFromNumDenom(unitFraction.Numerator, unitFraction.Denominator);
 
@@ -102,15 +102,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         else if (paraNameType == MotorDataNameTypeExtra.F0)
                         {
                             double f0 = synBasicDataSheetParaCol.GetParameter(paraNameType.ToString());
-                            double idle = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
+                            double idle = synBasicDataSheetParaCol.GetParameter(DataNameType.I0rms.ToString());
                             if (idle > Double.Epsilon && f0 > Double.Epsilon)
                             {
                                 double motorConst = f0 / idle;
                                 DSParameterType dsMFTType = new DSParameterType();
                                 dsParameterTypeList.Add(dsMFTType);
-                                dsMFTType.Name = DataNameType.ElectricForceConstant;
+                                dsMFTType.Name = DataNameType.kF;
                                 dsMFTType.Comment = new NameType("Motor force constant");
-                                dsMFTType.Data = new ParameterTypeData() { type = DataTypeType.REAL64 };
+                                dsMFTType.Data = new ParameterTypeData() { type = DataTypeType.real64 };
                                 UnitFraction unitFraction = SynchronAcMotorModel.GetDefaultParameterUnit(dsMFTType.Name);
                                 Unit defaultUnit = UnitUtil.GetUnitFromNumDenom(unitFraction.Numerator, unitFraction.Denominator);
 
@@ -133,7 +133,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         protected override void InitMiFieDataSheetParaCol(DMMotorType initmotortype)
         {
             //Torque vs Current (MiFi_I, MiFi_MorF)
-            if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))
+            if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator))
             {
                 mifiDataSheetParaCol = new ManualDataSheetParameterCollection() { Name = "Torque vs current charactistic", Fixed = true };
                 mifiDataSheetParaCol.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.MiFi_I.ToString(), "Current", 10, UnitType.CURRENT, 0.0, 0);
@@ -148,7 +148,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
             {
-                DataNameType mifiName = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
+                DataNameType mifiName = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator)) ? DataNameType.Mi : DataNameType.Fi;
                 DSParameterType curPara = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == mifiName);
 
                 if (curPara == null && synBasicDataSheetParaCol != null)
@@ -158,13 +158,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     UnitFractionPair defaultUnit = SynchronAcMotorModel.GetDefaultParameterTableUnits(curPara.Name);
 
                     int sampleCount = 10;
-                    if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))//电流-转矩
+                    if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator))//电流-转矩
                     {
-                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
+                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.I0rms.ToString());
                         double m0 = synBasicDataSheetParaCol.GetParameter(MotorDataNameTypeExtra.M0.ToString());
 
-                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakCurrent.ToString());
-                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakTorqueWithoutSlope.ToString());
+                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Iprms.ToString());
+                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Mpeak.ToString());
                         double increaseX = (sPeak - sti) / (sampleCount - 1);
                         double increaseY = (mPeak - m0) / (sampleCount - 1);
 
@@ -172,7 +172,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             ParameterTypeDataTable tb = new ParameterTypeDataTable();
                             dsTables.Add(tb);
-                            tb.type = DataTypeType.REAL64ARRAY;
+                            tb.type = DataTypeType.real64;
                             UnitFraction curUnitFrac = (i == 0) ? defaultUnit.X_Unit : defaultUnit.Y_Unit;
                             Unit tbUnit = UnitUtil.GetUnitFromNumDenom(curUnitFrac.Numerator, curUnitFrac.Denominator);
                             tb.unitSiNumerator = curUnitFrac.Numerator;
@@ -196,11 +196,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                     else//Force
                     {
-                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
+                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.I0rms.ToString());
                         double f0 = synBasicDataSheetParaCol.GetParameter(MotorDataNameTypeExtra.F0.ToString());
 
-                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakCurrent.ToString());
-                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakForceWithoutSlope.ToString());
+                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Iprms.ToString());
+                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Fpeak.ToString());
                         double increaseX = (sPeak - sti) / (sampleCount - 1);
                         double increaseY = (mPeak - f0) / (sampleCount - 1);
 
@@ -208,7 +208,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             ParameterTypeDataTable tb = new ParameterTypeDataTable();
                             dsTables.Add(tb);
-                            tb.type = DataTypeType.REAL64ARRAY;
+                            tb.type = DataTypeType.real64;
                             UnitFraction curUnitFrac = (i == 0) ? defaultUnit.X_Unit : defaultUnit.Y_Unit;
                             Unit tbUnit = UnitUtil.GetUnitFromNumDenom(curUnitFrac.Numerator, curUnitFrac.Denominator);
                             tb.unitSiNumerator = curUnitFrac.Numerator;
@@ -250,7 +250,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 int sampleCount = 10;
                 DSParameterType dsMiFiPara = new DSParameterType();
-                dsMiFiPara.Name = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
+                dsMiFiPara.Name = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator)) ? DataNameType.Mi : DataNameType.Fi;
                 dsList.Add(dsMiFiPara);
 
                 List<ParameterTypeDataTable> dsTables = new List<ParameterTypeDataTable>();
@@ -259,13 +259,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 //如果允许自动生成
                 if ((miFiInput.AutomaticGenerateMiFiCurve) && (!raisedFromTakeOver))
                 {
-                    if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))//电流-转矩
+                    if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator))//电流-转矩
                     {
-                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
+                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.I0rms.ToString());
                         double m0 = synBasicDataSheetParaCol.GetParameter(MotorDataNameTypeExtra.M0.ToString());
 
-                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakCurrent.ToString());
-                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakTorqueWithoutSlope.ToString());
+                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Iprms.ToString());
+                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Mpeak.ToString());
                         double increaseX = (sPeak - sti) / (sampleCount - 1);
                         double increaseY = (mPeak - m0) / (sampleCount - 1);
 
@@ -273,7 +273,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             ParameterTypeDataTable tb = new ParameterTypeDataTable();
                             dsTables.Add(tb);
-                            tb.type = DataTypeType.REAL64ARRAY;
+                            tb.type = DataTypeType.real64;
                             UnitFraction curUnitFrac = (i == 0) ? defaultUnit.X_Unit : defaultUnit.Y_Unit;
                             Unit tbUnit = UnitUtil.GetUnitFromNumDenom(curUnitFrac.Numerator, curUnitFrac.Denominator);
                             tb.unitSiNumerator = curUnitFrac.Numerator;
@@ -297,11 +297,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                     else//Force
                     {
-                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.IdleCurrent.ToString());
+                        double sti = synBasicDataSheetParaCol.GetParameter(DataNameType.I0rms.ToString());
                         double f0 = synBasicDataSheetParaCol.GetParameter(MotorDataNameTypeExtra.F0.ToString());
 
-                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakCurrent.ToString());
-                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.PeakForceWithoutSlope.ToString());
+                        double sPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Iprms.ToString());
+                        double mPeak = synBasicDataSheetParaCol.GetParameter(DataNameType.Fpeak.ToString());
                         double increaseX = (sPeak - sti) / (sampleCount - 1);
                         double increaseY = (mPeak - f0) / (sampleCount - 1);
 
@@ -309,7 +309,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             ParameterTypeDataTable tb = new ParameterTypeDataTable();
                             dsTables.Add(tb);
-                            tb.type = DataTypeType.REAL64ARRAY;
+                            tb.type = DataTypeType.real64;
                             UnitFraction curUnitFrac = (i == 0) ? defaultUnit.X_Unit : defaultUnit.Y_Unit;
                             Unit tbUnit = UnitUtil.GetUnitFromNumDenom(curUnitFrac.Numerator, curUnitFrac.Denominator);
                             tb.unitSiNumerator = curUnitFrac.Numerator;
@@ -340,7 +340,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         ParameterTypeDataTable tb = new ParameterTypeDataTable();
                         dsTables.Add(tb);
 
-                        tb.type = DataTypeType.REAL64ARRAY;
+                        tb.type = DataTypeType.real64;
                         UnitFraction curUnitFrac = (i == 0) ? defaultUnit.X_Unit : defaultUnit.Y_Unit;
                         Unit tbUnit = UnitUtil.GetUnitFromNumDenom(curUnitFrac.Numerator, curUnitFrac.Denominator);
                         tb.unitSiNumerator = curUnitFrac.Numerator;
@@ -371,7 +371,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
             {
-                DSParameterType curPara = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.InductanceCurrentPoints);
+                DSParameterType curPara = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.Lqi);
                 if (curPara != null && !DMUtil.IsDataEmpty(curPara) && curPara.DataTable.Count() == 2)
                 {
                     int sampleCount = curPara.DataTable[0].item.Length;
@@ -397,7 +397,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 dsList = new List<DSParameterType>();
 
                 int sampleCount = 10;
-                DSParameterType dsLqiPara = new DSParameterType() { Name = DataNameType.InductanceCurrentPoints };
+                DSParameterType dsLqiPara = new DSParameterType() { Name = DataNameType.Lqi };
                 dsList.Add(dsLqiPara);
 
                 List<ParameterTypeDataTable> dsTables = new List<ParameterTypeDataTable>();
@@ -407,7 +407,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     ParameterTypeDataTable tb = new ParameterTypeDataTable();
                     dsTables.Add(tb);
-                    tb.type = DataTypeType.REAL64ARRAY;
+                    tb.type = DataTypeType.real64;
                     UnitFraction curUnitFrac = (i == 0) ? defaultUnit.X_Unit : defaultUnit.Y_Unit;
                     Unit tbUnit = UnitUtil.GetUnitFromNumDenom(curUnitFrac.Numerator, curUnitFrac.Denominator);
                     tb.unitSiNumerator = curUnitFrac.Numerator;
@@ -462,7 +462,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             bool mifiCurveAvailable = true;
             if (initmotorType != null && raisedFromTakeOver)//load电机时候，电机没有该section则不需要输入也不需要显示该section
             {
-                DataNameType mifiName = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE)) ? DataNameType.TorqueCurrentPoints : DataNameType.ForceCurrentPoints;
+                DataNameType mifiName = ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator)) ? DataNameType.Mi : DataNameType.Fi;
                 DSParameterType curPara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == mifiName);
                 mifiCurveAvailable = (curPara != null && !DMUtil.IsDataEmpty(curPara));
             }
@@ -476,7 +476,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     mifiInput = new MiFiInputViewModel(mifiDataSheetParaCol, MDEditorViewModel.DriveUnitGroup.Normal);
                     GroupedManualInputs.Add(mifiInput);
                 }
-                (mifiInput as MiFiInputViewModel).InitReset(mifiDataSheetParaCol, (constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE));
+                (mifiInput as MiFiInputViewModel).InitReset(mifiDataSheetParaCol, (constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator));
                 if (initmotorType != null)
                 {
                     (mifiInput as MiFiInputViewModel).AutomaticGenerateMiFiCurve = !initmotorType.IsManualMFiInput;
@@ -488,7 +488,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             bool lqiCurveAvailable = false;
             if (initmotorType != null && raisedFromTakeOver)//load电机时候，电机没有该section则不需要输入也不需要显示该section
             {
-                DSParameterType curPara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.InductanceCurrentPoints);
+                DSParameterType curPara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.Lqi);
                 lqiCurveAvailable = (curPara != null);
             }
             if (lqiCurveAvailable && ((lqiDataSheetParaCol == null) || raisedFromMotorChanged))
@@ -509,7 +509,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             bool nomPointAvailable = true;
             if (initmotorType != null && raisedFromTakeOver)
             {
-                if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE))
+                if ((constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator))
                 {
                     var curPara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.RmsPointsCurrent);
                     var torquePara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.RmsPointsTorque);
@@ -526,7 +526,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     if (synNominalPointsDataSheetParaCol != null)
                     {
-                        nomPointInput = new RmsPointsInputViewModel(synNominalPointsDataSheetParaCol, (constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.LINEAR_TORQUE), MDEditorViewModel.DriveUnitGroup.Normal);
+                        nomPointInput = new RmsPointsInputViewModel(synNominalPointsDataSheetParaCol, (constrType == ConstrTypeType.SyncRot) || (constrType == ConstrTypeType.SyncLinActuator), MDEditorViewModel.DriveUnitGroup.Normal);
                         GroupedManualInputs.Add(nomPointInput);
                     }
                 }
@@ -540,18 +540,18 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             bool tempSensorAvailable = true;
             if (initmotorType != null && raisedFromTakeOver)
             {
-                var tempSensorSwitch = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.MotorTemperatureSensorSwitchPoint);
+                var tempSensorSwitch = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.TMotorLimit);
                 tempSensorAvailable = (tempSensorSwitch != null && !DMUtil.IsDataEmpty(tempSensorSwitch));
             }
 
             TempSensorTypeEnum tempSensorType = TempSensorTypeEnum.Item0noswitchorsensor;
-            TempSensorConEnum tempSensorConnection = TempSensorConEnum.None;
+            TempSensorConEnum tempSensorConnection = TempSensorConEnum.Item0Noconnect;
 
             if (initmotorType != null)
             {
                 if (initmotorType?.DatabaseParameters != null)
                 {
-                    DSParameterType paraSensorType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MotorTemperatureSensorType);
+                    DSParameterType paraSensorType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorType);
                     if (paraSensorType != null && paraSensorType.Data != null)
                     {
 
@@ -562,7 +562,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
 
                     }
-                    DSParameterType paraConnectionType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MotorTemperatureSensorConnection);
+                    DSParameterType paraConnectionType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorCon);
                     if (paraConnectionType != null && paraConnectionType.Data != null)
                     {
                         double? connectionTypeValue = DMUtil.GetDoubleValue(paraConnectionType.Data);
@@ -572,7 +572,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
 
                     }
-                    DSParameterType paraSwitchPoint = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MotorTemperatureSensorSwitchPoint);
+                    DSParameterType paraSwitchPoint = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TMotorLimit);
                 }
             }
 
@@ -602,12 +602,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 (tempSensorInput as TemperatureSensorInputViewModel).SelectedTempSensorConEnum = tempSensorConnection;
             }
 
-            BrakeTypeType? brakeType = BrakeTypeType.NONE;
+            BrakeTypeType? brakeType = BrakeTypeType.NoBrake;
             if (initmotorType != null)
             {
                 if (initmotorType?.DatabaseParameters != null)
                 {
-                    DSParameterType paraBrakeType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MotorBrakeType);
+                    DSParameterType paraBrakeType = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.BrakeType);
                     if (paraBrakeType != null && paraBrakeType.Data != null)
                     {
 
@@ -631,7 +631,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (motorBrakeInput != null)
             {
-                (motorBrakeInput as MotorBrakeInputViewModel).HasHoldingBrake = (brakeType == BrakeTypeType.HOLDING);
+                (motorBrakeInput as MotorBrakeInputViewModel).HasHoldingBrake = (brakeType == BrakeTypeType.HoldingBrake);
                 motorBrakeInput.RefreshView();
             }
         }
@@ -666,9 +666,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     list.AddRange(nominalPointsList);
                 }
 
-                string orderCode = list.FirstOrDefault(d => d.Name == DataNameType.FeedbackType).Data.Value;
-                string electricMotorType = list.FirstOrDefault(d => d.Name == DataNameType.MotorType).Data.Value;
-                string vendorName = list.FirstOrDefault(d => d.Name == DataNameType.MotorVendor).Data.Value;
+                string orderCode = list.FirstOrDefault(d => d.Name == DataNameType.FbType).Data.Value;
+                string electricMotorType = list.FirstOrDefault(d => d.Name == DataNameType.ElecType).Data.Value;
+                string vendorName = list.FirstOrDefault(d => d.Name == DataNameType.Vendor).Data.Value;
 
                 MotorBrakeInputViewModel motorBrakeInput = GroupedManualInputs.FirstOrDefault(g => g.Group == ManualDataSheetItemGroup.Brake) as MotorBrakeInputViewModel;
                 string motorbrakeType = null;

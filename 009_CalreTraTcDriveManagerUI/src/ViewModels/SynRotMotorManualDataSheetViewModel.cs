@@ -26,17 +26,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				};
 			}
 
-			AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM);
-			VoltageConstantUnit voltageConstantUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.V_min_div_rad);
+			AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
+			VoltageConstantUnit voltageConstantUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRpm);
 			TimeUnit timeUnit = new TimeUnit(TimeUnit.TimeUnitEnum.ms);
 
 			// A database motor whose construct type is rotative or undefined is taken over; any
 			// other or missing motor gets an empty sheet with zeros. The null-conditional checks
 			// mean a null motor type falls to the else branch, so the unguarded accesses inside
 			// are reached only with a non-null database entry.
-			if ((initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.SyncRot) || (initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.Type_Undefined))
+			if ((initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.SyncRot) || (initmotorType?.SynchronAcMotorDatabase?.ConstructType == ConstrTypeType.SyncRot))
 			{
-				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorType.ToString(), "Vendor", initmotorType.SynchronAcMotorDatabase.VendorName);
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.Vendor.ToString(), "Vendor", initmotorType.SynchronAcMotorDatabase.VendorName);
 				string sOrderCode = initmotorType.SynchronAcMotorDatabase.OrderCode;
 				// Falls back to the electric motor type name when the database has no order code;
 				// this may still be null if DatabaseType is missing.
@@ -44,53 +44,53 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				{
 					sOrderCode = initmotorType.DatabaseType?.ElectricMotorType;
 				}
-				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCodeType.ToString(), "Order code", sOrderCode);
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCode.ToString(), "Order code", sOrderCode);
 				// Each database value that is missing becomes 0.0, so the sheet always has every
 				// item even for incomplete database entries.
 				double dContiStallMoT = (initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.ContinousStallTorqueForce.ValueInSI : 0.0;
 				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.TORQUE, dContiStallMoT);
 				double dContiStallCur = (initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent != null) ? initmotorType.SynchronAcMotorDatabase.ContinousStallCurrent.ValueInSI : 0.0;
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.CURRENT, dContiStallCur);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.CURRENT, (initmotorType.SynchronAcMotorDatabase.RmsCurrent != null) ? initmotorType.SynchronAcMotorDatabase.RmsCurrent.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.TORQUE, (initmotorType.SynchronAcMotorDatabase.PeakTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.PeakTorqueForce.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.CURRENT, (initmotorType.SynchronAcMotorDatabase.PeakCurrent != null) ? initmotorType.SynchronAcMotorDatabase.PeakCurrent.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, (initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed != null) ? initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.VOLTAGE, (initmotorType.SynchronAcMotorDatabase.NomRmsUmain != null) ? initmotorType.SynchronAcMotorDatabase.NomRmsUmain.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.VOLTAGE, (initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage != null) ? initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, (initmotorType.SynchronAcMotorDatabase.VoltageConstant != null) ? initmotorType.SynchronAcMotorDatabase.VoltageConstant.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.I0rms.ToString(), "Standstill current", UnitType.CURRENT, dContiStallCur);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Inrms.ToString(), "Rated current", UnitType.CURRENT, (initmotorType.SynchronAcMotorDatabase.RmsCurrent != null) ? initmotorType.SynchronAcMotorDatabase.RmsCurrent.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mpeak.ToString(), "Peak torque", UnitType.TORQUE, (initmotorType.SynchronAcMotorDatabase.PeakTorqueForce != null) ? initmotorType.SynchronAcMotorDatabase.PeakTorqueForce.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Iprms.ToString(), "Peak current", UnitType.CURRENT, (initmotorType.SynchronAcMotorDatabase.PeakCurrent != null) ? initmotorType.SynchronAcMotorDatabase.PeakCurrent.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Nmax.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, (initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed != null) ? initmotorType.SynchronAcMotorDatabase.MaxMechanicalSpeed.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Unrms.ToString(), "Max. rated mains voltage", UnitType.VOLTAGE, (initmotorType.SynchronAcMotorDatabase.NomRmsUmain != null) ? initmotorType.SynchronAcMotorDatabase.NomRmsUmain.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Umaxrms.ToString(), "Max. DC-Link voltage", UnitType.VOLTAGE, (initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage != null) ? initmotorType.SynchronAcMotorDatabase.MaxDcLinkVoltage.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kEMF.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, (initmotorType.SynchronAcMotorDatabase.VoltageConstant != null) ? initmotorType.SynchronAcMotorDatabase.VoltageConstant.ValueInSI : 0.0);
 				// Pole pairs are stored as a double in the database and truncated to an int here.
-				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.SCALAR, (initmotorType.SynchronAcMotorDatabase.PolePairs != null) ? (int)initmotorType.SynchronAcMotorDatabase.PolePairs.ValueInSI : 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, (initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.INDUCTANCE, (initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, (initmotorType.SynchronAcMotorDatabase.Inertia != null) ? initmotorType.SynchronAcMotorDatabase.Inertia.ValueInSI : 0.0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.TEMPERATURE, (initmotorType.SynchronAcMotorDatabase.WarningTemerature != null) ? initmotorType.SynchronAcMotorDatabase.WarningTemerature.ValueInSI : 0.0, 1);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.TEMPERATURE, GetInitDouble(DataNameType.ShutdownTempMotorType, initmotorType.DatabaseParameters), 1);
+				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.SCALAR, (initmotorType.SynchronAcMotorDatabase.PolePairs != null) ? (int)initmotorType.SynchronAcMotorDatabase.PolePairs.ValueInSI : 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, (initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.INDUCTANCE, (initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph != null) ? initmotorType.SynchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.J.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, (initmotorType.SynchronAcMotorDatabase.Inertia != null) ? initmotorType.SynchronAcMotorDatabase.Inertia.ValueInSI : 0.0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TMotorWarn.ToString(), "Motor warning temperature", UnitType.TEMPERATURE, (initmotorType.SynchronAcMotorDatabase.WarningTemerature != null) ? initmotorType.SynchronAcMotorDatabase.WarningTemerature.ValueInSI : 0.0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TMotorLimit.ToString(), "Motor shut down temperature", UnitType.TEMPERATURE, GetInitDouble(DataNameType.TMotorLimit, initmotorType.DatabaseParameters), 1);
 				// The thermal time constant read from the parameters is converted from
 				// milliseconds into SI seconds before it is stored.
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.TIME, timeUnit.ConvertToSI(GetInitDouble(DataNameType.THTConstType, initmotorType.DatabaseParameters)));
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.TIME, GetInitDouble(DataNameType.THTConstUnitType, initmotorType.DatabaseParameters), 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mtc.ToString(), "Motor thermal time constant", UnitType.TIME, timeUnit.ConvertToSI(GetInitDouble(DataNameType.Mtc, initmotorType.DatabaseParameters)));
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Ti2t.ToString(), "Time constant i²t", UnitType.TIME, GetInitDouble(DataNameType.Ti2t, initmotorType.DatabaseParameters), 1);
 			}
 			else
 			{
-				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.VendorType.ToString(), "Vendor", null);
-				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCodeType.ToString(), "Order code", null);
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.Vendor.ToString(), "Vendor", null);
+				synBasicDataSheetParaCol.EnsureTextItemWrapper(DataNameType.OrderCode.ToString(), "Order code", null);
 				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.M0.ToString(), "Standstill torque", UnitType.TORQUE, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurContStallType.ToString(), "Standstill current", UnitType.CURRENT, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurNominalType.ToString(), "Rated current", UnitType.CURRENT, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxPeakTorqueType.ToString(), "Peak torque", UnitType.TORQUE, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.CurMaxType.ToString(), "Peak current", UnitType.CURRENT, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxMechSpeedType.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.NomRmsUmainType.ToString(), "Max. rated mains voltage", UnitType.VOLTAGE, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MaxDCLinkVoltageType.ToString(), "Max. DC-Link voltage", UnitType.VOLTAGE, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.VoltConstType.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0);
-				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.MotorPolePairsType.ToString(), "Pole pairs", UnitType.SCALAR, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndResistancePhType.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WndInductancePhType.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.INDUCTANCE, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.InertiaType.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.WarnTempMotorType.ToString(), "Motor warning temperature", UnitType.TEMPERATURE, 0, 1);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.ShutdownTempMotorType.ToString(), "Motor shut down temperature", UnitType.TEMPERATURE, 0, 1);
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstType.ToString(), "Motor thermal time constant", UnitType.TIME, 0); //sec
-				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.THTConstUnitType.ToString(), "Time constant i²t", UnitType.TIME, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.I0rms.ToString(), "Standstill current", UnitType.CURRENT, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Inrms.ToString(), "Rated current", UnitType.CURRENT, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mpeak.ToString(), "Peak torque", UnitType.TORQUE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Iprms.ToString(), "Peak current", UnitType.CURRENT, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Nmax.ToString(), "Max. mechanical speed", UnitType.ROT_VELOCITY, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Unrms.ToString(), "Max. rated mains voltage", UnitType.VOLTAGE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Umaxrms.ToString(), "Max. DC-Link voltage", UnitType.VOLTAGE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.kEMF.ToString(), "Voltage constant", UnitType.VOLTAGE_DIVIDED_BY_VELOCITY, 0);
+				synBasicDataSheetParaCol.EnsureIntItemWrapper(DataNameType.PolePairs.ToString(), "Pole pairs", UnitType.SCALAR, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.R.ToString(), "Winding resistance R Ph-Ph 20°C", UnitType.RESISTANCE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Lq.ToString(), "Winding inductance L Ph-Ph 20°C", UnitType.INDUCTANCE, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.J.ToString(), "Motor inertia with brake and encoder", UnitType.INERTIA, 0);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TMotorWarn.ToString(), "Motor warning temperature", UnitType.TEMPERATURE, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TMotorLimit.ToString(), "Motor shut down temperature", UnitType.TEMPERATURE, 0, 1);
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Mtc.ToString(), "Motor thermal time constant", UnitType.TIME, 0); //sec
+				synBasicDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.Ti2t.ToString(), "Time constant i²t", UnitType.TIME, 0, 1);
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				if (isMotorTypeNull)
 				{
 					ManualDataSheetParameterCollection manDataSheetAddparaCol = new ManualDataSheetParameterCollection() { Name = NominalPointsGroupName };
-					AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.RPM);
+					AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
 
 					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Un.ToString(), "Rated mains voltage", UnitType.VOLTAGE, 0);
 					manDataSheetAddparaCol.EnsureDoubleItemWrapper(MotorDataNameTypeExtra.Nn.ToString(), "Rated speed", UnitType.ROT_VELOCITY, 0);
@@ -176,14 +176,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 					if (DSParametertypeList == null)
 						DSParametertypeList = new List<DSParameterType>();
 
-					DataNameType namedEditTableX = DataNameType.EditorMNRatedMotorType;
+					DataNameType namedEditTableX = DataNameType.MnUnrms;
 					// Builds two tables from the same operating points: pass 0 fills the
 					// rated-torque table, pass 1 switches to the rated-speed table. Each point
 					// contributes one entry, so three points give two tables of three values each.
 					for (int n = 0; n < 2; n++)
 					{
 						if (n == 1)
-							namedEditTableX = DataNameType.EditorNNRatedMotorType;
+							namedEditTableX = DataNameType.NnUnrms;
 
 						UnitFractionPair xyUnits = SynchronAcMotorModel.GetDefaultParameterTableUnits(namedEditTableX);
 
@@ -206,7 +206,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 							{
 								ParameterTypeDataTable ParameterTypeDataTableslope = new ParameterTypeDataTable();
 								ParameterTypeDataTableList.Add(ParameterTypeDataTableslope);
-								ParameterTypeDataTableslope.type = DataTypeType.LREAL_0;
+								ParameterTypeDataTableslope.type = DataTypeType.real64;
 								UnitFraction ufq = (j == 0 ? xyUnits.X_Unit : xyUnits.Y_Unit);
 								defaultUnitPairList.Add(UnitUtil.GetUnitFromNumDenom(ufq.Numerator, ufq.Denominator));
 								ParameterTypeDataTableslope.unitSiNumerator = ufq.Numerator;
@@ -226,12 +226,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 								// unit; the Y axis is torque for the first table and speed for the
 								// second.
 								dSParameterType.DataTable[(int)EditTable_AccessType.DataNameTable_X_Axis].item[indexpc] = defaultUnitPairList[(int)EditTable_AccessType.DataNameTable_X_Axis].ConvertFromSI(pc.GetParameter(MotorDataNameTypeExtra.Un.ToString()));
-								if (namedEditTableX == DataNameType.EditorMNRatedMotorType)
+								if (namedEditTableX == DataNameType.MnUnrms)
 								{
 									dSParameterType.DataTable[(int)EditTable_AccessType.DataNameTable_Y_Axis].item[indexpc] = defaultUnitPairList[(int)EditTable_AccessType.DataNameTable_Y_Axis].ConvertFromSI(pc.GetParameter(MotorDataNameTypeExtra.Mn.ToString()));
 								}
 								else
-									if (namedEditTableX == DataNameType.EditorNNRatedMotorType)
+									if (namedEditTableX == DataNameType.NnUnrms)
 								{
 									dSParameterType.DataTable[(int)EditTable_AccessType.DataNameTable_Y_Axis].item[indexpc] = defaultUnitPairList[(int)EditTable_AccessType.DataNameTable_Y_Axis].ConvertFromSI(pc.GetParameter(MotorDataNameTypeExtra.Nn.ToString()));
 								}
@@ -264,17 +264,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 			// otherwise every brake item is reset to zero.
 			if ((initmotortype != null) && (initmotortype.SynchronAcMotorDatabase != null) && (initmotortype.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncRot))
 			{
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.TORQUE, GetInitDouble(DataNameType.HoldingTorqueType, initmotortype.DatabaseParameters));
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.BrakeOpenTimeType, initmotortype.DatabaseParameters));
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.BrakeActTimeType, initmotortype.DatabaseParameters));
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT, GetInitDouble(DataNameType.BrakeCurrentType, initmotortype.DatabaseParameters), 1);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MBrake.ToString(), "Holding torque", UnitType.TORQUE, GetInitDouble(DataNameType.MBrake, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOff.ToString(), "Release delay time", UnitType.TIME, GetInitDouble(DataNameType.TBrakeOff, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOn.ToString(), "Application delay time", UnitType.TIME, GetInitDouble(DataNameType.TBrakeOn, initmotortype.DatabaseParameters));
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.IBrakeMin.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT, GetInitDouble(DataNameType.IBrakeMin, initmotortype.DatabaseParameters), 1);
 			}
 			else
 			{
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.HoldingTorqueType.ToString(), "Holding torque", UnitType.TORQUE, 0);
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeOpenTimeType.ToString(), "Release delay time", UnitType.TIME, 0);
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeActTimeType.ToString(), "Application delay time", UnitType.TIME, 0);
-				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.BrakeCurrentType.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT, 0, 1);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.MBrake.ToString(), "Holding torque", UnitType.TORQUE, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOff.ToString(), "Release delay time", UnitType.TIME, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.TBrakeOn.ToString(), "Application delay time", UnitType.TIME, 0);
+				holdingBrakeDataSheetParaCol.EnsureDoubleItemWrapper(DataNameType.IBrakeMin.ToString(), "Min. motor brake current for brake monitoring", UnitType.CURRENT, 0, 1);
 			}
 		}
 	}

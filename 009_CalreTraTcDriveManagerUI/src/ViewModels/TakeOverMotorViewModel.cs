@@ -81,7 +81,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     isManualMotorCurveVMVisible = dmDrive != null && dmDrive.ProductRevision != null
                         && Regex.IsMatch(dmDrive.ProductRevision, DriveLogic.EL7062)
-                        && SelectedStepperMode == StepperControlType.PositionControl;
+                        && SelectedStepperMode == StepperControlType.FOCwithEnc;
                 }
 
                 ResetEventHandler();
@@ -392,7 +392,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
 
                     // Any other supply type leaves the text ending in "V " with no AC/DC suffix.
-                    if (mainSupplyType == MainSupplyType.ACSupply
+                    if (mainSupplyType == MainSupplyType.PHASE_1_AC
                         || mainSupplyType == MainSupplyType.PHASE_3_AC) { sbPowerSupplyText.Append("AC"); }
                     else if (mainSupplyType == MainSupplyType.PHASE_1_DC) { sbPowerSupplyText.Append("DC"); }
 

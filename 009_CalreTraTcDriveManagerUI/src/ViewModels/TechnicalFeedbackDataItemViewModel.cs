@@ -67,7 +67,7 @@ using CalreTra.TcDriveManagerLib;
                             // enum.
                             this.Value = dataType.Value;
                             //FeedbackDataName
-                            if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.FUNCTION_TYPE)
+                            if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.Kind)
                             {
                                 // A failed numeric read or enum name lookup is swallowed, leaving
                                 // the raw value on display.
@@ -85,7 +85,7 @@ using CalreTra.TcDriveManagerLib;
                                 }
 
                             }
-                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.ABSOLUTE_POSITION_INTERFACE_TYPE)
+                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.AbsolutePositionInterface)
                             {
                                 try
                                 {
@@ -102,7 +102,7 @@ using CalreTra.TcDriveManagerLib;
 
 
                             }
-                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.RELATIVE_POSITION_INTERFACE_TYPE)
+                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.RelativePositionInterface)
                             {
                                 try
                                 {
@@ -119,7 +119,7 @@ using CalreTra.TcDriveManagerLib;
 
 
                             }
-                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.FEEDBACK_POWER_SUPPLY)
+                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.PowerManagement_PowerSupply)
                             {
                                 try
                                 {
@@ -136,7 +136,7 @@ using CalreTra.TcDriveManagerLib;
 
 
                             }
-                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.FEEDBACK_TYPE)
+                            else if (tree.tag.Name == TcDriveBase.FeedbackDataNameType.TypeOfConstruction)
                             {
                                 try
                                 {

@@ -29,7 +29,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     hasTemperatureSensorSwitch = value;
                     // Turning the sensor on with no type chosen selects KTY84_130, which also
                     // loads its default temperature and resistance table.
-                    if (hasTemperatureSensorSwitch && selTempSensorTypeEnum == TempSensorTypeEnum.Unknown)
+                    if (hasTemperatureSensorSwitch && selTempSensorTypeEnum == TempSensorTypeEnum.Item0noswitchorsensor)
                     {
                         SelectedTemperatureSensorType = DMUtil.GetXmlEnumName(TempSensorTypeEnum.Item4KTY84130);
                     }
@@ -68,7 +68,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             get
             {
                 if (SelectedTemperatureSensorConnection == null)
-                    return TempSensorConEnum.Unknown;
+                    return TempSensorConEnum.Item0Noconnect;
 
                 return SelectedTemperatureSensorConnection.TempSensorCon;
             }
@@ -93,7 +93,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             TemperatureSensorTypes = new List<string>();
             foreach (TempSensorTypeEnum type in Enum.GetValues(typeof(TempSensorTypeEnum)))
             {
-                if (type != TempSensorTypeEnum.Unknown)
+                if (type != TempSensorTypeEnum.Item0noswitchorsensor)
                 {
                     TemperatureSensorTypes.Add(DMUtil.GetXmlEnumName(type));
                 }
@@ -124,7 +124,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     break;
                 }
             }
-            if (selTempSensorTypeEnum != TempSensorTypeEnum.Unknown)
+            if (selTempSensorTypeEnum != TempSensorTypeEnum.Item0noswitchorsensor)
             {
                 double[] tempratureArr = null;
                 double[] resistanceArr = null;
@@ -156,9 +156,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 double[] zeroArr = new double[tempratureArr.Count()];
                 if (resistanceArr.Equals((Vector)zeroArr) && tempratureArr.Equals((Vector)zeroArr))
                 {
-                    return eTempSenorType == TempSensorTypeEnum.Unknown;
+                    return eTempSenorType == TempSensorTypeEnum.Item0noswitchorsensor;
                 }
-                else if (eTempSenorType != TempSensorTypeEnum.Unknown)
+                else if (eTempSenorType != TempSensorTypeEnum.Item0noswitchorsensor)
                 {
                     double[] tempratureArrTmp = null;
                     double[] resistanceArrTmp = null;
@@ -202,7 +202,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             ResistanceMDEditors.Clear();
             foreach (ManualDataSheetItemWrapper itemWrapper in ManualDataSheetParaCol.ItemWrappers)
             {
-                if (itemWrapper.ParaDef.paramType == ParameterDefinition.ParameterType.Vector)
+                if (itemWrapper.ParaDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
                 {
                     if (itemWrapper.ParaDef.propertyName == MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString())
                     {
@@ -358,9 +358,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             // Cleared up front so a passing check leaves no earlier message behind.
             Info = null;
-            if (hasTemperatureSensorSwitch && selTempSensorTypeEnum != TempSensorTypeEnum.Unknown)
+            if (hasTemperatureSensorSwitch && selTempSensorTypeEnum != TempSensorTypeEnum.Item0noswitchorsensor)
             {
-                if (SelectedTempSensorConEnum == TempSensorConEnum.Unknown)
+                if (SelectedTempSensorConEnum == TempSensorConEnum.Item0Noconnect)
                 {
                     if (!bSilentValidation)
                         Info = string.Format(Culture.Strings.Temperature_sensor_connection_);

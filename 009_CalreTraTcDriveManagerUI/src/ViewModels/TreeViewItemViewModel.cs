@@ -28,7 +28,7 @@ using Privalix.TcDriveUICommon.ViewModels;
 
         string childrenFilter = string.Empty;
 
-        protected TreeViewItemViewModel(TreeViewItemViewModel parent, bool lazyLoadChildren)
+        protected TreeViewItemViewModel(TreeViewItemViewModel parent, bool lazyLoadChildren = false)
         {
             this._parent = parent;
             this._children = new ObservableCollection<TreeViewItemViewModel>();

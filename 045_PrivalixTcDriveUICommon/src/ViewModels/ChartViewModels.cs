@@ -117,6 +117,10 @@ namespace Privalix.TcDriveUICommon.ViewModels
             return series;
         }
 
+        /// <summary>Adds a series whose dash style is another enum with the values of <see cref="LineStyle"/>.</summary>
+        public SeriesViewModel AddSeries(string legend, double[] xs, double[] ys, int coordinateId, Brush lineBrush, Enum dashStyle, double lineThickness = 1)
+            => AddSeries(legend, xs, ys, coordinateId, lineBrush, (LineStyle)Convert.ToInt32(dashStyle), lineThickness);
+
         /// <summary>Sets the ranges of the axes of a coordinate system.</summary>
         public void SetCartesianXYRange(int coordinateId, double xMin, double xMax, double yMin, double yMax, bool xLogarithmic = false, bool yLogarithmic = false)
         {
