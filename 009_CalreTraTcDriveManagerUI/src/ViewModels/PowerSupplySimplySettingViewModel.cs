@@ -90,8 +90,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if ((allowedPowerSupply & MainSupplyType.PHASE_3_AC) > 0)
                     dicPowerSupplyTypeDescription.Add(MainSupplyType.PHASE_3_AC, Culture.Strings._3_Phase_AC);
                 // TwoPhase is shown to the user as single-phase AC.
-                if ((allowedPowerSupply & MainSupplyType.TwoPhase) > 0)
-                    dicPowerSupplyTypeDescription.Add(MainSupplyType.TwoPhase, Culture.Strings._1_Phase_AC);
+                if ((allowedPowerSupply & MainSupplyType.PHASE_1_AC) > 0)
+                    dicPowerSupplyTypeDescription.Add(MainSupplyType.PHASE_1_AC, Culture.Strings._1_Phase_AC);
                 if ((allowedPowerSupply & MainSupplyType.PHASE_1_DC) > 0)
                     dicPowerSupplyTypeDescription.Add(MainSupplyType.PHASE_1_DC, Culture.Strings.DC);
 
@@ -379,7 +379,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     if (IsExistedConfigAvailible && ConfigureWithExistedConfig)
                     {
-                        await tcLogic.UpdateModelWithPara(dmDrive, drvPowerSupplyMain, WhichValue.FlashOrOnline);
+                        await tcLogic.UpdateModelWithPara(dmDrive, drvPowerSupplyMain, WhichValue.ActValue);
 
                         if (System.Text.RegularExpressions.Regex.IsMatch(dmDrive.ProductRevision, "^AMP8620-2005"))
                         {
@@ -416,10 +416,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             if (umainSettingCombination.UToleranceNegative > double.Epsilon)
                                 dmDrive.Infeed.PowerSupplyMains.UToleranceNegative = umainSettingCombination.UToleranceNegative;
                             // Phase-error detection is switched on only for three-phase supply.
-                            dmDrive.Infeed.PowerSupplyMains.UmainsPhaseErrDetection = currentMainsType == MainSupplyType.PHASE_3_AC ? 1U : 0U;
+                            dmDrive.Infeed.PowerSupplyMains.UmainsPhaseErrDetection = currentMainsType == MainSupplyType.PHASE_3_AC ? 1 : 0;
                         }
                         else
-                            await tcLogic.UpdateModelWithPara(dmDrive, drvPowerSupplyMain, WhichValue.FlashOrOnline);
+                            await tcLogic.UpdateModelWithPara(dmDrive, drvPowerSupplyMain, WhichValue.ActValue);
 
                         if (System.Text.RegularExpressions.Regex.IsMatch(dmDrive.ProductRevision, "^AMP8620-2005"))
                         {
@@ -466,7 +466,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (bShouldConfigureBR)
             {
 
-                var extNoNeed = await tcLogic.CheckAMP8620BrakeResistorOnOff(dmDrive, WhichValue.FlashOrOnline);
+                var extNoNeed = await tcLogic.CheckAMP8620BrakeResistorOnOff(dmDrive, WhichValue.ActValue);
 
                 if (extNoNeed.Item1)
                 {

@@ -688,7 +688,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // length failed the check.
             if (errorMsg != null && !errorMsg.IsValid)
             {
-                MessageBoxWrapper.Show(errorMsg.ErrMessage, Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(errorMsg.ErrMessage, Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else
             {
@@ -715,7 +715,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     stBuilder.AppendLine(Strings.Please_keep_using_Drive_Manage);
                     stBuilder.AppendLine(Strings.Otherwise_the_modification_whi);
 
-                    MessageBoxWrapper.Show(stBuilder.ToString(), Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(stBuilder.ToString(), Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Information);
                 }
 
                 await base.OnOkButton();
@@ -744,7 +744,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             MainSupplyType mainSupply = powerSupplyVM.SelectedPowerSupplyType;
 
-                            MDDouble umains = new MDDouble(powerSupplyVM.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.UnitBasicValue));
+                            MDDouble umains = new MDDouble(powerSupplyVM.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.volt));
 
                             UpdateMotorCableModel(powerSupplyVM.Items, mainSupply, umains, ref strMsg, ref nCount);
                         }
@@ -865,7 +865,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     var powerSupplySetting = SimplySettingVMs?.FirstOrDefault(p => p is PowerSupplySimplySettingViewModel && (p as PowerSupplySimplySettingViewModel).DMDrive == drvPowerSupply) as PowerSupplySimplySettingViewModel;
                     if (powerSupplySetting != null)
                     {
-                        MDDouble umains = new MDDouble(powerSupplySetting.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.UnitBasicValue));
+                        MDDouble umains = new MDDouble(powerSupplySetting.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.volt));
 
                         MainSupplyType mainSupply = powerSupplySetting.SelectedPowerSupplyType;
 
