@@ -304,7 +304,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     DMMotorType configuratedDMMotor = GetConfiguratedWorkMotorType();
 
-                    var resutlMotor = await tcLogic.TryGetChannelMotorFromDevice(drvChn, nBlock, _parameters, WhichValue.OfflineTree);
+                    var resutlMotor = await tcLogic.TryGetChannelMotorFromDevice(drvChn, nBlock, _parameters, WhichValue.SetValue);
 
                     DMMotorType databaseMotor = null;
                     if (configuratedDMMotor != null && configuratedDMMotor.DatabaseType != null)
@@ -325,7 +325,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 databaseMotor.DatabaseType = dsm;
                                 databaseMotor.DatabaseParameters = DriveLogic.GetDatabaseParameters(dsm);
 
-                                var motDataVersion = databaseMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.MotDataVersion);
+                                var motDataVersion = databaseMotor.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.Version);
                                 // A data-version parameter is added from the sheet only when the
                                 // database parameters lack one and the sheet has a non-empty
                                 // version, so it is compared like any other row.
@@ -333,9 +333,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     motDataVersion = new DSParameterType()
                                     {
-                                        Name = DataNameType.MotDataVersion,
+                                        Name = DataNameType.Version,
                                         Comment = new NameType("Data version"),
-                                        Data = new ParameterTypeData { type = DataTypeType.DT_STRING, Value = mds.DataVersion }
+                                        Data = new ParameterTypeData { type = DataTypeType.visibleString, Value = mds.DataVersion }
                                     };
                                     databaseMotor.DatabaseParameters.Add(motDataVersion);
                                 }
@@ -345,9 +345,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     // All sources are set before Compare, because Compare reads every source for
                     // each row.
-                    this.SetType(configuratedDMMotor, CompareSourceEnum.ScanedOrSelected);
-                    this.SetType(resutlMotor, CompareSourceEnum.Startuplist);
-                    this.SetType(databaseMotor, CompareSourceEnum.Database);
+                    this.SetType(this, configuratedDMMotor, CompareSourceEnum.ScanedOrSelected);
+                    this.SetType(this, resutlMotor, CompareSourceEnum.Startuplist);
+                    this.SetType(this, databaseMotor, CompareSourceEnum.Database);
 
                     this.Compare();
 
@@ -370,7 +370,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     DMMotorType dbm = await tcLogic.TryGetChannelMotorFromDevice(this.drvChn, nBlock, _parameters, WhichValue.ActValue);
 
-                    this.SetType(dbm, CompareSourceEnum.Online);
+                    this.SetType(this, dbm, CompareSourceEnum.Online);
 
                     // The rows are updated only when the device delivered a motor; a failed read
                     // leaves the shown online column as it was.
@@ -546,7 +546,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // matches the motor, and also when a linear motor meets a load that allows more
                 // than linear movement.
                 bool recreateLoad = drvChn.Block[nBlock].Load == null || drvChn.Block[nBlock].Load.IsMotorRotary != newMotorType.DatabaseType.IsRotary;
-                if (newMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
+                if (newMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
                 {
                     recreateLoad = true;
                 }
@@ -554,7 +554,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // The second argument asks for a linear-only load for any non-rotary or
                     // linear-construction motor.
-                    drvChn.Block[nBlock].CreateLoad(newMotorType.DatabaseType.IsRotary, !newMotorType.DatabaseType.IsRotary || newMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR);
+                    drvChn.Block[nBlock].CreateLoad(newMotorType.DatabaseType.IsRotary, !newMotorType.DatabaseType.IsRotary || newMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin);
                 }
                 // AdjustLoad runs after the load is possibly recreated, so it always works on the
                 // load matching the new motor.
@@ -619,7 +619,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // DC-link voltage updated to fit the new motor.
                             if (comErr == 0)
                             {
-                                drvLogic.SetPowerSupplyAndAllFollowersMaxDclinkVoltage(drvChn, forOEM: false, forcesetAsSuggested: false);
+                                drvLogic.SetPowerSupplyAndAllFollowersMaxDclinkVoltage(drvChn, false, false);
                             }
                             else
                             {
@@ -682,13 +682,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
 
                             bool recreateLoad = drvChn.Block[nBlock].Load == null || drvChn.Block[nBlock].Load.IsMotorRotary != dmMotorType.DatabaseType.IsRotary;
-                            if (dmMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
+                            if (dmMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin && drvChn.Block[nBlock].Load != null && !drvChn.Block[nBlock].Load.IsOnlyLinearMoveAllowed)
                             {
                                 recreateLoad = true;
                             }
                             if (recreateLoad)
                             {
-                                drvChn.Block[nBlock].CreateLoad(dmMotorType.DatabaseType.IsRotary, !dmMotorType.DatabaseType.IsRotary || dmMotorType.DatabaseType.ConstructType == ConstrTypeType.CONSTRUCT_TYPE_LINEAR);
+                                drvChn.Block[nBlock].CreateLoad(dmMotorType.DatabaseType.IsRotary, !dmMotorType.DatabaseType.IsRotary || dmMotorType.DatabaseType.ConstructType == ConstrTypeType.SyncLin);
                             }
                             drvLogic.AdjustLoad(drvChn.GetRootDMDrive(), drvChn.Block[nBlock], false);
 

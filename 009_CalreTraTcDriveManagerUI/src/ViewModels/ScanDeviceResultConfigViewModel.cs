@@ -162,12 +162,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 // For AX5xxx drives that report a voltage but no type, the type is
                                 // inferred: 48 V or less gives AC1, and 400 V or more gives AC3.
                                 // Values in between stay NotSet.
-                                if(Regex.IsMatch(drvRef.Data.ProductRevision, DriveLogic.AX5xxx) && drvPowerSupplyMain.MainVoltage > Double.Epsilon && drvPowerSupplyMain.PowerSupplyType == MainSupplyType.NotSet)
+                                if(Regex.IsMatch(drvRef.Data.ProductRevision, DriveLogic.AX5xxx) && drvPowerSupplyMain.MainVoltage > Double.Epsilon && drvPowerSupplyMain.PowerSupplyType == MainSupplyType.NONE)
                                 {
                                     if (drvPowerSupplyMain.MainVoltage <= 48)
-                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.AC1;
+                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.PHASE_1_AC;
                                     else if (drvPowerSupplyMain.MainVoltage >= 400)
-                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.AC3;
+                                        drvPowerSupplyMain.PowerSupplyType = MainSupplyType.PHASE_3_AC;
                                 }
 
                                 PowerSupplySimplySettingViewModel powSupplySetting = new PowerSupplySimplySettingViewModel();
@@ -688,7 +688,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // length failed the check.
             if (errorMsg != null && !errorMsg.IsValid)
             {
-                MessageBoxWrapper.Show(errorMsg.ErrMessage, Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(errorMsg.ErrMessage, Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else
             {
@@ -715,7 +715,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     stBuilder.AppendLine(Strings.Please_keep_using_Drive_Manage);
                     stBuilder.AppendLine(Strings.Otherwise_the_modification_whi);
 
-                    MessageBoxWrapper.Show(stBuilder.ToString(), Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(stBuilder.ToString(), Strings.Drive_Manager_2, MessageBoxButton.OK, MessageBoxImage.Information);
                 }
 
                 await base.OnOkButton();
@@ -744,7 +744,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             MainSupplyType mainSupply = powerSupplyVM.SelectedPowerSupplyType;
 
-                            MDDouble umains = new MDDouble(powerSupplyVM.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.UnitBasicValue));
+                            MDDouble umains = new MDDouble(powerSupplyVM.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.volt));
 
                             UpdateMotorCableModel(powerSupplyVM.Items, mainSupply, umains, ref strMsg, ref nCount);
                         }
@@ -865,7 +865,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     var powerSupplySetting = SimplySettingVMs?.FirstOrDefault(p => p is PowerSupplySimplySettingViewModel && (p as PowerSupplySimplySettingViewModel).DMDrive == drvPowerSupply) as PowerSupplySimplySettingViewModel;
                     if (powerSupplySetting != null)
                     {
-                        MDDouble umains = new MDDouble(powerSupplySetting.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.UnitBasicValue));
+                        MDDouble umains = new MDDouble(powerSupplySetting.InputMainVoltage, new VoltageUnit(VoltageUnit.VoltageUnitEnum.volt));
 
                         MainSupplyType mainSupply = powerSupplySetting.SelectedPowerSupplyType;
 
@@ -875,7 +875,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         var enVcmpdReq = DriveLogic.GetVoltageCompensationForMotorCableRequirement(IDriveTreeHelper.GetRootDMDrive(dmchnSimpleSettingVM.InverterChannel), motor?.DatabaseType, mainSupply, umains);
 
-                        dmchnSimpleSettingVM.NeedToConfigMotorCableLength = enVcmpdReq == DriveLogic.VCmpd4MotorCableReq.NeedConfigMotorCableLength;
+                        dmchnSimpleSettingVM.NeedToConfigMotorCableLength = enVcmpdReq == DriveLogic.VCmpd4MotorCableReq.ShouldDo;
 
                         dmchnSimpleSettingVM.MotorCableLengthEditor.Formula = dDist.ToString(CultureInfo.InvariantCulture);
 
@@ -1007,7 +1007,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             // Phase error detection is on (1) only for three-phase AC mains; every other supply
             // type writes 0.
-            drvPowerSupplyMain.UmainsPhaseErrDetection = powSupplySetting.SelectedPowerSupplyType == MainSupplyType.AC3 ? 1 : 0;
+            drvPowerSupplyMain.UmainsPhaseErrDetection = powSupplySetting.SelectedPowerSupplyType == MainSupplyType.PHASE_3_AC ? 1 : 0;
             
             drvPowerSupplyMain.MainVoltage = powSupplySetting.InputMainVoltage;
 
