@@ -39,8 +39,9 @@ namespace TwinCAT.Measurement.Scope.API
         public void StopShaddow()
         {
             using (AdsStream request = new AdsStream(Id.ToByteArray()))
+            using (AdsStream answer = new AdsStream(0))
             {
-                client.Write((uint)ScopeReservedIndexGroups.SHADDOWCLIENT, StopOffset, request);
+                client.ReadWrite((uint)ScopeReservedIndexGroups.SHADDOWCLIENT, StopOffset, answer, request);
             }
         }
 

@@ -286,11 +286,12 @@ namespace TwinCAT.Measurement.ProjectBase
         }
 
         /// <summary>
-        /// A container that comes in hands the changes below it on to this one.
+        /// A container that comes in hands the changes below it on to this one (a member further
+        /// below, handed here by a derived container, is not joined).
         /// </summary>
         protected virtual void OnSubMemberAdded(MeasurementMemberBase Added)
         {
-            if (Added is MeasurementMemberContainerBase container)
+            if (Added is MeasurementMemberContainerBase container && subMember.Contains(container))
                 container.SubMemberContentChanged += Sub_SubMemberContentChanged;
         }
 

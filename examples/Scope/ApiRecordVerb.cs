@@ -9,12 +9,14 @@ namespace Examples.Scope
     /// Records a scope project (024) through the Scope Server stand-in: starts the record, writes the
     /// values into the PLC one after the other (a pause of the given time each), starts all charts,
     /// stops the record and prints the states, the record times and the samples per channel. With
-    /// <c>detach</c> the client detaches during the record and attaches again.
+    /// <c>detach</c> the client detaches during the record and attaches again; with <c>headless</c> the
+    /// detach hands the record to a shadow client on the headless server (Detach, refused at its
+    /// licence check, then its steps) and the client attaches again.
     /// </summary>
     public class ApiRecordVerb : IVerb
     {
         public string Name => "apirecord";
-        public string Usage => "<net id> <ms per value> <symbol:TYPE=v1,v2,...>... [plc=<net id>] [detach]  (scope project record; the project's NetId changed to the PLC's)";
+        public string Usage => "<net id> <ms per value> <symbol:TYPE=v1,v2,...>... [plc=<net id>] [detach|headless]  (scope project record; the project's NetId changed to the PLC's)";
 
         public int Run(string[] args)
         {
@@ -39,6 +41,8 @@ namespace Examples.Scope
                         project.DetachClient();
                         project.AttachClient();
                     }
+                    if (i == 0 && args.Last() == "headless")
+                        Headless(project, host.Server);
                 }
                 project.StopRecord();
                 Console.WriteLine("record: " + (project.EndRecordTime - project.StartRecordTime) / 10000 + " ms");
@@ -46,6 +50,19 @@ namespace Examples.Scope
                     Console.WriteLine("  " + acq.Name + ": " + acq.ScopeClientChannel?.Name);
             }
             return 0;
+        }
+
+        /// <summary>Detach past its check: the client detaches and a shadow of the project runs on the headless server; then back.</summary>
+        public static void Headless(ScopeProject project, ScopeServer.ScopeServer server)
+        {
+            Console.WriteLine("Detach refused: " + ApiSteps.Refusal(project, project.Detach));
+            project.DetachClient();
+            project.ConnectHeadlessServer();
+            Console.WriteLine("headless server " + project.HeadlessServer + ", state " + project.ScopeState + ", shadow " + project.HeadlessServerConnectionId + ": "
+                + (server.Shadows.TryGetValue(project.HeadlessServerConnectionId, out string config) ? config.Length + " characters of configuration" : "none"));
+            project.DisconnectHeadlessServer();
+            project.AttachClient(false);
+            Console.WriteLine("attached, state " + project.ScopeState + ", shadows " + server.Shadows.Count);
         }
     }
 }

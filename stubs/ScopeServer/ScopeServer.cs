@@ -4,7 +4,9 @@
 // the messages of the scope communications (029) a client sends: connect, status notification,
 // channels, record properties, start and stop of a record, send groups with their channels, live
 // display, ordered data, marker picks, trigger groups and their notifications, saving of record
-// and sub data, replay of a saved data file (a view-only connection whose work folder is the file), record info, detached configuration, attach and detach, analytics parameters.
+// and sub data, replay of a saved data file (a view-only connection whose work folder is the file), record info, detached configuration, attach and detach, analytics parameters,
+// shadow clients of a headless server (the configuration kept under a new id until stopped; the
+// shadow project itself is not run).
 // While recording it samples each channel's value from the target device (ADS stand-in) at the
 // channel's sample time, on its own clock (FILETIME, 100 ns), and answers with data blocks and
 // display frames. Index offsets: the connection id for connection commands, the send group handle
@@ -32,6 +34,7 @@ namespace ScopeServer
         private readonly object sync = new object();
         private readonly Dictionary<int, Connection> connections = new Dictionary<int, Connection>();
         private readonly Dictionary<string, string> analytics = new Dictionary<string, string>();
+        private readonly Dictionary<Guid, string> shadows = new Dictionary<Guid, string>();
         private readonly Thread thread;
         private volatile bool running = true;
         private int nextConnection = 1, nextChannel = 1, nextGroup = 1;
@@ -58,6 +61,12 @@ namespace ScopeServer
         public string DetachedConfig(int connectionId)
         {
             lock (sync) return connections.TryGetValue(connectionId, out var c) ? c.DetachedConfig : null;
+        }
+
+        /// <summary>The configurations of the running shadow clients, by id.</summary>
+        public IDictionary<Guid, string> Shadows
+        {
+            get { lock (sync) return new Dictionary<Guid, string>(shadows); }
         }
 
         public void Dispose()
@@ -285,6 +294,17 @@ namespace ScopeServer
                         var c = Conn(io);
                         if (data.Length > 0) c.DetachedConfig = Encoding.UTF8.GetString(data);
                         return Encoding.UTF8.GetBytes(c.DetachedConfig ?? string.Empty);
+                    }
+                case IG.SHADDOWCLIENT:
+                    if (io == 1)
+                    {
+                        if (!shadows.Remove(new Guid(data))) throw Error(ScopeServerErrorCode.ClientNotFound);
+                        return new byte[0];
+                    }
+                    {
+                        var id = Guid.NewGuid();
+                        shadows[id] = Encoding.UTF8.GetString(data);
+                        return id.ToByteArray();
                     }
                 case IG.DETACHCLIENT:
                     Conn(io).Attached = false;

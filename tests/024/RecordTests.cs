@@ -54,6 +54,25 @@ namespace Tests.ScopeRecord
         }
 
         [Fact]
+        public void HeadlessServerKeepsAShadowOfTheProjectUntilItIsDisconnected()
+        {
+            using (var host = new ApiHost("10.1.1.4.1.1", new[] { "MAIN.fLevel:REAL64" }))
+            {
+                ApiSteps.StartRecord(host.Project);
+                Assert.NotNull(ApiSteps.Refusal(host.Project, host.Project.Detach));
+                host.Project.DetachClient();
+                host.Project.ConnectHeadlessServer();
+                Assert.True(host.Server.Shadows.TryGetValue(host.Project.HeadlessServerConnectionId, out string config));
+                Assert.Contains("MAIN.fLevel", config);
+                host.Project.DisconnectHeadlessServer();
+                Assert.Empty(host.Server.Shadows);
+                host.Project.AttachClient(false);
+                Assert.Equal(ScopeViewState.Record, host.Project.ScopeState);
+                host.Project.StopRecord();
+            }
+        }
+
+        [Fact]
         public void DetachedRecordRunsOnTheServerAndIsAttachedAgain()
         {
             string csv = System.IO.Path.Combine(Tests.ScopeApi.ScopeApiJobTests.TempDir(), "detach.csv");

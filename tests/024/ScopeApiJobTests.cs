@@ -239,10 +239,11 @@ namespace Tests.ScopeApi
             Assert.True(second.Contains(channels[1], false));
             Assert.Same(acquisitions[1], channels[1].SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition);
             copy.Link(new List<object> { acquisitions[2] });
-            Assert.Equal(new[] { acquisitions[0], acquisitions[2] }, copy.SubMember.OfType<AcquisitionInterpreter>().Select(x => x.Acquisition));
+            // A channel of a YT chart takes one acquisition: the link replaces it.
+            Assert.Same(acquisitions[2], copy.SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition);
 
             project.Undo(2);
-            Assert.Single(copy.SubMember.OfType<AcquisitionInterpreter>());
+            Assert.Same(acquisitions[0], copy.SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition);
             Assert.True(first.Contains(channels[1], false));
             Assert.Same(acquisitions[1], channels[1].SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition);
         }

@@ -58,6 +58,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         protected ScopeMemberContainerBase()
             : base()
         {
+            SubMemberContentChanged += ScopeMemberContainerBase_SubMemberContentChanged;
         }
 
         /// <summary>
@@ -67,6 +68,21 @@ namespace TwinCAT.Measurement.Scope.API.Model
         protected ScopeMemberContainerBase(MeasurementMemberContainerBase iCont)
             : base(iCont)
         {
+            SubMemberContentChanged += ScopeMemberContainerBase_SubMemberContentChanged;
+        }
+
+        /// <summary>
+        /// Members that join or leave a container below this one are handled here as well, as a
+        /// chart binds the channels and markers of its axis groups and their marker containers.
+        /// </summary>
+        private void ScopeMemberContainerBase_SubMemberContentChanged(object sender, SubContentChangedEventArgs<MeasurementMemberContainerBase, MeasurementMemberBase> e)
+        {
+            if (e.Container == this)
+                return;
+            foreach (var removed in e.Removed)
+                OnSubMemberRemoved(removed);
+            foreach (var added in e.Added)
+                OnSubMemberAdded(added);
         }
 
         internal event EventHandler RequestDisconnect;
