@@ -9,7 +9,8 @@ namespace Examples.DriveManager
     /// <summary>
     /// Searches the drives of a drive manager project as a script does through the project's automation object
     /// (SearchDrives, GetErrorMessage, LookupDMTreeItem, the drive enumeration). The project and the TwinCAT
-    /// project it links are copied to the out folder first; the solution holds the TwinCAT project.
+    /// project it links are copied to the out folder first; the solution holds the TwinCAT project. The search runs
+    /// twice: the second time under the same master it is the compare step.
     /// </summary>
     public class Dm2SearchVerb : IVerb
     {
@@ -18,19 +19,23 @@ namespace Examples.DriveManager
 
         public int Run(string[] args)
         {
-            var project = Open(args[0], args[1], args[2], new Dm2Host());
+            var shell = new VsShell();
+            var project = Open(args[0], args[1], args[2], new Dm2Host(), Dm2PackageVerb.Load(shell));
             var automation = (ITcDriveManagerProj2)project.GetAutomationObject();
             long result = automation.SearchDrives(args.Length > 3 ? int.Parse(args[3]) : 0);
             Console.WriteLine("SearchDrives " + result + ": " + automation.GetErrorMessage(result));
+            result = automation.SearchDrives(args.Length > 3 ? int.Parse(args[3]) : 0);
+            Console.WriteLine("SearchDrives again (compare step) " + result + ": " + automation.GetErrorMessage(result));
             foreach (EnvDTE.ProjectItem item in automation)
                 Console.WriteLine("drive " + ((ITcDMTreeItem)item.Object).GetPathName() + " " + ((ITcDMTreeItem)item.Object).GetTcDMTreeItemType());
             for (HierarchyNode node = project.FirstChild; node != null; node = node.NextSibling) Console.WriteLine("node " + node.Caption + " " + node.Url);
             if (args.Length > 4) Console.WriteLine("lookup " + automation.LookupDMTreeItem(args[4])?.GetPathName());
+            foreach (var pane in shell.Panes.Values) Console.Write(pane.Text);
             return 0;
         }
 
-        /// <summary>The project and its linked TwinCAT project copied to the folder, opened with the solution holding the latter.</summary>
-        public static TcDriveManagerProjectNode Open(string tcdmproj, string tsproj, string outDir, Dm2Host host)
+        /// <summary>The project and its linked TwinCAT project copied to the folder, opened with the solution holding the latter (and the package, which reports to its output pane).</summary>
+        public static TcDriveManagerProjectNode Open(string tcdmproj, string tsproj, string outDir, Dm2Host host, TcDriveManagerPackage package = null)
         {
             Catalogue.Use(true);
             Directory.CreateDirectory(outDir);
@@ -39,7 +44,7 @@ namespace Examples.DriveManager
             File.Copy(tcdmproj, Path.Combine(outDir, Path.GetFileName(tcdmproj)), true);
             File.Copy(tsproj, Path.Combine(outDir, Path.GetFileName(tsproj)), true);
             host.GetTcPrjSysMan14Object(Path.GetFullPath(Path.Combine(outDir, Path.GetFileName(tsproj))));
-            var project = new TcDriveManagerProjectNode(null) { Solution = host };
+            var project = new TcDriveManagerProjectNode(package) { Solution = host };
             Guid iid = Guid.Empty;
             project.Load(Path.Combine(outDir, Path.GetFileName(tcdmproj)), null, null, 0, ref iid, out _);
             return project;

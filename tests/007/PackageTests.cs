@@ -61,6 +61,22 @@ namespace Tests.DriveProject
         }
 
         [Fact]
+        public void SearchDrivesTakesTheDrivesOfTheLinkedMasterAndReportsTheCompareStep()
+        {
+            var shell = new VsShell();
+            string dir = Path.Combine(Path.GetTempPath(), "dm2search-" + Guid.NewGuid().ToString("N"));
+            var project = Dm2SearchVerb.Open(ProjectFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", "project.tsproj"), dir, new Dm2Host(), Dm2PackageVerb.Load(shell));
+            var automation = (ITcDriveManagerProj2)project.GetAutomationObject();
+
+            Assert.Equal(0L, automation.SearchDrives(0));
+            Assert.Equal(new[] { "Drive 1 (AX8206)", "Drive 2 (AX8206)" }, automation.Cast<EnvDTE.ProjectItem>().Select(i => ((HierarchyNode)i.Object).Caption));
+            Assert.True(File.Exists(Path.Combine(dir, "Drive 2 (AX8206).tcdmdrv")));
+            string output = Assert.Single(shell.Panes).Value.Text.ToString();
+            Assert.Contains("Message (SearchDrives): ", output);
+            Assert.Contains("Terminal is Deleted", output);
+        }
+
+        [Fact]
         public void TheEditorFactoryMakesTheDocumentDataOfTheNodeAndWantsAnOpenFileRequest()
         {
             var shell = new VsShell();
