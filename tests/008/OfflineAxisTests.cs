@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using CalreTra.TcBaseData;
+using CalreTra.TcDriveManagerLib;
+using Examples.DriveManager;
+using Xunit;
+
+namespace Tests.DriveManagerLib
+{
+    /// <summary>
+    /// Offline axis configuration (job 2): a drive's logic made from its tree item without ADS over
+    /// the example's device description, configured through the automation helper as the example's
+    /// verb axis does.
+    /// </summary>
+    [Collection("Drive base catalogue")]
+    public class OfflineAxisTests
+    {
+        public OfflineAxisTests()
+        {
+            Catalogue.Use(true);
+            RegistryVerb.EnsureSeeded();
+        }
+
+        private static string Hex(float value) => BitConverter.ToString(BitConverter.GetBytes(value)).Replace("-", "");
+
+        private static string Command(Startuplist startup, int index, int subIndex) =>
+            startup.CoEInitCmdList.Where(c => c.Index.ParseHexDecStringToInt() == index && c.SubIndex.ParseHexDecStringToInt() == subIndex)
+                .Select(c => BitConverter.ToString(c.Data.Value).Replace("-", "")).SingleOrDefault();
+
+        [Fact]
+        public void AX8000AxisTakesMainsMotorAndFeedbackIntoItsStartupListAndResetsTheMotor()
+        {
+            string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("project.tsproj");
+            var host = new Dm2Host();
+            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
+            var logic = host.OpenProject(tsproj, dir);
+            var drvRef = logic.DMProj.DriveRefs[0];
+            var channel = drvRef.Data.Inverter.Channels[0];
+            TwinCATLogic tcLogic = host.Offline(logic, tsproj, drvRef.Data);
+            var drive = new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, drvRef.Data);
+            var axis = new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, channel);
+
+            Assert.Equal(0, drive.SetPowerSettings(400, 4));
+            Startuplist supply = logic.GetTwinCATLogic(drvRef.Data).Startuplist;
+            Assert.Equal(Hex(400), Command(supply, 0x8000, 6));
+            Assert.Equal(Hex(0), Command(supply, 0x8000, 4));
+            Assert.Equal(Hex(848), Command(supply, 0x8000, 1));
+
+            Assert.Equal(0, axis.LoadMotor(tcLogic, "AM8031-0D00-0000", 0, null, 0, 0));
+            Assert.Equal("AM8031-0D00-0000", channel.Block[0].Motor.DatabaseType.OrderCode);
+            Assert.Equal(21, tcLogic.Startuplist.CoEInitCmdList.Count);
+            Assert.Equal(Hex(2.5f), Command(tcLogic.Startuplist, 0x6075, 0));
+            Assert.Equal(Hex(6000), Command(tcLogic.Startuplist, 0x32C0, 12));
+            Assert.Equal(Hex(0.008f), Command(tcLogic.Startuplist, 0x3140, 2));
+            Assert.Equal(518, axis.LoadMotor(tcLogic, "AM9999-0000-0000", 0, null, 0, 0));
+
+            Assert.Equal(0, axis.LoadMotorFeedback(tcLogic, "FB-RES-2P"));
+            Assert.Equal("#x59D9", tcLogic.SlotsManager.Slots[55].SelectedModule.Type.ModuleIdent);
+            Assert.Equal(257, axis.LoadMotorFeedback(tcLogic, "FB-NONE"));
+
+            Assert.Equal(0, axis.ResetMotor(tcLogic, 0, false));
+            Assert.Equal("10F3:5", string.Join(",", tcLogic.Startuplist.CoEInitCmdList.Select(c => c.Index.ParseHexDecStringToInt().ToString("X4") + ":" + c.SubIndex)));
+            Assert.Null(channel.Block[0].Motor?.DatabaseType);
+        }
+    }
+}
