@@ -43,9 +43,13 @@ namespace Examples.DriveManager
                 Console.WriteLine(string.Join(":", step) + " -> " + code + (code == 0 ? "" : " " + drive.GetErrorMessage(code)) + ", start-up list: "
                     + (tcLogic.Startuplist.CoEInitCmdList.Count + tcLogic.Startuplist.SoEInitCmdList.Count) + " commands");
             }
-            Console.WriteLine("start-up list:");
-            foreach (XElement cmd in tcLogic.Startuplist.CoEInitCmdList.Select(c => c.GetXElement()).Concat(tcLogic.Startuplist.SoEInitCmdList.Select(c => c.GetXElement())))
-                Console.WriteLine("  " + cmd.ToString(SaveOptions.DisableFormatting));
+            // The mains go to the drive's logic in the project, the other steps to the offline logic.
+            foreach (var list in new[] { ("drive start-up list (mains):", logic.GetTwinCATLogic(drvRef.Data).Startuplist), ("start-up list:", tcLogic.Startuplist) })
+            {
+                Console.WriteLine(list.Item1);
+                foreach (XElement cmd in list.Item2.CoEInitCmdList.Select(c => c.GetXElement()).Concat(list.Item2.SoEInitCmdList.Select(c => c.GetXElement())))
+                    Console.WriteLine("  " + cmd.ToString(SaveOptions.DisableFormatting));
+            }
             Console.WriteLine("parameters set:");
             foreach (CoEDataItem item in tcLogic.GetOfflineParameterlist().OfType<CoEData>().SelectMany(d => d.Items.Count == 0 ? new[] { (CoEDataItem)d } : d.Items.Cast<CoEDataItem>()))
                 if (item.SetValue != null && !item.SetValue.Equals(item.DefaultValue))

@@ -53,7 +53,8 @@ namespace Tests.DriveBase
         public void PoolsOutsideTheDeveloperRootRefuseUnsignedSheetsAndAnyRootReportsBrokenXml()
         {
             var database = RunCatalog("database");
-            Assert.Contains("signature errors: AM8031.xml, AX8206.xml, EL7211.xml, AG2250.xml, ZK4500.xml, AX2090.xml", database);
+            foreach (string sheet in new[] { "AM8031.xml", "AX8206.xml", "AX5106.xml", "EL7211.xml", "AG2250.xml", "ZK4500.xml", "AX2090.xml" })
+                Assert.Contains(sheet, database.Substring(database.IndexOf("signature errors:")));
             Assert.Contains("motors: AM8031-0D00-0000, AM8031-0D01-0000", database);
             Assert.Contains("drives: (none)", database);
 
@@ -64,7 +65,7 @@ namespace Tests.DriveBase
                 "<DrivesDataSheet><Drives><Drive><Parameter><Name>NoSuchParameter</Name></Parameter></Drive></Drives></DrivesDataSheet>");
             var developer = RunCatalog(root);
             Assert.Contains("parse errors: Broken.xml", developer);
-            Assert.Contains("drives: AX8206-x000-0000", developer);
+            Assert.Contains("drives: AX5106-x000-0000, AX8206-x000-0000", developer);
             Assert.Contains("signature errors: (none)", developer);
         }
 

@@ -63,5 +63,24 @@ namespace Tests.DriveManagerLib
             Assert.Equal("10F3:5", string.Join(",", tcLogic.Startuplist.CoEInitCmdList.Select(c => c.Index.ParseHexDecStringToInt().ToString("X4") + ":" + c.SubIndex)));
             Assert.Null(channel.Block[0].Motor?.DatabaseType);
         }
+
+        [Fact]
+        public void AX5000DriveReadsItsSercosParametersAndTakesTheMainsIntoItsSoEStartupList()
+        {
+            string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("ax5000.tsproj");
+            var host = new Dm2Host();
+            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
+            var logic = host.OpenProject(tsproj, dir);
+            var drvRef = logic.DMProj.DriveRefs.Single();
+            TwinCATLogic tcLogic = host.Offline(logic, tsproj, drvRef.Data);
+            Assert.Equal(EcProtocolType.SoE, tcLogic.ProtocalType);
+            Assert.IsType<AX5000TcHelper>(tcLogic.TcDriveHelper);
+            Assert.Contains("P-0-0201", tcLogic.GetOfflineParameterlist().OfType<SoEData>().Select(p => p.IDN));
+
+            var drive = new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, drvRef.Data);
+            Assert.Equal(0, drive.SetPowerSettings(480, 4, 5, 15));
+            Assert.Equal(new[] { "P-0-0201:E001", "P-0-0202:0500", "P-0-0203:0F00" }, logic.GetTwinCATLogic(drvRef.Data).Startuplist.SoEInitCmdList
+                .Select(c => SoE.GetIDNstr((ushort)c.IDN) + ":" + BitConverter.ToString(c.Data).Replace("-", "")));
+        }
     }
 }
