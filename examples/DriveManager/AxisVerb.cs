@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveCommon.Systems;
 
@@ -56,7 +57,9 @@ namespace Examples.DriveManager
                     Console.WriteLine("  {0:X4}:{1} {2} = {3}", item.Index, item.SubIndex ?? 0, item.Name, item.GetDisplayValue(WhichValue.SetValue));
             Console.WriteLine("process data:");
             foreach (var group in tcLogic.ProcessData.PdoGroups)
-                Console.WriteLine("  " + group.Key + ": " + group.Value);
+                foreach (DMPdoType pdo in group.Value.AllPdos)
+                    Console.WriteLine("  SM" + group.Key + " " + pdo.PdoType + " " + pdo.Pdo.Index.Value + " " + pdo.Pdo.Name.GetCultureName(1033) + ": "
+                        + string.Join(", ", pdo.Pdo.Entry.Select(e => e.Index.Value + ":" + e.SubIndex + " " + e.Name.GetCultureName(1033))));
             return 0;
         }
     }

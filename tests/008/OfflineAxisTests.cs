@@ -59,6 +59,9 @@ namespace Tests.DriveManagerLib
             Assert.Equal("#x59D9", tcLogic.SlotsManager.Slots[55].SelectedModule.Type.ModuleIdent);
             Assert.Equal(257, axis.LoadMotorFeedback(tcLogic, "FB-NONE"));
 
+            DMPdoType inputs = tcLogic.ProcessData.PdoGroups[3].AllPdos.Single();
+            Assert.Equal(new[] { "#x1a00", "#x6041", "#x6064" }, new[] { inputs.Pdo.Index.Value }.Concat(inputs.Pdo.Entry.Select(e => e.Index.Value)));
+
             Assert.Equal(0, axis.ResetMotor(tcLogic, 0, false));
             Assert.Equal("10F3:5", string.Join(",", tcLogic.Startuplist.CoEInitCmdList.Select(c => c.Index.ParseHexDecStringToInt().ToString("X4") + ":" + c.SubIndex)));
             Assert.Null(channel.Block[0].Motor?.DatabaseType);
