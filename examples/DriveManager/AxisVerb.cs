@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveCommon.Systems;
 
@@ -43,16 +44,22 @@ namespace Examples.DriveManager
                 Console.WriteLine(string.Join(":", step) + " -> " + code + (code == 0 ? "" : " " + drive.GetErrorMessage(code)) + ", start-up list: "
                     + (tcLogic.Startuplist.CoEInitCmdList.Count + tcLogic.Startuplist.SoEInitCmdList.Count) + " commands");
             }
-            Console.WriteLine("start-up list:");
-            foreach (XElement cmd in tcLogic.Startuplist.CoEInitCmdList.Select(c => c.GetXElement()).Concat(tcLogic.Startuplist.SoEInitCmdList.Select(c => c.GetXElement())))
-                Console.WriteLine("  " + cmd.ToString(SaveOptions.DisableFormatting));
+            // The mains go to the drive's logic in the project, the other steps to the offline logic.
+            foreach (var list in new[] { ("drive start-up list (mains):", logic.GetTwinCATLogic(drvRef.Data).Startuplist), ("start-up list:", tcLogic.Startuplist) })
+            {
+                Console.WriteLine(list.Item1);
+                foreach (XElement cmd in list.Item2.CoEInitCmdList.Select(c => c.GetXElement()).Concat(list.Item2.SoEInitCmdList.Select(c => c.GetXElement())))
+                    Console.WriteLine("  " + cmd.ToString(SaveOptions.DisableFormatting));
+            }
             Console.WriteLine("parameters set:");
             foreach (CoEDataItem item in tcLogic.GetOfflineParameterlist().OfType<CoEData>().SelectMany(d => d.Items.Count == 0 ? new[] { (CoEDataItem)d } : d.Items.Cast<CoEDataItem>()))
                 if (item.SetValue != null && !item.SetValue.Equals(item.DefaultValue))
                     Console.WriteLine("  {0:X4}:{1} {2} = {3}", item.Index, item.SubIndex ?? 0, item.Name, item.GetDisplayValue(WhichValue.SetValue));
             Console.WriteLine("process data:");
             foreach (var group in tcLogic.ProcessData.PdoGroups)
-                Console.WriteLine("  " + group.Key + ": " + group.Value);
+                foreach (DMPdoType pdo in group.Value.AllPdos)
+                    Console.WriteLine("  SM" + group.Key + " " + pdo.PdoType + " " + pdo.Pdo.Index.Value + " " + pdo.Pdo.Name.GetCultureName(1033) + ": "
+                        + string.Join(", ", pdo.Pdo.Entry.Select(e => e.Index.Value + ":" + e.SubIndex + " " + e.Name.GetCultureName(1033))));
             return 0;
         }
     }
