@@ -106,6 +106,8 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                 {
                     this.scopeProjectPanel = new ScopeProjectPanel();
                     this.scopeProjectPanel.ScopeProject = new ScopeProject();
+                    // The acquisitions of the channels are kept in the project's data pool.
+                    this.scopeProjectPanel.ScopeProject.AddMember(new DataPool());
                     // The panel is created and given its project but not shown here; the host adds
                     // it to a form through the Control property.
                     this.scopeProjectPanel.SupportWPFRefresh = true;
@@ -170,6 +172,8 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                             // Added to the project before its style and name are set, so the chart
                             // already has its child members when they are configured.
                             this.scopeProjectPanel.ScopeProject.AddMember(chart);
+                            // Gives the new chart its default style.
+                            chart.Validate();
                             // Stacked axes give each axis group its own band rather than overlaid
                             // scales.
                             chart.Style.StackedAxes = true;
@@ -227,6 +231,11 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                                 {
                                     //add channel
                                     channel = new Channel();
+                                    // The chart is not told of channels below its axis groups, so
+                                    // the channel brings its style with the series style.
+                                    var channelStyle = new ChannelStyle();
+                                    channelStyle.AddMember(new SeriesStyle());
+                                    channel.AddMember(channelStyle);
                                     axisGroup.AddMember(channel);
                                     channel.Name = dmChannelWrapper.Name;
                                     // Each new channel gets one ADS acquisition; the cast below
