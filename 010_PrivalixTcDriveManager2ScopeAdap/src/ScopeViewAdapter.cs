@@ -232,7 +232,8 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                                     //add channel
                                     channel = new Channel();
                                     // The chart is not told of channels below its axis groups, so
-                                    // the channel brings its style with the series style.
+                                    // the channel brings its style with the series style (and its
+                                    // interpreter its usage, below).
                                     var channelStyle = new ChannelStyle();
                                     channelStyle.AddMember(new SeriesStyle());
                                     channel.AddMember(channelStyle);
@@ -242,7 +243,9 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
                                     // relies on this being an AdsAcquisition.
                                     channel.AddMember(new AcquisitionInterpreter()
                                     {
-                                        Acquisition = new AdsAcquisition()
+                                        Acquisition = new AdsAcquisition(),
+                                        // plotted on Y, as the chart would set it
+                                        Usage = DataUsage.Y
                                     });
 
                                     SeriesStyle seriesStyle = channel.SubMember.OfType<ChannelStyle>().First().SubMember.OfType<SeriesStyle>().First();
@@ -325,7 +328,7 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         {
             try
             {
-                if (this.scopeProjectPanel?.ScopeProject?.ScopeState == ScopeViewState.Running)
+                if (this.scopeProjectPanel?.ScopeProject?.ScopeState is ScopeViewState.Running or ScopeViewState.Record)
                 {
                     this.scopeProjectPanel.ScopeProject.StopRecord();
                 }
