@@ -5,6 +5,8 @@ using CalreTra.TcDriveManagerLib;
 using Examples.Scope;
 using Privalix.TcDriveManager2.ScopeAdapter;
 using TwinCAT.Ads;
+using TwinCAT.Measurement.Scope.API.Export;
+using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control;
 
 namespace Examples.DriveManager
@@ -77,11 +79,31 @@ namespace Examples.DriveManager
                     ApiSteps.SaveData(project, data);
                 }
                 Console.WriteLine("saved " + Path.GetFileName(data) + ": " + new FileInfo(data).Length + " bytes");
+                foreach (var values in Recorded(data))
+                    Console.WriteLine("  " + values);
                 adapter.ResetControl();
-                Console.WriteLine("reset: state " + adapter.State + ", charts " + project.SubMember.OfType<TwinCAT.Measurement.Scope.API.Model.Chart>().Count());
+                Console.WriteLine("reset: state " + adapter.State + ", charts " + project.SubMember.OfType<Chart>().Count());
             }
             adapter.Dispose();
             return 0;
+        }
+
+        /// <summary>
+        /// The values of each channel in the record file, as they follow one another: the file
+        /// loaded into a scope project (its data replayed by the local Scope Server) and exported as CSV.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<string> Recorded(string data)
+        {
+            using (var loaded = new ScopeProject())
+            {
+                loaded.SetFromFile(data);
+                string csv = Path.ChangeExtension(data, ".csv");
+                if (!loaded.Export(new ExportConfiguration { Format_Properties = new TwinCAT.Scope2.Communications.CSVProperties(), FilePath = csv, IncludeAllChannels = true, Silent = true }))
+                    yield break;
+                var rows = File.ReadAllLines(csv).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')).ToList();
+                for (int i = 1; rows.Count > 0 && i < rows[0].Length; i += 2)
+                    yield return string.Join(",", rows.Select(r => r[i]).Where((v, n) => n == 0 || rows[n - 1][i] != v));
+            }
         }
 
         /// <summary>The NC's values at a step: channel k (from 1) holds k * step.</summary>
