@@ -13,8 +13,8 @@ namespace Tests.ScopeAdapter
 {
     /// <summary>
     /// The drive manager reads a scope axis group back through the adapters: caption, name and each
-    /// channel's ADS address and scale factor. The adapter's own panel cannot be created under Mono, so
-    /// the group is built in the scope model and handed to the axis adapter as GetAxes hands it on.
+    /// channel's ADS address and scale factor: the group is built in the scope model and handed to the
+    /// axis adapter as GetAxes hands it on.
     /// </summary>
     [Collection("Drive base catalogue")]
     public class ScopeAdapterTests
