@@ -77,7 +77,13 @@ namespace TwinCAT.Measurement.Scope.Control
                 view.Number = value;
         }
 
-        private void Channel_ClearData(object sender, EventArgs e) => Clear();
+        private void Channel_ClearData(object sender, EventArgs e)
+        {
+            if (InvokeRequired)
+                BeginInvoke(new MethodInvoker(Clear));
+            else
+                Clear();
+        }
 
         private void Channel_EnabledChanged(object sender, EventArgs e) => IsEnabledChanged?.Invoke(this, EventArgs.Empty);
 

@@ -36,7 +36,7 @@ namespace Examples.Scope
                 form.Controls.Add(panel);
                 form.Show();
                 ApiSteps.StartRecordBehindCheck(project);
-                Ui.Pump(20000, () => project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record);
+                Ui.Pump(20000, () => project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record && project.EndRecordTime > project.StartRecordTime);
                 project.StartAllCharts(false);
                 var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
                 for (int i = 0; i < values.Max(v => v.Item2.Length); i++)

@@ -185,6 +185,7 @@ namespace Tests.ScopeApi
             Assert.Single(project.SubMember.OfType<YTChart>());
 
             var settings = ScopeUserSettings.Instance;
+            bool useUserSettings = ScopeProjectBase.UseUserSettings;
             ScopeProjectBase.ScopeUserSettingsFolder = Path.Combine(dir, "settings");
             try
             {
@@ -200,7 +201,7 @@ namespace Tests.ScopeApi
             }
             finally
             {
-                ScopeProjectBase.UseUserSettings = false;
+                ScopeProjectBase.UseUserSettings = useUserSettings;
                 ScopeProjectBase.ScopeUserSettingsFolder = null;
                 settings.Invalidate();
             }

@@ -34,13 +34,15 @@ namespace Tests.ScopeControl
                     form.Controls.Add(panel);
                     form.Show();
                     ApiSteps.StartRecordBehindCheck(host.Project);
-                    Ui.Pump(20000, () => host.Project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record);
+                    // A display starts only once the record holds data (the client skips it while its end time is the start).
+                    Ui.Pump(20000, () => host.Project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record && host.Project.EndRecordTime > host.Project.StartRecordTime);
                     host.Project.StartAllCharts(false);
                     host.Write("MAIN.fA", -3.25);
                     host.Write("MAIN.nB", 42);
                     var expected = new[] { "nB: 42", "fA: - 3.25" };
                     Ui.Pump(20000, () => expected.All(DigitalVerb.Digits(panel).Contains));
                     host.Project.StopRecord();
+                    Ui.Pump(500);
                     Assert.Equal(expected.OrderBy(x => x), DigitalVerb.Digits(panel).OrderBy(x => x));
                     form.Controls.Remove(panel);
                     panel.Dispose();
