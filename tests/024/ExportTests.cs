@@ -29,9 +29,11 @@ namespace Tests.ScopeRecord
             }
             var rows = File.ReadAllLines(path).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')).ToList();
             Assert.True(rows.Count > 30);
-            // each channel's values follow one another as written, and the two channels change together
-            var pairs = rows.Select(r => r[1] + "/" + r[3]).Aggregate(new System.Collections.Generic.List<string>(), (l, p) => { if (l.Count == 0 || l[l.Count - 1] != p) l.Add(p); return l; });
-            Assert.Equal(new[] { "1/5", "2/6", "3/7" }, pairs);
+            // each channel's values follow one another as written (the two are written one after the other, so
+            // a sample may fall between them)
+            System.Collections.Generic.List<string> Steps(int column) => rows.Select(r => r[column]).Aggregate(new System.Collections.Generic.List<string>(), (l, p) => { if (l.Count == 0 || l[l.Count - 1] != p) l.Add(p); return l; });
+            Assert.Equal(new[] { "1", "2", "3" }, Steps(1));
+            Assert.Equal(new[] { "5", "6", "7" }, Steps(3));
         }
 
         [Fact]
