@@ -48,5 +48,8 @@ namespace System.Windows
 
         /// <summary>The main window, as the host sets it.</summary>
         public Window MainWindow { get; set; }
+
+        /// <summary>No markup is read here: the named parts of a view stay unset, the view itself is made.</summary>
+        public static void LoadComponent(object component, Uri resourceLocator) { }
     }
 }
