@@ -84,6 +84,12 @@ namespace Tests.DriveManagerLib
             Assert.Equal(0, drive.SetPowerSettings(480, 4, 5, 15));
             Assert.Equal(new[] { "P-0-0201:E001", "P-0-0202:0500", "P-0-0203:0F00" }, logic.GetTwinCATLogic(drvRef.Data).Startuplist.SoEInitCmdList
                 .Select(c => SoE.GetIDNstr((ushort)c.IDN) + ":" + BitConverter.ToString(c.Data).Replace("-", "")));
+
+            // The motor selection writes the motor's continuous current (S-0-0109, 2.500 A) and the control loop gains.
+            var axis = new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, drvRef.Data.Inverter.Channels[0]);
+            Assert.Equal(0, axis.LoadMotor(tcLogic, "AM8031-0D00-0000", 0, null, 0, 0));
+            Assert.Equal("C4090000", BitConverter.ToString(tcLogic.Startuplist.SoEInitCmdList.Single(c => c.IDN == 109).Data).Replace("-", ""));
+            Assert.Equal(5, tcLogic.Startuplist.SoEInitCmdList.Count);
         }
     }
 }
