@@ -24,27 +24,7 @@ namespace Examples.Scope
             using (var form = new Form { Width = 800, Height = 400, Text = "digital" })
             {
                 var project = host.Project;
-                var digital = new DigitalChart();
-                project.AddMember(digital);
-                var group = digital.SubMember.OfType<AxisGroup>().FirstOrDefault();
-                if (group == null) { group = new AxisGroup(); digital.AddMember(group); }
-                group.Copy(project.DataPool.SubMember.Cast<object>().ToList());
-                foreach (Chart chart in project.SubMember.OfType<Chart>())
-                    chart.Validate();
-
-                var panel = new ScopeProjectPanel(project, GraphicLibrary.GDI) { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
-                ApiSteps.StartRecordBehindCheck(project);
-                Ui.Pump(20000, () => project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record && project.EndRecordTime > project.StartRecordTime);
-                project.StartAllCharts(false);
-                var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
-                for (int i = 0; i < values.Max(v => v.Item2.Length); i++)
-                {
-                    foreach (var v in values.Where(v => i < v.Item2.Length))
-                        host.Write(v.Item1, v.Item2[i]);
-                    Ui.Pump(200);
-                }
+                var panel = ScopePanelVerb.ShowAndRecord(host, form, new DigitalChart(), channels.Count, channels);
                 Ui.Pump(500);
                 project.StopRecord();
                 Ui.Pump(500);

@@ -32,27 +32,7 @@ namespace Examples.Scope
             {
                 var project = host.Project;
                 // The user setting for XY charts, within the scope client's maximum (100000 points).
-                var xy = new XYChart { MaxResolution = 100000 };
-                project.AddMember(xy);
-                var group = xy.SubMember.OfType<AxisGroup>().FirstOrDefault();
-                if (group == null) { group = new AxisGroup(); xy.AddMember(group); }
-                group.Copy(project.DataPool.SubMember.Take(2).Cast<object>().ToList());
-                foreach (Chart chart in project.SubMember.OfType<Chart>())
-                    chart.Validate();
-
-                var panel = new ScopeProjectPanel(project, GraphicLibrary.GDI) { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
-                ApiSteps.StartRecordBehindCheck(project);
-                Ui.Pump(20000, () => project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record && project.EndRecordTime > project.StartRecordTime);
-                project.StartAllCharts(false);
-                var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
-                for (int i = 0; i < values.Max(v => v.Item2.Length); i++)
-                {
-                    foreach (var v in values.Where(v => i < v.Item2.Length))
-                        host.Write(v.Item1, v.Item2[i]);
-                    Ui.Pump(200);
-                }
+                var panel = ShowAndRecord(host, form, new XYChart { MaxResolution = 100000 }, 2, channels);
                 project.StopRecord();
                 Ui.Pump(1000);
                 Print("recorded", panel);
@@ -105,5 +85,36 @@ namespace Examples.Scope
 
         public static IEnumerable<Control> All(Control control) =>
             control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        /// <summary>
+        /// Adds the chart to the host's project with the first <paramref name="symbols"/> acquisitions of
+        /// its data pool, shows the project in a panel in the form, records behind the licence check
+        /// once the record holds data and writes the channels' values one step each 200 ms.
+        /// </summary>
+        internal static ScopeProjectPanel ShowAndRecord(ApiHost host, Form form, Chart added, int symbols, IList<string> channels)
+        {
+            var project = host.Project;
+            project.AddMember(added);
+            var group = added.SubMember.OfType<AxisGroup>().FirstOrDefault();
+            if (group == null) { group = new AxisGroup(); added.AddMember(group); }
+            group.Copy(project.DataPool.SubMember.Take(symbols).Cast<object>().ToList());
+            foreach (Chart chart in project.SubMember.OfType<Chart>())
+                chart.Validate();
+
+            var panel = new ScopeProjectPanel(project, GraphicLibrary.GDI) { Dock = DockStyle.Fill };
+            form.Controls.Add(panel);
+            form.Show();
+            ApiSteps.StartRecordBehindCheck(project);
+            Ui.Pump(20000, () => project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record && project.EndRecordTime > project.StartRecordTime);
+            project.StartAllCharts(false);
+            var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
+            for (int i = 0; i < values.Max(v => v.Item2.Length); i++)
+            {
+                foreach (var v in values.Where(v => i < v.Item2.Length))
+                    host.Write(v.Item1, v.Item2[i]);
+                Ui.Pump(200);
+            }
+            return panel;
+        }
     }
 }
