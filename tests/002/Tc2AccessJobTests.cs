@@ -12,6 +12,15 @@ using Xunit;
 
 namespace Tests.Tc2Access
 {
+    /// <summary>
+    /// The System Manager access and the base data share the registry, the device pool and the process-wide trace
+    /// listeners; they run on their own, so that no other test's trace lines reach a listener of theirs.
+    /// </summary>
+    [CollectionDefinition("TcBaseData registry and device pool", DisableParallelization = true)]
+    public class TcBaseDataCollection
+    {
+    }
+
     /// <summary>One test for each job of the TwinCAT 2 System Manager access, on the example's input files.</summary>
     [Collection("TcBaseData registry and device pool")]
     public class Tc2AccessJobTests
