@@ -47,8 +47,7 @@ namespace Examples.DriveManager
         public static TcDriveManagerPackage Load(VsShell shell)
         {
             var package = new TcDriveManagerPackage();
-            foreach (var type in shell.ServiceTypes) ((IServiceContainer)package).AddService(type, shell);
-            typeof(TcDriveManagerPackage).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(package, null);
+            Marshal.ThrowExceptionForHR(((IVsPackage)package).SetSite(shell));
             return package;
         }
 

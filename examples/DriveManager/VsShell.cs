@@ -10,12 +10,14 @@ using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 namespace Examples.DriveManager
 {
     /// <summary>
-    /// Plays Visual Studio's shell for the drive manager package (007): the services the package asks for at
-    /// initialize (project and editor type registration, the output window, the solution with its event sinks)
-    /// keep what they are given. The shell's own site wrapper needs WPF, so the services are handed to the
-    /// package's service container, which answers the package's service requests first.
+    /// Plays Visual Studio's shell for the drive manager package (007): the services the package asks for when the
+    /// shell sites it (project and editor type registration, the output window, the activity log, the solution with
+    /// its event sinks, the window shell with Solution Explorer and the selection, the automation object) keep what
+    /// they are given. Visual Studio has one automation object (DTE) a process, and the package framework keeps the
+    /// first shell a package is sited on as its global provider; so every shell here hands out the same DTE, whose
+    /// solution's projects are the ones the shell's solution finds by unique name.
     /// </summary>
-    public class VsShell : IOleServiceProvider, IServiceProvider, IVsRegisterProjectTypes, IVsRegisterEditors, IVsOutputWindow, IVsSolution
+    public class VsShell : IOleServiceProvider, IServiceProvider, IVsRegisterProjectTypes, IVsRegisterEditors, IVsOutputWindow, IVsSolution, IVsActivityLog
     {
         private uint nextCookie;
 
@@ -26,17 +28,36 @@ namespace Examples.DriveManager
         private readonly Dictionary<uint, Guid> registrations = new Dictionary<uint, Guid>();
 
         /// <summary>The services of the shell, by the types the package asks for.</summary>
-        public IEnumerable<Type> ServiceTypes => new[] { typeof(SVsRegisterProjectTypes), typeof(SVsRegisterEditors), typeof(SVsOutputWindow), typeof(SVsSolution), typeof(IOleServiceProvider) };
+        public IEnumerable<Type> ServiceTypes => new[] { typeof(SVsRegisterProjectTypes), typeof(SVsRegisterEditors), typeof(SVsOutputWindow), typeof(SVsSolution), typeof(IOleServiceProvider), typeof(SVsActivityLog), typeof(SVsUIShell), typeof(SVsShellMonitorSelection), typeof(EnvDTE.DTE) };
 
-        public object GetService(Type serviceType) => ServiceTypes.Contains(serviceType) ? this : null;
+        /// <summary>The automation object of the process.</summary>
+        public static VsDte Dte { get; } = new VsDte();
+
+        /// <summary>The window shell: Solution Explorer and its selection.</summary>
+        public SolutionExplorer Explorer { get; } = new SolutionExplorer();
+
+        public object GetService(Type serviceType) =>
+            serviceType == typeof(EnvDTE.DTE) ? Dte : serviceType == typeof(SVsUIShell) || serviceType == typeof(SVsShellMonitorSelection) ? Explorer : ServiceTypes.Contains(serviceType) ? (object)this : null;
 
         public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
         {
             Guid service = guidService;
             var type = ServiceTypes.FirstOrDefault(t => t.GUID == service);
-            ppvObject = type == null ? IntPtr.Zero : Marshal.GetIUnknownForObject(this);
+            ppvObject = type == null ? IntPtr.Zero : Marshal.GetIUnknownForObject(GetService(type));
             return type == null ? VSConstants.E_NOINTERFACE : VSConstants.S_OK;
         }
+
+        /// <summary>The activity log's entries (type, source, text), as the package framework writes them.</summary>
+        public List<string> Log { get; } = new List<string>();
+
+        public int LogEntry(uint actType, string pszSource, string pszDescription) { Log.Add(actType + " " + pszSource + ": " + pszDescription); return VSConstants.S_OK; }
+        public int LogEntryGuid(uint actType, string pszSource, string pszDescription, Guid guid) => LogEntry(actType, pszSource, pszDescription + " " + guid);
+        public int LogEntryHr(uint actType, string pszSource, string pszDescription, int hr) => LogEntry(actType, pszSource, pszDescription + " hr " + hr);
+        public int LogEntryGuidHr(uint actType, string pszSource, string pszDescription, Guid guid, int hr) => LogEntry(actType, pszSource, pszDescription + " " + guid + " hr " + hr);
+        public int LogEntryPath(uint actType, string pszSource, string pszDescription, string pszPath) => LogEntry(actType, pszSource, pszDescription + " " + pszPath);
+        public int LogEntryGuidPath(uint actType, string pszSource, string pszDescription, Guid guid, string pszPath) => LogEntry(actType, pszSource, pszDescription + " " + guid + " " + pszPath);
+        public int LogEntryHrPath(uint actType, string pszSource, string pszDescription, int hr, string pszPath) => LogEntry(actType, pszSource, pszDescription + " hr " + hr + " " + pszPath);
+        public int LogEntryGuidHrPath(uint actType, string pszSource, string pszDescription, Guid guid, int hr, string pszPath) => LogEntry(actType, pszSource, pszDescription + " " + guid + " hr " + hr + " " + pszPath);
 
         public int RegisterProjectType(ref Guid rguidProjType, IVsProjectFactory pVsPF, out uint pdwCookie)
         {
@@ -101,6 +122,12 @@ namespace Examples.DriveManager
 
         public int UnadviseSolutionEvents(uint dwCookie) => SolutionSinks.Remove(dwCookie) ? VSConstants.S_OK : VSConstants.E_INVALIDARG;
 
+        public int GetProjectOfUniqueName(string pszUniqueName, out IVsHierarchy ppHierarchy)
+        {
+            ppHierarchy = Dte.Solution.HierarchyOf(pszUniqueName);
+            return ppHierarchy == null ? VSConstants.E_INVALIDARG : VSConstants.S_OK;
+        }
+
         // The rest of the solution is not asked for by the package.
         public int AddVirtualProject(IVsHierarchy pHierarchy, uint grfAddVPFlags) => VSConstants.E_NOTIMPL;
         public int AddVirtualProjectEx(IVsHierarchy pHierarchy, uint grfAddVPFlags, ref Guid rguidProjectID) => VSConstants.E_NOTIMPL;
@@ -120,7 +147,6 @@ namespace Examples.DriveManager
         public int GetProjectInfoOfProjref(string pszProjref, int propid, out object pvar) { pvar = null; return VSConstants.E_NOTIMPL; }
         public int GetProjectOfGuid(ref Guid rguidProjectID, out IVsHierarchy ppHierarchy) { ppHierarchy = null; return VSConstants.E_NOTIMPL; }
         public int GetProjectOfProjref(string pszProjref, out IVsHierarchy ppHierarchy, out string pbstrUpdatedProjref, VSUPDATEPROJREFREASON[] puprUpdateReason) { ppHierarchy = null; pbstrUpdatedProjref = null; return VSConstants.E_NOTIMPL; }
-        public int GetProjectOfUniqueName(string pszUniqueName, out IVsHierarchy ppHierarchy) { ppHierarchy = null; return VSConstants.E_NOTIMPL; }
         public int GetProjectTypeGuid(uint dwReserved, string pszMkProject, out Guid pguidProjectType) { pguidProjectType = Guid.Empty; return VSConstants.E_NOTIMPL; }
         public int GetProjrefOfItem(IVsHierarchy pHierarchy, uint itemid, out string pbstrProjref) { pbstrProjref = null; return VSConstants.E_NOTIMPL; }
         public int GetProjrefOfProject(IVsHierarchy pHierarchy, out string pbstrProjref) { pbstrProjref = null; return VSConstants.E_NOTIMPL; }
