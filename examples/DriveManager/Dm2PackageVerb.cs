@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Design;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using CalreTra.TcDriveManager;
 using Microsoft.VisualStudio.Project;
@@ -9,9 +8,9 @@ using Microsoft.VisualStudio.Shell.Interop;
 namespace Examples.DriveManager
 {
     /// <summary>
-    /// Loads the drive manager package as Visual Studio does: the shell's services are handed to the package,
-    /// the package initializes (what siting it starts; the shell's site wrapper needs WPF), then the solution
-    /// opens and, with a project file, the registered project factory opens it. Prints what was registered.
+    /// Loads the drive manager package as Visual Studio does: the shell sites the package (which makes the shell the
+    /// package framework's global provider, logged in the activity log, and initializes the package), then the
+    /// solution opens and, with a project file, the registered project factory opens it. Prints what was registered.
     /// </summary>
     public class Dm2PackageVerb : IVerb
     {
@@ -32,6 +31,7 @@ namespace Examples.DriveManager
             foreach (int id in new[] { 256, 257, 5376 })
                 Console.WriteLine("command " + id + " " + commands.FindCommand(new CommandID(CommandSet, id))?.GetType().Name);
             Console.WriteLine("solution event sinks " + shell.SolutionSinks.Count);
+            foreach (string entry in shell.Log) Console.WriteLine("activity log " + entry);
             package.LoadSolutionCompleted += (s, e) => Console.WriteLine("solution loaded");
             shell.OpenSolution();
             if (args.Length > 0)
@@ -43,7 +43,7 @@ namespace Examples.DriveManager
             return 0;
         }
 
-        /// <summary>The package with the shell's services, initialized.</summary>
+        /// <summary>The package sited on the shell (and so initialized).</summary>
         public static TcDriveManagerPackage Load(VsShell shell)
         {
             var package = new TcDriveManagerPackage();
