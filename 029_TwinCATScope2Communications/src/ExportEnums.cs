@@ -45,7 +45,9 @@ namespace TwinCAT.Scope2.Communications
         XYScaling = 0x20000,
         StandardBIN = Name | NetID | Port | SampleTime | SymbolBased | SymbolName | SymbolComment | IndexGroup
             | IndexOffset | DataType | VariableSize | ScaleFactor | Offset | BitMask,
-        All = StandardBIN | Unit | UnitScaleFactor | UnitOffset
+        All = StandardBIN | Unit | UnitScaleFactor | UnitOffset,
+        /// <summary>Marks a header chosen column by column (no preset) in the export pages.</summary>
+        Custom = int.MaxValue
     }
 
     /// <summary>
@@ -82,9 +84,13 @@ namespace TwinCAT.Scope2.Communications
     public static class CSVSeperatorHelper
     {
         private static readonly char[] Chars = { '\t', ';', ',', ':', ' ' };
+        /// <summary>A separator that is none of the named ones holds its character above this value.</summary>
+        private const int CustomBase = 0x100;
 
-        public static char ToChar(CSVSeperator seperator)
+        public static char ToChar(this CSVSeperator seperator)
         {
+            if (IsCustom(seperator))
+                return (char)((int)seperator - CustomBase);
             return (int)seperator >= 0 && (int)seperator < Chars.Length ? Chars[(int)seperator] : Chars[0];
         }
 
@@ -95,6 +101,23 @@ namespace TwinCAT.Scope2.Communications
         {
             int index = Array.IndexOf(Chars, seperator);
             return index < 0 ? CSVSeperator.Tab : (CSVSeperator)index;
+        }
+
+        public static bool IsTab(this CSVSeperator s) => s == CSVSeperator.Tab;
+        public static bool IsSemicolon(this CSVSeperator s) => s == CSVSeperator.Semicolon;
+        public static bool IsComma(this CSVSeperator s) => s == CSVSeperator.Comma;
+        public static bool IsColon(this CSVSeperator s) => s == CSVSeperator.Colon;
+        public static bool IsBlank(this CSVSeperator s) => s == CSVSeperator.Blank;
+        public static bool IsCustom(this CSVSeperator s) => (int)s > CustomBase;
+
+        /// <summary>
+        /// The first character of a separator typed by the user: a named separator, or a custom one.
+        /// </summary>
+        public static CSVSeperator SeperatorFromCustomString(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return CSVSeperator.Tab;
+            return Array.IndexOf(Chars, value[0]) >= 0 ? SeperatorFromChar(value[0]) : (CSVSeperator)(CustomBase + value[0]);
         }
 
         public static string ConverterToString(CSVSeperator seperator)
@@ -123,6 +146,14 @@ namespace TwinCAT.Scope2.Communications
         public static Timelines TimelinesFromExclude(bool excludeDoubleTimestamp)
         {
             return excludeDoubleTimestamp ? Timelines.OnePerSampleTime : Timelines.All;
+        }
+
+        /// <summary>
+        /// A header that is none of the presets (no header, the standard or the full one).
+        /// </summary>
+        public static bool IsCustom(HeaderKonfig config)
+        {
+            return config != HeaderKonfig.None && config != HeaderKonfig.StandardBIN && config != HeaderKonfig.All;
         }
     }
 }

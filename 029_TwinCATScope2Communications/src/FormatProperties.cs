@@ -369,7 +369,10 @@ namespace TwinCAT.Scope2.Communications
             Columns = new List<DataBaseColumnDefintion>();
         }
 
-        public string Title { get; set; }
+        private string title;
+        public event EventHandler TitleChanged;
+
+        public string Title { get { return title; } set { if (title != value) { title = value; TitleChanged?.Invoke(this, EventArgs.Empty); } } }
         public List<DataBaseColumnDefintion> Columns { get; set; }
 
         /// <summary>
@@ -450,8 +453,21 @@ namespace TwinCAT.Scope2.Communications
             Title = title;
         }
 
+        public DataBaseColumnDefintion(string channelName, string direction, string title) : this(channelName, title)
+        {
+            Direction = direction;
+        }
+
+        public DataBaseColumnDefintion(string channelName, int index, string direction, string title) : this(channelName, direction, title)
+        {
+            Index = index;
+        }
+
+        private string title;
+        public event EventHandler TitleChanged;
+
         public string ChannelName { get; set; }
-        public string Title { get; set; }
+        public string Title { get { return title; } set { if (title != value) { title = value; TitleChanged?.Invoke(this, EventArgs.Empty); } } }
         /// <summary>
         /// Which data of the channel (e.g. X or Y of an XY channel); null for the channel's own.
         /// </summary>

@@ -8,6 +8,21 @@ namespace TwinCAT.Measurement.WizardBase
     public class CustomComboBoxItem : ModelBase
     {
         private string text;
+        private bool enabled = true;
+
+        /// <summary>Whether the entry can be chosen.</summary>
+        public bool Enabled
+        {
+            get { return enabled; }
+            set
+            {
+                if (enabled != value)
+                {
+                    enabled = value;
+                    RaisePropertyChanged(nameof(Enabled));
+                }
+            }
+        }
 
         public string Text
         {

@@ -35,7 +35,7 @@ namespace TwinCAT.Measurement.WizardBase
         /// </summary>
         public IList<ScrollDataBase> ListContent => Flatten(DataList, false).OfType<ScrollDataBase>().ToList();
 
-        public ObservableCollection<IScrollData> SelectedItems { get; } = new ObservableCollection<IScrollData>();
+        public IScrollDataCollection SelectedItems { get; set; } = new ScrollDataCollection();
 
         public ConversationSelectionMode ConvSelMode { get; set; } = ConversationSelectionMode.SelectSingle;
 

@@ -13,9 +13,9 @@ namespace TwinCAT.Measurement.ControlBaseModels
         private readonly Predicate<object> canExecute;
         private EventHandler canExecuteChanged;
 
-        public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
+        public RelayCommand(Action<object> action, Predicate<object> canExecute = null)
         {
-            this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
+            this.execute = action ?? throw new ArgumentNullException(nameof(action));
             this.canExecute = canExecute;
         }
 

@@ -17,7 +17,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 		public BINPropertySelectorVM(BINProperties properties, bool customHeader) : base(Resource.BINPropertySelectorVM_BINPropertySelectorVM_BIN_Properties)
 		{
 			_header = properties.Header;
-			this.functionality = FunctionaltyConfig.BIN;
+			this.functionality = 4;
 			this.ExcludeHeader = properties.ExcludeHeader;
 			this.ScaledValues = properties.ScaleValues;
 			this.StandardHeader = !customHeader;

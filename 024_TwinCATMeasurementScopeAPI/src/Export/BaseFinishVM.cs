@@ -30,7 +30,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // constructor body, so they must not depend on fields that the derived constructor
             // sets.
             RefreshCurrentView(Config);
-            HaveCreate = true;
+            UseCreate = true;
         }
 
         private ExportFormat format;
@@ -145,7 +145,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // checks sets the order shown under "Header".
             if ((HeaderKonfig.Name & config) != 0)
                 list.Add("Name");
-            if ((HeaderKonfig.Comment & config) != 0)
+            if ((HeaderKonfig.SymbolComment & config) != 0)
                 list.Add("Comment");
             if ((HeaderKonfig.DataType & config) != 0)
                 list.Add("Data type");
@@ -173,9 +173,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 list.Add("BitMask");
             if ((HeaderKonfig.Unit & config) != 0)
                 list.Add("Unit");
-            if ((HeaderKonfig.Unit_Scalefactor & config) != 0)
+            if ((HeaderKonfig.UnitScaleFactor & config) != 0)
                 list.Add("Unit-Scalefactor");
-            if ((HeaderKonfig.Unit_Offset & config) != 0)
+            if ((HeaderKonfig.UnitOffset & config) != 0)
                 list.Add("Unit-Offset");
             // The "Header" node is added even when no flag is set; it then has no children.
             AddScrollData("Header", list.ToArray());

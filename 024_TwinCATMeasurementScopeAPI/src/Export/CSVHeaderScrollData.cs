@@ -11,6 +11,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
       /// The display text is passed in separately because the header configuration does not supply
       /// a label of its own.
       /// </summary>
+      private readonly string viewText;
+      
       public CSVHeaderScrollData(SampleDataNS.HeaderKonfig data, string text) : base(data)
       {
          this.viewText = text;

@@ -13,7 +13,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         public CSVOptionsSelectorVM(CSVProperties Properties, Model.ScopeProject Project, bool ShowInterpolation)
             : base(Resource.CSVOptionsSelectorVM_CSVOptionsSelectorVM_Options)
         {
-            this.functionality = FunctionaltyConfig.CSVOptions;
+            this.functionality = 16;
             // MarkerTablesVM must exist before Project is set, because the Project setter fills
             // its DataList.
             MarkerTablesVM = new ListScrollControlVM();
@@ -142,11 +142,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 if (MarkerTablesVM.SelectedItems.Any(x => x is NoMarkerTableScrollData) ||
                    !MarkerTablesVM.SelectedItems.Any())
                 {
-                    _properties.IncludeMarkerTables = GroupSelect.NONE;
+                    _properties.IncludeMarkerTables = GroupSelect.None;
                 }
                 else if (MarkerTablesVM.SelectedItems.Any(x => x is AllMarkerTableScrollData))
                 {
-                    _properties.IncludeMarkerTables = GroupSelect.ALL;
+                    _properties.IncludeMarkerTables = GroupSelect.All;
                 }
                 else
                 {
@@ -156,7 +156,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     {
                         _properties.MarkerTables.Add(scrollData.Data.Name);
                     }
-                    _properties.IncludeMarkerTables = GroupSelect.SELECTED;
+                    _properties.IncludeMarkerTables = GroupSelect.Selected;
                 }
             }
         }
@@ -176,16 +176,16 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 MTOnlyIncludedMarker = properties.MarkerTableOnlyIncludedMarker;
                 switch (properties.IncludeMarkerTables)
                 {
-                    case GroupSelect.NONE:
+                    case GroupSelect.None:
                         // Relies on the list order set up in InitMarkerTableList.
                         MarkerTablesVM.SelectedItem = MarkerTablesVM.DataList[0];
                         break;
 
-                    case GroupSelect.ALL:
+                    case GroupSelect.All:
                         MarkerTablesVM.SelectedItem = MarkerTablesVM.DataList[1];
                         break;
 
-                    case GroupSelect.SELECTED:
+                    case GroupSelect.Selected:
                         // SELECTED with an empty list falls back to the "none" entry instead of
                         // leaving the selection blank.
                         if (properties.MarkerTables.Count == 0)
@@ -336,6 +336,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
             }
         }
 
+        private ListScrollControlVM _MarkerTablesVM;
+        
         public ListScrollControlVM MarkerTablesVM
         {
             get

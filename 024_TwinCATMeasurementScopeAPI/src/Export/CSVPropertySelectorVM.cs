@@ -14,7 +14,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 		public CSVPropertySelectorVM(CSVProperties properties, bool CustomHeader, bool ShowArraySeparator)
 			: base(Resource.CSVPropertySelectorVM_CSVPropertySelectorVM_CSV_Properties)
 		{
-			functionality = FunctionaltyConfig.CSV;
+			functionality = 3;
 
 			// The passed object is kept and changed in place by the Properties getter, so the
 			// caller's instance sees the edits.
@@ -26,7 +26,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
 			// With a custom header the selector shows All_Custom, and the real config from the
 			// properties is restored on export through _header.
-			HeaderVM = new CSVHeaderVM(CustomHeader ? HeaderKonfig.All_Custom : properties.HeaderKonfiguration);
+			HeaderVM = new CSVHeaderVM(CustomHeader ? HeaderKonfig.Custom : properties.HeaderKonfiguration);
 			// Any decimal mark other than "." is treated as comma.
 			DecimalMarkVM = new CSVDecimalMarkVM(_properties.DecimalMark == ".");
 
@@ -311,7 +311,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 		{
             // All_Custom is only a UI marker; the header config passed at construction is what
             // gets exported.
-            if (HeaderVM.Value == HeaderKonfig.All_Custom)
+            if (HeaderVM.Value == HeaderKonfig.Custom)
 				return _header;
 
 			return HeaderVM.Value;

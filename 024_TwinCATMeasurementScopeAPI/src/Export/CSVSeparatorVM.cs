@@ -301,7 +301,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 			// custom string, even when that string is empty.
 			if (string.IsNullOrEmpty(CustomSeparator))
 				Separator = CSVSeperator.Tab;
-			Separator = CSVSeperatorHelper.SeparatorFromCustomString(CustomSeparator);
+			Separator = CSVSeperatorHelper.SeperatorFromCustomString(CustomSeparator);
 		}
 	}
 }

@@ -4,6 +4,10 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
    public partial class ChannelScrollData2 : ChannelScrollData
    {
+      private int MaxIndex;
+      private int _NextIndex;
+      private DataUsage _NextDirection;
+      
       public ChannelScrollData2(global::TwinCAT.Measurement.Scope.API.Model.Channel data): base(data)
       {
          // Starts outside the enum so that the NextDirection assignment below differs from it and

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Input;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.WizardBase;
+using TwinCAT.Measurement.ControlBaseModels;
 using System;
 using TwinCAT.Measurement.Extensibility.Interop;
 
@@ -53,7 +54,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // The page starts with every exportable channel included, so it is ready and the user
             // can move on at once.
             this.CanNext = true;
-            this.functionality = PageIcon.Export;
+            this.functionality = 1;
             this.IsReady = true;
 
             this.Project = Project;
@@ -280,7 +281,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             {
                 // An item is skipped when one of its ancestors is also selected. Moving the
                 // ancestor already carries the item, so moving it again would add it twice.
-                if (!this.ExcludedChannelsVM.SelectedItems.Exists(
+                if (!this.ExcludedChannelsVM.SelectedItems.ToList().Exists(
                     x => this.IsParent(x, sdata)))
                     this.MoveScrollData(sdata, this.ExcludedChannelsVM, this.IncludedChannelsVM);
             }
@@ -311,7 +312,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             {
                 // The ancestor check works as in IncludeSelected. IsReady is not recalculated
                 // here, so emptying the included list by selection leaves it unchanged.
-                if (!this.IncludedChannelsVM.SelectedItems.Exists(
+                if (!this.IncludedChannelsVM.SelectedItems.ToList().Exists(
                     x => this.IsParent(x, sdata)))
                     this.MoveScrollData(sdata, this.IncludedChannelsVM, this.ExcludedChannelsVM);
             }

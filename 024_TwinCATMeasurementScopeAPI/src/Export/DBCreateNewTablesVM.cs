@@ -259,6 +259,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
         #endregion
 
         #region Tree ViewModel
+        private ListScrollControlVM _ChannelsTreeVM;
+        private ListScrollControlVM _TablesTreeVM;
+        
         /// <summary>Selection tree for Channels</summary>
         public ListScrollControlVM ChannelsTreeVM
         {
@@ -332,7 +335,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             MapTableScrollData2 mapTable = new MapTableScrollData2(new DataBaseTableDefinition() { Title = TableName }, MaxColumnCount);
             MapColumnScrollData2 mapColumn = new MapColumnScrollData2(
                 new DataBaseColumnDefintion(TimeStampChannel.Name, ""),
-                Scope2DataType.Unsigned64)
+                Scope2DataType.UINT64)
             {
                 MapedChannel = TimeStampChannel
             };
@@ -507,7 +510,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             TimeStampChannel = new Channel(new AdsAcquisition
             {
-                DataType = Scope2DataType.Unsigned64,
+                DataType = Scope2DataType.UINT64,
                 SampleTime = uint.MaxValue
             })
             {
@@ -597,7 +600,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                             table = new MapTableScrollData2(new DataBaseTableDefinition() { Title = TableName }, MaxColumnCount);
                             MapColumnScrollData2 timestampColumn = new MapColumnScrollData2(
-                                new DataBaseColumnDefintion(TimeStampChannel.Name, ""), Scope2DataType.Unsigned64)
+                                new DataBaseColumnDefintion(TimeStampChannel.Name, ""), Scope2DataType.UINT64)
                             {
                                 MapedChannel = TimeStampChannel
                             };
@@ -822,7 +825,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 case E_DatabaseType.SQLite:
                     MaxColumnCount = MaxASCIIColumnCount;
                     break;
-                case E_DatabaseType.SQLServer:
+                case E_DatabaseType.MS_Server:
                     MaxColumnCount = MaxMSServerColumnCount;
                     break;
             }

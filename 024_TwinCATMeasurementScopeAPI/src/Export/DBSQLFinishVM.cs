@@ -19,14 +19,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // Export are always available.
             if (CreateReusableConfiguration)
             {
-                functionality = (ExportFunctionality.Repetition |
-                                 ExportFunctionality.Save |
-                                 ExportFunctionality.Export);
+                functionality = 18;
             }
             else
             {
-                functionality = (ExportFunctionality.Save |
-                                 ExportFunctionality.Export);
+                functionality = 15;
             }
         }
 

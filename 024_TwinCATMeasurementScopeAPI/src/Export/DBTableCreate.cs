@@ -203,6 +203,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
         }
 
+        private ListScrollControlVM _FilteredConfiguration;
+        
         public ListScrollControlVM FilteredConfiguration
         {
             get { return _FilteredConfiguration; }

@@ -8,6 +8,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
       /// <summary>
       /// data is the decimal mark itself; text is the label shown in the list.
       /// </summary>
+      private readonly string viewText;
+      
       public DecimalMarkScrollData(string data, string text) : base(data)
       {
          this.viewText = text;

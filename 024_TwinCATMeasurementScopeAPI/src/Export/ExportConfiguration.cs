@@ -71,6 +71,15 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
         public string FilePath { get; set; }
 
+        /// <summary>
+        /// The settings of the export as the export settings file keeps them (format, silent, folder).
+        /// </summary>
+        public static implicit operator ExportKonfiguration(ExportConfiguration config)
+        {
+            return new ExportKonfiguration { Format_Properties = config.Format_Properties, Silent = config.Silent, FilePath = config.FilePath,
+                ExportStartTime = config.ExportStartTime, ExportEndTime = config.ExportEndTime };
+        }
+
         public string ScopeName { get; set; }
 
         public ScopeProject Project { get; set; }

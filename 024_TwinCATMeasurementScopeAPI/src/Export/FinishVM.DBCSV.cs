@@ -27,11 +27,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // A reusable configuration gets a different functionality value from a one-off export.
             if (CreateReusableConfiguration)
             {
-                this.functionality = (TwinCAT.Scope2.Communications.DeviceFunctionality)17;
+                this.functionality = 17;
             }
             else
             {
-                this.functionality = (TwinCAT.Scope2.Communications.DeviceFunctionality)14;
+                this.functionality = 14;
             }
 
             //init properties

@@ -46,7 +46,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         {
             this.CreateReusableConfiguration = CreateReusableConfiguration;
             this.NeedFilePath = NeedFilePath;
-            functionality = WizardFunctionality.Save;
+            functionality = 9;
             format = exportKonfig.Format;
             SelectedMemberVM = new ListScrollControlVM();
             PropertyTreeVM = new ListScrollControlVM();
@@ -148,6 +148,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
             }
         }
 
+        private ListScrollControlVM selectedMemberVM;
+        private ListScrollControlVM propertyTreeVM;
+        
         public ListScrollControlVM SelectedMemberVM
         {
             get { return selectedMemberVM; }
@@ -308,9 +311,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
             List<string> headerNames = new List<string>();
             if ((config & HeaderKonfig.Name) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Name);
-            if ((config & HeaderKonfig.Comment) != 0)
+            if ((config & HeaderKonfig.SymbolComment) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Comment);
-            if ((config & HeaderKonfig.Type) != 0)
+            if ((config & HeaderKonfig.DataType) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Data_type);
             if ((config & HeaderKonfig.SampleTime) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Sampletime);
@@ -322,7 +325,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Index_Group);
             if ((config & HeaderKonfig.IndexOffset) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Index_Offset);
-            if ((config & HeaderKonfig.DisplaySymbolName) != 0)
+            if ((config & HeaderKonfig.SymbolName) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Symbolname);
             if ((config & HeaderKonfig.NetID) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_AmsNetID);
@@ -336,9 +339,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_BitMask);
             if ((config & HeaderKonfig.Unit) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Unit);
-            if ((config & HeaderKonfig.ScaledScaleFactor) != 0)
+            if ((config & HeaderKonfig.UnitScaleFactor) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Unit_Scalefactor);
-            if ((config & HeaderKonfig.ScaledOffset) != 0)
+            if ((config & HeaderKonfig.UnitOffset) != 0)
                 headerNames.Add(Properties.Resource.FinishVM_AddScrollData_Unit_Offset);
 
             AddScrollData(Properties.Resource.FinishVM_AddScrollData_Header, headerNames.ToArray());

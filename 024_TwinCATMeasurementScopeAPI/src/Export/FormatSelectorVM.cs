@@ -22,8 +22,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // CanNext and ForceNextPage are set before any format is picked, so the wizard can
             // move on with the default Format value.
             CanNext = true;
-            ForceNextPage = true;
-            functionality = Functionalities.ExportFormat;
+            IsReady = true;
+            functionality = 0;
             BtnCSV_Click = new TwinCAT.Measurement.ControlBaseModels.RelayCommand(
             action: o =>
             {
@@ -83,7 +83,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             {
                 if (BtnCSVEnabled)
                 {
-                    Format = ExportFormat.DB;
+                    Format = ExportFormat.DataBaseServer;
                     IsReady = true;
                 }
 
@@ -428,7 +428,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             DATSelected = Format == ExportFormat.DAT;
             BINSelected = Format == ExportFormat.BIN;
             SVDSelected = Format == ExportFormat.SVD;
-            DBSelected = Format == ExportFormat.DB;
+            DBSelected = Format == ExportFormat.DataBaseServer;
             JPEGSelected = Format == ExportFormat.JPEG;
         }
 

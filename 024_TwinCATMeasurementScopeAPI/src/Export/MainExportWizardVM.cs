@@ -266,7 +266,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             if (this.Close)
             {
                 var path = SingletonPlugIn<ApplicationInfoService>.Instance.UserAppDataPath + Path.DirectorySeparatorChar + "ExporterSettings.xml";
-                this._settings.Save(path, this.exportKonfig);
+                this._settings.Save(path, (ExportKonfiguration)this.exportKonfig);
             }
         }
 
@@ -458,10 +458,10 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 case DataBaseProperties.DataBaseType.MS_SQL:
                                     // SQL tables are created for the database server with its
                                     // version. CSV tables use the ODBC type and no version.
-                                    dbCreate.RefreshCurrentView(this.ExportKonfig.Channels, E_DatabaseType.dtDMServer, this.dbProperties.DBServerVersion);
+                                    dbCreate.RefreshCurrentView(this.ExportKonfig.Channels, E_DatabaseType.MS_Server, this.dbProperties.DBServerVersion);
                                     break;
                                 case DataBaseProperties.DataBaseType.CSV:
-                                    dbCreate.RefreshCurrentView(this.ExportKonfig.Channels, E_DatabaseType.dtODBC);
+                                    dbCreate.RefreshCurrentView(this.ExportKonfig.Channels, E_DatabaseType.SQLite);
                                     break;
                             }
                         }
@@ -974,7 +974,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         }
                         if (this.OpenViewModels.Count == this.DBSQLTableIndex)
                         {
-                            this.AddUserControl(new DBCreateNewTablesVM(this._Project, this.ExportKonfig.Channels, E_DatabaseType.dtDMServer, this.dbProperties.DBServerVersion));
+                            this.AddUserControl(new DBCreateNewTablesVM(this._Project, this.ExportKonfig.Channels, E_DatabaseType.MS_Server, this.dbProperties.DBServerVersion));
                         }
                     }
                     else
@@ -1087,7 +1087,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     }
                     if (this.OpenViewModels.Count == this.DBPropertyIndex)
                     {
-                        this.AddUserControl(new DBCreateNewTablesVM(this._Project, this.ExportKonfig.Channels, E_DatabaseType.dtODBC));
+                        this.AddUserControl(new DBCreateNewTablesVM(this._Project, this.ExportKonfig.Channels, E_DatabaseType.SQLite));
                     }
                     return true;
                 }
@@ -1170,7 +1170,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 var fVM = new CSVPropertySelectorVM(this.csvProperties, this.IsCustom(this.csvProperties.HeaderKonfiguration), this.IncludeArrayChannel());
                 // The handler is called once by hand to sync CustomCSVHeader with the stored
                 // header before the event is wired. The BIN path below does the same.
-                this.CSVPropertySelector_HeaderChanged(this, this.IsCustom(this.csvProperties.HeaderKonfiguration) ? HeaderKonfig.custom : HeaderKonfig.No);
+                this.CSVPropertySelector_HeaderChanged(this, this.IsCustom(this.csvProperties.HeaderKonfiguration) ? HeaderKonfig.Custom : HeaderKonfig.None);
                 fVM.HeaderChanged += this.CSVPropertySelector_HeaderChanged;
                 this.AddUserControl(fVM);
             }
@@ -1237,8 +1237,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     // Both the editor flag and the wizard flag are derived from one rule: only the
                     // OnlyXAxis header counts as standard, and every other header value enables
                     // the custom-header page.
-                    var bPsVM = new BINPropertySelectorVM(this.binProperties, this.binProperties.Header != BINProperties.headerKonfig.OnlyXAxis);
-                    this.BINPropertySelector_StandardHeaderChanged(this, this.binProperties.Header == BINProperties.headerKonfig.OnlyXAxis);
+                    var bPsVM = new BINPropertySelectorVM(this.binProperties, this.binProperties.Header != HeaderKonfig.StandardBIN);
+                    this.BINPropertySelector_StandardHeaderChanged(this, this.binProperties.Header == HeaderKonfig.StandardBIN);
                     bPsVM.StandardHeaderChanged += this.BINPropertySelector_StandardHeaderChanged;
                     this.AddUserControl(bPsVM);
                     break;
@@ -1350,7 +1350,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
         private void CSVPropertySelector_HeaderChanged(object sender, HeaderKonfig e)
         {
-            this.CustomCSVHeader = e == HeaderKonfig.custom;
+            this.CustomCSVHeader = e == HeaderKonfig.Custom;
         }
 
         private void BINPropertySelector_StandardHeaderChanged(object sender, bool e)

@@ -13,6 +13,14 @@ namespace TwinCAT.Measurement.Scope.API.Export
       /// Maps one database column of a fixed data type onto a recorded channel. Y is the default
       /// direction until a channel is mapped.
       /// </summary>
+      private Scope2NS.Communications.Scope2DataType _DataType;
+      private uint SampleTime;
+      private Scope2NS.Communications.Scope2DataType SelectedDataType;
+      private ModelNS.Channel _MapedChannel;
+      private int _Index;
+      private DataUsage _Direction;
+      public string ColumnName { get; private set; }
+      
       public MapColumnScrollData(Scope2NS.Communications.DataBaseColumnDefintion Column, Scope2NS.Communications.Scope2DataType DataType) 
          : base(Column)
       {
@@ -114,7 +122,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             // table rate.
             this.SampleTime = uint.MaxValue;
             // An empty type makes CheckDataType fail while no channel is mapped.
-            this.SelectedDataType = Scope2NS.Communications.Scope2DataType.eTypeEmpty;
+            this.SelectedDataType = Scope2NS.Communications.Scope2DataType.VOID;
          }
 
          this.MapedChannelChanged?.Invoke(this, EventArgs.Empty);
@@ -174,7 +182,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
       public event EventHandler DirectionChanged;
       private void OnDirectionChanged()
       {
-         this.SelectedDataType = this.MapedChannel?.GetDataType(this.Direction) ?? Scope2NS.Communications.Scope2DataType.eTypeEmpty;
+         this.SelectedDataType = this.MapedChannel?.GetDataType(this.Direction) ?? Scope2NS.Communications.Scope2DataType.VOID;
          this.DirectionChanged?.Invoke(this, EventArgs.Empty);
          this.UpdateText();
       }

@@ -17,6 +17,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
         }
 
+        private Status _MapingStatus;
+        
         internal Status MapingStatus
         {
             get

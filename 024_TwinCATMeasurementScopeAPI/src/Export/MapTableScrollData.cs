@@ -9,6 +9,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
 {
    public partial class MapTableScrollData : WizardBaseNS.ScrollData<Scope2NS.Communications.DataBaseTableDefinition>, IClearable
    {
+      private uint _SampleTime;
+      
       public MapTableScrollData(Scope2NS.Communications.DataBaseTableDefinition data) : base(data)
       {
          this.Text = data.Title;

@@ -4,6 +4,7 @@ using System.Linq;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API.Properties;
 using TwinCAT.Measurement.WizardBase;
+using TwinCAT.Measurement.Scope.API.Model;
 
 namespace TwinCAT.Measurement.Scope.API.Export
 {
@@ -83,6 +84,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
             UpdateMapingStatus();
         }
 
+        private int _MaxColumnCount;
+        private Status _MapingStatus;
+        
         public Int32 MaxColumnCount
         {
             get
@@ -145,7 +149,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             foreach (MapColumnScrollData2 mapScrollData in Children.OfType<MapColumnScrollData2>())
             {
                 // A column with no channel mapped to it is only a warning, not an error.
-                if(mapScrollData.MapedChannel == default(ScopeMemberBase))
+                if(mapScrollData.MapedChannel == default(Channel))
                 {
                     mapScrollData.MapingStatus = Status.Warning;
                 }

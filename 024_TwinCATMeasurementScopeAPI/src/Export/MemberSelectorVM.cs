@@ -12,6 +12,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Measurement.Scope.API.Properties;
     using TwinCAT.Measurement.WizardBase;
+    using TwinCAT.Measurement.Scope.API.Helper;
 
     public partial class MemberSelectorVM : UserControlViewModelBase
     {
@@ -36,7 +37,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             _IncludeAllImages = IncludeAllImages;
             _EnableIncludeAllMember = EnableIncludeAllMember;
             CanNext = true;
-            functionality = WizardBase.Functionality.navigateNext;
+            functionality = 1;
             this.Project = Project;
             IncludedMembersVM = new ListScrollControlVM();
             IncludedMembersVM.ConvSelMode = WizardBase.ConversationSelectionMode.SelectMultiple;
@@ -148,13 +149,13 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// <summary>
         /// DIAdem DAT exports images only. Every other format exports channels.
         /// </summary>
-        private bool UseChannels { get { return UsedFormat != ExportFormat.DiademDatFormat; } }
+        private bool UseChannels { get { return UsedFormat != ExportFormat.JPEG; } }
 
         /// <summary>
         /// Images are offered only for DIAdem DAT and FastCsv. FastCsv offers both channels and
         /// images.
         /// </summary>
-        private bool UseImages { get { return UsedFormat == ExportFormat.DiademDatFormat || UsedFormat == ExportFormat.FastCsv; } }
+        private bool UseImages { get { return UsedFormat == ExportFormat.JPEG || UsedFormat == ExportFormat.SVD; } }
 
         #region INotifyPropertyChanged
 
@@ -278,6 +279,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
             if (UseImages) yield return "Images";
         }
 
+        private ListScrollControlVM _IncludedMembersVM;
+        private ListScrollControlVM _ExcludedMembersVM;
+        
         public ListScrollControlVM IncludedMembersVM
         {
             get { return _IncludedMembersVM; }
@@ -411,12 +415,12 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// </summary>
         private void SetIsReady()
         {
-            if (UsedFormat == ExportFormat.FastCsv)
+            if (UsedFormat == ExportFormat.SVD)
             {
                 IsReady = IncludeAllChannels || SelectedChannels.Count > 0 || IncludeAllImages || SelectedImages.Count > 0;
                 InformationText = Resource.Export_Wizard_ChannelSelector_Information;
             }
-            else if (UsedFormat == ExportFormat.DiademDatFormat)
+            else if (UsedFormat == ExportFormat.JPEG)
             {
                 IsReady = IncludeAllImages || SelectedImages.Count > 0;
                 InformationText = Resource.Export_Wizard_ChannelSelector_Information;

@@ -34,11 +34,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     }
                     AddScrollData(Properties.Resource.TDMSFinishVM_RefreshCurrentView_Group_by, new string[]
                     {
-                            TDMSGroupBYToStringConverter.ConvertToString(tDMSProperties.GroupBy)
+                            tDMSProperties.GroupBy.ToString()
                     });
                     AddScrollData(Properties.Resource.TDMSFinishVM_RefreshCurrentView_File_per, new string[]
                     {
-                            TDMSGroupBYToStringConverter.ConvertToString(tDMSProperties.FilePer)
+                            tDMSProperties.FilePer.ToString()
                     });
                     AddScrollData(Properties.Resource.TDMSFinishVM_RefreshCurrentView_All_timelines, tDMSProperties.AllTimeLines);
                     AddScrollData(Properties.Resource.TDMSFinishVM_RefreshCurrentView_Include_Min_Max, tDMSProperties.IncludeMinMax);

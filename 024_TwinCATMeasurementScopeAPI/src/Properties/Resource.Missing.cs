@@ -280,5 +280,172 @@ namespace TwinCAT.Measurement.Scope.API.Properties {
                 return (System.Drawing.Icon)ResourceManager.GetObject("VisionAcquisition", resourceCulture);
             }
         }
+            public static string Export_Wizard_CSVProperties_Information {
+            get {
+                return ResourceManager.GetString("Export_Wizard_CSVProperties_Information", resourceCulture);
+            }
+        }
+
+        public static string Export_Wizard_ChannelSelector_Information {
+            get {
+                return ResourceManager.GetString("Export_Wizard_ChannelSelector_Information", resourceCulture);
+            }
+        }
+
+        public static string Export_Wizard_CustomHeader_BINHeading {
+            get {
+                return ResourceManager.GetString("Export_Wizard_CustomHeader_BINHeading", resourceCulture);
+            }
+        }
+
+        public static string Export_Wizard_CustomHeader_CSVHeading {
+            get {
+                return ResourceManager.GetString("Export_Wizard_CustomHeader_CSVHeading", resourceCulture);
+            }
+        }
+
+        public static string Export_Wizard_Finish_Information {
+            get {
+                return ResourceManager.GetString("Export_Wizard_Finish_Information", resourceCulture);
+            }
+        }
+
+        public static string Export_Wizard_FormatSelector_Information {
+            get {
+                return ResourceManager.GetString("Export_Wizard_FormatSelector_Information", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_AmsNetID {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_AmsNetID", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_BitMask {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_BitMask", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Comment {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Comment", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Data_type {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Data_type", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Header {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Header", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Index_Group {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Index_Group", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Index_Offset {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Index_Offset", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Name {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Name", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Offset {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Offset", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Port {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Port", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Sampletime {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Sampletime", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Scalefactor {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Scalefactor", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Symbolbased {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Symbolbased", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Symbolname {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Symbolname", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Unit {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Unit", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Unit_Offset {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Unit_Offset", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Unit_Scalefactor {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Unit_Scalefactor", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_AddScrollData_Variable_size {
+            get {
+                return ResourceManager.GetString("FinishVM_AddScrollData_Variable_size", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_FinishVM_Finish {
+            get {
+                return ResourceManager.GetString("FinishVM_FinishVM_Finish", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_FinishVM_Selected__0__Configuration {
+            get {
+                return ResourceManager.GetString("FinishVM_FinishVM_Selected__0__Configuration", resourceCulture);
+            }
+        }
+
+        public static string FinishVM_RefreshCurrentView_Scale_values {
+            get {
+                return ResourceManager.GetString("FinishVM_RefreshCurrentView_Scale_values", resourceCulture);
+            }
+        }
+
+        public static string FormatSelectorVM_FormatSelectorVM_Format {
+            get {
+                return ResourceManager.GetString("FormatSelectorVM_FormatSelectorVM_Format", resourceCulture);
+            }
+        }
     }
 }
