@@ -11,7 +11,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         public BINFinishVM(ExportConfiguration exportKonfig, bool CreateReusableConfiguration, bool NeedFilePath) :
             base(exportKonfig, CreateReusableConfiguration, NeedFilePath)
         {
-            SFDialogFilter = string.Format("Binary data file (*{0})|*{0}", ScopeProject.ScopeExportBinaryExtention);
+            SFDialogFilter = string.Format(Properties.Resource.BINFinishVM_BINFinishVM_Binary_data_file____0______0_, ScopeProject.ScopeExportBinaryExtention);
             Extension = ScopeProject.ScopeExportBinaryExtention;
         }
 

@@ -11,7 +11,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         public CSVFinishVM(ExportConfiguration exportKonfig, bool CreateReusableConfiguration, bool NeedFilePath) :
             base(exportKonfig, CreateReusableConfiguration, NeedFilePath)
         {
-            SFDialogFilter = string.Format("CSV data file (*{0})|*{0}", ScopeProject.ScopeExportCSVExtention);
+            SFDialogFilter = string.Format(Properties.Resource.CSVFinishVM_CSVFinishVM_Scope_data_file____0______0_, ScopeProject.ScopeExportCSVExtention);
             Extension = ScopeProject.ScopeExportCSVExtention;
         }
 

@@ -11,7 +11,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         public DATFinishVM(ExportConfiguration exportKonfig, bool CreateReusableConfiguration, bool NeedFilePath) :
             base(exportKonfig, CreateReusableConfiguration, NeedFilePath)
         {
-            SFDialogFilter = string.Format("DIAdem data file (*{0})|*{0}", ScopeProject.ScopeExportDatExtention);
+            SFDialogFilter = string.Format(Properties.Resource.DATFinishVM_DATFinishVM_DAT_data_file____0______0_, ScopeProject.ScopeExportDatExtention);
             Extension = ScopeProject.ScopeExportDatExtention;
         }
 

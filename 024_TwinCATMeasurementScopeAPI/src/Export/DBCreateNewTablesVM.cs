@@ -691,7 +691,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             else
             {
                 string columnName = RemoveIllegalCharacters(channel.Data.Name);
-                yield return new MapColumnScrollData2(new DataBaseColumnDefintion(columnName, string.Empty), channel.Data.GetDataType(channel.NextDirection))
+                yield return new MapColumnScrollData2(new DataBaseColumnDefintion(channel.Data.Name, columnName), channel.Data.GetDataType(channel.NextDirection))
                 {
                     MapedChannel = channel.Data
                 };
@@ -790,7 +790,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     else
                     {
                         string columnName = GetFreeColumnName(RemoveIllegalCharacters(channelData.Data.Name), lastMapedTable);
-                        lastMapedTable.Children.Add(new MapColumnScrollData2(new DataBaseColumnDefintion(columnName, string.Empty), channelData.Data.GetDataType(channelData.NextDirection))
+                        lastMapedTable.Children.Add(new MapColumnScrollData2(new DataBaseColumnDefintion(channelData.Data.Name, columnName), channelData.Data.GetDataType(channelData.NextDirection))
                         {
                             MapedChannel = channelData.Data
                         });

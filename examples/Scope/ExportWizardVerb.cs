@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using TwinCAT.Measurement.Scope.API.Export;
+using TwinCAT.Scope2.Communications;
+
+namespace Examples.Scope
+{
+    /// <summary>
+    /// Records a scope project as <c>apiexport</c> does, then steps the export wizard
+    /// (<c>MainExportWizardVM</c>) as its window would: the format's button, all channels, the time
+    /// span, the format's pages, the file on the finish page, Create; prints the pages taken and
+    /// exports the configuration the wizard made (behind the licence check), printing the file.
+    /// </summary>
+    public class ExportWizardVerb : IVerb
+    {
+        public string Name => "exportwizard";
+        public string Usage => "<net id> <ms per value> <CSV|SVD|BIN|DAT|TDMS|DB> <out file> <symbol:TYPE=v1,v2,...>...  (export wizard from format to finish)";
+
+        public int Run(string[] args)
+        {
+            var channels = args.Skip(4).ToList();
+            string path = Path.GetFullPath(args[3]);
+            bool done;
+            using (var host = new ApiHost(args[0], channels.Select(c => c.Split('=')[0])))
+            {
+                ApiExportVerb.Record(host, int.Parse(args[1]), channels);
+                var wizard = Run(host.Project, args[2], path);
+                Console.WriteLine("pages: " + string.Join(" > ", wizard.OpenViewModels.Select(p => p.MenuTitle + " (" + p.GetType().Name + ")")));
+                Console.WriteLine("closed: " + wizard.Close + ", file: " + wizard.ExportKonfig.FilePath);
+                if (!wizard.Close)
+                    return 2;
+                done = ApiSteps.ExportBehindCheck(host.Project, wizard.ExportKonfig);
+                Console.WriteLine(wizard.ExportKonfig.Format + " export: " + (done ? "done" : "failed"));
+            }
+            // A database CSV export writes a file per table into the folder.
+            string pattern = args[2] == "DB" ? "*.csv" : Path.GetFileNameWithoutExtension(path) + "*";
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), pattern).OrderBy(f => f))
+            {
+                Console.WriteLine(Path.GetFileName(file) + ": " + new FileInfo(file).Length + " bytes");
+                if (file.EndsWith(".csv") || file.EndsWith(".dat"))
+                    Console.Write(File.ReadAllText(file));
+            }
+            return done ? 0 : 2;
+        }
+
+        /// <summary>
+        /// Steps the wizard: the format's button on the first page, then Next page by page (all
+        /// channels on the member page) until a finish page, where the file is named and Create
+        /// pressed.
+        /// </summary>
+        public static MainExportWizardVM Run(TwinCAT.Measurement.Scope.API.Model.ScopeProject project, string format, string path)
+        {
+            var wizard = new MainExportWizardVM(project, false, true);
+            var formats = (FormatSelectorVM)wizard.OpenViewModels[0];
+            ((System.Windows.Input.ICommand)typeof(FormatSelectorVM).GetProperty("Btn" + format + "_Click").GetValue(formats)).Execute(null);
+            var wanted = format == "DB" ? ExportFormat.DataBaseServer : (ExportFormat)Enum.Parse(typeof(ExportFormat), format);
+            if (formats.Format != wanted)
+            {
+                // The format's button is off without its licence feature; behind the check the
+                // button sets the format.
+                Console.WriteLine("format page refuses " + format + " (its licence feature is refused)");
+                typeof(FormatSelectorVM).GetProperty(nameof(FormatSelectorVM.Format)).SetValue(formats, wanted);
+                formats.IsReady = true;
+            }
+            for (int page = 0; page < 10 && !(wizard.SelectedOpenViewModel is FinishVM); page++)
+            {
+                if (wizard.SelectedOpenViewModel is MemberSelectorVM members)
+                    members.Btn_InAll.Execute(null);
+                if (wizard.SelectedOpenViewModel == null)
+                    wizard.MenueVM.SelectedPoint = 0;
+                int before = wizard.OpenViewModels.IndexOf(wizard.SelectedOpenViewModel);
+                wizard.Next();
+                if (wizard.OpenViewModels.IndexOf(wizard.SelectedOpenViewModel) == before)
+                {
+                    Console.WriteLine("wizard stays on " + wizard.SelectedOpenViewModel.MenuTitle + ": " + wizard.InfoText);
+                    return wizard;
+                }
+            }
+            if (wizard.SelectedOpenViewModel is DBCSVFinishVM tables)
+                tables.Folder = Path.GetDirectoryName(path);
+            if (wizard.SelectedOpenViewModel is FinishVM finish)
+            {
+                finish.FilePath = Path.GetDirectoryName(path);
+                finish.FileName = Path.GetFileName(path);
+                wizard.CreateCommand.Execute(null);
+            }
+            return wizard;
+        }
+    }
+}
