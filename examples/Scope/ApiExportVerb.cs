@@ -37,13 +37,19 @@ namespace Examples.Scope
                 done = ApiSteps.ExportBehindCheck(host.Project, config);
                 Console.WriteLine(args[2] + " export: " + (done ? "done" : "failed"));
             }
-            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "*").OrderBy(f => f))
+            PrintFiles(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "*");
+            return done ? 0 : 2;
+        }
+
+        /// <summary>Prints the files of the folder that match the pattern, CSV and DAT files in full.</summary>
+        public static void PrintFiles(string folder, string pattern)
+        {
+            foreach (string file in Directory.GetFiles(folder, pattern).OrderBy(f => f))
             {
                 Console.WriteLine(Path.GetFileName(file) + ": " + new FileInfo(file).Length + " bytes");
                 if (file.EndsWith(".csv") || file.EndsWith(".dat"))
                     Console.Write(File.ReadAllText(file));
             }
-            return done ? 0 : 2;
         }
 
         /// <summary>Records while the PLC takes the values of each <c>symbol:TYPE=v1,v2,...</c> in turn; the start's refusal.</summary>

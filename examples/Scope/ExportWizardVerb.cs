@@ -35,12 +35,7 @@ namespace Examples.Scope
             }
             // A database CSV export writes a file per table into the folder.
             string pattern = args[2] == "DB" ? "*.csv" : Path.GetFileNameWithoutExtension(path) + "*";
-            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), pattern).OrderBy(f => f))
-            {
-                Console.WriteLine(Path.GetFileName(file) + ": " + new FileInfo(file).Length + " bytes");
-                if (file.EndsWith(".csv") || file.EndsWith(".dat"))
-                    Console.Write(File.ReadAllText(file));
-            }
+            ApiExportVerb.PrintFiles(Path.GetDirectoryName(path), pattern);
             return done ? 0 : 2;
         }
 
