@@ -47,6 +47,14 @@ namespace Examples.Scope
         public static MainExportWizardVM Run(TwinCAT.Measurement.Scope.API.Model.ScopeProject project, string format, string path)
         {
             var wizard = new MainExportWizardVM(project, false, true);
+            if (Step(wizard, format))
+                Finish(wizard, path);
+            return wizard;
+        }
+
+        /// <summary>From the format page: the format's button, then Next to the finish page (false where the wizard stays).</summary>
+        public static bool Step(MainExportWizardVM wizard, string format)
+        {
             var formats = (FormatSelectorVM)wizard.OpenViewModels[0];
             ((System.Windows.Input.ICommand)typeof(FormatSelectorVM).GetProperty("Btn" + format + "_Click").GetValue(formats)).Execute(null);
             var wanted = format == "DB" ? ExportFormat.DataBaseServer : (ExportFormat)Enum.Parse(typeof(ExportFormat), format);
@@ -62,16 +70,20 @@ namespace Examples.Scope
             {
                 if (wizard.SelectedOpenViewModel is MemberSelectorVM members)
                     members.Btn_InAll.Execute(null);
-                if (wizard.SelectedOpenViewModel == null)
-                    wizard.MenueVM.SelectedPoint = 0;
                 int before = wizard.OpenViewModels.IndexOf(wizard.SelectedOpenViewModel);
                 wizard.Next();
                 if (wizard.OpenViewModels.IndexOf(wizard.SelectedOpenViewModel) == before)
                 {
                     Console.WriteLine("wizard stays on " + wizard.SelectedOpenViewModel.MenuTitle + ": " + wizard.InfoText);
-                    return wizard;
+                    return false;
                 }
             }
+            return wizard.SelectedOpenViewModel is FinishVM;
+        }
+
+        /// <summary>On the finish page: the file (or a database export's folder) and Create.</summary>
+        public static void Finish(MainExportWizardVM wizard, string path)
+        {
             if (wizard.SelectedOpenViewModel is DBCSVFinishVM tables)
                 tables.Folder = Path.GetDirectoryName(path);
             if (wizard.SelectedOpenViewModel is FinishVM finish)
@@ -80,7 +92,6 @@ namespace Examples.Scope
                 finish.FileName = Path.GetFileName(path);
                 wizard.CreateCommand.Execute(null);
             }
-            return wizard;
         }
     }
 }

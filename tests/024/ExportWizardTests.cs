@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Examples.Scope;
+using TwinCAT.Measurement.Scope.API.Export;
 using Xunit;
 
 namespace Tests.ScopeRecord
@@ -46,6 +47,27 @@ namespace Tests.ScopeRecord
             // the two are written one after the other, so a sample may fall between them
             var expected = new[] { "1;5", "2;6", "3;7" };
             Assert.Equal(expected, Steps(lines.Skip(2).Select(l => l.Substring(l.IndexOf(';') + 1))).Where(expected.Contains));
+        }
+
+        [Fact]
+        public void AnotherFormatChosenAfterGoingBackReplacesTheFormatsPages()
+        {
+            string path = Path.Combine(ScopeApi.ScopeApiJobTests.TempDir(), "wizard.csv");
+            using (var host = new ApiHost("10.1.1.30.1.1", new[] { "MAIN.fLevel:REAL64" }))
+            {
+                // a recorded project (a project without a record gets a reusable configuration, without the time page)
+                ApiExportVerb.Record(host, 100, new[] { "MAIN.fLevel:REAL64=1,2" });
+                var wizard = ExportWizardVerb.Run(host.Project, "CSV", path);
+                Assert.IsType<CSVFinishVM>(wizard.SelectedOpenViewModel);
+                wizard.MenueVM.SelectedPoint = 0;
+                Assert.IsType<FormatSelectorVM>(wizard.SelectedOpenViewModel);
+                Assert.True(ExportWizardVerb.Step(wizard, "BIN"));
+                Assert.Equal(new[] { "FormatSelectorVM", "MemberSelectorVM", "TimeSelectorVM", "BINPropertySelectorVM", "BINFinishVM" },
+                    wizard.OpenViewModels.Select(p => p.GetType().Name));
+                // the finish page gives the file the new format's extension
+                Assert.Equal("wizard.svb", ((FinishVM)wizard.SelectedOpenViewModel).FileName);
+                Assert.Equal(TwinCAT.Scope2.Communications.ExportFormat.BIN, wizard.ExportKonfig.Format);
+            }
         }
 
         /// <summary>The values one after the other, each once.</summary>
