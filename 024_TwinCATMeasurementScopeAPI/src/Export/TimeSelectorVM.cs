@@ -6,6 +6,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
     using System.Linq;
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Measurement.WizardBase;
+    using TwinCAT.Scope2.Communications;
     using TwinCAT.Scope2.Tools;
 
     /// <summary>
@@ -31,8 +32,14 @@ namespace TwinCAT.Measurement.Scope.API.Export
             this.exportEndTime = this.RecordEndTime;
         }
 
-        public event EventHandler ExportStartTimeChanged;
-        public event EventHandler ExportEndTimeChanged;
+        public event EventHandler<long> ExportStartTimeChanged;
+        public event EventHandler<long> ExportEndTimeChanged;
+
+        /// <summary>The client of the record, whose data the page's overview shows.</summary>
+        public TwinCAT.Scope2.ScopeClient.TcAdsScopeClient Client => this.project.ScopeClient;
+
+        /// <summary>The graphic library of the project's charts (GDI without a chart).</summary>
+        public GraphicLibrary UseGraphic => this.project.SubMember.OfType<Chart>().FirstOrDefault()?.GraphicLibrary ?? GraphicLibrary.GDI;
 
         public ObservableCollection<Channel> SelectedChannels { get; private set; }
 
@@ -56,7 +63,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     this.exportStartTime = value;
                     this.HasChanges = true;
                     this.RaisePropertyChanged(nameof(this.ExportStartTime));
-                    this.ExportStartTimeChanged?.Invoke(this, EventArgs.Empty);
+                    this.ExportStartTimeChanged?.Invoke(this, value);
                 }
             }
         }
@@ -72,9 +79,15 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     this.exportEndTime = value;
                     this.HasChanges = true;
                     this.RaisePropertyChanged(nameof(this.ExportEndTime));
-                    this.ExportEndTimeChanged?.Invoke(this, EventArgs.Empty);
+                    this.ExportEndTimeChanged?.Invoke(this, value);
                 }
             }
+        }
+
+        /// <summary>Hands data of the record to the channel's overview.</summary>
+        public void RaiseAddDataToOverview(Channel channel, AddDataYTEventArgs e)
+        {
+            channel.AddOverviewData(e);
         }
 
         public void OnSelectedChannelsChanged(object sender, EventList<Channel>.TCollection_Changed_EventArgs<Channel> e)

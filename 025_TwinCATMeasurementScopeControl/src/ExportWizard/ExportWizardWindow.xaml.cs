@@ -110,7 +110,7 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
         /// columns lie between pages. Does nothing without a data context or for an unknown
         /// functionality value.
         /// </summary>
-        private void InsertUserControl(int index, IWizardPage modelBase)
+        private void InsertUserControl(int index, TwinCAT.Measurement.WizardBase.UserControlViewModelBase modelBase)
         {
             if (wizardDataContext == null)
                 return;
@@ -205,7 +205,7 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    foreach (IWizardPage modelBase in e.NewItems)
+                    foreach (TwinCAT.Measurement.WizardBase.UserControlViewModelBase modelBase in e.NewItems)
                     {
                         // Every item in a batch is inserted at NewStartingIndex. With several new
                         // items, each later one goes in front of the ones before it.

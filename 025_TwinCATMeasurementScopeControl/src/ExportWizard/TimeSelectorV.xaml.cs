@@ -13,6 +13,7 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
     using TwinCAT.Measurement.Scope.API;
     using TwinCAT.Measurement.Scope.API.Model;
     using TwinCAT.Scope2.Charting.ChartingBase;
+    using OverviewChart = TwinCAT.Measurement.Scope.Control.OverviewChart;
 
     /// <summary>
     /// Interaction logic for TimeSelectorV.xaml
@@ -107,7 +108,7 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
                 
                 Overview.RectangleWidthChanged += Overview_RectangleWidthChanged;
 
-                dg = vm.Client.CreateGroup(scopeDisplayModes.DataOnly);
+                dg = vm.Client.CreateGroup(scopeDisplayModes.XT);
 
                 dg.DisplayEvent += DisplayGroup_DisplayEvent;
                 
@@ -190,7 +191,7 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
             {
                 foreach (var c in vm.SelectedChannels)
                 {
-                    vm.RaiseAddDataToOverview(c, new AddDataYTEventArgs(item, Direction.Left, true, e.DisplayStartTime, e.EndTime, dg.ClientHandle));
+                    vm.RaiseAddDataToOverview(c, new AddDataYTEventArgs(item, Direction.Forward, true, e.DisplayStartTime, e.EndTime, dg.ClientHandle));
                 }
             }
         }

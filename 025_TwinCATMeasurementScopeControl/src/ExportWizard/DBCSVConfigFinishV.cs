@@ -1,0 +1,10 @@
+namespace TwinCAT.Measurement.Scope.Control.ExportWizard
+{
+    /// <summary>
+    /// Finish page of a database CSV export kept as a reusable configuration: the page of the
+    /// export itself, for the same view model.
+    /// </summary>
+    public class DBCSVConfigFinishV : DBCSVFinishV
+    {
+    }
+}
