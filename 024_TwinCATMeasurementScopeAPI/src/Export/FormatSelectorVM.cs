@@ -19,7 +19,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// </summary>
         public FormatSelectorVM(ScopeProject Project) : base(TwinCAT.Measurement.Scope.API.Properties.Resource.FormatSelectorVM_FormatSelectorVM_Format)
         {
-            // CanNext and ForceNextPage are set before any format is picked, so the wizard can
+            // CanNext and IsReady are set before any format is picked, so the wizard can
             // move on with the default Format value.
             CanNext = true;
             IsReady = true;
