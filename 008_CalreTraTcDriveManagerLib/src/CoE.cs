@@ -94,8 +94,6 @@ namespace CalreTra.TcDriveManagerLib
         private static Encoding encDOS = System.Text.Encoding.GetEncoding(850);
         private static Encoding encSDO = System.Text.Encoding.GetEncoding(1252);
 
-        MbxGatewayAccess mbxGatewayAccess;
-
         public static Encoding Encoding { get => encDOS; }
 
         #region Access SDO
@@ -186,11 +184,10 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     try
                     {
-                        // A gateway write only reports failure by throwing. On success control
-                        // falls through to return false as well, so the result is true only on the
-                        // ADS path.
+                        // A gateway write reports failure by throwing.
                         if (!mbxGatewayAccess.CoE_WriteVal(byteArr, (ushort)nIndex, (byte)nSubIndex, bCompleteAccess, false))
                             throw new AdsErrorException("Mail box gateway failed to write.", AdsErrorCode.MailBoxError);
+                        return true;
                     }
                     catch { throw; }
                 }

@@ -159,7 +159,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // Slot elements are joined in list order; the device assigns them to slots by
                     // position, so the order of Slots must be kept.
-                    string xmlString = string.Format("<TreeItem><EtherCAT><Slave>{0}</Slave></EtherCAT></TreeItem>", slotsXml);
+                    string xmlString = string.Format("<TreeItem><EtherCAT><Slave><Slots>{0}</Slots></Slave></EtherCAT></TreeItem>", slotsXml);
 
                     twinCATLogic.EnsureConsumeXml(ioItem, xmlString);
 

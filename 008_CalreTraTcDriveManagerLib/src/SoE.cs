@@ -54,7 +54,6 @@ namespace CalreTra.TcDriveManagerLib
         internal static System.Text.Encoding Encoding { get { return encDOS; } }
         private static System.Text.Encoding encDOS = System.Text.Encoding.GetEncoding(850);        
         protected TcDM2Ads adsClientForCommand;
-        private MbxGatewayAccess mbxGatewayAccess;
 
         public static string GetIDNstr(UInt16 idnShort)
         {

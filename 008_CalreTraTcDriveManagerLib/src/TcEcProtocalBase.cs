@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
+using Privalix.TcMbxGateway;
 
 namespace CalreTra.TcDriveManagerLib
 {
@@ -37,6 +38,7 @@ namespace CalreTra.TcDriveManagerLib
         private TcDM2Ads adsECMasterClient;
         private EcSlaveState ecSlaveState;
         protected TcDM2Ads adsClient;
+        protected MbxGatewayAccess mbxGatewayAccess;
 
         /// <summary>
         /// Asynchronously determines whether the EtherCAT slave is currently in an accessible state.
@@ -48,9 +50,9 @@ namespace CalreTra.TcDriveManagerLib
         /// </returns>
         public async Task<bool> IsAccessible()
         {
-            // adsClient must already be set through SetTcAdsClient; a null client is not handled
-            // here.
-            if (adsClient.IsConnected)
+            // Over ADS the client is set through SetTcAdsClient; without it the slave is reached
+            // over the mailbox gateway (ENI mode).
+            if (adsClient?.IsConnected == true || (adsClient == null && mbxGatewayAccess != null))
             {
                 var ret = await ReadSlaveState();
                 // The fresh value is stored in State before Phase is tested, so the result
@@ -167,6 +169,12 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
                 }
+                else if (mbxGatewayAccess != null && !(await ReadSlaveIdentity()).IsEmpty())
+                {
+                    // The mailbox gateway carries no state machine access: a slave that answers
+                    // its mailbox is at least in PREOP.
+                    nStart = EcAdsDef.EC_DEVICE_STATE_PREOP;
+                }
             }
             catch
             {
@@ -204,6 +212,16 @@ namespace CalreTra.TcDriveManagerLib
                         ret.RevisionNumber = BitConverter.ToUInt32(ids, 8);
                         ret.SerialNumber = BitConverter.ToUInt32(ids, 12);
                     }
+                }
+                else if (mbxGatewayAccess != null)
+                {
+                    // Over the mailbox gateway the identity is the slave's identity object 0x1018
+                    // (subindex 1 to 4).
+                    uint Identity(byte sub) => BitConverter.ToUInt32(mbxGatewayAccess.CoE_ReadVal(0x1018, sub, false) ?? new byte[4], 0);
+                    ret.VendorId = Identity(1);
+                    ret.ProductCode = Identity(2);
+                    ret.RevisionNumber = Identity(3);
+                    ret.SerialNumber = Identity(4);
                 }
             }
             catch (AdsErrorException ex)

@@ -412,7 +412,9 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else if (sysMan.MailboxGateway != null)
                     {
-
+                        // No system service answers over the mailbox gateway: while the gateway is
+                        // open, the master serves the slaves' mailboxes as in config mode.
+                        return new ENIManager(sysMan.MailboxGateway).IsMailBoxGateWayReady() ? AdsState.Config : AdsState.Invalid;
                     }
                 }
             }
@@ -693,6 +695,9 @@ namespace CalreTra.TcDriveManagerLib
                             this.InitResetNcConfig();
                             this.InitResetTcDriveAdsClient(treeItem, sysMan.TcVersion);
                             this.InitResetParameterManager(treeItem, sysMan.TcVersion);
+                            // As for a logic made from the tree item alone, a box without slots gets
+                            // the slots of its description.
+                            this.CheckAndCreateSlotsIfNecessary(treeItem.EtherCAT?.Slave);
                             this.InitResetSlotsManager(ioItem, treeItem, bRaiseNotification);
                             // InitResetStartuplist rethrows its exceptions, so a failure here
                             // propagates out of InitReset and leaves isReady false.

@@ -669,7 +669,7 @@ namespace CalreTra.TcDriveManagerLib
                                     tcEcProtocalbase = soe;
                                 }
 
-                                if (tcEcProtocalbase != null && adsDriveClient?.Address != null)
+                                if (tcEcProtocalbase != null && (adsDriveClient?.Address != null || mbxGatewayAccess != null))
                                 {
                                     CANopenIdentity identity = await tcEcProtocalbase.ReadSlaveIdentity();
 
@@ -793,7 +793,7 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 else
                                 {
-                                    // Without a protocol object or a drive ADS address, the
+                                    // Without a protocol object, a drive ADS address or a gateway, the
                                     // identity cannot be read, so the drive is marked offline.
                                     drvData.Status.IsDriveOnline = false;
                                     offlineReasonSB.Append(Strings.Since_the_Ads_communication_ca);

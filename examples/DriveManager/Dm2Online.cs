@@ -47,6 +47,10 @@ namespace Examples.DriveManager
             Devices?.Hold(Tc.GetOfflineParameterlist());
             foreach (CoEDataItem item in Gateway == null ? new CoEDataItem[0] : DriveDevices.Items(Tc.GetOfflineParameterlist()))
                 Gateway.SetCoE((ushort)DriveRef.Data.TcLink.Info.PhysAddr, (ushort)item.Index, (byte)(item.SubIndex ?? 0), item.GetBinaryArrFromValue(WhichValue.DefaultValue));
+            var info = DriveRef.Data.TcLink.Info;
+            int[] identity = { info.VendorId, info.ProductCode, info.RevisionNo, info.SerialNo };
+            for (int sub = 0; Gateway != null && sub < 4; sub++)
+                Gateway.SetCoE((ushort)info.PhysAddr, 0x1018, (byte)(sub + 1), BitConverter.GetBytes(identity[sub]));
             Tc.UpdateTcSysState(DriveRef.Data).Wait();
         }
 

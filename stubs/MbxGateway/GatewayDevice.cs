@@ -1,7 +1,8 @@
 // Stand-in for the mailbox gateway of an EtherCAT master and the slaves behind it: a device reached
 // over UDP (port 34980) that takes a mailbox request, hands it to the slave at the mailbox address
 // and sends the slave's reply back. The slaves are plain object dictionaries: CoE objects by index
-// and subindex, SoE IDNs by drive number; writes are kept and read back.
+// and subindex, SoE IDNs by drive number; writes are kept and read back. A complete access from
+// subindex 0 carries subindex 0 in 16 bits (8 bits of padding after it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,7 +108,7 @@ namespace EtherCATMailboxGateway
                 switch (cmd >> 5)
                 {
                     case 2: // upload: expedited up to 4 bytes, else normal with the complete size
-                        byte[] value = keys.SelectMany(k => coe[k]).ToArray();
+                        byte[] value = keys.SelectMany(k => ca && k.sub == 0 ? coe[k].Take(1).Concat(new byte[1]) : coe[k]).ToArray();
                         if (value.Length <= 4 && !ca)
                             return Sdo(3, (byte)(0x43 | ((4 - value.Length) << 2)), index, sub, value.Concat(new byte[4 - value.Length]));
                         return Sdo(3, (byte)(0x41 | (cmd & 0x10)), index, sub, BitConverter.GetBytes((uint)value.Length).Concat(value));
@@ -118,9 +119,9 @@ namespace EtherCATMailboxGateway
                         int at = 0;
                         foreach (var key in keys)
                         {
-                            int n = ca ? Math.Min(coe[key].Length, written.Length - at) : written.Length;
+                            int n = ca ? Math.Min(key.sub == 0 ? 2 : coe[key].Length, written.Length - at) : written.Length;
                             if (n <= 0) break;
-                            coe[key] = written.Skip(at).Take(n).ToArray();
+                            coe[key] = written.Skip(at).Take(ca && key.sub == 0 ? 1 : n).ToArray();
                             at += n;
                         }
                         return Sdo(3, 0x60, index, sub, new byte[4]);

@@ -66,7 +66,7 @@ namespace Tests.DriveBase
                 "<DrivesDataSheet><Drives><Drive><Parameter><Name>NoSuchParameter</Name></Parameter></Drive></Drives></DrivesDataSheet>");
             var developer = RunCatalog(root);
             Assert.Contains("parse errors: Broken.xml", developer);
-            Assert.Contains("drives: AX5106-x000-0000, AX8206-x000-0000", developer);
+            Assert.Contains("drives: AX5106-x000-0000, AX8108-x000-0000, AX8206-x000-0000", developer);
             Assert.Contains("signature errors: (none)", developer);
         }
 

@@ -100,6 +100,27 @@ namespace Tests.DriveManagerOnline
             }
         }
             [Fact]
+        public void ParametersDownloadedOverTheMailboxGatewayAreUploadedBackAndAnotherIdentityIsOffline()
+        {
+            using (var online = new Dm2Online(Data("plant-eni.xml"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2gateway"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "mailbox.txt")))
+            {
+                Assert.True(online.Tc.IsOnline());
+                var kp = online.Find("0x3140:1");
+                var supply = online.Find("0x8000:4");
+                kp.SetDisplayValue(WhichValue.SetValue, "0.05", System.Globalization.CultureInfo.InvariantCulture);
+                supply.SetDisplayValue(WhichValue.SetValue, "3", System.Globalization.CultureInfo.InvariantCulture);
+                online.Tc.DownloadParameters(new List<ParaData> { kp, supply }).Wait();
+                ushort slave = (ushort)online.DriveRef.Data.TcLink.Info.PhysAddr;
+                Assert.Equal(BitConverter.GetBytes(0.05f), online.Gateway.GetCoE(slave, 0x3140, 1));
+                Assert.True(online.Tc.UploadParameters(new List<ParaData> { kp, supply }, null).Result);
+                Assert.Equal(0.05f, kp.ActValue);
+                Assert.Equal(3f, supply.ActValue);
+                online.Gateway.SetCoE(slave, 0x1018, 4, BitConverter.GetBytes(99));
+                online.Tc.UpdateTcSysState(online.DriveRef.Data).Wait();
+                Assert.False(online.Tc.IsOnline());
+            }
+        }
+            [Fact]
         public void TheNameplateWrittenToTheDriveIsReadBackWithItsItems()
         {
             using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2nameplate")))
@@ -145,12 +166,38 @@ namespace Tests.DriveManagerOnline
                 Assert.Equal(0L, drive.AdjustStartuplist(File.ReadAllText(Data("startup.xml"))));
                 Assert.Equal(0L, drive.SetPowerSettings(400, 3));
                 Assert.Equal((long)DMErrorCode.DM_StartuplistXmlIsNotValid, drive.AdjustStartuplist("<AddPdoEntries />"));
+                var axis = new TcDM2ItemAutomationInterfaceHelper(online.Logic, online.DriveRef, online.DriveRef.Data.Inverter.Channels[0]);
+                Assert.Equal(0L, axis.AddPdoEntries(File.ReadAllText(Data("pdo.xml"))));
                 var item = System.Xml.Linq.XElement.Parse(online.Logic.GetTcSysManager(Data("plant.tsproj")).LookupTreeItem(online.DriveRef.Data.TcLink.IoItemPathName).ProduceXml());
                 var cmds = item.Element("EtherCAT").Element("Slave").Element("Mailbox").Element("CoE").Element("InitCmds").Elements("InitCmd")
                     .ToDictionary(c => (string)c.Element("Index") + ":" + (string)c.Element("SubIndex"), c => (string)c.Element("Data"));
                 Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(0.05f)).Replace(" ", ""), cmds["12608:1"]);
                 Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(400f)).Replace(" ", ""), cmds["32768:6"]);
+                Assert.Equal("3", (string)item.Descendants("TxPdo").Single(p => (string)p.Element("Index") == "#x1a01").Attribute("Sm"));
             }
+        }
+            [Fact]
+        public void TheDriveWithInfeedGroupsTheAxisModuleBehindItWhichTakesItsAddressVoltagesAndPositionLink()
+        {
+            string tsproj = Data("xcomm.tsproj"), dir = Path.Combine(Path.GetTempPath(), "dm2xcomm");
+            Catalogue.Use(true);
+            var host = new Dm2Host();
+            host.UseDescriptions(Data("esi"), dir);
+            var logic = host.OpenProject(tsproj, dir);
+            var supply = logic.DMProj.DriveRefs[0];
+            Assert.Equal(0L, new TcDM2ItemAutomationInterfaceHelper(logic, supply, supply.Data).SetPowerSettings(400, 3));
+            logic.UpdateDCLinks();
+            var group = Assert.Single(logic.DMProj.DCLinks);
+            Assert.Equal("Drive 1 (AX8206)", group.GetDriveRef().Data.Name);
+            Assert.Equal(new[] { "Drive 2 (AX8108)" }, group.ContainerItems.Select(c => c.GetDriveRef().Data.Name));
+            logic.SetEtherCATCrossCommunication((DriveRefType)null);
+            string axis = "TIID^Device 1 (EtherCAT)^Drive 2 (AX8108)", drive = "TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)";
+            var cmds = System.Xml.Linq.XElement.Parse(logic.GetTcSysManager(tsproj).LookupTreeItem(axis).ProduceXml()).Descendants("InitCmd")
+                .ToDictionary(c => ((int)c.Element("Index")).ToString("X4") + ":" + (string)c.Element("SubIndex"), c => (string)c.Element("Data"));
+            Assert.Equal("E903", cmds["2C03:1"]);
+            Assert.Equal(MailboxFile.Hex(BitConverter.GetBytes(400f)).Replace(" ", ""), cmds["2C02:5"]);
+            var link = Assert.Single(System.Xml.Linq.XElement.Parse(((TCatSysManagerLib.TcSysManagerClass)host.GetTcPrjSysMan14Object(tsproj)).ProduceMappingInfo()).Elements("Link"));
+            Assert.Equal(new[] { axis + "^NC requested^Requested position", drive + "^Position demand^Position demand value" }, new[] { (string)link.Attribute("VarA"), (string)link.Attribute("VarB") });
         }
             [Fact]
         public void TheNcParametersOfTheLinkedAxisAreReadOnlineFromTheNc()

@@ -87,6 +87,9 @@ namespace Tests.DmAutomation
             Assert.Equal(0, channel.ResetMotor(0, false));
             Assert.True(XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml()).Descendants("InitCmd").Count() < motorCmds);
             Assert.Equal(257, channel.LoadMotorFeedback("FB-NONE"));
+            Assert.Equal(0, channel.LoadMotorFeedback("FB-RES-2P"));
+            var slots = XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml()).Descendants("Slots").Single().Elements("Slot").ToList();
+            Assert.Equal("#x59D9", (string)slots[55].Element("Module").Element("ModuleIdent"));
         }
 
         [Fact]

@@ -69,8 +69,8 @@ namespace Tests.TcMbxGateway
         {
             using (var run = new GatewayRun())
             {
-                Assert.Equal(new byte[] { 0x13, 0x64, 0, 0, 0, 3, 0 }, run.Access.CoE_ReadVal(0x8011, 0, true));
-                Assert.True(run.Access.CoE_WriteVal(new byte[] { 0x13, 0x2C, 1, 0, 0, 4, 0 }, 0x8011, 0, true, false));
+                Assert.Equal(new byte[] { 0x13, 0, 0x64, 0, 0, 0, 3, 0 }, run.Access.CoE_ReadVal(0x8011, 0, true));
+                Assert.True(run.Access.CoE_WriteVal(new byte[] { 0x13, 0, 0x2C, 1, 0, 0, 4, 0 }, 0x8011, 0, true, false));
                 Assert.Equal(new byte[] { 0x2C, 1, 0, 0 }, run.Access.CoE_ReadVal(0x8011, 12, false));
             }
         }
