@@ -10,14 +10,15 @@ namespace Examples.DriveManager
     /// <summary>
     /// The automation steps per drive on a project's first drive, online on the stand-in drive:
     /// `startup:<file.xml>` (AdjustStartuplist), `power:<V>:<type>` (SetPowerSettings),
-    /// `pdo:<file.xml>` (AddPdoEntries), `scan:<feed constant>:<unit>:<accel s>` (ScanMotor),
+    /// `pdo:<file.xml>` (AddPdoEntries), `nameplate:<file.bin>` (the electronic nameplate written into the
+    /// feedback of channel A, as the motor's feedback holds it), `scan:<feed constant>:<unit>:<accel s>` (ScanMotor),
     /// `motor:<order code>` (LoadMotor); prints each code, then the start-up list that the drive's
     /// tree item holds after the steps (written back with ConsumeXml).
     /// </summary>
     public class Dm2AutomationVerb : IVerb
     {
         public string Name => "dm2auto";
-        public string Usage => "<project.tsproj> <ESI folder> <out dir> (startup:<xml> | power:<V>:<type> | pdo:<xml> | scan:<feed>:<unit>:<s> | motor:<order code>)...";
+        public string Usage => "<project.tsproj> <ESI folder> <out dir> (startup:<xml> | power:<V>:<type> | pdo:<xml> | nameplate:<bin> | scan:<feed>:<unit>:<s> | motor:<order code>)...";
 
         public int Run(string[] args)
         {
@@ -32,6 +33,7 @@ namespace Examples.DriveManager
                     long code = step[0] == "startup" ? drive.AdjustStartuplist(File.ReadAllText(step[1]))
                         : step[0] == "power" ? drive.SetPowerSettings(double.Parse(p[0]), int.Parse(p[1]))
                         : step[0] == "pdo" ? axis.AddPdoEntries(File.ReadAllText(step[1]))
+                        : step[0] == "nameplate" ? (online.Tc.WriteNamePlate(online.DriveRef.Data.Inverter.Channels[0], online.Tc.GetOfflineParameterlist(), online.Tc.LoadNamePlateFromBinFile(step[1])).Result.IsValid ? 0 : 1)
                         : step[0] == "scan" ? axis.ScanMotor(double.Parse(p[0]), p[1], double.Parse(p[2]), 0)
                         : step[0] == "motor" ? axis.LoadMotor(online.Tc, step[1], 0, null, 0, 0) : -1;
                     failed += code == 0 ? 0 : 1;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using EtherCATMailboxGateway;
 using Privalix.TcMbxGateway;
@@ -45,6 +46,13 @@ namespace Examples.DriveManager
                 Devices = new DriveDevices(DriveRef.Data);
             Tc = Logic.GetTwinCATLogic(DriveRef.Data);
             Devices?.Hold(Tc.GetOfflineParameterlist());
+            foreach (var slot in Devices == null ? new DMSlotType[0] : Tc.SlotsManager.Slots.Where(s => s.DefaultModule != null).ToArray())
+            {
+                // the objects of each slot's default module, as the drive holds them with the module fitted
+                var objects = new System.Collections.Generic.List<ParaData>();
+                Tc.GetParameterlist(ref objects, slot.SlotId, Extra.ParseHexDecStringToUint(slot.DefaultModule.Type.ModuleIdent));
+                Devices.Hold(objects);
+            }
             foreach (CoEDataItem item in Gateway == null ? new CoEDataItem[0] : DriveDevices.Items(Tc.GetOfflineParameterlist()))
                 Gateway.SetCoE((ushort)DriveRef.Data.TcLink.Info.PhysAddr, (ushort)item.Index, (byte)(item.SubIndex ?? 0), item.GetBinaryArrFromValue(WhichValue.DefaultValue));
             var info = DriveRef.Data.TcLink.Info;

@@ -131,6 +131,9 @@ namespace Tests.DriveManagerOnline
                 Assert.Equal(File.ReadAllBytes(Data("nameplate.bin")), online.Devices.Drive.Read(DriveDevices.Sdo, 0x32E40002, 256));
                 NAMEPLATE read = online.Tc.ReadNamePlate(channel).Result;
                 Assert.Equal(nameplate.Items.Select(i => i.GetName() + "=" + i.GetDisplayValue()), read.Items.Select(i => i.GetName() + "=" + i.GetDisplayValue()));
+                // the encoder scan of slot 55 finds the one cable feedback and reads the motor from its nameplate
+                var scanned = Assert.Single(online.Tc.DetectConnectedFeedbackAtChn(channel, FeedbackTypeFeedbackUse.Commutation).Result);
+                Assert.Equal((CalreTra.TcDriveBase.AbsolutePositionInterfaceType.Item30Privalixinternal, "AM8031-0D01-0000"), (scanned.AbsPositionInterface, scanned.DMMotorType.DatabaseType.OrderCode));
                 online.Devices.Drive.Write(DriveDevices.Sdo, 0x32E40001, new byte[2]);
                 Assert.Null(online.Tc.ReadNamePlate(channel).Result);
             }
