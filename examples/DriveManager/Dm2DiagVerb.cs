@@ -9,12 +9,14 @@ namespace Examples.DriveManager
     /// Diagnostics of a project's first drive, online on the stand-in drive: the drive logs each
     /// message given (`diag:<text id hex>:<channel>:<diag type>:<time s>`, into its diagnosis
     /// history 0x10F3) and takes each actual value given (`act:<index:subindex>=<value>`); the
-    /// verb then prints the messages and the actual values as the drive manager reads them.
+    /// verb then prints the messages and the actual values as the drive manager reads them; `reset`
+    /// resets channel A to its manufacturer settings (EL7 terminals) and prints what the drive keeps
+    /// in 0x1011:1.
     /// </summary>
     public class Dm2DiagVerb : IVerb
     {
         public string Name => "dm2diag";
-        public string Usage => "<project.tsproj> <ESI folder> <out dir> (diag:<text id>:<channel>:<type>:<s> | act:<index:subindex>=<value>)...";
+        public string Usage => "<project.tsproj> <ESI folder> <out dir> (diag:<text id>:<channel>:<type>:<s> | act:<index:subindex>=<value> | reset)...";
 
         public int Run(string[] args)
         {
@@ -33,7 +35,7 @@ namespace Examples.DriveManager
                 online.Tc.UpdateDiagManager(channel).Wait();
                 var col = online.Tc.DiagManager.DiagMessageColBase;
                 Console.WriteLine("diagnosis: {0} messages, newest {1}", col.MessageCount, col.NewestMessageId);
-                foreach (DMDiagMessageType m in online.Tc.SortDMDiagMessages(col, online.Tc.DiagManager.IsLatestMessageOnTop, false))
+                foreach (DMDiagMessageType m in online.Tc.SortDMDiagMessages(col, online.Tc.DiagManager.IsLatestMessageOnTop, false) ?? new System.Collections.Generic.List<DMDiagMessageType>())
                     Console.WriteLine("  {0}: text 0x{1:X4}, channel {2}, type {3}, at {4} s", m.Id, m.CoeDiagType.TextID, m.CoeDiagType.ChannelNr, m.CoeDiagType.Flags.DiagType, m.TimeStamp.TotalSeconds);
                 var actual = args.Skip(3).Where(a => a.StartsWith("act:")).Select(a => a.Substring(4).Split('=')).ToList();
                 foreach (string[] a in actual)
@@ -45,6 +47,12 @@ namespace Examples.DriveManager
                 online.Tc.UpdateActValues(items.Cast<ParaData>().ToList()).Wait();
                 foreach (CoEDataItem item in items)
                     Console.WriteLine("actual {0} {1}: {2}", item.GetObjectIndexString(), item.Name, item.GetDisplayValue(WhichValue.ActValue, 1033));
+                if (args.Contains("reset"))
+                {
+                    bool can = online.Tc.CanResetToManufacturerSettings(channel).Result;
+                    online.Tc.ResetToManufacturerSettings(channel).Wait();
+                    Console.WriteLine("reset to manufacturer settings: allowed {0}, drive 0x1011:1 = {1}", can, MailboxFile.Hex(online.Devices.Drive.Read(DriveDevices.Sdo, 0x10110001, 4)));
+                }
                 return col.MessageCount == log.Count ? 0 : 2;
             }
         }

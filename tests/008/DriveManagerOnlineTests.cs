@@ -161,6 +161,20 @@ namespace Tests.DriveManagerOnline
             }
         }
             [Fact]
+        public void AnOnlineEl7TerminalIsResetToItsManufacturerSettingsAndAnOfflineOneIsNot()
+        {
+            using (var online = new Dm2Online(Data("el7211.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2reset")))
+            {
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                Assert.True(online.Tc.CanResetToManufacturerSettings(channel).Result);
+                online.Tc.ResetToManufacturerSettings(channel).Wait();
+                Assert.Equal(System.Text.Encoding.ASCII.GetBytes("load"), online.Devices.Drive.Read(DriveDevices.Sdo, 0x10110001, 4));
+                online.Devices.Master.Dispose();
+                online.Tc.UpdateTcSysState(online.DriveRef.Data).Wait();
+                Assert.False(online.Tc.CanResetToManufacturerSettings(channel).Result);
+            }
+        }
+            [Fact]
         public void TheAutomationStepsOfADriveAreWrittenIntoTheStartupListOfItsTreeItem()
         {
             using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2auto")))
