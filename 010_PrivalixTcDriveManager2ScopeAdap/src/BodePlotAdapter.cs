@@ -7,14 +7,18 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using TwinCAT.Ads;
 using CalreTra.TcDriveManagerLib;
+using TwinCAT.Measurement.Scope.API;
+using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Measurement.Scope.Control;
 
 namespace Privalix.TcDriveManager2.ScopeAdapter
 {
     /// <summary>
     /// Bode plot of the drive manager: keeps the record sets (frequency responses), the markers
-    /// and comments, finds bandwidth, gain and phase margins of a set and exports the plot. The
-    /// measurement itself runs in the drive, which nothing here reaches, so StartPlot reports that
-    /// it did not start.
+    /// and comments, draws each set's closed-loop gain and phase over frequency on an XY chart of
+    /// its scope project, finds bandwidth, gain and phase margins of a set and exports the plot.
+    /// The measurement itself runs in the drive, which nothing here reaches, so StartPlot reports
+    /// that it did not start.
     /// </summary>
     public class BodePlotAdapter : ITcDM2BodePlot
     {
@@ -37,7 +41,16 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         /// </summary>
         public static readonly Color[] BodeSetColors = new Color[] { Color.Black,           Color.FromArgb(239, 0, 0),      Color.FromArgb(102, 102, 102),  Color.FromArgb(000, 128, 000), Color.FromArgb(239, 141, 141),   Color.FromArgb(000, 000, 255) };
 
-        public object BodeEditorCtrl { get; set; }
+        /// <summary>The scope project panel showing the Bode chart, created on first access.</summary>
+        public object BodeEditorCtrl
+        {
+            get
+            {
+                if (panel == null)
+                    panel = new ScopeProjectPanel { ScopeProject = Project, SupportWPFRefresh = true };
+                return panel;
+            }
+        }
         // Measurement properties
         public AmsNetId TargetAbsoluteAmsNetId { get; set; }
         public uint AxisId { get; set; }
@@ -48,10 +61,7 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         public uint MaxFrequency { get; set; }
         public double VelocitySignalAmplitude { get; set; }
         public double VelocityBaseAmplitude { get; set; }
-        /// <summary>
-        /// Getter only and never assigned in this class, so it stays null unless a derived class
-        /// sets a backing value.
-        /// </summary>
+        /// <summary>Getter only: one settings entry per signal generator.</summary>
         public Dictionary<TcDM2BodeplotSignalGenerator, TcDM2BodeplotSignalGeneratorSettings> SignalGeneratorSettings { get; } =
             Enum.GetValues(typeof(TcDM2BodeplotSignalGenerator)).Cast<TcDM2BodeplotSignalGenerator>().ToDictionary(g => g, g => new TcDM2BodeplotSignalGeneratorSettings());
         public double PositionMonitoringWindow { get; set; }
@@ -75,6 +85,8 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
             public Color Color;
             public int Visibility;
             public DMAutotuningBodePlotFrequencyResponseWrapper Response;
+            /// <summary>The set's gain and phase channels on the Bode chart.</summary>
+            public Channel[] Channels;
         }
 
         /// <summary>A marker at a frequency.</summary>
@@ -93,19 +105,119 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         private Color? defaultSetColor;
         private int defaultSetVisibility = 1;
         private string comment;
+        private ScopeProject scopeProject;
+        private ScopeProjectPanel panel;
+
+        /// <summary>
+        /// The scope project of the plot, built on first use: a data pool and an XY chart "Bode"
+        /// with a gain and a phase axis group, stacked.
+        /// </summary>
+        private ScopeProject Project
+        {
+            get
+            {
+                if (scopeProject == null)
+                {
+                    scopeProject = new ScopeProject();
+                    scopeProject.AddMember(new DataPool());
+                    var chart = new XYChart();
+                    scopeProject.AddMember(chart);
+                    chart.Validate();
+                    chart.Style.StackedAxes = true;
+                    chart.Name = "Bode";
+                    foreach (string title in new[] { "Gain [dB]", "Phase [deg]" })
+                    {
+                        var group = new AxisGroup();
+                        chart.AddMember(group);
+                        group.Name = title.Split(' ')[0];
+                        group.SubMember.OfType<ValueAxis>().First().Title = title;
+                    }
+                }
+                return scopeProject;
+            }
+        }
+
+        /// <summary>
+        /// Draws a set on the Bode chart: its frequencies, closed-loop gains and phases become
+        /// sequences of the data pool (values not from a target), the frequency plotted on X of both
+        /// the set's gain and phase channels.
+        /// </summary>
+        private void Plot(BodeSet set)
+        {
+            var points = set.Response.FrequencyResponse.OrderBy(v => v.fFrequency).ToList();
+            var groups = Groups;
+            var frequency = Sequence(set.Name + " Frequency", points.Select(v => v.fFrequency));
+            set.Channels = new[]
+            {
+                AddChannel(groups[0], set.Name + " Gain", frequency, Sequence(set.Name + " Gain", points.Select(v => v.fClosedLoopGain))),
+                AddChannel(groups[1], set.Name + " Phase", frequency, Sequence(set.Name + " Phase", points.Select(v => v.fClosedLoopPhase)))
+            };
+            ShowSet(set);
+        }
+
+        /// <summary>The gain and the phase axis group of the Bode chart.</summary>
+        private List<AxisGroup> Groups => Project.SubMember.OfType<XYChart>().First().SubMember.OfType<AxisGroup>().ToList();
+
+        private CustomSequence Sequence(string name, IEnumerable<double> values)
+        {
+            var sequence = new CustomSequence { Name = name };
+            sequence.AddData(values.Cast<object>().ToList());
+            Project.DataPool.AddMember(sequence);
+            return sequence;
+        }
+
+        private static Channel AddChannel(AxisGroup group, string name, Acquisition x, Acquisition y)
+        {
+            var channel = new Channel();
+            var channelStyle = new ChannelStyle();
+            channelStyle.AddMember(new SeriesStyle());
+            channel.AddMember(channelStyle);
+            group.AddMember(channel);
+            channel.Name = name;
+            channel.AddMember(new AcquisitionInterpreter { Acquisition = y, Usage = DataUsage.Y });
+            channel.AddMember(new AcquisitionInterpreter { Acquisition = x, Usage = DataUsage.X });
+            return channel;
+        }
+
+        /// <summary>Gives the set's channels its color and shows them unless its visibility mode is 0.</summary>
+        private void ShowSet(BodeSet set)
+        {
+            foreach (var channel in set.Channels)
+            {
+                // line, marks and fill in the set's color, and the channel's own
+                SeriesStyle style = channel.SubMember.OfType<ChannelStyle>().First().SubMember.OfType<SeriesStyle>().First();
+                style.MarkColor = set.Color;
+                style.FillColor = Color.FromArgb(style.FillColor.A, set.Color);
+                style.DisplayColor = channel.DisplayColor = set.Color;
+                channel.Enabled = set.Visibility != 0;
+            }
+            panel?.Refresh();
+        }
+
+        /// <summary>Takes a set's channels off the chart and its sequences out of the data pool.</summary>
+        private void Unplot(BodeSet set)
+        {
+            var sequences = set.Channels.SelectMany(c => c.SubMember.OfType<AcquisitionInterpreter>()).Select(i => i.Acquisition).Distinct().ToList();
+            for (int i = 0; i < set.Channels.Length; i++)
+                Groups[i].RemoveMember(set.Channels[i]);
+            scopeProject.DataPool.RemoveMemberRange(sequences.ToArray());
+            panel?.Refresh();
+        }
 
         #region Methods
 
         /// <summary>Adds a record set with the default color and visibility (the set colors in turn without one).</summary>
         protected void AddBodeSet(DMAutotuningBodePlotFrequencyResponseWrapper response, string sName)
         {
-            sets.Add(new BodeSet
+            var set = new BodeSet
             {
                 Name = string.IsNullOrEmpty(sName) ? "Bode " + (sets.Count + 1) : sName,
                 Color = defaultSetColor ?? BodeSetColors[sets.Count % BodeSetColors.Length],
                 Visibility = defaultSetVisibility,
                 Response = response
-            });
+            };
+            sets.Add(set);
+            Plot(set);
         }
 
         /// <summary>The open-loop points of a set, frequency ascending, the phase unwrapped so that it runs on below -180 degrees.</summary>
@@ -119,19 +231,21 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
 
         #region Public
 
-        /// <summary>
-        /// Throws instead of releasing anything, so a using block or explicit dispose on this type
-        /// ends in an exception.
-        /// </summary>
+        /// <summary>Releases the chart's panel and project with the sets and markers.</summary>
         public void Dispose()
         {
             sets.Clear();
             markers.Clear();
+            panel?.Dispose();
+            scopeProject?.Dispose();
+            panel = null;
+            scopeProject = null;
         }
 
 
         public void ResetPlot()
         {
+            sets.ForEach(Unplot);
             sets.Clear();
             markers.Clear();
             comment = null;
@@ -141,12 +255,14 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
 
         public void RemoveBodeSet(int nIndex)
         {
+            Unplot(sets[nIndex]);
             sets.RemoveAt(nIndex);
         }
 
         public void SetBodeSetColor(int setIdx, Color color)
         {
             sets[setIdx].Color = color;
+            ShowSet(sets[setIdx]);
         }
 
 
@@ -159,6 +275,7 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         public void SetBodeSetVisibility(int setIdx, int visibilityMode)
         {
             sets[setIdx].Visibility = visibilityMode;
+            ShowSet(sets[setIdx]);
         }
 
         public void SetDefaultBodeSetVisibility(int visibilityMode)

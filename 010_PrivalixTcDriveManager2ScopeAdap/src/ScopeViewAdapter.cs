@@ -346,8 +346,9 @@ namespace Privalix.TcDriveManager2.ScopeAdapter
         }
 
         /// <summary>
-        /// Nothing is saved while a recording runs, and an extension other than tcscopex, tcscope
-        /// or svdx is silently ignored; the match is case sensitive, so ".TCSCOPEX" is not saved
+        /// Nothing is saved while the charts run; during a record the configuration is saved and the
+        /// project itself refuses the data (.svdx only once stopped). An extension other than
+        /// tcscopex, tcscope or svdx is silently ignored; the match is case sensitive, so ".TCSCOPEX" is not saved
         /// either.
         /// </summary>
         public void SaveAs(string filename)

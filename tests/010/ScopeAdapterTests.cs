@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveManager2.ScopeAdapter;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Measurement.Scope.Control;
 using Xunit;
 
 namespace Tests.ScopeAdapter
@@ -70,6 +72,20 @@ namespace Tests.ScopeAdapter
             Assert.Equal(30, plot.GetAutotuningBodePlotFrequencyResponseWrapper().FrequencyResponse.Count);
             plot.RemoveBodeSet(2);
 
+            // each set's closed-loop gain and phase over frequency on the plot's XY chart
+            var project = ((ScopeProjectPanel)plot.BodeEditorCtrl).ScopeProject;
+            var groups = project.SubMember.OfType<XYChart>().Single().SubMember.OfType<AxisGroup>().ToList();
+            Assert.Equal(new[] { "Gain/loop Gain", "Gain/Bode 2 Gain", "Phase/loop Phase", "Phase/Bode 2 Phase" }, groups.SelectMany(g => g.Channels.Select(c => g.Name + "/" + c.Name)));
+            Func<Channel, DataUsage, double[]> data = (c, usage) => ((Sequence)c.SubMember.OfType<AcquisitionInterpreter>().Single(i => i.Usage == usage).Acquisition).Data.Cast<double>().ToArray();
+            var points = Loop(p => p).FrequencyResponse.OrderBy(v => v.fFrequency).ToList();
+            Assert.Equal(points.Select(v => v.fFrequency), data(groups[0].Channels.First(), DataUsage.X));
+            Assert.Equal(points.Select(v => v.fClosedLoopGain), data(groups[0].Channels.First(), DataUsage.Y));
+            Assert.Equal(points.Select(v => v.fClosedLoopPhase), data(groups[1].Channels.First(), DataUsage.Y));
+            Assert.Equal(6, project.DataPool.SubMember.OfType<CustomSequence>().Count());
+            plot.SetBodeSetColor(1, Color.Blue);
+            plot.SetBodeSetVisibility(0, 0);
+            Assert.Equal(new[] { "Black False", "Blue True", "Black False", "Blue True" }, groups.SelectMany(g => g.Channels.Select(c => c.DisplayColor.Name + " " + c.Enabled)));
+
             plot.AddMarker(first.Bandwidth.Value, "Bandwidth");
             string file = Path.GetTempFileName();
             plot.Export(file);
@@ -77,6 +93,11 @@ namespace Tests.ScopeAdapter
             Assert.Equal(new[] { "loop", "Bode 2" }, group.Elements("BodeSet").Select(b => (string)b.Attribute("Name")));
             Assert.Equal(61, group.Element("BodeSet").Elements("Point").Count());
             Assert.Equal("Bandwidth", (string)group.Element("Marker").Attribute("Name"));
+
+            plot.ResetPlot();
+            Assert.Empty(groups.SelectMany(g => g.Channels));
+            Assert.Empty(project.DataPool.SubMember.OfType<CustomSequence>());
+            plot.Dispose();
         }
     }
 }
