@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using CalreTra.TcDriveManagerLib;
 using Privalix.TcDriveManager2.ScopeAdapter;
 using TwinCAT.Ads;
+using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control;
 using Xunit;
@@ -53,7 +54,7 @@ namespace Tests.ScopeAdapter
         }
 
         [Fact]
-        public void BodePlotFindsBandwidthAndMarginsOfALoopResponseAndExportsIt()
+        public void BodePlotChartsALoopResponseFindsBandwidthAndMarginsAndExportsIt()
         {
             var plot = new AutotuningBodePlotAdapter();
             plot.SetBodeRecordSet(Loop(p => p), "loop");
