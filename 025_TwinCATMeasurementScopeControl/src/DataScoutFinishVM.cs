@@ -20,6 +20,7 @@ namespace TwinCAT.Measurement.Scope.Control
         private string _filePath;
         private string _fileName;
         private RelayCommand _browseCommand;
+        private ListScrollControlVM _formatOptions;
 
         /// <summary>
         /// Project is assigned before SinkConfig so that the format list built when SinkConfig is
@@ -267,7 +268,7 @@ namespace TwinCAT.Measurement.Scope.Control
             if (SinkConfig != null && Project != null)
             {
                 // Original times count as kept for every behaviour except ResolveCausality.
-                listScrollControlVM.DataList.Add(new ScrollData<string>($"Include original times: {Project.SourceTimesBehaviour != TcAnalytics.SourceTimesBehaviour.ResolveCausality}"));
+                listScrollControlVM.DataList.Add(new ScrollData<string>($"Include original times: {Project.SourceTimesBehaviour != TcAnalytics.TimeTrackCreation.NoTracks}"));
 
                 //export spezific format options
                 if (SinkConfig is IotFileSinkConfiguration sinkConfiguaration)

@@ -62,7 +62,7 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             if (_project != null)
             {
-                _project.Exports.CollectionChanged -= Project_ExportsChanged;
+                ((System.Collections.Specialized.INotifyCollectionChanged)_project.Exports).CollectionChanged -= Project_ExportsChanged;
             }
             RaisePropertyChanging("Project");
         }
@@ -71,7 +71,7 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             if (_project != null)
             {
-                _project.Exports.CollectionChanged += Project_ExportsChanged;
+                ((System.Collections.Specialized.INotifyCollectionChanged)_project.Exports).CollectionChanged += Project_ExportsChanged;
                 // Adds a view model per existing job; the flag is set only when at least one
                 // exists.
                 foreach (ExportJob export in _project.Exports)

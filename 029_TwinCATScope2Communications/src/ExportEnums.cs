@@ -15,6 +15,8 @@ namespace TwinCAT.Scope2.Communications
         Event = 5,
         DataBaseServer = 6,
         JPEG = 7,
+        /// <summary>Analytics (IoT) data files, as the Data Scout export writes them.</summary>
+        ADS5B61 = 8,
     }
 
     /// <summary>

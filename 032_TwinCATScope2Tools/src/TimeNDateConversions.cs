@@ -645,7 +645,7 @@ namespace TwinCAT.Scope2.Tools
         /// FromFileTime throws on negative values, so they are clamped to 0. That prints the
         /// FILETIME start in local time, not a placeholder.
         /// </summary>
-        public static string DateToDMYHMSF(long FileTime)
+        public static string DateToDMYHMSF(this long FileTime)
         {
             if (FileTime < 0)
                 FileTime = 0;

@@ -42,7 +42,11 @@ namespace TwinCAT.IoT.Communication.Stream
             SenderAbsoluteCycleCycleTimes = AbsoluteTimestamps,
             SenderRelativeCycleCycleTimes = RelativeTimestamps,
             FormatHeaderUncompressed = AbsoluteTimestamps,
-            FormatHeaderCompressed = RelativeTimestamps
+            FormatHeaderCompressed = RelativeTimestamps,
+            /// <summary>Kept in the header as given; this layout stamps each sample either way.</summary>
+            TimestampPerSample = 4,
+            TimestampPerDataFile = 8,
+            Datascout_CachedRawQuantize = 16
         }
 
         public TcIoTBinaryStreamHeader(ushort revision, ushort version, uint dataSize, AnalyticsCompressionMethod compression, AnalyticsStreamHeaderFlags flags, uint cycleTime, uint hash)
