@@ -614,6 +614,11 @@ namespace TwinCAT.Measurement.Export.Utilities
                 _writerFailed.Dispose();
             }
 
+            // A writer that failed while no Add was blocked (a short export) is reported too.
+            if (_writerException != null)
+            {
+                throw _writerException;
+            }
             // Also reached when Token cancelled the run.
             return true;
         }
