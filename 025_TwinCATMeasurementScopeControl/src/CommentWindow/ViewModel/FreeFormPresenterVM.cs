@@ -138,6 +138,8 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
 
         private void ScopeProject_SubMemberContentChanged(object sender, SubContentChangedEventArgs<MeasurementMemberContainerBase, MeasurementMemberBase> e)
         {
+            // The project's own changes come through MemberContentChanged (041 raises both).
+            if (e.Container == ScopeProject) return;
             AddComments(e.Added);
 
             RemoveComments(e.Removed);

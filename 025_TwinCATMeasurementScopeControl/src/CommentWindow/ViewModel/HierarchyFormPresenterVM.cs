@@ -135,6 +135,8 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
 
         private void ScopeProject_SubMemberContentChanged(object sender, SubContentChangedEventArgs<MeasurementMemberContainerBase, MeasurementMemberBase> e)
         {
+            // The project's own changes come through MemberContentChanged (041 raises both).
+            if (e.Container == ScopeProject) return;
             // New comments are placed in the group of the container that changed, found through
             // its chain of parents from the project.
             var comments = e.Added.OfType<Comment>().Select(x => (CommentBaseVM)new CommentVM(x, this.ToolBarVM)).ToList();
