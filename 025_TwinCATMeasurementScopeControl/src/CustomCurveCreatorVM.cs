@@ -64,6 +64,8 @@ namespace TwinCAT.Measurement.Scope.Control
                     // replaced once this line runs.
                     newProject = new DataScoutProject();
                     newProject.SuppressMessages = true;
+                    // The curve's sequence joins the project's data pool, which Export reads.
+                    newProject.AddMember(new DataPool());
                     fusionChart = new YIFusionChart();
                     fusionChart.EnabledSpacingFunction = false;
                     newProject.AddMember(fusionChart);

@@ -80,6 +80,8 @@ namespace TwinCAT.Measurement.Scope.Control {
 					newProject.SuppressMessages = true;
 					fusionChart = new YIFusionChart();
 					fusionChart.EnabledSpacingFunction = false;
+					// The curve's sequence joins the project's data pool, which Export reads.
+					newProject.AddMember(new DataPool());
 					//default setting for layout
 					newProject.AddMember(fusionChart);
 					var fusionAxisGroup = new FusionAxisGroup();
@@ -230,8 +232,7 @@ namespace TwinCAT.Measurement.Scope.Control {
 							sequence.DataFilePath = FolderPath;
 							sequence.LocalData = true;
 							sequence.SaveData();
-							// The reported file is derived from FilePath, not from FolderPath.
-							data.TasFile = sequence.GetTasPath(FilePath, false);
+							data.TasFile = sequence.GetTasPath(FolderPath, false);
 							AddExport(data);
 						}
 						return true;

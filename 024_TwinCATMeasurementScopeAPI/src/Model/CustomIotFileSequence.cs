@@ -84,8 +84,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 else
                 {
                     // If the custom tas file already exists, it is kept and the new Analytics.tas
-                    // is discarded.
-                    if (File.Exists(srcA2))
+                    // is discarded (unless the custom file is Analytics.tas itself).
+                    if (File.Exists(srcA2) && srcA2 != srcFileName)
                     {
                         File.Delete(srcA2);//don't need to export new tas file since it has been exist already from custom import
                     }

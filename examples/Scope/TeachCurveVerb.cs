@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using TwinCAT.Analytics.DataScout;
+using TwinCAT.Measurement.ProjectBase.QuestionManager;
+using TwinCAT.Measurement.Scope.API;
+using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Measurement.Scope.Control;
+
+namespace Examples.Scope
+{
+    /// <summary>
+    /// Scope control job 5, curve creator: a reference curve made from a teach file (analytics
+    /// files) with <see cref="TeachFileCurveCreator"/>, on the UI thread as its window runs it: the
+    /// curve of the file's first symbol is loaded into the creator's chart, then saved as new
+    /// analytics files in the project folder (the export question answered "project folder", as
+    /// the host's dialog would), or with <c>override</c> written back over the teach file. Prints
+    /// the curve, the files written and their values read back.
+    /// </summary>
+    public class TeachCurveVerb : IVerb
+    {
+        public string Name => "teachcurve";
+        public string Usage => "<teach file folder> <project folder> [override]  (curve creator: teach file curve saved as analytics files)";
+
+        public int Run(string[] args)
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            Directory.CreateDirectory(args[1]);
+            var creator = new TeachFileCurveCreator(Path.GetFullPath(args[0]), Path.GetFullPath(args[1]));
+            Ui.Pump(30000, () => creator.Project != null);
+            var names = new System.Collections.Generic.List<string>();
+            foreach (var legend in creator.LegendItems)
+            {
+                var sequence = legend.Channel.GetSubMember<AcquisitionInterpreter>().Select(i => i.Acquisition).OfType<Sequence>().Single();
+                names.Add(sequence.Name);
+                Console.WriteLine("curve {0} ({1}): {2} samples, {3}", sequence.Name, sequence.GetType().Name, sequence.SampleCount,
+                    string.Join(", ", sequence.Data.Take(8)));
+            }
+            Console.WriteLine("chart: " + (creator.ChartPanel?.ModelChart?.GetType().Name ?? "none") + ", can override: " + creator.CanOverride);
+
+            var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
+            questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
+            try
+            {
+                (args.Contains("override") ? creator.OverrideAndCloseCommand : creator.SaveAndCloseCommand).Execute(null);
+            }
+            finally
+            {
+                questioner.AskUser = null;
+            }
+            foreach (var exported in creator.ExportedElements.OfType<IotFileSequenceData>())
+            {
+                string folder = Path.GetDirectoryName(exported.TasFile);
+                Console.WriteLine("written: " + exported.TasFile + " (" + string.Join(", ", Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f)) + ")");
+                new IotReadVerb().Run(new[] { folder, "None" }.Concat(names).ToArray());
+            }
+            return creator.ExportedElements.Count > 0 ? 0 : 3;
+        }
+    }
+}
