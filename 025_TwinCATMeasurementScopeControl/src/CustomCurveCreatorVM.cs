@@ -86,6 +86,8 @@ namespace TwinCAT.Measurement.Scope.Control
                     UpdateChannelColor(fusionChart, createdChannel);
                     axisGroup.AddMember(createdChannel);
                     this.CheckMinLineWidth(createdChannel);
+                    // Gives the chart its style, which its view reads (as a record validates its charts).
+                    fusionChart.Validate();
                 }
                 catch(Exception)
                 {

@@ -92,6 +92,8 @@ namespace TwinCAT.Measurement.Scope.Control {
                     interpreter.Acquisition = sequence;
 					fusionChannel.AddMember(interpreter);
 					fusionAxisGroup.AddMember(fusionChannel);
+					// Gives the chart its style, which its view reads (as a record validates its charts).
+					fusionChart.Validate();
 
 				} catch { }
 			});
