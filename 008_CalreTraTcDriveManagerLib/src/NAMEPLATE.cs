@@ -64,7 +64,7 @@ namespace CalreTra.TcDriveManagerLib
                 this.dataType == (byte)DataTypeType.int8 ||
                 this.dataType == (byte)DataTypeType.uint8 ||
                 this.dataType == (byte)DataTypeType.visibleString ||
-                this.dataType == (byte)DataTypeType.uint8 ||
+                this.dataType == (byte)DataTypeType.uint81 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UNICODE16)
             {
                 // String and UNICODE16 are counted at one byte per element here.
@@ -72,7 +72,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             else if (this.dataType == (byte)DataTypeType.int16 ||
                 this.dataType == (byte)DataTypeType.uint16 ||
-                this.dataType == (byte)DataTypeType.uint16 ||
+                this.dataType == (byte)DataTypeType.uint161 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_UNICODE32)
             {
                 // UNICODE32 is counted at two bytes per element here.
@@ -80,7 +80,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             else if (this.dataType == (byte)DataTypeType.int32 ||
                 this.dataType == (byte)DataTypeType.uint32 ||
-                this.dataType == (byte)DataTypeType.uint32 ||
+                this.dataType == (byte)DataTypeType.uint321 ||
                 this.dataType == (byte)DataTypeType.real32 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_DT ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_TIME)
@@ -91,7 +91,7 @@ namespace CalreTra.TcDriveManagerLib
                 this.dataType == (byte)DataTypeType.uint64 ||
                 this.dataType == (byte)DataTypeType.real64 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_BIT128 ||
-                this.dataType == (byte)DataTypeType.uint64 ||
+                this.dataType == (byte)DataTypeType.uint641 ||
                 this.dataType == (byte)DataTypeType.PARAMETER_DATATYPE_DATE)
             {
                 return 8 * nEleCount;

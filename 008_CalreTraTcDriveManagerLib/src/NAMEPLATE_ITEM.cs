@@ -677,31 +677,32 @@ namespace CalreTra.TcDriveManagerLib
 		{
 			switch (nametype)
 			{
-				case DataNameType.DriveManufacturer:
-				case DataNameType.DriveName:
+				case DataNameType.Vendor:
+				case DataNameType.CompName:
 				case DataNameType.OrderCode:
 				case DataNameType.ManufacturerSpecificInformation:
 					// Only ManufacturerSpecificInformation among these is optional.
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.visibleString, required: nametype == DataNameType.ManufacturerSpecificInformation ? NAMEPLATE_ITEM_REQUIRED.Optional : NAMEPLATE_ITEM_REQUIRED.Mandatory);
 				case DataNameType.SerialNr:
 					return New1DItem(encoding, "Serial#", DataTypeType.visibleString);
-				case DataNameType.DateOfManufacturing:
-				case DataNameType.LastModificationDate:
-				case DataNameType.LastServiceDate:
+				case DataNameType.I0rms:
+				case DataNameType.Inrms:
+				case DataNameType.Iprms:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2);
-				case DataNameType.ProductLine:
-				case DataNameType.ProductType:
+				case DataNameType.PolePairs:
+				case DataNameType.CompMotMain_PoleNumber:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint8);
-				case DataNameType.ControlFirmwareRevision:
+				case DataNameType.Umaxrms:
 				case DataNameType.Unrms:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0);
-				case DataNameType.RatedPrimaryInputFrequency:
+				case DataNameType.dudtMax:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.second, 0);
-				case DataNameType.RatedPowerUnitCurrent:
+				case DataNameType.Mpeak:
+				case DataNameType.M0:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, 0);
-				case DataNameType.RatedSlipFrequencyAtFullLoad:
+				case DataNameType.kT:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.ampere, -3);
-				case DataNameType.GainQuantityExchange:
+				case DataNameType.Mi:
 					// Table presets set the row and column counts directly and allocate each row
 					// with room for every column, zero-filled.
 					NAMEPLATE_ITEM MAX_IqQuantityExchange = new NAMEPLATE_ITEM(encoding, "M(i)");
@@ -723,14 +724,14 @@ namespace CalreTra.TcDriveManagerLib
 						dataByteArr = new byte[NDEF.GetDataByteSize(MAX_IqQuantityExchange.dataColNr)],
 					});
 					return MAX_IqQuantityExchange;
-				case DataNameType.MaximumLimitOfFieldWeakening:
+				case DataNameType.kErms:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.revolutionsminuterpm, -4);
-				case DataNameType.RatedAirGapFlux:
+				case DataNameType.R:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.ohm, DataSheetDataUnitType.none, -1);
-				case DataNameType.MaximumPhaseCurrent:
-				case DataNameType.MaximumDCbusVoltages:
+				case DataNameType.Ld:
+				case DataNameType.Lq:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.henry, DataSheetDataUnitType.none, -4);
-				case DataNameType.MaximumLeQ:
+				case DataNameType.Lqi:
 					NAMEPLATE_ITEM MaximumLeQuantityExchange = new NAMEPLATE_ITEM(encoding, "Lq(i)");
 					MaximumLeQuantityExchange.dataRowNr = 2;
 					MaximumLeQuantityExchange.dataColNr = 10;
@@ -748,18 +749,18 @@ namespace CalreTra.TcDriveManagerLib
 						dataByteArr = new byte[MAXNDEF.GetDataByteSize(MaximumLeQuantityExchange.dataColNr)],
 					});
 					return MaximumLeQuantityExchange;
-				case DataNameType.RatedPower:
+				case DataNameType.Nmax:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.revolutionsminuterpm, DataSheetDataUnitType.none, 2);
-				case DataNameType.RequiredPower:
+				case DataNameType.J:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.momentofinertia, DataSheetDataUnitType.none, -7);
-				case DataNameType.Acceleration:
-				case DataNameType.Deceleration:
+				case DataNameType.TMotorWarn:
+				case DataNameType.TMotorLimit:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.degreeCelsius, DataSheetDataUnitType.none);
-				case DataNameType.Torque:
+				case DataNameType.Ti2t:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.second, DataSheetDataUnitType.none, -1);
-				case DataNameType.MaximumSpeedControllerUpperLimit:
+				case DataNameType.Mtc:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.hour, DataSheetDataUnitType.none, -1);
-				case DataNameType.MaximumFrequencyLimit:
+				case DataNameType.NnUnrms:
 					NAMEPLATE_ITEM FreqLimit = new NAMEPLATE_ITEM(encoding, "NnUnrms");
 					FreqLimit.dataRowNr = 2;
 					FreqLimit.dataColNr = 2;
@@ -778,7 +779,7 @@ namespace CalreTra.TcDriveManagerLib
 						dataByteArr = new byte[NRMSDEF.GetDataByteSize(FreqLimit.dataColNr)],
 					});
 					return FreqLimit;
-				case DataNameType.MinimumFrequencyLimit:
+				case DataNameType.MnUnrms:
 					NAMEPLATE_ITEM MinFreqLimit = new NAMEPLATE_ITEM(encoding, "MnUnrms");
 					MinFreqLimit.dataRowNr = 2;
 					MinFreqLimit.dataColNr = 2;
@@ -798,19 +799,45 @@ namespace CalreTra.TcDriveManagerLib
 					});
 					return MinFreqLimit;
 				case DataNameType.ControlType:
+				case DataNameType.PowerRatingType:
+				case DataNameType.ThermalClassType:
+				case DataNameType.ProtectionClassType:
+				case DataNameType.PrincipleRotorType:
+				case DataNameType.CompCon_STO:
+				case DataNameType.CompMotFB_SensorType:
+				case DataNameType.CompMotFB_GearBoxType:
+				case DataNameType.CompInterFace_EncType:
+				case DataNameType.CompInterFace_EncSignalType:
+				case DataNameType.CompInterFace_EncafetyType:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint8, required: NAMEPLATE_ITEM_REQUIRED.Optional);
-				case DataNameType.BrakeState:
+				// Optional ratings of the motor: factors in hundredths, powers in watt, weight in
+				// hundredths of a kilogram, flux density in millitesla, counts and ratios unscaled.
+				case DataNameType.ASMCosFi:
+				case DataNameType.MechEff:
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.none, DataSheetDataUnitType.none, -2, NAMEPLATE_ITEM_REQUIRED.Optional);
+				case DataNameType.CompCon_PeakPower:
+				case DataNameType.CompCon_MecMechPerformance:
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.watt, DataSheetDataUnitType.none, 0, NAMEPLATE_ITEM_REQUIRED.Optional);
+				case DataNameType.CompCon_Weight:
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.kilogram, DataSheetDataUnitType.none, -2, NAMEPLATE_ITEM_REQUIRED.Optional);
+				case DataNameType.CompMotMain_MagnFluxDensity:
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.tesla, DataSheetDataUnitType.none, -3, NAMEPLATE_ITEM_REQUIRED.Optional);
+				case DataNameType.CompCon_MaxAcceleration:
+				case DataNameType.CompMotFB_SensorResolution:
+				case DataNameType.CompMotFB_GearRatio:
+					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint32, required: NAMEPLATE_ITEM_REQUIRED.Optional);
+				case DataNameType.BrakeType:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint8, required: NAMEPLATE_ITEM_REQUIRED.Optional, group: NAMEPLATE_ITEM_GROUP.Brake);
-				case DataNameType.BrakeIStatic:
-				case DataNameType.BrakeIDynamic:
+				case DataNameType.UBrakeMin:
+				case DataNameType.UBrakeMax:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.volt, DataSheetDataUnitType.none, 0, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
-				case DataNameType.BrakeIN:
-				case DataNameType.BrakeResistance:
+				case DataNameType.IBrakeMin:
+				case DataNameType.IBrakeRed:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.ampere, DataSheetDataUnitType.none, -2, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
-				case DataNameType.BrakeFiringAngle:
+				case DataNameType.MBrake:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.newtonmetre, DataSheetDataUnitType.none, 0, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
-				case DataNameType.BrakeIH:
-				case DataNameType.BrakeTokenAvailable:
+				case DataNameType.TBrakeOff:
+				case DataNameType.TBrakeRed:
 				case DataNameType.TBrakeOn:
 					return New1DItem(encoding, nametype.ToString(), DataTypeType.uint16, DataSheetDataUnitType.second, DataSheetDataUnitType.none, -1, NAMEPLATE_ITEM_REQUIRED.MandatoryDependOn, NAMEPLATE_ITEM_GROUP.Brake);
 				case DataNameType.TemperatureSensorCount:

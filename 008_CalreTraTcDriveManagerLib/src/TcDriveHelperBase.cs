@@ -250,7 +250,10 @@ namespace CalreTra.TcDriveManagerLib
 
             // The speed taken from the stepping-current curve at its maximum index also caps the
             // result, so the returned limit never exceeds that end point of the curve.
+            // The curve's speeds are in rad/s for a rotary motor, the limits above in rpm.
             double? vmaxTmp = i0vmaxiq?.Item1?[i0vmaxiq.Item1.max()];
+            if (vmaxTmp.HasValue && syncModel.IsRotary)
+                vmaxTmp = angularVeloUnit.ConvertFromSI(vmaxTmp.Value);
             vmax = GetMinNullableDouble(vmax, vmaxTmp);
 
             return vmax;
@@ -584,7 +587,8 @@ namespace CalreTra.TcDriveManagerLib
 
                         if (SychronMotorCalHelper.GetTermalMaxCurrentSpeed(syncModel, umain, ref imax, ref vMaxThermal))
                         {
-                            ncwrapper.MotorVThermalMaxForNc = Math.Round(vMaxThermal.ValueInUnit, 3);
+                            // The thermal corner speed comes in rad/s for a rotary motor; the limits here are in rpm.
+                            ncwrapper.MotorVThermalMaxForNc = Math.Round(syncModel.IsRotary ? angularVeloUnit.ConvertFromSI(vMaxThermal.ValueInSI) : vMaxThermal.ValueInUnit, 3);
                         }
                         else
                         {

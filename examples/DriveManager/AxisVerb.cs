@@ -41,8 +41,8 @@ namespace Examples.DriveManager
                     : step[0] == "resistor" ? drive.LoadAndEnableExternalBrakeResistor(step[1], int.Parse(step[2]))
                     : step[0] == "nc" ? axis.SetNcParameters(double.Parse(step[1]), step[2], double.Parse(step[3]))
                     : step[0] == "reset" ? axis.ResetMotor(tcLogic, 0, false) : -1;
-                Console.WriteLine(string.Join(":", step) + " -> " + code + (code == 0 ? "" : " " + drive.GetErrorMessage(code)) + ", start-up list: "
-                    + (tcLogic.Startuplist.CoEInitCmdList.Count + tcLogic.Startuplist.SoEInitCmdList.Count) + " commands");
+                Console.WriteLine(string.Join(":", step) + " -> " + code + (code == 0 ? "" : " " + drive.GetErrorMessage(code)) + ", start-up lists: "
+                    + Count(logic.GetTwinCATLogic(drvRef.Data).Startuplist) + " drive, " + Count(tcLogic.Startuplist) + " axis commands");
             }
             // The mains go to the drive's logic in the project, the other steps to the offline logic.
             foreach (var list in new[] { ("drive start-up list (mains):", logic.GetTwinCATLogic(drvRef.Data).Startuplist), ("start-up list:", tcLogic.Startuplist) })
@@ -60,7 +60,14 @@ namespace Examples.DriveManager
                 foreach (DMPdoType pdo in group.Value.AllPdos)
                     Console.WriteLine("  SM" + group.Key + " " + pdo.PdoType + " " + pdo.Pdo.Index.Value + " " + pdo.Pdo.Name.GetCultureName(1033) + ": "
                         + string.Join(", ", pdo.Pdo.Entry.Select(e => e.Index.Value + ":" + e.SubIndex + " " + e.Name.GetCultureName(1033))));
+            string ncAxis = channel.TcLink?.NcItemPathName?.Value;
+            if (ncAxis != null)
+                Console.WriteLine("NC axis " + ncAxis + ":\n  " + XElement.Parse(logic.GetTcSysManager(tsproj).LookupTreeItem(ncAxis).ProduceXml()).Element("NcAxisDef").ToString(SaveOptions.DisableFormatting));
+            // The host ends its process with the verb, and with it the drive logic's ADS workers.
+            Environment.Exit(0);
             return 0;
         }
+
+        private static int Count(Startuplist list) => list.CoEInitCmdList.Count + list.SoEInitCmdList.Count;
     }
 }

@@ -167,6 +167,16 @@ namespace Tests.DriveManagerLib
             bytes[bytes.Length - 10] ^= 1;
             File.WriteAllBytes(copy, bytes);
             Assert.Contains("CRC16-CCITT", Assert.ThrowsAny<Exception>(() => tcLogic.LoadNamePlateFromBinFile(copy)).Message);
+
+            // A new nameplate built from a catalogue motor, saved and parsed back.
+            NAMEPLATE built = NameplateVerb.FromMotor(tcLogic, logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0], "AM8031-0D00-0000");
+            string motorBin = Path.Combine(dir, "motor.bin");
+            Assert.True(tcLogic.SaveNamePlateAsBinFile(built, motorBin));
+            loaded = tcLogic.LoadNamePlateFromBinFile(motorBin);
+            // All items come back but the fixed Inrms placeholder (one data byte for a 16-bit value: no column).
+            Assert.Equal(built.Items.Select(i => i.GetName()).Where(n => n != "Inrms"), loaded.Items.Select(i => i.GetName()));
+            Assert.Equal(new[] { "AM8031-0D00-0000", "2.8", "0.9", "0.0545", "9000" }, new[] { "OrderCode", "I0rms", "kT", "kErms", "Nmax" }
+                .Select(n => loaded.Items.First(i => i.GetName() == n).GetDisplayValue()));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using Examples.DriveManager;
@@ -29,7 +30,7 @@ namespace Tests.DriveManagerLib
                 .Select(c => BitConverter.ToString(c.Data.Value).Replace("-", "")).SingleOrDefault();
 
         [Fact]
-        public void AX8000AxisTakesMainsMotorAndFeedbackIntoItsStartupListAndResetsTheMotor()
+        public void AX8000AxisTakesMainsResistorMotorFeedbackAndNcParametersAndResetsTheMotor()
         {
             string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("project.tsproj");
             var host = new Dm2Host();
@@ -47,6 +48,11 @@ namespace Tests.DriveManagerLib
             Assert.Equal(Hex(0), Command(supply, 0x8000, 4));
             Assert.Equal(Hex(848), Command(supply, 0x8000, 1));
 
+            // The external brake resistor (47 ohm) joins the drive's start-up list beside the mains commands.
+            Assert.Equal(0, drive.LoadAndEnableExternalBrakeResistor("AX2090-BW65-0300", 1));
+            supply = logic.GetTwinCATLogic(drvRef.Data).Startuplist;
+            Assert.Equal(new[] { Hex(47), Hex(1), Hex(400) }, new[] { Command(supply, 0x8000, 11), Command(supply, 0x8000, 14), Command(supply, 0x8000, 6) });
+
             Assert.Equal(0, axis.LoadMotor(tcLogic, "AM8031-0D00-0000", 0, null, 0, 0));
             Assert.Equal("AM8031-0D00-0000", channel.Block[0].Motor.DatabaseType.OrderCode);
             Assert.Equal(21, tcLogic.Startuplist.CoEInitCmdList.Count);
@@ -58,6 +64,13 @@ namespace Tests.DriveManagerLib
             Assert.Equal(0, axis.LoadMotorFeedback(tcLogic, "FB-RES-2P"));
             Assert.Equal("#x59D9", tcLogic.SlotsManager.Slots[55].SelectedModule.Type.ModuleIdent);
             Assert.Equal(257, axis.LoadMotorFeedback(tcLogic, "FB-NONE"));
+
+            // NC parameters of the linked axis from a feed constant of 10 mm per motor turn.
+            Assert.Equal(0, axis.SetNcParameters(10, "mm", 0.1));
+            var axisDef = XElement.Parse(logic.GetTcSysManager(tsproj).LookupTreeItem(channel.TcLink.NcItemPathName.Value).ProduceXml()).Element("NcAxisDef");
+            Assert.Equal(10 / 4294967296.0, (double)axisDef.Element("Encoder").Element("EncParam").Element("ScaleFactor"), 15);
+            // 7108 rpm, the motor's thermal corner speed at 400 V, times 10 mm per turn.
+            Assert.Equal(1184.738, (double)axisDef.Element("AxisParam").Element("Velo").Element("Maximum"));
 
             DMPdoType inputs = tcLogic.ProcessData.PdoGroups[3].AllPdos.Single();
             Assert.Equal(new[] { "#x1a00", "#x6041", "#x6064" }, new[] { inputs.Pdo.Index.Value }.Concat(inputs.Pdo.Entry.Select(e => e.Index.Value)));

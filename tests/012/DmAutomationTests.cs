@@ -82,7 +82,13 @@ namespace Tests.DmAutomation
             Assert.Equal("3", (string)box.Descendants("TxPdo").Single(p => (string)p.Element("Index") == "#x1a01").Attribute("Sm"));
             Assert.Equal(1621, drive.AddPdoEntries(pdo));
 
+            // The NC axis' scaling and dynamics follow from the motor: none before it is loaded.
+            Assert.Equal(1287, channel.SetNcParameters(10, "mm", 0.1));
             Assert.Equal(0, channel.LoadMotor("AM8031-0D00-0000", 0, null, 0, 0));
+            Assert.Equal(0, channel.SetNcParameters(10, "mm", 0.1));
+            var axisDef = XElement.Parse(sysMan.LookupTreeItem("TINC^NC-Task 1 SAF^Axes^Axis 1").ProduceXml()).Element("NcAxisDef");
+            Assert.Equal(10 / 4294967296.0, (double)axisDef.Element("Encoder").Element("EncParam").Element("ScaleFactor"), 15);
+            Assert.Equal(1200, (double)axisDef.Element("AxisParam").Element("Velo").Element("Maximum"));
             int motorCmds = XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml()).Descendants("InitCmd").Count();
             Assert.Equal(0, channel.ResetMotor(0, false));
             Assert.True(XElement.Parse(sysMan.LookupTreeItem(Drive).ProduceXml()).Descendants("InitCmd").Count() < motorCmds);
