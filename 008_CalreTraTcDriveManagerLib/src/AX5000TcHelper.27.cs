@@ -21,7 +21,7 @@ namespace CalreTra.TcDriveManagerLib
         /// Reads the "Construction" sub item of P-x-0050 (0 is rotary). bValid is false when the
         /// parameter or its value is missing; bRotary then stays true.
         /// </summary>
-        internal static void GetMotorConstructionTypeFromPara(SoEData para, int nChn, WhichValue wv, CultureInfo culture, out bool bRotary, out bool bValid)
+        public static void GetMotorConstructionTypeFromPara(SoEData para, int nChn, WhichValue wv, CultureInfo culture, out bool bRotary, out bool bValid)
         {
             bRotary = true;
             bValid = false;

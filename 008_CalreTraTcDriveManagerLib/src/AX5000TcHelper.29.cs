@@ -201,5 +201,25 @@ namespace CalreTra.TcDriveManagerLib
                 dslAccess.EncoderSerialNummer = TryGetTextFromParaOffline(nChn, TcLogic.Startuplist, serialItem, WhichValue.ActValue);
             return true;
         }
+
+        /// <summary>
+        /// Moves the connectors of a feedback configuration (power, parameter and process channel) that
+        /// belong to the source channel to the connector at the same place of the target channel, as an
+        /// imported configuration of the other channel needs. Item1 tells whether one moved, Item2 which.
+        /// </summary>
+        public static Tuple<bool, string> CheckAndAdjustFeedbackConnectors(SoEData para, int nSrcChn, int nTargetChn, System.Globalization.CultureInfo culture)
+        {
+            List<string> moved = new List<string>();
+            if (para != null && nSrcChn != nTargetChn && ChannelDependedConnectors.TryGetValue(nSrcChn, out var src) && ChannelDependedConnectors.TryGetValue(nTargetChn, out var dst))
+                foreach (string path in new[] { "stPowerManagement.eConnector", "stParaCh.eConnector", "stProcessCh.eConnector" })
+                {
+                    SoEDataItem item = para.LookupSubItem(path);
+                    double? val = item?.TryGetDoubleValueInUnit(nSrcChn, WhichValue.SetValue, culture);
+                    int i = val.HasValue ? src.IndexOf((int)val.Value) : -1;
+                    if (i >= 0 && item.SetDisplayValue(nSrcChn, WhichValue.SetValue, dst[i].ToString(), culture, true))
+                        moved.Add(string.Format("{0}: {1} -> {2}", path, src[i], dst[i]));
+                }
+            return new Tuple<bool, string>(moved.Count > 0, string.Join("; ", moved));
+        }
     }
 }

@@ -105,7 +105,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // An interface left at the enum default is omitted, so Info may stay empty
                         // even when position data exists.
                         if (model.AbsolutePositionInterface != default(AbsolutePositionInterfaceType)) {
-                            info.Append(Culture.Strings.Absolute_interface + ": " + strAbs);
+                            info.Append(TcDriveManagerUI.Culture.Strings.Absolute_interface + ": " + strAbs);
                         }
                         string strRel = DMUtil.GetXmlEnumName<RelativePositionInterfaceType>(model.RelativePositionInterface);
                         if (model.RelativePositionInterface != default(RelativePositionInterfaceType)) {
@@ -114,7 +114,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             if (info.Length != 0) {
                                 info.Append("; ");
                             }
-                            info.Append(Culture.Strings.Relative_interface + ": " + strRel);
+                            info.Append(TcDriveManagerUI.Culture.Strings.Relative_interface + ": " + strRel);
                         }
                         this.Info = info.ToString();
                     }

@@ -103,7 +103,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             List<FeedbackDataTree> fbTreeList = new List<FeedbackDataTree>();
             if (dmFeedback.DatabaseParameters != null)
             {
-                FeedbackParameterType feedbackSoftwareSet = dmFeedback.DatabaseParameters.FirstOrDefault(p => p.Name == FeedbackDataNameType.FB_SoftwareSet);
+                FeedbackParameterType feedbackSoftwareSet = dmFeedback.DatabaseParameters.FirstOrDefault(p => p.Name == FeedbackDataNameType.Kind);
                 if (feedbackSoftwareSet != null)
                 {
                     // When an FB_SoftwareSet parameter is present, it overrides the Kind taken

@@ -347,7 +347,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     var motorConstructionWithNBlockType = bSynchronous ? (bRota ? ConstrTypeType.SyncRot : ConstrTypeType.SyncLin) : (bRota ? ConstrTypeType.AsyncRot : ConstrTypeType.AsyncLin);
                     // The mapping is always built for the target channel id, whichever side
                     // supplied the data.
-                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, motorConstructionWithNBlockType);
+                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, motorConstructionWithNBlockType, nBlock);
                 }
                 else if (tclogic.TcDriveHelper is AX5000TcHelper)
                 {
@@ -387,16 +387,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     //ELM7231-95xx(1026) EP7231_Expansion, Online, 1 channel, sin / cos, 5 V, preconfigured for ELT's Tamagawa serial PANATERM protocol
                     //EL7342-0000(1011) EP7342_Expansion, Online, 2 channels, 24 VDC, 5.0 A per phase
                     //ELM7342-0000(1012) EP7342_Expansion, Online, 2 channels, 24 VDC, 5.0 A per phase
-                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.SyncRot);
+                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.SyncRot, nBlock);
                 }
                 else if (tclogic.TcDriveHelper is EL74xxTcHelper)
                 {
-                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.voltagecontrol);
+                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.BLDCRot, nBlock);
                 }
                 else if (tclogic.TcDriveHelper is ELNewStepperDriveHelper)
                 {
 
-                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.StepperRot);
+                    motorDataSheetMapping = DriveLogic.GetMotorDataSheetMapping(tclogic, targetDrvChannel.ChnId, ConstrTypeType.StepperRot, nBlock);
                 }
             }
 
@@ -764,7 +764,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 // Without a database model there is no mapping, and the flat
                                 // startup list is left unchanged.
                                 FeedbackDataSheetMapping feedbackdataSheetMapping = feedbackDMConfig.FeedbackDatabaseModel != null
-                                    ? DriveLogic.GetFeedbackDataSheetMapping(tclogic, targetDrvChannel.ChnId, feedbackDMConfig.FeedbackDatabaseModel.AbsolutePositionInterface, feedbackDMConfig.FeedbackDatabaseModel.RelativePositionInterface, feedbackDMConfig.FeedbackUse, feedbackDMConfig.FeedbackDatabaseModel.Kind == KindType.Absolute)
+                                    ? DriveLogic.GetFeedbackDataSheetMapping(tclogic, targetDrvChannel.ChnId, feedbackDMConfig.FeedbackDatabaseModel.AbsolutePositionInterface, feedbackDMConfig.FeedbackDatabaseModel.RelativePositionInterface, feedbackDMConfig.FeedbackUse, feedbackDMConfig.FeedbackDatabaseModel.Kind == KindType.Item0Rotatory)
                                     : null;
                                 if (feedbackdataSheetMapping != null)
                                 {
@@ -809,7 +809,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         EthernCATSlaveMailboxSoEInitCmd soeInitcmd = entryPairValue as EthernCATSlaveMailboxSoEInitCmd;
                         // check if Device data is in DM Config
-                        if (dsMapping.LookupMappingItem(soeInitcmd.IDN) != null && paraEntryPair.IsPromptActiveAvailable)
+                        if (dsMapping.LookupMappingItem(soeInitcmd.IDN, null) != null && paraEntryPair.IsPromptActiveAvailable)
                         {
                             paraEntryPair.IsPromptActive = isPromptActive;
                             paraEntryPair.IsPromptEnabled = false;
@@ -1521,7 +1521,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                                         for (int i = 0; i < nAddSubEntryCount; i++)
                                                         {
                                                             var clonedValue = clonedEntryPair.Clone();
-                                                            NameType nameType = clonedValue.Name.GetCultureNameType(1033);
+                                                            TcBaseData.NameType nameType = clonedValue.Name.GetCultureNameType(1033);
                                                             // Only the first clone keeps the original name.
                                                             // Later clones get "_1", "_2" and so on, so the
                                                             // names in one PDO stay distinct.
@@ -1574,7 +1574,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                                                 for (int i = 1; i < kvp.Entries.Count; i++)
                                                                 {
                                                                     var clonedValue = clonedEntryPair.Clone();
-                                                                    NameType nameType = clonedValue.Name.GetCultureNameType(1033);
+                                                                    TcBaseData.NameType nameType = clonedValue.Name.GetCultureNameType(1033);
                                                                     nameType.Value += $"_{i}";
                                                                     pdo.Pdo.Entry.Add(clonedValue);
                                                                     processDataItemCount += 1;
@@ -1628,7 +1628,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                                             for (int i = 0; i < nSubEntryCount; i++)
                                                             {
                                                                 var clonedValue = clonedEntryPair.Clone();
-                                                                NameType nameType = clonedValue.Name.GetCultureNameType(1033);
+                                                                TcBaseData.NameType nameType = clonedValue.Name.GetCultureNameType(1033);
                                                                 if (i > 0)
                                                                 {
                                                                     nameType.Value += $"_{i}";
@@ -2204,7 +2204,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 CoEDataItem clonedCoEItem = startupEntryPair.TargetEntryViewModel.ParaData as CoEDataItem;
                                 if (clonedCoEItem.SubIndex != null)
                                 {
-                                    var clonedSubCooData = clonedCooData.Items.FirstOrDefault(p => (p as CoEDataItem).SubIndex != null && (p as CoEDataItem).SubIndex == clonedCoEItem.SubIndex);
+                                    var clonedSubCooData = (CoEDataItem)clonedCooData.Items.FirstOrDefault(p => (p as CoEDataItem).SubIndex != null && (p as CoEDataItem).SubIndex == clonedCoEItem.SubIndex);
                                     if (clonedSubCooData != null)
                                     {
                                         clonedSubCooData.SetValue = clonedSubCooData.DefaultValue;

@@ -389,7 +389,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             newChnBlock.Load.MoveStyle = Privalix.TcDriveCommon.Unit.MoveStyle.Rotary;
                             var unit = md2dmAxis.FeedconstantUnit as Privalix.TcDriveCommon.Unit.RotaryFeedConstantUnit;
-                            unit.UnitEnum = Privalix.TcDriveCommon.Unit.RotaryFeedConstantUnit.RotaryFeedConstantUnitEnum.RotaryFeedConstantUnitEnum_Userdefined;
+                            unit.UnitEnum = Privalix.TcDriveCommon.Unit.RotaryFeedConstantUnit.RotaryFeedConstantUnitEnum.degreePerRev;
 
                             feedConstant = unit.ConvertFromTo(feedConstant, md2dmAxis.FeedconstantMDDouble.Unit.Text, unit.Text);
 

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {
+#if PDO_PAIR_REPEATS // repeats of the PDO import entry pairs that stand in their own files
     /// <summary>
     /// PdoImportEntryPairVieMoel
     /// </summary>
@@ -303,6 +304,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             this.IconRes = ImportPromptIconDic.GetIconByPrompt(ImportPrompt);
         }
     }
+#endif
 
     /// <summary>
     /// ProcessDataGroupViewModel
@@ -580,7 +582,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
 
                             if (!DriveLogic.CheckPdoUIVisible(srcdmPdo, this.sourcDrvTree,
-                                    IDriveTreeHelper.GetRootDMDrive(this.sourcDrvTree), this.sourceTcLogic))
+                                    IDriveTreeHelper.GetRootDMDrive(this.sourcDrvTree), this.sourceTcLogic, true, DriveLogic.ParaUIVisibleFilterOption.WritableAndReadOnly, null, null))
                             {
                                 continue;
                             }
@@ -721,7 +723,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
 
                             if (!DriveLogic.CheckPdoUIVisible(tgtdmPdo, this.targetDrvTree,
-                                    IDriveTreeHelper.GetRootDMDrive(this.targetDrvTree), this.targetTcLogic))
+                                    IDriveTreeHelper.GetRootDMDrive(this.targetDrvTree), this.targetTcLogic, true, DriveLogic.ParaUIVisibleFilterOption.WritableAndReadOnly, null, null))
                             {
                                 continue;
                             }
