@@ -57,7 +57,10 @@ namespace System.Windows.Controls
 {
     public class Control : FrameworkElement { }
 
-    public class ContentControl : Control { }
+    public class ContentControl : Control
+    {
+        public object Content { get; set; }
+    }
 
     public class UserControl : ContentControl { }
 
