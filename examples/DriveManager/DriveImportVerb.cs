@@ -33,19 +33,7 @@ namespace Examples.DriveManager
             string file = Path.Combine(Path.GetFullPath(args[2]), "source.dm2exp");
             Console.WriteLine("{0}: motor {1} -> {2}; exported to {3}: {4}", sourceRef.Data.Name, args[3], code, file, logic.Export(sourceRef.Data, file));
 
-            var import = new ImportDriveExViewModel(logic, target, logic.GetTwinCATLogic(target), args.Length < 6 || args[5] != "compare");
-            var vm = (ImportDriveViewModel)import.SelectedImportVM;
-            if (args[4] == "file")
-            {
-                WpfShells.AnswerFileDialogs(file);
-                vm.SourceDriveSelector.OpenExportFileCommand.Execute(null);
-                vm.SourceDriveSelector.IsExportDrive = true;
-            }
-            else
-            {
-                vm.SourceDriveSelector.IsAnotherDriveInThisProj = true;
-                vm.SourceDriveSelector.SelectedDriveInThisProj = vm.SourceDriveSelector.DrivesInThisProj.FirstOrDefault();
-            }
+            var vm = OpenImport(logic, target, args[4] == "file" ? file : null, args.Length < 6 || args[5] != "compare");
             Console.WriteLine("source {0} channel {1}, target {2} channel {3}", vm.SourceDriveSelector.SelectedDMDriveName, vm.SourceDriveSelector.SelectedChannel,
                 vm.TargetDriveSelector.SelectedDMDriveName, vm.TargetDriveSelector.SelectedChannel);
             foreach (ImportGroupViewModel group in vm.ImportGroups)
@@ -61,7 +49,30 @@ namespace Examples.DriveManager
             Console.WriteLine("{0} channel A: motor {1}, feedback {2}; start-up list: {3} commands", target.GetRootDMDrive().Name,
                 target.Block[0].Motor?.DatabaseType?.OrderCode ?? "none", target.Block[0].Feedback?.FirstOrDefault()?.DatabaseType?.OrderCode ?? "none",
                 targetLogic.Startuplist.CoEInitCmdList.Count);
+            foreach (var cmd in targetLogic.Startuplist.CoEInitCmdList)
+                Console.WriteLine("  {0}:{1} {2} = {3}", cmd.Index, cmd.SubIndex, cmd.Comment, BitConverter.ToString(cmd.Data.Value));
             return 0;
+        }
+
+        /// <summary>
+        /// The import dialog as the connectivity page opens it for a channel, its source the export file (the file
+        /// dialog answers with it) or, without one, the first importable drive of the project.
+        /// </summary>
+        public static ImportDriveViewModel OpenImport(DriveLogic logic, DMInverterChannelType target, string exportFile, bool importMode)
+        {
+            var vm = (ImportDriveViewModel)new ImportDriveExViewModel(logic, target, logic.GetTwinCATLogic(target), importMode).SelectedImportVM;
+            if (exportFile != null)
+            {
+                WpfShells.AnswerFileDialogs(exportFile);
+                vm.SourceDriveSelector.OpenExportFileCommand.Execute(null);
+                vm.SourceDriveSelector.IsExportDrive = true;
+            }
+            else
+            {
+                vm.SourceDriveSelector.IsAnotherDriveInThisProj = true;
+                vm.SourceDriveSelector.SelectedDriveInThisProj = vm.SourceDriveSelector.DrivesInThisProj.FirstOrDefault();
+            }
+            return vm;
         }
 
         private static void Print(IEnumerable items, string indent)
