@@ -6,7 +6,8 @@ namespace TwinCAT.Analytics.DataScout
     public enum ElementDisplay
     {
         VariableName,
-        ValuePreview
+        ValuePreview,
+        Nothing
     }      
 
     /// <summary>

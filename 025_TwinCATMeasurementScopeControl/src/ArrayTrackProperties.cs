@@ -79,7 +79,7 @@ namespace TwinCAT.Measurement.Scope.Control
             if (Track != null)
             {
                 Track.BaseTypeChanged -= this.Track_BaseTypeChanged;
-                Track.DataElements.CollectionChanged -= this.ArrayTrack_DataElementsCollectionChanged;
+                ((System.Collections.Specialized.INotifyCollectionChanged)Track.DataElements).CollectionChanged -= this.ArrayTrack_DataElementsCollectionChanged;
             }
         }
         /// <summary>
@@ -92,7 +92,7 @@ namespace TwinCAT.Measurement.Scope.Control
             if (Track != null)
             {
                 Track.BaseTypeChanged += this.Track_BaseTypeChanged;
-                Track.DataElements.CollectionChanged += this.ArrayTrack_DataElementsCollectionChanged;
+                ((System.Collections.Specialized.INotifyCollectionChanged)Track.DataElements).CollectionChanged += this.ArrayTrack_DataElementsCollectionChanged;
                 // Entries are only added or updated here, never removed, so switching tracks keeps
                 // earlier items and existing selections stay valid references.
                 this.UpdateSelectableTypes();

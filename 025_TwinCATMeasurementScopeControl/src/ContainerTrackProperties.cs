@@ -267,24 +267,24 @@ namespace TwinCAT.Measurement.Scope.Control
                         {
                             // For PreStruct every container type is offered except the struct and
                             // struct array types.
-                            case ArrayClass.PreStruct:
+                            case ArrayClass.MultiPrimitive:
                                 foreach (var type in TypeManager.Instance.ContainerTypes)
                                 {
                                     if (type != TypeManager.Instance.GetStructType() && type != TypeManager.Instance.GetStructArrayType())
                                         this._selectableArrayTypes.Add(new DataTypeComboboxItem(type));
                                 }
                                 break;
-                            case ArrayClass.SingleVariable:
+                            case ArrayClass.SinglePrimitive:
                                 foreach (var type in TypeManager.Instance.SingleTypes)
                                 {
                                     this._selectableArrayTypes.Add(new DataTypeComboboxItem(type));
                                 }
                                 break;
                             // Struct and StructArray classes allow exactly one fixed entry.
-                            case ArrayClass.Struct:
+                            case ArrayClass.SingleStruct:
                                 this._selectableArrayTypes.Add(new DataTypeComboboxItem(TypeManager.Instance.GetStructType()));
                                 break;
-                            case ArrayClass.StructArray:
+                            case ArrayClass.MultiStruct:
                                 this._selectableArrayTypes.Add(new DataTypeComboboxItem(TypeManager.Instance.GetStructArrayType()));
                                 break;
                             // Any other classification offers only the track's current array type.

@@ -20,7 +20,7 @@ public class CutTrackMarkerVM : TrackMarkerVM
             this.ViewMarker.Enabled = true;
             this.ViewMarker.Cursor.Enabled = true;
             this.ViewMarker.Orientation = CursorDirection.Vertical;
-            this.ViewMarker.HeaderType = HeaderType.Image;
+            this.ViewMarker.HeaderType = HeaderType.Picture;
             this.ViewMarker.Image.Image = Resources.Scissors;
             this.ViewMarker.LineWidth = 2f;
             // The brush is rebuilt from the model colour on every style update.

@@ -59,7 +59,7 @@ namespace TwinCAT.Measurement.Scope.Control
 			_ShowLegend = true;
 			_InputSources = new ObservableCollection<DataScoutInputSourceVM>();
 			InputSources = new ReadOnlyObservableCollection<DataScoutInputSourceVM>(_InputSources);
-			_Colors = new DefaultColorList();
+			_Colors = new ColorList();
 			ChartControl = new ChartControl();
 		}
 
@@ -779,7 +779,7 @@ namespace TwinCAT.Measurement.Scope.Control
             if (dataObject.GetDataPresent(System.Windows.DataFormats.Text))
             {
                 string s = dataObject.GetData(System.Windows.DataFormats.Text) as string;
-                if (s != null && InteractionHelper.IsTargetBrowserXML(s)) //es ist text und ist tbxml
+                if (s != null && TwinCAT.Measurement.Scope.API.InteractionHelper.IsTargetBrowserXML(s)) //es ist text und ist tbxml
                 {
                     value = s;
                     return true;

@@ -199,7 +199,7 @@ namespace TwinCAT.Measurement.Scope.Control {
                 PropertiesVm = null;
                 Track.LevelChanged -= Track_LevelChanged;
                 Track.CanBeModifiedChanged -= Track_CanBeModifiedChanged;
-                Track.DataElements.CollectionChanged -= DataElements_CollectionChanged;
+                ((System.Collections.Specialized.INotifyCollectionChanged)Track.DataElements).CollectionChanged -= DataElements_CollectionChanged;
                 foreach (var i in Track.DataElements) {
                     RemoveDataElement(i);
                 }
@@ -226,7 +226,7 @@ namespace TwinCAT.Measurement.Scope.Control {
 
                 Track.LevelChanged += Track_LevelChanged;
                 Track.CanBeModifiedChanged += Track_CanBeModifiedChanged;
-                Track.DataElements.CollectionChanged += DataElements_CollectionChanged;
+                ((System.Collections.Specialized.INotifyCollectionChanged)Track.DataElements).CollectionChanged += DataElements_CollectionChanged;
                 foreach (var i in Track.DataElements) {
                     AddDataElement(i);
                 }
@@ -677,7 +677,7 @@ namespace TwinCAT.Measurement.Scope.Control {
                                 s.AddDataElement(element);
                                 ((ContainerTrack)Track).AddTrack(s);
                                 return;
-                            } else if (element.Variables.Count >= 1 && container.ContainerType == ContainerTypes.Multi) {
+                            } else if (element.Variables.Count >= 1 && container.ContainerType == ContainerTypes.Struct) {
                                 Track.UpdateTarget(element);
                                 MultiTrack m = new MultiTrack(element.Variables.Select(x => x.Clone() as Variable), TrackEditorHelper.FindParentName(element));
                                 source.RemoveDataElement(element);
@@ -845,9 +845,9 @@ namespace TwinCAT.Measurement.Scope.Control {
                 var newTracks = AddableTracks.None;
                 if (Track is ContainerTrack container && Track.CanBeModified && !Track.IsArrayElement) {
                     if (container.ContainerType == ContainerTypes.Array) {
-                        if (container.ArrayClassification == ArrayClass.Multi) {
+                        if (container.ArrayClassification == ArrayClass.SinglePrimitive) {
                             newTracks = AddableTracks.Single;
-                        } else if (container.ArrayClassification == ArrayClass.Array || container.ArrayClassification == ArrayClass.Cyclic || container.ArrayClassification == ArrayClass.PlcString) {
+                        } else if (container.ArrayClassification == ArrayClass.MultiPrimitive || container.ArrayClassification == ArrayClass.SingleStruct || container.ArrayClassification == ArrayClass.MultiStruct) {
                             newTracks = AddableTracks.Container;
                         }
                     } else {

@@ -145,7 +145,7 @@ namespace TwinCAT.Measurement.Scope.Control
             if (_axis != null)
             {
                 _axis.Color = ConvertColor(TextColor);
-                _axis.LabelFormatType = LabelFormatType.DoubleScientificNotationForValues;
+                _axis.LabelFormatType = LabelFormatType.NumericLarge;
                 // Autoscale is off because the range is driven only through ManualRange from the
                 // source.
                 _axis.Autoscale = false;

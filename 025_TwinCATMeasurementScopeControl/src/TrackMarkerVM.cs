@@ -294,7 +294,7 @@ namespace TwinCAT.Measurement.Scope.Control
                 this.ViewMarker.Enabled = true;
                 this.ViewMarker.Cursor.Enabled = true;
                 this.ViewMarker.Orientation = CursorDirection.Vertical;
-                this.ViewMarker.HeaderType = HeaderType.Text;
+                this.ViewMarker.HeaderType = HeaderType.Titel;
                 this.ViewMarker.Name = this.ModelMarker.Name;
                 this.ViewMarker.LineWidth = 2;
                 this.ViewMarker.Color = new System.Drawing.SolidBrush(this.ModelMarker.MarkerColor);
