@@ -143,7 +143,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                     {
                         case CustomTreeElementItem customTreeElementItem:
                             // set default value for time member
-                            chart.LayerEndTimeRefreshMode = TimeRefreshMode.Custom;
+                            chart.LayerEndTimeRefreshMode = TimeRefreshMode.Explicit;
 
                             // add correct item
                             customTreeElementItem.CustomTimestampChanged += CustomTreeElementItem_CustomTimestampChanged_End;
@@ -163,14 +163,14 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                         // attached.
                         case NoEndTreeElementItem _:
                             // set default value for time member
-                            chart.LayerEndTimeRefreshMode = TimeRefreshMode.None;
+                            chart.LayerEndTimeRefreshMode = TimeRefreshMode.NoTime;
                             break;
                         // Any item that is not one of the three fixed kinds ends up here,
                         // including trigger group offset items, so all of them set the mode to
                         // Member.
                         default:
                             // set default value for time member
-                            chart.LayerEndTimeRefreshMode = TimeRefreshMode.Member;
+                            chart.LayerEndTimeRefreshMode = TimeRefreshMode.RelatedMember;
 
                             // add correct item
                             if (EndPointSelectedElement is MemberTreeElementItem memberTreeElementItem)

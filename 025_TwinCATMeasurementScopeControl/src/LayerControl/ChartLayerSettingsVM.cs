@@ -253,8 +253,8 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                         StringBuilder str = new StringBuilder();
 
                         str.Append("Contains Acquisitions: ");
-                        AcquisitionInterpreter xInterpreter = refDataCollector.FirstOrDefault<AcquisitionInterpreter>((x) => x.Usage == DataUsage.XValue);
-                        AcquisitionInterpreter yInterpreter = refDataCollector.FirstOrDefault<AcquisitionInterpreter>((x) => x.Usage == DataUsage.YValue);
+                        AcquisitionInterpreter xInterpreter = refDataCollector.FirstOrDefault<AcquisitionInterpreter>((x) => x.Usage == DataUsage.X);
+                        AcquisitionInterpreter yInterpreter = refDataCollector.FirstOrDefault<AcquisitionInterpreter>((x) => x.Usage == DataUsage.Y);
 
                         if (xInterpreter != null)
                         {

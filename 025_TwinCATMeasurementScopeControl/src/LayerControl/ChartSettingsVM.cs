@@ -86,7 +86,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         {
             // In ComputerTime mode the end timestamp is not shown, and the base summary is used
             // instead of a fixed "Timerange: start - end" range.
-            if (this.CurrentChart != null && this.CurrentChart.LayerEndTimeRefreshMode != TimeRefreshMode.ComputerTime)
+            if (this.CurrentChart != null && this.CurrentChart.LayerEndTimeRefreshMode != TimeRefreshMode.NoTime)
             {
                 this.LayerShortInformation = string.Format("Timerange: {0} - {1}", TimeNDateConversions.DateToDMYHMSF(this.AnchorTimestampMember.AnchorTimestamp), TimeNDateConversions.DateToDMYHMSF(this.CurrentChart.LayerEndTimestamp));
             }

@@ -419,7 +419,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                             // The mode is set before the item is hooked and refreshed, so the
                             // refresh copies the member's value into the item and does not go the
                             // other way.
-                            selectedMember.TimeRefreshMode = TimeRefreshMode.CustomDate;
+                            selectedMember.TimeRefreshMode = TimeRefreshMode.Explicit;
                             tItemNew.CustomTimestampChanged += this.CustomTreeElementItem_CustomTimestampChanged_Start;
                             this._refreshCustomTimestampItemValue_Start();
                         }
@@ -437,7 +437,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                                 TimeOffsetTreeElementItem oItemNew = newSelectedItem as TimeOffsetTreeElementItem;
                                 if (oItemNew != null)
                                 {
-                                    selectedMember.TimeRefreshMode = TimeRefreshMode.TimeOffset;
+                                    selectedMember.TimeRefreshMode = TimeRefreshMode.ParentTimeOffset;
                                     oItemNew.TimeOffsetChanged += this.TimeOffsetTreeElementItem_TimeOffsetChanged_Start;
                                     this._refreshTimeOffsetItemValue_Start();
                                 }
@@ -446,7 +446,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                                     // Every selection that is not a custom date, a duration or an
                                     // offset is treated as member mode, including trigger group
                                     // items.
-                                    selectedMember.TimeRefreshMode = TimeRefreshMode.Member;
+                                    selectedMember.TimeRefreshMode = TimeRefreshMode.RelatedMember;
                                     {
                                         // The member check and the trigger group check are
                                         // separate, not else-if, so an item matching both gets
@@ -543,7 +543,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
             if (relatedMember == null)
             {
                 TimeRefreshMode? nullable = timeRefreshMode;
-                TimeRefreshMode noEnd = TimeRefreshMode.NoEnd;
+                TimeRefreshMode noEnd = TimeRefreshMode.NoTime;
                 // A lifted nullable equality test: it is true only when the mode has a value and
                 // that value is NoEnd. A null mode never matches.
                 if (((nullable.GetValueOrDefault() == noEnd) ? (nullable != null) : false))
@@ -555,7 +555,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                     }
                 }
                 nullable = timeRefreshMode;
-                TimeRefreshMode timeOffset = TimeRefreshMode.TimeOffset;
+                TimeRefreshMode timeOffset = TimeRefreshMode.ParentTimeOffset;
                 if (((nullable.GetValueOrDefault() == timeOffset) ? (nullable != null) : false))
                 {
                     TimeOffsetTreeElementItem toI = selectableTree.OfType<TimeOffsetTreeElementItem>().FirstOrDefault<TimeOffsetTreeElementItem>();

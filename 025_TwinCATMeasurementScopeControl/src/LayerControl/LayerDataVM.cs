@@ -60,7 +60,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         private void OnSelectedYAcquisitionChanged()
         {
             this.RaisePropertyChanged("SelectedYAcquisition");
-            this.updateAcquisition(DataUsage.Value, this.SelectedYAcquisition);
+            this.updateAcquisition(DataUsage.Y, this.SelectedYAcquisition);
         }
         #endregion
         #region [SelectedXAcquisition]
@@ -81,7 +81,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         private void OnSelectedXAcquisitionChanged()
         {
             this.RaisePropertyChanged("SelectedXAcquisition");
-            this.updateAcquisition(DataUsage.Abscissa, this.SelectedXAcquisition);
+            this.updateAcquisition(DataUsage.X, this.SelectedXAcquisition);
         }
 
         #endregion
@@ -190,12 +190,12 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
             switch (acquisitionInterpreter.Usage)
             {
 
-                case DataUsage.Abscissa:
+                case DataUsage.X:
                     // Yields null if the acquisition is not listed, which clears the selection
                     // rather than keeping the previous one.
                     this.SelectedXAcquisition = this.UsedAcquisitions.FirstOrDefault(x => x.Acquisition == acquisitionInterpreter.Acquisition);
                     break;
-                case DataUsage.Value:
+                case DataUsage.Y:
                     this.SelectedYAcquisition = this.UsedAcquisitions.FirstOrDefault(x => x.Acquisition == acquisitionInterpreter.Acquisition);
                     break;
             }
@@ -289,7 +289,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
             long end = -1;
             if (timeRange != null)
             {
-                TwinCAT.TargetBrowser.Utilities.TimeRange t = timeRange.Selections.FirstOrDefault();
+                TwinCAT.TargetBrowser.Definition.TimeRange t = timeRange.Selections.FirstOrDefault();
                 if (t != null)
                 {
                     // Times are passed on as Windows file times, e.g. 100-nanosecond ticks since
@@ -340,7 +340,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         {
             try
             {
-                if (this.LayerControlLicenseState == LayerLicenseState.AllowExecution)
+                if (this.LayerControlLicenseState == LayerLicenseState.Full)
                 {
                     if (e.Data.GetDataPresent("GUIDS"))
                     {
@@ -355,7 +355,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                         {
                             string text = e.Data.GetData("Text") as string;
                             MeasurementMemberBase member;
-                            if (text != null && InteractionHelper.GetStringType(text, out member) == StringType.PLCVariableString)
+                            if (text != null && TwinCAT.Measurement.Scope.API.InteractionHelper.GetStringType(text, out member) == StringType.TargetBrowserXML)
                             {
                                 e.Effects = e.AllowedEffects & System.Windows.DragDropEffects.Copy;
                             }
@@ -373,7 +373,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                     {
                         string text = e.Data.GetData("Text") as string;
                         MeasurementMemberBase member;
-                        if (text != null && InteractionHelper.GetStringType(text, out member) == StringType.PLCVariableString)
+                        if (text != null && TwinCAT.Measurement.Scope.API.InteractionHelper.GetStringType(text, out member) == StringType.TargetBrowserXML)
                         {
                             e.Effects = e.AllowedEffects & System.Windows.DragDropEffects.Copy;
                         }
@@ -403,7 +403,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         /// </summary>
         private AcquisitionContainerVM FindAcquisitionContainer(System.Windows.DragEventArgs eventArgs)
         {
-            if ((eventArgs != null) && this.LayerControlLicenseState == LayerLicenseState.AllowExecution)
+            if ((eventArgs != null) && this.LayerControlLicenseState == LayerLicenseState.Full)
             {
                 try
                 {
@@ -427,7 +427,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                     {
                         string text = eventArgs.Data.GetData("Text") as string;
                         MeasurementMemberBase member;
-                        if ((text != null) && (InteractionHelper.GetStringType(text, out member) == StringType.PLCVariableString) && (ScopeProject != null)
+                        if ((text != null) && (TwinCAT.Measurement.Scope.API.InteractionHelper.GetStringType(text, out member) == StringType.TargetBrowserXML) && (ScopeProject != null)
                             && ScopeProject.DataPool != null)
                         {
                             // Creating the sequence adds it to the data pool, which raises
@@ -589,7 +589,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                         RepeatDataCollector rdc = new RepeatDataCollector();
                         // A new repeat collector starts anchored at the project's record start
                         // time with local refresh.
-                        rdc.TimeRefreshMode = TimeRefreshMode.Local;
+                        rdc.TimeRefreshMode = TimeRefreshMode.NoTime;
                         rdc.AnchorTimestamp = this.ScopeProject.StartRecordTime;
                         chartLayer.AddMember(rdc);
                     }

@@ -323,14 +323,14 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
             {
                 switch (LayerControlLicenseState)
                 {
-                    case LayerLicenseState.NoLicense:
+                    case LayerLicenseState.None:
                         if (!SelectedChart.GetChartLayers().Any())
                         {
                             CanAddLayer = true;
                             return;
                         }
                         break;
-                    case LayerLicenseState.Licensed:
+                    case LayerLicenseState.Full:
                         CanAddLayer = true;
                         return;
                     default:
@@ -433,7 +433,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                 RepeatDataCollector dataCollector = new RepeatDataCollector()
                 {
                     AnchorTimestamp = SelectedChart.PositionAbsolute,
-                    TimeRefreshMode = TimeRefreshMode.Automatic
+                    TimeRefreshMode = TimeRefreshMode.NoTime
                 };
                 if (reusedSortPriority < int.MaxValue)
                 {
@@ -499,7 +499,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         /// </summary>
         private void OnObjectDragDropCommand(object args)
         {
-            if (LayerControlLicenseState == LayerLicenseState.Licensed)
+            if (LayerControlLicenseState == LayerLicenseState.Full)
             {
                 try
                 {
@@ -579,7 +579,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         {
             try
             {
-                if (LayerControlLicenseState == LayerLicenseState.Licensed && SelectedChart != null && ContainsProjectChannel(e))
+                if (LayerControlLicenseState == LayerLicenseState.Full && SelectedChart != null && ContainsProjectChannel(e))
                 {
                     e.Effects = e.AllowedEffects & System.Windows.DragDropEffects.Link;
                     e.Handled = true;

@@ -288,7 +288,8 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
     }
 
     /// <summary>
-    /// A fixed choice of a selection tree (not a member).
+    /// A fixed choice of a selection tree (not a member); the time choices keep their value (file
+    /// time or ticks) and tell when it changes.
     /// </summary>
     public abstract class ChoiceTreeElementItem : TreeElementItem
     {
@@ -300,22 +301,94 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
 
     public class CustomTreeElementItem : ChoiceTreeElementItem
     {
+        private long _CustomTimestamp;
+
         public CustomTreeElementItem() : base("Custom") { }
+
+        public long CustomTimestamp
+        {
+            get { return _CustomTimestamp; }
+            set
+            {
+                if (_CustomTimestamp != value)
+                {
+                    _CustomTimestamp = value;
+                    RaisePropertyChanged("CustomTimestamp");
+                    CustomTimestampChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public event EventHandler CustomTimestampChanged;
     }
 
     public class DurationTreeElementItem : ChoiceTreeElementItem
     {
+        private long _DurationTime;
+
         public DurationTreeElementItem() : base("Duration") { }
+
+        public long DurationTime
+        {
+            get { return _DurationTime; }
+            set
+            {
+                if (_DurationTime != value)
+                {
+                    _DurationTime = value;
+                    RaisePropertyChanged("DurationTime");
+                    DurationTimeChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public event EventHandler DurationTimeChanged;
     }
 
     public class LayerDurationTreeElementItem : ChoiceTreeElementItem
     {
+        private long _DurationTime;
+
         public LayerDurationTreeElementItem() : base("Layer duration") { }
+
+        public long DurationTime
+        {
+            get { return _DurationTime; }
+            set
+            {
+                if (_DurationTime != value)
+                {
+                    _DurationTime = value;
+                    RaisePropertyChanged("DurationTime");
+                    DurationTimeChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public event EventHandler DurationTimeChanged;
     }
 
     public class TimeOffsetTreeElementItem : ChoiceTreeElementItem
     {
+        private long _TimeOffset;
+
         public TimeOffsetTreeElementItem() : base("Time offset") { }
+
+        public long TimeOffset
+        {
+            get { return _TimeOffset; }
+            set
+            {
+                if (_TimeOffset != value)
+                {
+                    _TimeOffset = value;
+                    RaisePropertyChanged("TimeOffset");
+                    TimeOffsetChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public event EventHandler TimeOffsetChanged;
     }
 
     public class NoEndTreeElementItem : ChoiceTreeElementItem
