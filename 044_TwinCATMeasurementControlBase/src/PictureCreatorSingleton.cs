@@ -69,7 +69,8 @@ namespace TwinCAT.Measurement.ControlBase
                 bitmap.CacheOption = BitmapCacheOption.OnLoad;
                 bitmap.StreamSource = stream;
                 bitmap.EndInit();
-                bitmap.Freeze();
+                if (bitmap.CanFreeze)
+                    bitmap.Freeze();
                 return bitmap;
             }
         }

@@ -11,7 +11,16 @@ namespace System.Windows
     }
 }
 
+namespace System.Windows.Media.Animation
+{
+    /// <summary>Not freezable here: Mono's WindowsBase cannot freeze (its Freeze throws).</summary>
+    public abstract class Animatable : Freezable
+    {
+        protected override bool FreezeCore(bool isChecking) => false;
+    }
+}
+
 namespace System.Windows.Media
 {
-    public abstract class ImageSource : DependencyObject { }
+    public abstract class ImageSource : Animation.Animatable { }
 }
