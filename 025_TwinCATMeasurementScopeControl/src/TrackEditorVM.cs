@@ -38,6 +38,7 @@ namespace TwinCAT.Measurement.Scope.Control
             Project.ReOrdered += Project_ReOrdered;
             Project.MemberContentChanged += Project_TracksChanged;
             Project.SubMemberContentChanged += Project_TracksChanged;
+            Project.DataChanged += Project_TracksChanged;
             Project.SelectionStartChanged += Project_SelectionChanged;
             Project.SelectionEndChanged += Project_SelectionChanged;
             ((INotifyCollectionChanged)Project.Markers).CollectionChanged += Markers_CollectionChanged;
@@ -252,7 +253,9 @@ namespace TwinCAT.Measurement.Scope.Control
             if (Project.InputSource != null && Project.InputSource.Resolution != (int)TimeLineWidth)
             {
                 Project.InputSource.Resolution = (int)TimeLineWidth;
-                _ = Project.InputSource.UpdateData(CancellationToken.None);
+                // Off the UI thread: a marker's values wait for a running load, which must not need the UI thread.
+                var source = Project.InputSource;
+                System.Threading.Tasks.Task.Run(() => source.UpdateData(CancellationToken.None));
             }
             ValuesPerPixel = (Project.SelectionEnd - Project.SelectionStart) / TimeLineWidth;
             foreach (DataTrackVM row in _tracks)
@@ -336,6 +339,7 @@ namespace TwinCAT.Measurement.Scope.Control
                 Project.ReOrdered -= Project_ReOrdered;
                 Project.MemberContentChanged -= Project_TracksChanged;
                 Project.SubMemberContentChanged -= Project_TracksChanged;
+                Project.DataChanged -= Project_TracksChanged;
                 Project.SelectionStartChanged -= Project_SelectionChanged;
                 Project.SelectionEndChanged -= Project_SelectionChanged;
                 ((INotifyCollectionChanged)Project.Markers).CollectionChanged -= Markers_CollectionChanged;

@@ -58,7 +58,7 @@ namespace Examples.Scope
             return 0;
         }
 
-        internal static IList Values(TwinCAT.Scope2.Charting.ChartingBase.IGraph graph) =>
+        public static IList Values(TwinCAT.Scope2.Charting.ChartingBase.IGraph graph) =>
             (IList)graph.GetType().GetProperty("YValues").GetValue(graph);
     }
 }
