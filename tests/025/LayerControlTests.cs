@@ -3,6 +3,7 @@ using TwinCAT.Measurement.ControlBaseModels.CheckTree;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control.LayerControl;
+using TwinCAT.Scope2.Tools;
 using Xunit;
 
 namespace Tests.ScopeControl
@@ -32,13 +33,13 @@ namespace Tests.ScopeControl
                 layers.AddLayer.Execute(null);
                 var layer = layers.Layers.OfType<ChartLayerSettingsVM>().Single();
                 Assert.False(layers.CanAddLayer);
-                Assert.StartsWith("Start: 11/14/2023 16:00:00.000", layer.LayerShortInformation);
+                Assert.StartsWith("Start: " + TimeNDateConversions.DateToDMYHMSF(133444512000000000) + ",", layer.LayerShortInformation);
                 var data = layer.UsedSubSettings.OfType<LayerDataVM>().Single();
                 Assert.Equal(new[] { "Custom", "Time offset", "Duration" }, data.StartPointSelectionElements.Where(x => x.IsVisible).Select(x => x.ToString()));
                 Assert.Contains(data.StartPointSelectionElements, x => x is LayerChartTreeItem && !x.IsVisible);
 
                 layer.ChartLayer.FirstOrDefault<RepeatDataCollector>().AnchorTimestamp = 133444512050000000;
-                Assert.StartsWith("Start: 11/14/2023 16:00:05.000", layer.LayerShortInformation);
+                Assert.StartsWith("Start: " + TimeNDateConversions.DateToDMYHMSF(133444512050000000) + ",", layer.LayerShortInformation);
 
                 layer.RemoveLayer.Execute(null);
                 Assert.Single(layers.Layers);
