@@ -32,6 +32,7 @@ namespace Examples.Scope
                     Format_Properties = FormatProperties.GetFormatProperties((ExportFormat)Enum.Parse(typeof(ExportFormat), args[2])),
                     FilePath = path,
                     IncludeAllChannels = true,
+                    IncludeAllImages = true,
                     Silent = true,
                 };
                 done = ApiSteps.ExportBehindCheck(host.Project, config);
@@ -41,7 +42,8 @@ namespace Examples.Scope
             return done ? 0 : 2;
         }
 
-        /// <summary>Prints the files of the folder that match the pattern, CSV and DAT files in full.</summary>
+        /// <summary>Prints the files of the folder that match the pattern, CSV and DAT files in full, and the
+        /// images of a JPEG export's folders (each with the colour of its middle pixel).</summary>
         public static void PrintFiles(string folder, string pattern)
         {
             foreach (string file in Directory.GetFiles(folder, pattern).OrderBy(f => f))
@@ -50,12 +52,17 @@ namespace Examples.Scope
                 if (file.EndsWith(".csv") || file.EndsWith(".dat"))
                     Console.Write(File.ReadAllText(file));
             }
+            foreach (string file in Directory.GetDirectories(folder, pattern).SelectMany(d => Directory.GetFiles(d, "*.jpg", SearchOption.AllDirectories)).OrderBy(f => f))
+                using (var image = new System.Drawing.Bitmap(file))
+                    Console.WriteLine(file.Substring(folder.Length + 1) + ": " + new FileInfo(file).Length + " bytes, " + image.Width + "x" + image.Height
+                        + ", middle pixel " + image.GetPixel(image.Width / 2, image.Height / 2).ToArgb().ToString("X8"));
         }
 
-        /// <summary>Records while the PLC takes the values of each <c>symbol:TYPE=v1,v2,...</c> in turn; the start's refusal.</summary>
+        /// <summary>Records while the PLC takes the values of each <c>symbol:TYPE=v1,v2,...</c> in turn (colour names for
+        /// an IMAGE symbol); the start's refusal.</summary>
         public static string Record(ApiHost host, int pause, System.Collections.Generic.IList<string> channels)
         {
-            var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(',').Select(double.Parse).ToArray())).ToList();
+            var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(','))).ToList();
             foreach (var v in values) host.Write(v.Item1, v.Item2[0]);
             string refusal = ApiSteps.StartRecordBehindCheck(host.Project);
             for (int i = 0; i < values.Max(v => v.Item2.Length); i++)

@@ -10,7 +10,9 @@
 // While recording it samples each channel's value from the target device (ADS stand-in) at the
 // channel's sample time, on its own clock (FILETIME, 100 ns), and answers with data blocks and
 // display frames. Index offsets: the connection id for connection commands, the send group handle
-// for group commands. Directory triggers are kept but not watched; array channels are refused.
+// for group commands. Directory triggers are kept but not watched; array channels are refused. An
+// image channel (IMAGE) samples the image the target holds as it holds it: an Int64 byte count,
+// then the image's bytes (kept and sent as given, no value for minimum, maximum or triggers).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -552,11 +554,12 @@ namespace ScopeServer
                 case Scope2DataType.UINT64: return typeof(ulong);
                 case Scope2DataType.REAL32: return typeof(float);
                 case Scope2DataType.REAL64: return typeof(double);
+                case Scope2DataType.IMAGE: return typeof(ByteImage);
             }
             return null;
         }
 
-        internal static double ToDouble(object value) => value is bool b ? (b ? 1 : 0) : Convert.ToDouble(value);
+        internal static double ToDouble(object value) => value is bool b ? (b ? 1 : 0) : value is ByteImage ? 0 : Convert.ToDouble(value);
 
         #endregion
 
@@ -682,6 +685,7 @@ namespace ScopeServer
                     case Scope2DataType.INT64: return reader.ReadInt64();
                     case Scope2DataType.UINT64: return reader.ReadUInt64();
                     case Scope2DataType.REAL32: return reader.ReadSingle();
+                    case Scope2DataType.IMAGE: return new byteImageSampleOperations().Read(reader);
                     default: return reader.ReadDouble();
                 }
             }
@@ -791,6 +795,7 @@ namespace ScopeServer
                     case long x: w.Write(x); break;
                     case ulong x: w.Write(x); break;
                     case float x: w.Write(x); break;
+                    case ByteImage x: new byteImageSampleOperations().Write(w, x); break;
                     default: w.Write((double)v); break;
                 }
             }

@@ -37,6 +37,40 @@ namespace Tests.ScopeRecord
         }
 
         [Fact]
+        public void JpegExportWritesEachFrameOfTheImageChannelAsAnImageFile()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "apiexport-test-jpeg");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            using (var host = new ApiHost("10.1.1.4.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.Camera:IMAGE" }))
+            {
+                ApiExportVerb.Record(host, 300, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.Camera:IMAGE=Red,Lime,Blue" });
+                var config = new ExportConfiguration { Format_Properties = FormatProperties.GetFormatProperties(ExportFormat.JPEG), FilePath = folder, IncludeAllChannels = true, IncludeAllImages = true, Silent = true };
+                // exporting images needs a licence level that is refused; the exporter runs behind the check
+                Assert.NotNull(ApiSteps.Refusal(host.Project, () => host.Project.Export(config)));
+                Assert.True(ApiSteps.Export(host.Project, config));
+            }
+            // one file a frame in the image marker's folder, named by the frame's time: one sample time apart
+            var files = Directory.GetFiles(Path.Combine(folder, "Image")).OrderBy(f => f).ToList();
+            Assert.True(files.Count >= 6, files.Count + " files");
+            Assert.All(files, f => Assert.EndsWith(".jpg", f));
+            var times = files.Select(f => System.DateTime.ParseExact(Path.GetFileNameWithoutExtension(f), "dd-MM-yyyy HH-mm-ss-fff", null)).ToList();
+            Assert.All(times.Skip(1).Zip(times, (t, p) => (t - p).TotalMilliseconds), d => Assert.Equal(ApiHost.ImageSampleTime / 10000, d));
+            // each decodes to the camera's image of its time: the colours follow one another as written
+            var colours = files.Select(f =>
+            {
+                using (var image = new System.Drawing.Bitmap(f))
+                {
+                    Assert.Equal(32, image.Width);
+                    Assert.Equal(24, image.Height);
+                    var c = image.GetPixel(16, 12);
+                    return c.R > 200 && c.G < 50 && c.B < 50 ? "Red" : c.G > 200 && c.R < 50 && c.B < 50 ? "Lime" : c.B > 200 && c.R < 50 && c.G < 50 ? "Blue" : c.ToString();
+                }
+            }).ToList();
+            Assert.Equal(new[] { "Red", "Lime", "Blue" }, colours.Where((c, i) => i == 0 || colours[i - 1] != c));
+        }
+
+        [Fact]
         public void EventExportHandsEachChannelsValuesToTheProject()
         {
             var values = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<object>>();

@@ -265,11 +265,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
         }
 
         /// <summary>
-        /// The enabled acquisitions of the data pool that the interpreters use, each once.
+        /// The enabled acquisitions of the data pool that the interpreters or image markers use, each once.
         /// </summary>
         internal IEnumerable<Acquisition> CollectDifferentAcquisitions()
         {
-            var used = new HashSet<Acquisition>(GetAllAcquisitionInterpreter(this).Select(x => x.Acquisition).Where(x => x != null));
+            var used = new HashSet<Acquisition>(GetAllAcquisitionInterpreter(this).Select(x => x.Acquisition)
+                .Concat(GetAllMarker<ImageMarker>(true, true).Select(x => x.ImageAcquisition)).Where(x => x != null));
             return (DataPool?.SubMember.OfType<Acquisition>() ?? Enumerable.Empty<Acquisition>()).Where(x => x.Enabled && used.Contains(x)).Distinct().ToList();
         }
 
