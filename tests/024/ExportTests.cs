@@ -42,7 +42,7 @@ namespace Tests.ScopeRecord
             string folder = Path.Combine(Path.GetTempPath(), "apiexport-test-jpeg");
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
-            using (var host = new ApiHost("10.1.1.4.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.Camera:IMAGE" }))
+            using (var host = new ApiHost("10.1.1.31.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.Camera:IMAGE" }))
             {
                 ApiExportVerb.Record(host, 300, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.Camera:IMAGE=Red,Lime,Blue" });
                 var config = new ExportConfiguration { Format_Properties = FormatProperties.GetFormatProperties(ExportFormat.JPEG), FilePath = folder, IncludeAllChannels = true, IncludeAllImages = true, Silent = true };

@@ -71,6 +71,30 @@ namespace Tests.ScopeRecord
         }
 
         /// <summary>The values one after the other, each once.</summary>
+        [Fact]
+        public void SqlWizardFillsANewTableOnTheServerPickedWithTheRowTimesAndValues()
+        {
+            string config = Path.Combine(ScopeApi.ScopeApiJobTests.TempDir(), "dbsrv.xml");
+            File.Copy(ScopeCommunications.ScopeCommunicationsJobTests.Data("dbsrv-2.xml"), config);
+            var id = new TwinCAT.Ads.AmsNetId("10.1.1.32.1.1");
+            using (var server = new TF6420DBSrv.ADSCommunication.TF6420Server(id, config))
+            using (var host = new ApiHost("10.1.1.32.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.nCount:INT16" }))
+            {
+                ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.nCount:INT16=5,6,7" });
+                var wizard = ExportWizardVerb.Run(host.Project, "SQL", config, id);
+                Assert.Equal(new[] { "DBSelectTypeVM", "DBPropertySelectorVM", "DBCreateNewTablesVM", "DBSQLFinishVM" }, wizard.OpenViewModels.Skip(3).Select(p => p.GetType().Name));
+                Assert.True(wizard.Close);
+                Assert.True(ApiSteps.Export(host.Project, wizard.ExportKonfig));
+                // the new table: the wizard's time column first, then a column named after each channel
+                var table = server.GetTables(1).Single(t => t.Name == "YT_Chart");
+                Assert.Equal(new[] { "", "fLevel", "nCount" }, table.Columns.Select(c => c.Name));
+                var times = table.Rows.Select(r => System.Convert.ToInt64(r[0])).ToList();
+                Assert.All(times.Skip(1).Zip(times, (t, p) => t - p), d => Assert.True(d > 0));
+                var expected = new[] { "1/5", "2/6", "3/7" };
+                Assert.Equal(expected, Steps(table.Rows.Select(r => System.Convert.ToDouble(r[1]) + "/" + System.Convert.ToDouble(r[2]))).Where(expected.Contains));
+            }
+        }
+
         private static string[] Steps(System.Collections.Generic.IEnumerable<string> values)
         {
             return values.Aggregate(new System.Collections.Generic.List<string>(), (l, p) => { if (l.Count == 0 || l[l.Count - 1] != p) l.Add(p); return l; }).ToArray();

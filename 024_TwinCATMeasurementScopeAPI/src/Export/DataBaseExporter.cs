@@ -388,10 +388,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     else
                     {
                         // Unresolved columns still get placeholder entries so that Channels,
-                        // Indicees and DataTypes stay aligned with table.Columns by position.
+                        // Indicees and DataTypes stay aligned with table.Columns by position; such
+                        // a column takes the row's time (a FILETIME, UINT64 as the wizard types it).
                         Channels.Add(null);
                         Indicees.Add(0);
-                        DataTypes.Add(Scope2DataType.VOID);
+                        DataTypes.Add(Scope2DataType.UINT64);
                     }
                 }
             }
