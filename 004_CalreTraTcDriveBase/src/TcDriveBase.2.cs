@@ -141,6 +141,8 @@ namespace CalreTra.TcDriveBase
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("4:3.5 V ~ 14 V")]
         Item435V14V,
+        // Names of the drive manager's pages that no member above stands for.
+        UNKNOWN,
     }
 
     /// <remarks/>
@@ -165,6 +167,9 @@ namespace CalreTra.TcDriveBase
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("6:Incremental HTL")]
         Item6IncrementalHTL = 6,
+        // Names of the drive manager's pages that no member above stands for.
+        ConstantFrequency = 1006,
+        PowerStageEncoder = 1007,
     }
 
     /// <remarks/>
@@ -340,6 +345,12 @@ namespace CalreTra.TcDriveBase
         ParamDSParaUnsignedMfrSpecAd, ParamDSParaUnsignedMfrSpecAd_hr, ParamDSParaPositionEncoder_0, ParaEncPosEncoResoGeber_FeedbAbsolutePositionType,
         ParaEncPosEncoResoGeber_FeedbAbsPosInfoBits, ParaEncPosEncoSingleTurnPolling, ParaEncPosEncoMultiTurnPolling, ParaPosEncoProtWord,
         ParaSSICode, ParaInductosynProperty, ABS_LENGTH, GearRatio,
+        // Names of the drive manager's pages that no member above stands for.
+        Type,
+        PowerSupply,
+        DelayTimeAfterPowerUp,
+        SignalPeriodsPerRotation,
+        LengthPerSignalPeriod,
     }
 
     /// <remarks/>
@@ -867,6 +878,27 @@ namespace CalreTra.TcDriveBase
         TempSensorCharacteristic, TemperaturDetectionMode, TemperatureSensorCount, ThermalClassType,
         TimeConstantI2tParameter, Torque, Type, VelocityMaxProfile, Weight, Win32_InArchivProductLine,
         Win32_MotorBrakeConfigured, cMOTOR_CURRENT_REDUCTION, tempSensorRTCompatible, RmsPointsCurrent, RmsPointsTorque,
+        // Names of the drive manager's pages that no member above stands for.
+        RatedTorqueFieldWeak,
+        SpeedAtConstantPower,
+        PeakCurrentPerUnit,
+        RatedDcLinkVoltage,
+        PoleCount,
+        PoleNumber,
+        FeedBackResulation1,
+        FeedBackResulation2,
+        UpperLimitTemperatureContact,
+        LowerLimitTemperatureContact,
+        IdCurveMaximumField,
+        IqCurveMaximumField,
+        FeedbackMotorPhaseSeq,
+        FeedbackControl,
+        AC_Motor_Construction_Phases,
+        AC_Motor_Name,
+        St_Count_Sensor_MFiOption,
+        Max_Feedbk_Repetition_Freq,
+        AL_Temp_sensor,
+        AL_Temp_sensor_type,
     }
 
     /// <remarks/>
@@ -967,6 +999,11 @@ namespace CalreTra.TcDriveBase
         // Types of the drive manager's electronic nameplate and data sheets that no code above stands for.
         ENUM = 97, PTR = 98, PARAMETER_DATATYPE_UNICODE16 = 99, PARAMETER_DATATYPE_UNICODE32 = 100, PARAMETER_DATATYPE_DT = 101,
         PARAMETER_DATATYPE_TIME = 102, PARAMETER_DATATYPE_BIT128 = 103, PARAMETER_DATATYPE_DATE = 104, TwinCAT_Drive_7000 = 105,
+        // Names of the drive manager's pages that no member above stands for.
+        PASSWORD16 = 1105,
+        REAL64_ARRAY = 1106,
+        DT_ARRAY = 1107,
+        UserDefined = 1108,
     }
 
     /// <remarks/>
@@ -1582,5 +1619,12 @@ namespace CalreTra.TcDriveBase
         
         /// <remarks/>
         ALL_SUPPLY = 7,
+        // Names of the drive manager's pages that no member above stands for.
+        BatteryRegeneratorPS = 1007,
+        HighVoltage = 1008,
+        MST_Diode = 1009,
+        AsynAC = 1010,
+        SynAC = 1011,
+        InternalU2U3 = 1012,
     }
 }

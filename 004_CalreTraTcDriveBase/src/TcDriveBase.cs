@@ -771,6 +771,13 @@ namespace CalreTra.TcDriveBase
 
         [System.Xml.Serialization.XmlEnumAttribute("103:Electrical analog commutation channel: cos and sin")]
         Item103Electricalanalogcommutationchannelcosandsin = 103,
+        // Names of the drive manager's pages that no member above stands for.
+        BiSSandSerChannel2 = 1103,
+        SinCosOct = 1104,
+        ZNF = 1105,
+        enc_interface_extern_nameplate = 1106,
+        SinCos = 1107,
+        EnDatSerial2_Channel = 1108,
     }
 
 
@@ -858,6 +865,17 @@ namespace CalreTra.TcDriveBase
         OverloadBaseTime,
 
         CableLength,
+        // Names of the drive manager's pages that no member above stands for.
+        OverloadFactor_DutyCycle,
+        AhrerenceTyoe,
+        OrderCode,
+        ProductionDate,
+        CheckedByBK,
+        SerialNumber,
+        PartNumber,
+        ProductGroup,
+        VendorName,
+        ProductName,
     }
 
     [Serializable]
@@ -952,6 +970,9 @@ namespace CalreTra.TcDriveBase
         SyncLinActuator = 8,
         // A refurbished motor of the drive manager, configured like a manual input.
         Refurbished = 9,
+        // Names of the drive manager's pages that no member above stands for.
+        UltraNC = 1009,
+        three = 1010,
     }
 
     [Flags]

@@ -13,5 +13,7 @@ namespace CalreTra.TcDriveManagerLib {
         
         /// <remarks/>
         DaldaRelWithFeedback,
+        // Names of the drive manager's pages that no member above stands for.
+        Brushed,
     }
 }

@@ -7,6 +7,8 @@ namespace CalreTra.TcDriveManagerLib
     {
         Unknown = 0,
         Database = 1,
-        FeedbackMemory = 2
+        FeedbackMemory = 2,
+        // Names of the drive manager's pages that no member above stands for.
+        Offline = 1002,
     }
 }

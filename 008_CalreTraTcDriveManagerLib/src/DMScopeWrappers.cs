@@ -23,6 +23,14 @@ namespace CalreTra.TcDriveManagerLib
         public string Name { get; set; }
 
         public List<DMScopeAxisWrapper> Axes { get; private set; }
+
+        /// <summary>A copy of the chart with the same axes (the axes themselves are shared).</summary>
+        public object Clone()
+        {
+            DMScopeChartWrapper copy = (DMScopeChartWrapper)MemberwiseClone();
+            copy.Axes = new List<DMScopeAxisWrapper>(this.Axes);
+            return copy;
+        }
     }
 
     /// <summary>A value axis of a scope chart with its channels and the scales offered for it.</summary>

@@ -70,7 +70,10 @@ namespace CalreTra.TcDriveManagerLib
         /// <summary>
         /// The diagnostic function.
         /// </summary>
-        DiagnosticOutput = ( 1 << 16 )
+        DiagnosticOutput = ( 1 << 16 ),
+        // Names of the drive manager's pages that no member above stands for.
+        ResetToOperational,
+        HardwarePowerAxisNegative,
 
     }
 }

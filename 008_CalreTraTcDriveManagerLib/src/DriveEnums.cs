@@ -57,6 +57,9 @@ namespace CalreTra.TcDriveManagerLib
   {
     DaldaRelWithFeedback = 0,
     Sensorless = 1,
+    // Names of the drive manager's pages that no member above stands for.
+    BLDC = 1001,
+    MRAC = 1002,
   }
 
   public enum TwinCATVersion

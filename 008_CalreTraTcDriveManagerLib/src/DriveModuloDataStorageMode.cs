@@ -12,5 +12,9 @@ namespace CalreTra.TcDriveManagerLib {
         
         /// <remarks/>
         Feedback2,
+        // Names of the drive manager's pages that no member above stands for.
+        Function,
+        Function_without_It_required,
+        any_Function,
     }
 }

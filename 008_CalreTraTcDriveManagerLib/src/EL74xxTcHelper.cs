@@ -20,11 +20,23 @@ namespace CalreTra.TcDriveManagerLib
             ENCWITHHALLSENSOR,
             INTERNAL,
             FOLLOWING_ERROR,
+            // Names of the drive manager's pages that no member above stands for.
+            eBLDCCommutationSinusoidal,
+            eBLDCCommutationFieldOriented,
+            Hamming128Div3,
+            Inband_Delta_Sin_128_Div3,
         }
 
         public EL74xxTcHelper(TwinCATLogic tcLogic)
             : base(tcLogic)
         {
+        }
+
+        /// <summary>The commutation type set for the channel (its BLDC commutation type parameter); ENC when it has none.</summary>
+        public BLDCCommutationType GetBLDCCommutationType(IDriveTree drvTree, WhichValue wv = WhichValue.SetValue)
+        {
+            double? dVal = drvTree != null ? (GetParamterPerDMPropName(drvTree, TcLogic.GetOfflineParameterlist(), DriveManagerParaNames.BLDC_CommutationType) as CoEDataItem)?.TryGetDoubleValueInUnit(wv, TcLogic.CurrentCulture) : null;
+            return dVal.HasValue && System.Enum.IsDefined(typeof(BLDCCommutationType), (int)dVal.Value) ? (BLDCCommutationType)(int)dVal.Value : BLDCCommutationType.ENC;
         }
 
         /// <summary>The fan object of the configuration, the given item when it is that object.</summary>

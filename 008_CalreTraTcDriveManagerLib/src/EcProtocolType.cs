@@ -17,5 +17,7 @@ namespace CalreTra.TcDriveManagerLib
         AoE = 102,
 
         SoE = 200,
+        // Names of the drive manager's pages that no member above stands for.
+        ElbGsv = 1200,
     }
 }

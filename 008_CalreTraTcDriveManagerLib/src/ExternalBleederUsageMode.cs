@@ -11,6 +11,9 @@ namespace CalreTra.TcDriveManagerLib
 
         System = 1,
 
-        Standalone = 2
+        Standalone = 2,
+        // Names of the drive manager's pages that no member above stands for.
+        FourWiresMode = 1002,
+        TwoWiresMode = 1003,
     }
 }

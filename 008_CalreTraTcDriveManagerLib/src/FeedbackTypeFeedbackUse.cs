@@ -16,5 +16,8 @@ namespace CalreTra.TcDriveManagerLib {
         
         /// <remarks/>
         External,
+        // Names of the drive manager's pages that no member above stands for.
+        any_function,
+        Feedback_UseAll,
     }
 }

@@ -22,5 +22,7 @@ namespace CalreTra.TcDriveManagerLib {
         
         /// <remarks/>
         ClosedLoopRamp,
+        // Names of the drive manager's pages that no member above stands for.
+        None,
     }
 }

@@ -63,7 +63,9 @@ namespace CalreTra.TcDriveManagerLib
         {
             Disabled = 0,
             Compatibility = 1,
-            Basic = 2
+            Basic = 2,
+            // Names of the drive manager's pages that no member above stands for.
+            AVS = 1002,
         }
 
         public bool IsSupported

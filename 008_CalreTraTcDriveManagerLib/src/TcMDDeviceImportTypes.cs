@@ -169,7 +169,9 @@ namespace CalreTra.TcDriveManagerLib
         /// <summary>
         /// Brake forced unlocked state.
         /// </summary>
-        ForceUnlock
+        ForceUnlock,
+        // Names of the drive manager's pages that no member above stands for.
+        ResetAndLockMotorBrake = 1000,
     }
 
     /// <summary>
@@ -201,7 +203,9 @@ namespace CalreTra.TcDriveManagerLib
         /// <summary>
         /// Brake driver is in partial Unlocking forced mode
         /// </summary>
-        ForceUnlocked
+        ForceUnlocked,
+        // Names of the drive manager's pages that no member above stands for.
+        ResetAndLockedForce = 1000,
     }
 
 
@@ -290,6 +294,9 @@ namespace CalreTra.TcDriveManagerLib
     {
         Flexible = 0,
         Compact = 1,
+        // Names of the drive manager's pages that no member above stands for.
+        No = 1001,
+        Yes = 1002,
     }
 
     public enum NcCncMcAxisType
@@ -297,7 +304,9 @@ namespace CalreTra.TcDriveManagerLib
         Unknown = 0,
         NC = 1,
         CNC = 2,
-        MC = 3
+        MC = 3,
+        // Names of the drive manager's pages that no member above stands for.
+        SERV = 1003,
     }
 
     public enum ProbeUnitOperationOption
@@ -305,6 +314,8 @@ namespace CalreTra.TcDriveManagerLib
         ExtendedNcProbeUnit = 0,
         RestrictedNcOrCncProbeUnit = 1,
         ManualOperation = 2,
+        // Names of the drive manager's pages that no member above stands for.
+        OnlyMonitor = 1002,
     }
 
     [XmlTypeAttribute(AnonymousType = true)]
@@ -314,6 +325,8 @@ namespace CalreTra.TcDriveManagerLib
     {
         SingleMeasuring,
         ContinousMeasuring,
+        // Names of the drive manager's pages that no member above stands for.
+        Measurement,
     }
 
     [XmlTypeAttribute(AnonymousType = true)]
@@ -403,6 +416,8 @@ namespace CalreTra.TcDriveManagerLib
         [XmlEnumAttribute("E-Stop with an error")] EStopwithanerror,
         [XmlEnumAttribute("E-Stop with a warning")] EStopwithawarning,
         [XmlEnumAttribute("Axis halt with a warning")] Axishaltwithawarning,
+        // Names of the drive manager's pages that no member above stands for.
+        Off,
     }
 
     public enum PositionOffsetMemorySource
@@ -411,7 +426,9 @@ namespace CalreTra.TcDriveManagerLib
         Encoder = 1,
         Drive = 2,
         Startuplist = 4,
-        ManufacturerCalibration = 3
+        ManufacturerCalibration = 3,
+        // Names of the drive manager's pages that no member above stands for.
+        CoE_0x20F0_S1 = 1004,
     }
 
     public enum PrecesstingActionOption
@@ -421,6 +438,9 @@ namespace CalreTra.TcDriveManagerLib
         Delete = 2,
         AddLink = 3,
         DeleteLink = 4,
-        ChangeLink = 5
+        ChangeLink = 5,
+        // Names of the drive manager's pages that no member above stands for.
+        Modify = 1005,
+        Replace = 1006,
     }
 }

@@ -13,7 +13,11 @@ namespace CalreTra.TcDriveManagerLib
         {
             Unknown,
             IsExecuting,
-            IsCompleted
+            IsCompleted,
+            // Names of the drive manager's pages that no member above stands for.
+            NotSupported,
+            Idle,
+            End,
         }
     }
 }

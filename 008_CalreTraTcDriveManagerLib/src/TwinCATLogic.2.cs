@@ -955,6 +955,27 @@ namespace CalreTra.TcDriveManagerLib
             else
                 return false;
         }
+
+        /// <summary>
+        /// Disables or enables the start-up list of a channel: the channel keeps the state and each of
+        /// its SoE commands that is not fixed follows it. True when the state changed.
+        /// </summary>
+        public bool DisableChnStartuplist(DMInverterChannelType drvChannel, bool disable)
+        {
+            if (!CanDisableChnStartuplist(drvChannel) || drvChannel.IsChnDisabled == disable)
+                return false;
+            drvChannel.IsChnDisabled = disable;
+            foreach (var cmd in this.Startuplist.SoEInitCmdList.Where(c => c.DriveNo == drvChannel.ChnId && !c.Fixed))
+                cmd.Disabled = disable;
+            SaveStartuplist(false, false);
+            return true;
+        }
+
+        /// <summary>Sets the process data of the device (or of the shown channel, module or slot) back to its default.</summary>
+        public void ResetProcessData(IDriveTree drvTree, bool isShowOnlyCurrent, DriveLogic.ParaUIVisibleFilterOption paraUIVisibleFilter, uint? selectedModuleIdent, string selectedSlotName)
+        {
+            this.ProcessData.Cleanup(drvTree, isShowOnlyCurrent, paraUIVisibleFilter, selectedModuleIdent, selectedSlotName);
+        }
         #endregion
     }
 }

@@ -44,6 +44,8 @@ namespace CalreTra.TcDriveManagerLib
     Item2MotorCable = 2,
     [XmlEnum("3: Feedback cable")]
     Item3FeedbackCable = 3,
+    // Names of the drive manager's pages that no member above stands for.
+    Limit = 1003,
   }
 
   [Serializable]

@@ -15,6 +15,10 @@ namespace CalreTra.TcDriveManagerUI.Culture
 
         public static CultureInfo Culture { get; set; }
 
+        public static string AmsNetId => ResourceManager.GetString("AmsNetId", Culture);
+        public static string TargetPort => ResourceManager.GetString("TargetPort", Culture);
+        public static string IndexGroup => ResourceManager.GetString("IndexGroup", Culture);
+        public static string IndexOffset => ResourceManager.GetString("IndexOffset", Culture);
         public static string ALL_the_motor_data_will_be_rem => ResourceManager.GetString("ALL_the_motor_data_will_be_rem", Culture);
         public static string ASM_acceleration_control => ResourceManager.GetString("ASM_acceleration_control", Culture);
         public static string ASM_slip_compensation => ResourceManager.GetString("ASM_slip_compensation", Culture);

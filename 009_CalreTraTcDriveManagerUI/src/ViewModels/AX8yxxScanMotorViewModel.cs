@@ -175,7 +175,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 Info = Strings.Scanning_Please_wait;
                 IsCancelButtonVisible = false;
                 // scanAll is false, so only the Fb1 scan type is probed on this channel.
-                var feedbacks = await aX8000TcHelper?.DetectConnectedFeedbackAtChn(DrvChannel, FeedbackTypeFeedbackUse.Commutation, scanAll: false);
+                var feedbacks = await aX8000TcHelper?.DetectConnectedFeedbackAtChn(DrvChannel, FeedbackTypeFeedbackUse.Commutation, null);
                 connectedFbs = feedbacks;
                 IsCancelButtonVisible = true;
                 // Null or empty result counts as not found and moves on to the next combination,

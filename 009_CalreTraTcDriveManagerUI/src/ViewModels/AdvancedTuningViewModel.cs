@@ -219,7 +219,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     if (advancedTuningDMCommand != null)
                     {
-                        dmDrvUIConverter = await this.TcLogic.GetDrvUIConverter(this.DrvTree, _parameters);
+                        dmDrvUIConverter = await this.TcLogic.GetDrvUIConverter(this.DrvTree, _parameters, false);
                         this.InitResetParaViewExList(ref this.configParaViewColl, advancedTuningDMCommand.ConfigParaList, nChn, false);
                         
                         InitEvaluatedItemCol(nChn);
@@ -534,9 +534,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         CurrentCommandStatusText = Strings.The_command_is_executing_Pleas;
                         CommandStatusColor = Brushes.Gray;
                         IsProgressBarVisible = true;
-                        WriteReport("Start command '" + advancedTuningDMCommand.CommandPara.Name + "'...");
+                        WriteReport("Start command '" + advancedTuningDMCommand.CommandPara.Name + "'...", ReportType.Information);
                         verifyExecution = await this.TcLogic.ExecuteDriveCommand(this.advancedTuningDMCommand, channelNr, bStart);
-                        WriteReport("...End of command '" + advancedTuningDMCommand.CommandPara.Name + "'");
+                        WriteReport("...End of command '" + advancedTuningDMCommand.CommandPara.Name + "'", ReportType.Information);
                     }
                 }
 
@@ -584,9 +584,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     if (bIsCalculationActive)
                                     {
-                                        WriteReport("...Start advanced tuning parameter calculation");
+                                        WriteReport("...Start advanced tuning parameter calculation", ReportType.Information);
                                         this.TcLogic.UpdateAdvancedTuningResult(this.DrvTree, _parameters, this.advancedTuningDMCommand, this.bodePlotModel, input, channelNr.Value);
-                                        WriteReport("...End of advanced tuning parameter calculation");
+                                        WriteReport("...End of advanced tuning parameter calculation", ReportType.Information);
                                     }
 
                                     this.RefreshPlot(this.bodePlotModel);
@@ -949,19 +949,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
 
                 // Any status other than executing or ready leaves the buttons as they were.
-                if (this.drvCmdStatus == null || this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.Notsupported)
+                if (this.drvCmdStatus == null || this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.NotSupported)
                 {
                     IsStartEnabled = false;
                     IsStopEnabled = false;
                 }
                 else if (this.drvCmdStatus != null)
                 {
-                    if (this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.ExcuteCommand)
+                    if (this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.IsExecuting)
                     {
                         IsStartEnabled = false;
                         IsStopEnabled = true;
                     }
-                    else if (this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.ReadyForCommand)
+                    else if (this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.Idle)
                     {
                         IsStartEnabled = true;
                         IsStopEnabled = false;

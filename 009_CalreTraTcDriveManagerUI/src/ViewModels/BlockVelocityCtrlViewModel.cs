@@ -5,7 +5,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     public class BlockVelocityCtrlViewModel : DMBaseViewModelWithParaViewModelExCollector
     {
         public BlockVelocityCtrlViewModel() : base() { }
-        public BlockVelocityCtrlViewModel(DMBaseViewModel parentVM) : base(parentVM)
+        public BlockVelocityCtrlViewModel(DMBaseViewModel parentVM) : base(parentVM, 0)
         {
             Name = Culture.Strings.Velocity_controller_voltage_mode;
         }

@@ -133,7 +133,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (this.OverloadFactorAtOnePercent == null)
             {
-                this.OverloadFactorAtOnePercent = new MDEditorViewModel(BrakeResistanceDataNameTypeExtra.OverloadFactorAtDutyCycleOnePercent.ToString(), "Overload factor at 1% duty cycle", 18, UnitType.even, 0, DriveUnitGroup.Normal);
+                this.OverloadFactorAtOnePercent = new MDEditorViewModel(BrakeResistanceDataNameTypeExtra.OverloadFactorAtDutyCycleOnePercent.ToString(), "Overload factor at 1% duty cycle", 18, UnitType.SCALAR, 0, DriveUnitGroup.Normal);
 
                 this.OverloadFactorAtOnePercent.Comment = "A typical overload factor for a brake resistor is 18. Please lookup in product specification.";
                 this.OverloadFactorAtOnePercent.ColUnitWidth = 0;

@@ -151,7 +151,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Reads the on/off state from the drive through the internal brake resistor
                     // mode parameter.
-                    bool result = await this.TcLogic.CheckIfInternalBrakeResistorOn(DrvTree, this.IntBRMode.ParaData);
+                    bool result = await this.TcLogic.CheckIfInternalBrakeResistorOn(DrvTree, this.IntBRMode.ParaData, WhichValue.SetValue);
                     this.IsInUse = result;
                 }
 

@@ -172,7 +172,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The startup-list brake is stored in a field because OnInfoReaction takes it over
                 // later.
-                this.startuplistBrake = await this.DrvLogic.TryGetMotorBrakeFromDrive(this.TcLogic, this.DrvChannel, this.currentBlockId, CalreTra.TcDriveManagerLib.WhichValue.BothValue);
+                this.startuplistBrake = await this.DrvLogic.TryGetMotorBrakeFromDrive(this.TcLogic, this.DrvChannel, this.currentBlockId, CalreTra.TcDriveManagerLib.WhichValue.SetValue);
                 if (this.selectedBrake != null && this.selectedBrake.DMBrake != null && this.selectedBrake.DMBrake.DatabaseType != null)
                 {
                     this.Summary = string.Format("{0}: {1}", this.selectedBrake.Info, this.selectedBrake.Name);

@@ -46,9 +46,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             Symbol = Resources.PictureDb.GetXamlPic("Advanced");
             this.ParaUIVisibleFilterOptions = new ObservableCollection<ParaUIVisibleFilterOption>();
-            ParaUIVisibleFilterOptions.Add(ParaUIVisibleFilterOption.All);
-            ParaUIVisibleFilterOptions.Add(ParaUIVisibleFilterOption.CommonOnly);
-            ParaUIVisibleFilterOptions.Add(ParaUIVisibleFilterOption.TechnologyOnly);
+            ParaUIVisibleFilterOptions.Add(ParaUIVisibleFilterOption.WritableAndReadOnly);
+            ParaUIVisibleFilterOptions.Add(ParaUIVisibleFilterOption.OnlyWritable);
+            ParaUIVisibleFilterOptions.Add(ParaUIVisibleFilterOption.OnlyReadOnly);
 
             LinkIoItemCommand = new RelayCommand(async p => { await LinkTcIoItem(); });
             LinkNcItemCommand = new RelayCommand(async p => { await LinkTcNcItem(); });

@@ -106,15 +106,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             BleederConnectionType bleederConnectionType = DrvLogic.GetBleederConnectionType(DrvData);
             if (intBrakeResistor != null)
             {
-                intBrakeResistor.IsInUseEnabled = bleederConnectionType == BleederConnectionType.External
-                    || bleederConnectionType == BleederConnectionType.Both
-                    || bleederConnectionType == BleederConnectionType.Exchangeable;
+                intBrakeResistor.IsInUseEnabled = bleederConnectionType == BleederConnectionType.ExternalBleederOnly
+                    || bleederConnectionType == BleederConnectionType.InternalAndExternalBleeder
+                    || bleederConnectionType == BleederConnectionType.InternalOrExternalBleeder;
             }
             if (extBrakeResistor != null)
             {
-                extBrakeResistor.IsInUseEnabled = bleederConnectionType == BleederConnectionType.Internal
-                    || bleederConnectionType == BleederConnectionType.Both
-                    || bleederConnectionType == BleederConnectionType.Exchangeable;
+                extBrakeResistor.IsInUseEnabled = bleederConnectionType == BleederConnectionType.InternalBleederOnly
+                    || bleederConnectionType == BleederConnectionType.InternalAndExternalBleeder
+                    || bleederConnectionType == BleederConnectionType.InternalOrExternalBleeder;
             }
 
             if (DrvLogic.IsCoolingSupported(DrvTree))

@@ -147,13 +147,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// </summary>
         void InitEditors()
         {
-            Fanbehaviour = new ParaViewModelEx(DriveManagerParaNames.FanZB8610_Behaviour);
+            Fanbehaviour = new ParaViewModelEx(DriveManagerParaNames.FanZB8610_Behaviour, null);
             paraViewExColl.AddParaViewModelEx(Fanbehaviour);
 
-            FanSwitchOnLevel = new ParaViewModelEx(DriveManagerParaNames.Fan_SwitchOnLevel);
+            FanSwitchOnLevel = new ParaViewModelEx(DriveManagerParaNames.Fan_SwitchOnLevel, null);
             paraViewExColl.AddParaViewModelEx(FanSwitchOnLevel);
 
-            FanSwitchOnTemperature = new ParaViewModelEx(DriveManagerParaNames.Fan_SwitchOnTemperature);
+            FanSwitchOnTemperature = new ParaViewModelEx(DriveManagerParaNames.Fan_SwitchOnTemperature, null);
             paraViewExColl.AddParaViewModelEx(FanSwitchOnTemperature);
 
             // Subscribed once per call; calling Init again would add the three parameters and this

@@ -257,7 +257,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             PageViewModels.Add(TorqueCtrlFilterVM = new ControllerFilterViewModel(this));
             PageViewModels.Add(VeloCtrlObserverVM = new VelocityCtrlObserverViewModel(this));          
             PageViewModels.Add(VeloCtrlGainSchedulingVM = new VelocityCtrlGainSchedulingViewModel(this));
-            PageViewModels.Add(ErrReactionDriveHaltVM = new ErrorReactionDriveHaltViewModel(this));
+            PageViewModels.Add(ErrReactionDriveHaltVM = new ErrorReactionDriveHaltViewModel(this, 0, false));
             PageViewModels.Add(CurrentCtrlVM = new CurrentCtrlViewModel(this));
             PageViewModels.Add(FWCtrlVM = new FieldWeakeningCtrlViewModel(this));
             // The first page added, the overview, is the default page. The Add order above

@@ -108,7 +108,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (DMPdoModel != null && DMPdoModel.Pdo != null)
                 {
                     var pdoIdx = DMPdoModel.Pdo.Index.Value.ParseHexDecStringToInt();
-                    var pdoName = DMPdoModel.Pdo.Name.GetCultureName();
+                    var pdoName = DMPdoModel.Pdo.Name.GetCultureName(System.Globalization.CultureInfo.CurrentUICulture.LCID);
                     // SoE channel objects put both channels in one index range: indices below the
                     // offset are channel A, the rest channel B, and the offset is subtracted to
                     // get the parameter number.

@@ -112,7 +112,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // data is redrawn in the new unit.
                     foreach (ITcDM2ScopeViewChannel ch in axis.GetChannels())
                     {
-                        ch.ScaleFactor = dmAxisWrapper.ScaleFactor;
+                        ch.ScaleFactor = dmAxisWrapper.SelectedDMScopeScale.ScaleFactor;
                     }
 
                     // Called after caption and factors are set so the redraw shows both.

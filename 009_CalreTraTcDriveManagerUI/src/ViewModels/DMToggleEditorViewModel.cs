@@ -80,20 +80,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 bool bEditorLostFocus0 = false;
                 if (ParaDataVM.ParaData is CoEDataItem)
                 {
-                    bEditorLostFocus0 = ((CoEDataItem)ParaDataVM.ParaData).SetDisplayValue(WhichValue.setValueInCtrlUnit, nVal.ToString(), ParaDataVM.CurrentCulture, editorLostFocus: true, setInUnit: true);
+                    bEditorLostFocus0 = ((CoEDataItem)ParaDataVM.ParaData).SetDisplayValue(WhichValue.SetValue, nVal.ToString(), ParaDataVM.CurrentCulture, useScalingIfExist: true);
                 }
                 else if (ParaDataVM.ParaData is SoEDataItem)
                 {
                     var soEDataVal = (SoEDataItem)ParaDataVM.ParaData;
                     // A missing channel id falls back to channel 0 for SoE items.
                     int chId = ParaDataVM.ChannelId == null ? 0 : ParaDataVM.ChannelId.Value;
-                    bEditorLostFocus0 = soEDataVal.SetDisplayValue(chId, WhichValue.setValueInCtrlUnit, nVal.ToString(), ParaDataVM.CurrentCulture, editorLostFocus: true);
+                    bEditorLostFocus0 = soEDataVal.SetDisplayValue(chId, WhichValue.SetValue, nVal.ToString(), ParaDataVM.CurrentCulture);
                 }
                 // Only a value accepted by the data item is downloaded, with verification turned
                 // off.
                 if (bEditorLostFocus0)
                 {
-                    var downloadPara = await TcLogic.DownloadParameter(ParaDataVM.ParaData, ParaDataVM.ChannelId, verifyParameter: false);
+                    var downloadPara = await TcLogic.DownloadParameter(ParaDataVM.ParaData, ParaDataVM.ChannelId);
                     ParaDataVM.Info = downloadPara == null ? string.Empty : downloadPara.ErrMessage;
                     if (!string.IsNullOrEmpty(downloadPara == null ? null : downloadPara.ErrMessage))
                     {
@@ -168,13 +168,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 double? value = null;
                 if (ParaDataVM.ParaData is CoEDataItem)
                 {
-                    value = ((CoEDataItem)ParaDataVM.ParaData).TryGetDoubleValueInUnit(WhichValue.currentValueInCtrlUnit, ParaDataVM.CurrentCulture, getInUnit: true);
+                    value = ((CoEDataItem)ParaDataVM.ParaData).TryGetDoubleValueInUnit(WhichValue.ActValue, ParaDataVM.CurrentCulture, useScalingIfExist: true);
                 }
                 else if (ParaDataVM.ParaData is SoEDataItem)
                 {
                     var soEDataVal = (SoEDataItem)ParaDataVM.ParaData;
                     int chId = ParaDataVM.ChannelId == null ? 0 : ParaDataVM.ChannelId.Value;
-                    value = soEDataVal.TryGetDoubleValueInUnit(chId, WhichValue.currentValueInCtrlUnit, ParaDataVM.CurrentCulture);
+                    value = soEDataVal.TryGetDoubleValueInUnit(chId, WhichValue.ActValue, ParaDataVM.CurrentCulture);
                 }
 
                 // The raw value is truncated to int. A value matching neither configured value

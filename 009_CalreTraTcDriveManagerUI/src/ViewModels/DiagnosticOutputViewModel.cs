@@ -26,7 +26,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             get
             {
-                isSelected = model != null && model.OutputNumber==DigIOVM.Id && model.Configuration == DiagnosticOutputTypeConfigration.Diagnostic;
+                isSelected = model != null && model.OutputNumber==DigIOVM.Id && model.Configuration == DiagnosticOutputTypeConfigration.HighActive;
                 return isSelected;
             }
             set
@@ -45,16 +45,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // Reassigning moves the one diagnostic output to this pin; a configuration
                     // already other than off is kept.
                     model.OutputNumber = (this.DigIOVM.Id);
-                    if (model.Configuration == DiagnosticOutputTypeConfigration.NoDiagnosticOutput)
-                        model.Configuration = DiagnosticOutputTypeConfigration.Diagnostic;
+                    if (model.Configuration == DiagnosticOutputTypeConfigration.NoOutput)
+                        model.Configuration = DiagnosticOutputTypeConfigration.HighActive;
                     TcLogic.TrySetDigitalIOFunction(DrvTree, model);
                 }
                 else
                 {
                     // Only the pin currently holding the output may switch it off.
-                    if (model.OutputNumber == (this.DigIOVM.Id) && model.Configuration != DiagnosticOutputTypeConfigration.NoDiagnosticOutput)
+                    if (model.OutputNumber == (this.DigIOVM.Id) && model.Configuration != DiagnosticOutputTypeConfigration.NoOutput)
                     {
-                        model.Configuration = DiagnosticOutputTypeConfigration.NoDiagnosticOutput;
+                        model.Configuration = DiagnosticOutputTypeConfigration.NoOutput;
                         TcLogic.TrySetDigitalIOFunction(DrvTree, model);
                     }
                 }

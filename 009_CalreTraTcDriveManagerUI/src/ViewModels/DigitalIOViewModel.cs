@@ -66,7 +66,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     sb.Insert(0, string.Format("O{0}: ", Label));
                 }
-                else if (DigitalIoType == DigitalIoTypeType.InputOutput)
+                else if (DigitalIoType == DigitalIoTypeType.InOutput)
                 {
                     sb.Insert(0, string.Format("IO{0}: ", Label));
                 }
@@ -124,12 +124,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Must run before the IsDigitalIOUsageSupported checks, which iterate this list.
                 SupportedDigitalIOUsages = DriveLogic.GetDigitalIOSupportedUsages(DrvData, Id);
 
-                if (IsDigitalIOUsageSupported(DigitalIOUsageType.PositionLimitSwitchPositive))
+                if (IsDigitalIOUsageSupported(DigitalIOUsageType.PostiveLimitSwitch))
                 {
                     PositiveLimitSwitchVMCol = new List<LimitSwithViewModel>();
                 }
 
-                if (IsDigitalIOUsageSupported(DigitalIOUsageType.PositionLimitSwitchNegative))
+                if (IsDigitalIOUsageSupported(DigitalIOUsageType.NegativeLimitSwitch))
                 {
                     NegativeLimitSwitchVMCol = new List<LimitSwithViewModel>();
                 }

@@ -256,10 +256,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
 
             /// DigitalInput
-            var diInfos = DriveLogic.GetDigitalIOs(DrvData, DigitalIoTypeType.DigitalInput);
+            var diInfos = DriveLogic.GetDigitalIOs(DrvData, DigitalIoTypeType.Input);
             foreach (var diInfo in diInfos)
             {
-                var diVM = new DigitalIOViewModel(this) { Id = diInfo.Key, Label = diInfo.Value, DigitalIoType = DigitalIoTypeType.DigitalInput };
+                var diVM = new DigitalIOViewModel(this) { Id = diInfo.Key, Label = diInfo.Value, DigitalIoType = DigitalIoTypeType.Input };
                 diVM.Name = string.Format("Input {0}", diInfo.Value);
 
                 // special DI for cloned drive
@@ -278,20 +278,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
 
             /// DigitalOutput
-            var doInfos = DriveLogic.GetDigitalIOs(DrvData, DigitalIoTypeType.DigitalOutput);
+            var doInfos = DriveLogic.GetDigitalIOs(DrvData, DigitalIoTypeType.Output);
             foreach (var doInfo in doInfos)
             {
-                var doVM = new DigitalIOViewModel(this) { Id = doInfo.Key, Label = doInfo.Value, DigitalIoType = DigitalIoTypeType.DigitalOutput };
+                var doVM = new DigitalIOViewModel(this) { Id = doInfo.Key, Label = doInfo.Value, DigitalIoType = DigitalIoTypeType.Output };
                 doVM.Name = string.Format("Output {0}", doInfo.Value);
                 doVM.Init(DrvLogic, DrvTree);
                 this.DigitalIOVMs.Add(doVM);
             }
 
             /// Bidirectional (AX8... only)
-            var ioInfos = DriveLogic.GetDigitalIOs(DrvData, DigitalIoTypeType.Both);
+            var ioInfos = DriveLogic.GetDigitalIOs(DrvData, DigitalIoTypeType.InOutput);
             foreach (var ioInfo in ioInfos)
             {
-                var ioVM = new DigitalIOViewModel(this) { Id = ioInfo.Key, Label = ioInfo.Value, DigitalIoType = DigitalIoTypeType.Both };
+                var ioVM = new DigitalIOViewModel(this) { Id = ioInfo.Key, Label = ioInfo.Value, DigitalIoType = DigitalIoTypeType.InOutput };
                 ioVM.Name = string.Format("In-/output {0}", ioInfo.Value);
                 ioVM.Init(DrvLogic, DrvTree);
                 this.DigitalIOVMs.Add(ioVM);

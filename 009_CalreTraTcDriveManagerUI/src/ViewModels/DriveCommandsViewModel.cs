@@ -601,7 +601,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             else if (drvCmdStatus != null)
             {
-                if (drvCmdStatus.StatusEnum == DriveCommandStatusEnum.Processing)
+                if (drvCmdStatus.StatusEnum == DriveCommandStatusEnum.IsExecuting)
                 {
                     IsStartEnabled = false;
                 }
@@ -701,7 +701,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // A negative ProcessInPercentage means the drive reports no progress
                         // value, so the bar is hidden rather than shown at a meaningless position.
-                        if (this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.Processing && this.drvCmdStatus.ProcessInPercentage > -1)
+                        if (this.drvCmdStatus.StatusEnum == DriveCommandStatusEnum.IsExecuting && this.drvCmdStatus.ProcessInPercentage > -1)
                         {
                             CurrentProgress = this.drvCmdStatus.ProcessInPercentage;
                             IsProgressBarVisible = true;

@@ -14,9 +14,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     /// Distinguishes leaving a page by mouse exit from the top parent versus an internal page
     /// change.
     /// </summary>
-    public enum LeavingPageMode { OnMouseLeaveTopParent, OnChangePageInternal }
+    public enum LeavingPageMode { OnMouseLeaveTopParent, OnChangePageInternal,
+    // Modes of the process data and start-up list pages.
+    OnClickParaDlg,
+    OnWindowClosing, }
 
-    internal enum ReactLeavingPageState { Done, InProcess }
+    internal enum ReactLeavingPageState { Done, InProcess,
+    // States of the process data and start-up list pages.
+    NotYet,
+    Undone, }
 
     public interface IPageViewModel
     {

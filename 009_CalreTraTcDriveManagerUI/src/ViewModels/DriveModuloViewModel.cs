@@ -263,7 +263,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // The value is read back from the drive and the UI reverts to it if the write did
                 // not take effect.
-                if (await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_IsOn))
+                if (await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_IsOn, WhichValue.SetValue))
                 {
                     isModuloOn = drvModulo.IsModuloOn;
                 }
@@ -303,7 +303,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (TcLogic != null)
             {
-                if (await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_DataStorage))
+                if (await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_DataStorage, WhichValue.SetValue))
                 {
                     return drvModulo.ModuloDataStorage;
                 }
@@ -357,7 +357,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if ((drvModulo != null) && (TcLogic != null))
             {
-                if (await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_Value))
+                if (await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_Value, WhichValue.SetValue))
                 {
                     return (long)drvModulo.ModuloValue;
                 }
@@ -416,7 +416,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
                     }
 
-                    await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_Value);
+                    await TcLogic.TryUpdateDMParaWithDrivePara(DrvChannel, drvModulo, DriveManagerParaNames.Modulo_Value, WhichValue.SetValue);
                     // The increment value comes from the drive after the write, so the shown
                     // numbers reflect what the drive accepted.
                     drvModuloValueInc = (long)drvModulo.ModuloValue;

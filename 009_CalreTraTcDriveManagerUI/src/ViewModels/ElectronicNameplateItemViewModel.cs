@@ -166,7 +166,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // Set after the table is built; IsOption and IsIncluded do not raise change
                 // notification.
-                this.IsOption = item.DefinedRequirement == NAMEPLATE_ITEM_REQUIRED.NAMEPLATE_ITEM_REQUIRED_OPTION;
+                this.IsOption = item.DefinedRequirement == NAMEPLATE_ITEM_REQUIRED.Optional;
 
                 // for compact editor defination it is alway true
                 this.IsIncluded = true;
@@ -488,7 +488,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (item != null)
                 {
                     DataTypeType dt = item.GetDataType(this.Id);
-                    if (dt != DataTypeType.BOOL8 && dt != DataTypeType.PASSWORD16)
+                    if (dt != DataTypeType.boolean && dt != DataTypeType.PASSWORD16)
                         unitDecimal = this.item.GetDecimals(this.Id).ToString();
 
                 }
@@ -505,7 +505,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         DataTypeType dt = item.GetDataType(this.Id);
                         // These types carry no decimals, so the value is ignored without
                         // notification.
-                        if (dt == DataTypeType.BOOL8 || dt == DataTypeType.PASSWORD16)
+                        if (dt == DataTypeType.boolean || dt == DataTypeType.PASSWORD16)
                         {
                             return;
                         }
@@ -799,7 +799,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     //w/h ignored in curve and y value ignored in x axis, so here must check from the minimal value
                     if ((xMax - xMin) > double.Epsilon && (yMax - yMin) > double.Epsilon)
                     {
-                        double? polynomial3Power = DMUtil.GetPolynome3OrderVerifyResult(xData, yData)?.Polynome3Degree;
+                        var polynomial3Power = DMUtil.GetPolynome3OrderVerifyResult(xData, yData)?.Polynome3Degree;
 
                         this.Points = new System.Windows.Media.PointCollection();
                         double x = 0.0;

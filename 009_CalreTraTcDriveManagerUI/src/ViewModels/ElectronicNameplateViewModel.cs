@@ -482,7 +482,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         return;
                     }
 
-                    var feedbackLst = await TcLogic.DetectConnectedFeedbackAtChn((DMInverterChannelType)DrvTree);
+                    var feedbackLst = await TcLogic.DetectConnectedFeedbackAtChn((DMInverterChannelType)DrvTree, FeedbackTypeFeedbackUse.Commutation, null);
                     if (feedbackLst != null && feedbackLst.Count > 0)
                     {
                         // Only feedbacks that carried a nameplate are offered; with exactly one

@@ -65,27 +65,27 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         // Named labels are kept for direct binding; all of them also go into
                         // InfoItemVMs.
-                        if (paramDef.propertyName == nameof(RegenEnergyManagementType.UmainsPeakVoltage))
+                        if (paramDef.propertyName == "UmainsPeakVoltage")
                         {
                             this.UmainsPeakVoltageVM = labelItem;
                         }
 
-                        if (paramDef.propertyName == nameof(RegenEnergyManagementType.PowerSupplyRegeneratorSwitchOnVoltageThreshold))
+                        if (paramDef.propertyName == "PowerSupplyRegeneratorSwitchOnVoltageThreshold")
                         {
                             this.SwitchOnVoltageVM = labelItem;
                         }
 
-                        if (paramDef.propertyName == nameof(RegenEnergyManagementType.PowerSupplyRegeneratorSwitchOffVoltageThreshold))
+                        if (paramDef.propertyName == "PowerSupplyRegeneratorSwitchOffVoltageThreshold")
                         {
                             this.MaxPowerVoltageVM = labelItem;
                         }
 
-                        if (paramDef.propertyName == nameof(RegenEnergyManagementType.EnergyStoredInDcLink))
+                        if (paramDef.propertyName == "EnergyStoredInDcLink")
                         {
                             this.EnergyStoredInDcLinkVM = labelItem;
                         }
 
-                        if (paramDef.propertyName == nameof(RegenEnergyManagementType.EnergyFeedbackToMains))
+                        if (paramDef.propertyName == "EnergyFeedbackToMains")
                         {
                             this.EnergyFeedbackToMainsVM = labelItem;
                         }
@@ -106,7 +106,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // Values are read from the device first, then every label is reformatted with two
                 // decimals at most, for example 12.345 shows as "12.35".
+#if DCLINK_ENERGY_MANAGEMENT // energy management of another version (see DriveLogic)
                 await this.DrvLogic.UpdateEnergyManagement(DrvRef);
+#endif
 
                 foreach (var item in this.InfoItemVMs)
                 {

@@ -17,6 +17,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         public string TakeOverInfo { get; set; }
         public bool HasTargetPara => TagetParaViewModel != null;
 
+        /// <summary>
+        /// The value to take over to the target parameter: the result value, less the current value of
+        /// the subtracted parameter where there is one; empty when the result is no number.
+        /// </summary>
+        public string GetTakeOverValue(System.Globalization.CultureInfo culture)
+        {
+            string value = ResultItemVM?.Value;
+            if (SubstractParaViewModel == null || string.IsNullOrEmpty(value))
+                return value;
+            double? subtract = SubstractParaViewModel.DoubleValue;
+            return double.TryParse(value, System.Globalization.NumberStyles.Float, culture, out double result) && subtract.HasValue
+                ? (result - subtract.Value).ToString(culture) : string.Empty;
+        }
+
         public bool ShouldTakeOver
         {
             get { return shouldTakeOver; }

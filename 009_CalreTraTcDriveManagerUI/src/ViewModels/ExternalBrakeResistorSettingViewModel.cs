@@ -21,7 +21,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// Undefined means no wiring mode has been chosen yet; the summary suffix is skipped while
         /// it stays Undefined, and Select falls back to TwoWiresMode.
         /// </summary>
-        private ExternalBleederUsageMode selectedExtBrMode = ExternalBleederUsageMode.Undefined;
+        private ExternalBleederUsageMode selectedExtBrMode = ExternalBleederUsageMode.Unknown;
         private ICommand selectExtBrModeCommand;
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // The database resistor is compared against what the device reports, read from
                     // the offline parameter list with both online and offline values.
                     List<ParaData> parList = this.TcLogic.GetOfflineParameterlist();
-                    ExternalBrakeResistorType checkRes = await this.TcLogic.TryGetExternalBrakeResistorFromDevice(this.DrvTree, parList, CalreTra.TcDriveManagerLib.WhichValue.BothValue);
+                    ExternalBrakeResistorType checkRes = await this.TcLogic.TryGetExternalBrakeResistorFromDevice(this.DrvTree, parList, CalreTra.TcDriveManagerLib.WhichValue.SetValue);
 
                     IsResetEnabled = selectedBrakeResistor != null;
                     if (selectedBrakeResistor != null)
@@ -161,7 +161,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         Summary = selectedBrakeResistor.Summary;
                         // The wiring mode is added to the summary only when the resistor is in use
                         // and a real mode is set, for example "...; TwoWiresMode".
-                        if (IsInUse && this.SelectedExtBrMode != ExternalBleederUsageMode.Undefined)
+                        if (IsInUse && this.SelectedExtBrMode != ExternalBleederUsageMode.Unknown)
                         {
                             Summary += string.Format("; {0}", this.SelectedExtBrMode.ToString());
                         }
@@ -238,7 +238,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // write fails without a message.
                 this.TcLogic.SetExternalBrakeResistorSettings(this.DrvTree, this.ExtBRMode.ParaData, this.IsInUse, this.selectedExtBrMode);
 
-                if (this.SeletedBrakeResistor != null && this.selectedExtBrMode != ExternalBleederUsageMode.Undefined)
+                if (this.SeletedBrakeResistor != null && this.selectedExtBrMode != ExternalBleederUsageMode.Unknown)
                 {
                     await RefreshView();
                 }
@@ -278,7 +278,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
 
                 // This is called before the popup opens; its return value is not used here.
-                this.DrvLogic?.GetDuplicatOrderCodes(DriveLogic.DataBaseType.BrakeResistorType);
+                this.DrvLogic?.GetDuplicatOrderCodes(DriveLogic.DataBaseType.BrakeResistorDataBase);
 
                 SelectBrakeResistorViewModel selBRViewModel = new SelectBrakeResistorViewModel(this.DrvData, this.allowedResistanceRange, this.allowedPowerRange);
                 // The dialog always opens with "in use" checked. If the current state is off,
@@ -289,7 +289,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     selBRViewModel.SupporetdExtBrModes = this.SupporetdExtBrModes;
                     // TwoWiresMode is the default wiring when no mode has been chosen yet.
-                    selBRViewModel.SelectedExtBrMode = this.selectedExtBrMode != ExternalBleederUsageMode.Undefined ? this.selectedExtBrMode : ExternalBleederUsageMode.TwoWiresMode;
+                    selBRViewModel.SelectedExtBrMode = this.selectedExtBrMode != ExternalBleederUsageMode.Unknown ? this.selectedExtBrMode : ExternalBleederUsageMode.TwoWiresMode;
                 }
 
                 Window popup = new Window();

@@ -37,7 +37,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             // The string is the parameter key that binds this editor to the device's
             // ExternalDCLinkConnection parameter.
-            this.ParaViewExColl.AddParaViewModelEx(ExtDCLinkCon = new ParaViewModelEx("ExternalDCLinkConnection"));
+            this.ParaViewExColl.AddParaViewModelEx(ExtDCLinkCon = new ParaViewModelEx("ExternalDCLinkConnection", null));
         }
 
         public override async Task<bool> RefreshView(TcDMRefreshMode eRequestMode = TcDMRefreshMode.Normal)

@@ -72,16 +72,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public bool IsNormallyOpen
         {
-            get { return this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NO; }
+            get { return this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NormallyOpen; }
             set
             {
                 // Writing the current state, or false, does nothing; a radio pair clears one side
                 // by setting the other.
-                if ((this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NO) == value)
+                if ((this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NormallyOpen) == value)
                     return;
                 if (value && this.model != null)
                 {
-                    this.model.Configuration = PositionLimitSwitchTypeConfiguration.NO;
+                    this.model.Configuration = PositionLimitSwitchTypeConfiguration.NormallyOpen;
                     OnSelectedChanged();
                 }
             }
@@ -89,14 +89,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public bool IsNormallyClosed
         {
-            get { return this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NC; }
+            get { return this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NormallyClosed; }
             set
             {
-                if ((this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NC) == value)
+                if ((this.model != null && this.model.Configuration == PositionLimitSwitchTypeConfiguration.NormallyClosed) == value)
                     return;
                 if (value && this.model != null)
                 {
-                    this.model.Configuration = PositionLimitSwitchTypeConfiguration.NC;
+                    this.model.Configuration = PositionLimitSwitchTypeConfiguration.NormallyClosed;
                     OnSelectedChanged();
                 }
             }
@@ -140,7 +140,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // Selection is recomputed from the model on every read: the switch must be configured
             // and wired to this input. The stored field only tracks what the setter last saw, and
             // the getter needs DigIOVM to be non-null.
-            get { isSelected = (this.model != null && this.model.Configuration != PositionLimitSwitchTypeConfiguration.None && this.model.InputNo == DigIOVM.Id); return isSelected; }
+            get { isSelected = (this.model != null && this.model.Configuration != PositionLimitSwitchTypeConfiguration.NoLimitSwitch && this.model.InputNo == DigIOVM.Id); return isSelected; }
             set
             {
                 if (isSelected == value) return;
@@ -162,17 +162,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // Taking the switch moves it to this input; an unconfigured switch defaults to
                     // normally closed.
                     this.model.InputNo = this.DigIOVM.Id;
-                    if (this.model.Configuration == PositionLimitSwitchTypeConfiguration.None)
+                    if (this.model.Configuration == PositionLimitSwitchTypeConfiguration.NoLimitSwitch)
                     {
-                        this.model.Configuration = PositionLimitSwitchTypeConfiguration.NC;
+                        this.model.Configuration = PositionLimitSwitchTypeConfiguration.NormallyClosed;
                     }
                     this.TcLogic.TrySetDigitalIOFunction(this.DrvChannel, this.model);
                 }
                 else if (this.model.InputNo == this.DigIOVM.Id)
                 {
-                    if (this.model.Configuration != PositionLimitSwitchTypeConfiguration.None)
+                    if (this.model.Configuration != PositionLimitSwitchTypeConfiguration.NoLimitSwitch)
                     {
-                        this.model.Configuration = PositionLimitSwitchTypeConfiguration.None;
+                        this.model.Configuration = PositionLimitSwitchTypeConfiguration.NoLimitSwitch;
                     }
                     this.TcLogic.TrySetDigitalIOFunction(this.DrvChannel, this.model);
                 }

@@ -109,7 +109,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         // throws and RefreshView returns false.
         if (shouldShowVCtrlParas)
         {
-          await paraViewExColl.RefreshView(TcDMRefreshMode.Normal, forceRefreshFromParameterList: false);
+          await paraViewExColl.RefreshView(TcDMRefreshMode.Normal);
 
           RefreshRecalVCtrlKpTn();
         }
@@ -189,7 +189,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
           DMInverterChannelTypeBlock chnBlk = curLoad.Parent as DMInverterChannelTypeBlock;
           // A load whose parent is not a channel block is passed as block id 0.
           localTcLogic.RecalVCtrlKpTn(drvChannel, (chnBlk == null) ? 0 : chnBlk.Id);
-          await paraViewExColl.RefreshView(TcDMRefreshMode.Normal, forceRefreshFromParameterList: false);
+          await paraViewExColl.RefreshView(TcDMRefreshMode.Normal);
           RefreshRecalVCtrlKpTn();
         }
       }
@@ -473,7 +473,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     {
       if (localTcLogic != null && curLoad != null)
       {
-        await localTcLogic.TryUpdateDMParaWithDrivePara(drvChannel, curLoad, editor.Name);
+        await localTcLogic.TryUpdateDMParaWithDrivePara(drvChannel, curLoad, editor.Name, WhichValue.SetValue);
         return curLoad.GetParameter(editor.Name);
       }
 

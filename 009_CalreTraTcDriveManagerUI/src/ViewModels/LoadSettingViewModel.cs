@@ -119,7 +119,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // The modulo parameter is pushed into the model before the child views
                         // refresh, so they read values that include it.
-                        await TcLogic.UpdateModelWithPara(DrvChannel, DrvChannel.Modulo);
+                        await TcLogic.UpdateModelWithPara(DrvChannel, DrvChannel.Modulo, CalreTra.TcDriveManagerLib.WhichValue.SetValue);
                     }
                     await LoadMechanicsVM.RefreshView();
                     await NcFeedconstantVM.RefreshView();
@@ -197,7 +197,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // The wrapper config is updated from the current channel, block and effective
                     // main voltage before it is compared, so the change flags describe the current
                     // drive setup.
-                    TcLogic.UpdateNcAxisDefWrapperConfig(DrvChannel, workBlockId, DrvLogic.GetEffectiveUmainForMotorControl(DrvChannel));
+                    TcLogic.UpdateNcAxisDefWrapperConfig(DrvChannel, workBlockId, DrvLogic.GetEffectiveUmainForMotorControl(DrvChannel), false);
                     bool bChanged = NCWrapper.IsAnyItemChanged;
                     // No changed item means the axis matches the drive, so the warning is cleared.
                     if (bChanged)
@@ -427,7 +427,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Refreshes the wrapper from the drive before saving, so the saved parameters
                 // match the current setup.
-                TcLogic.UpdateNcAxisDefWrapperConfig(DrvChannel, workBlockId, DrvLogic.GetEffectiveUmainForMotorControl(DrvChannel));
+                TcLogic.UpdateNcAxisDefWrapperConfig(DrvChannel, workBlockId, DrvLogic.GetEffectiveUmainForMotorControl(DrvChannel), false);
                 var win = new Views.DMSimpleSelectionWindow();
                 win.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
                 win.Title = Culture.Strings.NC_settings;
@@ -450,7 +450,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             if (win.chkOption.IsChecked.HasValue && win.chkOption.IsChecked.Value)
                             {
-                                TcLogic.ActiveConfiguration();
+                                TcLogic.ActiveConfiguration(false);
                             }
                             if (!win.chkOption.IsChecked.HasValue || !win.chkOption.IsChecked.Value)
                             {

@@ -83,6 +83,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             ResetDisplayValue();
         }
 
+        /// <summary>A row that keeps its own value (null: 0), in SI, of a unit type.</summary>
+        public MDEditorViewModel(string name, string description, double? val, UnitType unit)
+            : this(name, description, val ?? 0.0, unit, 0)
+        {
+        }
+
         /// <summary>The row for a parameter definition of a block, by its parameter type.</summary>
         public static MDEditorViewModel createEditor(ParameterDefinition paraDef, IParameterBlock paraBlock, int configMode, UnitType unitType, DriveUnitGroup unitGroup)
         {
@@ -229,6 +235,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             get { return DisplayValue; }
             set { DisplayValue = value; }
         }
+
+        /// <summary>Drops what was typed into the value box and shows the value again.</summary>
+        public void ResetFormula()
+        {
+            ResetDisplayValue();
+            RaisePropertyChanged(nameof(Formula));
+        }
+
+        public TextAlignment DisplayValueAlignment { get; set; } = TextAlignment.Left;
 
         public Visibility TextBoxVisibility
         {

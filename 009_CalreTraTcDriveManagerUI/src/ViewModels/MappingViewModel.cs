@@ -100,7 +100,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             Feedback1DataSheetMappingVMs.Clear();
 
-            FeedbackTypeFeedbackUse fbUse = FeedbackTypeFeedbackUse.p;
+            FeedbackTypeFeedbackUse fbUse = FeedbackTypeFeedbackUse.Commutation;
             bool bPrimary = true;
 
             var avaiFbIfs = DrvLogic.GetAvailibleFeedbackInterfaces();

@@ -65,7 +65,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Each command awaits the request, shows its result in PageInfo, reads the status
                 // back and then starts the one-second refresh timer.
-                await ForceFuntion(MotorBrakeForceControlEnum.LockMotorBrake);
+                await ForceFuntion(MotorBrakeForceControlEnum.ForceLock);
 
             });
             ForceUnLockCommand = new RelayCommand(async (p) =>
@@ -78,7 +78,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             ReleaseForceCommand = new RelayCommand(async (p) =>
             {
-                await ForceFuntion(MotorBrakeForceControlEnum.ReleaseForce);
+                await ForceFuntion(MotorBrakeForceControlEnum.Automatic);
 
             });
 
@@ -200,17 +200,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 if (result.IsValid)
                 {
-                    if (forceStatus == MotorBrakeForceStatusEnum.Automatically)
+                    if (forceStatus == MotorBrakeForceStatusEnum.AutomaticUnknown)
                         ForceMotorBrakeStatus = Strings.motor_brake_is_automatically;
-                    else if (forceStatus == MotorBrakeForceStatusEnum.AutomaticallyLocked)
+                    else if (forceStatus == MotorBrakeForceStatusEnum.AutomaticLocked)
                         ForceMotorBrakeStatus = Strings.motor_brake_is_automatically_l;
-                    else if (forceStatus == MotorBrakeForceStatusEnum.AutomaticallyUnlocked)
+                    else if (forceStatus == MotorBrakeForceStatusEnum.AutomaticUnlocked)
                         ForceMotorBrakeStatus = Strings.motor_brake_is_automatically_u;
-                    else if (forceStatus == MotorBrakeForceStatusEnum.LockedForce)
+                    else if (forceStatus == MotorBrakeForceStatusEnum.ForceLocked)
                         ForceMotorBrakeStatus = Strings.motor_brake_is_manually_locked;
                     else if (forceStatus == MotorBrakeForceStatusEnum.ResetAndLockedForce)
                         ForceMotorBrakeStatus = Strings.motor_brake_is_manually_unlocked;
-                    else if (forceStatus == MotorBrakeForceStatusEnum.UnSet)
+                    else if (forceStatus == MotorBrakeForceStatusEnum.Unknown)
                         ForceMotorBrakeStatus = Strings.unknown_1;
                     // Only this branch raises the change notification. The error-message and
                     // null-result branches set ForceMotorBrakeStatus silently, so a bound view

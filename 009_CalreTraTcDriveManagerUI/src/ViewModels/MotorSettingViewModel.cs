@@ -337,7 +337,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 bool isThirdPartySupported = TcLogic.IsThirdPartyMotorSupported(DrvTree);
                 // The return value is not used; the call is made only before the dialog is built.
-                DrvLogic?.GetDuplicatOrderCodes(DriveLogic.DataBaseType.Motor);
+                DrvLogic?.GetDuplicatOrderCodes(DriveLogic.DataBaseType.MotorDataBase);
                 var vm = new SelectMotorExViewModel(DrvLogic, TcLogic, DrvChannel, oldMotorType, this.currentBlockId)
                 {
                     IsThirdPartySupported = isThirdPartySupported,
@@ -791,7 +791,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         return;
                     }
                    
-                    List<ConnectedFeedback> connectedFbs = await TcLogic.DetectConnectedFeedbackAtChn(this.DrvChannel);
+                    List<ConnectedFeedback> connectedFbs = await TcLogic.DetectConnectedFeedbackAtChn(this.DrvChannel, FeedbackTypeFeedbackUse.Commutation, null);
 
                     bool isAX8yxxScanMotorSpecial = false;
                     if (connectedFbs == null || connectedFbs.Count == 0)
@@ -807,7 +807,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 AX8000TcHelper.FPGAScanEncConfig fpgaConfigDone = await axTcHelper.GetCurrentFPGAScanEncConfig(offlineParameters);
                                 if (fpgaConfigDone != null)
                                 {
-                                    var combinations = axTcHelper.GetNextFPGAScanEncCombinations(this.DrvChannel);
+                                    var combinations = axTcHelper.GetNextFPGAScanEncCombinations(this.DrvChannel, FeedbackTypeFeedbackUse.Commutation);
                                     if (combinations != null && combinations.Count > 0)
                                     {
                                         // This flag keeps the usual confirmation from running on

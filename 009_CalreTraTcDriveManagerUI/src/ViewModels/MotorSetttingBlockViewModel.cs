@@ -222,13 +222,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         private void InitResetConfiguedTempSenGroupedManualInputs(DMMotorType initmotorType)
         {
             TempSensorTypeEnum initsenType = TempSensorTypeEnum.Item0noswitchorsensor;
-            TempSensorConEnum initsenCon = TempSensorConEnum.X32_X36;
+            TempSensorConEnum initsenCon = TempSensorConEnum.Item2MotorCable;
             if (initmotorType != null && initmotorType.DatabaseParameters != null)
             {
                 // Sensor type and connection are stored as numbers in the database parameters and
                 // cast to their enums; missing or non-numeric data keeps the defaults None and
                 // X32_X36.
-                DSParameterType senTypeInfo = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TemperatureSensor_Type);
+                DSParameterType senTypeInfo = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorType);
                 if (senTypeInfo != null && senTypeInfo.Data != null)
                 {
                     double? doubleValue = DMUtil.GetDoubleValue(senTypeInfo.Data);
@@ -238,7 +238,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                 }
 
-                var senConInfo = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TemperatureSensor_Con);
+                var senConInfo = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorCon);
                 if (senConInfo != null && senConInfo.Data != null)
                 {
                     double? doubleValue = DMUtil.GetDoubleValue(senConInfo.Data);
@@ -300,7 +300,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
             {
-                var initsenRTInfo = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TemperatureSensor_RT);
+                var initsenRTInfo = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == DataNameType.TempSensorRT);
                 // The table is used only when it has exactly two rows, row 0 being temperatures
                 // and row 1 resistances; any other shape leaves the previous values in place.
                 if (initsenRTInfo != null && initsenRTInfo.DataTable != null && initsenRTInfo.DataTable.Length == 2)
@@ -516,9 +516,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 
                 if (this.startuplistMotorType?.DatabaseType != null)
                 {
-                    var phaseCurrentRMS = this.startuplistMotorType?.DatabaseParameters?.FirstOrDefault(d => d.Name == DataNameType.PhaseCurrent_RMS);
-                    var iNominalRMS = this.startuplistMotorType?.DatabaseParameters?.FirstOrDefault(d => d.Name == DataNameType.iNominal_RMS);
-                    var iPeak = this.startuplistMotorType?.DatabaseParameters?.FirstOrDefault(d => d.Name == DataNameType.iPeak);
+                    var phaseCurrentRMS = this.startuplistMotorType?.DatabaseParameters?.FirstOrDefault(d => d.Name == DataNameType.I0rms);
+                    var iNominalRMS = this.startuplistMotorType?.DatabaseParameters?.FirstOrDefault(d => d.Name == DataNameType.Inrms);
+                    var iPeak = this.startuplistMotorType?.DatabaseParameters?.FirstOrDefault(d => d.Name == DataNameType.Iprms);
 
                     // Without a selected motor, the start-up list entry is treated as a real motor
                     // type only if it carries at least one of the phase current, nominal current
@@ -627,7 +627,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         // The controller is updated before the chart is drawn, because the chart
                         // uses the block's controller.
-                        await this.TcLogic.UpdateController(this.DrvTree, this.Id);
+                        await this.TcLogic.UpdateController(this.DrvTree, this.Id, WhichValue.SetValue);
 
                         this.MotorCurveVM.UpdateChart(this.SelectedMotor?.DMMotor, this.startuplistMotorType, this.DrvData, this.workBlock?.Controller, configedChannelRmsCurrent, configedChannelPeakCurrent, deviceMaxDCLinkVoltage);
                         
@@ -685,7 +685,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Each read refreshes the field weakening settings of the drive first, so the
                     // result follows the current drive state.
-                    this.TcLogic.UpdateFieldWeakeningSettings(this.DrvTree);
+                    this.TcLogic.UpdateFieldWeakeningSettings(this.DrvTree, this.Id);
                     var fwSetting = this.FWSettings;
                     if (fwSetting == null || !fwSetting.IsSupported)
                     {

@@ -86,10 +86,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // These parameters are never listed as technical data items.
                     if (parameter.Name == DataNameType.Iprms ||
                         parameter.Name == DataNameType.Inrms ||
-                        parameter.Name == DataNameType.RatedTorque ||
+                        parameter.Name == DataNameType.MnUnrms ||
                         parameter.Name == DataNameType.RatedTorqueFieldWeak ||
                         parameter.Name == DataNameType.SpeedAtConstantPower ||
-                        parameter.Name == DataNameType.MaxSpeed ||
+                        parameter.Name == DataNameType.Nmax ||
                         parameter.Name == DataNameType.PeakCurrentPerUnit ||
                         parameter.Name == DataNameType.RatedDcLinkVoltage ||
                         parameter.Name == DataNameType.PoleCount ||

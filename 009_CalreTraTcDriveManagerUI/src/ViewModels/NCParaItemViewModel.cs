@@ -49,11 +49,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // construction. With a base unit of mm, Speed gives "mm/s" and Jerk "mm/s³".
                 if(!string.IsNullOrEmpty(wrapper.NewUnit))
                 {
-                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Number)
+                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Scale)
                     {
                         NewUnit = wrapper.NewUnit;
                     }
-                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Speed)
+                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Velocity)
                     {
                         NewUnit = wrapper.NewUnit + "/s";
                     }
@@ -69,11 +69,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 if (!string.IsNullOrEmpty(wrapper.CurrentUnit))
                 {
-                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Number)
+                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Scale)
                     {
                         OldUnit = wrapper.CurrentUnit;
                     }
-                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Speed)
+                    if (itemwrapper.ConfigValueType == NcAxisDefWrapper.ConfigValueType.Velocity)
                     {
                         OldUnit = wrapper.CurrentUnit + "/s";
                     }
@@ -89,9 +89,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 
                 // Values are formatted with the invariant culture so the string comparisons below
                 // do not depend on the user locale.
-                OnlineValue = itemwrapper.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.Online, this.culturInfo);
-                NewValue = itemwrapper.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.DriveManager, this.culturInfo);
-                OldValue = itemwrapper.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.TcNCOffline, this.culturInfo);
+                OnlineValue = itemwrapper.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.OnlineValue, this.culturInfo);
+                NewValue = itemwrapper.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.NewValue, this.culturInfo);
+                OldValue = itemwrapper.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.CurrentValue, this.culturInfo);
             }
         }
 

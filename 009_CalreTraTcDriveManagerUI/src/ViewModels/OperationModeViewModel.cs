@@ -74,7 +74,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 DrvChannel = idrvTree as DMInverterChannelType;
                 // NC is counted as available only when a non-empty NC item path is linked and it
                 // is an Axis.
-                IsNcAvailable = (DrvChannel.TcLink.NcItemPathName != null && !string.IsNullOrEmpty(DrvChannel.TcLink.NcItemPathName.Value) && DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.Axis);
+                IsNcAvailable = (DrvChannel.TcLink.NcItemPathName != null && !string.IsNullOrEmpty(DrvChannel.TcLink.NcItemPathName.Value) && DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.NC);
                 // Product revisions that match the ELJP70xx pattern get no Yes/No choices, so
                 // HasModifyProcessDataModes is false for them. Each call to Init adds the two
                 // entries again.
@@ -125,7 +125,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 else if (statusProp == "LinkedTcNcItemPathChnA" && DrvChannel.ChnId == 0
                     || statusProp == "LinkedTcNcItemPathChnB" && DrvChannel.ChnId == 1)
                 {
-                    IsNcAvailable = (DrvChannel.TcLink.NcItemPathName != null && !string.IsNullOrEmpty(DrvChannel.TcLink.NcItemPathName.Value) && DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.Axis);
+                    IsNcAvailable = (DrvChannel.TcLink.NcItemPathName != null && !string.IsNullOrEmpty(DrvChannel.TcLink.NcItemPathName.Value) && DrvChannel.TcLink.NcItemPathName.AxisType == NcCncMcAxisType.NC);
                 }
             }
         }
@@ -196,7 +196,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // the actual values are read. It is repeated after the update so the view
                     // picks up the fresh actual values.
                     if (PrimaryOperationMode.ParaData == null)
-                        PrimaryOperationMode.SetParaData(opearationModeParaDataTuplelist[0].Item1, channelId, null, isReallyExisted: opearationModeParaDataTuplelist[0].Item2);
+                        PrimaryOperationMode.SetParaData(opearationModeParaDataTuplelist[0].Item1, channelId, null, isParaReallyExisted: opearationModeParaDataTuplelist[0].Item2);
 
                     List<ParaData> paralist = new List<ParaData>();
                     foreach (var paratuple in opearationModeParaDataTuplelist)
@@ -211,7 +211,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         await TcLogic.UpdateActValues(paralist, DrvChannel.ChnId);
                     }
 
-                    PrimaryOperationMode.SetParaData(opearationModeParaDataTuplelist[0].Item1, channelId, null, isReallyExisted: opearationModeParaDataTuplelist[0].Item2);
+                    PrimaryOperationMode.SetParaData(opearationModeParaDataTuplelist[0].Item1, channelId, null, isParaReallyExisted: opearationModeParaDataTuplelist[0].Item2);
                     Visibility = (PrimaryOperationMode != null && PrimaryOperationMode.ParaData != null)? Visibility.Visible: Visibility.Collapsed;
 
                     PrimaryOperationMode.PropertyChanged += paravm_PropertyChanged;
@@ -236,7 +236,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             var para = opearationModeParaDataTuplelist[i];
                             var paravm = new ParaViewModelEx();
-                            paravm.SetParaData(para.Item1, channelId, null, isReallyExisted: para.Item2);
+                            paravm.SetParaData(para.Item1, channelId, null, isParaReallyExisted: para.Item2);
                             paravm.PropertyChanged += paravm_PropertyChanged;
                             OtherOperationModes.Add(paravm);
                         }

@@ -1245,6 +1245,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         }
 
         [Browsable(false)]
+        /// <summary>The set value as a number in its display unit; null when there is no parameter or no number.</summary>
+        public double? DoubleValue => ParaData is CoEDataItem coe ? coe.TryGetDoubleValueInUnit(WhichValue.SetValue, CurrentCulture)
+            : (ParaData as SoEDataItem)?.TryGetDoubleValueInUnit(ChannelId ?? 0, WhichValue.SetValue, CurrentCulture);
+
         public CultureInfo CurrentCulture
         {
             get

@@ -82,7 +82,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         PosOffsetScources.Add(pm);
                     }
-                    PositionOffsetMemorySource cfgedPosOffMemSrc = PositionOffsetMemorySource.NOT_AVAILABLE;
+                    PositionOffsetMemorySource cfgedPosOffMemSrc = PositionOffsetMemorySource.None;
                     // The memory already configured for this feedback replaces the default
                     // selection; if none is reported, the default field value stays.
                     if (posOffsetVM.TcLogic.GetConfiguredPositionOffset(idrvTree, feedbackId, out cfgedPosOffMemSrc))
@@ -107,14 +107,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     RaisePropertyChanged("ActivePosOffMemorySourceText");
                     // With no enabled source the drive's reported value is ignored and the active
                     // offset counts as zero, so the pending offset equals the delta.
-                    ActivePosOffInDrvUnit = enabledMemorySource == PositionOffsetMemorySource.NOT_AVAILABLE ? 0 : enabledPosOff;
+                    ActivePosOffInDrvUnit = enabledMemorySource == PositionOffsetMemorySource.None ? 0 : enabledPosOff;
                     ActivePosOffInNcUnit = await posOffsetVM.ConvertDrivePosToNcPos(ActivePosOffInDrvUnit);
                     RaisePropertyChanged("ActivePosOffDisplayText");
                     RaisePropertyChanged("ActPosOffInfo");
 
                     // An offset held in TCM_DRIVE memory is shown but cannot be edited here; the
                     // warning text set below tells the user why.
-                    CanSetPositionOffset = enabledMemorySource != PositionOffsetMemorySource.TCM_DRIVE;
+                    CanSetPositionOffset = enabledMemorySource != PositionOffsetMemorySource.Drive;
                     CanExcuteStorePosOffsetCommand = posOffsetVM.TcLogic.CanExcuteStorePositionOffset(enabledMemorySource, enabledPosOff);
                     CanExcuteDeletePosOffsetCommand = posOffsetVM.TcLogic.CanExcuteDeletePositionOffset(enabledMemorySource, enabledPosOff);
 
@@ -137,7 +137,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     StoredPosOffInNcUnit = await posOffsetVM.ConvertDrivePosToNcPos(StoredPosOffInDrvUnit);
                     RaisePropertyChanged("StoredPosOffDisplayText");
 
-                    if (enabledMemorySource == PositionOffsetMemorySource.TCM_DRIVE)
+                    if (enabledMemorySource == PositionOffsetMemorySource.Drive)
                     {
                         ActivePosOffWarnInfo = Culture.Strings.Position_offset_can_not_be_exc;
                     }
@@ -146,7 +146,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // Warn only when an offset is active in a memory other than the one
                         // selected for store, since storing then would not change the active
                         // offset.
-                        ActivePosOffWarnInfo = enabledMemorySource != selectedPosOffsetScource && enabledMemorySource != PositionOffsetMemorySource.NOT_AVAILABLE
+                        ActivePosOffWarnInfo = enabledMemorySource != selectedPosOffsetScource && enabledMemorySource != PositionOffsetMemorySource.None
                             ? string.Format(Culture.Strings.The_active_position_offset_mem, enabledMemorySource.ToString(), selectedPosOffsetScource.ToString())
                             : string.Empty;
                     }
@@ -243,7 +243,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             string strDisplay = null;
             switch (this.unitType)
             {
-                case PosOffsetDisplayUnitType.Nc:
+                case PosOffsetDisplayUnitType.NC:
                     strDisplay = NcAxisNewPosInNcUnit.ToString(currentCulture);
                     break;
                 case PosOffsetDisplayUnitType.Drive:
@@ -301,7 +301,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         var valueInNc = 0d;
                         switch (unitType)
                         {
-                            case PosOffsetDisplayUnitType.Nc:
+                            case PosOffsetDisplayUnitType.NC:
                                 valueInNc = double.Parse(valueStr, NumberStyles.Float, currentCulture);
                                 break;
                             case PosOffsetDisplayUnitType.Drive:
@@ -395,7 +395,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 switch (this.unitType)
                 {
-                    case PosOffsetDisplayUnitType.Nc:
+                    case PosOffsetDisplayUnitType.NC:
                         return StoredPosOffInNcUnit.ToString(currentCulture);
                     case PosOffsetDisplayUnitType.Drive:
                         return StoredPosOffInDrvUnit.ToString(currentCulture);
@@ -418,7 +418,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 switch (this.unitType)
                 {
-                    case PosOffsetDisplayUnitType.Nc:
+                    case PosOffsetDisplayUnitType.NC:
                         return ActivePosOffInNcUnit.ToString(currentCulture);
                     case PosOffsetDisplayUnitType.Drive:
                         return ActivePosOffInDrvUnit.ToString(currentCulture);
@@ -427,7 +427,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
         }
 
-        public string ActivePosOffMemorySourceText => ActivePosOffMemorySource != PositionOffsetMemorySource.NOT_AVAILABLE ? ActivePosOffMemorySource.ToString() : string.Empty;
+        public string ActivePosOffMemorySourceText => ActivePosOffMemorySource != PositionOffsetMemorySource.None ? ActivePosOffMemorySource.ToString() : string.Empty;
         public PositionOffsetMemorySource ActivePosOffMemorySource { get; set; }
 
         public long ActivePosOffInDrvUnit { get; set; }
@@ -468,7 +468,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             string strDisplay = null;
             switch (this.unitType)
             {
-                case PosOffsetDisplayUnitType.Nc:
+                case PosOffsetDisplayUnitType.NC:
                     strDisplay = DeltaPosOffInNcUnit.ToString(currentCulture);
                     break;
                 case PosOffsetDisplayUnitType.Drive:
@@ -492,7 +492,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         double valueDeltaInNc = 0;
                         switch (unitType)
                         {
-                            case PosOffsetDisplayUnitType.Nc:
+                            case PosOffsetDisplayUnitType.NC:
                                 valueDeltaInNc = double.Parse(valueStr, NumberStyles.Float, currentCulture);
                                 break;
                             case PosOffsetDisplayUnitType.Drive:
@@ -633,7 +633,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             string strDisplay = null;
             switch (this.unitType)
             {
-                case PosOffsetDisplayUnitType.Nc:
+                case PosOffsetDisplayUnitType.NC:
                     strDisplay = PosOffInNcUnit.ToString(currentCulture);
                     break;
                 case PosOffsetDisplayUnitType.Drive:
@@ -656,7 +656,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         double valueInNc = 0;
                         switch (unitType)
                         {
-                            case PosOffsetDisplayUnitType.Nc:
+                            case PosOffsetDisplayUnitType.NC:
                                 valueInNc = double.Parse(valueStr, NumberStyles.Float, currentCulture);
                                 break;
                             case PosOffsetDisplayUnitType.Drive:
@@ -864,7 +864,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Nothing happens, and no message is shown, while no logic is attached or no
                 // memory is selected.
-                if (posOffsetVM.TcLogic != null && selectedPosOffsetScource != PositionOffsetMemorySource.NOT_AVAILABLE)
+                if (posOffsetVM.TcLogic != null && selectedPosOffsetScource != PositionOffsetMemorySource.None)
                 {
                     string strInfo = string.Empty;
                     bool bSucceed = false;

@@ -434,17 +434,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (this.IsNcAvailable)
             {
                 //Add NC only when NC axis is linked!
-                this.positionDisplayUnitDic.Add((int)PosOffsetDisplayUnitType.NCUnit, "NC unit");
+                this.positionDisplayUnitDic.Add((int)PosOffsetDisplayUnitType.NC, "NC unit");
             }
 
-            this.positionDisplayUnitDic.Add((int)PosOffsetDisplayUnitType.DriveUnit, "Drive unit");
+            this.positionDisplayUnitDic.Add((int)PosOffsetDisplayUnitType.Drive, "Drive unit");
                 
             //Update and inform UI about latest dictionary
             this.RaisePropertyChanged(nameof(PositionDisplayUnitDic));
 
             if (!this.positionDisplayUnitDic.ContainsKey(this.selDisplayUnitId))
             {
-                this.SelectedDisplayUnitId = (int)PosOffsetDisplayUnitType.DriveUnit;
+                this.SelectedDisplayUnitId = (int)PosOffsetDisplayUnitType.Drive;
 
                 //Also update target and feedback selection controls
                 await this.SetSelectedDisplayUnitId();

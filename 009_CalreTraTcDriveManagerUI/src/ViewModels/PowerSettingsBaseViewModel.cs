@@ -116,15 +116,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 StringBuilder sb = new StringBuilder();
                 // For NotSpecified or BatteryRegeneratorPS the summary is empty. It is still
                 // assigned, so any previous text is cleared.
-                if (MainSupplyType != MainSupplyType.NotSpecified &&
+                if (MainSupplyType != MainSupplyType.NONE &&
     MainSupplyType != MainSupplyType.BatteryRegeneratorPS)
                 {
                     switch (PowerSupplyType)
                     {
-                        case MainSupplyType.AC1Ph:
+                        case MainSupplyType.PHASE_1_AC:
                             sb.Append(Strings._1_Phase_AC);
                             break;
-                        case MainSupplyType.AC3Ph:
+                        case MainSupplyType.PHASE_3_AC:
                             sb.Append(Strings._3_Phase_AC);
                             break;
                         case MainSupplyType.PHASE_1_DC:
@@ -155,7 +155,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Once a message requests this remedy the flag stays true, so later messages
                     // cannot clear it. A null Remedys list counts as no remedy.
-                    bNeedResetBrakeResistor = (message.Remedys != null ? message.Remedys.Contains(DriveLogic.DMMessageRemedy.ResetBrakeResistor) : false);
+                    bNeedResetBrakeResistor = (message.Remedys != null ? message.Remedys.Contains(DriveLogic.DMMessageRemedy.ResetExternalBrakeResistor) : false);
                 }
                 if (!BNeedResetMotor)
                 {
@@ -213,7 +213,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // Pulls the current drive value into the parameter block before reading,
                         // so the editor shows what the drive holds.
-                        await TcLogic.TryUpdateDMParaWithDrivePara(DrvTree, parameterBlockDrvPowerSupplyMain, pd.propertyName, WhichValue.DriverPresentation);
+                        await TcLogic.TryUpdateDMParaWithDrivePara(DrvTree, parameterBlockDrvPowerSupplyMain, pd.propertyName, WhichValue.SetValue);
                         var paraObject = parameterBlockDrvPowerSupplyMain.GetObjectParameter(dmPropName);
                         // Any failure while updating or converting, such as a non-numeric
                         // parameter, is swallowed and yields null.
@@ -294,10 +294,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // AllowedMainsSupply is a flag set. Each phase option is shown only when its bit
                 // is present.
                 this.AC3PhVisibility = (((powerSupply) &
-                    MainSupplyType.AC3Ph) > 0) ? Visibility.Visible
+                    MainSupplyType.PHASE_3_AC) > 0) ? Visibility.Visible
                     : Visibility.Collapsed;
                 this.AC1PhVisibility = (((powerSupply) &
-                    MainSupplyType.AC1Ph) > 0) ? Visibility.Visible
+                    MainSupplyType.PHASE_1_AC) > 0) ? Visibility.Visible
                     : Visibility.Collapsed;
                 this.DCVisibility = (((powerSupply) & MainSupplyType.PHASE_1_DC) > 0) ? Visibility.Visible
                     : Visibility.Collapsed;
@@ -364,7 +364,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Loads the whole block from the drive before the supply type and editors read
                 // from it.
-                await TcLogic.UpdateModelWithPara(DrvTree, parameterBlockDrvPowerSupplyMain, WhichValue.DriverPresentation);
+                await TcLogic.UpdateModelWithPara(DrvTree, parameterBlockDrvPowerSupplyMain, WhichValue.SetValue);
 
                 await RefreshPowerSupplyType();
 
@@ -410,18 +410,18 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             get
             {
-                return PowerSupplyType == MainSupplyType.AC3Ph;
+                return PowerSupplyType == MainSupplyType.PHASE_3_AC;
             }
             set
             {
                 // The setter only reacts when the requested state differs from the current one.
                 // Setting false never changes the type, because unchecking one radio button
                 // happens when another is checked. It only re-raises the notification.
-                if (PowerSupplyType == MainSupplyType.AC3Ph != value)
+                if (PowerSupplyType == MainSupplyType.PHASE_3_AC != value)
                 {
                     if (value)
                     {
-                        PowerSupplyType = MainSupplyType.AC3Ph;
+                        PowerSupplyType = MainSupplyType.PHASE_3_AC;
                     }
 
                     this.OnPropertyChanged(nameof(IsAC3Phase));
@@ -433,15 +433,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             get
             {
-                return PowerSupplyType == MainSupplyType.AC1Ph;
+                return PowerSupplyType == MainSupplyType.PHASE_1_AC;
             }
             set
             {
-                if (PowerSupplyType == MainSupplyType.AC1Ph != value)
+                if (PowerSupplyType == MainSupplyType.PHASE_1_AC != value)
                 {
                     if (value)
                     {
-                        PowerSupplyType = MainSupplyType.AC1Ph;
+                        PowerSupplyType = MainSupplyType.PHASE_1_AC;
                     }
 
                     this.OnPropertyChanged(nameof(IsAC1Phase));
@@ -575,11 +575,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         protected async Task TryChangePowerSupplyType(string p)
         {
-            MainSupplyType newType = MainSupplyType.NotSpecified;
+            MainSupplyType newType = MainSupplyType.NONE;
             if (p == nameof(IsAC3Phase))
-                newType = MainSupplyType.AC3Ph;
+                newType = MainSupplyType.PHASE_3_AC;
             else if (p == nameof(IsAC1Phase))
-                newType = MainSupplyType.AC1Ph;
+                newType = MainSupplyType.PHASE_1_AC;
             else if (p == nameof(IsDC))
                 newType = MainSupplyType.PHASE_1_DC;
 
@@ -631,7 +631,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             selectedMainVoltage = "";
             if (AllowedMinSupplyVoltage != null && AllowedMaxSupplyVoltage != null && DrvData != null)
             {
-                List<double> options = DriveLogic.GetMainsVoltageOptions(DrvData.ProductRevision, this.powerSupplyType);
+                List<double> options = DriveLogic.GetMainsVoltageOptions(DrvData.ProductRevision, this.powerSupplyType).ToList();
 
                 foreach (double val in options)
                 {

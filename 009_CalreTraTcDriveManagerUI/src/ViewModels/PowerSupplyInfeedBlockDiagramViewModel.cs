@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     if (DrvData.DataBaseModel.AxisModule != null)
                     {
-                        byte nrOfChannels = DrvData.DataBaseModel.AxisModule.NrOfChannels;
+                        byte nrOfChannels = (byte)DrvData.DataBaseModel.AxisModule.NrOfChannels;
                         IsAcControllerChnBVisible = nrOfChannels > 1;
                     }
                 }
@@ -104,11 +104,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (TcLogic != null)
             {
-                (MainSupplyType infeedMainType, double? infeedMainVolt) = await TcLogic.GetInfeedOnlineMainsTypeAndVoltage(DrvTree);
+                var infeedMains = await TcLogic.GetInfeedOnlineMainsTypeAndVoltage(DrvTree);
+                MainSupplyType infeedMainType = infeedMains.Item1; double? infeedMainVolt = infeedMains.Item2;
 
                 // The type counts as recognized only when a voltage was also returned and the type
                 // is not NoDefaultSetting.
-                IsMainTypeRecognized = infeedMainVolt.HasValue && infeedMainType != MainSupplyType.NoDefaultSetting;
+                IsMainTypeRecognized = infeedMainVolt.HasValue && infeedMainType != MainSupplyType.NONE;
                 IsAc3Phase = IsMainTypeRecognized ? infeedMainType == MainSupplyType.PHASE_3_AC : false;
 
                 string acdcTextNew = string.Empty;
@@ -136,20 +137,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // visibility is updated only for those.
                 if (IntBRMode != null)
                 {
-                    bool brakeResistorOn = await TcLogic.CheckIfInternalBrakeResistorOn(DrvTree, IntBRMode.ParaData, WhichValue.VALUE_APPLIED_WITH_PREVAILING);
+                    bool brakeResistorOn = await TcLogic.CheckIfInternalBrakeResistorOn(DrvTree, IntBRMode.ParaData, WhichValue.SetValue);
                     InternalBrakeResistorVisible = brakeResistorOn ? true : false;
                 }
 
                 if (ExtBRMode != null)
                 {
-                    (bool exterBrakeResistorOn, _) = await TcLogic.CheckExternalBrakeResistorStatus(DrvTree, ExtBRMode.ParaData, WhichValue.VALUE_APPLIED_WITH_PREVAILING);
+                    bool exterBrakeResistorOn = (await TcLogic.CheckExternalBrakeResistorStatus(DrvTree, ExtBRMode.ParaData, WhichValue.SetValue)).Item2;
                 }
 
                 if (ExtDCLinkCon != null)
                 {
                     // This overwrites the IsAXBridgeConnected value set in Init with the applied
                     // external DC link setting.
-                    IsAXBridgeConnected = TcLogic.CheckIfExternalDCLinkConnected(DrvTree, ExtDCLinkCon.ParaData, WhichValue.VALUE_APPLIED_WITH_PREVAILING);
+                    IsAXBridgeConnected = TcLogic.CheckIfExternalDCLinkConnected(DrvTree, ExtDCLinkCon.ParaData, WhichValue.SetValue);
                 }
             }
 
@@ -325,19 +326,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // input voltage and the DC link output current instead, both as Idc.
             if (IsACInputVoltage)
             {
-                paraViewExColl.AddParaViewModelEx(paraEx = Idc = new ParaViewModelEx("PowerSupply_DcLinkInCurrent_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = Idc = new ParaViewModelEx("PowerSupply_DcLinkInCurrent_Online", null)
                 {
                     DisplayName = "Idc",
                     Alignment = Orientation.Horizontal
                 });
 
-                paraViewExColl.AddParaViewModelEx(paraEx = ACDCUmainAct = new ParaViewModelEx("MainVoltage_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = ACDCUmainAct = new ParaViewModelEx("MainVoltage_Online", null)
                 {
                     DisplayName = "Umains act",
                     Alignment = Orientation.Vertical
                 });
 
-                paraViewExColl.AddParaViewModelEx(paraEx = MainsTypeAct = new ParaViewModelEx("PowerSupplyType_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = MainsTypeAct = new ParaViewModelEx("PowerSupplyType_Online", null)
                 {
                     DisplayName = "Umains type act",
                     Alignment = Orientation.Vertical
@@ -345,32 +346,32 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             else
             {
-                paraViewExColl.AddParaViewModelEx(paraEx = UdcIn = new ParaViewModelEx("PowerSupply_DcInputVoltage_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = UdcIn = new ParaViewModelEx("PowerSupply_DcInputVoltage_Online", null)
                 {
                     DisplayName = "UdcIn",
                     Alignment = Orientation.Vertical
                 });
 
-                paraViewExColl.AddParaViewModelEx(paraEx = Idc = new ParaViewModelEx("PowerSupply_DcLinkOutCurrent_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = Idc = new ParaViewModelEx("PowerSupply_DcLinkOutCurrent_Online", null)
                 {
                     DisplayName = "Idc",
                     Alignment = Orientation.Horizontal
                 });
             }
 
-            paraViewExColl.AddParaViewModelEx(paraEx = Udc = new ParaViewModelEx("PowerSupply_DcLinkVoltage_Online")
+            paraViewExColl.AddParaViewModelEx(paraEx = Udc = new ParaViewModelEx("PowerSupply_DcLinkVoltage_Online", null)
             {
                 DisplayName = "Udc",
                 Alignment = Orientation.Horizontal
             });
 
-            paraViewExColl.AddParaViewModelEx(paraEx = IdcWarningThreshold = new ParaViewModelEx("PowerSupply_DcLinkCurrentWarningThreshold")
+            paraViewExColl.AddParaViewModelEx(paraEx = IdcWarningThreshold = new ParaViewModelEx("PowerSupply_DcLinkCurrentWarningThreshold", null)
             {
                 DisplayName = "Idc/In",
                 Alignment = Orientation.Horizontal
             });
 
-            paraViewExColl.AddParaViewModelEx(paraEx = ExtDCLinkCon = new ParaViewModelEx("ExternalDCLinkConnection")
+            paraViewExColl.AddParaViewModelEx(paraEx = ExtDCLinkCon = new ParaViewModelEx("ExternalDCLinkConnection", null)
             {
                 DisplayName = "Ext. DC link connection",
                 Alignment = Orientation.Horizontal
@@ -400,19 +401,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // that have an internal resistor, so IntBRMode stays null otherwise.
             if (DrvData.IsBrakingModule && HasInternalBrakeResistor)
             {
-                paraViewExColl.AddParaViewModelEx(paraEx = InternalPact = new ParaViewModelEx("InternalBrakeResistor_Power_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = InternalPact = new ParaViewModelEx("InternalBrakeResistor_Power_Online", null)
                 {
                     DisplayName = "P act",
                     Alignment = Orientation.Horizontal
                 });
 
-                paraViewExColl.AddParaViewModelEx(paraEx = InternalJmax = new ParaViewModelEx("InternalBrakeResistor_EnergyUtil_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = InternalJmax = new ParaViewModelEx("InternalBrakeResistor_EnergyUtil_Online", null)
                 {
                     DisplayName = "J/Jmax",
                     Alignment = Orientation.Horizontal
                 });
 
-                paraViewExColl.AddParaViewModelEx(paraEx = IntBRMode = new ParaViewModelEx("InternalBrakeResistorMode")
+                paraViewExColl.AddParaViewModelEx(paraEx = IntBRMode = new ParaViewModelEx("InternalBrakeResistorMode", null)
                 {
                     DisplayName = "Int. BR mode",
                     Alignment = Orientation.Horizontal
@@ -423,19 +424,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // otherwise.
             if (DrvData.IsChopper)
             {
-                paraViewExColl.AddParaViewModelEx(paraEx = ExternalPact = new ParaViewModelEx("ExternalBrakeResistor_Power_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = ExternalPact = new ParaViewModelEx("ExternalBrakeResistor_Power_Online", null)
                 {
                     DisplayName = "P act",
                     Alignment = Orientation.Horizontal
                 });
 
-                paraViewExColl.AddParaViewModelEx(paraEx = ExternalJmax = new ParaViewModelEx("ExternalBrakeResistor_EnergyUtil_Online")
+                paraViewExColl.AddParaViewModelEx(paraEx = ExternalJmax = new ParaViewModelEx("ExternalBrakeResistor_EnergyUtil_Online", null)
                 {
                     DisplayName = "J/Jmax",
                     Alignment = Orientation.Horizontal
                 });
 
-                paraViewExColl.AddParaViewModelEx(paraEx = ExtBRMode = new ParaViewModelEx("ExternalBrakeResistorMode")
+                paraViewExColl.AddParaViewModelEx(paraEx = ExtBRMode = new ParaViewModelEx("ExternalBrakeResistorMode", null)
                 {
                     DisplayName = "Ext. BR mode",
                     Alignment = Orientation.Horizontal

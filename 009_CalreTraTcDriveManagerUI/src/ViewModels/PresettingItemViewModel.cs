@@ -92,30 +92,30 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             if (presettingItem != null)
             {
-                HasAction = presettingItem.Action!=PrecesstingActionOption.None;
+                HasAction = presettingItem.Action!=PrecesstingActionOption.NoChange;
                 PresettingActionText = HasAction ? presettingItem.Action.ToString() : string.Empty;
                 IsAcknowledged = presettingItem.IsSeleted;
                 if (presettingItem is ProcessDataItemPresetting)
                 {
                     ProcessDataItemPresetting processDataItemPresetting = (ProcessDataItemPresetting)presettingItem;
-                    if (processDataItemPresetting.Action == PrecesstingActionOption.None ||
-                        processDataItemPresetting.Action == PrecesstingActionOption.Append ||
+                    if (processDataItemPresetting.Action == PrecesstingActionOption.NoChange ||
+                        processDataItemPresetting.Action == PrecesstingActionOption.Add ||
                         processDataItemPresetting.Action == PrecesstingActionOption.Modify
                         )
                     {
                         // A link value of 500 gives an empty link text; any other value is shown
                         // as its number.
-                        LinkWith = processDataItemPresetting.LinkWith == 500 ? string.Empty : processDataItemPresetting.LinkWith.ToString();
+                        LinkWith = (int)processDataItemPresetting.LinkWith == 500 ? string.Empty : processDataItemPresetting.LinkWith.ToString();
                     }
-                    else if (processDataItemPresetting.Action == PrecesstingActionOption.Remov)
+                    else if (processDataItemPresetting.Action == PrecesstingActionOption.Delete)
                     {
-                        LinkWith = processDataItemPresetting.LinkWithToRemove == 500 ? string.Empty : processDataItemPresetting.LinkWithToRemove.ToString();
+                        LinkWith = (int)processDataItemPresetting.LinkWithToRemove == 500 ? string.Empty : processDataItemPresetting.LinkWithToRemove.ToString();
                     }
                     else if (processDataItemPresetting.Action == PrecesstingActionOption.Replace)
                     {
                         // For Replace, the link text is filled only when both values differ from
                         // 500, for example "3 => 7"; otherwise LinkWith stays null.
-                        if (processDataItemPresetting.LinkWith != 500 && processDataItemPresetting.LinkWithToRemove != 500)
+                        if ((int)processDataItemPresetting.LinkWith != 500 && (int)processDataItemPresetting.LinkWithToRemove != 500)
                         {
                             LinkWith = string.Format("{0} => {1}", processDataItemPresetting.LinkWith, processDataItemPresetting.LinkWithToRemove);
                         }

@@ -30,12 +30,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // get one CoE page for each of channels 0 and 1.
             if(System.Text.RegularExpressions.Regex.IsMatch(((TcDMDriveBase)DrvData).ProductRevision, DriveLogic.AX5xxx))
             {
-                PageViewModels.Add(new ProbeUnitDetailViewModel(parentVM: this, chnIndex: 0));
+                PageViewModels.Add(new ProbeUnitDetailViewModel(this, 0));
             }
             else
             {
-                PageViewModels.Add(new CoEProbeUnitDetailViewModel(parentVM: this, chnIndex: 0));
-                PageViewModels.Add(new CoEProbeUnitDetailViewModel(parentVM: this, chnIndex: 1));
+                PageViewModels.Add(new CoEProbeUnitDetailViewModel(this, 0));
+                PageViewModels.Add(new CoEProbeUnitDetailViewModel(this, 1));
             }
             foreach (var item in PageViewModels)
             {

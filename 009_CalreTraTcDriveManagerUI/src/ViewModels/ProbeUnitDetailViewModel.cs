@@ -218,8 +218,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 var isProbeUnitEnabledOnline = TcLogic != null && EnableProbeUnit != null ? TcLogic.CheckIfProbeUnitEdgeEnabled(DrvTree, EnableProbeUnit.ParaData, WhichValue.ActValue) : false;
                 this.IsProbeUnitEnabledOnBrush = DrvData.Status.IsDriveOnline == true && IsProbeUnitEnabledSetOn != isProbeUnitEnabledOnline ? Brushes.Red : Brushes.Black;
 
-                IsMux1UsedSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index1, ProbeUnitLogic.ParaData, WhichValue.SetValue) : false;
-                var isMux1UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index1, ProbeUnitLogic.ParaData, WhichValue.ActValue) : false;
+                IsMux1UsedSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, 0, ProbeUnitLogic.ParaData, WhichValue.SetValue) : false;
+                var isMux1UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, 0, ProbeUnitLogic.ParaData, WhichValue.ActValue) : false;
                 this.IsMux1UsedBrush = DrvData.Status.IsDriveOnline == true && IsMux1UsedSet != isMux1UsedOnlineSet ? Brushes.Red : Brushes.Black;
 
                 // The high/low-active state of a mux is only evaluated when that mux is used. An
@@ -232,8 +232,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Used with high active false gives low active true. Unused gives both false.
                 IsMux1WithLowActiveUsedSet = IsMux1UsedSet == true ? (!IsMux1WithHighActiveUsedSet) : false;
 
-                IsMux2UsedSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index2, ProbeUnitLogic.ParaData, WhichValue.SetValue) : false;
-                var isMux2UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, ProbeUnitConfigIndex.Index2, ProbeUnitLogic.ParaData, WhichValue.ActValue) : false;
+                IsMux2UsedSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, 1, ProbeUnitLogic.ParaData, WhichValue.SetValue) : false;
+                var isMux2UsedOnlineSet = TcLogic != null && ProbeUnitLogic != null ? TcLogic.CheckIfProbeUnitMuxUsed(DrvTree, 1, ProbeUnitLogic.ParaData, WhichValue.ActValue) : false;
                 this.IsMux2UsedBrush = DrvData.Status.IsDriveOnline == true && IsMux2UsedSet != isMux2UsedOnlineSet ? Brushes.Red : Brushes.Black;
 
                 IsMux2WithHighActiveUsedSet = IsMux2UsedSet && Mux2SignalNeg != null ? TcLogic.CheckIfProbeUnitMuxHightActive(DrvTree, Mux2SignalNeg.ParaData, WhichValue.SetValue) : false;
@@ -322,31 +322,31 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Mux parameters use the fixed suffixes "0" and "1" for mux 1 and mux 2, not the
                 // probe unit ID. The edge, value, enable, start and mode parameters further down
                 // are suffixed with ID.
-                config_ParaViewExColl.AddParaViewModelEx(Mux1Signal = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_n + "0", DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Signal" });
-                config_ParaViewExColl.AddParaViewModelEx(Mux1Output = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_Online_Output_n + "0", DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
-                config_ParaViewExColl.AddParaViewModelEx(Mux1SignalNeg = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_OutputNeg_n + "0", DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Output negation" });
+                config_ParaViewExColl.AddParaViewModelEx(Mux1Signal = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_n + "0", DrvChannel.ChnId) { DisplayName = "Signal" });
+                config_ParaViewExColl.AddParaViewModelEx(Mux1Output = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_Online_Output_n + "0", DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(Mux1SignalNeg = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_OutputNeg_n + "0", DrvChannel.ChnId) { DisplayName = "Output negation" });
 
-                config_ParaViewExColl.AddParaViewModelEx(Mux2Signal = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_n + "1", DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Signal" });
-                config_ParaViewExColl.AddParaViewModelEx(Mux2SignalNeg = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_OutputNeg_n + "1", DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Output negation" });
-                config_ParaViewExColl.AddParaViewModelEx(Mux2Output = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_Online_Output_n + "1", DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(Mux2Signal = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_n + "1", DrvChannel.ChnId) { DisplayName = "Signal" });
+                config_ParaViewExColl.AddParaViewModelEx(Mux2SignalNeg = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_OutputNeg_n + "1", DrvChannel.ChnId) { DisplayName = "Output negation" });
+                config_ParaViewExColl.AddParaViewModelEx(Mux2Output = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Source_Online_Output_n + "1", DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
 
-                config_ParaViewExColl.AddParaViewModelEx(PosEdgeProbeEnabled = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_EnablePositiveEdge_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Pos. Edge", Alignment = System.Windows.Controls.Orientation.Vertical } );
-                config_ParaViewExColl.AddParaViewModelEx(NegEdgeProbeEnabled = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_EnableNegativeEdge_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Neg. Edge", Alignment = System.Windows.Controls.Orientation.Vertical } );
+                config_ParaViewExColl.AddParaViewModelEx(PosEdgeProbeEnabled = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_EnablePositiveEdge_n + ID.ToString(), DrvChannel.ChnId) { DisplayName = "Pos. Edge", Alignment = System.Windows.Controls.Orientation.Vertical } );
+                config_ParaViewExColl.AddParaViewModelEx(NegEdgeProbeEnabled = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_EnableNegativeEdge_n + ID.ToString(), DrvChannel.ChnId) { DisplayName = "Neg. Edge", Alignment = System.Windows.Controls.Orientation.Vertical } );
 
                 // ProbeUnitLogic and its negation and output carry no index. Every probe unit view
                 // on this channel binds the same logic parameters.
-                config_ParaViewExColl.AddParaViewModelEx(ProbeUnitLogic = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Logic, DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
-                config_ParaViewExColl.AddParaViewModelEx(ProbeUnitLogicNeg = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Logic_OutputNeg, DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Output negation" });
-                config_ParaViewExColl.AddParaViewModelEx(ProbeLogicOutputAct = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Logic_Online_Output, DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(ProbeUnitLogic = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Logic, DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(ProbeUnitLogicNeg = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Logic_OutputNeg, DrvChannel.ChnId) { DisplayName = "Output negation" });
+                config_ParaViewExColl.AddParaViewModelEx(ProbeLogicOutputAct = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Logic_Online_Output, DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
 
 
-                config_ParaViewExColl.AddParaViewModelEx(ProbeValueSource = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_ValueSource_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
-                config_ParaViewExColl.AddParaViewModelEx(PosEdgeProbeValue = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_PositiveEdge_Value_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
-                config_ParaViewExColl.AddParaViewModelEx(NegEdgeProbeValue = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_NegativeEdge_Value_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
-                config_ParaViewExColl.AddParaViewModelEx(EnableProbeUnit = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Enable_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
-                config_ParaViewExColl.AddParaViewModelEx(StartProbeUnit = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Start_Command_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayNameVisibility = Visibility.Collapsed });
-                config_ParaViewExColl.AddParaViewModelEx(ProbeValueMode = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_ProbeMode_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Probe mode" });
-                config_ParaViewExColl.AddParaViewModelEx(ProbeActivationMode = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_ActivationMode_n + ID.ToString(), DrvChannel.ChnId, InitDisplayParaValue: false, showUseLinkButton: showUseLinkButton) { DisplayName = "Activation mode" });
+                config_ParaViewExColl.AddParaViewModelEx(ProbeValueSource = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_ValueSource_n + ID.ToString(), DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(PosEdgeProbeValue = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_PositiveEdge_Value_n + ID.ToString(), DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(NegEdgeProbeValue = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_NegativeEdge_Value_n + ID.ToString(), DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(EnableProbeUnit = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Enable_n + ID.ToString(), DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(StartProbeUnit = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_Start_Command_n + ID.ToString(), DrvChannel.ChnId) { DisplayNameVisibility = Visibility.Collapsed });
+                config_ParaViewExColl.AddParaViewModelEx(ProbeValueMode = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_ProbeMode_n + ID.ToString(), DrvChannel.ChnId) { DisplayName = "Probe mode" });
+                config_ParaViewExColl.AddParaViewModelEx(ProbeActivationMode = new ParaViewModelEx(DriveManagerParaNames.ProbeUnit_ActivationMode_n + ID.ToString(), DrvChannel.ChnId) { DisplayName = "Activation mode" });
 
                 // Both collectors share one handler. An edit or download in either of them
                 // re-evaluates the set/online comparison brushes.
@@ -543,7 +543,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // configuration state is looked up.
                 if (DrvChannel.ProbeUnit?.Count > 0)
                 {
-                    await TcLogic.UpdateDigitalIOFunctionsFromPara(DrvTree, DigitalIOUsageType.ProbeSensor);
+                    await TcLogic.UpdateDigitalIOFunctionsFromPara(DrvTree, DigitalIOUsageType.ProbeUnit);
 
 
                     // The probe unit is matched by ID. If no match exists, or the unit is not
@@ -625,7 +625,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             // The IO functions and the parent view are refreshed whether or not the dialog was
             // confirmed.
-            await TcLogic.UpdateDigitalIOFunctionsFromPara(DrvTree, DigitalIOUsageType.ProbeSensor);
+            await TcLogic.UpdateDigitalIOFunctionsFromPara(DrvTree, DigitalIOUsageType.ProbeUnit);
 
             await ParentVM.RefreshView();
         }
@@ -638,7 +638,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             try
             {
-                await TcLogic.UpdateDigitalIOFunctionsFromPara(DrvTree, DigitalIOUsageType.ProbeSensor);
+                await TcLogic.UpdateDigitalIOFunctionsFromPara(DrvTree, DigitalIOUsageType.ProbeUnit);
 
                 var probeUnit = DrvChannel.ProbeUnit.FirstOrDefault(p => p.ID == ID);
                 if (probeUnit != null)

@@ -200,11 +200,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     s = "①";
                                 else if (operation == ProbeUnitTypeLogicLogicOperation.Mux2)
                                     s = "②";
-                                else if (operation == ProbeUnitTypeLogicLogicOperation.And)
+                                else if (operation == ProbeUnitTypeLogicLogicOperation.Mux1AndMux2)
                                     s = "AND";
-                                else if (operation == ProbeUnitTypeLogicLogicOperation.Or)
+                                else if (operation == ProbeUnitTypeLogicLogicOperation.Mux1OrMux2)
                                     s = "OR";
-                                else if (operation == ProbeUnitTypeLogicLogicOperation.AndMux2)
+                                else if (operation == ProbeUnitTypeLogicLogicOperation.Mux1AndRisingEdgeMux2)
                                     s = "AND②↑";
 
                                 dicLogicOperations.Add(operation, s);
@@ -329,7 +329,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             get
             {
-                return (model != null) ? model.AutoActivation.ToString() : ProbeUnitTypeAutoActivation.Inactive.ToString();
+                return (model != null) ? model.AutoActivation.ToString() : ProbeUnitTypeAutoActivation.ActivationWithCommand.ToString();
             }
             set
             {
@@ -497,7 +497,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
 
                 }
-                return ProbeUnitTypeProbeValueSource.CurrentActualPosition.ToString();
+                return ProbeUnitTypeProbeValueSource.Feedback1Value.ToString();
             }
             set
             {

@@ -38,7 +38,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             this.initDMFeedback = initDMFeedback;
             this.relPosIntfType = relPosIntfType;
-            this.kindType = isRotary ? KindType.ROTARY : KindType.LINEAR;
+            this.kindType = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
             // The existing feedback fills the fields only when its kind and both interfaces match
             // the requested ones; otherwise every field starts empty or at 0.
             bool isFditFeedback = (
@@ -113,7 +113,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (initDatabaseParameters != null) {
                 FeedbackParameterType fbType = initDatabaseParameters.FirstOrDefault(p => p.Name == dt);
-                if (fbType != null && fbType.Data != null && fbType.Data.type == DataTypeType.TEXT) {
+                if (fbType != null && fbType.Data != null && fbType.Data.type == DataTypeType.visibleString) {
                     return fbType.Data.Value;
                 }
             }
@@ -137,7 +137,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (item.ParaDef.propertyName == FeedbackDataNameType.AbsolutePositionInterface.ToString() ||
                     item.ParaDef.propertyName == FeedbackDataNameType.RelativePositionInterface.ToString() ||
                     item.ParaDef.propertyName == FeedbackDataNameType.Type.ToString() ||
-                    item.ParaDef.paramType == ParameterType.INT
+                    item.ParaDef.paramType == ParameterType.INTERGER
                     ) {
                     continue;
                 }
@@ -169,21 +169,21 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                          bool errorFlag = false;
                         string errorMsg = String.Empty;
                         var paradef = item.ParaDef;
-                        if (paradef.paramType == ParameterType.INT) {
+                        if (paradef.paramType == ParameterType.INTERGER) {
                         } else {
                             if (paradef.paramType == ParameterType.TEXT) {
                                 if (errorFlag = String.IsNullOrEmpty(manualDataSheetParaCol.GetTextParameter(paradef.propertyName))) {
                                     errorMsg = Culture.Strings.Value_should_not_be_empty;
                                 }
                             }
-                            if (paradef.paramType == ParameterType.DOUBLE) {
+                            if (paradef.paramType == ParameterType.FLOATING_POINT) {
                                 // A value at or below double.Epsilon counts as zero, so 0.0 and
                                 // any negative entry fail.
                                 if (errorFlag = manualDataSheetParaCol.GetParameter(paradef.propertyName) <= double.Epsilon) {
                                     errorMsg = Culture.Strings.Value_should_be_greater_than_0;
                                 }
                             }
-                            if (paradef.paramType == ParameterType.INDEX) {
+                            if (paradef.paramType == ParameterType.ENUMERATION) {
                                 if (errorFlag = manualDataSheetParaCol.GetIntParameter(paradef.propertyName) <= 0) {
                                     errorMsg = Culture.Strings.Value_should_be_greater_than_0;
                                 }
@@ -224,7 +224,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         DatabaseType = new FeedbackType {
                             OrderCode = orderCode,
                             VendorName = vendorName,
-                            IsRotary = kindType == KindType.ROTARY,
+                            IsRotary = kindType == KindType.Item0Rotatory,
                             AbsolutePosInterface = absPosIntfType,
                             RelativePosInterface = relPosIntfType
                         },

@@ -21,6 +21,7 @@ using CalreTra.TcDriveManagerUI.Helper;
 using CalreTra.TcDriveManagerUI.Views;
 using Privalix.TcDriveUICommon.ViewModels;
 using Microsoft.Win32;
+using Privalix.TcDriveManager2.ScopeAdapter;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {
@@ -457,7 +458,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (Regex.IsMatch(this.DrvData.ProductRevision, DriveLogic.ELJP74xx) && this.TcLogic != null &&
                 this.TcLogic.TcDriveHelper is EL74xxTcHelper)
             {
-                var enCommutationType = ((EL74xxTcHelper)this.TcLogic.TcDriveHelper).GetBLDCCommutationType(DrvTree, WhichValue.RAW);
+                var enCommutationType = ((EL74xxTcHelper)this.TcLogic.TcDriveHelper).GetBLDCCommutationType(DrvTree, WhichValue.SetValue);
                 var bBLDCControlMode = enCommutationType == EL74xxTcHelper.BLDCCommutationType.eBLDCCommutationSinusoidal
                     || enCommutationType == EL74xxTcHelper.BLDCCommutationType.eBLDCCommutationFieldOriented;
 
@@ -910,7 +911,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 // The scope cannot be reconfigured while recording. Declining the
                                 // prompt leaves both the recording and the axis configuration
                                 // unchanged.
-                                if (this.scopeViewAdapter.State == TcDM2ScopeViewState.recording)
+                                if (this.scopeViewAdapter.State == TcDM2ScopeViewState.Record)
                                 {
                                     bRestart = MessageBoxResult.Yes == MessageBox.Show(Application.Current.MainWindow, string.Format("Scope has to be stopped to configure the axis '{0}'. Stop the record?", axisVM.Name), "Run motor", MessageBoxButton.YesNo, MessageBoxImage.Question);
                                 }
@@ -995,7 +996,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Saving is skipped while recording, so the data file only ever holds a finished
                 // record.
-                if (this.scopeViewAdapter?.State != TcDM2ScopeViewState.recording)
+                if (this.scopeViewAdapter?.State != TcDM2ScopeViewState.Record)
                 {
                     SaveFileDialog saveFileDlg = new SaveFileDialog();
                     saveFileDlg.Title = "Save scope data file";

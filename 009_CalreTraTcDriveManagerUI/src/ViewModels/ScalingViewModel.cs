@@ -89,7 +89,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 							if (dlg.chkOption.IsChecked == true)
 							{
 								// Activate system configuration after saving.
-								TcLogic.ActiveConfiguration(showProgress: true);
+								TcLogic.ActiveConfiguration(false);
 							}
 							else if (dlg.chkOption.IsChecked != true)
 							{
@@ -304,10 +304,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
 					if (blk.Feedback != null)
 					{
-						feedPosInc = blk.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.Position);
+						feedPosInc = blk.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
 
 						// 'FeedBackUse' can not be 2 ( = Speed ) for AX8xxx
-						feedPosAbs = blk.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.FGVelocityMeasureFeedback);
+						feedPosAbs = blk.Feedback.FirstOrDefault(f => f.FeedbackUse == FeedbackTypeFeedbackUse.Feedback2);
 					}
 
 					if (motor != null && motor.SynchronAcMotorDatabase != null)
@@ -877,7 +877,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 			{
 				// The gear text is shown only with modulo enabled and both gear sides at least 1,
 				// and only when the ratio is not 1:1, e.g. "× (3 : 2)".
-				if (this.DrvChannel != null && this.DrvChannel.Modulo != null && (this.DrvChannel.Modulo.ModuloDataStorage != DriveModuloDataStorageMode.Off) &&
+				if (this.DrvChannel != null && this.DrvChannel.Modulo != null && (this.DrvChannel.Modulo.ModuloDataStorage != DriveModuloDataStorageMode.Disabled) &&
 					this.curLoad != null && this.curLoad.GearRatioLoadSide >= 1 && this.curLoad.GearRatioMotorSide >= 1)
 				{
 					if (this.curLoad.GearRatioLoadSide != this.curLoad.GearRatioMotorSide)
@@ -1384,7 +1384,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				psinfo.Append(" V ");
 				// Single- and three-phase AC both show as "AC"; other supply types show only the
 				// voltage.
-				if (psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.AC || psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.PHASE_3_AC)
+				if (psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.PHASE_1_AC || psu.Infeed.PowerSupplyMains.PowerSupplyType == MainSupplyType.PHASE_3_AC)
 				{
 					psinfo.Append("AC");
 				}

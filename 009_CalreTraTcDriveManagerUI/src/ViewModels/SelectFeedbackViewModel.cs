@@ -128,7 +128,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 selAbsoluteInterface = dmfeedback.FeedbackDatabaseModel.AbsolutePositionInterface;
                 selRelativeInterface = dmfeedback.FeedbackDatabaseModel.RelativePositionInterface;
                 // Any kind other than rotary counts as linear here.
-                isRotary = dmfeedback.FeedbackDatabaseModel.Kind == KindType.rotary;
+                isRotary = dmfeedback.FeedbackDatabaseModel.Kind == KindType.Item0Rotatory;
             }
 
             UpdateFeedbackInterfaceNamesOnIsRotaryChanged();
@@ -275,7 +275,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (tempFeedbacks.Count > 0)
             {
 
-                var checkKind = isRotary ? KindType.rotary : KindType.linear;
+                var checkKind = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
 
                 #region Absolute Interface
                 if (supportedAbsInterfaces != null && supportedAbsInterfaces.Count > 0)
@@ -740,7 +740,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 FeedbackModel feedbackModel = FeedbackPoolExtra.Instance.LookupFromOrderCode(fd.OrderCode);
                 if (onlySupportDigitalFeedback)
                 {
-                    if (absItfType == AbsolutePositionInterfaceType.BiSS || absItfType == AbsolutePositionInterfaceType.BiSSandSerChannel2)
+                    if (absItfType == AbsolutePositionInterfaceType.Item5BiSSC || absItfType == AbsolutePositionInterfaceType.BiSSandSerChannel2)
                     {
                         if(feedbackModel != null && feedbackModel.AbsolutePositionData != null 
                             && feedbackModel.AbsolutePositionData.BiSS != null 
@@ -751,7 +751,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                     else
                     {
-                        ret = fd.RelativePosInterface == RelativePositionInterfaceType.noEncoder;
+                        ret = fd.RelativePosInterface == RelativePositionInterfaceType.Item0Nointerface;
                     }
                 }
                 else
@@ -794,7 +794,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 selVendors != null && selVendors.Count() > 0 && selVendors.FirstOrDefault(s => string.Compare(fd.VendorName, s, true) == 0) != null && // vendor filter
                 fd.IsRotary == isRotary)
             {
-                var checkKind = isRotary ? KindType.rotary : KindType.linear;
+                var checkKind = isRotary ? KindType.Item0Rotatory : KindType.Item1Linear;
 
                 if (supportedAbsInterfaces != null
                     && supportedAbsInterfaces.ContainsKey(checkKind)
@@ -804,7 +804,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     FeedbackModel feedbackModel = FeedbackPoolExtra.Instance.LookupFromOrderCode(fd.OrderCode);
                     if (onlySupportDigitalFeedback)
                     {
-                        if (feedbackModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSS ||
+                        if (feedbackModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
                             feedbackModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSandSerChannel2)
                         {
                             if(feedbackModel != null && feedbackModel.AbsolutePositionData != null 
@@ -816,7 +816,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
                         else
                         {
-                            ret = fd.RelativePosInterface == RelativePositionInterfaceType.noEncoder;
+                            ret = fd.RelativePosInterface == RelativePositionInterfaceType.Item0Nointerface;
                         }
                     }
                     else

@@ -78,7 +78,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             DrvModel = this.DrvData?.DataBaseModel;
             if(DrvModel != null)
             {
-                DrvModule = new Models.DriveModule(DrvModel);
+                DrvModule = new CalreTra.TcDriveBase.Models.DriveModule(DrvModel);
             }
             if(drvLogic != null && tcLogic != null && dmChannel != null)
             {
@@ -719,7 +719,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.AllHiperfaceSkX, "HiperfaceSkX");
                             }
 
-                            if (feedbackAbs.Contains(AbsolutePositionInterfaceType.Endat))
+                            if (feedbackAbs.Contains(AbsolutePositionInterfaceType.Item2EnDat21))
                             {
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.ALLEnDat21, "EnDat2.1");
                             }
@@ -749,12 +749,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         var feedbackInc = supportedRelativeInterfaces[kindType];
                         if (feedbackInc != null)
                         {
-                            if (feedbackInc.Contains(RelativePositionInterfaceType.TtlRS422Lines))
+                            if (feedbackInc.Contains(RelativePositionInterfaceType.Item2IncrementalTTL5V))
                             {
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.Incremental24V1024Lines, Strings.Incremental_encoder_24V_1024_l);
                             }
 
-                            if (feedbackInc.Contains(RelativePositionInterfaceType.SinCos))
+                            if (feedbackInc.Contains(RelativePositionInterfaceType.Item1Sinecosine1Vpp))
                             {
                                 PrivalixMotorFeedbackDic.Add(PrivalixMotorFeedbackEnum.Incremental5V1024Lines, Strings.Incremental_encoder_5V_1024_l);
                             }
@@ -1027,7 +1027,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     MessageBox.Show(Application.Current.MainWindow, Strings.Online_evaluation_is_succeeded, this.selectedConstructType.ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
                                     // On success the inputs are refilled from dmMotor.
-                                    ManualMotorDataInput.InitResetGroupedManualInputs(dmMotor, true);
+                                    ManualMotorDataInput.InitResetGroupedManualInputs(dmMotor, true, false, false);
                                 }
                                 else
                                 {
@@ -1492,11 +1492,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 case ConstrTypeType.SyncRot:
                 case ConstrTypeType.SyncLinActuator:
                 case ConstrTypeType.AsyncRot:
-                case ConstrTypeType.SyncRot:
+                case ConstrTypeType.BLDCRot:
                 case ConstrTypeType.StepperRot:
-                    return KindType.Rot;
+                    return KindType.Item0Rotatory;
                 default:
-                    return KindType.Lin;
+                    return KindType.Item1Linear;
             }
         }
         /// <summary>
@@ -1845,7 +1845,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     var kindType = this.GetKindType(this.selectedConstructType);
                     // The absolute interface takes precedence; the relative one is checked only if
                     // the absolute interface is Unknown.
-                    if (feedbackmodel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Unknown)
+                    if (feedbackmodel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface)
                     {
                         isMotorEnabled = this.supportedAbsInterfaces != null && 
                             supportedAbsInterfaces.ContainsKey(kindType) && 
@@ -1858,7 +1858,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 dsMotor.OrderCode);
                         }
                     }
-                    else if (feedbackmodel.RelativePositionInterface != RelativePositionInterfaceType.Unknown)
+                    else if (feedbackmodel.RelativePositionInterface != RelativePositionInterfaceType.Item0Nointerface)
                     {
                         isMotorEnabled = this.supportedRelativeInterfaces != null && 
                             supportedRelativeInterfaces.ContainsKey(kindType) && 
@@ -2038,16 +2038,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                             }
                                         }
                                         // The sensor value is written as its integer when
-                                        // TempSensorTypeType defines it. Otherwise PTC is written,
+                                        // TempSensorTypeEnum defines it. Otherwise PTC is written,
                                         // but only if a sensor-type parameter exists.
                                         var tempSensor = (int)selALTemperatureSensorType;
-                                        if (Enum.IsDefined(typeof(TempSensorTypeType), tempSensor))
+                                        if (Enum.IsDefined(typeof(TempSensorTypeEnum), tempSensor))
                                         {
                                             tempSensorParam.Data.Value = tempSensor.ToString();
                                         }
                                         else if(al_SensorTypeParam != null)
                                         {
-                                            tempSensorParam.Data.Value = ((int)TempSensorTypeType.PTC).ToString();
+                                            tempSensorParam.Data.Value = ((int)TempSensorTypeEnum.Item2Temperatureswitch).ToString();
                                         }
                                     }
                                 }
@@ -2127,7 +2127,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 if(this.IsManualInput)
                 {
-                    this.AvailableStepperControlModes.Add(StepperControlType.OpenLoop);
+                    this.AvailableStepperControlModes.Add(StepperControlType.Standard);
                 }
                 else if (motorTreeVM != null && motorTreeVM.Motor != null)
                 {
@@ -2135,15 +2135,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // Closed loop is added first for motors with feedback, so it becomes the
                         // default.
-                        this.AvailableStepperControlModes.Add(StepperControlType.ClosedLoop);
-                        this.AvailableStepperControlModes.Add(StepperControlType.OpenLoop);
+                        this.AvailableStepperControlModes.Add(StepperControlType.FOCwithEnc);
+                        this.AvailableStepperControlModes.Add(StepperControlType.Standard);
                     }
                     else
                     {
-                        this.AvailableStepperControlModes.Add(StepperControlType.OpenLoop);
+                        this.AvailableStepperControlModes.Add(StepperControlType.Standard);
                     }
                 }
-                this.SelectedStepperControlMode = this.AvailableStepperControlModes.Count > 0 ? this.AvailableStepperControlModes.First() : StepperControlType.OpenLoop;
+                this.SelectedStepperControlMode = this.AvailableStepperControlModes.Count > 0 ? this.AvailableStepperControlModes.First() : StepperControlType.Standard;
                 RaisePropertyChanged("SelectedStepperControlMode");
                 this.IsDriveSettingsVisible = this.AvailableStepperControlModes.Count > 0;
             }
@@ -2322,7 +2322,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 if(this.ManualMotorDataInput != null && this.ManualMotorDataInput.Validate(bSilentValidation))
                 {
-                    this.ManualMotorDataInput.TryGetInputDMMotorType(out dmMotor, forChart: true);
+                    this.ManualMotorDataInput.TryGetInputDMMotorType(out dmMotor);
                 }
             }
             else
@@ -2543,11 +2543,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         var feedbackModel = PoolExtra<FeedbackPoolExtra, FeedbackModel, FeedbacksDataSheet, FeedbacksPool, FeedbackParameterType>.Instance.LookupFromOrderCode(dmMotor.DatabaseType.MotorfeedbackType);
                         if(feedbackModel != null)
                         {
-                            if(feedbackModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Unknown)
+                            if(feedbackModel.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface)
                             {
                                 feedbackType = DMUtil.GetXmlEnumName(feedbackModel.AbsolutePositionInterface);
                             }
-                            else if(feedbackModel.RelativePositionInterface  != RelativePositionInterfaceType.Unknown)
+                            else if(feedbackModel.RelativePositionInterface  != RelativePositionInterfaceType.Item0Nointerface)
                             {
                                 var incrementalType = DMUtil.GetXmlEnumName(feedbackModel.RelativePositionInterface);
                                 feedbackType = string.IsNullOrEmpty(feedbackType) ? incrementalType : feedbackType + ";" + incrementalType;

@@ -294,7 +294,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             selMotor.ConstructType = (ConstrTypeType)(int)dvalue.Value;
                     }
 
-                    DSParameterType dspBrakeType = dspList.FirstOrDefault(p => p.Name == DataNameType.Nominal_Holding_Torque_of_Holding_Brake);
+                    DSParameterType dspBrakeType = dspList.FirstOrDefault(p => p.Name == DataNameType.MBrake);
                     if (dspBrakeType != null)
                     {
                         double? dvalue = dspBrakeType.Data.GetDoubleValue();
@@ -311,7 +311,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (dspMotorName == null)
                     {
                         dspMotorName = new DSParameterType() { Name = DataNameType.AC_Motor_Name,
-                                                               Data = new CalreTra.TcDriveBase.ParameterTypeData() { Value = selMotor.OrderCode, type = DataTypeType.STRING } };
+                                                               Data = new CalreTra.TcDriveBase.ParameterTypeData() { Value = selMotor.OrderCode, type = DataTypeType.visibleString } };
                         dspList.Add(dspMotorName);
                     }
 
@@ -574,14 +574,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                                 // serializer wrote; only set units are rewritten
                                                 // with their XML enum name instead of the enum
                                                 // member name.
-                                                if (xawNewUnitSiNumerator != null && dsUnitSiNumerator != DataSheetDataUnitType._)
+                                                if (xawNewUnitSiNumerator != null && dsUnitSiNumerator != DataSheetDataUnitType.none)
                                                 {
                                                     string xmlUnitSiNumerator = EnumHelper.GetXmlEnumAttributeValueFromEnum(dsUnitSiNumerator);
                                                     xawNewUnitSiNumerator.Value = xmlUnitSiNumerator;
                                                 }
                                                 DataSheetDataUnitType dsUnitSiDenominator = dspFound.Data.unitSiDenominator;
                                                 XAttribute xawNewUnitSiDenominator = eleNewData.Attribute(XName.Get("unitSiDenominator"));
-                                                if (xawNewUnitSiDenominator != null && dsUnitSiDenominator != DataSheetDataUnitType._)
+                                                if (xawNewUnitSiDenominator != null && dsUnitSiDenominator != DataSheetDataUnitType.none)
                                                 {
                                                     string xmlUnitSiDenominator = EnumHelper.GetXmlEnumAttributeValueFromEnum(dsUnitSiDenominator);
                                                     xawNewUnitSiDenominator.Value = xmlUnitSiDenominator;
@@ -602,7 +602,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 }
                                 catch (Exception ex)
                                 {
-                                    DMLogManager.GetInstance().Log(DMLogLevel.EXCEPTION, ex.Message + "\r" + ex.InnerException?.Message);
+                                    System.Diagnostics.Trace.TraceError(ex.Message + "\r" + ex.InnerException?.Message);
                                 }
                             }
                         }

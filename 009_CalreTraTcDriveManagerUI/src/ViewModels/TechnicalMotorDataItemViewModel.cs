@@ -67,7 +67,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             Value = Enum.GetName(typeof(BrakeTypeType), (int)brakeType.Value);
                         }
                     }
-                    if (para.Name == DataNameType.Constr_Type)
+                    if (para.Name == DataNameType.ConstrType)
                     {
                         var constrType = DMUtil.GetDoubleValue(para.Data);
                         if (constrType.HasValue)
@@ -125,7 +125,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         }
                         catch (Exception) { }
                     }
-                    if (para.Name == DataNameType.NameplateFeedback)
+                    if (para.Name == DataNameType.NamePlate)
                     {
                         try
                         {

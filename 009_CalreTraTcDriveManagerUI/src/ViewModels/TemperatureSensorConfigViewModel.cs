@@ -53,7 +53,7 @@ using Privalix.TcDriveCommon.Systems;
             if (initmotorType != null && initmotorType.DatabaseParameters!=null)
             {
                 
-                TcDriveBase.DSParameterType value = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TEMPERATURE_SENSOR_TYPE);
+                TcDriveBase.DSParameterType value = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TempSensorType);
                 if (value != null && value.Data != null)
                 {
                     double? dVal = TcDriveManagerLib.DMUtil.GetDoubleValue(value.Data);
@@ -63,7 +63,7 @@ using Privalix.TcDriveCommon.Systems;
                     }
                 }
 
-                value = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TEMPERATURE_SENSOR_CONNECTION);
+                value = initmotorType.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TempSensorCon);
                 if (value != null && value.Data != null)
                 {
                     double? dVal = TcDriveManagerLib.DMUtil.GetDoubleValue(value.Data);
@@ -139,7 +139,7 @@ using Privalix.TcDriveCommon.Systems;
 
             if (initmotortype != null && initmotortype.DatabaseParameters != null)
             {
-                TcDriveBase.DSParameterType value = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TEMPERATURE_SENSOR_DATATABLE_COLUMN2);
+                TcDriveBase.DSParameterType value = initmotortype.DatabaseParameters.FirstOrDefault(p => p.Name == TcDriveBase.DataNameType.TempSensorRT);
                 // A table is applied only if it has exactly two columns, temperature first and
                 // resistance second; any other shape keeps the current values.
                 if (value != null && value.DataTable != null && value.DataTable.Length == 2)
@@ -160,7 +160,7 @@ using Privalix.TcDriveCommon.Systems;
                 pmList = new List<TcDriveBase.DSParameterType>();
 
                 //TEMPERATURE_SENSOR_TYPE
-                TcDriveBase.DSParameterType pm = new TcDriveBase.DSParameterType() { Name = TcDriveBase.DataNameType.TEMPERATURE_SENSOR_TYPE };
+                TcDriveBase.DSParameterType pm = new TcDriveBase.DSParameterType() { Name = TcDriveBase.DataNameType.TempSensorType };
                 // Inner check repeats the outer one, so iVal is always taken from the selected
                 // type here.
                 int iVal = 0;
@@ -168,26 +168,26 @@ using Privalix.TcDriveCommon.Systems;
                 {
                     iVal = (int)tempSenGroup.SelectedTempSensorTypeEnum;
                     // A selection with no matching TempSensorTypeType value is written as 1.
-                    if (!Enum.IsDefined(typeof(TcDriveBase.TempSensorTypeType), iVal))
+                    if (!Enum.IsDefined(typeof(TcDriveManagerLib.TempSensorTypeEnum), iVal))
                     {
                         iVal = 1;
                     }
                 }
-                pm.Data = new TcDriveBase.ParameterTypeData() { type = TcDriveBase.DataTypeType.LINT, Value = iVal.ToString() };
+                pm.Data = new TcDriveBase.ParameterTypeData() { type = TcDriveBase.DataTypeType.int64, Value = iVal.ToString() };
                 pmList.Add(pm);
 
 
                 // TEMPERATURE_SENSOR_CONNECTION
                 pm = new TcDriveBase.DSParameterType();
-                pm.Name = TcDriveBase.DataNameType.TEMPERATURE_SENSOR_CONNECTION;
-                pm.Data = new TcDriveBase.ParameterTypeData() { type = TcDriveBase.DataTypeType.LINT, Value = ((int)tempSenGroup.SelectedTempSensorConEnum).ToString() };
+                pm.Name = TcDriveBase.DataNameType.TempSensorCon;
+                pm.Data = new TcDriveBase.ParameterTypeData() { type = TcDriveBase.DataTypeType.int64, Value = ((int)tempSenGroup.SelectedTempSensorConEnum).ToString() };
                 pmList.Add(pm);
 
                 // TEMPERATURE_SENSOR_DATATABLE_COLUMN2
                 uint rows = 10;
                 // Added to the list before its table is filled; the DataTable is set at the end on
                 // this same object.
-                pm = new TcDriveBase.DSParameterType() { Name = TcDriveBase.DataNameType.TEMPERATURE_SENSOR_DATATABLE_COLUMN2 };
+                pm = new TcDriveBase.DSParameterType() { Name = TcDriveBase.DataNameType.TempSensorRT };
                 pmList.Add(pm);
 
                 // make data table

@@ -19,7 +19,9 @@ using CalreTra.TcDriveManagerUI.Culture;
         private VfControlColViewModel vfControlVM;
         private BlockCommutationControlViewModel blockControlVM;
         private AdvancedTuningViewModel advancedTuningVM;
+#if AUTOTUNING_PAGE // the autotuning page of another version, which nothing here creates: see the README
         private AutotuningViewModel AutotuningVM;
+#endif
         private StepperDirectControlViewModel stepperDirectControlVM;
         public OperationModeViewModel OperationModeVM { get; private set; }
 

@@ -265,14 +265,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             double? fNominalVoltage = this.paraVMNominalVoltage?.DoubleValue;
             double? fNominalFrequency = this.paraVMNominalFrequency?.DoubleValue;
             double? fMaxPhaseVoltage = this.paraVMMainVoltage?.DoubleValue;
-            DMMotorType dMMotorType = await this.DrvLogic.GetDMMotorType(this.DrvTree);
+            DMMotorType dMMotorType = await this.DrvLogic.TryGetMotorTypeFromDrive(this.TcLogic, this.DrvTree as DMInverterChannelType, 0, WhichValue.SetValue);
             if (dMMotorType != null)
             {
                 AsynchronousMotorType asynchronousMotorType = dMMotorType.AsynchronAcMotorDatabase;
                 if (asynchronousMotorType != null)
                 {
                     // star
-                    if (asynchronousMotorType.ConnectionType == AsynchronousMotorTypeConnectionType.AsynchronousMotorTypeConnectionTypeStar)
+                    if (asynchronousMotorType.ConnectionType == AsynchronousMotorTypeConnectionType.StarConnection)
                     {
                         // Star connection: the nominal value is scaled by √2, e.g. 400 V gives
                         // about 566 V, and the main voltage limit is used as it is.
