@@ -43,7 +43,8 @@ namespace System.Windows.Media
         public static Color LightGray => Color.FromRgb(211, 211, 211);
     }
 
-    public abstract class Brush : DependencyObject { }
+    // No dependency object: Mono's DependencyObject.Equals throws, and view models compare brushes when they set them.
+    public abstract class Brush { }
 
     public sealed class SolidColorBrush : Brush
     {

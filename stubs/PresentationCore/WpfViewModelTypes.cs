@@ -13,5 +13,6 @@ namespace System.Windows
 
 namespace System.Windows.Media
 {
-    public abstract class ImageSource : DependencyObject { }
+    // No dependency object: Mono's DependencyObject.Equals throws, and view models compare images when they set them.
+    public abstract class ImageSource { }
 }

@@ -210,10 +210,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     return;
                 }
 
-                Application.Current.Dispatcher.Invoke(async () =>
+                // As a delegate at Send priority (what Invoke(Action) does): the dispatcher returns at
+                // the handler's first await either way, and Mono's dispatcher has only these overloads.
+                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, (Action)(async () =>
                 {
                     await OnDMDriveStatusChanged((TcDMDriveStatus)sender, e.PropertyName);
-                });
+                }));
             }
             catch (Exception)
             {
@@ -228,7 +230,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Application.Current.Dispatcher.Invoke(action);
+                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, action);
             }
             else
             {

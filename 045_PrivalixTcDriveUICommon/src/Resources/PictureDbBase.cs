@@ -98,7 +98,7 @@ namespace Privalix.TcDriveUICommon.Resources
                 group.Children.Add(new GeometryDrawing(Brushes.DarkBlue, null, new RectangleGeometry(new Rect(0, 0, 120, 32))));
                 group.Children.Add(new GeometryDrawing(Brushes.White, null, text.BuildGeometry(new Point(8, 2))));
                 var image = new DrawingImage(group);
-                image.Freeze();
+                Freeze(image);
                 privalixLogo = image;
             }
             return privalixLogo;
@@ -108,13 +108,20 @@ namespace Privalix.TcDriveUICommon.Resources
         /// The picture shown where an article has no picture: a blank grey square, built once and
         /// frozen so that any thread may use it.
         /// </summary>
+        /// <summary>Freezes a picture so that any thread may show it; Mono's WindowsBase cannot freeze, and there it stays as it is.</summary>
+        private static void Freeze(Freezable image)
+        {
+            try { image.Freeze(); }
+            catch (NotImplementedException) { }
+        }
+
         public static ImageSource GetPicNotAvailable()
         {
             if (picNotAvailable == null)
             {
                 var square = new GeometryDrawing(Brushes.LightGray, null, new RectangleGeometry(new Rect(0, 0, 64, 64)));
                 var image = new DrawingImage(square);
-                image.Freeze();
+                Freeze(image);
                 picNotAvailable = image;
             }
             return picNotAvailable;
