@@ -35,12 +35,7 @@ namespace Examples.DriveManager
             var axis = new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, channel);
             foreach (string[] step in args.Skip(4).Select(a => a.Split(':')))
             {
-                long code = step[0] == "mains" ? drive.SetPowerSettings(double.Parse(step[1]), int.Parse(step[2]))
-                    : step[0] == "motor" ? axis.LoadMotor(tcLogic, step[1], 0, null, 0, 0)
-                    : step[0] == "feedback" ? axis.LoadMotorFeedback(tcLogic, step[1])
-                    : step[0] == "resistor" ? drive.LoadAndEnableExternalBrakeResistor(step[1], int.Parse(step[2]))
-                    : step[0] == "nc" ? axis.SetNcParameters(double.Parse(step[1]), step[2], double.Parse(step[3]))
-                    : step[0] == "reset" ? axis.ResetMotor(tcLogic, 0, false) : -1;
+                long code = Step(drive, axis, tcLogic, step);
                 Console.WriteLine(string.Join(":", step) + " -> " + code + (code == 0 ? "" : " " + drive.GetErrorMessage(code)) + ", start-up list: "
                     + (tcLogic.Startuplist.CoEInitCmdList.Count + tcLogic.Startuplist.SoEInitCmdList.Count) + " commands");
             }
@@ -61,6 +56,17 @@ namespace Examples.DriveManager
                     Console.WriteLine("  SM" + group.Key + " " + pdo.PdoType + " " + pdo.Pdo.Index.Value + " " + pdo.Pdo.Name.GetCultureName(1033) + ": "
                         + string.Join(", ", pdo.Pdo.Entry.Select(e => e.Index.Value + ":" + e.SubIndex + " " + e.Name.GetCultureName(1033))));
             return 0;
+        }
+
+        /// <summary>One axis step (mains, motor, feedback, resistor, nc, reset) through the automation helpers; its code, -1 for an unknown step.</summary>
+        public static long Step(TcDM2ItemAutomationInterfaceHelper drive, TcDM2ItemAutomationInterfaceHelper axis, TwinCATLogic tcLogic, string[] step)
+        {
+            return step[0] == "mains" ? drive.SetPowerSettings(double.Parse(step[1]), int.Parse(step[2]))
+                : step[0] == "motor" ? axis.LoadMotor(tcLogic, step[1], 0, null, 0, 0)
+                : step[0] == "feedback" ? axis.LoadMotorFeedback(tcLogic, step[1])
+                : step[0] == "resistor" ? drive.LoadAndEnableExternalBrakeResistor(step[1], int.Parse(step[2]))
+                : step[0] == "nc" ? axis.SetNcParameters(double.Parse(step[1]), step[2], double.Parse(step[3]))
+                : step[0] == "reset" ? axis.ResetMotor(tcLogic, 0, false) : -1;
         }
     }
 }

@@ -53,5 +53,62 @@ namespace Tests.DriveManagerUI
             Assert.Contains("Drive 5 (AX8206) is Deleted;", ScanDeviceDrivesCompareViewModel.GetDifferenceReport(
                 new ScanDeviceDrivesCompareViewModel(Path.GetTempPath(), project, plant).CompareItemVMs));
         }
+            private static string[] Names(object page) =>
+            ((System.Collections.IEnumerable)page.GetType().GetProperty(page is BasicSettingsViewModel || page is DeviceBasicSettingsViewModel ? "BasicSettingPageViewModels" : "PageViewModels").GetValue(page))
+                .Cast<DMBaseViewModel>().Select(p => p.Name).ToArray();
+
+        private static string Summary(object pages, string name)
+        {
+            object page = ((System.Collections.IEnumerable)pages.GetType().GetProperty("BasicSettingPageViewModels").GetValue(pages)).Cast<DMBaseViewModel>().Single(p => p.Name == name);
+            return (string)page.GetType().GetProperty("Summary").GetValue(page);
+        }
+
+        [Fact]
+        public void DeviceAndChannelPageTreesShowTheSettingsOfAnOfflineDrive()
+        {
+            Catalogue.Use(true);
+            RegistryVerb.EnsureSeeded();
+            string dir = Path.Combine(Path.GetTempPath(), "pages-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", name);
+            var host = new Dm2Host();
+            host.UseDescriptions(Data("esi"), dir);
+            var logic = host.OpenProject(Data("project.tsproj"), dir);
+            var drvRef = logic.DMProj.DriveRefs[0];
+            var channel = drvRef.Data.Inverter.Channels[0];
+            TwinCATLogic tcLogic = logic.GetTwinCATLogic(drvRef.Data);
+            var drive = new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, drvRef.Data);
+            var axis = new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, channel);
+            foreach (string step in new[] { "mains:400:4", "motor:AM8031-0D00-0000", "resistor:AX2090-BW65-0300:1" })
+                Assert.Equal(0, AxisVerb.Step(drive, axis, tcLogic, step.Split(':')));
+            axis.SetNcParameters(10, "mm", 0.5);
+            try
+            {
+                var device = new DeviceBaseViewModel();
+                device.Init(logic, drvRef.Data);
+                // An axis module with DC link settings starts on its basic settings: mains and brake resistor.
+                Assert.Equal(new[] { "Basic settings", "Device info", "Diagnostics", "Advanced" }, Names(device));
+                var basic = (DeviceBasicSettingsViewModel)device.PageViewModels[0];
+                Assert.Equal(new[] { "Power supply settings", "External brake resistor" }, Names(basic));
+                foreach (DMBaseViewModel page in basic.BasicSettingPageViewModels)
+                    Assert.True(page.RefreshView().Result);
+                Assert.Contains("3 Phase AC 400 V", Summary(basic, "Power supply settings"));
+                Assert.Equal("AX2090-BW65-0300; R: 47 \u03a9; Pn: 300 W", Summary(basic, "External brake resistor"));
+
+                var chn = new InverterChnPageViewModel();
+                chn.Init(logic, channel);
+                Assert.Equal(new[] { "Basic settings", "Scaling", "Run motor", "Tune drive", "Diagnostics", "Advanced" }, Names(chn));
+                Assert.Equal(new[] { "Motor", "Feedback 1 U", "Brake", "Load", "Digital IOs" }, Names(chn.BasicSettingVM));
+                var load = chn.BasicSettingVM.BasicSettingPageViewModels.Single(p => p.Name == "Load");
+                Assert.True(load.RefreshView().Result);
+                Assert.Contains("Feed constant: 10 mm / motor rotation", Summary(chn.BasicSettingVM, "Load"));
+                device.StopDrvStatusChecker();
+                chn.StopDrvStatusChecker();
+            }
+            finally
+            {
+                tcLogic.Dispose();
+            }
+        }
     }
 }
