@@ -116,3 +116,12 @@ namespace System.Windows.Media
         public void Freeze() => IsFrozen = true;
     }
 }
+
+namespace System.Windows.Media.Imaging
+{
+    /// <summary>A picture from a file or resource, which a settings page compares by its source when it is set again.</summary>
+    public sealed class BitmapImage : ImageSource
+    {
+        public Uri UriSource { get; set; }
+    }
+}
