@@ -19,6 +19,9 @@ namespace System.Windows.Media.Imaging
         public BitmapCacheOption CacheOption { get; set; }
         public Stream StreamSource { get; set; }
 
+        /// <summary>A picture from a file or resource, which a settings page compares by its source when it is set again.</summary>
+        public Uri UriSource { get; set; }
+
         public void BeginInit() { }
 
         public void EndInit()
