@@ -674,6 +674,9 @@ namespace TwinCAT.Analytics.DataScout
                 case FusionChannel fc:
                     // A FusionChannel holds only one interpreter.
                     fc.MaxInterpreterCount = 1;
+                    // An interpreter that came in with its channel is plotted as Y too (see below).
+                    foreach (var ai in fc.GetSubMember<AcquisitionInterpreter>().Where(x => x.Usage != DataUsage.NONE))
+                        ai.Usage = DataUsage.Y;
                     fc.LastIndexChanged += Channel_LastIndexChanged;
                     fc.FirstIndexChanged += Channel_FirstIndexChanged;
                     fc.StartOffsetChanged += Channel_StartOffsetChanged;

@@ -35,6 +35,8 @@ namespace TwinCAT.Measurement.Scope.Control
             }
             Loading = true;
             var project = new DataScoutProject { SuppressMessages = true };
+            // The curves' acquisitions join the project's data pool, which Export reads.
+            project.AddMember(new DataPool());
             var fusionChart = new YIFusionChart { EnabledSpacingFunction = false };
             project.AddMember(fusionChart);
             var axisGroup = new FusionAxisGroup();

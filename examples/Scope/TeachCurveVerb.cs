@@ -39,6 +39,7 @@ namespace Examples.Scope
                     string.Join(", ", sequence.Data.Take(8)));
             }
             Console.WriteLine("chart: " + (creator.ChartPanel?.ModelChart?.GetType().Name ?? "none") + ", can override: " + creator.CanOverride);
+            Console.WriteLine("chart graph points: " + string.Join(", ", ShownPoints(creator)));
 
             var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
             questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
@@ -57,6 +58,22 @@ namespace Examples.Scope
                 new IotReadVerb().Run(new[] { folder, "None" }.Concat(names).ToArray());
             }
             return creator.ExportedElements.Count > 0 ? 0 : 3;
+        }
+
+        /// <summary>Shows the creator's chart panel in a window as its view does; the point count of each graph drawn.</summary>
+        public static int[] ShownPoints(CurveCreatorVM creator)
+        {
+            using (var form = new Form { Width = 640, Height = 400, Text = "curve creator" })
+            {
+                creator.ChartPanel.Dock = DockStyle.Fill;
+                form.Controls.Add(creator.ChartPanel);
+                form.Show();
+                var chart = ScopePanelVerb.All(creator.ChartPanel).OfType<TwinCAT.Scope2.Charting.ChartingBase.ChartControl>().Single().Charts.Single();
+                Ui.Pump(3000, () => chart.Graphs.Count > 0 && chart.Graphs.All(g => g.Count > 0));
+                var points = chart.Graphs.Select(g => g.Count).ToArray();
+                form.Controls.Remove(creator.ChartPanel);
+                return points;
+            }
         }
     }
 }
