@@ -19,7 +19,7 @@ namespace TwinCAT.Analytics.DataScout
             // The axis is fixed to relative, non-inverted and linear scaling; the validators below
             // reject any other value.
             VSHierarchySettings = TwinCAT.Measurement.ProjectBase.HierarchyVisibility.Always;
-            this.Orientation = AxisOrientation.Y;
+            this.Orientation = AxisOrientation.X;
             ScalingMode = ScaleModes.AutoGrowNShrink;
         }
 

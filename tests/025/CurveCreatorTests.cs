@@ -39,6 +39,8 @@ namespace Tests.ScopeControl
                 var sequence = creator.LegendItems.Single().Channel.GetSubMember<AcquisitionInterpreter>().Select(i => i.Acquisition).OfType<Sequence>().Single();
                 // The first symbol's samples up to the first one off the cycle (the table's sixth row).
                 Assert.Equal(new[] { 0.5, 1.25, 2, 2.75, 3.5 }, sequence.Data.Cast<double>());
+                // The creator's chart, shown, draws the curve's five points.
+                Assert.Equal(new[] { 5 }, TeachCurveVerb.ShownPoints(creator));
 
                 var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
                 questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
