@@ -530,7 +530,7 @@ namespace TwinCAT.Measurement.Scope.Control
 
                     // save all as r0
                     string dataPath = FindFolderPath(folder);
-                    var dataSources = TrackSequence.SaveData(graphs, SequenceExportOptions.ExportToR0, dataPath);
+                    var dataSources = TrackSequence.SaveData(graphs, SequenceExportOptions.None, dataPath);
                     // Export only counts as successful if at least one data source was written.
                     // Each one is registered as an export.
                     if(dataSources.Any())
