@@ -208,7 +208,11 @@ namespace TwinCAT.Ads
             if (data == null || data.Length == 0) return;
             lock (sync) Store(indexGroup, indexOffset, data);
             NotifyWatches(indexGroup, indexOffset, data.Length);
+            Written?.Invoke(indexGroup, indexOffset, data);
         }
+
+        /// <summary>Raised after bytes are kept, for a device that acts on what it is given.</summary>
+        public event Action<uint, uint, byte[]> Written;
 
         private bool TryRead(uint indexGroup, uint indexOffset, int length, out byte[] data)
         {
