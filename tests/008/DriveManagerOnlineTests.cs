@@ -139,6 +139,29 @@ namespace Tests.DriveManagerOnline
             }
         }
             [Fact]
+        public void SoeParametersOfAnAx5000AreDownloadedAndUploadedAndTheDefaultPasswordUnlocksAProtectedCommand()
+        {
+            using (var online = new Dm2Online(Data("ax5000.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2soe")))
+            {
+                Assert.Equal((EcProtocolType.SoE, true), (online.Tc.ProtocalType, online.Tc.IsOnline()));
+                var parameters = online.Tc.GetOfflineParameterlist();
+                SoEData Find(string idn) => parameters.OfType<SoEData>().Single(d => d.Index == SoE.GetIDNfromStr(idn));
+                SoEData current = Find("S-0-0109");
+                current.SetDisplayValue(0, WhichValue.SetValue, "2.5", System.Globalization.CultureInfo.InvariantCulture);
+                online.Tc.DownloadParameters(new List<ParaData> { current }, 0).Wait();
+                Assert.Equal(BitConverter.GetBytes(2500), online.Devices.Drive.Read(DriveDevices.Sercos, DriveDevices.Idn(0x6D), 4));
+                online.Devices.Drive.Write(DriveDevices.Sercos, DriveDevices.Idn(0x6D), BitConverter.GetBytes(1750));
+                Assert.Equal(0L, online.Tc.UploadParameter(current, 0).Result);
+                Assert.Equal("1.750", current.GetDisplayValue(0, WhichValue.ActValue));
+                var state = online.Tc.CheckPasswordProtectedAndLevel(parameters, Find("S-0-0262"), 0).Result;
+                Assert.Equal((2, true, "AX5000"), (state.PasswordProtectedLevel, state.IsPasswordProtected, state.DefaultPassword));
+                Assert.False(online.Tc.WritePassword(parameters, "AX5100", 0).Result && !online.Tc.CheckPasswordProtectedAndLevel(parameters, Find("S-0-0262"), 0).Result.IsPasswordProtected);
+                Assert.True(online.Tc.WritePassword(parameters, state.DefaultPassword, 0).Result);
+                Assert.False(online.Tc.CheckPasswordProtectedAndLevel(parameters, Find("S-0-0262"), 0).Result.IsPasswordProtected);
+                Assert.False(online.Tc.CanResetToManufacturerSettings(online.DriveRef.Data.Inverter.Channels[0]).Result);
+            }
+        }
+            [Fact]
         public void TheDiagnosisHistoryAndTheActualValuesOfTheDriveAreReadIntoTheDiagManager()
         {
             using (var online = new Dm2Online(Data("plant.tsproj"), Data("esi"), Path.Combine(Path.GetTempPath(), "dm2diag")))
