@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
+using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
 
 namespace Examples.DriveManager
@@ -33,7 +34,8 @@ namespace Examples.DriveManager
                     long code = step[0] == "startup" ? drive.AdjustStartuplist(File.ReadAllText(step[1]))
                         : step[0] == "power" ? drive.SetPowerSettings(double.Parse(p[0]), int.Parse(p[1]))
                         : step[0] == "pdo" ? axis.AddPdoEntries(File.ReadAllText(step[1]))
-                        : step[0] == "nameplate" ? (online.Tc.WriteNamePlate(online.DriveRef.Data.Inverter.Channels[0], online.Tc.GetOfflineParameterlist(), online.Tc.LoadNamePlateFromBinFile(step[1])).Result.IsValid ? 0 : 1)
+                        : step[0] == "nameplate" ? (online.Tc.WriteNamePlate(online.DriveRef.Data.Inverter.Channels[0], online.Tc.GetOfflineParameterlist(),
+                            step[1].StartsWith("motor:") ? Nameplate(online, step[1].Substring(6), args[2]) : online.Tc.LoadNamePlateFromBinFile(step[1])).Result.IsValid ? 0 : 1)
                         : step[0] == "scan" ? axis.ScanMotor(double.Parse(p[0]), p[1], double.Parse(p[2]), 0)
                         : step[0] == "motor" ? axis.LoadMotor(online.Tc, step[1], 0, null, 0, 0) : -1;
                     failed += code == 0 ? 0 : 1;
@@ -45,6 +47,19 @@ namespace Examples.DriveManager
                     Console.WriteLine("  {0}:{1} {2} = {3}", cmd.Element("Index")?.Value, cmd.Element("SubIndex")?.Value, cmd.Element("Comment")?.Value, cmd.Element("Data")?.Value);
                 return failed == 0 ? 0 : 2;
             }
+        }
+
+        /// <summary>The nameplate of a catalogue motor as 008 builds it, with the items that hold a value and the
+        /// construction type from which the engine makes the motor model (saved into the out dir).</summary>
+        public static NAMEPLATE Nameplate(Dm2Online online, string orderCode, string outDir)
+        {
+            NAMEPLATE nameplate = NameplateVerb.FromMotor(online.Tc, online.DriveRef.Data.Inverter.Channels[0], orderCode);
+            nameplate.Items.RemoveAll(i => i.GetDisplayValue() == "0" || i.GetDisplayValue() == "");
+            NAMEPLATE_ITEM construction = NAMEPLATE_ITEM.New1DItem(System.Text.Encoding.GetEncoding(850), "ConstrType", DataTypeType.uint8);
+            construction.TrySetDataWithDisplayValue(((int)ConstrTypeType.SyncRot).ToString(), 0, 0, System.Globalization.CultureInfo.InvariantCulture);
+            nameplate.Items.Add(construction);
+            online.Tc.SaveNamePlateAsBinFile(nameplate, Path.Combine(outDir, "nameplate-" + orderCode + ".bin"));
+            return nameplate;
         }
     }
 }

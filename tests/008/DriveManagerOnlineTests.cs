@@ -217,6 +217,21 @@ namespace Tests.DriveManagerOnline
             }
         }
             [Fact]
+        public void AMotorScannedFromANameplateWithItsElectricalDataIsConfiguredForTheLinkedAxis()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "dm2scanmotor");
+            using (var online = new Dm2Online(Data("plant-nc.tsproj"), Data("esi"), dir))
+            {
+                var channel = online.DriveRef.Data.Inverter.Channels[0];
+                var axis = new TcDM2ItemAutomationInterfaceHelper(online.Logic, online.DriveRef, channel);
+                Assert.True(online.Tc.WriteNamePlate(channel, online.Tc.GetOfflineParameterlist(), Dm2AutomationVerb.Nameplate(online, "AM8031-0D00-0000", dir)).Result.IsValid);
+                Assert.Equal(0L, axis.ScanMotor(10, "mm", 0.1, 0));
+                var motor = channel.Block[0].Motor;
+                Assert.Equal(("AM8031-0D00-0000", DMDataSource.FeedbackMemory), (motor.DatabaseType.OrderCode, motor.DataSource));
+                Assert.NotNull(motor.SynchronAcMotorDatabase);
+            }
+        }
+            [Fact]
         public void TheDriveWithInfeedGroupsTheAxisModuleBehindItWhichTakesItsAddressVoltagesAndPositionLink()
         {
             string tsproj = Data("xcomm.tsproj"), dir = Path.Combine(Path.GetTempPath(), "dm2xcomm");
