@@ -19,7 +19,7 @@ namespace Examples.DriveManager
     public class Dm2AutomationVerb : IVerb
     {
         public string Name => "dm2auto";
-        public string Usage => "<project.tsproj> <ESI folder> <out dir> (startup:<xml> | power:<V>:<type> | pdo:<xml> | nameplate:<bin> | scan:<feed>:<unit>:<s> | motor:<order code>)...";
+        public string Usage => "<project.tsproj> <ESI folder> <out dir> (startup:<xml> | power:<V>:<type> | pdo:<xml> | nameplate:(<bin> | motor:<order code>) | scan:<feed>:<unit>:<s> | motor:<order code>)...";
 
         public int Run(string[] args)
         {
