@@ -427,18 +427,20 @@ namespace CalreTra.TcDriveManagerLib
                                 dmScopeAxisWrapperVelo.AvailableScales.Add(dmScopeScaleVelo);
 
                                 //Velo load
+                                if (drvResult.NcPosScaling != null)
+                                {
                                 DMScopeScale dmScopeScaleVeloLoad = new DMScopeScale() { Caption = "Velo. load scale" };
                                 // Converts the raw velocity into load units per second: factor /
                                 // 60 * (feedback resolution numerator * position scaling). With a
                                 // factor of 0.0001, a resolution numerator of 1048576 and a
-                                // scaling of 360/1048576, this gives 0.0001/60*360 = 0.0006. This
-                                // line uses NcPosScaling even when the position branch above found
-                                // it null.
+                                // scaling of 360/1048576, this gives 0.0001/60*360 = 0.0006. Like
+                                // the position scale, it needs NcPosScaling.
                                 dmScopeScaleVeloLoad.ScaleFactor = dRotScaleVelo / 60.0 * (drvInput.CurPosResoFb1.Numerator * drvResult.NcPosScaling.Numerator / drvResult.NcPosScaling.Denominator);
                                 dmScopeScaleVeloLoad.UnitNumerator = sFeedConstantUnit + "/s";
                                 dmScopeScaleVeloLoad.UnitDenominator = bRot ? "0.1mrpm" : "0.1um";
                                 dmScopeAxisWrapperVelo.AvailableScales.Add(dmScopeScaleVeloLoad);
                                 dmScopeAxisWrapperVelo.SelectedDMScopeScale = dmScopeScaleVeloLoad;
+                                }
 
                                 //Torque
                                 double dOneThousandthScaleTorque = 0.001;

@@ -422,10 +422,10 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     var soeData = para as SoEData;
 
-                    // The mapping flags are crossed on purpose, as in CheckIfShouldInclude: RxPdo
-                    // objects are offered for Tx lists, and TxPdo objects for Rx lists.
-                    if ((soeData.PdoMapping == FlagsPdoMapping.RxPdo && pdoTypeEnum == PdoTypeEnum.Tx)
-                        || (soeData.PdoMapping == FlagsPdoMapping.TxPdo && pdoTypeEnum == PdoTypeEnum.Rx))
+                    // As in CheckIfShouldInclude: RxPdo objects are offered for Rx lists, and
+                    // TxPdo objects for Tx lists.
+                    if ((soeData.PdoMapping == FlagsPdoMapping.RxPdo && pdoTypeEnum == PdoTypeEnum.Rx)
+                        || (soeData.PdoMapping == FlagsPdoMapping.TxPdo && pdoTypeEnum == PdoTypeEnum.Tx))
                     {
                         var entry = new EtherCATSlavePdoEntryType();
                         entry.Index = new EntryTypeIndex();
@@ -469,7 +469,7 @@ namespace CalreTra.TcDriveManagerLib
 
         /// <summary>
         /// Objects flagged for any direction always qualify. The single-direction flags are matched
-        /// crosswise against pdoTypeEnum. When a property name is given, the object must also carry
+        /// against pdoTypeEnum (R/RxPdo into Rx, T/TxPdo into Tx). When a property name is given, the object must also carry
         /// a property of that name.
         /// </summary>
         private static bool CheckIfShouldInclude(CoEDataItem coeDataInSlot, PdoTypeEnum pdoTypeEnum, string pdoMapPropName)
@@ -482,8 +482,8 @@ namespace CalreTra.TcDriveManagerLib
 
             if (!bShouldInclude)
             {
-                bShouldInclude = (pdoTypeEnum == PdoTypeEnum.Tx && (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.RxPdo || (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.RxHasToBeMapped)))
-                    || (pdoTypeEnum == PdoTypeEnum.Rx && (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.TxPdo || (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.TxHasToBeMapped)));
+                bShouldInclude = (pdoTypeEnum == PdoTypeEnum.Rx && (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.RxPdo || (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.RxHasToBeMapped)))
+                    || (pdoTypeEnum == PdoTypeEnum.Tx && (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.TxPdo || (((SubItemTypeFlags)coeDataInSlot.Flags).PdoMapping == FlagsPdoMapping.TxHasToBeMapped)));
             }
 
             if (bShouldInclude && !string.IsNullOrEmpty(pdoMapPropName))

@@ -12,13 +12,15 @@ namespace Examples.DriveManager
     public class ScopeVerb : IVerb
     {
         public string Name => "scope";
-        public string Usage => "<project.tsproj> <out dir>";
+        public string Usage => "<project.tsproj> <out dir> [ESI folder]";
 
         public int Run(string[] args)
         {
             Catalogue.Use(true);
             string tsproj = Path.GetFullPath(args[0]);
             var host = new Dm2Host();
+            if (args.Length > 2)
+                host.UseDescriptions(args[2], args[1]);
             var logic = host.OpenProject(tsproj, Path.GetFullPath(args[1]));
             foreach (var drvRef in logic.DMProj.DriveRefs)
             {
@@ -39,7 +41,8 @@ namespace Examples.DriveManager
             Console.WriteLine(drive + " channel " + chart.ChannelNr + ": " + chart.Name);
             foreach (var axis in chart.Axes)
                 Console.WriteLine("  " + axis.Caption + ": scales " + string.Join(", ", axis.AvailableScales.Select(s => s.Caption + " " + s.ScaleFactor + " " + s.UnitNumerator + "/" + s.UnitDenominator))
-                    + "; channels " + string.Join(", ", axis.Channels.Select(c => c.Name + " " + (c.SymbolName ?? string.Format("{0}:{1}:0x{2:X}:0x{3:X}", c.AmsNetId, c.TargetPort, c.IndexGroup, c.IndexOffset)))));
+                    + "; channels " + string.Join(", ", axis.Channels.Select(c => c.Name + " " + (c.Entry == null ? string.Format("{0}:{1}:0x{2:X}:0x{3:X}", c.AmsNetId, c.TargetPort, c.IndexGroup, c.IndexOffset)
+                        : string.Format("'{0}' #x{1:X4}:{2} IG 0x{3:X} IO 0x{4:X} {5} {6} bytes", c.SymbolName, CalreTra.TcBaseData.Extra.ParseHexDecStringToInt(c.Entry.Index.Value), c.Entry.SubIndex, c.IndexGroup, c.IndexOffset, c.DataType, c.VariableSize)))));
         }
     }
 }
