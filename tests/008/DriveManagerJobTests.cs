@@ -184,11 +184,18 @@ namespace Tests.DriveManagerLib
         {
             string dir = NewFolder(), tsproj = Data("project.tsproj");
             var host = new Dm2Host();
+            host.UseDescriptions(Data("esi"), dir);
             var logic = host.OpenProject(tsproj, dir);
             var channel = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0];
             TwinCATLogic tcLogic = logic.GetTwinCATLogic(channel);
             DMScopeChartWrapper drive = tcLogic.GetDriveScopeChartWrapper(channel).Result;
             Assert.Equal(new[] { "Position", "Velocity", "Lag", "Torque" }, drive.Axes.Select(a => a.Name));
+            // The description's objects flagged T go into the inputs (Tx PDO), those flagged R into the outputs (Rx PDO).
+            Func<string, int> index = CalreTra.TcBaseData.Extra.ParseHexDecStringToInt;
+            Assert.Equal(new[] { "ACTPOS 6064 Tx", "SETPOS 607A Rx", "ACTVELO 606C Tx", "SETVELO 60FF Rx", "POSDIFF 60F4 Tx", "ACTTORQ 6077 Tx", "SETTORQ 6071 Rx" },
+                drive.Axes.SelectMany(a => a.Channels).Select(c => string.Format("{0} {1:X4} {2}", c.Name, index(c.Entry.Index.Value),
+                    tcLogic.ProcessData.LookupEntryAndItsPdoAndItsPdolist(index(c.Entry.Index.Value), 0, new[] { 2, 3 }).Item2.PdoType)));
+            Assert.Equal(new object[] { DMScopeWrapperDataType.INT16, 2u }, new object[] { drive.Axes[3].Channels[0].DataType, drive.Axes[3].Channels[0].VariableSize });
             DMScopeChartWrapper nc = tcLogic.GetNcScopeChartWrapper(channel);
             Assert.Equal(new[] { "Position [mm]", "Velocity [mm/s]", "Lag [mm]", "Torque" }, nc.Axes.Select(a => a.Caption));
             var actPos = nc.Axes[0].Channels.First(c => c.Name == "ACTPOS");
