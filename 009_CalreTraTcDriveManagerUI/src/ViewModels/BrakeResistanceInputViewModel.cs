@@ -133,7 +133,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             if (this.OverloadFactorAtOnePercent == null)
             {
-                this.OverloadFactorAtOnePercent = new MDEditorViewModel(BrakeResistanceDataNameTypeExtra.OverloadFactorAtDutyCycleOnePercent.ToString(), "Overload factor at 1% duty cycle", 18, UnitType.even, 0, DriveUnitGroup.Normal);
+                this.OverloadFactorAtOnePercent = new MDEditorViewModel(BrakeResistanceDataNameTypeExtra.OverloadFactorAtDutyCycleOnePercent.ToString(), "Overload factor at 1% duty cycle", 18, UnitType.SCALAR, 0, DriveUnitGroup.Normal);
 
                 this.OverloadFactorAtOnePercent.Comment = "A typical overload factor for a brake resistor is 18. Please lookup in product specification.";
                 this.OverloadFactorAtOnePercent.ColUnitWidth = 0;
@@ -431,7 +431,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 resistorCurveOverloadFactorParaDs.Comment = new NameType("Over load factor vs duty cycle");
                 // Table 0 holds the duty cycles and table 1 the factors, paired by index.
                 resistorCurveOverloadFactorParaDs.DataTable = new DataTableType[2];
-                resistorCurveOverloadFactorParaDs.DataTable[0] = new DataTableType(DataTypeType.REAL64_ARRAY, false, 0,
+                resistorCurveOverloadFactorParaDs.DataTable[0] = new DataTableType(DataTypeType.real641, false, 0,
                                                                             false, default(DataSheetDataUnitType),
                                                                             false, default(DataSheetDataUnitType));
                 resistorCurveOverloadFactorParaDs.DataTable[0].item = new string[dcData.Count()];
@@ -442,7 +442,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     resistorCurveOverloadFactorParaDs.DataTable[0].item[i] = dcData[i].ToString(CultureInfo.InvariantCulture);
                 }
 
-                resistorCurveOverloadFactorParaDs.DataTable[1] = new DataTableType(DataTypeType.REAL64_ARRAY, false, 0,
+                resistorCurveOverloadFactorParaDs.DataTable[1] = new DataTableType(DataTypeType.real641, false, 0,
                                                                             false, default(DataSheetDataUnitType),
                                                                             false, default(DataSheetDataUnitType));
                 resistorCurveOverloadFactorParaDs.DataTable[1].item = new string[factorData.Count()];

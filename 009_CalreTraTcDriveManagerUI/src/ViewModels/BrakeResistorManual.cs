@@ -115,23 +115,23 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // A missing maximum DC link voltage becomes 0, which Validate later reports as not
                 // greater than 0.
                 var maxDCLinkVoltage = initextBR.BrakeResistanceModel.MaxDCLinkVoltage != null ? initextBR.BrakeResistanceModel.MaxDCLinkVoltage.ValueInSI : 0;
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.MaxDCLinkVoltage.ToString(), "Max DC link voltage", CalreTra.TcDriveCommon.Systems.UnitType.Volt, maxDCLinkVoltage);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.MaxDCLinkVoltage.ToString(), "Max DC link voltage", Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, maxDCLinkVoltage);
                 // Resistance and nominal power are read without a null check, unlike the voltage
                 // and cycle time, so the model must provide both.
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", CalreTra.TcDriveCommon.Systems.UnitType.RESISTANCE, initextBR.BrakeResistanceModel.Resistance.ValueInSI);
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.NominalPower.ToString(), "Continous power", CalreTra.TcDriveCommon.Systems.UnitType.Power, initextBR.BrakeResistanceModel.NominalPower.ValueInSI);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", Privalix.TcDriveCommon.Systems.UnitType.RESISTANCE, initextBR.BrakeResistanceModel.Resistance.ValueInSI);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.NominalPower.ToString(), "Continous power", Privalix.TcDriveCommon.Systems.UnitType.POWER, initextBR.BrakeResistanceModel.NominalPower.ValueInSI);
                 // A missing cycle time falls back to 120 for existing data, while the empty branch
                 // starts at 0.
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", CalreTra.TcDriveCommon.Systems.UnitType.TIME, initextBR.BrakeResistanceModel.OverloadBaseTime != null ? initextBR.BrakeResistanceModel.OverloadBaseTime.ValueInSI : 120).Comment = Strings.A_typical_cycle_time_for_a_res;
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", Privalix.TcDriveCommon.Systems.UnitType.TIME, initextBR.BrakeResistanceModel.OverloadBaseTime != null ? initextBR.BrakeResistanceModel.OverloadBaseTime.ValueInSI : 120).Comment = Strings.A_typical_cycle_time_for_a_res;
             }
             else
             {
                 this.manualDataSheetParaCol.EnsureTextItemWrapper("Vendor", "Vendor", null);
                 this.manualDataSheetParaCol.EnsureTextItemWrapper(nameof(initextBR.DatabaseType.OrderCode), "Order code", null);
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.MaxDCLinkVoltage.ToString(), "Max DC link voltage", CalreTra.TcDriveCommon.Systems.UnitType.Volt, 0);
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", CalreTra.TcDriveCommon.Systems.UnitType.RESISTANCE, 0);
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.NominalPower.ToString(), "Continous power", CalreTra.TcDriveCommon.Systems.UnitType.Power, 0);
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", CalreTra.TcDriveCommon.Systems.UnitType.TIME, 0).Comment = Strings.A_typical_cycle_time_for_a_res;
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.MaxDCLinkVoltage.ToString(), "Max DC link voltage", Privalix.TcDriveCommon.Systems.UnitType.VOLTAGE, 0);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.Resistance.ToString(), "Resistance", Privalix.TcDriveCommon.Systems.UnitType.RESISTANCE, 0);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.NominalPower.ToString(), "Continous power", Privalix.TcDriveCommon.Systems.UnitType.POWER, 0);
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(BrakeResistanceDataNameType.OverloadBaseTime.ToString(), "Cycle time of brake resistor", Privalix.TcDriveCommon.Systems.UnitType.TIME, 0).Comment = Strings.A_typical_cycle_time_for_a_res;
             }
 
             // init dataTable
@@ -159,7 +159,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             // Only the parameter named OverloadFactor_DutyCycle supplies the table; with no
             // resistor set, the default curve below is used.
-            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor_DutyCycle);
+            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor);
             var rows = 2;
             if (brTypeDS != null && brTypeDS.DataTable != null)
             {
@@ -171,11 +171,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 brTypeDS = new BrakeResistanceParameterType()
                 {
-                    Name = BrakeResistanceDataNameType.OverloadFactor_DutyCycle,
+                    Name = BrakeResistanceDataNameType.OverloadFactor,
                     DataTable = new DataTableType[]
                      {
-                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none),
-                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)
+                     new DataTableType(DataTypeType.real641, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none),
+                     new DataTableType(DataTypeType.real641, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)
                      }
                 };
                 // Default overload curve with two points: the first table holds duty cycle values
@@ -187,8 +187,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             
             // Both columns are sized to the same row count, taken from the first table of the
             // existing data or 2 when there is none, so the editor starts with matching rows.
-            overloadFactorDataSheetParaCol.EnsureDoubleArrayItemWrapper(BrakeResistanceDataNameTypeExtra.OverloadFactor_DutyCycleInPercent.ToString(), "Duty cycle", rows, CalreTra.TcDriveCommon.Systems.UnitType.Scalar);
-            overloadFactorDataSheetParaCol.EnsureDoubleArrayItemWrapper(BrakeResistanceDataNameTypeExtra.OverloadFactor_Factor.ToString(), "Power overload factor", rows, CalreTra.TcDriveCommon.Systems.UnitType.Scalar);
+            overloadFactorDataSheetParaCol.EnsureDoubleArrayItemWrapper(BrakeResistanceDataNameTypeExtra.OverloadFactor_DutyCycleInPercent.ToString(), "Duty cycle", rows, Privalix.TcDriveCommon.Systems.UnitType.SCALAR);
+            overloadFactorDataSheetParaCol.EnsureDoubleArrayItemWrapper(BrakeResistanceDataNameTypeExtra.OverloadFactor_Factor.ToString(), "Power overload factor", rows, Privalix.TcDriveCommon.Systems.UnitType.SCALAR);
             // The stored vectors are copied in only when there are exactly two tables, duty cycle
             // first and factor second; any other shape leaves the editor columns as created.
             if (brTypeDS != null && brTypeDS.DataTable != null && brTypeDS.DataTable.Length == 2)
@@ -215,12 +215,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Array parameters get no editor here, since the overload view model edits the
                 // table.
-                if (mdSPwrapper.ParaDef.paramType != CalreTra.TcDriveCommon.Systems.ParameterDefinition.ParameterType.Array)
+                if (mdSPwrapper.ParaDef.paramType != Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
                 {
                     var mdEditor = MDEditorViewModel.createEditor(mdSPwrapper.ParaDef, this.manualDataSheetParaCol, mdSPwrapper.ConfigMode, mdSPwrapper.ParaDef.unit, driveUnitGroup);
                     mdEditor.Comment = mdSPwrapper.Comment;
                     MDEditors.Add(mdEditor);
-                    if (mdSPwrapper.ParaDef.paramType == CalreTra.TcDriveCommon.Systems.ParameterDefinition.ParameterType.Text)
+                    if (mdSPwrapper.ParaDef.paramType == Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.TEXT)
                     {
                         // Text fields get a wider value column than the default editors.
                         mdEditor.ColValueInUnitWidth = 160;
@@ -232,7 +232,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 OverloadFactorVM = new BrakeOverloadFactorInputViewModel(overloadFactorDataSheetParaCol);
             }
-            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor_DutyCycle);
+            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor);
             // The overload table is shown only for existing resistor data with two tables whose
             // first table has more than two entries; the two-point default and new manual entries
             // keep it hidden.
@@ -254,10 +254,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         bool haveError = false;
                         string errorinfo = string.Empty;
-                        CalreTra.TcDriveCommon.Systems.ParameterDefinition paraDef = mdPWrapper.ParaDef;
-                        if (paraDef.paramType != CalreTra.TcDriveCommon.Systems.ParameterDefinition.ParameterType.Array)
+                        Privalix.TcDriveCommon.Systems.ParameterDefinition paraDef = mdPWrapper.ParaDef;
+                        if (paraDef.paramType != Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.FLOATING_POINT_VECTOR)
                         {
-                            if (paraDef.paramType == CalreTra.TcDriveCommon.Systems.ParameterDefinition.ParameterType.Text)                            
+                            if (paraDef.paramType == Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.TEXT)                            
                             {
                                 haveError = string.IsNullOrEmpty(manualDataSheetParaCol.GetTextParameter(paraDef.propertyName));
                                 if (haveError)
@@ -265,7 +265,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     errorinfo = Strings.Value_should_not_be_empty;
                                 }
                             }
-                            if (paraDef.paramType == CalreTra.TcDriveCommon.Systems.ParameterDefinition.ParameterType.Double)
+                            if (paraDef.paramType == Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.FLOATING_POINT)
                             {
                                 var val = this.manualDataSheetParaCol.GetParameter(paraDef.propertyName);
                                 // Comparing with double.Epsilon treats zero and every negative
@@ -301,7 +301,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     }                                    
                                 }
                             }
-                            if (paraDef.paramType == CalreTra.TcDriveCommon.Systems.ParameterDefinition.ParameterType.Int)
+                            if (paraDef.paramType == Privalix.TcDriveCommon.Systems.ParameterDefinition.ParameterType.INTERGER)
                             {
                                 haveError = this.manualDataSheetParaCol.GetIntParameter(paraDef.propertyName) <= 0;
                                 if (haveError)

@@ -199,6 +199,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             RaisePropertyChanged(nameof(DisplayValue));
         }
 
+        public void ResetFormula()
+        {
+            RaisePropertyChanged(nameof(Formula));
+        }
+
         public void RefreshDisplayValue()
         {
             ResetDisplayValue();

@@ -70,7 +70,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     // The duty cycle factor gets fixed "[100%]" units and the axis prefixes D and
                     // K in place of the SI units.
-                    if (para.Name == BrakeResistanceDataNameType.BrkRes_OL_F_T_DutyCycleFactor)
+                    if (para.Name == BrakeResistanceDataNameType.OverloadFactor)
                     {
                         unitXSI = "[100%]";
                         unitYSI = "[100%]";
@@ -87,7 +87,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
 
                     SymbolWithUnit = para.Name.ToString();
-                    if ( para.Name == BrakeResistanceDataNameType.BrkRes_OL_F_T_DutyCycleFactor)
+                    if ( para.Name == BrakeResistanceDataNameType.OverloadFactor)
                     {
                         // Overwrites the plain name set just above; note the Y unit fills slot 0
                         // and the X unit slot 1.
@@ -103,7 +103,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // the symbol text is already set.
                     if (dataTableX.item != null && dataTableY.item != null && dataTableX.item.Length == dataTableY.item.Length)
                     {
-                        if(para.Name == BrakeResistanceDataNameType.BrkRes_OL_F_T_DutyCycleFactor)
+                        if(para.Name == BrakeResistanceDataNameType.OverloadFactor)
                         {
                               // For other parameters PlotVisible is left as it was.
                               CharacteristicDiagram.PlotVisible = dataTableX.item.Length > 2;
@@ -112,7 +112,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         // Only INT columns are parsed; items are strings read with invariant
                         // culture, so a non-numeric item throws out of the constructor.
-                        if (dataTableX.type == DataTypeType.INT && dataTableY.type == DataTypeType.INT)
+                        if (dataTableX.type == DataTypeType.real641 && dataTableY.type == DataTypeType.real641)
                         {
                             double[] dataX = dataTableX.item.Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
                             double[] dataY = dataTableY.item.Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
