@@ -180,7 +180,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 if (!SetProperty(ref displayValue, value))
                     return;
-                if (double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out double d) ||
+                if (IsText)
+                    paraBlock.SetTextParameter(Name, value);
+                else if (double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out double d) ||
                     double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
                 {
                     ErrorInfo = string.Empty;
@@ -193,9 +195,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
         }
 
+        /// <summary>A text parameter of the block: its row shows and sets the text.</summary>
+        private bool IsText => paraBlock != null && paraDef?.paramType == ParameterDefinition.ParameterType.TEXT;
+
         public void ResetDisplayValue()
         {
-            displayValue = ValueInUnit.ToString("G6", CultureInfo.CurrentCulture);
+            displayValue = IsText ? paraBlock.GetTextParameter(Name) : ValueInUnit.ToString("G6", CultureInfo.CurrentCulture);
             RaisePropertyChanged(nameof(DisplayValue));
         }
 
