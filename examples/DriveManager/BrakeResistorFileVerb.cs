@@ -49,8 +49,12 @@ namespace Examples.DriveManager
             drive.ExternalBrakeResistor = manual;
             var vm = Open(tcLogic, drive);
             drive.ExternalBrakeResistor = catalogue;
+            // The form asks for the vendor, which the catalogue's resistor does not carry: typed as the dialog's vendor filter names it.
+            vm.ManualBrakeResistorDataInput.MDEditors.First(e => e.Name == "Vendor").DisplayValue = vm.VendorFilters.First(f => f.IsSelected).Name;
             WpfShells.AnswerFileDialogs(file);
             vm.ExportManualInputCommand.Execute(null);
+            foreach (var editor in vm.ManualBrakeResistorDataInput.MDEditors.Where(e => !string.IsNullOrEmpty(e.ErrorInfo)))
+                Console.WriteLine("{0} ({1}): {2}", editor.Name, editor.DisplayValue, editor.ErrorInfo);
             return File.Exists(file) ? file : null;
         }
 
