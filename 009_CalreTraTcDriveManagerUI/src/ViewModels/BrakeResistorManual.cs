@@ -159,7 +159,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             // Only the parameter named OverloadFactor_DutyCycle supplies the table; with no
             // resistor set, the default curve below is used.
-            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor_DutyCycle);
+            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor);
             var rows = 2;
             if (brTypeDS != null && brTypeDS.DataTable != null)
             {
@@ -171,11 +171,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 brTypeDS = new BrakeResistanceParameterType()
                 {
-                    Name = BrakeResistanceDataNameType.OverloadFactor_DutyCycle,
+                    Name = BrakeResistanceDataNameType.OverloadFactor,
                     DataTable = new DataTableType[]
                      {
-                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none),
-                     new DataTableType(DataTypeType.UserDefined, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)
+                     new DataTableType(DataTypeType.real641, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none),
+                     new DataTableType(DataTypeType.real641, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)
                      }
                 };
                 // Default overload curve with two points: the first table holds duty cycle values
@@ -232,7 +232,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 OverloadFactorVM = new BrakeOverloadFactorInputViewModel(overloadFactorDataSheetParaCol);
             }
-            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor_DutyCycle);
+            var brTypeDS = this.initextBR?.DatabaseParameters?.FirstOrDefault(d => d.Name == BrakeResistanceDataNameType.OverloadFactor);
             // The overload table is shown only for existing resistor data with two tables whose
             // first table has more than two entries; the two-point default and new manual entries
             // keep it hidden.
