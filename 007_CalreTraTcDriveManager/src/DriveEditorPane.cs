@@ -13,10 +13,11 @@ namespace CalreTra.TcDriveManager
     using CalreTra.TcDriveManagerUI.ViewModels;
     using CalreTra.TcDriveManagerUI.Views;
     using CalreTra.TcDriveManagerLib;
-    using CalreTra.TcDriveCommon;
+    using Privalix.TcDriveCommon;
     using EnvDTE;
     using CalreTra.TcDriveBase;
     using System.Windows.Input;
+    using SelectionContainer = Microsoft.VisualStudio.Shell.SelectionContainer;
 
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
     [ComVisible(true)]
@@ -184,8 +185,8 @@ namespace CalreTra.TcDriveManager
                  );
                 if (result == MessageBoxResult.Yes)
                 {
-                    // OnlyIfNecessary lets the view model skip the refresh when nothing needs it.
-                    await baseVM.RefreshView(TcDMRefreshMode.OnlyIfNecessary);
+                    // Normal lets the view model skip the refresh of hidden pages.
+                    await baseVM.RefreshView(TcDMRefreshMode.Normal);
                 }
             }
         }
@@ -277,7 +278,7 @@ namespace CalreTra.TcDriveManager
                 if (this.baseVM != null)
                 {
                     // Upload always forces a full refresh, whatever the auto upload state is.
-                    await baseVM.RefreshView(TcDMRefreshMode.ForceFull);
+                    await baseVM.RefreshView(TcDMRefreshMode.Upload);
                 }
             }
             catch { }
@@ -426,9 +427,9 @@ namespace CalreTra.TcDriveManager
                 base.OnCreate();
                 if (this.baseVM != null)
                 {
-                    // The first refresh on creation runs with refreshing disabled, so opening the
-                    // pane does not start an upload by itself.
-                    await this.baseVM.RefreshView(TcDMRefreshMode.Disabled);
+                    // The first refresh on creation is a normal one, so opening the pane does
+                    // not start an upload by itself.
+                    await this.baseVM.RefreshView(TcDMRefreshMode.Normal);
                 }
                 IVsUIShell7 vsUIShell = (IVsUIShell7)Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SVsUIShell));
                 // The cookie is stored so OnClose can unadvise. If advising fails, the cookie

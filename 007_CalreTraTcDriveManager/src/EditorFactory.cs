@@ -209,10 +209,8 @@ namespace CalreTra.TcDriveManager
             if (ppunkDocData != IntPtr.Zero)
             {
                 DriveDocumentData driveDocumentData = (DriveDocumentData)Marshal.GetObjectForIUnknown(ppunkDocData);
-#if DRIVE_EDITOR_VIEWS
                 DriveEditorPane driveEditorPane = new DriveEditorPane(mEditorPackage, driveDocumentData);
                 ppunkDocView = Marshal.GetIUnknownForObject(driveEditorPane);
-#endif
 
                 // An empty caption adds no editor text to the document window title.
                 pbstrEditorCaption = "";

@@ -7,8 +7,8 @@ namespace Examples.DriveManager
 {
     /// <summary>
     /// Opens the drive editor of a drive or channel node as Visual Studio asks the package's editor factory: the
-    /// factory makes the node's document data (drive logic, drive reference and tree item). The editor pane over
-    /// 009's views is not built yet, so no view comes back.
+    /// factory makes the node's document data (drive logic, drive reference and tree item) and the drive editor pane
+    /// over it; sited as the shell sites a document view, the pane prints the page tree view model it holds.
     /// </summary>
     public class Dm2EditVerb : IVerb
     {
@@ -27,7 +27,20 @@ namespace Examples.DriveManager
             var data = (DriveDocumentData)Marshal.GetObjectForIUnknown(docData);
             Console.WriteLine("editor " + hr + " view " + (view != IntPtr.Zero) + ": " + data.DrvRef?.Data?.Name + " " + data.IDrvTree.GetType().Name + " " + data.DrvRef?.FileName
                 + " " + (data.DrvLogic == project.DriveLogic ? "the project's drive logic" : "another drive logic"));
+            if (view != IntPtr.Zero)
+                Print((DriveEditorPane)Marshal.GetObjectForIUnknown(view), shell);
             return 0;
+        }
+
+        /// <summary>Sites the pane (its Initialize builds the page tree) and prints the page tree view model with its pages.</summary>
+        public static void Print(DriveEditorPane pane, VsShell shell)
+        {
+            ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(shell);
+            var vm = (CalreTra.TcDriveManagerUI.ViewModels.DMBaseViewModel)pane.Content?.GetType().GetProperty("DataContext")?.GetValue(pane.Content);
+            Console.WriteLine("pane: " + (vm == null ? "no page tree" : vm.GetType().Name + " " + vm.Name));
+            foreach (object page in (vm?.GetType().GetProperty("PageViewModels")?.GetValue(vm) as System.Collections.IEnumerable) ?? new object[0])
+                Console.WriteLine("  " + ((page as CalreTra.TcDriveManagerUI.ViewModels.DMBaseViewModel)?.Name ?? page.GetType().Name));
+            vm?.StopDrvStatusChecker();
         }
     }
 }

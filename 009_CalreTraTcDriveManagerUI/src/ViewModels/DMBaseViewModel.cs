@@ -5,6 +5,7 @@ using CalreTra.TcDriveManagerUI.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -558,6 +559,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             this.drvStatusCheckTimer.Interval = new TimeSpan(0, 0, 0, 0, (int)drvStatusCheckerInterval);
             this.drvStatusCheckTimer.Tick += new EventHandler(drvStatusCheckTimer_Tick);
         }
+
+        /// <summary>
+        /// True when a parameter that this page collects shows an error info: a value entered that the drive did not take.
+        /// </summary>
+        public Task<bool> HasInvalidChanges() =>
+            Task.FromResult((this as DMBaseViewModelWithParaViewModelExCollector)?.ParaViewExColl?.ParaVMExList?.Any(p => p.ErrorInfoVisibility == Visibility.Visible) == true);
 
         public void StopDrvStatusChecker()
         {
