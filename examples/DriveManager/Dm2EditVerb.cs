@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using CalreTra.TcDriveManager;
 using Microsoft.VisualStudio;
@@ -37,10 +38,13 @@ namespace Examples.DriveManager
         {
             ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(shell);
             var vm = (CalreTra.TcDriveManagerUI.ViewModels.DMBaseViewModel)pane.Content?.GetType().GetProperty("DataContext")?.GetValue(pane.Content);
-            Console.WriteLine("pane: " + (vm == null ? "no page tree" : vm.GetType().Name + " " + vm.Name));
+            Console.WriteLine("pane: " + (vm == null ? "no page tree" : vm.GetType().Name));
             foreach (object page in (vm?.GetType().GetProperty("PageViewModels")?.GetValue(vm) as System.Collections.IEnumerable) ?? new object[0])
                 Console.WriteLine("  " + ((page as CalreTra.TcDriveManagerUI.ViewModels.DMBaseViewModel)?.Name ?? page.GetType().Name));
             vm?.StopDrvStatusChecker();
+            // The pane reports what stopped it from building its page tree to the package's output pane.
+            foreach (var line in shell.Panes.Values.SelectMany(p => p.Text.ToString().Split('\n')).Where(l => l.Contains("DriveEditorPane")))
+                Console.WriteLine(line.Split(new[] { " at " }, StringSplitOptions.None)[0].Trim());
         }
     }
 }

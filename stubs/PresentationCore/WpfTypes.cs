@@ -9,7 +9,10 @@ namespace System.Windows
 {
     public class Visual : DependencyObject { }
 
-    public class UIElement : Visual { }
+    public class UIElement : Visual
+    {
+        public event System.Windows.Input.MouseEventHandler MouseLeave;
+    }
 }
 
 namespace System.Windows.Media

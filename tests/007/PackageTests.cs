@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.InteropServices;
 using CalreTra.TcDriveManager;
+using CalreTra.TcDriveManagerUI.ViewModels;
 using Examples.DriveManager;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
@@ -91,6 +92,24 @@ namespace Tests.DriveProject
             Assert.Same(project.DriveLogic, data.DrvLogic);
             Assert.Same(channel.Channel, data.IDrvTree);
             Assert.Same(((DriveFileNode)channel.Parent).Drive, data.DrvRef.Data);
+        }
+
+        [Fact]
+        public void TheDriveEditorPaneHoldsTheDevicePagesForTheDriveAndTheChannelPagesForTheChannel()
+        {
+            var shell = new VsShell();
+            Dm2PackageVerb.Load(shell);
+            var project = Dm2PackageVerb.Open(shell, ProjectFile);
+            var factory = (EditorFactory)shell.Editors[typeof(EditorFactory).GUID];
+            foreach (var (path, pages) in new[] { ("Drive 1 (AX8206)", typeof(DeviceBaseViewModel)), ("Drive 1 (AX8206)^Channel A", typeof(InverterChnPageViewModel)) })
+            {
+                var node = (HierarchyNode)project.LookupDMTreeItem(path);
+                factory.CreateEditorInstance(VSConstants.CEF_OPENFILE, node.Url, null, project, node.ID, IntPtr.Zero, out IntPtr view, out _, out _, out _, out _);
+                var pane = (DriveEditorPane)Marshal.GetObjectForIUnknown(view);
+                ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(shell);
+                var vm = Assert.IsType(pages, ((System.Windows.FrameworkElement)pane.Content).DataContext);
+                ((DMBaseViewModel)vm).StopDrvStatusChecker();
+            }
         }
 
         [Fact]
