@@ -107,7 +107,8 @@ namespace Tests.DriveProject
                 factory.CreateEditorInstance(VSConstants.CEF_OPENFILE, node.Url, null, project, node.ID, IntPtr.Zero, out IntPtr view, out _, out _, out _, out _);
                 var pane = (DriveEditorPane)Marshal.GetObjectForIUnknown(view);
                 ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(shell);
-                var vm = Assert.IsType(pages, pane.Content.GetType().GetProperty("DataContext").GetValue(pane.Content));
+                var vm = pane.Content.GetType().GetProperty("DataContext").GetValue(pane.Content);
+                Assert.IsType(pages, vm);
                 ((DMBaseViewModel)vm).StopDrvStatusChecker();
             }
         }
