@@ -22,15 +22,7 @@ namespace Examples.DriveManager
         {
             using (var online = new Dm2Online(args[0], args[1], args[2]))
             {
-                var log = args.Skip(3).Where(a => a.StartsWith("diag:")).Select(a => a.Split(':')).ToList();
-                for (int i = 0; i < log.Count; i++)
-                {
-                    byte[] message = new[] { BitConverter.GetBytes((ushort)0xE002), BitConverter.GetBytes((ushort)(int.Parse(log[i][2]) + 1)), BitConverter.GetBytes(ushort.Parse(log[i][3])),
-                        BitConverter.GetBytes(Convert.ToUInt16(log[i][1], 16)), BitConverter.GetBytes((ulong)(double.Parse(log[i][4], CultureInfo.InvariantCulture) * 1e9)) }.SelectMany(b => b).ToArray();
-                    online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30006u + (uint)i, message);
-                    online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30000, new[] { (byte)(6 + i) });
-                    online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30002, BitConverter.GetBytes(6 + i));
-                }
+                var log = Log(online, args.Skip(3));
                 var channel = online.DriveRef.Data.Inverter.Channels[0];
                 online.Tc.UpdateDiagManager(channel).Wait();
                 var col = online.Tc.DiagManager.DiagMessageColBase;
@@ -55,6 +47,21 @@ namespace Examples.DriveManager
                 }
                 return col.MessageCount == log.Count ? 0 : 2;
             }
+        }
+
+        /// <summary>The drive logs each `diag:...` message given, as it does in its diagnosis history.</summary>
+        public static System.Collections.Generic.List<string[]> Log(Dm2Online online, System.Collections.Generic.IEnumerable<string> args)
+        {
+            var log = args.Where(a => a.StartsWith("diag:")).Select(a => a.Split(':')).ToList();
+            for (int i = 0; i < log.Count; i++)
+            {
+                byte[] message = new[] { BitConverter.GetBytes((ushort)0xE002), BitConverter.GetBytes((ushort)(int.Parse(log[i][2]) + 1)), BitConverter.GetBytes(ushort.Parse(log[i][3])),
+                    BitConverter.GetBytes(Convert.ToUInt16(log[i][1], 16)), BitConverter.GetBytes((ulong)(double.Parse(log[i][4], CultureInfo.InvariantCulture) * 1e9)) }.SelectMany(b => b).ToArray();
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30006u + (uint)i, message);
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30000, new[] { (byte)(6 + i) });
+                online.Devices.Drive.Write(DriveDevices.Sdo, 0x10F30002, BitConverter.GetBytes(6 + i));
+            }
+            return log;
         }
     }
 }

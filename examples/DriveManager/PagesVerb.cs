@@ -60,6 +60,9 @@ namespace Examples.DriveManager
                 Refresh(p);
         }
 
+        /// <summary>A page and all the pages under it.</summary>
+        public static System.Collections.Generic.IEnumerable<object> All(object page) => new[] { page }.Concat(SubPages(page).SelectMany(All));
+
         private static System.Collections.Generic.IEnumerable<object> SubPages(object page) =>
             new[] { "PageViewModels", "BasicSettingPageViewModels", "SubBasicSettingVMCol" }
                 .SelectMany(list => (page.GetType().GetProperty(list)?.GetValue(page) as IEnumerable ?? new object[0]).Cast<object>());
