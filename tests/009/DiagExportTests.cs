@@ -1,0 +1,27 @@
+using System.IO;
+using Examples.DriveManager;
+using Tests.DriveManagerOnline;
+using Xunit;
+
+namespace Tests.DriveManagerUI
+{
+    /// <summary>Export of a channel's message list from its diagnosis page (009's DMDiagMessageColViewModel).</summary>
+    [Collection("Drive base catalogue")]
+    public class DiagExportTests
+    {
+        [Fact]
+        public void MessagesLoggedByTheOnlineDriveAreExportedToATextFile()
+        {
+            WpfShells.EnsureApplication();
+            string dir = Path.Combine(Path.GetTempPath(), "dm2diagexport"), file = Path.Combine(dir, "messages.txt");
+            File.Delete(Path.Combine(Directory.CreateDirectory(dir).FullName, "messages.txt"));
+            using (var online = new Dm2Online(DriveManagerOnlineTests.Data("plant.tsproj"), DriveManagerOnlineTests.Data("esi"), dir))
+            {
+                Dm2DiagVerb.Log(online, new[] { "diag:4101:0:2:12.5", "diag:8002:1:1:20" });
+                DiagExportVerb.Export(online, file);
+            }
+            Assert.Equal(new[] { "---------- Error log --------", "Type;Diagnostic Code;Message;", "Alarm;0x4101 @Ch A;;", "Warning;0x8002 @Ch B;;" }, File.ReadAllLines(file));
+            Assert.Contains("SaveFileDialog (Text file (*.txt)|*.txt|All files (*.*)|*.*) -> " + file, WpfShells.TakeShown());
+        }
+    }
+}
