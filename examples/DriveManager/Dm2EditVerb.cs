@@ -14,7 +14,7 @@ namespace Examples.DriveManager
     public class Dm2EditVerb : IVerb
     {
         public string Name => "dm2edit";
-        public string Usage => "<project.tcdmproj> <drive[^channel]>";
+        public string Usage => "<project.tcdmproj> <drive[^channel]> [autoupload|upload|download ...]";
 
         public int Run(string[] args)
         {
@@ -29,8 +29,34 @@ namespace Examples.DriveManager
             Console.WriteLine("editor " + hr + " view " + (view != IntPtr.Zero) + ": " + data.DrvRef?.Data?.Name + " " + data.IDrvTree.GetType().Name + " " + data.DrvRef?.FileName
                 + " " + (data.DrvLogic == project.DriveLogic ? "the project's drive logic" : "another drive logic"));
             if (view != IntPtr.Zero)
-                Print((DriveEditorPane)Marshal.GetObjectForIUnknown(view), shell);
+            {
+                var pane = (DriveEditorPane)Marshal.GetObjectForIUnknown(view);
+                Print(pane, shell);
+                foreach (string step in args.Skip(2))
+                    Console.WriteLine(Command(pane, step));
+            }
             return 0;
+        }
+
+        /// <summary>
+        /// Runs a command of the pane's menu (autoupload 5121, upload 5122, download 5123) as the shell does: it asks
+        /// its status, then executes it if enabled; the result names its state and the questions the pane asked.
+        /// </summary>
+        public static string Command(DriveEditorPane pane, string step)
+        {
+            var target = (Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget)pane;
+            Guid group = new Guid("23ccca6f-6db7-47e8-b714-3eb5cb1eafd2"); // the package's command set (.vsct)
+            var cmd = new[] { new Microsoft.VisualStudio.OLE.Interop.OLECMD { cmdID = (uint)(5121 + Array.IndexOf(new[] { "autoupload", "upload", "download" }, step)) } };
+            int hr = target.QueryStatus(ref group, 1, cmd, IntPtr.Zero);
+            WpfShells.EnsureApplication();
+            WpfShells.TakeShown();
+            // The shell executes only an enabled command (OLECMDF_ENABLED): the pane enables them while the drive is online.
+            if ((cmd[0].cmdf & 2) == 0)
+                return step + " " + cmd[0].cmdID + ": status " + hr + " flags " + cmd[0].cmdf + ", disabled: the drive is offline";
+            int exec = target.Exec(ref group, cmd[0].cmdID, 0, IntPtr.Zero, IntPtr.Zero);
+            var vm = (CalreTra.TcDriveManagerUI.ViewModels.DMBaseViewModel)pane.Content?.GetType().GetProperty("DataContext")?.GetValue(pane.Content);
+            return step + " " + cmd[0].cmdID + ": status " + hr + " flags " + cmd[0].cmdf + ", exec " + exec + ", auto upload " + vm?.IsAutoUpload
+                + string.Concat(WpfShells.TakeShown().Select(s => "; asked " + s));
         }
 
         /// <summary>Sites the pane (its Initialize builds the page tree) and prints the page tree view model with its pages.</summary>

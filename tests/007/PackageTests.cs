@@ -109,6 +109,9 @@ namespace Tests.DriveProject
                 ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(shell);
                 var vm = pane.Content.GetType().GetProperty("DataContext").GetValue(pane.Content);
                 Assert.IsType(pages, vm);
+                // the pane's Download, Upload and AutoUpload commands are there, and disabled while the drive is offline
+                foreach (string step in new[] { "autoupload", "upload", "download" })
+                    Assert.EndsWith("flags 1, disabled: the drive is offline", Dm2EditVerb.Command(pane, step));
                 ((DMBaseViewModel)vm).StopDrvStatusChecker();
             }
         }
