@@ -14,12 +14,24 @@ namespace Examples.DriveManager
     public class Dm2EditVerb : IVerb
     {
         public string Name => "dm2edit";
-        public string Usage => "<project.tcdmproj> <drive[^channel]> [autoupload|upload|download ...]";
+        public string Usage => "(<project.tcdmproj> <drive[^channel]> | <project.tsproj> <ESI folder> <out dir>) [autoupload|upload|download ...]";
 
         public int Run(string[] args)
         {
             var shell = new VsShell();
-            Dm2PackageVerb.Load(shell);
+            var package = Dm2PackageVerb.Load(shell);
+            if (args[0].EndsWith(".tsproj"))
+                using (var online = new Dm2Online(args[0], args[1], args[2]))
+                {
+                    // the channel editor of the project's first drive, taken online on the drive stand-in
+                    var drive = (CalreTra.TcDriveManagerLib.TcDMDrive)online.DriveRef.Data;
+                    var pane = new DriveEditorPane(package, new DriveDocumentData(package, online.Logic, online.DriveRef, drive.Inverter.Channels[0]));
+                    Print(pane, shell);
+                    Console.WriteLine(drive.Name + ": online " + drive.Status.IsDriveOnline);
+                    foreach (string step in args.Skip(3))
+                        Console.WriteLine(Command(pane, step));
+                    return 0;
+                }
             var project = Dm2PackageVerb.Open(shell, args[0]);
             var node = (Microsoft.VisualStudio.Project.HierarchyNode)project.LookupDMTreeItem(args[1]);
             var factory = (EditorFactory)shell.Editors[typeof(EditorFactory).GUID];
