@@ -297,6 +297,17 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         {
             DisplayName = displayName;
         }
+
+        /// <summary>Keeps a new time value and tells its property and its change event.</summary>
+        protected void SetTime(ref long field, long value, string propertyName, EventHandler changed)
+        {
+            if (field != value)
+            {
+                field = value;
+                RaisePropertyChanged(propertyName);
+                changed?.Invoke(this, EventArgs.Empty);
+            }
+        }
     }
 
     public class CustomTreeElementItem : ChoiceTreeElementItem
@@ -308,15 +319,7 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         public long CustomTimestamp
         {
             get { return _CustomTimestamp; }
-            set
-            {
-                if (_CustomTimestamp != value)
-                {
-                    _CustomTimestamp = value;
-                    RaisePropertyChanged("CustomTimestamp");
-                    CustomTimestampChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
+            set { SetTime(ref _CustomTimestamp, value, "CustomTimestamp", CustomTimestampChanged); }
         }
 
         public event EventHandler CustomTimestampChanged;
@@ -331,15 +334,7 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         public long DurationTime
         {
             get { return _DurationTime; }
-            set
-            {
-                if (_DurationTime != value)
-                {
-                    _DurationTime = value;
-                    RaisePropertyChanged("DurationTime");
-                    DurationTimeChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
+            set { SetTime(ref _DurationTime, value, "DurationTime", DurationTimeChanged); }
         }
 
         public event EventHandler DurationTimeChanged;
@@ -354,15 +349,7 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         public long DurationTime
         {
             get { return _DurationTime; }
-            set
-            {
-                if (_DurationTime != value)
-                {
-                    _DurationTime = value;
-                    RaisePropertyChanged("DurationTime");
-                    DurationTimeChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
+            set { SetTime(ref _DurationTime, value, "DurationTime", DurationTimeChanged); }
         }
 
         public event EventHandler DurationTimeChanged;
@@ -377,15 +364,7 @@ namespace TwinCAT.Measurement.ControlBaseModels.CheckTree
         public long TimeOffset
         {
             get { return _TimeOffset; }
-            set
-            {
-                if (_TimeOffset != value)
-                {
-                    _TimeOffset = value;
-                    RaisePropertyChanged("TimeOffset");
-                    TimeOffsetChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
+            set { SetTime(ref _TimeOffset, value, "TimeOffset", TimeOffsetChanged); }
         }
 
         public event EventHandler TimeOffsetChanged;
