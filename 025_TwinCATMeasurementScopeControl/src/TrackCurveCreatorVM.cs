@@ -49,6 +49,8 @@ namespace TwinCAT.Measurement.Scope.Control
                     // load top level project
                     var scopeProject = new DataScoutProject();
                     scopeProject.SuppressMessages = true;
+                    // The curves' sequences join the project's data pool, which Export reads.
+                    scopeProject.AddMember(new DataPool());
 
                     // load top level chart
                     var chart = new YIFusionChart();
@@ -112,6 +114,9 @@ namespace TwinCAT.Measurement.Scope.Control
                             }
                         }
                     }
+
+                    // Gives the chart its style, which its view reads (as a record validates its charts).
+                    chart.Validate();
 
                     // load project
                     Project = scopeProject;

@@ -32,6 +32,16 @@ namespace Examples.Scope
         /// <summary>The marker table after a record, as lines: a header with the channels, then the rows.</summary>
         public static List<string> Table(ApiHost host, params long[] markerMs)
         {
+            var table = Build(host, markerMs);
+            var lines = new List<string> { "marker | " + string.Join(" | ", table.Columns.OfType<TwinCAT.Measurement.Scope.API.Model.CC_ElementChooser>().Select(c => MarkerTableVM.Title(c.ElementSelector.ReferencedMember))) };
+            foreach (var row in table.Rows)
+                lines.Add(MarkerTableVM.Title(row.ElementSelector.ReferencedMember) + " | " + string.Join(" | ", row.Values.Select(v => v.Value)));
+            return lines;
+        }
+
+        /// <summary>Puts the time markers into the chart and makes its marker table.</summary>
+        public static MarkerTableVM Build(ApiHost host, params long[] markerMs)
+        {
             var container = host.Chart.SubMember.OfType<AxisGroup>().First().SubMember.OfType<MarkerContainer>().First();
             for (int i = 0; i < markerMs.Length; i++)
             {
@@ -42,17 +52,7 @@ namespace Examples.Scope
             var style = new MarkerControlStyle { ReferencedMember = host.Chart };
             style.AutoFill();
             style.AutoMarkerDiffs = true;
-            var table = new MarkerTableVM(host.Project, style);
-            var lines = new List<string> { "marker | " + string.Join(" | ", table.Columns.OfType<TwinCAT.Measurement.Scope.API.Model.CC_ElementChooser>().Select(c => Title(c.ElementSelector.ReferencedMember))) };
-            foreach (var row in table.Rows)
-                lines.Add(Title(row.ElementSelector.ReferencedMember) + " | " + string.Join(" | ", row.Values.Select(v => v.Value)));
-            return lines;
-        }
-
-        private static string Title(MarkerTable_Container container)
-        {
-            return container is MarkerTable_PairContainer pair ? pair.SecondElement.Name + " - " + pair.FirstElement.Name
-                : ((MarkerTable_SingleContainer)container).UsedValue.Name;
+            return new MarkerTableVM(host.Project, style);
         }
     }
 }

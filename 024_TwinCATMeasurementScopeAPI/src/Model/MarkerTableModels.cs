@@ -8,6 +8,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
     using System.Xml.Serialization;
     using TwinCAT.Measurement.ControlBaseModels.MarkerTable;
     using System.Collections.Specialized;
+    using System.Drawing;
+    using System.Runtime.CompilerServices;
     using TwinCAT.Measurement.ControlBaseModels;
     using TwinCAT.Measurement.ProjectBase;
 
@@ -77,6 +79,22 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             RaisePropertyChanged(nameof(RefElements));
         }
+
+        private Color foregroundColor = Color.Black;
+
+        /// <summary>The text colour of the selection's view (the host's theme).</summary>
+        public Color ForegroundColor
+        {
+            get { return foregroundColor; }
+            set
+            {
+                if (foregroundColor != value)
+                {
+                    foregroundColor = value;
+                    RaisePropertyChanged(nameof(ForegroundColor));
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -113,6 +131,77 @@ namespace TwinCAT.Measurement.Scope.API.Model
         public ObservableCollection<MarkerTable_RowVM> Rows { get; } = new ObservableCollection<MarkerTable_RowVM>();
 
         public ObservableCollection<ColumnConfig> Columns { get; } = new ObservableCollection<ColumnConfig>();
+
+        private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        private bool isSelected;
+
+        /// <summary>Whether the table is chosen in its host (a click selects it, Ctrl+click toggles).</summary>
+        public bool IsSelected
+        {
+            get { return isSelected; }
+            set
+            {
+                if (isSelected != value)
+                {
+                    isSelected = value;
+                    RaisePropertyChanged(nameof(IsSelected));
+                }
+            }
+        }
+
+        // The colours of the table's view, set by the host after its theme.
+        public Color ForegroundColor { get => GetColor(Color.Black); set => SetColor(value); }
+        public Color SelectedColor { get => GetColor(Color.LightBlue); set => SetColor(value); }
+        public Color BackgroundColor { get => GetColor(Color.White); set => SetColor(value); }
+        public Color DarkControlColor { get => GetColor(Color.Gainsboro); set => SetColor(value); }
+        public Color LightControlColor { get => GetColor(Color.WhiteSmoke); set => SetColor(value); }
+        public Color SplitterColor { get => GetColor(Color.LightGray); set => SetColor(value); }
+        public Color BorderColor { get => GetColor(Color.Gray); set => SetColor(value); }
+
+        private Color GetColor(Color initial, [CallerMemberName] string name = null)
+        {
+            return colors.TryGetValue(name, out Color color) ? color : initial;
+        }
+
+        private void SetColor(Color value, [CallerMemberName] string name = null)
+        {
+            if (!colors.TryGetValue(name, out Color old) || old != value)
+            {
+                colors[name] = value;
+                RaisePropertyChanged(name);
+            }
+        }
+
+        /// <summary>
+        /// The table as text for the clipboard: a header row with the column titles, then the
+        /// selected rows (all rows when <paramref name="selectedOnly"/> is false or none is
+        /// selected); cells separated by tabs.
+        /// </summary>
+        public string GetClipboardString(bool selectedOnly)
+        {
+            var rows = Rows.Where(x => x.IsSelected || !selectedOnly).ToList();
+            if (rows.Count == 0)
+                rows = Rows.ToList();
+            var text = new System.Text.StringBuilder("Marker");
+            foreach (CC_ElementChooser column in Columns.OfType<CC_ElementChooser>())
+                text.Append('\t').Append(Title(column.ElementSelector.ReferencedMember));
+            text.Append("\r\n");
+            foreach (MarkerTable_RowVM row in rows)
+            {
+                text.Append(Title(row.ElementSelector.ReferencedMember));
+                foreach (CellValue cell in row.Values)
+                    text.Append('\t').Append(cell.Value);
+                text.Append("\r\n");
+            }
+            return text.ToString();
+        }
+
+        /// <summary>The title of a row or column: its element, or for a pair "second - first".</summary>
+        public static string Title(MarkerTable_Container container)
+        {
+            return container is MarkerTable_PairContainer pair ? pair.SecondElement?.Name + " - " + pair.FirstElement?.Name
+                : (container as MarkerTable_SingleContainer)?.UsedValue?.Name ?? string.Empty;
+        }
     }
 
     /// <summary>
