@@ -61,7 +61,7 @@ namespace Examples.Scope
         }
 
         /// <summary>Shows the creator's chart panel in a window as its view does; the point count of each graph drawn.</summary>
-        public static int[] ShownPoints(CurveCreatorVM creator)
+        public static int[] ShownPoints(CurveCreatorVM creator, int settleMs = 0)
         {
             using (var form = new Form { Width = 640, Height = 400, Text = "curve creator" })
             {
@@ -70,6 +70,7 @@ namespace Examples.Scope
                 form.Show();
                 var chart = ScopePanelVerb.All(creator.ChartPanel).OfType<TwinCAT.Scope2.Charting.ChartingBase.ChartControl>().Single().Charts.Single();
                 Ui.Pump(3000, () => chart.Graphs.Count > 0 && chart.Graphs.All(g => g.Count > 0));
+                Ui.Pump(settleMs);
                 var points = chart.Graphs.Select(g => g.Count).ToArray();
                 form.Controls.Remove(creator.ChartPanel);
                 return points;

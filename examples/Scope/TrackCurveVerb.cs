@@ -49,7 +49,7 @@ namespace Examples.Scope
                 names.Add("Data." + sequence.Name);
                 Console.WriteLine("curve {0} ({1}): {2} samples, {3}", sequence.Name, sequence.GetType().Name, sequence.SampleCount, string.Join(", ", sequence.Data.Take(8)));
             }
-            Console.WriteLine("chart graph points: " + string.Join(", ", TeachCurveVerb.ShownPoints(creator)));
+            Console.WriteLine("chart graph points: " + string.Join(", ", TeachCurveVerb.ShownPoints(creator, 2000)));
             creator.SaveAndCloseCommand.Execute(null);
             Console.WriteLine("exported: " + creator.ExportedElements.Count);
             foreach (string tasFile in creator.ExportedElements.OfType<IotFileSequenceData>().Select(x => x.TasFile).Distinct())

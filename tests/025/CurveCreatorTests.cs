@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Examples.Scope;
+using TwinCAT.Analytics.DataScout;
 using TwinCAT.Measurement.Export.Utilities;
 using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API;
@@ -14,7 +15,8 @@ namespace Tests.ScopeControl
 {
     /// <summary>
     /// The curve creator (job 5): a reference curve loaded from a teach file (analytics files made
-    /// from a table) and saved as analytics files in the project folder.
+    /// from a table), or the curves of a track editor's tracks, saved as analytics files in the
+    /// project folder.
     /// </summary>
     public class CurveCreatorTests : IDisposable
     {
@@ -65,6 +67,39 @@ namespace Tests.ScopeControl
                 }
                 // The teach file keeps its layout file.
                 Assert.True(File.Exists(Path.Combine(temp, "teach", "Analytics.tas")));
+            });
+        }
+
+        [Fact]
+        public void TrackCurvesAreSavedAsAnalyticsFilesBesideTheEditorProject()
+        {
+            var project = new DataScoutProject();
+            project.AddMember(new DataPool());
+            var editor = new TrackEditor();
+            project.AddMember(editor);
+            editor.AddTrack(Examples.Analytics.ScoutData.Symbols(Tests.DataScout.DataScoutTests.Symbols, Path.Combine(temp, "teach")), false);
+            editor.SelectionEnd = editor.MaxSampleCount;
+            project.SaveToFile(Path.Combine(temp, "project", "tracks.tcscout"));
+            UiThread.Run(() =>
+            {
+                var creator = TrackCurveVerb.Load(editor);
+                var curves = creator.LegendItems.Select(l => l.Channel.GetSubMember<AcquisitionInterpreter>().Single().Acquisition).Cast<TrackSequence>().ToList();
+                Assert.Equal(new[] { "fPos", "nState", "bOn" }, curves.Select(c => c.Name));
+                Assert.Equal(new[] { 0.5, 1.25, 2, 2.75, 3.5, 4.25, 5 }, curves[0].Data.Cast<double>());
+
+                creator.SaveAndCloseCommand.Execute(null);
+                string tasFile = creator.ExportedElements.OfType<IotFileSequenceData>().Select(x => x.TasFile).Distinct().Single();
+                string folder = Path.GetDirectoryName(tasFile);
+                Assert.Equal(Path.Combine(temp, "project"), Path.GetDirectoryName(folder));
+                using (ISource source = IotReadVerb.Open(folder, new[] { "Data.fPos", "Data.bOn" }, 0, out long start, out long end))
+                {
+                    bool withTime = true;
+                    source.InitRead(source.SelectedChannels.ToArray(), start, end, ref withTime);
+                    var rows = source.ReadRowValues(CancellationToken.None, InterpolationMode.None).ToList();
+                    source.CompleteRead();
+                    Assert.Equal(curves[0].Data.Cast<double>(), rows.Select(r => Convert.ToDouble(r[1])));
+                    Assert.Equal(new[] { true, true, false, false, true, true, false }, rows.Select(r => Convert.ToBoolean(r[2])));
+                }
             });
         }
     }
