@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control;
@@ -39,16 +38,9 @@ namespace Examples.Scope
                     vm.UseSampleTimeAndClose.Execute(null);
                 Console.WriteLine("dialog closed, finished: " + vm.Finished);
             });
-            var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
-            questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
-            try
-            {
-                creator.SaveAndCloseCommand.Execute(null);
-            }
-            finally
-            {
-                questioner.AskUser = null;
-            }
+            TeachCurveVerb.Save(creator.SaveAndCloseCommand);
+            // The window's host disposes the creator when the window closes.
+            creator.Dispose();
             Console.WriteLine("exported: " + creator.ExportedElements.Count);
             foreach (var exported in creator.ExportedElements.OfType<IotFileSequenceData>())
             {

@@ -41,16 +41,7 @@ namespace Examples.Scope
             Console.WriteLine("chart: " + (creator.ChartPanel?.ModelChart?.GetType().Name ?? "none") + ", can override: " + creator.CanOverride);
             Console.WriteLine("chart graph points: " + string.Join(", ", ShownPoints(creator)));
 
-            var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
-            questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
-            try
-            {
-                (args.Contains("override") ? creator.OverrideAndCloseCommand : creator.SaveAndCloseCommand).Execute(null);
-            }
-            finally
-            {
-                questioner.AskUser = null;
-            }
+            Save(args.Contains("override") ? creator.OverrideAndCloseCommand : creator.SaveAndCloseCommand);
             foreach (var exported in creator.ExportedElements.OfType<IotFileSequenceData>())
             {
                 string folder = Path.GetDirectoryName(exported.TasFile);
@@ -58,6 +49,21 @@ namespace Examples.Scope
                 new IotReadVerb().Run(new[] { folder, "None" }.Concat(names).ToArray());
             }
             return creator.ExportedElements.Count > 0 ? 0 : 3;
+        }
+
+        /// <summary>Runs a creator's save command, the export question answered "project folder" as the host's dialog would.</summary>
+        public static void Save(System.Windows.Input.ICommand command)
+        {
+            var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
+            questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
+            try
+            {
+                command.Execute(null);
+            }
+            finally
+            {
+                questioner.AskUser = null;
+            }
         }
 
         /// <summary>Shows the creator's chart panel in a window as its view does; the point count of each graph drawn.</summary>

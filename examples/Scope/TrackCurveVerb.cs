@@ -51,6 +51,7 @@ namespace Examples.Scope
             }
             Console.WriteLine("chart graph points: " + string.Join(", ", TeachCurveVerb.ShownPoints(creator, 2000)));
             creator.SaveAndCloseCommand.Execute(null);
+            creator.Dispose();
             Console.WriteLine("exported: " + creator.ExportedElements.Count);
             foreach (string tasFile in creator.ExportedElements.OfType<IotFileSequenceData>().Select(x => x.TasFile).Distinct())
             {

@@ -5,7 +5,6 @@ using System.Threading;
 using Examples.Scope;
 using TwinCAT.Analytics.DataScout;
 using TwinCAT.Measurement.Export.Utilities;
-using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control;
@@ -44,16 +43,7 @@ namespace Tests.ScopeControl
                 // The creator's chart, shown, draws the curve's five points.
                 Assert.Equal(new[] { 5 }, TeachCurveVerb.ShownPoints(creator));
 
-                var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
-                questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
-                try
-                {
-                    creator.SaveAndCloseCommand.Execute(null);
-                }
-                finally
-                {
-                    questioner.AskUser = null;
-                }
+                TeachCurveVerb.Save(creator.SaveAndCloseCommand);
                 var exported = Assert.Single(creator.ExportedElements.OfType<IotFileSequenceData>());
                 string folder = Path.GetDirectoryName(exported.TasFile);
                 Assert.Equal(Path.Combine(temp, "project", "Axis.fPos"), folder);
@@ -88,6 +78,7 @@ namespace Tests.ScopeControl
                 Assert.Equal(new[] { 0.5, 1.25, 2, 2.75, 3.5, 4.25, 5 }, curves[0].Data.Cast<double>());
 
                 creator.SaveAndCloseCommand.Execute(null);
+                creator.Dispose();
                 string tasFile = creator.ExportedElements.OfType<IotFileSequenceData>().Select(x => x.TasFile).Distinct().Single();
                 string folder = Path.GetDirectoryName(tasFile);
                 Assert.Equal(Path.Combine(temp, "project"), Path.GetDirectoryName(folder));

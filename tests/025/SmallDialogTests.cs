@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Examples.Scope;
 using TwinCAT.Measurement.Export.Utilities;
 using TwinCAT.Measurement.ProjectBase;
-using TwinCAT.Measurement.ProjectBase.QuestionManager;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control;
@@ -44,16 +43,8 @@ namespace Tests.ScopeControl
                 if (sampleTime != null)
                     vm.UseSampleTimeAndClose.Execute(null);
             });
-            var questioner = QuestionerManager.Instance[typeof(ScopeProject)];
-            questioner.AskUser = q => q.PossibleAnswers is SequenceExportLocations ? (object)SequenceExportLocations.ProjectPath : null;
-            try
-            {
-                creator.SaveAndCloseCommand.Execute(null);
-            }
-            finally
-            {
-                questioner.AskUser = null;
-            }
+            TeachCurveVerb.Save(creator.SaveAndCloseCommand);
+            creator.Dispose();
             return creator;
         }
 
