@@ -514,6 +514,7 @@ namespace CalreTra.TcDriveBase {
                 },
                 { BrakeResistanceDataNameType.OverloadBaseTime, new DatasheetParameterDefinition("OverloadBaseTime","Overload base time", "Base time that is used for the overload factor table", new DataType(DataTypeType.real64, false, 0,false, DataSheetDataUnitType.none, true, DataSheetDataUnitType.second)) },
                 { BrakeResistanceDataNameType.CableLength, new DatasheetParameterDefinition("CableLength", "CableLength", "If zero or not set the resistance has no cable on its own", new DataType(DataTypeType.real64, false, 0,false, DataSheetDataUnitType.none, true, DataSheetDataUnitType.metre)) },
+                { BrakeResistanceDataNameType.OrderCode, new DatasheetParameterDefinition("OrderCode", "Order code", "order code of a brake resistor typed in by hand", new DataType(DataTypeType.visibleString, false, 0,false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)) },
                 
         };
     }

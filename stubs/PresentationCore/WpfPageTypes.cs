@@ -19,6 +19,8 @@ namespace System.Windows.Media
 
         public void Add(Point point) => points.Add(point);
 
+        public void Insert(int index, Point point) => points.Insert(index, point);
+
         public void Clear() => points.Clear();
 
         public System.Collections.Generic.IEnumerator<Point> GetEnumerator() => points.GetEnumerator();

@@ -20,7 +20,7 @@ namespace Tests.DriveManagerUI
                 Dm2DiagVerb.Log(online, new[] { "diag:4101:0:2:12.5", "diag:8002:1:1:20" });
                 DiagExportVerb.Export(online, file);
             }
-            Assert.Equal(new[] { "---------- Error log --------", "Type;Diagnostic Code;Message;", "Alarm;0x4101 @Ch A;;", "Warning;0x8002 @Ch B;;" }, File.ReadAllLines(file));
+            Assert.Equal(new[] { "---------- Error log --------", "Type;Diagnostic Code;Message;", "Alarm;0x4101 @Ch A;Amplifier temperature high;", "Warning;0x8002 @Ch B;Feedback signal lost;" }, File.ReadAllLines(file));
             Assert.Contains("SaveFileDialog (Text file (*.txt)|*.txt|All files (*.*)|*.*) -> " + file, WpfShells.TakeShown());
         }
     }

@@ -102,6 +102,13 @@ namespace Tests.DriveManagerUI
                 var load = chn.BasicSettingVM.BasicSettingPageViewModels.Single(p => p.Name == "Load");
                 Assert.True(load.RefreshView().Result);
                 Assert.Contains("Feed constant: 10 mm / motor rotation", Summary(chn.BasicSettingVM, "Load"));
+                // The motor page's block shows the motor loaded into the channel (with details, so the block is visible).
+                var motor = (MotorSettingViewModel)chn.BasicSettingVM.BasicSettingPageViewModels.Single(p => p.Name == "Motor");
+                Assert.True(motor.RefreshView().Result);
+                var motorBlock = (MotorSetttingBlockViewModel)motor.SubBasicSettingVMCol.Single();
+                Assert.True(motorBlock.HasDetails);
+                Assert.Equal("AM8031-0D00-0000", motorBlock.SelectedMotor.Name);
+                Assert.Equal("Privalix AM8031-0D00-0000: Rotary synchronous AC motor", motorBlock.Summary);
                 device.StopDrvStatusChecker();
                 chn.StopDrvStatusChecker();
             }
