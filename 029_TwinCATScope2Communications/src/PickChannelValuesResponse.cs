@@ -223,7 +223,7 @@ namespace TwinCAT.Scope2.Communications
                     }
 
                 //left over bytes -> timestamps
-                while (reader.BaseStream.Position + 8 + 4 < reader.BaseStream.Length)
+                while (reader.BaseStream.Position + 8 + 4 <= reader.BaseStream.Length)
                 {
                     //each timestamp entry: 4 byte handle, 8 byte timestamp
                     int handle = reader.ReadInt32();

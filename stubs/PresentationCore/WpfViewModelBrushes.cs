@@ -1,5 +1,5 @@
 // Stand-in for WPF's PresentationCore at run time under Mono (see WpfTypes.cs): the named brushes that the drive
-// manager's view models (009) colour their rows with, each a solid brush of the colour of its name; and how a
+// manager's view models (009) colour their rows with (and the video player's view model, 025), each a solid brush of the colour of its name; and how a
 // window sizes itself to its content and the cursors, which their dialogs set.
 namespace System.Windows
 {
@@ -15,6 +15,7 @@ namespace System.Windows.Media
         public static SolidColorBrush Cyan => Solid(0, 255, 255);
         public static SolidColorBrush DarkGoldenrod => Solid(184, 134, 11);
         public static SolidColorBrush DarkGray => Solid(169, 169, 169);
+        public static SolidColorBrush DarkSlateGray => Solid(47, 79, 79);
         public static SolidColorBrush Gold => Solid(255, 215, 0);
         public static SolidColorBrush Gray => Solid(128, 128, 128);
         public static SolidColorBrush Green => Solid(0, 128, 0);
@@ -23,6 +24,7 @@ namespace System.Windows.Media
         public static SolidColorBrush Orange => Solid(255, 165, 0);
         public static SolidColorBrush Red => Solid(255, 0, 0);
         public static SolidColorBrush White => Solid(255, 255, 255);
+        public static SolidColorBrush WhiteSmoke => Solid(245, 245, 245);
         public static SolidColorBrush Yellow => Solid(255, 255, 0);
 
         private static SolidColorBrush Solid(byte r, byte g, byte b) => new SolidColorBrush(Color.FromRgb(r, g, b));
