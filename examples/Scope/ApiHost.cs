@@ -82,16 +82,22 @@ namespace Examples.Scope
                 Write(symbol, double.Parse(value));
                 return;
             }
+            var data = new MemoryStream();
+            new byteImageSampleOperations().Write(new BinaryWriter(data), new ByteImage(CameraImage(value)));
+            plc.Write(s.Item1.IndexGroup, s.Item1.IndexOffset, data.ToArray());
+        }
+
+        /// <summary>The camera's JPEG image of a colour (32 x 24 pixels).</summary>
+        public static byte[] CameraImage(string colour)
+        {
             var stream = new MemoryStream();
             using (var image = new Bitmap(32, 24))
             {
                 using (var g = Graphics.FromImage(image))
-                    g.Clear(Color.FromName(value));
+                    g.Clear(Color.FromName(colour));
                 image.Save(stream, ImageFormat.Jpeg);
             }
-            var data = new MemoryStream();
-            new byteImageSampleOperations().Write(new BinaryWriter(data), new ByteImage(stream.ToArray()));
-            plc.Write(s.Item1.IndexGroup, s.Item1.IndexOffset, data.ToArray());
+            return stream.ToArray();
         }
 
         /// <summary>Sets the symbol of the PLC to the value, as the PLC program would.</summary>

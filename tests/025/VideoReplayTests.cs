@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Linq;
+using Examples.Scope;
+using TwinCAT.Measurement.Scope.Control;
+using Xunit;
+
+namespace Tests.ScopeControl
+{
+    /// <summary>
+    /// The video replay (job 5): the video player's view model of an image marker over an image channel recorded
+    /// through the scope server stand-in shows the camera's pictures as they were recorded, following the record
+    /// while it runs and the time position when stepped, and the time line follows the position.
+    /// </summary>
+    [Collection("Scope client")]
+    public class VideoReplayTests
+    {
+        [Fact]
+        public void PlayerShowsTheRecordedPictureOfEachPosition()
+        {
+            UiThread.Run(() =>
+            {
+                var colours = new[] { "Red", "Lime", "Blue" };
+                var channels = new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.Camera:IMAGE=" + string.Join(",", colours) };
+                using (var host = new ApiHost("10.1.1.41.1.1", channels.Select(c => c.Split('=')[0])))
+                {
+                    var player = VideoReplayVerb.Player(host.Project);
+                    var marker = player.ImageMarker;
+                    long shown = 0;
+                    marker.UpdateImage += (s, e) => shown = e?.Timestamp ?? shown;
+                    // the recorded picture shown: one of the camera's images, byte for byte
+                    string Shown()
+                    {
+                        var data = marker.GetCurrentImageData().ImageData;
+                        Assert.NotNull(((ImageVideoStreamVM)player.VideoStreamVM).Image);
+                        return colours.Single(c => ApiHost.CameraImage(c).SequenceEqual(data));
+                    }
+
+                    // while recording, the player follows the record: each value's picture in turn, later frames
+                    var played = new List<(long, string)>();
+                    VideoReplayVerb.Record(host, 500, channels, () => played.Add((shown, Shown())));
+                    Assert.Equal(colours, played.Select(p => p.Item2));
+                    Assert.True(played[0].Item1 < played[1].Item1 && played[1].Item1 < played[2].Item1);
+
+                    long start = host.Project.StartRecordTime, sample = marker.ImageAcquisition.SampleTime;
+                    var expected = new Dictionary<string, long> { ["first"] = start, ["two on"] = start + 2 * sample, ["one back"] = start + sample };
+                    var seen = new List<string>();
+                    foreach (var step in VideoReplayVerb.Steps(player))
+                    {
+                        // the frame shown is the one at the time position, which the time line shows as a share of the record
+                        if (expected.ContainsKey(step))
+                            Assert.Equal(expected[step], marker.TimePosition);
+                        Assert.Equal(marker.TimePosition, shown);
+                        var line = player.TimeLineVM;
+                        Assert.Equal(100.0 * (marker.TimePosition - start) / line.DisplayWidth, line.Position, 6);
+                        if (step.StartsWith("strip"))
+                            Assert.Equal(line.Images.Single(i => i.TimeStamp == shown).ImageBytes.ImageData, marker.GetCurrentImageData().ImageData);
+                        seen.Add(Shown());
+                    }
+                    Assert.Equal(new[] { "Red", "Red", "Red", "Lime", "Blue" }, seen);
+                }
+            });
+        }
+    }
+}
