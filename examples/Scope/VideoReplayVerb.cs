@@ -92,6 +92,10 @@ namespace Examples.Scope
                 + (player.TimeLineVM == null ? "" : " (time line " + player.TimeLineVM.Position.ToString("0") + " %)")
                 + ", frame " + Frame(player, shown) + " (" + (shown - player.ScopeProject.StartRecordTime) / 10000 + " ms)"
                 + ", middle pixel " + (image == null ? "none" : image.GetPixel(image.Width / 2, image.Height / 2).ToArgb().ToString("X8")));
+            var viewer = player.TimeLineVM?.PosViewerVM;
+            if (viewer != null)
+                Console.WriteLine("  position viewer: " + string.Join(" ", viewer.Images.Select((i, n) => (n == viewer.SelectedImage ? "*" : "")
+                    + (i.ImageBytes == null ? "-" : Frame(player, i.TimeStamp).ToString()))));
         }
 
         /// <summary>Records while the PLC takes the values one after the other (a pause each, the message loop

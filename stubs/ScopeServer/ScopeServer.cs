@@ -409,9 +409,10 @@ namespace ScopeServer
             {
                 if (!c.Channels.TryGetValue(req.ChannelDataHandles[i], out var ch)) continue;
                 long shift = i < req.TimeShifts.Length ? req.TimeShifts[i] : 0;
-                long at = req.TimeStamp - shift + req.ValuePositionShift;
-                var s = ch.Samples.LastOrDefault(x => x.Time <= at);
-                if (s.Value == null) s = ch.Samples.FirstOrDefault();
+                // the sample at or before the time (else the first), then the value position shift in samples
+                int k = Math.Max(0, ch.Samples.FindLastIndex(x => x.Time <= req.TimeStamp - shift)) + (int)req.ValuePositionShift;
+                if (k < 0 || k >= ch.Samples.Count) continue;
+                var s = ch.Samples[k];
                 if (s.Value == null) continue;
                 handles.Add(req.ChannelHandles[i]);
                 values.Add(s.Value);

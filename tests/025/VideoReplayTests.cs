@@ -9,7 +9,8 @@ namespace Tests.ScopeControl
     /// <summary>
     /// The video replay (job 5): the video player's view model of an image marker over an image channel recorded
     /// through the scope server stand-in shows the camera's pictures as they were recorded, following the record
-    /// while it runs and the time position when stepped, and the time line follows the position.
+    /// while it runs and the time position when stepped; the time line follows the position and the position viewer
+    /// centres the frame among its neighbours.
     /// </summary>
     [Collection("Scope client")]
     public class VideoReplayTests
@@ -52,6 +53,12 @@ namespace Tests.ScopeControl
                         Assert.Equal(marker.TimePosition, shown);
                         var line = player.TimeLineVM;
                         Assert.Equal(100.0 * (marker.TimePosition - start) / line.DisplayWidth, line.Position, 6);
+                        // the position viewer centres the frame among its recorded neighbours, one sample time apart
+                        var viewer = line.PosViewerVM;
+                        Assert.Equal(shown, viewer.Images[viewer.SelectedImage].TimeStamp);
+                        var near = viewer.Images.Where(i => i.ImageBytes != null).Select(i => i.TimeStamp).ToList();
+                        Assert.True(near.Count >= 5, near.Count + " pictures");
+                        Assert.All(near.Skip(1).Zip(near, (t, p) => t - p), d => Assert.Equal(sample, d));
                         if (step.StartsWith("strip"))
                             Assert.Equal(line.Images.Single(i => i.TimeStamp == shown).ImageBytes.ImageData, marker.GetCurrentImageData().ImageData);
                         seen.Add(Shown());
