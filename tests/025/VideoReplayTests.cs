@@ -20,8 +20,10 @@ namespace Tests.ScopeControl
         {
             UiThread.Run(() =>
             {
-                var colours = new[] { "Red", "Lime", "Blue" };
-                var channels = new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.Camera:IMAGE=" + string.Join(",", colours) };
+                // the middle of the record (the strip's middle picture) well within the second colour
+                var written = new[] { "Red", "Lime", "Lime", "Blue" };
+                var colours = written.Distinct().ToArray();
+                var channels = new[] { "MAIN.fLevel:REAL64=1,2,3,4", "MAIN.Camera:IMAGE=" + string.Join(",", written) };
                 using (var host = new ApiHost("10.1.1.41.1.1", channels.Select(c => c.Split('=')[0])))
                 {
                     var player = VideoReplayVerb.Player(host.Project);
@@ -39,8 +41,8 @@ namespace Tests.ScopeControl
                     // while recording, the player follows the record: each value's picture in turn, later frames
                     var played = new List<(long, string)>();
                     VideoReplayVerb.Record(host, 500, channels, () => played.Add((shown, Shown())));
-                    Assert.Equal(colours, played.Select(p => p.Item2));
-                    Assert.True(played[0].Item1 < played[1].Item1 && played[1].Item1 < played[2].Item1);
+                    Assert.Equal(written, played.Select(p => p.Item2));
+                    Assert.All(played.Skip(1).Zip(played, (p, q) => p.Item1 - q.Item1), d => Assert.True(d > 0));
 
                     long start = host.Project.StartRecordTime, sample = marker.ImageAcquisition.SampleTime;
                     var expected = new Dictionary<string, long> { ["first"] = start, ["two on"] = start + 2 * sample, ["one back"] = start + sample };
