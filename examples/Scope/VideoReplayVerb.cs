@@ -32,6 +32,7 @@ namespace Examples.Scope
                 Print("stopped", player, shown);
                 foreach (var step in Steps(player))
                     Print(step, player, shown);
+                Console.WriteLine("time line labels: " + string.Join(" ", player.TimeLineVM.TimeLabels));
                 Console.WriteLine("time line strip: " + string.Join(" ", player.TimeLineVM.Images.Select(i => i.ImageBytes == null ? "-" : Frame(player, i.TimeStamp).ToString())));
             }
             return 0;
@@ -48,7 +49,7 @@ namespace Examples.Scope
 
         /// <summary>
         /// The replay of the stopped record: the time line shown (its strip of pictures as many as a strip of 500
-        /// pixels takes, as <c>TimeLineControl</c> counts them), the first frame (back buttons), two frames on (one
+        /// pixels takes, and its time labels, as <c>TimeLineControl</c> counts them), the first frame (back buttons), two frames on (one
         /// frame button), one back, the strip's middle and last pictures clicked. Yields each step's name once the
         /// player shows its picture.
         /// </summary>
@@ -62,6 +63,7 @@ namespace Examples.Scope
             long perPicture = marker.ImageAcquisition.SampleTime;
             int all = 500 / 50 + 2, inDisplay = (int)(line.DisplayWidth / perPicture);
             line.PictureAmount = all <= inDisplay ? all : inDisplay + 2;
+            line.LabelAmount = (500 - 60) / 80;
             Ui.Pump(5000, () => line.Images.Count(i => i.ImageBytes != null) > 2 && !line.Loading);
             int shown = 0;
             ((ImageVideoStreamVM)player.VideoStreamVM).PropertyChanged += (s, e) => shown++;
