@@ -71,11 +71,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 if (editor.ConfigLevel != 0)
                     continue;
-                if (editor.ValueInSI <= double.Epsilon)
+                if (editor.IsText ? string.IsNullOrEmpty(editor.DisplayValue) : editor.ValueInSI <= double.Epsilon)
                 {
                     valid = false;
                     if (!bSilentValidation)
-                        editor.ErrorInfo = Strings.Value_should_be_greater_than_0;
+                        editor.ErrorInfo = editor.IsText ? Strings.Value_should_not_be_empty : Strings.Value_should_be_greater_than_0;
                 }
                 else if (!bSilentValidation)
                 {

@@ -202,7 +202,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         }
 
         /// <summary>A text parameter of the block: its row shows and sets the text.</summary>
-        private bool IsText => paraBlock != null && paraDef?.paramType == ParameterDefinition.ParameterType.TEXT;
+        internal bool IsText => paraBlock != null && paraDef?.paramType == ParameterDefinition.ParameterType.TEXT;
 
         public void ResetDisplayValue()
         {

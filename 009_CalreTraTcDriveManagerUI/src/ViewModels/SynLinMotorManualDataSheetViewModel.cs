@@ -27,7 +27,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (synBasicDataSheetParaCol == null)
                 synBasicDataSheetParaCol = new ManualDataSheetParameterCollection { Name = BasicInputGroupName, Fixed = true };
 
-            TimeUnit timeUnitModel = new TimeUnit(TimeUnit.TimeUnitEnum.sec);
+            TimeUnit timeUnitModel = new TimeUnit(TimeUnit.TimeUnitEnum.min);
 
             // init_empty covers a missing motor and a motor without synchronous database data. The
             // repeated null check in the next condition is already implied by !init_empty.

@@ -44,7 +44,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 if (dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.ElecType) == null) //无"MotorType"参数
                 {
-                    DSParameterType dsFeedbackTypeInTable = dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.FbType);
+                    DSParameterType dsFeedbackTypeInTable = dsParameterTypeList.FirstOrDefault(p => p.Name == DataNameType.OrderCode);
                     if (dsFeedbackTypeInTable != null)
                     {
                         DSParameterType dsMotorType = new DSParameterType(dsFeedbackTypeInTable);
@@ -666,7 +666,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     list.AddRange(nominalPointsList);
                 }
 
-                string orderCode = list.FirstOrDefault(d => d.Name == DataNameType.FbType).Data.Value;
+                string orderCode = list.FirstOrDefault(d => d.Name == DataNameType.OrderCode).Data.Value;
                 string electricMotorType = list.FirstOrDefault(d => d.Name == DataNameType.ElecType).Data.Value;
                 string vendorName = list.FirstOrDefault(d => d.Name == DataNameType.Vendor).Data.Value;
 

@@ -28,7 +28,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
 			AngularSpeedUnit angularSpeedUnit = new AngularSpeedUnit(AngularSpeedUnit.AngularSpeedUnitEnum.revolutionsPerMinute);
 			VoltageConstantUnit voltageConstantUnit = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.voltPerRpm);
-			TimeUnit timeUnit = new TimeUnit(TimeUnit.TimeUnitEnum.ms);
+			TimeUnit timeUnit = new TimeUnit(TimeUnit.TimeUnitEnum.min);
 
 			// A database motor whose construct type is rotative or undefined is taken over; any
 			// other or missing motor gets an empty sheet with zeros. The null-conditional checks
