@@ -345,12 +345,6 @@ namespace CalreTra.TcDriveBase
         ParamDSParaUnsignedMfrSpecAd, ParamDSParaUnsignedMfrSpecAd_hr, ParamDSParaPositionEncoder_0, ParaEncPosEncoResoGeber_FeedbAbsolutePositionType,
         ParaEncPosEncoResoGeber_FeedbAbsPosInfoBits, ParaEncPosEncoSingleTurnPolling, ParaEncPosEncoMultiTurnPolling, ParaPosEncoProtWord,
         ParaSSICode, ParaInductosynProperty, ABS_LENGTH, GearRatio,
-        // Names of the drive manager's pages that no member above stands for.
-        Type,
-        PowerSupply,
-        DelayTimeAfterPowerUp,
-        SignalPeriodsPerRotation,
-        LengthPerSignalPeriod,
     }
 
     /// <remarks/>

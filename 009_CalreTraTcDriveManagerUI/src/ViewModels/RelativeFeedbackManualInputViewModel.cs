@@ -69,16 +69,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 "Absolute position interface", new List<string>(Enum.GetNames(typeof(AbsolutePositionInterfaceType))) { }, absPosIntfType.ToString(), 0);
             this.manualDataSheetParaCol.EnsureEnumItemWrapper(FeedbackDataNameType.RelativePositionInterface.ToString(), "Relative position interface",
                 new List<string>(Enum.GetNames(typeof(RelativePositionInterfaceType))) { }, relPosIntfType.ToString(), 0);
-            this.manualDataSheetParaCol.EnsureEnumItemWrapper(FeedbackDataNameType.Type.ToString(), "Kind",
+            this.manualDataSheetParaCol.EnsureEnumItemWrapper(FeedbackDataNameType.Kind.ToString(), "Kind",
                 new List<string>(Enum.GetNames(typeof(KindType))) { }, kindType.ToString(), 0);
             FeedbackPowerSupplyType powersupply = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.PowerManagement != null ?
                 initDMFeedback.FeedbackDatabaseModel.PowerManagement.PowerSupply : default(FeedbackPowerSupplyType);
             string powerSupply = DMUtil.GetXmlEnumName<FeedbackPowerSupplyType>(powersupply);
-            this.manualDataSheetParaCol.EnsureEnumItemWrapper(FeedbackDataNameType.PowerSupply.ToString(), "Power supply",
+            this.manualDataSheetParaCol.EnsureEnumItemWrapper(FeedbackDataNameType.PowerManagement_PowerSupply.ToString(), "Power supply",
                 fbPowerTypeList, powerSupply, 0);
             double delayTimeAfterPowerUp = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.PowerManagement?.DelayTimeAfterPowerUp != null ?
                 initDMFeedback.FeedbackDatabaseModel.PowerManagement.DelayTimeAfterPowerUp.ValueInSI : 0.0;
-            this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.DelayTimeAfterPowerUp.ToString(),
+            this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.PowerManagement_DelayTimeAfterPowerUp.ToString(),
                 "Delay time after power up", UnitType.TIME, delayTimeAfterPowerUp, 0);
 
             // Rotary and linear feedbacks get different resolution fields, and max speed is given
@@ -86,7 +86,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (isRotary) {
                 double signalPeriodPerRotation = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.RelativePositionData?.ResolutionPerRotation != null ?
                     initDMFeedback.FeedbackDatabaseModel.RelativePositionData.ResolutionPerRotation.ValueInSI : 0.0;
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.SignalPeriodsPerRotation.ToString(),
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.RelativePositonData_ResolutionPerRotation.ToString(),
                     "Signal period per rotation", UnitType.SCALAR, signalPeriodPerRotation, 0);
                 double maxConOpSpeed = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.MaxContinousOperationSpeed != null ?
                     initDMFeedback.FeedbackDatabaseModel.MaxContinousOperationSpeed.ValueInSI : 0.0;
@@ -95,7 +95,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             } else {/*Linear case*/
                 double lengthPerSignalPeriod = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.RelativePositionData?.LengthPerSignalPeriod != null ?
                     initDMFeedback.FeedbackDatabaseModel.RelativePositionData.LengthPerSignalPeriod.ValueInSI : 0.0;
-                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.LengthPerSignalPeriod.ToString(),
+                this.manualDataSheetParaCol.EnsureDoubleItemWrapper(FeedbackDataNameType.RelativePositonData_LengthPerSignalPeriod.ToString(),
                     "Length per signal period", UnitType.POSITION, lengthPerSignalPeriod, 0);
                 double maxConOpSpeed = isFditFeedback && initDMFeedback?.FeedbackDatabaseModel?.MaxContinousOperationSpeed != null ?
                     initDMFeedback.FeedbackDatabaseModel.MaxContinousOperationSpeed.ValueInSI : 0.0;
@@ -136,7 +136,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             foreach (var item in manualDataSheetParaCol.ItemWrappers) {
                 if (item.ParaDef.propertyName == FeedbackDataNameType.AbsolutePositionInterface.ToString() ||
                     item.ParaDef.propertyName == FeedbackDataNameType.RelativePositionInterface.ToString() ||
-                    item.ParaDef.propertyName == FeedbackDataNameType.Type.ToString() ||
+                    item.ParaDef.propertyName == FeedbackDataNameType.Kind.ToString() ||
                     item.ParaDef.paramType == ParameterType.INTERGER
                     ) {
                     continue;
@@ -183,7 +183,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     errorMsg = Culture.Strings.Value_should_be_greater_than_0;
                                 }
                             }
-                            if (paradef.paramType == ParameterType.ENUMERATION) {
+                            // The interface and kind rows hold the dialog's choice and are not shown; their
+                            // first members (no absolute interface, rotary) are valid choices.
+                            if (paradef.paramType == ParameterType.ENUMERATION && this.MDEditors.Any(e => e.Name == paradef.propertyName)) {
                                 if (errorFlag = manualDataSheetParaCol.GetIntParameter(paradef.propertyName) <= 0) {
                                     errorMsg = Culture.Strings.Value_should_be_greater_than_0;
                                 }
