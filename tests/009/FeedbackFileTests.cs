@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CalreTra.TcDriveBase;
+using CalreTra.TcDriveManagerLib;
+using Examples.DriveManager;
+using Tests.DriveManagerLib;
+using Xunit;
+
+namespace Tests.DriveManagerUI
+{
+    /// <summary>Feedback file export and import of 009's feedback selection dialog (SelectFeedbackViewModel) over the WPF stand-ins of stubs/.</summary>
+    [Collection("Drive base catalogue")]
+    public class FeedbackFileTests
+    {
+        [Fact]
+        public void ManualFeedbackIsExportedAndImportedIntoAnotherDrive()
+        {
+            Catalogue.Use(true);
+            RegistryVerb.EnsureSeeded();
+            WpfShells.EnsureApplication();
+            string dir = DriveManagerJobTests.NewFolder(), file = Path.Combine(dir, "feedback.dmfeedback");
+            var host = new Dm2Host();
+            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
+            var logic = host.OpenProject(DriveManagerJobTests.Data("project.tsproj"), dir);
+            DMInverterChannelType source = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0], target = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
+            var rows = new Dictionary<string, string> { { "Vendor", "Acme" }, { "OrderCode", "ENC-1024" }, { "PowerManagement_PowerSupply", "3" },
+                { "RelativePositonData_ResolutionPerRotation", "1024" }, { "MaxContinousOperationSpeed", "628.32" }, { "PowerManagement_DelayTimeAfterPowerUp", "0.5" } };
+
+            DMFeedbackType exported = FeedbackFileVerb.Export(logic, source, "PowerStageEncoder", rows, file);
+            DMFeedbackType imported = FeedbackFileVerb.Import(logic, target, "PowerStageEncoder", file);
+            WpfShells.TakeShown();
+
+            Assert.NotNull(exported);
+            Assert.Same(imported, target.Block[0].Feedback.Single(f => f?.FeedbackUse == FeedbackTypeFeedbackUse.Commutation));
+            Assert.NotSame(exported, imported);
+            Assert.Equal(RelativePositionInterfaceType.PowerStageEncoder, imported.DatabaseType.RelativePosInterface);
+            Assert.Equal(FeedbackFileVerb.Describe(exported), FeedbackFileVerb.Describe(imported));
+            // The form's values under the data sheet's names, as the feedback model reads them.
+            Assert.Equal(1024, imported.FeedbackDatabaseModel.RelativePositionData.ResolutionPerRotation.ValueInSI, 6);
+            Assert.Equal(0.5, imported.FeedbackDatabaseModel.PowerManagement.DelayTimeAfterPowerUp.ValueInSI, 6);
+            Assert.Equal(FeedbackPowerSupplyType.Item35Vwithoutsense, imported.FeedbackDatabaseModel.PowerManagement.PowerSupply);
+        }
+    }
+}
