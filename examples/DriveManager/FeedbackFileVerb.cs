@@ -22,12 +22,7 @@ namespace Examples.DriveManager
 
         public int Run(string[] args)
         {
-            Catalogue.Use(true);
-            RegistryVerb.EnsureSeeded();
-            WpfShells.EnsureApplication();
-            var host = new Dm2Host();
-            host.UseDescriptions(args[1], args[2]);
-            var logic = host.OpenProject(Path.GetFullPath(args[0]), Path.GetFullPath(args[2]));
+            DriveLogic logic = MotorFileVerb.OpenProject(args[0], args[1], args[2]);
             DMInverterChannelType source = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0], target = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
             string file = Path.Combine(Path.GetFullPath(args[2]), "feedback.dmfeedback");
             var rows = args.Skip(4).Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a[1]);

@@ -23,12 +23,7 @@ namespace Examples.DriveManager
 
         public int Run(string[] args)
         {
-            Catalogue.Use(true);
-            RegistryVerb.EnsureSeeded();
-            WpfShells.EnsureApplication();
-            var host = new Dm2Host();
-            host.UseDescriptions(args[1], args[2]);
-            var logic = host.OpenProject(Path.GetFullPath(args[0]), Path.GetFullPath(args[2]));
+            DriveLogic logic = OpenProject(args[0], args[1], args[2]);
             DriveRefType sourceRef = logic.DMProj.DriveRefs[0];
             DMInverterChannelType source = sourceRef.Data.Inverter.Channels[0], target = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
             Console.WriteLine("{0}: motor {1} -> {2}", sourceRef.Data.Name, args[3],
@@ -44,6 +39,17 @@ namespace Examples.DriveManager
             // The drive's ADS threads keep running: end here as the axis verb does.
             Environment.Exit(after != null && target.Block[0].Motor == after && differing.Count == 0 ? 0 : 1);
             return 0;
+        }
+
+        /// <summary>The project opened offline with the drives' descriptions of the ESI folder, as the host opens it, with the catalogue and the WPF application in place.</summary>
+        public static DriveLogic OpenProject(string tsproj, string esi, string outDir)
+        {
+            Catalogue.Use(true);
+            RegistryVerb.EnsureSeeded();
+            WpfShells.EnsureApplication();
+            var host = new Dm2Host();
+            host.UseDescriptions(esi, outDir);
+            return host.OpenProject(Path.GetFullPath(tsproj), Path.GetFullPath(outDir));
         }
 
         /// <summary>The channel's motor as manual input, exported from the dialog's form; the file written or null.</summary>

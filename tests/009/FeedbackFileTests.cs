@@ -16,13 +16,8 @@ namespace Tests.DriveManagerUI
         [Fact]
         public void ManualFeedbackIsExportedAndImportedIntoAnotherDrive()
         {
-            Catalogue.Use(true);
-            RegistryVerb.EnsureSeeded();
-            WpfShells.EnsureApplication();
             string dir = DriveManagerJobTests.NewFolder(), file = Path.Combine(dir, "feedback.dmfeedback");
-            var host = new Dm2Host();
-            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
-            var logic = host.OpenProject(DriveManagerJobTests.Data("project.tsproj"), dir);
+            DriveLogic logic = MotorFileVerb.OpenProject(DriveManagerJobTests.Data("project.tsproj"), DriveManagerJobTests.Data("esi"), dir);
             DMInverterChannelType source = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0], target = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
             var rows = new Dictionary<string, string> { { "Vendor", "Acme" }, { "OrderCode", "ENC-1024" }, { "PowerManagement_PowerSupply", "3" },
                 { "RelativePositonData_ResolutionPerRotation", "1024" }, { "MaxContinousOperationSpeed", "628.32" }, { "PowerManagement_DelayTimeAfterPowerUp", "0.5" } };
