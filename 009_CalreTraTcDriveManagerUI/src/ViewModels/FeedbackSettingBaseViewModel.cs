@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveManagerUI.Views;
 
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {
@@ -16,6 +19,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             : base(parentVM)
         {
             FeedbackUse = feedbackUse;
+            SelectVisibility = Visibility.Visible;
+            IsSelectEnabled = true;
         }
 
         public FeedbackTypeFeedbackUse FeedbackUse { get; }
@@ -38,6 +43,29 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             Summary = Feedback?.Info ?? string.Empty;
             HasDetails = Feedback != null;
             return true;
+        }
+
+        /// <summary>
+        /// Opens the feedback selection dialog over the interfaces the channel supports for this use, with the
+        /// configured feedback as its starting selection, and selects the chosen feedback on the channel's first block.
+        /// </summary>
+        protected override async Task Select()
+        {
+            try
+            {
+                TcLogic.GetSupportedFeedbackInterfaces(DrvChannel, FeedbackUse, out var absolute, out var relative);
+                var vm = new SelectFeedbackViewModel(DrvLogic, DrvChannel, DMFeedback, absolute, relative, FeedbackUse, false);
+                var selectWindow = new Window { Content = new SelectFeedbackView { DataContext = vm }, Title = "Select a feedback",
+                    WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow };
+                vm.SelfAsDialog = selectWindow;
+                if (selectWindow.ShowDialog() == true && vm.SelectedDMFeedback != null)
+                    DrvLogic.SelectFeedback(TcLogic, DrvChannel, 0, FeedbackUse, vm.SelectedDMFeedback);
+                await RefreshView();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(Application.Current.MainWindow, ex.ToString());
+            }
         }
     }
 }
