@@ -70,7 +70,7 @@ namespace CalreTra.TcDriveManagerUI.Resources
                 {
                     // With no manual points one bend is added. VO runs horizontally to the
                     // destination's X first, and the other modes run vertically first.
-                    if (this.advancedLine == AdvancedLine.VO)
+                    if (this.advancedLine == AdvancedLine.Horizontal)
                         point = new Point(destinationCacheP.X, point.Y);
                     else
                         point = new Point(point.X, destinationCacheP.Y);
@@ -89,7 +89,7 @@ namespace CalreTra.TcDriveManagerUI.Resources
 
                         // Each manual point adds a corner aligned with the previous point and then
                         // the point itself, so the path stays orthogonal.
-                        if (this.advancedLine == AdvancedLine.VO)
+                        if (this.advancedLine == AdvancedLine.Horizontal)
                             point = new Point(x, point.Y);
                         else
                             point = new Point(point.X, y);
@@ -101,7 +101,7 @@ namespace CalreTra.TcDriveManagerUI.Resources
                         positions.Add(point);
                     }
 
-                    if (this.advancedLine == AdvancedLine.VO)
+                    if (this.advancedLine == AdvancedLine.Horizontal)
                         point = new Point(destinationCacheP.X, point.Y);
                     else
                         point = new Point(point.X, destinationCacheP.Y);
@@ -134,7 +134,7 @@ namespace CalreTra.TcDriveManagerUI.Resources
             }
 
             //Start/end add the shapes for end
-            if (this.sourceShape != Shape.None)
+            if (this.sourceShape != Shape.Empty)
             {
                 // Shape is arrow, start point is used to calculate the rotating angle.
                 if(this.sourceShape == Shape.Arrow)
@@ -147,7 +147,7 @@ namespace CalreTra.TcDriveManagerUI.Resources
                     geometry.Children.Add(createGeometry(this.sourceShape, points[0]));
             }
 
-            if (this.destinationShape != Shape.None)
+            if (this.destinationShape != Shape.Empty)
             {
                 // Shape is arrow, start point is used to calculate the rotating angle.
                 if (this.destinationShape == Shape.Arrow)
