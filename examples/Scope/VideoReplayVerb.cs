@@ -64,10 +64,10 @@ namespace Examples.Scope
             int all = 500 / 50 + 2, inDisplay = (int)(line.DisplayWidth / perPicture);
             line.PictureAmount = all <= inDisplay ? all : inDisplay + 2;
             line.LabelAmount = (500 - 60) / 80;
-            Ui.Pump(5000, () => line.Images.Count(i => i.ImageBytes != null) > 2 && !line.Loading);
+            Ui.Pump(10000, () => !line.Loading && line.Images.ToArray().Count(i => i?.ImageBytes != null) > 2);
             int shown = 0;
             ((ImageVideoStreamVM)player.VideoStreamVM).PropertyChanged += (s, e) => shown++;
-            Action<Action> step = act => { int before = shown; act(); Ui.Pump(3000, () => shown > before); Ui.Pump(100); };
+            Action<Action> step = act => { int before = shown; act(); Ui.Pump(10000, () => shown > before); Ui.Pump(100); };
             step(() => { while (marker.TimePosition > project.StartRecordTime) player.BackBigCommand.Execute(null); });
             yield return "first";
             step(() => player.NextCommand.Execute(click));
@@ -102,7 +102,7 @@ namespace Examples.Scope
 
         /// <summary>Records while the PLC takes the values one after the other (a pause each, the message loop
         /// running), calls <paramref name="each"/> after each value, stops and waits for the stopped record.</summary>
-        public static void Record(ApiHost host, int pause, IList<string> channels, Action each)
+        public static void Record(ApiHost host, int pause, IList<string> channels, Action each, Func<int, bool> shown = null)
         {
             var project = host.Project;
             var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(','))).ToList();
@@ -114,6 +114,8 @@ namespace Examples.Scope
                 foreach (var v in values.Where(v => i < v.Item2.Length))
                     host.Write(v.Item1, v.Item2[i]);
                 Ui.Pump(pause);
+                if (shown != null)
+                    Ui.Pump(10000, () => shown(i));
                 each();
             }
             project.StopRecord();
