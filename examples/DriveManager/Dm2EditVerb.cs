@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using CalreTra.TcDriveManager;
+using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveManagerUI.ViewModels;
+using Privalix.TcDriveCommon.Systems;
 using Microsoft.VisualStudio;
 
 namespace Examples.DriveManager
@@ -28,8 +33,31 @@ namespace Examples.DriveManager
                     var pane = new DriveEditorPane(package, new DriveDocumentData(package, online.Logic, online.DriveRef, drive.Inverter.Channels[0]));
                     Print(pane, shell);
                     Console.WriteLine(drive.Name + ": online " + drive.Status.IsDriveOnline);
+                    var vm = (DMBaseWithPagesViewModel)pane.Content.GetType().GetProperty("DataContext").GetValue(pane.Content);
+                    var watched = new List<CoEDataItem>();
                     foreach (string step in args.Skip(3))
-                        Console.WriteLine(Command(pane, step));
+                    {
+                        string[] set = step.Split('=');
+                        var page = vm.PageViewModels.OfType<DMBaseViewModel>().FirstOrDefault(p => p.Name == step);
+                        if (page != null)
+                            vm.CurrentPageViewModel = page; // the page picked in the editor's navigator
+                        else if (set.Length == 2)
+                        {
+                            // "drive:index:sub=value" changes the object on the drive stand-in, "index:sub=value" the set value in the page
+                            var item = online.Find(set[0].Replace("drive:", ""));
+                            watched.Remove(item);
+                            watched.Add(item);
+                            if (set[0].StartsWith("drive:"))
+                                online.Devices.Drive.Write(DriveDevices.Sdo, (uint)(item.Index << 16 | (item.SubIndex ?? 0)), Bytes(item, set[1]));
+                            else
+                                Para(vm, item).SetValue = set[1];
+                        }
+                        else
+                            Console.WriteLine(Command(pane, step));
+                        foreach (var item in page == null && set.Length == 1 ? watched : new List<CoEDataItem>())
+                            Console.WriteLine("  {0}: page act {1} set {2}, drive {3}", item.GetObjectIndexString(), Para(vm, item)?.ActValue, Para(vm, item)?.SetValue,
+                                MailboxFile.Hex(online.Devices.Drive.Read(DriveDevices.Sdo, (uint)(item.Index << 16 | (item.SubIndex ?? 0)), (item.BitSize + 7) / 8)));
+                    }
                     return 0;
                 }
             var project = Dm2PackageVerb.Open(shell, args[0]);
@@ -65,10 +93,31 @@ namespace Examples.DriveManager
             // The shell executes only an enabled command (OLECMDF_ENABLED): the pane enables them while the drive is online.
             if ((cmd[0].cmdf & 2) == 0)
                 return step + " " + cmd[0].cmdID + ": status " + hr + " flags " + cmd[0].cmdf + ", disabled: the drive is offline";
-            int exec = target.Exec(ref group, cmd[0].cmdID, 0, IntPtr.Zero, IntPtr.Zero);
+            // The handlers go on after Exec returns (async): the shell's UI thread runs them to their end before the next command.
+            int exec = ShellUiThread.Run(() => target.Exec(ref group, cmd[0].cmdID, 0, IntPtr.Zero, IntPtr.Zero));
             var vm = (CalreTra.TcDriveManagerUI.ViewModels.DMBaseViewModel)pane.Content?.GetType().GetProperty("DataContext")?.GetValue(pane.Content);
             return step + " " + cmd[0].cmdID + ": status " + hr + " flags " + cmd[0].cmdf + ", exec " + exec + ", auto upload " + vm?.IsAutoUpload
                 + string.Concat(WpfShells.TakeShown().Select(s => "; asked " + s));
+        }
+
+        /// <summary>The bytes of a value of the item, as the drive keeps them.</summary>
+        private static byte[] Bytes(CoEDataItem item, string value)
+        {
+            var copy = (CoEDataItem)item.Clone(null);
+            copy.SetDisplayValue(WhichValue.SetValue, value, CultureInfo.InvariantCulture);
+            return copy.GetBinaryArrFromValue(WhichValue.SetValue);
+        }
+
+        /// <summary>The row of the item in the parameter list of the page shown (the Advanced page), null elsewhere.</summary>
+        private static ParaViewModel Para(DMBaseWithPagesViewModel vm, CoEDataItem item)
+        {
+            var rows = ((vm.CurrentPageViewModel as ConnectivityViewModel)?.CurrentPageViewModel as ParameterlistViewModel)?.ParaViewModelItems.ToList() ?? new List<ParaViewModel>();
+            for (int i = 0; i < rows.Count; i++)
+                if (rows[i].ParaData == item)
+                    return rows[i];
+                else
+                    rows.AddRange(rows[i].ParaViewModelItems);
+            return null;
         }
 
         /// <summary>Sites the pane (its Initialize builds the page tree) and prints the page tree view model with its pages.</summary>

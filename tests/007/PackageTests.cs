@@ -114,6 +114,25 @@ namespace Tests.DriveProject
         }
 
         [Fact]
+        public void UploadBringsAValueChangedOnTheDriveIntoTheEditorAndDownloadTakesAnEditedValueToTheDrive()
+        {
+            // The example in a process of its own: the shell's application and its UI thread are one a process.
+            string dir = AppDomain.CurrentDomain.BaseDirectory, data = Path.Combine(dir, "data", "dm2"), output = Path.Combine(Path.GetTempPath(), "dm2edit-" + Guid.NewGuid().ToString("N"));
+            var start = new System.Diagnostics.ProcessStartInfo(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName,
+                string.Join(" ", new[] { Path.Combine(dir, "DriveManager.exe"), "dm2edit", Path.Combine(data, "plant.tsproj"), Path.Combine(data, "esi"), output }.Select(a => "\"" + a + "\""))
+                + " Advanced drive:0x6075=2.5 upload 0x6075=3.25 download") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var run = System.Diagnostics.Process.Start(start))
+            {
+                var lines = run.StandardOutput.ReadToEnd().Split('\n').Select(l => l.TrimEnd()).ToList();
+                run.WaitForExit();
+
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal("  0x6075: page act 2.5 set 0, drive 00 00 20 40", lines[lines.FindIndex(l => l.StartsWith("upload 5122: status 0 flags 3, exec 0")) + 1]);
+                Assert.Equal("  0x6075: page act 2.5 set 3.25, drive 00 00 50 40", lines[lines.FindIndex(l => l.StartsWith("download 5123: status 0 flags 3, exec 0")) + 1]);
+            }
+        }
+
+        [Fact]
         public void ThePropertyPageShowsTheTwinCAT2ProjectOnlyWhenItsFileExists()
         {
             var shell = new VsShell();
