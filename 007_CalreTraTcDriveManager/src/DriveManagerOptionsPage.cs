@@ -109,7 +109,9 @@ namespace CalreTra.TcDriveManager
                     BrowsableAttribute browsableAttribute = (BrowsableAttribute)prop.Attributes[typeof(BrowsableAttribute)];
                     if (browsableAttribute != null)
                     {
-                        FieldInfo fieldInfo = browsableAttribute.GetType().GetField("browsable", BindingFlags.Instance | BindingFlags.NonPublic);
+                        // Mono's runtime keeps the flag in the field of an auto-property.
+                        FieldInfo fieldInfo = browsableAttribute.GetType().GetField("browsable", BindingFlags.Instance | BindingFlags.NonPublic)
+                            ?? browsableAttribute.GetType().GetField("<Browsable>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
                         fieldInfo.SetValue(browsableAttribute, visible);
                     }
                 }

@@ -17,7 +17,7 @@ namespace Examples.DriveManager
     /// first shell a package is sited on as its global provider; so every shell here hands out the same DTE, whose
     /// solution's projects are the ones the shell's solution finds by unique name.
     /// </summary>
-    public class VsShell : IOleServiceProvider, IServiceProvider, IVsRegisterProjectTypes, IVsRegisterEditors, IVsOutputWindow, IVsSolution, IVsActivityLog
+    public class VsShell : IOleServiceProvider, IServiceProvider, Microsoft.VisualStudio.Shell.IAsyncServiceProvider, Microsoft.VisualStudio.Shell.Interop.COMAsyncServiceProvider.IAsyncServiceProvider, IVsRegisterProjectTypes, IVsRegisterEditors, IVsOutputWindow, IVsSolution, IVsActivityLog
     {
         private uint nextCookie;
 
@@ -28,7 +28,7 @@ namespace Examples.DriveManager
         private readonly Dictionary<uint, Guid> registrations = new Dictionary<uint, Guid>();
 
         /// <summary>The services of the shell, by the types the package asks for.</summary>
-        public IEnumerable<Type> ServiceTypes => new[] { typeof(SVsRegisterProjectTypes), typeof(SVsRegisterEditors), typeof(SVsOutputWindow), typeof(SVsSolution), typeof(IOleServiceProvider), typeof(SVsActivityLog), typeof(SVsUIShell), typeof(SVsShellMonitorSelection), typeof(EnvDTE.DTE) };
+        public IEnumerable<Type> ServiceTypes => new[] { typeof(SVsRegisterProjectTypes), typeof(SVsRegisterEditors), typeof(SVsOutputWindow), typeof(SVsSolution), typeof(IOleServiceProvider), typeof(SVsActivityLog), typeof(SVsUIShell), typeof(SVsShellMonitorSelection), typeof(EnvDTE.DTE), typeof(SVsTaskSchedulerService), typeof(SAsyncServiceProvider), typeof(SVsUIContextManager) };
 
         /// <summary>The automation object of the process.</summary>
         public static VsDte Dte { get; } = new VsDte();
@@ -37,7 +37,13 @@ namespace Examples.DriveManager
         public SolutionExplorer Explorer { get; } = new SolutionExplorer();
 
         public object GetService(Type serviceType) =>
-            serviceType == typeof(EnvDTE.DTE) ? Dte : serviceType == typeof(SVsUIShell) || serviceType == typeof(SVsShellMonitorSelection) ? Explorer : ServiceTypes.Contains(serviceType) ? (object)this : null;
+            serviceType == typeof(EnvDTE.DTE) ? Dte : serviceType == typeof(SVsTaskSchedulerService) ? new VsTaskScheduler() : serviceType == typeof(SVsUIContextManager) ? new VsUiContexts() : serviceType == typeof(SVsUIShell) || serviceType == typeof(SVsShellMonitorSelection) ? Explorer : ServiceTypes.Contains(serviceType) ? (object)this : null;
+
+        /// <summary>The services asked for asynchronously (the package framework's async provider): they are there at once.</summary>
+        public System.Threading.Tasks.Task<object> GetServiceAsync(Type serviceType) => System.Threading.Tasks.Task.FromResult(GetService(serviceType));
+
+        /// <summary>The native form answers with a task of Visual Studio's task library, which is not played (VsTaskScheduler).</summary>
+        public IVsTask QueryServiceAsync(ref Guid guidService) => throw new NotSupportedException("Visual Studio's task library is not played");
 
         public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
         {

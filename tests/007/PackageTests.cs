@@ -133,6 +133,36 @@ namespace Tests.DriveProject
         }
 
         [Fact]
+        public void TheOptionsPageSavesItsValuesAndThePackageTakesThemIntoTheDefaultsOfAProjectItOpens()
+        {
+            var shell = new VsShell();
+            Dm2PackageVerb.Load(shell);
+            var page = new DriveManagerOptionsPage { DefaultLoadMoveStyle = Privalix.TcDriveCommon.Unit.MoveStyle.Rotary, SilentSearchDrives = true, DefaultEtherCATMasterId = 3 };
+            page.DefaultRotatoryFeedConstantValueUnit.FeedConstant = 180;
+            page.DefaultRotatoryFeedConstantValueUnit.FeedConstantUnit = "Degree";
+            var before = (CalreTra.TcDriveManagerLib.DriveLogic.DefaultLoadMoveStyle, CalreTra.TcDriveManagerLib.DriveLogic.DefaultRotatoryFeedConstantValueUnit, TcDriveManagerProjectNode.SilentSearchDrives, TcDriveManagerProjectNode.DefaultEtherCATMasterId);
+            try
+            {
+                page.SaveSettingsToStorage();
+                var loaded = new DriveManagerOptionsPage();
+                loaded.LoadSettingsFromStorage();
+                Assert.Equal(3, loaded.DefaultEtherCATMasterId);
+                Assert.NotNull(Dm2PackageVerb.Open(shell, ProjectFile).DriveLogic);
+
+                Assert.Equal(Privalix.TcDriveCommon.Unit.MoveStyle.Rotary, CalreTra.TcDriveManagerLib.DriveLogic.DefaultLoadMoveStyle);
+                Assert.Equal("180 Degree", CalreTra.TcDriveManagerLib.DriveLogic.DefaultRotatoryFeedConstantValueUnit.ToString());
+                Assert.True(TcDriveManagerProjectNode.SilentSearchDrives);
+                Assert.Equal(3, TcDriveManagerProjectNode.DefaultEtherCATMasterId);
+            }
+            finally
+            {
+                // the options of this user and the defaults of the process as they were
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Privalix\TE5950\Options", false);
+                (CalreTra.TcDriveManagerLib.DriveLogic.DefaultLoadMoveStyle, CalreTra.TcDriveManagerLib.DriveLogic.DefaultRotatoryFeedConstantValueUnit, TcDriveManagerProjectNode.SilentSearchDrives, TcDriveManagerProjectNode.DefaultEtherCATMasterId) = before;
+            }
+        }
+
+        [Fact]
         public void ThePropertyPageShowsTheTwinCAT2ProjectOnlyWhenItsFileExists()
         {
             var shell = new VsShell();
