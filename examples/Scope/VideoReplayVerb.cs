@@ -28,7 +28,7 @@ namespace Examples.Scope
                 var player = Player(host.Project);
                 long shown = 0;
                 player.ImageMarker.UpdateImage += (s, e) => shown = e?.Timestamp ?? shown;
-                Record(host, int.Parse(args[1]), channels, () => Print("play", player, shown));
+                Record(host, player, int.Parse(args[1]), channels, () => Print("play", player, shown));
                 Print("stopped", player, shown);
                 foreach (var step in Steps(player))
                     Print(step, player, shown);
@@ -102,13 +102,17 @@ namespace Examples.Scope
 
         /// <summary>Records while the PLC takes the values one after the other (a pause each, the message loop
         /// running), calls <paramref name="each"/> after each value, stops and waits for the stopped record.</summary>
-        public static void Record(ApiHost host, int pause, IList<string> channels, Action each, Func<int, bool> shown = null)
+        public static void Record(ApiHost host, VideoPlayerVM player, int pause, IList<string> channels, Action each, Func<int, bool> shown = null)
         {
             var project = host.Project;
             var values = channels.Select(c => Tuple.Create(c.Split(':')[0], c.Split('=')[1].Split(','))).ToList();
             foreach (var v in values) host.Write(v.Item1, v.Item2[0]);
             ApiSteps.StartRecordBehindCheck(project);
             Ui.Pump(20000, () => project.ScopeState == ScopeViewState.Record && project.EndRecordTime > project.StartRecordTime);
+            // the project starts the live playback with the record, before the record holds data when that comes
+            // quickly (a display start then does nothing): the player's start button, as a user presses it
+            if (!player.ImageMarker.Live)
+                player.StartCommand.Execute(null);
             for (int i = 0; i < values.Max(v => v.Item2.Length); i++)
             {
                 foreach (var v in values.Where(v => i < v.Item2.Length))

@@ -40,7 +40,7 @@ namespace Tests.ScopeControl
 
                     // while recording, the player follows the record: each value's picture in turn, later frames
                     var played = new List<(long, string)>();
-                    VideoReplayVerb.Record(host, 500, channels, () => played.Add((shown, Shown())),
+                    VideoReplayVerb.Record(host, player, 500, channels, () => played.Add((shown, Shown())),
                         i => { try { return Shown() == written[i]; } catch (System.Exception) { return false; } });
                     Assert.Equal(written, played.Select(p => p.Item2));
                     Assert.All(played.Skip(1).Zip(played, (p, q) => p.Item1 - q.Item1), d => Assert.True(d > 0));
