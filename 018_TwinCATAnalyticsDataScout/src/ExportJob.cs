@@ -6,7 +6,7 @@ using TwinCAT.Measurement.Export.Utilities;
 namespace TwinCAT.Analytics.DataScout
 {
     /// <summary>
-    /// One export of a track editor to a sink, run in the background from its creation: the
+    /// One export of a track editor to a sink, run in the background once its editor has handed it on (its task started then): the
     /// source is made from the track editor for its time line, the sink from the configuration;
     /// the sink is initialised with the source's properties and channels and pulls the data.
     /// State, progress and a failure's message are reported by events.
@@ -32,7 +32,7 @@ namespace TwinCAT.Analytics.DataScout
             _sink = sink;
             _cancelTokenSource = new CancellationTokenSource();
             ExportStart = DateTime.Now;
-            ExportTask = Task.Run(() => Run());
+            ExportTask = new Task(Run);
         }
 
         public SourceConfiguration Source { get; }

@@ -1296,6 +1296,7 @@ namespace TwinCAT.Analytics.DataScout
             clone.DistinctStructNames();
             ExportJob job = new ExportJob(clone, sink);
             this._exports.Add(job);
+            job.ExportTask.Start();
             return job;
         }
 
