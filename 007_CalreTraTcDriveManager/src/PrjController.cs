@@ -445,7 +445,7 @@ namespace CalreTra.TcDriveManager
                 else
                     dlgRet = true;
 #else
-                // The scan result view of 009 is not built yet: no decision.
+                // Built without the scan result dialog (SCAN_RESULT_VIEW, see the project file): no decision.
                 reporter?.OutputMessage(dialogTitle + " The first settings after the search need the scan result view.");
                 dlgRet = null;
 #endif
