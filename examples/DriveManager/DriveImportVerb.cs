@@ -21,12 +21,7 @@ namespace Examples.DriveManager
 
         public int Run(string[] args)
         {
-            Catalogue.Use(true);
-            RegistryVerb.EnsureSeeded();
-            WpfShells.EnsureApplication();
-            var host = new Dm2Host();
-            host.UseDescriptions(args[1], args[2]);
-            var logic = host.OpenProject(Path.GetFullPath(args[0]), Path.GetFullPath(args[2]));
+            DriveLogic logic = MotorFileVerb.OpenProject(args[0], args[1], args[2]);
             DriveRefType sourceRef = logic.DMProj.DriveRefs[0];
             DMInverterChannelType source = sourceRef.Data.Inverter.Channels[0], target = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
             long code = new TcDM2ItemAutomationInterfaceHelper(logic, sourceRef, source).LoadMotor(logic.GetTwinCATLogic(source), args[3], 0, null, 0, 0);

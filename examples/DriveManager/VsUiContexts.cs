@@ -13,6 +13,7 @@ namespace Examples.DriveManager
     {
         private readonly Dictionary<Guid, bool> states = new Dictionary<Guid, bool>();
         private readonly Dictionary<uint, IVsUIContextEvents> sinks = new Dictionary<uint, IVsUIContextEvents>();
+        private uint nextCookie;
 
         public bool AreUIContextsAvailable => false;
 
@@ -23,8 +24,8 @@ namespace Examples.DriveManager
 
         public uint AdviseUIContextEvents(IVsUIContextEvents callback)
         {
-            sinks[(uint)sinks.Count + 1] = callback;
-            return (uint)sinks.Count;
+            sinks[++nextCookie] = callback;
+            return nextCookie;
         }
 
         public uint AdviseSpecificUIContextEvents(IVsUIContextEvents callback, in Guid uiContext) => AdviseUIContextEvents(callback);

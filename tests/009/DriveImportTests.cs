@@ -15,13 +15,8 @@ namespace Tests.DriveManagerUI
         [Fact]
         public void ExportedDriveIsComparedAndImportedIntoAnotherDrive()
         {
-            Catalogue.Use(true);
-            RegistryVerb.EnsureSeeded();
-            WpfShells.EnsureApplication();
             string dir = DriveManagerJobTests.NewFolder(), file = System.IO.Path.Combine(dir, "source.dm2exp");
-            var host = new Dm2Host();
-            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
-            var logic = host.OpenProject(DriveManagerJobTests.Data("project.tsproj"), dir);
+            DriveLogic logic = MotorFileVerb.OpenProject(DriveManagerJobTests.Data("project.tsproj"), DriveManagerJobTests.Data("esi"), dir);
             DriveRefType sourceRef = logic.DMProj.DriveRefs[0];
             DMInverterChannelType source = sourceRef.Data.Inverter.Channels[0], target = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
             Assert.Equal(0, new TcDM2ItemAutomationInterfaceHelper(logic, sourceRef, source).LoadMotor(logic.GetTwinCATLogic(source), "AM8031-0D00-0000", 0, null, 0, 0));

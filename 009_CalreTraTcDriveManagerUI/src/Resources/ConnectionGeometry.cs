@@ -68,7 +68,7 @@ namespace CalreTra.TcDriveManagerUI.Resources
             {
                 if (manualPoints == null || manualPoints.Count == 0)
                 {
-                    // With no manual points one bend is added. VO runs horizontally to the
+                    // With no manual points one bend is added. Horizontal runs horizontally to the
                     // destination's X first, and the other modes run vertically first.
                     if (this.advancedLine == AdvancedLine.Horizontal)
                         point = new Point(destinationCacheP.X, point.Y);
