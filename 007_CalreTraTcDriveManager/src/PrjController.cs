@@ -420,7 +420,7 @@ namespace CalreTra.TcDriveManager
                 var task = scanResultVM.Init(targetDrvLogic, targetDrvRef);
                 // Awaits the view model's initialisation on the UI dispatcher before the window is
                 // built.
-                System.Windows.Application.Current.Dispatcher.Invoke((Delegate)(Func<Task>)(async () => await task));
+                System.Windows.Application.Current.Dispatcher.Invoke((Func<Task>)(async () => await task));
 
                 if (!silent)
                 {

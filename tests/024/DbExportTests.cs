@@ -30,8 +30,12 @@ namespace Tests.ScopeRecord
                 // the SQL export is refused at the licence check; its exporter runs behind it
                 Assert.NotNull(ApiSteps.Refusal(host.Project, () => host.Project.Export(export)));
                 Assert.True(ApiSteps.Export(host.Project, export));
-                var rows = server.GetTables(1).Single(t => t.Name == "Levels").Rows.Select(r => System.Convert.ToDouble(r[0]) + "/" + System.Convert.ToDouble(r[1])).ToList();
-                Assert.Equal(new[] { "1/5", "2/6", "3/7" }, rows.Where((p, n) => n == 0 || rows[n - 1] != p));
+                var rows = server.GetTables(1).Single(t => t.Name == "Levels").Rows;
+                // the two symbols are written one after the other: each column's changes are compared on their own
+                var level = rows.Select(r => System.Convert.ToDouble(r[0])).ToList();
+                var count = rows.Select(r => System.Convert.ToDouble(r[1])).ToList();
+                Assert.Equal(new[] { 1.0, 2, 3 }, level.Where((v, n) => n == 0 || level[n - 1] != v));
+                Assert.Equal(new[] { 5.0, 6, 7 }, count.Where((v, n) => n == 0 || count[n - 1] != v));
             }
         }
     }

@@ -101,7 +101,7 @@ namespace Tests.ScopeView
                 {
                     var control = Control();
                     control.ScopeError += (s, e) => e.Handled = true;
-                    ViewSteps.Record(control, 500);
+                    ViewSteps.Record(control, 1500);
                     var client = ViewSteps.Client(control);
                     string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
                     var konfiguration = new ExportKonfiguration { FilePath = path, ExportStartTime = client.StartTime, ExportEndTime = client.EndTime, Silent = true, Format_Properties = new CSVProperties() };
