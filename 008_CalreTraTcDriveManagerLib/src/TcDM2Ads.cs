@@ -21,7 +21,9 @@ namespace CalreTra.TcDriveManagerLib
     {
         Thread thread;
         volatile bool stopThread = false;
-        bool isConnected = false;        
+        // The worker's client: its state is read through it, so a caller woken by a finished
+        // command sees that command's result.
+        volatile TcAdsClient adsClient;
 
         public TcDM2Ads()
         {
@@ -58,13 +60,13 @@ namespace CalreTra.TcDriveManagerLib
             return item.CompletionSource.Task;
         }
 
-        public AmsAddress Address { get; private set; }
+        public AmsAddress Address => adsClient?.Address;
 
         public bool IsConnected
         {
             get
             {
-                return isConnected;
+                return adsClient?.IsConnected == true;
             }
         }
 
@@ -126,7 +128,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public void ThreadProc()
         {
-            TcAdsClient adsClient = new TcAdsClient();
+            TcAdsClient adsClient = this.adsClient = new TcAdsClient();
             // The timeout is applied on the worker thread before the first command, so a Connect
             // queued straight after construction already uses it.
             if(AdsTimeOut.HasValue)
@@ -151,12 +153,6 @@ namespace CalreTra.TcDriveManagerLib
                 // so nothing is thrown here; the loop keeps running after a failed command.
                 Dequeue().ExecuteAdsThread(adsClient);
 
-                // Update public properties.
-                isConnected = adsClient.IsConnected;
-                // Address and AdsTimeOut are written on the worker thread and read by callers
-                // without a lock, so a caller may see the values from before the latest command
-                // finished.
-                Address = adsClient.Address;
                 // Overwrites the constructor value with the client's actual timeout after every
                 // command, so AdsTimeOut holds a value even when the parameterless constructor was
                 // used.
