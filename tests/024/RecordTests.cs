@@ -59,6 +59,7 @@ namespace Tests.ScopeRecord
             using (var host = new ApiHost("10.1.1.4.1.1", new[] { "MAIN.fLevel:REAL64" }))
             {
                 ApiSteps.StartRecord(host.Project);
+                for (int t = 0; t < 100 && host.Project.ScopeState != ScopeViewState.Record; t++) Thread.Sleep(20);
                 Assert.NotNull(ApiSteps.Refusal(host.Project, host.Project.Detach));
                 host.Project.DetachClient();
                 host.Project.ConnectHeadlessServer();
