@@ -23,6 +23,7 @@ namespace Tests.ScopeRecord
                 // refused at the licence check (a .NET integration); the steps behind it record
                 Assert.NotNull(ApiSteps.Refusal(host.Project, host.Project.StartRecord));
                 ApiSteps.StartRecord(host.Project);
+                for (int t = 0; t < 100 && host.Project.ScopeState != ScopeViewState.Record; t++) Thread.Sleep(20);
                 host.Write("MAIN.fLevel", 2.5);
                 Thread.Sleep(200);
                 host.Project.StopRecord();
@@ -83,6 +84,7 @@ namespace Tests.ScopeRecord
                 host.Project.ProjectStateChanged += (s, e) => states.Add(host.Project.ScopeState);
                 host.Write("MAIN.fLevel", 1);
                 ApiSteps.StartRecord(host.Project);
+                for (int t = 0; t < 100 && host.Project.ScopeState != ScopeViewState.Record; t++) Thread.Sleep(20);
                 Thread.Sleep(200);
                 host.Project.DetachClient();
                 Assert.Equal(ScopeViewState.Detached, host.Project.ScopeState);
