@@ -36,8 +36,12 @@ namespace Examples.DriveManager
         /// <summary>The window shell: Solution Explorer and its selection.</summary>
         public SolutionExplorer Explorer { get; } = new SolutionExplorer();
 
+        private readonly VsTaskScheduler taskScheduler = new VsTaskScheduler();
+
+        private readonly VsUiContexts uiContexts = new VsUiContexts();
+
         public object GetService(Type serviceType) =>
-            serviceType == typeof(EnvDTE.DTE) ? Dte : serviceType == typeof(SVsTaskSchedulerService) ? new VsTaskScheduler() : serviceType == typeof(SVsUIContextManager) ? new VsUiContexts() : serviceType == typeof(SVsUIShell) || serviceType == typeof(SVsShellMonitorSelection) ? Explorer : ServiceTypes.Contains(serviceType) ? (object)this : null;
+            serviceType == typeof(EnvDTE.DTE) ? Dte : serviceType == typeof(SVsTaskSchedulerService) ? taskScheduler : serviceType == typeof(SVsUIContextManager) ? uiContexts : serviceType == typeof(SVsUIShell) || serviceType == typeof(SVsShellMonitorSelection) ? Explorer : ServiceTypes.Contains(serviceType) ? (object)this : null;
 
         /// <summary>The services asked for asynchronously (the package framework's async provider): they are there at once.</summary>
         public System.Threading.Tasks.Task<object> GetServiceAsync(Type serviceType) => System.Threading.Tasks.Task.FromResult(GetService(serviceType));
