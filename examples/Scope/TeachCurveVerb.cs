@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -30,22 +31,37 @@ namespace Examples.Scope
             Directory.CreateDirectory(args[1]);
             var creator = new TeachFileCurveCreator(Path.GetFullPath(args[0]), Path.GetFullPath(args[1]));
             Ui.Pump(30000, () => creator.Project != null);
-            var names = new System.Collections.Generic.List<string>();
-            foreach (var legend in creator.LegendItems)
-            {
-                var sequence = legend.Channel.GetSubMember<AcquisitionInterpreter>().Select(i => i.Acquisition).OfType<Sequence>().Single();
-                names.Add(sequence.Name);
-                Console.WriteLine("curve {0} ({1}): {2} samples, {3}", sequence.Name, sequence.GetType().Name, sequence.SampleCount,
-                    string.Join(", ", sequence.Data.Take(8)));
-            }
+            var names = Curves(creator, "");
             Console.WriteLine("chart: " + (creator.ChartPanel?.ModelChart?.GetType().Name ?? "none") + ", can override: " + creator.CanOverride);
             Console.WriteLine("chart graph points: " + string.Join(", ", ShownPoints(creator)));
 
             Save(args.Contains("override") ? creator.OverrideAndCloseCommand : creator.SaveAndCloseCommand);
-            foreach (var exported in creator.ExportedElements.OfType<IotFileSequenceData>())
+            // The window's host disposes the creator when the window closes.
+            creator.Dispose();
+            return Written(creator, names);
+        }
+
+        /// <summary>Prints the creator's curves (samples and first values); their names in the written files, after the prefix.</summary>
+        public static List<string> Curves(CurveCreatorVM creator, string prefix)
+        {
+            var names = new List<string>();
+            foreach (var legend in creator.LegendItems)
             {
-                string folder = Path.GetDirectoryName(exported.TasFile);
-                Console.WriteLine("written: " + exported.TasFile + " (" + string.Join(", ", Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f)) + ")");
+                var sequence = legend.Channel.GetSubMember<AcquisitionInterpreter>().Select(i => i.Acquisition).OfType<Sequence>().Single();
+                names.Add(prefix + sequence.Name);
+                Console.WriteLine("curve {0} ({1}): {2} samples, {3}", sequence.Name, sequence.GetType().Name, sequence.SampleCount,
+                    string.Join(", ", sequence.Data.Take(8)));
+            }
+            return names;
+        }
+
+        /// <summary>Prints the analytics files the creator wrote and reads the named curves back; 0 when it exported any, else 3.</summary>
+        public static int Written(CurveCreatorVM creator, List<string> names)
+        {
+            foreach (string tasFile in creator.ExportedElements.OfType<IotFileSequenceData>().Select(x => x.TasFile).Distinct())
+            {
+                string folder = Path.GetDirectoryName(tasFile);
+                Console.WriteLine("written: " + tasFile + " (" + string.Join(", ", Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f)) + ")");
                 new IotReadVerb().Run(new[] { folder, "None" }.Concat(names).ToArray());
             }
             return creator.ExportedElements.Count > 0 ? 0 : 3;

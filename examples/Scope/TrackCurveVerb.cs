@@ -42,24 +42,12 @@ namespace Examples.Scope
             Console.WriteLine("{0}: {1} samples, selection {2}..{3}, file {4}", editor.Name, editor.MaxSampleCount, editor.SelectionStart, editor.SelectionEnd, editor.FilePath);
 
             var creator = Load(editor);
-            var names = new System.Collections.Generic.List<string>();
-            foreach (var legend in creator.LegendItems)
-            {
-                var sequence = legend.Channel.GetSubMember<AcquisitionInterpreter>().Select(i => i.Acquisition).OfType<Sequence>().Single();
-                names.Add("Data." + sequence.Name);
-                Console.WriteLine("curve {0} ({1}): {2} samples, {3}", sequence.Name, sequence.GetType().Name, sequence.SampleCount, string.Join(", ", sequence.Data.Take(8)));
-            }
+            var names = TeachCurveVerb.Curves(creator, "Data.");
             Console.WriteLine("chart graph points: " + string.Join(", ", TeachCurveVerb.ShownPoints(creator, 2000)));
             creator.SaveAndCloseCommand.Execute(null);
             creator.Dispose();
             Console.WriteLine("exported: " + creator.ExportedElements.Count);
-            foreach (string tasFile in creator.ExportedElements.OfType<IotFileSequenceData>().Select(x => x.TasFile).Distinct())
-            {
-                string folder = Path.GetDirectoryName(tasFile);
-                Console.WriteLine("written: " + tasFile + " (" + string.Join(", ", Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f)) + ")");
-                new IotReadVerb().Run(new[] { folder, "None" }.Concat(names).ToArray());
-            }
-            return creator.ExportedElements.Count > 0 ? 0 : 3;
+            return TeachCurveVerb.Written(creator, names);
         }
 
         /// <summary>The creator loaded from the editor (on this thread's message loop, as its window loads it).</summary>

@@ -44,6 +44,8 @@ namespace Tests.ScopeControl
                 Assert.Equal(new[] { 5 }, TeachCurveVerb.ShownPoints(creator));
 
                 TeachCurveVerb.Save(creator.SaveAndCloseCommand);
+                // The window's host disposes the creator when the window closes.
+                creator.Dispose();
                 var exported = Assert.Single(creator.ExportedElements.OfType<IotFileSequenceData>());
                 string folder = Path.GetDirectoryName(exported.TasFile);
                 Assert.Equal(Path.Combine(temp, "project", "Axis.fPos"), folder);
