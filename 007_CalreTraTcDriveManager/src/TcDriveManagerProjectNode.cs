@@ -87,9 +87,10 @@ namespace CalreTra.TcDriveManager
 
         /// <summary>
         /// Searches drives under the EtherCAT master (by its index) of the solution's TwinCAT project (the default
-        /// one of the options), without asking: a new project or master gives the drives found, the same master the
-        /// drives of the compare step (what the search finds now). The drive files are saved and become the drive
-        /// nodes. Returns the error code as number.
+        /// one of the options), without asking for the master: a new project or master gives the drives found, the
+        /// same master the drives of the compare step (what the search finds now). The first settings after the search
+        /// follow (silent as the options say); the drive files are saved and become the drive nodes. Returns the error
+        /// code as number.
         /// </summary>
         public long SearchDrives(int ethercatMasterId)
         {
@@ -109,7 +110,7 @@ namespace CalreTra.TcDriveManager
             foreach (var node in Children(this).OfType<DriveFileNode>().ToList()) node.Remove(false);
             DriveLogic.DMProj.DriveRefs.Clear();
             DriveLogic.DMProj.DriveRefs.AddRange(drives);
-            controller.ShowFirstSettingsAfterScan(DriveLogic, true);
+            controller.ShowFirstSettingsAfterScan(DriveLogic, SilentSearchDrives);
             DriveLogic.SaveProject(false);
             foreach (var drive in drives)
                 AddItemNode(new ProjectElement(this, DMUtil.GetRelativePath(drive.FileName, ProjectFolder), "Content"));
