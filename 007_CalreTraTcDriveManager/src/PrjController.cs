@@ -415,7 +415,6 @@ namespace CalreTra.TcDriveManager
             try
             {
                 bool? dlgRet = false;
-#if SCAN_RESULT_VIEW
                 var scanResultVM = new ScanDeviceResultConfigViewModel();
                 var task = scanResultVM.Init(targetDrvLogic, targetDrvRef);
                 // Awaits the view model's initialisation on the UI dispatcher before the window is
@@ -444,11 +443,6 @@ namespace CalreTra.TcDriveManager
                 }
                 else
                     dlgRet = true;
-#else
-                // Built without the scan result dialog (SCAN_RESULT_VIEW, see the project file): no decision.
-                reporter?.OutputMessage(dialogTitle + " The first settings after the search need the scan result view.");
-                dlgRet = null;
-#endif
 
                 return dlgRet;
             } catch(Exception ex)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CalreTra.TcDriveManager;
 using Microsoft.VisualStudio.Project;
 using TwinCAT.DriveManager2.Automation;
@@ -10,7 +11,8 @@ namespace Examples.DriveManager
     /// Searches the drives of a drive manager project as a script does through the project's automation object
     /// (SearchDrives, GetErrorMessage, LookupDMTreeItem, the drive enumeration). The project and the TwinCAT
     /// project it links are copied to the out folder first; the solution holds the TwinCAT project. The search runs
-    /// twice: the second time under the same master it is the compare step.
+    /// twice: first on the project node, whose error the scripting object would turn into 86 (Mono stops it at the
+    /// first settings after the search), then through the scripting object (under the same master: the compare step).
     /// </summary>
     public class Dm2SearchVerb : IVerb
     {
@@ -22,9 +24,17 @@ namespace Examples.DriveManager
             var shell = new VsShell();
             var project = Open(args[0], args[1], args[2], new Dm2Host(), Dm2PackageVerb.Load(shell));
             var automation = (ITcDriveManagerProj2)project.GetAutomationObject();
+            try
+            {
+                long first = project.SearchDrives(args.Length > 3 ? int.Parse(args[3]) : 0);
+                Console.WriteLine("SearchDrives " + first + ": " + automation.GetErrorMessage(first));
+            }
+            catch (MissingMethodException e)
+            {
+                Console.WriteLine("SearchDrives stopped: " + e.GetType().FullName + ": " + e.Message + " (" + e.StackTrace.Split(new[] { '\n' }, 2)[0].Trim() + ")");
+            }
+            Console.WriteLine("drives of the drive logic: " + string.Join(", ", project.DriveLogic.DMProj.DriveRefs.Select(d => d.Data.Name)));
             long result = automation.SearchDrives(args.Length > 3 ? int.Parse(args[3]) : 0);
-            Console.WriteLine("SearchDrives " + result + ": " + automation.GetErrorMessage(result));
-            result = automation.SearchDrives(args.Length > 3 ? int.Parse(args[3]) : 0);
             Console.WriteLine("SearchDrives again (compare step) " + result + ": " + automation.GetErrorMessage(result));
             foreach (EnvDTE.ProjectItem item in automation)
                 Console.WriteLine("drive " + ((ITcDMTreeItem)item.Object).GetPathName() + " " + ((ITcDMTreeItem)item.Object).GetTcDMTreeItemType());

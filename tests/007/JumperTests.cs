@@ -21,8 +21,8 @@ namespace Tests.DriveProject
             var shell = new VsShell();
             var package = Dm2PackageVerb.Load(shell);
             string dir = Path.Combine(Path.GetTempPath(), "dm2jump-" + Guid.NewGuid().ToString("N"));
-            var project = Dm2JumpVerb.OpenSolution(shell, Path.Combine(Data, "drives.tcdmproj"), Path.Combine(Data, "linked.tsproj"), dir, out XaeVsProject xae);
-            Assert.Equal(0L, ((ITcDriveManagerProj2)project.GetAutomationObject()).SearchDrives(0));
+            var project = Dm2JumpVerb.OpenSolution(shell, Path.Combine(Data, "linked", "linked.tcdmproj"), Path.Combine(Data, "linked.tsproj"), dir, out XaeVsProject xae);
+            Assert.Equal(85L, ((ITcDriveManagerProj2)project.GetAutomationObject()).SearchDrives(0));
 
             string Jump(string start, uint command)
             {
@@ -35,9 +35,9 @@ namespace Tests.DriveProject
 
             Assert.Equal("5457,5458 linked TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)", Jump("dm2:Drive 1 (AX8206)^Channel A", 5457));
             Assert.Equal("5457,5458 linked TINC^NC-Task 1 SAF^Axes^Axis 1", Jump("dm2:Drive 1 (AX8206)^Channel A", 5458));
-            Assert.Equal("5458,5460,5461 drives Drive 1 (AX8206)", Jump("xae:TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)", 5460));
-            Assert.Equal("5457,5461 drives Channel A", Jump("xae:TINC^NC-Task 1 SAF^Axes^Axis 1", 5461));
-            Assert.Equal("5457 drives Drive 2 (AX8206)", Jump("dm2:Drive 2 (AX8206)", 5458));
+            Assert.Equal("5458,5460,5461 linked Drive 1 (AX8206)", Jump("xae:TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)", 5460));
+            Assert.Equal("5457,5461 linked Channel A", Jump("xae:TINC^NC-Task 1 SAF^Axes^Axis 1", 5461));
+            Assert.Equal("5457 linked Drive 2 (AX8206)", Jump("dm2:Drive 2 (AX8206)", 5458));
             Assert.Equal(new uint[] { 2, 2 }, xae.Commands.Select(c => c.Item3));
         }
     }

@@ -69,12 +69,16 @@ namespace Tests.DriveProject
             var project = Dm2SearchVerb.Open(ProjectFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", "project.tsproj"), dir, new Dm2Host(), Dm2PackageVerb.Load(shell));
             var automation = (ITcDriveManagerProj2)project.GetAutomationObject();
 
-            Assert.Equal(0L, automation.SearchDrives(0));
-            Assert.Equal(new[] { "Drive 1 (AX8206)", "Drive 2 (AX8206)" }, automation.Cast<EnvDTE.ProjectItem>().Select(i => ((HierarchyNode)i.Object).Caption));
-            Assert.True(File.Exists(Path.Combine(dir, "Drive 2 (AX8206).tcdmdrv")));
+            // Mono's WindowsBase lacks Dispatcher.Invoke<TResult>: the search stops at the first settings after it
+            var stop = Assert.Throws<MissingMethodException>(() => project.SearchDrives(0));
+            Assert.Contains("Dispatcher.Invoke", stop.Message);
+            Assert.Contains("PrjController.ShowFirstSettingsAfterScan", stop.StackTrace);
+            Assert.Equal(new[] { "Drive 1 (AX8206)", "Drive 2 (AX8206)" }, project.DriveLogic.DMProj.DriveRefs.Select(d => d.Data.Name));
             string output = Assert.Single(shell.Panes).Value.Text.ToString();
-            Assert.Contains("Message (SearchDrives): ", output);
+            Assert.Contains("Message (SearchDrives): Drive 2 (AX8206) is New; ", output);
             Assert.Contains("Terminal is Deleted", output);
+            Assert.DoesNotContain("Drive 1 (AX8206) is", output);
+            Assert.Equal(85L, automation.SearchDrives(0));
         }
 
         [Fact]
