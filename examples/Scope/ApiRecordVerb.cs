@@ -38,8 +38,8 @@ namespace Examples.Scope
                     Thread.Sleep(int.Parse(args[1]));
                     if (i == 0 && args.Last() == "detach")
                     {
-                        project.DetachClient();
-                        project.AttachClient();
+                        ApiSteps.UnderCommandLock(project, project.DetachClient);
+                        ApiSteps.UnderCommandLock(project, () => project.AttachClient());
                     }
                     if (i == 0 && args.Last() == "headless")
                         Headless(project, host.Server);
@@ -56,12 +56,10 @@ namespace Examples.Scope
         public static void Headless(ScopeProject project, ScopeServer.ScopeServer server)
         {
             Console.WriteLine("Detach refused: " + ApiSteps.Refusal(project, project.Detach));
-            project.DetachClient();
-            project.ConnectHeadlessServer();
+            ApiSteps.UnderCommandLock(project, () => { project.DetachClient(); project.ConnectHeadlessServer(); });
             Console.WriteLine("headless server " + project.HeadlessServer + ", state " + project.ScopeState + ", shadow " + project.HeadlessServerConnectionId + ": "
                 + (server.Shadows.TryGetValue(project.HeadlessServerConnectionId, out string config) ? config.Length + " characters of configuration" : "none"));
-            project.DisconnectHeadlessServer();
-            project.AttachClient(false);
+            ApiSteps.UnderCommandLock(project, () => { project.DisconnectHeadlessServer(); project.AttachClient(false); });
             Console.WriteLine("attached, state " + project.ScopeState + ", shadows " + server.Shadows.Count);
         }
     }

@@ -53,6 +53,25 @@ namespace Examples.Scope
         }
 
         /// <summary>
+        /// Runs the steps under the project's command lock, as Detach runs its detach and attach
+        /// steps: the display that a chart connected by the attach starts in the background waits
+        /// for the lock, so it does not run into the attach's own display of the chart.
+        /// </summary>
+        public static void UnderCommandLock(ScopeProject project, Action steps)
+        {
+            object sync = typeof(ScopeProjectBase).GetField("extCmdSync", Any).GetValue(project);
+            Call(sync.GetType(), sync, "Enter", System.Threading.Timeout.Infinite);
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                Call(sync.GetType(), sync, "Exit");
+            }
+        }
+
+        /// <summary>
         /// StartRecord past its check: doubled acquisitions removed, the configuration checked,
         /// then the start as a restart runs it (StartRecord(restart: true) skips the start checks).
         /// </summary>

@@ -62,13 +62,12 @@ namespace Tests.ScopeRecord
                 ApiSteps.StartRecord(host.Project);
                 WaitForRecord(host.Project);
                 Assert.NotNull(ApiSteps.Refusal(host.Project, host.Project.Detach));
-                host.Project.DetachClient();
-                host.Project.ConnectHeadlessServer();
+                ApiSteps.UnderCommandLock(host.Project, () => { host.Project.DetachClient(); host.Project.ConnectHeadlessServer(); });
                 Assert.True(host.Server.Shadows.TryGetValue(host.Project.HeadlessServerConnectionId, out string config));
                 Assert.Contains("MAIN.fLevel", config);
-                host.Project.DisconnectHeadlessServer();
+                ApiSteps.UnderCommandLock(host.Project, host.Project.DisconnectHeadlessServer);
                 Assert.Empty(host.Server.Shadows);
-                host.Project.AttachClient(false);
+                ApiSteps.UnderCommandLock(host.Project, () => host.Project.AttachClient(false));
                 Assert.Equal(ScopeViewState.Record, host.Project.ScopeState);
                 host.Project.StopRecord();
             }
@@ -86,11 +85,11 @@ namespace Tests.ScopeRecord
                 ApiSteps.StartRecord(host.Project);
                 WaitForRecord(host.Project);
                 Thread.Sleep(200);
-                host.Project.DetachClient();
+                ApiSteps.UnderCommandLock(host.Project, host.Project.DetachClient);
                 Assert.Equal(ScopeViewState.Detached, host.Project.ScopeState);
                 host.Write("MAIN.fLevel", 2);
                 Thread.Sleep(300);
-                host.Project.AttachClient();
+                ApiSteps.UnderCommandLock(host.Project, () => host.Project.AttachClient());
                 Assert.Equal(ScopeViewState.Record, host.Project.ScopeState);
                 host.Write("MAIN.fLevel", 3);
                 Thread.Sleep(200);
