@@ -824,8 +824,9 @@ namespace ScopeServer
             }
 
             /// <summary>Whether the new sample releases the single trigger: crossing the threshold
-            /// upwards or downwards, the value staying the same after a change, or the interval
-            /// passed since the last release.</summary>
+            /// upwards (rising edge) or downwards (falling edge), the value staying the same after a
+            /// change (on change ends), the interval passed since the last release, or (one shot)
+            /// the first crossing of the threshold in the record, either way.</summary>
             public bool Released(BindSingleTriggerSettings single, Sample s)
             {
                 double x = ToDouble(s.Value);
@@ -839,12 +840,16 @@ namespace ScopeServer
                 bool known = last.TryGetValue(single.singleTriggerHandle, out var prev);
                 last[single.singleTriggerHandle] = new[] { known ? prev[1] : x, x };
                 if (!known) return false;
+                bool rising = prev[1] < single.threshold && x >= single.threshold, falling = prev[1] > single.threshold && x <= single.threshold;
                 switch (single.releaseOption)
                 {
-                    case TriggerReleaseOptions.RisingEdge: return prev[1] < single.threshold && x >= single.threshold;
-                    case TriggerReleaseOptions.FallingEdge: return prev[1] > single.threshold && x <= single.threshold;
-                    default: return prev[0] != prev[1] && x == prev[1];
+                    case TriggerReleaseOptions.RisingEdge: return rising;
+                    case TriggerReleaseOptions.FallingEdge: return falling;
+                    case TriggerReleaseOptions.OnChangeEnds: return prev[0] != prev[1] && x == prev[1];
                 }
+                if (!(rising || falling) || lastRelease.ContainsKey(single.singleTriggerHandle)) return false;
+                lastRelease[single.singleTriggerHandle] = s.Time;
+                return true;
             }
         }
 

@@ -11,8 +11,10 @@ namespace Tests.ScopeRecord
     [Collection("Scope client")]
     public class TriggerTests
     {
-        [Fact]
-        public void ThresholdTriggerStopsTheRecordOnRelease()
+        [Theory]
+        [InlineData(5, "1,2,8,9,10,11", 1)]
+        [InlineData(100, "1,3,1,3,1", 0)]
+        public void ThresholdTriggerStopsTheRecordOnRelease(double threshold, string values, int releases)
         {
             using (var host = new ApiHost("10.1.1.6.1.1", new[] { "MAIN.fLevel:REAL64" }))
             {
@@ -20,13 +22,14 @@ namespace Tests.ScopeRecord
                 host.Project.AddMember(module);
                 var group = new TriggerGroup { TriggerAction = TriggerEventAction.STOP_RECORD };
                 module.AddMember(group);
-                var set = new ChannelTriggerSet { Threshold = 5 };
+                var set = new ChannelTriggerSet { Threshold = threshold };
                 group.AddMember(set);
                 set.ConnectedAcquisitionInterpreter = host.Chart.SubMember.OfType<AxisGroup>().First().SubMember.OfType<Channel>().First().SubMember.OfType<AcquisitionInterpreter>().First();
-                Assert.NotNull(ApiExportVerb.Record(host, 200, new[] { "MAIN.fLevel:REAL64=1,2,8,9,10,11" }));
-                Assert.Equal(ScopeViewState.ServerTriggerStop, host.Project.ScopeState);
-                Assert.Single(group.GetTriggerReleaseInfos());
-                Assert.True(host.Project.EndRecordTime - host.Project.StartRecordTime < 10000000);
+                Assert.NotNull(ApiExportVerb.Record(host, 200, new[] { "MAIN.fLevel:REAL64=" + values }));
+                Assert.Equal(releases == 1 ? ScopeViewState.ServerTriggerStop : ScopeViewState.Reply, host.Project.ScopeState);
+                Assert.Equal(releases, group.GetTriggerReleaseInfos().Count());
+                // released as the value crosses the threshold (the third value, 400 ms after the start), not on an earlier change
+                if (releases == 1) Assert.InRange(host.Project.EndRecordTime - host.Project.StartRecordTime, 3000000, 10000000);
             }
         }
     }
