@@ -271,10 +271,10 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     ChartBackgroundImage = null;
                 }
 
-                _CursorLineBuffer.Dispose();
+                _CursorLineBuffer?.Dispose();
                 _CursorLineBuffer = null;
 
-                _CursorPointBuffer.Dispose();
+                _CursorPointBuffer?.Dispose();
                 _CursorPointBuffer = null;
             }
             base.Dispose(disposing);

@@ -34,8 +34,9 @@ namespace Tests.ScopeView
                 var control = Control();
                 ScopeViewControlChart chart = control.NewChart(scopeDisplayModes.XT);
                 chart.Name = "Counts";
-                ScopeViewControlYAxis axis = chart.NewAxis();
+                ScopeViewControlYAxis axis = chart.NewAxis(), second = chart.NewAxis();
                 control.MoveChannel(control.Charts[0].Axes[0].Channels.First(c => c.Name == "Count"), axis);
+                control.MoveChannel(control.Charts[0].Axes[0].Channels.First(c => c.Name == "Valve"), second);
                 control.DeleteChart(control.NewChart(scopeDisplayModes.XY));
                 int handle = 1;
                 foreach (ScopeViewControlChannel channel in control.Charts.SelectMany(c => c.Axes).SelectMany(a => a.Channels))
@@ -48,8 +49,8 @@ namespace Tests.ScopeView
                 foreach (IScopeView back in new[] { ScopeXmlSerializer.ReadScope(path), ScopeXmlSerializer.ReadScopeFromString(text) })
                 {
                     Assert.Equal(new[] { "Line", "Counts" }, back.Charts.Select(c => c.Name));
-                    Assert.Equal(new[] { "Level", "Valve" }, Names(back.Charts[0].YAxes[0]));
-                    Assert.Equal(new[] { "Count" }, Names(back.Charts[1].YAxes[0]));
+                    Assert.Equal(new[] { "Level" }, Names(back.Charts[0].YAxes[0]));
+                    Assert.Equal(new[] { new[] { "Count" }, new[] { "Valve" } }, back.Charts[1].YAxes.Select(Names));
                     Assert.Equal(Scope2DataType.INT16, back.Charts[1].YAxes[0].Channels[0].Acquisition.DataType);
                 }
                 File.Delete(path);
