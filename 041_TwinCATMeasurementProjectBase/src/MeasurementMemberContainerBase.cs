@@ -267,14 +267,16 @@ namespace TwinCAT.Measurement.ProjectBase
 
         /// <summary>
         /// Puts the member in the list and into this container's project (namespace and state).
+        /// The member takes the project's state once it is announced, so the links that the
+        /// project makes on its arrival (a loaded member's references) find it as it was read.
         /// </summary>
         protected virtual void _AddMember(MeasurementMemberBase add)
         {
             subMember.Add(add);
             add.Namespace = Namespace;
-            add.ApplyProjectState(ProjectState);
             OnSubMemberAdded(add);
             OnMemberAdded(add);
+            add.ApplyProjectState(ProjectState);
         }
 
         protected virtual void _RemoveMember(MeasurementMemberBase rem)

@@ -74,6 +74,11 @@ namespace Tests.ScopeApi
                 yt.SubMember.OfType<Channel>().Select(c => c.SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition.Name));
             var xy = project.SubMember.OfType<XYChart>().Single().SubMember.OfType<AxisGroup>().Single().SubMember.OfType<Channel>().Single();
             Assert.Equal(new[] { "fCushionForce", "fCushionPos" }, xy.SubMember.OfType<AcquisitionInterpreter>().Select(x => x.Acquisition.Name).OrderBy(x => x));
+            // the Spare channel, disabled in the .tcscope, stays disabled through the project's file
+            string tcscopex = Path.Combine(dir, "press.tcscopex");
+            project.SaveToFile(tcscopex);
+            Assert.Equal(new[] { true, true, true, false, true },
+                ScopeProject.LoadScopeProject(tcscopex).SubMember.OfType<YTChart>().Single().SubMember.OfType<AxisGroup>().Single().SubMember.OfType<Channel>().Select(c => c.Enabled));
 
             string tcscope = Path.Combine(dir, "back.tcscope");
             ScopeConverterSVProjectToTcScope.ConvertScopeProjectToTcScope(project, tcscope);
