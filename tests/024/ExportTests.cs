@@ -79,9 +79,8 @@ namespace Tests.ScopeRecord
                 ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3", "MAIN.nCount:INT16=5,6,7" });
                 host.Project.ExportEvent += (s, e) => { foreach (var f in e.ChannelFrames) { if (!values.ContainsKey(f.Channel.Name)) values[f.Channel.Name] = new System.Collections.Generic.List<object>(); values[f.Channel.Name].AddRange(f.Values); } };
                 var config = new ExportConfiguration { Format_Properties = new EventProperties(), IncludeAllChannels = true, Silent = true };
-                // the Event export needs the DIAdem export's level: refused; its exporter runs behind the check
-                Assert.NotNull(ApiSteps.Refusal(host.Project, () => host.Project.Export(config)));
-                Assert.True(ApiSteps.Export(host.Project, config));
+                // the Event export is checked as CSV and BIN are: allowed at the licence stand-in's level
+                Assert.True(host.Project.Export(config));
             }
             string Changes(string name) => string.Join(",", values[name].Select(System.Convert.ToDouble).Where((v, n) => n == 0 || System.Convert.ToDouble(values[name][n - 1]) != v));
             Assert.Equal("1,2,3", Changes("fLevel"));

@@ -532,6 +532,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 case ExportFormat.SVD:
                     ValidateFeatureInter(Features.ExportScope);
                     break;
+                case ExportFormat.Event:
                 case ExportFormat.BIN:
                 case ExportFormat.CSV:
                     ValidateSimpleExport(config.Channels);
