@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using TF6420DBSrv.Configuration;
 using TF6420DBSrv.Configuration.BaseObjects;
@@ -9,7 +10,7 @@ namespace Examples.Scope
     /// <summary>
     /// Opens an ADS client to the device of an autolog group as configured (NetId, port, timeout), with an
     /// in-process device of the ADS stand-in at that address; writes the given values to the group's symbols
-    /// (LREAL as double, others as 32-bit integers) and reads them back.
+    /// (each by the symbol's data type) and reads them back.
     /// </summary>
     public class DbAdsVerb : IVerb
     {
@@ -31,17 +32,26 @@ namespace Examples.Scope
                 for (int i = 0; i < symbols.Count && i + 2 < args.Length; i++)
                 {
                     ISymbol s = symbols[i];
-                    bool real = s.DataType == "LREAL";
-                    byte[] data = real ? BitConverter.GetBytes(double.Parse(args[i + 2], CultureInfo.InvariantCulture)) : BitConverter.GetBytes(int.Parse(args[i + 2]));
+                    Type type = Types[s.DataType];
+                    Array value = Array.CreateInstance(type, 1);
+                    value.SetValue(Convert.ChangeType(args[i + 2], type, CultureInfo.InvariantCulture), 0);
+                    byte[] data = new byte[Buffer.ByteLength(value)];
+                    Buffer.BlockCopy(value, 0, data, 0, data.Length);
                     client.Write(s.IndexGroup, s.IndexOffset, new AdsStream(data));
-                    byte[] back = new byte[s.BitSize / 8];
-                    client.Read(s.IndexGroup, s.IndexOffset, back, 0, back.Length);
                     Console.WriteLine("{0} ({1}:{2} {3}): device holds {4}, read back {5}", s.Name, s.IndexGroup, s.IndexOffset, s.DataType,
-                        BitConverter.ToString(target.Read(s.IndexGroup, s.IndexOffset, back.Length)),
-                        real ? BitConverter.ToDouble(back, 0).ToString(CultureInfo.InvariantCulture) : BitConverter.ToInt32(back, 0).ToString());
+                        BitConverter.ToString(target.Read(s.IndexGroup, s.IndexOffset, (int)s.BitSize / 8)),
+                        Convert.ToString(client.ReadAny(s.IndexGroup, s.IndexOffset, type), CultureInfo.InvariantCulture));
                 }
             }
             return 0;
         }
+
+        private static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>
+        {
+            { "BOOL", typeof(bool) }, { "SINT", typeof(sbyte) }, { "USINT", typeof(byte) }, { "BYTE", typeof(byte) },
+            { "INT", typeof(short) }, { "UINT", typeof(ushort) }, { "WORD", typeof(ushort) }, { "DINT", typeof(int) },
+            { "UDINT", typeof(uint) }, { "DWORD", typeof(uint) }, { "LINT", typeof(long) }, { "ULINT", typeof(ulong) },
+            { "LWORD", typeof(ulong) }, { "REAL", typeof(float) }, { "LREAL", typeof(double) },
+        };
     }
 }

@@ -161,18 +161,24 @@ namespace Tests.DBSrvConfiguration
         }
 
         [Fact]
-        public void OpensAnAdsClientToTheConfiguredDevice()
+        public void OpensAnAdsClientToTheConfiguredDeviceAndWritesEachSymbolByItsType()
         {
-            IADSDevice dev = Read(Data("dbsrv-2.xml")).Config.AdsDeviceList[2];
-            using (var target = new AdsDevice(new AmsAddress(dev.DeviceNetID, (int)dev.DevicePort), dev.Name))
-            using (TcAdsClient client = ((ADSDevice)dev).CreateTcClient())
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
             {
-                Assert.Equal(852, client.Address.Port);
-                Assert.Equal(5000, client.Timeout);
-                client.Write(16448, 100, new AdsStream(BitConverter.GetBytes(1500)));
-                Assert.Equal(BitConverter.GetBytes(1500), target.Read(16448, 100, 4));
-                Assert.Equal(AdsState.Run, client.ReadState().AdsState);
+                Assert.Equal(0, new DbAdsVerb().Run(new[] { Data("dbsrv-2.xml"), "2", "1500", "true", "7.5" }));
             }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            string text = output.ToString();
+            Assert.Contains("device 'PLC2' at 127.0.0.1.1.1:852: client timeout 5000, state Run", text);
+            Assert.Contains("MAIN.nSpeed (16448:100 DINT): device holds DC-05-00-00, read back 1500", text);
+            Assert.Contains("MAIN.bEnabled (16448:104 BOOL): device holds 01, read back True", text);
+            Assert.Contains("MAIN.fRatio (16448:108 REAL): device holds 00-00-F0-40, read back 7.5", text);
         }
     }
 }
