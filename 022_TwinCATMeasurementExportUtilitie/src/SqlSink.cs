@@ -288,9 +288,8 @@ namespace TwinCAT.Measurement.Export.Utilities
 
         private bool MatchValueColumn(ST_SchemaValue val, IChannel Channel)
         {
-            // This compares against the unaltered FullName, while CreateTable writes the cleaned
-            // name. A match needs names that cleaning leaves unchanged.
-            return (val.sColumnName == Channel.FullName) && ToTypeCode(val.DataType) == Channel.TypeCode;
+            // CreateTable writes the cleaned name.
+            return (val.sColumnName == RemoveIllegalCharacters(Channel.FullName)) && ToTypeCode(val.DataType) == Channel.TypeCode;
         }
 
         /// <summary>

@@ -98,12 +98,12 @@ namespace Tests.Export
             File.WriteAllText(configFile, "<Configuration><BaseConfig><DataStores><Databases><Database Type=\"2\" Name=\"Plant\"><DBId>1</DBId></Database></Databases></DataStores></BaseConfig></Configuration>");
             var netId = new AmsNetId("10.20.30.40.1.1");
             using (var server = new TF6420Server(netId, configFile))
-            using (var table = Table(dir, Speeds))
+            using (var table = Table(dir, Speeds.Replace("fTorque", "aTorque[0]")))
             {
                 Func<TableMode, bool> export = mode => ExportRun.Run(table, new SqlSinkConfiguration { NetID = netId, DBID = 1, TableName = "Speeds", Mode = mode, IncludeTime = true }, table.StartTime, table.EndTime);
                 Assert.True(export(TableMode.Create));
                 var created = server.GetTable(1, "Speeds");
-                Assert.Equal(new[] { "Time", "nSpeed", "fTorque" }, created.Columns.Select(c => c.Name));
+                Assert.Equal(new[] { "Time", "nSpeed", "aTorque0" }, created.Columns.Select(c => c.Name));
                 Assert.Equal(new object[] { table.StartTime + 100000, 120, 1.75 }, created.Rows[1]);
 
                 Assert.True(export(TableMode.Create));
