@@ -1016,7 +1016,7 @@ namespace TwinCAT.Analytics.DataScout
 					}
 					else
 					{
-						item.TrackStartPosition = lastElement.TrackStartPosition + lastElement.SampleCount + 1;
+						item.TrackStartPosition = lastElement.TrackStartPosition + lastElement.SampleCount;
 					}
 					lastElement = item;
 				}

@@ -378,9 +378,8 @@ namespace TwinCAT.Analytics.DataScout
         {
             // prepare offset to set time values behind the data set
             var offset = _startWithTime == true? 1 : 0;
-            // Runs for samples 0 through MinSampleCount inclusive, so it yields MinSampleCount + 1
-            // rows.
-            while (_sample <= DataScout.MinSampleCount)
+            // Runs for samples 0 up to MinSampleCount, so it yields MinSampleCount rows.
+            while (_sample < DataScout.MinSampleCount)
             {
                 // Row width is the data columns plus one when time comes first.
                 object[] row = new object[_variableCount + offset];
@@ -390,16 +389,16 @@ namespace TwinCAT.Analytics.DataScout
                 {
                     // LastSample starts at -1, so each group opens its first reader at sample 0. A
                     // new reader opens once _sample passes the end of the current element. For
-                    // example, an element with start 0 and 100 samples gives LastSample 100, so
-                    // sample 101 opens the next element.
+                    // example, an element with start 0 and 100 samples gives LastSample 99, so
+                    // sample 100 opens the next element.
                     if(source.LastSample < _sample)
                     {
                         source?.ReadEnumerator?.Dispose();
                         source?.Source?.Dispose();
-                        // Picks the first element with TrackStartPosition <= _sample <=
+                        // Picks the first element with TrackStartPosition <= _sample <
                         // TrackStartPosition + SampleCount. First throws InvalidOperationException
                         // if no element covers the sample.
-                        var current = source.DataElements.First(x => x.TrackStartPosition + x.SampleCount >= _sample && !(x.TrackStartPosition > _sample));
+                        var current = source.DataElements.First(x => x.TrackStartPosition + x.SampleCount > _sample && !(x.TrackStartPosition > _sample));
                         var newSource = CreateSource(current);
                         newSource.UseOversampling = UseOversampling;
                         newSource.Init();
@@ -410,7 +409,7 @@ namespace TwinCAT.Analytics.DataScout
                         newSource.InitRead(newSource.Channels.Find(source.Variables[current].Select(x => x.Name)).ToArray(), current.TargetStartTime, current.TargetEndTime, ref d);
                         source.HasTimeLine = d;
                         source.Source = newSource;
-                        source.LastSample = current.TrackStartPosition + current.SampleCount;
+                        source.LastSample = current.TrackStartPosition + current.SampleCount - 1;
                         source.ReadEnumerator = source.Source.ReadRowValues(Token, interpolation).GetEnumerator();
                         // Positions the enumerator on its first row, because the loop below reads
                         // Current before advancing.

@@ -19,8 +19,9 @@ namespace TwinCAT.Analytics.DataScout
         private CancellationTokenSource _cancelTokenSource;
         private double _progress;
 
+        /// <summary>The editor's samples: the sinks take the range up to the last one's time, one cycle before the editor's end.</summary>
         public ExportJob(TrackEditor project, SinkConfiguration sink)
-            : this(new DataScoutSourceConfiguration(project), project.StartTime, project.EndTime, sink)
+            : this(new DataScoutSourceConfiguration(project), project.StartTime, project.EndTime - project.CycleTime, sink)
         {
         }
 

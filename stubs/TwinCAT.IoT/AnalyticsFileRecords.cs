@@ -1,7 +1,7 @@
 // Stand-in for the records of the IoT communication library's analytics files
 // (TwinCAT.IoT.Communication: Record; TcIoTFile.Records). A record is the run of data files that
-// share a record name: it starts with the first sample of its first data file and ends with the
-// last sample of its last one.
+// share a record name: it starts with the first sample of its first data file and ends one cycle
+// after the last sample of its last one.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -23,7 +23,7 @@ namespace TwinCAT.IoT.Communication
         /// <summary>File time of the first sample.</summary>
         public long StartTimestamp { get; }
 
-        /// <summary>File time of the last sample.</summary>
+        /// <summary>File time one cycle after the last sample.</summary>
         public long EndTimestamp { get; }
 
         /// <summary>The record's number in the folder, counted from 1 in the order of the start times.</summary>
@@ -56,7 +56,7 @@ namespace TwinCAT.IoT.Communication.File
                     {
                         var last = group.Last().Data.GetBinaryStreamSamples(long.MinValue, long.MaxValue, CancellationToken.None).LastOrDefault();
                         long start = group.First().Data.Header.StreamStartTime;
-                        records.Add(new Record(group.Key, start, last?.Timestamp ?? start) { ID = records.Count + 1 });
+                        records.Add(new Record(group.Key, start, last != null ? last.Timestamp + group.Last().Data.Header.CycleTime : start) { ID = records.Count + 1 });
                     }
                 }
                 return records;

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Examples.Analytics;
 using TwinCAT.Analytics.DataScout;
 using TwinCAT.Measurement.Export.Utilities;
@@ -57,7 +59,7 @@ namespace Tests.DataScout
             var loaded = new DataScoutProject();
             loaded.SetFromFile(file);
             var back = loaded.SubMember.OfType<TrackEditor>().Single();
-            Assert.Equal(6, back.MaxSampleCount);
+            Assert.Equal(7, back.MaxSampleCount);
             Assert.Equal(editor.StartTime, back.StartTime);
             var tracks = back.SubTracks.SelectMany(t => t.SubTracks).OfType<SingleTrack>().Where(t => !(t is TimeTrack)).ToList();
             Assert.Equal(new[] { "fPos", "nState", "bOn" }, tracks.Select(t => t.Name));
@@ -103,20 +105,25 @@ namespace Tests.DataScout
             var fPos = (SingleTrack)axis.SubTracks.Single(t => t.Name == "fPos");
             Assert.Equal(new[] { "fPos", "nState", "bOn" }, axis.SubTracks.Select(t => t.Name));
             Assert.Equal("LREAL", fPos.DataType.Name);
+            // The recording's 7 samples, the last of them shown at a marker on it.
+            Assert.Equal(7, editor.MaxSampleCount);
+            var values = new List<SingleValueSample>();
+            fPos.DataElements[0].GetData(values, fPos.DataElements[0].Variables, 6, CancellationToken.None);
+            Assert.Equal(5.0, values.Single().Value);
 
             fPos.InsertDataElement((DataElement)fPos.DataElements[0].Clone(), 1);
             Assert.Equal(2, fPos.DataElements.Count);
-            Assert.Equal(fPos.DataElements[0].TrackStartPosition + fPos.DataElements[0].SampleCount + 1, fPos.DataElements[1].TrackStartPosition);
-            Assert.Equal(13, editor.MaxSampleCount);
+            Assert.Equal(fPos.DataElements[0].TrackStartPosition + fPos.DataElements[0].SampleCount, fPos.DataElements[1].TrackStartPosition);
+            Assert.Equal(14, editor.MaxSampleCount);
             fPos.RemoveDataElement(fPos.DataElements[1]);
-            Assert.Equal(6, editor.MaxSampleCount);
+            Assert.Equal(7, editor.MaxSampleCount);
             // Cutting and deleting need the data track editor's licence, which is refused here.
             editor.AddMarker(new CutTrackMarker(1));
             editor.AddMarker(new CutTrackMarker(3));
             editor.CutMarker(false);
             editor.DeleteEndDiff(false);
             Assert.Empty(editor.Markers);
-            Assert.Equal(6, editor.MaxSampleCount);
+            Assert.Equal(7, editor.MaxSampleCount);
 
             var stack = (TwinCAT.Measurement.ProjectBase.UndoRedoStack)TwinCAT.Measurement.ProjectBase.UndoRedoManager.Instance[editor.Namespace];
             int before = stack.UndoCount;
@@ -140,7 +147,7 @@ namespace Tests.DataScout
             var record = target.Records.Single();
             var range = record.Selections.Single();
             Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20, DateTimeKind.Utc), range.StartTime.ToUniversalTime());
-            Assert.Equal(TimeSpan.FromMilliseconds(6), range.EndTime - range.StartTime);
+            Assert.Equal(TimeSpan.FromMilliseconds(7), range.EndTime - range.StartTime);
         }
 
         // Job 3: raw sample bytes are decoded at their offset, little-endian; strings end at the
