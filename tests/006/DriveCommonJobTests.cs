@@ -105,7 +105,8 @@ namespace Tests.DriveCommon
             var again = ExchangeVerb.Read(file);
             foreach (var p in new[] { project, again })
             {
-                var link = p.DcLinks.Single();
+                Assert.Equal(new[] { "DC link 1", "DC link 2" }, p.DcLinks.Select(l => l.Name));
+                var link = p.DcLinks[0];
                 Assert.Equal(400, link.UMain.ValueInSI);
                 var axes = link.Drives.Single().Channels;
                 Assert.Equal(new[] { "Belt", "Turntable" }, axes.Select(a => a.Name));

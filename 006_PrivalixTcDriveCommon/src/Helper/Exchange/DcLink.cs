@@ -47,8 +47,8 @@ namespace Privalix.TcDriveCommon.Helper.Exchange
         }
 
         /// <summary>
-        /// Expects the reader on the start element of this link; stops at that element's end tag,
-        /// leaving the reader there.
+        /// Expects the reader on the start element of this link; reads past that element's end tag,
+        /// so the serializer goes on with the next element of the list.
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
@@ -137,6 +137,7 @@ namespace Privalix.TcDriveCommon.Helper.Exchange
                 if ((reader.NodeType == XmlNodeType.EndElement) && (readNodeName == reader.Name))
                     readNodeName = "";
             }
+            reader.ReadEndElement();
         }
 
         /// <summary>
