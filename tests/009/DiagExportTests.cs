@@ -17,10 +17,10 @@ namespace Tests.DriveManagerUI
             File.Delete(Path.Combine(Directory.CreateDirectory(dir).FullName, "messages.txt"));
             using (var online = new Dm2Online(DriveManagerOnlineTests.Data("plant.tsproj"), DriveManagerOnlineTests.Data("esi"), dir))
             {
-                Dm2DiagVerb.Log(online, new[] { "diag:4101:0:2:12.5", "diag:8002:1:1:20" });
+                Dm2DiagVerb.Log(online, new[] { "diag:4101:0:2:12.5", "diag:8002:1:1:20", "diag:4101:1:2:30" });
                 DiagExportVerb.Export(online, file);
             }
-            Assert.Equal(new[] { "---------- Error log --------", "Type;Diagnostic Code;Message;", "Alarm;0x4101 @Ch A;Amplifier temperature high;", "Warning;0x8002 @Ch B;Feedback signal lost;" }, File.ReadAllLines(file));
+            Assert.Equal(new[] { "---------- Error log --------", "Type;Diagnostic Code;Message;", "Alarm;0x4101 @Ch A;Amplifier temperature high;", "Warning;0x8002 @Ch B;Feedback signal lost;", "Alarm;0x4101 @Ch B;Amplifier temperature high;" }, File.ReadAllLines(file));
             Assert.Contains("SaveFileDialog (Text file (*.txt)|*.txt|All files (*.*)|*.*) -> " + file, WpfShells.TakeShown());
         }
     }
