@@ -20,6 +20,7 @@ namespace Examples.DriveManager
 
         public int Run(string[] args)
         {
+            int code;
             using (var online = new Dm2Online(args[0], args[1], args[2]))
             {
                 var log = Log(online, args.Skip(3));
@@ -45,8 +46,12 @@ namespace Examples.DriveManager
                     online.Tc.ResetToManufacturerSettings(channel).Wait();
                     Console.WriteLine("reset to manufacturer settings: allowed {0}, drive 0x1011:1 = {1}", can, MailboxFile.Hex(online.Devices.Drive.Read(DriveDevices.Sdo, 0x10110001, 4)));
                 }
-                return col.MessageCount == log.Count ? 0 : 2;
+                code = col.MessageCount == log.Count ? 0 : 2;
             }
+            // The NC client of the drive's TwinCAT logic (the reset's check of the linked axis) is stopped
+            // by no code of the engine: the host ends its process with the verb, and with it that client's ADS worker.
+            Environment.Exit(code);
+            return code;
         }
 
         /// <summary>The drive logs each `diag:...` message given, as it does in its diagnosis history.</summary>

@@ -44,8 +44,11 @@ namespace Examples.DriveManager
                 foreach (var item in wrapper.Items)
                     Console.WriteLine("  {0}: {1}, online {2}", item.Path, item.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.CurrentValue, CultureInfo.InvariantCulture),
                         item.GetDisplayValue(NcAxisDefWrapper.NCWhichValue.OnlineValue, CultureInfo.InvariantCulture));
-                return 0;
             }
+            // The NC client of the drive's TwinCAT logic is stopped by no code of the engine: the host
+            // ends its process with the verb, and with it that client's ADS worker.
+            Environment.Exit(0);
+            return 0;
         }
     }
 }

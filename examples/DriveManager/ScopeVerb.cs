@@ -31,6 +31,7 @@ namespace Examples.DriveManager
                     Print(drvRef.Data.Name, tcLogic.GetNcScopeChartWrapper(channel));
                 }
             }
+            foreach (var drvRef in logic.DMProj.DriveRefs) logic.ResetTwinCATLogic(drvRef.Data);
             return 0;
         }
 

@@ -254,6 +254,32 @@ namespace Tests.DriveManagerOnline
             var link = Assert.Single(System.Xml.Linq.XElement.Parse(((TCatSysManagerLib.TcSysManagerClass)host.GetTcPrjSysMan14Object(tsproj)).ProduceMappingInfo()).Elements("Link"));
             Assert.Equal(new[] { axis + "^NC requested^Requested position", drive + "^Position demand^Position demand value" }, new[] { (string)link.Attribute("VarA"), (string)link.Attribute("VarB") });
         }
+        [Theory]
+        [InlineData("suggest {data}/migration.tsproj {out}")]
+        [InlineData("scope {data}/project.tsproj {out} {data}/esi")]
+        [InlineData("dm2nc {data}/plant-nc.tsproj {data}/esi {out} velo=2000 scale=0.0002 fast=1500 veloscale=0.5")]
+        [InlineData("dm2xcomm {data}/xcomm.tsproj {data}/esi {out} 400 3")]
+        [InlineData("dm2diag {data}/el7211.tsproj {data}/esi {out} reset")]
+        [InlineData("drive-import {data}/project.tsproj {data}/esi {out} AM8031-0D00-0000 file")]
+        [InlineData("scopeview {data}/project.tsproj {out} {out}/view.tcscopex 1")]
+        public void TheVerbEndsItsProcessWhenDone(string command)
+        {
+            // The example in a process of its own: the drive logic's ADS workers are foreground threads.
+            RegistryVerb.EnsureSeeded();
+            string dir = AppDomain.CurrentDomain.BaseDirectory, output = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dm2end-" + Guid.NewGuid().ToString("N"))).FullName;
+            var start = new System.Diagnostics.ProcessStartInfo(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName, string.Join(" ", new[] { Path.Combine(dir, "DriveManager.exe") }
+                .Concat(command.Split(' ').Select(a => a.Replace("{data}", Data("")).Replace("{out}", output))).Select(a => "\"" + a + "\""))) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var run = System.Diagnostics.Process.Start(start))
+            {
+                run.BeginOutputReadLine();
+                run.BeginErrorReadLine();
+                bool exited = run.WaitForExit(120000);
+                if (!exited)
+                    run.Kill();
+                Assert.True(exited, command + " did not end");
+                Assert.Equal(0, run.ExitCode);
+            }
+        }
             [Fact]
         public void TheNcParametersOfTheLinkedAxisAreReadOnlineFromTheNc()
         {
