@@ -32,8 +32,9 @@ namespace Tests.ScopeRecord
                 }
             }
             var rows = File.ReadAllLines(csv).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')).ToList();
-            var pairs = rows.Select(r => r[1] + "/" + r[3]).Where((p, n) => n == 0 || rows[n - 1][1] + "/" + rows[n - 1][3] != p);
-            Assert.Equal(new[] { "1/5", "2/6", "3/7" }, pairs);
+            // each column's changes on its own: the two symbols are written one after the other
+            string Changes(int column) => string.Join(",", rows.Select(r => r[column]).Where((v, n) => n == 0 || rows[n - 1][column] != v));
+            Assert.Equal("1,2,3/5,6,7", Changes(1) + "/" + Changes(3));
         }
     }
 }
