@@ -193,7 +193,7 @@ namespace Tests.ScopeTools
             Select(unscaled.QuantityListVM, "Velocity");
             Select(unscaled.SuitableUnitListVM, "km/h");
             Assert.IsType<DerivedUnit>(unscaled.SelectedSuitableUnit);
-            Assert.Equal("m/h (Speed)", unscaled.Result);
+            Assert.Equal("km/h (Speed)", unscaled.Result);
             Assert.True(unscaled.IsReady && unscaled.CanNext);
         }
 

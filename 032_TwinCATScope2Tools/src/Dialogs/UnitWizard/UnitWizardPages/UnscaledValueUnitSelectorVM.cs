@@ -126,7 +126,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
         private void SuitableUnitListVM_SelectedPointChanged(object sender, IntEventArg e)
         {
             IUnit unit = this.SelectedSuitableUnit;
-            this.Result = unit == null ? null : unit.Symbol + " (" + unit.Name + ")";
+            this.Result = unit?.ToString().Trim();
             this.IsReady = unit != null;
             this.HasChanges = unit != this.oldSelectedSuitableUnit;
         }
