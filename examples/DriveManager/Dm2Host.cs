@@ -67,6 +67,16 @@ namespace Examples.DriveManager
             return logic;
         }
 
+        /// <summary>
+        /// Closes each drive's TwinCAT logic as the engine closes one (ResetTwinCATLogic), so that their ADS
+        /// workers stop and the host's process can end.
+        /// </summary>
+        public static void CloseProject(DriveLogic logic)
+        {
+            foreach (var drvRef in logic.DMProj.DriveRefs)
+                logic.ResetTwinCATLogic(drvRef.Data);
+        }
+
         /// <summary>The drive's logic made from its tree item alone, without ADS.</summary>
         public TwinCATLogic Offline(DriveLogic logic, string tsproj, TcDMDrive drive)
         {

@@ -44,7 +44,7 @@ namespace Examples.DriveManager
             var links = XElement.Parse(((TCatSysManagerLib.TcSysManagerClass)host.GetTcPrjSysMan14Object(tsproj)).ProduceMappingInfo()).Elements("Link").ToList();
             foreach (XElement link in links)
                 Console.WriteLine("link {0} <-> {1}", (string)link.Attribute("VarA"), (string)link.Attribute("VarB"));
-            foreach (var drvRef in logic.DMProj.DriveRefs) logic.ResetTwinCATLogic(drvRef.Data);
+            Dm2Host.CloseProject(logic);
             return logic.DMProj.DCLinks.Count > 0 && links.Count > 0 ? 0 : 2;
         }
     }

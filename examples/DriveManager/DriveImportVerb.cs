@@ -46,7 +46,7 @@ namespace Examples.DriveManager
                 targetLogic.Startuplist.CoEInitCmdList.Count);
             foreach (var cmd in targetLogic.Startuplist.CoEInitCmdList)
                 Console.WriteLine("  {0}:{1} {2} = {3}", cmd.Index, cmd.SubIndex, cmd.Comment, BitConverter.ToString(cmd.Data.Value));
-            foreach (var drvRef in logic.DMProj.DriveRefs) logic.ResetTwinCATLogic(drvRef.Data);
+            Dm2Host.CloseProject(logic);
             return 0;
         }
 

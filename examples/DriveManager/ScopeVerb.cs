@@ -31,7 +31,7 @@ namespace Examples.DriveManager
                     Print(drvRef.Data.Name, tcLogic.GetNcScopeChartWrapper(channel));
                 }
             }
-            foreach (var drvRef in logic.DMProj.DriveRefs) logic.ResetTwinCATLogic(drvRef.Data);
+            Dm2Host.CloseProject(logic);
             return 0;
         }
 

@@ -85,7 +85,7 @@ namespace Examples.DriveManager
                 Console.WriteLine("reset: state " + adapter.State + ", charts " + project.SubMember.OfType<Chart>().Count());
             }
             adapter.Dispose();
-            foreach (var drvRef in logic.DMProj.DriveRefs) logic.ResetTwinCATLogic(drvRef.Data);
+            Dm2Host.CloseProject(logic);
             return 0;
         }
 

@@ -29,7 +29,7 @@ namespace Examples.DriveManager
                         ? "Kp " + kp.ToString("G4", CultureInfo.InvariantCulture) + " A/(rad/s), Tn " + (tn * 1000).ToString("G4", CultureInfo.InvariantCulture) + " ms" : "no suggestion"));
                 }
             }
-            foreach (var drvRef in logic.DMProj.DriveRefs) logic.ResetTwinCATLogic(drvRef.Data);
+            Dm2Host.CloseProject(logic);
             return 0;
         }
     }

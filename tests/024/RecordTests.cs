@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Examples.Scope;
+using Tests.ScopeClient;
 using TwinCAT.Measurement.Scope.API;
 using Xunit;
 
@@ -23,7 +24,7 @@ namespace Tests.ScopeRecord
                 // refused at the licence check (a .NET integration); the steps behind it record
                 Assert.NotNull(ApiSteps.Refusal(host.Project, host.Project.StartRecord));
                 ApiSteps.StartRecord(host.Project);
-                WaitForRecord(host.Project);
+                ScopeClientJobTests.Wait(() => host.Project.ScopeState == ScopeViewState.Record);
                 host.Write("MAIN.fLevel", 2.5);
                 Thread.Sleep(200);
                 host.Project.StopRecord();
@@ -60,7 +61,7 @@ namespace Tests.ScopeRecord
             using (var host = new ApiHost("10.1.1.4.1.1", new[] { "MAIN.fLevel:REAL64" }))
             {
                 ApiSteps.StartRecord(host.Project);
-                WaitForRecord(host.Project);
+                ScopeClientJobTests.Wait(() => host.Project.ScopeState == ScopeViewState.Record);
                 Assert.NotNull(ApiSteps.Refusal(host.Project, host.Project.Detach));
                 ApiSteps.UnderCommandLock(host.Project, () => { host.Project.DetachClient(); host.Project.ConnectHeadlessServer(); });
                 Assert.True(host.Server.Shadows.TryGetValue(host.Project.HeadlessServerConnectionId, out string config));
@@ -83,7 +84,7 @@ namespace Tests.ScopeRecord
                 host.Project.ProjectStateChanged += (s, e) => states.Add(host.Project.ScopeState);
                 host.Write("MAIN.fLevel", 1);
                 ApiSteps.StartRecord(host.Project);
-                WaitForRecord(host.Project);
+                ScopeClientJobTests.Wait(() => host.Project.ScopeState == ScopeViewState.Record);
                 Thread.Sleep(200);
                 ApiSteps.UnderCommandLock(host.Project, host.Project.DetachClient);
                 Assert.Equal(ScopeViewState.Detached, host.Project.ScopeState);
@@ -101,12 +102,6 @@ namespace Tests.ScopeRecord
             // the value written while the client was detached was recorded by the server
             var values = System.IO.File.ReadAllLines(csv).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')[1]).Distinct();
             Assert.Equal(new[] { "1", "2", "3" }, values);
-        }
-
-        /// <summary>Waits for the project's record state, which follows the server's notification of the start.</summary>
-        private static void WaitForRecord(TwinCAT.Measurement.Scope.API.Model.ScopeProject project)
-        {
-            for (int t = 0; t < 100 && project.ScopeState != ScopeViewState.Record; t++) Thread.Sleep(20);
         }
     }
 }
