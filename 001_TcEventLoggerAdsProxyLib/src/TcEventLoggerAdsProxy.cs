@@ -275,17 +275,120 @@ namespace TcEventLoggerAdsProxyLib {
     }
     
     /// <summary>
-    /// This declares only the three members shown, so its vtable has just these slots in this
-    /// order. Members listed here must keep their relative order.
+    /// This repeats every base member in slot order, so its vtable matches the base layout.
+    /// Members listed here must keep their relative order.
     /// </summary>
     [Guid("22FDD490-6702-4B26-B22F-DED547C5C4A6")]
     [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
     [ComImport()]
     public interface ITcLoggedEvent2 : ITcLoggedEvent {
         
+        [DispId(1)]
+        System.Guid EventClass {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(1)]
+            get;
+        }
+        
+        [DispId(2)]
+        uint EventId {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(2)]
+            get;
+        }
+        
+        [DispId(3)]
+        [ComAliasName("TcEventLoggerAdsProxyLib.SeverityLevelEnum")]
+        SeverityLevelEnum SeverityLevel {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(3)]
+            [return: ComAliasName("TcEventLoggerAdsProxyLib.SeverityLevelEnum")]
+            get;
+        }
+        
+        [DispId(4)]
+        [ComAliasName("TcEventLoggerAdsProxyLib.EventTypeEnum")]
+        EventTypeEnum EventType {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(4)]
+            [return: ComAliasName("TcEventLoggerAdsProxyLib.EventTypeEnum")]
+            get;
+        }
+        
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(10)]
         bool IsSourceInfoTypeSupported([In] [ComAliasName("TcEventLoggerAdsProxyLib.TcSourceInfoTypeEnum")] TcSourceInfoTypeEnum sourceInfo);
+        
+        [DispId(11)]
+        uint SourceId {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(11)]
+            get;
+        }
+        
+        [DispId(12)]
+        System.Guid SourceGuid {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(12)]
+            get;
+        }
+        
+        [DispId(13)]
+        string SourceName {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(13)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+        
+        [DispId(20)]
+        System.DateTime TimeRaised {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(20)]
+            get;
+        }
+        
+        [DispId(21)]
+        long FileTimeRaised {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(21)]
+            get;
+        }
+        
+        [DispId(22)]
+        System.DateTime TimeCleared {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(22)]
+            get;
+        }
+        
+        [DispId(23)]
+        long FileTimeCleared {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(23)]
+            get;
+        }
+        
+        [DispId(30)]
+        bool WithConfirmation {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(30)]
+            get;
+        }
+        
+        [DispId(31)]
+        System.DateTime TimeConfirmed {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(31)]
+            get;
+        }
+        
+        [DispId(32)]
+        long FileTimeConfirmed {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(32)]
+            get;
+        }
         
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(40)]

@@ -153,6 +153,95 @@ public class TcLoggedEventClass : ITcLoggedEvent2, TcLoggedEvent, ITcLoggedEvent
 	[return: MarshalAs(UnmanagedType.BStr)]
 	extern string ITcLoggedEvent.GetEventClassName([In] int langId);
 
+	extern Guid ITcLoggedEvent2.EventClass
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern uint ITcLoggedEvent2.EventId
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	[ComAliasName("TcEventLoggerAdsProxyLib.SeverityLevelEnum")]
+	extern SeverityLevelEnum ITcLoggedEvent2.SeverityLevel
+	{
+		[return: ComAliasName("TcEventLoggerAdsProxyLib.SeverityLevelEnum")]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	[ComAliasName("TcEventLoggerAdsProxyLib.EventTypeEnum")]
+	extern EventTypeEnum ITcLoggedEvent2.EventType
+	{
+		[return: ComAliasName("TcEventLoggerAdsProxyLib.EventTypeEnum")]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern uint ITcLoggedEvent2.SourceId
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern Guid ITcLoggedEvent2.SourceGuid
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern string ITcLoggedEvent2.SourceName
+	{
+		[return: MarshalAs(UnmanagedType.BStr)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern DateTime ITcLoggedEvent2.TimeRaised
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern long ITcLoggedEvent2.FileTimeRaised
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern DateTime ITcLoggedEvent2.TimeCleared
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern long ITcLoggedEvent2.FileTimeCleared
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern bool ITcLoggedEvent2.WithConfirmation
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern DateTime ITcLoggedEvent2.TimeConfirmed
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
+	extern long ITcLoggedEvent2.FileTimeConfirmed
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+	}
+
 	extern Guid ITcLoggedEvent3.EventClass
 	{
 		[MethodImpl(MethodImplOptions.InternalCall)]
