@@ -292,7 +292,7 @@ public interface ITcMessage2 : ITcMessage
 }
 
 /// <summary>
-/// Only the methods are redeclared here, then cause/remedy and detail lookups are added with ids
+/// Every inherited member is redeclared here, then cause/remedy and detail lookups are added with ids
 /// 301 and 302, matching ITcLoggedEvent4.
 /// </summary>
 [System.Runtime.InteropServices.ComImportAttribute()]
@@ -301,9 +301,38 @@ public interface ITcMessage2 : ITcMessage
 public interface ITcMessage3 : ITcMessage2
 {
     
+    [System.Runtime.InteropServices.DispIdAttribute(1)]
+    System.Guid EventClass { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(1)] get; }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(2)]
+    uint EventId { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(2)] get; }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(3)]
+    [System.Runtime.InteropServices.ComAliasNameAttribute("TcEventLoggerAdsProxyLib.SeverityLevelEnum")]
+    SeverityLevelEnum SeverityLevel { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(3)] [return: System.Runtime.InteropServices.ComAliasNameAttribute("TcEventLoggerAdsProxyLib.SeverityLevelEnum")] get; }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(4)]
+    [System.Runtime.InteropServices.ComAliasNameAttribute("TcEventLoggerAdsProxyLib.EventTypeEnum")]
+    EventTypeEnum EventType { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(4)] [return: System.Runtime.InteropServices.ComAliasNameAttribute("TcEventLoggerAdsProxyLib.EventTypeEnum")] get; }
+    
     [System.Runtime.InteropServices.DispIdAttribute(50)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
     bool IsSourceInfoTypeSupported([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("TcEventLoggerAdsProxyLib.TcSourceInfoTypeEnum")] TcSourceInfoTypeEnum infoType);
+    
+    [System.Runtime.InteropServices.DispIdAttribute(51)]
+    uint SourceId { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(51)] get; }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(52)]
+    System.Guid SourceGuid { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(52)] get; }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(53)]
+    string SourceName { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(53)] [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] get; }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(10)]
+    System.DateTime TimeRaised { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(10)] get; }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(11)]
+    long FileTimeRaised { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(11)] get; }
     
     [System.Runtime.InteropServices.DispIdAttribute(20)]
     [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)]
@@ -322,6 +351,9 @@ public interface ITcMessage3 : ITcMessage2
     [System.Runtime.InteropServices.DispIdAttribute(91)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
     void GetArgumentData([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.OutAttribute()] ref System.IntPtr ppArgData, [System.Runtime.InteropServices.InAttribute()] uint size);
+    
+    [System.Runtime.InteropServices.DispIdAttribute(101)]
+    string JsonAttribute { [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] [System.Runtime.InteropServices.DispIdAttribute(101)] [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] get; }
     
     [System.Runtime.InteropServices.DispIdAttribute(301)]
     [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]

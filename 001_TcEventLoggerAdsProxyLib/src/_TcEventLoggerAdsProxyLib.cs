@@ -271,10 +271,76 @@ namespace TcEventLoggerAdsProxyLib
         extern void ITcMessage2.GetArgumentData([In] [Out] ref IntPtr ppArgData, [In] uint size);
 
         /// <summary>
-        /// Only ITcMessage2 carries JsonAttribute, so callers holding just an ITcMessage reference
-        /// must cast to reach it.
+        /// Only ITcMessage2 and ITcMessage3 carry JsonAttribute, so callers holding just an ITcMessage
+        /// reference must cast to reach it.
         /// </summary>
         extern string ITcMessage2.JsonAttribute
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+
+        extern Guid ITcMessage3.EventClass
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        extern uint ITcMessage3.EventId
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [ComAliasName("TcEventLoggerAdsProxyLib.SeverityLevelEnum")]
+        extern SeverityLevelEnum ITcMessage3.SeverityLevel
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: ComAliasName("TcEventLoggerAdsProxyLib.SeverityLevelEnum")]
+            get;
+        }
+
+        [ComAliasName("TcEventLoggerAdsProxyLib.EventTypeEnum")]
+        extern EventTypeEnum ITcMessage3.EventType
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: ComAliasName("TcEventLoggerAdsProxyLib.EventTypeEnum")]
+            get;
+        }
+
+        extern uint ITcMessage3.SourceId
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        extern Guid ITcMessage3.SourceGuid
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        extern string ITcMessage3.SourceName
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+
+        extern DateTime ITcMessage3.TimeRaised
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        extern long ITcMessage3.FileTimeRaised
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        extern string ITcMessage3.JsonAttribute
         {
             [MethodImpl(MethodImplOptions.InternalCall)]
             [return: MarshalAs(UnmanagedType.BStr)]
