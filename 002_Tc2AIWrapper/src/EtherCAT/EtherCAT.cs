@@ -49,13 +49,13 @@ namespace Tc2AIWrapper.EtherCAT
     {
       if (indexEle.Attribute("DependOnSlot") != null)
       {
-        this.DependOnSlot = Boolean.Parse(indexEle.Attribute("DependOnSlot").Value);
+        this.DependOnSlot = (bool)indexEle.Attribute("DependOnSlot");
         DependOnSlotSpecified = true;
       }
 
       if (indexEle.Attribute("DependOnSlotGroup") != null)
       {
-        this.DependOnSlotGroup = Boolean.Parse(indexEle.Attribute("DependOnSlotGroup").Value);
+        this.DependOnSlotGroup = (bool)indexEle.Attribute("DependOnSlotGroup");
         DependOnSlotGroupSpecified = true;
       }
 
