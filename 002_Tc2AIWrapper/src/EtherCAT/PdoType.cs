@@ -56,6 +56,10 @@ namespace Tc2AIWrapper.EtherCAT
 
         public bool HasName(string targetName)
         {
+            if (this.Name == null)
+            {
+                return false;
+            }
             foreach (NameType pdoName in this.Name)
             {
                 if (pdoName.Value == targetName)
@@ -68,6 +72,10 @@ namespace Tc2AIWrapper.EtherCAT
 
         public PdoTypeEntry FindEntry(string index, string subIndex)
         {
+            if (this.Entry == null)
+            {
+                return null;
+            }
             foreach (PdoTypeEntry entry in this.Entry)
             {
                 if (entry.Index != null && index != null)
@@ -106,6 +114,10 @@ namespace Tc2AIWrapper.EtherCAT
         //    </Entry>
         public PdoTypeEntry FindEntry(string entryName)
         {
+            if (this.Entry == null)
+            {
+                return null;
+            }
             foreach (PdoTypeEntry entry in this.Entry)
             {
                 foreach (NameType entryNameItem in entry.Name)
