@@ -38,11 +38,11 @@ namespace Tc2AIWrapper.EtherCAT
         {
             if (excludeEle.Attribute("DependOnSlot") != null)
             {
-                this.DependOnSlot = bool.Parse(excludeEle.Attribute("DependOnSlot").Value);
+                this.DependOnSlot = (bool)excludeEle.Attribute("DependOnSlot");
             }
             if (excludeEle.Attribute("DependOnSlotGroup") != null)
             {
-                this.DependOnSlotGroup = bool.Parse(excludeEle.Attribute("DependOnSlotGroup").Value);
+                this.DependOnSlotGroup = (bool)excludeEle.Attribute("DependOnSlotGroup");
             }
             this.Value = excludeEle.Value;
         }
