@@ -38,11 +38,11 @@ namespace Tc2AIWrapper.EtherCAT
         {
             if (indexEle.Attribute("DependOnSlot") != null)
             {
-                this.DependOnSlot = bool.Parse(indexEle.Attribute("DependOnSlot").Value);
+                this.DependOnSlot = (bool)indexEle.Attribute("DependOnSlot");
             }
             if (indexEle.Attribute("DependOnSlotGroup") != null)
             {
-                this.DependOnSlotGroup = bool.Parse(indexEle.Attribute("DependOnSlotGroup").Value);
+                this.DependOnSlotGroup = (bool)indexEle.Attribute("DependOnSlotGroup");
             }
             this.Value = indexEle.Value;
         }
