@@ -503,7 +503,7 @@ namespace Tc2AIWrapper
 
         /// <summary>
         /// The cache counts as current when the number of *.xml files equals the number of entries
-        /// and at least one entry still matches a file's path and timestamp.
+        /// and every entry still matches a file's path and timestamp.
         /// </summary>
         private bool _CompareFiles(List<CheckFile> list)
         {
@@ -521,7 +521,7 @@ namespace Tc2AIWrapper
                     fileInfo
                 };
 
-                if (selected.Count() == 0)
+                if (selected.Count() != list.Count)
                 {
                     return false;
                 }
