@@ -498,14 +498,14 @@ namespace CalreTra.TcBaseData
                     ret.Add(new System.Xml.Linq.XElement("Transition", tr.ToString()));
                 }
             }
-            if (!string.IsNullOrEmpty(this.Comment))
-                ret.Add(new System.Xml.Linq.XElement("Comment", this.Comment));
             if (!string.IsNullOrEmpty(this.Index))
                 ret.Add(new System.Xml.Linq.XElement("Index", this.Index));
             if (!string.IsNullOrEmpty(this.SubIndex))
                 ret.Add(new System.Xml.Linq.XElement("SubIndex", this.SubIndex));
             if (this.Data != null)
                 ret.Add(this.Data.GetXElement("Data"));
+            if (!string.IsNullOrEmpty(this.Comment))
+                ret.Add(new System.Xml.Linq.XElement("Comment", this.Comment));
 
             return ret;
         }
@@ -558,7 +558,7 @@ namespace CalreTra.TcBaseData
 
         internal System.Xml.Linq.XElement GetXElement(string eleName = "Data")
         {
-            string data = BitConverter.ToString(this.Value);
+            string data = this.Value != null ? BitConverter.ToString(this.Value) : String.Empty;
 
             data = data.Replace("-", String.Empty);
 
