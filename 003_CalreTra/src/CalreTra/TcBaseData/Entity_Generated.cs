@@ -126,6 +126,8 @@ namespace CalreTra.TcBaseData {
             {
                 cfg.Scaling = Scaling.Clone();
             }
+            cfg.DefaultString = DefaultString;
+            cfg.DisplayName = DisplayName;
 			return cfg;
 		}
     }
