@@ -55,6 +55,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool RefSearchTextSpecified
+        {
+            get { return this.RefSearchSpecified; }
+            set { this.RefSearchSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool RefSearchSpecified {
             get {
                 return this.refSearchFieldSpecified;
@@ -83,6 +91,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.RefSync = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool RefSyncTextSpecified
+        {
+            get { return this.RefSyncSpecified; }
+            set { this.RefSyncSpecified = value; }
         }
 
         /// <remarks/>
@@ -119,6 +135,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool SlowManualTextSpecified
+        {
+            get { return this.SlowManualSpecified; }
+            set { this.SlowManualSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool SlowManualSpecified {
             get {
                 return this.slowManualFieldSpecified;
@@ -147,6 +171,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.FastManual = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool FastManualTextSpecified
+        {
+            get { return this.FastManualSpecified; }
+            set { this.FastManualSpecified = value; }
         }
 
         /// <remarks/>
@@ -183,6 +215,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool FastTextSpecified
+        {
+            get { return this.FastSpecified; }
+            set { this.FastSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool FastSpecified {
             get {
                 return this.fastFieldSpecified;
@@ -211,6 +251,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.Maximum = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool MaximumTextSpecified
+        {
+            get { return this.MaximumSpecified; }
+            set { this.MaximumSpecified = value; }
         }
 
         /// <remarks/>
@@ -596,6 +644,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool PulseTimePosTextSpecified
+        {
+            get { return this.PulseTimePosSpecified; }
+            set { this.PulseTimePosSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool PulseTimePosSpecified {
             get {
                 return this.pulseTimePosFieldSpecified;
@@ -623,6 +679,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.PulseTimeNeg = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool PulseTimeNegTextSpecified
+        {
+            get { return this.PulseTimeNegSpecified; }
+            set { this.PulseTimeNegSpecified = value; }
         }
 
         /// <remarks/>
@@ -658,6 +722,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool CreepDistancePosTextSpecified
+        {
+            get { return this.CreepDistancePosSpecified; }
+            set { this.CreepDistancePosSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool CreepDistancePosSpecified {
             get {
                 return this.creepDistancePosFieldSpecified;
@@ -685,6 +757,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.CreepDistanceNeg = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool CreepDistanceNegTextSpecified
+        {
+            get { return this.CreepDistanceNegSpecified; }
+            set { this.CreepDistanceNegSpecified = value; }
         }
 
         /// <remarks/>
@@ -720,6 +800,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool BreakDistancePosTextSpecified
+        {
+            get { return this.BreakDistancePosSpecified; }
+            set { this.BreakDistancePosSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool BreakDistancePosSpecified {
             get {
                 return this.breakDistancePosFieldSpecified;
@@ -747,6 +835,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.BreakDistanceNeg = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool BreakDistanceNegTextSpecified
+        {
+            get { return this.BreakDistanceNegSpecified; }
+            set { this.BreakDistanceNegSpecified = value; }
         }
 
         /// <remarks/>
@@ -783,6 +879,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool BreakDelayPosTextSpecified
+        {
+            get { return this.BreakDelayPosSpecified; }
+            set { this.BreakDelayPosSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool BreakDelayPosSpecified {
             get {
                 return this.breakDelayPosFieldSpecified;
@@ -809,6 +913,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.BreakDelayNeg = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool BreakDelayNegTextSpecified
+        {
+            get { return this.BreakDelayNegSpecified; }
+            set { this.BreakDelayNegSpecified = value; }
         }
 
         /// <remarks/>
@@ -844,6 +956,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool DelayFastToSlowTextSpecified
+        {
+            get { return this.DelayFastToSlowSpecified; }
+            set { this.DelayFastToSlowSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool DelayFastToSlowSpecified {
             get {
                 return this.delayFastToSlowFieldSpecified;
@@ -875,6 +995,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool CreepDistanceStopTextSpecified
+        {
+            get { return this.CreepDistanceStopSpecified; }
+            set { this.CreepDistanceStopSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool CreepDistanceStopSpecified {
             get {
                 return this.creepDistanceStopFieldSpecified;
@@ -902,6 +1030,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.DelayBreakRelease = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool DelayBreakReleaseTextSpecified
+        {
+            get { return this.DelayBreakReleaseSpecified; }
+            set { this.DelayBreakReleaseSpecified = value; }
         }
 
         /// <remarks/>
@@ -982,6 +1118,14 @@ namespace CalreTra.TcBaseData {
 
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool DistancePerStepTextSpecified
+        {
+            get { return this.DistancePerStepSpecified; }
+            set { this.DistancePerStepSpecified = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool DistancePerStepSpecified {
             get {
                 return this.distancePerStepFieldSpecified;
@@ -1009,6 +1153,14 @@ namespace CalreTra.TcBaseData {
             set {
                 string cloneValue = value.Replace(',', '.');
                 this.VeloMinimum = System.Double.Parse(cloneValue, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo);}
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool VeloMinimumTextSpecified
+        {
+            get { return this.VeloMinimumSpecified; }
+            set { this.VeloMinimumSpecified = value; }
         }
 
         /// <remarks/>
