@@ -512,6 +512,8 @@ namespace CalreTra.TcBaseData
             target.mandatoryField = this.mandatoryField;
             target.smFieldSpecified = this.smFieldSpecified;
             target.smField = this.smField;
+            target.suFieldSpecified = this.suFieldSpecified;
+            target.suField = this.suField;
             
             target.Fixed = Fixed;
             target.FixedSpecified = FixedSpecified;
