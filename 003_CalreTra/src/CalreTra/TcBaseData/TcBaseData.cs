@@ -1266,12 +1266,13 @@ namespace CalreTra.TcBaseData
         {
             get
             {
-                return this.Acceleration.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return this.AccelerationSpecified ? this.Acceleration.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
             }
             set
             {
                 value = value.Replace(',', '.');
                 this.Acceleration = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                this.AccelerationSpecified = true;
             }
         }
         
