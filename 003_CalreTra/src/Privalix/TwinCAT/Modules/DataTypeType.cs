@@ -105,8 +105,7 @@ namespace Privalix.TwinCAT.Modules
         /// <returns>An array info type.</returns>
         public ArrayInfoType GetArrayInfoType()
         {
-            if (Items?.Length == 1 &&
-                Items[0] is ArrayInfoType info)
+            if (Items?.FirstOrDefault(p => p is ArrayInfoType) is ArrayInfoType info)
             {
                 return info;
             }
