@@ -199,9 +199,9 @@ namespace CalreTra.TcDriveBase
         /// <returns>Type of the file.</returns>
         public static FileTypeType GetFileType(string filename)
         {
-            // A name with no extension gives an empty extension, and Substring(1) then throws. For
+            // A name with no extension gives an empty extension, which stays UNDEFINED. For
             // example, "manual.pdf" gives "PDF".
-            String ext = Path.GetExtension(filename).Substring(1).ToUpper();
+            String ext = Path.GetExtension(filename).TrimStart('.').ToUpper();
             FileTypeType fileType = FileTypeType.UNDEFINED;
 
             try
@@ -212,15 +212,15 @@ namespace CalreTra.TcDriveBase
             }
             catch (Exception)
             {
-
-                // STEP issue: STEP files packed in a ZIP container have the ZIP extension, but should be recognized as STEP
-                if ((ext.Equals("ZIP") && Path.GetFileNameWithoutExtension(filename).EndsWith("STP")))
-                {
-
-                    fileType = FileTypeType.STEP;
-                }
-
             }
+
+            // STEP issue: STEP files packed in a ZIP container have the ZIP extension, but should be recognized as STEP
+            if ((ext.Equals("ZIP") && Path.GetFileNameWithoutExtension(filename).ToUpper().EndsWith("STP")))
+            {
+
+                fileType = FileTypeType.STEP;
+            }
+
             return fileType;
         }
 
