@@ -939,6 +939,7 @@ namespace CalreTra.TcDriveBase {
                         }
                     }
                 }
+                System.Array.Resize(ref this.itemField, idx);
             }
         }
         [System.Xml.Serialization.XmlIgnore]
