@@ -435,7 +435,7 @@ namespace CalreTra.TcDriveBase
                                 "Multiarray table for the frequency limit for feedbacks analog channel\nAn empty col means that this element does not have an impact\n1st col is the type of the feedback (16bit) for the  analog channel:\n  the highbyte being the 'AbsolutePositionInterfaceType'(0xff means all possible), \n  the lowbyte being the 'RelativePositionInterfaceType'(0x00 means no interface) defined in schema FeedbacksDataSheet which is\n    0xff01 (65281): Sine cosine 1Vpp\n    0xff02 (65282): Incremental TTL 5V\n    0xff06 (65286): Incremental HTL\n    0x0800 (2048): Resolver\n    0x0900 (2304): MES\n2nd col is the frequency limit in hertz\n",
                                 new MultiDataTableType(new List<DataTableType>()
                                     {
-                                        new DataTableType(DataTypeType.int161, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none),
+                                        new DataTableType(DataTypeType.int321, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none),
                                         new DataTableType(DataTypeType.real641, false, 0, false, DataSheetDataUnitType.none, true, DataSheetDataUnitType.hertz)
                                     }
                                 )
