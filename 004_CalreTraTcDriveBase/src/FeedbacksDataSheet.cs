@@ -332,7 +332,7 @@ namespace CalreTra.TcDriveBase
                              "PowerManagement_DelayTimeAfterPowerUp", "Delay Time after power up", "", new DataType(DataTypeType.real64, false, 0, false, DataSheetDataUnitType.none, true, DataSheetDataUnitType.second)) },
                     { FeedbackDataNameType.PowerManagement_PowerSupply,
                         new DatasheetParameterDefinition(
-                             "PowerManagement_PowerSupply", "Power Supply", "cf. PowerSupplyType 0: No voltage 1: 11 V without sense 2: 5 V with sense 3: 5 V without sense 4: 3.5 V ~ 14 V", new DataType(DataTypeType.int8, false, 0, false, DataSheetDataUnitType.none, true, DataSheetDataUnitType.second)) },
+                             "PowerManagement_PowerSupply", "Power Supply", "cf. PowerSupplyType 0: No voltage 1: 11 V without sense 2: 5 V with sense 3: 5 V without sense 4: 3.5 V ~ 14 V", new DataType(DataTypeType.int8, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)) },
                     { FeedbackDataNameType.ReferenceIndex,
                         new DatasheetParameterDefinition(
                              "ReferenceIndex", "Reference Index", "FILL ME", new DataType(DataTypeType.real64, false, 0, false, DataSheetDataUnitType.none, false, DataSheetDataUnitType.none)) },
