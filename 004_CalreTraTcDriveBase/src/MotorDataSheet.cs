@@ -460,7 +460,7 @@ namespace CalreTra.TcDriveBase
         /// <param name="otherPara"></param>
         public DSParameterType(DSParameterType otherPara)
         {
-            this.Comment = otherPara.Comment.Clone();
+            this.Comment = otherPara.Comment != null ? otherPara.Comment.Clone() : null;
             this.Name = otherPara.Name;
             if (otherPara.Data != null)
             {
