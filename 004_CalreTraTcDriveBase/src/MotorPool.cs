@@ -352,7 +352,7 @@ namespace CalreTra.TcDriveBase
                 if (!RegKeys.UseTfs)
                 {
                     DirectoryInfo dbRoot = ProgramDataDatabasePath();
-                    ExtendPoolDir(dbRoot);
+                    dirList.Add(ExtendPoolDir(dbRoot));
 
                     DirectoryInfo dbRootDevl = AssemblyDatabasePath();
                     DirectoryInfo motorDir = ExtendPoolDir(dbRootDevl);
