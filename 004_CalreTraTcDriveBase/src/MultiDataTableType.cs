@@ -40,6 +40,10 @@ namespace CalreTra.TcDriveBase
                 ix = 0;
                 foreach (string s in items)
                 {
+                    if (ix >= data.Count)
+                    {
+                        break;
+                    }
                     data[ix].Value = s;
                     ix++;
                 }                
