@@ -551,7 +551,7 @@ namespace CalreTra.TcDriveBase
         cubicsecond = 160,
         
         /// <remarks/>
-        revolution = 180,
+        revolution = 170,
         
         /// <remarks/>
         increment,
