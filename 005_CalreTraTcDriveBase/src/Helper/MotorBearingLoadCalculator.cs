@@ -316,7 +316,7 @@ namespace CalreTra.TcDriveBase.Helper
             //Calculate the forces at every omega.
             for (int i = 0; i < nrOfPoints; i++)
             {
-                temp_Omega.ValueInUnit = omega[i];
+                temp_Omega.ValueInSI = omega[i];
                 // Bisection starts from 1 N, not 0, at each speed. The probe at line 277 used 0.
                 temp_minFr.ValueInSI = 1;
                 temp_maxFr.ValueInSI = Math.Min(bearingA.GetMaximalRadialForce(desiredLifetime.ValueInUnit, temp_Omega.ValueInUnit), bearingB.GetMaximalRadialForce(desiredLifetime.ValueInUnit, temp_Omega.ValueInUnit)); //Use the smaller value
@@ -426,7 +426,7 @@ namespace CalreTra.TcDriveBase.Helper
             //Calculate the forces at every omega.
             for (int i = 0; i < nrOfPoints; i++)
             {
-                temp_Omega.ValueInUnit = omega[i];
+                temp_Omega.ValueInSI = omega[i];
                 temp_minFa.ValueInSI = 1;
                 temp_maxFa.ValueInSI = Math.Min(bearingA.GetMaximalAxialForce(desiredLifetime.ValueInUnit, temp_Omega.ValueInUnit), bearingB.GetMaximalAxialForce(desiredLifetime.ValueInUnit, temp_Omega.ValueInUnit)); //Use the smaller value
                 temp_avgFa.ValueInSI = (temp_maxFa.ValueInSI + temp_minFa.ValueInSI) / 2;
