@@ -218,9 +218,8 @@ namespace CalreTra.TcDriveBase.Helper
                 }
             }
 
-            // Reached when every point is below the voltage, which gives null and not the highest
-            // point.
-            return null;
+            // Reached when every point is below the voltage, which gives the highest point.
+            return outPoint;
         }
 
         /// <summary>
