@@ -50,6 +50,7 @@ namespace CalreTra.TcDriveBase.Helper
                 {
                     // Linear motors scale the EMF by the pole-pair length over 60. The speed root
                     // is then brought back to m/s with the same factor further down.
+                    p = 1;
                     EmfInUnit = Emf.ValueInSI * smObj.PolePairLength.ValueInSI / 60.0;
                 }
 
@@ -149,7 +150,7 @@ namespace CalreTra.TcDriveBase.Helper
             // fixed.
             double a = 3.0 / 4.0 * Rph * Rph + aError * aError * w * w;
             double b = Math.Sqrt(3.0) * e * Rph * w;
-            double c = e * e * w * w + 2.0 * e * aError * Id.ValueInSI * w * w + 3.0 / 4.0 * Rph * Rph * Id.ValueInSI * Id.ValueInSI - Umain.ValueInSI * Umain.ValueInSI;
+            double c = e * e * w * w + 2.0 * e * aError * Id.ValueInSI * w * w + aError * aError * Id.ValueInSI * Id.ValueInSI * w * w + 3.0 / 4.0 * Rph * Rph * Id.ValueInSI * Id.ValueInSI - Umain.ValueInSI * Umain.ValueInSI;
 
             double val = 0;
             MDDouble retVal = null;
@@ -1093,7 +1094,7 @@ namespace CalreTra.TcDriveBase.Helper
             var cnt = 0;
             // A field weakening Id exists only while Iq is below Isum. Otherwise no points are
             // produced and the count is 0.
-            if (Iq.ValueInSI < Isum.ValueInSI)
+            if (vMaxValue != null && Iq.ValueInSI < Isum.ValueInSI)
             {
                 // IDMax is the most negative Id that the current budget allows. Example: Isum = 10
                 // A and Iq = 6 A give -8 A.
@@ -1116,8 +1117,8 @@ namespace CalreTra.TcDriveBase.Helper
                         continue;
                     }                        
 
-                    // Points faster than the mechanical limit end the sweep. A null vMaxValue here
-                    // throws instead.
+                    // Points faster than the mechanical limit end the sweep. vMaxValue is never
+                    // null here.
                     if (speed.ValueInUnit > vMaxValue.ValueInUnit)
                     {
                         break;
