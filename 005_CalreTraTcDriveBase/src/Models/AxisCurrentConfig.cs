@@ -91,11 +91,11 @@ namespace CalreTra.TcDriveBase.Models
         public bool UsesSupplyVoltage { get { return usages[0]; } }
         public bool UsesSupplyType { get { return usages[1]; } }
         public bool UsesCoolingType { get { return usages[2]; } }
-        public bool UsesChannelNr { get { return usages[3]; } }
+        public bool UsesChannelNr { get { return HasChannelNrConfig && usages[3]; } }
         /// <summary>
         /// With a channel column the table is voltage, supply, cooling, channel, PWM, current, so
         /// PWM sits at index 4. Without it the order is voltage, supply, cooling, PWM, current, so
-        /// PWM moves to index 3 and UsesChannelNr also reads index 3.
+        /// PWM moves to index 3 and UsesChannelNr is false.
         /// </summary>
         public bool UsesPwm { get { return usages[HasChannelNrConfig ? 4 : 3]; } }
 
@@ -304,7 +304,7 @@ namespace CalreTra.TcDriveBase.Models
                     {
                         enumerable = this.configs.Where(x =>
                         {
-                            if (this.UsesSupplyType)
+                            if (this.UsesSupplyType && sup != CurrentConfig.CurrentConfigSupply.NotImportant)
                             {
                                 if (x.SupplyType != sup && x.SupplyType != CurrentConfig.CurrentConfigSupply.NotImportant)
                                 { return false; }
