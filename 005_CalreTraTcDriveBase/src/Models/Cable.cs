@@ -368,9 +368,8 @@ namespace CalreTra.TcDriveBase.Models
             {
                 try
                 {
-                    // An unparsable Qty leaves qty as 0 but still counts as present.
-                    int.TryParse(reader.GetAttribute("Qty"), out qty);
-                    hasQty = true;
+                    // A missing or unparsable Qty counts as absent.
+                    hasQty = int.TryParse(reader.GetAttribute("Qty"), out qty);
                 }
                 catch (Exception) { }
             }
