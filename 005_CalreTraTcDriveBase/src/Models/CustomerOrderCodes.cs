@@ -36,6 +36,10 @@ namespace CalreTra.TcDriveBase.Models
          {
             ret = (CustomerOrderCodes)Privalix.TcDriveCommon.Helper.XmlUtil.DeserializeXmlFile(fname, typeof(CustomerOrderCodes));
             ret.FileName = fname;
+            if (ret.orderCodeDefinitionField == null)
+            {
+               ret.orderCodeDefinitionField = new CustomerOrderCodesOrderCodeDefinition[0];
+            }
          }
          catch (System.IO.FileNotFoundException)
          {
@@ -351,7 +355,10 @@ namespace CalreTra.TcDriveBase.Models
                {
                   return true;
                }
-               return (string.IsNullOrEmpty(codes.Group) || (groups.Contains(codes.Group)));
+               if (string.IsNullOrEmpty(codes.Group) || (groups.Contains(codes.Group)))
+               {
+                  return true;
+               }
             }
          }
          return false;
