@@ -247,7 +247,7 @@ namespace CalreTra.TcDriveBase.Models
         public override int GetHashCode()
         {
             return (int)(2 * NrScrews
-                + MetricThread.GetHashCode()
+                + (MetricThread?.GetHashCode() ?? 0)
                 + 3 * PitchDiameter.ValueInSI * 1000
                 + 5 * HeadDiameter.ValueInSI * 1000
                 + 7 * ClampingLength.ValueInSI * 1000
@@ -279,8 +279,8 @@ namespace CalreTra.TcDriveBase.Models
 
             // Name takes no part in equality, so two sets that differ only by name compare equal.
             return NrScrews == rhs.NrScrews
-                && MetricThread.Thread == rhs.MetricThread?.Thread
-                && MetricThread.Depth.ValueInSI == rhs.MetricThread?.Depth.ValueInSI
+                && MetricThread?.Thread == rhs.MetricThread?.Thread
+                && MetricThread?.Depth.ValueInSI == rhs.MetricThread?.Depth.ValueInSI
                 && PitchDiameter.ValueInSI == rhs.PitchDiameter.ValueInSI
                 && HeadDiameter.ValueInSI == rhs.HeadDiameter.ValueInSI
                 && ClampingLength.ValueInSI == rhs.ClampingLength.ValueInSI
