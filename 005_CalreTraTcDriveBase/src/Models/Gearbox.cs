@@ -58,7 +58,7 @@ namespace CalreTra.TcDriveBase.Models
                 new DoubleParameterDefinition("speedMax",				CultureHelperBasic.Inst.GetTranslation("VelocityMaxMotorSide", cult),		UnitType.ROT_VELOCITY,		"ω", "1max",null)
             };
 
-            // EmergencyStopTorque is not checked at load, so a null value throws here.
+            // EmergencyStopTorque is not checked at load, so a null value is left out below.
             List<double> data = new List<double>
             {
                 GearRatio.ValueInSI,
@@ -66,12 +66,18 @@ namespace CalreTra.TcDriveBase.Models
                 Efficiency.ValueInSI,
                 NomOutTorque.ValueInSI,
                 MaxOutTorque.ValueInSI,
-                EmergencyStopTorque.ValueInSI,
+                EmergencyStopTorque?.ValueInSI ?? 0,
                 NoLoadRunningTorque.ValueInSI,
                 InertiaMotorSide.ValueInSI,
                 NomInputSpeed.ValueInSI,
                 MaxInputSpeed.ValueInSI
             };
+
+            if (EmergencyStopTorque == null)
+            {
+                parDef.RemoveAt(5);
+                data.RemoveAt(5);
+            }
 
             bool IPClassSet = false;
 
