@@ -326,7 +326,7 @@ namespace CalreTra.TcDriveBase.Models
 
         /// <summary>
         /// Non-breaking spaces (char 160) keep each symbol, value and unit on one line. Backlash
-        /// and emergency stop torque are not checked at load, so a missing backlash throws here.
+        /// and emergency stop torque are not checked at load, so a missing backlash is left out here.
         /// The ratio uses F0, so 3.333 is shown as "i = 3".
         /// </summary>
         public string GetDescriptionUnparsed(CultureInfo cult)
@@ -342,9 +342,12 @@ namespace CalreTra.TcDriveBase.Models
             desc.Append(", M_b" + n.ToString() + "=" + n.ToString());
             desc.Append(String.Format("{0:F2}", MaxOutTorque.ValueInSI));
             desc.Append(n.ToString() + "Nm");
-            desc.Append(", " + CultureHelperBasic.Inst.GetTranslation("Backlash", cult) + n.ToString() + "≤" + n.ToString());
-            desc.Append(String.Format("{0:F2}", Backlash.ValueInUnit));
-            desc.Append(n.ToString() + "arcmin");
+            if (Backlash != null)
+            {
+                desc.Append(", " + CultureHelperBasic.Inst.GetTranslation("Backlash", cult) + n.ToString() + "≤" + n.ToString());
+                desc.Append(String.Format("{0:F2}", Backlash.ValueInUnit));
+                desc.Append(n.ToString() + "arcmin");
+            }
             desc.Append(", i" + n.ToString() + "=" + n.ToString());
             desc.Append(String.Format("{0:F0}", GearRatio.ValueInSI));
 
