@@ -72,14 +72,14 @@ namespace CalreTra.TcDriveBase.Models
                 return new MDDouble(maxCapacitance.ValueInSI, new CapacitanceUnit());
             }
 
-            // Picks the entry with the highest voltage strictly below dcLinkVoltage. With entries
-            // 400 V and 600 V, a link voltage of 560 V gives the 400 V capacitance and 600 V also
-            // gives 400 V, since the test is strict.
+            // Picks the entry with the highest voltage at or below dcLinkVoltage. With entries
+            // 400 V and 600 V, a link voltage of 560 V gives the 400 V capacitance and 600 V
+            // gives the 600 V capacitance.
             double lastVoltage = 0;
             double lastCapacitance = -1;
             foreach (KeyValuePair<double, double> kvp in supplyCapacitanceDict)
             {
-                if (kvp.Key > lastVoltage && kvp.Key < dcLinkVoltage)
+                if (kvp.Key > lastVoltage && kvp.Key <= dcLinkVoltage)
                 {
                     lastVoltage = kvp.Key;
                     lastCapacitance = kvp.Value;
@@ -92,7 +92,7 @@ namespace CalreTra.TcDriveBase.Models
                 return new MDDouble(lastCapacitance, new CapacitanceUnit());
             }
 
-            // No voltage was below dcLinkVoltage, so the entry with the lowest voltage is used.
+            // No voltage was at or below dcLinkVoltage, so the entry with the lowest voltage is used.
             double minVoltage = supplyCapacitanceDict.Min(x => x.Key);
             return new MDDouble(supplyCapacitanceDict[minVoltage], new CapacitanceUnit());
         }
