@@ -131,7 +131,9 @@ namespace CalreTra.TcDriveBase.Models
             retValue = retValue && motor.ShaftLength.ValueInSI <= gearbox.ShaftLength.ValueInSI;
             retValue = retValue && motor.ShaftDiameter.ValueInSI <= gearbox.ShaftDiameter.ValueInSI;
             // check possible shaft shoulder interference
-            if (gearbox.CenterHoleDepth.ValueInSI < motor.ShaftLength.ValueInSI - motor.ShaftFlangeDistance.ValueInSI)
+            if (motor.ShaftFlangeDistance != null && motor.ShaftShoulderDiameter != null
+                && gearbox.ShaftShoulderLength != null && gearbox.ShaftShoulderDiameter != null
+                && gearbox.CenterHoleDepth.ValueInSI < motor.ShaftLength.ValueInSI - motor.ShaftFlangeDistance.ValueInSI)
             {
                 retValue = retValue && motor.ShaftLength.ValueInSI - motor.ShaftFlangeDistance.ValueInSI >= gearbox.ShaftShoulderLength.ValueInSI;
                 retValue = retValue && motor.ShaftShoulderDiameter.ValueInSI > gearbox.ShaftShoulderDiameter.ValueInSI;
@@ -145,7 +147,7 @@ namespace CalreTra.TcDriveBase.Models
             // Subclasses add 31 or 37 times their outline dimension.
             return (int)(2 * ShaftDiameter.ValueInSI * 1000.0 + 3 * ShaftLength.ValueInSI * 1000.0 + 5 * SpigotRingDiameter.ValueInSI * 1000.0 +
                 7 * SpigotRingDepth.ValueInSI * 1000.0 + 11 * PitchCircleDiameter.ValueInSI * 1000.0 + 13 * BoreDiameter.ValueInSI * 1000.0 +
-                17 * FlangeThickness.ValueInSI * 1000.0 + 19 * ShaftShoulderDiameter.ValueInSI * 1000.0 + 23 * ShaftFlangeDistance.ValueInSI * 1000.0);
+                17 * (FlangeThickness?.ValueInSI ?? 0.0) * 1000.0 + 19 * (ShaftShoulderDiameter?.ValueInSI ?? 0.0) * 1000.0 + 23 * (ShaftFlangeDistance?.ValueInSI ?? 0.0) * 1000.0);
         }
 
         public override bool Equals(object rhs)
