@@ -140,11 +140,11 @@ namespace CalreTra.TcDriveBase.Models.OrderCode {
         /// </summary>
         public override bool SetConfigurationFromOrderCode(String orderCode){
             if (base.SetConfigurationFromOrderCode(orderCode)) return true;
-            if ((fwOptionIdx > 0) && (dualUseOptionIdx > 0)) {
+            if ((fwOptionIdx > 0) && (dualUseOptionIdx > 0) && (orderCode.Length > fwOptionIdx)) {
                 int rememberedFw = this.GetIntParameter(FirmwareOptionName);
                 int rememberedDU = this.GetIntParameter(DualUseOptionName);
-                // These lookups assume the input is at least as long as the general code. A
-                // shorter string causes an index exception.
+                // These lookups rely on the length check above. A string too short to hold both
+                // option characters is rejected.
                 var fws = orderCode[fwOptionIdx];
                 var du=orderCode[dualUseOptionIdx];
                 string s;
