@@ -141,11 +141,11 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
                 return true;
             }
             // special ax-settings
-            else if (safetyOptionIdx > 0)
+            else if (safetyOptionIdx > 0 && orderCode.Length > safetyOptionIdx)
             {
                 var oldIntVal = GetIntParameter(SafetyOptionName);
-                // Assumes orderCode is at least as long as the general code; a shorter string
-                // throws here rather than returning false.
+                // The length check above keeps a string shorter than the wildcard position from
+                // indexing past its end; such a string returns false.
                 char safetyChar = orderCode[safetyOptionIdx];
                 string resultValue;
                 if (SafetyAX8xxxOptionChar.BackwardDict.TryGetValue(safetyChar, out resultValue))
