@@ -38,11 +38,12 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
             if (NrOfParameters != 0)
             {
                 // The 'x' characters are searched in sequence, so the general code must keep this
-                // order. A missing placeholder makes IndexOf return -1, so the index repeats the
-                // previous one.
+                // order. A missing shaft or feedback placeholder makes IndexOf return -1, so the
+                // index repeats the previous one; a missing brake placeholder leaves index 0.
                 this.shaftOptionIdx = orderCode.IndexOf('x');
                 this.fdbkSafetyOptionIdx = orderCode.Substring(this.shaftOptionIdx + 1).IndexOf('x') + this.shaftOptionIdx + 1;
-                this.brakeOptionIdx = orderCode.Substring(this.fdbkSafetyOptionIdx + 1).IndexOf('x') + this.fdbkSafetyOptionIdx + 1;
+                int brakeRelIdx = orderCode.Substring(this.fdbkSafetyOptionIdx + 1).IndexOf('x');
+                this.brakeOptionIdx = brakeRelIdx < 0 ? 0 : brakeRelIdx + this.fdbkSafetyOptionIdx + 1;
             }
             // other motor options
             this.possibleShaft = possShaft;
