@@ -74,7 +74,7 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
             if (!MathUtil.IsPowerOfTwo(possShaft.Value))
                 shaftOptionIdx = orderCode.IndexOf('x');
             if (hasEncoderOption)
-                encoderOptionIdx = orderCode.IndexOf('x');
+                encoderOptionIdx = orderCode.IndexOf('x', shaftOptionIdx + 1);
             mayHaveEncoder = hasEncoderOption;
             possibleShaft = possShaft;
         }
