@@ -82,7 +82,7 @@ namespace CalreTra.TcDriveBase.Models
                     motObj.GroupType = mot.GroupType;
                     motObj.ElectricMotorType = mot.ElectricMotorType;
                     motObj.MotorfeedbackType = mot.MotorfeedbackType;
-                    motObj.IntegratedServoDrive = motObj.IntegratedServoDrive; // may only be other than null if in csvimporter file servo drive exists
+                    motObj.IntegratedServoDrive = mot.IntegratedServoDrive; // may only be other than null if in csvimporter file servo drive exists
                     motObj.AssemblyType = mot.AssemblyType;
                     motObj.ShaftType = mot.ShaftType;
                     motObj.IsPrivalixMotorShaftSpeicified = mot.IsPrivalixMotorShaftSpeicified;
