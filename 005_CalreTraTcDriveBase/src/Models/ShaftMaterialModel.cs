@@ -184,7 +184,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             // Truncated weighted sum of the same SI values Equals compares, so equal models hash
             // alike. The diameter is scaled by 1000 so it still counts after truncation.
-            return (int)(2 * ShaftCompressionTensionFatigueLimit.ValueInSI + 3 * ShaftBendingFatigueLimit.ValueInSI + 5 * ShaftTorsionFatigueLimit.ValueInSI + 7 * ShaftShearFatigueLimit.ValueInSI + 11 * ShaftDiameter.ValueInSI * 1000);
+            return (int)(2 * ShaftCompressionTensionFatigueLimit.ValueInSI + 3 * ShaftBendingFatigueLimit.ValueInSI + 5 * ShaftTorsionFatigueLimit.ValueInSI + 7 * ShaftShearFatigueLimit.ValueInSI + 11 * (ShaftDiameter?.ValueInSI ?? 0) * 1000);
         }
         public override bool Equals(object rhs)
         {
@@ -211,7 +211,7 @@ namespace CalreTra.TcDriveBase.Models
                 && ShaftBendingFatigueLimit.ValueInSI == rhs.ShaftBendingFatigueLimit.ValueInSI
                 && ShaftTorsionFatigueLimit.ValueInSI == rhs.ShaftTorsionFatigueLimit.ValueInSI
                 && ShaftShearFatigueLimit.ValueInSI == rhs.ShaftShearFatigueLimit.ValueInSI
-                && ShaftDiameter.ValueInSI == rhs.ShaftDiameter.ValueInSI;
+                && ShaftDiameter?.ValueInSI == rhs.ShaftDiameter?.ValueInSI;
 
         }
         public static bool operator ==(ShaftMaterialModel lhs, ShaftMaterialModel rhs)
