@@ -486,6 +486,8 @@ namespace CalreTra.TcDriveBase.Models
                 }
 
                 //Reset
+                grp.rotaryMotorTypeGroup = null;
+                grp.linearMotorTypeGroup = null;
                 grp.HasExternalAxisModules = false;
                 grp.HasInternalAxisModules = false;
                 grp.HasExternalDriveModules = false;
