@@ -60,11 +60,12 @@ namespace CalreTra.TcDriveBase.Util
         /// </summary>
         private static ImageSource GetJpgPicture(AddFilePool.AddFileSet set)
         {
-            string filename = Path.GetTempFileName() + ".jpg";
+            string tempFile = Path.GetTempFileName();
+            string filename = tempFile + ".jpg";
             using (MemoryStream ms = new MemoryStream(set.Data))
             {
                 ms.Position = 0;
-                var img = System.Drawing.Image.FromStream(ms, true, true);
+                using (var img = System.Drawing.Image.FromStream(ms, true, true))
                 using (var bitmap = new System.Drawing.Bitmap(img.Width, img.Height))
                 {
                     bitmap.SetResolution(img.HorizontalResolution, img.VerticalResolution);
@@ -77,7 +78,14 @@ namespace CalreTra.TcDriveBase.Util
                     bitmap.Save(filename, ImageFormat.Jpeg);
                 }
             }
-            return new BitmapImage(new Uri(filename));
+            BitmapImage result = new BitmapImage();
+            result.BeginInit();
+            result.CacheOption = BitmapCacheOption.OnLoad;
+            result.UriSource = new Uri(filename);
+            result.EndInit();
+            File.Delete(filename);
+            File.Delete(tempFile);
+            return result;
         }
 
         /// <summary>
