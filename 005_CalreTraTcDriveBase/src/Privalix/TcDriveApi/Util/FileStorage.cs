@@ -125,13 +125,13 @@ namespace CalreTra.TcDriveBase.Util
 
         protected string StoreFile(int idx, string filename, DSType dsType)
         {
-            return GetFileDefinition(idx).StoreFile(filename, dsType, FileType);
+            return GetFileDefinition(idx)?.StoreFile(filename, dsType, FileType);
         }
 
         protected string StoreFileToDirectory(int idx, string directory, DSType dsType)
         {
             var tuple = GetFileDefinition(idx);
-            return tuple.StoreFileToDirectory(directory, dsType, FileType);
+            return tuple?.StoreFileToDirectory(directory, dsType, FileType);
         }
 
         public static string StoreFile(string url, string fileID, string filename, DSType dsType, FileTypeType fType)
