@@ -139,8 +139,13 @@ namespace Privalix.TcDriveCommon.Collections
         /// <param name="item">The item.</param>
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
-            // Both removals always run; the result is true only when the key and the value were
-            // each found.
+            // Nothing is removed unless the key is stored with this exact value; both maps are
+            // then updated together.
+            if (!this.Contains(item))
+            {
+                return false;
+            }
+
             bool forward = this.forwardDict.Remove(item.Key);
             bool backward = this.backwardDict.Remove(item.Value);
             return forward && backward;
