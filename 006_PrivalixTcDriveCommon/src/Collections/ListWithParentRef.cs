@@ -104,6 +104,13 @@ namespace Privalix.TcDriveCommon.Collections
             {
                 // The replaced element is released so it can be added elsewhere; the new one takes
                 // this list's owner.
+                if (!ReferenceEquals(this.internalList[index], value) && value.Parent != null)
+                {
+                    if (value.Parent.TryGetTarget(out object target))
+                    {
+                        throw new AlreadyAssignedException("Element is already assigned");
+                    }
+                }
                 this.internalList[index].Parent = null;
                 value.Parent = this.weakRef;
                 internalList[index] = value;
@@ -164,10 +171,10 @@ namespace Privalix.TcDriveCommon.Collections
         /// <exception cref="AlreadyAssignedException">Element is already assigned</exception>
         public void CopyTo(T[] array, int arrayIndex)
         {
-            foreach (T element in array)
+            foreach (T element in this.internalList)
             {
                 IContainerELementWithParentRef collectionElement = (IContainerELementWithParentRef)element;
-                if (collectionElement.Parent != null)
+                if (collectionElement.Parent != null && collectionElement.Parent != this.weakRef)
                 {
                     if (collectionElement.Parent.TryGetTarget(out object target))
                     {
