@@ -221,7 +221,10 @@ namespace Privalix.TcDriveCommon.Collections
 
                 int i = this.GetIndex(key);
                 if (i < 0)
-                    throw new KeyNotFoundException("Key " + key.ToString() + " could not be found");
+                {
+                    this.elements.Add(new KeyValuePair<TKey, TValue>(key, value));
+                    return;
+                }
 
                 // Setting a value keeps the entry's position, so the order does not change.
                 elements[i] = new KeyValuePair<TKey, TValue>(key, value);
