@@ -253,11 +253,15 @@ namespace Privalix.TcDriveCommon.Collections
 
                 if (reader.NodeType == XmlNodeType.Element && currElem == "Element")
                 {
-                    // This looks the method up on System.Type itself, not on T.
-                    MethodInfo method = typeof(T).GetType().GetMethod("ReadXml");
+                    // A public ReadXml on T reads the element's own content.
+                    MethodInfo method = typeof(T).GetMethod("ReadXml");
 
-                    if (method != null && Element != null)
+                    if (method != null && (Element != null || typeof(T).GetConstructor(Type.EmptyTypes) != null))
                     {
+                        if (Element == null)
+                        {
+                            Element = Activator.CreateInstance<T>();
+                        }
                         method.Invoke(Element, new object[] { reader });
                         continue;
                     }
