@@ -50,7 +50,7 @@ namespace Privalix.TcDriveCommon.Collections
         }
         public override string ToString()
         {
-            return "Tree, child count = " + childs.Count.ToString() + " element = '" + Element.ToString() + "'";
+            return "Tree, child count = " + childs.Count.ToString() + " element = '" + (Element == null ? "" : Element.ToString()) + "'";
         }
 
         /* Pre order traverse (from top to bottom) */
@@ -143,7 +143,7 @@ namespace Privalix.TcDriveCommon.Collections
                 if (childs.Add(x) == false)
                 {
                     // child exists already. So we need merge its children to existing item
-                    var oldChild = GetChildTreeSortedSet(x.Element); // there's assuredly a child so no need to check call "GetChild()" instead of "childs.TryGetValue()"
+                    var oldChild = childs.First(c => c.CompareTo(x) == 0); // there's assuredly a child that compares equal in the set
                     oldChild.AddChildRange(x.Children);
                 }
             };
@@ -217,8 +217,13 @@ namespace Privalix.TcDriveCommon.Collections
 
                 if (reader.NodeType == XmlNodeType.Element && currElem == "Element")
                 {
-                    // Looks up ReadXml on System.Type, not on T.
-                    MethodInfo method = typeof(T).GetType().GetMethod("ReadXml");
+                    // Looks up ReadXml on T.
+                    MethodInfo method = typeof(T).GetMethod("ReadXml", new Type[] { typeof(XmlReader) });
+
+                    if (method != null && Element == null && typeof(T).GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        Element = (T)Activator.CreateInstance(typeof(T));
+                    }
 
                     if (method != null && Element != null)
                     {
