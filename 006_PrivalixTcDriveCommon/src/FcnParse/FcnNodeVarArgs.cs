@@ -114,8 +114,8 @@ namespace Privalix.TcDriveCommon.FcnParse
     protected override ParseNode InternalSimplify()
     {
       base.InternalSimplify();
+      if (this.Content != "min" && this.Content != "max") return this;
       double currentValueTemp;
-      // Any name other than min is treated as max here.
       if (this.Content == "min") currentValueTemp = Double.MaxValue;
       else currentValueTemp = Double.MinValue;
       var bestIndex = -1;
@@ -176,11 +176,11 @@ namespace Privalix.TcDriveCommon.FcnParse
         currentIndex++;
       }
 
-      // Indexes were pushed in rising order, so popping removes from the back and keeps the
+      // Indexes are removed in falling order, so removing from the back keeps the
       // remaining indexes valid.
-      while (indexesToRemove.Count > 0)
+      foreach (var idx in indexesToRemove.OrderByDescending(i => i))
       {
-        this.Children.RemoveAt(indexesToRemove.Pop());
+        this.Children.RemoveAt(idx);
       }
 
       // With one argument left the function is replaced by that argument itself.
