@@ -380,8 +380,8 @@ namespace Privalix.TcDriveCommon.FcnParse
         // addition
         DenominatorBig = BigInteger.Multiply(lhs.DenominatorBig, rhs.DenominatorBig),
         NumeratorBig = BigInteger.Add(
-            BigInteger.Multiply(lhs.numerator, rhs.DenominatorBig),
-            BigInteger.Multiply(rhs.numerator, lhs.DenominatorBig))
+            BigInteger.Multiply(lhs.NumeratorBig, rhs.DenominatorBig),
+            BigInteger.Multiply(rhs.NumeratorBig, lhs.DenominatorBig))
       }.ReduceFraction();
     }
 
@@ -398,8 +398,8 @@ namespace Privalix.TcDriveCommon.FcnParse
         // subtraction
         DenominatorBig = BigInteger.Multiply(lhs.DenominatorBig, rhs.DenominatorBig),
         NumeratorBig = BigInteger.Subtract(
-            BigInteger.Multiply(lhs.numerator, rhs.DenominatorBig),
-            BigInteger.Multiply(rhs.numerator, lhs.DenominatorBig))
+            BigInteger.Multiply(lhs.NumeratorBig, rhs.DenominatorBig),
+            BigInteger.Multiply(rhs.NumeratorBig, lhs.DenominatorBig))
       }.ReduceFraction();
     }
 
@@ -430,8 +430,8 @@ namespace Privalix.TcDriveCommon.FcnParse
       return new NumberNode()
       {
         // division
-        NumeratorBig = BigInteger.Multiply(lhs.NumeratorBig, rhs.DenominatorBig),
-        DenominatorBig = BigInteger.Multiply(lhs.DenominatorBig, rhs.NumeratorBig)
+        NumeratorBig = BigInteger.Multiply(BigInteger.Multiply(lhs.NumeratorBig, rhs.DenominatorBig), rhs.NumeratorBig.Sign),
+        DenominatorBig = BigInteger.Multiply(lhs.DenominatorBig, BigInteger.Abs(rhs.NumeratorBig))
       }.ReduceFraction();
     }
 
@@ -497,7 +497,8 @@ namespace Privalix.TcDriveCommon.FcnParse
         denominator = BigInteger.Pow(10, splitPoint[1].Length);
       }
       // Folds the fraction digits into one integer: 12.25 gives 1225 over 100.
-      numerator = BigInteger.Add(d, BigInteger.Multiply(denominator, n));
+      numerator = BigInteger.Add(d, BigInteger.Multiply(denominator, BigInteger.Abs(n)));
+      if (val.StartsWith(cult.NumberFormat.NegativeSign)) numerator = BigInteger.Negate(numerator);
 
       // we store the exponent in denominator or numerator, in dependence of it's sign
       BigInteger exponentPositiveValue = BigInteger.Pow(10, (int)Math.Abs(exp));
@@ -543,13 +544,13 @@ namespace Privalix.TcDriveCommon.FcnParse
       {
         long tempN;
         string num = x.Substring(2);
-        if (long.TryParse(num, NumberStyles.AllowHexSpecifier, null, out tempN))
+        if (long.TryParse(num, NumberStyles.AllowHexSpecifier, null, out tempN) && tempN >= 0)
         {
           this.Numerator = tempN;
         }
         else
         {
-          this.NumeratorBig = BigInteger.Parse(num, NumberStyles.AllowHexSpecifier);
+          this.NumeratorBig = BigInteger.Parse("0" + num, NumberStyles.AllowHexSpecifier);
         }
       }
       Denominator = 1;
