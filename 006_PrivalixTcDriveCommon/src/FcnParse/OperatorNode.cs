@@ -24,6 +24,7 @@ namespace Privalix.TcDriveCommon.FcnParse
             {
                 CalcFcn = calc;
                 CalcNumberNodeFcn = calcNumberNode;
+                calcMatrixFcn = (x, y) => { throw new ParseNodeException(string.Format("Cannot use operator '{0}' on matrices.", op)); };
 
                 Preecedence = pree;
                 Associativity = a;
@@ -248,7 +249,9 @@ namespace Privalix.TcDriveCommon.FcnParse
                 if (OpString == "-")
                     return NumberNode.Sub(lhsNum, rhsNum);
                 // Integer powers stay exact by raising numerator and denominator separately, e.g.
-                // (2/3)^2 gives 4/9; a negative exponent is passed to Math.Pow and cast to long.
+                // (2/3)^2 gives 4/9; a negative exponent raises the reciprocal instead.
+                if ((OpString == "^") && (rhsNum.IsInteger) && (rhsNum.Numerator < 0))
+                    return NumberNode.Div(new NumberNode((long)Math.Pow(lhsNum.Denominator, -rhsNum.Numerator), 1L), new NumberNode((long)Math.Pow(lhsNum.Numerator, -rhsNum.Numerator), 1L));
                 if ((OpString == "^") && (rhsNum.IsInteger))
                     return new NumberNode((long)Math.Pow(lhsNum.Numerator, rhsNum.Numerator), (long)Math.Pow(lhsNum.Denominator, rhsNum.Numerator));
 
