@@ -380,8 +380,9 @@ namespace Privalix.TcDriveCommon.FcnParse
                     {
                         // A function name must be followed at once by "(", and that parenthesis is
                         // used up here, so no separate LeftParenthesisNode is pushed for it. A
-                        // name at the very end of the input has no next character and fails on the
-                        // index before this check.
+                        // name at the very end of the input has no next character and is rejected
+                        // before this check.
+                        if (tokenLength >= token.Length) throw new ParseNodeException(token, "FcnNodeConstArgs");
                         if (token[tokenLength] != '(') throw new ParseNodeException(token[tokenLength].ToString(), "FcnNodeConstArgs");
                         stackHelper.push(new FcnNodeConstArgs(token.Substring(0, tokenLength)), pos);
                         // The +1 skips the "(" that belongs to the function.
@@ -389,6 +390,7 @@ namespace Privalix.TcDriveCommon.FcnParse
                     }
                     else if ((tokenLength = FcnNodeVarArgs.isFunctionWithVarArgs(token)) > 0)
                     {
+                        if (tokenLength >= token.Length) throw new ParseNodeException(token, "FcnNodeVarArgs");
                         if (token[tokenLength] != '(') throw new ParseNodeException(token[tokenLength].ToString(), "FcnNodeVarArgs");
                         stackHelper.push(new FcnNodeVarArgs(token.Substring(0, tokenLength)), pos);
                         pos += tokenLength + 1;
