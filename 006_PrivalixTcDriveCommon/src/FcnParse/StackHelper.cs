@@ -234,15 +234,20 @@ namespace Privalix.TcDriveCommon.FcnParse
                     if (operatorStack.Peek().Item1.IsFunction)
                     {
                         moveFunctionNodeToOperandStack(operatorStack.Pop(), nrOfCommas);
+                        if ((operatorStack.Count > 0) && (operatorStack.Peek().Item1.IsNegation))
+                            moveNegationNodeToOperandStack(operatorStack.Pop());
                     }
                     break;
                 case NodeTyp.SEMICOLON:
-                    // A separator reduces pending operators only down to the previous separator or
-                    // the function, so each argument is finished on its own. Negations met here
-                    // are handed to the operator path.
-                    while (operatorStack.Count > 0 && (!operatorStack.Peek().Item1.IsSemicolon && !operatorStack.Peek().Item1.IsFunction))
+                    // A separator reduces pending operators only down to the previous separator,
+                    // the function or a "(", so each argument is finished on its own. Negations
+                    // met here are finished as negations.
+                    while (operatorStack.Count > 0 && (!operatorStack.Peek().Item1.IsSemicolon && !operatorStack.Peek().Item1.IsFunction && !operatorStack.Peek().Item1.IsLeftParenthesis))
                     {
-                        moveOperatorNodeToOperandStack(operatorStack.Peek());
+                        if (operatorStack.Peek().Item1.IsNegation)
+                            moveNegationNodeToOperandStack(operatorStack.Peek());
+                        else
+                            moveOperatorNodeToOperandStack(operatorStack.Peek());
                         operatorStack.Pop();
                     }
                     operatorStack.Push(nodeTuple);
@@ -270,8 +275,12 @@ namespace Privalix.TcDriveCommon.FcnParse
                 {
                     Pos = node.Item2
                 };
-            // The arguments come off the stack in reverse, so the last one is filled first. An
-            // operand stack that runs out throws InvalidOperationException, not ParseException.
+            // The arguments come off the stack in reverse, so the last one is filled first.
+            if (operandStack.Count < nrOfCommas + 1)
+                throw new ParseException(ParseException.ParseExceptionType.ArgNrMismatch)
+                {
+                    Pos = node.Item2
+                };
             for (int i = nrOfCommas; i >= 0; i--)
                 fn.setArgument(operandStack.Pop().Item1.GetParseNode, i);
             operandStack.Push(node);
