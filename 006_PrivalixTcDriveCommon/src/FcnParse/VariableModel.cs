@@ -72,6 +72,9 @@ namespace Privalix.TcDriveCommon.FcnParse
 
                 if (reader.NodeType == XmlNodeType.EndElement && currentElement == reader.Name) { currentElement = ""; }
             } // while
+
+            // Consume the end tag so the caller continues with the next sibling.
+            if (reader.NodeType == XmlNodeType.EndElement && reader.Name == parentName) reader.Read();
         }
 
         public void WriteXml(XmlWriter writer)
