@@ -40,8 +40,8 @@ namespace Privalix.TcDriveCommon.FileFilter
 
         private void Init(List<string> filter, string dir)
         {
-            // Passing null as the filter list makes this throw.
-            suffixFilter = new HashSet<string>(filter);
+            // Passing null as the filter list gives an empty suffix set.
+            suffixFilter = new HashSet<string>(filter ?? new List<string>());
             directory = dir;
 
             if (!System.IO.Directory.Exists(directory))
@@ -70,7 +70,13 @@ namespace Privalix.TcDriveCommon.FileFilter
 
         public DirectoryInfo DirInfo { get { return new DirectoryInfo(directory); } }
 
-        public bool IncludeSubdirectories { get; set; }
+        private bool includeSubdirectories;
+
+        public bool IncludeSubdirectories
+        {
+            get { return includeSubdirectories; }
+            set { if (includeSubdirectories != value) { hasChanges = true; includeSubdirectories = value; } }
+        }
 
         private void UpdateFilteredFiles()
         {
@@ -88,8 +94,7 @@ namespace Privalix.TcDriveCommon.FileFilter
                 onlyFilenames = null;
             }
 
-            // Changing IncludeSubdirectories does not set hasChanges, so cached lists stay until
-            // another change marks them stale.
+            // Cached lists stay until a setting change marks them stale.
             hasChanges = false;
         }
 
