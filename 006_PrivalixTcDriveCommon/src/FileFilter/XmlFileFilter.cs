@@ -34,19 +34,26 @@ namespace Privalix.TcDriveCommon.FileFilter
             if (!res)
                 return res;
 
-            using (XmlReader xmlReader = XmlReader.Create(fname))
+            try
             {
-                // Only the first element is read; a file with no elements keeps the extension
-                // result of true.
-                while (xmlReader.Read())
+                using (XmlReader xmlReader = XmlReader.Create(fname))
                 {
-                    if (xmlReader.NodeType == XmlNodeType.Element)
+                    // Only the first element is read; a file with no elements keeps the extension
+                    // result of true.
+                    while (xmlReader.Read())
                     {
-                        res = xmlReader.Name == XmlBaseNode;
-                        break;
+                        if (xmlReader.NodeType == XmlNodeType.Element)
+                        {
+                            res = xmlReader.Name == XmlBaseNode;
+                            break;
+                        }
                     }
-                }
 
+                }
+            }
+            catch (XmlException)
+            {
+                res = false;
             }
             return res;
         }
