@@ -132,9 +132,11 @@ namespace Privalix.TcDriveCommon.LinAlg
         public Matrix z => new Matrix(zMat);
 
 
+        public override bool Equals(object obj) => Equals(obj as CharacteristicPlane);
+
         public bool Equals(CharacteristicPlane other)
         {
-            return base.Equals(other);
+            return base.Equals(other) && zMat.Equals(other.zMat);
         }
 
         public override int GetHashCode()
