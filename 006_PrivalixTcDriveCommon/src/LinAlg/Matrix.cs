@@ -651,7 +651,7 @@ namespace Privalix.TcDriveCommon.LinAlg
         for (int i = 0; i < rows; i++)
         {
           for (int j = 0; j < cols - 1; j++)
-            writer.Write(this[i, j].ToString("E", cultureInfo) + seperator);
+            writer.Write(this[i, j].ToString("R", cultureInfo) + seperator);
           writer.WriteLine(this[i, cols - 1].ToString(cultureInfo));
         }
       }
