@@ -121,7 +121,7 @@ namespace Privalix.TcDriveCommon.LinAlg
                 }
             }
             Vector b = null;
-            if (order == x.NrRows)
+            if (order + 1 == x.NrRows)
             {
                 b = Matrix.solveLinearEquation(a, y, LinearEquationSolver.LU_DECOMPOSITION);
             }
@@ -132,7 +132,7 @@ namespace Privalix.TcDriveCommon.LinAlg
             // Trailing zero coefficients are trimmed so the stored degree matches the highest
             // nonzero term.
             int index = b.Size - 1;
-            while (b[index] == 0.0)
+            while (index > 0 && b[index] == 0.0)
             {
                 index--;
             }
