@@ -35,14 +35,16 @@ namespace Privalix.TcDriveCommon.Systems
         {
             culture = culture == null ? System.Globalization.CultureInfo.CurrentCulture : culture;
             ParseNode parseNode = null;
+            ParseException parseError = null;
             try
             {
                 // The given culture comes first; if parsing fails, each supported culture is tried
                 // in order and the first that parses wins.
                 parseNode = ParseNode.Parse(text, culture, true);
             }
-            catch (ParseException)
+            catch (ParseException ex)
             {
+                parseError = ex;
             }
             if (parseNode == null)
             {
@@ -60,8 +62,9 @@ namespace Privalix.TcDriveCommon.Systems
                         break;
                 }
             }
-            // If no culture parses the text, parseNode stays null and this line throws
-            // NullReferenceException.
+            // If no culture parses the text, the parse error from the given culture is thrown.
+            if (parseNode == null && parseError != null)
+                throw parseError;
             vec = parseNode.EvaluateMatrix().col(0);
         }
 
