@@ -52,14 +52,16 @@ namespace Privalix.TcDriveCommon.Systems
         {
             culture = culture == null ? System.Globalization.CultureInfo.CurrentCulture : culture; ;
             ParseNode parseNode = null;
+            ParseException firstError = null;
             try
             {
                 // The given culture comes first; if parsing fails, each supported culture is tried
                 // and the first success is used.
                 parseNode = ParseNode.Parse(text, culture, true);
             }
-            catch (ParseException)
+            catch (ParseException ex)
             {
+                firstError = ex;
             }
             if (parseNode == null)
             {
@@ -77,7 +79,9 @@ namespace Privalix.TcDriveCommon.Systems
                         break;
                 }
             }
-            // If every culture fails, parseNode is null and this throws NullReferenceException.
+            // If every culture fails, the parse error from the given culture is thrown.
+            if (parseNode == null && firstError != null)
+                throw firstError;
             val = parseNode.Evaluate(ProjectGUID);
         }
 
