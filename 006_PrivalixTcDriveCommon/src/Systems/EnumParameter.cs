@@ -108,9 +108,8 @@ namespace Privalix.TcDriveCommon.Systems
                 {
                     // check with substitute enum text
                     string subst = null;
-                    // This lookup uses the text with its original case; only if it matches exactly
-                    // is a case-insensitive key searched for, and that value is lowered.
-                    if (Def.SubstituteEnumTexts != null && Def.SubstituteEnumTexts.TryGetValue(text, out subst))
+                    // A case-insensitive key is searched for, and its value is lowered.
+                    if (Def.SubstituteEnumTexts != null)
                     {
                         var sub2 = Def.SubstituteEnumTexts.Where(z => z.Key.ToLower().Equals(search)).FirstOrDefault();
                         if (!sub2.Equals(default(KeyValuePair<string, string>)))
@@ -123,8 +122,7 @@ namespace Privalix.TcDriveCommon.Systems
                     // if we found subst, check if subst exists in the list
                     if (subst != null)
                     {
-                        // If subst came from the exact-case lookup alone, it is not lowered here,
-                        // so a substitute value containing capitals finds no match.
+                        // subst was lowered above, so it compares against the lowered enum texts.
                         newEnum = Def.EnumTexts.FindIndex(y => y.ToLower().Equals(subst));
                         if (newEnum >= 0)
                         {
