@@ -60,11 +60,11 @@ namespace Privalix.TcDriveCommon.Unit
             }
         }
         /// <summary>
-        /// SI exponent slots for torque per angle. Two of the slots here carry length^2, mass^1 and
-        /// time^-2 for the torque part.
+        /// SI exponent slots for torque per angle: length^2, mass^1 and time^-2 for the torque part,
+        /// angle^-1 for the angle.
         /// </summary>
         internal static readonly UnitSIDefinition unitSIDef =
-            new UnitSIDefinition(2, 1, -2, 1, 0, 0, 0, 0);
+            new UnitSIDefinition(2, 1, -2, 0, -1, 0, 0, 0);
         public override UnitSIDefinition SIDefinition
         {
             get
