@@ -280,7 +280,7 @@ namespace CalreTra.TcDriveManager
                     // paths of the form parent\child.
                     if (projitem.ProjectItems != null && projitem.ProjectItems.Count > 0)
                     {
-                        string tmpParentNodePath = string.Copy(nodePath);
+                        string tmpParentNodePath = string.Copy(nodePath ?? Path.Combine(parentNodePath, projitem.Name));
                         FillJumperLinkMap(dm2Prj, projitem.ProjectItems, dm2PrjDirectory, ref tmpParentNodePath);
                     }
                 }
