@@ -204,11 +204,16 @@ namespace CalreTra.TcDriveManager
                 ppunkDocData = punkDocDataExisting;
             }
 
-            // Existing document data from the caller must be a DriveDocumentData, or the cast
-            // throws InvalidCastException.
+            // Existing document data from the caller must be a DriveDocumentData; other data is
+            // reported as incompatible.
             if (ppunkDocData != IntPtr.Zero)
             {
-                DriveDocumentData driveDocumentData = (DriveDocumentData)Marshal.GetObjectForIUnknown(ppunkDocData);
+                DriveDocumentData driveDocumentData = Marshal.GetObjectForIUnknown(ppunkDocData) as DriveDocumentData;
+                if (driveDocumentData == null)
+                {
+                    ppunkDocData = IntPtr.Zero;
+                    return VSConstants.VS_E_INCOMPATIBLEDOCDATA;
+                }
                 DriveEditorPane driveEditorPane = new DriveEditorPane(mEditorPackage, driveDocumentData);
                 ppunkDocView = Marshal.GetIUnknownForObject(driveEditorPane);
 
