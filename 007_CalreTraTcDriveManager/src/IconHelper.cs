@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 
 namespace CalreTra.TcDriveManager
 {
@@ -10,6 +11,22 @@ namespace CalreTra.TcDriveManager
     {
         private const int IMAGESIZE = 256;
         private const int BITMAPSIZE = 16;
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
+        private static Icon takeIcon(IntPtr hIcon)
+        {
+            try
+            {
+                using (Icon wrapper = Icon.FromHandle(hIcon))
+                    return (Icon)wrapper.Clone();
+            }
+            finally
+            {
+                DestroyIcon(hIcon);
+            }
+        }
 
         public struct IconStruct
         {
@@ -77,17 +94,18 @@ namespace CalreTra.TcDriveManager
         {
             // Both icons are drawn at their native size at 0,0 onto a 16x16 canvas, with the
             // overlay drawn last; anything beyond 16 pixels is cut off.
-            Image originalImg = originalIcon.ToBitmap();
-            Image overlayImg = overlayIcon.ToBitmap();
+            using (Image originalImg = originalIcon.ToBitmap())
+            using (Image overlayImg = overlayIcon.ToBitmap())
+            using (Bitmap overallBMP = new Bitmap(BITMAPSIZE, BITMAPSIZE))
+            using (Graphics graph = Graphics.FromImage(overallBMP))
+            {
+                graph.DrawImage(originalImg, new Point(0, 0));
+                graph.DrawImage(overlayImg, new Point(0, 0));
+                graph.Save();
 
-            Bitmap overallBMP = new Bitmap(BITMAPSIZE, BITMAPSIZE);
-            Graphics graph = Graphics.FromImage(overallBMP);
-            graph.DrawImage(originalImg, new Point(0, 0));
-            graph.DrawImage(overlayImg, new Point(0, 0));
-            graph.Save();
-
-            // The handle from GetHicon is wrapped, not copied, by Icon.FromHandle.
-            return Icon.FromHandle(overallBMP.GetHicon());
+                // The handle from GetHicon is copied into an owned icon and then destroyed.
+                return takeIcon(overallBMP.GetHicon());
+            }
         }
 
         public static Icon setIconPosition(Icon originalIcon, double sizeInPercentage = 100, double xMarginPercentage = 0, double yMarginPercentage = 0)
@@ -98,14 +116,15 @@ namespace CalreTra.TcDriveManager
             int margin_x = (int)((double)BITMAPSIZE * xMarginPercentage / 100);
             int margin_y = (int)((double)BITMAPSIZE * yMarginPercentage / 100);
 
-            Image originalImg = originalIcon.ToBitmap();
+            using (Image originalImg = originalIcon.ToBitmap())
+            using (Bitmap overallBMP = new Bitmap(BITMAPSIZE, BITMAPSIZE))
+            using (Graphics graph = Graphics.FromImage(overallBMP))
+            {
+                graph.DrawImage(originalImg, margin_x, margin_y, size, size);
+                graph.Save();
 
-            Bitmap overallBMP = new Bitmap(BITMAPSIZE, BITMAPSIZE);
-            Graphics graph = Graphics.FromImage(overallBMP);
-            graph.DrawImage(originalImg, margin_x, margin_y, size, size);
-            graph.Save();
-
-            return Icon.FromHandle(overallBMP.GetHicon());
+                return takeIcon(overallBMP.GetHicon());
+            }
         }
 
         public static System.Windows.Media.ImageSource iconToImageSource(Icon icon)
@@ -122,6 +141,7 @@ namespace CalreTra.TcDriveManager
 
                     System.Windows.Media.Imaging.BitmapImage img = new System.Windows.Media.Imaging.BitmapImage();
                     img.BeginInit();
+                    img.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
                     img.StreamSource = strm;
                     img.EndInit();
                     // Frozen so the image can be used from any thread.
@@ -154,10 +174,14 @@ namespace CalreTra.TcDriveManager
                     using (var memoryStream = new System.IO.MemoryStream())
                     {
                         encoder.Save(memoryStream);
-                        Bitmap bmp = new Bitmap(Image.FromStream(memoryStream));
+                        using (Image streamImg = Image.FromStream(memoryStream))
+                        using (Bitmap bmp = new Bitmap(streamImg))
                         // Rendered at 256 pixels, then scaled down to a 16x16 thumbnail for the
                         // icon.
-                        icon = Icon.FromHandle(((Bitmap)bmp.GetThumbnailImage(BITMAPSIZE, BITMAPSIZE, null, new IntPtr())).GetHicon());
+                        using (Bitmap thumb = (Bitmap)bmp.GetThumbnailImage(BITMAPSIZE, BITMAPSIZE, null, new IntPtr()))
+                        {
+                            icon = takeIcon(thumb.GetHicon());
+                        }
                     }
                 } catch (Exception)
                 {

@@ -22,8 +22,9 @@ EXPORT int QueryPerformanceCounter(int64_t *count)
     return 1;
 }
 
-/* Stand-in for user32's DestroyIcon, which TwinCAT.Scope2.Tools (IconHelper) calls after
-   Icon.FromHandle(Bitmap.GetHicon()); its dllmap points that one entry of user32.dll here. Mono's
+/* Stand-in for user32's DestroyIcon, which TwinCAT.Scope2.Tools and CalreTra.TcDriveManager
+   (IconHelper) call after Icon.FromHandle(Bitmap.GetHicon()); their dllmaps point that one entry of
+   user32.dll here. Mono's
    icons keep their image in the managed Icon, so no window-system handle is left to free. */
 EXPORT int DestroyIcon(void *icon)
 {
