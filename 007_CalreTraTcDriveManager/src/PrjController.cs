@@ -417,9 +417,12 @@ namespace CalreTra.TcDriveManager
                 bool? dlgRet = false;
                 var scanResultVM = new ScanDeviceResultConfigViewModel();
                 var task = scanResultVM.Init(targetDrvLogic, targetDrvRef);
-                // Awaits the view model's initialisation on the UI dispatcher before the window is
-                // built.
-                System.Windows.Application.Current.Dispatcher.Invoke((Func<Task>)(async () => await task));
+                // Waits for the view model's initialisation, keeping the UI dispatcher pumping,
+                // before the window is built.
+                var initFrame = new System.Windows.Threading.DispatcherFrame();
+                task.ContinueWith(t => initFrame.Continue = false, TaskScheduler.Default);
+                System.Windows.Threading.Dispatcher.PushFrame(initFrame);
+                task.GetAwaiter().GetResult();
 
                 if (!silent)
                 {

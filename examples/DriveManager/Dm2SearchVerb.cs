@@ -29,7 +29,7 @@ namespace Examples.DriveManager
                 long first = project.SearchDrives(args.Length > 3 ? int.Parse(args[3]) : 0);
                 Console.WriteLine("SearchDrives " + first + ": " + automation.GetErrorMessage(first));
             }
-            catch (MissingMethodException e)
+            catch (TypeLoadException e)
             {
                 Console.WriteLine("SearchDrives stopped: " + e.GetType().FullName + ": " + e.Message + " (" + e.StackTrace.Split(new[] { '\n' }, 2)[0].Trim() + ")");
             }

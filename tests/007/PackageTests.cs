@@ -69,9 +69,9 @@ namespace Tests.DriveProject
             var project = Dm2SearchVerb.Open(ProjectFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2", "project.tsproj"), dir, new Dm2Host(), Dm2PackageVerb.Load(shell));
             var automation = (ITcDriveManagerProj2)project.GetAutomationObject();
 
-            // Mono's WindowsBase lacks Dispatcher.Invoke<TResult>: the search stops at the first settings after it
-            var stop = Assert.Throws<MissingMethodException>(() => project.SearchDrives(0));
-            Assert.Contains("Dispatcher.Invoke", stop.Message);
+            // The run-time WPF stand-ins lack SystemParameters: the search stops at the first settings after it
+            var stop = Assert.Throws<TypeLoadException>(() => project.SearchDrives(0));
+            Assert.Contains("SystemParameters", stop.Message);
             Assert.Contains("PrjController.ShowFirstSettingsAfterScan", stop.StackTrace);
             Assert.Equal(new[] { "Drive 1 (AX8206)", "Drive 2 (AX8206)" }, project.DriveLogic.DMProj.DriveRefs.Select(d => d.Data.Name));
             string output = Assert.Single(shell.Panes).Value.Text.ToString();
