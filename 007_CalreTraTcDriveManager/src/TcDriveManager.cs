@@ -165,16 +165,15 @@ namespace CalreTra.TcDriveManager
                 for (int i = 1; i <= dte.Solution.Projects.Count; i++)
                 {
                     var project = dte.Solution.Projects.Item(i);
+                    fullName = null;
                     try
                     {
-                        // If this read throws, fullName keeps the previous project's value, so the
-                        // non-empty check can pass while the comparison below reads FullName
-                        // again.
+                        // If this read throws, fullName stays null, so the project is skipped.
                         fullName = project.FullName;
                     }
                     catch (Exception) { }
                     if (!String.IsNullOrEmpty(fullName) &&
-                       String.Compare(project.FullName, tcPrjPath, true) == 0 &&
+                       String.Compare(fullName, tcPrjPath, true) == 0 &&
                        project.Object is TCatSysManagerLib.ITcSysManager5)
                         return project.Object as TCatSysManagerLib.ITcSysManager5;
                 }
