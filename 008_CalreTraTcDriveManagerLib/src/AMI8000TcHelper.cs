@@ -2783,14 +2783,9 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                                     isSetValueChanged = coeItem.SetDisplayValue(WhichValue.SetValue, iTorquePermil.Value.ToString(TcLogic.CurrentCulture), TcLogic.CurrentCulture, false, true);
                                 }
                             }
-                        }
-                        else
-                        {
-                            // This else belongs to HasParameter, so speed is only written when the
-                            // load block lacks the property. The speed is written in rpm for
-                            // rotary motors, rounded to whole rpm. For example, 104.72 rad/s gives
-                            // 1000.
-                            if (propName == DriveManagerParaNames.MaxApplicationSpeed)
+                            // The speed is written in rpm for rotary motors, rounded to whole
+                            // rpm. For example, 104.72 rad/s gives 1000.
+                            else if (propName == DriveManagerParaNames.MaxApplicationSpeed)
                             {
                                 double dVal = dValInSI;//m/s
                                 if (device.IsMotorRotary)
@@ -3487,9 +3482,7 @@ out Dictionary<KindType, List<RelativePositionInterfaceType>> relPosInterfaceLis
                 ControllerFilter filter = (object)iparablock as ControllerFilter;
                 if (iparablock.HasParameter(propName))
                 {
-                    // The filter type is reset on every call before reading. When the type object
-                    // cannot be read, the type stays LowPass1stOrder.
-                    filter.FilterType = ControllerFilterType.LowPass1stOrder;
+                    // The filter type is only changed when the type object itself is read.
                     CoEDataItem coeItem = (CoEDataItem)GetParamterPerDMPropName(drvTree, _parameters, propName + filter.Id.ToString(), 0);
                     if (coeItem != null)
                     {
