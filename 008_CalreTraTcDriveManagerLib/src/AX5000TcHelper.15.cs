@@ -172,18 +172,21 @@ namespace CalreTra.TcDriveManagerLib
                                 };
                                 veloAxis.AvailableScales.Add(veloScaleRotMotor);
 
-                                // ScalingFactor             1000/(2^30)*C0380_Gear(Numerator)*NcPosScaling(Numerator)/NcPosScaling(Denominator)
-                                double veloScaleFacLoad = 1000.0 / Math.Pow(2, 30) * (axisMainInput.CurPosResoFb1.Numerator *
-                                    axisMainRet.NcPosScaling.Numerator / axisMainRet.NcPosScaling.Denominator);
-                                DMScopeScale veloScaleLoad = new DMScopeScale()
+                                if (axisMainRet.NcPosScaling != null)
                                 {
-                                    Caption = "Velo. load scale",
-                                    ScaleFactor = veloScaleFacLoad,
-                                    UnitNumerator = strFeedConstantUnit + "/s",
-                                    UnitDenominator = "Inc",
-                                };
-                                veloAxis.AvailableScales.Add(veloScaleLoad);
-                                veloAxis.SelectedDMScopeScale = veloScaleLoad;
+                                    // ScalingFactor             1000/(2^30)*C0380_Gear(Numerator)*NcPosScaling(Numerator)/NcPosScaling(Denominator)
+                                    double veloScaleFacLoad = 1000.0 / Math.Pow(2, 30) * (axisMainInput.CurPosResoFb1.Numerator *
+                                        axisMainRet.NcPosScaling.Numerator / axisMainRet.NcPosScaling.Denominator);
+                                    DMScopeScale veloScaleLoad = new DMScopeScale()
+                                    {
+                                        Caption = "Velo. load scale",
+                                        ScaleFactor = veloScaleFacLoad,
+                                        UnitNumerator = strFeedConstantUnit + "/s",
+                                        UnitDenominator = "Inc",
+                                    };
+                                    veloAxis.AvailableScales.Add(veloScaleLoad);
+                                    veloAxis.SelectedDMScopeScale = veloScaleLoad;
+                                }
 
                                 // The scale "per mille" to  interprete the P-0-0095 which shows the motor load diagnostics in per mille
                                 double scaleFacPerMille = 1 / 1000.0;
