@@ -175,7 +175,7 @@ namespace CalreTra.TcDriveManagerLib
                                             DatabaseParameters = defaultParas
                                         };
                                         //resume DM.Drive.ExternalBrakeResistor.Calc
-                                        if (dmDrive.ExternalBrakeResistor != null && dmDrive.ExternalBrakeResistor.Calc != null) {
+                                        if (dmDrive.ExternalBrakeResistor != null && dmDrive.ExternalBrakeResistor.Calc != null && dmDrive.ExternalBrakeResistor.Calc.SoE != null) {
                                             // Only calc init commands whose IDN is found in the
                                             // parameter list are copied.
                                             extBr.Calc = new DMCalc() { SoE = new DMCalcSoE() };
