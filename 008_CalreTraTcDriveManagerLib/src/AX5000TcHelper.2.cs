@@ -444,8 +444,8 @@ namespace CalreTra.TcDriveManagerLib
             double nominalWindingResitance;//绕组——R
             // The inductance is converted from henry to millihenry. The derived values below work
             // on that scale.
-            nominalWindingInductance = synchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI * 1000;//伺服电机绕组电感
-            nominalWindingResitance = synchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI;//电机的绕组电阻
+            nominalWindingInductance = (synchronAcMotorDatabase != null) ? synchronAcMotorDatabase.WindingInductancePh2Ph.ValueInSI * 1000 : 0;//伺服电机绕组电感
+            nominalWindingResitance = (synchronAcMotorDatabase != null) ? synchronAcMotorDatabase.WindingResistancePh2Ph.ValueInSI : 0;//电机的绕组电阻
             double uChoke;
             uChoke = 3 * nominalWindingInductance;
             double cutOffPeriod;
@@ -467,8 +467,11 @@ namespace CalreTra.TcDriveManagerLib
                 }
             }
             // These use the fixed IDNs S-0-0106/S-0-0107 rather than the block-specific ones.
-            SetSoEDataValue(drvChannel, calcSoE, TcLogic.Startuplist, _parameters, "S-0-0106", uChoke);
-            SetSoEDataValue(drvChannel, calcSoE, TcLogic.Startuplist, _parameters, "S-0-0107", dampingFactor);
+            if (synchronAcMotorDatabase != null)
+            {
+                SetSoEDataValue(drvChannel, calcSoE, TcLogic.Startuplist, _parameters, "S-0-0106", uChoke);
+                SetSoEDataValue(drvChannel, calcSoE, TcLogic.Startuplist, _parameters, "S-0-0107", dampingFactor);
+            }
 #endregion
 #region 无传感器模式
 #region P-x-0464参数
@@ -482,7 +485,7 @@ namespace CalreTra.TcDriveManagerLib
                     subItems = new List<string>();
                     SoEDataItem subItem464_0001;
                     subItem464_0001 = itemSpeedControl.LookupSubItem("nCurrentLoopProportionalGain3");
-                    if (subItem464_0001 != null)
+                    if ((subItem464_0001 != null) && (synchronAcMotorDatabase != null))
                     {
                         // The gain is 1.5 times the phase-to-phase inductance in mH.
                         double proportionGain = nominalWindingInductance * 3 / 2;
@@ -581,7 +584,7 @@ namespace CalreTra.TcDriveManagerLib
 #region 数字铭牌和换向模式
                 // The nameplate and commutation are only handled when the motor has a feedback
                 // type.
-                if (!string.IsNullOrEmpty(workBlock.Motor.DatabaseType.MotorfeedbackType))
+                if (!string.IsNullOrEmpty(workBlock.Motor?.DatabaseType?.MotorfeedbackType))
                 {
                     CalreTra.TcDriveBase.DSParameterType existingPara;
                     existingPara = databaseParameters.FirstOrDefault(p => p.Name == CalreTra.TcDriveBase.DataNameType.MotorIdent);
