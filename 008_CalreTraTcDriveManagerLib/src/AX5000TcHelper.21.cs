@@ -418,6 +418,10 @@ namespace CalreTra.TcDriveManagerLib
                     foreach (var index in indexs)
                     {
                         var sc = (SoEData)_parameters.FirstOrDefault(p => p.Index == index);
+                        if (sc == null)
+                        {
+                            continue;
+                        }
                         // The set value is overwritten with the default value by round-tripping it
                         // through the startup list binary form, before the init command is
                         // removed.
