@@ -682,8 +682,7 @@ namespace CalreTra.TcDriveManagerLib
                         // because IsValid is read from it directly.
                         if (verifyRet.IsValid)
                         {
-                            // Stopping advanced tuning, or a failed download, falls through and
-                            // returns null.
+                            // Stopping advanced tuning falls through and returns null.
                             if (bStartOrStopCommand)
                             {
                                 //4. Wait the command
@@ -696,6 +695,10 @@ namespace CalreTra.TcDriveManagerLib
                                 }
                                 return verifyRet;
                             }
+                        }
+                        else
+                        {
+                            return verifyRet;
                         }
                     }
                     else
@@ -842,7 +845,7 @@ namespace CalreTra.TcDriveManagerLib
                                 dmCommand.Results = new List<DMCommandResultItem>();
                                 // eMechType => 'Identified mechnic system'
                                 string sValue = (advTuningOutputModel != null) ? advTuningOutputModel.IdentifiedStructure.GetDescription() : string.Empty;
-                                dmCommand.Results.Add(new DMCommandResultItem("mechanicSystem", Strings.Identified_mechanic_system, "", ""));
+                                dmCommand.Results.Add(new DMCommandResultItem("mechanicSystem", Strings.Identified_mechanic_system, sValue, ""));
                                 //nJmechTotalOut => Total inertia or mass related to motor
                                 SoEDataItem sercosItemTotalInertia = GetParamterPerDMPropName(drvTree, _parameters, "LoadInertiaMass") as SoEDataItem;
                                 //nJmotor1st => Motor inertia
