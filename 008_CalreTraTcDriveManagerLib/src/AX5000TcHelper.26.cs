@@ -53,11 +53,11 @@ namespace CalreTra.TcDriveManagerLib
 
                     if (existPU == null)
                     {
-                        // Adds the rebuilt unit as is, which can append a null entry when the
-                        // parameters yielded none.
-                        invChn.ProbeUnit.Add(_newProbeUnitFromPara);
+                        // Adds the rebuilt unit as is when the parameters yielded one.
+                        if (_newProbeUnitFromPara != null)
+                            invChn.ProbeUnit.Add(_newProbeUnitFromPara);
                     }
-                    else
+                    else if (_newProbeUnitFromPara != null)
                     {
                         // Copies field by field so the existing object, and any references held to
                         // it, stay valid.
@@ -76,7 +76,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // empty, so a populated list is never duplicated or replaced.
                                 if (existPU.Mux[mux] != null && existPU.Mux[mux].SupportedSignals?.Count == 0)
                                 {
-                                    if (_newProbeUnitFromPara.Mux[mux] != null && _newProbeUnitFromPara.Mux[mux].SupportedSignals?.Count > 0)
+                                    if (_newProbeUnitFromPara.Mux?.Count > mux && _newProbeUnitFromPara.Mux[mux] != null && _newProbeUnitFromPara.Mux[mux].SupportedSignals?.Count > 0)
                                     {
                                         foreach (var ssig in _newProbeUnitFromPara.Mux[mux].SupportedSignals)
                                         {
@@ -87,8 +87,11 @@ namespace CalreTra.TcDriveManagerLib
                                 // Selection and polarity are taken from the rebuilt unit at the
                                 // same index, so both mux lists are expected to line up by
                                 // position.
-                                existPU.Mux[mux].SignalSelection = _newProbeUnitFromPara.Mux[mux].SignalSelection;
-                                existPU.Mux[mux].HighActive = _newProbeUnitFromPara.Mux[mux].HighActive;
+                                if (existPU.Mux[mux] != null && _newProbeUnitFromPara.Mux?.Count > mux && _newProbeUnitFromPara.Mux[mux] != null)
+                                {
+                                    existPU.Mux[mux].SignalSelection = _newProbeUnitFromPara.Mux[mux].SignalSelection;
+                                    existPU.Mux[mux].HighActive = _newProbeUnitFromPara.Mux[mux].HighActive;
+                                }
                             }
 
                         }
