@@ -44,7 +44,7 @@ namespace CalreTra.TcDriveManagerLib
                         // index is passed with saveToAddCfgData true, and the table pass below
                         // shares this list, so an index read earlier never gets true again.
                         bool saveToAddCfgData = !soeindexlist.Contains(soedataitem.Index);
-                        if (saveToAddCfgData)
+                        if (saveToAddCfgData && !mappingItem.TableId.HasValue && !mappingItem.ElementId.HasValue)
                             soeindexlist.Add(soedataitem.Index);
 
                         // This pass handles only scalar items, those with neither TableId nor
