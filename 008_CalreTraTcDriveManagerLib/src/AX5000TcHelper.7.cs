@@ -384,10 +384,10 @@ namespace CalreTra.TcDriveManagerLib
                                                     SoEDataItem soeStDataSize = soeDataEncFileAccess.LookupSubItem("stRequest.nFileSize");
                                                     if (soeStDataSize != null)
                                                     {
-                                                        // File size in whole words, truncated, so an odd
-                                                        // byte count drops its last half word from this
-                                                        // figure. Example: 101 bytes give 50.
-                                                        int nByteSizeInWord = (int)(nByteSize_Nameplate / 2.0d); // 16bits = 1 word
+                                                        // File size in words, rounded up, so an odd
+                                                        // byte count keeps its last half word in this
+                                                        // figure. Example: 101 bytes give 51.
+                                                        int nByteSizeInWord = (int)Math.Ceiling(nByteSize_Nameplate / 2.0d); // 16bits = 1 word
                                                         soeStDataSize.SetDisplayValue(nChn, WhichValue.SetValue, (nByteSizeInWord).ToString(), TcLogic.CurrentCulture, true);
                                                     }
 
