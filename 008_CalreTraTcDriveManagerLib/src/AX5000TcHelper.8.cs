@@ -289,10 +289,10 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                         // The current value's enum text is looked up only when a current value
-                        // exists; the new value is always cast to long, so nValue must be a
+                        // exists; the new value is always converted to long, so nValue must be a
                         // numeric boxed type that converts that way.
                         EnumInfoType curEnumToType = dVal != null ? drvPara.EnumInfos.FirstOrDefault(e => e.Enum == (long)dVal.Value) : null;
-                        EnumInfoType newEnumInfo = drvPara.EnumInfos.FirstOrDefault(e => e.Enum == (long)nValue);
+                        EnumInfoType newEnumInfo = drvPara.EnumInfos.FirstOrDefault(e => e.Enum == (long)Convert.ToDouble(nValue));
 
                         AxisMainResultPreviewItem ret = new AxisMainResultPreviewItem()
                                                         {
