@@ -209,7 +209,7 @@ namespace CalreTra.TcDriveManagerLib
                         dsmapping.AddMappingItem($"P-{nBlock}-0106", null, DataNameType.AsyncRotorMomentOfInertia);
                         dsmapping.AddMappingItem($"P-{nBlock}-0102", null, DataNameType.CoilMaximumCurrent);
                         dsmapping.AddMappingItem($"S-{nBlock}-0196", null, DataNameType.CurrentControllerTn);
-                        dsmapping.AddMappingItem($"S-{nBlock}-0111", null, DataNameType.CurrentControllerTn);
+                        dsmapping.AddMappingItem($"S-{nBlock}-0111", null, DataNameType.CurrentController_n);
                         dsmapping.AddMappingItem($"S-{nBlock}-0109", null, DataNameType.Inrms);
                         dsmapping.AddMappingItem($"P-{nBlock}-0100", null, DataNameType.NominalTorque);
                         // NominalTorque is mapped from two parameters; S-x-0091 uses a factor of
