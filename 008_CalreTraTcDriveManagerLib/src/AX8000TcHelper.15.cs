@@ -17,8 +17,8 @@ namespace CalreTra.TcDriveManagerLib
         /// <summary>
         /// Returns the module types listed for slot nSlotNr, or null when the slot table is
         /// missing, the slot number is out of range, or any step throws. A module ident is kept
-        /// only if its type is known and IsModuleFeedbackScannable accepts it, whatever the value
-        /// of onlyScannable.
+        /// only if its type is known and, when onlyScannable is set, IsModuleFeedbackScannable
+        /// accepts it.
         /// </summary>
         private List<ModuleType> GetModuleTypesInSlot(int nSlotNr, bool onlyScannable = false)
         {
@@ -41,7 +41,7 @@ namespace CalreTra.TcDriveManagerLib
                             // parsed into one uint before the type lookup.
                             uint uiIdent = Extra.ParseHexDecStringToUint(ident.Value);
                             ModuleType modType = TcLogic.ParaManager.LookupModuleType(uiIdent);
-                            if (modType != null && this.IsModuleFeedbackScannable(modType, uiIdent))
+                            if (modType != null)
                             {
                                 if (onlyScannable)
                                 {
