@@ -287,10 +287,9 @@ namespace CalreTra.TcDriveManagerLib
 
             public AdvancedTuningCheckResult(byte[] byteArr, int nByteCount) : base(byteArr, nByteCount)
             {
-                if (byteArr.Length >= nByteCount && nByteCount >= 8 && status == CoE.CoeCmdStatus_CmdCompletedNoErrorRespDataAvailable && bErrorCode == 0)
+                if (byteArr.Length >= nByteCount && nByteCount >= 14 && status == CoE.CoeCmdStatus_CmdCompletedNoErrorRespDataAvailable && bErrorCode == 0)
                 {
-                    // Reading bytes 8..13 needs more than the 8 bytes checked above; BitConverter
-                    // throws ArgumentException when the buffer is shorter.
+                    // Reading bytes 8..13 needs the 14 bytes checked above.
                     float fFreqResolution = BitConverter.ToSingle(byteArr, 8);
                     ushort nFreqNumber = BitConverter.ToUInt16(byteArr, 12);
                     bodeModel = new DMAdvancedTuningBodePlotModel(fFreqResolution, nFreqNumber);
