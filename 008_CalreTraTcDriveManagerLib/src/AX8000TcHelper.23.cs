@@ -553,17 +553,16 @@ namespace CalreTra.TcDriveManagerLib
                         else if (valFilterType == 5)
                             filterType = ControllerFilterType.Notch;
 
-                        // The display text is requested with locale id 1033 but parsed with the
-                        // current culture. If the two use different decimal separators, the value
-                        // can be misread or the parse can throw.
+                        // The display text is requested with locale id 1033 and parsed with the
+                        // same culture, so the decimal separators match.
                         double lowPassFreq = double.Parse(n1t02freqDataItem.GetDisplayValue(WhichValue.ActValue, 1033, true, false),
-                                        System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+                                        System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
                         double lowPassDamp = double.Parse(n1t02damDataItem.GetDisplayValue(WhichValue.ActValue, 1033, true, false),
-                            System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+                            System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
                         double highPassFreq = double.Parse(n1t02noFreqDataItem.GetDisplayValue(WhichValue.ActValue, 1033, true, false),
-                            System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+                            System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
                         double highPassDamp = double.Parse(n1t02noDamDataItem.GetDisplayValue(WhichValue.ActValue, 1033, true, false),
-                            System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+                            System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
                         dmAutotuningInputWrapper.SetFilter(nFilterNr++, filterType, lowPassFreq, lowPassDamp, highPassFreq, highPassDamp);
                     }
                 }
