@@ -621,16 +621,16 @@ namespace CalreTra.TcDriveManagerLib
                         // relative to BitConverter's little-endian read, so each half is
                         // byte-swapped before combining. For example, bytes 00 01 00 00 give lower
                         // 0x0100, swapped to 0x0001; the fraction is 0, and value = 0x0001 << 16 =
-                        // 65536.
+                        // 65536, which is 1 minute.
                         UInt32 lowerSwap = ((lower >> 8) & 0x00FF) | ((lower & 0x00FF) << 8);
                         UInt32 fraction = (UInt32)BitConverter.ToUInt16(responseData, 2);
                         UInt32 fractionSwap = ((fraction >> 8) & 0x00FF) | ((fraction & 0x00FF) << 8);
                         // The whole-minute part goes in the upper 16 bits and the fractional part
-                        // in the lower 16 bits. The combined 32-bit number is passed directly to
-                        // FromMinutes.
+                        // in the lower 16 bits. The combined 32-bit number is divided by 65536
+                        // before it is passed to FromMinutes.
                         UInt32 value = (lowerSwap << 16) | fractionSwap;
 
-                        return TimeSpan.FromMinutes(value);
+                        return TimeSpan.FromMinutes(value / 65536.0);
                     }
                 }
             }
