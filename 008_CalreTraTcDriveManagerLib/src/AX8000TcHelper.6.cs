@@ -57,7 +57,7 @@ namespace CalreTra.TcDriveManagerLib
                         // Startup-list values are copied onto the offline object first. The
                         // configured interface is then read from the startup configuration, not
                         // from the offline defaults.
-                        EthernCATSlaveMailboxCoEInitCmd startupCoeInitCmd = TcLogic.Startuplist.CoEInitCmdList.FirstOrDefault(c => !string.IsNullOrEmpty(c.Index) && Extra.ParseHexDecStringToInt(c.Index) == nIndex);
+                        EthernCATSlaveMailboxCoEInitCmd startupCoeInitCmd = TcLogic.Startuplist?.CoEInitCmdList.FirstOrDefault(c => !string.IsNullOrEmpty(c.Index) && Extra.ParseHexDecStringToInt(c.Index) == nIndex);
                         if (startupCoeInitCmd != null)
                             coeDataSlotsConfig.SetValueFromStartuplistBinaryArr(WhichValue.SetValue, startupCoeInitCmd.Data.Value, TcLogic.CurrentCulture);
 
