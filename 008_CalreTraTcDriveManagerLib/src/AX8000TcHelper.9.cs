@@ -229,10 +229,10 @@ namespace CalreTra.TcDriveManagerLib
                     DMInverterChannelType drv = (DMInverterChannelType)drvTree;
                     DMInverterChannelTypeBlock paraBlock = drv.Block[nBlock];
                     int drvSubId = drv.ChnId;
-                    // The input is always refreshed and read for block 0; nBlock and the values
-                    // read into paraBlock and drvSubId do not affect the result.
-                    UpdateAxisMainInput(drv, 0, _parameters);
-                    AxisMainInput axisMainInput = GetAxisMainInput(drv, 0, _parameters);
+                    // The input is refreshed and read for block nBlock; the values read into
+                    // paraBlock and drvSubId do not affect the result.
+                    UpdateAxisMainInput(drv, nBlock, _parameters);
+                    AxisMainInput axisMainInput = GetAxisMainInput(drv, nBlock, _parameters);
                     return AX8yxxAxisMainBuilder.Verify((AX8yxxAxisMainInput)axisMainInput);
                 }
             }
