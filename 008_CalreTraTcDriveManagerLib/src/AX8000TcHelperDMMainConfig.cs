@@ -168,6 +168,7 @@ namespace CalreTra.TcDriveManagerLib
             AX8yxxAxisMainInput input = new AX8yxxAxisMainInput();
             base.CopyTo(input);
             input.IsDrvJerkFactorNewCal = this.IsDrvJerkFactorNewCal;
+            input.AsyncDaldaRelMode = this.AsyncDaldaRelMode;
             if(this.CurPosResoFb2 != null)
             {
                 input.CurPosResoFb2 = this.CurPosResoFb2.Clone();
