@@ -395,7 +395,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             // DMFeedback2 being null is tested before FeedbackModel2 is read. The later branches
             // dereference DMFeedback2 once FeedbackModel2 matches.
-            if ((input.SyncMotorModel.IsRotary && input.DMFeedback2 == null))
+            if ((input.SyncMotorModel.IsRotary && (input.DMFeedback2 == null || input.FeedbackModel2 == null)))
             {
                 /*情形1：
                     3.1.1	Syn	            Rot	                 无         
@@ -405,7 +405,7 @@ namespace CalreTra.TcDriveManagerLib
                 ret.DrvGearRatioFb2 = new GearRatio();
                 ret.DrvPosResoFb2 = input.DefaultRotaryPosReso.Clone();
             }
-            else if ((!input.SyncMotorModel.IsRotary && input.DMFeedback2 == null))
+            else if ((!input.SyncMotorModel.IsRotary && (input.DMFeedback2 == null || input.FeedbackModel2 == null)))
             {
                 /*情形2：
                     Syn	            Lin	                 无         
@@ -473,6 +473,10 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     ret.DrvPosResoFb1.Numerator = ret.DrvPosResoFb2.Numerator = System.Math.Min(input.DefaultRotaryPosReso.Numerator, maxPosReso);
                                 }
+                            }
+                            else
+                            {
+                                ret.DrvPosResoFb1.Numerator = ret.DrvPosResoFb2.Numerator = System.Math.Min(input.DefaultRotaryPosReso.Numerator, maxPosReso);
                             }
                         }
                         ret.DrvVeloFactor = new ScalingFactor();
@@ -813,6 +817,15 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         ret.DrvPosResoFb1.Numerator = ret.DrvPosResoFb2.Numerator;
                         ret.DrvPosResoFb1.Denominator = ret.DrvPosResoFb2.Denominator;
+
+                        ret.DrvVeloFactor.Numerator = 10 * (long)ret.DrvPosResoFb1.Denominator;
+                        ret.DrvVeloFactor.Denominator = ret.DrvPosResoFb1.Numerator;
+                        long posReso = 0, orgPosReso = 0;
+                        TcDriveHelperBase.GetPositionResolutionBaseAndPow((long)ret.DrvPosResoFb1.Numerator, ref posReso, ref orgPosReso);
+                        ret.DrvScalingIndex.NcPosScalingIndex = input.GetNcPosEnumValue(posReso, orgPosReso);
+                        ret.DrvScalingIndex.NcPosPerSecondScalingIndex = input.GetNcPosPerSecondEnumValue(posReso, orgPosReso);
+                        ret.NcPosScaling = new ScalingFactor() { Numerator = input.Load.FeedConstant * ret.DrvPosResoFb1.Denominator, Denominator = ret.DrvPosResoFb1.Numerator };
+                        ret.NcEncSubMask = (ulong)ret.DrvPosResoFb1.Numerator - 1;
                     }
                     else
                     {
@@ -885,6 +898,10 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         ret.DrvPosResoFb1.Numerator = System.Math.Min(input.DefaultRotaryPosReso.Numerator, maxPosReso);
                     }
+                }
+                else
+                {
+                    ret.DrvPosResoFb1.Numerator = System.Math.Min(input.DefaultRotaryPosReso.Numerator, maxPosReso);
                 }
             }
 
