@@ -742,7 +742,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 xeleCalc.Add(this.CoE.GetXElement("CoE"));
             }
-            else if (this.SoE != null)
+            if (this.SoE != null)
             {
                 xeleCalc.Add(this.SoE.GetXElement("SoE"));
             }
