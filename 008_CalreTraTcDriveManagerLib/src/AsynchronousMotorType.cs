@@ -305,7 +305,7 @@ namespace CalreTra.TcDriveManagerLib
 
                             if (para.Name == DataNameType.BrakeType)
                             {
-                                if (Int32.TryParse(para.Data.Value, out int val))
+                                if (para.Data != null && Int32.TryParse(para.Data.Value, out int val))
                                 {
                                     motorModel.MotorBrakeKind = (BrakeTypeType)val;
                                     if (motorModel.MotorBrakeKind != BrakeTypeType.NoBrake)
