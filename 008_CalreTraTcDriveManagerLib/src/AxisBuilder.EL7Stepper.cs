@@ -181,9 +181,6 @@ namespace CalreTra.TcDriveManagerLib
                 ControllerFilter filter = (ControllerFilter)(iparablock) as ControllerFilter;
                 if (iparablock.HasParameter(propName))
                 {
-                    // The filter type is reset before the lookup. A filter whose type parameter
-                    // cannot be read stays low-pass first order, not its previous type.
-                    filter.FilterType = ControllerFilterType.LowPass1stOrder;
                     // Filter parameters are per instance, so the filter Id is appended to the
                     // parameter name to find the drive entry.
                     CoEDataItem item = (CoEDataItem)GetParamterPerDMPropName(drvTree, _parameters, propName + filter.Id);
@@ -278,13 +275,13 @@ namespace CalreTra.TcDriveManagerLib
                                     probeUnitTmp.ProbeControl.ActivePositiveEdge = probeUnit.ProbeControl.ActivePositiveEdge;
                                     probeUnitTmp.ProbeControl.ActiveNegativeEdge = probeUnit.ProbeControl.ActiveNegativeEdge;
                                     // The mux entries are copied index by index over the existing
-                                    // unit's mux count. This assumes the new unit's mux list is at
-                                    // least that long at every index.
+                                    // unit's mux count. Indexes beyond the new unit's mux list are
+                                    // skipped.
                                     if (probeUnitTmp.Mux != null)
                                     {
                                         for (int j = 0; j < probeUnitTmp.Mux.Count; j++)
                                         {
-                                            if (probeUnit.Mux != null && probeUnit.Mux[j] != null)
+                                            if (probeUnit.Mux != null && j < probeUnit.Mux.Count && probeUnit.Mux[j] != null)
                                             {
                                                 // Clearing and then refilling keeps the existing
                                                 // collection instance while replacing its contents.
