@@ -55,13 +55,19 @@ namespace CalreTra.TcDriveManagerLib
                         // up to the crossing speed.
                         s1Boundary = new Tuple<Vector, Vector>(new Vector(new double[] { 0, intersec[0] }), new Vector(new double[] { intersec[1], intersec[1] }));
                     }
+                    else if (nmax.Value < s5Boundary.Item2.Min())
+                    {
+                        // The whole peak curve lies above the continuous torque, so S1 is flat at
+                        // continuous torque up to the top speed of the peak curve.
+                        s1Boundary = new Tuple<Vector, Vector>(new Vector(new double[] { 0, s5Boundary.Item1.Max() }), new Vector(new double[] { nmax.Value, nmax.Value }));
+                    }
                 }
 
             }
 
             if (s1Boundary == null)
             {
-                // With no rms current or no crossing, S1 falls back to the peak curve, so both
+                // With no rms current or no usable crossing, S1 falls back to the peak curve, so both
                 // curves are the same.
                 s1Boundary = s5Boundary;
             }
