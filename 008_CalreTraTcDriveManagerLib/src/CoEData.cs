@@ -60,15 +60,22 @@ namespace CalreTra.TcDriveManagerLib
                     byte[] values = di.GetBinaryArrFromValue(wv);
                     if (values != null && values.Length > 0)
                     {
-                        // Each sub-entry is copied whole bytes at a time from its byte offset, so
-                        // bits below a byte boundary in BitOffs are dropped. Example: BitOffs 20
-                        // writes from byte 2.
-                        int byteindex =(int)(di.BitOffs / 8);
-                        int index2 = 0;
-                        for (int i = byteindex; i < (byteindex + values.Length); i++)
+                        // Each sub-entry is copied bit by bit to its bit offset, so packed entries
+                        // that share a byte keep each other's bits. Example: BitOffs 20 writes
+                        // from bit 4 of byte 2.
+                        int bitcount = Math.Min(di.BitSize, values.Length * 8);
+                        for (int b = 0; b < bitcount; b++)
                         {
-                            ret[i] = values[index2];
-                            index2++;
+                            int pos = (int)di.BitOffs + b;
+                            int mask = 1 << (pos % 8);
+                            if ((values[b / 8] & (1 << (b % 8))) != 0)
+                            {
+                                ret[pos / 8] |= (byte)mask;
+                            }
+                            else
+                            {
+                                ret[pos / 8] &= (byte)~mask;
+                            }
                         }
 
                     }
