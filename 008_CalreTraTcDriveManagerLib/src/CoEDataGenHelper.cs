@@ -1334,7 +1334,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                 }
 
-                if (data.Items == null && data.ValueType != null)
+                if ((data.Items == null || !data.Items.Any()) && data.ValueType != null)
                 {
                     // In this case, I need to get dt with DetailedType.
                     if (!string.IsNullOrEmpty(data.DetailedTypeStringInFile))
