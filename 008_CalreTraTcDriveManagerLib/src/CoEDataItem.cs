@@ -530,10 +530,10 @@ namespace CalreTra.TcDriveManagerLib
                             // This snaps the scaled value to the power of ten that covers one raw
                             // step, so the display shows no more digits than one raw count can
                             // resolve. Example: a gradient of 0.1 gives Log10(0.1) = -1, factor
-                            // 0.1, and 2.5000000001 is shown as 2.5. If ScalingValue(pte, 1) is
-                            // zero or negative, Log10 gives NaN or -Infinity and the result is not
-                            // a number.
-                            double decimals = Math.Ceiling(Math.Log10(ScalingValue(pte, 1)));
+                            // 0.1, and 2.5000000001 is shown as 2.5. The step is the distance
+                            // between the scaled values of 0 and 1, so an offset or a negative
+                            // gradient does not change it.
+                            double decimals = Math.Ceiling(Math.Log10(Math.Abs(ScalingValue(pte, 1) - ScalingValue(pte, 0))));
                             double factor = Math.Pow(10, decimals);
                             scaledValue = Math.Round(scaledValue / factor) * factor;
                         }
@@ -1184,6 +1184,7 @@ namespace CalreTra.TcDriveManagerLib
                     //Now continue to check if there is scaling entry
 
                     double numberWithoutPrefix = dRet;
+                    bool bPrefixRemoved = false;
 
                     ProfileTypeScalingEntry pte = scalingEntrySet;
                     if (wv == WhichValue.ActValue && scalingEntryAct != null)
@@ -1195,24 +1196,31 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         if (ValueType != typeof(double) && ValueType != typeof(float))
                         {
+                            // For integer types the display applies Prefix after scaling, so it
+                            // is removed here before snapping and descaling.
+                            if (Prefix != 0)
+                            {
+                                dRet = dRet / Math.Pow(10, Prefix);
+                                bPrefixRemoved = true;
+                            }
                             // Integer targets are snapped to the scaling step before descaling.
-                            // Example: ScalingValue(pte, 1) = 0.01 gives decimals = -2 and factor
+                            // Example: a step of 0.01 gives decimals = -2 and factor
                             // = 0.01, so 12.345 becomes 12.35. A step of 1 or 10 gives factor 1 or
                             // 10.
-                            double decimals = Math.Ceiling(Math.Log10(ScalingValue(pte, 1)));
+                            double decimals = Math.Ceiling(Math.Log10(Math.Abs(ScalingValue(pte, 1) - ScalingValue(pte, 0))));
                             double factor = Math.Pow(10, decimals);
                             dRet = Math.Round(dRet / factor) * factor;
                         }
 
                         // Descaling must come after the snapping above, because the snapping works
                         // in the scaled domain. The order mirrors GetDisplayValue in reverse:
-                        // descale first, then remove Prefix.
+                        // integer types remove Prefix before descaling, float and double after.
                         numberWithoutPrefix = DescalingValue(pte, dRet);
                     }
 
                     //remove Prefix
                     double dRetTemp = numberWithoutPrefix;
-                    if (Prefix != 0)
+                    if (Prefix != 0 && !bPrefixRemoved)
                     {
                         // This is the inverse of the display multiply by 10^Prefix. Example:
                         // Prefix = -3 and text "1.5" gives 1500 raw.
@@ -1256,8 +1264,20 @@ namespace CalreTra.TcDriveManagerLib
                     }
 
                     // Convert.ChangeType throws OverflowException when dRetTemp does not fit
-                    // ValueType. That exception is not caught here even when bSilence is true.
-                    object convertObj = Convert.ChangeType(dRetTemp, ValueType);
+                    // ValueType. That exception is passed on only when bSilence is false.
+                    object convertObj = null;
+                    try
+                    {
+                        convertObj = Convert.ChangeType(dRetTemp, ValueType);
+                    }
+                    catch (OverflowException)
+                    {
+                        if (!bSilence)
+                        {
+                            throw;
+                        }
+                        return valueObj;
+                    }
 
                     // Limits are taken from MinValue and MaxValue, which may be computed lazily on
                     // first access. The bound check uses the raw value, not the scaled one.
