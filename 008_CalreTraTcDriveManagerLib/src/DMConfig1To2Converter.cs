@@ -700,9 +700,8 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else if (block.Motor?.DatabaseType != null && !string.IsNullOrEmpty(strMotorDataSchema) && strMotorDataSchema == "ScannedDataSheet")
                     {
-                        // Assumes block.Feedback is already set; a null list throws here and the
-                        // caller's catch ends the migration without writing the error.
-                        DMFeedbackType feedback = block.Feedback.FirstOrDefault((f) => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
+                        // A missing feedback list counts as having no commutation feedback yet.
+                        DMFeedbackType feedback = block.Feedback?.FirstOrDefault((f) => f.FeedbackUse == FeedbackTypeFeedbackUse.Commutation);
                         if (feedback == null)
                         {
                             var twinCATLogic = driveLogic?.GetTwinCATLogic(dMInverterChannel);
