@@ -147,6 +147,13 @@ namespace CalreTra.TcDriveManagerLib
                 CoEDataItem coeItem = paraData as CoEDataItem;
                 string unit = coeItem.DisplayUnit;
 
+                // A unit stored by an earlier call is cleared; it is set again below only when the value is converted.
+                // Only the set and actual values, whose units are shown, clear it.
+                if ((wv == WhichValue.SetValue || wv == WhichValue.ActValue) && GetParaUIUnit(nChn, coeItem, wv) != null)
+                {
+                    SetParaUIUnit(nChn, coeItem, wv, null);
+                }
+
                 if (wv == WhichValue.ActValue)
                 {
                     unit = coeItem.DisplayUnitAct;
