@@ -432,7 +432,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public override int GetHashCode()
         {
-            return new { Id, Motor, Feedback, Load }.GetHashCode();
+            return new { Id, Motor, FeedbackCount = Feedback == null ? 0 : Feedback.Count, Load }.GetHashCode();
         }
     }
 
