@@ -452,11 +452,15 @@ namespace CalreTra.TcDriveManagerLib
 
             IEnumerable<TcBaseData.EtherCATSlavePdoEntryType> entries = this.LookupEntryInPdo(dmentry);
             // Adds only when no matching entry exists, so repeated calls never duplicate an entry.
-            // When the entry list is null, entries is null and the following Add throws.
+            // When the entry list is null, entries is null and the list is created before the Add.
             if ((entries == null) || (entries != null && entries.Count() == 0))
             {
                 if (CheckSumEntryNumber(dmentry))
                 {
+                    if (this.pdo.Entry == null)
+                    {
+                        this.pdo.Entry = new List<TcBaseData.EtherCATSlavePdoEntryType>();
+                    }
                     this.pdo.Entry.Add(dmentry);
                     bentryAdded = true;
                 }
