@@ -220,8 +220,8 @@ namespace CalreTra.TcDriveManagerLib
                 int nDigitals = 0; 
                 if (TryGetDigits(dval, ref nDigitals))
                 {
-                    nDenom = (int)Math.Pow(10, nDigitals);
-                    nNum = (int)System.Math.Round(dval * nDenom);                    
+                    nDenom = checked((int)Math.Pow(10, nDigitals));
+                    nNum = checked((int)System.Math.Round(dval * nDenom));                    
                     return true;
                 }                
             }
@@ -367,6 +367,8 @@ namespace CalreTra.TcDriveManagerLib
                             // 3.
                             var nSource = (Int64)System.Convert.ToDouble(sourceObj);
                             object convert = ParseNumericHexString(GeNumerictHexString(nSource), typeof(T));
+                            if (convert == null)
+                                convert = System.Convert.ChangeType(nSource, typeof(T));
                             if (convert != null)
                                 return (T)convert;
                         }
