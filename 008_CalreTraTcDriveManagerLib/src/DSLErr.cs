@@ -125,7 +125,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
         /// <summary>
-        /// Bytes 12..13, passed to BitConverter in stored order.
+        /// Bytes 12..13, unsigned big-endian.
         /// </summary>
         public UInt16? Accel_1000RadPerS2
         {
@@ -133,7 +133,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (this.ByteList.Count > 13)
                 {
-                    return BitConverter.ToUInt16(new byte[] { this.ByteList[12], this.ByteList[13]}, 0);
+                    return BitConverter.ToUInt16(new byte[] { this.ByteList[13], this.ByteList[12]}, 0);
                 }
                 else
                 {
@@ -267,7 +267,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         strRetVal = DSLErrorResources.Multiturn_error_2;
                         //+add code
-                        if (this.AddErrCode <= 110 && this.AddErrCode <= 113)
+                        if (this.AddErrCode >= 110 && this.AddErrCode <= 113)
                         {
                             strRetVal = DSLErrorResources.Error_at_multiturn_position_read;
                         }
@@ -294,11 +294,11 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_singleturn;
                         }
-                        else if (this.AddErrCode <= 14 && this.AddErrCode <= 15)
+                        else if (this.AddErrCode >= 14 && this.AddErrCode <= 15)
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_singleturn_1;
                         }
-                        else if (this.AddErrCode <= 19 && this.AddErrCode <= 31)
+                        else if (this.AddErrCode >= 19 && this.AddErrCode <= 31)
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_singleturn_2;
                         }
@@ -314,7 +314,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_singleturn_4;
                         }
-                        else if (this.AddErrCode <= 35 && this.AddErrCode <= 37)
+                        else if (this.AddErrCode >= 35 && this.AddErrCode <= 37)
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_singleturn_5;
                         }
@@ -322,11 +322,11 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_multiturn_;
                         }
-                        else if (this.AddErrCode <= 78 && this.AddErrCode <= 79)
+                        else if (this.AddErrCode >= 78 && this.AddErrCode <= 79)
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_multiturn__1;
                         }
-                        else if (this.AddErrCode <= 83 && this.AddErrCode <= 95)
+                        else if (this.AddErrCode >= 83 && this.AddErrCode <= 95)
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_multiturn__2;
                         }
@@ -342,7 +342,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_multiturn__4;
                         }
-                        else if (this.AddErrCode <= 99 && this.AddErrCode <= 101)
+                        else if (this.AddErrCode >= 99 && this.AddErrCode <= 101)
                         {
                             strRetVal = DSLErrorResources.Position_crosscheck_multiturn__5;
                         }
