@@ -75,7 +75,7 @@ namespace CalreTra.TcDriveManagerLib
                 };
             }
 
-            if (this.Load != null)
+            if (this.Load != null && this.CurDrvModuloValue.HasValue)
             {
                 // Load-side distance per increment: feed constant divided by (position resolution
                 // × motor-side gear / load-side gear). Example: feed 10, resolution 1 increment
