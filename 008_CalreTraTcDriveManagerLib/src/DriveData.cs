@@ -317,6 +317,7 @@ namespace CalreTra.TcDriveManagerLib
 
 
             target.IsManualInput = this.IsManualInput;
+            target.IsManualMFiInput = this.IsManualMFiInput;
 
             target.HasSimulationFeedbackAsDefault = this.HasSimulationFeedbackAsDefault;
             target.MotorCableLength = this.MotorCableLength;
@@ -517,7 +518,7 @@ namespace CalreTra.TcDriveManagerLib
             var target = new DMBrakeType
             {
                 DatabaseType = this.DatabaseType,
-                DatabaseParameters = this.DatabaseParameters,
+                DatabaseParameters = (this.DatabaseParameters != null) ? this.DatabaseParameters.Select(p => BaseTypeSerializer.Clone(p)).ToList() : null,
             };
             return target;
         }
