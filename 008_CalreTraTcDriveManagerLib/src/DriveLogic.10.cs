@@ -380,17 +380,21 @@ namespace CalreTra.TcDriveManagerLib
                 var connectedDclinksT = DMProj.DCLinks.Where(d => DriveManagerPrj.GetDCLinkConnectedRegenPath(d) == DMUtil.GetRelativePath(DMUtil.GetDriveRef(regenDefDef)?.FileName, ProjectDirectory));
                 if (connectedDclinksT != null && connectedDclinksT.Count() > 0)
                 {
+                    var addedDclinks = new List<IDriveRefTypeContainer>();
                     foreach (var connectedQueueT in connectedDclinksT)
                     {
                         // Duplicates are skipped, so a DC link reached by more than one path is
                         // listed once.
                         if (!connectedDclinks.Contains(connectedQueueT))
+                        {
                             connectedDclinks.Add(connectedQueueT);
+                            addedDclinks.Add(connectedQueueT);
+                        }
                     }
 
-                    // Recursion goes only into DC links that are regenerators themselves; a cycle
-                    // of regenerators would not end.
-                    var T5 = connectedDclinksT.Where(d => DMUtil.GetDriveRef(d).Data?.IsRegenerator == true);
+                    // Recursion goes only into newly listed DC links that are regenerators
+                    // themselves, so a cycle of regenerators ends.
+                    var T5 = addedDclinks.Where(d => DMUtil.GetDriveRef(d).Data?.IsRegenerator == true);
                     if (T5 != null && T5.Count() > 0)
                     {
                         foreach (var t in T5)
