@@ -265,7 +265,7 @@ namespace CalreTra.TcDriveManagerLib
                                             res = allowedResistanceRange != null &&
                                                 extResistance.Value >= allowedResistanceRange.Item1 && extResistance.Value <= allowedResistanceRange.Item2 &&
                                                 allowedPowerRange != null &&
-                                                extPower.Value >= allowedPowerRange.Item1 && extPower.Value <= allowedPowerRange.Item2;
+                                                extPower >= allowedPowerRange.Item1 && extPower <= allowedPowerRange.Item2;
                                         }
                                     }
                                 }
@@ -604,6 +604,8 @@ namespace CalreTra.TcDriveManagerLib
                             this.AdjustLoad(rootDrv, blk, true); // Handle with CARE!
                             if (tcLogic != null)
                             {
+                                // The motor is loaded even without its own feedback, and 257 stays the result.
+                                long retFeedback = ret;
                                 TcDriveBase.MainSupplyType mst = TcDriveBase.MainSupplyType.PHASE_1_AC;
                                 double domp = 0;
                                 GetPowerSupplySettings(drvChannel, ref domp, ref mst, true);
@@ -626,6 +628,10 @@ namespace CalreTra.TcDriveManagerLib
                                         }
                                     }
                                     WriteReport(string.Format("succeeded to load motor '{0}'", dsm.OrderCode), ReportType.Information, GetReportSrc(drvChannel));
+                                    if (retFeedback == 257)
+                                    {
+                                        ret = retFeedback;
+                                    }
                                 }
                                 else
                                 {
