@@ -369,7 +369,7 @@ namespace CalreTra.TcDriveManagerLib
 									if (protocolType == EcProtocolType.CoE_DS402)
 									{
 										// AX883x&86xx/PORT_D bug
-										if (!string.IsNullOrEmpty(drvRef.Data.ProductRevision) && (System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX883\\d") || System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX8600")) && item.EtherCAT.Slave.SelectedPreviousPort.Port.ToUpper() == "D")
+										if (!string.IsNullOrEmpty(drvRef.Data.ProductRevision) && (System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX883\\d") || System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX8600")) && item.EtherCAT.Slave.SelectedPreviousPort?.Port?.ToUpper() == "D")
 										{
 											index = TcEcProtocalBase.CoE_DS402_TargetPositionObject_Port_D_Index;
 										}
@@ -380,7 +380,7 @@ namespace CalreTra.TcDriveManagerLib
 										subIndex = 1;
 										if (!string.IsNullOrEmpty(drvRef.Data.ProductRevision))
 										{
-											if ((System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX883\\d") || System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX8600")) && item.EtherCAT.Slave.SelectedPreviousPort.Port.ToUpper() == "D")
+											if ((System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX883\\d") || System.Text.RegularExpressions.Regex.IsMatch(drvRef.Data.ProductRevision, "^AX8600")) && item.EtherCAT.Slave.SelectedPreviousPort?.Port?.ToUpper() == "D")
 											{
 												// For the same products on port D, the MDP object
 												// uses sub-index 2 instead of 1.
