@@ -61,14 +61,21 @@ namespace CalreTra.TcDriveManagerLib
                 return result;
             }
 
-            // Without a sync motor model only the default rotary resolution is needed, so the load
-            // and drive resolution checks are skipped.
+            // Without a sync motor model only the default rotary resolution is needed, and the load
+            // for a rotary motor; the drive resolution check is skipped.
             if (input.SyncMotorModel == null)
             {
                 if (input.DefaultRotaryPosReso == null)
                 {
                     result.IsValid = false;
                     result.ErrId = AxisMainVerifyResult.Err_DefaultRotPosResoIsNull;
+                    return result;
+                }
+
+                if (input.MotorModel != null && input.MotorModel.IsRotary && input.Load == null)
+                {
+                    result.IsValid = false;
+                    result.ErrId = AxisMainVerifyResult.Err_LoadIsNull;
                     return result;
                 }
 
@@ -108,8 +115,8 @@ namespace CalreTra.TcDriveManagerLib
 
         /// <summary>
         /// Only a rotary motor model fills the scaling fields; otherwise the result keeps only the
-        /// 360 modulo factor. Load and, for a rotary construct type, SyncMotorModel are
-        /// dereferenced without null checks, so Verify should pass first.
+        /// 360 modulo factor. Load is dereferenced without a null check, so Verify should pass
+        /// first.
         /// </summary>
         public static AxisMainResult GetResult(EL7ServoAxisMainInput input)
         {
@@ -258,7 +265,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
 
                         // soft-end
-                        if (input.SyncMotorModel.MinPosLin != null &&
+                        if (input.SyncMotorModel != null && input.SyncMotorModel.MinPosLin != null &&
                             input.SyncMotorModel.MinPosLin.Unit is DistanceUnit)
                         {
 
@@ -283,7 +290,7 @@ namespace CalreTra.TcDriveManagerLib
                                 Range = convMinPos
                             };
                         }
-                        if (input.SyncMotorModel.MaxPosLin != null &&
+                        if (input.SyncMotorModel != null && input.SyncMotorModel.MaxPosLin != null &&
                             input.SyncMotorModel.MaxPosLin.Unit is DistanceUnit)
                         {
                             //Mantis #5981    
