@@ -594,12 +594,9 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     int chNr = (drvTree as DMInverterChannelType).ChnId;
                     
-                    // The status item is looked up once and cached for the lifetime of the helper.
-                    if (coeDataStatusEL7 == null)
-                    {
-                        List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
-                        coeDataStatusEL7 = (CoEDataItem)TcLogic.TcDriveHelper.GetParamterPerDMPropName(drvTree, _parameters, "DriveStatus", 0);
-                    }
+                    // The status item is looked up on each call, since it belongs to the given channel.
+                    List<ParaData> _parameters = TcLogic.GetOfflineParameterlist();
+                    coeDataStatusEL7 = (CoEDataItem)TcLogic.TcDriveHelper.GetParamterPerDMPropName(drvTree, _parameters, "DriveStatus", 0);
                     if (coeDataStatusEL7 != null)
                     {
                         var error = await TcLogic.UploadParameter(coeDataStatusEL7);
@@ -1518,7 +1515,7 @@ namespace CalreTra.TcDriveManagerLib
                 CoEDataItem itemConfiguredChannelPeakCurrent = (CoEDataItem)TcLogic.TcDriveHelper.GetParamterPerDMPropName(drvTree, _parameters, "ConfiguredChannelPeakCurrent");
                 if (itemConfiguredChannelPeakCurrent != null)
                 {
-                    double? dTorqueConstInSI = motorModel.TorqueForceConstant?.ValueInUnit;
+                    double? dTorqueConstInSI = motorModel.TorqueForceConstant?.ValueInSI;
                     double? dChannelpeakcurrentInSI = itemConfiguredChannelPeakCurrent.TryGetDoubleValueInUnit(WhichValue.SetValue, TcLogic.CurrentCulture, true);
                     if (dTorqueConstInSI.HasValue && dChannelpeakcurrentInSI.HasValue)
                     {
