@@ -529,13 +529,13 @@ namespace CalreTra.TcDriveManagerLib
                 // returns null.
                 if (nPositionOffsetSubIndex == 0)
                 {
-                    // Offset 0 shares object 0x8000 in the vendor layout and 0x2002 under DS402,
+                    // Offset 0 shares object 0x8000 in the vendor layout and 0x2010 under DS402,
                     // with subindex 0x17 in both.
                     mdpIndex = 0x8000 + ELNewStepper_ModuleChnIndexOffset_MDP742 * nChn;
                     mdpSI = 0x17;
                     if (protocalType == EcProtocolType.CoE_DS402)
                     {
-                        mdpIndex = 0x2002 + ELNewStepper_ModuleChnIndexOffset_DS402 * nChn;
+                        mdpIndex = 0x2010 + ELNewStepper_ModuleChnIndexOffset_DS402 * nChn;
                     }
                     return new Tuple<int, int>(mdpIndex, mdpSI);
                 }
