@@ -501,7 +501,7 @@ namespace CalreTra.TcDriveManagerLib
                             bSuccess = SuggestVCtrlKpTn(motorModel, workBlock.Load.LoadInertiaMass, ref Kp, ref Tn);
 
                             var pKp = GetParamterPerDMPropName(drvTree, lstParameters, "VelocityControl_Kp") as CoEDataItem;
-                            if (pKp != null && !pKp.IsReadOnly)
+                            if (bSuccess && pKp != null && !pKp.IsReadOnly)
                             {
                                 var copyKp = pKp.Clone(null) as CoEDataItem;
                                 string valStr = Kp.ToString(TcLogic.CurrentCulture);
@@ -510,7 +510,7 @@ namespace CalreTra.TcDriveManagerLib
 
                                 var dKp = copyKp.TryGetDoubleValueInUnit(WhichValue.SetValue, TcLogic.CurrentCulture, true);
                                 // The final result depends only on reading the value back. An
-                                // earlier failure from the model or from SetDisplayValue is
+                                // earlier failure from SetDisplayValue is
                                 // overwritten here.
                                 bSuccess = dKp.HasValue;
                                 if (bSuccess)
