@@ -46,6 +46,7 @@ namespace CalreTra.TcDriveManagerLib
 
 						// Failures in the field-weakening calculation are swallowed so the
 						// voltage-based result below is still returned.
+						double? fieldWeakeningMaxSpdInRpm = null;
 						try
 						{
 							var alloffparalist = TcLogic.GetOfflineParameterlist();
@@ -59,6 +60,7 @@ namespace CalreTra.TcDriveManagerLib
 								// values, in rad/s per the trailing note; this throws on an empty
 								// curve and is caught above.
 								var maxSpd = CalreTra.TcDriveBase.Helper.SychronMotorCalHelper.CalculateFieldWeakeningMotorCurve(sychMotMod, fieldWeakeningSetting.Umain, deviceMaxDCLinkVoltage, fieldWeakeningSetting.IdLim, configuredPeakOrRatedChannelCurrent, configuredPeakOrRatedChannelCurrent, 200, false).Item1.Values.Max(); //rad/s
+								fieldWeakeningMaxSpdInRpm = Convert.ToDouble(maxSpd) * 60.0 / (2.0 * Math.PI);
 							}
 						}
 						catch
@@ -67,10 +69,11 @@ namespace CalreTra.TcDriveManagerLib
 
 						#endregion
 						var volConUnit = new Privalix.TcDriveCommon.Unit.VoltageConstantUnit(Privalix.TcDriveCommon.Unit.VoltageConstantUnit.VoltageConstantUnitEnum.milliVoltPerRpm);
-						// For FOCwithEnc the returned speed is umain divided by the voltage
-						// constant in V/kRPM; the field-weakening result above is computed but
-						// never returned. Example: 48 V over 12 V/kRPM gives 4.
-						return umain.ValueInSI / volConUnit.ConvertFromSI(rotStepperMotorModel.VoltageConstant.ValueInSI);
+						// For FOCwithEnc the returned speed is the larger of the field-weakening
+						// result above and umain divided by the voltage constant in V/kRPM, scaled
+						// to RPM. Example: 48 V over 12 V/kRPM gives 4000.
+						double umainSpdInRpm = umain.ValueInSI / volConUnit.ConvertFromSI(rotStepperMotorModel.VoltageConstant.ValueInSI) * 1000.0;
+						return fieldWeakeningMaxSpdInRpm.HasValue ? Math.Max(fieldWeakeningMaxSpdInRpm.Value, umainSpdInRpm) : umainSpdInRpm;
 					}
 				}
 			}
