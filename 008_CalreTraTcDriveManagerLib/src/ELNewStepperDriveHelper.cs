@@ -194,7 +194,7 @@ namespace CalreTra.TcDriveManagerLib
                 // other combination with no cached entry returns null and is not cached.
                 if (isRotary && absInterface == AbsolutePositionInterfaceType.Item2EnDat21 && relInterface == RelativePositionInterfaceType.Item1Sinecosine1Vpp)
                 {
-                    mapping = new FeedbackDataSheetMapping(protocalType, absInterface, relInterface, feedbackUse, isRotary, 0);
+                    mapping = new FeedbackDataSheetMapping(protocalType, absInterface, relInterface, feedbackUse, isRotary, nChn);
                     // Starts from the MDP742 base, and the DS402 branch below overrides it.
                     int nBaseIndex = 0x8008 + ELNewStepper_ModuleChnIndexOffset_MDP742 * nChn;
                     if (protocalType == EcProtocolType.CoE_DS402)
