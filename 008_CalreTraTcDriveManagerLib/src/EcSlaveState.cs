@@ -18,16 +18,15 @@ namespace CalreTra.TcDriveManagerLib
         private ushort _state;
 
         /// <summary>
-        /// Only the raw word is stored here. The decoded fields stay zero until State is assigned a
-        /// different value, so a state built by this constructor reports phase 0 and no errors.
+        /// The raw word is stored here and decoded into phase, errors and port.
         /// </summary>
         public EcSlaveState(ushort state)
         {
             this._state = state;
-            this.phase = 0;
-            this.phaseError = 0;
-            this.linkError = 0;
-            this.communicatePort = 0;
+            this.phase = (ushort)(state & 0x000F);
+            this.phaseError = (ushort)((state & 0x00F0) >> 4);
+            this.linkError = (ushort)((state & 0x0F00) >> 8);
+            this.communicatePort = (ushort)((state & 0xF000) >> 12);
         }
 
         public ushort Phase
