@@ -181,6 +181,7 @@ namespace CalreTra.TcDriveManagerLib {
                 target.UToleranceNegative = this.UToleranceNegative;
                 target.SwitchOnVoltageThreshold = this.SwitchOnVoltageThreshold;
                 target.VoltageThresholdMaxPower = this.VoltageThresholdMaxPower;
+                target.UmainsPhaseErrDetection = this.UmainsPhaseErrDetection;
             }
         }
     }
