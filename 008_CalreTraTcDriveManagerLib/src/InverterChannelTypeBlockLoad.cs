@@ -641,6 +641,11 @@ namespace CalreTra.TcDriveManagerLib
                     // dictionary value.
                     FeedConstantUnit = GetTextParameter("FeedConstantUnit");
                 }
+                else
+                {
+                    this.rotatoryFeedConstantValueUnit.FeedConstantUnit = GetTextParameter("FeedConstantUnit");
+                    this.rotatoryFeedConstantValueUnit.FeedConstant = FeedConstant;
+                }
             }
         }
 
