@@ -85,7 +85,7 @@ namespace CalreTra.TcDriveManagerLib
                 this.TxtLen = BitConverter.ToUInt32(this.AccessData, 0);
                 // For a 1028-byte read the text length can be at most 1024 for the text to be
                 // taken.
-                if (this.AccessData.Length >= (int)(this.TxtLen + 4))
+                if ((ulong)this.AccessData.Length >= this.TxtLen + 4)
                 {
                     byte[] txtArr = new byte[this.TxtLen];
                     Array.Copy(this.AccessData, 4, txtArr, 0, (int)this.TxtLen);
