@@ -118,9 +118,9 @@ namespace CalreTra.TcDriveManagerLib
 
 					// The row and column counts sit after the first two definitions, not before
 					// them. Moving this block changes the byte layout.
-					if (dataRowNr <= 2)
+					if (dataRowNr >= 1)
 					{
-						for (int iRow = 0; iRow < dataRowNr; iRow++)
+						for (int iRow = 0; iRow < dataRowNr && iRow < 2; iRow++)
 						{
 							rt.AddRange(itemDEFs[iRow].GetBytes());
 						}
