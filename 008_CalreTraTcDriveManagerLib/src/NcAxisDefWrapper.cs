@@ -1180,7 +1180,7 @@ namespace CalreTra.TcDriveManagerLib
                     new MCParaConfigDefSubItem(){ PTCIDSubItem=NcAxisDefWrapper.MC_Subitem_PositionSoftLimitParameters_MaxLimitEnforcementMode, Path=NcAxisDefWrapper.Encoder_EncParam_SoftEndMaxControl_Enable},
                     new MCParaConfigDefSubItem(){ PTCIDSubItem=NcAxisDefWrapper.MC_Subitem_PositionSoftLimitParameters_MaxLimit, Path=NcAxisDefWrapper.Encoder_EncParam_SoftEndMaxControl_Range},
                 }},
-                new MCParaConfigDef(){ PTCID = NcAxisDefWrapper.MC_PTCID_DrvParam_Inverse, Path = NcAxisDefWrapper.Encoder_EncParam_Inverse, ConfigType = NcAxisDefWrapper.ConfigValueType.Scale},
+                new MCParaConfigDef(){ PTCID = NcAxisDefWrapper.MC_PTCID_DrvParam_Inverse, Path = NcAxisDefWrapper.Drive_DrvParam_Inverse, ConfigType = NcAxisDefWrapper.ConfigValueType.Scale},
                 new MCParaConfigDef(){ PTCID = NcAxisDefWrapper.MC_PTCID_DrvParam_VeloScale, Path = NcAxisDefWrapper.Drive_DrvParam_Analog_VeloScale, ConfigType = NcAxisDefWrapper.ConfigValueType.Scale},
                 new MCParaConfigDef(){ PTCID = NcAxisDefWrapper.MC_PTCID_AxisParam_Unit, Path = NcAxisDefWrapper.AxisParam_Unit, ConfigType = NcAxisDefWrapper.ConfigValueType.Position},
                 new MCParaConfigDef(){ PTCID = NcAxisDefWrapper.MC_PTCID_AxisParam_Velo_Maximum, Path = NcAxisDefWrapper.AxisParam_Velo_Maximum, ConfigType = NcAxisDefWrapper.ConfigValueType.Velocity, DisplayName = TcDriveManagerLib.Culture.Strings.Maximum_velocity_100_of_max_mo},
@@ -1251,6 +1251,7 @@ namespace CalreTra.TcDriveManagerLib
             foreach (var dicMcAxes in McSmTreeItemTreeItemWithModuleInstanceDic)
             {
                 var parameterValues = dicMcAxes.Value.TcModuleInstance?.Module?.ParameterValues;
+                var valuesObjectId = TcBaseData.Extra.ParseHexDecStringToUlong(dicMcAxes.Value.ObjectId);
                 if (parameterValues is not null)
                 {
                     foreach (var paraValue in parameterValues)
@@ -1259,7 +1260,7 @@ namespace CalreTra.TcDriveManagerLib
                         // the value's name. This lets sub-item values such as "<name>.Minimum
                         // Limit" find their parent, but a shorter name that prefixes a longer one
                         // can claim the match first, so list order matters.
-                        var tcomDataItem = tcomDataList.FirstOrDefault(p => paraValue.Name.StartsWith(p.Name));
+                        var tcomDataItem = tcomDataList.FirstOrDefault(p => p.TargetSmTreeItemObjectId == valuesObjectId && paraValue.Name.StartsWith(p.Name));
                         if (tcomDataItem is not null)
                         {
                             var parameterTypeParameter = paraValue;
