@@ -214,7 +214,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (typeof(T) == typeof(TextStruct))
                 {
-                    xele.Value = this.NewText;
+                    xele.Value = this.NewText ?? string.Empty;
                 }
                 else if (typeof(T) == typeof(EnumStruct))
                 {
