@@ -758,7 +758,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // On builds that pass this version test, the drive channel index
                                 // is used as is. On other builds it is translated into a position
                                 // in the flat ChannelInfo array, further below.
-                                if (sysMan.Tc31BuildVersion.First >= 4024 && sysMan.Tc31BuildVersion.Second >= 50)// MDP-Box > V2.0.0
+                                if (sysMan.Tc31BuildVersion.First > 4024 || (sysMan.Tc31BuildVersion.First == 4024 && sysMan.Tc31BuildVersion.Second >= 50))// MDP-Box > V2.0.0
                                 {
                                     return nDrvChan;
                                 }
@@ -801,7 +801,7 @@ namespace CalreTra.TcDriveManagerLib
                             var available = all.Where(g => g.FirstOrDefault(c => c.AddInfo == TcEcProtocalBase.MDP5001_ChannelProfileNr_Drv || c.AddInfo == TcEcProtocalBase.MDP5001_ChannelProfileNr_STM) != null);
                             if (available != null && available.Count() > nDrvChan)
                             {
-                                if (sysMan.Tc31BuildVersion.First >= 4024 && sysMan.Tc31BuildVersion.Second >= 50)// MDP-Box > V2.0.0
+                                if (sysMan.Tc31BuildVersion.First > 4024 || (sysMan.Tc31BuildVersion.First == 4024 && sysMan.Tc31BuildVersion.Second >= 50))// MDP-Box > V2.0.0
                                 {
                                     return nDrvChan;
                                 }
