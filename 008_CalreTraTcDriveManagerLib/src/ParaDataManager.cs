@@ -310,8 +310,8 @@ namespace CalreTra.TcDriveManagerLib
                 || this.nProdCode != nProdCode || this.nRevNo != nRevNo
                 || this.drvDescripFilePath != drvDescripFilePath)
             {
-                // Reset runs before the new keys are stored. If the file is missing, the cleared
-                // lists stay with the new keys and a later identical call skips loading.
+                // Reset runs before the new keys are stored. If the file is missing, the stored
+                // path is cleared so that a later identical call loads again.
                 Reset();
                 this.protocalType = protocalType;
                 this.nProdCode = nProdCode;
@@ -319,7 +319,7 @@ namespace CalreTra.TcDriveManagerLib
                 this.drvDescripFilePath = drvDescripFilePath;
                 this.productionVersion = GetProductRevString();  // e.g. "AM8121-0000-0011"
                 // When the file is missing an exception is thrown rather than reported. IsReady
-                // keeps its previous value in that case.
+                // becomes false in that case.
                 if (File.Exists(drvDescripFilePath))
                 {
                     new DM2PerfermanceTracer("TcDriveManagerLib.ParaDataManager.InitReset @" + productionVersion);
@@ -334,6 +334,8 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
+                    IsReady = false;
+                    this.drvDescripFilePath = null;
                     throw new Exception(String.Format("Description file '{0}' can not be found.", drvDescripFilePath));
                 }
             }
