@@ -96,7 +96,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public FieldWeakeningSetting(Mode mode, double uMainFactor, double currentFactor)
         {
-            this.SelectedMode = mode;
+            this.selectedMode = mode;
             this.UMainFactor = uMainFactor;
             this.CurrentFactor = currentFactor;
         }
