@@ -305,7 +305,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
             }
 
-            return cachedMap.AllEntries;
+            return cachedMap?.AllEntries ?? new List<EtherCATSlavePdoEntryType>();
         }
 
         class AvailibleEntriesMap
@@ -1052,9 +1052,9 @@ namespace CalreTra.TcDriveManagerLib
                 List<EtherCATSlavePdoEntryType> entries_more_align = new List<EtherCATSlavePdoEntryType>();
 
                 // nBitOffs2 counts bits from the start of this index group, not from the start of
-                // the PDO. The BitOffs arithmetic above assumes each group begins on a byte
-                // boundary, yet the groups are added one after another with no padding between
-                // them.
+                // the PDO. The groups follow one another with no padding between them, so entries
+                // wider than one bit are aligned on their offset in the PDO, nBitOffs + nBitOffs2;
+                // bit entries take their place in the byte from the start of the group.
                 int nBitOffs2 = 0;
                 for (int i = 0; i < entries_with_same_index.Count; i ++)
                 {
@@ -1120,7 +1120,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // Entries wider than one bit inside an index group always start on a
                             // byte boundary. With 3 bits used so far, a 5-bit pad comes first.
-                            Math.DivRem(nBitOffs2, 8, out nRet);
+                            Math.DivRem(nBitOffs + nBitOffs2, 8, out nRet);
                             if (nRet != 0)
                             {
                                 var padding = new EtherCATSlavePdoEntryType();
@@ -1141,7 +1141,9 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else
                     {
-                        FillAlignedEntries(entries_more_align, entry_with_same_idx, ref nBitOffs2);
+                        int nGroupOffs = nBitOffs + nBitOffs2;
+                        FillAlignedEntries(entries_more_align, entry_with_same_idx, ref nGroupOffs);
+                        nBitOffs2 = nGroupOffs - nBitOffs;
                     }
                 }
 
