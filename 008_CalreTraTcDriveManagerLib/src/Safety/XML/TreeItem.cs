@@ -39,6 +39,7 @@ namespace CalreTra.TcDriveManagerLib.Safety.XML
         /// Each list entry becomes a repeated ProjectData element. The constructor creates the list
         /// so callers can Add without a null check.
         /// </summary>
+        [XmlElement("ProjectData")]
         public List<ProjectData> ProjectData;
 
         public MultiSetting()
