@@ -257,6 +257,8 @@ namespace CalreTra.TcDriveManagerLib
 								SS1wSTO.SetValueFromSafetyUnit(SS1wSTO.SS1DelayTimeID, Convert.ToInt64(UsValue));
 							}
 							catch (ParametrizationException) { }
+							catch (FormatException) { }
+							catch (ArgumentNullException) { }
 
 							result = SS1wSTO;
 						}
@@ -268,7 +270,7 @@ namespace CalreTra.TcDriveManagerLib
 							FbParameter fbTime = app.Value.Fb.First(fb => fb.DisplayName.ToUpper().Contains("SS2")).FbParameter.First(fb => fb.DisplayName.ToUpper().Contains("TIME"));
 							Fb fbPara = app.Value.Fb.First(fb => fb.DisplayName.ToUpper().Contains("SOS"));
 							FbParameter fbNegPara = fbPara.FbParameter.First(fb => fb.DisplayName.ToUpper().Contains("NEG"));
-							FbParameter fbPosPara = fbPara.FbParameter.First(fb => fb.DisplayName.ToUpper().Contains("POS"));
+							FbParameter fbPosPara = fbPara.FbParameter.First(fb => fb.DisplayName.ToUpper().Contains("POS") && !fb.DisplayName.ToUpper().Contains("NEG"));
 
 							SS2wSOS.SS2DelayTimeID = fbTime.PortId;
 							SS2wSOS.SOSNegativePositionZeroWindowID = fbNegPara.PortId;
