@@ -45,13 +45,13 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (safetySettings != null && safetySettings.SupportedSafetyFunctions != null)
                 {
-                    // Matches through SafetyFunction.Equals, which needs the same type, Id,
-                    // FunctionId and the same parameter values.
+                    // Matches on the same type, Id and FunctionId; parameter values may differ.
                     var safetyfunctionfromftcatalog = safetySettings.SupportedSafetyFunctions.
-                        FirstOrDefault(p => p.Equals(function));
-                    // When nothing matches, the previous currentParameterBlock stays in place.
-                    if (safetyfunctionfromftcatalog != null)
-                        currentParameterBlock = safetyfunctionfromftcatalog;
+                        FirstOrDefault(p => p != null && p.GetType() == function.GetType()
+                            && (p as SafetyFunction).Id == function.Id
+                            && (p as SafetyFunction).FunctionId == function.FunctionId);
+                    // When nothing matches, there is no current parameter block.
+                    currentParameterBlock = safetyfunctionfromftcatalog;
                 }
                 UpdateCurrentParameterBlock();
             }
