@@ -249,6 +249,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         throw new AdsErrorException("Mail box gateway failed to write.", AdsErrorCode.MailBoxError);
                     }
+                    return true;
                 }
                 catch (Exception)
                 {
@@ -256,7 +257,7 @@ namespace CalreTra.TcDriveManagerLib
                     throw;
                 }
             }
-            // Successful gateway writes also reach this line, so false here does not mean failure.
+            // Only a disconnected direct client or a missing connection reaches this line.
             return false;
         }
 
@@ -413,7 +414,8 @@ namespace CalreTra.TcDriveManagerLib
                             if (token.IsCancellationRequested)
                                 return null;
                             SoEData soeData = await GetOnlineSoEData(nChn, idn);
-                            soeDataList.Add(soeData);                           
+                            if (soeData != null)
+                                soeDataList.Add(soeData);                           
                         }
                         catch (Exception)
                         {                            
