@@ -74,7 +74,7 @@ namespace CalreTra.TcDriveManagerLib
         /// <summary>
         /// The list is extended in place. A parameter already present with the same index is kept,
         /// and the duplicate is only reported as a warning. Any exception thrown while filling is
-        /// swallowed, so a failing dictionary leaves the list partly filled.
+        /// reported as an error and not rethrown, so a failing dictionary leaves the list partly filled.
         /// </summary>
         internal void FillParameterList(ref List<ParaData> paralist, CultureInfo culture)
         {
@@ -206,8 +206,9 @@ namespace CalreTra.TcDriveManagerLib
                     }       // foreach all dictionary types
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                WriteReport(string.Format("{0} method: {1}", nameof(FillParameterList), ex.ToString()), ReportType.Error);
             }
         }
 
@@ -361,8 +362,8 @@ namespace CalreTra.TcDriveManagerLib
                         // absolute bit 13 gives startbyte 1 and startbit 5.
                         int startbit = ParaData.GetStartBit(item, relativeData) % 8;
                         // Item bytes are rounded up. For example, BitSize 12 gives 2 bytes. The
-                        // startbit offset can make the field cross into a byte that is not copied.
-                        int bytecount = (int)Math.Ceiling(item.BitSize / ((double)8));
+                        // startbit offset is counted, so a field crossing into the next byte is copied whole.
+                        int bytecount = (int)Math.Ceiling((startbit + item.BitSize) / ((double)8));
                         byte[] bits0 = new byte[bytecount];
                         Array.Copy(valBytes, startbyte, bits0, 0, bytecount);
                         var v = ParaData.GetValueFromByteArr(bits0, item.ValueType, SoE.Encoding, startbit, item.BitSize);
@@ -475,8 +476,8 @@ namespace CalreTra.TcDriveManagerLib
 
                 SetProperties(soedata, dt.Properties);
 
-                // AttributeInFile must be set here, or this dereference throws.
-                if (soedata.AttributeInFile.DataLength > SoE.SERCOSATTRIB_LEN_V1BYTE)
+                // Without AttributeInFile no items are set from the data type.
+                if (soedata.AttributeInFile?.DataLength > SoE.SERCOSATTRIB_LEN_V1BYTE)
                 {
                     if (dt.Items != null && dt.Items.Length > 0)
                     {
@@ -511,8 +512,8 @@ namespace CalreTra.TcDriveManagerLib
                         }
                     }
                 }
-                else if (soedata.AttributeInFile.DataLength > SoE.SERCOSATTRIB_LEN_RESERVED
-                        && soedata.AttributeInFile.DataLength < SoE.SERCOSATTRIB_LEN_V1BYTE
+                else if (soedata.AttributeInFile?.DataLength > SoE.SERCOSATTRIB_LEN_RESERVED
+                        && soedata.AttributeInFile?.DataLength < SoE.SERCOSATTRIB_LEN_V1BYTE
                         && dt.Items != null && dt.Items.Length > 0)
                 {
                     TrySetItems(dictionaryType, soedata, dt, 0);
@@ -945,9 +946,9 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         if (groupInfoType.Items.All(e => e is EnumInfoType))
                         {
-                            // A new list is made for every dictionary that has PROP_GROUP, so only
-                            // the last such dictionary's groups remain.
-                            gpEnumInfos = new List<EnumInfoType>();
+                            // The list is made for the first dictionary that has PROP_GROUP, and
+                            // later such dictionaries add their groups to it.
+                            gpEnumInfos = gpEnumInfos ?? new List<EnumInfoType>();
                             foreach (var e in groupInfoType.Items)
                             {
                                 var enumInfo = ((EnumInfoType)e);
