@@ -1136,7 +1136,7 @@ namespace CalreTra.TcDriveManagerLib
 						// the new value and keeps the neighbouring fields.
 						byte mask = GetMask<byte>(num2, item2.BitSize);
 						b = (byte)(b & mask);
-						byte b2 = (byte)((byte)valueObject << num2);
+						byte b2 = (byte)(Convert.ToByte(valueObject) << num2);
 						valBytes[startByte] = (byte)(b | b2);
 					}
 					else if (item2.ValueType == typeof(ushort))
@@ -1166,7 +1166,7 @@ namespace CalreTra.TcDriveManagerLib
 						{
 							startByte = 0;
 							num2 = GetStartBit(item2, relativePara);
-							valueFromByteArr = BitConverter.ToUInt32(valBytes, 0);
+							valueFromByteArr = BitConverter.ToUInt32(valBytes.Concat(new byte[4]).ToArray(), 0);
 						}
 						else
 						{
