@@ -85,7 +85,7 @@ namespace CalreTra.TcDriveManagerLib
                         ci = new EthernCATSlaveMailboxCoEInitCmd();
                         ci.Index = coedata.Index.ToString();
                         ci.SubIndex = "0";
-                        ci.CompleteAccess = false;
+                        ci.CompleteAccess = coedata.IsList;
                         ci.Comment = coedataitem.Name;
                         ci.Data = new DeviceTypeMailboxCoEInitCmdData();                        
                         ci.Data.Value = coedata.GetStartuplistBinaryArrFromValue(wv);
@@ -154,8 +154,8 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             //update
                             var data = coedata.GetStartuplistBinaryArrFromValue(wv);
-                            ret = ci.CompleteAccess || !ci.Data.Value.SequenceEqual(data) ? EnsureInitCmdRet.UpdateExisted : EnsureInitCmdRet.NoChangeOnExisted;
-                            ci.CompleteAccess = false;
+                            ret = (!ci.CompleteAccess && coedata.IsList) || !ci.Data.Value.SequenceEqual(data) ? EnsureInitCmdRet.UpdateExisted : EnsureInitCmdRet.NoChangeOnExisted;
+                            ci.CompleteAccess = ci.CompleteAccess || coedata.IsList;
                             ci.Data.Value = data;
                         }
                         else
