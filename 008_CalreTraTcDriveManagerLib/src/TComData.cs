@@ -584,7 +584,7 @@ namespace CalreTra.TcDriveManagerLib
             // The byte window covers the item's bits. For example, BitOffs 13 with BitSize 10
             // gives bytes 1 to 2 and a bit start of 5.
             int byteIdxStart = (int)Math.Floor((double)comDataItem.BitOffs / 8.0);
-            int byteIdxEnd = byteIdxStart + (int)Math.Ceiling((double)comDataItem.BitSize / 8.0);
+            int byteIdxEnd = (int)Math.Ceiling((double)(comDataItem.BitOffs + comDataItem.BitSize) / 8.0);
 
             List<byte> curByteArrL = new List<byte>();
 
