@@ -79,7 +79,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public void Dispose()
         {
-            // Only raises the flag; the worker finishes the command it is running, then exits and
+            // Only raises the flag; the worker finishes the commands already queued, then exits and
             // releases the client. Dispose returns without waiting for that.
             stopThread = true;
         }
@@ -135,15 +135,15 @@ namespace CalreTra.TcDriveManagerLib
             {
                 adsClient.Timeout = AdsTimeOut.Value;
             }            
-            while (stopThread == false)
+            while (true)
             {
                 while (commands.Count == 0 && stopThread == false)
                 {
                     Thread.Sleep(5);
                 }
 
-                // Reached only once stopThread is set; any commands still queued at that point are
-                // dropped and their tasks never complete.
+                // Reached with an empty queue only once stopThread is set; commands queued before
+                // that point are all run before the worker exits.
                 if (commands.Count == 0)
                 {
                     break;
