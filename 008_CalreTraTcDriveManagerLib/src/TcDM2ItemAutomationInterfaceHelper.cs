@@ -162,6 +162,7 @@ namespace CalreTra.TcDriveManagerLib
 							{
 								if (driveLogic.SetInternalBrakeResistorOnOff(IDrvTree, parameterInternalBrakeResistorOnOff, enable))
 								{
+									nErr = 0;
 									DrvLogic.SaveDriveData(DrvRef);
 									DrvLogic.NotifyDataContentChanged(IDrvTree);
 								}
