@@ -642,6 +642,8 @@ namespace CalreTra.TcDriveManagerLib
                     target.SafetyDeviceName = this.SafetyDeviceName;
                 if (!string.IsNullOrEmpty(this.SafetySoftwareVersion))
                     target.SafetySoftwareVersion = this.SafetySoftwareVersion;
+                target.HasDualUseInfo = this.HasDualUseInfo;
+                target.OperatingFrequencyLimitation = this.OperatingFrequencyLimitation;
                 if (this.watchlog != null)
                     target.WatchLog = this.watchlog.Clone();
 
