@@ -323,8 +323,9 @@ namespace CalreTra.TcDriveManagerLib
                         VoltageConstantUnit voltageConstantUnitRmsLLpKrpm = new VoltageConstantUnit(VoltageConstantUnit.VoltageConstantUnitEnum.milliVoltPerRpm);
 
                         // With encoder, the speed is the supply voltage divided by the voltage
-                        // constant expressed per krpm, so the quotient is in krpm.
-                        return umain.ValueInSI / (voltageConstantUnitRmsLLpKrpm.ConvertFromSI(rotStepperMotorModel.VoltageConstant.ValueInSI));
+                        // constant expressed per krpm, so the quotient is in krpm and is scaled by
+                        // 1000 to rpm.
+                        return umain.ValueInSI / (voltageConstantUnitRmsLLpKrpm.ConvertFromSI(rotStepperMotorModel.VoltageConstant.ValueInSI)) * 1000;
                     }
                 }
             }
