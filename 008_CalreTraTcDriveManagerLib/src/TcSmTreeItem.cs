@@ -688,6 +688,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
