@@ -29,7 +29,7 @@ namespace CalreTra.TcDriveManagerLib
                     TcDMDrive rootDrv = IDriveTreeHelper.GetRootDMDrive(drvTree);
                     // JP7 channels are tested before the other families; for them, digital IO
                     // support follows from probe-unit support.
-                    if (Regex.IsMatch(rootDrv.ProductRevision, DriveLogic.ELJP72xx))//Referenz JP7 ‘EL72xx’
+                    if (rootDrv.ProductRevision != null && Regex.IsMatch(rootDrv.ProductRevision, DriveLogic.ELJP72xx))//Referenz JP7 ‘EL72xx’
                     {
                         bRet = IsProbeUnitSupported(drvTree);
                     }
