@@ -380,7 +380,7 @@ namespace CalreTra.TcDriveManagerLib
                 // channels present in both.
                 for (int i = 0; i < drvDrive.DataBaseModel.AxisModule.NrOfChannels; i++)
                 {
-                    DMInverterChannelType chn = drvDrive.Inverter?.Channels?[i];
+                    DMInverterChannelType chn = (i < drvDrive.Inverter?.Channels?.Count) ? drvDrive.Inverter.Channels[i] : null;
                     if (chn != null)
                     {
                         MDDouble channelFreq = GetChannelConfiguredPWMFrequency(chn);
