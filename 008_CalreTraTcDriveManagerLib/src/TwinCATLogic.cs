@@ -599,6 +599,7 @@ namespace CalreTra.TcDriveManagerLib
                 TcDMDrive drvData = IDriveTreeHelper.GetRootDMDrive(drvTree);
                 TcSmTreeItem drvTcIoTree = null;
                 StringBuilder offlineReasonSB = new StringBuilder();
+                bool bIoItemConfirmedMissing = false;
 
                 if (drvData != null && drvData.TcLink != null)
                 {
@@ -606,6 +607,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (string.IsNullOrEmpty(drvData.TcLink.IoItemPathName))
                     {
                         drvData.Status.IsTcIoItemLinked = false;
+                        bIoItemConfirmedMissing = true;
                     }
                     else
                     {
@@ -615,6 +617,7 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 drvTcIoTree = sysMan.LookupTreeItem(drvData.TcLink.IoItemPathName);
                                 drvData.Status.IsTcIoItemLinked = (drvTcIoTree != null);
+                                bIoItemConfirmedMissing = (drvTcIoTree == null);
                             }
                             else
                             {
@@ -834,15 +837,19 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else
                     {
-                        // With no linked I/O item, the I/O and NC paths are cleared on the drive
-                        // and on every sibling channel, and the cached NC entries for each channel
-                        // are dropped. This assumes the channel's parent is a DMInverterType.
+                        // When the I/O item is confirmed missing, the I/O and NC paths are cleared
+                        // on the drive and on every sibling channel, and the cached NC entries for
+                        // each channel are dropped. This assumes the channel's parent is a
+                        // DMInverterType.
                         offlineReasonSB.Append(Strings.Since_no_linked_IoItem_is_foun);
 
-                        drvData.TcLink.IoItemPathName = null;
-                        drvData.TcLink.NcItemPathName = null;
+                        if (bIoItemConfirmedMissing)
+                        {
+                            drvData.TcLink.IoItemPathName = null;
+                            drvData.TcLink.NcItemPathName = null;
+                        }
 
-                        if (drvTree is DMInverterChannelType)
+                        if (bIoItemConfirmedMissing && drvTree is DMInverterChannelType)
                         {
                             foreach (DMInverterChannelType cha in (drvTree.Parent as DMInverterType).Channels)
                             {
