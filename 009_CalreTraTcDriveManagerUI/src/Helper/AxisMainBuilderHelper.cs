@@ -158,7 +158,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
                             };
                             // The name "cancel" holds the proceed result. It starts as false when
                             // nothing changes and is then overwritten by the dialog result.
-                            bool cancel = !axisMainResultviewModel.HasAnyChange;
+                            bool cancel = axisMainResultviewModel.HasAnyChange;
                             if (axisMainResultviewModel.HasAnyChange)
                             {
                                 Window diaglog = new Window();
