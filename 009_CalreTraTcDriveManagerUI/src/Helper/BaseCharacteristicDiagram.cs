@@ -739,6 +739,10 @@ namespace CalreTra.TcDriveManagerUI.Helper
                 Scatters = this.Scatters.Clone(),
                 MyFunction = this.MyFunction,
                 ValidateFunction = this.ValidateFunction,
+                rawDataRedMarker = this.rawDataRedMarker,
+                RedMarkers = this.RedMarkers?.Clone(),
+                RedScatter = this.RedScatter?.Clone(),
+                RedScatterLegend = this.RedScatterLegend,
             };
         }
         #endregion // Methods - overrides
