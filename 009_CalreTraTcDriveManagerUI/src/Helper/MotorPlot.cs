@@ -1091,7 +1091,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
           int at = 0;
           foreach (var operationPoint in plotBounds.motorRmsPoints)
           {
-            plotNominalPoints(operationPoint.RmsSpeed.ValueInSI * rotaryDivider, operationPoint.RmsTorqueForce.ValueInSI, operationPoint.RmsUmain.ValueInSI,
+            plotNominalPoints(operationPoint.RmsSpeed.ValueInUnit * rotaryDivider, operationPoint.RmsTorqueForce.ValueInSI, operationPoint.RmsUmain.ValueInSI,
               System.Drawing.Color.Green, hold, nAxisId);
             at = (at + 1) % 4;
           }
