@@ -172,7 +172,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
             var rectangle = new CustomRectangle(LineType.HorizontalLine).Rectangle;
 
             // Set the grid column.
-            Grid.SetColumn(rectangle, gridLines.Count - 1);
+            Grid.SetColumn(rectangle, Math.Max(0, gridLines.Count - 1));
 
             // Set the minimum height for the rectangle
             grid.MinHeight = 20;
