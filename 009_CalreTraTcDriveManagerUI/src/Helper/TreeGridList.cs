@@ -217,8 +217,26 @@ typeof(IList), typeof(TreeGridList), new PropertyMetadata());
             //Get the scroll viewer when it is loaded
             var scrollViewer = FindVisualElement.GetVisualChild<ScrollViewer>(this);
 
+            if (scrollViewer == null && !IsLoaded)
+            {
+                // The template is not applied yet, so the notifications are hooked once the control has loaded.
+                RoutedEventHandler onLoaded = null;
+                onLoaded = (s, e) =>
+                {
+                    Loaded -= onLoaded;
+                    AddNotificationForVisibleNodes();
+                };
+                Loaded += onLoaded;
+            }
+
             if (scrollViewer != null)
             {
+                if (scrollViewer.IsLoaded)
+                {
+                    // Loaded has already been raised, so the visible nodes are computed now.
+                    isScrollViewerloaded = true;
+                    UpdateVisibleNodes(scrollViewer);
+                }
                 scrollViewer.Loaded += (s, e) =>
                 {
                     // The flag is set first because UpdateVisibleNodes does nothing until it is
@@ -591,9 +609,9 @@ typeof(IList), typeof(TreeGridList), new PropertyMetadata());
             IEnumerable children = GetChildren(inserteNode);
             inserteNode.ChildrenSource = children as INotifyCollectionChanged;
             inserteNode.HasChildren = HasChildren(inserteNode);
-            // rowIndex is taken as the parent's row, and each earlier sibling is assumed to take
-            // one row. For example, a parent at row 4 and index 2 give row 7.
-            Rows.Insert(rowIndex + index + 1, inserteNode);
+            // rowIndex is taken as the parent's row, and each earlier sibling takes its own row
+            // plus the rows of its visible descendants.
+            Rows.Insert(rowIndex + 1 + parent.Children.Take(index).Sum(sibling => 1 + sibling.VisibleChildrenCount), inserteNode);
         }
     }
 
