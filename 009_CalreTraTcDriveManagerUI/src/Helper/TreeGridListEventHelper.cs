@@ -213,7 +213,10 @@ namespace CalreTra.TcDriveManagerUI.Helper
 
                         // The search stops at the first editable row; rows without an editor fall
                         // through to the next one.
-                        return;
+                        if (combobox != null || textbox != null)
+                        {
+                            return;
+                        }
                     }
                 }
 
