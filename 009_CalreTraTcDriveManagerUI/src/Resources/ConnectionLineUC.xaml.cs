@@ -449,11 +449,11 @@ namespace CalreTra.TcDriveManagerUI.Resources
             connectionGeometry.WindowWidth = ParentObject.ActualWidth;
             var geometryPositions = connectionGeometry.getPositions();
 
-            if (PathToLife > 0)
+            if (PathToLife > 0 && PathToLife < geometryPositions.Count)
             {
                 // PathToLife counts segments after the start point, so the range keeps PathToLife
                 // + 1 points. For example, 2 keeps the start point and the next two positions. A
-                // value above the number of positions minus one makes GetRange throw. Zero and the
+                // value above the number of positions minus one keeps the whole path. Zero and the
                 // default of -1 both keep the whole path.
                 geometryPositions = geometryPositions.GetRange(0, PathToLife + 1);
             }
