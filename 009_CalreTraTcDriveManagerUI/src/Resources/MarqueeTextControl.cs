@@ -49,6 +49,7 @@ namespace CalreTra.TcDriveManagerUI.Resources
            tbmarquee = new TextBlock();
            tbmarquee.FontWeight = FontWeights.Bold;
            this.Children.Add(tbmarquee);
+           updateProperty();
         }
         public MarqueeDirection MarqueeDirection
         {
