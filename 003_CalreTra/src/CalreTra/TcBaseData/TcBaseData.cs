@@ -1148,12 +1148,13 @@ namespace CalreTra.TcBaseData
         public string PulseDistancePosText {
             get
             {
-                return this.PulseDistancePos.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return this.PulseDistancePosSpecified ? this.PulseDistancePos.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
             }
             set
             {
                 value = value.Replace(',', '.');
                 this.PulseDistancePos = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                this.PulseDistancePosSpecified = true;
             }
         }
 
@@ -1182,12 +1183,13 @@ namespace CalreTra.TcBaseData
         {
             get
             {
-                return this.PulseDistanceNeg.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return this.PulseDistanceNegSpecified ? this.PulseDistanceNeg.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
             }
             set
             {
                 value = value.Replace(',', '.');
                 this.PulseDistanceNeg = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                this.PulseDistanceNegSpecified = true;
             }
         }
 
@@ -1301,12 +1303,13 @@ namespace CalreTra.TcBaseData
         {
             get
             {
-                return this.Deceleration.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return this.DecelerationSpecified ? this.Deceleration.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
             }
             set
             {
                 value = value.Replace(',', '.');
                 this.Deceleration = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                this.DecelerationSpecified = true;
             }
         }
 
@@ -1369,12 +1372,13 @@ namespace CalreTra.TcBaseData
         {
             get
             {
-                return this.Jerk.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return this.JerkSpecified ? this.Jerk.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
             }
             set
             {
                 value = value.Replace(',', '.');
                 this.Jerk = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                this.JerkSpecified = true;
             }
         }
 
@@ -1403,12 +1407,13 @@ namespace CalreTra.TcBaseData
         {
             get
             {
-                return this.DelayTime.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return this.DelayTimeSpecified ? this.DelayTime.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
             }
             set
             {
                 value = value.Replace(',', '.');
                 this.DelayTime = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                this.DelayTimeSpecified = true;
             }
         }
 
@@ -1456,12 +1461,13 @@ namespace CalreTra.TcBaseData
         {
             get
             {
-                return this.VeloJumpFactor.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return this.VeloJumpFactorSpecified ? this.VeloJumpFactor.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
             }
             set
             {
                 value = value.Replace(',', '.');
                 this.VeloJumpFactor = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                this.VeloJumpFactorSpecified = true;
             }
         }
 
