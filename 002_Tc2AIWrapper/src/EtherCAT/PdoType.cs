@@ -120,6 +120,10 @@ namespace Tc2AIWrapper.EtherCAT
             }
             foreach (PdoTypeEntry entry in this.Entry)
             {
+                if (entry.Name == null)
+                {
+                    continue;
+                }
                 foreach (NameType entryNameItem in entry.Name)
                 {
                     if (entryNameItem.Value == entryName)
