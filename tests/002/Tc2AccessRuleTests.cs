@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using Examples.DriveManager;
 using Tc2AIWrapper;
 using Tc2AIWrapper.Diagnostics;
+using Tc2AIWrapper.EtherCAT;
 using Tc2AIWrapper.SystemManager;
 using Xunit;
 
@@ -70,6 +72,18 @@ namespace Tests.Tc2Access
             Assert.Equal(new[] { "EK1100-0000-0017 : A:Y:X1 IN B:Y:X2 OUT C:K:E-Bus", "EL1008-0000-0017 EL1008-0000-0016: A:K: B:K:", "EL2008-0000-0016 EL2008-0000-0015: A:K: B:K:" },
                 cached.LatestEtherCATList.Select(b => b.Type.ProductRevision + " " + string.Join(" ", b.HideTypes.Select(h => h.ProductRevision)) + ": "
                     + string.Join(" ", b.Ports.Select(p => p.PhysicPort + ":" + p.PhysicType + ":" + p.Label))));
+        }
+
+        [Fact]
+        public void SlotFlagsOfAPdoReadAsTheDescriptionsWriteThem()
+        {
+            var pdo = new PdoType();
+            pdo.ReadXml(XElement.Parse("<RxPdo><Index DependOnSlot=\"1\">#x1600</Index><Exclude DependOnSlotGroup=\"0\">#x1601</Exclude>"
+                + "<Entry><Index DependOnSlot=\"True\">#x7000</Index><BitLen>1</BitLen><Name>Output</Name></Entry></RxPdo>"));
+
+            Assert.True(pdo.Index.DependOnSlot);
+            Assert.False(pdo.Exclude[0].DependOnSlotGroup);
+            Assert.True(pdo.Entry[0].Index.DependOnSlot);
         }
 
         [Fact]
