@@ -86,6 +86,8 @@ namespace Tests.DriveBase
             string picture = AddFilePool.Instance.GetPngFile(gearbox.PictureID, DSType.Gearbox).StoreFile(dir);
             Assert.Equal(Path.Combine(dir, "Gearbox picture.png"), picture);
             Assert.Equal(FileTypeType.STEP, AddFilePool.GetFileType("model.step"));
+            Assert.Equal(FileTypeType.STEP, AddFilePool.GetFileType("model.STP.zip"));
+            Assert.Equal(FileTypeType.UNDEFINED, AddFilePool.GetFileType("README"));
             Assert.Equal(".zip", AddFilePool.GetFileExtension(FileTypeType.ZIP));
         }
 
