@@ -62,12 +62,13 @@ namespace CalreTra.TcDriveBase.Models.OrderCode
                 // Each placeholder is searched after the previous one, so the general code must
                 // list the 'x' characters in this order. If a search finds nothing, IndexOf gives
                 // -1 and the index falls back to the previous index, so two options would share
-                // one position.
+                // one position; a missing brake placeholder leaves index 0.
                 this.fdbkOptionIdx = orderCode.IndexOf('x');
                 this.safetyOptionIx = orderCode.Substring(this.fdbkOptionIdx + 1).IndexOf('x') + this.fdbkOptionIdx + 1;
                 this.shaftOptionIdx = orderCode.Substring(this.safetyOptionIx + 1).IndexOf('x') + this.safetyOptionIx + 1;
                 this.communicationOptionIdx = orderCode.Substring(this.shaftOptionIdx + 1).IndexOf('x') + this.shaftOptionIdx + 1;
-                this.brakeOptionIdx = orderCode.Substring(this.communicationOptionIdx + 1).IndexOf('x') + this.communicationOptionIdx + 1;
+                int brakeRelIdx = orderCode.Substring(this.communicationOptionIdx + 1).IndexOf('x');
+                this.brakeOptionIdx = brakeRelIdx < 0 ? 0 : brakeRelIdx + this.communicationOptionIdx + 1;
             }
             // other motor options
             this.possibleShaft = possShaft;
