@@ -148,7 +148,7 @@ namespace CalreTra.TcDriveBase.Models
             // prime before truncation to int. A 0.019 m shaft diameter adds 2 * 19 = 38.
             return Thread.GetHashCode() + (int)(2 * ShaftDiameter.ValueInSI * 1000.0 + 3 * ShaftLength.ValueInSI * 1000.0 +
                 5 * CenterHoleDiameter.ValueInSI * 1000.0 + 7 * CenterHoleDepth.ValueInSI * 1000.0 + 11 * PitchCircleDiameter.ValueInSI * 1000.0 +
-                13 * ShaftShoulderDiameter.ValueInSI * 1000.0 + 17 * ShaftShoulderLength.ValueInSI * 1000.0);
+                13 * (ShaftShoulderDiameter?.ValueInSI ?? 0.0) * 1000.0 + 17 * (ShaftShoulderLength?.ValueInSI ?? 0.0) * 1000.0);
         }
 
         public override bool Equals(object rhs)
