@@ -64,7 +64,11 @@ namespace Tests.DriveBase
             // Well-formed, but a parameter name the schema does not know: the sheet does not deserialize.
             File.WriteAllText(Path.Combine(root, "Drives", "xeds", "Broken.xml"),
                 "<DrivesDataSheet><Drives><Drive><Parameter><Name>NoSuchParameter</Name></Parameter></Drive></Drives></DrivesDataSheet>");
+            // A second addendum sheet whose motor has the same shaft material (C45) as AM8031.
+            string addenda = Path.Combine(root, "MotorPriceList", "xeds");
+            File.WriteAllText(Path.Combine(addenda, "AM8032.xml"), File.ReadAllText(Path.Combine(addenda, "AM8031.xml")).Replace("AM8031-xDxx", "AM8032-xDxx"));
             var developer = RunCatalog(root);
+            Assert.Contains("motor addenda: AM8031-xDxx-0000, AM8032-xDxx-0000", developer);
             Assert.Contains("parse errors: Broken.xml", developer);
             Assert.Contains("drives: AX5106-x000-0000, AX8108-x000-0000, AX8206-x000-0000", developer);
             Assert.Contains("signature errors: (none)", developer);
