@@ -101,6 +101,9 @@ namespace Tests.DriveBase
             var allowed = calculator.CalculateAllowedRadialForces(new MDDouble(20000 * 3600.0, new TimeUnit()), new MDDouble(40, new TemperatureUnit()), x,
                 new MDDouble(50, new ForceUnit()), new MDDouble(1, new TorqueUnit()), 3);
             Assert.True(allowed.MaxFr[0] > allowed.MaxFr[1] && allowed.MaxFr[1] > allowed.MaxFr[2] && allowed.MaxFr[2] > 0);
+            // At the top speed (9000 rpm) the allowed force still gives the lifetime asked for.
+            Assert.True(calculator.Calculate(new MDDouble(allowed.Omega[2], new AngularSpeedUnit()), new MDDouble(40, new TemperatureUnit()), x,
+                new MDDouble(allowed.MaxFr[2], new ForceUnit()), new MDDouble(50, new ForceUnit())).L50.ValueInSI >= 0.99 * 20000 * 3600);
             // The flange screws read the brake configuration's bearing distances too.
             var braked = MotorBearingLoadCalculator.CreateCalculator(motor, true).CalculateAllowedRadialForces(new MDDouble(20000 * 3600.0, new TimeUnit()),
                 new MDDouble(40, new TemperatureUnit()), x, new MDDouble(50, new ForceUnit()), new MDDouble(1, new TorqueUnit()), 3);
