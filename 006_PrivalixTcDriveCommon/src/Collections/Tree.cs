@@ -46,8 +46,7 @@ namespace Privalix.TcDriveCommon.Collections
         }
         public override string ToString()
         {
-            // Throws when Element is null, as it is after the parameterless constructor.
-            return "Tree, child count = " + childs.Count.ToString() + " element = '" + Element.ToString() + "'";
+            return "Tree, child count = " + childs.Count.ToString() + " element = '" + (Element == null ? "" : Element.ToString()) + "'";
         }
 
         /* Pre order traverse (from top to bottom) */
