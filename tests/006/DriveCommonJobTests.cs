@@ -57,6 +57,14 @@ namespace Tests.DriveCommon
         }
 
         [Fact]
+        public void FormulaNegatesAFunctionCallAloneAndInsideAnArgumentList()
+        {
+            var n = new Dictionary<string, double> { { "n", 0 } };
+            Assert.Equal(1, ParseNode.Parse("-cos(n)+2", new List<string> { "n" }, CultureInfo.InvariantCulture).Evaluate(n), 9);
+            Assert.Equal(2, ParseNode.Parse("max(-cos(n);2)", new List<string> { "n" }, CultureInfo.InvariantCulture).Evaluate(n), 9);
+        }
+
+        [Fact]
         public void ParameterSetRefusesValuesOutOfRangeAndRoundTripsThroughXml()
         {
             var set = ParamsVerb.CreateMotorParameters();
