@@ -135,7 +135,8 @@ namespace CalreTra.TcDriveManager
             {
                 using (MemoryStream strm = new System.IO.MemoryStream())
                 {
-                    icon.ToBitmap().Save(strm, System.Drawing.Imaging.ImageFormat.Png);
+                    using (Bitmap bmp = icon.ToBitmap())
+                        bmp.Save(strm, System.Drawing.Imaging.ImageFormat.Png);
                     // The stream has to be rewound before BitmapImage reads it.
                     strm.Position = 0;
 
@@ -204,14 +205,15 @@ namespace CalreTra.TcDriveManager
         {
             using (MemoryStream strm = new System.IO.MemoryStream(bytes))
             {
-                Bitmap bmp = new Bitmap(strm);
+                using (Bitmap bmp = new Bitmap(strm))
+                {
+                    // convert magenta color to be transparent
+                    Color tranColor = Color.FromArgb(255, 0, 255);  // magenta
+                    // Pure magenta (255,0,255) pixels become transparent; other colours are kept.
+                    bmp.MakeTransparent(tranColor);
 
-                // convert magenta color to be transparent
-                Color tranColor = Color.FromArgb(255, 0, 255);  // magenta
-                // Pure magenta (255,0,255) pixels become transparent; other colours are kept.
-                bmp.MakeTransparent(tranColor);
-
-                return Icon.FromHandle(bmp.GetHicon());
+                    return takeIcon(bmp.GetHicon());
+                }
             }
         }
     }
