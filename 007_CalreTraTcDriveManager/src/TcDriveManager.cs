@@ -189,13 +189,14 @@ namespace CalreTra.TcDriveManager
                 for (int i = 1; i <= dte.Solution.Projects.Count; i++)
                 {
                     var project = dte.Solution.Projects.Item(i);
+                    fullName = null;
                     try
                     {
                         fullName = project.FullName;
                     }
                     catch (Exception) { }
                     if (!String.IsNullOrEmpty(fullName) &&
-                       String.Compare(project.FullName, tcPrjPath, true) == 0 &&
+                       String.Compare(fullName, tcPrjPath, true) == 0 &&
                        project.Object is TCatSysManagerLib.ITcSysManager14)
                         return project.Object as TCatSysManagerLib.ITcSysManager14;
                 }
@@ -211,13 +212,14 @@ namespace CalreTra.TcDriveManager
                 for (int i = 1; i <= dte.Solution.Projects.Count; i++)
                 {
                     var project = dte.Solution.Projects.Item(i);
+                    fullName = null;
                     try
                     {
                         fullName = project.FullName;
                     }
                     catch (Exception) { }
                     if (!String.IsNullOrEmpty(fullName) &&
-                       String.Compare(project.FullName, tcPrjPath, true) == 0 &&
+                       String.Compare(fullName, tcPrjPath, true) == 0 &&
                        project.Object is TCatSysManagerLib.ITcRemoteManager)
                         return project.Object as TCatSysManagerLib.ITcRemoteManager;
                 }
