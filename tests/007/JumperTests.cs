@@ -40,5 +40,24 @@ namespace Tests.DriveProject
             Assert.Equal("5457 linked Drive 2 (AX8206)", Jump("dm2:Drive 2 (AX8206)", 5458));
             Assert.Equal(new uint[] { 2, 2 }, xae.Commands.Select(c => c.Item3));
         }
+
+        [Fact]
+        public void LinkedItemsAreOfferedInAProjectWithAFolder()
+        {
+            var shell = new VsShell();
+            var package = Dm2PackageVerb.Load(shell);
+            string src = Path.Combine(Path.GetTempPath(), "dm2jump-folder-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(src);
+            foreach (var file in Directory.GetFiles(Path.Combine(Data, "linked"), "*.tcdmdrv"))
+                File.Copy(file, Path.Combine(src, Path.GetFileName(file)));
+            File.WriteAllText(Path.Combine(src, "linked.tcdmproj"), File.ReadAllText(Path.Combine(Data, "linked", "linked.tcdmproj"))
+                .Replace("</ItemGroup>", "  <Content Include=\"Docs\\notes.txt\" />\n  </ItemGroup>"));
+            var project = Dm2JumpVerb.OpenSolution(shell, Path.Combine(src, "linked.tcdmproj"), Path.Combine(Data, "linked.tsproj"), Path.Combine(src, "out"), out XaeVsProject xae);
+            Assert.Equal(85L, ((ITcDriveManagerProj2)project.GetAutomationObject()).SearchDrives(0));
+
+            // the folder is an item with children that is no drive
+            Dm2JumpVerb.Select(shell, project, xae, "dm2:Drive 1 (AX8206)^Channel A");
+            Assert.Equal(new uint[] { 5457, 5458 }, Dm2JumpVerb.Query(package).Where(c => (c.cmdf & (uint)OLECMDF.OLECMDF_ENABLED) != 0).Select(c => c.cmdID));
+        }
     }
 }
