@@ -225,7 +225,7 @@ namespace CalreTra.TcDriveManagerLib
                         // later sub-items of the same parameter pass false so it is uploaded at
                         // most once per call.
                         bool bUploaded = !soeindexlist.Contains(soeDataItem.Index);
-                        if (bUploaded) {
+                        if (bUploaded && mappingItem.TableId == null && mappingItem.ElementId == null) {
                             soeindexlist.Add(soeDataItem.Index);
                         }
                         //for single value table
