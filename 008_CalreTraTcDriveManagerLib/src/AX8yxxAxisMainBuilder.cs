@@ -589,9 +589,7 @@ namespace CalreTra.TcDriveManagerLib
                     SetResultAsCase1_RotMotorNoFd2(input, ret);
 
                     // A second feedback not used in the controller gets only a resolution: the
-                    // current value if it is a valid rotary one, else the default. The value is
-                    // left at the default numerator of a new ScalingFactor when CurPosResoFb2 is
-                    // null.
+                    // current value if it is a valid rotary one, else the default.
                     ret.DrvPosResoFb2 = new ScalingFactor();
                     if (input.CurPosResoFb2 != null)
                     {
@@ -611,6 +609,10 @@ namespace CalreTra.TcDriveManagerLib
                                 ret.DrvPosResoFb2.Numerator = input.DefaultRotaryPosReso.Numerator;
                             }
                         }
+                    }
+                    else
+                    {
+                        ret.DrvPosResoFb2.Numerator = input.DefaultRotaryPosReso.Numerator;
                     }
                 }
             }
@@ -671,6 +673,10 @@ namespace CalreTra.TcDriveManagerLib
                             {
                                 ret.DrvPosResoFb2.Numerator = input.DefaultLinearPosReso.Numerator;
                             }
+                        }
+                        else
+                        {
+                            ret.DrvPosResoFb2.Numerator = input.DefaultLinearPosReso.Numerator;
                         }
                         ret.DrvPosResoFb1 = ret.DrvPosResoFb2.Clone();
 
@@ -782,6 +788,10 @@ namespace CalreTra.TcDriveManagerLib
                             }
                         }
                     }
+                    else
+                    {
+                        ret.DrvPosResoFb2.Numerator = input.DefaultLinearPosReso.Numerator;
+                    }
                 }
             }
             else if ((!input.SyncMotorModel.IsRotary && input.FeedbackModel2 != null && input.FeedbackModel2.Kind == KindType.Item1Linear))
@@ -807,6 +817,10 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         ret.DrvPosResoFb2.Numerator = input.DefaultLinearPosReso.Numerator;
                     }
+                }
+                else
+                {
+                    ret.DrvPosResoFb2.Numerator = input.DefaultLinearPosReso.Numerator;
                 }
 
                 if (input.DMFeedback2.UsedInController)
@@ -1122,6 +1136,10 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     ret.DrvPosResoFb1.Numerator = input.DefaultLinearPosReso.Numerator;
                 }
+            }
+            else
+            {
+                ret.DrvPosResoFb1.Numerator = input.DefaultLinearPosReso.Numerator;
             }
 
             //GearRatio缺省情况下是1:1
