@@ -81,6 +81,29 @@ namespace Tests.DriveManagerLib
         }
 
         [Fact]
+        public void AX8000AxisScalingIsBuiltWhenTheSecondFeedbackHasNoDataSheet()
+        {
+            string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("project.tsproj");
+            var host = new Dm2Host();
+            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
+            var logic = host.OpenProject(tsproj, dir);
+            var drvRef = logic.DMProj.DriveRefs[0];
+            var channel = drvRef.Data.Inverter.Channels[0];
+            TwinCATLogic tcLogic = host.Offline(logic, tsproj, drvRef.Data);
+            Assert.Equal(0, new TcDM2ItemAutomationInterfaceHelper(logic, drvRef, channel).LoadMotor(tcLogic, "AM8031-0D00-0000", 0, null, 0, 0));
+
+            // A second feedback taken from no data sheet (as one read from the feedback memory) counts as none.
+            (channel.Block[0].Feedback ??= new System.Collections.Generic.List<DMFeedbackType>()).Add(new DMFeedbackType() { FeedbackUse = FeedbackTypeFeedbackUse.Feedback2 });
+            var parameters = tcLogic.GetOfflineParameterlist();
+            tcLogic.TcDriveHelper.UpdateAxisMainInput(channel, 0, parameters);
+            AxisMainInput input = tcLogic.TcDriveHelper.GetAxisMainInput(channel, 0, parameters);
+            Assert.True(tcLogic.TcDriveHelper.VerifyAxisMain(input).IsValid);
+            var result = (AX8yxxAxisMainResult)tcLogic.TcDriveHelper.GetAxisMainResult(input);
+            Assert.Equal(4294967296, result.DrvPosResoFb1?.Numerator);
+            Assert.Equal(new double?[] { 9375, 67108864 }, new[] { result.DrvVeloFactor?.Numerator, result.DrvVeloFactor?.Denominator });
+        }
+
+        [Fact]
         public void AX5000DriveReadsItsSercosParametersAndTakesTheMainsIntoItsSoEStartupList()
         {
             string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("ax5000.tsproj");
