@@ -147,20 +147,19 @@ namespace CalreTra.TcDriveManagerLib
         }
 
         /// <summary>
-        /// The cached entry is matched on protocol alone. nChn only affects the indices the first
-        /// time an entry is built for that protocol.
+        /// The cached entry is matched on protocol and channel.
         /// </summary>
         public static MotorBrakeDataSheetMapping GetMotorBrakeDataSheetMapping(EcProtocolType protocalType, int nChn)
         {
             MotorBrakeDataSheetMapping mapping = motorBrakeMappingList.FirstOrDefault((m) =>
             {
-                return m.ProtocalType == protocalType;
+                return m.ProtocalType == protocalType && m.Channel == nChn;
             });
             if (mapping == null)
             {
                 if (protocalType == EcProtocolType.CoE_MDP742 || protocalType == EcProtocolType.CoE_DS402)
                 {
-                    mapping = new MotorBrakeDataSheetMapping(protocalType, 0, 0);
+                    mapping = new MotorBrakeDataSheetMapping(protocalType, nChn, 0);
                     // The MDP742 index is set first, and the next lines replace it for DS402.
                     int nIndex = 0x8012 + ELNewStepper_ModuleChnIndexOffset_MDP742 * nChn;
                     if (protocalType == EcProtocolType.CoE_DS402)
