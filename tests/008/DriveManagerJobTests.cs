@@ -104,6 +104,10 @@ namespace Tests.DriveManagerLib
             Assert.Equal(0x29B1, Crc16Ccitt.ComputeChecksum(InitialCrcValue.NonZero1, check));
             Assert.Equal(0xBB3D, new Crc16(Crc16Mode.Standard).ComputeChecksum(check));
             Assert.Equal(0x2189, new Crc16(Crc16Mode.CcittKermit).ComputeChecksum(check));
+            int num = 0, denom = 0;
+            Assert.True(DMUtil.TryGetNumDenom(2.5, ref num, ref denom));
+            Assert.Equal((25, 10), (num, denom));
+            Assert.False(DMUtil.TryGetNumDenom(1.0 / 3, ref num, ref denom));
 
             string dir = NewFolder();
             Assert.Equal(0, new StopwatchVerb().Run(new[] { Path.Combine(dir, "times.csv"), "Scan:5", "Store:1", "Scan:1" }));
