@@ -89,6 +89,7 @@ namespace Tests.DriveManagerOnline
                 var supply = online.Find("0x8000:4");
                 kp.SetDisplayValue(WhichValue.SetValue, "0.05", System.Globalization.CultureInfo.InvariantCulture);
                 supply.SetDisplayValue(WhichValue.SetValue, "3", System.Globalization.CultureInfo.InvariantCulture);
+                Assert.False(online.Find("0x6071").SetDisplayValue(WhichValue.SetValue, "40000", System.Globalization.CultureInfo.InvariantCulture));
                 online.Tc.DownloadParameters(new List<ParaData> { kp, supply }).Wait();
                 Assert.Equal(BitConverter.GetBytes(0.05f), online.Devices.Drive.Read(DriveDevices.Sdo, 0x31400001, 4));
                 Assert.True(online.Tc.UploadParameters(new List<ParaData> { kp, supply }, null).Result);
