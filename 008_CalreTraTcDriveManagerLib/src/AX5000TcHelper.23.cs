@@ -361,14 +361,14 @@ namespace CalreTra.TcDriveManagerLib
             _advancedTuningInputModel.EnableSmithPredictor = true; // Enabled Smith predictor by default
 
             // Kp
-            _advancedTuningInputModel.KpI = Double.Parse(soeKpI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _advancedTuningInputModel.KpI = Double.Parse(soeKpI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
             // Tn
-            _advancedTuningInputModel.TnI = Double.Parse(soeTnI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // convert to [s]
+            _advancedTuningInputModel.TnI = Double.Parse(soeTnI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)) / 1000d; // convert to [s]
 
             //Resistance
-            _advancedTuningInputModel.MotorResistance = Double.Parse(motorResistance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _advancedTuningInputModel.MotorResistance = Double.Parse(motorResistance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
             //Inductance
-            _advancedTuningInputModel.MotorInductance = Double.Parse(motorInductance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // We need [H]
+            _advancedTuningInputModel.MotorInductance = Double.Parse(motorInductance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)) / 1000d; // We need [H]
 
             //MotorConstructionType
             bool bIsRotary = true;
@@ -376,8 +376,8 @@ namespace CalreTra.TcDriveManagerLib
             GetMotorConstructionTypeFromPara(soeDataMotorConstrutionType, nChannelNr, WhichValue.SetValue, TcLogic.CurrentCulture, out bIsRotary, out bIsPlanar);
 
             // Motor Inertia Mass
-            _advancedTuningInputModel.MotorInertiaMass = bIsRotary ? Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 10000d // [kgm^2], i.e. to convert units from [kgcm^2] to [kgm^2].
-                                                                                   : Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture); //[kg], for linear motor             
+            _advancedTuningInputModel.MotorInertiaMass = bIsRotary ? Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)) / 10000d // [kgm^2], i.e. to convert units from [kgcm^2] to [kgm^2].
+                                                                                   : Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)); //[kg], for linear motor             
 
             // A non-positive resistance, inductance or inertia marks the result invalid. The model
             // is still returned so the caller can show the values.
@@ -498,14 +498,14 @@ namespace CalreTra.TcDriveManagerLib
             DMAutotuningInputWrapper _autotuningInputModel = new DMAutotuningInputWrapper();
 
             // Kp
-            _autotuningInputModel.Kpi = Double.Parse(soeKpI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _autotuningInputModel.Kpi = Double.Parse(soeKpI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
             // Tn
-            _autotuningInputModel.Tni = Double.Parse(soeTnI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // convert to [s]
+            _autotuningInputModel.Tni = Double.Parse(soeTnI.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)) / 1000d; // convert to [s]
 
             //Resistance
-            _autotuningInputModel.R_ph_ph = Double.Parse(motorResistance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _autotuningInputModel.R_ph_ph = Double.Parse(motorResistance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
             //Inductance
-            _autotuningInputModel.L_ph_ph = Double.Parse(motorInductance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 1000d; // We need [H]
+            _autotuningInputModel.L_ph_ph = Double.Parse(motorInductance.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)) / 1000d; // We need [H]
 
             //MotorConstructionType
             bool bIsRotary = true;
@@ -513,11 +513,11 @@ namespace CalreTra.TcDriveManagerLib
             GetMotorConstructionTypeFromPara(soeDataMotorConstrutionType, nChannelNr, WhichValue.SetValue, TcLogic.CurrentCulture, out bIsRotary, out bIsPlanar);
 
             // Motor Inertia Mass
-            _autotuningInputModel.MotorMomentInertia = bIsRotary ? Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture) / 10000d // [kgm^2], i.e. to convert units from [kgcm^2] to [kgm^2].
-                                                                                    : Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture); //[kg], for linear motor             
+            _autotuningInputModel.MotorMomentInertia = bIsRotary ? Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)) / 10000d // [kgm^2], i.e. to convert units from [kgcm^2] to [kgm^2].
+                                                                                    : Double.Parse(motorInertia.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033)); //[kg], for linear motor             
 
             // SpeedFilter1I_CutoffFrequency
-            _autotuningInputModel.SpeedFilterBandwidth = Double.Parse(motorFeedbackFilter.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, TcLogic.CurrentCulture);
+            _autotuningInputModel.SpeedFilterBandwidth = Double.Parse(motorFeedbackFilter.GetDisplayValue(nChannelNr, WhichValue.ActValue, 1033, false), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo(1033));
 
             if (_autotuningInputModel.R_ph_ph <= 0
                 || _autotuningInputModel.L_ph_ph <= 0
