@@ -284,6 +284,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							try
 							{
@@ -291,6 +292,7 @@ namespace CalreTra.TcDriveManagerLib
 								SS2wSOS.SetValueFromSafetyUnit(SS2wSOS.SOSPositivePositionZeroWindowID, Convert.ToInt64(Value));
 							}
 							catch (ParametrizationException) { }
+							catch (FormatException) { }
 
 							try
 							{
@@ -298,6 +300,7 @@ namespace CalreTra.TcDriveManagerLib
 								SS2wSOS.SetValueFromSafetyUnit(SS2wSOS.SOSNegativePositionZeroWindowID, Convert.ToInt64(Value));
 							}
 							catch (ParametrizationException) { }
+							catch (FormatException) { }
 
 							result = SS2wSOS;
 						}
@@ -331,6 +334,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							try
 							{
@@ -340,6 +344,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							result = SF_SLS;
 						}
@@ -369,6 +374,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							try
 							{
@@ -378,6 +384,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							result = SF_SSM;
 						}
@@ -400,6 +407,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							try
 							{
@@ -409,6 +417,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							result = SF_SSR;
 						}
@@ -442,6 +451,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							try
 							{
@@ -451,6 +461,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							try
 							{
@@ -460,6 +471,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							try
 							{
@@ -469,6 +481,7 @@ namespace CalreTra.TcDriveManagerLib
 							catch (ParametrizationException)
 							{
 							}
+							catch (FormatException) { }
 
 							result = SF_SLP;
 						}
