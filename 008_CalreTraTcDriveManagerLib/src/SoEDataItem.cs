@@ -1199,7 +1199,7 @@ namespace CalreTra.TcDriveManagerLib
 						{
 							startByte = 0;
 							num2 = GetStartBit(item2, relativePara);
-							valueFromByteArr2 = BitConverter.ToUInt64(valBytes, 0);
+							valueFromByteArr2 = BitConverter.ToUInt64(valBytes.Concat(new byte[8]).ToArray(), 0);
 						}
 						else
 						{
