@@ -1291,10 +1291,11 @@ namespace CalreTra.TcDriveManagerLib
 						continue;
 					}
 					int num = GetStartBit(item, relativePara) % 8;
-					int num2 = (int)Math.Ceiling((double)item.BitSize / 8.0);
+					int num2 = (int)Math.Ceiling((double)(num + item.BitSize) / 8.0);
 					byte[] array = new byte[num2];
-					// Copies whole bytes for the leaf. The bit offset within the first byte is
-					// passed on so that only BitSize bits are taken.
+					// Copies whole bytes for the leaf, from its start byte to the byte that holds
+					// its last bit. The bit offset within the first byte is passed on so that only
+					// BitSize bits are taken.
 					Array.Copy(valBytes, startByte, array, 0, num2);
 					object value = ParaData.GetValueFromByteArr(array, item.ValueType, SoE.Encoding, num, item.BitSize);
 					item.UpdateValue(nChn, wv, value);
