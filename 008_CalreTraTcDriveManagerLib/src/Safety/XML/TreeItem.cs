@@ -56,6 +56,7 @@ namespace CalreTra.TcDriveManagerLib.Safety.XML
         /// </summary>
         public TargetSystem TargetSystem;
 
+        [XmlElement("Application")]
         public List<Application> Application;
 
         public ProjectData()
@@ -84,6 +85,7 @@ namespace CalreTra.TcDriveManagerLib.Safety.XML
         /// Unlike the lists in MultiSetting and ProjectData, this is not created. It stays null
         /// until assigned or filled by deserialization, so callers must set it before adding.
         /// </summary>
+        [XmlElement("Fb")]
         public List<Fb> Fb;
         public string ApplicationId = string.Empty;
         public string DisplayName = string.Empty;
@@ -94,6 +96,7 @@ namespace CalreTra.TcDriveManagerLib.Safety.XML
         /// <summary>
         /// Also null until assigned or deserialized, like Application.Fb.
         /// </summary>
+        [XmlElement("FbParameter")]
         public List<FbParameter> FbParameter;
         public string FbId = string.Empty;
         public string DisplayName = string.Empty;
