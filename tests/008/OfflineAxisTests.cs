@@ -104,6 +104,21 @@ namespace Tests.DriveManagerLib
         }
 
         [Fact]
+        public void AnObjectWithSubindexesTakenTwiceIntoTheStartupListIsOneCompleteAccessCommand()
+        {
+            string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("project.tsproj");
+            var host = new Dm2Host();
+            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
+            var logic = host.OpenProject(tsproj, dir);
+            TwinCATLogic tcLogic = host.Offline(logic, tsproj, logic.DMProj.DriveRefs[0].Data);
+            CoEData velocityLoop = tcLogic.GetOfflineParameterlist().OfType<CoEData>().Single(p => p.Index == 0x3140);
+            Assert.Equal(Startuplist.EnsureInitCmdRet.CreateNew, tcLogic.Startuplist.EnsureCoEInitCmd(velocityLoop, true).Item2);
+            var again = tcLogic.Startuplist.EnsureCoEInitCmd(velocityLoop, true);
+            Assert.Equal(Startuplist.EnsureInitCmdRet.NoChangeOnExisted, again.Item2);
+            Assert.True(again.Item1.CompleteAccess);
+        }
+
+        [Fact]
         public void AX5000DriveReadsItsSercosParametersAndTakesTheMainsIntoItsSoEStartupList()
         {
             string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("ax5000.tsproj");
