@@ -307,5 +307,14 @@ namespace Tests.DriveManagerOnline
                 Assert.Equal("1000", wrapper.Items.Single(i => i.Path == NcAxisDefWrapper.AxisParam_Velo_Maximum).GetDisplayValue(NcAxisDefWrapper.NCWhichValue.CurrentValue, System.Globalization.CultureInfo.InvariantCulture));
             }
         }
+
+        [Fact]
+        public void CommandsQueuedBeforeTheAdsClientIsDisposedAllComplete()
+        {
+            var ads = new TcDM2Ads();
+            var reads = Enumerable.Range(0, 3).Select(_ => ads.ReadState()).ToArray();
+            ads.Dispose();
+            Assert.True(System.Threading.Tasks.Task.WhenAll(reads).Wait(10000));
+        }
     }
 }
