@@ -309,6 +309,19 @@ namespace Tests.DriveManagerOnline
         }
 
         [Fact]
+        public void ADriveWhoseProjectCannotBeOpenedKeepsItsLinks()
+        {
+            string project = Data("plant.tsproj");
+            var logic = NewLogic();
+            TcDMDrive drive = logic.GetDriveRefsFromTwinCATEtherCATMaster(project, logic.GetEtherCATMasters(project)[0], false)[0].Data;
+            string ioItem = drive.TcLink.IoItemPathName;
+            // Without the engineering host's solution the project's system manager does not open.
+            new DriveLogic(null, Path.GetTempPath(), null).GetTwinCATLogic(drive).UpdateTcSysState(drive).Wait();
+            Assert.False(drive.Status.IsTcIoItemLinked);
+            Assert.Equal(ioItem, drive.TcLink.IoItemPathName);
+        }
+
+        [Fact]
         public void CommandsQueuedBeforeTheAdsClientIsDisposedAllComplete()
         {
             var ads = new TcDM2Ads();
