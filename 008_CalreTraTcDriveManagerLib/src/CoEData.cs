@@ -145,9 +145,9 @@ namespace CalreTra.TcDriveManagerLib
         private void _SetItemValueFromCompleteBinaryArr(CoEDataItem coeitem, WhichValue wv, byte[] byteArr)
         {
             int startbyte = (int)Math.Floor((double)coeitem.BitOffs / 8);
-            // The end byte is rounded up from BitSize only, so an item that starts part way into a
-            // byte and also crosses a byte boundary loses its last byte.
-            int endbyte = startbyte + (int)Math.Ceiling((double)coeitem.BitSize / 8);
+            // The end byte is rounded up from the bit offset inside the first byte plus BitSize, so
+            // an item that starts part way into a byte and crosses a byte boundary keeps its last byte.
+            int endbyte = startbyte + (int)Math.Ceiling((double)(coeitem.BitOffs % 8 + coeitem.BitSize) / 8);
             List<byte> partByteArray = new List<byte>();
             for (int i = startbyte; i < endbyte; i++)
             {
