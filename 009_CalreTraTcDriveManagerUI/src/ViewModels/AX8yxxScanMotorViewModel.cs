@@ -134,10 +134,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 actFpgaConfig = await aX8000TcHelper.GetCurrentFPGAScanEncConfig(parasNode);
                 availabeCombination = aX8000TcHelper.GetNextFPGAScanEncCombinations(DrvChannel, FeedbackTypeFeedbackUse.Commutation);
                 state = ScanProcessState.CheckNextCombination;
-                // This recursive call already handles CheckNextCombination, which moves state to
-                // ConfigSlotAndAskForPowerCycling or Completed, so the checks below find no
-                // further match on return.
-                await StateMachine();
+                // CheckNextCombination moves state to ConfigSlotAndAskForPowerCycling or
+                // Completed; the configure step waits for the next Continue press.
+                await CheckNextCombination();
+                return;
             }
             if (state == ScanProcessState.CheckNextCombination)
             {
