@@ -133,10 +133,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
 
                 // update limits
-                int iGainMin = (int)(dGainMin + (Math.Sign(dGainMin) * (15 - Math.Abs(dGainMin % 15))));
-                int iGainMax = (int)(dGainMax + (Math.Sign(dGainMax) * (15 - Math.Abs(dGainMax % 15))));
-                int iPhaseMin = (int)(dPhaseMin + (Math.Sign(dPhaseMin) * (15 - Math.Abs(dPhaseMin % 15))));
-                int iPhaseMax = (int)(dPhaseMax + (Math.Sign(dPhaseMax) * (15 - Math.Abs(dPhaseMax % 15))));
+                int iGainMin = (int)(Math.Floor(dGainMin / 15) * 15);
+                int iGainMax = (int)(Math.Ceiling(dGainMax / 15) * 15);
+                int iPhaseMin = (int)(Math.Floor(dPhaseMin / 15) * 15);
+                int iPhaseMax = (int)(Math.Ceiling(dPhaseMax / 15) * 15);
                 // Rounds the highest frequency up to the next multiple of 100. Example: 1234 Hz
                 // gives 1300; 1200 stays 1200.
                 int iMaxFrequency = (int)(Math.Ceiling((double)dMaxFrequency / (double)100) * 100); 
@@ -159,10 +159,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 SetNode.SelectSingleNode("Title").InnerText = sName;
                 PlotNode.SelectSingleNode("Name").InnerText = sName;
                 SetNode.SelectSingleNode("Name").InnerText = sName;
-                PlotNode.SelectSingleNode("ProportionalGain").InnerText = fKp.ToString(TcLogic.CurrentCulture);
-                SetNode.SelectSingleNode("ProportionalGain").InnerText = fKp.ToString(TcLogic.CurrentCulture);
-                PlotNode.SelectSingleNode("IntegralTime").InnerText = fTn.ToString(TcLogic.CurrentCulture);
-                SetNode.SelectSingleNode("IntegralTime").InnerText = fTn.ToString(TcLogic.CurrentCulture);
+                PlotNode.SelectSingleNode("ProportionalGain").InnerText = fKp.ToString(CultureInfo.InvariantCulture);
+                SetNode.SelectSingleNode("ProportionalGain").InnerText = fKp.ToString(CultureInfo.InvariantCulture);
+                PlotNode.SelectSingleNode("IntegralTime").InnerText = fTn.ToString(CultureInfo.InvariantCulture);
+                SetNode.SelectSingleNode("IntegralTime").InnerText = fTn.ToString(CultureInfo.InvariantCulture);
 
                 // The file is saved only when at least one frequency point exists; an empty or
                 // null response returns false below.
