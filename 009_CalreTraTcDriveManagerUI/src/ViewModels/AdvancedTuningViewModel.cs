@@ -32,7 +32,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         private DMCommandModel advancedTuningDMCommand = null;
         private IDMDrvUIConverter dmDrvUIConverter = null;
         private ObservableCollection<EvaluatedItemViewModel> evaluatedItemColl = new ObservableCollection<EvaluatedItemViewModel>();
-        private bool canTakeOver = true;
+        private bool canTakeOver = false;
         private bool shouldBackup = true;
         /// <summary>
         /// The capacity passed to Stack is only an initial size. Push does not limit the count to
