@@ -12,6 +12,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
     {
         private DMAutotuningOutputComparator comparator;
         private bool isVisible;
+        private string comment = string.Empty;
+        private bool isSignificant;
+        private List<Tuple<string, double, double, string>> suggestedValues;
         
 
         public AutotuningOutputComparatorViewModel() : this(null)
@@ -28,6 +31,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             get { return comparator; }
             set {
                 SetProperty(ref comparator, value);
+                IsSignificant = Comparator?.IsSignificant ?? false;
+                Comment = !string.IsNullOrEmpty(Comparator?.Comment) ? Comparator.Comment : string.Empty;
                 // This setter only ever hides the view; making it visible is left to IsVisible.
                 if (Comparator == null || !Comparator?.IsSignificant == true)
                 {
@@ -49,21 +54,19 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public string Comment
         {
-            get { if (!string.IsNullOrEmpty(Comparator?.Comment))
-                {
-                    return Comparator.Comment;
-                } else { return string.Empty; }
-            }
+            get { return comment; }
+            private set { SetProperty(ref comment, value); }
         }
 
         public bool IsSignificant
         {
-            get { return Comparator?.IsSignificant ?? false; }
+            get { return isSignificant; }
+            private set { SetProperty(ref isSignificant, value); }
         }
 
         private void setImprovements()
         {
-            SuggestedValues = new List<Tuple<string, double, double, string>>();
+            var values = new List<Tuple<string, double, double, string>>();
             if(IsSignificant)
             {
                 var out1 = Comparator.OutputWrapper1;
@@ -72,15 +75,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 const int precission = 8;
                 // The "+#;-#;0" format signs the improvement and rounds it to an integer. Example:
                 // 2.6 gives "+3", -2 gives "-2" and 0 gives "0".
-                SuggestedValues.Add(new Tuple<string, double, double, string>("Position controller - Kv",
+                values.Add(new Tuple<string, double, double, string>("Position controller - Kv",
                     Math.Round(out1.SuggestedKv, precission), Math.Round(out2.SuggestedKv, precission), Comparator.ImprovementOfSuggestedKv.ToString("+#;-#;0")));
-                SuggestedValues.Add(new Tuple<string, double, double, string>("Velocity controller - Kp",
+                values.Add(new Tuple<string, double, double, string>("Velocity controller - Kp",
                      Math.Round(out1.SuggestedKpn, precission), Math.Round(out2.SuggestedKpn, precission), Comparator.ImprovementOfSuggestedKpn.ToString("+#;-#;0")));
-                SuggestedValues.Add(new Tuple<string, double, double, string>("Velocity controller - Tn",
+                values.Add(new Tuple<string, double, double, string>("Velocity controller - Tn",
                     Math.Round(out1.SuggestedTnn, precission), Math.Round(out2.SuggestedTnn, precission), Comparator.ImprovementOfSuggestedTnn.ToString("+#;-#;0")));
             }
+            SuggestedValues = values;
         }
 
-        public List<Tuple<string,double,double,string>> SuggestedValues { get; private set; }
+        public List<Tuple<string,double,double,string>> SuggestedValues
+        {
+            get { return suggestedValues; }
+            private set { SetProperty(ref suggestedValues, value); }
+        }
     }
 }
