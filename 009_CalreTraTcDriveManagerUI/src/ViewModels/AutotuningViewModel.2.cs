@@ -899,6 +899,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             IsBusy = true;
 
+            try
+            {
             if (bStart == true)
             {
                 // Both values are passed to the current-limit backup. The dead time may be updated
@@ -997,24 +999,30 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // cleared right after it.
                         AutotuningIdentification.IsInAutotuningMode = true;
 
-                        TcLogic.ExecuteBodeplot(AutotuningBodePlotAdapter,
-                                    AutotuningWrapper.AutotuningResult1,
-                                    AutotuningWrapper.AutotuningResult2,
-                                    AutotuningWrapper.AutotuningResult3,
-                                    AutotuningWrapper.AutotuningResult4,
-                                    out result, out bodestate, 0, out isUnitAuto, true);
+                        try
+                        {
+                            TcLogic.ExecuteBodeplot(AutotuningBodePlotAdapter,
+                                        AutotuningWrapper.AutotuningResult1,
+                                        AutotuningWrapper.AutotuningResult2,
+                                        AutotuningWrapper.AutotuningResult3,
+                                        AutotuningWrapper.AutotuningResult4,
+                                        out result, out bodestate, 0, out isUnitAuto, true);
+                        }
+                        finally
+                        {
+                            // If ExecuteBodeplot throws, the mode flag, the filters and the
+                            // current limits are still restored.
+                            AutotuningIdentification.IsInAutotuningMode = false;
 
-                        // There is no try/finally here. If ExecuteBodeplot throws, the mode flag,
-                        // the filter restore and the current-limit restore below are skipped.
-                        AutotuningIdentification.IsInAutotuningMode = false;
+                            //6.: restore filters
+                            TcLogic.RestorePreviousFilterSlots();
+
+                            // Current limits are restored after the filters, the reverse of the order
+                            // in which they were backed up and changed.
+                            TcLogic.RestoreSetCurrentLimits();
+                        }
+
                         AutotuningIdentification.IsBodeplotExecuted = true;
-
-                        //6.: restore filters
-                        TcLogic.RestorePreviousFilterSlots();
-
-                        // Current limits are restored after the filters, the reverse of the order
-                        // in which they were backed up and changed.
-                        TcLogic.RestoreSetCurrentLimits();
 
                         String sErrorMessage = "";
                         CalreTra.TcDriveManagerLib.DMAutotuningWrapper.Severity? sErrorSeverity = CalreTra.TcDriveManagerLib.DMAutotuningWrapper.Severity.OK;
@@ -1125,7 +1133,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 TcLogic.RestoreTracingOnTcException();
             }
 
-            IsBusy = false;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
 
             // The MRU change flags are cleared after both start and stop.
             AutotuningBodePlotAdapter.MRUTimeSettingChanged = false;
