@@ -222,7 +222,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             result.Add(sHeader);
             result.Add(sFirstLine);
-            result = recursivPrepare(this.ResultItems, result);
+            if (this.ResultItems != null)
+            {
+                result = recursivPrepare(this.ResultItems, result);
+            }
             result.Add(sLastLine);
 
 
