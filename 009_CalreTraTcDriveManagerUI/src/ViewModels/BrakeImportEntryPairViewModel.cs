@@ -19,9 +19,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             else if (SourceEntry == null && TargetEntry != null) ImportPrompt = ImportPrompt.DeleteTarget;
             else if (SourceEntry != null && TargetEntry != null)
             {
-                // Unlike the motor and feedback pairs, this reads DatabaseType directly, so it
-                // requires both brakes to have a database type.
-                if (string.Compare(TargetEntry.DatabaseType.OrderCode, SourceEntry.DatabaseType.OrderCode, true) == 0) ImportPrompt = ImportPrompt.NoChange;
+                // Unlike the motor and feedback pairs, this reads DatabaseType directly; a brake
+                // without a database type is compared as having no order code.
+                if (string.Compare(TargetEntry.DatabaseType != null ? TargetEntry.DatabaseType.OrderCode : null, SourceEntry.DatabaseType != null ? SourceEntry.DatabaseType.OrderCode : null, true) == 0) ImportPrompt = ImportPrompt.NoChange;
                 else ImportPrompt = ImportPrompt.Overwrite;
             }
         }
