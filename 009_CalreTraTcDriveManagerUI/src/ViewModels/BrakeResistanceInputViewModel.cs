@@ -528,11 +528,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public override int GetHashCode()
         {
-            // Combines the same three members that Equals compares.
-            int hash1 = this.OrderCode.GetHashCode();
-            int hash2 = this.DMExtBrakeResistor.GetHashCode();
-            int hash3 = this.Fullpath.GetHashCode();
-            return hash1 ^ hash2 ^ hash3;
+            // Combines the two members that Equals compares ignoring case; the resistor is compared
+            // by its values, which its own hash code does not follow, so it is left out.
+            int hash1 = this.OrderCode == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.OrderCode);
+            int hash3 = this.Fullpath == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.Fullpath);
+            return hash1 ^ hash3;
         }
     }
 }
