@@ -28,11 +28,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // With no drive data no editors are created, so all parameter properties stay null.
             if (DrvData != null)
             {
-                // DrvLogic is used here before the null check below.
-                bleederConnctionType = DrvLogic.GetBleederConnectionType(DrvData);
-
+                // DrvLogic is only used after the null check below.
                 if (DrvLogic != null)
                 {
+                    bleederConnctionType = DrvLogic.GetBleederConnectionType(DrvData);
+
                     // InitEditors must run before ParaViewExColl.Init, since Init only sees
                     // editors that have already been added.
                     InitEditors();
@@ -156,9 +156,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
 
                 StringBuilder sbSummary = new StringBuilder();
-                // There is no null check here, so this throws if DrvData is not a TcDMDriveBase or
-                // has no status.
-                if ((DrvData as CalreTra.TcDriveManagerLib.TcDMDriveBase).Status.IsDriveOnline)
+                // If DrvData is not a TcDMDriveBase or has no status, the drive is treated as
+                // offline.
+                if ((DrvData as CalreTra.TcDriveManagerLib.TcDMDriveBase)?.Status?.IsDriveOnline == true)
                 {
                     // A value is only added when both the value and the unit are present; the
                     // summary stays empty offline.
