@@ -204,8 +204,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (e.PropertyName == "SetValue")
                 {
                     // Parsed with the editor's own culture, since SetValue is text formatted in
-                    // that culture. Unparsable text throws here.
-                    double dCurrentValue = double.Parse((sender as ParaViewModelEx).SetValue, (sender as ParaViewModelEx).CurrentCulture);
+                    // that culture. Unparsable text is treated as out of range.
+                    double dCurrentValue;
+                    if (!double.TryParse((sender as ParaViewModelEx).SetValue, NumberStyles.Float | NumberStyles.AllowThousands, (sender as ParaViewModelEx).CurrentCulture, out dCurrentValue)) dCurrentValue = double.NaN;
                     // Only values from 0 up to the configurable limit, inclusive, are written.
                     // Out-of-range input is dropped, but the view is still refreshed below, so the
                     // editor shows the stored value again.
