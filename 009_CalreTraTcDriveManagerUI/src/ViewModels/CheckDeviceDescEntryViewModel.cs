@@ -225,9 +225,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // First pass: for each device file subitem, pair it with the online
                         // subitem that has the same SubIndex, or with null if there is none. If
                         // there are duplicate SubIndex values, only the first match is used.
+                        if (xmltypecoedataitem.Items != null)
                         foreach (var xmlcoedataitem in xmltypecoedataitem.Items)
                         {
-                            CoEDataItem onlinetypesubcoedataitem = (CoEDataItem)onlinetypecoedataitem.Items.FirstOrDefault(o => (o as CoEDataItem).SubIndex == (xmlcoedataitem as CoEDataItem).SubIndex) as CoEDataItem;
+                            CoEDataItem onlinetypesubcoedataitem = (CoEDataItem)onlinetypecoedataitem.Items?.FirstOrDefault(o => (o as CoEDataItem).SubIndex == (xmlcoedataitem as CoEDataItem).SubIndex) as CoEDataItem;
                             CheckDeviceDescEntryViewModel viewmodel = new CheckDeviceDescEntryViewModel(xmlcoedataitem, onlinetypesubcoedataitem);
                             if (viewmodel.HasDiffs)
                                 cddevicedescentryvms.Add(viewmodel);
@@ -235,9 +236,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // Second pass: keep only online subitems that have no SubIndex match in
                         // the device file. Pairs already matched in the first pass are not built
                         // twice.
+                        if (onlinePara.Items != null)
                         foreach (var onlinecoedataitem in onlinePara.Items)
                         {
-                            CoEDataItem onlinetypesubcoedataitem = (CoEDataItem)xmltypecoedataitem.Items.FirstOrDefault(o => (o as CoEDataItem).SubIndex == (onlinecoedataitem as CoEDataItem).SubIndex) as CoEDataItem;
+                            CoEDataItem onlinetypesubcoedataitem = (CoEDataItem)xmltypecoedataitem.Items?.FirstOrDefault(o => (o as CoEDataItem).SubIndex == (onlinecoedataitem as CoEDataItem).SubIndex) as CoEDataItem;
                             if (onlinetypesubcoedataitem == null)
                             {
                                 // The first argument is always null here, so the child takes the
