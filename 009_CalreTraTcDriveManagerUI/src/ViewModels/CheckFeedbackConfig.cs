@@ -400,12 +400,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         type, feedbackUse, compareSourceEnum, false);
 
                     // A null result means the dialog was cancelled, so nothing is refreshed. True
-                    // means SelectFeedback changed the data and only the rows are rebuilt. False
-                    // means the whole view reloads from the changed channel.
+                    // means SelectFeedback changed the data and false means the feedback was copied
+                    // in; either way the whole view reloads from the changed channel.
                     if (refreshViewNeeded.HasValue)
                     {
                         if (refreshViewNeeded.Value)
-                            Compare();
+                            await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
                         else
                             await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
                     }
