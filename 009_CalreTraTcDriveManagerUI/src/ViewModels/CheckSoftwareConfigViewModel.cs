@@ -192,7 +192,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
             }
             if (CheckItems != null && CheckItems.Count > 0)
-                SelectedItem = (CheckItems.Count - 1 >= selectedIdx) ? CheckItems[selectedIdx] : CheckItems[0];
+                SelectedItem = (selectedIdx >= 0 && CheckItems.Count - 1 >= selectedIdx) ? CheckItems[selectedIdx] : CheckItems[0];
         }
     }
 }
