@@ -633,10 +633,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 CoEData coeDataClone2;
                 CoEDataItem coeDataItemClone2;
                 this.CloneParaData(out coeDataClone2, out coeDataItemClone2, initcmd.Index, initcmd.SubIndex, _parameters);
-                if (coeDataClone2 != null)
+                if (coeDataClone2 != null && coeDataItemClone2 != null)
                 {
                     // When the comment is empty, the parameter's display path is used; the name
-                    // stays null or empty if the index is unknown.
+                    // stays null or empty if the index or subindex is unknown.
                     nameStr = coeDataItemClone2.GetDisplayPath(tcLogic.CurrentCulture);
                 }
             }
