@@ -298,9 +298,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     foreach (SlotUIVisibleFilter slotFilter in SlotVMFilters)
                     {
                         // A filter whose module ident has no slot of the same name and ident in
-                        // this group forces a rebuild; names compare case-insensitively. Filters
+                        // any group forces a rebuild; names compare case-insensitively. Filters
                         // with no ident, such as the default, are skipped.
-                        if (slotFilter.SelectedModuleIdent.HasValue && slotGroupVM.SlotVMs.FirstOrDefault(s => (s.SelectedModuleIdent == slotFilter.SelectedModuleIdent && string.Compare(s.Name, slotFilter.SlotName, true) == 0)) == null)
+                        if (slotFilter.SelectedModuleIdent.HasValue && SlotsConfig.SlotGroupVMs.SelectMany(g => g.SlotVMs).FirstOrDefault(s => (s.SelectedModuleIdent == slotFilter.SelectedModuleIdent && string.Compare(s.Name, slotFilter.SlotName, true) == 0)) == null)
                         { return true; }
                     }
                     foreach (SlotViewModel slotvm in slotGroupVM.SlotVMs)
