@@ -712,7 +712,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // Configured torque or force is the configured current times the motor's
                         // torque or force constant. Example: 2 A at 1.5 Nm/A gives 3.00 Nm.
                         chnSetting.ConfiguredChnMotorMorF
-                            = reConfiguredChnCurrent.ValueInSI * synchronMotor.TorqueForceConstant.ValueInSI;
+                            = (reConfiguredChnCurrent != null ? reConfiguredChnCurrent.ValueInSI : 0) * synchronMotor.TorqueForceConstant.ValueInSI;
 
                         // The unit of the constant decides the suffix, Nm for rotary and N for
                         // linear motors. With any other unit the text keeps its previous value.
@@ -748,7 +748,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // then scaled by the configured current. Example: 4 A configured, 2 Nm at
                         // 2 A nominal gives 4.00 Nm.
                         chnSetting.ConfiguredChnMotorMorF
-                            = reConfiguredChnCurrent.ValueInSI * rotaryStepperMotor.StandstillTorque.ValueInSI / rotaryStepperMotor.NominalCurrent.ValueInSI;
+                            = (reConfiguredChnCurrent != null ? reConfiguredChnCurrent.ValueInSI : 0) * rotaryStepperMotor.StandstillTorque.ValueInSI / rotaryStepperMotor.NominalCurrent.ValueInSI;
                         chnSetting.ConfiguredChnMotorMorFText = chnSetting.ConfiguredChnMotorMorF.ToString("F2", culture) + "Nm";
                     }
                 }
