@@ -741,6 +741,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             var fMin = Math.Max(focusFrequency - fBW_Intensiv / 2, minf);
             var fMax = Math.Min(focusFrequency + fBW_Intensiv / 2, maxf);
 
+            if (fMin >= fMax)
+                return;
+
             if (fRangeList.Count == 0)
             {
                 fRangeList.Add(new FrequencyRange { fStart = fMin, fEnd = fMax });
