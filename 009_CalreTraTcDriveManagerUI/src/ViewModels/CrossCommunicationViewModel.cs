@@ -118,6 +118,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (SetProperty(ref showAllXCOMMs, value))
                 {
                     OnShowAllXCOMMsChanged();
+                    if (CrossCommunicationItemVMs != null)
+                    {
+                        IsRepairVisible = CheckIfShouldRepair(CrossCommunicationItemVMs.Where(c => c.IsVisible));
+                        RaisePropertyChanged(nameof(IsRepairVisible));
+                    }
                 }
             }
         }
