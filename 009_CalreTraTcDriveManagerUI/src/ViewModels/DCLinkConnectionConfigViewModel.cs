@@ -283,7 +283,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         if (item.SerieKey != groupedDCLinkViewModel.SerieKey)
                         {
-                            if (item.IsSelected)
+                            if (item.IsSelected || item.DClinkVieModels.Any(d => d.IsSelected || d.IsEnabled))
                             {
                                 item.IsSelected = false;
                                 foreach (var item2 in item.DClinkVieModels) 
