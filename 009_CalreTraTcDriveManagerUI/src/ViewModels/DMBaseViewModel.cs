@@ -28,6 +28,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// SetIsOnScreen and tells the Completed step to restart polling.
         /// </summary>
         private bool needToStopTimerDueToChangeToCompatibleType = false;
+        private Task changeToCompatibleTypeWait = DMUtil.CompletedTask;
         private bool isAutoUpload = false;
         private bool isOnScreen = true;
         /// <summary>
@@ -321,9 +322,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         needToStopTimerDueToChangeToCompatibleType = true;
                         StopDrvStatusChecker();
 
-                        // This blocks the calling thread for 10 s. It happens only when the timer
-                        // was running.
-                        System.Threading.Thread.Sleep(10000);
+                        // This waits 10 s without blocking the calling thread. It happens only when
+                        // the timer was running; Completed waits for it too.
+                        await (changeToCompatibleTypeWait = Task.Delay(10000));
                     }
 
                     DrvLogic.ResetTwinCATLogic(DrvData);
@@ -332,6 +333,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
                 else if (state == ChangeToCompatibleTypeState.Completed)
                 {
+                    // The reset of Started comes first, even when Completed follows within the wait.
+                    await changeToCompatibleTypeWait;
+
                     if (ParentVM != null)
                     {
                         // A child page shares its parent's TwinCAT logic instance.
@@ -588,7 +592,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (this.drvStatusCheckerInterval != value)
                 {
                     this.drvStatusCheckerInterval = value;
-                    drvStatusCheckTimer.Interval = new TimeSpan(0, 0, 0, 0, (int)this.drvStatusCheckerInterval);
+                    if (drvStatusCheckTimer != null)
+                        drvStatusCheckTimer.Interval = new TimeSpan(0, 0, 0, 0, (int)this.drvStatusCheckerInterval);
                 }
             }
         }
