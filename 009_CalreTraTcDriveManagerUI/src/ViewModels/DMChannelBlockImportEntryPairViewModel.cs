@@ -102,7 +102,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // Brake is fixed when it is mounted on exactly this motor order code,
                         // compared case-insensitively.
-                        isSourceMotorBrakeFixed = string.Compare(sourceBrake.DatabaseType.MountedMotorOrderCode, sourceMotor.DatabaseType.OrderCode, true) == 0;
+                        isSourceMotorBrakeFixed = string.Compare(sourceBrake.DatabaseType?.MountedMotorOrderCode, sourceMotor.DatabaseType.OrderCode, true) == 0;
                     }
 
                     else if (targetBrake != null && targetMotor != null && targetMotor.DatabaseType != null && !string.IsNullOrEmpty(targetMotor.DatabaseType.MotorbrakeType))
