@@ -153,12 +153,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             base.Init(driveLogic, idrvTree);
             this.InitPages();
 
-            // PageViewModels is null if InitPages found no TcLogic or model, so this loop throws
-            // in that case.
-            foreach (var plViewModel in this.PageViewModels)
-            {
-                plViewModel.Init(driveLogic, idrvTree);
-            }
+            // PageViewModels is null if InitPages found no TcLogic or model, so this loop is
+            // skipped in that case.
+            if (this.PageViewModels != null)
+                foreach (var plViewModel in this.PageViewModels)
+                {
+                    plViewModel.Init(driveLogic, idrvTree);
+                }
         }
 
         private ICommand _changePageCommand;
