@@ -143,13 +143,25 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // Skips the converter request and uploads when no editor matched a parameter.
                     if (dicVMuM.Count > 0)
                     {
-                        IDMDrvUIConverter dmDrvUIConverter = await tcLogic.GetDrvUIConverter(dmBase.DrvTree, parameters, ShowDynamicsInNcUnit);
-                        
-                        // One upload per channel reads all of that channel's parameters in one
-                        // request instead of one request per editor.
-                        foreach (KeyValuePair<int, List<ParaData>> pair in dicChnDataList)
+                        IDMDrvUIConverter dmDrvUIConverter;
+                        try
                         {
-                            await tcLogic.UploadParameters(pair.Value, pair.Key);
+                            dmDrvUIConverter = await tcLogic.GetDrvUIConverter(dmBase.DrvTree, parameters, ShowDynamicsInNcUnit);
+
+                            // One upload per channel reads all of that channel's parameters in one
+                            // request instead of one request per editor.
+                            foreach (KeyValuePair<int, List<ParaData>> pair in dicChnDataList)
+                            {
+                                await tcLogic.UploadParameters(pair.Value, pair.Key);
+                            }
+                        }
+                        catch
+                        {
+                            foreach (ParaViewModelEx vm in dicVMuM.Keys)
+                            {
+                                vm.PropertyChanged += paraVMEx_PropertyChanged;
+                            }
+                            throw;
                         }
 
                         foreach (KeyValuePair<ParaViewModelEx, ParaData> pair in dicVMuM)
@@ -261,8 +273,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (paraVMEx != null)
+                {
+                    paraVMEx.Info = string.Format(Strings.Download + " " + "{0} ({1}): {2}", paraVMEx.Index, paraVMEx.Name, ex.Message);
+                }
             }
 
             return ret;
