@@ -253,8 +253,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         async Task AddOversampleEntry()
         {
             // Re-checks visibility because the command can run after the selection changed. The
-            // cast assumes the single enabled item is at index 0.
-            if (IsAddOversampleEntryVisible && ShowOversampleConfigDialog((DMPdoEntryViewModel)selAvailableEntryItems[0]))
+            // dialog is shown for the single enabled item in the selection.
+            if (IsAddOversampleEntryVisible && ShowOversampleConfigDialog(selAvailableEntryItems.OfType<DMPdoEntryViewModel>().First(e => e.IsEnabled)))
             {
                 await parent.SaveConfig();
             }
