@@ -74,9 +74,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // be undefined.
             if (ParaDataVM.ParaData != null && TcLogic != null && curState != null)
             {
-                // Writes the value of the state being left: true writes the false-state value? No:
-                // a true state writes nValTrue, which keeps the current value as the code stands.
-                var nVal = curState.Value ? nValTrue : nValFalse;
+                // Writes the value of the opposite state: a true state writes nValFalse, and a
+                // false state writes nValTrue.
+                var nVal = curState.Value ? nValFalse : nValTrue;
                 bool bEditorLostFocus0 = false;
                 if (ParaDataVM.ParaData is CoEDataItem)
                 {
