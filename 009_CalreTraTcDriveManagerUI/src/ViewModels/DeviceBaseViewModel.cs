@@ -143,7 +143,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if (eRequestMode == TcDMRefreshMode.Normal || (eRequestMode == TcDMRefreshMode.AutoUpload && this.autoUpdateCount == 0))
                     {
                         this.TcLogic.InitReset(this.DrvTree, true);
-                        this.autoUpdateCount++;
+                        if (eRequestMode == TcDMRefreshMode.AutoUpload)
+                        {
+                            this.autoUpdateCount++;
+                        }
                     }
                 }
 
