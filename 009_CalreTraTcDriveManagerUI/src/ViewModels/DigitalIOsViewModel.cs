@@ -163,9 +163,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if(bCurDigitalIOStatusCheckerTimerOn) StartStopDigitalIOStatusChecker(true);
             }
 
-            foreach (var dioVM in DigitalIOVMs)
+            if (DigitalIOVMs != null)
             {
-                dioVM.ChangeToCompatibleType(state);
+                foreach (var dioVM in DigitalIOVMs)
+                {
+                    dioVM.ChangeToCompatibleType(state);
+                }
             }
 
             if (ProbeUnit1DetailsVM != null)
