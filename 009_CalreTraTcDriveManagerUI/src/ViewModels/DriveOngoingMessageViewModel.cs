@@ -109,7 +109,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     RaisePropertyChanged(nameof(IsInvalidOperationDataAvailible));
                     // Rows are built only when a channel id is known, because each row needs it as
                     // an int.
-                    if (ChannelId != null)
+                    if (ChannelId != null && IsInvalidOperationDataAvailible)
                     {
                         foreach (InvalidOperationDataListModel invalidData in ongoingMessageModel.InvalidOperationDataListModelCol)
                         {
@@ -230,7 +230,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         sb.Append("Name" + delimiter);
                         txtwriter.WriteLine(sb);
 
-                        foreach (var invalidPara in invalidList.InvalidParaVMDic)
+                        foreach (var invalidPara in invalidList.InvalidParaVMDic ?? new Dictionary<string, ParaViewModel>())
                         {
                             StringBuilder newsb = new StringBuilder();
 
