@@ -137,7 +137,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             //Try to get the device command for saving nameplate
             if (this.Visibility == Visibility.Visible)
             {
-                if (save2e2PROMCommand == null)
+                if (saveNamePlateDMCommand == null)
                 {
                     saveNamePlateDMCommand = TcLogic.GetSaveNameplateDMCommandModel(DrvTree);
                 }
@@ -700,8 +700,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         blnContinueContinue = MessageBoxResult.Yes == MessageBox.Show(Application.Current.MainWindow, saveNamePlateDMCommand.WarningBeforeExecution, Name, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
                     }
 
-                    // The user code is only set when the dialog is confirmed; cancelling leaves
-                    // the previous UserCode on the command and still continues.
+                    // The user code is only set when the dialog is confirmed; cancelling aborts
+                    // the command.
                     if (blnContinueContinue && saveNamePlateDMCommand.IsUserCodeRequired)
                     {
                         DMSimpleSelectionWindow slctionWindow = new DMSimpleSelectionWindow();
@@ -717,6 +717,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         if (slctionWindow.DialogResult != null && slctionWindow.DialogResult.HasValue && slctionWindow.DialogResult.Value)
                         {
                             saveNamePlateDMCommand.UserCode = slctionWindow.txtInput.Text;
+                        }
+                        else
+                        {
+                            blnContinueContinue = false;
                         }
                     }
 
