@@ -204,7 +204,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             // The timer is stopped during the asynchronous update so ticks cannot overlap, and
             // restarted only after it has finished.
-            this.StopUpdateWatchLogTimer();
+            this.updateWatchLogTimer.Stop();
 
             try
             {
@@ -214,17 +214,20 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
             }
 
-            this.StartUpdateWatchLogTimer();
+            if (!this.bStopRequested)
+                this.StartUpdateWatchLogTimer();
         }
 
         private void StopUpdateWatchLogTimer()
         {
+            this.bStopRequested = true;
             if (this.updateWatchLogTimer != null && this.updateWatchLogTimer.IsEnabled)
                 this.updateWatchLogTimer.Stop();
         }
 
         private void StartUpdateWatchLogTimer()
         {
+            this.bStopRequested = false;
             if (this.updateWatchLogTimer == null)
                 InitUpdateWatchLogTimer();
 
@@ -240,6 +243,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         }
 
         private bool bCurUpdateWatchLogTimerOn = false;
+        private bool bStopRequested = false;
         DispatcherTimer updateWatchLogTimer;
         double updateWatchLogInterval = 500;
     }
