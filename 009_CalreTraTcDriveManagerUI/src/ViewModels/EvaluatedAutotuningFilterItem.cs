@@ -38,6 +38,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             FilterProperties = new ObservableCollection<EvaluatedAutotuningFilterPropertyItem>();
 
+            if (filterWrapper == null)
+            {
+                return;
+            }
+
             FilterProperties.Add(new EvaluatedAutotuningFilterPropertyItem("Type", "Filter type",
                 filterWrapper.Type.GetDescription(), ""));
 
