@@ -66,7 +66,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Exceptions are swallowed; if the write fails, the parent refresh shows the
                     // unchanged state.
-                    this.TcLogic.SetExternalDCLinkConnectionOnOff(this.DrvTree, ExtDCLinkCon.ParaData, this.IsInUse);
+                    try
+                    {
+                        this.TcLogic.SetExternalDCLinkConnectionOnOff(this.DrvTree, ExtDCLinkCon.ParaData, this.IsInUse);
+                    }
+                    catch { }
 
                     if (this.ParentVM != null)
                     {
