@@ -46,7 +46,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if(dmFeedback.IsSimulation)
             {
                 // Without a database type, a simulated feedback is shown as rotary.
-                bool isRotary = dmFeedback.DatabaseType != null ? dmFeedback.DatabaseType.IsRotary : true;
+                isRotary = dmFeedback.DatabaseType != null ? dmFeedback.DatabaseType.IsRotary : true;
                 Summary = isRotary ? TcDriveManagerUI.Culture.Strings.Simulation + "; " + TcDriveManagerUI.Culture.Strings.Rotary_1 : 
                     TcDriveManagerUI.Culture.Strings.Simulation + "; " + TcDriveManagerUI.Culture.Strings.Linear_Upercase;
             }
