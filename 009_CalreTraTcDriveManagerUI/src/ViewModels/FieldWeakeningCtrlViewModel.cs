@@ -223,6 +223,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
 
                 OnPropertyChanged("SupportedModes");
+                OnPropertyChanged("SelectedMode");
             }
             catch (Exception ex)
             {
@@ -310,12 +311,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 						// The mode is written as its enum ordinal. The backing field is updated
 						// only after the write and refreshes succeed; on an exception the old mode
 						// is kept and the lists are reread.
-						TcLogic.TrySetFieldWeakeningSettingsPara(this.DrvTree, 0, DriveManagerParaNames.CurrentControl_FieldWeakeningModeSM, (double)((int)enumValue));
+						bool written = TcLogic.TrySetFieldWeakeningSettingsPara(this.DrvTree, 0, DriveManagerParaNames.CurrentControl_FieldWeakeningModeSM, (double)((int)enumValue))?.IsValid == true;
 						RefreshSupportedModes();
 						RefreshEditorVisibility();
 						RefreshMotorSettingBlockVM();
 						Mode.RaisePropertyChanged("IsActSetValueNotSame");
-                        selectedMode = value;
+                        if (written)
+                            selectedMode = value;
 					}
 					catch(Exception)
 					{
