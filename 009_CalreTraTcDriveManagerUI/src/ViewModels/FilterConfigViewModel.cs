@@ -176,7 +176,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
 				DMInverterChannelType invChn = DrvTree as DMInverterChannelType;
 				// Filters is indexed by filter.Id here, so id and index are treated as the same.
-				if ((invChn?.Block[0]?.Controller?.Filters?.Count) >= filter.Id)
+				if ((invChn?.Block[0]?.Controller?.Filters?.Count) > filter.Id)
 				{
 					invChn.Block[0].Controller.Filters[filter.Id] = value;
 				}
