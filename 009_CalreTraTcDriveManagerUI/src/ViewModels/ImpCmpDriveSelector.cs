@@ -153,9 +153,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
             }
 
-            // A lifted comparison with a null selection is false, so a null selection takes the
-            // else branch and becomes 0 even when there are no channels.
-            if (selChannel > channels.Count)
+            // A missing or out-of-range selection becomes 0, or null when there are no channels;
+            // a valid earlier selection is kept.
+            if (selChannel == null || selChannel >= channels.Count)
             {
                 if (channels.Count == 0)
                     SelectedChannel = null;
@@ -164,7 +164,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             else
             {
-                SelectedChannel = 0;
+                SelectedChannel = selChannel;
             }
 
             // The channel can be chosen only when there is a real choice; with a single channel it
@@ -342,13 +342,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (openFileDialog.ShowDialog() == true)
                 {
                     var fileName = openFileDialog.FileName;
-                    // importTcLogic is kept even when verification fails, so choosing the export
-                    // file option later can select a drive that was rejected here.
-                    importTcLogic = curDrvLogic.ImportTwinCATLogic(fileName);
-                    if (importTcLogic != null)
+                    // importTcLogic is replaced only after the file has loaded and passed
+                    // verification.
+                    var loadedTcLogic = curDrvLogic.ImportTwinCATLogic(fileName);
+                    if (loadedTcLogic != null)
                     {
-                        var verifyResult = isImportMode ? DriveLogic.VerifyIfImportableDrive(curTcLogic.RootTcDMDrive, importTcLogic.RootTcDMDrive, true) :
-                            DriveLogic.VerifyIfComparableDrive(curTcLogic.RootTcDMDrive, importTcLogic.RootTcDMDrive);
+                        var verifyResult = isImportMode ? DriveLogic.VerifyIfImportableDrive(curTcLogic.RootTcDMDrive, loadedTcLogic.RootTcDMDrive, true) :
+                            DriveLogic.VerifyIfComparableDrive(curTcLogic.RootTcDMDrive, loadedTcLogic.RootTcDMDrive);
 
                         if (!verifyResult.IsValid)
                         {
@@ -363,6 +363,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                         // The file name is shown only after the file has loaded and passed
                         // verification.
+                        importTcLogic = loadedTcLogic;
                         SelectedTwinCATLogic = importTcLogic;
                         ExportFileName = fileName;
                     }
