@@ -411,10 +411,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         /// <summary>
         /// The DM config group is built only when both drives are axis modules and both selected
-        /// channels exist. Errors are swallowed, which leaves the previous group in place.
+        /// channels exist. Any previous group is dropped first, and errors are swallowed.
         /// </summary>
         private void updateDMConfigImportGroup()
         {
+            if (DMConfigImportGroup != null)
+            {
+                DMConfigImportGroup.BlockContentChanged -= DMConfigImportGroup_BlockContentChanged;
+                DMConfigImportGroup = null;
+                RaisePropertyChanged(nameof(DMConfigImportGroup));
+            }
             try
             {
                 if (targetTcLogic == null || sourceTcLogic == null)
@@ -1545,6 +1551,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                                         // Without oversampling support the entry is included
                                                         // once, however many source entries the group holds.
                                                         existentPdo.IncludeEntry(clonedEntryPair);
+                                                        processDataItemCount += 1;
                                                     }
                                                 }
                                             }
@@ -2029,13 +2036,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                targetTcLogic?.WriteReport(e);
             }
             finally
             {
                 // The cursor captured when this view model was built is restored on every exit
-                // path, including the early returns and swallowed exceptions above.
+                // path, including the early returns and caught exceptions above.
                 Mouse.OverrideCursor = _previousCursor;
             }
             return dmConfigItemCount;
