@@ -240,11 +240,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             get { return isNameAsTreeGridExpanderKey; }
             set 
             {
-                // Only the index width is notified here; the two name column widths also depend on
-                // this flag.
+                // The index width and the two name column widths all depend on this flag.
                 if (SetProperty(ref isNameAsTreeGridExpanderKey, value))
                 {
                     OnPropertyChanged("MenueItemIndexGridColumWidth");
+                    OnPropertyChanged("MenueItemNameRegularGridColumWidth");
+                    OnPropertyChanged("MenueItemNameExpenderGridColumWidth");
                 }
             }
         }
