@@ -384,9 +384,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(Application.Current.MainWindow, ex.Message);
             }
         }
 
