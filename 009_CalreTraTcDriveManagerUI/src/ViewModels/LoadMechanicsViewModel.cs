@@ -457,7 +457,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
           // CRC support is read before the startup list changes, and the CRC is refreshed after it
           // so it covers the new entry.
-          var supportsCrc = localTcLogic.CanRefreshCRC();
+          var supportsCrc = localTcLogic != null && localTcLogic.CanRefreshCRC();
           ParentVM.DrvLogic.AddToStartuplist(paraVM.ChannelId,
             ParentVM.TcLogic, paraVM.ParaData);
           if (supportsCrc)
