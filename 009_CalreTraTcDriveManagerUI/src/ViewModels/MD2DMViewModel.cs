@@ -102,7 +102,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         this.selTargetChannel = this.TargetDriveSelector.SelectedChannel;
                     }
                     // When the new drive is not an axis module, the previously resolved channel is
-                    // kept unchanged.
+                    // cleared.
                     if (this.targetDMDrive != null && this.targetDMDrive.IsAxisModule)
                     {
                         this.targetDrvTree = this.targetDMDrive;
@@ -119,6 +119,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         {
                             this.targetDrvChannel = null;
                         }
+                    }
+                    else
+                    {
+                        this.targetDrvChannel = null;
                     }
 
                     this.RefreshView();
@@ -658,7 +662,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             foreach (var prj in this.MD2DMPrjs)
             {
                 prj.GetSelectedTargetType(ref selDriveModule);
-                if (selDriveModule != null && selDriveModule.MD2DMAxis != null && this.targetDrvTree != null && this.targetDMDrive.IsAxisModule)
+                if (selDriveModule != null && selDriveModule.MD2DMAxis != null && this.targetDrvTree != null && this.targetDMDrive != null && this.targetDMDrive.IsAxisModule)
                 {//Allow to check
                     return selDriveModule;
                 }
