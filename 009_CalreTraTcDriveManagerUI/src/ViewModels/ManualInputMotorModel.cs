@@ -38,11 +38,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         }
 
         /// <summary>
-        /// Only the checked state should write back: the named shaft is returned whatever the
-        /// incoming value is.
+        /// Only the checked state should write back: the named shaft is returned unless the
+        /// incoming value is false.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (value is bool && !(bool)value) {
+                return Binding.DoNothing;
+            }
             string name = parameter as string;
             if (name != null) {
                 return EnumerationFlag<PrivalixMotorShaft>.FromDisplayName(name);
