@@ -149,11 +149,16 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // value from the motor.
                     await RefreshView();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(Application.Current.MainWindow,
+                        ex.Message,
+                        Name,
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Error);
                 }
                 // Returns false whether or not the length was written, and exceptions from the
-                // write or refresh are swallowed.
+                // write or refresh are shown in a message box.
                 return false;
             }
             return await Task.FromResult(false);
