@@ -394,9 +394,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				{
 					this.curLoad.FeedConstantUnit = this.FeedconstantMDEditor.CurrentDisplayUnit;
 
-					// Throws if the load has no MaxMoveDistance definition, because that editor is
+					// Skipped if the load has no MaxMoveDistance definition, because that editor is
 					// then never created.
-					this.MaxMoveDistanceEditor.CurrentDisplayUnit = this.curLoad.FeedConstantUnit;
+					if (this.MaxMoveDistanceEditor != null)
+						this.MaxMoveDistanceEditor.CurrentDisplayUnit = this.curLoad.FeedConstantUnit;
 
 					RaisePropertyChanged("FeedconstantMotorText");
 					RaisePropertyChanged("Summary");
