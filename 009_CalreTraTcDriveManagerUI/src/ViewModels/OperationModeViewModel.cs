@@ -216,9 +216,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     PrimaryOperationMode.PropertyChanged += paravm_PropertyChanged;
 
-                    // With a single tuple, OtherOperationModes is left untouched, so entries from
-                    // an earlier refresh that had more tuples stay in place.
-                    if (opearationModeParaDataTuplelist.Count > 1)
+                    // With a single tuple, OtherOperationModes is cleared and stays empty.
+                    if (opearationModeParaDataTuplelist.Count > 0)
                     {
                         if (OtherOperationModes == null)
                             OtherOperationModes = new ObservableCollection<ParaViewModelEx>();
