@@ -322,8 +322,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 // The entered value is kept only when the logic accepts it; on
                                 // rejection the old values stay and the error text is shown.
                                 NcAxisNewPosInNcUnit = valueInNc;
-                                NcAxisNewPosDisplayText = GetNcAxisNewPosDisplayText();
                                 NcAxisNewPosInDrvUnit = await posOffsetVM.ConvertNcPosToDrivePos(valueInNc);
+                                NcAxisNewPosDisplayText = GetNcAxisNewPosDisplayText();
 
                                 PosOffInDrvUnit = (long)drvNewOffsetdrv;
                                 PosOffInNcUnit = await posOffsetVM.ConvertDrivePosToNcPos(PosOffInDrvUnit);
@@ -334,9 +334,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 // delta. With sign 1 and no inversion, new offset 1200 over active
                                 // 1000 gives a delta of 200.
                                 if (await posOffsetVM.IsNcEncInverse())
-                                    DeltaPosOffInDrvUnit = ActivePosOffInDrvUnit - nSign * PosOffInDrvUnit;
+                                    DeltaPosOffInDrvUnit = nSign * (ActivePosOffInDrvUnit - PosOffInDrvUnit);
                                 else
-                                    DeltaPosOffInDrvUnit = PosOffInDrvUnit - nSign * ActivePosOffInDrvUnit;
+                                    DeltaPosOffInDrvUnit = nSign * (PosOffInDrvUnit - ActivePosOffInDrvUnit);
 
                                 DeltaPosOffInNcUnit = await posOffsetVM.ConvertDrivePosToNcPos(DeltaPosOffInDrvUnit);
 
@@ -691,9 +691,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // three places in step or a refresh will shift the pending offset away
                             // from what was entered.
                             if (await posOffsetVM.IsNcEncInverse())
-                                DeltaPosOffInDrvUnit = ActivePosOffInDrvUnit - nSign * PosOffInDrvUnit;
+                                DeltaPosOffInDrvUnit = nSign * (ActivePosOffInDrvUnit - PosOffInDrvUnit);
                             else
-                                DeltaPosOffInDrvUnit = PosOffInDrvUnit - nSign * ActivePosOffInDrvUnit;
+                                DeltaPosOffInDrvUnit = nSign * (PosOffInDrvUnit - ActivePosOffInDrvUnit);
                             DeltaPosOffInNcUnit = await posOffsetVM.ConvertDrivePosToNcPos(DeltaPosOffInDrvUnit);
 
                             return true;
