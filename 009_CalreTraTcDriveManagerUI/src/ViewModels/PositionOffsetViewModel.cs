@@ -348,7 +348,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             get
             {
                 return this.setSelPosOffsetSettingCommand ?? (this.setSelPosOffsetSettingCommand = new Privalix.TcDriveUICommon.ViewModels.RelayCommand(
-                    async p=> await this.selectedPosOffsetSetting?.RefreshView() ));
+                    async p=> { var sel = this.selectedPosOffsetSetting; if (sel != null) await sel.RefreshView(); } ));
             }
         }
 
