@@ -642,7 +642,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         // Entries use this format because TrySetSetlectedMainVoltage strips the "
                         // V" suffix before parsing.
                         PossibleMainVoltage.Add(val.ToString() + " V");
-                        if (MainVoltage == val)
+                        if (Math.Round(MainVoltage, 5) == Math.Round(val, 5))
                         {
                             selectedMainVoltage = PossibleMainVoltage[PossibleMainVoltage.Count - 1];
                         }
