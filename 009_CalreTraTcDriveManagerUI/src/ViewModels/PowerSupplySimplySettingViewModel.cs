@@ -85,7 +85,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 // Only supply types allowed by the drive's database model are offered. Each one is
                 // tested as a flag, so several can be present at once.
-                var allowedPowerSupply = drvPowerSupplyMain.DatabaseModel.getAllowedMainsSupply();
+                var allowedPowerSupply = null != drvPowerSupplyMain ? drvPowerSupplyMain.DatabaseModel.getAllowedMainsSupply() : default(MainSupplyType);
 
                 if ((allowedPowerSupply & MainSupplyType.PHASE_3_AC) > 0)
                     dicPowerSupplyTypeDescription.Add(MainSupplyType.PHASE_3_AC, Culture.Strings._3_Phase_AC);
