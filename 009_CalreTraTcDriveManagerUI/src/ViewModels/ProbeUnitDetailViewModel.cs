@@ -126,7 +126,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             base.ChangeToCompatibleType(state);
 
-            StartProbeUnitVM.ChangeToCompatibleType(state);
+            StartProbeUnitVM?.ChangeToCompatibleType(state);
         }
 
         #region Drive server online property
