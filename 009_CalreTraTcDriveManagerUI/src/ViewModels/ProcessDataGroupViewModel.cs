@@ -111,8 +111,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     ImportPrompt = ImportPrompt.Fixed;
                     // The PDO prompt is aggregated from its entry rows. Any Overwrite entry wins.
-                    // Another non-Fixed entry, such as Add or DeleteTarget, makes it Unknow unless
-                    // an Overwrite follows.
+                    // Another non-Fixed entry, such as Add or DeleteTarget, also makes it Overwrite.
                     foreach (var item in ImportEntryPairItems)
                     {
                         if (item is PdoEntryImportEntryPairVieMoel pdoEntry)
@@ -124,7 +123,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
                             else if (pdoEntry.ImportPrompt != ImportPrompt.Fixed)
                             {
-                                ImportPrompt = ImportPrompt.Unknow;
+                                ImportPrompt = ImportPrompt.Overwrite;
                             }
                         }
                     }
