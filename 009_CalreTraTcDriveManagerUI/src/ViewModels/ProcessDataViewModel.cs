@@ -183,7 +183,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 message = Strings.Do_you_really_want_to_reset_al;
             }
             // Operation modes are named in the prompt only for a channel-only reset with no slot
-            // chosen, yet they are reset whenever OperationModeVM exists.
+            // chosen, and they are reset only in that case.
             if (OperationModeVM != null && IsShowOnlyCurrentChannelItems && string.IsNullOrEmpty(slotName))
             {
                 message += Strings.and_the_operation_modes;
@@ -206,7 +206,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Nothing is changed unless the user answers Yes; the dialog defaults to No.
                 TcLogic.ResetProcessData(DrvTree, IsShowOnlyCurrentChannelItems, SeletedParaUIVisibleFilter, selectedModuleIdent, slotName);
-                if (OperationModeVM != null)
+                if (OperationModeVM != null && IsShowOnlyCurrentChannelItems && string.IsNullOrEmpty(slotName))
                 {
                     await OperationModeVM.ResetOperationModes();
                 }
@@ -647,7 +647,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             await RefreshView();
                         }
                     }
-                    this.ReactLeavingPageState = ReactLeavingPageState.Done;
+                    this.ReactLeavingPageState = canLeavePage ? ReactLeavingPageState.Done : ReactLeavingPageState.NotYet;
                 }
                 else if (levingPageMode == LeavingPageMode.OnWindowClosing && this.ReactLeavingPageState == ReactLeavingPageState.NotYet)
                 {
