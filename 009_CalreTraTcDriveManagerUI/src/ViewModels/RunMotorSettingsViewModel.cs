@@ -398,7 +398,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // nNcAxisId is -1 when no tree item is found.
                     ncItem = TcLogic.NcCncMcConfig?.GetLinkedNcCncMcAxis(drvChannel.TcLink.IoItemPathName, drvChannel.ChnId)?.SmTreeItem;
 
-                    curNcTreeItem = ncItem.GetTreeItem();
+                    curNcTreeItem = ncItem?.GetTreeItem();
                     nNcAxisId = curNcTreeItem != null ? curNcTreeItem.ItemId : -1;
                     
                     // Visibility is set before the groups refresh, so only visible groups are read
@@ -1638,8 +1638,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         private async void AccelerationTime_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (sender is DMNcFuncParaViewModel && e.PropertyName == "DisplayValue")
-                await SetNcAxisDynamic(this.nNcAxisDynamicInPercent, true);
+            try
+            {
+                if (sender is DMNcFuncParaViewModel && e.PropertyName == "DisplayValue")
+                    await SetNcAxisDynamic(this.nNcAxisDynamicInPercent, true);
+            }
+            catch (Exception exp)
+            {
+                refreshNcError(exp);
+            }
         }
 
         private async Task RefreshDynamic(bool bAccel)
