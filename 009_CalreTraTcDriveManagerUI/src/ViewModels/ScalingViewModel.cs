@@ -1275,7 +1275,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 					string.Empty;
 
 				//Show warning text only when a motor is configured. Use the rated speed as a hint for who wants to configure a system without any drives (e.g. V_max_mot_sys = c * 662.5 rev/s)
-				if (this.DrvChannel.Block[0].Motor != null && this.DrvChannel.Block[0].Motor.DatabaseType != null)
+				if (this.DrvChannel != null && this.DrvChannel.Block != null && this.DrvChannel.Block.Count > 0 &&
+					this.DrvChannel.Block[0].Motor != null && this.DrvChannel.Block[0].Motor.DatabaseType != null)
 				{
 					this.MotorMaxSpeedForNcWarning =
 						(this.NCWrapper != null && this.NCWrapper.MotorVThermalMaxForNc != null) ?
