@@ -1028,6 +1028,31 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             }
                         }
                     }
+
+                    if (changeStat.ChangeState == ScanDeviceChangeState.PhysAddrChanged || changeStat.ChangeState == ScanDeviceChangeState.PreviousPortChanged)
+                    {
+                        if (changeStat.SelectedDecision == ScanDeviceChangeDecision.RefreshPhysAddr)
+                        {
+                            if (resultDrvRef == null)
+                            {
+                                resultDrvRef = compareItem.OldDrvRefType.Clone();
+                            }
+
+                            DriveRefType newDrvRef = compareItem.NewDrvRefType;
+
+                            if (resultDrvRef != null && newDrvRef != null && resultDrvRef.Data?.TcLink != null && newDrvRef.Data?.TcLink != null)
+                            {
+                                if (changeStat.ChangeState == ScanDeviceChangeState.PreviousPortChanged)
+                                {
+                                    resultDrvRef.Data.TcLink.SelectedPreviousPort = newDrvRef.Data.TcLink.SelectedPreviousPort;
+                                }
+                                else if (resultDrvRef.Data.TcLink.Info != null && newDrvRef.Data.TcLink.Info != null)
+                                {
+                                    resultDrvRef.Data.TcLink.Info.PhysAddr = newDrvRef.Data.TcLink.Info.PhysAddr;
+                                }
+                            }
+                        }
+                    }
                 }
             }
 
