@@ -140,7 +140,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         if (Pool<BrakeResistancesDataSheet, BrakeResistancePool>.Instance.DataSheetList != null)
                         {
                             IEnumerable<BrakeResistancesDataSheet> selResistors =
-                                Pool<BrakeResistancesDataSheet, BrakeResistancePool>.Instance.DataSheetList.Where(ds => selVendors.FirstOrDefault(v => string.Compare(v, ds.Vendor.Name, true) == 0) != null);
+                                Pool<BrakeResistancesDataSheet, BrakeResistancePool>.Instance.DataSheetList.Where(ds => ds.Vendor != null && selVendors.FirstOrDefault(v => string.Compare(v, ds.Vendor.Name, true) == 0) != null);
 
                             if (selResistors != null)
                             {
@@ -711,6 +711,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -822,8 +823,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     else
                     {
                         // The search text is used as a regular expression against the group title;
-                        // text that is not a valid pattern throws here.
-                        return Regex.IsMatch(vm.Text, this.searchBrakeResistorType, RegexOptions.IgnoreCase);
+                        // text that is not a valid pattern matches nothing.
+                        try
+                        {
+                            return Regex.IsMatch(vm.Text, this.searchBrakeResistorType, RegexOptions.IgnoreCase);
+                        }
+                        catch (ArgumentException)
+                        {
+                            return false;
+                        }
                     }
                 });
             }
