@@ -1168,8 +1168,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // With the All series selected, the result is the union of the matches
                             // for each offered series. Motors outside the series offered for this
                             // drive are therefore dropped. The All key yields no pattern and is
-                            // skipped.
+                            // skipped; any other offered series without a pattern leaves the list
+                            // unfiltered.
                             List<DSMotorType> retLists = new List<DSMotorType>();
+                            bool hasSerieWithoutPattern = false;
                             foreach (var m in this.SupportedPrivalixSerieDict.Keys)
                             {
                                 var strFdMatch = this.GetPrivalixMotorMatchPattern(m);
@@ -1181,10 +1183,17 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                         retLists.AddRange(mitems);
                                     }
                                 }
+                                else if (m != PrivalixMotorSeriesEnum.All)
+                                {
+                                    hasSerieWithoutPattern = true;
+                                }
                             }
                             // If no offered series matches anything, the list is emptied rather
                             // than left unfiltered.
-                            if (retLists?.Count > 0)
+                            if (hasSerieWithoutPattern)
+                            {
+                            }
+                            else if (retLists?.Count > 0)
                             {
                                 listOfDSMotors = retLists;
                             }
