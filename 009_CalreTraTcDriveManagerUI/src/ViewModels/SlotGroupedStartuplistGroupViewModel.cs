@@ -42,7 +42,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             try
             {
                 var dataList = new List<ImportEntryPairBase>();
-                List<SlotImportEntryPairViewModel> slotList = null;
+                List<SlotImportEntryPairViewModel> slotList = new List<SlotImportEntryPairViewModel>();
                 List<ImportEntryPairBase> slotGroupedStartupList = null;
                 var selSlotGroupIdForTarget = 0;
                 if (selTargetChannel.HasValue)
@@ -61,8 +61,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 var sourceSlotsMananger = sourceTcLogic.SlotsManager;
                 if (targetSlotsMananger != null && sourceSlotsMananger != null)
                 {
-                    // If either SlotsManager is null slotList stays null, and the later lookup and
-                    // AddRange then throw.
+                    // If either SlotsManager is null slotList stays empty, so no startup entries
+                    // are attached and no slots are shown.
                     slotList = GetSlotsImportEntryPairlist(selSlotGroupIdForTarget, selSlotGroupIdForSource, targetSlotsMananger, sourceSlotsMananger);
                 }
 
