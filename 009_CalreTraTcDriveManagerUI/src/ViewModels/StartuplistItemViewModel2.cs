@@ -180,7 +180,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             // stands, placeholder included.
                             if (!string.IsNullOrEmpty(name))
                             {
-                                string comment = coeInitCmd.Comment.Replace("[SG]", name);
+                                string comment = string.IsNullOrEmpty(coeInitCmd.Comment) ? name : coeInitCmd.Comment.Replace("[SG]", name);
                                 coeInitCmd.Comment = comment;
                             }
                         }
