@@ -375,7 +375,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // The search text is used as a regular expression. Regex metacharacters
                         // typed by the user are therefore not literal, and an invalid pattern
-                        // makes Regex.IsMatch throw.
+                        // matches nothing.
                         paramList = slist.FindAll(p => this.isMach(p, this.searchParaText));
 
                         if (paramList != null && paramList.Count > 0)
@@ -435,15 +435,22 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 matchWord = string.Format("\b{0}\b", matchWord);
             }
 
-            if (bMatchCase)
+            try
             {
-                bRes = System.Text.RegularExpressions.Regex.IsMatch(paravm.Index, matchWord)
-                || System.Text.RegularExpressions.Regex.IsMatch(paravm.Name, matchWord);
+                if (bMatchCase)
+                {
+                    bRes = System.Text.RegularExpressions.Regex.IsMatch(paravm.Index, matchWord)
+                    || System.Text.RegularExpressions.Regex.IsMatch(paravm.Name, matchWord);
+                }
+                else
+                {
+                    bRes = System.Text.RegularExpressions.Regex.IsMatch(paravm.Index, matchWord, System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+                        || System.Text.RegularExpressions.Regex.IsMatch(paravm.Name, matchWord, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                }
             }
-            else
+            catch (ArgumentException)
             {
-                bRes = System.Text.RegularExpressions.Regex.IsMatch(paravm.Index, matchWord, System.Text.RegularExpressions.RegexOptions.IgnoreCase)
-                    || System.Text.RegularExpressions.Regex.IsMatch(paravm.Name, matchWord, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                bRes = false;
             }
 
             // A parent counts as a match when any descendant matches, checked recursively with the
@@ -714,13 +721,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         Name, MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.No))
                     {
                         // Writing to the target passes true for both target flags. An exception
-                        // from the dialog or the save is swallowed, so a failure there gives no
-                        // message.
+                        // from the dialog or the save is shown to the user in a message.
                         SaveStartuplist(true, true, true);
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(Application.Current.MainWindow, ex.Message, Name, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         /// <summary>
@@ -893,14 +902,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         if (startlistItemVM.CoEInitCmd != null)
                         {
-                            // A CoE command matches only when both it and the item have a
-                            // non-empty SubIndex, so commands without a SubIndex never get an
-                            // edited value written back here. SubIndex is compared as text, while
-                            // Index is compared as a number.
+                            // A CoE command matches when its SubIndex equals the item's, an empty
+                            // or missing SubIndex on both counting as equal. SubIndex is compared
+                            // as text, while Index is compared as a number.
                             EthernCATSlaveMailboxCoEInitCmd coeInitCmd = this.startuplist.CoEInitCmdList.FirstOrDefault
                                 (c => !string.IsNullOrEmpty(c.Index) && !string.IsNullOrEmpty(startlistItemVM.CoEInitCmd.Index)
                                 && Extra.ParseHexDecStringToInt(c.Index) == Extra.ParseHexDecStringToInt(startlistItemVM.CoEInitCmd.Index)
-                                && !string.IsNullOrEmpty(c.SubIndex) && !string.IsNullOrEmpty(startlistItemVM.CoEInitCmd.SubIndex) && c.SubIndex == startlistItemVM.CoEInitCmd.SubIndex);
+                                && (c.SubIndex ?? string.Empty) == (startlistItemVM.CoEInitCmd.SubIndex ?? string.Empty));
                             if (coeInitCmd != null && coeInitCmd.Data != null)
                             {
                                 // NewValue is a hex string turned into bytes; CoE stores them in
