@@ -18,7 +18,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // Both numbers are parsed with the binding culture, so "1,5" means 1.5 under a
                 // culture that uses a comma as the decimal separator.
-                if (double.TryParse(value.ToString(), NumberStyles.Any, culture, out result))
+                if (double.TryParse(System.Convert.ToString(value, culture), NumberStyles.Any, culture, out result))
                 {
 
                     double valueToSubstract = 0.0;
