@@ -32,9 +32,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // init_empty covers a missing motor and a motor without synchronous database data. The
             // repeated null check in the next condition is already implied by !init_empty.
             bool init_empty = initmotorType == null || initmotorType.SynchronAcMotorDatabase == null;
-            // An entry that exists but has a different construct type matches neither this branch
-            // nor the init_empty branch. In that case no rows are ensured, and an existing
-            // collection keeps its earlier values.
+            // An entry that exists but has a different construct type does not match this branch
+            // and falls through to the empty branch, so its rows are ensured with empty values.
             if (!init_empty && initmotorType.SynchronAcMotorDatabase != null &&
                 initmotorType.SynchronAcMotorDatabase.ConstructType == ConstrTypeType.SyncLin)
             {
@@ -178,7 +177,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // The empty branch ensures the same keys, labels, units and trailing arguments as the
             // filled branch, with null text and 0.0 values. Keep both branches aligned when adding
             // or changing a row.
-            if (init_empty)
+            else
             {
                 synBasicDataSheetParaCol.EnsureTextItemWrapper(
                         CalreTra.TcDriveBase.DataNameType.Vendor.ToString(),
