@@ -196,8 +196,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Refresh
                 RefreshParasetParaVMs();
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(Application.Current.MainWindow, ex.Message, Strings.Parameter_set, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             #endregion
         }
@@ -331,6 +332,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             ParasetParaVMs.Add(newParasetParas);
 
+            paraViewExColl.ParaExViewModelPropertyChanged -= ParaViewExColl_ParaExViewModelPropertyChanged;
             paraViewExColl.ParaExViewModelPropertyChanged += ParaViewExColl_ParaExViewModelPropertyChanged;
 
             return newParasetParas;
@@ -406,8 +408,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Refresh
                 RefreshParasetParaVMs();
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(Application.Current.MainWindow, ex.Message, Strings.Parameter_set, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             #endregion
         }
