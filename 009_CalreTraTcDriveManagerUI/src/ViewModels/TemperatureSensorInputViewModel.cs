@@ -164,7 +164,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     double[] resistanceArrTmp = null;
                     if (DMUtil.GetDefautlMotorTempSensorRTValues(eTempSenorType, ref tempratureArrTmp, ref resistanceArrTmp))
                     {
-                        if (tempratureArrTmp.Equals(tempratureArr) && resistanceArrTmp.Equals(resistanceArr))
+                        if (tempratureArr.Equals((Vector)tempratureArrTmp) && resistanceArr.Equals((Vector)resistanceArrTmp))
                             return true;
                     }
                 }
