@@ -373,7 +373,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // The command is created on first access and reused afterwards. The async
                     // lambda is not awaited by the caller, so a failure in DownloadValues is not
                     // reported back through the command.
-                    downloadValuesCommand = new RelayCommand(async (p) => await DownloadValues());
+                    downloadValuesCommand = new RelayCommand(async (p) => { try { await DownloadValues(); } catch { } });
                 }
 
                 return downloadValuesCommand;
