@@ -180,7 +180,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 }
                 if (this.CurrentPageViewModel != null)
                 {
-                    await ((DMBaseViewModel)this.CurrentPageViewModel).Download();
+                    return await ((DMBaseViewModel)this.CurrentPageViewModel).Download();
                 }
                 return true;
             }
