@@ -25,6 +25,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         private WatchLogItemViewModel seletedWathLogitemVM;
         private TcDMDriveWatchLog watchlog;
         private bool bCurUpdateWatchLogTimerOn;
+        private bool isUpdatingWatchLog;
+        private bool resumeAfterUpdate;
         private DispatcherTimer updateWatchLogTimer;
         private ICommand resetToDefaultCommand;
 
@@ -181,7 +183,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             // resumed once the change ends.
             if (state == ChangeToCompatibleTypeState.Bigining)
             {
-                if (this.updateWatchLogTimer != null && this.updateWatchLogTimer.IsEnabled)
+                if (this.updateWatchLogTimer != null && !this.IsTimerHold)
                 {
                     this.bCurUpdateWatchLogTimerOn = true;
                     this.StopUpdateWatchLogTimer();
@@ -232,9 +234,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             get
             {
-                // Paused means the timer exists and is stopped. Before the first start the timer
-                // is null, so this reads false.
-                return this.updateWatchLogTimer != null && (!this.updateWatchLogTimer.IsEnabled);
+                // Paused means the timer exists, is stopped and will not resume after a running
+                // update. Before the first start the timer is null, so this reads false.
+                return this.updateWatchLogTimer != null && (!this.updateWatchLogTimer.IsEnabled) && !(this.isUpdatingWatchLog && this.resumeAfterUpdate);
             }
 
             set
@@ -243,7 +245,15 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     // Has no effect until the timer has been created. Setting true stops polling
                     // and setting false resumes it.
-                    if (this.updateWatchLogTimer.IsEnabled != (!value))
+                    if (this.isUpdatingWatchLog)
+                    {
+                        if (this.resumeAfterUpdate != (!value))
+                        {
+                            this.resumeAfterUpdate = !value;
+                            OnPropertyChanged(nameof(this.IsTimerHold));
+                        }
+                    }
+                    else if (this.updateWatchLogTimer.IsEnabled != (!value))
                     {
                         this.updateWatchLogTimer.IsEnabled = !value;
                         OnPropertyChanged(nameof(this.IsTimerHold));
@@ -271,8 +281,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         private async void updateWatchLogTimer_Tick(object sender, EventArgs eventArg)
         {
             // Stopping the timer while awaiting the update keeps ticks from overlapping. The timer
-            // restarts afterwards even if the update throws.
+            // restarts afterwards, even if the update throws, unless it was stopped meanwhile.
             this.StopUpdateWatchLogTimer();
+            this.isUpdatingWatchLog = true;
+            this.resumeAfterUpdate = true;
             try
             {
                 await this.UpdateList();
@@ -280,7 +292,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             catch (Exception)
             {
             }
-            this.StartUpdateWatchLogTimer();
+            this.isUpdatingWatchLog = false;
+            if (this.resumeAfterUpdate)
+            {
+                this.StartUpdateWatchLogTimer();
+            }
         }
 
         /// <summary>
@@ -288,6 +304,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// </summary>
         private void StopUpdateWatchLogTimer()
         {
+            this.resumeAfterUpdate = false;
             if (this.updateWatchLogTimer != null && this.updateWatchLogTimer.IsEnabled)
             {
                 this.updateWatchLogTimer.Stop();
@@ -331,6 +348,12 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// </summary>
         private void StartUpdateWatchLogTimer()
         {
+            if (this.isUpdatingWatchLog)
+            {
+                this.resumeAfterUpdate = true;
+                return;
+            }
+
             if (this.updateWatchLogTimer == null)
             {
                 this.InitUpdateWatchLogTimer();
@@ -479,7 +502,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             // Removal and reset are allowed only while polling is paused, so that a tick does not
             // rebuild the list at the same time.
-            if (IsTimerHold)
+            if (IsTimerHold && !this.isUpdatingWatchLog)
             {
                 if (this.seletedWathLogitemVM != null)
                 {
@@ -525,7 +548,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// <returns>A task that represents the asynchronous operation.</returns>
         private async Task ResetToDefaultWatchLog()
         {
-            if (IsTimerHold)
+            if (IsTimerHold && !this.isUpdatingWatchLog)
             {
                 if (this.TcLogic != null)
                 {
