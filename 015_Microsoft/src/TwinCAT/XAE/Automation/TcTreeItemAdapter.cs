@@ -1054,8 +1054,8 @@ namespace TwinCAT.XAE.Automation
         /// that is not a child of this node.</exception>
         protected virtual void OnExportArchive(string file, ITcTreeItemCollection childSelection, object vInfo)
         {
-            // A null selection exports this node. Every item must be a direct child of this node,
-            // by reference comparison of Parent with this; otherwise nothing is exported.
+            // A null selection exports this node. Every item must be this node or a direct child of
+            // it, by reference comparison with this; otherwise nothing is exported.
             List<HierarchyNode> selection = new List<HierarchyNode>();
             if (childSelection == null)
             {
@@ -1066,7 +1066,7 @@ namespace TwinCAT.XAE.Automation
             // ITcSmTreeItem implementations throws InvalidCastException.
             foreach (TcTreeItemAdapter child in childSelection)
             {
-                if (child.Parent == this)
+                if (child == this || child.Parent == this)
                 {
                     selection.Add(child.hierarchyNode);
                 }
@@ -1524,8 +1524,7 @@ namespace TwinCAT.XAE.Automation
         }
 
         /// <summary>
-        /// Exports this node alone, as a one-item selection that is then checked to be a child of
-        /// this node.
+        /// Exports this node alone, as a one-item selection holding this node.
         /// </summary>
         public void ExportArchive(string fileName, object vInfo = null)
         {
