@@ -280,7 +280,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (this.NetID ?? string.Empty).GetHashCode() ^ this.DevicePort.GetHashCode() ^ this.ConnectionType.GetHashCode() ^ this.Timeout.GetHashCode();
         }
 
         #endregion
@@ -310,10 +310,10 @@ namespace TF6420DBSrv.Configuration.BaseObjects
         {
             // Child elements may come in any order, and missing ones keep their current values.
             // NetID goes through its setter, which rebuilds DeviceNetID from the text. Enum names
-            // are matched ignoring case. The loop runs until the end of the input, and every other
-            // node is read as an end element.
+            // are matched ignoring case. The loop runs until the device's end tag, which is then
+            // read, or the end of the input; every other node is read as an end element.
             reader.ReadStartElement("ADSDevice");
-            while (!reader.EOF)
+            while (reader.MoveToContent() != System.Xml.XmlNodeType.EndElement && !reader.EOF)
             {
                 if (reader.IsStartElement("ID"))
                     this.ID = UInt32.Parse(reader.ReadElementString());
@@ -332,6 +332,8 @@ namespace TF6420DBSrv.Configuration.BaseObjects
                 else
                     reader.ReadEndElement();
             }
+            if (reader.NodeType == System.Xml.XmlNodeType.EndElement)
+                reader.ReadEndElement();
         }
         /// <summary>
         /// Schreibt die Eigenschfaten der ADS Device Instanz in die XML Datenquelle
