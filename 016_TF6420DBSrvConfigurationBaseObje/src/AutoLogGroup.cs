@@ -301,6 +301,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
             group.Temporary = this.Temporary;
             group.WriteDirection = this.WriteDirection;
             group.WriteMode = this.WriteMode;
+            group.Disabled = this.Disabled;
         }
         #endregion
         #region Methoden PropertyChange
@@ -326,10 +327,10 @@ namespace TF6420DBSrv.Configuration.BaseObjects
             // Child elements may come in any order, and missing ones keep their current values. On
             // a fresh instance these are WriteMode APPEND, LogMode cyclic and CycleTime 500. Enum
             // names are matched ignoring case, and an unknown name throws from Enum.Parse. The
-            // loop runs until the end of the input, and every other node is read as an end
-            // element.
+            // loop runs until the group's end element, which is then consumed, and every other
+            // node is read as an end element.
             reader.ReadStartElement("AutoLogGroup");
-            while (!reader.EOF)
+            while (!reader.EOF && reader.MoveToContent() != XmlNodeType.EndElement)
             {
                 if (reader.IsStartElement("ID"))
                     this.ID = UInt32.Parse(reader.ReadElementString());
@@ -364,6 +365,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
                 else
                     reader.ReadEndElement();
             }
+            reader.ReadEndElement();
         }
         /// <summary>
         /// Schreibt die AutoLogGroup Instanz in die XML Datenquelle
