@@ -234,12 +234,12 @@ namespace TF6420DBSrv.Configuration.BaseObjects
 
         /// <summary>
         /// Expects the reader on a "ServerSettings" start element. Children may come in any order,
-        /// but the loop runs to the end of the whole document, not just to this element.
+        /// and the loop stops at this element's own end tag.
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
             reader.ReadStartElement("ServerSettings");
-            while (!reader.EOF)
+            while (!reader.EOF && !(reader.MoveToContent() == XmlNodeType.EndElement && reader.LocalName == "ServerSettings"))
             {
                 if (reader.IsStartElement("TargetNetID"))
                 {
@@ -310,6 +310,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
                     reader.ReadEndElement();
                 }
             }
+            reader.ReadEndElement();
         }
 
         /// <summary>
