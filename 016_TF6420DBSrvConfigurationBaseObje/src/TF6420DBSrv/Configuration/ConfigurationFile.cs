@@ -2085,6 +2085,9 @@ namespace TF6420DBSrv.Configuration
                         case (E_DatabaseType.NET_MySQL):
                             strType = "NET_MySQL";
                             break;
+                        case (E_DatabaseType.ODP_Oracle):
+                            strType = "Odp_Oracle";
+                            break;
                         default:
                             strType = Enum.GetName(typeof(TF6420DBSrv.Configuration.BaseObjects.E_DatabaseType),
                                 curDB.DBType);
@@ -2159,6 +2162,7 @@ namespace TF6420DBSrv.Configuration
                         case BaseObjects.E_DatabaseType.ODBC_InterBase:
                         case BaseObjects.E_DatabaseType.ODBC_Firebird:
                         case BaseObjects.E_DatabaseType.OCI_Oracle:
+                        case BaseObjects.E_DatabaseType.ODP_Oracle:
                         case BaseObjects.E_DatabaseType.NET_MySQL:
                         case BaseObjects.E_DatabaseType.AzureSQL:
                         case BaseObjects.E_DatabaseType.AS400ISeries:
