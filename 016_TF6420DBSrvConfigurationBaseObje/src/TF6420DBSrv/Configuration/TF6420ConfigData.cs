@@ -449,7 +449,7 @@ namespace TF6420DBSrv.Configuration
                                                         // back with ':'. For example, "host:D:\data\x.fdb"
                                                         // gives ServerName "host" and DatabaseName
                                                         // "D:\data\x.fdb".
-                                                        if (p.ParameterValue.Contains(":"))
+                                                        if (p.ParameterValue.Contains(":") && !(p.ParameterValue.IndexOf(':') == 1 && char.IsLetter(p.ParameterValue[0]) && p.ParameterValue.Length > 2 && (p.ParameterValue[2] == '\\' || p.ParameterValue[2] == '/')))
                                                         { 
                                                             string[] temp = p.ParameterValue.Split(new char[]{':'});
                                                             newDB.ServerName = temp[0];
