@@ -175,7 +175,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
 
         /// <summary>
         /// Appends to AdditionalSettings and Columns without clearing, so call it on a new table or
-        /// after Clean(). It expects a "Table" start element and reads to the end of the document.
+        /// after Clean(). It expects a "Table" start element and reads through its matching end tag.
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
@@ -251,6 +251,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
                 else
                 {
                     reader.ReadEndElement();
+                    break;
                 }
             }   
         }
