@@ -178,6 +178,8 @@ namespace TwinCAT.Analytics.DataScout
           graph.DrawColor = DrawColor;
         }
 
+        UpdateDataLength();
+
         foreach (BaseIndexer track in DataTracks)
         {
           track.BaseTypeUpdated();
