@@ -908,7 +908,7 @@ namespace TwinCAT.Analytics.DataScout
 				}
 				else if(!IsOversampling && Graphs.Count < ArrayLength)
 				{
-					for (int i = 0; i < ArrayLength; i++)
+					for (int i = Graphs.Count; i < ArrayLength; i++)
 					{
 						AddGraph(new ChartingComponent(this.BaseType, this.ChartVisible, this.DrawColor, $"{this.Name}[{i}]"));
 					}
@@ -1048,6 +1048,8 @@ namespace TwinCAT.Analytics.DataScout
 				this.BaseType = track.BaseType;
 				this.ArrayLength = track.ArrayLength;
 				this.IsImage = track.IsImage;
+				this.IsOversampling = track.IsOversampling;
+				this.ImageInfo = track.ImageInfo;
 				this.DrawColor = track.DrawColor;
 			}
 		}
