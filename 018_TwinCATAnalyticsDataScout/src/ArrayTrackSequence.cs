@@ -15,9 +15,9 @@ namespace TwinCAT.Analytics.DataScout
         public ArrayTrackSequence(ArrayTrack track, int refIndex)
             : base(track)
         {
-            // Goes through the property setter, so even the initial value is validated, raises
-            // change notifications and is appended to the undo history.
-            ReferenceIndex = refIndex;
+            // The initial value is stored directly; it raises no change notifications and is not
+            // appended to the undo history.
+            _referenceIndex = refIndex;
         }
 
         /// <summary>Reference index for the <see cref="DataScout.ArrayVariable"/></summary>
