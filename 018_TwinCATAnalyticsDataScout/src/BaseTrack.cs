@@ -1327,16 +1327,16 @@ namespace TwinCAT.Analytics.DataScout
 		public void MoveDataElement(DataElement element, int indexPosition)
 		{
 			// The same-index check runs on the unclamped index. Negative values are clamped to 0
-			// and values past the end to Count.
+			// and values at or past the end to the last index.
 			if (_dataElements.Contains(element) && _dataElements.IndexOf(element) != indexPosition)
 			{
 				if (indexPosition < 0)
 				{
 					indexPosition = 0;
 				}
-				if (indexPosition > DataElements.Count)
+				if (indexPosition >= DataElements.Count)
 				{
-					indexPosition = DataElements.Count;
+					indexPosition = DataElements.Count - 1;
 				}
 				_dataElements.Move(_dataElements.IndexOf(element), indexPosition);
 				SetElementPositions();
@@ -1586,7 +1586,7 @@ namespace TwinCAT.Analytics.DataScout
 			{
 				foreach (DataElement item in DataElements)
 				{
-					if ((item.TrackStartPosition <= start && item.TrackStartPosition + item.SampleCount >= end) || (item.TrackStartPosition >= start && item.TrackStartPosition <= end) || (item.TrackStartPosition + SampleCount >= start && item.TrackStartPosition + SampleCount <= end))
+					if ((item.TrackStartPosition <= start && item.TrackStartPosition + item.SampleCount >= end) || (item.TrackStartPosition >= start && item.TrackStartPosition <= end) || (item.TrackStartPosition + item.SampleCount >= start && item.TrackStartPosition + item.SampleCount <= end))
 					{
 						return true;
 					}
