@@ -554,16 +554,17 @@ namespace TwinCAT.Analytics.DataScout
         {
             // With no type there is nothing to convert to. Buffered samples are kept until a later
             // flush finds a type, or until ClearSamples drops them.
-            if (DataType == null) return;
             lock (_changeChartDataLock)
             {
+                var dataType = DataType;
+                if (dataType == null) return;
                 // Values are converted with the type current at flush time, not the one in force
                 // when they were cached. Samples cached before a type switch come out in the new
                 // type.
                 List<object> castedValues = new List<object>();
                 foreach (var v in _values)
                 {
-                    castedValues.Add(DataType.Cast(v));
+                    castedValues.Add(dataType.Cast(v));
                 }
                 // Raised even when the buffers are empty. The time buffer is passed as is and
                 // cleared as soon as the handlers return. The converted values are a new list on
