@@ -10,7 +10,7 @@ namespace TwinCAT.Analytics.DataScout
 {
     public class ContainerVariable : Variable
     {
-        private ObservableCollection<Variable> _subVariables;
+        private ObservableCollection<Variable> _subVariables = new ObservableCollection<Variable>();
         private ReadOnlyObservableCollection<Variable> _readOnlySubVariables;
         private bool _flatCopy;
 
@@ -61,6 +61,7 @@ namespace TwinCAT.Analytics.DataScout
         /// </summary>
         public ContainerVariable(ContainerVariable org) : base((Variable)org)
         {
+            this._readOnlySubVariables = new ReadOnlyObservableCollection<Variable>(this._subVariables);
         }
 
         public ReadOnlyObservableCollection<Variable> SubVariables
