@@ -66,6 +66,7 @@ namespace TwinCAT.Analytics.DataScout
         public DataElement(DataElement org)
             : base(org)
         {
+            _readOnlyVariables = new ReadOnlyObservableCollection<Variable>(_variables);
 
         }
         #region Target
@@ -410,7 +411,7 @@ namespace TwinCAT.Analytics.DataScout
 
 
         #region Variables
-        private ObservableCollection<Variable> _variables;
+        private ObservableCollection<Variable> _variables = new ObservableCollection<Variable>();
         private ReadOnlyObservableCollection<Variable> _readOnlyVariables;
         private bool _readingSubMembers = false;
         private long _targetBoundsStart = -1;
