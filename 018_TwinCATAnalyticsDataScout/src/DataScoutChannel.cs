@@ -231,11 +231,13 @@ namespace TwinCAT.Analytics.DataScout
                     {
                         foreach (var v in mTrack.TrackVariables)
                         {
-                            // Every flattened variable gets the same index i, the position of the
-                            // multi-track, so their names can repeat.
+                            // Each flattened variable takes the next index in turn; the decrement
+                            // after the loop offsets the shared increment below.
                             var stp = new DataScoutChannel(v, this.SampleTime, _fullName, Name, i, _typeCode);
                             _subChannels.Add(stp);
+                            i++;
                         }
+                        i--;
                     }
                     else
                     {
