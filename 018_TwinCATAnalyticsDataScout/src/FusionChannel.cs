@@ -372,7 +372,7 @@ namespace TwinCAT.Analytics.DataScout
                 // The cast truncates toward zero, so a position just below an index maps to the
                 // index beneath it, and small negative results map to 0. Every sequence is probed
                 // with the same index, and the first one long enough supplies the value.
-                var index = (int)(position / this.IndexSpacing - this.FirstIndex);
+                var index = (int)((position - this.FirstIndex) / this.IndexSpacing);
                 if (item.Data.Count > index && index >= 0)
                     return item.Data[index];
             }
