@@ -614,7 +614,7 @@ namespace TwinCAT.Analytics.DataScout
         if (checkName != StructName)
           StructName = checkName;
         // Add throws if the key exists, so CheckNameValidity must have made the name unique first.
-        structures.Add(StructName, ConvertToVariables());
+        structures.Add(StructName, TrackVariables);
 
       }
     }
