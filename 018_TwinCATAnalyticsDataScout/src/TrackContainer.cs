@@ -17,8 +17,7 @@ namespace TwinCAT.Analytics.DataScout
     public abstract class TrackContainer : MeasurementMemberContainerBase
     {
         /// <summary>
-        /// Made by the default constructor, which sets up the collections that _SetCopy fills (the
-        /// copy constructors leave them to it).
+        /// Made by the default constructor, which sets up the collections that _SetCopy fills.
         /// </summary>
         public override object Clone()
         {
@@ -29,7 +28,7 @@ namespace TwinCAT.Analytics.DataScout
 
         #region Fields
 
-        private ObservableCollection<BaseTrack> _subTracks;
+        private ObservableCollection<BaseTrack> _subTracks = new ObservableCollection<BaseTrack>();
         private bool _initializing;
         private ReadOnlyObservableCollection<BaseTrack> _readOnlySubTracks;
         private long _sampleCount;
@@ -144,7 +143,7 @@ namespace TwinCAT.Analytics.DataScout
         [Browsable(false)]
         public ReadOnlyObservableCollection<BaseTrack> SubTracks
         {
-            get { return _readOnlySubTracks; }
+            get { return _readOnlySubTracks ?? (_readOnlySubTracks = new ReadOnlyObservableCollection<BaseTrack>(_subTracks)); }
 
         }
 
