@@ -877,13 +877,13 @@ namespace TwinCAT.Analytics.DataScout
 
                     foreach (var pair in mapping)
                     {
-                        if (pair.Value.Count > 0)
+                        var free = pair.Value.Where(x => TimeTracks.Contains(x.Key)).ToList();
+                        if (free.Count > 0)
                         {
                             // Picks the candidate with the highest similarity score. A candidate
                             // already taken by an earlier time line (no longer in TimeTracks)
-                            // never wins over the one after it. On equal scores the later entry
-                            // wins.
-                            var similar = pair.Value.Aggregate((x, y) => x.Value > y.Value && TimeTracks.Contains(x.Key) ? x : y);
+                            // is not considered. On equal scores the later entry wins.
+                            var similar = free.Aggregate((x, y) => x.Value > y.Value ? x : y);
                             // A score of 0 means no element target matched, so a new time track is
                             // built instead of reusing this one.
                             if (similar.Value > 0)
