@@ -370,11 +370,11 @@ namespace TwinCAT.Analytics.DataScout
                             }
                         }
 
-                        // A cancelled group is queued again without arming the timer; the run that
-                        // cancelled this one will pick it up.
+                        // A cancelled group and the tracks not yet loaded are queued again without
+                        // arming the timer; the run that cancelled this one will pick them up.
                         if (token.IsCancellationRequested)
                         {
-                            foreach (BaseTrack input in sameInputs)
+                            foreach (BaseTrack input in sameInputs.Concat(updates))
                             {
                                 AddInputToUpdate(input, false);
                             }
