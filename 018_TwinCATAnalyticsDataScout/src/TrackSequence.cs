@@ -577,8 +577,8 @@ namespace TwinCAT.Analytics.DataScout
                         for (int j = 0; j < sampleCount; j++)
                         {
                             // The data file is created lazily on the first sample, so a group with
-                            // zero samples never creates one. In that case the Flush call after
-                            // the loop runs on a null writer.
+                            // zero samples never creates one, and the Flush call after the loop
+                            // skips it.
                             if (dataWriter == null)
                             {
                                 if (exportOptions.HasFlag(SequenceExportOptions.Compressed))
@@ -609,7 +609,7 @@ namespace TwinCAT.Analytics.DataScout
                                 dataWriter.Write(sampleWriter.Sample);
                             }
                         }
-                        dataWriter.Flush();
+                        dataWriter?.Flush();
                         string tasPath = Sequence.GetTasPath(new DirectoryInfo(fileDataWriter.Folder), false);
                         foreach (var items in exportSymbolNames)
                         {
