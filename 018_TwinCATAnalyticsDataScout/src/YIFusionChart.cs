@@ -468,7 +468,7 @@ namespace TwinCAT.Analytics.DataScout
             // The timestamp is used as an index into the sequence data. An index outside the
             // checked range, or an acquisition that is not a Sequence, yields a null value with
             // the timestamp unchanged.
-            if (acquisition is Sequence sequence && timestamp > 0 && timestamp < sequence.Data.Count)
+            if (acquisition is Sequence sequence && timestamp >= 0 && timestamp < sequence.Data.Count)
             {
                 return new Tuple<long, object>(timestamp, sequence.Data[(int)timestamp]);
             }
