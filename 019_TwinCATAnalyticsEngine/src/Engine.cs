@@ -489,7 +489,7 @@ namespace TwinCAT.Analytics.Engine
                 XElement moduleProperties = module.Element("Properties");
 
                 XElement dataAreas = module.Element("DataAreas");
-                if (dataAreas != null)
+                if (dataAreas != null && mod != null)
                 {
                     foreach (ModuleInput inv in mod.SubMember.OfType<ModuleInput>().Where(inv => inv.Category == "String" || inv.Category == "Array"))
                     {
