@@ -31,19 +31,17 @@ namespace TwinCAT.Analytics.Engine
             foreach (EventInfo info in eventInfos)
             {
                 DynamicEvent dyn = new DynamicEvent(info);
-                // Add throws on a duplicate name, for example an event that is both declared on
-                // the type and reported again through one of its interfaces.
                 eventTable.Add(info.Name, dyn);
             }
         }
 
         /// <summary>
-        /// Recursive. GetInterfaces already returns inherited interfaces, so each level can collect
-        /// the same events again.
+        /// Recursive. GetInterfaces already returns inherited interfaces, so events whose name was
+        /// already collected are skipped.
         /// </summary>
         private void FindEvents(Type type, List<EventInfo> eventInfos)
         {
-            eventInfos.AddRange(type.GetEvents());
+            eventInfos.AddRange(type.GetEvents().Where(e => !eventInfos.Any(x => x.Name == e.Name)).ToArray());
             Type[] interfaceTypes = type.GetInterfaces();
             foreach (Type interfaceType in interfaceTypes)
             {
