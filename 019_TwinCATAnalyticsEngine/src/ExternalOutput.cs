@@ -251,8 +251,7 @@ namespace TwinCAT.Analytics.Engine
         protected internal virtual void OnBufferSizeChanged()
         {
             // Flushes the filled part in Process only. The copy holds _index+1 pairs, for example
-            // slots 0 to 2 give 3 pairs. Nothing sets _index above -1 in the code shown, so this
-            // branch does not run.
+            // slots 0 to 2 give 3 pairs. Link_ValueUpdate sets _index to the last slot it filled.
             if (_index > 0 && this.ProjectState == TcProjectState.Process)
             {       //Send the values filled so far before the buffer is replaced.
                 if (ValueUpdate != null)
@@ -355,6 +354,7 @@ namespace TwinCAT.Analytics.Engine
                     }
                     _currentValuePairs[n].Value = val;
                 }
+                _index = _currentValuePairs.Length - 1;
                 if (ValueUpdate != null)
                     ValueUpdate(this, new TimeValueBufferEventArgs(_currentValuePairs));
             }
