@@ -69,7 +69,7 @@ namespace TwinCAT.Analytics.Engine
         {
             // Null or empty data gives no image, and the constructor then falls back to the icon.
             if (arr == null || arr.Length==0) return null; 
-            using (MemoryStream ms = new MemoryStream(arr))
+            MemoryStream ms = new MemoryStream(arr);
             return Image.FromStream(ms);
         }
 
