@@ -90,7 +90,8 @@ namespace TwinCAT.Analytics.Engine
             _symbolName = symbol.Name;
             _symbolShortName = symbol.ShortName;
             Name = _symbolName;
-            Title = symbol.DisplayName.Text;
+            if (symbol.DisplayName != null)
+                Title = symbol.DisplayName.Text;
             
             //Evaluate comment
             Comment = Name;
