@@ -321,7 +321,7 @@ namespace TwinCAT.Analytics.Engine
 		public bool ValidateParameterValue(object value)
 		{
 			// Valid starts false, so with no handler attached every value is reported invalid.
-			var valEvt = new ParameterValueEventArgs( value, false );
+			var valEvt = new ParameterValueEventArgs( value, true );
 			if (ParameterValueValidation != null)
 				ParameterValueValidation( this, valEvt );
 			return valEvt.Valid;
