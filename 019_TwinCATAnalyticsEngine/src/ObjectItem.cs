@@ -115,10 +115,9 @@ namespace TwinCAT.Analytics.Engine
         {
             if (arr == null || arr.Length == 0) return null;
             System.Drawing.Image ret = null;
-            using (MemoryStream ms = new MemoryStream(arr))
-            {
-                ret = System.Drawing.Image.FromStream(ms);
-            }
+            // The stream stays open for the lifetime of the image, as GDI+ requires.
+            MemoryStream ms = new MemoryStream(arr);
+            ret = System.Drawing.Image.FromStream(ms);
             return ret;
         }
         private System.Drawing.Bitmap BitmapFromByteArray(byte[] arr)
