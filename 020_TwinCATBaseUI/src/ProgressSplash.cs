@@ -175,9 +175,11 @@ namespace TwinCAT.BaseUI
 		/// </summary>
 		internal static int refCount= 0;
 
+		private static readonly object refCountLock = new object();
+
 		protected override void OnAddRef()
 		{
-			lock(this)
+			lock(refCountLock)
 			{
 				refCount++;
 			}			
@@ -185,7 +187,7 @@ namespace TwinCAT.BaseUI
 
 		protected override void OnReleaseRef()
 		{
-			lock(this)
+			lock(refCountLock)
 			{
 				refCount--;	
 			}			
@@ -195,7 +197,7 @@ namespace TwinCAT.BaseUI
 		{
 			get 
 			{
-				lock(this)
+				lock(refCountLock)
 				{
 					return refCount;	
 				}			
