@@ -127,7 +127,7 @@ namespace TwinCAT.BaseUI
 			get
 			{
 				// Returns null whenever the indicator is not currently shown.
-				if ( indicator.IsUsed )
+				if ( indicator != null && indicator.IsUsed )
 				{
 					return indicator;
 				}
