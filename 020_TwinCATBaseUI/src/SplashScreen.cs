@@ -179,16 +179,23 @@ namespace TwinCAT.BaseUI
             SetStatus(SplashStatus.Closing);
             // Invoke runs Close synchronously on the splash thread. If no handle exists yet, only
             // the status changes.
+            SplashScreen splashScreen = _self;
             MethodInvoker inv = new MethodInvoker(delegate
             {
-                _self.Close();
+                splashScreen.Close();
             });
 
             // The handle check keeps Invoke from being called on a form that cannot receive
             // messages.
-            if (_self != null && !_self.IsDisposed && _self.IsHandleCreated)
+            if (splashScreen != null && !splashScreen.IsDisposed && splashScreen.IsHandleCreated)
             {
-                _self.Invoke(inv);
+                try
+                {
+                    splashScreen.Invoke(inv);
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
         }
 
@@ -604,6 +611,11 @@ namespace TwinCAT.BaseUI
             }
             catch (Exception)
             {
+                SplashScreen splashScreen = _self;
+                if (splashScreen == null || splashScreen.beforeHandleCreated)
+                {
+                    createdEvent.Set();
+                }
             }
             finally
             {
@@ -705,9 +717,9 @@ namespace TwinCAT.BaseUI
                 SplashScreen splashScreen = _self;
                 if (splashScreen != null)
                 {
-                    lock (_self)
+                    lock (splashScreen)
                     {
-                        return _self._completionFraction;
+                        return splashScreen._completionFraction;
                     }
                 }
                 // With no splash present, progress reads as complete.
@@ -720,7 +732,7 @@ namespace TwinCAT.BaseUI
                 {
                     lock (splashScreen)
                     {
-                        _self._completionFraction = value;
+                        splashScreen._completionFraction = value;
                     }
                 }
             }
@@ -735,7 +747,7 @@ namespace TwinCAT.BaseUI
                 {
                     lock (splashScreen)
                     {
-                        return _self._opacityIncrement > 0 && _self.Opacity < 1;
+                        return splashScreen._opacityIncrement > 0 && splashScreen.Opacity < 1;
                     }
                 }
                 return false;
@@ -750,7 +762,7 @@ namespace TwinCAT.BaseUI
                 {
                     lock (splashScreen)
                     {
-                        return _self._opacityIncrement < 0 && _self.Opacity > 0;
+                        return splashScreen._opacityIncrement < 0 && splashScreen.Opacity > 0;
                     }
                 }
                 return false;
