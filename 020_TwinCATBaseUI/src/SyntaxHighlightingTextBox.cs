@@ -254,8 +254,11 @@ namespace TwinCAT.BaseUI {
 
 		public string GetActualLineText() {
 			int line = this.GetActualLineIndex();
-			if (line >= 0) {
-				string lineText = this.Lines[this.GetActualLineIndex()];
+			string text = this.Text;
+			int hardLine = text.Substring(0, Math.Min(this.SelectionStart, text.Length)).Split('\n').Length - 1;
+			string[] allLines = this.Lines;
+			if (line >= 0 && hardLine < allLines.Length) {
+				string lineText = allLines[hardLine];
 				return lineText;
 			}
 			return string.Empty;
@@ -292,13 +295,13 @@ namespace TwinCAT.BaseUI {
 		/// length of.</param>
 		/// <returns></returns>
 		public int GetLengthOfLine(int lineIndex) {
-			// An index out of range, including -1, falls back to the caret row cached at the last
-			// selection change. Empty text gives 0.
-			int lines = this.GetLineCount();
+			// An index out of range, including -1, falls back to the line that holds the caret.
+			// Empty text gives 0.
+			int lines = this.Lines.Length;
 			if ((lineIndex < lines) && (lineIndex >= 0)) {
 				return this.Lines[lineIndex].Length;
 			} else if (this.Lines.Length != 0) {
-				return this.Lines[this.CurrentRow].Length;
+				return this.GetActualLineText().Length;
 			}
 			return 0;
 		}
