@@ -145,6 +145,7 @@ namespace TwinCAT.BaseUI
             // There is no clamping here, so raw must stay within 0..100. Value throws for numbers
             // outside Minimum..Maximum.
             this.Value = (int)value;
+            _timer.Stop();
             _timer.Start();
         }
     }
