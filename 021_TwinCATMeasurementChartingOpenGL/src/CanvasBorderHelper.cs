@@ -204,7 +204,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     }
                 case CanvasBorderArea.Ground:
                     {
-                        return CanvasBorderCorner.A | CanvasBorderCorner.B | CanvasBorderCorner.D;
+                        return CanvasBorderCorner.A | CanvasBorderCorner.B | CanvasBorderCorner.C | CanvasBorderCorner.D;
                     }
                 case CanvasBorderArea.Top:
                     {
@@ -220,11 +220,11 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     }
                 case CanvasBorderArea.Right:
                     {
-                        return CanvasBorderCorner.A | CanvasBorderCorner.B | CanvasBorderCorner.F | CanvasBorderCorner.G;
+                        return CanvasBorderCorner.B | CanvasBorderCorner.C | CanvasBorderCorner.F | CanvasBorderCorner.G;
                     }
                 case CanvasBorderArea.Back:
                     {
-                        return CanvasBorderCorner.A | CanvasBorderCorner.B | CanvasBorderCorner.D | CanvasBorderCorner.G | CanvasBorderCorner.H;
+                        return CanvasBorderCorner.C | CanvasBorderCorner.D | CanvasBorderCorner.G | CanvasBorderCorner.H;
                     }
                 case CanvasBorderArea.All:
                     {
@@ -251,15 +251,15 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     }
                 case CanvasBorderEdge.FrontGround:
                     {
-                        return CanvasBorderCorner.C;
+                        return CanvasBorderCorner.A | CanvasBorderCorner.B;
                     }
                 case CanvasBorderEdge.RightGround:
                     {
-                        return CanvasBorderCorner.C;
+                        return CanvasBorderCorner.B | CanvasBorderCorner.C;
                     }
                 case CanvasBorderEdge.BackGround:
                     {
-                        return CanvasBorderCorner.A | CanvasBorderCorner.B | CanvasBorderCorner.D;
+                        return CanvasBorderCorner.C | CanvasBorderCorner.D;
                     }
                 case CanvasBorderEdge.LeftGround:
                     {
@@ -291,7 +291,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     }
                 case CanvasBorderEdge.BackRight:
                     {
-                        return CanvasBorderCorner.A | CanvasBorderCorner.B | CanvasBorderCorner.G;
+                        return CanvasBorderCorner.C | CanvasBorderCorner.G;
                     }
                 case CanvasBorderEdge.BackLeft:
                     {
