@@ -36,7 +36,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
 
         A = 1,
         B = 2,
-        C = 3,
+        C = 128,
         D = 4,
 
         E = 8,
