@@ -180,13 +180,16 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             // The event handlers only react to later changes, so a new cursor must copy the
             // marker's current state here or it would keep its defaults until the next event.
             Marker3DGraph childMarker = new Marker3DGraph(graph, index);
-            childMarker.AntiAlias = RelatedMarker.AntiAlias;            
-            childMarker.LineWidth = RelatedMarker.CurrentLineWidth;
-            childMarker.MarkerColor = RelatedMarker.CurrentMarkerColor;
-            childMarker.PointSize = RelatedMarker.CurrentPointSize;
-            childMarker.Visible = RelatedMarker.Visible;
-            childMarker.VisibleMarkerParts = RelatedMarker.VisibleMarkerParts;
-            childMarker.LineStyle = RelatedMarker.LineStyle;
+            if (RelatedMarker != null)
+            {
+                childMarker.AntiAlias = RelatedMarker.AntiAlias;
+                childMarker.LineWidth = RelatedMarker.CurrentLineWidth;
+                childMarker.MarkerColor = RelatedMarker.CurrentMarkerColor;
+                childMarker.PointSize = RelatedMarker.CurrentPointSize;
+                childMarker.Visible = RelatedMarker.Visible;
+                childMarker.VisibleMarkerParts = RelatedMarker.VisibleMarkerParts;
+                childMarker.LineStyle = RelatedMarker.LineStyle;
+            }
             CursorElement element = new CursorElement(childMarker);
             this.AddChild(element);
         }
