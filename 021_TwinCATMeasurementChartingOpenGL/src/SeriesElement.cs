@@ -51,8 +51,11 @@ namespace TwinCAT.Measurement.Charting.Open_GL
         /// </summary>
         private void OnSeriesChanged()
         {
-            Series.StartCap = StartCap;
-            Series.EndCap = EndCap;
+            if (Series != null)
+            {
+                Series.StartCap = StartCap;
+                Series.EndCap = EndCap;
+            }
 
             if (SeriesChanged != null)
             {
