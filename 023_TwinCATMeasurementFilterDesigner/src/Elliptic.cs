@@ -64,14 +64,13 @@ namespace TwinCAT.Measurement.FilterDesigner
 
         /// <summary>
         /// Incomplete integral of the first kind F(phi, k) = sin(phi) * R_F(cos²phi, 1 - k²
-        /// sin²phi, 1); the second argument is written as (1 - sin(phi)*k)², which matches that
-        /// form only when squaring the product gives the same value.
+        /// sin²phi, 1); the second argument is written as (1 - sin(phi)*k)(1 + sin(phi)*k).
         /// </summary>
         public static float CompleteIntegral(float phi, float ak)
         {
             float a = (float)Math.Sin(phi);
             return a * Rf((float)Math.Pow(Math.Cos(phi), 2),
-            (float)((1.0 - a * ak) * (1.0 - a * ak)), 1);
+            (float)((1.0 - a * ak) * (1.0 + a * ak)), 1);
         }
 
         /// <summary>
@@ -144,7 +143,7 @@ namespace TwinCAT.Measurement.FilterDesigner
             my.sn = System.Math.Sin(phi_n[0]);
             my.cn = System.Math.Cos(phi_n[0]);
             my.sc = my.sn / my.cn;
-            my.dn = System.Math.Cos(phi_n[0]) / System.Math.Cos(phi_n[1] - phi_n[i]);
+            my.dn = System.Math.Cos(phi_n[0]) / System.Math.Cos(phi_n[1] - phi_n[0]);
 
             return my;
         }
@@ -206,18 +205,11 @@ namespace TwinCAT.Measurement.FilterDesigner
 
                 if (sn == 0)
                 {
-
-                    if (bo)
-                    {
-                        //Inverse zeta transformation
-                        a = dn;
-                        dn = cn;
-                        cn = a;
-                        sn = sn / e;
-                    }
                 }
                 else
                 {
+                    a = cn / sn;
+                    d = d * a;
 
                     for (b = kota; b >= 0; b--)
                     {
@@ -236,6 +228,15 @@ namespace TwinCAT.Measurement.FilterDesigner
                     sn = sn < 0 ? -a : a;
                     cn = d * sn;
                 }
+
+                if (bo)
+                {
+                    //Inverse zeta transformation
+                    a = dn;
+                    dn = cn;
+                    cn = a;
+                    sn = sn / e;
+                }
             }
 
             //Traditional mapping
@@ -250,7 +251,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                 if (Math.Abs(x) < 3.0)
                 {
                     e = x * x * x;
-                    sn = (float)(cn * (e * (hpi + e * x * 3.96825396825 * 0.001) + Math.Sin(x)));
+                    sn = (float)(cn * (e * (hpi + e * x * 3.96825396825 * 0.0001) + Math.Sin(x)));
                 }
                 else
                 {
@@ -358,7 +359,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                 b = phi;
                 phi = (System.Math.Asin(t) + phi) / 2.0;
                 ii -= 1;
-            } while (ii >= 0);
+            } while (ii > 0);
             sn = System.Math.Sin(phi);
             t = System.Math.Cos(phi);
             cn = t;
