@@ -115,8 +115,8 @@ namespace TwinCAT.Measurement.FilterDesigner
 
             counter = 0;
             // The FFT output is 1-based and interleaved (re, im), so pair i, i+1 forms one bin;
-            // only the first n bins are kept.
-            for (int i = 1; i <= 2 * n; i = i + 2)
+            // only the first h.Length bins are kept.
+            for (int i = 1; i <= 2 * h.Length; i = i + 2)
             {
                 h[counter] = new Complex(result[i], result[i + 1]);
                 counter++;
