@@ -38,6 +38,19 @@ namespace TwinCAT.Measurement.FilterDesigner
 
             _project.OnSaving += new EventHandler(_project_OnSaving);
 
+            this.Disposed += new EventHandler(FilterDesignerEditorControl_Disposed);
+        }
+
+        private void FilterDesignerEditorControl_Disposed(object sender, EventArgs e)
+        {
+            _project.MemberContentChanged -= new EventHandler<ContentChangedArgs<MeasurementMemberBase>>(_project_MemberContentChanged);
+            _project.OnSaving -= new EventHandler(_project_OnSaving);
+            foreach (MeasurementMemberBase member in _project.SubMember)
+            {
+                FilterDesignerPlot plot = member as FilterDesignerPlot;
+                if (plot != null)
+                    plot.TitleChanged -= new EventHandler(plot_TitleChanged);
+            }
         }
 
         public event MouseEventHandler Member_Clicked;
