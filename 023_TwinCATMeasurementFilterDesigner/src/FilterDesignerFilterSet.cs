@@ -318,8 +318,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                         OnBeforeOrderChanged();
 
                         // Out-of-range orders are clamped instead of rejected: 1..10 for band
-                        // filters, 1..20 otherwise. The undo command records the requested value,
-                        // not the clamped one, so redo sets the unclamped value.
+                        // filters, 1..20 otherwise. The undo command records the clamped value.
                         if (this._thisType == FilterType.BandPass | this._thisType == FilterType.BandStop)
                         {
                             if(value < 1)
@@ -353,6 +352,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                         }
                         OnOrderChanged();
 
+                        cmd.SetValue = this._thisOrder;
                         UndoRedoManager.Instance.Append(cmd);
                     }
                 }
@@ -505,6 +505,7 @@ namespace TwinCAT.Measurement.FilterDesigner
 
                         OnCutOffChanged();
 
+                        cmd.SetValue = this._thisCutOff;
                         UndoRedoManager.Instance.Append(cmd);
                     }
                 }
