@@ -605,9 +605,9 @@ namespace TwinCAT.Measurement.FilterDesigner
             }
             else
             {
-                // In Manual mode the user's limit is kept unless it is at or above the new sample
-                // rate. Only then is it reset to the automatic value.
-                if (_thisScaleMode == EScaleMode.Manual && _thisSampleRate <= _thisLowerFrequencyLimit)
+                // In Manual mode the user's limit is kept unless it is at or above half the new
+                // sample rate. Only then is it reset to the automatic value.
+                if (_thisScaleMode == EScaleMode.Manual && (_thisSampleRate / 2) <= _thisLowerFrequencyLimit)
                 {
                     _thisLowerFrequencyLimit = Math.Pow(10, Math.Floor(Math.Log10(SampleRate / 10000)));
                 }
