@@ -94,6 +94,12 @@ namespace TwinCAT.Measurement.FilterDesigner
         {
             if (_filterPlot != plot)
             {
+                if (_filterPlot != null && plot != null)
+                {
+                    DeInit();
+                    Controls.Remove(splitContainer_GainPhase);
+                    splitContainer_GainPhase.Dispose();
+                }
                 Init(plot);
             }
         }
