@@ -38,7 +38,7 @@ namespace TwinCAT.Measurement.FilterDesigner
     {
         int newint = TINY;
 
-        scale = (int)System.Math.Pow(thisbase, thisorder);
+        scale = System.Math.Pow(thisbase, thisorder);
 
         //bring in a check to see if conversion will attain maximum value
         if (BIG < System.Math.Round((thisvalue * scale)))
@@ -58,7 +58,7 @@ namespace TwinCAT.Measurement.FilterDesigner
         int newint = TINY;
 
         //System.Math.Pow(double,double): d The number raised to the exponent.
-        scale = (int)System.Math.Pow(thisbase, thisorder);
+        scale = System.Math.Pow(thisbase, thisorder);
 
         //bring in a check to see if conversion will attain maximum value
         // System.Math.Round(double): Return value: The integer nearest a, half away from zero.         
