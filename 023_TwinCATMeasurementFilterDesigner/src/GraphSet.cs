@@ -21,6 +21,7 @@ namespace TwinCAT.Measurement.FilterDesigner
         private System.Timers.Timer aTimerC1;
         private System.Timers.Timer aTimerC2;
         private System.Timers.Timer aTimerCPBR;
+        private System.Threading.SynchronizationContext uiContext;
 
         internal Graph<double, double> GainLoopGraph;
         internal Graph<double, double> PhaseLoopGraph;
@@ -28,6 +29,7 @@ namespace TwinCAT.Measurement.FilterDesigner
         internal GraphSet(FilterDesignerSetBase set, Graph<double, double> gain, Graph<double, double> phase, string name)
         {
             _fltrSet = set;
+            uiContext = System.Threading.SynchronizationContext.Current;
             GainLoopGraph = gain;
             PhaseLoopGraph = phase;
             
@@ -374,6 +376,12 @@ namespace TwinCAT.Measurement.FilterDesigner
 
         private void ATimerC1_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            // The timer fires on a pool thread; the cursor and fSet are handled on the creating thread.
+            if (sender is System.Timers.Timer && uiContext != null)
+            {
+                uiContext.Post(delegate { ATimerC1_Elapsed(null, e); }, null);
+                return;
+            }
             // Accept a cutoff only in (0, SampleRate/2]. For example, a sample rate of 1000 allows
             // up to 500. Outside that range the cursor is put back on the current cutoff instead
             // of changing the filter.
@@ -524,9 +532,12 @@ namespace TwinCAT.Measurement.FilterDesigner
                 this.PhaseLoopGraph.Color = _fltrSet.LineColor;
                 this.PhaseLoopGraph.MarkColor = _fltrSet.LineColor;
                 //Änderung für Cursor
-                cCutoffFrq.Color = _fltrSet.LineColor;
-                cCutoffFrq2.Color = _fltrSet.LineColor;
-                cPBRipple.Color = _fltrSet.LineColor;
+                if (fSet != null)
+                {
+                    cCutoffFrq.Color = _fltrSet.LineColor;
+                    cCutoffFrq2.Color = _fltrSet.LineColor;
+                    cPBRipple.Color = _fltrSet.LineColor;
+                }
                 //Ende Änderung
             }
         }
