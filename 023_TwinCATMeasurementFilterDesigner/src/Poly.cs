@@ -33,7 +33,7 @@ namespace TwinCAT.Measurement.FilterDesigner
 		for (int j = i + 1; j < filterorder; j++)
 		{
 
-			for (int t = 0; t < (int)filtersections / 2; t++)
+			for (int t = 0; t < System.Math.Max(1, (int)filtersections / 2); t++)
 			{
 				// A later pole already stored as the partner of an earlier pair is skipped, so it
 				// is not paired a second time.
@@ -221,6 +221,11 @@ namespace TwinCAT.Measurement.FilterDesigner
 				degree = 4;
 
 			double[] sumpoly = new double[20];
+			if (maxsections == 1)
+			{
+				for (int j = degree; j >= 0; j--)
+					sumpoly[j] = polyin[j, 0];
+			}
 
 			for (int i = 0; i < maxsections-1; i++)
 			{
