@@ -34,6 +34,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                 if (b > 0)
                 {
                     roots[0, 1] = (float)(Math.Sqrt((double)d) + b);
+                    b = roots[0, 1];
                 }
                 else
                 {
@@ -79,8 +80,8 @@ namespace TwinCAT.Measurement.FilterDesigner
             if (P == 0 & Q == 0 & D == 0)
             {
                 // Triple root -cbrt(a0/a3). Math.Pow returns NaN for a negative base with a
-                // fractional exponent, so a positive a0/a3 throws.
-                roots[0, 0] = (float)(Math.Pow((polyin[0] / polyin[3]), (double)1 / 3) * (-1));//u
+                // fractional exponent, so the root of the magnitude is taken and the sign is restored.
+                roots[0, 0] = (float)(Math.Pow(Math.Abs(polyin[0] / polyin[3]), (double)1 / 3) * (-Math.Sign(polyin[0] / polyin[3])));//u
                 if (float.IsNaN(roots[0, 0]))
                 {
                     throw new System.InvalidOperationException("root of negative is NaN");
@@ -91,7 +92,8 @@ namespace TwinCAT.Measurement.FilterDesigner
             else if (D > 0.0000000001)
             {
                 float u, v, tte;
-                u = (float)Math.Pow((float)((-1 * Q / 2) + Math.Sqrt((double)D)), (double)1 / 3);
+                tte = (float)((-1 * Q / 2) + Math.Sqrt((double)D));
+                u = (float)(Math.Sign(tte) * Math.Pow(Math.Abs(tte), (double)1 / 3));
                 tte = (float)((-1 * Q / 2) - Math.Sqrt((double)D));
                 // Math.Pow cannot take the cube root of a negative number, so the root of the
                 // magnitude is taken and the sign is restored.
@@ -173,7 +175,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                 // root.
                 if (!(float.IsNaN(cubicR[i, 0])))
                 {
-                    if (cubicR[i, 0] > 0)
+                    if (cubicR[i, 0] > 0 & cubicR[i, 1] == 0)
                     {
                         y1 = new Complex(Math.Sqrt(cubicR[i, 0]), 0);
                         // i is incremented before break so the second loop starts after the root
@@ -183,7 +185,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                     }
                     else
                     {
-                        y1 = new Complex(0, Math.Sqrt(Math.Abs(cubicR[i, 0])));
+                        y1 = Complex.Sqrt(new Complex(cubicR[i, 0], cubicR[i, 1]));
                         i++;
                         break;
                     }
@@ -193,14 +195,14 @@ namespace TwinCAT.Measurement.FilterDesigner
             {
                 if (!(float.IsNaN(cubicR[i, 0])))
                 {
-                    if (cubicR[i, 0] > 0)
+                    if (cubicR[i, 0] > 0 & cubicR[i, 1] == 0)
                     {
                         y2 = new Complex(Math.Sqrt(cubicR[i, 0]), 0);
                         break;
                     }
                     else
                     {
-                        y2 = new Complex(0, Math.Sqrt(Math.Abs(cubicR[i, 0])));
+                        y2 = Complex.Sqrt(new Complex(cubicR[i, 0], cubicR[i, 1]));
                         break;
                     }
                 }
@@ -237,7 +239,7 @@ namespace TwinCAT.Measurement.FilterDesigner
             }
             else
             {
-                Complex W = Complex.Divide((Complex)(-q), 8 * Complex.Multiply(y1, y2));
+                Complex W = (Complex.Multiply(y1, y2) != Complex.Zero) ? Complex.Divide((Complex)(-q), 8 * Complex.Multiply(y1, y2)) : Complex.Sqrt(new Complex(-p / 2, 0) - y1 * y1 - y2 * y2);
                 Complex c = new Complex(polyin[3] / (4 * polyin[4]), 0);
                 roots[0, 0] = (float)((y1.Real + y2.Real + W.Real - c.Real));
                 roots[0, 1] = (float)((y1.Imaginary + y2.Imaginary + W.Imaginary - c.Imaginary));
