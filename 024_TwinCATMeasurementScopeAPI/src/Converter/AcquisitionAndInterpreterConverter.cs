@@ -183,9 +183,8 @@ namespace TwinCAT.Measurement.Scope.API.Converter
                     // becomes "Speed". Text without that space loses its first name character.
                     temp = temp.Substring(13);
 
-                    // Only the first data pool is searched, unlike GetStandardValues, which
-                    // searches all pools. If the project has no data pool, this throws.
-                    foreach (Model.Acquisition acq in proj.SubMember.OfType<Model.DataPool>().FirstOrDefault().SubMember.OfType<Model.Acquisition>())
+                    // All data pools are searched, as in GetStandardValues.
+                    foreach (Model.Acquisition acq in proj.SubMember.OfType<Model.DataPool>().SelectMany(x => x.SubMember.OfType<Model.Acquisition>()))
                     {
                         if (acq.Name.Equals(temp))
                         {
