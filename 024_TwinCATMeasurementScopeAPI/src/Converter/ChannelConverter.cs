@@ -36,16 +36,22 @@ namespace TwinCAT.Measurement.Scope.API.Converter
         }
 
         /// <summary>
-        /// The context instance is either a measurement member itself or a node properties wrapper;
+        /// The context instance is either a measurement member itself or a node properties wrapper,
+        /// or an array of these when several objects are selected, in which case the first is used;
         /// any other instance type throws an invalid cast, and a null context throws here.
         /// </summary>
         private MeasurementMemberBase GetMember(ITypeDescriptorContext context)
         {
-            if (context.Instance is MeasurementMemberBase)
+            object instance = context.Instance;
+            if (instance is object[] && ((object[])instance).Length > 0)
             {
-                return context.Instance as MeasurementMemberBase;
+                instance = ((object[])instance)[0];
             }
-            else return ((IBaseNodeProperties)context.Instance).Node.Element;
+            if (instance is MeasurementMemberBase)
+            {
+                return instance as MeasurementMemberBase;
+            }
+            else return ((IBaseNodeProperties)instance).Node.Element;
         }
         /// <summary>
         /// Gets a collection of standard values for a data type.
