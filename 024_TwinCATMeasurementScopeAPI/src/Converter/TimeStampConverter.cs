@@ -45,9 +45,9 @@ namespace TwinCAT.Measurement.Scope.API.Converter
             string strValue = value as string;
             DateTime Dummy;
 
-            // Parsing uses the current culture, not the fixed display format, so the day/month
-            // order accepted on input can differ from the one shown.
-            if (strValue != null && DateTime.TryParse(strValue , out Dummy))
+            // Parsing tries the fixed display format first, so a shown timestamp reads back with
+            // the same day/month order; other input falls back to the current culture.
+            if (strValue != null && (DateTime.TryParseExact(strValue, BuildFormatString(), CultureInfo.CurrentCulture, DateTimeStyles.None, out Dummy) || DateTime.TryParse(strValue , out Dummy)))
             {
                 return Dummy.ToFileTime();
             }
