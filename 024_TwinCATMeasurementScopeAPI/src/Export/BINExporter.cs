@@ -417,7 +417,6 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 }
                                 else if ((lastExportTime + ActualSampleTime) > time)
                                 {
-                                    i++;
                                     continue;
                                 }
                             }
