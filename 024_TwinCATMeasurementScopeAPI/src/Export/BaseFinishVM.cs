@@ -243,6 +243,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         tablescroll.Children.Add(new ScrollData<string>($"{column.Title} => TimeStamp"));
                         continue;
                     }
+                    if (channel == null)
+                    {
+                        tablescroll.Children.Add(new ScrollData<string>($"{column.Title} => {column.ChannelName}"));
+                        continue;
+                    }
                     int index = column.Index;
                     // The direction text is matched case-insensitively, so "read" and "Read" give
                     // the same value. Text that names no DataUsage member makes Enum.Parse throw,
