@@ -581,7 +581,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 reslutValue = (((uint)value) & (uint)bm) * sf + off;
             else if (value is ulong)
                 reslutValue = ((ulong)value & bm) * sf + off;
-            writer.Write(reslutValue);
+            Write(reslutValue);
         }
 
         /// <summary>
