@@ -95,13 +95,13 @@ namespace TwinCAT.Measurement.Scope.API.Export
       private DataUsage GetNextDirection(DataUsage Direction)
       {
          bool first = false;
-         // Two passes: the first begins at the first enum value not above Direction, and the
+         // Two passes: the first begins at the first enum value not below Direction, and the
          // second covers every value from the start, so a wraparound is found.
          for (int i = 0; i < 2; i++)
          {
             foreach (DataUsage usage in Enum.GetValues(typeof(DataUsage)))
             {
-               if(!first && Direction >= usage)
+               if(!first && usage >= Direction)
                {
                   first = true;
                }
