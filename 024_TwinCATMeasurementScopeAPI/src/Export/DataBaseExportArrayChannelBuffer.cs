@@ -77,11 +77,10 @@ namespace TwinCAT.Measurement.Scope.API.Export
         internal static IEnumerable<object> GetValues(this SingleChannelFrame Frame, long StartTime, long EndTime)
         {
             int startIdx = -1;
-            // The search for a start index stops before the last element, so a match only on the
-            // last sample is not found and the frame returns nothing.
+            // The search for a start index covers every sample, the last one included.
             int endIdx = Frame.Times.Count - 1;
             //Get start index
-            for (int i = 0; i < endIdx; i++)
+            for (int i = 0; i <= endIdx; i++)
             {
                 if (Frame.Times[i] >= StartTime)
                 {
@@ -92,13 +91,13 @@ namespace TwinCAT.Measurement.Scope.API.Export
             //no value inside range
             if (startIdx == -1) yield break;
             //Get end index
-            for (int i = startIdx; i < endIdx; i++)
+            for (int i = startIdx; i <= endIdx; i++)
             {
-                // The loop does not break, so endIdx ends just before the last sample that is
-                // beyond EndTime rather than the first one.
+                // The loop stops at the first sample beyond EndTime, so endIdx ends just before it.
                 if (Frame.Times[i] > EndTime)
                 {
                     endIdx = i - 1;
+                    break;
                 }
             }
             // This EndTime assignment only changes a local copy and has no effect on the result.
@@ -210,7 +209,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             int startIdx = -1;
             int endIdx = Frame.Times.Count - 1;
             //Get start index
-            for (int i = 0; i < endIdx; i++)
+            for (int i = 0; i <= endIdx; i++)
             {
                 if (Frame.Times[i] >= StartTime)
                 {
@@ -221,11 +220,12 @@ namespace TwinCAT.Measurement.Scope.API.Export
             //no value inside range
             if (startIdx == -1) yield break;
             //Get end index
-            for (int i = startIdx; i < endIdx; i++)
+            for (int i = startIdx; i <= endIdx; i++)
             {
                 if (Frame.Times[i] > EndTime)
                 {
                     endIdx = i - 1;
+                    break;
                 }
             }
             if (startIdx > -1 && endIdx >= 0)
