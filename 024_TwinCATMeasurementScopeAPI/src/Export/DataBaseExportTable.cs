@@ -205,18 +205,19 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 // The minimum end time over all groups, so a block only covers time for which
                 // every group already holds data.
                 this.EndTime = this.Buffer.Select(x => x.Value).Select(x => x.EndTime).Min();
-                if (this.EndTime >= this.EndBlockTime)
+                if (this.EndTime >= this.EndBlockTime && this.StartBlockTime <= this.EndExportTime)
                 {
-                    this.CreateBlock(this.StartBlockTime, this.EndTime);
+                    var cut = Math.Min(this.EndTime, this.EndExportTime);
+                    this.CreateBlock(this.StartBlockTime, cut);
                     // Starts one past the cut so the boundary sample is not exported twice.
-                    this.StartBlockTime = this.EndTime + 1;
+                    this.StartBlockTime = cut + 1;
                     foreach (var b in this.Buffer.Select(x => x.Value))
                     {
-                        b.Trim(this.EndTime);
+                        b.Trim(cut);
                     }
                     // With BlockTime 1000 and EndTime 4500 the next cut is 5500; if EndExportTime
                     // is 5000 it is clamped to 5000.
-                    this.EndBlockTime = this.EndTime + this.BlockTime;
+                    this.EndBlockTime = cut + this.BlockTime;
                     if (this.EndBlockTime > this.EndExportTime)
                     {
                         this.EndBlockTime = this.EndExportTime;
