@@ -177,8 +177,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
             bool breaked = false;
             // Plain and array groups of one table are ordered concurrently. A failing group sets
-            // the result to false and stops further iterations; an exception is only reported and
-            // does not mark the table as broken.
+            // the result to false and stops further iterations; an exception is reported and
+            // marks the table as broken as well.
             Parallel.ForEach(Parames, (param, state) =>
             {
                 try
@@ -193,6 +193,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 catch (Exception ex)
                 {
                     Errorhandler(ex);
+                    breaked = true;
+                    e.Result = false;
+                    state.Break();
                 }
             });
 
