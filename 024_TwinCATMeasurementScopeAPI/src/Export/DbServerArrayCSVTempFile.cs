@@ -114,9 +114,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
             StringBuilder builder = new StringBuilder();
 
             // For example, with ArrayLength 4, separator ';' and IsExtended set, value "Speed"
-            // gives "Speed_0;Speed_1;Speed_2". If ArrayLength is 1 or less, the result is an empty
-            // string.
-            for (int i = 0; i < this.ArrayLength - 1; i++)
+            // gives "Speed_0;Speed_1;Speed_2;Speed_3". If ArrayLength is 0 or less, the result is an
+            // empty string.
+            for (int i = 0; i < this.ArrayLength; i++)
             {
                 // The separator goes only between entries, so there is no leading or trailing
                 // separator.
