@@ -213,9 +213,9 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 }
                             }
 
-                            // This reads displayData by the frame index i, so it assumes exactly
-                            // one entry was added per frame so far.
-                            var timeMax = displayData[i].Times[displayData[i].Times.Count - 1];
+                            // The newest time is read from the frame itself, so it does not depend
+                            // on how many entries were added to displayData.
+                            var timeMax = e.ChannelFrames[i].Times[e.ChannelFrames[i].Times.Count - 1];
                             if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY)
                             {
                                 if (timeMax > max_time_array)
@@ -533,15 +533,15 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                     // find last row for normal data
                     long thisTime = this.StartTime + (i * this.BlockWidth);
-                    // The last block is the one with less than one scope sample left before
-                    // EndTime. There the array group is read once at the end time, and the loop
-                    // stops.
-                    if ((this.EndTime - thisTime) / scopeSampleTime < 1)
+                    // The last block is the one with less than one scope sample (or array sample,
+                    // when there are no scope channels) left before EndTime. There the array group
+                    // is read once at the end time, and the loop stops.
+                    if ((this.EndTime - thisTime) / (scopeSampleTime < uint.MaxValue ? scopeSampleTime : arraySampleTime) < 1)
                     {
                         if (this.dgArray.ConnectedChannels > 0 && arraySampleTime < uint.MaxValue)
                         {
                             this.dgArray.SetArrayDisplayWidth(arraySampleTime, 1);
-                            this.dgArray.Goto(this.StartTime + (frameCount * this.BlockWidth), false);
+                            this.dgArray.Goto(this.EndTime, false);
                             // Reset must come before GetDisplay, so that a set left over from an
                             // earlier frame does not end the wait early. The wait also ends if
                             // FailedEvent is set.
