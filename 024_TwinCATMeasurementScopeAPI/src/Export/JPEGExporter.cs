@@ -26,6 +26,11 @@ namespace TwinCAT.Measurement.Scope.API.Export
         private Dictionary<ClientChannel, AutoResetEvent> resetEventPair;
 
         /// <summary>
+        /// Guards access to <see cref="resetEventPair"/> across worker and display event threads.
+        /// </summary>
+        private readonly object resetEventPairLock = new object();
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="JPEGExporter"/> class.
         /// </summary>
         /// <param name="ExportKonfig">
@@ -171,11 +176,14 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                     // The worker waiting for this channel is released only after its frames have
                     // been written.
-                    var resetEvent = this.resetEventPair.FirstOrDefault(x => x.Key != null && x.Key == channelFrame.Channel).Value;
-
-                    if (resetEvent != null)
+                    lock (this.resetEventPairLock)
                     {
-                        resetEvent.Set();
+                        var resetEvent = this.resetEventPair.FirstOrDefault(x => x.Key != null && x.Key == channelFrame.Channel).Value;
+
+                        if (resetEvent != null)
+                        {
+                            resetEvent.Set();
+                        }
                     }
                 }
             }
@@ -243,7 +251,10 @@ namespace TwinCAT.Measurement.Scope.API.Export
             }
             finally
             {
-                this.resetEventPair.Clear();
+                lock (this.resetEventPairLock)
+                {
+                    this.resetEventPair.Clear();
+                }
             }
         }
 
@@ -266,7 +277,10 @@ namespace TwinCAT.Measurement.Scope.API.Export
             {
                 this.SetDisplayGroup(out threadGroup, scopeDisplayModes.MultiValuesArray);
                 this.BindChannel(threadGroup, imageAcquisition.ScopeClientChannel);
-                this.resetEventPair.Add(imageAcquisition.ScopeClientChannel, signal);
+                lock (this.resetEventPairLock)
+                {
+                    this.resetEventPair.Add(imageAcquisition.ScopeClientChannel, signal);
+                }
                 this.OrderSamples(threadGroup, signal, imageAcquisition.SampleTime);
                 this.UnbindChannel(threadGroup, imageAcquisition.ScopeClientChannel);
             }
@@ -284,9 +298,12 @@ namespace TwinCAT.Measurement.Scope.API.Export
 
                 // The entry is removed even on failure, so a later DisplayEvent finds no signal
                 // that has already been disposed.
-                if (this.resetEventPair.ContainsKey(imageAcquisition.ScopeClientChannel))
+                lock (this.resetEventPairLock)
                 {
-                    this.resetEventPair.Remove(imageAcquisition.ScopeClientChannel);
+                    if (this.resetEventPair.ContainsKey(imageAcquisition.ScopeClientChannel))
+                    {
+                        this.resetEventPair.Remove(imageAcquisition.ScopeClientChannel);
+                    }
                 }
 
                 if (signal != null)
