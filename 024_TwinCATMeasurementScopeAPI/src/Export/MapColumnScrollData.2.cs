@@ -17,7 +17,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         /// uint.MaxValue means no channel is mapped; CheckSampleTime then accepts any table sample
         /// time.
         /// </summary>
-        private uint SampleTime;
+        private uint SampleTime = uint.MaxValue;
         private Scope2DataType SelectedDataType;
         private Channel _MapedChannel;
         private int _Index;
