@@ -68,7 +68,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    foreach (MapColumnScrollData2 oldItem in e.OldItems.OfType<MapColumnScrollData2>())
+                    foreach (MapColumnScrollData2 oldItem in (e.OldItems ?? new object[0]).OfType<MapColumnScrollData2>())
                     {
                         oldItem.MapedChannelChanged -= ScrollData_MapedChannelChanged;
                         oldItem.DirectionChanged -= ScrollData_MapedChannelChanged;
