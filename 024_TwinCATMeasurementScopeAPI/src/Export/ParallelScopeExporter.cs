@@ -240,7 +240,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             }
 
             // check if we are at the end of the buffer
-            if (available < SamplesPerBlock)
+            if (available < ArraySamplesPerBlock)
             {
                 // adjust the display width to match the end of the buffer
                 displayGroup.SetDisplayWidth(available * sampleTime, (uint)available);
