@@ -813,7 +813,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                         throw new InvalidOperationException(Resource.Export_Error_ScopeServerVersion);
                     }
                     // Find start time int the data
-                    int start = ef.Times.FindIndex(t => t > tag.LastTimeStamp);
+                    int start = ef.Times.FindIndex(t => t > lasttime);
                     if (start >= 0)
                     {
                         // Any data available?
