@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 
 namespace TwinCAT.Measurement.Scope.API.Helper
 {
@@ -118,6 +119,11 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                         // characters.
                         if (lowerValue.Length > MaxBitMask)
                         {
+                            if (lowerValue.All(c => c >= '0' && c <= '9'))
+                            {
+                                result = 0;
+                                return false;
+                            }
                             lowerValue = lowerValue.Remove(0, lowerValue.Length - (int)MaxBitMask);
                         }
 
