@@ -128,8 +128,8 @@ public class HighlightChannelRangeDD
         root.Add(new XElement("BorderWidth", BorderWidth.ToString()));
             XElement channels = new XElement("ChannelGuids");
         // ChannelGuids is null on an instance made by Generate from XML that has no ChannelGuids
-        // element, and in that case this loop throws.
-        foreach (var guid in ChannelGuids)
+        // element, and in that case no channels are written.
+        foreach (var guid in ChannelGuids ?? new List<Guid>())
         {
             channels.Add(new XElement("Channel", guid.ToString()));
         }
