@@ -64,12 +64,13 @@ namespace TwinCAT.Measurement.Scope.API
             }
 
             _ctsRec = new CancellationTokenSource();
+            var token = _ctsRec.Token;
 
             _threadRec = new Thread(() =>
             {
-                // _ctsRec is read when the thread runs, not when the lambda is created, so a later
-                // GetRecords or Close can replace or null it first.
-                getRecords(_ctsRec.Token);
+                // The token is taken before the thread starts, so a later GetRecords or Close
+                // replacing or nulling _ctsRec does not affect this worker.
+                getRecords(token);
             });
             _threadRec.Start();
         }
