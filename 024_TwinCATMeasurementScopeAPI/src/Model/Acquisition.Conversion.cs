@@ -595,8 +595,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <summary>
         /// Expands structure members recursively into leaf acquisitions named symbol + ".a.b" and
         /// adds up member offsets. Member types missing from the collection are skipped. Only MQTT
-        /// and IoT-file sources take the offset, and they receive subType.Offs rather than the
-        /// accumulated value.
+        /// and IoT-file sources take the offset, and they receive the accumulated value.
         /// </summary>
         private static List<Acquisition> CreateStruct(XElement symbol, TypeInfo dataStruct, TargetDefinition_InputSource target, TypeInfoCollection dataTypes, string symbolAddition = "", uint Offs = 0)
         {
@@ -633,14 +632,14 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             var targetMQTT = target as TargetDefinition_MqttInputSource;
                             if (targetMQTT != null)
                             {
-                                acquisitions.Add(CreateMqttAcquisition(symbol, targetMQTT, d, name, subType.Offs));
+                                acquisitions.Add(CreateMqttAcquisition(symbol, targetMQTT, d, name, Offs + subType.Offs));
                             }
                             else
                             {
                                 var targetFILE = target as TargetDefinition_IotFileInputSource;
                                 if (targetFILE != null)
                                 {
-                                    acquisitions.Add(CreateIotFileAcquisition(symbol, targetFILE, d, name, subType.Offs));
+                                    acquisitions.Add(CreateIotFileAcquisition(symbol, targetFILE, d, name, Offs + subType.Offs));
                                 }
                                 else
                                 {
