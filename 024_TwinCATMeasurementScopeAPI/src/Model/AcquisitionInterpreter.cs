@@ -1300,9 +1300,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         PropertyInfo property = this.GetType().GetProperty(name, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public);
                         if (null != property && property.CanWrite)
                         {
-                            // A value the converter cannot parse throws here and stops the
-                            // remaining pairs.
-                            object setValue = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromString(null, CultureInfo.CreateSpecificCulture("en-US"), value.ToLower());
+                            // A value the converter cannot parse is skipped and the remaining
+                            // pairs are still applied.
+                            object setValue;
+                            try { setValue = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromString(null, CultureInfo.CreateSpecificCulture("en-US"), value.ToLower()); }
+                            catch (Exception) { continue; }
                             property.SetValue(this, setValue, null);
                         }
                     }
@@ -2101,28 +2103,28 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 }
                                 break;
                             case Scope2DataType.UINT16:
-                                if (value is UInt16)
+                                if (value is UInt16 && this.ScaleResult >= 0)
                                 {
                                     UInt16 v = (UInt16)value;
                                     return v * (UInt16)(this.ScaleResult);
                                 }
                                 break;
                             case Scope2DataType.UINT32:
-                                if (value is UInt32)
+                                if (value is UInt32 && this.ScaleResult >= 0)
                                 {
                                     UInt32 v = (UInt32)value;
                                     return v * (UInt32)(this.ScaleResult);
                                 }
                                 break;
                             case Scope2DataType.UINT64:
-                                if (value is UInt64)
+                                if (value is UInt64 && this.ScaleResult >= 0)
                                 {
                                     UInt64 v = (UInt64)value;
                                     return v * (UInt64)(this.ScaleResult);
                                 }
                                 break;
                             case Scope2DataType.UINT8:
-                                if (value is Byte)
+                                if (value is Byte && this.ScaleResult >= 0)
                                 {
                                     Byte v = (Byte)value;
                                     return v * (Byte)(this.ScaleResult);
@@ -2214,28 +2216,28 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 }
                                 break;
                             case Scope2DataType.UINT16:
-                                if (value is UInt16)
+                                if (value is UInt16 && this.OffsetResult >= 0)
                                 {
                                     UInt16 v = (UInt16)value;
                                     return v + (UInt16)this.OffsetResult;
                                 }
                                 break;
                             case Scope2DataType.UINT32:
-                                if (value is UInt32)
+                                if (value is UInt32 && this.OffsetResult >= 0)
                                 {
                                     UInt32 v = (UInt32)value;
                                     return v + (UInt32)this.OffsetResult;
                                 }
                                 break;
                             case Scope2DataType.UINT64:
-                                if (value is UInt64)
+                                if (value is UInt64 && this.OffsetResult >= 0)
                                 {
                                     UInt64 v = (UInt64)value;
                                     return v + (UInt64)this.OffsetResult;
                                 }
                                 break;
                             case Scope2DataType.UINT8:
-                                if (value is Byte)
+                                if (value is Byte && this.OffsetResult >= 0)
                                 {
                                     Byte v = (Byte)value;
                                     return v + (Byte)(this.OffsetResult);
