@@ -750,12 +750,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 if (channelFrame != null && channelFrame.Values.Count > 0)
                 {
                     // New samples are appended after the existing data. The times below are then
-                    // overwritten from this frame alone, not merged with earlier times.
+                    // merged with the earlier times.
                     _insertData(Data.Count, channelFrame.Values);                    
-                    // The backing fields are written directly, so there is no validation, no
-                    // change notification and no undo entry for these two times.
-                    _lastStartTime = channelFrame.Times.Min();
-                    _lastEndTime = channelFrame.Times.Max();
+                    // SetTimes goes through the public setters, so validation, change
+                    // notification and undo entries apply to these two times.
+                    SetTimes(channelFrame.Times.Min(), channelFrame.Times.Max());
                 }
             }
         }
