@@ -30,8 +30,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
             _keepAspectRatio = false;
             _referenceAxis = AxisOrientation.X;
             _aspectRatioScaling = "1:1";
-            // These defaults match the "1:1" ratio. A ratio copied from user settings does not
-            // recompute them, because _SetCopy does not call OnAspectRatioScalingChanged.
+            // These defaults match the "1:1" ratio. A ratio copied from user settings brings its
+            // scale factors along through _SetCopy.
             XScaleFactor = 1.0;
             YScaleFactor = 1.0;
             Suffix = ".svstyle";
@@ -52,10 +52,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         public AspectRatioScalingStyle(AspectRatioScalingStyle org)
             : base(org)
         {
-            // The factors are reset to 1.0 whatever ratio the copy holds, and they are recomputed
-            // only on the next change to AspectRatioScaling.
-            XScaleFactor = 1.0;
-            YScaleFactor = 1.0;
+            // The factors are taken from the original so they match the copied ratio.
+            XScaleFactor = org.XScaleFactor;
+            YScaleFactor = org.YScaleFactor;
         }
         #endregion
 
@@ -407,8 +406,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
             SetReadOnly(!KeepAspectRatio, "ReferenceAxis", "AspectRatioScaling");
         }
         /// <summary>
-        /// Copies the three style fields directly, without validation, undo commands or change
-        /// notifications.
+        /// Copies the three style fields and the scale factors directly, without validation, undo
+        /// commands or change notifications.
         /// </summary>
         protected override void _SetCopy(MeasurementMemberBase org)
         {
@@ -421,6 +420,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 _aspectRatioScaling = source._aspectRatioScaling;
                 _keepAspectRatio = source._keepAspectRatio;
                 _referenceAxis = source._referenceAxis;
+                XScaleFactor = source.XScaleFactor;
+                YScaleFactor = source.YScaleFactor;
             }
         }
         #endregion
