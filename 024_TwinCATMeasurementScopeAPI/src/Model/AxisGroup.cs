@@ -2399,7 +2399,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				if (chart.Live) chart.StopDisplay(true);
 
 				// One batch for all dropped acquisitions.
-				this.AddMemberRange(this.CreateChannels(refreshedElements.Where(x => x is Acquisition).Select(x => (Acquisition)x).ToList()).ToArray());
+				this.AddMemberRange(this.CreateChannels(refreshedElements.Where(x => x is Acquisition).Select(x => (Acquisition)x).Where(x => !DataTypeConverter.IsImage(x.DataType)).ToList()).ToArray());
 			}
 
 			if (doInterpretersLoad)
@@ -2708,8 +2708,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
 					// Only markers that lie on the index axis are hooked.
 					foreach (Marker localMarker in axis.SubMember.OfType<Marker>())
 					{
-						if ((localMarker.Orientation == CursorAlignment.Vertical && index.Orientation != AxisOrientation.Y) ||
-							(localMarker.Orientation == CursorAlignment.Horizontal && index.Orientation != AxisOrientation.X))
+						if ((localMarker.Orientation == CursorAlignment.Vertical && index.Orientation != AxisOrientation.X) ||
+							(localMarker.Orientation == CursorAlignment.Horizontal && index.Orientation != AxisOrientation.Y))
 						{
 							continue;
 						}
@@ -3757,7 +3757,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             IndexScaling ind = sender as IndexScaling;
             // Matches the captured index scaling.
-            if (ind != null && ind == this.oldOffset.Item1.SubMember.OfType<IndexScaling>().FirstOrDefault())
+            if (ind != null && ind == this.oldOffset?.Item1?.SubMember.OfType<IndexScaling>().FirstOrDefault())
             {
                 if (this.SubMember.OfType<MarkerContainer>().Count() == 1)
                 {
