@@ -141,7 +141,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             else
                 ActiveMouseMode = MouseModes.NONE;
             // Leaving live mode takes over the display group's current position.
-            if (!Live)
+            if (!Live && DisplayGroupChart is not null)
                 this.PositionAbsolute = DisplayGroupChart.Position;
         }
 
