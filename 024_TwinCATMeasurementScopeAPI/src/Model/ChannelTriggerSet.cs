@@ -386,7 +386,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
 
             if (!TryDisconnect())
-                return true;
+                return false;
 
             ValidatingEventArgs e = new ValidatingEventArgs(value);
             this.ConnectedAcquisitionInterpreterValidating?.Invoke(this, e);
