@@ -180,6 +180,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             }
             if (centerTime < StartTime) centerTime = StartTime;
             else if (centerTime > EndTime) centerTime = EndTime - DisplayWidth;
+            PositionAbsolute = centerTime;
             this.GetDisplay();
         }
 
