@@ -321,11 +321,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 foreach (var chlayer in ch.GetSubMember<ChannelLayer>(x => x.RelatedChartLayer == chartLayer.Guid && x.Style != null))
                 {
-                    // This is null when the channel layer style has no SeriesStyle, so callers may
-                    // receive null entries.
+                    // A channel layer style without a SeriesStyle is skipped.
                     var defaultSStyle = chlayer.Style.FirstOrDefault<SeriesStyle>();
 
-                    yield return defaultSStyle;
+                    if (defaultSStyle != null)
+                        yield return defaultSStyle;
                 }
             }
         }
