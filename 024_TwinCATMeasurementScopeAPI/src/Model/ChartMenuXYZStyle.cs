@@ -55,13 +55,13 @@ undoCmd.SetValue = value;
 undoCmd.UndoAction = delegate(object? preVal)
 {
 OnBeforeShowPanningModeChanged();
-ShowPanningMode = (bool)preVal;
+_ShowPanningMode = (bool)preVal;
 OnShowPanningModeChanged();
 };
 undoCmd.RedoAction = delegate(object? setVal)
 {
 OnBeforeShowPanningModeChanged();
-ShowPanningMode = (bool)setVal;
+_ShowPanningMode = (bool)setVal;
 OnShowPanningModeChanged();
 };
 OnBeforeShowPanningModeChanged();
