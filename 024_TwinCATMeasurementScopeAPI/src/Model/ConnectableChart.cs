@@ -1458,7 +1458,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             {
                                 if (repeatDataCollector.TimeRefreshMode == TimeRefreshMode.ParentTimeOffset)
                                 {
-                                    UpdateAnchorTimestamp_Offset(e.DisplayStartTime);
+                                    repeatDataCollector.UpdateAnchorTimestamp_Offset(e.DisplayStartTime);
                                 }
                                 else if (repeatDataCollector.TimeRefreshMode == TimeRefreshMode.RelatedMember)
                                 {
