@@ -66,7 +66,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // below only renames or removes that file.
             if (base.ExportToAlyFile(path, sampleTime))// create Analytics.tas at RefPath
             {
-                // Path.Combine throws if RefFilePath or ExportTasFileName is null.
+                // Without a tas file name, the exported Analytics.tas is kept as it is.
+                if (string.IsNullOrEmpty(ExportTasFileName))
+                {
+                    return true;
+                }
+                // Path.Combine throws if RefFilePath is null.
                 var srcFileName = Path.Combine(RefFilePath, ExportTasFileName);
                 var srcA2 = Path.Combine(RefFilePath, "Analytics.tas");
 
