@@ -53,7 +53,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <param name="acquisition"></param>
         public CustomSequence(CustomSequence acquisition)
             : base(acquisition)
-        { }
+        {
+            _defaultValue = acquisition._defaultValue;
+        }
 
         #region Overridden Base Class Methods
 
