@@ -109,7 +109,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         // With no source brake info, fixedness is taken from the target motor and
                         // brake instead.
-                        isSourceMotorBrakeFixed = string.Compare(targetBrake.DatabaseType.MountedMotorOrderCode, targetMotor.DatabaseType.OrderCode, true) == 0;
+                        isSourceMotorBrakeFixed = string.Compare(targetBrake.DatabaseType?.MountedMotorOrderCode, targetMotor.DatabaseType.OrderCode, true) == 0;
                     }
 
                 }
