@@ -292,7 +292,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                             {
                                 drvLogic.SetPowerSupplyAndAllFollowersMaxDclinkVoltage(dmDrive, false, false);
                             }
-                            Compare();
+                            // The compared types were read before the resistor changed, so the
+                            // whole view reloads from the changed drive.
+                            await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
                         }
                         else
                         {

@@ -630,8 +630,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     dialogName, MessageBoxButton.OK, MessageBoxImage.Error);
                             }
 
-                            // true is returned even after a failure, so the caller re-runs the
-                            // comparison to show what the device ended up with.
+                            // true is returned even after a failure, so the caller reloads the
+                            // view to show what the device ended up with.
                             result = true;
                         }
                         else
@@ -713,14 +713,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     var takeOverResult = TakeOverMotor(Name, drvLogic, this.tcLogic, this.drvChn, this.nBlock,
                         dmMotor, compareSourceEnum, false);
-                    // true re-runs the local comparison; false refreshes the whole view because
-                    // the block was replaced without recalculation; null (cancelled) changes
-                    // nothing.
+                    // true (the motor was selected with recalculation) and false (the block was
+                    // replaced without recalculation) both refresh the whole view from the changed
+                    // channel; null (cancelled) changes nothing.
                     if (takeOverResult.HasValue)
                     {
                         if (takeOverResult.Value)
                         {
-                            this.Compare();
+                            await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
                         }
                         else
                         {
