@@ -64,6 +64,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         internal override void SetModel(DMDiagMessageColBase diagMessageColModel)
         {
             base.SetModel(diagMessageColModel);
+            if (this.PageViewModels != null)
             foreach (DMDiagMessageColBaselViewModel pageVM in this.PageViewModels)
             {
                 pageVM.SetModel(diagMessageColModel);
@@ -207,7 +208,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 ? this.DrvData.Status.IsDriveOnline
                 : false;
 
-            if (this.TcLogic != null)
+            if (this.TcLogic != null && this.PageViewModels != null)
             {
                 foreach (var pageViewModel in this.PageViewModels)
                 {
@@ -239,6 +240,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             base.ChangeToCompatibleType(state);
 
+            if (this.PageViewModels != null)
             foreach (var pageViewModel in this.PageViewModels)
             {
                 pageViewModel.ChangeToCompatibleType(state);
