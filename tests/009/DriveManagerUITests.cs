@@ -46,6 +46,8 @@ namespace Tests.DriveManagerUI
                 Assert.Equal("15", plot.SelectSingleNode("GainMax").InnerText);
                 Assert.Equal("-15", plot.SelectSingleNode("GainMin").InnerText);
                 Assert.Equal("-105", plot.SelectSingleNode("PhaseMin").InnerText);
+                // A negative maximum rounds up as well: -12 degrees gives 0, not -15 below the curve.
+                Assert.Equal("0", plot.SelectSingleNode("PhaseMax").InnerText);
                 Assert.Equal("200", plot.SelectSingleNode("MaxFrequency").InnerText);
                 XmlNodeList values = plot.SelectNodes("Sets/*/Values/BodeResultValue");
                 Assert.Equal(3, values.Count);
