@@ -71,7 +71,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 				this.FeedconstantMDEditor.CurrentDisplayUnit = this.curLoad.FeedConstantUnit; // Must after SetDisplayUnits. It has inner reentrancy logic.
 
 				//	Max travel distance
-				MaxMoveDistanceEditor.CurrentDisplayUnit = curLoad.FeedConstantUnit;
+				if (MaxMoveDistanceEditor != null)
+					MaxMoveDistanceEditor.CurrentDisplayUnit = curLoad.FeedConstantUnit;
 
 				RefreshMoveStyleUI(curLoad.MoveStyle);
 			}
