@@ -676,23 +676,25 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // Only this page's own timer is handled. The timer is stopped before the awaited
                 // refresh and restarted after it, so a slow status read cannot overlap the next
                 // tick and ticks never pile up on the dispatcher. Any exception is swallowed. If
-                // one is thrown before the restart, the timer stays stopped until
-                // StartStopDigitalIOStatusChecker(true) runs again.
+                // one is thrown before the restart, or the checker was stopped meanwhile, the
+                // timer stays stopped until StartStopDigitalIOStatusChecker(true) runs again.
                 if (sender == digitalIOStatusCheckTimer)
                 {
                     // main thread should not be stopped any more by heavy-duty ads-request
                     digitalIOStatusCheckTimer?.Stop();
                     await RefreshDigitalIOStatus();
-                    digitalIOStatusCheckTimer?.Start();
+                    if (bDigitalIOStatusCheckerOn) digitalIOStatusCheckTimer?.Start();
                 }
             }
             catch { }
         }
 
         bool bCurDigitalIOStatusCheckerTimerOn = false;
+        bool bDigitalIOStatusCheckerOn = false;
 
         private void StartStopDigitalIOStatusChecker(bool bStart)
         {
+            bDigitalIOStatusCheckerOn = bStart;
             if (bStart)
             {
                 // start transient thread in timer
