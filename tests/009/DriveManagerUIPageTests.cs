@@ -53,6 +53,23 @@ namespace Tests.DriveManagerUI
             Assert.Contains("Drive 5 (AX8206) is Deleted;", ScanDeviceDrivesCompareViewModel.GetDifferenceReport(
                 new ScanDeviceDrivesCompareViewModel(Path.GetTempPath(), project, plant).CompareItemVMs));
         }
+
+        [Fact]
+        public void DriveOnAnotherPreviousPortIsKeptWithTheScannedPort()
+        {
+            Catalogue.Use(true);
+            var logic = new DriveLogic(new XaeSolution(), Path.GetTempPath(), null) { MbxGatewaySettings = MailboxFile.Settings() };
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2ui", "scan-project.tsproj");
+            var project = logic.GetDriveRefsFromTwinCATEtherCATMaster(file, logic.GetEtherCATMasters(file)[0], false);
+            var scanned = logic.GetDriveRefsFromTwinCATEtherCATMaster(file, logic.GetEtherCATMasters(file)[0], false);
+            scanned[1].Data.TcLink.SelectedPreviousPort.Port = "C";
+
+            var compare = new ScanDeviceDrivesCompareViewModel(Path.GetTempPath(), scanned, project);
+            Assert.True(compare.HasDifference);
+            var merged = compare.GetMergedDriveRefs();
+            Assert.Equal(new[] { "Drive 1 (AX8206)", "Drive 2 (AX8206)" }, merged.Select(d => d.Data.Name));
+            Assert.Equal("C", merged[1].Data.TcLink.SelectedPreviousPort.Port);
+        }
             private static string[] Names(object page) =>
             ((System.Collections.IEnumerable)page.GetType().GetProperty(page is BasicSettingsViewModel || page is DeviceBasicSettingsViewModel ? "BasicSettingPageViewModels" : "PageViewModels").GetValue(page))
                 .Cast<DMBaseViewModel>().Select(p => p.Name).ToArray();
