@@ -27,6 +27,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         private System.Windows.Threading.DispatcherTimer ncAxisStateChecker = null;
         private double ncStateCheckerInterval = 500.0;
         private bool bCurNcAxisStateCheckerTimerOn = false;
+        private bool ncAxisStateCheckerStopped = false;
 
         /// <summary>
         /// Need this no argument ctor for the tests to run successfully its usage. 
@@ -185,7 +186,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (state == ChangeToCompatibleTypeState.Bigining)
             {
                 if (this.ncAxisStateChecker != null
-                    && this.ncAxisStateChecker.IsEnabled)
+                    && !this.ncAxisStateCheckerStopped)
                 {
                     // The flag is never cleared here, so a later End restarts the timer even after
                     // an earlier cycle that had it running.
@@ -569,7 +570,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         /// <summary>
         /// Stops the timer while it awaits and restarts it in finally, so ticks never overlap even
-        /// when a read takes longer than the interval.
+        /// when a read takes longer than the interval; a stop requested meanwhile is kept.
         /// </summary>
         async void ncAxisStateChecker_Tick(object sender, EventArgs e)
         {
@@ -601,7 +602,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             { }
             finally
             {
-                if (this.ncAxisStateChecker != null)
+                if (this.ncAxisStateChecker != null && !this.ncAxisStateCheckerStopped)
                 {
                     this.ncAxisStateChecker.Start();
                 }
@@ -684,6 +685,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         public void StartNcAxisStateChecker()
         {
             this.InitNcAxisStateChecker();
+            this.ncAxisStateCheckerStopped = false;
             if (this.ncAxisStateChecker != null)
             {
                 this.ncAxisStateChecker.Start();
@@ -692,6 +694,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public void StopNcAxisStateChecker()
         {
+            this.ncAxisStateCheckerStopped = true;
             if (this.ncAxisStateChecker != null)
             {
                 this.ncAxisStateChecker.Stop();

@@ -52,6 +52,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         private double ncStateCheckerInterval = 500;
         private TreeItem curNcTreeItem;
         private bool bCurNcAxisStateCheckerTimerOn = false;
+        private bool ncAxisStateCheckerStopped = false;
 
         private bool isNcOpSupported = true;
 
@@ -264,9 +265,11 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     var stateOnline = await NcAds.GetNcAxisStateOnline(TcLogic.NcCncMcConfig.NcTcAdsClient, this.nNcAxisId);
                     await SetNcAxisStateOnline(stateOnline);
 
-                    // The timer is restarted only here. If the axis cannot be enabled, or any step
-                    // throws, polling stays stopped until StartNcAxisStateChecker is called again.
-                    this.ncAxisStateChecker?.Start();
+                    // The timer is restarted only here, and not after a stop requested meanwhile. If
+                    // the axis cannot be enabled, or any step throws, polling stays stopped until
+                    // StartNcAxisStateChecker is called again.
+                    if (!this.ncAxisStateCheckerStopped)
+                        this.ncAxisStateChecker?.Start();
                 }
                 else
                 {
@@ -343,6 +346,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         public void StartNcAxisStateChecker()
         {
             InitNcAxisStateChecker();
+            this.ncAxisStateCheckerStopped = false;
             if (this.ncAxisStateChecker != null)
             {
                 this.ncAxisStateChecker.Start();
@@ -352,6 +356,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public void StopNcAxisStateChecker()
         {
+            this.ncAxisStateCheckerStopped = true;
             if (this.ncAxisStateChecker != null)
             {
                 this.ncAxisStateChecker.Stop();
@@ -435,7 +440,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The timer is paused during a type change only if it was running. The flag
                 // records this, so the timer is resumed when any later state arrives.
-                if (this.ncAxisStateChecker != null && this.ncAxisStateChecker.IsEnabled)
+                if (this.ncAxisStateChecker != null && !this.ncAxisStateCheckerStopped)
                 {
                     this.bCurNcAxisStateCheckerTimerOn = true;
                      StopNcAxisStateChecker();
