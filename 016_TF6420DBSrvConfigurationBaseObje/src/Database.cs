@@ -679,10 +679,10 @@ namespace TF6420DBSrv.Configuration.BaseObjects
         {
             // Child elements may come in any order, and missing ones keep their current values.
             // The "Password" element holds the encrypted text. Parameters are appended to the
-            // existing list, not replacing it. The loop runs until the end of the input, and every
-            // other node is read as an end element.
+            // existing list, not replacing it. The loop runs until the database's end element,
+            // which is then consumed, and every other node is read as an end element.
             reader.ReadStartElement("Database");
-            while (!reader.EOF)
+            while (!reader.EOF && reader.MoveToContent() != XmlNodeType.EndElement)
             {
                 if (reader.IsStartElement("ID"))
                     this.ID = UInt32.Parse(reader.ReadElementString());
@@ -799,7 +799,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
                 else
                     reader.ReadEndElement();
             }
-            
+            reader.ReadEndElement();
         }
         /// <summary>
         /// Schreibt die DB Instanz in die XML Datensteuquelle

@@ -134,13 +134,13 @@ namespace TF6420DBSrv.Configuration.BaseObjects
 
         /// <summary>
         /// Appends symbols without clearing the list. It expects a "SymbolList" start element and
-        /// reads to the end of the document.
+        /// reads through its matching end tag.
         /// </summary>
         public void ReadXml(XmlReader reader)
         {
             reader.ReadStartElement("SymbolList");
 
-            while (!reader.EOF)
+            while (!reader.EOF && reader.MoveToContent() != XmlNodeType.EndElement)
             {
                 if (reader.IsStartElement("ID"))
                 {
@@ -176,6 +176,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
                     reader.ReadEndElement();
                 }
             }            
+            reader.ReadEndElement();
         }
 
         public void WriteXml(XmlWriter writer)
