@@ -2351,7 +2351,7 @@ namespace TF6420DBSrv.Configuration
                     strType = "XML";
                     break;
                 case (E_DatabaseType.OCI_Oracle):
-                    strType = "Oci_Oracle";
+                    strType = "OCI_Oracle";
                     break;
                 case (E_DatabaseType.ODP_Oracle):
                     strType = "Odp_Oracle";
