@@ -91,6 +91,33 @@ namespace Tests.DBSrvConfiguration
         }
 
         [Fact]
+        public void FirebirdDatabaseOnALocalDriveKeepsItsPath()
+        {
+            var c = new TF6420ConfigData();
+            var db = new Database { ID = 1, DBType = E_DatabaseType.Database_Odbc, OdbcSubType = E_OdbcSubType.Firebird };
+            db.ParameterList.Add(new ConnStringParameter(1, "Database", @"D:\data\x.fdb", ConnStringParameter.ConnStringParameterType.standard));
+            c.DatabaseList.Add(1, db);
+            c.Convert(ConfigurationFile.ConfigurationFileType.FileType2_0, ConfigurationFile.ConfigurationFileType.FileType1_0);
+            Assert.Equal(@"D:\data\x.fdb", c.DatabaseList[1].DatabaseName);
+            Assert.True(string.IsNullOrEmpty(c.DatabaseList[1].ServerName));
+        }
+
+        [Fact]
+        public void OracleDatabasesKeepTheirTypeAndIdInTheOldFormat()
+        {
+            ConfigurationFile file = Read(Data("dbsrv-1.xml"));
+            file.Config.DatabaseList.Add(7, new Database { ID = 7, Name = "Odp", DBType = E_DatabaseType.ODP_Oracle, ServerName = "ora", DatabaseName = "plant" });
+            string path = Temp("oracle.xml");
+            Assert.True(file.WriteConfigXML(path, "127.0.0.1.1.1"));
+            IDatabase odp = Read(path).Config.DatabaseList[7];
+            Assert.Equal(E_DatabaseType.ODP_Oracle, odp.DBType);
+            Assert.Equal("plant", odp.DatabaseName);
+
+            Read(path).AddDatabaseConfig(new Database { ID = 8, Name = "Oci", DBType = E_DatabaseType.OCI_Oracle, ServerName = "ora" });
+            Assert.Equal(E_DatabaseType.OCI_Oracle, Read(path).Config.DatabaseList[8].DBType);
+        }
+
+        [Fact]
         public void ListsReportUnknownIdsWithTheirCodeAndIgnoreSettingThem()
         {
             var c = new TF6420ConfigData();
