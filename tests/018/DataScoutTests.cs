@@ -136,6 +136,18 @@ namespace Tests.DataScout
             Assert.Equal("DINT", fPos.DataType.Name);
         }
 
+        // An element moved past the end of its track becomes the last one.
+        [Fact]
+        public void ElementMovedPastTheEndBecomesTheLast()
+        {
+            var fPos = (SingleTrack)Editor().SubTracks.Single(t => t.Name == "Axis").SubTracks.Single(t => t.Name == "fPos");
+            fPos.InsertDataElement((DataElement)fPos.DataElements[0].Clone(), 1);
+            var first = fPos.DataElements[0];
+            fPos.MoveDataElement(first, 2);
+            Assert.Same(first, fPos.DataElements[1]);
+            Assert.Equal(fPos.DataElements[0].SampleCount, first.TrackStartPosition);
+        }
+
         // Job 3: the records, time range and cycle time of a recording are read from its folder.
         [Fact]
         public void RecordingFolderGivesRecordsAndCycleTime()
