@@ -432,6 +432,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                         }
                         OnSampleRateChanged();
 
+                        cmd.SetValue = this._thisSampleRate;
                         UndoRedoManager.Instance.Append(cmd);
                     }
                 }
@@ -628,6 +629,7 @@ namespace TwinCAT.Measurement.FilterDesigner
                         }
                         OnPassBandRippleChanged();
 
+                        cmd.SetValue = this._thisPassBandRipple;
                         UndoRedoManager.Instance.Append(cmd);
                     }
                 }
