@@ -39,10 +39,12 @@ namespace TwinCAT.BaseUI
 		/// </summary>
 		internal static int refCount= 0;
 
+		private static readonly object refCountLock = new object();
+
 		protected override void OnAddRef()
 		{
 			
-			lock(this)
+			lock(refCountLock)
 			{
 				refCount++;
 			}			
@@ -50,7 +52,7 @@ namespace TwinCAT.BaseUI
 
 		protected override void OnReleaseRef()
 		{
-			lock(this)
+			lock(refCountLock)
 			{
 				refCount--;	
 			}			
@@ -60,7 +62,7 @@ namespace TwinCAT.BaseUI
 		{
 			get 
 			{
-				lock(this)
+				lock(refCountLock)
 				{
 					return refCount;	
 				}			
