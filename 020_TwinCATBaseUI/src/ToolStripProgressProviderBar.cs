@@ -110,6 +110,7 @@ namespace TwinCAT.BaseUI
             this.Visible = true;
             // The status text appears only as the bar's tooltip, not as visible text.
             this.ToolTipText = status;
+            _timer.Stop();
             _timer.Start();
         }
 

@@ -104,6 +104,7 @@ namespace TwinCAT.BaseUI
             // Update it
             this.Text = status;
             // After the five-second interval the tick clears the text again.
+            _timer.Stop();
             _timer.Start();
         }
 
