@@ -233,18 +233,18 @@ namespace TwinCAT.BaseUI
 
                     Action<double> eh = (double inc) =>
                     {
-                        _self.Opacity = inc;
+                        splashScreen.Opacity = inc;
                     };
 
-                    if (_self.IsHandleCreated)
+                    if (splashScreen.IsHandleCreated)
                     {
                         // When a handle exists, the opacity change is posted to the splash thread.
                         // The caller does not wait for it.
-                        _self.BeginInvoke(eh, new object[] { opacity });
+                        splashScreen.BeginInvoke(eh, new object[] { opacity });
                     }
                     else
                     {
-                        _self.Opacity = opacity;
+                        splashScreen.Opacity = opacity;
                     }
                 }
 
@@ -257,11 +257,11 @@ namespace TwinCAT.BaseUI
             {
                 lock (splashScreen)
                 {
-                    if (!_self.IsDisposed)
+                    if (!splashScreen.IsDisposed)
                     {
                         // This turns the increment into -0.08, and the timer then fades the window
                         // out.
-                        _self._opacityIncrement = -_self._opacityDecrement;
+                        splashScreen._opacityIncrement = -splashScreen._opacityDecrement;
                     }
                 }
             }
@@ -641,19 +641,26 @@ namespace TwinCAT.BaseUI
         /// </summary>
         public static void BringToFrontAsync()
         {
-            if (_self != null)
+            SplashScreen splashScreen = _self;
+            if (splashScreen != null)
             {
                 // This blocks the caller, polling every 200 ms until the handle exists. Invoke
                 // then waits for the splash thread to run BringToFront.
-                while (_self.beforeHandleCreated)
+                while (splashScreen.beforeHandleCreated)
                 {
                     Thread.Sleep(200);
                 }
                 MethodInvoker del = new MethodInvoker(delegate
                 {
-                    _self.BringToFront();
+                    splashScreen.BringToFront();
                 });
-                _self.Invoke(del);
+                try
+                {
+                    splashScreen.Invoke(del);
+                }
+                catch (InvalidOperationException)
+                {
+                }
 
             }
         }
