@@ -235,6 +235,11 @@ namespace TwinCAT.Measurement.FilterDesigner
 
         void ATimerCPBR_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            if (sender is System.Timers.Timer && uiContext != null)
+            {
+                uiContext.Post(delegate { ATimerCPBR_Elapsed(null, e); }, null);
+                return;
+            }
             SetPassBandRippleProperty();
         }
 
@@ -398,6 +403,11 @@ namespace TwinCAT.Measurement.FilterDesigner
       
         private void ATimerC2_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            if (sender is System.Timers.Timer && uiContext != null)
+            {
+                uiContext.Post(delegate { ATimerC2_Elapsed(null, e); }, null);
+                return;
+            }
             try
             {
                 if (cCutoffFrq2.CursorValues[0] > 0 && cCutoffFrq2.CursorValues[0] <= fSet.SampleRate / 2)
