@@ -296,5 +296,36 @@ namespace Tests.AnalyticsEngine
             Assert.Equal(new[] { 1.0, 2.0, 3.0, 4.0 }, Run(engine, 4, 1.0, 2.0, 3.0, 4.0).Select(Value));
             Assert.Equal(new[] { 2, 2 }, blocks);
         }
+
+        [Fact]
+        public void AnOutputKeepsItsLastBlockForReadingAndPreview()
+        {
+            var engine = NewEngine();
+            NetworkVerb.Build(engine, "PassThrough", 1000000, "LREAL");
+            var output = engine.SinkVariables.OfType<ExternalOutput>().Single();
+            engine.Start();
+            Run(engine, 2, 1.5, 2.5);
+            Assert.Equal(2.5, Value((TimeValuePair)output.ReadValue()));
+            Assert.Equal(new[] { 2.5 }, output.ValuePreview.Cast<TimeValuePair>().Select(Value));
+        }
+
+        [Fact]
+        public void CheckingAParameterValueLeavesTheParameterAsItIs()
+        {
+            var engine = NewEngine();
+            engine.CreateModule(engine.ModuleList.First(m => m.Name == "PassThrough"));
+            var gain = engine.Functions.Single().SubMember.OfType<ModuleParameter>().Single(p => p.SymbolShortName == "Gain");
+            Assert.True(gain.ValidateParameterValue(9.5));
+            Assert.Equal(2.5, gain.ReadValue());
+        }
+
+        public interface ISignal { event EventHandler Changed; }
+        public class Signal : ISignal { public event EventHandler Changed { add { } remove { } } }
+
+        [Fact]
+        public void ATypeWhoseInterfaceDeclaresItsEventRegistersAsEventSource()
+        {
+            Assert.Null(Record.Exception(() => ((EventSourceManager)EventSourceManager.Instance).Register(typeof(Signal))));
+        }
     }
 }
