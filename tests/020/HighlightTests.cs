@@ -44,6 +44,24 @@ namespace Tests.BaseUI
         }
 
         [Fact]
+        public void TheCaretLineIsTheTextLineBelowAWrappedLine()
+        {
+            UiThread.Run(() =>
+            {
+                using (var form = new Form { Width = 200, Height = 200 })
+                {
+                    var box = new SyntaxHighlightingTextBox { Dock = DockStyle.Fill, WordWrap = true };
+                    form.Controls.Add(box);
+                    form.Show();
+                    box.SetText("aaaa bbbb cccc dddd eeee ffff gggg hhhh iiii jjjj kkkk llll mmmm\nsecond\nthird line", false);
+                    box.Select(box.Text.IndexOf("third") + 2, 0);
+                    Assert.Equal("third line", box.GetActualLineText());
+                    Assert.Equal(10, box.GetLengthOfActualLine());
+                }
+            });
+        }
+
+        [Fact]
         public void CaseSensitiveModeLeavesOtherCasingUncoloured()
         {
             UiThread.Run(() =>
