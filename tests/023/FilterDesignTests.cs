@@ -87,6 +87,17 @@ namespace Tests.FilterDesigner
         }
 
         [Fact]
+        public void AManualLowerFrequencyLimitAboveTheNewNyquistIsReset()
+        {
+            var set = new FilterDesignerFilterSetCoeff { SampleRate = 10000, XAxisScale = EXAxisScale.Logarithmic, ScaleMode = EScaleMode.Manual, TotalBiquad_Float = new[] { 0.25, 1, 2, 1, 0, 0 } };
+            set.LowerFrequencyLimit = 3000;
+            Assert.Equal(3000, set.LowerFrequencyLimit);
+            set.SampleRate = 5000;
+            Assert.Equal(0.1, set.LowerFrequencyLimit, 9);
+            Assert.All(set.Values, v => Assert.True(v.Frequency < 2500));
+        }
+
+        [Fact]
         public void FixedPointSaturatesAndCascadesMultiply()
         {
             Assert.Equal(new[] { 1 << 30, int.MaxValue, int.MinValue, -(1 << 29) }, FixedPoint.FloatToFixed(new[] { 1, 2.5, -2, -0.5 }));

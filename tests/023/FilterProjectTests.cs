@@ -55,6 +55,32 @@ namespace Tests.FilterDesigner
         }
 
         [Fact]
+        public void RedoSetsTheValueTheSetterLimitedTo()
+        {
+            using (var project = new FilterDesignerProject())
+            {
+                var plot = new FilterDesignerPlot();
+                var set = new FilterDesignerFilterSet();
+                project.AddMember(plot);
+                plot.AddMember(set);
+                set.SampleRate = 1000;
+                set.Order = 25;
+                set.CutOff = 700;
+                set.PassBandRipple = -1;
+                Assert.Equal(new[] { 20, 499.9, 0.1 }, new[] { set.Order, set.CutOff, set.PassBandRipple });
+                project.Undo(3);
+                project.Redo(3);
+                Assert.Equal(new[] { 20, 499.9, 0.1 }, new[] { set.Order, set.CutOff, set.PassBandRipple });
+
+                set.SampleRate = -5;
+                Assert.Equal(0.1, set.SampleRate);
+                project.Undo(1);
+                project.Redo(1);
+                Assert.Equal(0.1, set.SampleRate);
+            }
+        }
+
+        [Fact]
         public void EditorDocksAPlotTabWithGainAndPhaseGraphsAndCursors()
         {
             Tests.UiThread.Run(() =>
