@@ -144,7 +144,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
         }
 
         /// <summary>
-        /// Walks the enum values from the first one not above the given direction and returns the
+        /// Walks the enum values from the first one not below the given direction and returns the
         /// first direction the channel contains, making a second full pass if the first finds none;
         /// Y is returned when no direction matches at all.
         /// </summary>
@@ -155,7 +155,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             {
                 foreach (DataUsage item in Enum.GetValues(typeof(DataUsage)))
                 {
-                    if (!start && Direction >= item)
+                    if (!start && item >= Direction)
                         start = true;
                     if (start && data.ContainsDirection(item))
                         return item;
