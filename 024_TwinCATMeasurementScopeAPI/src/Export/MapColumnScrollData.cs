@@ -14,7 +14,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
       /// direction until a channel is mapped.
       /// </summary>
       private Scope2NS.Communications.Scope2DataType _DataType;
-      private uint SampleTime;
+      private uint SampleTime = uint.MaxValue;
       private Scope2NS.Communications.Scope2DataType SelectedDataType;
       private ModelNS.Channel _MapedChannel;
       private int _Index;
