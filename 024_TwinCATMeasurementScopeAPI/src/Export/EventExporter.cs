@@ -296,9 +296,8 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 }
                             }
 
-                            // As in column mode, the index i into displayData assumes one entry
-                            // per frame.
-                            var timeMax = displayData[i].Times[displayData[i].Times.Count - 1];
+                            // As in column mode, the newest time is read from the frame itself.
+                            var timeMax = e.ChannelFrames[i].Times[e.ChannelFrames[i].Times.Count - 1];
                             if (((DisplayGroup)sender).DisplayMode == scopeDisplayModes.ARRAY)
                             {
                                 if (timeMax > max_time_array)
