@@ -379,11 +379,14 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     // wins.
                     Channel channel = Channels.FirstOrDefault(x=>x.Name == column.ChannelName);
                     // A column named "TimeStamp" with no channel of that name is shown as a
-                    // timestamp mapping. Any other unmatched column leaves channel null, so
-                    // GetDataType throws.
+                    // timestamp mapping. Any other unmatched column is shown by its channel name.
                     if (channel == null && column.ChannelName == "TimeStamp")
                     {
                         tabledata.Children.Add(new ScrollData<string>(column.Title + " => TimeStamp"));
+                    }
+                    else if (channel == null)
+                    {
+                        tabledata.Children.Add(new ScrollData<string>(column.Title + " => " + column.ChannelName));
                     }
                     else
                     {
