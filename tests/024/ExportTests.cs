@@ -37,6 +37,34 @@ namespace Tests.ScopeRecord
         }
 
         [Fact]
+        public void ScaledCsvValuesTakeTheChosenDecimalMarkWhateverTheCulture()
+        {
+            string path = Path.Combine(ScopeApi.ScopeApiJobTests.TempDir(), "scaled.csv");
+            var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            var current = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                using (var host = new ApiHost("10.1.1.34.1.1", new[] { "MAIN.fLevel:REAL64" }))
+                {
+                    ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2,3" });
+                    foreach (var interpreter in host.Chart.SubMember.OfType<TwinCAT.Measurement.Scope.API.Model.AxisGroup>().SelectMany(g => g.SubMember.OfType<TwinCAT.Measurement.Scope.API.Model.Channel>())
+                        .SelectMany(c => c.SubMember.OfType<TwinCAT.Measurement.Scope.API.Model.AcquisitionInterpreter>()))
+                        interpreter.ScaleFactor = 0.5;
+                    var config = new ExportConfiguration { Format_Properties = new CSVProperties { DecimalMark = ".", ScaleValues = true }, FilePath = path, IncludeAllChannels = true, Silent = true };
+                    Assert.True(host.Project.Export(config));
+                }
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = current;
+            }
+            var values = File.ReadAllLines(path).Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => l.Split('\t')[1]).ToList();
+            Assert.Equal(new[] { "0.5", "1", "1.5" }, values.Where((v, n) => n == 0 || values[n - 1] != v));
+        }
+
+        [Fact]
         public void JpegExportWritesEachFrameOfTheImageChannelAsAnImageFile()
         {
             string folder = Path.Combine(Path.GetTempPath(), "apiexport-test-jpeg");
