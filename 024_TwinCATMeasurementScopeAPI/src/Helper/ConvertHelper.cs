@@ -242,6 +242,11 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                     }
                     if (lowerValue.Length > MaxBitMask)
                     {
+                        if (lowerValue.All(c => c >= '0' && c <= '9'))
+                        {
+                            result = 0;
+                            return false;
+                        }
                         lowerValue = lowerValue.Remove(0, lowerValue.Length - (int)MaxBitMask);
                     }
 
@@ -346,6 +351,11 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                     }
                     if (lowerValue.Length > MaxBitMask)
                     {
+                        if (lowerValue.All(c => c >= '0' && c <= '9'))
+                        {
+                            result = 0;
+                            return false;
+                        }
                         lowerValue = lowerValue.Remove(0, lowerValue.Length - (int)MaxBitMask);
                     }
 
