@@ -3794,7 +3794,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             IndexScaling ind = sender as IndexScaling;
             // Matches the captured index scaling.
-            if (ind != null && ind == this.oldScaleFactor.Item1.SubMember.OfType<IndexScaling>().FirstOrDefault())
+            if (ind != null && ind == this.oldScaleFactor?.Item1?.SubMember.OfType<IndexScaling>().FirstOrDefault())
             {
                 if (this.SubMember.OfType<MarkerContainer>().Count() == 1)
                 {
