@@ -257,9 +257,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
             if (GetData)
             {
-                // Every Acquisition in elements is taken, including image acquisitions that
-                // already became image markers in the loop.
-                AddMemberRange(CreateAxis(CreateChannels(CreateInterpreter((from el in elements where el is API.Model.Acquisition select (API.Model.Acquisition)el).ToList())), UseOneParent));
+                // Image acquisitions already became image markers in the loop and get no channel.
+                AddMemberRange(CreateAxis(CreateChannels(CreateInterpreter((from el in elements where el is API.Model.Acquisition && !DataTypeConverter.IsImage(((API.Model.Acquisition)el).DataType) select (API.Model.Acquisition)el).ToList())), UseOneParent));
             }
             if (DoIntep)
             {
