@@ -1272,14 +1272,16 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
       /// <summary>
       /// Property names match without regard to case. The value is lower-cased and converted with
-      /// en-US culture, so decimal points must be dots. A value the converter rejects throws here.
+      /// en-US culture, so decimal points must be dots. A value the converter rejects is skipped.
       /// </summary>
       private void _setProperty(MeasurementMemberBase member, string propName, string propValue)
       {
          var prop = member.GetType().GetProperty(propName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Instance);
          if ( null != prop && prop.CanWrite )
          {
-            var val = GetTypeConverter(prop).ConvertFromString(null, System.Globalization.CultureInfo.CreateSpecificCulture("en-US"), propValue.ToLower());
+            object val;
+            try { val = GetTypeConverter(prop).ConvertFromString(null, System.Globalization.CultureInfo.CreateSpecificCulture("en-US"), propValue.ToLower()); }
+            catch ( Exception ) { return; }
             prop.SetValue(member, val, null);
          }
       }
