@@ -1,0 +1,68 @@
+using System.Linq;
+using TwinCAT.Ads;
+using TwinCAT.Measurement.Scope.API;
+using TwinCAT.Measurement.Scope.API.Helper;
+using TwinCAT.Measurement.Scope.API.Model;
+using TwinCAT.Scope2.Communications;
+using Xunit;
+
+namespace Tests.ScopeApi
+{
+    /// <summary>Parsing, copying and dropping in the scope project model.</summary>
+    [Collection("Scope client")]
+    public class ModelTests
+    {
+        // A decimal too large for the type is not read as hex from its last 16 digits.
+        [Fact]
+        public void OverflowingDecimalIsNotParsedAsHex()
+        {
+            Assert.False(ConvertHelper.TryParseStringToLong("123456789012345678901", out _));
+            Assert.False(ConvertHelper.TryParseStringToUlong("123456789012345678901", out _));
+            Assert.True(ConvertHelper.TryParseStringToLong("0x1F", out long hex));
+            Assert.Equal(31, hex);
+        }
+
+        // A range read from XML without channels is written back with an empty channel list.
+        [Fact]
+        public void HighlightRangeWithoutChannelsIsWrittenBack()
+        {
+            var range = HighlightChannelRangeDD.Generate("<HighlightChannelRangeDD><StartPosition>5</StartPosition></HighlightChannelRangeDD>");
+            var back = HighlightChannelRangeDD.Generate(range.GetXmlConfig());
+            Assert.Equal(5, back.StartPosition);
+            Assert.Empty(back.ChannelGuids);
+        }
+
+        // An image acquisition dropped on an axis group together with a value gets no channel.
+        [Fact]
+        public void DroppedImageAcquisitionGetsNoChannel()
+        {
+            var project = new ScopeProject { HandleExceptions = false };
+            var pool = new DataPool();
+            project.AddMember(pool);
+            pool.AddMember(new AdsAcquisition { AmsNetId = AmsNetId.Parse("10.1.2.3.1.1"), SymbolName = "MAIN.fPos", DataType = Scope2DataType.REAL64 });
+            pool.AddMember(new AdsAcquisition { AmsNetId = AmsNetId.Parse("10.1.2.3.1.1"), SymbolName = "MAIN.aImage", DataType = Scope2DataType.IMAGE });
+            var chart = new YTChart();
+            project.AddMember(chart);
+            var group = new AxisGroup();
+            chart.AddMember(group);
+            group.Copy(pool.SubMember.Cast<object>().ToList());
+            Assert.Equal(new[] { "MAIN.fPos" }, group.SubMember.OfType<Channel>()
+                .Select(c => ((AdsAcquisition)c.SubMember.OfType<AcquisitionInterpreter>().Single().Acquisition).SymbolName));
+        }
+
+        // A style value that cannot be parsed is skipped; the acquisition is still taken and the
+        // other values apply. A negative offset on an unsigned value subtracts, e.g. 3 - 5 = -2.
+        [Fact]
+        public void InterpreterTakesAcquisitionWithBadStyleAndSubtractsNegativeOffset()
+        {
+            var acq = new AdsAcquisition { SymbolName = "MAIN.nCount", DataType = Scope2DataType.UINT32, ChannelStyleInformation = "<Offset:abc><ScaleFactor:2>" };
+            var interpreter = new AcquisitionInterpreter { Acquisition = acq };
+            Assert.Equal(acq.Guid, interpreter.AcquisitionGUID);
+            Assert.Equal(2, interpreter.ScaleFactor);
+
+            interpreter.ScaleFactor = 1;
+            interpreter.Offset = -5;
+            Assert.Equal(-2.0, double.Parse(interpreter.CalcValue(3u).ToString()));
+        }
+    }
+}
