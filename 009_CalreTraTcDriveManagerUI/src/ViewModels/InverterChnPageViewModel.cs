@@ -123,7 +123,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     if(eRequestMode != TcDMRefreshMode.AutoUpload || (eRequestMode == TcDMRefreshMode.AutoUpload && autoUpdateCount == 0))
                     {
                         TcLogic.InitReset(DrvTree, true);
-                        autoUpdateCount++;
+                        if (eRequestMode == TcDMRefreshMode.AutoUpload)
+                            autoUpdateCount++;
                     }
                 }
 
