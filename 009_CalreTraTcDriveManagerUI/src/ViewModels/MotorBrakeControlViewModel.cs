@@ -23,6 +23,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// indicate whether the MotorbrakeStatusCheckTimer is running
         /// </summary>
         bool bCurMotorbrakeStatusCheckTimerOn = false;
+        bool motorbrakeStatusCheckerStarted = false;
 
         /// <summary>
         /// the index of the motor brake block
@@ -157,7 +158,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The timer is paused while in compatible mode. The flag remembers that it was
                 // running so that leaving the mode can restart it.
-                if (motorbrakeStatusCheckTimer != null && motorbrakeStatusCheckTimer.IsEnabled)
+                if (motorbrakeStatusCheckTimer != null && motorbrakeStatusCheckerStarted)
                 {
                     bCurMotorbrakeStatusCheckTimerOn = true;
                     StartStopMotorBrakeStatusChecker(false);
@@ -314,9 +315,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     await RefreshForceMotorBrakeStatus();
 
-                    // If Dispose nulls the field during the await, the restart is skipped, so a
-                    // disposed view model does not resume polling.
-                    if (motorbrakeStatusCheckTimer != null)
+                    // If Dispose nulls the field or a pause stops the checker during the await, the
+                    // restart is skipped, so a disposed or paused view model does not resume polling.
+                    if (motorbrakeStatusCheckTimer != null && motorbrakeStatusCheckerStarted)
                         motorbrakeStatusCheckTimer.Start();
                 }
             }
@@ -331,6 +332,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// <param name="bStart">if set to <c>true</c> [b start].</param>
         private void StartStopMotorBrakeStatusChecker(bool bStart)
         {
+            motorbrakeStatusCheckerStarted = bStart;
             if (bStart)
             {
                 // The timer is created lazily on first start, so polling begins only after the
