@@ -404,10 +404,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // in; either way the whole view reloads from the changed channel.
                     if (refreshViewNeeded.HasValue)
                     {
-                        if (refreshViewNeeded.Value)
-                            await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
-                        else
-                            await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
+                        await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
                     }
                 }
                 catch (Exception ex)

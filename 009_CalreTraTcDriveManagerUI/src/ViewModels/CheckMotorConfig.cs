@@ -718,14 +718,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     // channel; null (cancelled) changes nothing.
                     if (takeOverResult.HasValue)
                     {
-                        if (takeOverResult.Value)
-                        {
-                            await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
-                        }
-                        else
-                        {
-                            await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
-                        }
+                        await checkSoftwareConfigViewModel.RefreshView(TcDMRefreshMode.Normal);
                     }
                 }
                 catch(Exception ex)
