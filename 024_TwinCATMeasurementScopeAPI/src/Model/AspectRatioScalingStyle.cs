@@ -52,9 +52,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         public AspectRatioScalingStyle(AspectRatioScalingStyle org)
             : base(org)
         {
-            // The factors are taken from the original so they match the copied ratio.
-            XScaleFactor = org.XScaleFactor;
-            YScaleFactor = org.YScaleFactor;
+            // The base copy constructor runs _SetCopy, which takes the ratio and its factors.
         }
         #endregion
 
