@@ -47,24 +47,24 @@ namespace TwinCAT.Measurement.Scope.API.Model
 				sTemp = Regex.Replace(sTemp, "NOT", "!", RegexOptions.IgnoreCase);
 				// Every remaining character other than digits, brackets, slash and operators
 				// becomes a space.
-				sTemp = Regex.Replace(sTemp, @"[^0-9()/^|!]", " ");
+				sTemp = Regex.Replace(sTemp, @"[^0-9()/^|!&]", " ");
 				sTemp = Regex.Replace(sTemp, "![&|^]*", "!", RegexOptions.IgnorePatternWhitespace);
 				sTemp = Regex.Replace(sTemp, "&[&|^]*", "&", RegexOptions.IgnorePatternWhitespace);
-				sTemp = Regex.Replace(sTemp, @"|[&|^]*", "|", RegexOptions.IgnorePatternWhitespace);
-				sTemp = Regex.Replace(sTemp, @"^[&|^]*", "^", RegexOptions.IgnorePatternWhitespace);
+				sTemp = Regex.Replace(sTemp, @"\|[&|^]*", "|", RegexOptions.IgnorePatternWhitespace);
+				sTemp = Regex.Replace(sTemp, @"\^[&|^]*", "^", RegexOptions.IgnorePatternWhitespace);
 				// Whitespace between two operands, such as "1 2", is read as OR, giving "1|2".
 				sTemp = Regex.Replace(sTemp, @"(?<=[\d)])\s+(?=[\d(!])", "|");
 				sTemp.Trim('(', ')');
-				int iOpen = Regex.Matches(sTemp, "(").Count;
-				int iClose = Regex.Matches(sTemp, ")").Count;
+				int iOpen = Regex.Matches(sTemp, @"\(").Count;
+				int iClose = Regex.Matches(sTemp, @"\)").Count;
 				// Missing brackets are padded on the side that lacks them so the counts match.
 				if (iOpen != iClose)
 				{
-					StringBuilder sb = new StringBuilder(iOpen - iClose);
+					StringBuilder sb = new StringBuilder(Math.Abs(iOpen - iClose));
 					for (int i = iOpen - iClose; i > 0; i--)
 						sb.Append(")");
 					for (int i = iClose - iOpen; i > 0; i--)
-						sb.Append(")");
+						sb.Append("(");
 					if (iOpen > iClose)
 						sTemp += sb.ToString();
 					if (iClose > iOpen)
