@@ -179,8 +179,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         internal static object GetMarkerValue(Marker marker, AcquisitionInterpreter acquisitionInterpreter, object value)
         {
-            // The marker position is truncated to an integer before scaling.
-            double ix = (int)marker.Position;
+            // The marker position is truncated to an integer index after scaling.
+            double ix = marker.Position;
             IndexScaling scaling = acquisitionInterpreter.SubMember.OfType<IndexScaling>().FirstOrDefault();
             if (scaling != null && scaling.Orientation == AxisOrientation.X)
             {
