@@ -474,9 +474,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
         {
             IotFileAcquisition acq = Acquisition as IotFileAcquisition;
 
-            // Grouping looks at the path only. Path must be non-null on this instance, since
-            // Equals is called on it outside any try.
-            return (acq != null && Path.Equals(acq.Path));
+            // Grouping looks at the path only. A path that was never set compares like any other
+            // value, so two unset paths share a group.
+            return (acq != null && string.Equals(Path, acq.Path));
         }
 
         public override int GetHashCode()
