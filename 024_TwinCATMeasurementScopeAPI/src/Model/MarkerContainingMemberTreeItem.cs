@@ -159,9 +159,17 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
     protected virtual void removedMarkerContainer(MarkerContainer markerContainer)
     {
-      // Only the subscription is dropped; marker items already inserted from this container stay
-      // in the tree.
+      // The subscription is dropped and marker items already inserted from this container leave
+      // the tree.
       markerContainer.MemberContentChanged -= this.MarkerContainer_MemberContentChanged;
+      foreach (var marker in markerContainer.GetSubMember<Marker>())
+      {
+        foreach (var removedMarkerItem in this.Children.OfType<MarkerTreeItem>().Where(x => x.ReferencedMember == marker).ToList())
+        {
+          removedMarkerItem.ReferencedMember = null;
+          this.Children.Remove(removedMarkerItem);
+        }
+      }
     }
 
     void _AddMarker(Marker marker)
