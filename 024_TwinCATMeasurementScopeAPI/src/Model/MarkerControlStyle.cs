@@ -492,6 +492,11 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     {
                         this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue == channel).ToArray());
                         this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_PairContainer>().Where(x => x.FirstElement == channel || x.SecondElement == channel).ToArray());
+                        foreach (AcquisitionInterpreter acquisitionInterpreter in channel.SubMember.OfType<AcquisitionInterpreter>())
+                        {
+                            this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue == acquisitionInterpreter).ToArray());
+                            this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_PairContainer>().Where(x => x.FirstElement == acquisitionInterpreter || x.SecondElement == acquisitionInterpreter).ToArray());
+                        }
                     }
                     // GetAllMarker is called here with false, while adding uses true, so the set
                     // of markers removed can differ from the set that was added.
