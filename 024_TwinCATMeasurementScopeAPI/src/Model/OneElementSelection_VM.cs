@@ -120,12 +120,13 @@ namespace TwinCAT.Measurement.Scope.API.Model
             {
                 if(mt.GuidUsedValue == PositionPlaceholderGuid)
                 {
-                    this.SelectedMember = this.BoxItems.FirstOrDefault(x => x.Member is PositionPlaceholder);
+                    this._SelectedMember = this.BoxItems.FirstOrDefault(x => x.Member is PositionPlaceholder);
                 }
                 else
                 {
-                    this.SelectedMember = this.BoxItems.FirstOrDefault(x => x.Member == ((MarkerTable_SingleContainer)this.ReferencedMember).UsedValue);
+                    this._SelectedMember = this.BoxItems.FirstOrDefault(x => x.Member == ((MarkerTable_SingleContainer)this.ReferencedMember).UsedValue);
                 }
+                this.RaisePropertyChanged(nameof(this.SelectedMember));
             }
         }
 
