@@ -306,15 +306,16 @@ namespace TwinCAT.Measurement.Scope.API.Model.Reporting
             this.RaisePropertyChanged("ChartTitle", true);
 
 
-            // Unsubscribe from the old chart before looking up a new one. This is skipped for a
+            // The chart is looked up by exact name among the charts supplied by ProjectCharts
+            // handlers. If none matches, Chart becomes null.
+            Chart newChart = this.InvokeRequestCharts().FirstOrDefault(c => c.Name == this.ChartTitle);
+            // Unsubscribe from the old chart when a different one is found. This is skipped for a
             // chart-driven rename, so the renamed chart stays subscribed.
-            if (this.Chart != null && !this.lockChartEvent)
+            if (this.Chart != null && !this.lockChartEvent && this.Chart != newChart)
             {
                 this.Chart.NameChanged -= this.Chart_NameChanged;
             }
-            // The chart is looked up by exact name among the charts supplied by ProjectCharts
-            // handlers. If none matches, Chart becomes null.
-            this.Chart = this.InvokeRequestCharts().FirstOrDefault(c => c.Name == this.ChartTitle);
+            this.Chart = newChart;
             this.lockChartEvent = false;
         }
 
