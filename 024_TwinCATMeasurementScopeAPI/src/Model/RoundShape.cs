@@ -124,8 +124,12 @@ namespace TwinCAT.Measurement.Scope.API.Model
                         this.OnCenterChanged();
 
                         // The command is added to the history only after the value is applied, so
-                        // a change that fails validation leaves no undo step.
-                        UndoRedoManager.Instance.Append(command);
+                        // a change that fails validation leaves no undo step. The first assignment
+                        // from no centre is not recorded, so undo never goes back to a null centre.
+                        if (command.PreValue != null)
+                        {
+                            UndoRedoManager.Instance.Append(command);
+                        }
                     }
                 }
             }
