@@ -710,7 +710,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 catch (Exception ex)
                                 {
                                     Errorhandler(ex);
-                                    e.Cancel = true;
+                                    if (e != null)
+                                    {
+                                        e.Cancel = true;
+                                    }
                                     return false;
                                 }
                             };
@@ -718,11 +721,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             var ret = ShowProgress?.Invoke(Properties.Resource.Message_Caption_ProgressDataSave, task);
 
                             // Without a progress handler the save runs right away on this thread
-                            // with no worker, and counts as success.
+                            // with no worker, and its own result decides success.
                             if (!ret.HasValue)
                             {
-                                task(null, null);
-                                ret = true;
+                                ret = task(null, null);
                             }
 
                             switch (ret)
