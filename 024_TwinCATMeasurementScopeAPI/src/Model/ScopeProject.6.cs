@@ -413,7 +413,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 throw new WrongScopeStateException(this.ScopeState, ScopeViewState.Config);
             }
 
-            if (this.TargetConnectionIds == null && this.TargetConnectionIds.Count == 0)
+            if (this.TargetConnectionIds == null || this.TargetConnectionIds.Count == 0)
             {
                 throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resource.ScopeProject_CheckScopeState__0__not_set_correctly_, "TargetConnectionIds"));
             }
