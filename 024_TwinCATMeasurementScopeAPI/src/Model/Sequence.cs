@@ -33,7 +33,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
 		internal DelAllowDetailSettings AllowDetailSettings;
 
-		private List<object> _data;
+		private List<object> _data = new List<object>();
 
 		private bool _dataChanged;
 
@@ -826,10 +826,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
 					dataFolder = this.NewDataAlyFilePath(this.FilePath);
 				}
 
-				// The data folder is written with a sample time of 10000 whatever SampleTime
-				// holds. DataFilePath and the DataChanged reset change only when the export
+				// The data folder is written with the sequence's current SampleTime.
+				// DataFilePath and the DataChanged reset change only when the export
 				// reports success, so a failed write leaves the sequence marked dirty.
-				if (this.ExportToAlyFile(dataFolder, 10000))
+				if (this.ExportToAlyFile(dataFolder, (uint)this.SampleTime))
 				{
 					// The path is stored relative to the project file. It points at the .tas file
 					// that ExportToAlyFile just wrote, not at the folder.
