@@ -240,15 +240,17 @@ namespace TwinCAT.Measurement.Scope.API.Model
         }
 
         /// <summary>
-        /// Min is only valid when its not equal 0 because min = 0 is not allowed
+        /// Negative minimum values are not allowed
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
         protected internal override bool OnManualMinValidating(double value)
         {
-            // Only exactly zero is refused. Negative minimums pass, and base validation is not
-            // consulted.
-            return (value != 0);
+            // Zero is allowed. Negative values are refused before base validation runs.
+            if (value < 0)
+                return false;
+
+            return base.OnManualMinValidating(value);
         }
 
         /// <summary>
