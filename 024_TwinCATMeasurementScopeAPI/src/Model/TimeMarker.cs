@@ -55,8 +55,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
             AttachToAxisBrowsable = true;
 
             Name = Resource.TimeMarker_TimeMarker_Time_Marker;
-            Position = int.MaxValue;
-            _ShowFullArray = true;
+            Position = timeMarker.Position;
+            _ShowFullArray = timeMarker.ShowFullArray;
         }
 
         public event EventHandler CenterToScreen;
