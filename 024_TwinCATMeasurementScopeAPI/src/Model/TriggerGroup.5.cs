@@ -557,7 +557,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 // Undo and redo swap the collection reference back. They do not restore the items
                 // a collection held when it was replaced.
                 cmd.UndoAction = delegate(object preVal) { OnBeforeConnectedChartsChanged(); _ConnectedCharts = (ObservableValidateCollection<Chart>)preVal; OnConnectedChartsChanged(); };
-                cmd.RedoAction = delegate(object setVal) { OnBeforeConnectedChartsChanged(); _ConnectedCharts = (ObservableValidateCollection<Chart>)setVal; OnConnectedChartsChanged(); };
+                cmd.RedoAction = delegate(object setVal) { if (_ConnectedCharts != null) OnBeforeConnectedChartsChanged(); _ConnectedCharts = (ObservableValidateCollection<Chart>)setVal; OnConnectedChartsChanged(); };
 
                 // OnBeforeConnectedChartsChanged dereferences the current collection to detach its
                 // handler, so it is called only when one exists. On the first assignment from
@@ -637,7 +637,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 cmd.SetValue = value;
 
                 cmd.UndoAction = delegate(object preVal) { OnBeforeDisconnectedChartGuidsChanged(); _DisconnectedChartGuids = (ObservableValidateCollection<Guid>)preVal; OnDisconnectedChartGuidsChanged(); };
-                cmd.RedoAction = delegate(object setVal) { OnBeforeDisconnectedChartGuidsChanged(); _DisconnectedChartGuids = (ObservableValidateCollection<Guid>)setVal; OnDisconnectedChartGuidsChanged(); };
+                cmd.RedoAction = delegate(object setVal) { if (_DisconnectedChartGuids != null) OnBeforeDisconnectedChartGuidsChanged(); _DisconnectedChartGuids = (ObservableValidateCollection<Guid>)setVal; OnDisconnectedChartGuidsChanged(); };
 
                 // As with ConnectedCharts, the before-change step dereferences the current
                 // collection, so it is skipped when the field is null.
