@@ -914,9 +914,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         }
         private ClientChannel getClientChannel(AcquisitionInterpreter acquisitionInterpreter)
         {
-            // Throws if the channel has no interpreter, because the FirstOrDefault result is
-            // dereferenced here.
-            Acquisition acquisition = acquisitionInterpreter.Acquisition;
+            // Yields no client channel if the channel has no interpreter.
+            Acquisition acquisition = acquisitionInterpreter?.Acquisition;
             return this.getClientChannel(acquisition);
         }
         private ClientChannel getClientChannel(Acquisition acquisition)
@@ -936,9 +935,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
             this.FindData?.Invoke(this, findServerDataArgs);
             if (findServerDataArgs.Data != null)
             {
-                // Add throws if the reported channel is already a key.
-                this.ValueDict.Add(findServerDataArgs.DataRelatedClientChannel, findServerDataArgs.Data);
-                return true;
+                // An existing entry for the reported channel is replaced.
+                this.ValueDict[findServerDataArgs.DataRelatedClientChannel] = findServerDataArgs.Data;
+                return this.ValueDict.ContainsKey(clientChannel);
             }
             return false;
         }
@@ -971,7 +970,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 return this.getSequenceData(chartLayer, interpreter?.Acquisition as Sequence);
             }
             //try to find the client channel related to member
-            if (this.valueDictLockObject.TryEnterReadLock(1000))
+            if (this.valueDictLockObject.TryEnterWriteLock(1000))
             {
                 try
                 {
@@ -984,7 +983,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 finally
                 {
-                    this.valueDictLockObject.ExitReadLock();
+                    this.valueDictLockObject.ExitWriteLock();
                 }
             }
             return null;
