@@ -181,8 +181,8 @@ namespace TwinCAT.Measurement.Scope.API
         /// <returns></returns>
         public override bool CanResetValue(object component)
         {
-            // Unlike GetValue and SetValue, reset is passed the caller's component, not Element.
-            return property.CanResetValue(component);
+            // Like GetValue and SetValue, reset is passed Element, not the caller's component.
+            return property.CanResetValue(Element);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace TwinCAT.Measurement.Scope.API
         /// <param name="component"></param>
         public override void ResetValue(object component)
         {
-            property.ResetValue(component);
+            property.ResetValue(Element);
         }
 
         /// <summary>
