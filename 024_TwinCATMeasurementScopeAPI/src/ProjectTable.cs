@@ -46,9 +46,8 @@ namespace TwinCAT.Measurement.Scope.API
 				}
 				else
 				{
-					// On an unknown key a null value is added as an entry, so a later non-null set
-					// will throw.
-					if (!ProjectList.TryAdd(Namespace, value))
+					// On an unknown key a null value is ignored, so no entry is added.
+					if (value != null && !ProjectList.TryAdd(Namespace, value))
 						throw new InvalidOperationException(Resource.ProjectTable_this_Key_allready_Exists);
 				}
 			}
