@@ -613,7 +613,7 @@ namespace TwinCAT.Measurement.Scope.API
                         SymbolName = acquisition.MqttSymbolName,
                         TimeRangeId = acquisition.MqttTimeRangeId
                     };
-                    mqttAcquisition.CmdTopic = acquisition.MqttTopic;
+                    mqttAcquisition.Topic = acquisition.MqttTopic;
                     mqttAcquisition.ValueByteOffset = acquisition.MqttValueByteOffset;
                     neoAcquisition = mqttAcquisition;
                     break;
