@@ -211,6 +211,7 @@ namespace TwinCAT.Measurement.Scope.API
             {
                 // A second registration of the same element and action is not stored. The empty
                 // property name means "any serialized property" in Member_PropertyChanged.
+                bool existsAlready = _UpdatePropertyInfo.Any(x => x.ElementGuid == elementGuid);
                 if (!_UpdatePropertyInfo.Any(x => ((x.ElementGuid == elementGuid) && (x.Action == action))))
                 {
                     _UpdatePropertyInfo.Add(new UpdatePropertyAction<string>(elementGuid, "", action));
@@ -219,7 +220,7 @@ namespace TwinCAT.Measurement.Scope.API
                 // add direct property change notification
                 MeasurementMemberBase element = this._GetElement(elementGuid);
 
-                if (element != null)
+                if (element != null && !existsAlready)
                 {
                     element.PropertyChanged += new PropertyChangedEventHandler(Member_PropertyChanged);
                 }
@@ -236,12 +237,13 @@ namespace TwinCAT.Measurement.Scope.API
         {
             lock (_updateListLock)
             {
+                bool existsAlready = _UpdatePropertyInfo.Any(x => x.ElementGuid == elementGuid);
                 _UpdatePropertyInfo.Add(new UpdatePropertyAction<string>(elementGuid, propertyName, action));
 
                 // add direct property change notification
                 MeasurementMemberBase element = this._GetElement(elementGuid);
 
-                if (element != null)
+                if (element != null && !existsAlready)
                 {
                     element.PropertyChanged += new PropertyChangedEventHandler(Member_PropertyChanged);
                 }
@@ -253,8 +255,8 @@ namespace TwinCAT.Measurement.Scope.API
             lock (_updateSingleListLock)
             {
                 // PropertyChanged is subscribed only for the first object registration of an
-                // element. Member_PropertyChanged then runs once per change, however many object
-                // actions that element has.
+                // element. Member_SinglePropertyChanged then runs once per change, however many
+                // object actions that element has.
                 bool existsAlready = _UpdateSinglePropertyInfo.Any(x => x.ElementGuid == elementGuid);
 
                 _UpdateSinglePropertyInfo.Add(new UpdatePropertyAction<object>(elementGuid, propertyName, action));
@@ -263,7 +265,7 @@ namespace TwinCAT.Measurement.Scope.API
 
                 if (element != null && !existsAlready)
                 {
-                    element.PropertyChanged += new PropertyChangedEventHandler(Member_PropertyChanged);
+                    element.PropertyChanged += new PropertyChangedEventHandler(Member_SinglePropertyChanged);
                 }
             }
         }
@@ -322,7 +324,7 @@ namespace TwinCAT.Measurement.Scope.API
 
                     if (element != null)
                     {
-                        element.PropertyChanged -= new PropertyChangedEventHandler(Member_PropertyChanged);
+                        element.PropertyChanged -= new PropertyChangedEventHandler(Member_SinglePropertyChanged);
                     }
                 }
             }
@@ -670,16 +672,27 @@ namespace TwinCAT.Measurement.Scope.API
                     // with an empty name, on any property of the element that is not marked
                     // XmlIgnore, so only changes that alter the serialized XML are reported. The
                     // callback receives the element's full XML configuration rather than the
-                    // changed value. After the first matching action the handler returns, so later
-                    // string actions and all object actions are skipped for this change.
-                    if (e.PropertyName.Equals(updateAction.PropertyName) || (String.IsNullOrEmpty(updateAction.PropertyName) && (memberBase.GetType().GetProperty(e.PropertyName).GetCustomAttribute(typeof(XmlIgnoreAttribute)) == null)))
+                    // changed value. Every matching string action is invoked.
+                    if (String.Equals(e.PropertyName, updateAction.PropertyName) || (String.IsNullOrEmpty(updateAction.PropertyName) && (String.IsNullOrEmpty(e.PropertyName) || (memberBase.GetType().GetProperty(e.PropertyName) != null && memberBase.GetType().GetProperty(e.PropertyName).GetCustomAttribute(typeof(XmlIgnoreAttribute)) == null))))
                     {
                         string xmlConfiguration = memberBase.WriteToString();
                         updateAction.Action.Invoke(((MeasurementMemberBase)sender).Guid, xmlConfiguration);
-                        return;
                     }
                 }
+            }
+        }
 
+        /// <summary>
+        /// Event handler for changes on memberElements with object actions
+        /// </summary>
+        /// <param name="sender">Sender</param>
+        /// <param name="e">Event arguments</param>
+        private void Member_SinglePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            MeasurementMemberBase memberBase = sender as MeasurementMemberBase;
+            // do not raise recursive stuff because property is changed from outside
+            if (memberBase != null && (e.PropertyName != "ProjectState" || memberBase is MeasurementProjectBase))
+            {
                 List<UpdatePropertyAction<object>> updateSingleActions;
 
                 lock (_updateSingleListLock)
@@ -689,13 +702,14 @@ namespace TwinCAT.Measurement.Scope.API
 
                 foreach (UpdatePropertyAction<object> updateAction in updateSingleActions)
                 {
-                    if (String.IsNullOrEmpty(updateAction.PropertyName) || e.PropertyName.Equals(updateAction.PropertyName))
+                    if (String.IsNullOrEmpty(updateAction.PropertyName) || String.Equals(e.PropertyName, updateAction.PropertyName))
                     {
                         try
                         {
                             // For WaitForAnalytics the action receives null instead of the
                             // property value, so the property is never read for it.
-                            if (updateAction.PropertyName.Equals("WaitForAnalytics"))
+                            string propertyName = String.IsNullOrEmpty(updateAction.PropertyName) ? e.PropertyName : updateAction.PropertyName;
+                            if (propertyName.Equals("WaitForAnalytics"))
                             {
                                 updateAction.Action.Invoke(((MeasurementMemberBase)sender).Guid, null);
                             }
@@ -704,7 +718,7 @@ namespace TwinCAT.Measurement.Scope.API
                                 // The value is read by name from the sender's public properties
                                 // and passed on unconverted. Any exception here, from the lookup,
                                 // the read or the callback, is swallowed by the catch below.
-                                updateAction.Action.Invoke(((MeasurementMemberBase)sender).Guid, sender.GetType().GetProperty(updateAction.PropertyName).GetValue(sender, null));
+                                updateAction.Action.Invoke(((MeasurementMemberBase)sender).Guid, sender.GetType().GetProperty(propertyName).GetValue(sender, null));
 
                             }
                         }
@@ -725,6 +739,7 @@ namespace TwinCAT.Measurement.Scope.API
         {
             // remove the notification from the element itself
             toRemove.PropertyChanged -= new PropertyChangedEventHandler(Member_PropertyChanged);
+            toRemove.PropertyChanged -= new PropertyChangedEventHandler(Member_SinglePropertyChanged);
 
             lock (_updateListLock)
             {
