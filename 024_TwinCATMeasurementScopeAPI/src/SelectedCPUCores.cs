@@ -67,7 +67,7 @@ namespace TwinCAT.Measurement.Scope.API
             // Lists the set bits as 1-based core numbers, so mask 5 becomes "1,3". Only bits up to
             // ProcessorCount are checked.
             var ba = new BitArray(BitConverter.GetBytes(CoreValue));
-            for (int i = 0; i <= Environment.ProcessorCount; i++)
+            for (int i = 0; i < Math.Min(Environment.ProcessorCount, ba.Length); i++)
             {
                 if (ba[i])
                 {
