@@ -26,7 +26,7 @@ namespace TwinCAT.Measurement.Scope.API.Statistics
             if (TempChart != null) GraphicLib = TempChart.GraphicLibrary;
             Antialias = GetSeriesStyles(Project).Where(x => x.Antialias).Count();
             AutoMarks = GetSeriesStyles(Project).Where(x => x.MarkState == MarkConfiguration.Auto).Count();
-            EnabledMarks = AutoMarks + GetSeriesStyles(Project).Where(x => x.MarkState == MarkConfiguration.Auto).Count();
+            EnabledMarks = AutoMarks + GetSeriesStyles(Project).Where(x => x.MarkState != MarkConfiguration.Auto && x.MarkState != MarkConfiguration.Off).Count();
             DisabledMarks = GetSeriesStyles(Project).Where(x => x.MarkState == MarkConfiguration.Off).Count();
             // Min and Max throw on an empty sequence. A nonzero mark count proves at least one
             // series style exists. Otherwise all four size and width values stay 0.
