@@ -174,7 +174,7 @@ namespace TwinCAT.Measurement.Scope.API.Statistics
             if (DataType == "ARRAY")
                 return CountedAcquisition.Where(x => x.IsArray == true && x.ForceOversampling == false).Count();
             else
-                return CountedAcquisition.Where(x => x.DataType.ToString() == DataType).Count();
+                return CountedAcquisition.Where(x => (!x.IsArray || x.ForceOversampling) && x.DataType.ToString() == DataType).Count();
 
         }
 
