@@ -111,9 +111,10 @@ namespace TwinCAT.Measurement.Scope.Control
                     singelChannel.OrderPositionChanged += SingleTile_OrderPositionChanged;
                     singelChannel.Member_Clicked += Tile_Clicked;
                 }
-                // CalculateMinSize calls Rearrange only when the width changes. When it is
-                // unchanged, new tiles are not shown until a later Rearrange.
+                // CalculateMinSize calls Rearrange only when the width changes, so Rearrange is
+                // called here as well to show the new tiles.
                 CalculateMinSize();
+                Rearrange();
             }
         }
 
