@@ -84,8 +84,8 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.View
             if (_UnsaveChanges)
             {
                 TextRange textRange = new TextRange(TextBox.Document.ContentStart, TextBox.Document.ContentEnd);
-                // Blank content stores a null package but leaves CommentTextValue and
-                // CommentHtmlValue as they were.
+                // Blank content stores a null package and null text but leaves
+                // CommentHtmlValue as it was.
                 if (string.IsNullOrWhiteSpace(textRange.Text) == false)
                 {
                     // Cleared before the writes, so a save the view model starts through
@@ -114,6 +114,7 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.View
                 else
                 {
                     ViewModel.CommentValue = null;
+                    ViewModel.CommentTextValue = null;
                 }
             }
         }
