@@ -340,8 +340,8 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
 
             foreach (var item2 in first.SubMember.ToList())
             {
-                AddSubMember(item2);
                 first.RemoveSubMember(item2);
+                AddSubMember(item2);
             }
 
             first.ReferencedModel = null;
@@ -408,6 +408,8 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
             else if (removed is Comment c)
             {
                 CommentVM commentVM = FindCommentVM(c);
+                if (commentVM == null)
+                    return;
                 commentVM.ReferencedModel = null;
                 RemoveSubMember(commentVM);
             }
