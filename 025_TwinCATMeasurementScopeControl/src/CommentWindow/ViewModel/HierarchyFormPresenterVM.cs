@@ -89,7 +89,7 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel
 
                 subStack.Push(subContainer);
 
-                if (childElements.Count == 0)
+                if (childElements.Count == 0 && childStack.Count == 0)
                 {
                     childStack = subStack;
                     childElements = subElements;
