@@ -196,10 +196,11 @@ namespace TwinCAT.Measurement.Scope.Control
         /// </summary>
         private void OnBeforeProjectChanged()
         {
-            // Here the legend is rebuilt from the old project, not cleared. AddLegendElement
-            // checks for an existing element by Contains, so a fresh element for the same channel
-            // may still be added.
-            this.UpdateLegend();
+            // Here the legend is cleared; the change hook rebuilds it from the new project.
+            foreach (LegendElement legendElement in this.LegendItems.ToArray())
+            {
+                this.RemoveLegendElement(legendElement);
+            }
             this.RemoveContextMenus();
             if (this.Project != null)
             {
@@ -795,9 +796,13 @@ namespace TwinCAT.Measurement.Scope.Control
                             {
                                 // Undo wraps each saved sequence in a new AcquisitionInterpreter
                                 // and re-adds the channel to its former axis group and to the
-                                // legend. The sequences are not put back into the data pool here.
+                                // legend. The sequences are put back into the data pool as well.
                                 foreach (Acquisition Sequence in cmdVal.Item2)
                                 {
+                                    if (!this.Project.DataPool.Contains(Sequence, false))
+                                    {
+                                        this.Project.DataPool.AddMember(Sequence);
+                                    }
                                     AcquisitionInterpreter acquisitionInterpret = new AcquisitionInterpreter();
                                     acquisitionInterpret.Acquisition = Sequence;
                                     cmdVal.Item1.AddMember(acquisitionInterpret);
