@@ -579,11 +579,17 @@ namespace TwinCAT.Measurement.Scope.Control
 				// All sources load in parallel with one shared token. source is disposed and set
 				// to null only after every load has finished, and CancelUpdate waits for that to
 				// happen.
-				await Task.WhenAll(_InputSources.Select(x => x.InputSource.UpdateData(source.Token))).ConfigureAwait(true);
-				lock (CancelationSyncRoot)
+				try
 				{
-					source.Dispose();
-					source = null;
+					await Task.WhenAll(_InputSources.Select(x => x.InputSource.UpdateData(source.Token))).ConfigureAwait(true);
+				}
+				finally
+				{
+					lock (CancelationSyncRoot)
+					{
+						source.Dispose();
+						source = null;
+					}
 				}
 			}
 		}
@@ -929,9 +935,9 @@ namespace TwinCAT.Measurement.Scope.Control
 		#endregion
 		#region Dispose
 		/// <summary>
-		/// The control is disposed before the sources are removed. Setting ChartControl to null
+		/// The sources are removed before the control is disposed. Setting ChartControl to null
 		/// clears Chart through OnBeforeChartControlChanged, so the resize and zoom handlers are
-		/// removed before the sources are torn down.
+		/// removed as well.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
@@ -941,13 +947,13 @@ namespace TwinCAT.Measurement.Scope.Control
 				// Dispose managed resources here
 				if (disposing)
 				{
-                    ChartControl?.Dispose();
-                    ChartControl = null;
-
                     foreach (var inputsource in InputSources.ToArray())
                     {
 						RemoveSource(inputsource);
 					}
+
+                    ChartControl?.Dispose();
+                    ChartControl = null;
                     
 					DragDropCommand = null;
 					DragEnterCommand = null;
