@@ -143,13 +143,13 @@ namespace TwinCAT.Measurement.Scope.Control
             if (e.Equals(resourceUri))
             {
                 SharedResourceDictionary.ResourceAdded -= SharedResourceDictionary_ResourceAdded;
-                SetResourceColor(DataScoutBackground);
-                SetResourceColor(DataScoutTextColor);
-                SetResourceColor(DataScoutMouseOver);
-                SetResourceColor(DataScoutMouseDown);
-                SetResourceColor(DataScoutInactiveText);
-                SetResourceColor(DataScoutControl);
-                SetResourceColor(DataScoutNormal);
+                SetResourceColor(DataScoutBackground, nameof(DataScoutBackground));
+                SetResourceColor(DataScoutTextColor, nameof(DataScoutTextColor));
+                SetResourceColor(DataScoutMouseOver, nameof(DataScoutMouseOver));
+                SetResourceColor(DataScoutMouseDown, nameof(DataScoutMouseDown));
+                SetResourceColor(DataScoutInactiveText, nameof(DataScoutInactiveText));
+                SetResourceColor(DataScoutControl, nameof(DataScoutControl));
+                SetResourceColor(DataScoutNormal, nameof(DataScoutNormal));
             }
         }
         #endregion
