@@ -279,9 +279,10 @@ namespace TwinCAT.Measurement.Scope.Control
             }
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                // Reset clears the list without raising GraphRemoved or RequestRemove and without
+                // Reset removes every input VM, raising GraphRemoved and RequestRemove and
                 // detaching the VMs' handlers.
-                _inputs.Clear();
+                foreach (var input in _inputs.Select(x => x.Input).ToList())
+                    RemoveInput(input);
             }
         }
 
