@@ -530,7 +530,7 @@ namespace TwinCAT.Measurement.Scope.Control
         private void Digit_Click(object sender, EventArgs e)
         {
             // Digit holds no member of its own, so the event data is null.
-            Member_Clicked(this, null);
+            Member_Clicked?.Invoke(this, null);
         }
 
         #endregion
