@@ -587,8 +587,8 @@ namespace TwinCAT.Measurement.Scope.Control
 
                 // An angle of 90 runs the gradient from BackColor at the top to the darker color
                 // at the bottom.
-                LinearGradientBrush b = new LinearGradientBrush(ClientRectangle, BackColor, backColorDown, 90f);
-                e.Graphics.FillRectangle(b, this.ClientRectangle);
+                using (LinearGradientBrush b = new LinearGradientBrush(ClientRectangle, BackColor, backColorDown, 90f))
+                    e.Graphics.FillRectangle(b, this.ClientRectangle);
             }
         }
 
