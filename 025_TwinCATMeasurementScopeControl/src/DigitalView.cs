@@ -506,7 +506,9 @@ namespace TwinCAT.Measurement.Scope.Control {
             // Rounding that adds a digit moves the point one place right. 99.96 at precision 3
             // becomes "10006" with separator 2 and is shown as 100 without a point.
             if (number.Length > oldNumber.Length) {
-                _separator++;
+                if (_separator != int.MaxValue) {
+                    _separator++;
+                }
                 // Blanks are dropped when the longer number no longer fits beside them.
                 if (offset > 0 && _precision - number.Count() - offset < 0) {
                     offset = 0;
