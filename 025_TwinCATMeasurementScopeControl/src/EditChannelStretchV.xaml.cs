@@ -46,10 +46,10 @@ namespace TwinCAT.Measurement.Scope.Control
         private void EditChannelStretchW_KeyDown(object sender, KeyEventArgs e)
         {
             // Enter runs the same command as confirming the sample time; nothing happens if the
-            // view model or the command is null.
-            if (e.Key == Key.Return)
+            // view model or the command is null, or if the view model cannot finish.
+            if (e.Key == Key.Return && DataContext is EditChannelStretchVM editChannelStretchVM && editChannelStretchVM.CanFinish)
             {
-                (DataContext as EditChannelStretchVM)?.UseSampleTimeAndClose?.Execute(null);
+                editChannelStretchVM.UseSampleTimeAndClose?.Execute(null);
             }
         }
     }
