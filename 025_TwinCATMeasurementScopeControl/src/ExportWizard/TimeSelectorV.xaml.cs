@@ -88,10 +88,10 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
             if (dg != null)
             {
                 // Request the whole record as one display of Resolution points, then go to the
-                // export start time. The overview always covers the full record, not just the
+                // record start time. The overview always covers the full record, not just the
                 // export range.
                 dg.SetDisplayWidth(_RecordEndTime - _RecordStartTime, (uint)Resolution);
-                dg.Goto(_StartTime, false);
+                dg.Goto(_RecordStartTime, false);
                 dg.GetDisplay();
             }
         }
@@ -358,7 +358,7 @@ namespace TwinCAT.Measurement.Scope.Control.ExportWizard
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (!disposed && vm != null)
+            if (!disposed && disposing && vm != null)
             {
                 foreach (var c in vm.SelectedChannels)
                 {
