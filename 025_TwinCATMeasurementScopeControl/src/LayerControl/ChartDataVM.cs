@@ -219,7 +219,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                 if (this.AnchorTimestampMember is Chart chartMember)
                 {
                     // if the timestamp was added and the timestamp is in the list get a new selected item
-                    if (chartMember.LayerEndConnectedTimeMember != null && this.EndPointSelectedElement is MemberTreeElementItem)
+                    if (chartMember.LayerEndConnectedTimeMember != null && (this.EndPointSelectedElement == null || this.EndPointSelectedElement is MemberTreeElementItem))
                     { _UpdateEndPointSelectedElement(); }
                 }
             }
