@@ -612,6 +612,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                     // Setting both to null runs the "before" handlers, which unhook project,
                     // chart, marker and trigger events before the base class disposes.
                     this.LayerTimestampMember = null;
+                    this.AnchorTimestampMember = null;
                     this.ScopeProject = null;
                 }
             }
@@ -686,9 +687,9 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                 {
                     if (this.AnchorTimestampMember.ConnectedTimeMember != null)
                     {
-                        // Re-resolving only while a member item is selected keeps a custom, offset
-                        // or duration choice from being replaced.
-                        if (this.StartPointSelectedElement is MemberTreeElementItem)
+                        // Re-resolving only while a member item or nothing is selected keeps a
+                        // custom, offset or duration choice from being replaced.
+                        if (this.StartPointSelectedElement == null || this.StartPointSelectedElement is MemberTreeElementItem)
                         {
                             this._UpdateStartPointSelectedElement();
                         }
