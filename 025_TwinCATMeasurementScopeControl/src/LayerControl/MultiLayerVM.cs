@@ -68,6 +68,19 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
         /// </summary>
         private void OnBeforeSelectedChartChange()
         {
+            foreach (SingleLayerVM singleLayerVM in Layers)
+            {
+                if (singleLayerVM is ChartLayerSettingsVM chartLayerSettingsVM)
+                {
+                    chartLayerSettingsVM.Remove -= ChartLayerSettingsVM_Remove;
+                    chartLayerSettingsVM.EchoSettingChanged -= ChartLayerSettingsVM_EchoSettingChanged;
+                }
+                else if (singleLayerVM is EchoLayerSettingsVM echoLayerSettingsVM)
+                {
+                    echoLayerSettingsVM.Remove -= ChartLayerSettingsVM_Remove;
+                    echoLayerSettingsVM.EchoSettingChanged -= ChartLayerSettingsVM_EchoSettingChanged;
+                }
+            }
             Layers.Clear();
             SelectedChart.MemberContentChanged -= SelectedChart_MemberContentChanged;
             SelectedChart.SubMemberContentChanged -= SelectedChart_SubMemberContentChanged;
