@@ -352,9 +352,9 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
             {
                 foreach (var childChart in e.Added.OfType<Chart>())
                 {
-                    // This filter is not the one used at project load. Here report clones are
-                    // excluded, but event and digital charts are not.
-                    if(childChart.CanContainsChartLayer && !childChart.IsRptClone)
+                    // Here report clones are excluded, and event and digital charts are left out as
+                    // at project load.
+                    if(childChart.CanContainsChartLayer && !childChart.IsRptClone && !(childChart is EventChart || childChart is DigitalChart))
                     {
                         Charts.Add(childChart);
                     }
