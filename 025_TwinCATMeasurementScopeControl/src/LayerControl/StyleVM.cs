@@ -257,6 +257,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
                     // Always use the SeriesStyle of the ChartLayer.
                     if (this.seriesStyle != null)
                     {
+                        this.seriesStyle.LineWidthChanged -= this.SeriesStyle_LineWidthChanged;
                         this.seriesStyle.LineWidthChanged += this.SeriesStyle_LineWidthChanged;
                         this.LineWidth = this.seriesStyle.LineWidth;
                     }
@@ -283,8 +284,11 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
             {
                 foreach (var f in e.Added.OfType<SeriesStyle>())
                 {
-                    // A SeriesStyle added at any depth is subscribed and its width adopted; with
-                    // several, the last one wins.
+                    // Only the layer's first SeriesStyle is subscribed and its width adopted, so
+                    // the handler can be detached again when the layer changes.
+                    if (f != this.seriesStyle)
+                        continue;
+                    f.LineWidthChanged -= this.SeriesStyle_LineWidthChanged;
                     f.LineWidthChanged += this.SeriesStyle_LineWidthChanged;
                     this.LineWidth = f.LineWidth;
                 }
