@@ -574,13 +574,14 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             try
             {
-                // An existing presenter for the same marker is reused instead of creating a second
+                // An existing presenter for the same marker is kept instead of creating a second
                 // one.
                 MarkerPresenter_SingleAxis pres = markerPresenter.OfType<MarkerPresenter_SingleAxis>().FirstOrDefault(x => x.Marker == marker);
-                if (pres == null)
+                if (pres != null)
                 {
-                    pres = new MarkerPresenter_SingleAxis(marker);
+                    return;
                 }
+                pres = new MarkerPresenter_SingleAxis(marker);
                 pres.InsideOverview = true;
                 pres.ChartingMarker.HeaderType = HeaderType.Titel;
                 // Validation is always cancelled, so the header type stays PreText inside the
@@ -847,6 +848,16 @@ namespace TwinCAT.Measurement.Scope.Control
                     // RemoveChannel check it for null.
                     channelPresenter = null;
                 }
+
+                foreach (ChannelPresenter_FusionOverview chp in sequences)
+                {
+                    chp.Dispose();
+                    chp.AddGraph -= OverviewChannelPresenter_AddGraph;
+                    chp.RemoveGraph -= OverviewChannelPresenter_RemoveGraph;
+                    chp.InvokeEvent -= Connector_InvokeEvent;
+                    chp.RefreshChannelData -= Ocp_RefreshChannelData;
+                }
+                sequences.Clear();
 
                 foreach (TriggerGroupPresenter tgp in TriggerGroupPresenters)
                 {
