@@ -642,6 +642,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // DisplayColorChanged handler while Chart and AxisGroup are still assigned.
                 IsFirstAxisGroup = false;
 
+                if (Chart != null)
+                    Chart.Canvas.AddItemsToContextMenu -= AddItemsToContextMenu;
+
                 foreach (ChannelPresenter channelPresenter in ChannelPresenters)
                 {
                     channelPresenter.AddGraph -= ChannelConnector_AddGraph;
