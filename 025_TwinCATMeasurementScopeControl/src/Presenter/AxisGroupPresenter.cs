@@ -282,12 +282,16 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
 
         /// <summary>
-        /// Expects a presenter for the shape; First throws InvalidOperationException otherwise. The
+        /// Does nothing when the shape has no presenter. The
         /// presenter is disposed here, unlike comments and markers.
         /// </summary>
         protected virtual void RemoveShape(ScopeShape scopeShape)
         {
-            var shapeConnector = ShapePresenters.First(x => x.ModelShape == scopeShape);
+            var shapeConnector = ShapePresenters.FirstOrDefault(x => x.ModelShape == scopeShape);
+            if (shapeConnector == null)
+            {
+                return;
+            }
             
             shapeConnector.Dispose();
             ShapePresenters.Remove(shapeConnector);
@@ -409,13 +413,17 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
 
         /// <summary>
-        /// Expects a presenter for the channel; First throws InvalidOperationException otherwise.
+        /// Does nothing when the channel has no presenter.
         /// Handlers are unhooked before disposal so the disposed presenter raises nothing into this
         /// group.
         /// </summary>
         protected virtual void RemoveChannel(API.Model.Channel channel)
         {
-            var channelConnector = ChannelPresenters.First(x => x.Channel == channel);
+            var channelConnector = ChannelPresenters.FirstOrDefault(x => x.Channel == channel);
+            if (channelConnector == null)
+            {
+                return;
+            }
             
             channelConnector.RefreshChannelData -= Cp_RefreshChannelData;
             channelConnector.InvokeEvent -= SubConnector_InvokeEvent;
