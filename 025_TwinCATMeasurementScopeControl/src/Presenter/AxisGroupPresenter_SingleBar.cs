@@ -495,6 +495,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         protected override void RemoveChannel(Model.Channel channel)
         {
             ChannelPresenter_SingleBar cpsb = ChannelPresenters.OfType<ChannelPresenter_SingleBar>().FirstOrDefault(x => x.Channel == channel);
+            if (cpsb == null) { base.RemoveChannel(channel); return; }
             var pos = channel.GetSubMember<Model.ChannelStyle, Model.ChartPositionStyle>().FirstOrDefault();
             var avas = AxisPresenter.OfType<AxisPresenter_ValueAxis_SingleBar>().FirstOrDefault();
             if (avas != null && cpsb.Chart != null && cpsb.Chart.YAxes.Count > 0 && avas.ChartingAxes.Contains(cpsb.Chart.YAxes.First())) avas.RemoveChartingAxis(cpsb.Chart.YAxes.First());
@@ -590,14 +591,19 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         /// </summary>
         internal override void RemoveChartingMarker(MarkerPresenter_SingleAxis markerConnector)
         {
+            bool removed = false;
             foreach (ChannelPresenter_SingleBar v in ChannelPresenters)
             {
                 if (v.Chart?.XAxes.FirstOrDefault()?.AxesMarker.Contains(markerConnector.ChartingMarker) == true)
                 {
                     v.Chart.XAxes.First().RemoveAxesMarker(markerConnector.ChartingMarker);
-                    markerConnector.ChartingMarker.Dispose();
-                    markerConnector.ChartingMarker = null;
+                    removed = true;
                 }
+            }
+            if (removed)
+            {
+                markerConnector.ChartingMarker.Dispose();
+                markerConnector.ChartingMarker = null;
             }
         }
 
