@@ -129,7 +129,7 @@ internal class AxisGroupPresenter_XY : AxisGroupPresenter_C
 
     private void Marker_TimePositionChanged(object sender, EventArgs e)
     {
-        if (sender is TimeMarker marker)
+        if (sender is TimeMarker marker && IsInsideDisplay != null)
             foreach (var markerPresenter in Markers.OfType<MarkerPresenter_XYAxis>()
                          .Where(x => x.Marker == marker)) markerPresenter.VisiblePoint = IsInsideDisplay(marker.TimePosition);
     }
