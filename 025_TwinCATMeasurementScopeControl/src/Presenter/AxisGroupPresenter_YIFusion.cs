@@ -243,6 +243,9 @@ internal class AxisGroupPresenter_YIFusion : AxisGroupPresenter_C
         }
 
         base.RemoveChannel(channel);
+
+        UpdateCanTransform();
+        UpdateIsModifying();
     }
 
     internal override void AddMarkerPresenter(MarkerPresenter presenter_SingleAxis)
