@@ -210,7 +210,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 		{
 			foreach (Axis chartingAxis in ChartingAxes)
 			{
-				AddChartingMarker(marker, chartingAxis);
+				RemoveChartingMarker(marker, chartingAxis);
 			}
 		}
 
