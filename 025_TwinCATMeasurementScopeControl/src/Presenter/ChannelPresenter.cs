@@ -861,9 +861,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                 this.AcquisitionPresenter.Remove(subConnectorPresenter);
 
-                // After an interpreter is removed, all graphs are removed and none are rebuilt
-                // here.
-                this.RemoveGraphs();
+                // After an interpreter is removed, the graphs are rebuilt for the remaining
+                // acquisitions.
+                this.ResetGraphs();
             }
         }
         protected override void Dispose(bool disposing)
