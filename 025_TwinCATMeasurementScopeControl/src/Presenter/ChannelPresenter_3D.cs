@@ -569,6 +569,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             Presenter.Dispose();
 
             this.AcquisitionInterpreterPresenter.Remove(Presenter);
+
+            this.ResetGraph();
         }
         
         /// <summary>
