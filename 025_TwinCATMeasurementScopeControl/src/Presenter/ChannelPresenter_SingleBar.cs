@@ -198,6 +198,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             if (this.chart != null && this.chart.XAxes.FirstOrDefault() != null)
                 this.chart.XAxes.First().ManualRange = new ValueRange(this.channelPosition - 1, this.channelPosition + 1);
             this.UpdateOffset(this.PositionOffset);
+            // The min/max markers cover the same width as the X range. Position 3 gives indices
+            // {2, 4}, so each marker is drawn as a horizontal line from x=2 to x=4.
+            this.Min_Index = new long[2] { this.channelPosition - 1, this.channelPosition + 1 };
+            this.Max_Index = new long[2] { this.channelPosition - 1, this.channelPosition + 1 };
             // The graph holds only the point at the old x. Replaying the last data event redraws
             // it at the new position without waiting for fresh data.
             if (this.lastDataEvent != null)
@@ -207,10 +211,6 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     this.AddData(g, this.lastDataEvent);
                 }
             }
-            // The min/max markers cover the same width as the X range. Position 3 gives indices
-            // {2, 4}, so each marker is drawn as a horizontal line from x=2 to x=4.
-            this.Min_Index = new long[2] { this.channelPosition - 1, this.channelPosition + 1 };
-            this.Max_Index = new long[2] { this.channelPosition - 1, this.channelPosition + 1 };
         }
 
         override protected void Interpreter_AcquisitionChanged(object sender, EventArgs e)
