@@ -844,9 +844,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         /// <returns>The value range.</returns>
         protected virtual TwinCAT.Scope2.Charting.ChartingBase.ValueRange GetDisplayRange(Marker marker)
         {
-            // The range starts at the absolute position but ends at StartTime plus DisplayWidth,
-            // two different bases.
-            return new TwinCAT.Scope2.Charting.ChartingBase.ValueRange(this.Chart.PositionAbsolute, this.Chart.StartTime + this.Chart.DisplayWidth);
+            // The range covers one display width starting at the absolute position.
+            return new TwinCAT.Scope2.Charting.ChartingBase.ValueRange(this.Chart.PositionAbsolute, this.Chart.PositionAbsolute + this.Chart.DisplayWidth);
         }
 
         protected virtual bool GetTimeBaseInfo(Marker marker)
@@ -1149,6 +1148,21 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             this.Chart.SubMemberContentChanged -= this.Chart_SubMemberContentChanged;
             this.Chart.LayerEndTimestampChanged -= this.Chart_LayerEndTimestampChanged;
             this.Chart.LayerEndTimeRefreshModeChanged -= this.Chart_LayerEndTimeRefreshModeChanged;
+
+            MarkerContainer oldMc = this.Chart.SubMember.OfType<MarkerContainer>().FirstOrDefault();
+            if (oldMc != null)
+            {
+                oldMc.MemberContentChanged -= this.Markercontainer_MemberContentChanged;
+            }
+
+            if (this.Chart.GetMarkerContainerFromProject != null)
+            {
+                oldMc = this.Chart.GetMarkerContainerFromProject.Invoke(false);
+                if (oldMc != null)
+                {
+                    oldMc.MemberContentChanged -= this.Markercontainer_MemberContentChanged;
+                }
+            }
 
             // Axis groups and layers are detached here through the model while the old Chart is
             // still set.
