@@ -900,7 +900,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 // A null Channel passes this check but fails the FusionChannel pattern below, so
                 // it adds nothing.
-                if (cp.Channel?.Style.Visible != false && cp.Channel?.Enabled != false)
+                if (cp.Channel?.Style?.Visible != false && cp.Channel?.Enabled != false)
                 {
                     if (cp.Channel is FusionChannel fusionChannel)
                     {
