@@ -42,7 +42,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
         /// <summary>
         /// Each chart in the view gets its own cursor for the trigger marker, attached to its first
-        /// X axis, so a chart without X axes makes FirstOrDefault return null here.
+        /// X axis; a chart without X axes gets none.
         /// </summary>
         private void AddTriggerCursor(TriggerMarkerPresenter tmp)
         {
@@ -50,8 +50,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             foreach (TwinCAT.Scope2.Charting.ChartingBase.Chart chart in this.chartingChartControl.Charts)
             {
                 // new cursor on Xaxes
+                Axis firstXAxis = chart.XAxes.FirstOrDefault();
+                if (firstXAxis == null) continue;
                 AttachableMarker newCursor = tmp.CreateMarker();
-                chart.XAxes.FirstOrDefault().AddAxesMarker(newCursor);
+                firstXAxis.AddAxesMarker(newCursor);
                 // The parent chart is stored so that RemoveTriggerCursor can find the axis again.
                 newCursor.Cursor.ParentChart = chart;
 
