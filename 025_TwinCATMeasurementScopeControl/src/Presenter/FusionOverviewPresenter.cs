@@ -129,8 +129,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 
                 // The display range is computed before the current position is pushed, so
                 // StartTime and RecordLength are already in place when the window is placed.
-                SetDisplayRange();
                 _overviewControl.RecordLength = ChartModel.MaxDisplayWidth;
+                SetDisplayRange();
                 _overviewControl.DisplayWidth = ChartModel.DisplayWidth;
                 _overviewControl.CurrentPosition = ChartModel.PositionAbsolute;
                 _overviewControl.BorderColor = ChartModel.DisplayColor;
@@ -299,8 +299,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 else
                     _overviewControl.StartTime = ChartModel.MinPosition;
                 // This overwrites the RecordLength that OnChartModelChanged assigns from
-                // MaxDisplayWidth, so after any position or width event the overview length is the
-                // computed range.
+                // MaxDisplayWidth, so the overview length is always the computed range.
                 _overviewControl.RecordLength = Range;
             }
         }
@@ -436,6 +435,15 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     else
                         _overviewControl.AddChannel(measChannel);
                 }
+                foreach (MeasurementScope.MarkerContainer measMarkerContainer in measAxisGroup.SubMember.OfType<MeasurementScope.MarkerContainer>())
+                {
+                    MeasurementProject.MeasurementMemberContainerBase markerCont = measMarkerContainer;
+                    markerCont.MemberContentChanged += new System.EventHandler<TwinCAT.Measurement.ProjectBase.ContentChangedArgs<TwinCAT.Measurement.ProjectBase.MeasurementMemberBase>>(MarkerContainer_MemberContentChanged);
+                    foreach (MeasurementScope.Marker measMarker in markerCont.SubMember.OfType<MeasurementScope.Marker>())
+                    {
+                        _overviewControl.AddMarker(measMarker);
+                    }
+                }
             }
             foreach (AxisGroup measAxisGroup in e.Removed.OfType<AxisGroup>())
             {
@@ -447,6 +455,15 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         _overviewControl.RemoveChannel(yIChannel);
                     else
                         _overviewControl.RemoveChannel(measChannel);
+                }
+                foreach (MeasurementScope.MarkerContainer measMarkerContainer in measAxisGroup.SubMember.OfType<MeasurementScope.MarkerContainer>())
+                {
+                    MeasurementProject.MeasurementMemberContainerBase markerCont = measMarkerContainer;
+                    markerCont.MemberContentChanged -= new System.EventHandler<TwinCAT.Measurement.ProjectBase.ContentChangedArgs<TwinCAT.Measurement.ProjectBase.MeasurementMemberBase>>(MarkerContainer_MemberContentChanged);
+                    foreach (MeasurementScope.Marker measMarker in markerCont.SubMember.OfType<MeasurementScope.Marker>())
+                    {
+                        _overviewControl.RemoveMarker(measMarker);
+                    }
                 }
             }
             foreach (MeasurementScope.MarkerContainer measMarkerContainer in e.Added.OfType<MeasurementScope.MarkerContainer>())
