@@ -236,8 +236,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (Marker != null)
             {
-                // Removes all three handlers even though OnMarkerChanged adds only one of
-                // TimePosition/Position; removing a handler that was never added is harmless.
+                // Removes all three handlers even though OnMarkerChanged adds TimePosition only for
+                // time-based markers; removing a handler that was never added is harmless.
                 this.Marker.AttachToAxisChanged -= new EventHandler(Marker_PropChanged);
                 this.Marker.TimePositionChanged -= new EventHandler(Marker_PropChanged);
                 this.Marker.PositionChanged -= new EventHandler(Marker_PropChanged);
@@ -256,12 +256,13 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             else
             {
                 this.Marker.AttachToAxisChanged += new EventHandler(Marker_PropChanged);
-                // Only the position kind that matches the attach mode is watched. The choice is
-                // made once here, so a later change to IsTimeBasedPosition's answer has no effect
-                // until the Marker is set again.
+                // Position is always watched; TimePosition is watched as well for time-based
+                // markers. The choice is made once here, so a later change to
+                // IsTimeBasedPosition's answer has no effect until the Marker is set again.
                 if (this.IsMarkerTimeAxisAttached)
                 {
                     this.Marker.TimePositionChanged += new EventHandler(Marker_PropChanged);
+                    Marker.PositionChanged += new EventHandler(Marker_PropChanged);
                 }
                 else
                 {
