@@ -430,6 +430,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             {
                 if (disposing)
                 {
+                    foreach (Channel key in _ChartingPoints.Keys)
+                    {
+                        key.EnabledChanged -= ConnectedChannel_EnabledChanged;
+                        if (key.Style != null)
+                            key.Style.VisibleChanged -= Style_VisibleChanged;
+                    }
                     foreach (CursorPoint value in _ChartingPoints.Values)
                     {
                         value.DisposeChartingPoints();
