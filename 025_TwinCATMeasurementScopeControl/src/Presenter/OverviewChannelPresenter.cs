@@ -51,7 +51,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             Graph.FillMode = GraphFillMode.None;
             Graph.SeriesType = SeriesTypes.Line;
-            Graph.Color = Channel.DisplayColor;
+            if (Channel != null)
+            {
+                Graph.Color = Channel.DisplayColor;
+            }
             Graph.LineWidth = 1;
             Graph.Marks = false;
             Graph.EndCap = false;
