@@ -274,10 +274,12 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             base.ClearDisplay(RescaleOnClear);
 
-            // Only the X state is reset here; the Y state keeps its values until the next clear in
-            // UpdateData.
+            // Both the X and the Y state are reset here, so the next update fetches the full window
+            // for both axes.
             xLastSampleCount = 0;
             xLastStartIndex = 0;
+            yLastSampleCount = 0;
+            yLastStartIndex = 0;
         }
 
         protected override void OnGraphChanged()
