@@ -120,19 +120,23 @@ namespace TwinCAT.Measurement.Scope.Control
 
 
         /// <summary>
-        /// Only container subscriptions are dropped here; open player tabs are not closed when the
-        /// project changes.
+        /// Container subscriptions are dropped here, and open player tabs are closed when the
+        /// project changes, after the base has written the layout with them still open.
         /// </summary>
         protected override void OnBeforeProjectChanged()
         {
+            base.OnBeforeProjectChanged();
             if (this.ScopeProject != null)
             {
                 foreach (var item in this.ScopeProject.SubMember.OfType<MarkerContainer>())
                 {
                     item.MemberContentChanged -= this.MarkerContainer_MemberContentChanged;
+                    foreach (var marker in item.SubMember.OfType<ImageMarker>().ToList())
+                    {
+                        RemoveVideoPlayer(marker);
+                    }
                 }
             }
-            base.OnBeforeProjectChanged();
         }
         protected override void OnProjectChanged() {
 
