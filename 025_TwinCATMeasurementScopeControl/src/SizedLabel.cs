@@ -24,7 +24,11 @@ namespace TwinCAT.Measurement.Scope.Control
             // unchanged.
             if (Created && Text != "" && Visible)
             {
-                SizeF size = CreateGraphics().MeasureString(Text, Font);
+                SizeF size;
+                using (Graphics g = CreateGraphics())
+                {
+                    size = g.MeasureString(Text, Font);
+                }
 
                 float fontSize;
                 if (!size.IsEmpty)
