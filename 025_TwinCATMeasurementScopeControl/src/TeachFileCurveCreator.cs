@@ -95,7 +95,7 @@ namespace TwinCAT.Measurement.Scope.Control {
 					// Gives the chart its style, which its view reads (as a record validates its charts).
 					fusionChart.Validate();
 
-				} catch { }
+				} catch { fusionChart = null; }
 			});
 			if(fusionChart == null) {
 				Loading = false;
