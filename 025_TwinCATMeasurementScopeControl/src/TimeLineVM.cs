@@ -736,7 +736,10 @@ namespace TwinCAT.Measurement.Scope.Control
                 {
                     if (this.Images != null)
                     {
-                        this.ClearImages();
+                        lock (this._ImagesLock)
+                        {
+                            this.ClearImages();
+                        }
                     }
 
                     if (this.PosViewerVM != null)
@@ -758,7 +761,7 @@ namespace TwinCAT.Measurement.Scope.Control
                     {
                         // After stopping, a marker past the recorded end is pulled back to it
                         // unless the magnifier selection is already centred.
-                        if (this.PosViewerVM.SelectedImage != 4 && this.ImageMarker.TimePosition > this.RecordEndTime)
+                        if (this.PosViewerVM.SelectedImage != 4 && this.ImageMarker != null && this.ImageMarker.TimePosition > this.RecordEndTime)
                         {
                             this._MoveToPosition(this.RecordEndTime);
                         }
