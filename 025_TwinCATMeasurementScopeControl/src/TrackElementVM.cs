@@ -65,12 +65,13 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             this.RaisePropertyChanged("Element");
 
-            // Subscribing does not recalculate Width or Position; they stay at their old values
-            // until ValuesPerPixel, the sample count or the start position next changes.
+            // Width and Position are recalculated from the new element after subscribing.
             if (this.Element != null)
             {
                 this.Element.SampleCountChanged += Element_SampleCountChanged;
                 this.Element.TrackStartPositionChanged += Element_TrackStartPositionChanged;
+                this.CalculateWidth();
+                this.CalculatePosition();
             }
         }
 
