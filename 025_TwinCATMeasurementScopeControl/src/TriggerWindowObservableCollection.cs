@@ -17,9 +17,19 @@ namespace TwinCAT.Measurement.Scope.Control
         {
             this.CollectionChanged += TriggerWindowObservableCollectionCollectionChanged;
         }
+
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+            {
+                item.PropertyChanged -= ItemPropertyChanged;
+            }
+            base.ClearItems();
+        }
+
         /// <summary>
         /// Handlers follow membership: they are attached on insert and detached on removal. A Reset
-        /// supplies no OldItems, so Clear leaves them attached.
+        /// supplies no OldItems, so ClearItems detaches them before clearing.
         /// </summary>
         void TriggerWindowObservableCollectionCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
