@@ -456,20 +456,21 @@ namespace TwinCAT.Measurement.Scope.Control
 			ShowTimelineChanged?.Invoke(this, EventArgs.Empty);
 
 			RaisePropertyChanged("ShowTimeline");
-			// Turning the timeline on or off dereferences ImageMarker, and turning it off also
-			// dereferences TimeLineVM, so both must be set when the flag changes.
+			// Turning the timeline off dereferences TimeLineVM, so it must be set when the flag
+			// is cleared; ImageMarker is used only when one is assigned.
 			if (ShowTimeline)
 			{
 				// A fresh timeline is built each time it is shown; hiding it disposes it and
 				// clears the reference, so one is never reused.
 				TimeLineVM = new TimeLineVM_Project(ScopeProject, ImageMarker);
 				// The overview is started only for a marker that is not live.
-				if (ImageMarker.Live == false)
+				if (ImageMarker != null && ImageMarker.Live == false)
 					ImageMarker.StartOverview(true);
 			}
 			else
 			{
-				ImageMarker.StopOverview();
+				if (ImageMarker != null)
+					ImageMarker.StopOverview();
 				TimeLineVM.Dispose();
 				TimeLineVM = null;
 			}
