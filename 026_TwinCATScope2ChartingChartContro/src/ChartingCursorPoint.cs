@@ -474,6 +474,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			{
 				Width = (float)base.LineWidth
 			};
+			this.SetPattern();
 			int num = (int)Math.Ceiling((double)((float)base.LineWidth * 0.5f));
 			bool flag17 = base.LineWidth * 5 % 2 != num % 2;
 			if (flag17)
