@@ -254,7 +254,6 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         {
             SeriesBase line = this.CreateSeries(type);
             series.Insert(0, line);
-            series.Reverse();
             this.Invalidate();
             return line;
         }
