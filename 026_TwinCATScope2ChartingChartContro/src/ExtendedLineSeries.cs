@@ -198,6 +198,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             foreach (var lstPair in this.lstCollection)
             {
+                if (lstPair.Index >= this.graphPoints.Count)
+                {
+                    break;
+                }
 
                 //extract changing Linestate for Point
                 if (lstPair.LineState.Any(ls => (ls & Linestate.ApplyToMark) == Linestate.ApplyToMark))
@@ -344,6 +348,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
                 foreach (var lstPair in this.lstCollection)
                 {
+                    if (lstPair.Index >= this.graphPoints.Count)
+                    {
+                        break;
+                    }
+
                     //extract changing Linestate for Filling
                     if (lstPair.LineState.Any(ls => (ls & Linestate.ApplyToFillArea) == Linestate.ApplyToFillArea))
                     {
@@ -546,12 +555,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             {
                 // The style list is rebuilt only when an array is passed; null leaves the existing
                 // styles.
-                this.lstCollection.Clear();
-
                 // Taken on the point list's SyncRoot, the same lock the Add, Insert and Remove
                 // methods hold, so the point count and styles are read consistently.
                 lock (((System.Collections.ICollection)graphPoints).SyncRoot)
                 {
+                    this.lstCollection.Clear();
                     this.lstCollection.AddRange(lsts, this.graphPoints.Count);
                 }
             }             
