@@ -164,6 +164,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                 if (enabled != value)
                 {
                     enabled = value;
+                    if (enabled && parentAxis != null)
+                    {
+                        SetGrid();
+                    }
                     OnEnabledChanged();
                 }
 
