@@ -286,6 +286,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                 // space that Resize sets up.
                 transformLine = Matrix.Multiply(Matrix.Translation(this.transformation.X, this.transformation.Y, 0f), this.Scale);
                 this.CalculatePoints();
+                if (this.NeedFillArea() && this.LineFillMode != GraphFillMode.None)
+                {
+                    this.RenderFillArea();
+                }
                 this.RenderLine();
             }
         }
