@@ -58,28 +58,36 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                 // access picture properties here
                 _PictureWidth = Picture.Width;
                 _PictureHeight = Picture.Height;
+                if (texture != null && !texture.Disposed)
+                {
+                    SurfaceDescription desc = texture.GetLevelDescription(0);
+                    if (desc.Width < Picture.Width || desc.Height < Picture.Height)
+                        texture.Dispose();
+                }
                 if(backgroundImage.Device !=null)
                 { 
                     if (texture == null || texture.Disposed)
                     {
-                        // The texture is created once from the picture and then reused. Later
-                        // pictures are only copied into it.
+                        // The texture is created from the picture and then reused while it is large
+                        // enough. Later pictures are only copied into it.
                         texture = new Texture(backgroundImage.Device, Picture, Usage.None, Pool.Managed);
                     }
                 }
                 if (texture != null && !texture.Disposed)
                 {
-                    GraphicsStream stream = texture.LockRectangle(0, LockFlags.None);
+                    int pitch;
+                    GraphicsStream stream = texture.LockRectangle(0, LockFlags.None, out pitch);
                     BitmapData data = Picture.LockBits(new Rectangle(0, 0, Picture.Width, Picture.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
                     unsafe
                     {
                         uint* byte1 = (uint*)stream.InternalDataPointer;
                         uint* byte2 = (uint*)data.Scan0.ToPointer();
-                        // Copies Width*Height 32-bit ARGB pixels as one continuous run from the
+                        // Copies Width*Height 32-bit ARGB pixels row by row from the
                         // bitmap into texture level 0.
-                        for (int i = 0; i < data.Height * data.Width; i++)
+                        for (int y = 0; y < data.Height; y++)
                         {
-                            byte1[i] = byte2[i];
+                            for (int x = 0; x < data.Width; x++)
+                                byte1[y * (pitch / 4) + x] = byte2[y * (data.Stride / 4) + x];
                         }
                     }
                     texture.UnlockRectangle(0);
