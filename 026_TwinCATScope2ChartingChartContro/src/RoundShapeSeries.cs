@@ -80,7 +80,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                 circlePoints.Add(new Vector3(Convert.ToSingle(System.Math.Cos(i) * xLatestRadius) + graphPoints[0].X, Convert.ToSingle(System.Math.Sin(i) * yLatestRadius) + graphPoints[0].Y, 0));
                 i += latestSteps;
             }
-            if (System.Math.Abs(latestStartPoint - latestSweepPoint) == Math.PI * 2)
+            if (System.Math.Abs(System.Math.Abs(latestStartPoint - latestSweepPoint) - Math.PI * 2) < 1e-9)
             {
                 circlePoints.Add(circlePoints[0]);
             }
