@@ -301,6 +301,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             {
                 this.MarkerPoints.Dispose();
                 this.InitMarker((int) (length*1.2f));
+                this.ResetVBValues();
             }
         }
 
@@ -477,15 +478,19 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             lock (((ICollection)this.graphPoints).SyncRoot)
             {
                 // Only the marker buffer is updated one point at a time here. The fill buffer is
-                // only resized.
+                // rewritten in full.
                 graphPoints.Add(new Vector3(xItem, yItem, 0));
                 if (Marks)
                 {
                     // Order matters. The list has already grown, the buffer is then resized, and
                     // only after that is the new vertex written at index Count - 1.
                     this.CheckVBSize(graphPoints.Count);
-                    CheckFillPointsSize(graphPoints.Count*2 + 1);
                     AddVBPoint(xItem, yItem);
+                }
+                if (this.LineFillMode != GraphFillMode.None)
+                {
+                    CheckFillPointsSize(graphPoints.Count*2 + 1);
+                    this.ResetFillPointsValues();
                 }
             }
 
@@ -556,6 +561,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                 // Buffer is sized for two vertices per point, which the baseline modes need. The
                 // other modes use at most one vertex per point.
                 CheckFillPointsSize(graphPoints.Count*2);
+                if (this.FillPoints == null)
+                {
+                    return;
+                }
                 CustomVertex.PositionOnly[] vbPoints =(CustomVertex.PositionOnly[])this.FillPoints.Lock(0,LockFlags.None);
                 
 
@@ -866,7 +875,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             set {
                 xPanning = value;
                 // Recomputes the X offset from the current shift and the new panning value.
-                this.transformation.X = (+this.xShift + xPanning);
+                this.transformation.X = (- this.xShift + xPanning);
             }
         }
         internal float YPanning
@@ -875,7 +884,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             set
             {
                 yPanning = value;
-                this.transformation.Y = (+this.yShift + yPanning);
+                this.transformation.Y = (- this.yShift + yPanning);
                 
             }
         }
@@ -910,7 +919,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             this.LineWidth = copyOfPen.Width;
             this.Color = copyOfPen.Color;
 
-            this.Dashstyle = Pen.DashStyle;
+            this.Dashstyle = copyOfPen.DashStyle;
 
             if (PenChanged != null)
             {
@@ -940,12 +949,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
         protected virtual void OnColorChanged()
         {
-            Pen = new Pen(this.color, this.lineWidth);
-            pen.DashStyle = this.dashStyle;
-            if (this.dashStyle == DashStyle.Custom)
-            {
-                pen.DashPattern = dashpattern;
-            }
+            Pen = CreatePen();
             // XOR with 0xffffff inverts the RGB channels and keeps alpha. For example, red
             // 0xFFFF0000 becomes 0xFF00FFFF.
             this.colorInvers = Color.FromArgb(this.color.ToArgb() ^ 0xffffff);
@@ -958,6 +962,17 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             this.parentControl.Invalidate();
             // Changing the series color also resets the highlight color to the series color.
             this.HighlightColor = Color;
+        }
+
+        private Pen CreatePen()
+        {
+            Pen newPen = new Pen(this.color, this.lineWidth);
+            newPen.DashStyle = this.dashStyle;
+            if (this.dashStyle == DashStyle.Custom)
+            {
+                newPen.DashPattern = dashpattern;
+            }
+            return newPen;
         }
 
         /// <summary>
@@ -1001,7 +1016,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             }
             // A width change produces a new pen, which in turn updates the color and dash fields
             // through OnPenChanged.
-            Pen = new Pen(this.color, this.lineWidth);
+            Pen = CreatePen();
             if (this.LineWidthChanged != null)
             {
                 this.LineWidthChanged(this, EventArgs.Empty);
