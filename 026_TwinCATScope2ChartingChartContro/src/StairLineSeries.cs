@@ -172,7 +172,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				else
 					graphPoints.RemoveRange(0, begin * 2);
 				// Remove from the end
-				if (end > 0)
+				if (end * 2 > graphPoints.Count)
+					graphPoints.Clear();
+				else if (end > 0)
 					graphPoints.RemoveRange(graphPoints.Count - end * 2, end * 2);
 
 				// Force Marks to be redraw
