@@ -78,6 +78,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             }
             linePoints = new List<Microsoft.DirectX.Vector3>();
 
+            if (gridLine != null)
+            {
+                gridLine.Dispose();
+            }
             gridLine = new Line(parentCanvas.Device);
             gridLine.Pattern = 0x55555555;
             gridLine.PatternScale = 3f;
@@ -196,6 +200,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 						parentAxis.VisibleBaseTicksChanged -= new EventHandler(parentAxis_BaseTicksChanged);
 						parentAxis.VisibleChangedEvent -=new EventHandler(ParentAxis_VisibleChangedEvent);
 						parentAxis.EnabledChanged -=new EventHandler(ParentAxis_EnabledChanged);
+						parentAxis.LogarithmicChanged -= new EventHandler(ParentAxis_LogarithmicChanged);
 						parentAxis = null;
 					}
 				}
