@@ -69,10 +69,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 					// Pixels relative to the canvas become 0..10000. Example: left 250, margin 50,
 					// width 800 gives 2500.
 					left = ((float)zoomRect.Left - parentCanvas.Margin.Left) * 10000 / parentCanvas.CanvasRect.Width;
-					right = (zoomRect.Right - parentCanvas.Margin.Right) * 10000f / parentCanvas.CanvasRect.Width;
+					right = (zoomRect.Right - parentCanvas.Margin.Left) * 10000f / parentCanvas.CanvasRect.Width;
 					// Y is flipped because pixel rows grow downward. Example: height 400, bottom
 					// 300, margin 20 gives 3000.
-					bottom = (parentCanvas.CanvasRect.Height - zoomRect.Bottom + parentCanvas.Margin.Bottom) * (float)10000 / parentCanvas.CanvasRect.Height;
+					bottom = (parentCanvas.CanvasRect.Height - zoomRect.Bottom + parentCanvas.Margin.Top) * (float)10000 / parentCanvas.CanvasRect.Height;
 					top = (parentCanvas.CanvasRect.Height - (float)zoomRect.Top + parentCanvas.Margin.Top) * (float)10000 / parentCanvas.CanvasRect.Height;
 					
 					// Disposing the buffer makes Render recreate and refill it from the new values
