@@ -853,7 +853,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                               || this.EndCap)
                             {
                                 this.arrowPath.FillMode = FillMode.Alternate;
-                                if (this.StartCap)
+                                if (this.StartCap && this.gp1.PointCount > 1)
                                 {
                                     this.arrowPath.StartFigure();
                                     // The arrow head is aimed along the last segment of gp1. It
@@ -884,7 +884,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                     this.arrowPath.Transform(transMatrix);
                                     this.arrowPath.CloseFigure();
                                 }
-                                if (this.EndCap)
+                                if (this.EndCap && this.gp1.PointCount > 0)
                                 {
                                     // The round cap sits on the first point of gp1. It is drawn as
                                     // a circle of radius CapSize, centred on that point.
