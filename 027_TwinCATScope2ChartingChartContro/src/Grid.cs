@@ -26,6 +26,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         Color color;
         int lineWidth = 1;
         Pen pen;
+        bool ownsPen;
 
         #endregion
 
@@ -43,12 +44,15 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             if (axis.Grid == null)
             {
                 color = Color.DarkGray;
+                dashStyle = DashStyle.Dot;
                 pen = new Pen(color, lineWidth);
-                pen.DashStyle = DashStyle.Dot;
+                pen.DashStyle = dashStyle;
+                ownsPen = true;
             }
             else
             {
                 color = axis.Grid.Color;
+                dashStyle = axis.Grid.DashStyle;
                 // Reuses the axis's existing Pen instance, so dash, colour and width changes made
                 // through either grid act on the same object.
                 pen = axis.Grid.Pen;
@@ -216,6 +220,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             // Re-enabling catches up on any canvas resizes that were skipped while disabled.
             if (enabled)
             {
+                if (parentAxis != null)
+                    SetGrid();
                 Resize();
             }
             // Repaints in both directions, so disabling also clears the drawn lines.
@@ -524,9 +530,20 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                 // and unmanaged resources. 
                 if (disposing)
                 {
-                    // The pen disposed here may be the one taken from axis.Grid in the
-                    // constructor.
-                    if (pen != null)
+                    if (parentCanvas != null)
+                    {
+                        parentCanvas.Paint -= new PaintEventHandler(parentCanvas_Paint);
+                        parentCanvas.Resize -= new EventHandler(parentCanvas_Resize);
+                    }
+                    if (parentAxis != null)
+                    {
+                        parentAxis.VisibleBaseTicksChanged -= new EventHandler(parentAxis_BaseTicksChanged);
+                        parentAxis.VisibleChangedEvent -= ParentAxis_VisibleChangedEvent;
+                        parentAxis.EnabledChanged -= ParentAxis_EnabledChanged;
+                    }
+                    // Only a pen created in the constructor is disposed here; one taken from
+                    // axis.Grid is left to its owner.
+                    if (pen != null && ownsPen)
                         pen.Dispose();
                     if (gPath != null)
                         gPath.Dispose();
