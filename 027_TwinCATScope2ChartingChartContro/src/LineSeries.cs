@@ -268,9 +268,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                     gp4.AddRectangle(rect);
                                 }
                             }
-                            // Uses the live list count, not the copied array, so a concurrent
-                            // change can make it differ from pointsCache.Length.
-                            int count = points.Count - SelectedRange.Max;
+                            // Uses the copied array length, so a concurrent change to the live
+                            // list cannot make it differ from pointsCache.Length.
+                            int count = pointsCache.Length - SelectedRange.Max;
                             // A tail of one point makes no line segment, so it is skipped; the
                             // trailing segment starts at Max to join the selected part.
                             if (count > 1)
@@ -309,7 +309,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         if (StartCap || EndCap)
                         {
                             arrowPath.FillMode = FillMode.Alternate;
-                            if (StartCap)
+                            if (StartCap && gp1.PointCount > 1)
                             {
                                 arrowPath.StartFigure();
                                 // The arrow uses the last two points of gp1 and points along the
@@ -334,7 +334,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
                                 arrowPath.CloseFigure();
                             }
-                            if (EndCap)
+                            if (EndCap && gp1.PointCount > 0)
                             {
                                 // End cap is a circle around the first point of gp1.
                                 PointF pt1 = gp1.PathPoints[0];
