@@ -176,10 +176,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         // One corner point sits between each pair of samples, so n samples become
                         // 2n-1 points. For example, 3 samples p0, p1, p2 become p0, (x1,y0), p1,
                         // (x2,y1), p2.
-                        PointF[] doubledPs = new PointF[2 * points.Count - 1];
+                        PointF[] doubledPs = new PointF[2 * ps.Length - 1];
 
                         doubledPs[0] = ps[0];
-                        for (int i = 1; i < points.Count; i++)
+                        for (int i = 1; i < ps.Length; i++)
                         {
                             // Sample i always lands at doubled index 2i, and the corner leading
                             // into it at 2i-1. The selection slices below depend on this mapping:
@@ -303,7 +303,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                                 }
                             }
 
-                            int effectiveRemainingCount = points.Count - SelectedRange.Max;
+                            int effectiveRemainingCount = ps.Length - SelectedRange.Max;
                             // The tail runs from sample Max to the end, inclusive of Max. It needs
                             // at least two samples to form a segment, which gives 2*remaining - 1
                             // doubled points.
@@ -344,7 +344,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                             // Arrow figures are kept apart with alternate filling, unlike the mark
                             // paths.
                             arrowPath.FillMode = FillMode.Alternate;
-                            if (StartCap)
+                            if (StartCap && gp1.PointCount >= 2)
                             {
                                 arrowPath.StartFigure();
 
@@ -373,7 +373,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
 
                                 arrowPath.CloseFigure();
                             }
-                            if (EndCap)
+                            if (EndCap && gp1.PointCount > 0)
                             {
                                 PointF first = gp1.PathPoints[0];
                                 arrowPath.StartFigure();
