@@ -250,6 +250,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI {
             // The pen is replaced through the Pen setter, so lineWidth, color and the inverse pen
             // are derived again from the new pen.
             this.Pen=new Pen(color,lineWidth);
+            this.Pen.DashStyle=dashStyle;
+            if (dashStyle==DashStyle.Custom) {
+                this.Pen.DashPattern=dashpattern;
+            }
             if (LineWidthChanged!=null)
                 LineWidthChanged(this,System.EventArgs.Empty);
             
@@ -450,7 +454,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI {
             }
             set {
                 xPanning=value;
-                this.transX=this.xShift + xPanning;
+                this.transX=-this.xShift + xPanning;
             }
         }
 
