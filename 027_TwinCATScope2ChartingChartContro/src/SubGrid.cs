@@ -32,6 +32,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         private Color color;
         private int subGridDivisions;
         private Pen pen;
+        private int[] penUsers;
         protected bool disposed;
 
         #endregion Fields
@@ -51,6 +52,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                 this.pen = new Pen(color, lineWidth);
                 this.pen.DashStyle = DashStyle.Custom;
                 this.pen.DashPattern = new float[4] { 1, 10, 1, 10 };
+                this.dashStyle = DashStyle.Custom;
+                this.penUsers = new int[] { 1 };
                 // This runs before gPath exists, so OnSubDivisionsChanged skips its rebuild here;
                 // the constructor builds the grid itself below.
                 this.SubDivisions = 5;
@@ -59,6 +62,11 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             {
                 this.color = (axis.SubGrid as IGrid).Color;
                 this.pen = (axis.SubGrid as IGrid).Pen;
+                this.dashStyle = (axis.SubGrid as IGrid).DashStyle;
+                SubGrid donor = axis.SubGrid as SubGrid;
+                this.penUsers = (donor != null) ? donor.penUsers : new int[] { 1 };
+                this.penUsers[0]++;
+                this.SubDivisions = (donor != null) ? donor.SubDivisions : 5;
             }
             gPath = new GraphicsPath();
             DrawRectangle = new Rectangle(0, 0, 100, 100);
@@ -97,6 +105,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
                         this.parentAxis.VisibleBaseTicksChanged -= new EventHandler(parentAxis_BaseTicksChanged);
                         this.parentAxis.VisibleChangedEvent -= new EventHandler(ParentAxis_VisibleChangedEvent);
                         this.parentAxis.EnabledChanged -= new EventHandler(ParentAxis_EnabledChanged);
+                        this.parentAxis.LogarithmicChanged -= new EventHandler(parentAxis_LogarithmicChanged);
                         this.parentAxis = null;
                     }
                 }
@@ -605,7 +614,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         }
 
         /// <summary>
-        /// Pen, path and matrix are released only on an explicit Dispose; the finalizer touches
+        /// Pen (once no other sub grid shares it), path and matrix are released only on an
+        /// explicit Dispose; the finalizer touches
         /// none of them. disposed is set on every call.
         /// </summary>
         protected virtual void Dispose(bool disposing)
@@ -614,7 +624,19 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
             {
                 if (disposing)
                 {
-                    if (pen != null)
+                    if (parentCanvas != null)
+                    {
+                        parentCanvas.Paint -= new PaintEventHandler(parentCanvas_Paint);
+                        parentCanvas.Resize -= new EventHandler(parentCanvas_Resize);
+                    }
+                    if (parentAxis != null)
+                    {
+                        parentAxis.VisibleBaseTicksChanged -= new EventHandler(parentAxis_BaseTicksChanged);
+                        parentAxis.VisibleChangedEvent -= new EventHandler(ParentAxis_VisibleChangedEvent);
+                        parentAxis.EnabledChanged -= new EventHandler(ParentAxis_EnabledChanged);
+                        parentAxis.LogarithmicChanged -= new EventHandler(parentAxis_LogarithmicChanged);
+                    }
+                    if (pen != null && --penUsers[0] <= 0)
                     {
                         pen.Dispose();
                     }
