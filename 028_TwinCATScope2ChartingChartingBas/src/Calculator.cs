@@ -31,8 +31,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         }
 
         /// <summary>
-        /// The log position uses scaleFactor for true and 0 for false. Zero returns min itself and
-        /// is not run through the log formula.
+        /// The log position uses scaleFactor for true and 0 for false. Zero is placed as if log10
+        /// were -324 and is not run through the log formula.
         /// </summary>
         public float TransformLogValue(bool value, double factor, double min, double scaleFactor, double offset, ulong bitMask)
         {
@@ -43,7 +43,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             if (result < 0)
                 result = (short)(-result);
             if (result == 0)
-                return Convert.ToSingle(min);
+                return Convert.ToSingle((-324 - min) * factor);
 
             return Convert.ToSingle((Math.Log10(result) - min) * factor);
         }
@@ -61,7 +61,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -74,7 +75,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         public bool MaskValue(bool value, ulong bitMask)
         {
-            return (value | ((bitMask % 2) != 0));
+            return (value & ((bitMask % 2) != 0));
         }
 
         public bool Default
@@ -167,7 +168,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -258,7 +260,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -344,7 +347,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -430,7 +434,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -516,7 +521,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -602,7 +608,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -719,7 +726,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -762,7 +770,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
     {
         public float TransformValue(ulong value, double factor, ValueRangeItem min, double scaleFactor)
         {
-            if (scaleFactor == 0)
+            if (scaleFactor == 1)
             {
                 return Convert.ToSingle((new ValueRangeItem(value) - min).ExplicitDecimal * Convert.ToDecimal(factor));
             }
@@ -772,7 +780,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         public float TransformValue(ulong value, double factor, ValueRangeItem min, double scaleFactor, ulong bitMask)
         {
-            if (scaleFactor == 0)
+            if (scaleFactor == 1)
             {
                 return Convert.ToSingle((new ValueRangeItem(value & bitMask) - min).ExplicitDecimal * Convert.ToDecimal(factor));
             }
@@ -818,7 +826,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -908,7 +917,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
@@ -1003,7 +1013,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     result = -result;
                 if (result == 0)
                     result = -324;
-                result = Math.Log10(result);
+                else
+                    result = Math.Log10(result);
             }
 
             return result.ToString(format);
