@@ -1360,6 +1360,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         {
                             ValueRange baseRange = ScaleAutomat.Scale(axis.DisplayRange, axis.VisibleBaseTicks, axis.AutoScalePrecission, 1f);
                             zoomArgs.AxisRanges.Add(axis, baseRange);
+                            axis.ManualRange = this.resetXScaleRanges[i];
                         }
                         else
                         {
@@ -1605,9 +1606,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         protected virtual void OnXAxesCleared()
         {
-            // All sub-elements are cast to Axis here, which assumes only axes are present at this
-            // point. Y axes are added back after the Clear.
-            foreach (Axis axis in this.SubElements)
+            // Only the horizontal axes among the sub-elements are released and removed here; the
+            // Y axes and the other sub-elements stay.
+            foreach (Axis axis in this.SubElements.OfType<Axis>().Where(a => a.Direction == Orientation.Horizontal).ToList())
             {
                 if (axis.Direction == Orientation.Horizontal)
                 {
@@ -1621,11 +1622,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 axis.Grid = null;
                 axis.SubGrid.Dispose();
                 axis.SubGrid = null;
-            }
-            this.SubElements.Clear();
-            foreach (Axis axis in this.yAxes)
-            {
-                this.SubElements.Add(axis);
+                this.SubElements.Remove(axis);
             }
             if (this.XAxesCleared != null)
             {
