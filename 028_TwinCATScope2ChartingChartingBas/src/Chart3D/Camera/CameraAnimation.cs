@@ -104,7 +104,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D.Camera
             {
                 result.AddRange(CalculateAnimation(_BasePositions[i], _BasePositions[i + 1], _PartitionCounts[i], Mode));
             }
-            result.AddRange(CalculateAnimation(_BasePositions[i], _BasePositions[0], _PartitionCounts[0], Mode));
+            result.AddRange(CalculateAnimation(_BasePositions[i], _BasePositions[0], _PartitionCounts[i], Mode));
 
             return result;
         }
