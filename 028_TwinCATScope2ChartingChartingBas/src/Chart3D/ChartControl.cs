@@ -624,6 +624,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
             this.Grid.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             this.Grid.Size = new Size(500, 460);
             this.Grid.TabIndex = 0;
+            this.Grid.DragOver += new DragEventHandler(this.Grid_DragOver);
+            this.Grid.DragDrop += new DragEventHandler(this.Grid_DragDrop);
             // 
             // ChartControl
             // 
