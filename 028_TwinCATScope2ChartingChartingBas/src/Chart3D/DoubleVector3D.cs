@@ -174,7 +174,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
 
 			if (X < 0)
 			{
-				if ((_Phi.GetValueOrDefault() > 0 && _Phi.HasValue))
+				if ((_Phi.GetValueOrDefault() >= 0 && _Phi.HasValue))
 				{
 					this._Phi = MaxPhi - Phi;
 				}
@@ -243,12 +243,12 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return X.GetHashCode() ^ Y.GetHashCode() ^ Z.GetHashCode();
 		}
 
 		public override bool Equals(object obj)
 		{
-			return base.Equals(obj);
+			return obj is DoubleVector3D && this == (DoubleVector3D)obj;
 		}
 
 		public DoubleVector3D Clone()
