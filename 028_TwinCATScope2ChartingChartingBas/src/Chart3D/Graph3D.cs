@@ -1856,6 +1856,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
             // Removing as many points as exist, or more, is done as a full clear, which also
             // resets the extremes and forces a redraw.
             if (Count >= this.Count) { ClearValues(); return; }
+            int RemovedCount = Count;
 
             try
             {
@@ -1892,7 +1893,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
                             Count -= InsertCount;
                             InsertCount = 0;
                             InsertEndElement = null;
-                            RemoveBeginCount = Count;
+                            RemoveBeginCount += Count;
                         }
                         else
                         {
@@ -1900,7 +1901,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
                         }
                     }
                     // remove the correct linestates
-                    Linestates.TrimStart(Count);
+                    Linestates.TrimStart(RemovedCount);
 
                     // recalculates the extremevalues
                     if (!ManualExtreme)
@@ -1979,7 +1980,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
                             Count -= AddCount;
                             AddCount = 0;
                             AddStartElement = null;
-                            RemoveEndCount = Count;
+                            RemoveEndCount += Count;
                         }
                         else
                         {
@@ -2493,9 +2494,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
             GetValue(index, out T1 X_out, out T2 Y_out, out T3 Z_out, out long Time_out);
             // This applies the same scale and offset as the extremes, so the result is comparable
             // with XExtreme.
-            X = (X_out.ToDouble(null) * this.XScaleFactor) + this.XOffset;
-            Y = (Y_out.ToDouble(null) * this.YScaleFactor) + this.YOffset;
-            Z = (Z_out.ToDouble(null) * this.ZScaleFactor) + this.ZOffset;
+            X = (XCalculator.ToValueRangeItem(X_out).ExplicitDouble * this.XScaleFactor) + this.XOffset;
+            Y = (YCalculator.ToValueRangeItem(Y_out).ExplicitDouble * this.YScaleFactor) + this.YOffset;
+            Z = (ZCalculator.ToValueRangeItem(Z_out).ExplicitDouble * this.ZScaleFactor) + this.ZOffset;
             Time = Time_out;
         }
         public void GetValue(int index, out T1 X, out T2 Y, out T3 Z, out long Time)
