@@ -35,9 +35,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
         {
             get
             {
-                // Reads RelatedGraph without a null check, so the marker expects a graph to be
-                // assigned.
-                if (!RelatedGraph.Visible) return false;
+                // A marker without a graph is reported as hidden.
+                if ((RelatedGraph == null) || !RelatedGraph.Visible) return false;
                 if ((RelatedGraph.StartTime > ValueIndex) || (ValueIndex > RelatedGraph.EndTime)) return false;
 
                 return base.Visible;
