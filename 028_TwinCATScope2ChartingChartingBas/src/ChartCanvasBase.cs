@@ -242,6 +242,18 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         {
             if (disposing)
             {
+                if (scaleWheelTimer != null)
+                {
+                    scaleWheelTimer.Dispose();
+                    scaleWheelTimer = null;
+                }
+
+                if (moveTimer != null)
+                {
+                    moveTimer.Dispose();
+                    moveTimer = null;
+                }
+
                 if (pen != null)
                 {
                     pen.Dispose();
