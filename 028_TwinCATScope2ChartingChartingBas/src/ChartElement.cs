@@ -1034,6 +1034,14 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         moveTarget = elem;
                 }
             }
+            if (moveTarget == null && clientRectangle.Contains(e.Location))
+            {
+                HandledMouseEventArgs arg = new HandledMouseEventArgs(e);
+                this.MouseMove?.Invoke(this, arg);
+                if (arg.Handled)
+                    moveTarget = this;
+                return arg.Handled;
+            }
             if (moveTarget != null)
             {
                 if (moveTarget == this)
