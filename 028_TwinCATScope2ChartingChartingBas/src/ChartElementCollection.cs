@@ -186,9 +186,10 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 				if (CollectionCleared != null) CollectionCleared(this, new ChartCollectionEventArgs(chartElements));
 			}
 
-			// Elements are disposed even when the lock timed out and the list was not cleared.
-			foreach (ChartElement element in chartElements)
-				element.Dispose();
+			// Elements are disposed only when the lock was taken and the list was cleared.
+			if (locked)
+				foreach (ChartElement element in chartElements)
+					element.Dispose();
 		}
 
 		protected virtual bool OnElementRemoved(T item)
