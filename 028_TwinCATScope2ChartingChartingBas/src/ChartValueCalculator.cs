@@ -29,8 +29,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         /// <summary>
         /// A bitMask of ulong.MaxValue means "no mask", and the value then passes through as a
-        /// double. After masking, the offset is added before scaling, so the result is (masked +
-        /// offset) * scaleFactor. For example, (0x0F &amp; 0x3C) = 12, and (12 + 1) * 2 = 26.
+        /// double. After masking, the value is scaled and then the offset is added, so the result is
+        /// masked * scaleFactor + offset. For example, (0x0F &amp; 0x3C) = 12, and 12 * 2 + 1 = 25.
         /// </summary>
         private ValueRangeItem CalcBitmaskValues(ChartValue value, double scaleFactor, ulong bitMask, double offset = 0)
         {
@@ -69,9 +69,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         retVal = new ValueRangeItem((Convert.ToUInt64(value.ToUInt64(null) & (bitMask & ulong.MaxValue))));
                         break;
                     default:
-                        // Int64 ends up here. The sign bit is cleared from the mask, so a masked
-                        // Int64 is never negative.
-                        retVal = new ValueRangeItem((Convert.ToInt64(value.ToInt64(null) & (((long)bitMask) & long.MaxValue))));
+                        // Int64 ends up here. The sign bit is kept when the mask includes it, so a
+                        // masked Int64 can be negative.
+                        retVal = new ValueRangeItem((Convert.ToInt64(value.ToInt64(null) & ((long)bitMask))));
                         break;
                 }
             }
@@ -79,11 +79,11 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             {
                 retVal = new ValueRangeItem(Convert.ToDouble(value.Value));
             }
-            // Scaling is skipped when it would change nothing. Here the offset is added before the
-            // multiply, whereas BuildTransformedValueString adds it after.
+            // Scaling is skipped when it would change nothing. Here the offset is added after the
+            // multiply, as BuildTransformedValueString does.
             if (scaleFactor != 1 || offset != 0)
             {
-                retVal = new ValueRangeItem((retVal.ExplicitDouble + offset) * scaleFactor);
+                retVal = new ValueRangeItem(retVal.ExplicitDouble * scaleFactor + offset);
             }
 
             return retVal;
