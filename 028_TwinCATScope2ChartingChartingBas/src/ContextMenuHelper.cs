@@ -57,7 +57,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     // ReferencedMethod is set; an item with neither is shown disabled. SubMenus
                     // must not be null here.
                     if (typed.SubMenus.Any())
-                        menuItem.DropDownItems.AddRange(BuildContextMenu(typed.SubMenus).ToArray());
+                        menuItem.DropDownItems.AddRange(BuildContextMenu(typed.SubMenus, resolveSpecific).ToArray());
                     else if (typed.ReferencedMethod != null)
                         menuItem.Click += new EventHandler(typed.ReferencedMethod);
                     else
