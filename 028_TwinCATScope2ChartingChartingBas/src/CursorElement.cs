@@ -722,7 +722,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase {
         }
 
         protected virtual void SetLayout_HorizontalNoHeader() {
-            this.Location = new System.Drawing.Point(this.CenterPoint - this.Size.Width / 2, this.Location.Y);
+            this.Location = new System.Drawing.Point(this.Location.X, this.CenterPoint - this.Size.Height / 2);
         }
 
         #endregion Horizontal Layout
@@ -1011,9 +1011,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase {
                     break;
             }
 
-            // The picture is made visible again here whatever the header type or the Visible
-            // value.
-            if (img != null) {
+            // The picture is made visible again here whatever the header type, while the element
+            // is visible.
+            if (img != null && Visible) {
                 img.Visible = true;
             }
         }
@@ -1443,6 +1443,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase {
                 label.DrawStringFormat.LineAlignment = StringAlignment.Center;
 
                 label.CanEditText = this.CanRename;
+                label.Text = this._GenerateHeaderText();
 
                 // Color and orientation are applied last, once the label is reachable through
                 // TextLabel.
