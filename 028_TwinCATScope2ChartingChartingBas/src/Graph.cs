@@ -365,6 +365,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             yAxis.DisplayRangeChanged += new EventHandler(yAxis_DisplayRangeChanged);
             xAxis.LogarithmicChanged += new EventHandler(xAxis_LogarithmicChanged);
             yAxis.LogarithmicChanged += new EventHandler(yAxis_LogarithmicChanged);
+            if (series != null && this.canvas != null) this.canvas.RemoveSeries(series);
             this.canvas = canvas;
             if (canvas != null) canvas.SizeChanged += new EventHandler(Canvas_SizeChanged);
             // Any previous series is disposed before a new one is requested from the canvas, so
@@ -2919,7 +2920,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             {
                 if (!xCalculator.CheckValidity(xItem)) return;
                 if (!yCalculator.CheckValidity(yItem)) return;
-                if (idx > 0 && idx < xValues.Count)
+                if (idx >= 0 && idx < xValues.Count)
                 {
                     // change lstValues
                     if (lsts.Length > 0)
@@ -2954,6 +2955,13 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     xValues.RemoveAt(xValues.Count - 1);
                     Y yItem = yValues[yValues.Count - 1];
                     yValues.RemoveAt(yValues.Count - 1);
+                    if (addNewXVals.Count > 0)
+                    {
+                        addNewXVals.Clear();
+                        addNewYVals.Clear();
+                        addNewLst.Clear();
+                        NeedResetValues = true;
+                    }
                     // The point is counted so SetValues can drop it from the series end without a
                     // rebuild.
                     removeEndValues++;
@@ -3670,8 +3678,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 }
 
 
-                var newXValues = xValues.GetRange(xValues.Count - index, index);
-                var newYValues = yValues.GetRange(yValues.Count - index, index);
+                var newXValues = xValues.GetRange(index, xValues.Count - index);
+                var newYValues = yValues.GetRange(index, yValues.Count - index);
                 if (index < xValues.Count - 1)
                 {
                     RemoveEndRange(xValues.Count - 1 - index);
@@ -3992,8 +4000,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         if (newDistance < xdistance)
                         {
                             idx = i;
+                            xdistance = newDistance;
                         }
-                        xdistance = newDistance;
                     }
                 }
             }
@@ -4629,15 +4637,15 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             {
                 return;
             }
-            // xConnectedExtreme is assigned directly, so no change handler runs and XExtreme is
-            // not updated from here. RescaleY, by contrast, calls OnYConnectedExtremeChanged at
-            // the end.
+            // xConnectedExtreme is assigned directly, and OnConnectedXExtremeChanged then updates
+            // XExtreme, as RescaleY does with OnYConnectedExtremeChanged at the end.
             lock (LockObject)
             {
                 // An empty list yields a Default..Default range, not an empty one.
                 if (xValues.Count == 0)
                 {
                     xConnectedExtreme = new Range<X>(xCalculator.Default, xCalculator.Default);
+                    OnConnectedXExtremeChanged();
                     return;
                 }
 
@@ -4679,6 +4687,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 // set tnew bounds
                 xConnectedExtreme = new Range<X>(min, max);
             }
+            OnConnectedXExtremeChanged();
         }
 
         /// <summary>
@@ -4831,8 +4840,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             }
 
             // clear all old values
-            addNewXVals.Clear(); addNewYVals.Clear();
-            insertNewXVals.Clear(); insertNewYVals.Clear();
+            addNewXVals.Clear(); addNewYVals.Clear(); addNewLst.Clear();
+            insertNewXVals.Clear(); insertNewYVals.Clear(); insertNewLst.Clear();
             // Everything that was queued is now part of the series.
             removeBeginValues = 0; removeEndValues = 0;
         }
