@@ -57,7 +57,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         public bool Empty
         {
-            // Both checks are needed: TrimEnd can set PointCount to zero while elements remain,
+            // Both checks are needed: PointCount and the linked elements are kept separately,
             // and Add can count points without ever linking an element.
             get { return PointCount == 0 || first == null; }
         }
@@ -241,9 +241,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 {
                     if (element.Next != null && CompareLST(element.Next.Value.LineState, Value.LineState))
                     {
-                        // The one-sample run now matches its successor. Removing it lets the
-                        // preceding run cover this sample, and in that case the new state is not
-                        // written.
+                        // The one-sample run now matches its successor, so the successor is pulled
+                        // back to start here and the one-sample run is removed.
+                        element.Next.Value.Index = element.Value.Index;
                         Remove(element);
                         return;
                     }
@@ -373,15 +373,10 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         public void TrimEnd(int EndIndex)
         {
-            Element element = last;
-            // Drops runs that start at or past EndIndex. element.Before is assumed non-null, so
-            // the loop must not reach the head.
+            // Drops runs that start at or past EndIndex, the head included when it is reached.
             while (last != null && last.Value.Index >= EndIndex)
             {
-                element.Before.Next = null;
-                last = element.Before;
-                element.Before = null;
-                element = last;
+                Remove(last);
             }
 
             // The count becomes EndIndex, so it is only correct when counting from 0, which is why
@@ -435,13 +430,17 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 if (e.Value.Index >= startIndex)
                 {
                     if (e.Value.Index > endIndex)
+                    {
+                        if (isfirst && e.Before != null)
+                            yield return new LinestateIndexPair(0, e.Before.Value.LineState);
                         yield break;
+                    }
 
                     if (isfirst)
                     {
                         // The window starts in the middle of a run, so that run's state is emitted
                         // at relative index 0 before the first run that starts inside the window.
-                        // If no run starts inside the window, nothing is returned.
+                        // If no run starts inside the window, only the covering run is returned.
                         if (e.Value.Index > startIndex && e.Before != null)
                         {
                             yield return new LinestateIndexPair(0, e.Before.Value.LineState);
@@ -457,6 +456,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
                 e = e.Next;
             }
+
+            if (isfirst && last != null)
+                yield return new LinestateIndexPair(0, last.Value.LineState);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Tests.Charting
             Assert.Equal("0:InvisibleLine 1:NormalLine 11:BoldLine 13:Highlight", Runs(runs));
             Assert.Equal(14, runs.PointCount);
             Assert.Equal("0:NormalLine 3:BoldLine 5:Highlight", Runs(runs.GetSubRange(8, 6)));
-            Assert.Equal(string.Empty, Runs(runs.GetSubRange(5, 6)));
+            Assert.Equal("0:NormalLine", Runs(runs.GetSubRange(5, 6)));
             Assert.Throws<ArgumentOutOfRangeException>(() => runs.Change(new LinestateIndexPair(14, Linestate.BoldLine)));
         }
 
