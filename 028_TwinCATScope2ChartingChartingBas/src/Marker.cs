@@ -231,8 +231,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         public event EventHandler BandwidthChanged;
         protected internal virtual void OnBandwidthChanged()
         {
-            // Cursor must be set already; this is not guarded like the other handlers.
-            this.Cursor.BorderWidth = this.bandwidth;
+            // The border width is applied only once the cursor exists.
+            if (this.Cursor != null)
+                this.Cursor.BorderWidth = this.bandwidth;
             BandwidthChanged?.Invoke(this, EventArgs.Empty);
         }
         
