@@ -14,6 +14,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 		{
 			InitializeComponent();
 			// A fixed height; owner drawing of each row is left to the item itself.
+			DrawMode = DrawMode.OwnerDrawFixed;
 			ItemHeight = 19;
 		}
 
