@@ -94,7 +94,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         public override bool Equals(object obj)
         {
             if (obj is ValueRange)
-                return this.Equals((ValueRange)obj);
+                return this == (obj as Range<T>);
             return base.Equals(obj);
         }
     }
