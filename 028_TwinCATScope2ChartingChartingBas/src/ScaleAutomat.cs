@@ -337,7 +337,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         internal static double FloorSingle(double move, int significantPlaces)
         {
-            int dekade = GetDekade(move);
+            int dekade = move != 0 ? GetDekade(move) : 0;
             dekade -= significantPlaces;
 
             // A non-positive precision returns the value untouched.
@@ -362,7 +362,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 return move;
             }
 
-            int dekade = GetDekade(move);
+            int dekade = move != 0 ? GetDekade(move) : 0;
             dekade -= significantPlaces;
             double d = Math.Pow(10, dekade);
 
@@ -380,7 +380,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 return move;
             }
 
-            int dekade = GetDekade(move);
+            int dekade = move != 0 ? GetDekade(move) : 0;
             dekade -= significantPlaces;
             double d = Math.Pow(10, dekade);
 
