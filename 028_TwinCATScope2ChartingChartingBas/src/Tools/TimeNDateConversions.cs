@@ -63,7 +63,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Tools
                 }
                 // A last part without a colon is a millisecond fraction; with a colon it is
                 // "milliseconds:microseconds", and only the first two colon fields are read.
-                if (!sa[sa.Length - 1].Contains(":"))
+                if (sa.Length == 2 && temp != sa[0])
+                    ms = 0; // "D,HH:MM:SS" carries no fraction part
+                else if (!sa[sa.Length - 1].Contains(":"))
                 {
                     sa[sa.Length - 1] = sa[sa.Length - 1].PadRight(3, '0');
                     if (!int.TryParse(sa[sa.Length - 1], out ms))
@@ -154,12 +156,14 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Tools
             result = new DateTime();
             // Space, dot and colon all split, so "dd.mm.yyyy hh:mm:ss.fff" yields day, month,
             // year, hour, minute, second and fraction in that order; more than seven fields
-            // overflow the array.
+            // are rejected.
             string[] sa = date.Split(" .:".ToCharArray());
             int[] nums = new int[7];
             int i = 0;
             foreach (string s in sa)
             {
+                if (i >= nums.Length)
+                    return false;
                 if (!int.TryParse(s, out nums[i]))
                     return false;
                 if (nums[i] < 0) return false;
@@ -167,8 +171,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Tools
             }
             // The fraction is scaled to milliseconds from its digits, so ".5" gives 500 and ".05"
             // gives 50; zero stays zero.
-            if (nums[6] > 0)
-                while (nums[6] < 100) nums[6] *= 10;
+            if (sa.Length > 6 && sa[6].Length < 3)
+                nums[6] *= (int)Math.Pow(10, 3 - sa[6].Length);
 
             // Years before 1601 are rejected, which matches the start of the Windows file time
             // range.
