@@ -41,7 +41,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         public object GetFormat(Type formatType)
         {
-            if (formatType.Name == "NumberFormatInfo")
+            if (formatType == typeof(ICustomFormatter))
                 return this;
 
             return null;
