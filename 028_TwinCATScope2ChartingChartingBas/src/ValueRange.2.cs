@@ -196,7 +196,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                         case RangeType.Long:
                             return _valueL.CompareTo(v2._valueL);
                         case RangeType.Ulong:
-                            return _valueUL.CompareTo((ulong)v2._valueL);
+                            return (v2._valueL < 0) ? 1 : _valueUL.CompareTo((ulong)v2._valueL);
                     }
                     break;
                 case RangeType.Ulong:
@@ -403,10 +403,13 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                                     : new ValueRangeItem(-(long)(v2._valueUL - v));
                             }
                             ulong vneg = (ulong)(-v1._valueL) + v2._valueUL;
-                            if (vneg >= long.MaxValue)
-                                return new ValueRangeItem(vneg);
-                            return new ValueRangeItem((long)vneg);
-                        case RangeType.Ulong: return new ValueRangeItem(v1._valueUL - v2._valueUL);
+                            if (vneg > long.MaxValue)
+                                return new ValueRangeItem(-(double)vneg);
+                            return new ValueRangeItem(-(long)vneg);
+                        case RangeType.Ulong:
+                            return (v1._valueUL >= v2._valueUL)
+                                ? new ValueRangeItem(v1._valueUL - v2._valueUL)
+                                : new ValueRangeItem(-(long)(v2._valueUL - v1._valueUL));
                     }
                     break;
                 default: return new ValueRangeItem();
