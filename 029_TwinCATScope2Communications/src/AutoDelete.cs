@@ -289,33 +289,36 @@ namespace TwinCAT.Scope2.Communications
             if (AutoDeleteMode == AutoDeleteMode.CapacityOrOlderThan
                 || AutoDeleteMode == AutoDeleteMode.OlderThan)
             {
-                // Stopped first so the timer cannot fire again while deletion runs. It restarts
-                // only through UpdateTimer.
-                _timer.Stop();
-
-                List<StorageMember> toDelete = new List<StorageMember>();
-
-                // Iterates over a copy because deleteMemberFromDisc removes members from the set,
-                // and a SortedSet cannot be changed while it is being enumerated.
-                foreach (var member in savedStorageMembers.ToArray())
+                lock (savedStorageMembers)
                 {
-                    // A member is due once creation time plus OlderThan seconds is now or earlier.
-                    // Example: created 10:00:00 with OlderThan 3600 is due at 11:00:00.
-                    if (member.CreatedTimestamp.AddSeconds(_olderThan).CompareTo(DateTime.Now) <= 0)
+                    // Stopped first so the timer cannot fire again while deletion runs. It restarts
+                    // only through UpdateTimer.
+                    _timer.Stop();
+
+                    List<StorageMember> toDelete = new List<StorageMember>();
+
+                    // Iterates over a copy because deleteMemberFromDisc removes members from the set,
+                    // and a SortedSet cannot be changed while it is being enumerated.
+                    foreach (var member in savedStorageMembers.ToArray())
                     {
-                        deleteMemberFromDisc(member);
+                        // A member is due once creation time plus OlderThan seconds is now or earlier.
+                        // Example: created 10:00:00 with OlderThan 3600 is due at 11:00:00.
+                        if (member.CreatedTimestamp.AddSeconds(_olderThan).CompareTo(DateTime.Now) <= 0)
+                        {
+                            deleteMemberFromDisc(member);
 
-                        toDelete.Add(member);
+                            toDelete.Add(member);
+                        }
                     }
+
+                    foreach (var member in toDelete)
+                        savedStorageMembers.Remove(member);
+
+                    // With no members left the timer stays stopped until a later add calls
+                    // UpdateTimer.
+                    if (savedStorageMembers.Count != 0)
+                        UpdateTimer();
                 }
-
-                foreach (var member in toDelete)
-                    savedStorageMembers.Remove(member);
-
-                // With no members left the timer stays stopped until a later add calls
-                // UpdateTimer.
-                if (savedStorageMembers.Count != 0)
-                    UpdateTimer();
             }
         }
         /// <summary>
@@ -352,16 +355,19 @@ namespace TwinCAT.Scope2.Communications
         {
             // Duplicates are found by comparing path lists in order, not through the set's own
             // ordering. The same paths in a different order count as a new member.
-            if (storageMember != null)
+            lock (savedStorageMembers)
             {
-                //Check, if there is any existing file path equal to an added path
-                if (!savedStorageMembers.Any(x => x.Paths.SequenceEqual(storageMember.Paths)))
+                if (storageMember != null)
                 {
-                    //Add file path to the list.
-                    savedStorageMembers.Add(storageMember);
+                    //Check, if there is any existing file path equal to an added path
+                    if (!savedStorageMembers.Any(x => x.Paths.SequenceEqual(storageMember.Paths)))
+                    {
+                        //Add file path to the list.
+                        savedStorageMembers.Add(storageMember);
 
-                    // add all existing storage members to current auto delete handling
-                    RaiseBeforeAddingFirstFile();
+                        // add all existing storage members to current auto delete handling
+                        RaiseBeforeAddingFirstFile();
+                    }
                 }
             }
         }
@@ -508,28 +514,33 @@ namespace TwinCAT.Scope2.Communications
             if (_autoDeleteMode == AutoDeleteMode.OlderThan
                 || _autoDeleteMode == AutoDeleteMode.CapacityOrOlderThan)
             {
-                // With _olderThan at 0 or an empty set no interval is set, and the timer's state
-                // is left as it was.
-                if (savedStorageMembers.Count != 0 && _olderThan != 0)
+                lock (savedStorageMembers)
                 {
-                    // The first member of the set is taken as the next one due. The interval is
-                    // the time until it is due.
-                    var time = savedStorageMembers.FirstOrDefault().CreatedTimestamp.AddSeconds(_olderThan) - DateTime.Now;
-                    // System.Timers.Timer rejects an Interval above Int32.MaxValue ms (about 24.8
-                    // days). The cap leaves room for the 10 ms added below, and a longer wait
-                    // simply fires early and reschedules.
-                    if (time.TotalMilliseconds > Int32.MaxValue)
-                        time = new TimeSpan(0, 0, 0, 0, Int32.MaxValue - 10);
+                    // With _olderThan at 0 the timer is stopped. With an empty set no interval is
+                    // set, and the timer's state is left as it was.
+                    if (savedStorageMembers.Count != 0 && _olderThan != 0)
+                    {
+                        // The first member of the set is taken as the next one due. The interval is
+                        // the time until it is due.
+                        var time = savedStorageMembers.FirstOrDefault().CreatedTimestamp.AddSeconds(_olderThan) - DateTime.Now;
+                        // System.Timers.Timer rejects an Interval above Int32.MaxValue ms (about 24.8
+                        // days). The cap leaves room for the 10 ms added below, and a longer wait
+                        // simply fires early and reschedules.
+                        if (time.TotalMilliseconds > Int32.MaxValue)
+                            time = new TimeSpan(0, 0, 0, 0, Int32.MaxValue - 10);
 
-                    // The 10 ms margin makes the timer fire just after the due time, so the due
-                    // check in Timer_Elapsed holds. An overdue member gets the minimum 10 ms.
-                    // Interval is only set when it differs, because assigning it to a running
-                    // timer restarts the count.
-                    if (time.TotalMilliseconds + 10 != _timer.Interval)
-                        _timer.Interval = time.TotalMilliseconds > 0 ? time.TotalMilliseconds + 10 : 10;
+                        // The 10 ms margin makes the timer fire just after the due time, so the due
+                        // check in Timer_Elapsed holds. An overdue member gets the minimum 10 ms.
+                        // Interval is only set when it differs, because assigning it to a running
+                        // timer restarts the count.
+                        if (time.TotalMilliseconds + 10 != _timer.Interval)
+                            _timer.Interval = time.TotalMilliseconds > 0 ? time.TotalMilliseconds + 10 : 10;
 
-                    if (!_timer.Enabled)
-                        _timer.Enabled = true;
+                        if (!_timer.Enabled)
+                            _timer.Enabled = true;
+                    }
+                    else if (_olderThan == 0)
+                        _timer.Enabled = false;
                 }
             }
             else // if the file deletion is not based on its lifetime (could be Disabled or Capacity)
@@ -549,10 +560,13 @@ namespace TwinCAT.Scope2.Communications
                 {
                     // deleteMemberFromDisc removes the member from the set even when deleting its
                     // files fails, so each pass shrinks the count.
-                    while (savedStorageMembers.Count > _capacity)
+                    lock (savedStorageMembers)
                     {
-                        //Delete the file with the oldest creation date.
-                        deleteMemberFromDisc(savedStorageMembers.FirstOrDefault());
+                        while (savedStorageMembers.Count > _capacity)
+                        {
+                            //Delete the file with the oldest creation date.
+                            deleteMemberFromDisc(savedStorageMembers.FirstOrDefault());
+                        }
                     }
                 }
             }
@@ -626,9 +640,12 @@ namespace TwinCAT.Scope2.Communications
                 if (value != 0)
                 {
                     // Only the first member is checked, since it is the one taken as due first.
-                    if (savedStorageMembers.Count > 0
-                        && (savedStorageMembers.FirstOrDefault().CreatedTimestamp.AddSeconds(value) - DateTime.Now).CompareTo(new TimeSpan()) <= 0)
-                        return true;
+                    lock (savedStorageMembers)
+                    {
+                        if (savedStorageMembers.Count > 0
+                            && (savedStorageMembers.FirstOrDefault().CreatedTimestamp.AddSeconds(value) - DateTime.Now).CompareTo(new TimeSpan()) <= 0)
+                            return true;
+                    }
                 }
             }
             return false;
