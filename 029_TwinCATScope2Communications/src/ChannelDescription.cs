@@ -308,6 +308,7 @@ namespace TwinCAT.Scope2.Communications
             //DB ....
             DataAccess = org.DataAccess;
             DataBaseId = org.DataBaseId;
+            DataBaseServerNetId = org.DataBaseServerNetId;
             DataBaseSelect = org.DataBaseSelect;
             DataBaseColumn = org.DataBaseColumn;
             DataBaseTable = org.DataBaseTable;
@@ -350,6 +351,10 @@ namespace TwinCAT.Scope2.Communications
             SVDXAdditionalPath = org.SVDXAdditionalPath;
 
             UTF8Encoding = org.UTF8Encoding;
+
+            SaveOption = org.SaveOption;
+            ExternalFilePath = org.ExternalFilePath;
+            CompressionMode = org.CompressionMode;
 
             AdsPushSourceId = org.AdsPushSourceId;
         }
