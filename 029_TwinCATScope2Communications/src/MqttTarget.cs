@@ -218,7 +218,11 @@ namespace TwinCAT.Scope2.Communications
             if (!this.Records.Compare(other.Records)) return false;
             // Layout, stream fields and CycleTime do not affect equality; host and topic compare
             // case-insensitively.
-            if (!this.ConnectionString.IsEqualTo(other.ConnectionString)) return false;
+            if (null == this.ConnectionString)
+            {
+                if (null != other.ConnectionString) return false;
+            }
+            else if (!this.ConnectionString.IsEqualTo(other.ConnectionString)) return false;
             return true;
         }
 
