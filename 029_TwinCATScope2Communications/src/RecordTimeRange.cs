@@ -116,9 +116,9 @@ namespace TwinCAT.Scope2.Communications
                                 return false;
                             }
                         }
-                        // Extra selections on the other side are not rejected, so a shorter list
-                        // can equal a longer one that starts the same.
-                        return i == Selections.Count ? true : false;
+                        // Extra selections on the other side are rejected, so both lists must have
+                        // the same length.
+                        return (i == Selections.Count && i == ((RecordTimeRange)obj).Selections.Count) ? true : false;
                     }
                 }
 
