@@ -364,13 +364,14 @@ namespace TwinCAT.Scope2.Communications
             return BitConverter.GetBytes(value);
         }
         /// <summary>
-        /// Writes one byte per bool, so the output is not bit-packed the way FromAdsBuffer and
+        /// Packs eight bools per byte, least significant bit first, the way FromAdsBuffer and
         /// GetSize expect.
         /// </summary>
         public byte[] ToAdsBuffer(bool[] values)
         {
-            var rt = new byte[values.Length];
-            Buffer.BlockCopy(values, 0, rt, 0, values.Length);
+            var rt = new byte[GetSize(values.Length)];
+            for (int i = 0; i < values.Length; i++)
+                if (values[i]) rt[i / 8] |= (byte)(1 << (i % 8));
             return rt;
         }
 
