@@ -73,7 +73,7 @@ namespace TwinCAT.Scope2.Communications
         }
 
         public SaveDataResponse()
-            : this(0, 0, 0, null)
+            : this(0, 0, 0, new byte[0])
         {
         }
 
