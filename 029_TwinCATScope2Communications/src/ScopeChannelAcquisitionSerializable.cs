@@ -352,9 +352,8 @@ namespace TwinCAT.Scope2.Communications
 											ConnectionSettings connectionSettings)
 			:this(netId, host, topic, layout, symbolName, type, byteOff, cycletime, connectionSettings, records)
 		{
-			// This throws when records is null, because this overload reads records.Count without
-			// a null check. The base constructor it chains to accepts null.
-			if (records.Count > 0)
+			// A null records list is accepted here, as in the base constructor it chains to.
+			if (records != null && records.Count > 0)
 			{
 				this.dataAccess.TimeContext = DataAccessMode.TimeContextType.Historical;
 				if (records[0].Selections.Count > 0)
@@ -599,10 +598,8 @@ namespace TwinCAT.Scope2.Communications
 				string rName = "";
 				TimeRange rTimeRange = new TimeRange();
 
-				// The tag collection and the selections list are created once for the whole
-				// property and never reset. Every later Record therefore receives the tags and
-				// selections of all records read before it, and all records share these same
-				// instances.
+				// The tag collection and the selections list are created anew for each Record,
+				// so every record gets only its own tags and selections.
 				ITagCollection tagCol = CollectionInitializer.CreateTagCollection();
 				Tag tag = new Tag();
 
@@ -632,6 +629,8 @@ namespace TwinCAT.Scope2.Communications
 						DateTime rStartTime = XmlConvert.ToDateTime(reader.ReadElementString("StartTime"));
 						DateTime rEndTime = XmlConvert.ToDateTime(reader.ReadElementString("EndTime"));
 						rTimeRange = new TimeRange(rStartTime, rEndTime);
+						tagCol = CollectionInitializer.CreateTagCollection();
+						selections = new List<TimeRange>();
 
 						// This scans forward past the TimeRange end tag to the Tags end tag. Tags
 						// are picked up only by their element name.
