@@ -108,8 +108,7 @@ namespace TwinCAT.Scope2.Communications
             EnabledButtons          = istyle.EnabledButtons;
             EnabledTimeLabels       = istyle.EnabledTimeLabels;
             ShowName                = istyle.ShowName;
-            // Legend is not copied here, so a copied style always keeps the field default of
-            // false.
+            Legend                  = (istyle as ScopeChartStyleSerializable)?.Legend ?? false;
             visibleOverview         = istyle.VisibleOverview;
             dataPointToolTip        = istyle.DataPointToolTip;
             extendTimeStringFormat  = istyle.ExtendTimeStringFormat;
