@@ -184,7 +184,7 @@ namespace TwinCAT.Scope2.Communications
                 // reader on the next sibling property. Any other end tag is skipped.
                 while (reader.Read())
                 {
-                    if (reader.NodeType == System.Xml.XmlNodeType.EndElement)
+                    while (reader.NodeType == System.Xml.XmlNodeType.EndElement)
                     {
                         if (reader.Name.ToLower().Equals("widthvalues"))
                         {
