@@ -42,8 +42,8 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
             set
             {
                 // The comparison is by reference, so the same object with changed contents does
-                // not refresh. A null value that differs from the current one still reaches
-                // UpdateData, which dereferences it.
+                // not refresh. A null value that differs from the current one reaches
+                // UpdateData, which then clears the cell values.
                 if (this.graphicValue != value)
                 {
                     this.graphicValue = value;
@@ -125,6 +125,18 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
 
         private void UpdateData()
         {
+            if (this.GraphicValue == null)
+            {
+                foreach (DataGridViewRow row in this.dGV_Graphics.Rows)
+                {
+                    row.Cells[0].Value = null;
+                    row.Cells[0].ToolTipText = string.Empty;
+                }
+
+                this.dGV_Graphics.ClearSelection();
+                return;
+            }
+
             this.dGV_Graphics[0, this.libRowIdx].Value = this.GraphicValue.GraphicLib;
             this.dGV_Graphics[0, this.coreRowIdx].Value = this.GraphicValue.ChartsUsingCoreSeparation;
             this.dGV_Graphics[0, this.overwriteRowIdx].Value = this.GraphicValue.OverwriteMode;
