@@ -353,8 +353,8 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
             {
                 foreach (ScopeXYAxisSerializable axis in chart.XYAxes)
                 {
-                    // Iterates Channels, not XYChannels as the enabled XY count does.
-                    foreach (ScopeChannelSerializable channel in axis.Channels)
+                    // Iterates XYChannels, as the enabled XY count does.
+                    foreach (ScopeXYChannelSerializable channel in axis.XYChannels)
                     {
                         if (channel.Acquisition.Disabled)
                         {
