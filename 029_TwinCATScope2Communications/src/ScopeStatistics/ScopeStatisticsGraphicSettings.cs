@@ -428,8 +428,8 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
                 }
                 foreach (ScopeXYAxisSerializable axisXY in chart.XYAxes)
                 {
-                    // Iterates Channels, not XYChannels as the line-width methods do.
-                    foreach (ScopeChannelSerializable channelXY in axisXY.Channels)
+                    // Iterates XYChannels, as the line-width methods do.
+                    foreach (ScopeChannelSerializable channelXY in axisXY.XYChannels)
                     {
                         totalChannelsXY++;
                         if (!channelXY.Acquisition.Disabled)
@@ -486,7 +486,7 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
                 }
                 foreach (ScopeXYAxisSerializable axisXY in chart.XYAxes)
                 {
-                    foreach (ScopeChannelSerializable channelXY in axisXY.Channels)
+                    foreach (ScopeChannelSerializable channelXY in axisXY.XYChannels)
                     {
                         if (!channelXY.Acquisition.Disabled && maxMarkSizeXY < channelXY.Style.MarkSize)
                         {
