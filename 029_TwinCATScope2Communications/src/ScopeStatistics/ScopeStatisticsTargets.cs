@@ -81,10 +81,11 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
                     {
                         if (targetInfo.AMSNetId != null)
                         {
-                            TcAdsClient tcc = new TcAdsClient();
-                            tcc.Connect(targetInfo.AMSNetId, 10000);
                             // The response must fit into this 2048-byte stream.
-                            AdsStream dataStream = new AdsStream(2048);
+                            using (TcAdsClient tcc = new TcAdsClient())
+                            using (AdsStream dataStream = new AdsStream(2048))
+                            {
+                            tcc.Connect(targetInfo.AMSNetId, 10000);
                             tcc.Read(700, 1, dataStream);
                             using (var readStream = new StreamReader(dataStream))
                             {
@@ -113,6 +114,7 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
                             }
                             dataStream.Close();
                             dataStream.Dispose();
+                            }
                         }
                     }
                     catch (Exception) { }
