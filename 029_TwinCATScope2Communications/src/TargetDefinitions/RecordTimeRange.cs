@@ -166,10 +166,9 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions
                                     return false;
                                 }
                             }
-                            // Equal only when every selection of this instance was matched; if the
-                            // other instance has more selections than this one, they are never
-                            // looked at.
-                            if (i == this.Selections.Count)
+                            // Equal only when every selection of this instance was matched and
+                            // both instances have the same number of selections.
+                            if (i == this.Selections.Count && i == ((RecordTimeRange)obj).Selections.Count)
                             {
                                 return true;
                             }
