@@ -170,7 +170,9 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions
         /// <returns></returns>
         public override object Clone()
         {
-            return new TargetDefinition_DbInputSource(this.WriteXElement(TargetDefinitionContentSettings.All));
+            TargetDefinition_DbInputSource clone = new TargetDefinition_DbInputSource(this.WriteXElement(TargetDefinitionContentSettings.All));
+            clone.Column = this.Column;
+            return clone;
         }
 
         /// <summary>
