@@ -130,15 +130,15 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions {
                 xTargetInfo.Add(new XElement("Position", Position));
             }
             if (!string.IsNullOrEmpty(Description) &&
-                ((content & TargetDefinitionContentSettings.IncludePosition) == TargetDefinitionContentSettings.IncludePosition)) {
+                ((content & TargetDefinitionContentSettings.IncludeDescription) == TargetDefinitionContentSettings.IncludeDescription)) {
                 xTargetInfo.Add(new XElement("Description", Description));
             }
             if (!string.IsNullOrEmpty(Customer) &&
-                ((content & TargetDefinitionContentSettings.IncludePosition) == TargetDefinitionContentSettings.IncludePosition)) {
+                ((content & TargetDefinitionContentSettings.IncludeCustomer) == TargetDefinitionContentSettings.IncludeCustomer)) {
                 xTargetInfo.Add(new XElement("Customer", Customer));
             }
             if (!string.IsNullOrEmpty(SystemAlias) &&
-                ((content & TargetDefinitionContentSettings.IncludePosition) == TargetDefinitionContentSettings.IncludePosition)) {
+                ((content & TargetDefinitionContentSettings.IncludeSystemAlias) == TargetDefinitionContentSettings.IncludeSystemAlias)) {
                 xTargetInfo.Add(new XElement("SystemAlias", SystemAlias));
             }
             if ((content & TargetDefinitionContentSettings.IgnoreContexts)!=TargetDefinitionContentSettings.IgnoreContexts) {
