@@ -185,9 +185,8 @@ namespace TwinCAT.Scope2.Export.Diadem
                     case "Double":
                         addChannelValues(ConvertFromObjectArrayMinMax<Double>(Values, startIdx));
                         break;
-                    // A runtime type name is never "Int8" (sbyte reports "SByte"), so sbyte values
-                    // match no case and are dropped without error.
-                    case "Int8":
+                    // Signed bytes report the runtime type name "SByte" and are widened to Int16.
+                    case "SByte":
                     case "Int16":
                         addChannelValues(ConvertFromObjectArrayMinMax<Int16>(Values, startIdx));
                         break;
@@ -220,7 +219,7 @@ namespace TwinCAT.Scope2.Export.Diadem
                         case "Double":
                             addChannelValues(ConvertFromObjectArray<Double>(Values, startIdx));
                             break;
-                        case "Int8":
+                        case "SByte":
                         case "Int16":
                             addChannelValues(ConvertFromObjectArray<Int16>(Values, startIdx));
                             break;
@@ -286,9 +285,9 @@ namespace TwinCAT.Scope2.Export.Diadem
                                 values[i- startIdx] = (T_Data)(Object)ret;
                             }
                             break;
-                        case "Int8":
+                        case "SByte":
                             {
-                                Int16 ret = Convert.ToInt16((byte)objValues[i]);
+                                Int16 ret = Convert.ToInt16((sbyte)objValues[i]);
                                 // The mask is applied before scaling, so it selects raw bits, e.g.
                                 // mask 0x0F on 0x3C leaves 12, then scaling applies.
                                 ret &= (Int16)BitMask;
@@ -416,9 +415,9 @@ namespace TwinCAT.Scope2.Export.Diadem
                                 values[i- startIdx] = (T_Data)(Object)ret;
                             }
                             break;
-                        case "Int8":
+                        case "SByte":
                             {
-                                Int16 ret = Convert.ToInt16((byte)objValues[i]);
+                                Int16 ret = Convert.ToInt16((sbyte)objValues[i]);
                                 if (ret < Min) Min = ret;
                                 if (ret > Max) Max = ret;
 
@@ -537,9 +536,9 @@ namespace TwinCAT.Scope2.Export.Diadem
                                 values[i- startIdx] = (T_Data)(Object)ret;
                             }
                             break;
-                        case "Int8":
+                        case "SByte":
                             {
-                                Int16 ret = Convert.ToInt16((byte)objValues[i]);
+                                Int16 ret = Convert.ToInt16((sbyte)objValues[i]);
                                 ret &= (Int16)BitMask;
                                 ret = Convert.ToInt16(ret * this.ScaleFactor + this.Offset);
 
@@ -629,9 +628,9 @@ namespace TwinCAT.Scope2.Export.Diadem
                                 values[i- startIdx] = (T_Data)(Object)((Double)objValues[i]);
                             }
                             break;
-                        case "Int8":
+                        case "SByte":
                             {
-                                values[i- startIdx] = (T_Data)(Object)Convert.ToInt16((byte)objValues[i]);
+                                values[i- startIdx] = (T_Data)(Object)Convert.ToInt16((sbyte)objValues[i]);
                             }
                             break;
                         case "Int16":
