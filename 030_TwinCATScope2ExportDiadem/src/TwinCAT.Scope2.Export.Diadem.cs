@@ -520,6 +520,7 @@ namespace TwinCAT.Scope2.Export.Diadem
             }
             catch
             {
+                throw;
             }
             finally
             {
@@ -801,6 +802,7 @@ namespace TwinCAT.Scope2.Export.Diadem
         private uint _nValueCount;
         private Stream writeStream;
         private BinaryWriter DataFileWriter;
+        private bool _closed;
         private string _sChannelName = string.Empty;
 
         public DIAdemChannelDataFile(string sPath, string sChannelName, string sFileName, string sExtension)
@@ -841,10 +843,13 @@ namespace TwinCAT.Scope2.Export.Diadem
 
         public void Close()
         {
+            if (this._closed)
+                return;
             this.DataFileWriter.Flush();
             this.DataFileWriter.Close();
             this.writeStream.Close();
             this.writeStream.Dispose();
+            this._closed = true;
         }
 
         public uint nValueCount
@@ -869,8 +874,8 @@ namespace TwinCAT.Scope2.Export.Diadem
             // before that point.
             if (this._fullPath == null)
                 return;
-            // Close runs before deleting so the open handle does not block the delete. Close is
-            // not guarded against a second call, so Delete after Close calls it again.
+            // Close runs before deleting so the open handle does not block the delete. Close does
+            // nothing if the file is already closed, so Delete after Close is allowed.
             this.Close();
             FileInfo fileInfo = new FileInfo(this._fullPath);
             if (!fileInfo.Exists)
