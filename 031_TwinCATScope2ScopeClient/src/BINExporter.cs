@@ -353,12 +353,12 @@ namespace TwinCAT.Scope2.ScopeClient
                                 // Example: with sample time 10, last 20 and sample at 50, defaults
                                 // go at 30 and 40, then the value at 50.
                                 i--;
-                                // The filler takes the slot one sample time before this sample. So
-                                // a gap is filled from the sample backwards, one slot per pass.
-                                lastExportTime = exporttime - (long)sampletime;
+                                // The filler takes the slot one sample time after the last written
+                                // one. So a gap is filled forwards, one slot per pass.
+                                lastExportTime = lastExportTime + (long)sampletime;
                                 if (IncludeTimeLines)
                                 {
-                                    writer.Write((UInt32)(exporttime - (long)sampletime));
+                                    writer.Write((UInt32)lastExportTime);
                                 }
                                 // The default's type comes from the first value in the frame, not
                                 // from the sample being replaced. This assumes a frame holds
@@ -367,10 +367,9 @@ namespace TwinCAT.Scope2.ScopeClient
                             }
                             else if (lastExportTime + (long)sampletime > exporttime) // redundant value
                             {
-                                // Together with the loop's own increment this skips two entries,
-                                // not one. A value that comes right after a redundant one is never
-                                // examined.
-                                i++;
+                                // The redundant value is skipped. The loop's own increment moves on
+                                // to the next entry, which is examined as usual.
+                                continue;
                             }
                         }
                     }
