@@ -334,6 +334,9 @@ namespace TwinCAT.Scope2.ScopeClient
 						catch (Exception exc)
 						{
 							Errorhandler(exc);
+							breaked = true;
+							e.Result = false;
+							state.Break();
 						}
 					});
 				}
