@@ -159,10 +159,10 @@ namespace TwinCAT.Scope2.ScopeClient
         private AmsNetId _ServerAddress;
         private static int FileHandleCounter;
         /// <summary>
-        /// These times are in 100 ns units: 500 * 1000 is 0.5 s and 100 * 1000 * 1000 is 10 s. This
+        /// These times are in 100 ns units: 5000 * 1000 is 0.5 s and 100 * 1000 * 1000 is 10 s. This
         /// matches the 0.5 s noted in SetRecordTimes.
         /// </summary>
-        private const long defaultNotifyTime = 500 * 1000L;
+        private const long defaultNotifyTime = 5000 * 1000L;
         private const long defaultNotifyTimeHistorical = 100 * 1000 * 1000L;
         private const int maxNotifySamples = 10 * 1000;
 
