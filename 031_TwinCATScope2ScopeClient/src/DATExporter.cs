@@ -311,7 +311,7 @@ namespace TwinCAT.Scope2.ScopeClient
                         AddTimeImplicitHeader(channel.Name, sampleTimeNs);
 
                     // Create channel header
-                    AddChannelHeader(channel.Name, channel);
+                    AddChannelHeader(channel.Name, channel, false, ImplicitTimeChannel ? 1 : 2, ImplicitTimeChannel ? 1 : 2);
                 }
             }
         }
