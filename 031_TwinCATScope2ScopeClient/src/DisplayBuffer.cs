@@ -495,9 +495,11 @@ namespace TwinCAT.Scope2.ScopeClient
                 {
                     if (Times.Count > 0)
                     {
-                        // poff is -1 when off is before the buffer start, so idx 0 then points to
-                        // the first sample.
+                        // poff is -1 when off is before the buffer start; it is taken as 0, so idx
+                        // 0 then points to the first sample.
                         int poff = FindIdxSE(off);
+                        if (poff < 0)
+                            poff = 0;
                         idx += poff;
 
                         
