@@ -350,7 +350,7 @@ namespace TwinCAT.Scope2.ScopeClient
                             //Orders the display's width with array channels
                             dgArray.SetArrayDisplayWidth(samplingTimeArrayChannel, 1);
                             //Stes cursor on starttime
-                            dgArray.Goto(StartTime + (nsteps * BlockWidth), false);
+                            dgArray.Goto(startTime, false);
                             //Gets values
                             this.ReadyEvent.Reset();
                             // GetDisplay raises DisplayEvent asynchronously; ReadyEvent is reset
