@@ -490,13 +490,14 @@ namespace TwinCAT.Scope2.ScopeClient.Exporter
         }
 
         /// <summary>
-        /// Stops the writer thread but does not wait for it before closing the stream, and closing
+        /// Stops the writer thread and waits for it before closing the stream, and closing
         /// the stream deletes the temp file.
         /// </summary>
         public void Dispose()
         {
             if (isAlive)
                 Stop();
+            FileWriteThread?.Join();
             writer?.Dispose();
             reader?.Dispose();
             stream?.Dispose();
