@@ -71,7 +71,7 @@ namespace TwinCAT.Scope2.ScopeClient
             {
                 get
                 {
-                    return Channel != null;
+                    return Channel == null;
                 }
             }
 
