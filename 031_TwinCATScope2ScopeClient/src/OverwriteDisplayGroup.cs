@@ -425,9 +425,9 @@ namespace TwinCAT.Scope2.ScopeClient
 		protected virtual void Goto_CreateFrame(long position)
 		{
 			long space = UsedDisplayWidth;
-			long position2 = position - space;
+			long position2 = position;
 			if (position2 < RecordStartTime) position2 = RecordStartTime;
-			ThrowDisplayFrameEvent(position2 < position - space, false, true, position - space, position - space + UsedDisplayWidth);
+			ThrowDisplayFrameEvent(true, false, true, position2, position2 + space);
 		}
 
 		internal override void StartDisplay(long displayEndTime)
