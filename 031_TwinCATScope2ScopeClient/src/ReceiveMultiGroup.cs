@@ -277,9 +277,10 @@ namespace TwinCAT.Scope2.ScopeClient
                 {
                     foreach (var item in receiveGroups)
                     {
-                        // The offset is sent for every sub group handle of this multi group, not
-                        // only the one belonging to this single client.
-                        singleClient.UpdatePositionOffset(singlePosition,item.ServerHandle);
+                        // The offset is sent only for the sub group handle belonging to this
+                        // single client.
+                        if (item.Target == channel.Target && item.ServerAddress == channel.ServerAddress)
+                            singleClient.UpdatePositionOffset(singlePosition,item.ServerHandle);
                     }
                 }
             }
