@@ -184,8 +184,8 @@ namespace TwinCAT.Scope2.ScopeClient
 
             ExportStream.Seek(0, SeekOrigin.Begin);
             SVDHeader.ToStream(writer);
-            // Rewinding leaves the data export positioned at the start of the stream; the data
-            // written after this point is expected to begin after the header.
+            // Rewinding leaves the stream at the header, which the data export reads first; it
+            // writes the data behind the header.
             this.ExportStream.Seek(0, SeekOrigin.Begin);
             return SVDView;
         }
@@ -241,7 +241,7 @@ namespace TwinCAT.Scope2.ScopeClient
                                     ScopeChannelSerializable serializableChannel = new ScopeChannelSerializable(Channel);
                                     fileheader.ChannelInfos[indexFile++].Handle = serializableChannel.Acquisition.FileHandle;
                                     serializableChannel.IdentHandle = indexHandle++;
-                                    serializableAxis.Channels.Add(new ScopeChannelSerializable(Channel));
+                                    serializableAxis.Channels.Add(serializableChannel);
                                 }
                             }
                             if (serializableAxis.Channels.Count > 0)
@@ -287,7 +287,7 @@ namespace TwinCAT.Scope2.ScopeClient
                                     fileheader.ChannelInfos[indexFile].Handle = serializableChannel.Acquisition.FileHandle;
                                     serializableChannel.IdentHandle = indexHandle++;
                                     indexFile++;
-                                    serializableAxis.Channels.Add(new ScopeChannelSerializable(Channel));
+                                    serializableAxis.Channels.Add(serializableChannel);
                                 }
                             }
                             if (serializableAxis.Channels.Count > 0)
