@@ -103,9 +103,7 @@ namespace TwinCAT.Scope2.ScopeClient
                             // skipped.
                             if (Channels.Contains(channel))
                             {
-                                channels.Add(channel);
-                                GroupedChannelList.Add(channel.Name, channels);
-                                channels = new List<IScopeChannel>();
+                                GroupedChannelList.Add(channel.Name, new List<IScopeChannel> { channel });
                             }
                         }
                     }
