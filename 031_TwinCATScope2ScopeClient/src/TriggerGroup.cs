@@ -459,7 +459,7 @@ namespace TwinCAT.Scope2.ScopeClient
             }
 
             // The size limit applies only to remote copies. Local files may be larger.
-            if (!clientPic.Value.OnSameSystem && clientPic.Value.ImageSize >= MAX_IMAGE_SIZE)
+            if (clientPic.Value != null && !clientPic.Value.OnSameSystem && clientPic.Value.ImageSize >= MAX_IMAGE_SIZE)
                 throw new ScopeClientException(ScopeClientErrorCode.ImageToLarge, clientPic.Value.FilePath);
 
             return clientPic;
