@@ -62,7 +62,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
             });
 
             // Default entries are never removed, and each refused default shows its own message.
-            // For a device type its variants are removed too; the lookup still finds them because
+            // For a removed device type its variants are removed too; the lookup still finds them because
             // only SourceUnit itself has left SourceDict.
             ButtonDelete = new RelayCommand(o => {
                 if (SourceUnit != null)
@@ -75,6 +75,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor
                     else
                     {
                         System.Windows.MessageBox.Show("It is not allowed to delete default dictionary values!");
+                        return;
                     }
 
                     // remove configurations aswell
