@@ -468,11 +468,12 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             this.UpdateResult();
             if (this.PrefixListVM.DataList.Count > this.PrefixListVM.SelectedPoint)
             {
-                this.HasChanges = (this.SelectedPrefix != this.oldSelectedPrefix);
+                bool prefixChanged = (this.SelectedPrefix != this.oldSelectedPrefix);
                 this.IsReady = true;
                 // Only prefix changes save the baseline, which also captures the current quantity
                 // and unit, so their later HasChanges checks compare against this point.
                 this.SaveCurrentState();
+                this.HasChanges = prefixChanged;
             }
         }
         #endregion methods
