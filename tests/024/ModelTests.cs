@@ -64,5 +64,24 @@ namespace Tests.ScopeApi
             interpreter.Offset = -5;
             Assert.Equal(-2.0, double.Parse(interpreter.CalcValue(3u).ToString()));
         }
+
+        // A copied sequence holds the samples of the original.
+        [Fact]
+        public void CopiedSequenceKeepsItsSamples()
+        {
+            var sequence = new CustomSequence(1.5, 3);
+            var copy = (CustomSequence)sequence.Clone();
+            Assert.Equal(new object[] { 1.5, 1.5, 1.5 }, copy.Data.ToArray());
+        }
+
+        // A copied time marker stands where the original stands and shows the same array part.
+        [Fact]
+        public void CopiedTimeMarkerKeepsItsPositionAndArrayView()
+        {
+            var marker = new TimeMarker { Position = 5, ShowFullArray = false };
+            var copy = (TimeMarker)marker.Clone();
+            Assert.Equal(5, copy.Position);
+            Assert.False(copy.ShowFullArray);
+        }
     }
 }
