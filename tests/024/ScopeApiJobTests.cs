@@ -162,6 +162,42 @@ namespace Tests.ScopeApi
         }
     
 
+        // A sequence's samples are saved with its own sample time: read back from the data
+        // folder with the time of the file, a 2 ms sequence stays a 2 ms sequence.
+        [Fact]
+        public void SequenceSamplesAreSavedWithItsSampleTime()
+        {
+            string file = Path.Combine(TempDir(), "s.tcscopex");
+            File.WriteAllText(file, "");
+            var sequence = new CustomSequence(1.5, 4) { SampleTime = 20000, FilePath = file };
+            sequence.SaveData();
+
+            var loaded = new CustomSequence();
+            loaded.LoadData(sequence.GetAlyFilePath(false), true);
+            Assert.Equal(20000u, loaded.SampleTime);
+            Assert.Equal(sequence.Data.ToArray(), loaded.Data.ToArray());
+        }
+
+        // Each listener of an element hears of a change once: the XML listener and the value
+        // listener of a chart's title both hear of a rename, however many listen to the chart.
+        [Fact]
+        public void ObserverTellsEachListenerOfAChangeOnce()
+        {
+            string file = Path.Combine(TempDir(), "p.tcscopex");
+            Project("MAIN.a").SaveToFile(file);
+            var observer = ScopeProjectObserver.Instance;
+            observer.CreateProject(File.ReadAllText(file));
+            var chart = ((ScopeProject)observer._ScopeProjects.Last()).SubMember.OfType<YTChart>().Single();
+            int configurations = 0;
+            var titles = new List<object>();
+            observer.AddNotification(chart.Guid, (Guid id, string xml) => configurations++);
+            observer.AddNotification(chart.Guid, "Title", (Guid id, string xml) => titles.Add(xml.Contains("<Title>Renamed</Title>")));
+            observer.AddNotification(chart.Guid, "Title", (Guid id, object value) => titles.Add(value));
+            observer.UpdateProperty(chart.Guid, "Title", "Renamed");
+            Assert.Equal(new object[] { true, "Renamed" }, titles);
+            Assert.True(configurations > 0);
+        }
+
         // Job 5: statistics of a project, editing it by XML through the observer, options and user settings saved and loaded.
         [Fact]
         public void StatisticsObserverAndUserSettings()
