@@ -69,5 +69,51 @@ namespace Tests.ScopeControl
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void HierarchyListsEveryEmptyCommentGroupOfTheProject()
+        {
+            var project = new ScopeProject { Name = "Project" };
+            project.AddMember(new YTChart());
+            var first = new CommentGroup();
+            var second = new CommentGroup();
+            project.AddMember(first);
+            project.AddMember(second);
+            var window = new CommentWindowVM { ScopeProject = project };
+            window.ToolBarVM.Form = CommentWindowForm.HierachyForm;
+            var projectGroup = (CommentGroupVM)Assert.Single(window.Presenter.SubMember);
+            Assert.Same(project, Assert.Single(projectGroup.CommentGroupBar).ReferencedModel);
+            Assert.Equal(new[] { first, second }, projectGroup.SubMember.Cast<CommentGroupVM>().Select(g => g.ReferencedModel));
+        }
+
+        [Fact]
+        public void ClosedGroupCanBeClosedAgainDownToTheComment()
+        {
+            var project = new ScopeProject { Name = "Project" };
+            project.AddMember(new YTChart());
+            var outer = new CommentGroup();
+            var inner = new CommentGroup();
+            project.AddMember(outer);
+            outer.AddMember(inner);
+            inner.AddComment();
+            var window = new CommentWindowVM { ScopeProject = project };
+            window.ToolBarVM.Form = CommentWindowForm.HierachyForm;
+            var projectGroup = (CommentGroupVM)Assert.Single(window.Presenter.SubMember);
+            Assert.Equal(new MeasurementMemberContainerBase[] { project, outer, inner }, projectGroup.CommentGroupBar.Select(b => b.ReferencedModel));
+
+            // Open the project, then the outer group below it, then close the project's group again.
+            projectGroup.CommentGroupBar[0].Arrow_Click.Execute(null);
+            var outerGroup = (CommentGroupVM)Assert.Single(projectGroup.SubMember);
+            outerGroup.CommentGroupBar[0].Arrow_Click.Execute(null);
+            projectGroup.CommentGroupBar[0].Arrow_Click.Execute(null);
+            Assert.Equal(new MeasurementMemberContainerBase[] { project, outer }, projectGroup.CommentGroupBar.Select(b => b.ReferencedModel));
+            Assert.IsType<CommentGroupVM>(Assert.Single(projectGroup.SubMember));
+            Assert.True(projectGroup.CommentGroupBar[1].ArrowToBottom);
+
+            // The outer group's arrow closes the inner group as well.
+            projectGroup.CommentGroupBar[1].Arrow_Click.Execute(null);
+            Assert.Equal(new MeasurementMemberContainerBase[] { project, outer, inner }, projectGroup.CommentGroupBar.Select(b => b.ReferencedModel));
+            Assert.IsType<CommentVM>(Assert.Single(projectGroup.SubMember));
+        }
     }
 }
