@@ -49,5 +49,38 @@ namespace Tests.ScopeControl
                 }
             });
         }
+
+        [Fact]
+        public void ValueRoundedToOneMoreDigitIsShownWithItsExponent()
+        {
+            UiThread.Run(() =>
+            {
+                using (var host = new ApiHost("10.1.1.10.1.1", new[] { "MAIN.nB:INT32" }))
+                using (var form = new Form { Width = 800, Height = 400 })
+                {
+                    var digital = new DigitalChart();
+                    host.Project.AddMember(digital);
+                    var group = new AxisGroup();
+                    digital.AddMember(group);
+                    group.Copy(host.Project.DataPool.SubMember.Cast<object>().ToList());
+                    foreach (Chart chart in host.Project.SubMember.OfType<Chart>())
+                        chart.Validate();
+                    var panel = new ScopeProjectPanel(host.Project, GraphicLibrary.GDI) { Dock = DockStyle.Fill };
+                    form.Controls.Add(panel);
+                    form.Show();
+                    ApiSteps.StartRecordBehindCheck(host.Project);
+                    Ui.Pump(20000, () => host.Project.ScopeState == TwinCAT.Measurement.Scope.API.ScopeViewState.Record && host.Project.EndRecordTime > host.Project.StartRecordTime);
+                    host.Project.StartAllCharts(false);
+                    // 99999 takes five digits; rounded to the tile's four it is 1.000 E+5.
+                    host.Write("MAIN.nB", 99999);
+                    Ui.Pump(20000, () => DigitalVerb.Digits(panel).Any(x => x.StartsWith("nB: 1")));
+                    host.Project.StopRecord();
+                    Ui.Pump(500);
+                    Assert.Equal(new[] { "nB: 1.000" }, DigitalVerb.Digits(panel));
+                    form.Controls.Remove(panel);
+                    panel.Dispose();
+                }
+            });
+        }
     }
 }
