@@ -436,7 +436,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
         protected virtual void RemoveAxis(API.Model.Axis axis)
         {
-            var axisConnector = AxisPresenter.First(x => x.Axis == axis);
+            var axisConnector = AxisPresenter.FirstOrDefault(x => x.Axis == axis);
             
             if (axisConnector != null)
             {
