@@ -212,9 +212,6 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 connector.Dispose();
                 AcquisitionConnectors.Remove(connector);
             }
-            // After a removal all the remaining graphs are dropped as well and must be added again
-            // through AddGraphs.
-            RemoveGraphs();
         }
 
         private void Channel_NewOverviewData(object sender, AddDataYTEventArgs e)
