@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Examples.Scope;
+using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Measurement.Scope.Control;
 using TwinCAT.Scope2.Communications;
@@ -46,6 +48,26 @@ namespace Tests.ScopeControl
                         form.Controls.Remove(control.UserControl);
                     }
                 }
+            });
+        }
+
+        [Fact]
+        public void ChannelKeepsAGraphWhenOneOfItsInterpretersIsRemoved()
+        {
+            UiThread.Run(() =>
+            {
+                var project = ScopeConverterTcScopeToTcScopeX.ConvertTcScopeToNewBase(ScopeCommunications.ScopeCommunicationsJobTests.Data("press-1.0.0.3.tcscope"));
+                var chart = project.SubMember.OfType<XYChart>().Single();
+                chart.Validate();
+                var channel = chart.SubMember.OfType<AxisGroup>().Single().SubMember.OfType<Channel>().Single();
+                ChartControlBase control = ChartControlFactory.GetChartControl(chart, GraphicLibrary.GDI);
+                control.Chart = chart;
+                var charting = ScopePanelVerb.All(control.UserControl).OfType<TwinCAT.Scope2.Charting.ChartingBase.ChartControl>().Single();
+                int graphs = charting.Charts.Sum(c => c.Graphs.Count);
+                Assert.True(graphs > 0);
+                // the X value goes; the Y value stays, drawn over its sample index
+                channel.RemoveMember(channel.SubMember.OfType<AcquisitionInterpreter>().First(x => x.Usage == DataUsage.X));
+                Assert.Equal(graphs, charting.Charts.Sum(c => c.Graphs.Count));
             });
         }
     }
