@@ -24,6 +24,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         private Axis parentAxis;
 
         private Pen pen;
+        private bool ownsPen;
         #endregion
 
 
@@ -38,6 +39,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             {
                 color = Color.DarkGray;
                 pen = new Pen(color, lineWidth);
+                ownsPen = true;
             }
             else
             {
@@ -367,7 +369,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             {
                 if (disposing)
                 {
-                    if (pen != null)
+                    if (pen != null && ownsPen)
                     {
                         pen.Dispose();    
                     }

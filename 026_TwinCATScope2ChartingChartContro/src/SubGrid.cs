@@ -30,6 +30,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 		private int lineWidth = 1;
 		private Color color;
 		private Pen pen;
+		private bool ownsPen;
 		private int subGridDivisions;
 
 		#region Constructors
@@ -44,6 +45,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			{
 				this.color = Color.LightGray;
 				this.pen = new Pen(this.color, this.lineWidth);
+				this.ownsPen = true;
 				// linePoints is still null here, so OnSubDivisionsChanged only raises the event
 				// and builds nothing yet.
 				this.SubDivisions = 5;
@@ -412,7 +414,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			{
 				if (disposing)
 				{
-					if (pen != null)
+					if (pen != null && ownsPen)
 					{
 						pen.Dispose();
 					}
