@@ -73,6 +73,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 
             linePoints = new List<Microsoft.DirectX.Vector3>();
 
+            if (gridLine != null)
+            {
+                gridLine.Dispose();
+            }
             gridLine = new Microsoft.DirectX.Direct3D.Line(parentCanvas.Device);
             gridLine.Pattern = 0x55555555;
             // OnLineWidthChanged later sets PatternScale to the line width, so the dash pattern
