@@ -54,6 +54,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			{
 				this.color = axis.Grid.Color;
 				this.pen = axis.Grid.Pen;
+				this.SubDivisions = axis.SubGrid.SubDivisions;
 			}
 
             Scale = new Microsoft.DirectX.Matrix();
