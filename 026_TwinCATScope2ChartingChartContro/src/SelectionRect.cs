@@ -42,10 +42,10 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
                     // Converts pixels inside the canvas margins into the 0..10000 range. For a 500
                     // px canvas, a left edge at margin+250 maps to 5000.
                     float left = (rectangle.Left - parentControl.Margin.Left) * 10000f / parentControl.CanvasRect.Width;
-                    float right = (rectangle.Right - parentControl.Margin.Right) * 10000f / parentControl.CanvasRect.Width;
+                    float right = (rectangle.Right - parentControl.Margin.Left) * 10000f / parentControl.CanvasRect.Width;
                     // Screen y grows downward and chart y grows upward, so the bottom pixel edge
                     // becomes the lower (top-named) value.
-                    float top = (parentControl.CanvasRect.Height - rectangle.Bottom + parentControl.Margin.Bottom) * 10000f / parentControl.CanvasRect.Height;
+                    float top = (parentControl.CanvasRect.Height - rectangle.Bottom + parentControl.Margin.Top) * 10000f / parentControl.CanvasRect.Height;
                     float bottom = (parentControl.CanvasRect.Height - rectangle.Top + parentControl.Margin.Top) * 10000f / parentControl.CanvasRect.Height;
                     graphPoints.Add(new Vector3(left, top, 1f));
                     graphPoints.Add(new Vector3(left, bottom, 1f));
