@@ -153,6 +153,44 @@ namespace Tests.Charting
         }
 
         [Fact]
+        public void AGraphOfOneValueWithAnArrowCapShowsItsMark()
+        {
+            UiThread.Run(() =>
+            {
+                using (var host = new ChartHost(400, 300))
+                {
+                    var graph = host.AddGraph(new[] { 5.0 }, new[] { 0.5 }, SeriesTypes.Line, Color.Blue);
+                    graph.MarkColor = Color.Blue;
+                    graph.MarkSize = 6;
+                    graph.Marks = true;
+                    graph.StartCap = true;
+                    using (Bitmap picture = host.Render())
+                        Assert.True(CountPixels(picture, c => c.B == 255 && c.R == 0 && c.G == 0) > 10, "mark");
+                }
+            });
+        }
+
+        [Fact]
+        public void GridLinesComeBackWhenTheGridIsEnabledAgain()
+        {
+            UiThread.Run(() =>
+            {
+                using (var host = new ChartHost(400, 300))
+                {
+                    host.AddGraph(Time, Sine, SeriesTypes.Line, Color.Blue);
+                    host.XAxis.Grid.Color = Color.Magenta;
+                    host.Refresh();
+                    host.XAxis.Grid.Enabled = false;
+                    host.XAxis.BaseTicks = 4;
+                    host.Refresh();
+                    host.XAxis.Grid.Enabled = true;
+                    using (Bitmap picture = host.Render())
+                        Assert.True(CountPixels(picture, c => c.R == 255 && c.G == 0 && c.B == 255) > 100, "grid");
+                }
+            });
+        }
+
+        [Fact]
         public void ChartsShareTheControlByTheirLayout()
         {
             UiThread.Run(() =>
