@@ -444,7 +444,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI {
             }
             set {
                 this.yShift=value;
-                this.transY=this.yShift + yPanning;
+                this.transY=-this.yShift + yPanning;
             }
         }
 
@@ -464,7 +464,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI {
             }
             set {
                 yPanning=value;
-                this.transY=this.yShift + yPanning;
+                this.transY=-this.yShift + yPanning;
                 // Panning changes Y positions directly, so the graphics path is rebuilt here and
                 // not left to needResetGraph.
                 ResetGPath();
