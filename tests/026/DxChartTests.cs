@@ -78,6 +78,32 @@ namespace Tests.DxCharting
             });
         }
 
+        /// <summary>Index of the graph hovered at sample 30 of three equal stair graphs.</summary>
+        private static int HoveredOfThreeStairs(ChartHost host)
+        {
+            var graphs = Enumerable.Range(0, 3).Select(i => (IGraph)host.AddGraph(Time, Sine, SeriesTypes.Stair, Color.Red)).ToList();
+            host.Refresh();
+            Point sample = Pixel(host, 30);
+            sample.Offset(host.Chart.Canvas.Location);
+            Assert.True(host.Chart.Canvas.SimulateMouseClick(System.Windows.Forms.MouseButtons.Left, sample));
+            return graphs.IndexOf(host.Chart.Canvas.SelectedGraph);
+        }
+
+        [Fact]
+        public void WhereStairGraphsOverlapTheSameGraphIsHoveredAsOnGdi()
+        {
+            UiThread.Run(() =>
+            {
+                int dx, gdi;
+                using (ChartHost host = CreateHost())
+                    dx = HoveredOfThreeStairs(host);
+                using (var host = new ChartHost(400, 300))
+                    gdi = HoveredOfThreeStairs(host);
+                Assert.True(gdi >= 0, "nothing hovered on GDI");
+                Assert.Equal(gdi, dx);
+            });
+        }
+
         [Fact]
         public void StairSeriesHitTheValueAndNotTheCornerBetweenValues()
         {
