@@ -4705,6 +4705,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 if (yValues.Count == 0)
                 {
                     yConnectedExtreme = new Range<Y>(yCalculator.Default, yCalculator.Default);
+                    OnYConnectedExtremeChanged();
                     return;
                 }
 
