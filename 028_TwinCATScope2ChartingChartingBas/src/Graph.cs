@@ -2994,6 +2994,13 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                     xValues.RemoveAt(0);
                     Y yItem = yValues[0];
                     yValues.RemoveAt(0);
+                    if (insertNewXVals.Count > 0)
+                    {
+                        insertNewXVals.Clear();
+                        insertNewYVals.Clear();
+                        insertNewLst.Clear();
+                        NeedResetValues = true;
+                    }
 
                     // The point is counted so SetValues can drop it from the series front without
                     // a rebuild.
