@@ -24,6 +24,23 @@ namespace Tests.Charting
         }
 
         [Fact]
+        public void CalculatorsWriteZeroOnALogScaleAndMaskBools()
+        {
+            Assert.Equal("-324", new doubleCalculator().BuildTransformedValueString(0, 1, 0, ulong.MaxValue, "G", true));
+            Assert.Equal("-324", new intCalculator().BuildTransformedValueString(0, 1, 0, ulong.MaxValue, "G", true));
+            Assert.False(new boolCalculator().MaskValue(false, 1));
+            Assert.False(new boolCalculator().MaskValue(true, 2));
+        }
+
+        [Fact]
+        public void ValueItemsOfMixedSignsCompareAndSubtract()
+        {
+            Assert.True(new ValueRangeItem(5UL) > new ValueRangeItem(-3L));
+            Assert.Equal(-8.0, (new ValueRangeItem(-3L) - new ValueRangeItem(5UL)).ExplicitDouble);
+            Assert.Equal(-2.0, (new ValueRangeItem(3UL) - new ValueRangeItem(5UL)).ExplicitDouble);
+        }
+
+        [Fact]
         public void LabelFormatterWritesSmallValuesWithAnExponent()
         {
             var formatter = new ValueLabelFormatter();
@@ -56,6 +73,11 @@ namespace Tests.Charting
             Assert.True(TimeNDateConversions.TryParseDate("06.05.2024 07:08:09.5", out date));
             Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9, 500), date);
             Assert.False(TimeNDateConversions.TryParseDate("31.02.2024", out date));
+            Assert.True(TimeNDateConversions.TryParseDate("06.05.2024 07:08:09.05", out date));
+            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9, 50), date);
+            Assert.False(TimeNDateConversions.TryParseDate("06.05.2024 07:08:09.5.1", out date));
+            Assert.True(TimeNDateConversions.TryParseTimespan("1.02:03:04", out span));
+            Assert.Equal(new TimeSpan(1, 2, 3, 4), span);
             Assert.False(TimeNDateConversions.TryParseTimespan("abc", out span));
             Assert.False(TimeNDateConversions.TryParseDate("abc", out date));
         }
@@ -87,6 +109,19 @@ namespace Tests.Charting
         }
 
         [Fact]
+        public void LinestateRunsMergeAChangedSampleAndTrimToNothing()
+        {
+            var runs = new LinestateIndexPairCollection();
+            runs.Add(new LinestateIndexPair(0, Linestate.NormalLine), 5);
+            runs.Add(new LinestateIndexPair(0, Linestate.BoldLine), 1);
+            runs.Add(new LinestateIndexPair(0, Linestate.Highlight), 4);
+            runs.Change(new LinestateIndexPair(5, Linestate.Highlight));
+            Assert.Equal("0:NormalLine 5:Highlight", Runs(runs));
+            runs.TrimEnd(0);
+            Assert.True(runs.Empty);
+        }
+
+        [Fact]
         public void Graph3DKeepsPointsAndTheirExtremes()
         {
             using (I3DGraph graph = Graph3DConstructor.CreateGraph(TypeCode.Double, TypeCode.Int32, TypeCode.Single))
@@ -105,6 +140,16 @@ namespace Tests.Charting
                 Assert.Equal(200, time);
             }
             Assert.Throws<InvalidOperationException>(() => Graph3DConstructor.CreateGraph(TypeCode.Empty, TypeCode.Double, TypeCode.Double));
+        }
+
+        [Fact]
+        public void VectorsPointingToNegativeXKeepTheirDirectionAndEqualTheirCopies()
+        {
+            var left = new DoubleVector3D(-2, 0, 0);
+            Assert.Equal(Math.PI, left.Phi, 10);
+            Assert.Equal(-4.0, (left + 2.0).X, 10);
+            var copy = new DoubleVector3D(-2, 0, 0);
+            Assert.True(left.Equals(copy));
         }
     }
 }
