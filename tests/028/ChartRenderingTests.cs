@@ -72,6 +72,42 @@ namespace Tests.Charting
         }
 
         [Fact]
+        public void TheFirstPointOfAGraphCanBeChanged()
+        {
+            UiThread.Run(() =>
+            {
+                using (var host = new ChartHost(400, 300))
+                {
+                    var graph = host.AddGraph(Time, Sine, SeriesTypes.Line, Color.Blue);
+                    graph.Change(0, 0.0, 4.0);
+                    host.Refresh();
+                    Assert.Equal(4.0, graph.YValues[0]);
+                    Assert.True(host.YAxis.DisplayRange.Max.ExplicitDouble >= 4);
+                }
+            });
+        }
+
+        [Fact]
+        public void ClearingTheXAxesKeepsTheYAxesWorking()
+        {
+            UiThread.Run(() =>
+            {
+                using (var host = new ChartHost(400, 300))
+                {
+                    host.Chart.XAxes.Clear();
+                    host.Chart.XAxes.Add(new Axis(System.Windows.Forms.Orientation.Horizontal) { Autoscale = true });
+                    host.AddGraph(Time, Sine, SeriesTypes.Line, Color.Blue);
+                    using (host.Render())
+                    {
+                        Assert.NotNull(host.YAxis.Grid);
+                        Assert.Equal(-1.0, host.YAxis.DisplayRange.Min.ExplicitDouble);
+                        Assert.True(host.XAxis.DisplayRange.Max.ExplicitDouble >= 10);
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void XyChartPlotsOneColumnOverTheOther()
         {
             UiThread.Run(() =>
