@@ -238,7 +238,7 @@ namespace TwinCAT.Scope2.Communications
             AdsStream stream = new AdsStream(new byte[GetBufferSize()]);
             AdsBinaryWriter writer = new AdsBinaryWriter(stream);
             Write(writer);
-            writer.Close();
+            writer.Flush();
             return stream;
         }
 
