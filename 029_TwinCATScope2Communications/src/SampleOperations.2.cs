@@ -320,8 +320,8 @@ namespace TwinCAT.Scope2.Communications
         }
         public void WriteBlock(BinaryWriter adsWriter, bool[] values)
         {
-            for (int i = 0; i < values.Length; i++)
-                adsWriter.Write(values[i]);
+            if (values.Length > 0)
+                adsWriter.Write(ToAdsBuffer(values));
         }
         #endregion
 
