@@ -67,8 +67,13 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
         {
             // Init must run before UpdateData, since UpdateData writes through the row indices
             // that Init assigns.
-            this.Init();
-            this.UpdateData();
+            if (this.GeneralValue == null)
+                this.dGV_General.Rows.Clear();
+            else
+            {
+                this.Init();
+                this.UpdateData();
+            }
 
             // Raised after the grid is refilled, so handlers see the new rows.
             this.GeneralValueChanged?.Invoke(this, System.EventArgs.Empty);

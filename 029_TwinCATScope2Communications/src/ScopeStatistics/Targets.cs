@@ -81,11 +81,11 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
         
         /// <summary>
         /// Rows are rebuilt on every update because the number of targets varies, and an empty
-        /// TargetInformation leaves an empty grid. TargetValue must not be null here.
+        /// TargetInformation or a null TargetValue leaves an empty grid.
         /// </summary>
         private void UpdateData()
         {
-            int targetCount = this.TargetValue.TargetInformation.Count;
+            int targetCount = this.TargetValue?.TargetInformation.Count ?? 0;
 
             this.dGV_Target.Rows.Clear();
             for (int counter = 0; counter < targetCount; counter++)
