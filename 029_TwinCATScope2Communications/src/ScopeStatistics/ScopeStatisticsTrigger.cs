@@ -149,7 +149,7 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
                 }
                 foreach (ScopeXYAxisSerializable xYAxis in chart.XYAxes)
                 {
-                    ScopeChannelSerializable channel = xYAxis.Channels.FirstOrDefault<ScopeChannelSerializable>(c => c.IdentHandle == handle);
+                    ScopeChannelSerializable channel = xYAxis.XYChannels.FirstOrDefault<ScopeXYChannelSerializable>(c => c.IdentHandle == handle);
                     if (channel != null)
                     {
                         return channel;
