@@ -159,6 +159,21 @@ namespace Tests.ScopeCommunications
         }
 
         [Fact]
+        public void SwitchingTheAgeLimitOffKeepsTheTrackedFiles()
+        {
+            string file = TempPath("rec.svdx");
+            File.WriteAllText(file, "");
+            using (var autoDelete = new AutoDelete { AutoDeleteMode = AutoDeleteMode.OlderThan, OlderThan = 3600 })
+            {
+                // Due in about three seconds, then the age limit is switched off.
+                autoDelete.AddFiles(DateTime.Now.AddSeconds(-3597), file);
+                autoDelete.OlderThan = 0;
+                System.Threading.Thread.Sleep(4500);
+                Assert.True(File.Exists(file));
+            }
+        }
+
+        [Fact]
         public void AHeaderWithANegativeOrTooLargeChannelCountIsRejected()
         {
             var bytes = new DataConfigFileHeader(1).ToBuffer();
