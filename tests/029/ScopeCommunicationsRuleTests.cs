@@ -174,6 +174,27 @@ namespace Tests.ScopeCommunications
         }
 
         [Fact]
+        public void EachRecordOfALoadedChannelKeepsItsOwnTagsAndSelections()
+        {
+            var start = new DateTime(2024, 3, 4, 6, 0, 0);
+            var records = new[] { 1, 2 }.Select(i => new RecordTimeRange(
+                new Record(i, new TimeRange(start, start.AddHours(i)), "run " + i, new TagCollection { new Tag("Die", "D-" + i) }),
+                new List<TimeRange> { new TimeRange(start, start.AddMinutes(i)) })).ToList();
+            var scope = new ScopeViewSerializable();
+            scope.Charts.Add(new ScopeChartSerializable());
+            scope.Charts[0].YAxes.Add(new ScopeYAxisSerializable());
+            scope.Charts[0].YAxes[0].Channels.Add(new ScopeChannelSerializable
+            {
+                Acquisition = new ScopeChannelAcquisitionSerializable("127.0.0.1.1.1", "/data/press", "fPressure", Scope2DataType.REAL64, 0, 10000, records)
+            });
+            string file = TempPath("records.tcscope");
+            ScopeXmlSerializer.WriteScope(scope, file);
+            var read = ((ScopeViewSerializable)ScopeXmlSerializer.ReadScope(file)).Charts[0].YAxes[0].Channels[0].Acquisition.IotFileRecords;
+            Assert.Equal(new[] { "D-1", "D-2" }, read.Select(r => r.Record.Tags.Single().Value));
+            Assert.Equal(new[] { start.AddMinutes(1), start.AddMinutes(2) }, read.Select(r => r.Selections.Single().EndTime));
+        }
+
+        [Fact]
         public void AHeaderWithANegativeOrTooLargeChannelCountIsRejected()
         {
             var bytes = new DataConfigFileHeader(1).ToBuffer();
