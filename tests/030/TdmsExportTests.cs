@@ -77,6 +77,27 @@ namespace Tests.Diadem
         }
 
         [Fact]
+        public void SignedByteValuesAreWrittenAsInt16WithTheirMinimumAndMaximum()
+        {
+            string path = NewPath("sint.tdms");
+            var tdms = new TdmsWrapper(path);
+            tdms.AddTDMSGroup("g", "", true);
+            tdms.AddTDMSChannel("g", "sint", CommonTdms.DDCDataType.DDC_Int16, "", "SINT", 1.0, 0.0, UInt64.MaxValue, true);
+            tdms.AddTDMSChannel("g", "scaled", CommonTdms.DDCDataType.DDC_Int16, "", "SINT", 2.0, 1.0);
+            var values = new List<object> { (sbyte)-5, (sbyte)0, (sbyte)100 };
+            tdms.addTDMSChannelValue("g", "sint", values, new List<long> { 0, 1, 2 }, 0);
+            tdms.addTDMSChannelValue("g", "scaled", values, new List<long> { 0, 1, 2 }, 0);
+            tdms.setChannelMinMax("g", "sint");
+            tdms.TDMSFile_Save();
+            tdms.TDMSFile_Close();
+
+            var read = new TdmsReader(path);
+            Assert.Equal(new object[] { (short)-5, (short)0, (short)100 }, read.Values["/'g'/'sint'"]);
+            Assert.Equal(new object[] { -5.0, 100.0 }, new[] { read.Properties["/'g'/'sint'"]["minimum"], read.Properties["/'g'/'sint'"]["maximum"] });
+            Assert.Equal(new object[] { (short)-9, (short)1, (short)201 }, read.Values["/'g'/'scaled'"]);
+        }
+
+        [Fact]
         public void ExistingFileIsReplacedNativeErrorsThrowAndDeleteRemovesBothFiles()
         {
             string path = NewPath("again.tdms");
