@@ -39,5 +39,27 @@ namespace Tests.Diadem
             Assert.Equal(7.0, BitConverter.ToDouble(b, 8));
             Assert.Equal(1u, file.getDIAdemChannelDataFile("x").nValueCount);
         }
+
+        [Fact]
+        public void ClosedDataFilesAreDeletedWithTheirHeader()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "dat-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var dat = new DatContainer(dir);
+            dat.DATDataFile.CreateDIAdemDATChannelDataFile("a", "rec_a", "R64");
+            dat.DATDataFile.CreateDIAdemDATChannelDataFile("b", "rec_b", "R64");
+            dat.DATDataFile.getDIAdemChannelDataFile("a").WriteChannelData(new DIAdemChannelData(0, 1.0), false);
+            dat.DATHeaderFile.createDATHeaderFile("rec");
+            dat.DATDataFile.Close();
+            dat.Delete();
+            Assert.Empty(Directory.GetFiles(dir));
+        }
+
+        [Fact]
+        public void HeaderThatCannotBeWrittenThrows()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "dat-" + Guid.NewGuid().ToString("N"), "missing");
+            Assert.ThrowsAny<IOException>(() => new DatHeaderFile(dir).createDATHeaderFile("rec"));
+        }
     }
 }
