@@ -240,6 +240,44 @@ namespace Tests.ScopeClient
             }
         }
 
+        internal static void Export(ScopeHost host, FormatProperties format, string file)
+        {
+            var konfiguration = new ExportKonfiguration
+            {
+                Channels = host.Channels.Keys.ToList(), Format_Properties = format, FilePath = file,
+                ScopeView = host.View, ScopeName = host.View.Title, Silent = true,
+                ExportStartTime = host.Client.StartTime, ExportEndTime = host.Client.EndTime,
+            };
+            UiThread.Run(() =>
+            {
+                using (var exporter = ScopeExporter.CreateInstanze(konfiguration, host.Client))
+                    Assert.True(exporter.Export(), format.Format.ToString());
+            });
+        }
+
+        [Fact]
+        public void DatHeaderWithTimeStampsPointsEachChannelAtItsValueColumn()
+        {
+            string dir = TempPath("dat");
+            using (var host = Open(true))
+            {
+                host.Record(300);
+                Export(host, new DATProperties(string.Empty, false, false, false, true), Path.Combine(dir, "line.dat"));
+                long samples = (host.Client.EndTime - host.Client.StartTime) / Tick + 1;
+
+                var headers = File.ReadAllText(Path.Combine(dir, "line.dat")).Split(new[] { "#BEGINCHANNELHEADER" }, StringSplitOptions.None).Skip(1)
+                    .Select(b => b.Split('\n').Select(l => l.Trim()).Where(l => l.Contains(",")).GroupBy(l => l.Substring(0, l.IndexOf(',')))
+                        .ToDictionary(g => g.Key, g => g.First().Substring(g.Key.Length + 1)))
+                    .ToList();
+                var level = headers.Single(h => h["201"] == "Level");
+                int position = int.Parse(level["221"]), count = int.Parse(level["222"]);
+                byte[] data = File.ReadAllBytes(Path.Combine(dir, level["211"]));
+                var values = Enumerable.Range(0, data.Length / 8 / count).Select(r => BitConverter.ToDouble(data, (r * count + position - 1) * 8)).ToList();
+                Assert.Equal(samples, values.Count);
+                Assert.All(values, v => Assert.InRange(v, 0, 200));
+            }
+        }
+
         [Fact]
         public void ServerErrorsBecomeClientErrorsByTheirCode()
         {
