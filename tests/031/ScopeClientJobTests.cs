@@ -279,6 +279,22 @@ namespace Tests.ScopeClient
         }
 
         [Fact]
+        public void SvdLayoutNumbersTheExportedChannels()
+        {
+            string dir = TempPath("svd");
+            using (var host = Open(true))
+            {
+                host.Record(300);
+                Export(host, new SVDProperties(), Path.Combine(dir, "line.svdx"));
+
+                byte[] file = File.ReadAllBytes(Path.Combine(dir, "line.svdx"));
+                var header = new DataConfigFileHeader(new MemoryStream(file));
+                var view = ScopeXmlSerializer.ReadScope(new MemoryStream(file, (int)header.ConfigStart, (int)header.ConfigSize));
+                Assert.Equal(new[] { 1, 2, 3 }, view.Charts.SelectMany(c => c.YAxes).SelectMany(a => a.Channels).Select(c => c.IdentHandle).OrderBy(h => h));
+            }
+        }
+
+        [Fact]
         public void ServerErrorsBecomeClientErrorsByTheirCode()
         {
             using (var host = Open())
