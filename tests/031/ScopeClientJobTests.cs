@@ -100,6 +100,36 @@ namespace Tests.ScopeClient
         }
 
         [Fact]
+        public void SingleValueDisplayShowsTheRecordedValues()
+        {
+            using (var host = Open())
+            {
+                var client = host.Client;
+                host.Write("MAIN.fLevel", 5);
+                client.StartRecord();
+                Thread.Sleep(200);
+                host.Write("MAIN.fLevel", 7);
+                Thread.Sleep(200);
+                client.StopRecord();
+
+                var group = client.CreateGroup(scopeDisplayModes.SingleValue);
+                var frames = new List<DisplayFrameEventArgs>();
+                group.DisplayEvent += (s, e) => { lock (frames) frames.Add(e); };
+                group.BindChannel(host["Level"]);
+                group.SetDisplayWidth(client.EndTime - client.RecordStartTime, 1000);
+                group.Goto(client.RecordStartTime);
+                group.GetDisplay();
+                Wait(() => { lock (frames) return frames.Any(f => !f.RefreshTimeOnly && f.ChannelFrames.Any(c => c.Values.Count > 0)); });
+                DisplayFrameEventArgs.ChannelFrame level;
+                lock (frames) level = frames.SelectMany(f => f.ChannelFrames ?? new List<DisplayFrameEventArgs.ChannelFrame>()).First(c => c.Values.Count > 0);
+                Assert.Same(host["Level"], level.Channel);
+                Assert.All(level.Values, v => Assert.Contains(v, new object[] { 5.0, 7.0 }));
+                client.RemoveGroup(group.ClientHandle);
+                group.Dispose();
+            }
+        }
+
+        [Fact]
         public void ThresholdTriggerReleasesOnceAndTimeTriggerOnEachInterval()
         {
             using (var host = Open())
