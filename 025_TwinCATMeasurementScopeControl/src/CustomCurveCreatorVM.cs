@@ -91,11 +91,10 @@ namespace TwinCAT.Measurement.Scope.Control
                 }
                 catch(Exception)
                 {
+                    fusionChart = null;
                 }
             });
 
-            // fusionChart is assigned a new object before and inside the task, so this check is
-            // false in all the shown paths.
             if (fusionChart == null)
             {
                 this.Loading = false;
