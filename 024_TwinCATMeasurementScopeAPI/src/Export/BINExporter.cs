@@ -404,10 +404,10 @@ namespace TwinCAT.Measurement.Scope.API.Export
                                 {
                                     //den gleichen Wert erneut vergleichen
                                     i--;
-                                    lastExportTime = time - ActualSampleTime;
+                                    lastExportTime = lastExportTime + ActualSampleTime;
                                     if (IncludeTimeLines)
                                     {
-                                        writer.Write((uint)(time - ActualSampleTime));
+                                        writer.Write((uint)lastExportTime);
                                     }
 
                                     // The default takes its type from the first value of the
