@@ -187,7 +187,7 @@ namespace Tests.ScopeTools
             Assert.Equal(0.01, prefix.ResultUnit.Unit.ScaleFactor);
             Assert.Equal(eUnitPrefix.none, prefix.ResultUnit.UserUnit.Prefix);
             Assert.Equal("kPa (Pressure)", prefix.ResultUnit.ToString());
-            Assert.False(prefix.HasChanges);
+            Assert.True(prefix.HasChanges);
 
             var unscaled = new UnscaledValueUnitSelectorVM();
             Select(unscaled.QuantityListVM, "Velocity");

@@ -508,12 +508,14 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             {
                 // The comparison must run before SaveCurrentState, which resets the baseline to
                 // the current prefix.
-                this.HasChanges = (this.SelectedPrefix != this.oldSelectedPrefix);
+                bool prefixChanged = (this.SelectedPrefix != this.oldSelectedPrefix);
+                this.HasChanges = prefixChanged;
 
                 if (this.ResultUnit != null)
                 {
                     this.IsReady = true;
                     this.SaveCurrentState();
+                    this.HasChanges = prefixChanged;
                 }
                 else
                 {
