@@ -1274,10 +1274,8 @@ namespace TwinCAT.Scope2.Communications
         {
             AdsStream stream = new AdsStream(GetBufferSize());
             BinaryWriter binWriter = new AdsBinaryWriter(stream);
-            // ToByteArray is not BinaryWriter.Write(string), so the bytes written here carry no
-            // length prefix. The buffer size below also counts no prefix. The buffer constructor
-            // reads with ReadString, which expects a length prefix, so the two sides use different
-            // layouts.
+            // ToByteArray writes the 7-bit length prefix that the buffer constructor's ReadString
+            // reads, and the buffer size below counts it.
             binWriter.Write(SymbolName.ToByteArray(System.Text.Encoding.UTF8));
             binWriter.Write(ValueString.ToByteArray(System.Text.Encoding.UTF8));
             return stream;
@@ -1502,9 +1500,8 @@ namespace TwinCAT.Scope2.Communications
 		{
 			AdsStream stream = new AdsStream(GetBufferSize());
 			BinaryWriter binWriter = new AdsBinaryWriter(stream);
-			// The path goes out as raw UTF-8 bytes through ToByteArray. The buffer constructor
-			// reads it back with ReadString, which expects a length prefix, so the write and read
-			// layouts differ.
+			// The path goes out as UTF-8 bytes after the 7-bit length prefix of ToByteArray, which
+			// the buffer constructor reads back with ReadString.
 			binWriter.Write(FilePath.ToByteArray(System.Text.Encoding.UTF8));
 			binWriter.Write(GetFileInfoOnly);
 			return stream;
