@@ -22,9 +22,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             // by the base flag.
             if (ChartFactoryBase.SUPPORT_DPIAWARENESSCONTEXT)
             {
-                // Windows defines -2 as per-monitor aware; it affects windows created afterwards
+                // Windows defines -2 as system aware; it affects windows created afterwards
                 // on this thread, so it precedes creating the canvas.
-                SetThreadDpiAwarenessContext(new System.IntPtr(-2)); // DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE 
+                SetThreadDpiAwarenessContext(new System.IntPtr(-2)); // DPI_AWARENESS_CONTEXT_SYSTEM_AWARE 
             }
 
             return new DxChartCanvas(parent);

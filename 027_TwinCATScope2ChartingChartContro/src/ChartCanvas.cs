@@ -30,7 +30,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
     {
       if(SUPPORT_DPIAWARENESSCONTEXT)
       {
-        // -2 is the documented DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE handle. It affects only the
+        // -2 is the documented DPI_AWARENESS_CONTEXT_SYSTEM_AWARE handle. It affects only the
         // calling thread, so the chart must be created on the thread that will own its window.
         SetThreadDpiAwarenessContext(new IntPtr(-2));
       }
