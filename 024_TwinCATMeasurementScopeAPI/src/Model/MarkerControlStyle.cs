@@ -490,12 +490,10 @@ namespace TwinCAT.Measurement.Scope.API.Model
                     // element.
                     foreach (Channel channel in axisGroup.Channels)
                     {
-                        this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue == channel).ToArray());
-                        this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_PairContainer>().Where(x => x.FirstElement == channel || x.SecondElement == channel).ToArray());
-                        foreach (AcquisitionInterpreter acquisitionInterpreter in channel.SubMember.OfType<AcquisitionInterpreter>())
+                        foreach (MeasurementMemberBase element in channel.SubMember.OfType<AcquisitionInterpreter>().Prepend<MeasurementMemberBase>(channel))
                         {
-                            this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue == acquisitionInterpreter).ToArray());
-                            this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_PairContainer>().Where(x => x.FirstElement == acquisitionInterpreter || x.SecondElement == acquisitionInterpreter).ToArray());
+                            this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_SingleContainer>().Where(x => x.UsedValue == element).ToArray());
+                            this.RemoveMemberRange(this.SubMember.OfType<MarkerTable_PairContainer>().Where(x => x.FirstElement == element || x.SecondElement == element).ToArray());
                         }
                     }
                     // GetAllMarker is called here with false, while adding uses true, so the set
