@@ -1610,11 +1610,8 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             // Y axes and the other sub-elements stay.
             foreach (Axis axis in this.SubElements.OfType<Axis>().Where(a => a.Direction == Orientation.Horizontal).ToList())
             {
-                if (axis.Direction == Orientation.Horizontal)
-                {
-                    this.canvas.RemoveGrid(axis.Grid);
-                    this.canvas.RemoveSubGrid(axis.SubGrid);
-                }
+                this.canvas.RemoveGrid(axis.Grid);
+                this.canvas.RemoveSubGrid(axis.SubGrid);
                 axis.PreferredSizeChanged -= new EventHandler(this.axis_PreferredSizeChanged);
                 axis.IsIncludedInLargeHeaderGroup = null;
 
