@@ -518,10 +518,6 @@ namespace TwinCAT.Scope2.Export.Diadem
                     }
                 }
             }
-            catch
-            {
-                throw;
-            }
             finally
             {
                 // Closing the writer also closes the underlying stream, so the later stream Close
