@@ -112,8 +112,6 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
                                     targetInfo.OSInformation = new TargetInfos.OsImage(target_node);
                                 }
                             }
-                            dataStream.Close();
-                            dataStream.Dispose();
                             }
                         }
                     }
