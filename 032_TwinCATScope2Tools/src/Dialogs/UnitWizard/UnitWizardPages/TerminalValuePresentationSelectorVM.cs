@@ -308,7 +308,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             }
 
             // otherwise only get substring before '['
-            return terminal.NameExtension.Substring(0, bracketPosition - 1);
+            return terminal.NameExtension.Substring(0, Math.Max(0, bracketPosition - 1));
         }
 
         /// <summary>
