@@ -71,6 +71,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
             // that depends on this handler.
             transformationListVM.SelectedPointChanged += TransformationListVM_SelectedPointChanged;
 
+            // The shared transformation dictionary is reset to its defaults once, when the page is
+            // created.
+            UnitDictionary.Instance.TransDict.Init(UnitTransformation.DefaultCollection());
             InitTransformationList();
             // The handler is attached to the singleton dictionary and never detached, so the
             // dictionary keeps this page alive.
@@ -133,8 +136,8 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 
         private void UpdateResult()
         {
-            // Throws if nothing is selected, because SelectedTransformation is then null.
-            if(SelectedTransformation.Name.Equals("None"))
+            // With nothing selected, the terminal's own unit is shown.
+            if(SelectedTransformation == null || SelectedTransformation.Name.Equals("None"))
             {
                 if (_SelectedTerminal.Prefix.Equals(eUnitPrefix.none))
                 {
@@ -188,10 +191,6 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 
         private void InitTransformationList()
         {
-            // The shared transformation dictionary is reset to its defaults every time the list is
-            // rebuilt.
-            UnitDictionary.Instance.TransDict.Init(UnitTransformation.DefaultCollection());
-
             TransformationListVM.DataList.Clear();
             foreach (UnitTransformation t in UnitDictionary.Instance.TransDict)
             {
