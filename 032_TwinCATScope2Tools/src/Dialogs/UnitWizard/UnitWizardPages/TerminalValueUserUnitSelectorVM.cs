@@ -58,7 +58,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 
             // Fills a missing transformation symbol from its target unit's hex value, changing the
             // object that was passed in.
-            if(_selectedTransformation.Symbol == null)
+            if(_selectedTransformation != null && _selectedTransformation.Symbol == null)
             {
                 _selectedTransformation.Symbol = Unit.GetSymbolFromEnumValues(((int)_selectedTransformation.TargetUnit).ToString("X"));
             }
@@ -84,6 +84,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
 
             userUnitListVM = new ListScrollControlVM();
             userUnitListVM.SelectedPointChanged += UserUnitListVM_SelectedPointChanged;
+
+            // The shared user unit dictionary is reset to its defaults when the page is created.
+            UnitDictionary.Instance.UserDict.Init(DerivedUnit.DefaultCollection());
 
             InitUserUnitList();
             UnitDictionary.Instance.UserDict.ContentChanged += UserDict_ContentChanged;
@@ -111,9 +114,6 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
      
         private void InitUserUnitList()
         {
-            // The shared user unit dictionary is reset to its defaults on every rebuild.
-            UnitDictionary.Instance.UserDict.Init(DerivedUnit.DefaultCollection());
-
             UserUnitListVM.DataList.Clear();
             foreach (DerivedUnit t in UnitDictionary.Instance.UserDict)
             {
@@ -145,8 +145,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 }                
             }
 
-            // Adds every match a second time, sorted by text length, so each unit that passes the
-            // filter appears twice in the list.
+            // Rebuilds the list from the same matches, sorted by text length, so each unit that
+            // passes the filter appears once in the list.
+            UserUnitListVM.DataList.Clear();
             foreach (UserUnitScrollData s in GetUserUnitValues(_SelectedTransformation, _SelectedTerminal).OrderBy(x => x.Text.Length))
             {
                 UserUnitListVM.DataList.Add(s);
@@ -325,7 +326,7 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
                 UserUnitListVM.SelectedPoint = 0;
             }
 
-            UpdateResult();
+            if (SelectedUserUnit != null) { UpdateResult(); } else { InitResult(); }
 
             if (UserUnitListVM.DataList.Count > UserUnitListVM.SelectedPoint)
             {
