@@ -39,6 +39,8 @@ namespace TwinCAT.Scope2.Tools
             get { return endlesCount - bufferCount; }
             set
             {
+                lock (this)
+                {
                 // Only moves forward within the held range; a value at or before StartIndex or
                 // past EndIndex is ignored.
                 if ((value <= this.StartIndex) |
@@ -50,6 +52,7 @@ namespace TwinCAT.Scope2.Tools
                 bufferZeroIndex = (bufferZeroIndex + cnt) % capacity;
                 bufferCount -= cnt;
                 full = false;
+                }
             }
         }
         /// <summary>
