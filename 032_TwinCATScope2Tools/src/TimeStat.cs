@@ -76,7 +76,7 @@ namespace TwinCAT.Scope2.Tools
 				QueryPerformanceCounter(ref temp);
 				// Scales the raw counter value to µs. Its origin is the counter's own, not the
 				// last Update.
-				return temp * 1000000 / TicksPerSecond;
+				return temp / TicksPerSecond * 1000000 + temp % TicksPerSecond * 1000000 / TicksPerSecond;
 			}
 		}
 
