@@ -665,7 +665,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // Goes through the Oversample setter, so the scope-state check and the "not above
             // ArrayLength" rule apply here as well.
             this.Oversample = i32Samplingfactor;
-            if (lastOversample == 0)
+            if (lastOversample == 0 && i32Samplingfactor > 0)
             {
                // Splits the task cycle into sub-samples. A sample time of 10000 with factor 4
                // becomes 2500.
