@@ -848,7 +848,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
         protected internal virtual void OnMarkColorChanged()
         {
-            if (this.parentChannel != null)
+            if (this.parentChannel != null && this.parentChannel.ChartChannel != null)
             {
                 this.parentChannel.UnsavedChanges = true;
                 this.parentChannel.ChartChannel.MarkColor = this.markColor;
@@ -881,7 +881,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
         protected internal virtual void OnMarkSizeChanged()
         {
-            if (this.parentChannel != null)
+            if (this.parentChannel != null && this.parentChannel.ChartChannel != null)
             {
                 this.parentChannel.UnsavedChanges = true;
                 this.parentChannel.ChartChannel.MarkSize = this.markSize;
@@ -909,7 +909,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
         protected internal virtual void OnTimeShiftChanged()
         {
-            if (this.parentChannel != null)
+            if (this.parentChannel != null && this.parentChannel.ChartChannel != null)
             {
                 this.parentChannel.UnsavedChanges = true;
                 if (this.parentChannel.ParentAxis!=null
