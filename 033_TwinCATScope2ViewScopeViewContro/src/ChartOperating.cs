@@ -1759,7 +1759,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     TwinCAT.Scope2.ScopeClient.DisplayGroup disp = parentChart.DisplayGroup;
 
                     //position <  record start -> addiere record start
-                    if (position < disp.RecordStartTime/2)
+                    if (position != -1 && position < disp.RecordStartTime/2)
                     {
                         position += disp.RecordStartTime;
                     }
