@@ -382,8 +382,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                     else if (difVal is float) val = (float)difVal - (float)refVal;
                     else if (difVal is double) val = (double)difVal - (double)refVal;
                     else if (difVal is ushort) val = (ushort)difVal - (ushort)refVal;
-                    else if (difVal is uint) val = (uint)difVal - (uint)refVal;
-                    else if (difVal is ulong) val = (ulong)difVal - (ulong)refVal;
+                    else if (difVal is uint) val = (long)(uint)difVal - (long)(uint)refVal;
+                    else if (difVal is ulong) val = (decimal)(ulong)difVal - (decimal)(ulong)refVal;
                     else if (difVal is byte) val = (byte)difVal - (byte)refVal;
                     // Types not listed above leave val null, so the text becomes empty.
                     IFormattable formattable = val as IFormattable;
