@@ -40,8 +40,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                 {
                     if (item == this.DifMarker.Marker)
                     {
-                        // SelMarker only reacts to a change, so if the index was already 0 the
-                        // cursor keeps the removed marker.
+                        // SelMarker only reacts to a change, so the stored index is cleared first
+                        // to make the cursor move even when the index was already 0.
+                        this.selMarker = -1;
                         this.SelMarker = 0;
                     }
                 }
