@@ -40,7 +40,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             // changing the axis next reads the value again.
             this.SelMarker = StartSelectionMarker;
             this.ChoosenAxis = ChartAxis.TimeAxis;
-            this.MarkerValue = 0;
+            this.refreshValue();
         }
 
         public MarkerControlRowM(IMarkerControlRow markerControlRow)
