@@ -114,6 +114,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                         {
                             m.DifMarker = null;
                         }
+                        for (int i = this.DifMarkers.Count - 1; i >= 0; i--)
+                        {
+                            this.DifMarkers.RemoveAt(i);
+                        }
                     }
                     this.markerControl = value;
                     if (this.markerControl != null)
@@ -265,13 +269,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                 }
             }
 
-            // Searches the incoming list, so the index found is a position in channels, which
-            // matches ChannelsShow only when the two orders agree.
+            // Searches ChannelsShow, so the index found is a position in the shown list.
             if ((selChannelGuid != Guid.Empty) && (this.MarkerControl.SelChannel.GUID != selChannelGuid))
             {
-                for (int y = 0; y < channels.Count; y++)
+                for (int y = 0; y < this.ChannelsShow.Count; y++)
                 {
-                    if (channels[y].GUID == selChannelGuid)
+                    if (this.ChannelsShow[y].GUID == selChannelGuid)
                     {
                         this.SelChannelIndex = y;
                         return;
@@ -289,11 +292,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             {
                 // If the removed channel was selected, the selection falls back to the first entry
                 // before the item disappears.
-                if (this.SelChannelIndex == this.channelsShow.IndexOf(((Acquisition)sender).ParentChannel))
+                bool selRemoved = this.SelChannelIndex == this.channelsShow.IndexOf(((Acquisition)sender).ParentChannel);
+                if (selRemoved)
                 {
                     this.SelChannelIndex = 0;
                 }
                 this.ChannelsShow.Remove(((Acquisition)sender).ParentChannel);
+                if (selRemoved && this.ChannelsShow.Count > 0)
+                {
+                    this.MarkerControl.SelChannel = this.ChannelsShow[0];
+                }
             }
             else
             {
@@ -308,11 +316,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             }
             else
             {
-                if (this.selChannelIndex == this.channelsShow.IndexOf(((ChannelStyle)sender).ParentChannel))
+                bool selRemoved = this.selChannelIndex == this.channelsShow.IndexOf(((ChannelStyle)sender).ParentChannel);
+                if (selRemoved)
                 {
                     this.SelChannelIndex = 0;
                 }
                 this.ChannelsShow.Remove(((ChannelStyle)sender).ParentChannel);
+                if (selRemoved && this.ChannelsShow.Count > 0)
+                {
+                    this.MarkerControl.SelChannel = this.ChannelsShow[0];
+                }
             }
         }
 
