@@ -53,6 +53,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             {
                 CreatedRows.Add(new MarkerControlRowM(row));
             }
+            UnsavedChanges = false;
         }
 
         // Properties
@@ -190,6 +191,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
                 {
                     CreatedRows.Add((MarkerControlRowM)markerControl);
                 }
+                this.UnsavedChanges = false;
             }
         }
     }
