@@ -763,7 +763,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
         private void RemoveSelectedRow()
         {
             // Guards against a stale selection index beyond the row count.
-            if (MarkerRows.Count > SelIndex)
+            if (SelIndex >= 0 && MarkerRows.Count > SelIndex)
             {
                 // CreatedRows and MarkerRows are kept at the same indices, so the same index
                 // removes the model and its view row.
