@@ -132,10 +132,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
 						AddChannel(channel);
 
 						// bind channel to scopeClient
-						dg.BindChannel(channel.ScopeClientChannel);
+						if (graphList.ContainsKey(channel.ScopeClientChannel))
+							dg.BindChannel(channel.ScopeClientChannel);
 
 						var XYchannel = channel as ScopeViewControlXYChannel;
-						if (XYchannel != null)
+						if (XYchannel != null && graphList.ContainsKey(XYchannel.XClientChannel))
 							dg.BindChannel(XYchannel.XClientChannel);
 					}
 				}
