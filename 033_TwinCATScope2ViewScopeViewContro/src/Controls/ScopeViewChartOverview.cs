@@ -222,7 +222,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
             }
             else
             {
-                this.parentChart.ChartOperating.Goto((long)(this.parentChart.ParentScope.Operating.RecordTime * relPos));
+                this.parentChart.ChartOperating.Goto((long)(this.parentChart.ParentScope.Operating.RecordTime * relPos + this.parentChart.ChartOperating.StartTime));
             }
         }
 
