@@ -71,10 +71,11 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         }
 
         /// <summary>
-        /// This constructor does not chain to the parameterless one, yet the cursors field is still
-        /// set through ParentChart.
+        /// This constructor chains to the parameterless one, so the cursors list exists before
+        /// ParentChart is set.
         /// </summary>
         internal CursorModule(ScopeViewControlChart parent)
+            : this()
         {
             this.ParentChart = parent;
         }
@@ -897,7 +898,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             set
             {
-                // Cursors added here get no ParentCursorModule, no PositionChanged subscription
+                // Cursors added here get a PositionChanged subscription but no ParentCursorModule
                 // and no CursorAddedEvent. Only OnParentChartChanged later sets their parent.
                 foreach (IScopeCursor cursor in value)
                 {
@@ -907,6 +908,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     else
                         this.yCursor.Add(cur);
                     this.cursors.Add(cur);
+                    cur.PositionChanged += new System.EventHandler(newCursor_PositionChanged);
                 }
             }
         }
