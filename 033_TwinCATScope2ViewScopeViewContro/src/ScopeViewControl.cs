@@ -1043,7 +1043,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
         private ScopeViewControlTriggerGroup GetAffiliatedTriggerGroup(string eventname) {
             ScopeViewControlTriggerGroup group = null;
             List<ScopeViewControlTriggerGroup> analyticsGroups = new List<ScopeViewControlTriggerGroup>(triggerModule.TriggerGroups).FindAll(delegate(ScopeViewControlTriggerGroup trgr) {
-                if (trgr.Title.Contains("Analytics"))
+                if (trgr.Title.Contains("Analytics") || trgr.Title == "Alerttrigger" || trgr.Title == "Errortrigger" ||
+                    trgr.Title == "Infotrigger" || trgr.Title == "Warningtrigger" || trgr.Title == "Texttrigger")
                     return true;
                 return false;
             });
@@ -1837,10 +1838,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib {
 				channelcount++;
 			}
 
-			// Extensions are compared case-sensitively here. A data file keeps its measurement
+			// Extensions are compared ignoring case, as when loading. A data file keeps its measurement
 			// block. The config is rewritten starting at ConfigStart, which is where the
 			// measurement data ends.
-			if (file.Extension == ScopeDataFileExtension) {
+			if (string.Equals(file.Extension, ScopeDataFileExtension, StringComparison.CurrentCultureIgnoreCase)) {
 				FileStream fstream = File.Open(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
 				// first read the header to get the position where the config was written
 				DataConfigFileHeader dcfh = new DataConfigFileHeader(fstream);
