@@ -2098,7 +2098,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 {
                     if (symbol.DataTypeAttributes != null)
                     {
-                        foreach (SymbolAttribute attribute in GetSortedAttributes(symbol.Attributes))
+                        foreach (SymbolAttribute attribute in GetSortedAttributes(symbol.DataTypeAttributes))
                         {
                             ReadAttribute(attribute);
                         }
