@@ -171,6 +171,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 cursorModule = new CursorModule();
             }
             style = new ChartStyle();
+            style.DisplayOverwriteModeChanged += Style_DisplayOverwriteModeChanged;
             xAxis = new ScopeViewControlXAxis();
             operating = new ChartOperating();
             // The default name uses the shared counter. The deserializing constructor replaces
@@ -2531,7 +2532,6 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 operating.StopDisplay();
             }
 
-            displayGroup.Dispose();
             foreach (ScopeViewControlChannel ch in EnabledChannels)
             {
                 displayGroup.UnbindChannel(ch.ScopeClientChannel);
@@ -2539,6 +2539,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // Only the normal group is replaced. The overview group is YT in both modes (see
             // SetSendGroup) and stays bound.
             ParentScope.ScopeClient.RemoveGroup(displayGroup.ClientHandle);
+            displayGroup.Dispose();
 
             int grouphandle = 0;
             if (style.DisplayOverwriteMode)
