@@ -413,6 +413,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             }
             catch (Exception)
             {
+                cursorCollectCount = 0;
+                cursorCollect = null;
+                xCursorCount = 0;
+                xCursorValues = null;
             }
         }
         private void ChartControl_ChartRemoved(object sender, ChartElementEventArgs e)
@@ -545,6 +549,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
             internal set
             {
+                if (parentCursorModule == value)
+                {
+                    return;
+                }
                 if (parentCursorModule != null)
                 {
                     for (int i = chartCursor.Count - 1; i >= 0; i--)
