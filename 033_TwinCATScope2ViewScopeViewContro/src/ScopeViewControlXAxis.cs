@@ -208,6 +208,7 @@ public class ScopeViewControlXAxis : IScopeXAxis, IScopeStyled, IDisposable
 	public ScopeViewControlXAxis()
 	{
 		style = new XAxisStyle();
+		channels = new EventList<ScopeViewControlChannel>();
 		// Counter is shared by all instances and is incremented before formatting, so the first
 		// axis created is named "X-Axis (1)", the second "X-Axis (2)", and so on.
 		name = string.Format("X-Axis ({0})", Counter = Counter + 1);
