@@ -193,12 +193,20 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             get { return DependentXAxis; }
             set
             {
-                // Setting through the interface replaces the partner axis with a new one built
-                // vertically, unlike the constructors, and without the parent chart or scale mode
-                // handlers those hook.
-                DependentXAxis = new ScopeViewControlYAxis(value, Orientation.Vertical);
+                // Setting through the interface replaces the partner axis with a new horizontal one
+                // and moves the selection, scale mode and logarithmic handlers to it, but without
+                // the parent chart handler the constructor hooks.
+                if (DependentXAxis != null)
+                {
+                    DependentXAxis.Selected -= new System.EventHandler(this.DependentXAxis_Selected);
+                    DependentXAxis.Style.ScaleModeChanged -= new System.EventHandler(this.ScaleModeChanged);
+                    DependentXAxis.Style.LogarithmicChanged -= new System.EventHandler(this.Style_LogarithmicChanged);
+                }
+                DependentXAxis = new ScopeViewControlYAxis(value, Orientation.Horizontal);
                 DependentXAxis.Selected += new System.EventHandler(this.DependentXAxis_Selected);
                 DependentXAxis.ParentChart = ParentChart;
+                DependentXAxis.Style.ScaleModeChanged += new System.EventHandler(this.ScaleModeChanged);
+                DependentXAxis.Style.LogarithmicChanged += new System.EventHandler(this.Style_LogarithmicChanged);
             }
         }
         #endregion
@@ -453,9 +461,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     if (DependentXAxis.Style.ScaleMode == ScaleModes.SynchronizeXY)
                     {
                         DependentXAxis.Style.AutoScale = true;
-                        // Only this axis's logarithmic flag is cleared here; the partner's own
-                        // flag is left unchanged in this branch.
+                        // Both logarithmic flags are cleared here, as in the vertical branch.
                         Style.Logarithmic = false;
+                        DependentXAxis.Style.Logarithmic = false;
                         DependentXAxis.Style.AxisMin = 0.0;
                         DependentXAxis.Style.AxisMax = 0.0;
                         DependentXAxis.Style.AspectRatioScaleFactor = ARfactorX;
