@@ -48,14 +48,13 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
       }
       /// <summary>
       /// The assignment goes through the interface setter, which wraps the source in a new
-      /// Acquisition and raises OnXAcquisitionChanged. The handler is attached afterwards, to the
+      /// Acquisition and raises OnXAcquisitionChanged. The setter attaches the handler to the
       /// instance that results.
       /// </summary>
       internal ScopeViewControlXYChannel ( IScopeXYChannel ichannel) : base(ichannel)
       {
          ((IScopeXYChannel)this).XAcquisition = ichannel.XAcquisition;
          ((IScopeChannel)this).Style = ((IScopeChannel)ichannel).Style;
-         XAcquisition.DataTypeChanged += new EventHandler(XAcquisition_DataTypeChanged);
       }
       /// <summary>
       /// When the X data type changes, the plotted pairs change their value type, so the graph of
@@ -116,7 +115,15 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             // event.
             if(xAcquisition != value)
             {										
+               if(xAcquisition != null)
+               {
+                  xAcquisition.DataTypeChanged -= new EventHandler(XAcquisition_DataTypeChanged);
+               }
                xAcquisition = value;
+               if(xAcquisition != null)
+               {
+                  xAcquisition.DataTypeChanged += new EventHandler(XAcquisition_DataTypeChanged);
+               }
                OnXAcquisitionChanged();
             }
          }
@@ -144,9 +151,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             if(Acquisition.ParentChannel != null)
             {
                xAcquisition.ParentChannel = this;
+               this.Style.XResultingUnit = xAcquisition.RawUnit;
                TryParseAttributes(symbol, true);
                TryParseComment(true);
-               this.Style.XResultingUnit = xAcquisition.RawUnit;
                TryParseChannelStyleProperties(xAcquisition.ChannelStyleProperties, true);
 
                // The graph is rebuilt after all settings are in place, so the new graph sees the
