@@ -545,6 +545,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 ScopeViewControlTriggerGroup tg = (ScopeViewControlTriggerGroup)sender;
                 this.ReleaseTriggerGroup(tg);
+                this.RemoveAllMarkers();
+                foreach (ScopeViewControlTriggerGroup group in this.triggerModule.TriggerGroups)
+                {
+                    if (group != tg)
+                        this.RefreshAllTrigger(group);
+                }
             }
         }
 
