@@ -282,8 +282,8 @@ namespace TwinCAT.Scope2.View
 
         private void SetListViewChannelValuesBasics()
         {
-            // Detaches the line-color and parent-title handlers of the previous rows before they
-            // are cleared. Rows tagged with axis styles in XY mode fail the type test and are
+            // Detaches the line-color, unit and parent-title handlers of the previous rows before
+            // they are cleared. Rows tagged with axis styles in XY mode fail the type test and are
             // passed over.
             foreach (ListViewItem item in listViewChannelValues.Items)
             {
@@ -291,6 +291,7 @@ namespace TwinCAT.Scope2.View
                 {
                     TwinCAT.Scope2.View.ScopeViewControlLib.ChannelStyle style = (ChannelStyle)item.Tag;
                     style.LineColorChanged -= new EventHandler(Channel_LineColorChanged);
+                    style.ResultingUnitChanged -= (Channel_ResultingUnitChanged);
                     if (style.ParentScopeStyled != null)
                     {
                         style.ParentScopeStyled.TitleChanged -= new EventHandler(Channel_TitleChanged);
@@ -467,6 +468,7 @@ namespace TwinCAT.Scope2.View
                 }
                 // EnabledChanged is attached to every axis, listed or not. Enabling an axis then
                 // rebuilds the lists and can add its row.
+                axis.Style.EnabledChanged -= new EventHandler(Axis_EnableChanged);
                 axis.Style.EnabledChanged += new EventHandler(Axis_EnableChanged);
             }
         }
@@ -1500,23 +1502,20 @@ namespace TwinCAT.Scope2.View
                 try
                 {
                     if (ignoreChanges) return;
-                    // Maps the row to a channel by counting acquired channels axis by axis. This
-                    // relies on the rows being in that same order.
+                    // Maps the row to a channel by counting acquired, visible channels in chart
+                    // order. This relies on the rows being in that same order.
                     int e_index = e.Item.Index;
                     int i = 0;
-                    foreach (ScopeViewControlYAxis axis in cursorModule.ParentChart.Axes)
+                    foreach (ScopeViewControlChannel channel in cursorModule.ParentChart.Channels)
                     {
-                        foreach (ScopeViewControlChannel channel in axis.Channels)
+                        if (!channel.Acquisition.Disabled && channel.Style.Visible)
                         {
-                            if (!channel.Acquisition.Disabled)
+                            if (i == e_index)
                             {
-                                if (i == e_index)
-                                {
-                                    channel.Style.ShowCursorValue = e.Item.Checked;
-                                    break;
-                                }
-                                ++i;
+                                channel.Style.ShowCursorValue = e.Item.Checked;
+                                break;
                             }
+                            ++i;
                         }
                     }
                 }
@@ -1534,11 +1533,10 @@ namespace TwinCAT.Scope2.View
                 try
                 {
                     if (ignoreChanges) return;
-                    // The row index is used directly as the index into Axes. The bounds check
-                    // stops a row past the last axis from throwing.
-                    if (e.Item.Index < cursorModule.ParentChart.Axes.Count)
+                    // The row's Tag carries the style of the axis it was built for.
+                    if (e.Item.Tag is YAxisStyle)
                     {
-                        cursorModule.ParentChart.Axes[e.Item.Index].Style.ShowCursorValue = e.Item.Checked;
+                        ((YAxisStyle)e.Item.Tag).ShowCursorValue = e.Item.Checked;
                     }
                 }
                 catch (Exception ex)
