@@ -32,12 +32,20 @@ namespace TwinCAT.SupportInfoReport
         private bool isCE;
         private string Filter = "";
         ParentFolder rootPC = null;
+        /// <summary>
+        /// The folder whose contents the list shows; LvItem_Click opens a folder row among its
+        /// children.
+        /// </summary>
+        ParentFolder listedFolder = null;
 
         /// <summary>
         /// Rows are collected in LVList before the ListView is bound to it, so
         /// lVFileList.SelectedIndex is also an index into ActListViewItems.
         /// </summary>
         private OFDRListViewItem LVList = OFDRListViewItem.Instance;
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(nint hObject);
 
         /// <summary>
         /// ToString returns Desc so the combo box shows the description. Filter holds the pattern
@@ -65,6 +73,9 @@ namespace TwinCAT.SupportInfoReport
             [DllImport("Shell32.dll", EntryPoint = "ExtractIconExW", CharSet = CharSet.Unicode, ExactSpelling = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
             private static extern int ExtractIconEx(string sFile, int iIndex, out nint piLargeVersion, out nint piSmallVersion, int amountIcons);
 
+            [DllImport("user32.dll", SetLastError = true)]
+            private static extern bool DestroyIcon(nint hIcon);
+
             /// <summary>
             /// Requests one icon and returns either the large or the small handle. If
             /// Icon.FromHandle throws, the result is null.
@@ -76,11 +87,18 @@ namespace TwinCAT.SupportInfoReport
                 ExtractIconEx(file, number, out large, out small, 1);
                 try
                 {
-                    return System.Drawing.Icon.FromHandle(largeIcon ? large : small);
+                    return (Icon)System.Drawing.Icon.FromHandle(largeIcon ? large : small).Clone();
                 }
                 catch
                 {
                     return null;
+                }
+                finally
+                {
+                    if (large != 0)
+                        DestroyIcon(large);
+                    if (small != 0)
+                        DestroyIcon(small);
                 }
             }
         }
@@ -182,36 +200,6 @@ namespace TwinCAT.SupportInfoReport
             return RootNode;
         }
         /// <summary>
-        /// TreeView-Item über Name finden
-        /// </summary>
-        /// <param name="sample">Item-Name</param>
-        /// <returns>ParentFolder</returns>
-        private ParentFolder FoundIt(string sample, ParentFolder tmpItem)
-        {
-            // Depth-first search by display text. The first match in tree order wins, so a folder
-            // name that repeats in another branch resolves to the earlier one.
-            foreach (ParentFolder item in tmpItem.ChildList)
-            {
-                try
-                {
-                    if (item.TextValue.CompareTo(sample) == 0)
-                        return item;
-                    // Recursion only enters nodes that already have tree items.
-                    if (item.Items.Count >= 1)
-                    {
-                        ParentFolder tmpItemResult = FoundIt(sample, item);
-                        if (tmpItemResult != null)
-                            return tmpItemResult;
-                    }
-                }
-                catch
-                {
-                    continue;
-                }
-            }
-            return null;
-        }
-        /// <summary>
         /// Datei-Name in Edit-Feld ausgeben
         /// </summary>
         private void LviFile_Select(object sender, RoutedEventArgs e)
@@ -235,7 +223,16 @@ namespace TwinCAT.SupportInfoReport
             if (this.lVFileList.SelectedIndex < LVList.ActListViewItems.Count && this.lVFileList.SelectedIndex >= 0 &&
                 LVList.ActListViewItems[this.lVFileList.SelectedIndex].FileType.CompareTo("File Folder") == 0)
             {
-                ParentFolder tmpItem = FoundIt(LVList.ActListViewItems[this.lVFileList.SelectedIndex].Name, rootPC);
+                ParentFolder actFolder = listedFolder ?? rootPC;
+                ParentFolder tmpItem = null;
+                foreach (ParentFolder child in actFolder.ChildList)
+                {
+                    if (child.TextValue.CompareTo(LVList.ActListViewItems[this.lVFileList.SelectedIndex].Name) == 0)
+                    {
+                        tmpItem = child;
+                        break;
+                    }
+                }
                 if (tmpItem != null)
                 {
                     tmpItem.IsSelected = true;
@@ -279,6 +276,7 @@ namespace TwinCAT.SupportInfoReport
                     else
                         actPF = this.ReadFilesSystem(searchString.Replace(this.TargetName + "\\", ""), actPF);
                     actPF.IsSelected = true;
+                    listedFolder = actPF;
                     if (actPF.Tag != null)
                     {
                         // The trailing "\" lets LviFile_Select append a file name directly.
@@ -295,6 +293,7 @@ namespace TwinCAT.SupportInfoReport
                                 nint intFile = new nint();
                                 intFile = IconExtractor.Extract("shell32.dll", 3, true).ToBitmap().GetHbitmap();
                                 ImageSource imageSourceFile = Imaging.CreateBitmapSourceFromHBitmap(intFile, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                DeleteObject(intFile);
 
                                 LVList.AddItem(new FileData() { Name = tmpFilObj.Name, FileType = "File Folder", Source = imageSourceFile });
                             }
@@ -403,7 +402,10 @@ namespace TwinCAT.SupportInfoReport
                     if (!isCE && MDP.DiskManagementAvailable())
                         this.ReadDriveLetters(Root);
                     else
-                        TvNode_Click(this, new System.Windows.RoutedEventArgs(TreeViewItem.MouseLeftButtonDownEvent, Root));
+                    {
+                        rootPC.IsSelected = true;
+                        TvNode_Click(rootPC, new System.Windows.RoutedEventArgs(TreeViewItem.MouseLeftButtonDownEvent, rootPC));
+                    }
                     Root.IsExpanded = true;
                 }
                 else
