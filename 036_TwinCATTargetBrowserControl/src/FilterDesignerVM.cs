@@ -71,6 +71,11 @@ namespace TwinCAT.TargetBrowser.Control
                     FilterElements.Add(new FilterElementVM(_tagNames, ForegroundColor.Color, true));
                     index = 0;
                 }
+                else if (index == 0)
+                {
+                    FilterElements[0].Connection = ConnectionType.AND;
+                    FilterElements[0].ConnectionIndex = 0;
+                }
                 SelectedIndex = index > 1 ? index - 1 : 0;
                 SelectedItem = FilterElements[SelectedIndex];
             });
