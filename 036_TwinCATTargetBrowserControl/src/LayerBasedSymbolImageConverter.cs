@@ -441,8 +441,7 @@ namespace TwinCAT.TargetBrowser.Control
 					IDataType baseType = dType.BaseType;
 					if (baseType != null)
 					{
-						// Element layers are drawn first and the array tile laid over them.
-						images.AddRange(FromType(baseType, location));
+						// The array tile is drawn first and the element layers laid over it.
 						if (baseType.IsPrimitive)
 						{
 							images.Add(ArrayPrimitiveImage(location));
@@ -451,6 +450,7 @@ namespace TwinCAT.TargetBrowser.Control
 						{
 							images.Add(ArrayCompoundImage(location));
 						}
+						images.AddRange(FromType(baseType, location));
 					}
 					break;
 
@@ -582,10 +582,10 @@ namespace TwinCAT.TargetBrowser.Control
         private static bool IsUnsigned(string typeName, PrimitiveTypeFlags flags)
         {
             // A set flag decides at once; otherwise the upper-cased name is matched, and a null
-            // name throws.
+            // name matches nothing.
             if ((flags & PrimitiveTypeFlags.Unsigned) == PrimitiveTypeFlags.Unsigned)
                 return true;
-            string typeNameCp=typeName.ToUpper();
+            string typeNameCp=(typeName ?? string.Empty).ToUpper();
             switch (typeNameCp)
             {
                 // TwinCAT type names
@@ -615,7 +615,7 @@ namespace TwinCAT.TargetBrowser.Control
         {
             if ((flags & PrimitiveTypeFlags.Integer) == PrimitiveTypeFlags.Integer)
                 return true;
-            string typeNameCp=typeName.ToUpper();
+            string typeNameCp=(typeName ?? string.Empty).ToUpper();
             switch (typeNameCp)
             {
                 // TwinCAT type names
@@ -641,7 +641,7 @@ namespace TwinCAT.TargetBrowser.Control
         {
             if ((flags & PrimitiveTypeFlags.Float) == PrimitiveTypeFlags.Float)
                 return true;
-            string typeNameCp=typeName.ToUpper();
+            string typeNameCp=(typeName ?? string.Empty).ToUpper();
             switch (typeNameCp)
             {
                 // TwinCAT type names
