@@ -68,7 +68,7 @@ namespace TwinCAT.TargetBrowser.Control
                 // signalled so the first WaitOne does not block.
                 if (!EventWaitHandle.TryOpenExisting("90050F23-B8FB-4998-B762-10F55E813C5A", out _waitHandle))
                 {
-                    _waitHandle = new EventWaitHandle(true, EventResetMode.ManualReset, "90050F23-B8FB-4998-B762-10F55E813C5A");
+                    _waitHandle = new EventWaitHandle(true, EventResetMode.AutoReset, "90050F23-B8FB-4998-B762-10F55E813C5A");
                 }
             }
             catch (Exception e)
