@@ -587,15 +587,15 @@ namespace TwinCAT.TargetBrowser.Control
             return ret;
         }
         /// <summary>
-        /// Takes the part after the last dot and strips pointer/reference prefixes, e.g. "POINTER
-        /// TO Lib.MyType" gives "MyType".
+        /// Takes the part after the last dot (array names are kept whole) and strips
+        /// pointer/reference prefixes, e.g. "POINTER TO Lib.MyType" gives "MyType".
         /// </summary>
         private string GetName(string fullName)
         {
             if (fullName == null)
                 return "";
             int li = fullName.LastIndexOf('.');
-            if (li > 0)
+            if (li > 0 && !IsArrayTypeName(fullName))
             {
                 return RemovePtrRefFromName(fullName.Substring(li + 1));
             }
