@@ -271,8 +271,8 @@ namespace TwinCAT.TargetBrowser.Control
                 //First, order extensions
                 List<ExtensionTabControl> extensionTabControls = new List<ExtensionTabControl>();
 
-                // _tabs is not cleared here, so calling this again adds tabs alongside the earlier
-                // ones.
+                // Tabs from an earlier call are removed, so only the current selection is shown.
+                _tabs.Clear();
                 foreach (var extension in _extensions)
                 {
                     ITargetBrowserExtension extensionValue;
