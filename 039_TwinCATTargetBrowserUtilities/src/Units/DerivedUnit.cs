@@ -297,6 +297,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <summary>
         /// Raised whenever Prefix is changed.
         /// </summary>
+        [field: System.NonSerialized]
         [System.ComponentModel.Browsable(false)]
         [field: System.Xml.Serialization.XmlIgnore]
         public event System.EventHandler<TwinCAT.TargetBrowser.Utilities.Units.ValidatingEventArgs> PrefixValidating;
@@ -304,6 +305,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <summary>
         /// Raised whenever Prefix is changed.
         /// </summary>
+        [field: System.NonSerialized]
         [System.ComponentModel.Browsable(false)]
         [field: System.Xml.Serialization.XmlIgnore]
         public event System.EventHandler PrefixChanged;
@@ -311,6 +313,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <summary>
         /// Raised whenever ScaleFactor is changed.
         /// </summary>
+        [field: System.NonSerialized]
         [System.ComponentModel.Browsable(false)]
         [field: System.Xml.Serialization.XmlIgnore]
         public event System.EventHandler<TwinCAT.TargetBrowser.Utilities.Units.ValidatingEventArgs> ScaleFactorValidating;
@@ -318,6 +321,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <summary>
         /// Raised whenever ScaleFactor is changed.
         /// </summary>
+        [field: System.NonSerialized]
         [System.ComponentModel.Browsable(false)]
         [field: System.Xml.Serialization.XmlIgnore]
         public event System.EventHandler ScaleFactorChanged;
@@ -325,6 +329,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <summary>
         /// Raised whenever Offset is changed.
         /// </summary>
+        [field: System.NonSerialized]
         [System.ComponentModel.Browsable(false)]
         [field: System.Xml.Serialization.XmlIgnore]
         public event System.EventHandler<TwinCAT.TargetBrowser.Utilities.Units.ValidatingEventArgs> OffsetValidating;
@@ -332,6 +337,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <summary>
         /// Raised whenever Offset is changed.
         /// </summary>
+        [field: System.NonSerialized]
         [System.ComponentModel.Browsable(false)]
         [field: System.Xml.Serialization.XmlIgnore]
         public event System.EventHandler OffsetChanged;
