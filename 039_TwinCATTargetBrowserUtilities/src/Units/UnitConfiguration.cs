@@ -171,7 +171,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
             }
             else if (Transformation != null && !Transformation.Name.Equals("None"))
             {
-                if (!UserUnit.Prefix.Equals(eUnitPrefix.none))
+                if (UserUnit != null && !UserUnit.Prefix.Equals(eUnitPrefix.none))
                     return UserUnit.PrefixSymbol + Transformation.Symbol + " (" + Transformation.TargetUnit + ")";
                 else
                     return this.Unit.PrefixSymbol + Transformation.Symbol + " (" + Transformation.TargetUnit + ")";
@@ -182,7 +182,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
             }
             else
             {
-                if (!UserUnit.Prefix.Equals(eUnitPrefix.none))
+                if (UserUnit != null && !UserUnit.Prefix.Equals(eUnitPrefix.none))
                 {
                     // A null Name, as left by a base unit that SetNameNSymbol has no case for,
                     // drops the parenthesised part.
