@@ -387,6 +387,7 @@ namespace NormeTra.UaBase
 
                 structure.Field = fieldDescriptions.ToArray();
                 description = structure;
+                types.Add(fieldType.Name, description);
             }
 
             AddField(definition, fields, fieldType.Name, switchField, switchValue);
@@ -418,6 +419,7 @@ namespace NormeTra.UaBase
                 foreach (string mask in fieldType.EncodingMaskFields)
                 {
                     GenericStructureDataTypeField bitField = new GenericStructureDataTypeField();
+                    bitField.Name = mask;
                     bitField.TypeDescription = null;
                     bitField.ValueRank = -1;
                     AddField(bitField, fieldDescriptions, new XmlQualifiedName("Bit", BinarySchemaNamespaceUri), null, 0);
@@ -432,6 +434,7 @@ namespace NormeTra.UaBase
 
                 structure.Field = fieldDescriptions.ToArray();
                 description = structure;
+                types.Add(fieldType.Name, description);
             }
 
             AddField(definition, fields, fieldType.Name, switchField, switchValue);
@@ -1306,6 +1309,8 @@ namespace NormeTra.UaBase
             // add the mask fields to the view of a optional field list.
             if (optional != null && optional.EncodingMaskFields != null)
             {
+                int maskBits = 0;
+
                 for (int ii = 0; ii < optional.EncodingMaskFields.Count; ii++)
                 {
                     NormeTra.OpcBinary.FieldType maskField = new NormeTra.OpcBinary.FieldType();
@@ -1320,6 +1325,7 @@ namespace NormeTra.UaBase
                         maskField.Length = (uint)optional.EncodingMaskLengths[ii];
                     }
 
+                    maskBits += maskField.LengthSpecified ? (int)maskField.Length : 1;
                     fields.Add(maskField);
                 }
 
@@ -1330,8 +1336,8 @@ namespace NormeTra.UaBase
                     padding.Name = "Reserved";
                     padding.TypeName = new XmlQualifiedName("Bit", BinarySchemaNamespaceUri);
                     // The mask bits and this padding together always fill 32 bits. For example, 3
-                    // mask fields leave a Reserved field of 29 bits.
-                    padding.Length = (uint)(32 - optional.EncodingMaskFields.Count);
+                    // single-bit mask fields leave a Reserved field of 29 bits.
+                    padding.Length = (uint)(32 - maskBits);
                     padding.LengthSpecified = true;
                     fields.Add(padding);
                 }
