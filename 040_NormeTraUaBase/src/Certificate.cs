@@ -305,6 +305,10 @@ namespace NormeTra.UaBase
                 // The machine key container file name is derived from the RSA provider, so this
                 // path assumes the private key is held by an RSACryptoServiceProvider.
                 var csp = cert.PrivateKey as RSACryptoServiceProvider;
+                if (csp == null)
+                {
+                    return new Certificate(cert);
+                }
                 var location = new StringBuilder();
                 // This builds the machine key folder under the common application data folder. The
                 // container's unique name is appended to it to give the file that holds the
