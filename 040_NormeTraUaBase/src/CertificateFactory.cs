@@ -40,6 +40,13 @@ namespace NormeTra.UaBase
 				using (System.IO.File.Create(filePath))
 				{
 				}
+
+				// The access rules below are Windows ACLs. Elsewhere (Mono) the file keeps its mode,
+				// which Path.GetTempFileName sets to owner only.
+				if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				{
+					return filePath;
+				}
 				
 				System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(filePath);
 				// Turns off inheritance without copying the inherited rules, so permissions on the
@@ -211,7 +218,7 @@ namespace NormeTra.UaBase
 				settings.SubjectName = SecurityUtils.ChangeSubjectNameDelimiter(settings.SubjectName, '/');
 
 				// write the settings to a temporary file.
-				String tempFile = System.IO.Path.GetTempFileName();
+				String tempFile = GetTempFile();
 
 				try
 				{
