@@ -695,8 +695,10 @@ namespace NormeTra.UaBase
                 }
 
                 // Supplied chain entries are used first, in order. When an entry is not the
-                // expected issuer, chainIndex is moved past the end so every later step searches
-                // the stores.
+                // expected issuer, chainIndex is moved past the end so this step and every later
+                // one search the stores.
+                issuer = null;
+
                 if (chain != null && chain.Length > 0 && chain.Length > chainIndex)
                 {
                     issuer = chain[chainIndex];
@@ -708,11 +710,13 @@ namespace NormeTra.UaBase
                     else
                     {
                         chainIndex = chain.Length;
+                        issuer = null;
                     }
 
                     chainIndex++;
                 }
-                else
+
+                if (issuer == null)
                 {
                     // find the issuer in the trusted store.
                     issuer = GetIssuer(certificate, m_trustedCertificateStore, issuerName, authorityKeyId, authoritySerialNumber, true, settings, ref revocationUnknownStatus);
