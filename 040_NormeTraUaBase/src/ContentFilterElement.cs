@@ -478,10 +478,10 @@ namespace NormeTra.UaBase
                     break;
                 }
 
-                // RelatedTo takes five operands, the most of any operator listed here.
+                // RelatedTo takes six operands, the most of any operator listed here.
                 case FilterOperator.RelatedTo:
                 {
-                    count = 5;
+                    count = 6;
                     break;
                 }
                 
