@@ -259,6 +259,8 @@ namespace NormeTra.UaBase
                 case Attributes.DataTypeDefinition:
                 {
                 	if (!typeof(ExtensionObject).IsInstanceOfType(value)) return StatusCodes.BadTypeMismatch;
+                    DataTypeDefinition = (ExtensionObject)value;
+                    DataTypeDefinitionSettings = DataTypeDefinition.Body as DataTypeDefinitionSettings;
                     break;
                 }
             }
