@@ -83,7 +83,7 @@ namespace NormeTra.UaBase
             FileInfo file = new FileInfo(filePath);
 
             // check for absolute path.
-            bool isAbsolute = !filePath.StartsWith("%");
+            bool isAbsolute = Path.IsPathRooted(filePath);
 
             // absolute path means no checking to do.
             if (isAbsolute)
