@@ -983,6 +983,7 @@ namespace NormeTra.UaBase
         public void AddOptional(GenericStructureDataTypeField value)
         {
             Add(value);
+            value.IsOptional = true;
             // The field is added first and then given the next bit, which is the number of fields
             // already in the index, so the first optional field gets bit 0 and the second gets bit
             // 1. Once 32 fields are indexed, SetEncodingMask throws after the field has already
