@@ -107,8 +107,8 @@ namespace NormeTra.UaBase
                 return;
             }
 
-            // Any failure in this block is logged as a warning and not rethrown, so whatever was
-            // written before the failure stays in the encoder's output.
+            // Any failure in this block is logged as a warning and rethrown, so the caller knows
+            // that the encoder's output is incomplete.
             try
             {                
                 if (m_values == null && TypeDefinition.Count >= m_values.Length)
@@ -180,6 +180,7 @@ namespace NormeTra.UaBase
             catch (Exception e)
             {
                 TraceBase<TraceStackModuleInfo>.Warning(e, "Error encoding Type:{0}.", TypeDefinition.Name);
+                throw;
             }
         }
 
@@ -274,9 +275,9 @@ namespace NormeTra.UaBase
                 return Object.ReferenceEquals(encodeableObject.m_values, null) || encodeableObject.m_values.Length == 0;
             }
 
-            // Reached only when this object has values. A null m_values on the other object is not
-            // checked here.
-            if (m_values.Length != encodeableObject.m_values.Length)
+            // Reached only when this object has values. A null m_values on the other object means
+            // the objects differ.
+            if (encodeableObject.m_values == null || m_values.Length != encodeableObject.m_values.Length)
             {
                 return false;
             }
