@@ -297,11 +297,11 @@ namespace NormeTra.UaBase
                 referenceList.Add(referenceTypeId, references);
             }
 
-            // The target may already be indexed under this type through the shared list, for the
-            // opposite direction, so it is not added twice.
-            if (!references.ContainsKey(targetId))
+            // The target may already be indexed under this type, so the entry is set to the
+            // current shared list rather than added twice.
+            if (!references.ContainsKey(targetId) || references[targetId] != list)
             {
-                references.Add(targetId, list);
+                references[targetId] = list;
             }        
 
             return true;
