@@ -112,8 +112,8 @@ namespace NormeTra.UaBase
 					return 0;
 				}
 
-				// The write index minus the read index; both only increase, and their difference
-				// never exceeds the capacity.
+				// The write index minus the read index; both drop by the capacity together, and their
+				// difference never exceeds the capacity.
 				return m_buffer.Size;
 			}
 		}

@@ -95,8 +95,8 @@ namespace NormeTra.UaBase
         /// </summary>
         public int Size
         {
-            // With both indexes growing without bound, int overflow after 2^31 operations would
-            // break this difference and the modulo indexing.
+            // Pop keeps both indexes within two buffer lengths, so this difference and the modulo
+            // indexing do not overflow.
             get { return m_writeIndex - m_readIndex; }
         }
         #endregion
@@ -190,6 +190,13 @@ namespace NormeTra.UaBase
             // already been consumed.
             m_buffer[m_readIndex % m_bufferSize] = new T();
             m_readIndex++;
+
+            // Both indexes drop by one full buffer length together, so the slots and the count do not change.
+            if (m_readIndex >= m_bufferSize)
+            {
+                m_readIndex -= m_bufferSize;
+                m_writeIndex -= m_bufferSize;
+            }
             
             // let the writing thread know there is free space.
             m_nonFullEvent.Set();
