@@ -317,9 +317,12 @@ namespace NormeTra.UaBase
 		public GenericValue this[string key]
 		{
 			get { return m_map[key]; }
-			// The name setter adds to the map but not to the order list, so a new key is invisible
-			// to enumeration, Count and index access.
-			set { m_map[key] = value; }
+			// The name setter appends a new key to the order list as well as to the map.
+			set
+			{
+				if (!m_map.ContainsKey(key)) m_values.Add(key);
+				m_map[key] = value;
+			}
 		}
 
 		/// <summary>
