@@ -1030,7 +1030,8 @@ namespace NormeTra.UaBase
             description2.ApplicationUri = description.ApplicationUri;
             description2.ApplicationType = description.ApplicationType;
             description2.ProductUri = description.ProductUri;
-            description2.GatewayServerUri = description.DiscoveryProfileUri;
+            description2.GatewayServerUri = description.GatewayServerUri;
+            description2.DiscoveryProfileUri = description.DiscoveryProfileUri;
             description2.DiscoveryUrls = discoveryUrls;
             
             if (!LocalizedText.IsNullOrEmpty(applicationName))
