@@ -97,6 +97,8 @@ namespace NormeTra.UaBase
 		/// <returns><see cref="System.Int32"/>The new index.</returns>
 		public int TranslateIndex(int index, StringTable target)
 		{
+			string entry;
+
 			lock (m_lock)
 			{
 				// The index refers to this table and the result to target. The result is -1 when
@@ -106,17 +108,17 @@ namespace NormeTra.UaBase
 					return -1;
 				}
 
-				string entry = this[index];
+				entry = this[index];
 
 				// A null entry is never matched, even if target also holds null.
 				if (entry == null)
 				{
 					return -1;
 				}
-
-				// This takes target's lock while this table's lock is held.
-				return target.IndexOf(entry);
 			}
+
+			// The lookup in target runs after this table's lock is released.
+			return target.IndexOf(entry);
 		}
 
 		/// <summary>
@@ -151,8 +153,7 @@ namespace NormeTra.UaBase
 						continue;
 					}
 				
-					Add(entry);
-					index = Count-1;
+					index = Add(entry);
 				}
 
 				mapping[ii] = (ushort)index;
