@@ -131,7 +131,7 @@ namespace NormeTra.UaBase
 					FileInfo logFile = new FileInfo(LogFilePath);
 					// The pattern is the file-name part of the prefix plus "*.*", so it matches
 					// the active file, the numbered files and all backups alike.
-					string logFilePattern = logFilePrefix.Substring(logFile.Directory.FullName.Length + 1) + "*.*";
+					string logFilePattern = Path.GetFileName(logFilePrefix) + "*.*";
 					List<string> logFiles = new List<string>();
 
 					foreach (FileInfo logFileInfo in logFile.Directory.GetFiles(logFilePattern))
