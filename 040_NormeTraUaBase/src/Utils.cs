@@ -203,7 +203,7 @@ namespace NormeTra.UaBase
                         root.Namespace = element.NamespaceURI;
                         root.IsNullable = true;
 
-                        XmlSerializer serializer2 = new XmlSerializer(typeof(T), root);
+                        XmlSerializer serializer2 = GetRootSerializer(typeof(T), root);
                         return (T)serializer2.Deserialize(reader);
                     }
 
@@ -223,6 +223,32 @@ namespace NormeTra.UaBase
 
             // nothing was found.
             return default(T);
+        }
+
+        /// <summary>
+        /// Serializers built with an overridden root, shared per type and root name.
+        /// </summary>
+        private static readonly System.Collections.Generic.Dictionary<string, XmlSerializer> s_rootSerializers = new System.Collections.Generic.Dictionary<string, XmlSerializer>();
+
+        /// <summary>
+        /// Returns a shared serializer for the type and root.
+        /// </summary>
+        private static XmlSerializer GetRootSerializer(Type type, XmlRootAttribute root)
+        {
+            string key = type.AssemblyQualifiedName + "\n" + root.ElementName + "\n" + root.Namespace;
+
+            lock (s_rootSerializers)
+            {
+                XmlSerializer serializer;
+
+                if (!s_rootSerializers.TryGetValue(key, out serializer))
+                {
+                    serializer = new XmlSerializer(type, root);
+                    s_rootSerializers[key] = serializer;
+                }
+
+                return serializer;
+            }
         }
 
         /// <summary>
@@ -630,7 +656,7 @@ namespace NormeTra.UaBase
                             return false;
                         }
 
-                        if (patternIndex >= pattern.Length && targetIndex < target.Length - 1)
+                        if (patternIndex >= pattern.Length && targetIndex < target.Length)
                         {
                             // Remaining: pattern ended before the target
                             return false;
