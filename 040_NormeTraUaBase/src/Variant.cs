@@ -1922,30 +1922,29 @@ namespace NormeTra.UaBase
 
             if (typeInfo.ValueRank > ValueRanks.OneDimension)
             {
-                IEnumerable<Guid> source = value as IEnumerable<Guid>;
+                // A multi-dimensional array enumerates only as object, so a Guid array is found by
+                // its element type; other values fall through to NormalizeMatrix.
+                Array array = value as Array;
 
-                if (source != null)
+                if (array != null && array.GetType().GetElementType() == typeof(Guid))
                 {
-                    // Only a real multi-dimensional array can be turned into a Matrix; other Guid
-                    // sequences fall through to NormalizeMatrix.
-                    Array array = value as Array;
+                    List<Uuid> list = new List<Uuid>();
+                    int[] dimensions = new int[array.Rank];
 
-                    if (array != null)
+                    // The elements are flattened in row order and converted to Uuid, the element
+                    // type that a Guid Matrix holds.
+                    foreach (Guid element in array)
                     {
-                        Matrix matrix = new Matrix(array, BuiltInType.Guid);
-                        List<Uuid> list = new List<Uuid>();
-
-                        // The Matrix built from the Guid array is used only to flatten the
-                        // elements and read the dimensions. A new Matrix is then built from the
-                        // converted Uuid elements.
-                        foreach (Uuid element in matrix.Elements)
-                        {
-                            list.Add(element);
-                        }
-
-                        // copy the dimensions.
-                        return new Matrix(list.ToArray(), BuiltInType.Guid, matrix.Dimensions);
+                        list.Add((Uuid)element);
                     }
+
+                    // copy the dimensions.
+                    for (int ii = 0; ii < dimensions.Length; ii++)
+                    {
+                        dimensions[ii] = array.GetLength(ii);
+                    }
+
+                    return new Matrix(list.ToArray(), BuiltInType.Guid, dimensions);
                 }
 
                 return NormalizeMatrix(typeInfo, value);
