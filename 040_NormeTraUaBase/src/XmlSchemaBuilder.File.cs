@@ -363,7 +363,7 @@ namespace NormeTra.UaBase
                     foreach (GenericEnumeratedValue value in fieldType)
                     {
                         XmlSchemaEnumerationFacet facet = new XmlSchemaEnumerationFacet();
-                        facet.Value = value.Name;
+                        facet.Value = String.Format("{0}_{1}", value.Name, value.Value);
                         content.Facets.Add(facet);
                     }
 
@@ -450,25 +450,24 @@ namespace NormeTra.UaBase
                     unionType.Name = fieldType.Name.Name;
                     List<XmlSchemaElement> unionFields = new List<XmlSchemaElement>();
 
-                    // The switch element is a UInt32 and always comes first in the sequence, ahead
-                    // of the member elements.
-                    XmlSchemaElement switchFieldElement = new XmlSchemaElement();
-                    switchFieldElement.Name = definition.Name;
-                    switchFieldElement.SchemaTypeName = GetSimpleTypeName(BuiltInType.UInt32);
-                    unionFields.Add(switchFieldElement);
-
+                    // The union's first field is its UInt32 switch field, so it is written first in
+                    // the sequence, and the member elements go into one choice, as AddStructure
+                    // writes a union.
                     foreach (KeyValuePair<string, GenericStructureDataTypeField> field in fieldType)
                     {
                         AddField(field.Value, types, unionFields, null, 0L);
                     }
 
                     XmlSchemaSequence sequence = new XmlSchemaSequence();
+                    sequence.Items.Add(unionFields[0]);
+                    XmlSchemaChoice choice = new XmlSchemaChoice();
 
-                    foreach (XmlSchemaElement unionField in unionFields)
+                    for (int ii = 1; ii < unionFields.Count; ii++)
                     {
-                        sequence.Items.Add(unionField);
+                        choice.Items.Add(unionFields[ii]);
                     }
 
+                    sequence.Items.Add(choice);
                     unionType.Particle = sequence;
                     types.Add(fieldType.Name, unionType);
                 }
@@ -686,7 +685,7 @@ namespace NormeTra.UaBase
                     case "Double": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.Double }; }
                     case "String": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.String }; }
                     case "ByteString": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.ByteString }; }
-                    case "Datetime": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.DateTime }; }
+                    case "DateTime": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.DateTime }; }
                     case "Guid": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.Guid }; }
                     case "Uuid": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.Guid }; }
                     case "NodeId": { return new GenericSimpleDataType() { Name = typeName, BuiltInType = BuiltInType.NodeId }; }
@@ -926,7 +925,7 @@ namespace NormeTra.UaBase
 
                     // add underlying type enumeration.
                     dataType.Add(
-                        enumeratedValue.Value.Substring(0, delimiter),
+                        (delimiter > 0) ? enumeratedValue.Value.Substring(0, delimiter) : enumeratedValue.Value,
                         value);
 
                     // count counts only enumeration facets, so other facets do not shift the
@@ -952,7 +951,7 @@ namespace NormeTra.UaBase
             {
                 // Only types in the target namespace are emitted; built-in types are referenced
                 // through the ua prefix and not copied.
-                if (definition.Key.Namespace == this.NamespaceUri)
+                if (definition.Key.Namespace == this.NamespaceUri && !foundTypes.ContainsKey(definition.Key))
                 {
                     foundTypes.Add(definition.Key, definition.Value);
                     FindDependentTypes(NamespaceUri, definition.Value, types, foundTypes);
@@ -1109,17 +1108,9 @@ namespace NormeTra.UaBase
             {
                 XmlSchemaEnumerationFacet facet = new XmlSchemaEnumerationFacet();
 
-                // A name with an underscore after its first character is written unchanged; any
-                // other name gets its value appended, e.g. Red with value 2 becomes "Red_2", which
-                // the reader splits back into Red = 2.
-                if (value.Name.LastIndexOf("_") > 0)
-                {
-                    facet.Value = value.Name;
-                }
-                else
-                {
-                    facet.Value = String.Format("{0}_{1}", value.Name, value.Value);
-                }
+                // Every name gets its value appended, e.g. Red with value 2 becomes "Red_2", which
+                // the reader splits at the last underscore back into Red = 2.
+                facet.Value = String.Format("{0}_{1}", value.Name, value.Value);
 
                 content.Facets.Add(facet);
             }
