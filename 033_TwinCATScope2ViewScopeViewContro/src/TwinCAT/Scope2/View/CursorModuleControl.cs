@@ -282,9 +282,9 @@ namespace TwinCAT.Scope2.View
 
         private void SetListViewChannelValuesBasics()
         {
-            // Detaches the line-color, unit and parent-title handlers of the previous rows before
-            // they are cleared. Rows tagged with axis styles in XY mode fail the type test and are
-            // passed over.
+            // Detaches the handlers of the previous rows before they are cleared: the line-color,
+            // unit and parent-title handlers of channel rows, and the color and parent-title
+            // handlers of the axis rows in XY mode.
             foreach (ListViewItem item in listViewChannelValues.Items)
             {
                 if (item.Tag is ChannelStyle)
@@ -295,6 +295,15 @@ namespace TwinCAT.Scope2.View
                     if (style.ParentScopeStyled != null)
                     {
                         style.ParentScopeStyled.TitleChanged -= new EventHandler(Channel_TitleChanged);
+                    }
+                }
+                else if (item.Tag is YAxisStyle)
+                {
+                    YAxisStyle style = (YAxisStyle)item.Tag;
+                    style.ColorChanged -= new EventHandler(Axis_ColorChanged);
+                    if (style.ParentScopeStyled != null)
+                    {
+                        style.ParentScopeStyled.TitleChanged -= new EventHandler(Axis_TitleChanged);
                     }
                 }
             }
