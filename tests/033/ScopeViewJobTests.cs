@@ -164,6 +164,77 @@ namespace Tests.ScopeView
         }
 
         [Fact]
+        public void GotoMinusOneShowsTheEndOfTheRecord()
+        {
+            using (ScopeHost.Open(Data("line.tcscope"), true, false))
+                UiThread.Run(() =>
+                {
+                    var control = Control();
+                    control.ScopeError += (s, e) => e.Handled = true;
+                    ViewSteps.Record(control, 2500);
+                    ChartOperating display = control.Charts[0].ChartOperating;
+                    display.StopDisplay();
+                    display.Goto(control.Operating.StatusTimes.StartRecord); Ui.Pump(300);
+                    display.Goto(-1); Ui.Pump(300);
+                    long end = control.Operating.StatusTimes.RecordEnd;
+                    Assert.InRange(display.PositionAbsolute, end - display.DisplayWidth * 3 / 2, end - display.DisplayWidth / 2);
+                    control.Dispose();
+                });
+        }
+
+        [Fact]
+        public void CursorsOfALoadedConfigurationReportTheirMoves()
+        {
+            UiThread.Run(() =>
+            {
+                var source = Control();
+                source.Charts[0].CursorModule.NewCursor(false);
+                var control = new ScopeViewControl(new ScopeViewSerializable(ScopeXmlSerializer.ReadScopeFromString(ScopeXmlSerializer.WriteScopeToString(source))));
+                source.Dispose();
+                var form = new System.Windows.Forms.Form { Width = 900, Height = 600 };
+                ViewConfigVerb.Documents(control, form);
+                CursorModule module = control.Charts[0].CursorModule;
+                int changes = 0;
+                module.CursorChangedEvent += (s, e) => changes++;
+                Ui.Pump(300);
+                module.Cursors.Single().MoveCursor(200); Ui.Pump(300);
+                Assert.True(changes > 0);
+                control.Dispose();
+                form.Dispose();
+            });
+        }
+
+        [Fact]
+        public void CursorPanelRowsSwitchTheirOwnChannelAndAxis()
+        {
+            UiThread.Run(() =>
+            {
+                var control = Control();
+                ScopeViewControlChart chart = control.Charts[0];
+                ScopeViewControlYAxis second = chart.NewAxis(), counts = chart.NewAxis();
+                control.MoveChannel(chart.Axes[0].Channels.First(c => c.Name == "Count"), counts);
+                chart.Axes[0].Style.Visible = false;
+                var panel = new TwinCAT.Scope2.View.CursorModuleControl { CursorModule = chart.CursorModule };
+                var form = new System.Windows.Forms.Form { Width = 900, Height = 600 };
+                form.Controls.Add(panel);
+                form.Show();
+                var lists = Lists(panel).ToDictionary(l => l.Columns[0].Text);
+                var level = chart.Channels.First(c => c.Name == "Level").Style;
+                var count = chart.Channels.First(c => c.Name == "Count").Style;
+                lists["Channel"].Items[0].Checked = false;
+                Assert.Equal(new[] { false, true }, new[] { level.ShowCursorValue, count.ShowCursorValue });
+                Assert.Equal(second.Name, lists["Y-Axes"].Items[0].Text);
+                lists["Y-Axes"].Items[0].Checked = false;
+                Assert.Equal(new[] { true, false }, new[] { chart.Axes[0].Style.ShowCursorValue, second.Style.ShowCursorValue });
+                control.Dispose();
+                form.Dispose();
+            });
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Windows.Forms.ListView> Lists(System.Windows.Forms.Control parent) =>
+            parent.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => c is System.Windows.Forms.ListView ? new[] { (System.Windows.Forms.ListView)c } : Lists(c));
+
+        [Fact]
         public void ConfigurationCheckReadsTheSymbolsThroughTheCommunicationPool()
         {
             using (var host = ScopeHost.Open(Data("line.tcscope"), false, false))

@@ -60,6 +60,15 @@ namespace Tests.ScopeView
         }
 
         [Fact]
+        public void TaskSymbolWithoutANumericFactorKeepsItsSampleTime()
+        {
+            var acquisition = new Acquisition();
+            acquisition.SymbolName = "MAIN.fLevel[Tfast]";
+            Assert.Equal(10000u, acquisition.SampleTime);
+            Assert.Equal(0u, acquisition.Oversample);
+        }
+
+        [Fact]
         public void ValueAndTimeCursorsAreCountedApart()
         {
             UiThread.Run(() =>
