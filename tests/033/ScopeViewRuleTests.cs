@@ -6,6 +6,7 @@ using TwinCAT.IoT.MQTT;
 using TwinCAT.Scope2;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.View.ScopeViewControlLib;
+using TwinCAT.Scope2.View.ScopeViewControlLib.Controls;
 using Xunit;
 using static Tests.ScopeCommunications.ScopeCommunicationsJobTests;
 
@@ -80,6 +81,21 @@ namespace Tests.ScopeView
                 Assert.Equal(new[] { time, time2 }, module.XCursor);
                 control.Dispose();
             });
+        }
+
+        [Fact]
+        public void MarkerRowTakesTheMarkersValueAndUnsignedDifferencesGoBelowZero()
+        {
+            var row = new MarkerControlRowM(new ScopeViewControlMarker(2.5f, CursorAlignment.Vertical));
+            Assert.Equal(2.5, row.MarkerValue);
+
+            var difference = new DifMarker(new ScopeViewControlMarker(1, CursorAlignment.Vertical));
+            difference.RefValue = 5u;
+            difference.DifMarkerValue = 3u;
+            Assert.Equal("-2", difference.DifValue);
+            difference.RefValue = 7ul;
+            difference.DifMarkerValue = 3ul;
+            Assert.Equal("-4", difference.DifValue);
         }
     }
 }
