@@ -271,9 +271,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 // Tryout for Attribute reading 
                 SymbolAcquisitionInfo symbol = AdsCommunicationPool.Instance[acquisition.AmsNetId][acquisition.TargetPort].GetSymbolInfo(acquisition.SymbolName);
+                Style.ResultingUnit = this.acquisition.RawUnit;
                 TryParseAttributes(symbol);
                 TryParseComment();
-                Style.ResultingUnit = this.acquisition.RawUnit;
                 TryParseChannelStyleProperties(this.acquisition.ChannelStyleProperties);
 
                 // Graphs are attached only when all of these hold: the axis is enabled, the chart
