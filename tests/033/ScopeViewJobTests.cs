@@ -58,6 +58,19 @@ namespace Tests.ScopeView
         }
 
         [Fact]
+        public void NewChartFollowsItsOverwriteModeSetting()
+        {
+            UiThread.Run(() =>
+            {
+                var control = Control();
+                ScopeViewControlChart chart = control.NewChart(scopeDisplayModes.XT);
+                chart.Style.DisplayOverwriteMode = true;
+                Assert.Equal(scopeDisplayModes.YTOverwrite, chart.ChartType);
+                control.Dispose();
+            });
+        }
+
+        [Fact]
         public void RecordIsNavigatedAndSavedAsDataFile()
         {
             using (ScopeHost.Open(Data("line.tcscope"), true, false))
@@ -252,6 +265,29 @@ namespace Tests.ScopeView
                     Assert.Equal("REAL64 INT16 BIT", string.Join(" ", channels.Select(c => c.Acquisition.DataType)));
                     control.Dispose();
                 });
+        }
+
+        [Fact]
+        public void ChannelTakesTheAttributesOfItsSymbolAndOfTheSymbolsDataType()
+        {
+            string plc = Path.GetTempFileName();
+            File.WriteAllLines(plc, new[] { "alias T_Level LREAL", "attr T_Level TcScope <LineWidth:3>", "symbol MAIN.fLevel T_Level", "attr MAIN.fLevel BaseUnit Pressure" });
+            using (PlcFile.Load(plc))
+                UiThread.Run(() =>
+                {
+                    var control = Control();
+                    control.ScopeError += (s, e) => e.Handled = true;
+                    ScopeViewControlChannel channel = ViewSteps.Channels(control).First();
+                    // The type's attribute sets the line width, the symbol's the unit (of Y and of X).
+                    Func<Acquisition> level = () => new Acquisition { AmsNetId = new AmsNetId(PlcFile.NetId), TargetPort = PlcFile.Port, SymbolName = "MAIN.fLevel" };
+                    channel.Acquisition = level();
+                    var xy = new ScopeViewControlXYChannel(channel.ParentAxis) { XAcquisition = level() };
+                    Assert.Equal(3f, channel.Style.LineWidth);
+                    Assert.Equal(TwinCAT.TargetBrowser.Utilities.Units.eUnitBase.Pressure, channel.Style.ResultingUnit.Unit.BaseUnit);
+                    Assert.Equal(TwinCAT.TargetBrowser.Utilities.Units.eUnitBase.Pressure, xy.Style.XResultingUnit.Unit.BaseUnit);
+                    control.Dispose();
+                });
+            File.Delete(plc);
         }
 
         [Fact]
