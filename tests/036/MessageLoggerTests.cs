@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using Examples.Scope;
 using TwinCAT.TargetBrowser.Control;
 using TwinCAT.TargetBrowser.Definition;
@@ -24,6 +26,16 @@ namespace Tests.TargetBrowserControl
             Assert.Equal(5000000, new FileInfo(log).Length);
             Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), lines[2]);
             Assert.Equal(498, lines[2].Length);
+
+            // Two threads writing at once each get a slot of their own.
+            var writers = new[] { "a", "b" }.Select(t => new Thread(() =>
+            {
+                for (int i = 0; i < 50; i++)
+                    MessageLogger.Instance.WriteMessage(new Message(Message.MessageType.Info, t + i));
+            })).ToList();
+            writers.ForEach(w => w.Start());
+            writers.ForEach(w => w.Join());
+            Assert.Equal("messages: 102", TargetBrowserLogVerb.ReadLog(log)[0]);
         }
     }
 }
