@@ -387,8 +387,9 @@ namespace TwinCAT.TargetBrowser.Control
                 foreach (var extension in _loadedExtensions)
                 {
                     // Because of the finally block, the handler is attached even after a fatal
-                    // error. A repeated call adds it again, so an extension's messages would then
-                    // be passed on twice.
+                    // error. It is removed first, so a repeated call does not pass an extension's
+                    // messages on twice.
+                    extension.MessageCallback -= Extension_MessageCallback;
                     extension.MessageCallback += Extension_MessageCallback;
                 }
             }
