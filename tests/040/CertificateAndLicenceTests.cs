@@ -64,6 +64,21 @@ namespace Tests.UaBase
         }
 
         [Fact]
+        public void IssuerIsSearchedInTheStoresWhenTheSuppliedChainHoldsAnotherCertificate()
+        {
+            string pki = NewDirectory();
+            ICertificate ca = CertificateFactory.CreateCertificate("Directory", Path.Combine(pki, "ca"), new CreateCertificateSettings() { CommonName = "Test CA", IsCA = true, LifetimeInMonths = 12 });
+            byte[] caKey;
+            using (var store = new DirectoryCertificateStore(Path.Combine(pki, "ca"), false)) caKey = File.ReadAllBytes(store.GetPrivateKeyFilePath(ca.Thumbprint));
+            ICertificate certificate = CertificateFactory.CreateCertificate("Directory", Path.Combine(pki, "own"), new CreateCertificateSettings() { CommonName = "Test Client", Issuer = new CertificateKeyPair() { Certificate = ca, PrivateKey = caKey } });
+            ICertificate other = CertificateVerb.Create(Path.Combine(pki, "other"), "Other Server");
+
+            using (var trusted = new DirectoryCertificateStore(Path.Combine(pki, "trusted"), true)) trusted.Add(ca, true, false);
+            var e = Assert.Throws<StatusException>(() => CertificateVerb.NewValidator(pki).Validate(certificate, new[] { other }, null, null));
+            Assert.Equal(StatusCodes.BadCertificateRevocationUnknown, e.StatusCode.CodeBits);
+        }
+
+        [Fact]
         public void SavedLicenceLoadsAndValidatesAgainstItsProduct()
         {
             string dir = NewDirectory();
