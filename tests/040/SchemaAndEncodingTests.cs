@@ -25,6 +25,24 @@ namespace Tests.UaBase
             }
         }
 
+        [Fact]
+        public void StructureWithFieldsOfNotAddedUnionAndOptionalTypesReadsBackFromItsBinaryDictionary()
+        {
+            SchemaBuilder builder = new SchemaBuilder(SchemaVerb.NamespaceUri, SchemaVerb.NamespaceUri);
+            GenericUnionDataType shape = builder.NewUnion("Shape");
+            builder.AddField(shape, "Radius", BuiltInType.Double);
+            GenericOptionalFieldListDataType style = builder.NewOptionalFieldList("Style");
+            builder.AddOptionalField(style, "Width", BuiltInType.Double);
+            GenericStructureDataType drawing = builder.NewStructure("Drawing");
+            builder.AddField(drawing, "Shape", shape);
+            builder.AddField(drawing, "Style", style);
+            builder.Add(drawing);
+
+            var read = (GenericStructureDataType)new BinarySchemaBuilder(builder.GetBinaryDictionary()).NewTypeFromDictionary(new XmlQualifiedName("Drawing", SchemaVerb.NamespaceUri));
+            Assert.Equal(GenericDataTypeClass.Union, read["Shape"].TypeDescription.TypeClass);
+            Assert.Equal(style.EncodingMaskFields, ((GenericOptionalFieldListDataType)read["Style"].TypeDescription).EncodingMaskFields);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -40,6 +58,31 @@ namespace Tests.UaBase
             Assert.True(decoded.TryGetFieldValue("Label", out label));
             Assert.Equal("hello", label.Value);
             Assert.Equal(new[] { 7, 8 }, decoded["Tags"].ToInt32Array());
+        }
+
+        [Fact]
+        public void EncodingAStillEncodedStructureFieldFailsAndAnUntypedObjectIsNotEqual()
+        {
+            SchemaBuilder builder = SchemaVerb.Build();
+            Assert.False(StructureVerb.NewPoint(builder.Find<GenericStructureDataType>("Point"), 1, 2, "a").IsEqual(new GenericEncodeableObject()));
+
+            GenericStructureDataType line = builder.NewStructure("Line");
+            builder.AddField(line, "Start", builder.Find<GenericStructureDataType>("Point"));
+            GenericEncodeableObject value = new GenericEncodeableObject(line);
+            value["Start"] = new ExtensionObject(ExpandedNodeId.Null, new byte[] { 1 });
+            Assert.Throws<StatusException>(() => value.Encode(new BinaryEncoder(new MessageContext())));
+        }
+
+        [Fact]
+        public void WrittenDataTypeDefinitionIsReadBack()
+        {
+            DataTypeDefinitionSettings definition = SchemaVerb.Build().Find<GenericStructureDataType>("Point").DataTypeDefinition(new NamespaceTable());
+            DataTypeNode node = new DataTypeNode();
+            Assert.Equal(StatusCodes.Good, node.Write(Attributes.DataTypeDefinition, new ExtensionObject(definition)).Code);
+
+            Variant value;
+            node.Read(null, Attributes.DataTypeDefinition, RequestEncoding.Binary, out value);
+            Assert.Equal(definition.ToExtensionObject(RequestEncoding.Binary), value.Value);
         }
 
         [Fact]
