@@ -437,7 +437,12 @@ namespace NormeTra.UaBase
         public GenericStructureDataTypeField this[string key]
         {
             get { return m_map[key]; }
-            set { m_map[key] = value; }
+            set
+            {
+                // A new key is appended to the ordered field list as well as to the map.
+                if (!m_map.ContainsKey(key)) m_fields.Add(key);
+                m_map[key] = value;
+            }
         }
 
         /// <summary>
