@@ -43,6 +43,31 @@ namespace Tests.UaBase
             Assert.Equal(style.EncodingMaskFields, ((GenericOptionalFieldListDataType)read["Style"].TypeDescription).EncodingMaskFields);
         }
 
+        [Fact]
+        public void XmlDictionaryKeepsEnumerationValuesNestedUnionsAndDateTimeArrays()
+        {
+            SchemaBuilder builder = new SchemaBuilder(SchemaVerb.NamespaceUri, SchemaVerb.NamespaceUri);
+            GenericEnumeratedDataType mode = builder.NewEnumeration("Mode");
+            mode.Add("Auto_Run", 5);
+            builder.Add(mode);
+            GenericEnumeratedDataType level = builder.NewEnumeration("Level");
+            level.Add("Low", 3);
+            GenericUnionDataType shape = builder.NewUnion("Shape");
+            builder.AddField(shape, "Radius", BuiltInType.Double);
+            GenericStructureDataType record = builder.NewStructure("Record");
+            builder.AddField(record, "Level", level, ValueRanks.Scalar);
+            builder.AddField(record, "Shape", (GenericDataType)shape);
+            builder.AddField(record, "Times", BuiltInType.DateTime, ValueRanks.OneDimension);
+            builder.Add(record);
+
+            XmlSchemaBuilder xml = new XmlSchemaBuilder(builder.GetXmlDictionary());
+            var read = (GenericStructureDataType)xml.NewTypeFromDictionary(new XmlQualifiedName("Record", SchemaVerb.NamespaceUri));
+            Assert.Equal(5, ((GenericEnumeratedDataType)xml.NewTypeFromDictionary(new XmlQualifiedName("Mode", SchemaVerb.NamespaceUri)))["Auto_Run"]);
+            Assert.Equal(3, ((GenericEnumeratedDataType)read["Level"].TypeDescription)["Low"]);
+            Assert.Equal(new[] { "SwitchField", "Radius" }, ((GenericUnionDataType)read["Shape"].TypeDescription).Fields);
+            Assert.Equal(BuiltInType.DateTime, ((GenericSimpleDataType)read["Times"].TypeDescription).BuiltInType);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
