@@ -42,6 +42,29 @@ namespace Tests.UaBase
         }
 
         [Fact]
+        public void VariantHoldsAGuidMatrixAsUuids()
+        {
+            Guid id = Guid.NewGuid();
+            Matrix matrix = (Matrix)new Variant(new Guid[,] { { id, Guid.Empty } }, new TypeInfo(BuiltInType.Guid, 2)).Value;
+            Assert.Equal(new[] { 1, 2 }, matrix.Dimensions);
+            Assert.Equal(new[] { (Uuid)id, (Uuid)Guid.Empty }, matrix.Elements);
+        }
+
+        [Fact]
+        public void ReferenceAddedAgainAfterAllReferencesToItsTargetWereRemovedIsFound()
+        {
+            ReferenceTable table = new ReferenceTable();
+            ExpandedNodeId target = new ExpandedNodeId(new NodeId(100u));
+            table.Add(ReferenceTypeIds.Organizes, false, target, false);
+            table.Add(ReferenceTypeIds.HasComponent, false, target, false);
+            table.Remove(ReferenceTypeIds.Organizes, false, target);
+            table.Remove(ReferenceTypeIds.HasComponent, false, target);
+            table.Add(ReferenceTypeIds.Organizes, false, target, false);
+
+            Assert.Single(table.Find(ReferenceTypeIds.Organizes, false, false, null));
+        }
+
+        [Fact]
         public void ModelMapperReadsAndWritesThePropertiesByBrowsePath()
         {
             Motor motor = new Motor() { Speed = 1, Serial = "M-1", Temperature = new Sensor() { Reading = 21.5f } };
@@ -74,6 +97,37 @@ namespace Tests.UaBase
             Assert.Contains("|1|Error entry", text);
             Assert.Contains("|2|Warning entry", text);
             Assert.DoesNotContain("Info entry", text);
+        }
+
+        [Fact]
+        public void TraceFileOnARelativePathIsRotatedAndOnlyItsOwnOldBackupsAreDeleted()
+        {
+            string directory = "trace-" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(directory);
+            File.WriteAllText(Path.Combine(directory, "notes.txt"), "keep");
+
+            try
+            {
+                for (int ii = 0; ii < 3; ii++)
+                {
+                    TraceFileListener listener = new TraceFileListener() { LogFilePath = directory + "/trace.log.txt", MaxLogFileBackups = 1 };
+                    listener.Open();
+                    listener.Close();
+                }
+
+                Assert.True(File.Exists(Path.Combine(directory, "notes.txt")));
+                Assert.Equal(3, Directory.GetFiles(directory).Length);
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
+        public void LiteralPatternDoesNotMatchALongerTarget()
+        {
+            Assert.False(Utils.Match("Motor1", "Motor", true));
         }
 
         [Fact]
