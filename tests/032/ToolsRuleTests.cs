@@ -8,6 +8,7 @@ using Examples.Scope;
 using TwinCAT.Scope2.Communications;
 using TwinCAT.Scope2.Tools;
 using TwinCAT.Scope2.Tools.Dialogs.UnitDictionaryEditor;
+using TwinCAT.Scope2.Tools.Dialogs.UnitWizard;
 using TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages;
 using TwinCAT.TargetBrowser.Utilities.Units;
 using Xunit;
@@ -219,6 +220,41 @@ namespace Tests.ScopeTools
                 // A configuration named "type - variant [...]" belongs to the terminal type "type".
                 dictionary.SourceDict.Add(new Unit(eUnitBase.Current, eUnitPrefix.none, 1, 0, "EL3052"));
                 Assert.Equal("EL3052 - 4..20 mA [ch 1]", new SourceUnitsEditorViewModel().TerminalList.Single().TerminalPresentations.Single().NameExtension);
+            }
+            finally
+            {
+                dictionary.Deserialize(new StringReader("<UnitDictionary />"));
+            }
+        }
+
+        [Fact]
+        public void TerminalPagesListEachEntryOnceAndShowTheTerminalWithoutASelection()
+        {
+            UnitDictionary dictionary = UnitDictionary.Instance;
+            try
+            {
+                var terminal = new Unit(eUnitBase.Voltage, eUnitPrefix.none, 0.001, 0, "EL3102");
+                dictionary.SourceDict.Add(terminal);
+                dictionary.SourceDict.Add(new Unit(eUnitBase.Voltage, eUnitPrefix.none, 0.0003, 0, "EL3102 [10 V]"));
+                dictionary.SourceDict.Add(new Unit(eUnitBase.Voltage, eUnitPrefix.none, 0.001, 0, "[10 V]"));
+                var presentation = new TerminalValuePresentationSelectorVM(terminal);
+                Assert.Equal(new[] { "EL3102 [10 V]" }, presentation.TerminalListVM.DataList.Select(d => ((TerminalScrollData)d).Data.NameExtension));
+
+                // A rebuild clears the list while an entry is selected.
+                var transformation = new TerminalValueTransformationSelectorVM(terminal, true);
+                string own = transformation.Result;
+                transformation.TransformationListVM.SelectedPoint = 1;
+                transformation.TransformationListVM.DataList.Clear();
+                Assert.Equal(own, transformation.Result);
+
+                // Without a transformation the terminal's base unit chooses the user units.
+                var celsius = new Unit(eUnitBase.Temperature, eUnitPrefix.none, 1, 0);
+                var userUnits = new TerminalValueUserUnitSelectorVM(null, celsius, true);
+                Assert.Equal(dictionary.UserDict.Count(d => d.BaseUnit == eUnitBase.Temperature), userUnits.UserUnitListVM.DataList.Count);
+                own = userUnits.Result;
+                userUnits.UserUnitListVM.SelectedPoint = 1;
+                userUnits.UserUnitListVM.DataList.Clear();
+                Assert.Equal(own, userUnits.Result);
             }
             finally
             {
