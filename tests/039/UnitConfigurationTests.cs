@@ -27,6 +27,14 @@ namespace Tests.TargetBrowserUtilities
         }
 
         [Fact]
+        public void AConfigurationWithoutUserUnitNamesItsTransformationOrBaseUnit()
+        {
+            var kiloPascal = new Unit(eUnitBase.Pressure, eUnitPrefix.kilo, 1, 0);
+            Assert.Equal("kPa (Pressure)", new UnitConfiguration(kiloPascal, null, new UnitTransformation()).ToString());
+            Assert.Equal("km/s² (Acceleration)", new UnitConfiguration(kiloPascal, null, new UnitTransformation(eUnitBase.Pressure, eUnitBase.Acceleration, 2, "Sensor")).ToString());
+        }
+
+        [Fact]
         public void BaseUnitAttributeGivesUnitScaleOffsetAndPrefix()
         {
             Unit unit = Unit.ReadBaseUnitAttribute("Length;0.5;2;milli");
