@@ -111,11 +111,13 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
                 BaseUnitValidating(this, args);
             return !args.Cancel;
         }
+        [field: NonSerialized]
         public event EventHandler<ValidatingEventArgs> BaseUnitValidating;
         protected internal virtual void OnBeforeBaseUnitChanged()
         {
             RaisePropertyChanging("BaseUnit");
         }
+        [field: NonSerialized]
         public event EventHandler BaseUnitChanged;
         protected internal virtual void OnBaseUnitChanged()
         {
@@ -165,11 +167,13 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
                 PrefixValidating(this, args);
             return !args.Cancel;
         }
+        [field: NonSerialized]
         public event EventHandler<ValidatingEventArgs> PrefixValidating;        
         protected internal virtual void OnBeforePrefixChanged()
         {
             RaisePropertyChanging("Prefix");
         }
+        [field: NonSerialized]
         public event EventHandler PrefixChanged;
         protected internal virtual void OnPrefixChanged()
         {
@@ -204,11 +208,13 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
                 ScaleFactorValidating(this, args);
             return !args.Cancel;
         }
+        [field: NonSerialized]
         public event EventHandler<ValidatingEventArgs> ScaleFactorValidating;
         protected internal virtual void OnBeforeScaleFactorChanged()
         {
             RaisePropertyChanging("ScaleFactor");
         }
+        [field: NonSerialized]
         public event EventHandler ScaleFactorChanged;
         protected internal virtual void OnScaleFactorChanged()
         {
@@ -242,11 +248,13 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
                 OffsetValidating(this, args);
             return !args.Cancel;
         }
+        [field: NonSerialized]
         public event EventHandler<ValidatingEventArgs> OffsetValidating;
         protected internal virtual void OnBeforeOffsetChanged()
         {
             RaisePropertyChanging("Offset");
         }
+        [field: NonSerialized]
         public event EventHandler OffsetChanged;
         protected internal virtual void OnOffsetChanged()
         {
@@ -260,11 +268,13 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         #endregion
 
         #region INotifyPropertyChanged Members
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         #endregion
 
         #region INotifyPropChanging Members
+        [field: NonSerialized]
         public event PropertyChangingEventHandler PropertyChanging;
         #endregion
 
