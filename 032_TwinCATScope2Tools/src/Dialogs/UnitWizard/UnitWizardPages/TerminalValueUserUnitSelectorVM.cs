@@ -114,39 +114,8 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
      
         private void InitUserUnitList()
         {
-            UserUnitListVM.DataList.Clear();
-            foreach (DerivedUnit t in UnitDictionary.Instance.UserDict)
-            {
-                // A transformation named "None" filters by the terminal's base unit, and so does a
-                // null transformation.
-                if (_selectedTransformation != null)
-                {
-                    if (!_selectedTransformation.Name.Equals("None"))
-                    {
-                        if (t.BaseUnit.Equals(_SelectedTransformation.TargetUnit))
-                        {
-                            UserUnitListVM.DataList.Add(new UserUnitScrollData(t));
-                        }
-                    }
-                    else
-                    {
-                        if (t.BaseUnit.Equals(_SelectedTerminal.BaseUnit))
-                        {
-                            UserUnitListVM.DataList.Add(new UserUnitScrollData(t));
-                        }
-                    }
-                }
-                else
-                {
-                    if (t.BaseUnit.Equals(_SelectedTerminal.BaseUnit))
-                    {
-                        UserUnitListVM.DataList.Add(new UserUnitScrollData(t));
-                    }
-                }                
-            }
-
-            // Rebuilds the list from the same matches, sorted by text length, so each unit that
-            // passes the filter appears once in the list.
+            // The list holds the units that pass the filter of GetUserUnitValues, sorted by text
+            // length, so each unit appears once.
             UserUnitListVM.DataList.Clear();
             foreach (UserUnitScrollData s in GetUserUnitValues(_SelectedTransformation, _SelectedTerminal).OrderBy(x => x.Text.Length))
             {
@@ -155,8 +124,9 @@ namespace TwinCAT.Scope2.Tools.Dialogs.UnitWizard.UnitWizardPages
         }
 
         /// <summary>
-        /// Uses the same filter as the loop above, but lazily, so the dictionary is read as the
-        /// caller enumerates.
+        /// A transformation other than "None" selects the units of its target unit; "None" and a
+        /// null transformation select those of the terminal's base unit. The dictionary is read
+        /// lazily, as the caller enumerates.
         /// </summary>
         static IEnumerable<UserUnitScrollData> GetUserUnitValues(UnitTransformation transformation, IUnit terminalUnit)
         {
