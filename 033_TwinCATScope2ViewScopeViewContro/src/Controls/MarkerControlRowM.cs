@@ -36,11 +36,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib.Controls
         public MarkerControlRowM(ScopeViewControlMarker StartSelectionMarker) 
             : this()
         {
-            // Setting the marker first runs refreshValue while the default MainAxis applies;
-            // changing the axis next reads the value again.
+            // Setting the marker runs refreshValue. TimeAxis is already the default axis, so
+            // setting it changes nothing and the value read stays.
             this.SelMarker = StartSelectionMarker;
             this.ChoosenAxis = ChartAxis.TimeAxis;
-            this.refreshValue();
         }
 
         public MarkerControlRowM(IMarkerControlRow markerControlRow)
