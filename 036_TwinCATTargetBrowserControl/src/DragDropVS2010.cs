@@ -24,7 +24,7 @@ namespace TwinCAT.TargetBrowser.Control
         {
             // DRAGDROP_S_USEDEFAULTCURSORS: OLE draws its standard drag cursors for every effect,
             // so no cursor handling is needed here.
-            return 0x40102;
+            return DRAGDROP_S_USEDEFAULTCURSORS;
         }
 
         public int QueryContinueDrag(int fEscapePressed, uint grfKeyState)
@@ -49,11 +49,11 @@ namespace TwinCAT.TargetBrowser.Control
             switch (@continue)
             {
                 case System.Windows.DragAction.Drop:
-                    num = 0x40100;
+                    num = DRAGDROP_S_DROP;
                     break;
 
                 case System.Windows.DragAction.Cancel:
-                    num = 0x40101;
+                    num = DRAGDROP_S_CANCEL;
                     break;
             }
             return num;
