@@ -29,9 +29,9 @@ namespace TwinCAT.TargetBrowser.Control
 
         public int QueryContinueDrag(int fEscapePressed, uint grfKeyState)
         {
-            bool flag = fEscapePressed != 0;
+            bool escapePressed = fEscapePressed != 0;
             System.Windows.DragAction @continue = System.Windows.DragAction.Continue;
-            if (!flag)
+            if (!escapePressed)
             {
                 // Bits 1, 2 and 0x10 are the left, right and middle mouse buttons; the drop
                 // happens only once all three are released.
@@ -45,18 +45,18 @@ namespace TwinCAT.TargetBrowser.Control
                 @continue = System.Windows.DragAction.Cancel;
             }
             // Zero (S_OK) tells OLE to keep dragging.
-            int num = 0;
+            int result = 0;
             switch (@continue)
             {
                 case System.Windows.DragAction.Drop:
-                    num = DRAGDROP_S_DROP;
+                    result = DRAGDROP_S_DROP;
                     break;
 
                 case System.Windows.DragAction.Cancel:
-                    num = DRAGDROP_S_CANCEL;
+                    result = DRAGDROP_S_CANCEL;
                     break;
             }
-            return num;
+            return result;
         }
 
         public System.Windows.DragDropEffects DoDragDrop(DependencyObject dragSource, string data, System.Windows.DragDropEffects allowedEffects)
