@@ -332,8 +332,7 @@ namespace NormeTra.UaBase
 
                 // When the key file already exists, the loaded certificate is wrapped and returned
                 // without being cached, so each such call gives a new wrapper.
-                Certificate pKCertficate = new Certificate(cert);
-                return pKCertficate;
+                return new Certificate(cert);
             }
         }
 
