@@ -488,18 +488,18 @@ namespace TwinCAT.SupportInfoReport
             /// <summary>
             /// Initializes a new instance of the <see cref="OsImage"/> class.
             /// </summary>
-            /// <param name="iD">The i.</param>
-            /// <param name="iV">The i v.</param>
-            /// <param name="iL">The i l.</param>
-            /// <param name="oN">The o.</param>
-            /// <param name="oV">The o v.</param>
-            public OsImage(string iD, string iV, string iL, string oN, string oV)
+            /// <param name="imageDevice">The device of the image.</param>
+            /// <param name="imageVersion">The version of the image.</param>
+            /// <param name="imageLevel">The level of the image.</param>
+            /// <param name="osName">The name of the operating system.</param>
+            /// <param name="osVersion">The version of the operating system.</param>
+            public OsImage(string imageDevice, string imageVersion, string imageLevel, string osName, string osVersion)
             {
-                ImageDevice = iD;
-                ImageVersion = iV;
-                ImageLevel = iL;
-                OsName = oN;
-                OsVersion = oV;
+                ImageDevice = imageDevice;
+                ImageVersion = imageVersion;
+                ImageLevel = imageLevel;
+                OsName = osName;
+                OsVersion = osVersion;
             }
 
             /// <summary>
