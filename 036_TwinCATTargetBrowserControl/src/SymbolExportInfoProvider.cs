@@ -141,7 +141,7 @@ namespace TwinCAT.TargetBrowser.Control
         private void CreateTargetInfo(XmlWriter writer,string address, List<RecordVM> recs)
         {
             writer.WriteStartElement("TargetInfo");
-            writer.WriteAttributeString("TargetId", System.Xml.XmlConvert.ToString((int)0));
+            writer.WriteAttributeString("TargetId", System.Xml.XmlConvert.ToString(0));
             // The address is written raw, unescaped, so the caller must pass well-formed XML or
             // plain text with no markup characters.
             writer.WriteRaw(address);
@@ -275,7 +275,7 @@ namespace TwinCAT.TargetBrowser.Control
                 {
                     // A resolved pointer type is always written as level 1, while the name-based
                     // branch counts the actual nesting.
-                    writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString((int)1));
+                    writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString(1));
                 }
                 if (basetype.IsReference)
                 {
@@ -634,7 +634,7 @@ namespace TwinCAT.TargetBrowser.Control
            
             if (m.IsPointer)
             {
-                writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString((int)1));
+                writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString(1));
             }
             if (m.IsReference)
             {
@@ -691,7 +691,7 @@ namespace TwinCAT.TargetBrowser.Control
             }
             if (f.IsPointer)
             {
-                writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString((int)1));
+                writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString(1));
             }
             if (f.IsReference)
             {
@@ -764,7 +764,7 @@ namespace TwinCAT.TargetBrowser.Control
             writer.WriteStartElement(XML_SYMBOL_ROOT);
             // Every symbol gets TargetId 0, matching the single TargetInfo; the index argument is
             // not used for it.
-            writer.WriteAttributeString("TargetId", System.Xml.XmlConvert.ToString((int)0));
+            writer.WriteAttributeString("TargetId", System.Xml.XmlConvert.ToString(0));
             writer.WriteElementString(XML_NAME, symbol.InstancePath);
 
             writer.WriteStartElement(XML_BASETYPE);
@@ -787,7 +787,7 @@ namespace TwinCAT.TargetBrowser.Control
 
             if (symbol.IsPointer)
             {
-                writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString((int)1));
+                writer.WriteAttributeString(XML_ATRB_POINTERTO, XmlConvert.ToString(1));
             }
             if (symbol.IsReference)
             {
