@@ -24,7 +24,7 @@ namespace Tests.SupportInfoReport
     {
     }
 
-    /// <summary>One test for each job of the support information report, run as the example runs it.</summary>
+    /// <summary>Tests of the support information report, run as the example runs it.</summary>
     [Collection("Installed fonts")]
     public class SupportInfoReportJobTests
     {
