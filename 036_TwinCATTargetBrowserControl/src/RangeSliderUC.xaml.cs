@@ -326,19 +326,19 @@ namespace TwinCAT.TargetBrowser.Control
             }
         }
 
-        protected internal virtual void RaisePropertyChanged(string v)
+        protected internal virtual void RaisePropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
-                PropertyChanged(this, new PropertyChangedEventArgs(v));
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
-        protected internal virtual void RaisePropertyChanging(string v)
+        protected internal virtual void RaisePropertyChanging(string propertyName)
         {
             if (this.PropertyChanging != null)
             {
-                PropertyChanging(this, new PropertyChangingEventArgs(v));
+                PropertyChanging(this, new PropertyChangingEventArgs(propertyName));
             }
         }
 
