@@ -256,9 +256,9 @@ namespace TwinCAT.TargetBrowser.Control
         public Brush BackgroundColor { get; set; }
 
 
-        protected internal virtual void RaisePropertyChanged(string v)
+        protected internal virtual void RaisePropertyChanged(string propertyName)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(v));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
