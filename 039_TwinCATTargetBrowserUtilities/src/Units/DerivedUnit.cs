@@ -279,18 +279,18 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         }
         #endregion
         #endregion
-        private void RaisePropertyChanged(string v)
+        private void RaisePropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
-                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(v));
+                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
-        private void RaisePropertyChanging(string v)
+        private void RaisePropertyChanging(string propertyName)
         {
             if (PropertyChanging != null)
             {
-                PropertyChanging(this, new System.ComponentModel.PropertyChangingEventArgs(v));
+                PropertyChanging(this, new System.ComponentModel.PropertyChangingEventArgs(propertyName));
             }
         }
 
