@@ -283,15 +283,15 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <summary>
         /// Events fire only when someone is subscribed.
         /// </summary>
-        private void RaisePropertyChanging(string v)
+        private void RaisePropertyChanging(string propertyName)
         {
             if (PropertyChanging != null)
-                PropertyChanging(this, new PropertyChangingEventArgs(v));
+                PropertyChanging(this, new PropertyChangingEventArgs(propertyName));
         }
-        private void RaisePropertyChanged(string v)
+        private void RaisePropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(v));
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
 
