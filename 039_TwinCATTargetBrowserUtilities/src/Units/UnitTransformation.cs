@@ -368,19 +368,19 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         }
 
         #region Supporting functions
-        private void RaisePropertyChanging(string v)
+        private void RaisePropertyChanging(string propertyName)
         {
             if (this.PropertyChanging != null)
             {
-                this.PropertyChanging(this, new PropertyChangingEventArgs(v));
+                this.PropertyChanging(this, new PropertyChangingEventArgs(propertyName));
             }
         }
 
-        private void RaisePropertyChanged(string v)
+        private void RaisePropertyChanged(string propertyName)
         {
             if (this.PropertyChanged != null)
             {
-                this.PropertyChanged(this, new PropertyChangedEventArgs(v));
+                this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
