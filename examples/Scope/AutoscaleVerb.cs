@@ -5,7 +5,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 4: scales a data range to a nice axis range, linearly with a number of divisions and a
+    /// Scales a data range to a nice axis range, linearly with a number of divisions and a
     /// precision, logarithmically in decades, or synchronized to a partner axis so both show one
     /// unit with the same number of pixels.
     /// </summary>

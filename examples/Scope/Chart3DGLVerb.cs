@@ -11,7 +11,7 @@ using TwinCAT.Scope2.Charting.ChartingBase.Chart3D;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 9: the 3D chart of a CSV (time;x;y;z) on the OpenGL canvas (021, over the SharpGL
+    /// The 3D chart of a CSV (time;x;y;z) on the OpenGL canvas (021, over the SharpGL
     /// stand-in) in the chart control of the charting base: three axes, one graph and a marker at
     /// a time; renders a frame and prints the axis ranges and labels with their window positions,
     /// the points of the series, the marker's position and the point picked at a window pixel.

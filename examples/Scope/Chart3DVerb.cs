@@ -5,7 +5,7 @@ using TwinCAT.Scope2.Charting.ChartingBase.Chart3D;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 7: builds the 3D data model of columns 1..3 of a CSV over its time column (time in s)
+    /// Builds the 3D data model of columns 1..3 of a CSV over its time column (time in s)
     /// and prints its extent, with the 3D chart container that a renderer would fill.
     /// </summary>
     public class Chart3DVerb : IVerb

@@ -8,7 +8,7 @@ using TwinCAT.Scope2.Communications;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 2: each chart type of the model, with an axis group, through ChartControlFactory, shown in a
+    /// Each chart type of the model, with an axis group, through ChartControlFactory, shown in a
     /// window and drawn to a bitmap; prints the presenter, the bitmap size and how many pixels
     /// differ from the top left one.
     /// </summary>

@@ -6,7 +6,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 1: renders the value columns of a CSV over its time column as a Y(t) chart, one graph
+    /// Renders the value columns of a CSV over its time column as a Y(t) chart, one graph
     /// per column with the series type (and fill mode) named for it, or with "xy" column 2 over
     /// column 1, and saves it as a PNG.
     /// </summary>

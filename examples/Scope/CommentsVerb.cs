@@ -9,7 +9,7 @@ using TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, comments: the comment window's view models on a scope project with a
+    /// Comments: the comment window's view models on a scope project with a
     /// chart. A comment per text is added from the toolbar and written as the comment view writes
     /// it; the hierarchy layout adds a comment group with a comment to the chart; the first comment
     /// is deleted (the question answered OK, as the host's dialog would); the project is saved and

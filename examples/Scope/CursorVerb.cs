@@ -5,7 +5,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 2: plots column 1 of a CSV over its time column, reads out a vertical cursor at a
+    /// Plots column 1 of a CSV over its time column, reads out a vertical cursor at a
     /// fraction of the X range and a cursor point at the first sample, hit-tests the graph at a
     /// window pixel, then zooms by dragging the mouse over the plot and pans back, printing the axis ranges after each.
     /// </summary>

@@ -7,7 +7,7 @@ using TwinCAT.Measurement.WizardBase;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 6, the detached configuration picker: records a project (as the scope API
+    /// The detached configuration picker: records a project (as the scope API
     /// verbs make it) on the local target through the Scope Server stand-in and detaches from the
     /// record, so that the server keeps its configuration; then <see cref="LoadDetachedConfigVM"/>
     /// lists the targets, the local one is chosen as its list does, the detached configurations of

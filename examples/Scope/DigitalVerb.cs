@@ -8,7 +8,7 @@ using TwinCAT.Scope2.Communications;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 3: a digital chart of the symbols beside the YT chart of a project
+    /// A digital chart of the symbols beside the YT chart of a project
     /// (<see cref="ApiHost"/>), recorded through the Scope Server stand-in while shown in a
     /// <see cref="ScopeProjectPanel"/>; prints for each channel tile the characters that its digits show.
     /// </summary>

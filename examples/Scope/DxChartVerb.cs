@@ -7,7 +7,7 @@ using DxChartFactory = TwinCAT.Scope2.Charting.ChartControlLib_DX.ChartFactory;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 8: the chart of a CSV on the Direct3D canvas (026, over the Managed DirectX stand-in):
+    /// The chart of a CSV on the Direct3D canvas (026, over the Managed DirectX stand-in):
     /// one graph per value column with the series type named for it, grids, a vertical cursor and
     /// a cursor point; hit-tests a window pixel with snapping, zooms by a mouse drag and saves the
     /// canvas's back buffer (ToBitmap) as a BMP. The stand-in draws no primitives, so the picture

@@ -6,7 +6,7 @@ using TwinCAT.Measurement.Scope.Control.LayerControl;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, the layer control: the project layer control of a project with a YT
+    /// The layer control: the project layer control of a project with a YT
     /// chart, as the tool window shows it: the chart's licence for layers (the licence stand-in
     /// refuses, so one layer may be added), the chart row, a layer added with its start point and
     /// duration, its data and style settings, its start moved, then the layer removed.

@@ -5,7 +5,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 6: applies a list of operations to the line-state runs of a graph and prints the runs
+    /// Applies a list of operations to the line-state runs of a graph and prints the runs
     /// (start index: states) and the point count after each.
     /// </summary>
     public class LinestateVerb : IVerb

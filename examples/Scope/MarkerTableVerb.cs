@@ -4,7 +4,7 @@ using System.Linq;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, the marker table view (<c>MarkerTableV</c> of 025, a WPF view over
+    /// The marker table view (<c>MarkerTableV</c> of 025, a WPF view over
     /// <see cref="TwinCAT.Measurement.Scope.API.Model.MarkerTableVM"/>): after a record with two time
     /// markers (as <c>apimarkers</c>), the table's Copy command as the view runs it: the whole table
     /// (parameter other than "True"), then a row clicked and only the selected rows ("True").

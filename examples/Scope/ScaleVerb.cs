@@ -5,7 +5,7 @@ using TwinCAT.Scope2.Charting.ChartingBase;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 3: scales a raw sample value the way a graph does (bit mask, scale factor, offset,
+    /// Scales a raw sample value the way a graph does (bit mask, scale factor, offset,
     /// linear or logarithmic), checks its validity and writes it as an axis label does.
     /// </summary>
     public class ScaleVerb : IVerb

@@ -11,7 +11,7 @@ using TwinCAT.Scope2.Communications;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 1: a scope project with a YT chart of all symbols and an XY chart of the
+    /// A scope project with a YT chart of all symbols and an XY chart of the
     /// first two, recorded through the Scope Server stand-in (<see cref="ApiHost"/>), shown in a
     /// <see cref="ScopeProjectPanel"/> in a window: prints the tabs and the pixels each chart
     /// draws, shows the XY chart, changes the chart colour, saves the project (the panel writes its

@@ -9,7 +9,7 @@ using TwinCAT.Scope2.Communications.TargetDefinitions;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, Data Scout export jobs: a track editor of the symbols (as the target
+    /// Data Scout export jobs: a track editor of the symbols (as the target
     /// browser hands them over, pointed at a recording in analytics files) exported through the
     /// Data Scout export wizard's view models: the start page starts an analytics file export, the
     /// finish page gets the folder, Create runs the export job; prints the pages, the job's lines

@@ -9,7 +9,7 @@ using TwinCAT.Scope2.Communications;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 4: a Data Scout project with the named track editors shown in a
+    /// A Data Scout project with the named track editors shown in a
     /// <see cref="DataScoutProjectPanel"/> in a window: prints a tab per track editor with its
     /// chart, adds and removes an editor, saves the project (the panel writes its layout into it)
     /// and shows the loaded project in a second panel.

@@ -12,7 +12,7 @@ using TwinCAT.Scope2.Communications.TargetDefinitions;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 4 with tracks: a track editor holding the symbols' tracks over a recording
+    /// A track editor holding the symbols' tracks over a recording
     /// in analytics files, shown in a <see cref="DataScoutProjectPanel"/>: prints the track rows, the
     /// graphs of the editor's chart with their values, and the values at a marker put on the tracks.
     /// </summary>

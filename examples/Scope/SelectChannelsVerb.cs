@@ -6,7 +6,7 @@ using TwinCAT.Measurement.Scope.Control;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, the channel selection dialog (<see cref="SelectChannelsDialog"/>): its
+    /// The channel selection dialog (<see cref="SelectChannelsDialog"/>): its
     /// view model over a data file (analytics files or a CSV file) with the channels chosen before
     /// ticked; the verb plays the user: a container (or channel) clicked, then OK or Cancel. Prints
     /// the tree before and after and the channels the dialog returns.

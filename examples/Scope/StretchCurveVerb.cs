@@ -11,7 +11,7 @@ using TwinCAT.Measurement.Scope.Control;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, the channel stretch dialog: a custom curve (<see cref="CustomCurveCreatorVM"/>)
+    /// The channel stretch dialog: a custom curve (<see cref="CustomCurveCreatorVM"/>)
     /// saved, which asks for the sample time to stretch the channels to through an
     /// <see cref="EditChannelStretchVM"/> (the creator's view shows it as <see cref="EditChannelStretchV"/>;
     /// here the verb plays the view and the user: the sample time typed, then OK, or the dialog closed

@@ -13,7 +13,7 @@ using TwinCAT.Measurement.Scope.Control;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, curve creator: a reference curve made from a teach file (analytics
+    /// Curve creator: a reference curve made from a teach file (analytics
     /// files) with <see cref="TeachFileCurveCreator"/>, on the UI thread as its window runs it: the
     /// curve of the file's first symbol is loaded into the creator's chart, then saved as new
     /// analytics files in the project folder (the export question answered "project folder", as

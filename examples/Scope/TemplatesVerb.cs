@@ -8,7 +8,7 @@ using TwinCAT.Measurement.Scope.Control.CommentWindow.ViewModel;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, the comment template window (<c>TemplateWindow</c>, over
+    /// The comment template window (<c>TemplateWindow</c>, over
     /// <see cref="TemplateWindowVM"/>): in a user settings folder, a template added per text and the
     /// window closed (it saves); the window opened again lists them; then a chart's
     /// "AddTemplateComment" menu command applied with the first template's file. Prints the

@@ -4,7 +4,7 @@ using TwinCAT.Scope2.Charting.ChartingBase.Tools;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 5: reads each text as a date or else as a time span, and writes it back in the chart's
+    /// Reads each text as a date or else as a time span, and writes it back in the chart's
     /// time formats.
     /// </summary>
     public class TimeVerb : IVerb

@@ -12,7 +12,7 @@ using TwinCAT.Scope2.Communications.TargetDefinitions;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, curve creator from tracks: a track editor holding the symbols' tracks
+    /// Curve creator from tracks: a track editor holding the symbols' tracks
     /// over a recording in analytics files (its project saved in the out folder), the whole
     /// recording selected, loaded into a <see cref="TrackCurveCreatorVM"/> as the Data Scout host
     /// hands it the editor (its internal <c>LoadFromEditor</c>); prints the curves and the point

@@ -9,7 +9,7 @@ using TwinCAT.Measurement.Scope.Control;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Scope control job 5, video replay: a project whose image marker shows an image channel (a camera of the
+    /// Video replay: a project whose image marker shows an image channel (a camera of the
     /// PLC, <see cref="ApiHost"/>), recorded through the Scope Server stand-in. The scope panel gives each image
     /// marker a video player (<c>VideoPlayer_WFH.UpdateMarker</c>), a WPF view; its view model is made here as the
     /// player makes it, and its commands and time line are used as the view's buttons and strip use them. Prints

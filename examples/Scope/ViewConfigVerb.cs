@@ -7,7 +7,7 @@ using TwinCAT.Scope2.View.ScopeViewControlLib;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 1 of the scope view control (033): a configuration in memory and as .tcscope. Loading
+    /// The scope view control (033): a configuration in memory and as .tcscope. Loading
     /// and saving through the control check its licence, which the stand-in refuses; the verb
     /// then does what the control does behind the check: builds the control from the read
     /// configuration, edits it (new chart and axis, a channel moved, an empty chart deleted) and

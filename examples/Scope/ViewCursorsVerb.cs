@@ -7,7 +7,7 @@ using TwinCAT.Scope2.View.ScopeViewControlLib;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 4 of the scope view control (033): a threshold trigger on a channel released while
+    /// The scope view control (033): a threshold trigger on a channel released while
     /// recording, then two time cursors on the recorded display with the channels' values and
     /// their distance, and two markers on the value axis with their difference.
     /// </summary>

@@ -8,7 +8,7 @@ using TwinCAT.Scope2.View.ScopeViewControlLib;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 3 of the scope view control (033): records, then exports the record in a format
+    /// The scope view control (033): records, then exports the record in a format
     /// (CSV, BIN, DAT, TDMS, SVD, or Event: the frames handed to the control's ExportDataEvent).
     /// Operating.Export checks the feature's licence (refused); the verb exports as it does once
     /// past the check, through the scope client's exporter.

@@ -6,7 +6,7 @@ using TwinCAT.Scope2.View.ScopeViewControlLib;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 7 of the scope view control (033): the product level and feature queries, which the
+    /// The scope view control (033): the product level and feature queries, which the
     /// licence service (a stand-in that always refuses) answers: the level, whether the full
     /// package is there, the control's licence-checked calls, and the features named on the
     /// command line (name=LEVEL+LEVEL...) at the control's level.

@@ -9,7 +9,7 @@ using TwinCAT.Scope2.View.ScopeViewControlLib;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 6 of the scope view control (033): the historical records of a topic. The host plays
+    /// The scope view control (033): the historical records of a topic. The host plays
     /// the broker and a data agent that describes its records (id,alias,start,end; local times)
     /// in the topic's historical stream, and the records of one of them in a stream of another
     /// topic; the control's session provider lists the records of its topic.

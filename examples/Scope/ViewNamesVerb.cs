@@ -5,7 +5,7 @@ using TwinCAT.Scope2.Communications;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 8 of the scope view control (033): unique names for new charts, axes and channels of
+    /// The scope view control (033): unique names for new charts, axes and channels of
     /// a configuration (level:name, e.g. Channel:Level), and names without their running number.
     /// </summary>
     public class ViewNamesVerb : IVerb

@@ -8,7 +8,7 @@ using TwinCAT.Scope2.View.ScopeViewControlLib;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 2 of the scope view control (033): records the configuration's channels from the
+    /// The scope view control (033): records the configuration's channels from the
     /// played PLC through the scope client (031) and the Scope Server stand-in, moves the chart's
     /// display (go to, scroll, undo, redo) and saves the data as .svd. The control's record and
     /// save methods check the licence (refused); the verb takes their steps behind the check.

@@ -7,7 +7,7 @@ using TwinCAT.Scope2.View.ScopeViewControlLib;
 namespace Examples.Scope
 {
     /// <summary>
-    /// Job 5 of the scope view control (033): the targets and symbols behind the acquisitions,
+    /// The scope view control (033): the targets and symbols behind the acquisitions,
     /// through the control's ADS communication pool. The host plays the configuration's PLC and
     /// the system services of this system and of the PLC's target; the verb gives each channel a
     /// wrong data type and lets the control's configuration check read the symbols back.

@@ -21,7 +21,7 @@ namespace Tests.Tc2Access
     {
     }
 
-    /// <summary>One test for each job of the TwinCAT 2 System Manager access, on the example's input files.</summary>
+    /// <summary>Tests of the TwinCAT 2 System Manager access, on the example's input files.</summary>
     [Collection("TcBaseData registry and device pool")]
     public class Tc2AccessJobTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.TcBaseData
 {
-    /// <summary>One test for each job of the XML data model, on the example's input files.</summary>
+    /// <summary>Tests of the XML data model, on the example's input files.</summary>
     [Collection("TcBaseData registry and device pool")]
     public class TcBaseDataJobTests
     {

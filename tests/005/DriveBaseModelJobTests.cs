@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests.DriveBase
 {
-    /// <summary>One test for each job of the drive base's article models, on the shipped catalogue.</summary>
+    /// <summary>Tests of the drive base's article models, on the shipped catalogue.</summary>
     [Collection("Drive base catalogue")]
     public class DriveBaseModelJobTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests.DriveCommon
 {
-    /// <summary>One test for each job of the common drive library, run the way the example runs it.</summary>
+    /// <summary>Tests of the common drive library, run the way the example runs it.</summary>
     public class DriveCommonJobTests
     {
         internal static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.DriveManagerLib
 {
     /// <summary>
-    /// One test for each job of the drive manager engine (008), run the way the example runs it. They
+    /// Tests of the drive manager engine (008), run the way the example runs it. They
     /// read the drive base's catalogue from the developer root, as the drive base's tests do.
     /// </summary>
     [Collection("Drive base catalogue")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.DriveManagerLib
 {
     /// <summary>
-    /// Offline axis configuration (job 2): a drive's logic made from its tree item without ADS over
+    /// Offline axis configuration: a drive's logic made from its tree item without ADS over
     /// the example's device description, configured through the automation helper as the example's
     /// verb axis does.
     /// </summary>

@@ -41,7 +41,7 @@ namespace Tests.TcMbxGateway
         }
     }
 
-    /// <summary>One test for each job of the mailbox gateway library, on the example's input files.</summary>
+    /// <summary>Tests of the mailbox gateway library, on the example's input files.</summary>
     [Collection("Drive base catalogue")]
     public class MbxGatewayJobTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.XaeAutomation
 {
-    /// <summary>One test for each job of the tree-item adapter, over the example's XAE project.</summary>
+    /// <summary>Tests of the tree-item adapter, over the example's XAE project.</summary>
     public class XaeAutomationJobTests
     {
         internal const int ItemNotFound = unchecked((int)0x98510001);

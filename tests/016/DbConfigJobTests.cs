@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.DBSrvConfiguration
 {
-    /// <summary>One test for each job of the database-server configuration, on the example's files.</summary>
+    /// <summary>Tests of the database-server configuration, on the example's files.</summary>
     public class DbConfigJobTests
     {
         internal static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);

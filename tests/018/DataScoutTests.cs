@@ -44,7 +44,7 @@ namespace Tests.DataScout
             return editor;
         }
 
-        // Job 1: a project with a track editor is saved as .tcscout and loads with its tracks,
+        // A project with a track editor is saved as .tcscout and loads with its tracks,
         // their data elements resolved to the recording.
         [Fact]
         public void ProjectLoadsWithTracksAndSources()
@@ -66,7 +66,7 @@ namespace Tests.DataScout
             Assert.All(tracks.SelectMany(t => t.DataElements), e => Assert.Same(back.ProjectSources.Sources.Single(), e.Target));
         }
 
-        // Job 3 and the export job: the track editor's data set goes to CSV through the job,
+        // The track editor's data set goes to CSV through the job,
         // which starts itself and ends Finished.
         [Fact]
         public void ExportJobWritesTheDataSetToCsv()
@@ -95,7 +95,7 @@ namespace Tests.DataScout
             Assert.False(string.IsNullOrEmpty(job.FailedMessage));
         }
 
-        // Job 2: tracks built from the browser's symbols are edited: an element copied in and
+        // Tracks built from the browser's symbols are edited: an element copied in and
         // removed again, a data type changed, undone and redone on the editor's undo stack.
         [Fact]
         public void TracksAreEditedWithUndoAndRedo()
@@ -148,7 +148,7 @@ namespace Tests.DataScout
             Assert.Equal(fPos.DataElements[0].SampleCount, first.TrackStartPosition);
         }
 
-        // Job 3: the records, time range and cycle time of a recording are read from its folder.
+        // The records, time range and cycle time of a recording are read from its folder.
         [Fact]
         public void RecordingFolderGivesRecordsAndCycleTime()
         {
@@ -162,7 +162,7 @@ namespace Tests.DataScout
             Assert.Equal(TimeSpan.FromMilliseconds(7), range.EndTime - range.StartTime);
         }
 
-        // Job 3: raw sample bytes are decoded at their offset, little-endian; strings end at the
+        // Raw sample bytes are decoded at their offset, little-endian; strings end at the
         // first NUL or their length.
         [Fact]
         public void ExtractorsDecodeSampleBytesAtTheirOffset()

@@ -24,7 +24,7 @@ namespace Tests.DataScout
 
         public void Dispose() { Directory.Delete(temp, true); }
 
-        // Job 3: curve sequences saved as analytics files read back with their values, and a
+        // Curve sequences saved as analytics files read back with their values, and a
         // project holding them zips the data files for mailing.
         [Fact]
         public void SequencesSaveAsAnalyticsFilesAndMailWithTheProject()

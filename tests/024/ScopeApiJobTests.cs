@@ -43,7 +43,7 @@ namespace Tests.ScopeApi
             return project;
         }
 
-        // Job 1: a project saved as .tcscopex loads back equal, channels bound to the pool's acquisitions.
+        // A project saved as .tcscopex loads back equal, channels bound to the pool's acquisitions.
         [Fact]
         public void ProjectIsSavedAndLoadedBackEqual()
         {
@@ -103,7 +103,7 @@ namespace Tests.ScopeApi
         }
     
 
-        // Job 3: the target browser's export of dragged PLC symbols is parsed into symbols and acquisitions.
+        // The target browser's export of dragged PLC symbols is parsed into symbols and acquisitions.
         [Fact]
         public void TargetBrowserExportBecomesAcquisitions()
         {
@@ -138,7 +138,7 @@ namespace Tests.ScopeApi
         }
     
 
-        // Job 4: analytics files (written by the IoT stand-in's sink) load as sequences, again after the project is saved.
+        // Analytics files (written by the IoT stand-in's sink) load as sequences, again after the project is saved.
         [Fact]
         public void AnalyticsFilesLoadAsSequences()
         {
@@ -198,7 +198,7 @@ namespace Tests.ScopeApi
             Assert.True(configurations > 0);
         }
 
-        // Job 5: statistics of a project, editing it by XML through the observer, options and user settings saved and loaded.
+        // Statistics of a project, editing it by XML through the observer, options and user settings saved and loaded.
         [Fact]
         public void StatisticsObserverAndUserSettings()
         {
@@ -249,7 +249,7 @@ namespace Tests.ScopeApi
         }
     
 
-        // Job 6: undo and redo of edits; a channel copied, moved (keeping its acquisition) and linked, the move undone.
+        // Undo and redo of edits; a channel copied, moved (keeping its acquisition) and linked, the move undone.
         [Fact]
         public void EditsAreUndoneAndMembersCopiedMovedAndLinked()
         {

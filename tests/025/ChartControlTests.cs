@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// Each chart type of the model through ChartControlFactory (job 2): the presenter for its type,
+    /// Each chart type of the model through ChartControlFactory: the presenter for its type,
     /// shown in a window and drawn to a bitmap.
     /// </summary>
     [Collection("Scope client")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The comment window's view models on a scope project (job 5): comments added from the
+    /// The comment window's view models on a scope project: comments added from the
     /// toolbar, a group with a comment in the hierarchy layout, deleting after the question, and
     /// the comments kept in the saved project.
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The curve creator (job 5): a reference curve loaded from a teach file (analytics files made
+    /// The curve creator: a reference curve loaded from a teach file (analytics files made
     /// from a table), or the curves of a track editor's tracks, saved as analytics files in the
     /// project folder.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The detached configuration picker (job 6): the local target's scope server (stand-in) lists
+    /// The detached configuration picker: the local target's scope server (stand-in) lists
     /// the connection that a record left detached, and the picker reads its configuration back.
     /// </summary>
     [Collection("Scope client")]

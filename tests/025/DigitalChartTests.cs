@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The digital value display (job 3): a digital chart recorded through the scope server
+    /// The digital value display: a digital chart recorded through the scope server
     /// stand-in shows each channel's last value in its tile's digits, decimal separator and sign included.
     /// </summary>
     [Collection("Scope client")]

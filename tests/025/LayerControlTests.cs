@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The layer control (job 5): a layer of a YT chart through the project layer control, under
+    /// The layer control: a layer of a YT chart through the project layer control, under
     /// the layer licence that the licence stand-in refuses.
     /// </summary>
     public class LayerControlTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The OPC UA configuration of an acquisition (job 6): credentials and certificate trust reach
+    /// The OPC UA configuration of an acquisition: credentials and certificate trust reach
     /// the scope server (stand-in, local target, port 14001) at index groups 29996 and 29995.
     /// </summary>
     [Collection("Scope client")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// A scope project in the project panel (job 1): a tab per chart with its presenter, the chart
+    /// A scope project in the project panel: a tab per chart with its presenter, the chart
     /// colour handed to the charts, the layout written into the saved project and restored by a
     /// panel on the loaded one.
     /// </summary>

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// Data Scout export jobs (job 5) through the export wizard's view models, on a recording in
+    /// Data Scout export jobs through the export wizard's view models, on a recording in
     /// analytics files made from a table.
     /// </summary>
     public class ScoutExportTests : IDisposable

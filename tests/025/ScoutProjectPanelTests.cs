@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// A Data Scout project in its panel (job 4): a tab per track editor holding the editor's
+    /// A Data Scout project in its panel: a tab per track editor holding the editor's
     /// chart, a tab added with an editor and closed, with its view model and chart disposed, when it is removed;
     /// the editor's track rows, the chart's graphs with the recorded values and the values at a marker.
     /// </summary>

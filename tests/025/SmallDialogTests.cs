@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The small dialogs' view models (job 5): the channel stretch dialog of the curve creator, the
+    /// The small dialogs' view models: the channel stretch dialog of the curve creator, the
     /// channel selection, the comment template window.
     /// </summary>
     public class SmallDialogTests : IDisposable
@@ -125,7 +125,7 @@ namespace Tests.ScopeControl
         }
     }
 
-    /// <summary>The marker table's Copy command (job 5): the whole table, or the rows selected.</summary>
+    /// <summary>The marker table's Copy command: the whole table, or the rows selected.</summary>
     [Collection("Scope client")]
     public class MarkerTableViewTests
     {

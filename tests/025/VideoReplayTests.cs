@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.ScopeControl
 {
     /// <summary>
-    /// The video replay (job 5): the video player's view model of an image marker over an image channel recorded
+    /// The video replay: the video player's view model of an image marker over an image channel recorded
     /// through the scope server stand-in shows the camera's pictures as they were recorded, following the record
     /// while it runs and the time position when stepped; the time line follows the position and the position viewer
     /// centres the frame among its neighbours.

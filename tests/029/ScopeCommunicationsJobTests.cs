@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests.ScopeCommunications
 {
-    /// <summary>One test for each job of the scope communications library, run the way the example runs it.</summary>
+    /// <summary>Tests of the scope communications library, run the way the example runs it.</summary>
     public class ScopeCommunicationsJobTests
     {
         internal static string Data(string name)

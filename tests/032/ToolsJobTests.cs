@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Tests.ScopeTools
 {
-    /// <summary>One test for each job of the scope tools, run the way the example runs it.</summary>
+    /// <summary>Tests of the scope tools, run the way the example runs it.</summary>
     [Collection("Scope tools")]
     public class ToolsJobTests
     {

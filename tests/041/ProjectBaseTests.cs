@@ -22,7 +22,7 @@ namespace Tests.MeasurementFramework
             return (project, a, b, s);
         }
 
-        // Job 1: a member tree; changes below reach the project, validation refuses values.
+        // A member tree; changes below reach the project, validation refuses values.
         [Fact]
         public void MembersJoinTheProjectAndTheirChangesReachIt()
         {
@@ -62,7 +62,7 @@ namespace Tests.MeasurementFramework
             Assert.NotEqual(project.Name, new TestProject().Name);
         }
 
-        // Job 2: a project saved to XML and read back gives the same tree.
+        // A project saved to XML and read back gives the same tree.
         [Fact]
         public void SavedProjectLoadsIntoAnEqualTree()
         {
@@ -135,7 +135,7 @@ namespace Tests.MeasurementFramework
             Assert.True(project.UnsavedChanges);
         }
 
-        // Job 3: undo and redo of value changes and of adding, removing and moving members.
+        // Undo and redo of value changes and of adding, removing and moving members.
         [Fact]
         public void UndoAndRedoRestoreValuesAndTheTree()
         {
@@ -198,7 +198,7 @@ namespace Tests.MeasurementFramework
             Assert.Equal(1, stack.UndoCount);
         }
 
-        // Job 4: drag and drop answers, copy, move and link; comments and questions.
+        // Drag and drop answers, copy, move and link; comments and questions.
         [Fact]
         public void DroppedMembersAreMovedCopiedOrLinkedByKeyState()
         {

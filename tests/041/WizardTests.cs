@@ -75,7 +75,7 @@ namespace Tests.MeasurementFramework
 
     public class WizardTests
     {
-        // Job 5: pages, next/back/create and the validation that keeps the wizard on a page.
+        // Pages, next/back/create and the validation that keeps the wizard on a page.
         [Fact]
         public void WizardGoesOnOnlyFromReadyPagesAndRebuildsAfterChanges()
         {
