@@ -62,7 +62,7 @@ namespace Tests.ScopeApi
         }
     
 
-        // Job 2: .tcscope into a project and back; a recorded .svd into .svdx and back, its data kept.
+        // .tcscope into a project and back; a recorded .svd into .svdx and back, its data kept.
         [Fact]
         public void OlderFilesAreConverted()
         {
