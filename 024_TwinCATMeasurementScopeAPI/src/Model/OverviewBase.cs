@@ -214,7 +214,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // Reset before loading, so that if the XML yields no fore colour the result is
             // DarkSlateGray instead of a value from the loader. This assignment goes through the
             // setter, so it can append an undo command.
-            ForeColor = Color.DarkSlateGray; //Fix for bug #199814 - Default DarkSlateGray overview color is overwritten when opening saved project
+            ForeColor = Color.DarkSlateGray; //Default DarkSlateGray overview color, so that it is not overwritten when opening saved project
                                              //	Was overwritten by xml loader, because in case of nothing found in xmlemenents (f.e. wrong startnode) the default values are taken
             base.ReadXml(reader);
         }
