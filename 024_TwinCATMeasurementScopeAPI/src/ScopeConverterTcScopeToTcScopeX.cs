@@ -28,8 +28,7 @@ namespace TwinCAT.Measurement.Scope.API
                 // Any other extension returns null instead of throwing. The comparison is
                 // case-sensitive, so ".TCSCOPE" is also rejected.
                 var xd = Scope2.Communications.ScopeXmlSerializer.ReadScope(tcScopePath);
-                var neoScopeProject = ProjectConverter(new Scope2.Communications.ScopeViewSerializable(xd));
-                return neoScopeProject;
+                return ProjectConverter(new Scope2.Communications.ScopeViewSerializable(xd));
             }
         }
 
