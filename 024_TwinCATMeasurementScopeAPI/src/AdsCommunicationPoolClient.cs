@@ -312,8 +312,7 @@ namespace TwinCAT.Measurement.Scope.API
         private string GetArrayPattern(string Name)
         {
             // Builds a pattern that matches "Name[n]" for a decimal index n.
-            var pattern = "^" + Name + @"\[(\d+)\]$";
-            return pattern;
+            return "^" + Name + @"\[(\d+)\]$";
         }
 
         private bool TryReadTaskTimes()
