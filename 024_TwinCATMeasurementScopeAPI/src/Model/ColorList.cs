@@ -40,8 +40,7 @@ namespace TwinCAT.Measurement.Scope.API.Model {
 				int R = (int)((double)this[tempCurrentColor].R * tempMultiplier) % 256;
 				int G = (int)((double)this[tempCurrentColor].G * tempMultiplier) % 256;
 				int B = (int)((double)this[tempCurrentColor].B * tempMultiplier) % 256;
-				Color colorToReturn = Color.FromArgb(R, G, B);
-				return colorToReturn;
+				return Color.FromArgb(R, G, B);
 			}
 			// An empty list yields Color.Empty.
 			return Color.Empty;
