@@ -184,8 +184,7 @@ namespace TwinCAT.Measurement.Scope.API.Statistics
             // Sample times are in 100 ns units, so 10000 of them make 1 ms; for example 5000 gives
             // "0.5ms".
             double value = sampleTime / 10000.0;
-            string output = value.ToString() + unit;
-            return output;
+            return value.ToString() + unit;
         }
 
         private string GetTaskSampleTime()
