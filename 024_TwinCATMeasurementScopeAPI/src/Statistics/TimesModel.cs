@@ -60,8 +60,7 @@ namespace TwinCAT.Measurement.Scope.API.Statistics
         {
             string unit = "ms";
             double value = sampleTime / 10000.0;
-            string output = value.ToString() + unit;
-            return output;
+            return value.ToString() + unit;
         }
 
         /// <summary>
