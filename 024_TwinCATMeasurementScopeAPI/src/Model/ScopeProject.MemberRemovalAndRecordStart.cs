@@ -44,9 +44,9 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 timemarker.AttachToAxis = true;
                 timemarker.AttachToAxisBrowsable = false;
                 BindProjectMarker(timemarker);
-                // 2147483647.0 (int.MaxValue as a double) marks a marker that has no position yet;
-                // only such markers get a default position here.
-                if (timemarker.Position == 2147483647.0)
+                // int.MaxValue, the position a new TimeMarker starts with, marks a marker that has
+                // no position yet; only such markers get a default position here.
+                if (timemarker.Position == int.MaxValue)
                 {
                     // This check comes before the Record check, so a state at or above Running
                     // places the marker in the middle of the first YT or XY chart's visible range.
