@@ -695,9 +695,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 RefAmsNetId = Reference.AmsNetId;
                 RefLocalServer = Reference.UseLocalServer;
                 RefDataType = Reference.DataType;
-                // When there is no data access, the protocol is set to 65535, a value outside any
-                // named member that this code uses.
-                RefProtocoll = Reference.DataAccess == null ? (ProtocollType)65535 : Reference.DataAccess.Protocoll;
+                // When there is no data access, the protocol is set to NONE.
+                RefProtocoll = Reference.DataAccess == null ? ProtocollType.NONE : Reference.DataAccess.Protocoll;
                 RefSampleTime = Reference.SampleTime;
                 RefFilePath = Reference.FilePath;
                 RefFullName = Reference.GetFullName();
@@ -765,9 +764,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <param name="numSamples">The num samples.</param>
         public override void ExtendDataStart(long numSamples)
         {
-            // The guard uses the literal 100000, while the message reports MaxSampleCount. When
-            // the limit would be exceeded, nothing is fetched and the call returns early.
-            if (this.SampleCount + numSamples > 100000L)
+            // When the limit would be exceeded, nothing is fetched and the call returns early.
+            if (this.SampleCount + numSamples > MaxSampleCount)
             {
                 RaiseMessage(string.Format(Resource.Sequence_InsertData_Unable_to_add_data_to_the_acquisition__0__because_the_sample_count_would_exceed_the_max_sample_count_of__1__samples, Name, MaxSampleCount), MessageEventArgs.MessageType.Error);
                 return;
