@@ -789,8 +789,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <param name="numSamples"></param>
         public override void ExtendDataStart(long numSamples)
         {
-            // The limit is a fixed 100000, although the message reports MaxSampleCount.
-            if (this.SampleCount + numSamples > 100000)
+            if (this.SampleCount + numSamples > Sequence.MaxSampleCount)
             {
                 this.RaiseMessage(string.Format(Resource.Sequence_InsertData_Unable_to_add_data_to_the_acquisition__0__because_the_sample_count_would_exceed_the_max_sample_count_of__1__samples, this.Name, Sequence.MaxSampleCount), MessageEventArgs.MessageType.Error);
                 return;
@@ -837,7 +836,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
         /// <param name="numSamples"></param>
         public override void ExtendDataEnd(long numSamples)
         {
-            if (this.SampleCount + numSamples > 100000)
+            if (this.SampleCount + numSamples > Sequence.MaxSampleCount)
             {
                 this.RaiseMessage(string.Format(Resource.Sequence_InsertData_Unable_to_add_data_to_the_acquisition__0__because_the_sample_count_would_exceed_the_max_sample_count_of__1__samples, this.Name, Sequence.MaxSampleCount), MessageEventArgs.MessageType.Error);
                 return;
