@@ -458,7 +458,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 else
                 {
-                    chartLayer.OpacityValue = 140;
+                    chartLayer.OpacityValue = ChartLayer.StartOpacityValue;
                 }
             }
         }
