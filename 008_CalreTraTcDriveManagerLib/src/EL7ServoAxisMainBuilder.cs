@@ -237,7 +237,6 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             if (input.EncPosOff.Unit is DistanceUnit)
                             {
-                                //Mantis #5981    
                                 var encPos = input.EncPosOff.ValueInSI;
                                 var distanceUnit = input.EncPosOff.Unit as DistanceUnit;
                                 if (input.Load.FeedConstantUnit == "mm")
@@ -269,7 +268,6 @@ namespace CalreTra.TcDriveManagerLib
                             input.SyncMotorModel.MinPosLin.Unit is DistanceUnit)
                         {
 
-                            //Mantis #5981
                             var minPos = input.SyncMotorModel.MinPosLin.ValueInSI;
                             var distanceUnit = input.SyncMotorModel.MinPosLin.Unit as DistanceUnit;
                             if (input.Load.FeedConstantUnit == "mm")
@@ -293,7 +291,6 @@ namespace CalreTra.TcDriveManagerLib
                         if (input.SyncMotorModel != null && input.SyncMotorModel.MaxPosLin != null &&
                             input.SyncMotorModel.MaxPosLin.Unit is DistanceUnit)
                         {
-                            //Mantis #5981    
                             var minPos = input.SyncMotorModel.MaxPosLin.ValueInSI;
                             var distanceUnit = input.SyncMotorModel.MaxPosLin.Unit as DistanceUnit;
                             // Same in-place unit change as for the minimum, here on MaxPosLin.
