@@ -303,7 +303,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public event AsyncCompletedEventHandler LoadCompleted;
 
-        //#1534: Don't use "Reset()" method directly. For semphore purpose call "InitReset()" instead.
+        //Don't use "Reset()" method directly. For semphore purpose call "InitReset()" instead.
         public void InitReset(EcProtocolType protocalType, UInt64 nProdCode, UInt64 nRevNo, string drvDescripFilePath)
         {
             if (this.protocalType != protocalType
@@ -427,7 +427,7 @@ namespace CalreTra.TcDriveManagerLib
                                 {
                                     foreach (var ut in dic.UnitTypes)
                                     {
-                                        //#1452: Should be case insensitive
+                                        //Should be case insensitive
                                         if (!String.IsNullOrEmpty(ut.Index) && unitTypeList.FirstOrDefault(u => Extra.ParseHexDecStringToInt(u.Index) == Extra.ParseHexDecStringToInt(ut.Index)) == null)
                                         {
                                             unitTypeList.Add(ut);
@@ -450,7 +450,7 @@ namespace CalreTra.TcDriveManagerLib
                                         {
                                             foreach (var ut in dic.UnitTypes)
                                             {
-                                                //#1452: Should be case insensitive
+                                                //Should be case insensitive
                                                 if (!String.IsNullOrEmpty(ut.Index) && unitTypeList.FirstOrDefault(u => Extra.ParseHexDecStringToInt(u.Index) == Extra.ParseHexDecStringToInt(ut.Index)) == null)
                                                 {
                                                     unitTypeList.Add(ut);
@@ -542,7 +542,7 @@ namespace CalreTra.TcDriveManagerLib
                         ModuleContent prevContent = null;
                         if (!String.IsNullOrEmpty(ethercatModule.Type.ModuleIdent))
                         {
-                            //#1452: Should be case insensitive
+                            //Should be case insensitive
                             prevContent = moduleContentList?.FirstOrDefault(p => !String.IsNullOrEmpty(p.Module?.Type?.ModuleIdent) && p.Module.Type.ModuleIdent.ParseHexDecStringToUint() == ethercatModule.Type.ModuleIdent.ParseHexDecStringToUint());
                             // Duplicate module identifiers are compared by parsed value, so "#x10"
                             // and "16" clash. The earlier definition is kept and the later one is
