@@ -157,8 +157,7 @@ namespace CalreTra.TcDriveManagerLib
                         byteList.AddRange(new byte[6]);                             // padding  
                         byteList.AddRange(BitConverter.GetBytes(nCommOffs));        // Commutation offset
                     }
-                    byte[] buffer = byteList.ToArray();
-                    return buffer;
+                    return byteList.ToArray();
                 }
             }
             return null;
@@ -484,8 +483,7 @@ namespace CalreTra.TcDriveManagerLib
                     {
                         byteList.Add((byte)userData[i]);     // Comment in encoder
                     }
-                    byte[] buffer = byteList.ToArray();
-                    return buffer;
+                    return byteList.ToArray();
                 }
             }
             return null;
