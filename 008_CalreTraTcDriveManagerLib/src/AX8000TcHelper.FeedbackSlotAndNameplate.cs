@@ -364,8 +364,7 @@ namespace CalreTra.TcDriveManagerLib
                             coeDataDataSheet.Items[2] is CoEDataItem dataSheetHexArr &&
                             dataSheetHexArr.GetBinaryArrFromValue(WhichValue.ActValue) is byte[] coeEdsArr)
                         {
-                            var ret = ElectronicDataSheet.GetNamePlate(coeEdsArr, CoE.Encoding);
-                            return ret;
+                            return ElectronicDataSheet.GetNamePlate(coeEdsArr, CoE.Encoding);
                         }
                     }
                 }
