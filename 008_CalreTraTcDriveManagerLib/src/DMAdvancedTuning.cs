@@ -104,20 +104,17 @@ namespace CalreTra.TcDriveManagerLib
 
             public ComplexNumber Clone()
             {
-                var c = new ComplexNumber(this.Real, this.Img);
-                return c;
+                return new ComplexNumber(this.Real, this.Img);
             }
 
             public static ComplexNumber operator +(ComplexNumber c1, ComplexNumber c2)
             {
-                var c = new ComplexNumber(c1.Real + c2.Real, c1.Img + c2.Img);
-                return c;
+                return new ComplexNumber(c1.Real + c2.Real, c1.Img + c2.Img);
             }
 
             public static ComplexNumber operator *(ComplexNumber c1, ComplexNumber c2)
             {
-                var c = new ComplexNumber(c1.Real * c2.Real - c1.Img * c2.Img, c1.Real * c2.Img + c1.Img * c2.Real);
-                return c;
+                return new ComplexNumber(c1.Real * c2.Real - c1.Img * c2.Img, c1.Real * c2.Img + c1.Img * c2.Real);
             }
 
             public static ComplexNumber operator /(ComplexNumber c1, ComplexNumber c2)
