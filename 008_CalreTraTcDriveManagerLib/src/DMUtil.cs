@@ -123,8 +123,7 @@ namespace CalreTra.TcDriveManagerLib
         /// </summary>
         public static double MODABS(double value, double modulo)
         {
-            double ret = (value % modulo + modulo) % modulo;
-            return ret;
+            return (value % modulo + modulo) % modulo;
         }
 
         /// <summary>
