@@ -1808,8 +1808,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             if (arrByte.Length >= 4)
                             {
-                                UInt32 nResult = BitConverter.ToUInt32(arrByte, 0);
-                                return nResult;
+                                return BitConverter.ToUInt32(arrByte, 0);
                             }
                         }
                     }
@@ -2191,8 +2190,7 @@ namespace CalreTra.TcDriveManagerLib
                     var key = "nc_" + ("0x" + nCode.ToString("X4"));
                     // A null culture makes ResourceManager use the current UI culture. A missing
                     // key returns null rather than an empty string.
-                    var res = NcAdsErrorResources.ResourceManager.GetString(key, culture);
-                    return res;
+                    return NcAdsErrorResources.ResourceManager.GetString(key, culture);
                 }
                 else
                 {
