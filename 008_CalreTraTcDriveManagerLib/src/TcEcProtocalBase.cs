@@ -299,8 +299,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     if ((ret != null) && (ret.Length >= len))
                     {
-                        var dump = new AXMP8ReadCrashDumpMemory(ret);
-                        return dump;
+                        return new AXMP8ReadCrashDumpMemory(ret);
                     }
                 }
             }
