@@ -109,8 +109,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     // The header and every item share the same encoding, so the text in the header
                     // and in the items is encoded the same way.
-                    NAMEPLATE tmpNameplate = new NAMEPLATE { Header = NAMEPLATE_HEADER.NewHeader(encoding), Items = tmpItemList };
-                    return tmpNameplate;
+                    return new NAMEPLATE { Header = NAMEPLATE_HEADER.NewHeader(encoding), Items = tmpItemList };
                 }
                 catch
                 {
