@@ -3050,8 +3050,7 @@ namespace CalreTra.TcDriveManagerLib
                             // The byte count comes from the item's bit size, not from the array
                             // length.
                             int nByteCount = coeItemCmdResponse.BitSize / 8;
-                            var evaRsp = new OnlineEvaluateCmdResponse(ba, nByteCount);
-                            return evaRsp;
+                            return new OnlineEvaluateCmdResponse(ba, nByteCount);
                         }
                     }
                 }
