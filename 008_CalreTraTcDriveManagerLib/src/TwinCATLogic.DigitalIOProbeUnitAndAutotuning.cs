@@ -639,8 +639,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public bool IsAutotuningAvailable(IDriveTree drvTree, List<ParaData> _parameters)
         {
-            bool bAccess = false;
-            return bAccess;
+            return false;
         }
 
         public bool IsAutotuningDriverAvailable()
