@@ -707,8 +707,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public bool InitSafetySettings(IDriveTree drvTree, DriveLogic drvLogic, TcDMDrive drvData)
         {
-            bool bRet = false;
-            return bRet;
+            return false;
         }
 
         public bool UpdateSafetySettings(IDriveTree drvTree)
@@ -720,8 +719,7 @@ namespace CalreTra.TcDriveManagerLib
 
         public SafetySettings LoadSafetySettings(IDriveTree drvTree, DriveLogic drvLogic)
         {
-            SafetySettings ret = null;
-            return ret;
+            return null;
         }
 
         #endregion  Safety
