@@ -49,8 +49,7 @@ namespace CalreTra.TcDriveManagerLib
                                 // The value is always rendered with LCID 1033, whatever the
                                 // current UI culture, so callers can compare it against fixed
                                 // English text.
-                                string sVal = soeDataItem.GetDisplayValue(nChn, WhichValue.SetValue, 1033, false);
-                                return sVal;
+                                return soeDataItem.GetDisplayValue(nChn, WhichValue.SetValue, 1033, false);
                             }
                         }
                     }
