@@ -299,8 +299,7 @@ namespace CalreTra.TcDriveManagerLib
                     var dval = opData.TryGetDoubleValueInUnit(nChn, WhichValue.ActValue, TcLogic.CurrentCulture);
                     if (dval.HasValue)
                     {
-                        int nVal = (int)dval.Value;
-                        return nVal;
+                        return (int)dval.Value;
                     }
                 }
             }
