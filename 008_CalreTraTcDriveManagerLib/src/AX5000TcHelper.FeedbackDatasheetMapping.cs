@@ -37,7 +37,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // The database parameter is matched by exact, case-sensitive name. The
                             // first match wins, so a duplicate name later in the list is ignored.
-                            CalreTra.TcDriveBase.FeedbackParameterType feedbackParameterType = ((IEnumerable<CalreTra.TcDriveBase.FeedbackParameterType>)databaseParameters).FirstOrDefault<CalreTra.TcDriveBase.FeedbackParameterType>((Func<CalreTra.TcDriveBase.FeedbackParameterType, bool>)(p => p.Name == mappingItem.DataName));
+                            CalreTra.TcDriveBase.FeedbackParameterType feedbackParameterType = databaseParameters.FirstOrDefault<CalreTra.TcDriveBase.FeedbackParameterType>(p => p.Name == mappingItem.DataName);
                             if (feedbackParameterType != null)
                             {
                                 if (feedbackParameterType.Data != null)
@@ -56,17 +56,17 @@ namespace CalreTra.TcDriveManagerLib
                                             // current culture, because SetDisplayValue parses with
                                             // that culture. For example, 2.5 becomes "2,5" under a
                                             // German culture.
-                                            double? paraValue = mappingItem.GetParaValue(new double?(double.Parse(feedbackParameterType.Data.Value, (IFormatProvider)CultureInfo.InvariantCulture)));
+                                            double? paraValue = mappingItem.GetParaValue(new double?(double.Parse(feedbackParameterType.Data.Value, CultureInfo.InvariantCulture)));
                                             // If the mapping yields no value, v keeps the raw
                                             // invariant text. That text is then parsed with the
                                             // current culture.
                                             if (paraValue.HasValue)
-                                                v = paraValue.Value.ToString((IFormatProvider)this.TcLogic.CurrentCulture);
+                                                v = paraValue.Value.ToString(this.TcLogic.CurrentCulture);
                                         }
                                         // Only the top-level parameter is queued, and only once
                                         // per Index. Several sub-items of one IDN therefore
                                         // produce a single init command.
-                                        if (soeDataItem.SetDisplayValue(drvChannel.ChnId, WhichValue.SetValue, v, this.TcLogic.CurrentCulture, false) && ((IEnumerable<SoEData>)SendList).FirstOrDefault<SoEData>((Func<SoEData, bool>)(s => s.Index == soeDataItem.Index)) == null)
+                                        if (soeDataItem.SetDisplayValue(drvChannel.ChnId, WhichValue.SetValue, v, this.TcLogic.CurrentCulture, false) && SendList.FirstOrDefault<SoEData>(s => s.Index == soeDataItem.Index) == null)
                                             SendList.Add((SoEData)soeDataItem.GetTopPara());
                                     }
                                     catch (BaseException ex)
@@ -74,11 +74,11 @@ namespace CalreTra.TcDriveManagerLib
                                         // BaseException reports carry the exception's own message.
                                         // The last argument differs from the generic catch below,
                                         // which reports without it.
-                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (string)null, true);
+                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", soeDataItem.IDN, soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), feedbackParameterType.Data.Value, feedbackParameterType.Name, ex.OwnMessage), ReportType.Error, null, true);
                                     }
                                     catch
                                     {
-                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)feedbackParameterType.Data.Value, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
+                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", soeDataItem.IDN, soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), feedbackParameterType.Data.Value, feedbackParameterType.Name), ReportType.Error, null, false);
                                     }
                                 }
                                 else if (feedbackParameterType.DataTable != null)
@@ -97,12 +97,12 @@ namespace CalreTra.TcDriveManagerLib
                                             // non-numeric cell throws FormatException here,
                                             // outside the inner try, and this aborts the whole
                                             // method through the outer catch.
-                                            double? paraValue = mappingItem.GetParaValue(new double?(double.Parse(strArray[index], (IFormatProvider)CultureInfo.InvariantCulture)));
+                                            double? paraValue = mappingItem.GetParaValue(new double?(double.Parse(strArray[index], CultureInfo.InvariantCulture)));
                                             // Unlike the scalar path, a null conversion result
                                             // means nothing is written.
                                             if (paraValue.HasValue)
                                             {
-                                                string v = paraValue.Value.ToString((IFormatProvider)this.TcLogic.CurrentCulture);
+                                                string v = paraValue.Value.ToString(this.TcLogic.CurrentCulture);
                                                 try
                                                 {
                                                     if (soeDataItem.SetDisplayValue(drvChannel.ChnId, WhichValue.SetValue, v, this.TcLogic.CurrentCulture, false))
@@ -110,19 +110,19 @@ namespace CalreTra.TcDriveManagerLib
                                                         // Here a rejected SetDisplayValue is reported as an
                                                         // error, while the scalar path above ignores it
                                                         // silently.
-                                                        if (((IEnumerable<SoEData>)SendList).FirstOrDefault<SoEData>((Func<SoEData, bool>)(s => s.Index == soeDataItem.Index)) == null)
+                                                        if (SendList.FirstOrDefault<SoEData>(s => s.Index == soeDataItem.Index) == null)
                                                             SendList.Add((SoEData)soeDataItem.GetTopPara());
                                                     }
                                                     else
-                                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
+                                                        this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", soeDataItem.IDN, soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), v, feedbackParameterType.Name), ReportType.Error, null, false);
                                                 }
                                                 catch (BaseException ex)
                                                 {
-                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name, (object)ex.OwnMessage), ReportType.Error, (string)null, true);
+                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}': {4}", soeDataItem.IDN, soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), v, feedbackParameterType.Name, ex.OwnMessage), ReportType.Error, null, true);
                                                 }
                                                 catch
                                                 {
-                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", (object)soeDataItem.IDN, (object)soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), (object)v, (object)feedbackParameterType.Name), ReportType.Error, (string)null, false);
+                                                    this.WriteReport(string.Format("Failed to set '{0}.{1}' with '{2}' of '{3}'.", soeDataItem.IDN, soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture), v, feedbackParameterType.Name), ReportType.Error, null, false);
                                                 }
                                             }
                                         }
@@ -142,7 +142,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // Unexpected failures are logged only as Information, with the full exception
                 // text, and the method returns false.
-                this.WriteReport(ex.ToString(), ReportType.Information, (string)null, false);
+                this.WriteReport(ex.ToString(), ReportType.Information, null, false);
             }
             return false;
         }
@@ -171,9 +171,9 @@ namespace CalreTra.TcDriveManagerLib
                 // The general parameters come first and the electrical ones after. If both set the
                 // same IDN, the electrical value is written last and its value stays in effect.
                 if (xmlFeedback.Parameters?.Count > 0)
-                    xmlFeedbackParamerterList.AddRange((IEnumerable<XmlFeedbackParamerter>)xmlFeedback.Parameters);
+                    xmlFeedbackParamerterList.AddRange(xmlFeedback.Parameters);
                 if (xmlElecFeedback.Parameters?.Count > 0)
-                    xmlFeedbackParamerterList.AddRange((IEnumerable<XmlFeedbackParamerter>)xmlElecFeedback.Parameters);
+                    xmlFeedbackParamerterList.AddRange(xmlElecFeedback.Parameters);
                 if (xmlFeedbackParamerterList?.Count > 0)
                 {
                     foreach (XmlFeedbackParamerter feedbackParamerter in xmlFeedbackParamerterList)
@@ -183,7 +183,7 @@ namespace CalreTra.TcDriveManagerLib
                         // higher.
                         ushort IDNfromStr = SoE.GetIDNfromStr(feedbackParamerter.IDN);
                         if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback2)
-                            IDNfromStr += (ushort)30;
+                            IDNfromStr += 30;
                         SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, IDNfromStr, feedbackParamerter.SubItem);
                         // This label uses the unshifted IDN text from the XML and is used only in
                         // error reports.
@@ -192,18 +192,18 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // The duplicate check uses both Index and SubItemPath, because here
                             // individual sub-items are queued rather than their top parameter.
-                            if (soeDataItem != null && soeDataItem.SetDisplayValue(drvChannel.ChnId, WhichValue.SetValue, feedbackParamerter.Data, this.TcLogic.CurrentCulture, false) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                            if (soeDataItem != null && soeDataItem.SetDisplayValue(drvChannel.ChnId, WhichValue.SetValue, feedbackParamerter.Data, this.TcLogic.CurrentCulture, false) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                                 SendList.Add(soeDataItem);
                         }
                         catch (BaseException ex)
                         {
                             // If soeDataItem is null, SetDisplayValue is never called, so no
                             // exception can reach these handlers with a null item.
-                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "': " + ex.OwnMessage, ReportType.Error, (string)null, true);
+                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "': " + ex.OwnMessage, ReportType.Error, null, true);
                         }
                         catch
                         {
-                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "'.", ReportType.Error, (string)null, false);
+                            this.WriteReport("Failed to set '" + soeDataItem.IDN + "." + soeDataItem.GetDisplayPath(this.TcLogic.CurrentCulture) + "' with '" + feedbackParamerter.Data + "' of '" + str + "'.", ReportType.Error, null, false);
                         }
                     }
                 }
@@ -213,7 +213,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             catch (Exception ex)
             {
-                this.WriteReport(ex.Message, ReportType.Information, (string)null, false);
+                this.WriteReport(ex.Message, ReportType.Information, null, false);
             }
             return false;
         }
@@ -240,7 +240,7 @@ namespace CalreTra.TcDriveManagerLib
             string str1 = "P-0-0150";
             if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Feedback2)
                 str1 = "P-0-0180";
-            int IDNfromStr1 = (int)SoE.GetIDNfromStr(str1);
+            int IDNfromStr1 = SoE.GetIDNfromStr(str1);
             if (dmFeedback.Calc == null)
                 dmFeedback.Calc = new DMCalc()
                 {
@@ -248,10 +248,10 @@ namespace CalreTra.TcDriveManagerLib
                 };
             if (dmFeedback.DatabaseType != null)
             {
-                if (!string.IsNullOrEmpty(((CalreTra.TcDriveBase.ElementBaseType)dmFeedback.DatabaseType).OrderCode))
+                if (!string.IsNullOrEmpty(dmFeedback.DatabaseType.OrderCode))
                 {
                     SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "arFeedbackTypeStr");
-                    if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, ((CalreTra.TcDriveBase.ElementBaseType)dmFeedback.DatabaseType).OrderCode, this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                    if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, dmFeedback.DatabaseType.OrderCode, this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                         SendList.Add(soeDataItem);
                 }
                 if (!string.IsNullOrEmpty(dmFeedback.DatabaseType.VendorName))
@@ -263,18 +263,18 @@ namespace CalreTra.TcDriveManagerLib
                         // invariant-culture text of each enum entry. The value written is then the
                         // current-culture text of that entry, because SetDisplayValue parses in
                         // the current culture.
-                        TcBaseData.EnumInfoType enumInfoType = ((IEnumerable<TcBaseData.EnumInfoType>)soeDataItem.EnumInfos).FirstOrDefault<TcBaseData.EnumInfoType>((Func<TcBaseData.EnumInfoType, bool>)(e => string.Compare(TcBaseData.Extra.GetCultureName(e.Text, CultureInfo.InvariantCulture.LCID), dmFeedback.DatabaseType.VendorName, true) == 0));
+                        TcBaseData.EnumInfoType enumInfoType = soeDataItem.EnumInfos.FirstOrDefault<TcBaseData.EnumInfoType>(e => string.Compare(TcBaseData.Extra.GetCultureName(e.Text, CultureInfo.InvariantCulture.LCID), dmFeedback.DatabaseType.VendorName, true) == 0);
                         if (enumInfoType != null)
                         {
                             string text = soeDataItem.GetEnumText(enumInfoType, this.TcLogic.CurrentCulture.LCID);
-                            if (soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, text, this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                            if (soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, text, this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                                 SendList.Add(soeDataItem);
                         }
                     }
                 }
                 SoEDataItem soeDataItem1 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "eFeedbackUse");
                 // eFeedbackUse is written as "0" for Feedback1 and "1" for any other use.
-                if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ? "0" : "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath)) == null)
+                if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation ? "0" : "1", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath) == null)
                     SendList.Add(soeDataItem1);
             }
             // nullable1 is the process interface, nullable2 is the parameter interface, nullable3
@@ -303,25 +303,25 @@ namespace CalreTra.TcDriveManagerLib
                     // The fixed values below are written only for interface 8. They are never
                     // reset when a different interface is chosen later.
                     SoEDataItem soeDataItem1 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.uData.stResolver.nSinCosAmplitudeCorrection_10000");
-                    if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath)) == null)
+                    if (soeDataItem1 != null && soeDataItem1.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem1.Index && s.SubItemPath == soeDataItem1.SubItemPath) == null)
                         SendList.Add(soeDataItem1);
                     SoEDataItem soeDataItem2 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.uData.stResolver.stAmplitudeMonitoring.nMaxLimit");
-                    if (soeDataItem2 != null && soeDataItem2.SetDisplayValue(chnId, WhichValue.SetValue, "115", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem2.Index && s.SubItemPath == soeDataItem2.SubItemPath)) == null)
+                    if (soeDataItem2 != null && soeDataItem2.SetDisplayValue(chnId, WhichValue.SetValue, "115", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem2.Index && s.SubItemPath == soeDataItem2.SubItemPath) == null)
                         SendList.Add(soeDataItem2);
                     SoEDataItem soeDataItem3 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.uData.stResolver.stAmplitudeMonitoring.nMinLimit");
-                    if (soeDataItem3 != null && soeDataItem3.SetDisplayValue(chnId, WhichValue.SetValue, "75", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem3.Index && s.SubItemPath == soeDataItem3.SubItemPath)) == null)
+                    if (soeDataItem3 != null && soeDataItem3.SetDisplayValue(chnId, WhichValue.SetValue, "75", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem3.Index && s.SubItemPath == soeDataItem3.SubItemPath) == null)
                         SendList.Add(soeDataItem3);
                     SoEDataItem soeDataItem4 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.uData.stResolver.stControl.bEnableOffsetAdjustment");
-                    if (soeDataItem4 != null && soeDataItem4.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem4.Index && s.SubItemPath == soeDataItem4.SubItemPath)) == null)
+                    if (soeDataItem4 != null && soeDataItem4.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem4.Index && s.SubItemPath == soeDataItem4.SubItemPath) == null)
                         SendList.Add(soeDataItem4);
                     SoEDataItem soeDataItem5 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.uData.stResolver.stControl.bEnablePhaseAdjustment");
-                    if (soeDataItem5 != null && soeDataItem5.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem5.Index && s.SubItemPath == soeDataItem5.SubItemPath)) == null)
+                    if (soeDataItem5 != null && soeDataItem5.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem5.Index && s.SubItemPath == soeDataItem5.SubItemPath) == null)
                         SendList.Add(soeDataItem5);
                     SoEDataItem soeDataItem6 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.uData.stResolver.stObserver.nBandWidth_Hz");
-                    if (soeDataItem6 != null && soeDataItem6.SetDisplayValue(chnId, WhichValue.SetValue, "500", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem6.Index && s.SubItemPath == soeDataItem6.SubItemPath)) == null)
+                    if (soeDataItem6 != null && soeDataItem6.SetDisplayValue(chnId, WhichValue.SetValue, "500", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem6.Index && s.SubItemPath == soeDataItem6.SubItemPath) == null)
                         SendList.Add(soeDataItem6);
                     SoEDataItem soeDataItem7 = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.uData.stResolver.stObserver.nCorrFactorIqToAcc");
-                    if (soeDataItem7 != null && soeDataItem7.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem7.Index && s.SubItemPath == soeDataItem7.SubItemPath)) == null)
+                    if (soeDataItem7 != null && soeDataItem7.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem7.Index && s.SubItemPath == soeDataItem7.SubItemPath) == null)
                         SendList.Add(soeDataItem7);
                 }
                 else
@@ -407,20 +407,20 @@ namespace CalreTra.TcDriveManagerLib
             if (nullable1.HasValue)
             {
                 SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.eProcessInterface");
-                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable1.ToString(), this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable1.ToString(), this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                     SendList.Add(soeDataItem);
             }
             if (nullable2.HasValue)
             {
                 SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stParaCh.eParaInterface");
-                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable2.ToString(), this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable2.ToString(), this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                     SendList.Add(soeDataItem);
             }
             // The velocity observer (P-0-0514 eMode = 1) is considered only for feedback 1.
             bool flag = false;
             if (dmFeedback.FeedbackUse == FeedbackTypeFeedbackUse.Commutation)
             {
-                string orderText = IDriveTreeHelper.GetRootDMDrive((IDriveTree)invChannel).ProductRevision;
+                string orderText = IDriveTreeHelper.GetRootDMDrive(invChannel).ProductRevision;
                 // On drives whose product revision matches this pattern, any non-zero parameter
                 // interface enables the observer. Failing that, a process interface other than 0
                 // or 3 enables it. On all other drives, only parameter interface 7 enables it.
@@ -437,7 +437,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // A false flag never writes eMode, so a mode enabled earlier stays on.
                 SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, SoE.GetIDNfromStr("P-0-0514"), "eMode");
-                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, "1", this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                     SendList.Add(soeDataItem);
             }
             // The connectors are written after the interfaces. The order of writes here is the
@@ -445,19 +445,19 @@ namespace CalreTra.TcDriveManagerLib
             if (nullable3.HasValue)
             {
                 SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stPowerManagement.eConnector");
-                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable3.ToString(), this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable3.ToString(), this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                     SendList.Add(soeDataItem);
             }
             if (nullable4.HasValue)
             {
                 SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stParaCh.eConnector");
-                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable4.ToString(), this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable4.ToString(), this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                     SendList.Add(soeDataItem);
             }
             if (nullable5.HasValue)
             {
                 SoEDataItem soeDataItem = this.LookupSoEDataItem(_parameters, (ushort)IDNfromStr1, "stProcessCh.eConnector");
-                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable5.ToString(), this.TcLogic.CurrentCulture, true) && ((IEnumerable<SoEDataItem>)SendList).FirstOrDefault<SoEDataItem>((Func<SoEDataItem, bool>)(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath)) == null)
+                if (soeDataItem != null && soeDataItem.SetDisplayValue(chnId, WhichValue.SetValue, nullable5.ToString(), this.TcLogic.CurrentCulture, true) && SendList.FirstOrDefault<SoEDataItem>(s => s.Index == soeDataItem.Index && s.SubItemPath == soeDataItem.SubItemPath) == null)
                     SendList.Add(soeDataItem);
             }
             // The boolean result is ignored, so this method gives no sign of whether the startup
