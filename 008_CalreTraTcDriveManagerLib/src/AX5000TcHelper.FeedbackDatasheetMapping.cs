@@ -288,7 +288,7 @@ namespace CalreTra.TcDriveManagerLib
             int? nullable5 = new int?();
             // A model with an absolute interface takes this branch. A zero absolute interface
             // falls back to the relative interface in the else branch.
-            if (model.AbsolutePositionInterface != (AbsolutePositionInterfaceType)0)
+            if (model.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item0Nointerface)
             {
                 if (model.AbsolutePositionInterface == (AbsolutePositionInterfaceType)8)
                 {
