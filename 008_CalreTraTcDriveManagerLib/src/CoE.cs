@@ -540,58 +540,58 @@ namespace CalreTra.TcDriveManagerLib
 
                 // Flags is created as ObjectTypeFlags but is cast to SubItemTypeFlags below.
                 coedataitem.Flags = new TcBaseData.ObjectTypeFlags();
-                ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access = new TcBaseData.AccessType();
+                coedataitem.Flags.Access = new TcBaseData.AccessType();
 
                 // Bits 0-2 are the read-state flags and bits 3-5 the write-state flags. When
                 // several are set, the highest state checked last wins. 0x07 therefore reads as
                 // Operational.
                 if ((sdoInfoEntry.ObjAccess & 0x01) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.ReadRestrictions = TcBaseData.AccessTypeReadRestrictions.PreOperational;
+                    coedataitem.Flags.Access.ReadRestrictions = TcBaseData.AccessTypeReadRestrictions.PreOperational;
 
                 if (((sdoInfoEntry.ObjAccess & 0x02) >> 1) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.ReadRestrictions = TcBaseData.AccessTypeReadRestrictions.SafeOperational;
+                    coedataitem.Flags.Access.ReadRestrictions = TcBaseData.AccessTypeReadRestrictions.SafeOperational;
 
                 if (((sdoInfoEntry.ObjAccess & 0x04) >> 2) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.ReadRestrictions = TcBaseData.AccessTypeReadRestrictions.Operational;
+                    coedataitem.Flags.Access.ReadRestrictions = TcBaseData.AccessTypeReadRestrictions.Operational;
 
                 if (((sdoInfoEntry.ObjAccess & 0x08) >> 3) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.WriteRestrictions = TcBaseData.AccessTypeWriteRestrictions.PreOperational;
+                    coedataitem.Flags.Access.WriteRestrictions = TcBaseData.AccessTypeWriteRestrictions.PreOperational;
 
                 if (((sdoInfoEntry.ObjAccess & 0x10) >> 4) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.WriteRestrictions = TcBaseData.AccessTypeWriteRestrictions.SafeOperational;
+                    coedataitem.Flags.Access.WriteRestrictions = TcBaseData.AccessTypeWriteRestrictions.SafeOperational;
 
                 if (((sdoInfoEntry.ObjAccess & 0x20) >> 5) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.WriteRestrictions = TcBaseData.AccessTypeWriteRestrictions.Operational;
+                    coedataitem.Flags.Access.WriteRestrictions = TcBaseData.AccessTypeWriteRestrictions.Operational;
 
                 if (((sdoInfoEntry.ObjAccess & 0x40) >> 6) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.RxPdo;
+                    coedataitem.Flags.PdoMapping = TcBaseData.FlagsPdoMapping.RxPdo;
 
                 // Bit 7 with bit 6 already set gives Tx_RxPdoMap. This relies on PdoMapping having
                 // been reset by the new Flags above.
                 if (((sdoInfoEntry.ObjAccess & 0x80) >> 7) == 0x01)
                 {
-                    if (((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping == default(TcBaseData.FlagsPdoMapping))
+                    if (coedataitem.Flags.PdoMapping == default(TcBaseData.FlagsPdoMapping))
                     {
-                        ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.TxPdo;
+                        coedataitem.Flags.PdoMapping = TcBaseData.FlagsPdoMapping.TxPdo;
                     }
                     else
                     {
-                        ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).PdoMapping = TcBaseData.FlagsPdoMapping.TxAndRxHasToBeMapped;
+                        coedataitem.Flags.PdoMapping = TcBaseData.FlagsPdoMapping.TxAndRxHasToBeMapped;
                     }
                 }
 
                 if (((sdoInfoEntry.ObjAccess & 0x100) >> 8) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Backup = 1;
+                    coedataitem.Flags.Backup = 1;
 
                 if (((sdoInfoEntry.ObjAccess & 0x200) >> 9) == 0x01)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Setting = 1;
+                    coedataitem.Flags.Setting = 1;
 
                 // An entry with none of the write bits 3-5 set is "ro". Any single write bit makes
                 // it "rw".
                 if (((sdoInfoEntry.ObjAccess & 0x38) >> 3) == 0)
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.Value = "ro";
+                    coedataitem.Flags.Access.Value = "ro";
                 else
-                    ((TcBaseData.SubItemTypeFlags)coedataitem.Flags).Access.Value = "rw";
+                    coedataitem.Flags.Access.Value = "rw";
             }
         }
 
