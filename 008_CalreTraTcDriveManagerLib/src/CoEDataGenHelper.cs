@@ -142,9 +142,9 @@ namespace CalreTra.TcDriveManagerLib
                 // The offline unit is based on the set value of the scaling reference
                 // (useScalingSetValue true).
                 coeitem.ScalingEntry = this.GetScalingEntry(coeitem, paralist, true, culture);
-                if (coeitem.ScalingEntry != null && !string.IsNullOrEmpty(((CalreTra.TcBaseData.ScalingType)coeitem.ScalingEntry).TargetUnit))
+                if (coeitem.ScalingEntry != null && !string.IsNullOrEmpty(coeitem.ScalingEntry.TargetUnit))
                 {
-                    CoEUnitType derivedUnitType = new CoEUnitType(((CalreTra.TcBaseData.ScalingType)coeitem.ScalingEntry).TargetUnit.ParseHexDecStringToUlong());
+                    CoEUnitType derivedUnitType = new CoEUnitType(coeitem.ScalingEntry.TargetUnit.ParseHexDecStringToUlong());
                     sDisplayUnit = this.GetDisplayUnit(derivedUnitType);
                 }
             }
@@ -165,9 +165,9 @@ namespace CalreTra.TcDriveManagerLib
                 // Passing false makes the scaling table id come from the reference object's actual
                 // value instead of its set value.
                 coeitem.ScalingEntryAct = this.GetScalingEntry(coeitem, paralist, false, culture);
-                if (coeitem.ScalingEntryAct != null && !string.IsNullOrEmpty(((CalreTra.TcBaseData.ScalingType)coeitem.ScalingEntryAct).TargetUnit))
+                if (coeitem.ScalingEntryAct != null && !string.IsNullOrEmpty(coeitem.ScalingEntryAct.TargetUnit))
                 {
-                    CoEUnitType derivedUnitType = new CoEUnitType(((CalreTra.TcBaseData.ScalingType)coeitem.ScalingEntryAct).TargetUnit.ParseHexDecStringToUlong());
+                    CoEUnitType derivedUnitType = new CoEUnitType(coeitem.ScalingEntryAct.TargetUnit.ParseHexDecStringToUlong());
                     coeitem.DisplayUnitAct = this.GetDisplayUnit(derivedUnitType);
                 }
             }
@@ -676,7 +676,7 @@ namespace CalreTra.TcDriveManagerLib
         {
             if (slotType.ModuleItems != null)
             {
-                foreach (object mClass in (object[])slotType.ModuleItems)
+                foreach (object mClass in slotType.ModuleItems)
                 {
                     if (mClass is CalreTra.TcBaseData.SlotTypeModuleClass)
                     {
@@ -1008,7 +1008,7 @@ namespace CalreTra.TcDriveManagerLib
                         else
                         {
                             // Fall back to English if no language id is set.
-                            string sSlotGroup = data.SlotGroupName.GetCultureName((int)CultureInfo.GetCultureInfo("en-US").LCID);
+                            string sSlotGroup = data.SlotGroupName.GetCultureName(CultureInfo.GetCultureInfo("en-US").LCID);
                             if (!string.IsNullOrEmpty(sSlotGroup))
                             {
                                 name.Value = name.Value.Replace("[SG]", sSlotGroup);
@@ -1045,7 +1045,7 @@ namespace CalreTra.TcDriveManagerLib
                         else
                         {
                             // Fall back to English if no language id is set.
-                            string sSlotGroupName = data.SlotName.GetCultureName((int)CultureInfo.GetCultureInfo("en-US").LCID);
+                            string sSlotGroupName = data.SlotName.GetCultureName(CultureInfo.GetCultureInfo("en-US").LCID);
                             if (!string.IsNullOrEmpty(sSlotGroupName))
                             {
                                 name.Value = name.Value.Replace("[SL]", sSlotGroupName);
@@ -1069,7 +1069,7 @@ namespace CalreTra.TcDriveManagerLib
             {
                 if (data.Name.Contains("[SG]") && data.SlotGroupName != null)
                 {
-                    string sSlotGroup = data.SlotGroupName.GetCultureName((int)CultureInfo.GetCultureInfo("en-US").LCID);
+                    string sSlotGroup = data.SlotGroupName.GetCultureName(CultureInfo.GetCultureInfo("en-US").LCID);
                     if (!string.IsNullOrEmpty(sSlotGroup))
                     {
                         data.Name = data.Name.Replace("[SG]", sSlotGroup);
@@ -1078,7 +1078,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 if (data.Name.Contains("[SL]") && data.SlotName != null && data.SlotName != null)
                 {
-                    string sSlotName = data.SlotName.GetCultureName((int)CultureInfo.GetCultureInfo("en-US").LCID);
+                    string sSlotName = data.SlotName.GetCultureName(CultureInfo.GetCultureInfo("en-US").LCID);
                     if (!string.IsNullOrEmpty(sSlotName))
                     {
                         data.Name = data.Name.Replace("[SL]", sSlotName);
@@ -1242,7 +1242,7 @@ namespace CalreTra.TcDriveManagerLib
 
                 if (dt.Items != null)
                 {
-                    foreach (object item in (object[])dt.Items)
+                    foreach (object item in dt.Items)
                     {
                         if (item is CalreTra.TcBaseData.EnumInfoType)
                         {
@@ -1266,7 +1266,7 @@ namespace CalreTra.TcDriveManagerLib
                                 CalreTra.TcBaseData.EtherCATDataTypeType arrSubDt = dictionaryType.DataTypes.FirstOrDefault(t => t.Name == sItem.Type);
                                 if (arrSubDt != null && arrSubDt.Items != null)
                                 {
-                                    object arrSubItem = ((object[])arrSubDt.Items).FirstOrDefault();
+                                    object arrSubItem = arrSubDt.Items.FirstOrDefault();
                                     if (arrSubItem != null && arrSubItem is CalreTra.TcBaseData.ArrayInfoType)
                                     {
                                         if (!string.IsNullOrEmpty(arrSubDt.BaseType))
@@ -1361,7 +1361,7 @@ namespace CalreTra.TcDriveManagerLib
 
                     if (dtDetailed.Items != null)
                     {
-                        foreach (object item in (object[])dtDetailed.Items)
+                        foreach (object item in dtDetailed.Items)
                         {
                             if (item is CalreTra.TcBaseData.EnumInfoType)
                             {
@@ -1460,7 +1460,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
 
                 // A detailed type without items is a plain value, so only its value type is set.
-                if (dtDetailed.Items == null || ((object[])dtDetailed.Items).Count() == 0)
+                if (dtDetailed.Items == null || dtDetailed.Items.Count() == 0)
                 {
                     coeItem.ValueType = this.TryGetValueType(dtDetailed);
                     if (coeItem.ValueType == null)
@@ -1474,7 +1474,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    foreach (object item in (object[])dtDetailed.Items)
+                    foreach (object item in dtDetailed.Items)
                     {
                         if (item is CalreTra.TcBaseData.EnumInfoType)
                         {
@@ -1497,7 +1497,7 @@ namespace CalreTra.TcDriveManagerLib
                         {
                             // An array must be the only item of its type. Otherwise nothing is
                             // expanded and an error is reported.
-                            if (((object[])dtDetailed.Items).Count() != 1)
+                            if (dtDetailed.Items.Count() != 1)
                             {
                                 string sMsg = $"{coeItem.Name} ({coeItem.GetDisplayPath(CultureInfo.InvariantCulture)}): More than one ArrayInfo in DataType {dtDetailed.Name}";
                                 this.WriteReport(sMsg, ReportType.Error);
@@ -1610,7 +1610,7 @@ namespace CalreTra.TcDriveManagerLib
                 {
                     displayFormat = CoEDisplayFormat.Float;
                 }
-                else if (dtName.IndexOf(DICXML_DATATYPE_BYTE) != -1 && dt.BaseType == DICXML_DATATYPE_BYTE && dt.Items != null && ((object[])dt.Items).FirstOrDefault() is CalreTra.TcBaseData.ArrayInfoType)
+                else if (dtName.IndexOf(DICXML_DATATYPE_BYTE) != -1 && dt.BaseType == DICXML_DATATYPE_BYTE && dt.Items != null && dt.Items.FirstOrDefault() is CalreTra.TcBaseData.ArrayInfoType)
                 {
                     displayFormat = CoEDisplayFormat.Bytearr;
                 }
@@ -1626,7 +1626,7 @@ namespace CalreTra.TcDriveManagerLib
 
             // A BYTE-named type based on BYTE whose first item is array info is treated as a byte
             // array.
-            if (valType == null && dtName.IndexOf(DICXML_DATATYPE_BYTE) != -1 && dt.BaseType == DICXML_DATATYPE_BYTE && dt.Items != null && ((object[])dt.Items).FirstOrDefault() is CalreTra.TcBaseData.ArrayInfoType)
+            if (valType == null && dtName.IndexOf(DICXML_DATATYPE_BYTE) != -1 && dt.BaseType == DICXML_DATATYPE_BYTE && dt.Items != null && dt.Items.FirstOrDefault() is CalreTra.TcBaseData.ArrayInfoType)
             {
                 valType = typeof(byte[]);
             }
@@ -1756,7 +1756,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
 
 
-                if (dt.Items == null || ((object[])dt.Items).Count() == 0)
+                if (dt.Items == null || dt.Items.Count() == 0)
                 {
                     coeItem.ValueType = TryGetValueType(dt);
                     if (coeItem.ValueType == null)
@@ -1771,7 +1771,7 @@ namespace CalreTra.TcDriveManagerLib
                 }
                 else
                 {
-                    foreach (object item in (object[])dt.Items)
+                    foreach (object item in dt.Items)
                     {
                         if (item is CalreTra.TcBaseData.EnumInfoType)
                         {
@@ -1789,7 +1789,7 @@ namespace CalreTra.TcDriveManagerLib
                         }
                         else if (item is CalreTra.TcBaseData.ArrayInfoType)
                         {
-                            if (((object[])dt.Items).Count() != 1)
+                            if (dt.Items.Count() != 1)
                             {
                                 string sMsg = string.Format("{0} ({1}): More than one ArrayInfo in DataType {2}", coeItem.Name, coeItem.GetObjectIndexString(), dt.Name);
                                 this.WriteReport(sMsg, ReportType.Error);
