@@ -58,8 +58,7 @@ namespace TwinCAT.Measurement.Scope.Control
         }
         static Scope2.Charting.ChartingBase.Chart CreateGDIChart(ChartControl chartControl) {
 
-            var chart = new Scope2.Charting.ChartingBase.Chart(chartControl, Scope2.Charting.ChartControlLib_GDI.ChartFactory.Instance);
-            return chart;
+            return new Scope2.Charting.ChartingBase.Chart(chartControl, Scope2.Charting.ChartControlLib_GDI.ChartFactory.Instance);
         }
         static Scope2.Charting.ChartingBase.Chart CreateDirectXChart(ChartControl chartControl, Action<Exception> ErrorHandler, Action<Exception> DxMemoryError) {
 
@@ -83,8 +82,7 @@ namespace TwinCAT.Measurement.Scope.Control
         }
         static Scope2.Charting.ChartingBase.Chart CreateHMIChart(ChartControl chartControl) { 
 
-            var chart = new Scope2.Charting.ChartControlLib_HMI.HMIChart(chartControl, Scope2.Charting.ChartControlLib_HMI.ChartFactory.Instance);
-            return chart;
+            return new Scope2.Charting.ChartControlLib_HMI.HMIChart(chartControl, Scope2.Charting.ChartControlLib_HMI.ChartFactory.Instance);
         }
     }
 }
