@@ -302,8 +302,7 @@ namespace TwinCAT.Measurement.Scope.Control.LayerControl
             // Only the first sequence the data pool creates is returned, even when several symbols
             // were dropped. filePath may still be empty here if no symbol resolved to a file
             // source.
-            IotFileSequence s = this.ScopeProject.DataPool.AddIotFileSequence(filePath, plcSymbolList, start, end).FirstOrDefault();
-            return s;
+            return this.ScopeProject.DataPool.AddIotFileSequence(filePath, plcSymbolList, start, end).FirstOrDefault();
         }
 
         private void addedRefDataCollector(RefDataCollector refDataCollector)
