@@ -137,10 +137,7 @@ namespace TwinCAT.Measurement.Scope.Control
                         var conItem = Configs.SelectedItem as ConnectionScrollData;
                         if (conItem != null)
                         {
-                            var s = AdsCommunicationPool.GetConfigFromServer(t.GetAmsNetId(), conItem.Data);
-
-
-                            return s;
+                            return AdsCommunicationPool.GetConfigFromServer(t.GetAmsNetId(), conItem.Data);
                         }
                     }
                 }
