@@ -303,9 +303,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             IChartFactory chartFactory = new OpenGLChartFactory();
 
-            var chartControl = new ChartControl(chartFactory);
-
-            return chartControl;
+            return new ChartControl(chartFactory);
         }
 
 
