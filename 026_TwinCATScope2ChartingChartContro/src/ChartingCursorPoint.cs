@@ -151,17 +151,17 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 					this.xPositionMarker.Width = (float)base.MarkerLineWidth;
 					this.yPositionMarker.Width = (float)base.MarkerLineWidth;
 				}
-				float num;
+				float pointGap;
 				bool flag4 = (base.MarkerType & ChartingBase.MarkerType.Circle) == ChartingBase.MarkerType.Circle;
 				if (flag4)
 				{
 					// Gap left on each side of the point so the guide lines stop short of the
 					// circle stroke, or of their own half width when there is no circle.
-					num = (float)base.LineWidth * 1.7f;
+					pointGap = (float)base.LineWidth * 1.7f;
 				}
 				else
 				{
-					num = this.xPositionMarker.Width * 0.5f;
+					pointGap = this.xPositionMarker.Width * 0.5f;
 				}
 				// Maps pixel y to clip space, with 2/Height spanning -1..1, then shifts by the
 				// plot offset and the cursor x in clip units.
@@ -173,9 +173,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				// The first segment runs from the axis edge up to just below the point. The second
 				// segment, below, continues from just above the point to the top of the client
 				// area.
-				this.xPosPoints[1] = new Vector3(0f, base.YPosition * (float)((Control)this.parentCanvas).ClientRectangle.Height * this.seriesYScaling + (float)base.margin.Bottom + (float)base.margin.Top - 1f - num, 0f);
+				this.xPosPoints[1] = new Vector3(0f, base.YPosition * (float)((Control)this.parentCanvas).ClientRectangle.Height * this.seriesYScaling + (float)base.margin.Bottom + (float)base.margin.Top - 1f - pointGap, 0f);
 				this.xPositionMarker.DrawTransform(this.xPosPoints, matrix, base.MarkerLineColor);
-				this.xPosPoints[0] = new Vector3(0f, base.YPosition * (float)((Control)this.ParentCanvas).ClientRectangle.Height * this.seriesYScaling + (float)base.margin.Bottom + (float)base.margin.Top - 1f + num, 0f);
+				this.xPosPoints[0] = new Vector3(0f, base.YPosition * (float)((Control)this.ParentCanvas).ClientRectangle.Height * this.seriesYScaling + (float)base.margin.Bottom + (float)base.margin.Top - 1f + pointGap, 0f);
 				this.xPosPoints[1] = new Vector3(0f, (float)((Control)this.parentCanvas).ClientRectangle.Height, 0f);
 				this.xPositionMarker.DrawTransform(this.xPosPoints, matrix, base.MarkerLineColor);
 				Matrix matrix2 = Matrix.Scaling(2f / (float)((Control)this.parentCanvas).ClientRectangle.Width, 1f, 1f);
@@ -183,9 +183,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				matrix2 = Matrix.Multiply(matrix2, Matrix.Translation(0f, 1f - this.seriesYScaling, 0f));
 				matrix2 = Matrix.Multiply(matrix2, Matrix.Translation(0f, base.YPosition * 2f * this.seriesYScaling, 0f));
 				this.yPosPoints[0] = new Vector3(0f, 0f, 0f);
-				this.yPosPoints[1] = new Vector3(base.XPosition * (float)((Control)this.parentCanvas).ClientRectangle.Width * this.seriesXScaling + (float)base.margin.Left + (float)base.margin.Right - 1f - num, 0f, 0f);
+				this.yPosPoints[1] = new Vector3(base.XPosition * (float)((Control)this.parentCanvas).ClientRectangle.Width * this.seriesXScaling + (float)base.margin.Left + (float)base.margin.Right - 1f - pointGap, 0f, 0f);
 				this.yPositionMarker.DrawTransform(this.yPosPoints, matrix2, base.MarkerLineColor);
-				this.yPosPoints[0] = new Vector3(base.XPosition * (float)((Control)this.parentCanvas).ClientRectangle.Width * this.seriesXScaling + (float)base.margin.Left + (float)base.margin.Right - 1f + num, 0f, 0f);
+				this.yPosPoints[0] = new Vector3(base.XPosition * (float)((Control)this.parentCanvas).ClientRectangle.Width * this.seriesXScaling + (float)base.margin.Left + (float)base.margin.Right - 1f + pointGap, 0f, 0f);
 				this.yPosPoints[1] = new Vector3((float)((Control)this.ParentCanvas).ClientRectangle.Width, 0f, 0f);
 				this.yPositionMarker.DrawTransform(this.yPosPoints, matrix2, base.MarkerLineColor);
 			}
@@ -247,9 +247,9 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			// The device World transform is shared with the rest of the canvas. It is saved here
 			// and restored after drawing; an exception before the restore leaves it changed.
 			Matrix world = this.parentCanvas.Device.Transform.World;
-			float num = base.Size * 10000f / 200f / (float)this.parentCanvas.CanvasRect.Height;
-			float num2 = base.Size * 10000f / 200f / (float)this.parentCanvas.CanvasRect.Width;
-			this.parentCanvas.Device.Transform.World = Matrix.Scaling(num2, num, 1f);
+			float yScale = base.Size * 10000f / 200f / (float)this.parentCanvas.CanvasRect.Height;
+			float xScale = base.Size * 10000f / 200f / (float)this.parentCanvas.CanvasRect.Width;
+			this.parentCanvas.Device.Transform.World = Matrix.Scaling(xScale, yScale, 1f);
 			this.parentCanvas.Device.Transform.World = Matrix.Multiply(this.parentCanvas.Device.Transform.World, Matrix.Translation(-5000f, -5000f, 0f));
 			this.parentCanvas.Device.Transform.World = Matrix.Multiply(this.parentCanvas.Device.Transform.World, Matrix.Translation((1f - this.seriesXScaling) * 5000f, (1f - this.seriesYScaling) * 5000f, 0f));
 			this.parentCanvas.Device.Transform.World = Matrix.Multiply(this.parentCanvas.Device.Transform.World, Matrix.Translation(base.XPosition * 10000f * this.seriesXScaling, base.YPosition * 10000f * this.seriesYScaling, 0f));
@@ -299,16 +299,16 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				// Rounds half the line width up, then adds one when its parity differs from
 				// LineWidth's. LineWidth 3 gives 2, then 3; LineWidth 2 gives 1, then 2. This
 				// keeps the arms the same parity as the circle stroke. Reset uses the same rule.
-				int num = (int)Math.Ceiling((double)((float)base.LineWidth * 0.5f));
-				bool flag3 = base.LineWidth * 5 % 2 != num % 2;
+				int armWidth = (int)Math.Ceiling((double)((float)base.LineWidth * 0.5f));
+				bool flag3 = base.LineWidth * 5 % 2 != armWidth % 2;
 				if (flag3)
 				{
-					num++;
+					armWidth++;
 				}
-				this.topCrossLine.Width = (float)num;
-				this.bottomCrossLine.Width = (float)num;
-				this.leftCrossLine.Width = (float)num;
-				this.rightCrossLine.Width = (float)num;
+				this.topCrossLine.Width = (float)armWidth;
+				this.bottomCrossLine.Width = (float)armWidth;
+				this.leftCrossLine.Width = (float)armWidth;
+				this.rightCrossLine.Width = (float)armWidth;
 				bool flag4 = (base.MarkerType & ChartingBase.MarkerType.Fill) == ChartingBase.MarkerType.Fill;
 				// When filled, the arms run to the centre. Otherwise they stop 35 units out and
 				// leave a gap around the point.
@@ -475,30 +475,30 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				Width = (float)base.LineWidth
 			};
 			this.SetPattern();
-			int num = (int)Math.Ceiling((double)((float)base.LineWidth * 0.5f));
-			bool flag17 = base.LineWidth * 5 % 2 != num % 2;
+			int armWidth = (int)Math.Ceiling((double)((float)base.LineWidth * 0.5f));
+			bool flag17 = base.LineWidth * 5 % 2 != armWidth % 2;
 			if (flag17)
 			{
-				num++;
+				armWidth++;
 			}
 			bool flag18 = (base.MarkerType & ChartingBase.MarkerType.Marker) == ChartingBase.MarkerType.Marker;
 			if (flag18)
 			{
 				this.topCrossLine = new Line(this.parentCanvas.Device)
 				{
-					Width = (float)num
+					Width = (float)armWidth
 				};
 				this.bottomCrossLine = new Line(this.parentCanvas.Device)
 				{
-					Width = (float)num
+					Width = (float)armWidth
 				};
 				this.leftCrossLine = new Line(this.parentCanvas.Device)
 				{
-					Width = (float)num
+					Width = (float)armWidth
 				};
 				this.rightCrossLine = new Line(this.parentCanvas.Device)
 				{
-					Width = (float)num
+					Width = (float)armWidth
 				};
 			}
 			result = true;
