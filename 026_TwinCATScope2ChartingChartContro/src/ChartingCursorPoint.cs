@@ -247,8 +247,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			// The device World transform is shared with the rest of the canvas. It is saved here
 			// and restored after drawing; an exception before the restore leaves it changed.
 			Matrix world = this.parentCanvas.Device.Transform.World;
-			float yScale = base.Size * 10000f / 200f / (float)this.parentCanvas.CanvasRect.Height;
-			float xScale = base.Size * 10000f / 200f / (float)this.parentCanvas.CanvasRect.Width;
+			float yScale = base.Size * 10000f / diameter / (float)this.parentCanvas.CanvasRect.Height;
+			float xScale = base.Size * 10000f / diameter / (float)this.parentCanvas.CanvasRect.Width;
 			this.parentCanvas.Device.Transform.World = Matrix.Scaling(xScale, yScale, 1f);
 			this.parentCanvas.Device.Transform.World = Matrix.Multiply(this.parentCanvas.Device.Transform.World, Matrix.Translation(-5000f, -5000f, 0f));
 			this.parentCanvas.Device.Transform.World = Matrix.Multiply(this.parentCanvas.Device.Transform.World, Matrix.Translation((1f - this.seriesXScaling) * 5000f, (1f - this.seriesYScaling) * 5000f, 0f));
@@ -362,8 +362,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 			// 10 give 10 / 0.1 / 200 = 0.5.
 			this.widthRatio = (float)this.parentCanvas.CanvasRect.Width / 10000f;
 			this.heightRatio = (float)this.parentCanvas.CanvasRect.Height / 10000f;
-			this.widthRatio = base.Size / this.widthRatio / 200f;
-			this.heightRatio = base.Size / this.heightRatio / 200f;
+			this.widthRatio = base.Size / this.widthRatio / diameter;
+			this.heightRatio = base.Size / this.heightRatio / diameter;
 			// Resize builds Scale as scale(0.0002) then translate(-1,-1) then
 			// scale(scaleX,scaleY), so M41 = -scaleX and M11 = 0.0002*scaleX. For example, scaleX
 			// 0.8 gives 0.8 * 1.00016 = 0.800128, which is almost the plot-area fraction.
