@@ -1163,7 +1163,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             PointF relativePosition = new PointF((float)(location.X - canvasRect.Left) / (float)canvasRect.Width,
                                                  1f - (float)(location.Y - canvasRect.Top) / (float)canvasRect.Height);
             Point canvasPosition = new Point(location.X - canvasRect.X, canvasRect.Height + canvasRect.Y - location.Y);
-            SizeF tolerance = new SizeF(10f / canvasRect.Width, 10f / canvasRect.Height);
+            SizeF tolerance = new SizeF(Constants.CursorHitDeltaF / canvasRect.Width, Constants.CursorHitDeltaF / canvasRect.Height);
 
             // All cursors are tested against the point. The last one that matches in each category
             // (horizontal, vertical, point) wins.
