@@ -119,13 +119,13 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
         /// </summary>
         internal virtual float XZeroPos
         {
-            get { return (float) this.xZero; }
+            get { return this.xZero; }
         }
         internal virtual float YZeroPos
         {
             get
             {
-                return (float)this.yZero;
+                return this.yZero;
             }
         }
 
