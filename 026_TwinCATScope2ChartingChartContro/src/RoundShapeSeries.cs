@@ -148,8 +148,8 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
             // angles change.
             if (latestSteps != steps || xLatestRadius != xRadius || yLatestRadius != yRaius || latestCenter != graphPoints[0] || latestStartPoint != startPoint || latestSweepPoint != sweepPoint)
             {
-                xLatestRadius = (float)xRadius;
-                yLatestRadius = (float)yRaius;
+                xLatestRadius = xRadius;
+                yLatestRadius = yRaius;
                 latestSteps = steps;
                 latestCenter = graphPoints[0];
                 latestStartPoint = startPoint;
