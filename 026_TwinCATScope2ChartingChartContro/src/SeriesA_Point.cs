@@ -151,7 +151,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				-transformation.Y * Scale.M42,
 				0.0f);
 
-			parentControl.Device.RenderState.PointSize = (float)MarkSize;
+			parentControl.Device.RenderState.PointSize = MarkSize;
 			parentControl.Device.SetStreamSource(0, MarkerPoints, 0);
 			parentControl.Device.Transform.View = Microsoft.DirectX.Matrix.Multiply(parentControl.Device.Transform.View, transformMarks);
 
