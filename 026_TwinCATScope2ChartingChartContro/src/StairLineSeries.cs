@@ -238,7 +238,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 						parentControl.Device.Transform.View = Microsoft.DirectX.Matrix.Multiply(parentControl.Device.Transform.View, transformMarks);
 
 						    parentControl.Device.Material = fillMaterial;
-							parentControl.Device.RenderState.PointSize = (float)MarkSize;
+							parentControl.Device.RenderState.PointSize = MarkSize;
 							parentControl.Device.RenderState.AlphaBlendEnable = true;
 							parentControl.Device.RenderState.SourceBlend = Microsoft.DirectX.Direct3D.Blend.SourceAlpha;
 							parentControl.Device.RenderState.DestinationBlend = Microsoft.DirectX.Direct3D.Blend.InvSourceAlpha;
@@ -283,7 +283,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 						parentControl.Device.Transform.View = Microsoft.DirectX.Matrix.Multiply(parentControl.Device.Transform.View, transformMarks);
 							{
 								parentControl.Device.Material = markerMaterial;
-								parentControl.Device.RenderState.PointSize = (float)MarkSize;
+								parentControl.Device.RenderState.PointSize = MarkSize;
 								parentControl.Device.SetStreamSource(0, MarkerPoints, 0);
 								parentControl.Device.DrawPrimitives(Microsoft.DirectX.Direct3D.PrimitiveType.PointList, 0, MarkerPointCount);
 							}
@@ -296,7 +296,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 				// Selection mode
 				else
 				{
-					parentControl.Device.RenderState.PointSize = (float)MarkSize;
+					parentControl.Device.RenderState.PointSize = MarkSize;
 					parentControl.Device.SetStreamSource(0, MarkerPoints, 0);
 					// Selection limits are value indices; doubling gives the matching vertex
 					// indices.
@@ -427,7 +427,7 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_DX
 						parentControl.Device.Transform.View = Microsoft.DirectX.Matrix.Multiply(parentControl.Device.Transform.View, transformMarks);
 
                         parentControl.Device.Material = fillMaterial;
-                        parentControl.Device.RenderState.PointSize = (float)MarkSize;
+                        parentControl.Device.RenderState.PointSize = MarkSize;
                         parentControl.Device.RenderState.AlphaBlendEnable = true;
                         parentControl.Device.RenderState.SourceBlend = Microsoft.DirectX.Direct3D.Blend.SourceAlpha;
                         parentControl.Device.RenderState.DestinationBlend = Microsoft.DirectX.Direct3D.Blend.InvSourceAlpha;
