@@ -255,30 +255,30 @@ namespace TwinCAT.Scope2.Charting.ChartControlLib_GDI
         // Each of the four strokes runs Size pixels out from the centre. Without a filled circle,
         // the end near the centre is pulled back by lineWidth, which leaves the middle open.
         int rightLine = myPosY + 1;
-        int leftLine = rightLine - (int)this.Size;
+        int leftLine = rightLine - this.Size;
         if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           rightLine -= lineWidth;
         }
         graphics.DrawLine(innerPen, topLine, leftLine, botLine, rightLine);
-        leftLine = (int)myPosY;
-        rightLine = (int)leftLine + (int)this.Size;
+        leftLine = myPosY;
+        rightLine = leftLine + this.Size;
         if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           leftLine += lineWidth;
         }
         graphics.DrawLine(innerPen, topLine, leftLine, botLine, rightLine);
-        leftLine = (int)myPosY;
-        rightLine = (int)leftLine;
-        botLine = (int)myPosX + 1;
-        topLine = (int)botLine - (int)this.Size;
+        leftLine = myPosY;
+        rightLine = leftLine;
+        botLine = myPosX + 1;
+        topLine = botLine - this.Size;
         if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           botLine -= lineWidth;
         }
         graphics.DrawLine(innerPen, topLine, leftLine, botLine, rightLine);
         topLine = myPosX;
-        botLine = topLine + (int)this.Size;
+        botLine = topLine + this.Size;
         if (((int)this.MarkerType & (int)MarkerType.Fill) != (int)MarkerType.Fill)
         {
           topLine += lineWidth;
