@@ -1989,7 +1989,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
                     }
 
                     // remove the correct linestates
-                    Linestates.TrimEnd((int)this.Count);
+                    Linestates.TrimEnd(this.Count);
 
                     // recalculates the extremevalues
                     if (!ManualExtreme)
@@ -2125,7 +2125,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
             Series.ZeroPoint = ZeroPoint;
 
             // setting the values of the visual representation
-            Series.AddValueRange(FloatValues, this.Linestates.GetSubRange((int)this.Count - AddCount, AddCount).ToArray());
+            Series.AddValueRange(FloatValues, this.Linestates.GetSubRange(this.Count - AddCount, AddCount).ToArray());
 
             // scaling the visual representation
             Point3DF[] ScaledMinMax = GetScaledMinMax(XFactor, YFactor, ZFactor, XRange, YRange, ZRange);
@@ -2143,11 +2143,11 @@ namespace TwinCAT.Scope2.Charting.ChartingBase.Chart3D
             CalculateBorders(out double XFactor, out double YFactor, out double ZFactor, out ValueRange XRange, out ValueRange YRange, out ValueRange ZRange);
 
             // converting the value to the visual represantation(double to float Value, Point[])
-            Point3DF[] FloatValues = TransformPoints(XFactor, YFactor, ZFactor, this.Values.First, (int)this.InsertCount, XRange, YRange, ZRange, out var ZeroPoint);
+            Point3DF[] FloatValues = TransformPoints(XFactor, YFactor, ZFactor, this.Values.First, this.InsertCount, XRange, YRange, ZRange, out var ZeroPoint);
             //setting the ZeroPoint for the axis: Value 0 for the time not the amount of seconds ago
             Series.ZeroPoint = ZeroPoint;
             // setting the values of the visual representation
-            Series.InsertValueRange(FloatValues, this.Linestates.GetSubRange(0, (int)this.InsertCount).ToArray());
+            Series.InsertValueRange(FloatValues, this.Linestates.GetSubRange(0, this.InsertCount).ToArray());
 
             // scaling the visual representation
             Point3DF[] ScaledMinMax = GetScaledMinMax(XFactor, YFactor, ZFactor, XRange, YRange, ZRange);
