@@ -1316,7 +1316,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase {
                 if(toolTip == null || string.IsNullOrEmpty(toolTip.GetToolTip(Parent.ParentControl))) {
 
                     // Compose the new points for the tooltip.
-                    int ctrlSizeDelta = (int)SystemFonts.StatusFont.Height;
+                    int ctrlSizeDelta = SystemFonts.StatusFont.Height;
                     hoverNameToolTip.Show(Name, Parent.ParentControl, new Point(Location.X + Size.Width, Location.Y - ctrlSizeDelta));
                 }
             }
