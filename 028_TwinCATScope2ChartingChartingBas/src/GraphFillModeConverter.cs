@@ -123,7 +123,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
                 {
                     if (str == FriendlyNames[i])
                     {
-                        return (GraphFillMode)x;
+                        return x;
                     }
                     i++;
                 }
