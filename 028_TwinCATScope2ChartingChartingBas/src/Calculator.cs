@@ -818,7 +818,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         public string BuildTransformedValueString(ulong value, double scaleFactor, double offset, ulong bitMask, string format = "G", bool isLog = false)
         {
 
-            double result = (value & (ulong)bitMask) * scaleFactor + offset;
+            double result = (value & bitMask) * scaleFactor + offset;
 
             if (isLog)
             {
@@ -840,7 +840,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
 
         public ulong MaskValue(ulong value, ulong bitMask)
         {
-            return value & ((ulong)bitMask);
+            return value & bitMask;
         }
 
         public ulong Default
