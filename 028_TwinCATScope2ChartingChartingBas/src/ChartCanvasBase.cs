@@ -3024,9 +3024,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
             Point mouseMove = this.PointToClient(Control.MousePosition);
             int pixelMove = 0;
             if (mouseMove.X > mouseStart.X)
-                pixelMove = Math.Max(1, (int)(mouseMove.X - mouseStart.X) / 5);
+                pixelMove = Math.Max(1, (mouseMove.X - mouseStart.X) / 5);
             else if (mouseMove.X < mouseStart.X)
-                pixelMove = Math.Min(-1, (int)(mouseMove.X - mouseStart.X) / 5);
+                pixelMove = Math.Min(-1, (mouseMove.X - mouseStart.X) / 5);
 
             // While the pointer sits outside the control, this runs every 30 ms. Each tick moves
             // by one fifth of the pointer's distance from the edge, and always by at least one
