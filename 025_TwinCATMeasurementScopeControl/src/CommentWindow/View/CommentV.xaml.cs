@@ -579,7 +579,7 @@ namespace TwinCAT.Measurement.Scope.Control.CommentWindow.View
 		{
 			range.ApplyPropertyValue(TextElement.FontSizeProperty, (double)ViewModel.FontSize);
 			range.ApplyPropertyValue(TextElement.FontFamilyProperty, ViewModel.FontFamily);
-			range.ApplyPropertyValue(TextElement.ForegroundProperty, (SolidColorBrush)new SolidColorBrush(ViewModel.Color));
+			range.ApplyPropertyValue(TextElement.ForegroundProperty, new SolidColorBrush(ViewModel.Color));
 
 
 		}
