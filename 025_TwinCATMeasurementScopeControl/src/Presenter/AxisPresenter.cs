@@ -394,11 +394,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 // Grid settings
                 ChartingAxis.Grid.Visible = this.Style.Grid;
                 // Precision
-                ChartingAxis.MinDecimalPlaces = (int)this.Style.Precision;
+                ChartingAxis.MinDecimalPlaces = this.Style.Precision;
                 // Subgrid
                 ChartingAxis.SubGrid.Visible = this.Style.SubGrid;
-                ChartingAxis.BaseTicks = (int)this.Style.GridDivisions;
-                ChartingAxis.SubGrid.SubDivisions = (int)this.Style.SubGridDivisions;
+                ChartingAxis.BaseTicks = this.Style.GridDivisions;
+                ChartingAxis.SubGrid.SubDivisions = this.Style.SubGridDivisions;
                 UpdateLabelFormatType(ChartingAxis);
             }
         }
@@ -491,7 +491,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         this.SetVisibility();
                         break;
                     case "Precision":
-                        ChartingAxis.MinDecimalPlaces = (int)this.Style.Precision;
+                        ChartingAxis.MinDecimalPlaces = this.Style.Precision;
                         break;
                     case "ShowName":
                     case "ShowUnit":
@@ -504,10 +504,10 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                         ChartingAxis.SubGrid.Visible = this.Style.SubGrid;
                         break;
                     case "GridDivisions":
-                        ChartingAxis.BaseTicks = (int)this.Style.GridDivisions;
+                        ChartingAxis.BaseTicks = this.Style.GridDivisions;
                         break;
                     case "SubGridDivisions":
-                        ChartingAxis.SubGrid.SubDivisions = (int)this.Style.SubGridDivisions;
+                        ChartingAxis.SubGrid.SubDivisions = this.Style.SubGridDivisions;
                         break;
                     case "UseScientificNotation":
                         this.UpdateLabelFormatType(ChartingAxis);
