@@ -143,7 +143,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 AxisView.Divisions = Style.GridDivisions;
                 AxisView.SubDivisions = Style.SubGridDivisions;
                 // Grid is cast to bool, so a null Grid value would throw here.
-                AxisView.ShowGrid = (bool)Style.Grid;
+                AxisView.ShowGrid = Style.Grid;
                 AxisView.ShowSubGrid = Style.SubGrid;
                 AxisView.TitleColor = Style.SelectedColor;
                 AxisView.ShowTitle = (Style.ShowName != API.UseTitleFrom.False);
@@ -163,8 +163,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (AxisModel != null && AxisView != null)
             {
-                AxisView.Logarithmic = (bool)AxisModel.Logarithmic;
-                AxisView.Inverted = (bool)AxisModel.Inverted;
+                AxisView.Logarithmic = AxisModel.Logarithmic;
+                AxisView.Inverted = AxisModel.Inverted;
                 // Min and max are passed as given; no ordering between them is enforced here.
                 AxisView.ManualRange = new ValueRange(AxisModel.ManualMin, AxisModel.ManualMax);
                 AxisView.AspectRationScaleFactor = AxisModel.AspectRatioScaleFactor;
