@@ -223,7 +223,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
                 foreach (TriggerGroupPresenter item in this.triggerGroups)
                 {
-                    item.SetPosition((long)this.Chart.PositionAbsolute, (long)(this.Chart.PositionAbsolute + this.Chart.DisplayWidth));
+                    item.SetPosition(this.Chart.PositionAbsolute, this.Chart.PositionAbsolute + this.Chart.DisplayWidth);
                 }
 
                 this.Chart.TriggerGroupBindingsChanged += Chart_TriggerGroupBindingsChanged;
@@ -340,7 +340,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             foreach (TriggerGroupPresenter tmp in this.triggerGroups)
             {
-                tmp.SetPosition((long)this.Chart.PositionAbsolute, (long)(this.Chart.PositionAbsolute + this.Chart.DisplayWidth));
+                tmp.SetPosition(this.Chart.PositionAbsolute, this.Chart.PositionAbsolute + this.Chart.DisplayWidth);
             }
         }
 
@@ -523,7 +523,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
             // SetPosition calls do not break the loop.
             foreach (TriggerGroupPresenter tmp in this.triggerGroups.ToArray())
             {
-                tmp.SetPosition((long)e.ChartStartTime, (long)e.ChartEndTime);
+                tmp.SetPosition(e.ChartStartTime, e.ChartEndTime);
             }
         }
         private void Chart_MaxMarkerImageSizeChanged(object sender, int e)
@@ -558,7 +558,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                     tmp.MarkerContentChanged += this.TriggerMarkerContentChanged;
                     tmp.InvokeEvent += this.SubConnector_InvokeEvent;
                     tmp.Member_Clicked += this.SubPresenter_Clicked;
-                    tmp.SetPosition((long)this.Chart.PositionAbsolute, (long)(this.Chart.PositionAbsolute + this.Chart.DisplayWidth));
+                    tmp.SetPosition(this.Chart.PositionAbsolute, this.Chart.PositionAbsolute + this.Chart.DisplayWidth);
                     this.triggerGroups.Add(tmp);
                 }
             }
