@@ -346,7 +346,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 {
                     // Single-axis markers are detached from matching axis presenters. XY markers
                     // remove their own cursor.
-                    MarkerPresenter connector = (MarkerPresenter)con;
+                    MarkerPresenter connector = con;
                     if (connector is MarkerPresenter_SingleAxis sp)
                     {
                         this.RemoveChartingMarker(sp);
