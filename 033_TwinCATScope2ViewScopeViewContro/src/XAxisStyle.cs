@@ -5,7 +5,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
     using System.Windows.Forms;
     using System.Xml.Serialization;
     using Charting = TwinCAT.Scope2.Charting.ChartingBase;
-    using ScopeClient = TwinCAT.Scope2.Communications;
+    using Communications = TwinCAT.Scope2.Communications;
 
 
     /// <summary>
@@ -14,7 +14,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
     /// its own change event. With no parent axis only the field and the event change.
     /// </summary>
     [Serializable]
-    public class XAxisStyle : ICloneable, ScopeClient.IScopeXAxisStyle, ILayoutEvents
+    public class XAxisStyle : ICloneable, Communications.IScopeXAxisStyle, ILayoutEvents
     {
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// Copies through the public setters, so values below 1 are raised to 1. The copy starts
         /// with no parent axis, so nothing is pushed to charts and nothing is flagged as unsaved.
         /// </summary>
-        public XAxisStyle(ScopeClient.IScopeXAxisStyle iaxis)
+        public XAxisStyle(Communications.IScopeXAxisStyle iaxis)
             : this()
         {
             ColorValue = iaxis.ColorValue;
@@ -485,7 +485,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// Goes through the setters, so every changed value is pushed to the charts and raises its
         /// own event, and values below 1 become 1. Comment is not copied here.
         /// </summary>
-        public void ApplyStyle(ScopeClient.IScopeXAxisStyle xAxisStyle)
+        public void ApplyStyle(Communications.IScopeXAxisStyle xAxisStyle)
         {
             Color = Color.FromArgb(xAxisStyle.ColorValue);
             GridColor = Color.FromArgb(xAxisStyle.GridColorValue);
@@ -502,7 +502,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// <summary>
         /// The same copy from a Y axis style, so one style can be put onto the time axis.
         /// </summary>
-        public void ApplyStyle(ScopeClient.IScopeYAxisStyle xAxisStyle)
+        public void ApplyStyle(Communications.IScopeYAxisStyle xAxisStyle)
         {
             Color = Color.FromArgb(xAxisStyle.ColorValue);
             GridColor = Color.FromArgb(xAxisStyle.GridColorValue);
