@@ -502,16 +502,16 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// <summary>
         /// The same copy from a Y axis style, so one style can be put onto the time axis.
         /// </summary>
-        public void ApplyStyle(Communications.IScopeYAxisStyle xAxisStyle)
+        public void ApplyStyle(Communications.IScopeYAxisStyle yAxisStyle)
         {
-            Color = Color.FromArgb(xAxisStyle.ColorValue);
-            GridColor = Color.FromArgb(xAxisStyle.GridColorValue);
-            GridLineWidth = xAxisStyle.GridLineWidth;
-            LineWidth = xAxisStyle.LineWidth;
-            Ticks = xAxisStyle.Ticks;
-            UseGrid = xAxisStyle.UseGrid;
-            UseSubGrid = xAxisStyle.UseSubGrid;
-            SubDivisions = xAxisStyle.SubDivisions;
+            Color = Color.FromArgb(yAxisStyle.ColorValue);
+            GridColor = Color.FromArgb(yAxisStyle.GridColorValue);
+            GridLineWidth = yAxisStyle.GridLineWidth;
+            LineWidth = yAxisStyle.LineWidth;
+            Ticks = yAxisStyle.Ticks;
+            UseGrid = yAxisStyle.UseGrid;
+            UseSubGrid = yAxisStyle.UseSubGrid;
+            SubDivisions = yAxisStyle.SubDivisions;
         }
         #endregion IScopeYAxisStyle Members
     } // XAxisStyle
