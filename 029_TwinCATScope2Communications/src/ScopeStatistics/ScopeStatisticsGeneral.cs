@@ -235,8 +235,7 @@ namespace TwinCAT.Scope2.Communications.ScopeStatistics
         /// <returns></returns>
         private int countChart(ScopeViewSerializable scope)
         {
-            int charts = scope.Charts.Count;
-            return charts;
+            return scope.Charts.Count;
         }
 
         /// <summary>
