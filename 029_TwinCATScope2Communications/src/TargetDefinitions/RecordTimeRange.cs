@@ -547,8 +547,7 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions
             }
 
 
-            RecordTimeRange info = new RecordTimeRange(record, selections);
-            return info;
+            return new RecordTimeRange(record, selections);
         }
 
         /// <summary>
