@@ -79,8 +79,7 @@ namespace TwinCAT.Scope2.Tools
         {
             var vm = new ProgressWindowWorkVM(title, work);
             var window = new ProgressWindow(vm);
-            var ret = window.ShowDialog();
-            return ret;
+            return window.ShowDialog();
         }
         #endregion // Public Methods
 
