@@ -1124,8 +1124,7 @@ namespace TwinCAT.Scope2.View
         {
             if (channelValue is bool)
             {
-                string retVal = channelValue.ToString();
-                return retVal;
+                return channelValue.ToString();
             }
             else if (channelValue is IFormattable)
             {
