@@ -79,7 +79,7 @@ namespace TwinCAT.Scope2.Communications
 
         protected static bool ReadBool(string value, bool current)
         {
-            return bool.TryParse(value, out bool flag) ? flag : current;
+            return bool.TryParse(value, out bool parsed) ? parsed : current;
         }
     }
 
