@@ -635,17 +635,17 @@ namespace TwinCAT.Scope2.Export.Diadem
         /// </summary>
         private int compareHeaderEntryByType(DatHeader.ST_HeaderEntry x, DatHeader.ST_HeaderEntry y)
         {
-            int num1;
+            int result;
             try
             {
-                num1 = (int)x.eType;
-                num1 = num1.CompareTo((int)y.eType);
+                result = (int)x.eType;
+                result = result.CompareTo((int)y.eType);
             }
             catch
             {
-                num1 = 0;
+                result = 0;
             }
-            return num1;
+            return result;
         }
 
         /// <summary>
