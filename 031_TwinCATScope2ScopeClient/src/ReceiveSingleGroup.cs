@@ -82,7 +82,7 @@ namespace TwinCAT.Scope2.ScopeClient
         {
             get
             {
-                return (int)this.clientHandle;
+                return this.clientHandle;
             }
         }
 
