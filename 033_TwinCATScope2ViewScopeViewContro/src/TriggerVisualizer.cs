@@ -414,7 +414,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                 // Maps a time to a 0..1 fraction of the visible range. For
                                 // example, start 1000, end 3000 and key 1500 give 0.25. A range
                                 // with zero width divides by zero and yields infinity or NaN.
-                                float coord = (float)(m.Key - (long)currentStart) / (float)maxCoord;
+                                float coord = (float)(m.Key - currentStart) / (float)maxCoord;
                                 foreach (CursorElement cur in m.Value.Cursors)
                                 {
                                     Axis xAxis = cur.Cursor.ParentChart.XAxes.First();
