@@ -671,7 +671,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 // Only channels with the time context value tested below take part in the
                 // alignment.
                 var timeChannels = from c in parentScope.EnabledChannels
-                                   where (int)c.Acquisition.DataAccess.TimeContext == 4096
+                                   where c.Acquisition.DataAccess.TimeContext == DataAccessMode.TimeContextType.Historical
                                    select c;
 
                 // Max throws InvalidOperationException on an empty sequence, hence the count
@@ -693,7 +693,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     parentScope.ScopeClient.AddTarget(channel.Acquisition.AmsNetId, channel.Acquisition.UseLocalServer);
 
                     //use starttimestamp and endtimestamp for offset calculation of timecontext traces
-                    if ((int)channel.Acquisition.DataAccess.TimeContext == 4096)
+                    if (channel.Acquisition.DataAccess.TimeContext == DataAccessMode.TimeContextType.Historical)
                     {
                         // calculate channelspecific startoffset
                         channel.Acquisition.TimeOffset = endtime - channel.Acquisition.DataAccess.TimeRange.StartTimeStamp;
@@ -1111,12 +1111,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         /// <summary>
         /// Returns true only if the local server service was not running, could be started, and
         /// reached Running within five seconds. It returns false when ApplicationIteration is below
-        /// 3 and when the service is already running; the caller then throws the original
+        /// TC31 and when the service is already running; the caller then throws the original
         /// connection error.
         /// </summary>
         private bool StartLocalServer()
         {
-            if ((int)ScopeViewControl.ApplicationIteration >= 3)
+            if (ScopeViewControl.ApplicationIteration >= Iteration.TC31)
             {
                 System.ServiceProcess.ServiceController serverservice = new System.ServiceProcess.ServiceController("TF3300 Scope Server");
                 if (serverservice != null)
