@@ -68,7 +68,7 @@ namespace TwinCAT.Scope2.Communications.TargetDefinitions {
             return WriteXElement(content).ToString();
         }
         public override string ToString() {
-            return ToString((TargetDefinitionContentSettings)241);
+            return ToString(TargetDefinitionContentSettings.All);
         }
         public override bool Equals(object obj) {
             var source = obj as TargetDefinition_InputSource;
