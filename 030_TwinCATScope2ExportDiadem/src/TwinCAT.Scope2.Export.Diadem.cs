@@ -833,8 +833,8 @@ namespace TwinCAT.Scope2.Export.Diadem
                 this.DataFileWriter.Write(channelData.DblTimeStamp);
             // Every element of DblValues follows the optional timestamp in one record, so the
             // record length depends on the array length.
-            foreach (double num in channelData.DblValues)
-                this.DataFileWriter.Write(num);
+            foreach (double value in channelData.DblValues)
+                this.DataFileWriter.Write(value);
         }
 
         public void Close()
