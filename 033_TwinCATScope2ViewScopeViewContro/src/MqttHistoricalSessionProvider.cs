@@ -167,7 +167,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
         protected internal virtual void OnRecordsChanged()
         {
             if (this.RecordsChanged != null)
-                this.RecordsChanged((object)this, (TCM_def.ValueEventArgs<List<TCM_def.Record>>)new TCM_def.ValueEventArgs<List<TCM_def.Record>>(this._records));
+                this.RecordsChanged((object)this, new TCM_def.ValueEventArgs<List<TCM_def.Record>>(this._records));
         }
 
         public event EventHandler<TCM_def.ValueEventArgs<TCM_def.Record>> RecordChanged;
