@@ -214,7 +214,7 @@ namespace TwinCAT.Scope2.Communications
                     }
                     else
                     {
-                        if (dataType == 14)
+                        if ((Scope2DataType)dataType == Scope2DataType.IMAGE)
                         {
                             this.Values[index] = new byteImageSampleOperations().Read(reader);
                         }
