@@ -2424,9 +2424,9 @@ namespace TwinCAT.Scope2.ScopeClient
             {
                 throw new ScopeClientException(ScopeClientErrorCode.DisplayWidthToSmall, displayWidth);
             }
-            if (displayWidth < (long)(2 * minRecordSampleTime))
+            if (displayWidth < 2 * minRecordSampleTime)
             {
-                displayWidth = (long)(2 * minRecordSampleTime);
+                displayWidth = 2 * minRecordSampleTime;
             }
             if (resolution > maxResolution)
             {
@@ -3619,7 +3619,7 @@ namespace TwinCAT.Scope2.ScopeClient
                     {
                         // Single-value modes start one minimum sample time earlier, so a sample at
                         // or before the window start is present.
-                        OrderData(start - (long)minRecordSampleTime, start + frameStart - (long)minRecordSampleTime);
+                        OrderData(start - minRecordSampleTime, start + frameStart - minRecordSampleTime);
                     }
                     else
                     {
