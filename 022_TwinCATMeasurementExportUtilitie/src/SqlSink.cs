@@ -532,10 +532,10 @@ namespace TwinCAT.Measurement.Export.Utilities
                 ColumnInfoList.Add(newtableInfo);
             }
 
-            int num = tf6420_DBCreate.CreateTable(this.DBID, TableName, ColumnInfoList);
-            if (num != 0)
+            int errorCode = tf6420_DBCreate.CreateTable(this.DBID, TableName, ColumnInfoList);
+            if (errorCode != 0)
             {
-                throw new Exception(new TF6420DBSrv.Errors.ErrorMessage().GetErrorMsg(new TF6420DBSrv.Errors.HRESULT(num)));
+                throw new Exception(new TF6420DBSrv.Errors.ErrorMessage().GetErrorMsg(new TF6420DBSrv.Errors.HRESULT(errorCode)));
             }
 
         }
