@@ -197,18 +197,15 @@ namespace TwinCAT.BaseUI {
 		/// line gives -1.
 		/// </summary>
 		public int GetFirstCharIndexOfLine(int line) {
-			int index = (int)SendMessage(this.Handle, EM_LINEINDEX, line, 0);
-			return index;
+			return (int)SendMessage(this.Handle, EM_LINEINDEX, line, 0);
 		}
 
 		public int GetActualLineIndex() {
-			int line = (int)SendMessage(this.Handle, EM_LINEFROMCHAR, -1, 0);
-			return line;
+			return (int)SendMessage(this.Handle, EM_LINEFROMCHAR, -1, 0);
 		}
 
 		public int GetFirstCharIndexOfActualLine() {
-			int index = this.GetFirstCharIndexOfLine(-1);
-			return index;
+			return this.GetFirstCharIndexOfLine(-1);
 		}
 
 		/// <summary>
@@ -248,8 +245,7 @@ namespace TwinCAT.BaseUI {
 		private int GetActualColumnIndex() {
 			// Zero-based column. Example: caret at char 17 on a line starting at char 12 gives
 			// column 5.
-			int index = this.SelectionStart - this.GetFirstCharIndexOfActualLine();
-			return index;
+			return this.SelectionStart - this.GetFirstCharIndexOfActualLine();
 		}
 
 		public string GetActualLineText() {
@@ -258,8 +254,7 @@ namespace TwinCAT.BaseUI {
 			int hardLine = text.Substring(0, Math.Min(this.SelectionStart, text.Length)).Split('\n').Length - 1;
 			string[] allLines = this.Lines;
 			if (line >= 0 && hardLine < allLines.Length) {
-				string lineText = allLines[hardLine];
-				return lineText;
+				return allLines[hardLine];
 			}
 			return string.Empty;
 		}
@@ -275,8 +270,7 @@ namespace TwinCAT.BaseUI {
 		/// GetLineFromCharIndexof(SelectionStart);
 		/// </returns>
 		public int GetFirstVisibleLineIndex() {
-			int index = (int)SendMessage(this.Handle, EM_GETFIRSTVISIBLELINE, -1, 0);
-			return index;
+			return (int)SendMessage(this.Handle, EM_GETFIRSTVISIBLELINE, -1, 0);
 		}
 
 		/// <summary>
@@ -284,8 +278,7 @@ namespace TwinCAT.BaseUI {
 		/// </summary>
 		/// <returns>The number of lines.</returns>
 		public int GetLineCount() {
-			int lineCount = (int)SendMessage(this.Handle, EM_GETLINECOUNT, -1, 0);
-			return lineCount;
+			return (int)SendMessage(this.Handle, EM_GETLINECOUNT, -1, 0);
 		}
 
 		/// <summary>
@@ -700,8 +693,7 @@ namespace TwinCAT.BaseUI {
 		/// <param name="keyword">The word to check whether its a keyword or not.</param>
 		/// <returns>Returns true, if the given keyword is a known keyword.</returns>
 		public bool IsKeyword(string keyword) {
-			bool isKeyword = this.KeywordLookup.ContainsKey(keyword);
-			return isKeyword;
+			return this.KeywordLookup.ContainsKey(keyword);
 		}
 
 
