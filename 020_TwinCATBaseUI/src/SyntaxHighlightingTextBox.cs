@@ -197,11 +197,11 @@ namespace TwinCAT.BaseUI {
 		/// line gives -1.
 		/// </summary>
 		public int GetFirstCharIndexOfLine(int line) {
-			return (int)SendMessage(this.Handle, EM_LINEINDEX, line, 0);
+			return SendMessage(this.Handle, EM_LINEINDEX, line, 0);
 		}
 
 		public int GetActualLineIndex() {
-			return (int)SendMessage(this.Handle, EM_LINEFROMCHAR, -1, 0);
+			return SendMessage(this.Handle, EM_LINEFROMCHAR, -1, 0);
 		}
 
 		public int GetFirstCharIndexOfActualLine() {
@@ -270,7 +270,7 @@ namespace TwinCAT.BaseUI {
 		/// GetLineFromCharIndexof(SelectionStart);
 		/// </returns>
 		public int GetFirstVisibleLineIndex() {
-			return (int)SendMessage(this.Handle, EM_GETFIRSTVISIBLELINE, -1, 0);
+			return SendMessage(this.Handle, EM_GETFIRSTVISIBLELINE, -1, 0);
 		}
 
 		/// <summary>
@@ -278,7 +278,7 @@ namespace TwinCAT.BaseUI {
 		/// </summary>
 		/// <returns>The number of lines.</returns>
 		public int GetLineCount() {
-			return (int)SendMessage(this.Handle, EM_GETLINECOUNT, -1, 0);
+			return SendMessage(this.Handle, EM_GETLINECOUNT, -1, 0);
 		}
 
 		/// <summary>
