@@ -28,8 +28,7 @@ namespace TwinCAT.BaseUI
             {
                 // Example: C:\Tools\app.exe gives C:\Tools.
                 string path = Application.ExecutablePath;
-                string dir = Path.GetDirectoryName(path);
-                return dir;
+                return Path.GetDirectoryName(path);
             }
         }
 
@@ -43,8 +42,7 @@ namespace TwinCAT.BaseUI
                 // This is the assembly that holds BaseUIModule, so the result can differ from
                 // ApplicationPath when this library is loaded from another folder.
                 Assembly assembly = Assembly.GetExecutingAssembly();
-                string dir = Path.GetDirectoryName(assembly.Location);
-                return dir;
+                return Path.GetDirectoryName(assembly.Location);
             }
         }
         #endregion
