@@ -121,8 +121,7 @@ namespace TwinCAT.BaseUI
                 string s = System.Windows.Forms.Application.ExecutablePath;
                 string folder = Path.GetDirectoryName(s);
                 // Example: an executable in C:\Tools gives C:\Tools\StartupSplash.bmp.
-                string text = folder + @"\" + DefaultBitmapName;
-                return text;
+                return folder + @"\" + DefaultBitmapName;
             }
         }
 
