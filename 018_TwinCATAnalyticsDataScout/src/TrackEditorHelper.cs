@@ -209,8 +209,7 @@ namespace TwinCAT.Analytics.DataScout
                 type = TypeManager.Instance.GetSingleType(elementTypeCode);
             }
 
-            var arrayVariable = new ArrayVariable(fullName ? symbol.Name : symbol.ShortName, (uint)dims.TotalElementCount, 0, type, stringLength);
-            return arrayVariable;
+            return new ArrayVariable(fullName ? symbol.Name : symbol.ShortName, (uint)dims.TotalElementCount, 0, type, stringLength);
         }
 
         public static List<SymbolInfo> FlattenSymbols(IEnumerable<SymbolInfo> symbols)
@@ -426,8 +425,7 @@ namespace TwinCAT.Analytics.DataScout
             var typeId = reader.ReadElementString();
             if (int.TryParse(typeId, out int id))
             {
-                var type = TypeManager.Instance.GetDataType(id);
-                return type;
+                return TypeManager.Instance.GetDataType(id);
             }
             return null;
         }
