@@ -268,7 +268,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 10, 0, 0 };
                         SecondVertex = new float[3] { 10, 10, 0 };
 
-                        TickVector = new double[3] { 0.3f, 0, 0 };
+                        TickVector = new double[3] { OpenGLAxis.TickSize, 0, 0 };
                         break;
                     }
                 case CanvasBorderEdge.RightGround:
@@ -276,7 +276,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 10, 0 };
                         SecondVertex = new float[3] { 10, 10, 0 };
 
-                        TickVector = new double[3] { 0, 0.3f, 0 };
+                        TickVector = new double[3] { 0, OpenGLAxis.TickSize, 0 };
                         break;
                     }
                 case CanvasBorderEdge.BackGround:
@@ -284,7 +284,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 0, 0 };
                         SecondVertex = new float[3] { 0, 10, 0 };
 
-                        TickVector = new double[3] { -0.3f, 0, 0 };
+                        TickVector = new double[3] { -OpenGLAxis.TickSize, 0, 0 };
                         break;
                     }
                 case CanvasBorderEdge.LeftGround:
@@ -292,7 +292,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 0, 0 };
                         SecondVertex = new float[3] { 10, 0, 0 };
 
-                        TickVector = new double[3] { 0, -0.3f, 0 };
+                        TickVector = new double[3] { 0, -OpenGLAxis.TickSize, 0 };
                         break;
                     }
 
@@ -303,7 +303,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 10, 0, 10 };
                         SecondVertex = new float[3] { 10, 10, 10 };
 
-                        TickVector = new double[3] { 0.3f, 0, 0 };
+                        TickVector = new double[3] { OpenGLAxis.TickSize, 0, 0 };
                         break;
                     }
                 case CanvasBorderEdge.RightTop:
@@ -311,7 +311,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 10, 10 };
                         SecondVertex = new float[3] { 10, 10, 10 };
 
-                        TickVector = new double[3] {0, 0.3f, 0 };
+                        TickVector = new double[3] {0, OpenGLAxis.TickSize, 0 };
                         break;
                     }
                 case CanvasBorderEdge.BackTop:
@@ -319,7 +319,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 0, 10 };
                         SecondVertex = new float[3] { 0, 10, 10 };
 
-                        TickVector = new double[3] { -0.3f, 0, 0 };
+                        TickVector = new double[3] { -OpenGLAxis.TickSize, 0, 0 };
                         break;
                     }
                 case CanvasBorderEdge.LeftTop:
@@ -327,7 +327,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 0, 10 };
                         SecondVertex = new float[3] { 10, 0, 10 };
 
-                        TickVector = new double[3] { 0, -0.3f, 0 };
+                        TickVector = new double[3] { 0, -OpenGLAxis.TickSize, 0 };
                         break;
                     }
 
@@ -337,7 +337,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 10, 0, 0 };
                         SecondVertex = new float[3] { 10, 0, 10 };
 
-                        TickVector = new double[3] { 0.3f, 0, 0 };
+                        TickVector = new double[3] { OpenGLAxis.TickSize, 0, 0 };
                         break;
                     }
 
@@ -346,7 +346,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 10, 10, 0 };
                         SecondVertex = new float[3] { 10, 10, 10 };
 
-                        TickVector = new double[3] { 0, 0.3f, 0 };
+                        TickVector = new double[3] { 0, OpenGLAxis.TickSize, 0 };
                         break;
                     }
 
@@ -355,7 +355,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 10, 0 };
                         SecondVertex = new float[3] { 0, 10, 10 };
 
-                        TickVector = new double[3] { -0.3f, 0, 0 };
+                        TickVector = new double[3] { -OpenGLAxis.TickSize, 0, 0 };
                         break;
                     }
 
@@ -364,7 +364,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                         FirstVertex = new float[3] { 0, 0, 0 };
                         SecondVertex = new float[3] { 0, 0, 10 };
 
-                        TickVector = new double[3] { 0, -0.3f, 0 };
+                        TickVector = new double[3] { 0, -OpenGLAxis.TickSize, 0 };
                         break;
                     }
 
