@@ -384,12 +384,12 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                 case DashStyle.Solid:
                 case DashStyle.Custom:
                     {
-                        openGL.Disable((uint)OpenGL.GL_LINE_STIPPLE);
+                        openGL.Disable(OpenGL.GL_LINE_STIPPLE);
                         break;
                     }
                 case DashStyle.Dash:
                     {
-                        openGL.Enable((uint)OpenGL.GL_LINE_STIPPLE);
+                        openGL.Enable(OpenGL.GL_LINE_STIPPLE);
                         // The repeat factor follows line width, so dashes keep their proportion on
                         // thick lines. GL clamps the factor to the range 1 to 256.
                         openGL.LineStipple(
@@ -399,7 +399,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     }
                 case DashStyle.Dot:
                     {
-                        openGL.Enable((uint)OpenGL.GL_LINE_STIPPLE);
+                        openGL.Enable(OpenGL.GL_LINE_STIPPLE);
                         openGL.LineStipple(
                             (int)UsedCursor.LineWidth,
                             (ushort)0x5555);
@@ -407,7 +407,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     }
                 case DashStyle.DashDot:
                     {
-                        openGL.Enable((uint)OpenGL.GL_LINE_STIPPLE);
+                        openGL.Enable(OpenGL.GL_LINE_STIPPLE);
                         openGL.LineStipple(
                             (int)UsedCursor.LineWidth,
                             (ushort)0x2727);
@@ -415,7 +415,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                     }
                 case DashStyle.DashDotDot:
                     {
-                        openGL.Enable((uint)OpenGL.GL_LINE_STIPPLE);
+                        openGL.Enable(OpenGL.GL_LINE_STIPPLE);
                         openGL.LineStipple(
                             (int)UsedCursor.LineWidth,
                             (ushort)0x5757);
@@ -525,7 +525,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             {
 
                 openGL.LineWidth(UsedCursor.LineWidth);
-                openGL.Disable((uint)OpenGL.GL_LINE_STIPPLE);
+                openGL.Disable(OpenGL.GL_LINE_STIPPLE);
 
                 openGL.Begin(OpenGL.GL_LINES);
 
@@ -564,7 +564,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             {
                 // Saves enable, polygon, line and colour state. Lighting, texture and colour
                 // changes made for picking are then undone by PopAttrib.
-                openGL.PushAttrib((uint)(OpenGL.GL_ENABLE_BIT | OpenGL.GL_POLYGON_BIT | OpenGL.GL_LINE_BIT | OpenGL.GL_CURRENT_BIT));
+                openGL.PushAttrib(OpenGL.GL_ENABLE_BIT | OpenGL.GL_POLYGON_BIT | OpenGL.GL_LINE_BIT | OpenGL.GL_CURRENT_BIT);
 
                 openGL.Disable(OpenGL.GL_LIGHTING);     //Disable lighting
                 openGL.Disable(OpenGL.GL_TEXTURE_2D);   //Disable texture mapping
@@ -573,7 +573,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
                 // A fixed translucent colour. Only the drawn quads matter for hit-testing, not how
                 // they look.
                 openGL.Color(1.0f, 0.2f, 0.2f, 0.6f);
-                openGL.PolygonMode((uint)OpenGL.GL_FRONT_AND_BACK, (uint)OpenGL.GL_FILL);
+                openGL.PolygonMode(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_FILL);
                 openGL.Begin(OpenGL.GL_QUADS);
 
                 RenderHelper.RenderHitTestVertex(openGL,
@@ -625,7 +625,7 @@ namespace TwinCAT.Measurement.Charting.Open_GL
 
                 // Stippling is global GL state that SetPattern may have enabled. Turning it off
                 // here keeps it from spreading to elements drawn afterwards.
-                openGL.Disable((uint)OpenGL.GL_LINE_STIPPLE);
+                openGL.Disable(OpenGL.GL_LINE_STIPPLE);
 
                 material.Pop(openGL);
             }
