@@ -265,11 +265,11 @@ namespace TwinCAT.Analytics.Engine
         {
             // Stopping wakes a reader blocked in ReadFromSource; starting resets write time and
             // state for a fresh run.
-            if ((int)this.ProjectState == STATE_STOPPING)
+            if (this.ProjectState == STATE_STOPPING)
             {
                 InvokeStop();
             }
-            else if ((int)this.ProjectState == STATE_STARTING)
+            else if (this.ProjectState == STATE_STARTING)
             {
                 InvokeStart();
             }
@@ -349,7 +349,7 @@ namespace TwinCAT.Analytics.Engine
                 retry = false;
                 // The check repeats on each retry, so a stop, a state change or a stop time before
                 // the first timestamp ends the loop. An empty timestamps array throws here.
-                if (Sink == null || (int)ProjectState != STATE_RUNNING || _isStopping || _stopTime < timestamps_ns[0])
+                if (Sink == null || ProjectState != STATE_RUNNING || _isStopping || _stopTime < timestamps_ns[0])
                     return;
                 try
                 {
@@ -397,12 +397,12 @@ namespace TwinCAT.Analytics.Engine
                     // A full buffer is retried every 200 ms until it is accepted or the stop guard
                     // above returns. An invalid device state ends the write silently, and every
                     // other error goes to the error handler.
-                    if (errCode == unchecked((uint)BUFFERFULL))
+                    if (errCode == BUFFERFULL)
                     {
                         Thread.Sleep(200);
                         retry = true;
                     }
-                    else if (errCode == unchecked((uint)DEVICEINVALIDSTATE))
+                    else if (errCode == DEVICEINVALIDSTATE)
                     {
                         break;
                     }
@@ -428,7 +428,7 @@ namespace TwinCAT.Analytics.Engine
         /// </summary>
         void SrcAdaptExt_ReadFromSource(uint oid, ulong timestamp_ns, uint nAvailableBufferSamples, uint nMaxBufferSamples)
         {
-            if (((int)ProjectState != STATE_RUNNING && (int)ProjectState != STATE_STARTING) || _isStopping)
+            if ((ProjectState != STATE_RUNNING && ProjectState != STATE_STARTING) || _isStopping)
                 return;
             try
             {
