@@ -520,7 +520,7 @@ namespace TwinCAT.Analytics.Engine
                 var additionalSizeParameter = subMember.OfType<ModuleParameter>().FirstOrDefault(p => p.SymbolShortName.StartsWith(resizeSymbolOld.ShortName));
                 // The final length is the written value plus AdditionalSize, for example 10 plus 2
                 // gives 12 elements.
-                uint additionalSize = (uint)(additionalSizeParameter != null ? additionalSizeParameter.AdditionalSize : 0);
+                uint additionalSize = additionalSizeParameter != null ? additionalSizeParameter.AdditionalSize : 0;
 
                 var resizeSymbolOldArray = (ITcArrayParameter)resizeSymbolOld;
 
