@@ -27,7 +27,7 @@ namespace TwinCAT.Analytics.DataScout
         public DataScoutChannel(Variable variable, ulong cycleTime, string parentName)
         {
             // A variable without a data type maps to 0, which is TypeCode.Empty.
-            _typeCode = (System.TypeCode)(variable.DataType?.SystemType ?? 0);
+            _typeCode = variable.DataType?.SystemType ?? 0;
             _sampleTime = cycleTime;
             _name = variable.ShortName;
             _fullName = parentName + (string.IsNullOrEmpty(parentName) ? string.Empty : ".") + _name;
@@ -129,7 +129,7 @@ namespace TwinCAT.Analytics.DataScout
                 {
                     _isArray = true;
                     // Arrays without a known element type fall back to TypeCode.Object.
-                    _typeCode = (System.TypeCode)(cTrack.ArrayType?.SystemType ?? System.TypeCode.Object);
+                    _typeCode = cTrack.ArrayType?.SystemType ?? System.TypeCode.Object;
                     _arrayLength = cTrack.SubTracks.Count;
                 }
                 else
@@ -150,7 +150,7 @@ namespace TwinCAT.Analytics.DataScout
                         break;
                     case MultiExport.Array:
                         _isArray = true;
-                        _typeCode = (System.TypeCode)(mTrack.ExportArrayType?.SystemType ?? System.TypeCode.Object);
+                        _typeCode = mTrack.ExportArrayType?.SystemType ?? System.TypeCode.Object;
                         _arrayLength = mTrack.TrackVariables.Count;
                         break;
                     // Unknown export leaves the channel as neither struct nor array; its variables
