@@ -33,7 +33,7 @@ namespace TwinCAT.Measurement.FilterDesigner
 		for (int j = i + 1; j < filterorder; j++)
 		{
 
-			for (int t = 0; t < System.Math.Max(1, (int)filtersections / 2); t++)
+			for (int t = 0; t < System.Math.Max(1, filtersections / 2); t++)
 			{
 				// A later pole already stored as the partner of an earlier pair is skipped, so it
 				// is not paired a second time.
