@@ -629,14 +629,14 @@ namespace TwinCAT.Analytics.DataScout
       else if (this.ExportAs == MultiExport.Array)
       {
         // The last argument marks the container as an array; the Struct branch below passes false.
-        ContainerVariable cont = new ContainerVariable(this.Name, this.ExportArrayType, this.StructName, true) as ContainerVariable;
+        ContainerVariable cont = new ContainerVariable(this.Name, this.ExportArrayType, this.StructName, true);
         foreach (var subvar in this.TrackVariables)
           cont.AddVariable(subvar);
         return new List<Variable>() { cont };
       }
       else
       {
-        ContainerVariable cont = new ContainerVariable(this.Name, TypeManager.Instance.GetStructType(), this.StructName, false) as ContainerVariable;
+        ContainerVariable cont = new ContainerVariable(this.Name, TypeManager.Instance.GetStructType(), this.StructName, false);
         foreach (var subvar in this.TrackVariables)
           cont.AddVariable(subvar);
         return new List<Variable>() { cont };
