@@ -32,7 +32,7 @@ namespace TwinCAT.Analytics.DataScout
             base.SetProjectState(UndoRedoStackEntryType.Runtime | UndoRedoStackEntryType.View | UndoRedoStackEntryType.Editor);
 
             // Set default undo command limit for local undo manager
-            (UndoRedoManager.Instance[Namespace + "Data"] as UndoRedoStack).IfNotNull(s => s.MaxCommandCount = 50);
+            UndoRedoManager.Instance[Namespace + "Data"].IfNotNull(s => s.MaxCommandCount = 50);
         }
 
         /// <summary>
