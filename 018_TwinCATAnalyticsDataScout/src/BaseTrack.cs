@@ -229,9 +229,9 @@ namespace TwinCAT.Analytics.DataScout
 			}
 			if (!onReadXML && !isCloning)
 			{
-				foreach (BaseTrack item2 in SubTracks)
+				foreach (BaseTrack subTrack in SubTracks)
 				{
-					item2.ChartVisible = ChartVisible;
+					subTrack.ChartVisible = ChartVisible;
 				}
 			}
 			// A refresh requested while hidden is run once here, and the flag is then cleared.
@@ -1400,9 +1400,9 @@ namespace TwinCAT.Analytics.DataScout
 					}
 				}
 			}
-			foreach (BaseTrack item2 in SubTracks)
+			foreach (BaseTrack subTrack in SubTracks)
 			{
-				item2.UpdateTargets();
+				subTrack.UpdateTargets();
 			}
 		}
 
