@@ -838,7 +838,7 @@ namespace TwinCAT.BaseUI
     )
                 {
                     System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(_progressRectangle,
-                        Color.FromArgb(TIMER_INTERVAL, TIMER_INTERVAL, 200), Color.FromArgb(150, 150, 255), System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
+                        Color.FromArgb(50, 50, 200), Color.FromArgb(150, 150, 255), System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
                     e.Graphics.FillRectangle(brush, _progressRectangle);
                     // A new brush is made on every paint and disposed here.
                     brush.Dispose();
