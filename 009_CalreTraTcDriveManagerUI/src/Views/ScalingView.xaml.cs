@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using Microsoft.Xaml.Behaviors;         /*Kopplung zwischen View und ViewModel*/
 
-//Issue235062: Library dependency for TwinCAT XAE 2021.6 EAP added
+//Library dependency for TwinCAT XAE 2021.6 EAP added
 
 namespace CalreTra.TcDriveManagerUI.Views
 {
@@ -10,7 +10,7 @@ namespace CalreTra.TcDriveManagerUI.Views
     /// </summary>
     public partial class ScalingView : UserControl
     {
-        //Issue235062: Library dependency for TwinCAT XAE 2021.6 EAP added
+        //Library dependency for TwinCAT XAE 2021.6 EAP added
         void dummyCodeInclSystemWindowsInteractivity()
         {
             // The instance is discarded at once; only the reference to the type matters.
