@@ -25,7 +25,6 @@ using System.Collections.ObjectModel;
 namespace CalreTra.TcDriveManagerUI.ViewModels
 {
 
-    //53 Updated the UI items
     public class SelectMotorExViewModel : SelectMotorViewModelBase
     {
         MainSupplyType mainSupplyType;
@@ -202,7 +201,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             }
         }
 
-        //47 Update UI
+        //Update UI
         public void Init()
         {
             // A control mode is reset to a default only when the current one is not offered; null
@@ -215,7 +214,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             if (AvailableSyncControlModes != null && !AvailableSyncControlModes.Contains(SelectedSyncControlMode))
             {
-                SelectedSyncControlMode = SynchronDaldaRelMode.MRAC; //SC#20130191  [Bug]Normal AMI synchronous motors can not be imported
+                SelectedSyncControlMode = SynchronDaldaRelMode.MRAC; //Normal AMI synchronous motors can not be imported
             }
 
 
@@ -432,7 +431,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         this.SupportedPrivalixSerieDict.Add(PrivalixMotorSeriesEnum.AMP8xxx, "AMP8xxx");
                     }
 
-                    if (DrvLogic.IsSelectAMI8xxxSupported(DrvData))//114257 AL22 suport for AMI
+                    if (DrvLogic.IsSelectAMI8xxxSupported(DrvData))//AL22 suport for AMI
                     {
                         this.SupportedPrivalixSerieDict.Add(PrivalixMotorSeriesEnum.AMI8xxx, "AMI8xxx");
                     }
@@ -933,7 +932,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     // rest. Only manual-input motors of the current construct type
                                     // are listed.
                                     var m = ImportManualMotorData(f.FullName);
-                                    //SC#20125938: [Bug] AL88: option import problem
+                                    //AL88: option import problem
                                     if (m != null && m.IsManualInput && m.DatabaseType.ConstructType == selectedConstructType)
                                     {
                                         MannualInputMotorUIWrapperList.Add(new ManualInputMotorUIWrapper(m, f.FullName));
@@ -1318,7 +1317,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     // uses the same remove-or-advance loop pattern as above.
                                     for (int i = 0; i < listOfDSMotors.Count;)
                                     {
-                                        //104275 Add Check if the feedback Interface type is supported
+                                        //Check if the feedback Interface type is supported
                                         var isEnabled = true;
                                         string info = null;
                                         this.CheckIfMotorFeedbackTypeSupported(listOfDSMotors[i], ref isEnabled, ref info);
@@ -1373,7 +1372,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                                     // group node carries the error text instead.
                                                     if (isMotorEnabled && m is MotorTreeViewModel)
                                                     {
-                                                        //104275 Add Check if the feedback Interface type is supported
+                                                        //Check if the feedback Interface type is supported
                                                         this.CheckIfMotorFeedbackTypeSupported(((MotorTreeViewModel)m).Motor, ref isMotorEnabled, ref motorInfo);
                                                     }
                                                     m.IsEnabled = isMotorEnabled;
@@ -1426,7 +1425,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 {
                                     for (int i = 0; i < listOfDSMotors.Count;)
                                     {
-                                        //104275 Add Check if the feedback Interface type is supported
+                                        //Check if the feedback Interface type is supported
                                         var isEnabled = true;
                                         string info = null;
                                         this.CheckIfMotorFeedbackTypeSupported(listOfDSMotors[i], ref isEnabled, ref info);
@@ -2093,7 +2092,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         }
         void UpdateIsMotorCableLengthVisible(DSMotorType dSMotor)
         {
-            //104295 voltage_compensation
+            //voltage_compensation
             var vCmpd4MCReq = DriveLogic.GetVoltageCompensationForMotorCableRequirement(this.DrvData, dSMotor, this.mainSupplyType, this.umain);
             // The cable length is shown only if the drive supports voltage compensation, umain is
             // known and the selected motor requires it.
@@ -2189,7 +2188,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         public bool IsAsyncControlModeVisible
         {
-            // 113741 The async control mode combo box is hidden for the online database
+            // The async control mode combo box is hidden for the online database
             get
             {
                 // Shown only in manual input with more than one mode.
@@ -2593,7 +2592,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 var bSelectedMotorOK = true;
                 this.selDSMotorType = motorgp.Motor;
                 this.UpdateIsMotorCableLengthVisible(this.selDSMotorType);
-                if(this.isMotorCableLengthVisible)//108486 Motor cable length can't set in EL7031-0030
+                if(this.isMotorCableLengthVisible)//Motor cable length can't set in EL7031-0030
                 {
                     // The length must be above double.Epsilon and at most
                     // MaxMotorCableLength4Vcmpd_m, so 0 m is rejected. The dialog closes only when
