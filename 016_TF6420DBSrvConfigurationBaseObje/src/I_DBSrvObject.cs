@@ -1,12 +1,13 @@
 using System;
 
-namespace TF6420DBSrv.Configuration.BaseObjects
-{
+namespace TF6420DBSrv.Configuration.BaseObjects {
     /// <summary>
-    /// Each class returns one fixed kind, e.g. Symbol always returns E_DBSrvObjType.Symbol.
+    /// Common base: every configuration object has a settable ID and a fixed Type.
     /// </summary>
-    public interface I_DBSrvObject
-    {
+    public interface I_DBSrvObject {
+
+        uint ID { get; set; }
         E_DBSrvObjType Type { get; }
+
     }
 }
