@@ -17,7 +17,7 @@ public unsafe partial class ClrFilterCoeff : IDisposable
         // If construction throws, success stays false and finally frees the raw block; a failed
         // allocation leaves the field null.
         try { intPtrR = nativeps != null ? Module1.ConstructFilterCoeffStatic(nativeps) : null; success = true; }
-        finally { if (!success) Module1.delete((void*)nativeps, 176u); }
+        finally { if (!success) Module1.delete(nativeps, 176u); }
         m_pFilterCoeff_StaticClass = intPtrR;
     }
     [return: MarshalAs(UnmanagedType.U1)]
