@@ -23,13 +23,13 @@ public unsafe partial class ClrFilterCoeff : IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool calcCoeff(uint filterName, uint order, double fc, double fs, uint filterType, double bandwidth, double passBandRipple)
     {
-        FilterCoeff_Static* num = this.m_pFilterCoeff_StaticClass;
+        FilterCoeff_Static* filterCoeff = this.m_pFilterCoeff_StaticClass;
         // A null pointer from construction reports failure instead of calling native code.
-        if (num == null) return false;
+        if (filterCoeff == null) return false;
 
         // Unchecked casts: callers must pass valid enum values.
         return Module1.CalcFilterCoeffStatic(
-            num, 
+            filterCoeff, 
             (E_FTR_Name)filterName, 
             order, fc, fs, 
             (E_FTR_Type)filterType, 
