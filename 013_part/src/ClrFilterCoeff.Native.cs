@@ -14,8 +14,8 @@ public unsafe partial class ClrFilterCoeff
         FilterCoeff_Static* p = m_pFilterCoeff_StaticClass;
         m_pFilterCoeff_StaticClass = null;
         if (p == null) return;
-        Module1.DestructFilterCoeffStatic(p);
-        Module1.delete(p, 176u);
+        NativeFunctions.DestructFilterCoeffStatic(p);
+        NativeFunctions.delete(p, 176u);
     }
 
     private void FinalizeNative() => this.DestroyNative();

@@ -11,13 +11,13 @@ public unsafe partial class ClrFilterCoeff : IDisposable
     public ClrFilterCoeff()
     {
         // Size must match the delete below.
-        FilterCoeff_Static* nativeps = (FilterCoeff_Static*)Module1.@new(176u);
+        FilterCoeff_Static* nativeps = (FilterCoeff_Static*)NativeFunctions.@new(176u);
         bool success = false;
         FilterCoeff_Static* intPtrR;
         // If construction throws, success stays false and finally frees the raw block; a failed
         // allocation leaves the field null.
-        try { intPtrR = nativeps != null ? Module1.ConstructFilterCoeffStatic(nativeps) : null; success = true; }
-        finally { if (!success) Module1.delete(nativeps, 176u); }
+        try { intPtrR = nativeps != null ? NativeFunctions.ConstructFilterCoeffStatic(nativeps) : null; success = true; }
+        finally { if (!success) NativeFunctions.delete(nativeps, 176u); }
         m_pFilterCoeff_StaticClass = intPtrR;
     }
     [return: MarshalAs(UnmanagedType.U1)]
@@ -28,7 +28,7 @@ public unsafe partial class ClrFilterCoeff : IDisposable
         if (filterCoeff == null) return false;
 
         // Unchecked casts: callers must pass valid enum values.
-        return Module1.CalcFilterCoeffStatic(
+        return NativeFunctions.CalcFilterCoeffStatic(
             filterCoeff, 
             (E_FTR_Name)filterName, 
             order, fc, fs, 

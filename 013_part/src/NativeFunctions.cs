@@ -3,7 +3,7 @@
 using System.Runtime.InteropServices;
 using TcFilter_Static;
 
-internal static unsafe class Module1
+internal static unsafe class NativeFunctions
 {
     public static void* @new(uint size) => (void*)Marshal.AllocHGlobal((int)size);
 
