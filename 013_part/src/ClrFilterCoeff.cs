@@ -37,9 +37,9 @@ public unsafe partial class ClrFilterCoeff : IDisposable
             passBandRipple);
     }
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool containsNativeResources)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (containsNativeResources) this.DestroyNative();
+        if (disposing) this.DestroyNative();
         else this.FinalizeNative();
     }
     public void Dispose()
