@@ -1595,7 +1595,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                     // Only an exact 1 counts as on. Any other value, or a failed read, gives
                     // false.
-                    return nResult != null && (int?)nResult == (int)1;
+                    return nResult != null && (int?)nResult == 1;
                 }
             }
             catch (Exception)
