@@ -811,9 +811,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             double wA = 2 * Math.PI * f * Ta;
             double real = c0 + c1 * Math.Cos(wA) + c2 * Math.Cos(2 * wA);
             double imag = -(c1 * Math.Sin(wA) + c2 * Math.Sin(2 * wA));
-            double result = Math.Sqrt(Math.Pow(real, 2) + Math.Pow(imag, 2));
-
-            return result;
+            return Math.Sqrt(Math.Pow(real, 2) + Math.Pow(imag, 2));
         }
 
         /// <summary>
