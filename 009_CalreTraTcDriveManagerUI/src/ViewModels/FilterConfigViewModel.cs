@@ -270,8 +270,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 		{
 			get
 			{
-				bool bRet = (this.SelectedFilterType != ControllerFilterType.NoFilter);
-				return bRet;
+				return this.SelectedFilterType != ControllerFilterType.NoFilter;
 			}
 		}
 
