@@ -84,9 +84,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
             string tcPath  = DMUtil.GetAbsolutePath(curTcPath, this.drvLogic.ProjectDirectory);
             TcSmTreeItem tcEtherCATMasterItem = this.drvLogic.GetSelectedEtherCATMaster(tcPath);
-            List<DriveRefType> curDriveInTwinCATProject = drvLogic.GetDriveRefsFromTwinCATEtherCATMaster(tcPath, tcEtherCATMasterItem,true);
-            
-            return curDriveInTwinCATProject;
+            return drvLogic.GetDriveRefsFromTwinCATEtherCATMaster(tcPath, tcEtherCATMasterItem,true);
         }
 
         #region Common
