@@ -26,8 +26,7 @@ namespace Privalix.TwinCAT.XAE.Vsx {
     public static HierarchyNode FindChild(HierarchyNode parent, string relativePath) {
       // '^' is the default separator between caption levels.
       char[] separator = { '^' };
-      var result = PathResolver.FindChild(parent, relativePath, separator);
-      return result;
+      return PathResolver.FindChild(parent, relativePath, separator);
     }
 
     /// <summary>
