@@ -122,7 +122,7 @@ namespace Privalix.TcMbxGateway
                         int respKeyLen = 4;
                         // Other command specifiers keep the 4-byte default and are not treated as
                         // errors.
-                        if (rcvSdoHeader.CommandSpecifier == SdoHeader.CommandSpecifier_UpladResponse)
+                        if (rcvSdoHeader.CommandSpecifier == SdoHeader.CommandSpecifier_UploadResponse)
                         {
                             if (rcvSdoHeader.TransferType == 0)
                             {

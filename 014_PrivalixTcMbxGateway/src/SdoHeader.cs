@@ -18,7 +18,7 @@ namespace Privalix.TcMbxGateway
         public static readonly byte CommandSpecifier_DownloadResponse = 3;
 
         public static readonly byte CommandSpecifier_UploadRequest = 2;
-        public static readonly byte CommandSpecifier_UpladResponse = 2;
+        public static readonly byte CommandSpecifier_UploadResponse = 2;
 
         public static readonly byte CommandSpecifier_UploadSegmentRequest = 3;
         public static readonly byte CommandSpecifier_UploadSegmentResponse = 0;
