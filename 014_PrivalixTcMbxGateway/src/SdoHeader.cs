@@ -38,7 +38,7 @@ namespace Privalix.TcMbxGateway
         public SdoHeader(byte[] bytes)
         {
             // A null or short array leaves every field 0 and does not throw.
-            if (bytes != null && bytes.Length >= 4)
+            if (bytes != null && bytes.Length >= HeaderLen)
             {
                 this.SizeIndicator = (byte)(bytes[0] & 0x01);
                 this.TransferType = (byte)((bytes[0] & 0x02) >> 1);
