@@ -514,14 +514,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 // The hex or decimal index string is parsed on every lookup; the first ParaData
                 // with that index is taken, and it is used only if it is CoEData.
-                CoEData coeData = _parameters.FirstOrDefault(p => p.Index == (int)Extra.ParseHexDecStringToInt(strIndex)) as CoEData;
+                CoEData coeData = _parameters.FirstOrDefault(p => p.Index == Extra.ParseHexDecStringToInt(strIndex)) as CoEData;
                 if (coeData != null)
                 {
                     // The parameter description is cloned so that writing a source's value into it
                     // leaves the shared entry in _parameters untouched for the other sources.
                     coeDataClone = coeData.Clone(null) as CoEData;
                     coeDataItemClone = coeDataClone;
-                    int? nSubIndex = string.IsNullOrEmpty(strSubIndex) ? (int?)null : (int)Extra.ParseHexDecStringToInt(strSubIndex);
+                    int? nSubIndex = string.IsNullOrEmpty(strSubIndex) ? (int?)null : Extra.ParseHexDecStringToInt(strSubIndex);
                     // A subindex of 0 or an empty subindex keeps the whole object as the item;
                     // only a positive subindex on a list object selects the matching child entry,
                     // which may be null if no child has that subindex.
