@@ -108,8 +108,8 @@ namespace CalreTra.TcDriveManagerUI.Views
                         {
                             // For WM_HOTKEY the high word of lParam carries the virtual key, e.g.
                             // F1 gives 0x00700000 >> 16 = 0x70 = Keys.F1.
-                            var vKeyDonw = (int)lParam >> 16 & 0xFFFF;
-                            if ((vKeyDonw >= (int)Keys.F1 && vKeyDonw <= (int)Keys.F4) || vKeyDonw == (int)Keys.F6 || vKeyDonw == (int)Keys.F8)
+                            var vKeyDown = (int)lParam >> 16 & 0xFFFF;
+                            if ((vKeyDown >= (int)Keys.F1 && vKeyDown <= (int)Keys.F4) || vKeyDown == (int)Keys.F6 || vKeyDown == (int)Keys.F8)
                             {
                                 handled = true;
                                 // Capture is taken on key down and released again in the WM_KEYUP
@@ -117,11 +117,11 @@ namespace CalreTra.TcDriveManagerUI.Views
                                 _ = HotKeyHelper.SetCapture((long)_windowHandle);
                                 // Only one key may drive the axis at a time; while one is active,
                                 // further hot keys are captured but start nothing.
-                                if (activeHookKeyCode == 0 && Task.Run(async () => await HandleKeyDown(vKeyDonw)).Result)
+                                if (activeHookKeyCode == 0 && Task.Run(async () => await HandleKeyDown(vKeyDown)).Result)
                                 {
                                     // Recorded only when HandleKeyDown reports the key as handled,
                                     // so an unhandled key never blocks later ones.
-                                    activeHookKeyCode = vKeyDonw;
+                                    activeHookKeyCode = vKeyDown;
                                 }
                             }
                         }
