@@ -299,7 +299,7 @@ namespace TF6420DBSrv.Configuration.BaseObjects
                         {
                             reader.MoveToAttribute("Include");
                             reader.ReadAttributeValue();
-                            this.TcDbSrvProjectItems.Add((string)reader.Value);
+                            this.TcDbSrvProjectItems.Add(reader.Value);
                         }
                     }
                 }
