@@ -1766,7 +1766,7 @@ namespace TF6420DBSrv.Configuration
                             curDB.OLDASCIIFormat.ToString();
                         // DBValueType is written only together with OLDASCIIFormat, so other
                         // databases lose a non-default value type on a round trip.
-                        if ((int)curDB.DBValueType != 0)
+                        if (curDB.DBValueType != E_ValueType.NONE)
                             nodeDB.AppendChild(xmlDoc.CreateElement("DBValueType")).InnerText =
                                 Enum.GetName(typeof(TF6420DBSrv.Configuration.BaseObjects.E_ValueType), curDB.DBValueType);
                     }
@@ -2372,7 +2372,7 @@ namespace TF6420DBSrv.Configuration
             {
                 Database.Attributes.Append(doc.CreateAttribute("Type")).Value = strType;
                 Database.Attributes.Append(doc.CreateAttribute("ValueType")).Value =
-                    (int)db.DBValueType == 0 ? "Double" : "Bytes";
+                    db.DBValueType == E_ValueType.NONE ? "Double" : "Bytes";
             }
             else
                 Database.Attributes.Append(doc.CreateAttribute("Type")).Value = ((int)db.DBType).ToString();
