@@ -886,8 +886,7 @@ namespace TF6420DBSrv.Configuration
                         newGroup.Temporary = false;
                         if (string.IsNullOrEmpty(newGroup.Name))
                             newGroup.Name = "AutoLogGrp" + newGroup.ID;
-                        (this._Config.AutoLogGroupList as
-                            Dictionary<uint, IAutoLogGroup>).Add(
+                        this._Config.AutoLogGroupList.Add(
                             newGroup.ID, newGroup);
                     }
                 }
@@ -1384,8 +1383,7 @@ namespace TF6420DBSrv.Configuration
                         newGroup.Temporary = false;
                         if (string.IsNullOrEmpty(newGroup.Name))
                             newGroup.Name = "SymbolGroup" + newGroup.ID;
-                        (this._Config.AutoLogGroupList as
-                            Dictionary<uint, IAutoLogGroup>).Add(
+                        this._Config.AutoLogGroupList.Add(
                             newGroup.ID, newGroup);
                     }
                 }
