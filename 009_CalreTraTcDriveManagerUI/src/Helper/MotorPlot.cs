@@ -617,7 +617,7 @@ namespace CalreTra.TcDriveManagerUI.Helper
         }
         else if (Interval == 7 || Interval == 9) //  interval count becomes 4 or 5
         {
-          Interval = (Int32)((Interval + 1) / 2);
+          Interval = (Interval + 1) / 2;
           base10 = base10 * 2;
           v = v * 2;
         }
