@@ -669,7 +669,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         {
             try
             {
-                int nChn = (int)initcmdRef.DriveNo;
+                int nChn = initcmdRef.DriveNo;
 
                 // The matching command in the other source must have both the same IDN and the
                 // same drive channel.
