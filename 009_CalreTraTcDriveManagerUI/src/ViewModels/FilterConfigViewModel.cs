@@ -309,7 +309,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 							ParameterBlock pb = this.FilterWrapper.CurrentParameterBlock;
 							// One editor for each parameter definition in the current block; a
 							// block with zero parameters gives an empty list.
-							for (int pidx = 0, pmax = (int)pb.NrOfParameters; pidx < pmax; ++pidx)
+							for (int pidx = 0, pmax = pb.NrOfParameters; pidx < pmax; ++pidx)
 							{
 								Privalix.TcDriveCommon.Systems.ParameterDefinition paradef = this.FilterWrapper.CurrentParameterBlock.GetParameterDefinition((uint)pidx);
 								DMComplexEditorViewModel editor = this.NewEditor(paradef, Parameterlist);
@@ -381,7 +381,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 		public async Task<bool> SetFilterParaValue(DMComplexEditorViewModel editor, double value)
 		{
 			// The clone is never read.
-			ControllerFilter newFilter = (ControllerFilter)this.Filter.Clone();
+			ControllerFilter newFilter = this.Filter.Clone();
 			this.FilterWrapper.CurrentParameterBlock.SetObjectParameter(editor.Name, value);
 			this.FilterWrapper.UpdateFilter(editor.Name);
 			List<ParaData> Parameterlist = (ParentVM as ControllerFilterViewModel)?.Parameterlist;
