@@ -338,7 +338,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// </summary>
         private DMInverterChannelTypeBlock GetFinalSourceDMChannelBlock()
         {
-            DMInverterChannelTypeBlock result = (DMInverterChannelTypeBlock)null;
+            DMInverterChannelTypeBlock result = null;
 
             if (this.MD2DMConfigImportGroup != null && this.MD2DMConfigImportGroup.ImportEntryPairs != null && this.MD2DMConfigImportGroup.ImportEntryPairs.Count > 0)
             {
