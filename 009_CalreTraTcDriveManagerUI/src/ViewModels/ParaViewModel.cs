@@ -997,7 +997,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     else if (this.paraData is SoEData)
                     {
                         // Only SoEData has an attribute here; a bare SoEDataItem yields null.
-                        return ((SoEData)this.paraData as SoEData).AttributeInFile.ToString();
+                        return ((SoEData)this.paraData).AttributeInFile.ToString();
                     }
                 }
                 return null;
@@ -1020,7 +1020,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         int uChn = this.ChannelId.HasValue ? ChannelId.Value : 0;
                         // For SoE, writability depends on the channel. A paraData of any other
                         // type is treated as read-only.
-                        return !(((SoEDataItem)this.paraData as SoEDataItem).IsReadOnly(uChn));
+                        return !(((SoEDataItem)this.paraData).IsReadOnly(uChn));
                     }
                 }
                 return false;
