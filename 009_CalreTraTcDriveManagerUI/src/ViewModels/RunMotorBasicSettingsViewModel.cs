@@ -67,7 +67,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             {
                 if (driveTree is DMInverterChannelType)
                 {
-                    drvChannel = (DMInverterChannelType)(driveTree as DMInverterChannelType);
+                    drvChannel = driveTree as DMInverterChannelType;
                 }
             }
             catch (Exception e)
