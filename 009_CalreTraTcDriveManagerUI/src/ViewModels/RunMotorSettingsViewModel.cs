@@ -1623,7 +1623,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 if (this.CanEnableNcAxis)
                 {
                     // The parameter is a UInt16 flag where 1 means on and 0 means off.
-                    ushort targetVal = (ushort)(((bool)this.isNcAxisPosLagMonitoring) ? 1 : 0);
+                    ushort targetVal = (ushort)((this.isNcAxisPosLagMonitoring) ? 1 : 0);
                     await NcAds.SetNcAxisParamUint16(TcLogic.NcCncMcConfig.NcTcAdsClient, this.nNcAxisId, NcAds.NCIDXO_AXP_ENABLEPOSDIFF, targetVal);
                     var isPosLagMonitoring = await GetIsNcAxisPosLagMonitoring();
                     this.isNcAxisPosLagMonitoring = isPosLagMonitoring;
