@@ -21,29 +21,29 @@ namespace Privalix.TcDriveCommon.LinAlg
         /// </summary>
         public double eval(double t)
         {
-            double num = 0.0;
-            double num2 = 1.0;
-            foreach (double num3 in this.coeff)
+            double sum = 0.0;
+            double power = 1.0;
+            foreach (double coefficient in this.coeff)
             {
-                num += num2 * num3;
-                num2 *= t;
+                sum += power * coefficient;
+                power *= t;
             }
-            return num;
+            return sum;
         }
 
         public Vector eval(Vector t)
         {
             // Copied from t so the result has the same size; every entry is overwritten below.
             Vector vector = new Vector(t);
-            double num = 1.0;
+            double power = 1.0;
             for (int i = 0; i < vector.NrRows; i++)
             {
-                num = 1.0;
+                power = 1.0;
                 vector[i] = 0.0;
-                foreach (double num2 in this.coeff)
+                foreach (double coefficient in this.coeff)
                 {
-                    vector[i] += num * num2;
-                    num *= t[i];
+                    vector[i] += power * coefficient;
+                    power *= t[i];
                 }
             }
             return vector;
@@ -63,33 +63,33 @@ namespace Privalix.TcDriveCommon.LinAlg
             {
                 // A zero leading coefficient gives infinity or NaN; only NaN (0/0) is reported as
                 // null.
-                double num = -this.coeff[0] / this.coeff[1];
-                if (double.IsNaN(num))
+                double root = -this.coeff[0] / this.coeff[1];
+                if (double.IsNaN(root))
                 {
                     return null;
                 }
-                return new Vector(1, num);
+                return new Vector(1, root);
             }
             if (length == 3)
             {
                 // Discriminant b^2 - 4ac with a = coeff[2], b = coeff[1], c = coeff[0].
-                double num2 = (this.coeff[1] * this.coeff[1]) - ((4.0 * this.coeff[0]) * this.coeff[2]);
-                if (num2 < 0.0)
+                double discriminant = (this.coeff[1] * this.coeff[1]) - ((4.0 * this.coeff[0]) * this.coeff[2]);
+                if (discriminant < 0.0)
                 {
                     return null;
                 }
-                if (num2 == 0.0)
+                if (discriminant == 0.0)
                 {
-                    double num3 = -this.coeff[1] / (2.0 * this.coeff[2]);
-                    if (double.IsNaN(num3))
+                    double root = -this.coeff[1] / (2.0 * this.coeff[2]);
+                    if (double.IsNaN(root))
                     {
                         return null;
                     }
-                    return new Vector(1, num3);
+                    return new Vector(1, root);
                 }
-                num2 = Math.Sqrt(num2);
+                discriminant = Math.Sqrt(discriminant);
                 // Two distinct roots, smaller first only when coeff[2] is positive.
-                return (Vector) new double[] { (-this.coeff[1] - num2) / (2.0 * this.coeff[2]), (-this.coeff[1] + num2) / (2.0 * this.coeff[2]) };
+                return (Vector) new double[] { (-this.coeff[1] - discriminant) / (2.0 * this.coeff[2]), (-this.coeff[1] + discriminant) / (2.0 * this.coeff[2]) };
             }
             throw new Privalix.TcDriveCommon.Exceptions.NotImplementedException("This is not implemented yet", "FemoLinAlg", "C:\\agent\\_work\\1\\s\\TcDriveCommon\\TcDriveCommon\\LinAlg\\Polynome\\Polynome.cs", "calcRoots", 0x83);
         }
@@ -110,14 +110,14 @@ namespace Privalix.TcDriveCommon.LinAlg
             }
             // Vandermonde matrix: row i holds 1, x[i], x[i]^2, ... up to x[i]^order.
             Matrix a = new Matrix(x.NrRows, order + 1, 0.0);
-            double num = 1.0;
+            double power = 1.0;
             for (int i = 0; i < a.NrRows; i++)
             {
-                num = 1.0;
+                power = 1.0;
                 for (int j = 0; j < a.NrCols; j++)
                 {
-                    a[i, j] = num;
-                    num *= x[i];
+                    a[i, j] = power;
+                    power *= x[i];
                 }
             }
             Vector b = null;
