@@ -10,14 +10,14 @@ namespace Privalix.TcDriveCommon.LinAlg
         public static uint nextPow2(uint x)
         {
             int power = (int) Math.Log(x, 2.0);
-            int num2 = 1 << power;
+            int powerOfTwo = 1 << power;
             // Any bit outside the floor power means x is not a power of two.
-            if ((x | num2) != num2)
+            if ((x | powerOfTwo) != powerOfTwo)
             {
                 power++;
-                num2 = 1 << power;
+                powerOfTwo = 1 << power;
             }
-            return (uint) num2;
+            return (uint) powerOfTwo;
         }
     }
 }
