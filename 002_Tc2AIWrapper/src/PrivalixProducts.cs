@@ -1030,10 +1030,10 @@ namespace Tc2AIWrapper
             }
 
             // Example: "ABC1234" gives 1234 + 0*10000 + 1*260000 + 2*6760000 = 13781234.
-            u = (uint)d;
-            u += (uint)(((uint)(((uint)x1) - ((ushort)'A'))) * 10000);
-            u += (uint)(((uint)(((uint)x2) - ((ushort)'A'))) * 10000 * 26);
-            u += (uint)(((uint)(((uint)x3) - ((ushort)'A'))) * 10000 * 26 * 26);
+            u = d;
+            u += (((uint)x1) - 'A') * 10000;
+            u += (((uint)x2) - 'A') * 10000 * 26;
+            u += (((uint)x3) - 'A') * 10000 * 26 * 26;
             return true;
         }
 
@@ -1053,7 +1053,7 @@ namespace Tc2AIWrapper
             {
                 // Example: 11042 gives 11-10 = 1, so the letter is 'B' and the result is "-B042".
                 // Values of 36000 and above give an empty string, so that part is left out.
-                str = string.Format("-{0}{1:D3}", (char)((u / 1000) - 10 + (ushort)'A'), u % 1000);
+                str = string.Format("-{0}{1:D3}", (char)((u / 1000) - 10 + 'A'), u % 1000);
             }
 
             return str;
@@ -1087,8 +1087,8 @@ namespace Tc2AIWrapper
                     return false;
                 }
 
-                u = (ushort)d;
-                u += (ushort)(((ushort)(x - (ushort)'A' + 10)) * 1000);
+                u = d;
+                u += (ushort)(((ushort)(x - 'A' + 10)) * 1000);
             }
             return true;
         }
