@@ -19,7 +19,7 @@ namespace Tc2AIWrapper.SystemManager
 			devices.Clear();
 			// Devices are read from the item at path "TIID", not from the item passed to the
 			// constructor.
-			TCatSysManagerLib.ITcSmTreeItem2 subTreeItem = (TCatSysManagerLib.ITcSmTreeItem2 ) smAccess.LookupTreeItem("TIID");	
+			TCatSysManagerLib.ITcSmTreeItem2 subTreeItem = smAccess.LookupTreeItem("TIID");	
 			// Child indices on this COM item are one-based, so the loop runs from 1 to ChildCount
 			// inclusive.
 			for(int i = 1; i <= subTreeItem.ChildCount; ++i)
