@@ -65,7 +65,7 @@ namespace CalreTra.TcDriveBase.Models
         /// </summary>
         public static CabinetPowerLoss CraetePowerLoss(DriveModuleModel mod, DriveType t, DrivesDataSheet ds)
         {
-            CabinetPowerLoss res = new CabinetPowerLoss() as CabinetPowerLoss;
+            CabinetPowerLoss res = new CabinetPowerLoss();
             DriveTuple<MDDouble> ppl = DriveModuleModel.GetMDDoubleParam(t, DriveDataNameType.PowerLossConstant);
 
             if (ppl != null) { res.ConstantPart = ppl[MainSupplyType.PHASE_3_AC]; }
