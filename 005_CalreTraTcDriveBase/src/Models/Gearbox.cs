@@ -175,10 +175,10 @@ namespace CalreTra.TcDriveBase.Models
             {
                 // Without this check GetParameter would be asked for a parameter the configuration
                 // does not have.
-                if (!((ParameterCollection)OrderCodeConfiguration).HasParameter(GearboxOrderCode.ShaftOptionName))
+                if (!OrderCodeConfiguration.HasParameter(GearboxOrderCode.ShaftOptionName))
                     return false;
 
-                int shaftDefinition = (int)((ParameterCollection)OrderCodeConfiguration).GetParameter(GearboxOrderCode.ShaftOptionName);
+                int shaftDefinition = (int)OrderCodeConfiguration.GetParameter(GearboxOrderCode.ShaftOptionName);
                 return OrderCodeConfiguration.ParameterIsSet(GearboxOrderCode.ShaftOptionName) && shaftDefinition == (int)ProductShaftType.ShaftWithFeatherKey;
             }
         }
