@@ -335,7 +335,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             get
             {
-                return Model as MotorAddDataModel;
+                return Model;
             }
         }
 
