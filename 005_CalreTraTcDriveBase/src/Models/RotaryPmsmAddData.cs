@@ -437,7 +437,7 @@ namespace CalreTra.TcDriveBase.Models
                     if (i == 0)
                         return PrivalixMotorShaft.Unknown;
                     else
-                        return (PrivalixMotorShaft)EnumerationFlag<PrivalixMotorShaft>.FromValue((uint)(1 << (i - 1)));
+                        return EnumerationFlag<PrivalixMotorShaft>.FromValue((uint)(1 << (i - 1)));
                 }
                 return PrivalixMotorShaft.Unknown;
             }
