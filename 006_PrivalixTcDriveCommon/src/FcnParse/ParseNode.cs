@@ -556,34 +556,29 @@ namespace Privalix.TcDriveCommon.FcnParse
         public static ParseNode operator +(ParseNode lhs, ParseNode rhs)
         {
             // Both operands are deep-copied, so the new tree shares no node with lhs or rhs.
-            ParseNode sn = new OperatorNode("+") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
-            return sn;
+            return new OperatorNode("+") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
         }
 
         public static ParseNode operator -(ParseNode lhs, ParseNode rhs)
         {
-            ParseNode sn = new OperatorNode("-") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
-            return sn;
+            return new OperatorNode("-") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
         }
 
         public static ParseNode operator *(ParseNode lhs, ParseNode rhs)
         {
-            ParseNode sn = new OperatorNode("*") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
-            return sn;
+            return new OperatorNode("*") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
         }
 
         public static ParseNode operator /(ParseNode lhs, ParseNode rhs)
         {
-            ParseNode sn = new OperatorNode("/") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
-            return sn;
+            return new OperatorNode("/") { Lhs = lhs.DeepClone(), Rhs = rhs.DeepClone() };
         }
 
         public static ParseNode operator %(ParseNode lhs, ParseNode rhs)
         {
             // This relies on the FcnNodeConstArgs "mod" node already having a two-slot child list,
             // since the initializer writes to indexes 0 and 1.
-            ParseNode sn = new FcnNodeConstArgs("mod") { Children = { [0] = lhs.DeepClone(), [1] = rhs.DeepClone() } };
-            return sn;
+            return new FcnNodeConstArgs("mod") { Children = { [0] = lhs.DeepClone(), [1] = rhs.DeepClone() } };
         }
 
         public static implicit operator ParseNode(long x)
