@@ -93,8 +93,7 @@ namespace CalreTra.TcBaseData
         /// <remarks/>
         public XElement GetXElement(string eleName = "DataType")
         {
-            var item = new XElement(eleName, Value);
-            return item;
+            return new XElement(eleName, Value);
         }
 
         /// <remarks/>
