@@ -195,8 +195,7 @@ namespace Privalix.TcDriveCommon.Unit
             var bestUnit = CloneBaseUnit();
             bestUnit.SetUnitEnumWithDisplayText(tag);
             
-            var result = new Tuple<double, Unit>(valInUnit, bestUnit);
-            return result;
+            return new Tuple<double, Unit>(valInUnit, bestUnit);
         }
 
         public override List<string> GetUnitDisplayList()
