@@ -121,10 +121,10 @@ namespace CalreTra.TcDriveBase.Models
 
         public static string GetName(FeedbackEnum x)
         {
-            FeedbackStruct str = null;
-            if (dict.TryGetValue(x, out str))
+            FeedbackStruct feedback = null;
+            if (dict.TryGetValue(x, out feedback))
             {
-                return str.Name;
+                return feedback.Name;
             }
             return null;
         }
