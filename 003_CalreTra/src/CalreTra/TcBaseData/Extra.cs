@@ -236,7 +236,7 @@ namespace CalreTra.TcBaseData
                 nameType = names.FirstOrDefault(n => !String.IsNullOrEmpty(n.LcId) && ParseHexDecStringToInt(n.LcId) == cultureId);
                 if (nameType == null)
                 {
-                    nameType = names.FirstOrDefault(n => !String.IsNullOrEmpty(n.LcId) && ParseHexDecStringToInt(n.LcId) == 1033);
+                    nameType = names.FirstOrDefault(n => !String.IsNullOrEmpty(n.LcId) && ParseHexDecStringToInt(n.LcId) == LCID_us_English);
                     if (nameType == null)
                     {
                         nameType = names.FirstOrDefault();
