@@ -170,10 +170,10 @@ namespace CalreTra.TcDriveManager
                     // The TwinCAT project currently linked is taken from the first drive that has
                     // a TcLink. When no drive has one, the path stays empty and always differs
                     // from tcfullpath.
-                    DriveRefType sampleDrvRef = curDriveLogic.DMProj.DriveRefs.FirstOrDefault(d => d.Data != null && ((TcDMDriveBase)d.Data).TcLink != null);
+                    DriveRefType sampleDrvRef = curDriveLogic.DMProj.DriveRefs.FirstOrDefault(d => d.Data != null && d.Data.TcLink != null);
 
                     if (sampleDrvRef != null)
-                        curTcPrjFullPath = DMUtil.GetAbsolutePath(((TcDMDriveBase)sampleDrvRef.Data).TcLink.TcPrjPath, curDriveLogic.ProjectDirectory);
+                        curTcPrjFullPath = DMUtil.GetAbsolutePath(sampleDrvRef.Data.TcLink.TcPrjPath, curDriveLogic.ProjectDirectory);
 
                     // Case-insensitive comparison, as file paths on Windows are.
                     bConfirmed = string.Compare(curTcPrjFullPath, tcfullpath, true) != 0;
@@ -400,7 +400,7 @@ namespace CalreTra.TcDriveManager
 
                 // Only power supplies or drives that need DC-link settings get the dialog; any
                 // other drive returns null without showing anything.
-                if (((TcDMDriveBase)newDrvRef.Data).IsPowerSupply || ((TcDMDriveBase)newDrvRef.Data).NeedDCLinkSettings)
+                if (newDrvRef.Data.IsPowerSupply || newDrvRef.Data.NeedDCLinkSettings)
                     return ShowScanDeviceResultConfigDialog("New drives ...", driveLogic, newDrvRef, silent);
                 else
                     return null;
