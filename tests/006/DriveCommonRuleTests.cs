@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using System.Xml;
 using Examples.DriveManager;
+using Privalix.TcDriveCommon.CmdLineArg;
 using Privalix.TcDriveCommon.Exceptions;
 using Privalix.TcDriveCommon.FcnParse;
 using Privalix.TcDriveCommon.Helper;
@@ -220,6 +223,16 @@ namespace Tests.DriveCommon
             Assert.True(XmlUtil.IsXmlFile(file));
             File.WriteAllBytes(file, new byte[] { 0x13, 0x3C });
             Assert.False(XmlUtil.IsXmlFile(file));
+        }
+
+        [Fact]
+        public void HelpKeepsAWordLongerThanTheDescriptionColumnWholeAndWrapsOn()
+        {
+            var parser = new CmdLineParse(new List<OptionArg> { new ArgumentArg("FOLDER", "folder", "Root such as /opt/TwinCAT/Functions/DriveManager/Peripherals/Motors of the motor sheets.") });
+            var help = Task.Run(() => typeof(CmdLineParse).GetMethod("GetHelpString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(parser, new object[] { 50 }).ToString());
+            Assert.True(help.Wait(5000));
+            Assert.Contains(string.Join(Environment.NewLine, "  FOLDER:     Root such as", "              /opt/TwinCAT/Functions/DriveManager/Peripherals/Motors",
+                "              of the motor sheets.", "  -h, --help: Prints this help"), help.Result);
         }
     }
 }

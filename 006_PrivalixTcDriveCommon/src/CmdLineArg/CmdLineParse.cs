@@ -147,10 +147,15 @@ namespace Privalix.TcDriveCommon.CmdLineArg
                 // wrap lines
                 int lastWhiteSpace;
                 // Wraps only when the width leaves more than 20 columns after the label column.
-                // Each wrap breaks at the last space before the width limit.
+                // Each wrap breaks at the last space in the description column before the width
+                // limit; a word longer than the column stays whole, the row breaking at the next space.
                 for (; ((stb.Length - firstDescriptPos) > (bufferWidth-1)) && ((bufferWidth) > (longestDescrBlock+20)); firstDescriptPos = lastWhiteSpace)
                 {
-                    lastWhiteSpace = stb.ToString().LastIndexOf(' ', firstDescriptPos + bufferWidth - 1);
+                    lastWhiteSpace = stb.ToString().LastIndexOf(' ', firstDescriptPos + bufferWidth - 1, bufferWidth - longestDescrBlock - Environment.NewLine.Length);
+                    if (lastWhiteSpace < 0 && (lastWhiteSpace = stb.ToString().IndexOf(' ', firstDescriptPos + bufferWidth)) < 0)
+                    {
+                        break;
+                    }
                     stb.Insert(lastWhiteSpace, Environment.NewLine + new string(' ', longestDescrBlock-1));
                 }
 
