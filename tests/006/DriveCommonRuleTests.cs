@@ -234,5 +234,14 @@ namespace Tests.DriveCommon
             Assert.Contains(string.Join(Environment.NewLine, "  FOLDER:     Root such as", "              /opt/TwinCAT/Functions/DriveManager/Peripherals/Motors",
                 "              of the motor sheets.", "  -h, --help: Prints this help"), help.Result);
         }
+
+        [Fact]
+        public void ObjectValueSetsTextAndRefusesOtherNumbers()
+        {
+            var set = new ParameterCollection(new ParameterDefinition[] { new TextParameterDefinition("Name", "Name"), new DoubleParameterDefinition("Gain", "Gain") });
+            set.SetObjectParameter("Name", "Axis 1");
+            Assert.Equal("Axis 1", set.GetObjectParameter("Name"));
+            Assert.Throws<Privalix.TcDriveCommon.Exceptions.NotImplementedException>(() => set.SetObjectParameter("Gain", 2.5f));
+        }
     }
 }

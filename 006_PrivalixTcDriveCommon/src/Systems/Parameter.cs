@@ -175,8 +175,8 @@ namespace Privalix.TcDriveCommon.Systems
             set
             {
                 // Only double and int go through IConvertible. A string is IConvertible too, so it
-                // takes this branch and falls out silently, never reaching SetTextValue.
-                if (value is IConvertible)
+                // is kept out of this branch to reach SetTextValue.
+                if (value is IConvertible && !(value is string))
                 {
                     IConvertible convert = value as IConvertible;
                     {
@@ -206,9 +206,9 @@ namespace Privalix.TcDriveCommon.Systems
                         VectorValue = value as Vector;
                         return;
                     }
-                    // Any other type throws NotImplementedException.
-                    throw new Exceptions.NotImplementedException();
                 }
+                // Any other type, other numbers such as float or long too, throws NotImplementedException.
+                throw new Exceptions.NotImplementedException();
             }
         }
 
