@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
 using Examples.DriveManager;
 using Privalix.TcDriveCommon.LinAlg;
 using Privalix.TcDriveCommon.Systems;
@@ -126,6 +129,25 @@ namespace Tests.DriveBase
             Assert.Equal(0.021, milli.ValueInSI, 12);
             Assert.Equal(DSType.BrakeResistance, DSTypeUtil.Convert(typeof(BrakeResistancePool)));
             Assert.Throws<NotImplementedException>(() => DSTypeUtil.Convert(typeof(string)));
+        }
+
+        private static string P(string name, string value, string unit = null) =>
+            "<Parameter><Name>" + name + "</Name><Data type=\"real64\"" + (unit == null ? "" : " unitSiNumerator=\"" + unit + "\"") + ">" + value + "</Data></Parameter>";
+
+        /// <summary>The drive modules of a sheet holding these drives and parameter sets, built as the drive pool builds them.</summary>
+        private static DriveModuleModel[] Modules(string drives, string sets = "")
+        {
+            var ds = (DrivesDataSheet)new XmlSerializer(typeof(DrivesDataSheet)).Deserialize(new StringReader(
+                "<DrivesDataSheet><Drives>" + drives + "</Drives><Parametersets>" + sets + "</Parametersets></DrivesDataSheet>"));
+            var create = typeof(DriveModuleModel).GetMethod("createDriveModule", BindingFlags.NonPublic | BindingFlags.Static);
+            return ds.Drives.Select(d => (DriveModuleModel)create.Invoke(null, new object[] { d, "Privalix", ds })).ToArray();
+        }
+
+        [Fact]
+        public void ModulesWithoutAMatchingParameterSetTakeTheDriveEntry()
+        {
+            var m = Modules("<Drive><OrderCode>AXIS</OrderCode><AxisModule></AxisModule>" + P("ModuleTypes", "4") + P("AxisNrOfChannels", "2") + P("AxisModuleOptions", "0") + "</Drive>");
+            Assert.Equal(2u, m[0].AxisModule.NrOfChannels);
         }
     }
 }

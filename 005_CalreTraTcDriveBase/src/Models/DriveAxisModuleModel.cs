@@ -70,8 +70,9 @@ namespace CalreTra.TcDriveBase.Models
                     this.SmallestChannelCurrentAtHighestResolution = tmp[MainSupplyType.PHASE_3_AC];
                 }
 
-                // ax is still null when t.AxisModule is empty, and this Where call then throws.
-                var posIfMaxFreq = ax.Where((type) => type.Name == DriveDataNameType.AxisFeedbackAnalogFrequencyLimit).FirstOrDefault();
+                // ax is still null when t.AxisModule is empty or matches no parameter set; the
+                // frequency limit is then absent.
+                var posIfMaxFreq = ax?.Where((type) => type.Name == DriveDataNameType.AxisFeedbackAnalogFrequencyLimit).FirstOrDefault();
 
                 if (posIfMaxFreq != null)
                 {
