@@ -146,8 +146,12 @@ namespace Tests.DriveBase
         [Fact]
         public void ModulesWithoutAMatchingParameterSetTakeTheDriveEntry()
         {
-            var m = Modules("<Drive><OrderCode>AXIS</OrderCode><AxisModule></AxisModule>" + P("ModuleTypes", "4") + P("AxisNrOfChannels", "2") + P("AxisModuleOptions", "0") + "</Drive>");
+            var m = Modules("<Drive><OrderCode>AXIS</OrderCode><AxisModule></AxisModule>" + P("ModuleTypes", "4") + P("AxisNrOfChannels", "2") + P("AxisModuleOptions", "0") + "</Drive>"
+                + "<Drive><OrderCode>CPL-A</OrderCode><CouplingModule></CouplingModule>" + P("ModuleTypes", "64") + P("CouplingNrChannels", "2") + "</Drive>"
+                + "<Drive><OrderCode>CPL-B</OrderCode><CouplingModule>CPL9</CouplingModule>" + P("ModuleTypes", "64") + P("CouplingNrChannels", "3") + "</Drive>",
+                "<CouplingParameterset><CouplingType>CPL1</CouplingType></CouplingParameterset>");
             Assert.Equal(2u, m[0].AxisModule.NrOfChannels);
+            Assert.Equal(new uint[] { 2, 3 }, m.Skip(1).Select(x => x.CouplingModule.NrOfChannels));
         }
     }
 }

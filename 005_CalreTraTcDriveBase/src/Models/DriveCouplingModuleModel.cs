@@ -22,11 +22,11 @@ namespace CalreTra.TcDriveBase.Models
                     parameterSet = ds.Parametersets.CouplingParameterset.Where((CouplingParametersetType set) => set.CouplingType == t.CouplingModule).Select((CouplingParametersetType set) => set.Parameter).FirstOrDefault();
                 }
                 nrOfChannels = uint.Parse(DriveModuleModel.GetStringParam(t, parameterSet, DriveDataNameType.CouplingNrChannels));
-                DriveParameterType parameterType = parameterSet.Where((DriveParameterType type) => type.Name == DriveDataNameType.CouplingChannelMaxCurrent).FirstOrDefault();
+                DriveParameterType parameterType = parameterSet?.Where((DriveParameterType type) => type.Name == DriveDataNameType.CouplingChannelMaxCurrent).FirstOrDefault();
                 // Start at double.MaxValue so the loop keeps the smallest current in the first
-                // table row; with no table the value stays double.MaxValue.
+                // table row; with no parameter set or table the value stays double.MaxValue.
                 double val = double.MaxValue;
-                if (parameterType.DataTable != null)
+                if (parameterType?.DataTable != null)
                 {
                     double[] itemAsDouble = parameterType.DataTable[0].itemAsDouble;
                     foreach (double num in itemAsDouble)
