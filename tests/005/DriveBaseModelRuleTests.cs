@@ -153,5 +153,18 @@ namespace Tests.DriveBase
             Assert.Equal(2u, m[0].AxisModule.NrOfChannels);
             Assert.Equal(new uint[] { 2, 3 }, m.Skip(1).Select(x => x.CouplingModule.NrOfChannels));
         }
+
+        [Fact]
+        public void RatingsLeftAtTheirZeroDefaultsAreNotConsistent()
+        {
+            var axisOnly = DrivePoolExtra.Instance.LookupFromOrderCode("AX8108-x000-0000");
+            var full = DrivePoolExtra.Instance.LookupFromOrderCode("AX8206-x000-0000");
+            Assert.False(axisOnly.ChopperModule.IsDataConsistent(axisOnly.GeneralOrderCode));
+            Assert.False(axisOnly.InfeedModule.IsDataConsistent(axisOnly.GeneralOrderCode));
+            Assert.False(axisOnly.CapacitanceModule.IsDataConsistent(axisOnly.GeneralOrderCode));
+            Assert.False(axisOnly.RegeneratorModule.IsDataConsistent(axisOnly.GeneralOrderCode));
+            Assert.True(full.ChopperModule.IsDataConsistent(full.GeneralOrderCode) && full.InfeedModule.IsDataConsistent(full.GeneralOrderCode)
+                && full.CapacitanceModule.IsDataConsistent(full.GeneralOrderCode));
+        }
     }
 }

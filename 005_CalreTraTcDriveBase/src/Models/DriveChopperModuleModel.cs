@@ -11,8 +11,8 @@ namespace CalreTra.TcDriveBase.Models
         {
             get
             {
-                // Each getter call returns new objects, so IsDataConsistent's != compares
-                // references against fresh instances.
+                // Each getter call returns new objects, which IsDataConsistent's != compares by
+                // value.
                 return new Dictionary<DriveDataNameType, DriveTuple<MDDouble>>()
                 {
                     { DriveDataNameType.ChopperContPower, new DriveTuple<MDDouble>(new MDDouble(0.0, new PowerUnit()))},
@@ -67,8 +67,8 @@ namespace CalreTra.TcDriveBase.Models
             if (retVal)
             {
                 
-                // These are reference comparisons against freshly built defaults, so they hold for
-                // any non-null value. They do not compare the stored values.
+                // Value comparisons against freshly built defaults, so a rating still at its 0
+                // default makes the data inconsistent.
                 retVal &= (contPower != MDDoubleParameterDefaults[DriveDataNameType.ChopperContPower]);
                 retVal &= (peakPower != MDDoubleParameterDefaults[DriveDataNameType.ChopperPeakPower]);
                 retVal &= (minResistance != MDDoubleParameterDefaults[DriveDataNameType.ChopperMinimalResistance]);

@@ -46,9 +46,8 @@ namespace CalreTra.TcDriveBase.Models
         }
 
         /// <summary>
-        /// Consistent only if the four key values were read. The inequality checks compare against
-        /// freshly built default tuples, so they hold whenever the values are non-null unless the
-        /// tuple type defines value equality.
+        /// Consistent only if the four key values were read. The inequality checks compare by value
+        /// against freshly built default tuples, so a value still at its zero default fails them.
         /// </summary>
         public bool IsDataConsistent(string orderCode)
         {

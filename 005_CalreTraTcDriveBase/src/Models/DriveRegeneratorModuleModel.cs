@@ -85,8 +85,8 @@ namespace CalreTra.TcDriveBase.Models
             if (retVal)
             {
                 
-                // Reference comparison against new default instances, so only the null check above
-                // has any effect.
+                // Value comparison against new default instances, so a limit still at its 0 V
+                // default makes the data inconsistent.
                 retVal &= (allowedMinSupplyVoltage != MDDoubleParameterDefaults[DriveDataNameType.RegeneratorAllowedMinimalMainsSupplyVoltage]);
                 retVal &= (allowedMaxSupplyVoltage != MDDoubleParameterDefaults[DriveDataNameType.RegeneratorAllowedMaximalMainsSupplyVoltage]);
             }

@@ -1,6 +1,7 @@
 namespace CalreTra.TcDriveBase.Models
 {
     using System;
+    using System.Collections.Generic;
 
     /// <summary>
     /// Immutable holder of one value per mains supply option; the three slots are fixed at
@@ -58,7 +59,7 @@ namespace CalreTra.TcDriveBase.Models
         {
             if (object.ReferenceEquals(this, rhs)) return true;
             if (Object.ReferenceEquals(rhs, null)) return false;
-            return Item1.Equals(rhs.Item1) && Item2.Equals(rhs.Item2) && Item3.Equals(rhs.Item3);
+            return Comparer<T>.Default.Compare(Item1, rhs.Item1) == 0 && Comparer<T>.Default.Compare(Item2, rhs.Item2) == 0 && Comparer<T>.Default.Compare(Item3, rhs.Item3) == 0;
         }
         public static bool operator ==(DriveTuple<T> lhs, DriveTuple<T> rhs)
         {
