@@ -166,5 +166,15 @@ namespace Tests.DriveBase
             Assert.True(full.ChopperModule.IsDataConsistent(full.GeneralOrderCode) && full.InfeedModule.IsDataConsistent(full.GeneralOrderCode)
                 && full.CapacitanceModule.IsDataConsistent(full.GeneralOrderCode));
         }
+
+        [Fact]
+        public void TheGroupsSettableDcLinkRangeIsWhereAllRegeneratorsWork()
+        {
+            string Regenerator(string code, string min, string max) => "<Drive><OrderCode>" + code + "</OrderCode>" + P("ModuleTypes", "32") + P("RegeneratorMainsSupply", "4")
+                + P("RegeneratorMinimalDCVoltage", min, "volt") + P("RegeneratorMaximalDCVoltage", max, "volt") + "</Drive>";
+            var group = new DriveModuleGroup { DeviceList = Modules(Regenerator("R1", "500", "800") + Regenerator("R2", "550", "750")).Select(m => new DriveModule(m)).ToList() };
+            Assert.Equal(550, group.MinimalSetableDCLinkVoltage.ValueInSI);
+            Assert.Equal(750, group.MaximalSetableDCLinkVoltage.ValueInSI);
+        }
     }
 }
