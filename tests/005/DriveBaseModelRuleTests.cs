@@ -175,6 +175,9 @@ namespace Tests.DriveBase
             var group = new DriveModuleGroup { DeviceList = Modules(Regenerator("R1", "500", "800") + Regenerator("R2", "550", "750")).Select(m => new DriveModule(m)).ToList() };
             Assert.Equal(550, group.MinimalSetableDCLinkVoltage.ValueInSI);
             Assert.Equal(750, group.MaximalSetableDCLinkVoltage.ValueInSI);
+            // An axis module on the same DC link regenerates nothing and leaves the range as it is.
+            group.AxisList.Add(new DriveModule(DrivePoolExtra.Instance.LookupFromOrderCode("AX8108-x000-0000")));
+            Assert.Equal(750, group.MaximalSetableDCLinkVoltage.ValueInSI);
         }
     }
 }

@@ -540,7 +540,7 @@ namespace CalreTra.TcDriveBase.Models
             get
             {
                 // => found minimal regenerating voltage from all regenerating modules (the miminial Voltage is found, where all regeneratoes are working)
-                return new MDDouble(foreachSumation(Double.MaxValue, (a, b) => Math.Min(a, b.Model.RegeneratorModule.MaximalSetableDCLinkVoltage.ValueInSI)), new VoltageUnit());
+                return new MDDouble(foreachSumation(Double.MaxValue, (a, b) => (b.Model.isRegenerator) ? Math.Min(a, b.Model.RegeneratorModule.MaximalSetableDCLinkVoltage.ValueInSI) : a), new VoltageUnit());
             }
         }
         #endregion
