@@ -179,5 +179,18 @@ namespace Tests.DriveBase
             group.AxisList.Add(new DriveModule(DrivePoolExtra.Instance.LookupFromOrderCode("AX8108-x000-0000")));
             Assert.Equal(750, group.MaximalSetableDCLinkVoltage.ValueInSI);
         }
+
+        [Fact]
+        public void ABiSSFeedbackKeepsItsCrcPolynomialAndItsInvertedCrc()
+        {
+            FeedbackParameterType F(FeedbackDataNameType name, string value) => new FeedbackParameterType { Name = name, Data = new DataType { Value = value } };
+            var fb = FeedbackModel.CreateFeedback(new FeedbackType { OrderCode = "BISS-C", Parameter = new[]
+            {
+                F(FeedbackDataNameType.AbsolutePositionInterface, ((int)AbsolutePositionInterfaceType.Item5BiSSC).ToString()),
+                F(FeedbackDataNameType.AbsolutePositionData_SensorMode_CrcPolynomial, "67"), F(FeedbackDataNameType.AbsolutePositionData_SensorMode_InvertedCrc, "1"),
+            } }, null, false);
+            Assert.Equal(67, fb.AbsolutePositionData.BiSS.CrcPolynomial.ValueInSI);
+            Assert.Equal(1, fb.AbsolutePositionData.BiSS.InvertedCrc.ValueInSI);
+        }
     }
 }

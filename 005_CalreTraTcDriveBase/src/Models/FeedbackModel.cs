@@ -293,14 +293,14 @@ namespace CalreTra.TcDriveBase.Models
                         }
                     case FeedbackDataNameType.AbsolutePositionData_SensorMode_InvertedCrc:
                         {
-                            //CrcPolynomial
+                            //InvertedCrc
                             if (mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item1BiSSB &&
                                     mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item6BiSSCunidirectional &&
                                     mod.AbsolutePositionInterface != AbsolutePositionInterfaceType.Item5BiSSC)
                             {
                                 continue;
                             }
-                            mod.AbsolutePositionData.BiSS.CrcPolynomial = UnitUtil.CreateMDDouble(param.Data);
+                            mod.AbsolutePositionData.BiSS.InvertedCrc = UnitUtil.CreateMDDouble(param.Data);
                             break;
                         }
                     case FeedbackDataNameType.AbsolutePositionData_SensorMode_MaxCalculationTime:
