@@ -388,14 +388,14 @@ namespace CalreTra.TcDriveManager
         }
 
         /// <summary>
-        /// This cast assumes Content is a Windows Forms UserControl. The views assigned in this
-        /// file are WPF views.
+        /// The views assigned in this file are WPF views, so this gives null and the shell hosts
+        /// Content itself; only a Windows Forms control as Content is handed over as the window.
         /// </summary>
         public override System.Windows.Forms.IWin32Window Window
         {
             get
             {
-                return (System.Windows.Forms.UserControl)this.Content;
+                return this.Content as System.Windows.Forms.IWin32Window;
             }
         }
 

@@ -114,6 +114,7 @@ namespace Tests.DriveProject
                 var vm = pane.Content.GetType().GetProperty("DataContext").GetValue(pane.Content);
                 Assert.IsType(pages, vm);
                 ((DMBaseViewModel)vm).StopDrvStatusChecker();
+                Assert.Null(pane.Window); // a WPF view: the shell hosts Content, there is no Forms window
             }
         }
 
