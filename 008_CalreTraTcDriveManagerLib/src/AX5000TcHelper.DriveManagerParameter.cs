@@ -624,12 +624,12 @@ namespace CalreTra.TcDriveManagerLib
                                 // verification rejects the new value.
                                 uint? curDrvModuloValOri = axisInput.CurDrvModuloValue;
                                 ScalingFactor curDrvModuloReminderOri = axisInput.CurDrvModuloReminder;
-                                axisInput.SetCurDrvModuloAndReminderValue(dValInSI, curDrvModuloReminderOri?.Denominator, curDrvModuloReminderOri?.Denominator);
+                                axisInput.SetCurDrvModuloAndReminderValue(dValInSI, curDrvModuloReminderOri?.Numerator, curDrvModuloReminderOri?.Denominator);
 
                                 var verRet = AX5000AxisMainBuilder.Verify(axisInput);
                                 if (verRet != null && !verRet.IsValid)
                                 {
-                                    axisInput.SetCurDrvModuloAndReminderValue(curDrvModuloValOri, curDrvModuloReminderOri?.Denominator, curDrvModuloReminderOri?.Denominator);
+                                    axisInput.SetCurDrvModuloAndReminderValue(curDrvModuloValOri, curDrvModuloReminderOri?.Numerator, curDrvModuloReminderOri?.Denominator);
                                     return verRet;
                                 }
 
