@@ -322,7 +322,7 @@ namespace CalreTra.TcDriveManagerLib
                     }
                     else if (propName == "ExternalBrakeResistor_Power_Online")
                     {
-                        return new Tuple<int, int>(0x2C27, 0x34);
+                        return new Tuple<int, int>(0x2C2A, 0x25);
                     }
                     else if (propName == "ExternalBrakeResistor_EnergyUtil_Online")
                     {

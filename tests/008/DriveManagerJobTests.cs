@@ -127,6 +127,18 @@ namespace Tests.DriveManagerLib
         }
 
         [Fact]
+        public void TheOnlineBrakePowerOfAnAX8000IsTheMeasuredEntryForEitherResistorInBothProfiles()
+        {
+            foreach (var protocol in new[] { EcProtocolType.CoE_DS402, EcProtocolType.CoE_MDPZero })
+            {
+                var drive = new TcDMDrive();
+                var external = AX8000TcHelper.GetIndexSubIndex(drive, protocol, "ExternalBrakeResistor_Power_Online");
+                Assert.Equal(AX8000TcHelper.GetIndexSubIndex(drive, protocol, "InternalBrakeResistor_Power_Online"), external);
+                Assert.NotEqual(AX8000TcHelper.GetIndexSubIndex(drive, protocol, "ExternalBrakeResistor_MaxPower"), external);
+            }
+        }
+
+        [Fact]
         public void ProjectOfDrivesConfiguredByTheOlderToolTakesOverTheirMotorsBrakesStartupCommandsAndFeedbacks()
         {
             string dir = NewFolder(), tsproj = Data("migration.tsproj");
