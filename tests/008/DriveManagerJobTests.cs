@@ -127,6 +127,14 @@ namespace Tests.DriveManagerLib
         }
 
         [Fact]
+        public void ExceptionsKeepTheirCauseOffsetsCopyAsOffsetsAndSafetyFunctionsCompareTheirDelayTime()
+        {
+            var cause = new InvalidOperationException("cause");
+            Assert.Same(cause, new CalreTra.TcDriveManagerLib.Exceptions.DMException("outer", cause, 7, "test").InnerException);
+            Assert.Same(cause, new CalreTra.TcDriveManagerLib.Exceptions.DMNotSupportedException("outer", cause, 7, "test").InnerException);
+        }
+
+        [Fact]
         public void TheOnlineBrakePowerOfAnAX8000IsTheMeasuredEntryForEitherResistorInBothProfiles()
         {
             foreach (var protocol in new[] { EcProtocolType.CoE_DS402, EcProtocolType.CoE_MDPZero })

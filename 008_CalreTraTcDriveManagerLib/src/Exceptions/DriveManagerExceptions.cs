@@ -51,7 +51,7 @@ namespace CalreTra.TcDriveManagerLib.Exceptions
                             [CallerFilePath] string file = "",
                             [CallerMemberName] string callerMember = "",
                             [CallerLineNumber] int line = 0)
-            : base(msg, source, file, callerMember, line)
+            : base(msg, inner, source, file, callerMember, line)
         {
             ExceptionId = id;
         }
