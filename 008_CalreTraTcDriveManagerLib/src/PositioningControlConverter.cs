@@ -574,9 +574,9 @@ namespace CalreTra.TcDriveManagerLib
             }
         }
 
-        internal DriveModuloType Clone()
+        internal PositionOffsetType Clone()
         {
-            return (DriveModuloType)this.MemberwiseClone();
+            return (PositionOffsetType)this.MemberwiseClone();
         }
     }
 

@@ -132,6 +132,10 @@ namespace Tests.DriveManagerLib
             var cause = new InvalidOperationException("cause");
             Assert.Same(cause, new CalreTra.TcDriveManagerLib.Exceptions.DMException("outer", cause, 7, "test").InnerException);
             Assert.Same(cause, new CalreTra.TcDriveManagerLib.Exceptions.DMNotSupportedException("outer", cause, 7, "test").InnerException);
+
+            var offset = new PositionOffsetType() { FeedbackId = 2 };
+            var copy = (PositionOffsetType)typeof(PositionOffsetType).GetMethod("Clone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(offset, null);
+            Assert.Equal(2, copy.FeedbackId);
         }
 
         [Fact]
