@@ -308,7 +308,7 @@ namespace CalreTra.TcDriveManagerLib
                     if (GetIntParameter(paraDef.propertyName) != (obj2 as SafetyFunction).GetIntParameter(paraDef.propertyName))
                         return false;
                 }
-                else if (paraDef.paramType == ParameterDefinition.ParameterType.INTERGER)
+                else if (paraDef.paramType == ParameterDefinition.ParameterType.FLOATING_POINT)
                 {
                     if (!GetParameter(paraDef.propertyName).Equals((obj2 as SafetyFunction).GetParameter(paraDef.propertyName)))
                         return false;

@@ -136,6 +136,14 @@ namespace Tests.DriveManagerLib
             var offset = new PositionOffsetType() { FeedbackId = 2 };
             var copy = (PositionOffsetType)typeof(PositionOffsetType).GetMethod("Clone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(offset, null);
             Assert.Equal(2, copy.FeedbackId);
+
+            var slow = new SafetyFunctionErrorhandlingSS1wSTO() { Id = 1, FunctionId = 1, SS1DelayTimeID = "t" };
+            var fast = new SafetyFunctionErrorhandlingSS1wSTO() { Id = 1, FunctionId = 1, SS1DelayTimeID = "t" };
+            slow.SS1DelayTime = 2.0;
+            fast.SS1DelayTime = 0.5;
+            Assert.NotEqual(slow, fast);
+            fast.SS1DelayTime = 2.0;
+            Assert.Equal(slow, fast);
         }
 
         [Fact]
