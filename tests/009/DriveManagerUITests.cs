@@ -87,6 +87,8 @@ namespace Tests.DriveManagerUI
             Assert.Equal(4.0, calc.calcMaxSafetyFactors(0.5, 0.5), 6);
             // A point beyond the nominal curve has a factor below one; several points give the smallest.
             Assert.Equal(0.5, calc.calcNomSafetyFactors(new Vector(2.0, 0.5), new Vector(2.0, 0.5)), 6);
+            // Standstill with torque lies at the largest curve angle: the segment wraps from the last point to the first.
+            Assert.Equal(4.0, calc.calcNomSafetyFactors(0.0, 0.5), 6);
         }
     }
 }

@@ -75,8 +75,9 @@ namespace CalreTra.TcMotionDesignerUI.Helper
             {
                 testAngle = Math.Atan2(yTest[testPointIndex], xTest[testPointIndex]);
                 // First curve point whose angle exceeds the test angle marks the right end of the
-                // enclosing segment.
-                int right = (int)angleSource.find(tmp => tmp > testAngle, 1, SearchDirection.FORWARD)[0];
+                // enclosing segment; a test angle above every curve angle wraps to the first point.
+                Vector larger = angleSource.find(tmp => tmp > testAngle, 1, SearchDirection.FORWARD);
+                int right = larger.Size > 0 ? (int)larger[0] : 0;
                 int left = right - 1;
                 // A test angle below every curve angle wraps to the last point, closing the curve
                 // across the angle seam.
