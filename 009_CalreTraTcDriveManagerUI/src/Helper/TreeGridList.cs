@@ -301,8 +301,8 @@ typeof(IList), typeof(TreeGridList), new PropertyMetadata());
         /// </summary>
         private int FindRowIndex(int nVisibleItemTarget)
         {
-            // If the target is never reached, the result stays 0.
-            var returnIndex = 0;
+            // If the target is never reached, the result stays the last row.
+            var returnIndex = Rows.Count - 1;
             var nVisibleItemCount = 0;
             for (var i = 0; i < Rows.Count; i++)
             {
