@@ -281,8 +281,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         if (isOrderCodeEditable)
                         {
-                            // The entered text is written into the source object itself, so the
-                            // compared column also shows the new code.
+                            // The entered text is written into a copy of the database type held by
+                            // the source object, so the compared column also shows the new code
+                            // while the catalogue entry keeps its pattern.
+                            type.DatabaseType = type.DatabaseType.Clone();
                             type.DatabaseType.OrderCode = dMSimpleSelectionWindow.txtInput.Text;
                         }
 
