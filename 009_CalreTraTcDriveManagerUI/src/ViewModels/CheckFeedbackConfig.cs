@@ -354,9 +354,13 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (win.DialogResult.HasValue && win.DialogResult.Value)
             {
                 // Only the user's text is stored back. An edited code changes feedbackType itself,
-                // so the same compared object carries the new code.
+                // so the same compared object carries the new code in its own copy of the
+                // catalogue entry.
                 if (enableInput)
+                {
+                    feedbackType.DatabaseType = feedbackType.DatabaseType.Clone();
                     feedbackType.DatabaseType.OrderCode = win.txtInput.Text;
+                }
 
                 // IsChecked can be null for a three-state box. Only an explicit true triggers
                 // recalculation; null or false falls back to the plain copy.
