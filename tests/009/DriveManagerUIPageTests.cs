@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.ViewModels;
 using Examples.DriveManager;
@@ -126,6 +129,15 @@ namespace Tests.DriveManagerUI
                 Assert.True(motorBlock.HasDetails);
                 Assert.Equal("AM8031-0D00-0000", motorBlock.SelectedMotor.Name);
                 Assert.Equal("Privalix AM8031-0D00-0000: Rotary synchronous AC motor", motorBlock.Summary);
+                // Offline the brake status read fails: the view is told of the error text as of a state.
+                chn.IsActive = true;
+                var brake = new MotorBrakeControlViewModel(chn);
+                brake.Init(logic, channel);
+                var changed = new List<string>();
+                brake.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                ((Task)typeof(MotorBrakeControlViewModel).GetMethod("RefreshForceMotorBrakeStatus", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(brake, null)).Wait();
+                Assert.Equal("Motor brake force status can not be obtained offline.", brake.ForceMotorBrakeStatus);
+                Assert.Contains("ForceMotorBrakeStatus", changed);
                 device.StopDrvStatusChecker();
                 chn.StopDrvStatusChecker();
             }

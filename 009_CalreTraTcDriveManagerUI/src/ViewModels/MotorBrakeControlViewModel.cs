@@ -213,16 +213,14 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         ForceMotorBrakeStatus = Strings.motor_brake_is_manually_unlocked;
                     else if (forceStatus == MotorBrakeForceStatusEnum.Unknown)
                         ForceMotorBrakeStatus = Strings.unknown_1;
-                    // Only this branch raises the change notification. The error-message and
-                    // null-result branches set ForceMotorBrakeStatus silently, so a bound view
-                    // keeps its old text until the next successful read.
-                    RaisePropertyChanged("ForceMotorBrakeStatus");
                 }
                 else
                     ForceMotorBrakeStatus = result.ErrMessage;
             }
             else
                 ForceMotorBrakeStatus = Strings.Failed_to_get_force_motor_brak;
+            // Raised for every outcome, so a bound view shows the error text as well as a state.
+            RaisePropertyChanged("ForceMotorBrakeStatus");
         }
 
         /// <summary>
