@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +8,7 @@ using System.Threading.Tasks;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.ViewModels;
 using Examples.DriveManager;
+using Tests.DriveManagerLib;
 using Xunit;
 
 namespace Tests.DriveManagerUI
@@ -73,6 +75,23 @@ namespace Tests.DriveManagerUI
             Assert.Equal(new[] { "Drive 1 (AX8206)", "Drive 2 (AX8206)" }, merged.Select(d => d.Data.Name));
             Assert.Equal("C", merged[1].Data.TcLink.SelectedPreviousPort.Port);
         }
+
+        [Fact]
+        public void ParameterShowsActualAndSetValueInItsCulture()
+        {
+            DriveLogic logic = MotorFileVerb.OpenProject(DriveManagerJobTests.Data("project.tsproj"), DriveManagerJobTests.Data("esi"), DriveManagerJobTests.NewFolder());
+            DMInverterChannelType channel = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0];
+            var value = logic.GetTwinCATLogic(channel).GetOfflineParameterlist().OfType<CoEDataItem>().Single(p => p.Index == 0x6080);
+            Assert.True(value.SetDisplayValue(WhichValue.SetValue, "2.5", CultureInfo.InvariantCulture));
+            Assert.True(value.SetDisplayValue(WhichValue.ActValue, "2.5", CultureInfo.InvariantCulture));
+            var para = new ParaViewModel(value, channel.ChnId) { CurrentCulture = CultureInfo.GetCultureInfo("de-DE") };
+            // Equal values read alike in a culture with comma decimals, so they are not marked as different.
+            Assert.Equal("2,5", para.SetValue);
+            Assert.Equal("2,5", para.ActValue);
+            Assert.False(para.IsActSetValueNotSame);
+            Dm2Host.CloseProject(logic);
+        }
+
             private static string[] Names(object page) =>
             ((System.Collections.IEnumerable)page.GetType().GetProperty(page is BasicSettingsViewModel || page is DeviceBasicSettingsViewModel ? "BasicSettingPageViewModels" : "PageViewModels").GetValue(page))
                 .Cast<DMBaseViewModel>().Select(p => p.Name).ToArray();

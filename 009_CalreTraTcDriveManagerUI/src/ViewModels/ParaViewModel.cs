@@ -565,9 +565,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 int uChnId = 0;
                 if (this.paraData is CoEDataItem)
                 {
-                    // The actual value of a CoE item is always formatted with LCID 1033, not with
-                    // curCulture. The set value below uses curCulture.
-                    value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.ActValue, 1033);
+                    // Formatted with curCulture, as the set value below, so equal values compare
+                    // equal.
+                    value = (this.paraData as CoEDataItem).GetDisplayValue(WhichValue.ActValue, curCulture.LCID);
                 }
                 else if (this.paraData is SoEDataItem)
                 {
