@@ -92,6 +92,23 @@ namespace Tests.DriveManagerUI
             Dm2Host.CloseProject(logic);
         }
 
+        [Fact]
+        public void ScannedSupplyDetectsPhaseErrorsOnThreePhaseMainsOnly()
+        {
+            DriveLogic logic = MotorFileVerb.OpenProject(DriveManagerJobTests.Data("project.tsproj"), DriveManagerJobTests.Data("esi"), DriveManagerJobTests.NewFolder());
+            var dialog = new ScanDevicePowerSupplyViewModel();
+            dialog.Init(logic).Wait();
+            PowerSupplySimplySettingViewModel supply = dialog.PowerSupplySimplySettingItems[0];
+            // As the automation's power settings: phase errors are watched on three phase mains, not on a single phase.
+            supply.SelectedPowerSupplyType = CalreTra.TcDriveBase.MainSupplyType.PHASE_1_AC;
+            dialog.UpdateModel();
+            Assert.Equal(0, supply.DrvPowerSupplyMain.UmainsPhaseErrDetection);
+            supply.SelectedPowerSupplyType = CalreTra.TcDriveBase.MainSupplyType.PHASE_3_AC;
+            dialog.UpdateModel();
+            Assert.Equal(1, supply.DrvPowerSupplyMain.UmainsPhaseErrDetection);
+            Dm2Host.CloseProject(logic);
+        }
+
             private static string[] Names(object page) =>
             ((System.Collections.IEnumerable)page.GetType().GetProperty(page is BasicSettingsViewModel || page is DeviceBasicSettingsViewModel ? "BasicSettingPageViewModels" : "PageViewModels").GetValue(page))
                 .Cast<DMBaseViewModel>().Select(p => p.Name).ToArray();

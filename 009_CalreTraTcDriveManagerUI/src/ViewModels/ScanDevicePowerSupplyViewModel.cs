@@ -70,9 +70,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     var drvPowerSupplyMain = powerSupplyItem.DrvPowerSupplyMain;
                     drvPowerSupplyMain.PowerSupplyType = powerSupplyItem.SelectedPowerSupplyType;
-                    // Phase error detection is switched on only for the PSU8200iDC48V supply type
-                    // and off for every other type.
-                    drvPowerSupplyMain.UmainsPhaseErrDetection = powerSupplyItem.SelectedPowerSupplyType == MainSupplyType.PHASE_1_DC ? 1 : 0;
+                    // Phase error detection is switched on only for three phase AC mains and off
+                    // for single phase AC and DC.
+                    drvPowerSupplyMain.UmainsPhaseErrDetection = powerSupplyItem.SelectedPowerSupplyType == MainSupplyType.PHASE_3_AC ? 1 : 0;
                     drvPowerSupplyMain.MainVoltage = powerSupplyItem.InputMainVoltage;
                     // AMP Powersupply: The combinations between PowerSupplyType(UsupplyType) and UmainVoltage define these four values (Variables in PLC library)
                     if (Regex.IsMatch(powerSupplyItem.DMDrive.ProductRevision, DriveLogic.AMP8xxx))
