@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using CalreTra.TcBaseData;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.ViewModels;
 using Examples.DriveManager;
@@ -107,6 +108,26 @@ namespace Tests.DriveManagerUI
             dialog.UpdateModel();
             Assert.Equal(1, supply.DrvPowerSupplyMain.UmainsPhaseErrDetection);
             Dm2Host.CloseProject(logic);
+        }
+
+        [Fact]
+        public void SlotWithoutManagerTakesTheChosenModuleWithItsPdos()
+        {
+            Catalogue.Use(true);
+            RegistryVerb.EnsureSeeded();
+            string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("project.tsproj");
+            var host = new Dm2Host();
+            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
+            var logic = host.OpenProject(tsproj, dir);
+            TwinCATLogic tcLogic = host.Offline(logic, tsproj, logic.DMProj.DriveRefs[0].Data);
+            DMSlotType slot = tcLogic.SlotsManager.Slots[54];
+            var vm = new SlotViewModel(slot);
+            vm.SetlectedModuleName = "Synchronous motor, rotary (0x000055F0)";
+            Assert.Equal("22000", slot.ConfigSlot.Module.ModuleIdent);
+            ModuleType module = slot.ModuleList.Single(m => m.Type.ModuleIdent.ParseHexDecStringToUint() == 0x55F0);
+            Assert.Equal(tcLogic.SlotsManager.GetPdos(slot, module, PdoTypeEnum.Rx).Select(p => p.Index.Value), slot.ConfigSlot.Module.RxPdo.Select(p => p.Index.Value));
+            Assert.Equal(tcLogic.SlotsManager.GetPdos(slot, module, PdoTypeEnum.Tx).Select(p => p.Index.Value), slot.ConfigSlot.Module.TxPdo.Select(p => p.Index.Value));
+            tcLogic.Dispose();
         }
 
             private static string[] Names(object page) =>
