@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CalreTra.TcDriveBase;
+using CalreTra.TcDriveBase.Helper;
 using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveManagerUI.ViewModels;
 using Examples.DriveManager;
 using Tests.DriveManagerLib;
 using Xunit;
@@ -35,6 +37,28 @@ namespace Tests.DriveManagerUI
             Assert.Equal(1024, imported.FeedbackDatabaseModel.RelativePositionData.ResolutionPerRotation.ValueInSI, 6);
             Assert.Equal(0.5, imported.FeedbackDatabaseModel.PowerManagement.DelayTimeAfterPowerUp.ValueInSI, 6);
             Assert.Equal(FeedbackPowerSupplyType.Item35Vwithoutsense, imported.FeedbackDatabaseModel.PowerManagement.PowerSupply);
+        }
+    
+
+        [Fact]
+        public void OnlyDigitalListLeavesOutABiSSFeedbackWithoutItsModel()
+        {
+            DriveLogic logic = MotorFileVerb.OpenProject(DriveManagerJobTests.Data("project.tsproj"), DriveManagerJobTests.Data("esi"), DriveManagerJobTests.NewFolder());
+            DMInverterChannelType channel = logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0];
+            Assert.NotNull(FeedbackPoolExtra.Instance.LookupFromOrderCode("FB-RES-2P"));
+            // A sheet come after the models were made: its BiSS C feedback has no model, so no known clock speed.
+            var sheet = new FeedbacksDataSheet { Feedbacks = new[] { new FeedbackType { OrderCode = "FB-BISS-NEW", GroupType = "BiSS", VendorName = "Privalix", IsRotary = true, AbsolutePosInterface = AbsolutePositionInterfaceType.Item5BiSSC } } };
+            FeedbacksPool.Instance.DataSheetList.Add(sheet);
+            try
+            {
+                var absolute = new Dictionary<KindType, List<AbsolutePositionInterfaceType>> { { KindType.Item0Rotatory, new List<AbsolutePositionInterfaceType> { AbsolutePositionInterfaceType.Item5BiSSC, AbsolutePositionInterfaceType.Item8Resolver } } };
+                var vm = new SelectFeedbackViewModel(logic, channel, null, absolute, new Dictionary<KindType, List<RelativePositionInterfaceType>>(), FeedbackTypeFeedbackUse.Commutation, true);
+                Assert.Equal(new[] { "FB-RES-2P" }, vm.FeedbackGroups.SelectMany(v => v.Children).SelectMany(g => g.Children).Cast<FeedbackTreeViewModel>().Select(f => f.Feedback.OrderCode));
+            }
+            finally
+            {
+                FeedbacksPool.Instance.DataSheetList.Remove(sheet);
+            }
         }
     }
 }

@@ -804,8 +804,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     FeedbackModel feedbackModel = FeedbackPoolExtra.Instance.LookupFromOrderCode(fd.OrderCode);
                     if (onlySupportDigitalFeedback)
                     {
-                        if (feedbackModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
-                            feedbackModel.AbsolutePositionInterface == AbsolutePositionInterfaceType.BiSSandSerChannel2)
+                        if (fd.AbsolutePosInterface == AbsolutePositionInterfaceType.Item5BiSSC ||
+                            fd.AbsolutePosInterface == AbsolutePositionInterfaceType.BiSSandSerChannel2)
                         {
                             if(feedbackModel != null && feedbackModel.AbsolutePositionData != null 
                                 && feedbackModel.AbsolutePositionData.BiSS != null
