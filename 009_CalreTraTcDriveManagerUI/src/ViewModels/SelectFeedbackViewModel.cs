@@ -1113,7 +1113,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         /// Saves to the pool under the name "vendor ordercode kind", with invalid file name
         /// characters removed. An identical existing file is left alone. A differing one is
         /// overwritten, or with No saved under a name the user picks. If that pick is cancelled,
-        /// the pool file is still overwritten.
+        /// nothing is saved.
         /// </summary>
         void TrySaveManualInputFeedback()
         {
@@ -1153,6 +1153,10 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                     if (fileSelected == true)
                                     {
                                         fullPath = saveFileDlg.FileName;
+                                    }
+                                    else
+                                    {
+                                        shouldSave = false;
                                     }
                                 }
                             }
