@@ -381,8 +381,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                                 warningText.AppendLine("Choose 'Yes' to overwrite the file.");
                                 warningText.AppendLine("Choose 'No' to save the file as...");
                                 // "Yes" overwrites the pool file; "No" opens a save dialog, and
-                                // cancelling it still overwrites the original path because
-                                // shouldBeSaved stays true.
+                                // cancelling it skips saving entirely.
                                 if (MessageBox.Show(Application.Current.MainWindow, warningText.ToString(), "Manual input", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                                 {
                                     var fileDlg = new SaveFileDialog();
@@ -393,6 +392,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                                     if (fileDlg.ShowDialog() == true)
                                         vendorPath = fileDlg.FileName;
+                                    else
+                                        shouldBeSaved = false;
                                 }
                             }
                         }
