@@ -1,6 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using CalreTra.TcDriveBase;
 using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveManagerUI.ViewModels;
 using Examples.DriveManager;
 using Tests.DriveManagerLib;
 using Xunit;
@@ -30,6 +33,33 @@ namespace Tests.DriveManagerUI
             // The data sheet's values come through the form and the file unchanged (the thermal time constant in minutes).
             Assert.Empty(MotorFileVerb.Differing(source.Block[0].Motor, imported));
             Assert.Equal("20", imported.DatabaseParameters.Single(p => p.Name == CalreTra.TcDriveBase.DataNameType.Mtc).Data.Value);
+        }
+
+        /// <summary>The sheet's motor as the dialog builds it from the form (raised from a take over as asked).</summary>
+        private static DMMotorType Built(MotorManualDataSheetBaseViewModel sheet, bool raisedFromTakeOver)
+        {
+            var args = new object[] { null, raisedFromTakeOver, true };
+            Assert.True((bool)typeof(MotorManualDataSheetBaseViewModel).GetMethod("TryGetInputDMMotorType", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sheet, args));
+            return (DMMotorType)args[0];
+        }
+
+        private static void Basic(MotorManualDataSheetBaseViewModel sheet, string orderCode)
+        {
+            var basic = sheet.GroupedManualInputs.First(g => g.Group == ManualDataSheetItemGroup.Basic).ManualDataSheetParaCol;
+            basic.SetTextParameter(DataNameType.Vendor.ToString(), "Vendor");
+            basic.SetTextParameter(DataNameType.OrderCode.ToString(), orderCode);
+        }
+
+        [Fact]
+        public void ManualStepperMotorKeepsItsHoldingBrake()
+        {
+            var sheets = new ManualDataSheetGenHelper();
+            sheets.InitReset(null, ConstrTypeType.StepperRot, false, false);
+            Basic(sheets.CurrentMotorManualDataSheet, "S1");
+            ((MotorBrakeInputViewModel)sheets.CurrentMotorManualDataSheet.GroupedManualInputs.First(g => g.Group == ManualDataSheetItemGroup.Brake)).HasHoldingBrake = true;
+            DMMotorType motor = Built(sheets.CurrentMotorManualDataSheet, false);
+            // One brake type, the holding brake's, as a reload reads the first.
+            Assert.Equal(new[] { "1" }, motor.DatabaseParameters.Where(p => p.Name == DataNameType.BrakeType).Select(p => p.Data.Value));
         }
     }
 }

@@ -281,6 +281,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         var brakeList = this.GetHoldingBrakeDSParameterTypeList(filterType);
                         if (brakeList != null)
                         {
+                            paramList.RemoveAll(p => p.Name == DataNameType.BrakeType);
                             paramList.AddRange(brakeList);
                             // The brake identifier is only set when the holding brake entries
                             // could be read, and is the order code with "-brake" appended, e.g.
@@ -342,7 +343,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     }
                 }
                 // A DS_BrakeType entry is always added when absent, set to BrakeTypeType.NoBrake as
-                // an INT16, so the built motor carries an explicit brake type.
+                // an INT16, so the built motor carries an explicit brake type; a holding brake's
+                // entries replace it in TryGetInputDMMotorType.
                 var brakeType = paramList.FirstOrDefault(p => p.Name == DataNameType.BrakeType);
                 if (brakeType == null)
                 {
