@@ -61,5 +61,19 @@ namespace Tests.DriveManagerUI
             // One brake type, the holding brake's, as a reload reads the first.
             Assert.Equal(new[] { "1" }, motor.DatabaseParameters.Where(p => p.Name == DataNameType.BrakeType).Select(p => p.Data.Value));
         }
+
+        [Fact]
+        public void TakenOverSynchronousMotorKeepsAllInductanceCurvePoints()
+        {
+            double[] current = Enumerable.Range(1, 12).Select(i => (double)i).ToArray(), inductance = current.Select(i => 0.02 - i / 1000).ToArray();
+            var lqi = new DSParameterType { Name = DataNameType.Lqi, DataTable = new[] { new ParameterTypeDataTable { item = current }, new ParameterTypeDataTable { item = inductance } } };
+            var taken = new DMMotorType { DatabaseType = new DSMotorType { ConstructType = ConstrTypeType.SyncRot }, DatabaseParameters = new System.Collections.Generic.List<DSParameterType> { lqi } };
+            var sheets = new ManualDataSheetGenHelper();
+            sheets.InitReset(taken, ConstrTypeType.SyncRot, false, true, true);
+            Basic(sheets.CurrentMotorManualDataSheet, "M1");
+            DSParameterType built = Built(sheets.CurrentMotorManualDataSheet, true).DatabaseParameters.Single(p => p.Name == DataNameType.Lqi);
+            Assert.Equal(current, built.DataTable[0].item);
+            Assert.Equal(inductance, built.DataTable[1].item);
+        }
     }
 }

@@ -396,7 +396,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 LqiInputViewModel lqInput = lqiInput as LqiInputViewModel;
                 dsList = new List<DSParameterType>();
 
-                int sampleCount = 10;
+                int sampleCount = lqInput.ManualDataSheetParaCol.GetVectorParameter(MotorDataNameTypeExtra.Lqi_I.ToString()).Size;
                 DSParameterType dsLqiPara = new DSParameterType() { Name = DataNameType.Lqi };
                 dsList.Add(dsLqiPara);
 
