@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using CalreTra.TcDriveManagerLib;
 using CalreTra.TcDriveManagerUI.ViewModels;
@@ -89,6 +90,20 @@ namespace Tests.DriveManagerUI
             Assert.Equal(0.5, calc.calcNomSafetyFactors(new Vector(2.0, 0.5), new Vector(2.0, 0.5)), 6);
             // Standstill with torque lies at the largest curve angle: the segment wraps from the last point to the first.
             Assert.Equal(4.0, calc.calcNomSafetyFactors(0.0, 0.5), 6);
+        }
+
+        [Fact]
+        public void SilentValidationRefusesTemperaturesThatDoNotRise()
+        {
+            var table = new ManualDataSheetParameterCollection();
+            table.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString(), "Temperature", 10);
+            table.EnsureDoubleArrayItemWrapper(MotorDataNameTypeExtra.TemperatureSensorRT_R.ToString(), "Resistance", 10);
+            var sensor = new TemperatureSensorInputViewModel(table) { HasTemperatureSensorSwitch = true, SelectedTempSensorConEnum = TempSensorConEnum.Item2MotorCable };
+            MethodInfo validate = typeof(TemperatureSensorInputViewModel).GetMethod("Validate", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)validate.Invoke(sensor, new object[] { true }));
+            table.SetVectorParameter(MotorDataNameTypeExtra.TemperatureSensorRT_T.ToString(), new Vector(300.0, 300.0, 400.0));
+            Assert.False((bool)validate.Invoke(sensor, new object[] { false }));
+            Assert.False((bool)validate.Invoke(sensor, new object[] { true }));
         }
     }
 }

@@ -376,10 +376,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 {
                     if (tempratureArr[i+1] - tempratureArr[ i] < double.Epsilon)
                     {
-                        // In silent mode it stops at the first fault without setting err1, so the
-                        // check still reaches the true return below.
+                        // In silent mode it fails at the first fault without setting err1 or Info.
                         if (bSilentValidation)
-                            break;
+                            return false;
                         err1 = Culture.Strings.Temperature_has_to_be_increasing;
                         break;
                     }
