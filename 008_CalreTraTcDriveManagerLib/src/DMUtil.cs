@@ -1572,10 +1572,10 @@ namespace CalreTra.TcDriveManagerLib
         /// <returns></returns>
         public static double? GetDoubleValue(this DataType dt)
         {
-            // Accepts types ordered before SINT in DataTypeType, other than STRING. The text is
-            // parsed with the invariant culture and scaled by 10^unitPrefix, so "1.5" with prefix
-            // −3 gives 0.0015. Text that does not parse gives null.
-            if (dt != null && dt.type != DataTypeType.visibleString && dt.type < DataTypeType.int8)
+            // Accepts the single-value types (those before the first array type in DataTypeType),
+            // other than STRING. The text is parsed with the invariant culture and scaled by
+            // 10^unitPrefix, so "1.5" with prefix −3 gives 0.0015. Text that does not parse gives null.
+            if (dt != null && dt.type != DataTypeType.visibleString && dt.type < DataTypeType.boolean1)
             {
                 double val = 0;
                 if (double.TryParse(dt.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))
@@ -1620,7 +1620,7 @@ namespace CalreTra.TcDriveManagerLib
         public static double? GetDoubleValue(this ParameterTypeData dt)
         {
             // Same rule as the DataType overload, for drive-side values.
-            if (dt != null && dt.type != DataTypeType.visibleString && dt.type < DataTypeType.int8)
+            if (dt != null && dt.type != DataTypeType.visibleString && dt.type < DataTypeType.boolean1)
             {
                 double val = 0;
                 if (double.TryParse(dt.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))

@@ -60,6 +60,9 @@ namespace Tests.DriveManagerUI
             DMMotorType motor = Built(sheets.CurrentMotorManualDataSheet, false);
             // One brake type, the holding brake's, as a reload reads the first.
             Assert.Equal(new[] { "1" }, motor.DatabaseParameters.Where(p => p.Name == DataNameType.BrakeType).Select(p => p.Data.Value));
+            var reloaded = new ManualDataSheetGenHelper();
+            reloaded.InitReset(motor, ConstrTypeType.StepperRot, false, false);
+            Assert.True(((MotorBrakeInputViewModel)reloaded.CurrentMotorManualDataSheet.GroupedManualInputs.First(g => g.Group == ManualDataSheetItemGroup.Brake)).HasHoldingBrake);
         }
 
         [Fact]
