@@ -1568,9 +1568,12 @@ namespace TwinCAT.Analytics.DataScout
       track.RedirectGraphValues -= Oversampling_Track_RedirectGraphValues;
       track.RefreshChartData -= Oversampling_Track_RefreshChartData;
 
-      if (_trackValues != null && _trackValues.ContainsKey(track))
+      lock (_cacheLock)
       {
-        _trackValues.Remove(track);
+        if (_trackValues != null && _trackValues.ContainsKey(track))
+        {
+          _trackValues.Remove(track);
+        }
       }
 
       UpdateCanBeArray();
