@@ -1552,9 +1552,12 @@ namespace TwinCAT.Analytics.DataScout
           track.RedirectGraphValues += Oversampling_Track_RedirectGraphValues;
           track.RefreshChartData += Oversampling_Track_RefreshChartData;
 
-          if (_trackValues != null)
+          lock (_cacheLock)
           {
-            _trackValues.Add(track, new Dictionary<long, object>());
+            if (_trackValues != null)
+            {
+              _trackValues.Add(track, new Dictionary<long, object>());
+            }
           }
         }
       }
