@@ -56,8 +56,8 @@ namespace TwinCAT.Measurement.Charting.Open_GL
             // Both caps need at least two points and a visible series; otherwise they are hidden.
             if (this.Visible && (Points.Count > 1))
             {
-               // The end cap sits on the first point and its direction comes from LastDiff(10).
-               this.EndCap.SetVertex(this.Points.First().ToVertex(), this.Points.LastDiff(10).ToVertex());
+               // The end cap sits on the first point and its direction comes from FirstDiff(10).
+               this.EndCap.SetVertex(this.Points.First().ToVertex(), this.Points.FirstDiff(10).ToVertex());
                this.EndCap.ShowCap = true;
             }
             else

@@ -141,6 +141,16 @@ namespace Tests.OpenGLCharting
         }
 
         [Fact]
+        public void EndCapOfAPlainLineSeriesPointsAwayFromItsFirstSegment()
+        {
+            var series = new LineSeries { Visible = true, EndCapMode = (int)CapMode.Triangle, EndCap = new CapElement() };
+            series.AddValueRange(new[] { new Point3DF(), new Point3DF { X = 1 }, new Point3DF { X = 1, Y = 1 }, new Point3DF { X = 1, Y = 2 } }, new LinestateIndexPair[0]);
+            var cone = Assert.IsType<CustomCylinder>(series.EndCap.Element);
+            Assert.Equal(-1f, cone.DiffVertex.X);
+            Assert.Equal(0f, cone.DiffVertex.Y);
+        }
+
+        [Fact]
         public void BordersOfTheVisibleFacesAreTheirEdges()
         {
             CanvasBorderEdge edges = (CanvasBorderArea.Ground | CanvasBorderArea.Left).EdgeFromArea();
