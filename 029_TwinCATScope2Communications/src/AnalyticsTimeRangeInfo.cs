@@ -15,7 +15,7 @@ namespace TwinCAT.Scope2.Communications
         long _startTimeStamp, _endTimeStamp;
 
         /// <summary>
-        /// This spelling is the element name written and accepted on read; changing it breaks
+        /// This spelling is an enclosing element name accepted on read; changing it breaks
         /// existing XML.
         /// </summary>
         internal const string XML_ROOT = "AnalyticTimeTangeInfo";
@@ -129,12 +129,11 @@ namespace TwinCAT.Scope2.Communications
         /// <param name="writer"></param>
         public void WriteXml(System.Xml.XmlWriter writer)
         {
-            // Child order here is free, since ReadXml matches children by name.
-            writer.WriteStartElement(XML_ROOT);
+            // Child order here is free, since ReadXml matches children by name. The enclosing
+            // element is written by the serializer.
             writer.WriteElementString(XML_STARTTIMESTAMP, XmlConvert.ToString(_startTimeStamp));
             writer.WriteElementString(XML_ENDTIMESTAMP, XmlConvert.ToString(_endTimeStamp));
             writer.WriteElementString(XML_ID, XmlConvert.ToString(_id));
-            writer.WriteEndElement();
         }
 
         /// <summary>

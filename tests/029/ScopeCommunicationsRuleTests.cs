@@ -124,6 +124,18 @@ namespace Tests.ScopeCommunications
         }
 
         [Fact]
+        public void TimeRangeInfoComesBackThroughTheXmlSerializer()
+        {
+            var serializer = new System.Xml.Serialization.XmlSerializer(typeof(AnalyticsTimeRangeInfo), new System.Xml.Serialization.XmlRootAttribute("TimeRange"));
+            var text = new StringWriter();
+            serializer.Serialize(text, new AnalyticsTimeRangeInfo(7, 1000, 2000));
+            var back = (AnalyticsTimeRangeInfo)serializer.Deserialize(new StringReader(text.ToString()));
+            Assert.Equal(7UL, back.Id);
+            Assert.Equal(1000, back.StartTimeStamp);
+            Assert.Equal(2000, back.EndTimeStamp);
+        }
+
+        [Fact]
         public void ArrayTypeXmlCountsFromTheLowerBound()
         {
             Assert.Contains("<Name>ARRAY [0..3] OF INT</Name><BitSize>64</BitSize>", Scope2DataType.INT16.GetArrayTypeXml(4, 0));
