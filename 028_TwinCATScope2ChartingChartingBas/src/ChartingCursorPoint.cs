@@ -369,8 +369,7 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         /// </summary>
         public void BringToFront()
         {
-            // Calls BringCursorToBack, the same as BringToBack, so both methods currently have the
-            // same effect.
+            // The canvases append the point in BringCursorToBack, so it is painted last, in front.
             if (_ParentCanvas != null)
                 _ParentCanvas.BringCursorToBack(this);
         }
@@ -380,8 +379,9 @@ namespace TwinCAT.Scope2.Charting.ChartingBase
         /// </summary>
         public void BringToBack()
         {
+            // The canvases insert the point first in BringCursorToFront, so it is painted first, behind.
             if (_ParentCanvas != null)
-                _ParentCanvas.BringCursorToBack(this);
+                _ParentCanvas.BringCursorToFront(this);
         }
 
         /// <summary>

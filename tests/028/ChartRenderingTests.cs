@@ -156,6 +156,28 @@ namespace Tests.Charting
         }
 
         [Fact]
+        public void ACursorPointBroughtToBackIsPaintedFirst()
+        {
+            UiThread.Run(() =>
+            {
+                using (var host = new ChartHost(400, 300))
+                {
+                    var first = new CursorPoint(host.XAxis, host.YAxis) { XPosition = 5, YPosition = 0.5 };
+                    var second = new CursorPoint(host.XAxis, host.YAxis) { XPosition = 5, YPosition = 0.5 };
+                    host.Chart.AddCursor(first);
+                    host.Chart.AddCursor(second);
+                    var painted = (System.Collections.IList)typeof(TwinCAT.Scope2.Charting.ChartControlLib_GDI.GdiChartCanvas)
+                        .GetField("cursorPoints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .GetValue(host.Chart.Canvas);
+                    second.CursorPoints[0].BringToBack();
+                    Assert.Same(second.CursorPoints[0], painted[0]);
+                    second.CursorPoints[0].BringToFront();
+                    Assert.Same(second.CursorPoints[0], painted[painted.Count - 1]);
+                }
+            });
+        }
+
+        [Fact]
         public void ZoomAndPanDragsChangeTheAxisRanges()
         {
             UiThread.Run(() =>
