@@ -21,36 +21,30 @@ namespace TwinCAT.Measurement.Scope.API
 		/// <summary>initializes a new instance of <see cref="GeneralOptionsMember"/> with default values.</summary>
 		public GeneralOptionsMember() : base()
 		{
-			// These defaults are set through the public properties rather than the fields. Each
-			// value that differs from the field's current value runs validation, raises the
-			// changing and changed events, and appends an entry to UndoRedoManager.Instance during
-			// construction.
-			GraphicLibraryUsage = GraphicLibrary.DirectX;
-			NameDetailLevel = 1;
-			HighlightingMode = ChannelHighlightingMode.DoubleClick;
-			// SourceLevels.Off is also what a SourceLevels field holds before any assignment, so
-			// these three level assignments pass the equality check only if their field already
-			// differs from it.
-			MeasurementLevel = SourceLevels.Off;
-			ScopeProjectLevel = SourceLevels.Off;
-			ChartingLevel = SourceLevels.Off;
-			// _ClearOnRecordStart starts as false, so setting true here is a real change. It
-			// raises events and records an undo entry.
-			ClearOnRecordStart = true;
+			// These defaults are written to the fields rather than through the public properties,
+			// so construction runs no validation, raises no changing or changed events and appends
+			// no entry to UndoRedoManager.Instance.
+			_GraphicLibrary = GraphicLibrary.DirectX;
+			_NameDetailLevel = 1;
+			_HighlightingMode = ChannelHighlightingMode.DoubleClick;
+			// SourceLevels.Off is also what a SourceLevels field holds before any assignment.
+			_MeasurementLevel = SourceLevels.Off;
+			_ScopeProjectLevel = SourceLevels.Off;
+			_ChartingLevel = SourceLevels.Off;
+			// _ClearOnRecordStart starts as false; its default is true.
+			_ClearOnRecordStart = true;
 			this.Suffix = ".svgo";
-			// _LogToVS is already initialised to true, so this assignment hits the equality check
-			// in the setter. It does nothing: no events and no undo entry.
-			LogToVS = true;
-			ShowOutsideTimeMarker = true;
-			FillModeBool = GraphFillMode.FromHorizontalZero;
+			// _LogToVS is already initialised to true, so this assignment changes nothing.
+			_LogToVS = true;
+			_ShowOutsideTimeMarker = true;
+			_FillModeBool = GraphFillMode.FromHorizontalZero;
 		}
 		#endregion [Constructor]
 
 		#region [Member-Variables] -------------------------------------------
 		/// <summary>
 		/// Fields with initialisers below get their starting values without validation, events or
-		/// undo entries. Only the assignments made in the constructor go through the property
-		/// setters.
+		/// undo entries, as do the assignments made in the constructor.
 		/// </summary>
 		private GraphicLibrary _GraphicLibrary;
 		private bool _OpenEditorOnlyOnDoubleClick;
@@ -1039,8 +1033,8 @@ namespace TwinCAT.Measurement.Scope.API
 						this.Title, "LogToVS", value, _LogToVS),
 						this.Namespace);
 
-					// The constructor assignment of true is a no-op because the field is already
-					// true. The first real change is to false.
+					// The field is already true from its initialiser. The first real change is to
+					// false.
 					if(OnLogToVSValidating(value))
 					{
 						undoRedoCommand.PreValue = _LogToVS;
@@ -1337,8 +1331,8 @@ namespace TwinCAT.Measurement.Scope.API
 						this.Title, "ClearOnRecordStart", value, _ClearOnRecordStart),
 						this.Namespace);
 
-					// Because the constructor sets this to true through the setter, the first undo
-					// of this property after construction would bring it back to false.
+					// The constructor sets the field to true without an undo entry, so an undo
+					// never brings it back to false.
 					if(OnClearOnRecordStartValidating(value))
 					{
 						undoRedoCommand.PreValue = _ClearOnRecordStart;
@@ -1487,8 +1481,8 @@ namespace TwinCAT.Measurement.Scope.API
 			{
 				if(_ShowOutsideTimeMarker != value)
 				{
-					// The constructor sets this to true through the setter. With a default-false
-					// field, construction records one undo entry for it.
+					// The constructor sets the field to true directly, so construction records no
+					// undo entry for it.
 					if(OnShowOutsideTimeMarkerValidating(value))
 					{
 						var undoRedoCommand = new MeasurementCommand(string.Format("{0}.{1} <{2}->{3}>",
@@ -1698,8 +1692,8 @@ namespace TwinCAT.Measurement.Scope.API
 			{
 				if(_FillModeBool != value)
 				{
-					// The constructor sets FromHorizontalZero through this setter. An undo entry
-					// is recorded only if that differs from the enum's default value.
+					// The constructor sets FromHorizontalZero on the field directly, so no undo
+					// entry is recorded for it.
 					if(OnFillModeBoolValidating(value))
 					{
 						var undoRedoCommand = new MeasurementCommand(string.Format("{0}.{1} <{2}->{3}>",

@@ -1,5 +1,6 @@
 using System.Linq;
 using TwinCAT.Ads;
+using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Helper;
 using TwinCAT.Measurement.Scope.API.Model;
@@ -82,6 +83,16 @@ namespace Tests.ScopeApi
             var copy = (TimeMarker)marker.Clone();
             Assert.Equal(5, copy.Position);
             Assert.False(copy.ShowFullArray);
+        }
+
+        // New general options keep their defaults off the undo stack.
+        [Fact]
+        public void NewGeneralOptionsRecordNoUndoStep()
+        {
+            var stack = UndoRedoManager.Instance[MeasurementMemberBase.EmptyNamespace];
+            stack.Clear();
+            Assert.True(new GeneralOptionsMember().ClearOnRecordStart);
+            Assert.DoesNotContain(stack.UndoDescriptions, d => d.Contains(".ClearOnRecordStart"));
         }
     }
 }
