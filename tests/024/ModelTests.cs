@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Xml;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
@@ -93,6 +95,20 @@ namespace Tests.ScopeApi
             stack.Clear();
             Assert.True(new GeneralOptionsMember().ClearOnRecordStart);
             Assert.DoesNotContain(stack.UndoDescriptions, d => d.Contains(".ClearOnRecordStart"));
+        }
+
+        // Records read from a file hold only their own selections and tags.
+        [Fact]
+        public void ReadRecordsKeepTheirOwnSelectionsAndTags()
+        {
+            string record(int id) => $"<Record><Id>{id}</Id><Alias>r{id}</Alias><TimeRange><StartTime>2024-01-01T00:00:00</StartTime><EndTime>2024-01-02T00:00:00</EndTime></TimeRange>"
+                + $"<Tags><Tag><Name>t{id}</Name><Value>v</Value></Tag></Tags><Selections><Selection><StartTime>2024-01-01T0{id}:00:00</StartTime><EndTime>2024-01-01T0{id}:30:00</EndTime></Selection></Selections></Record>";
+            var acq = new DbAcquisition();
+            acq.ReadXml(XmlReader.Create(new StringReader("<DbAcquisition><Records>" + record(1) + record(2) + "</Records></DbAcquisition>")));
+            var records = acq.Records.GetRecords();
+            Assert.Equal(2, records.Count);
+            Assert.All(records, r => Assert.Single(r.Selections));
+            Assert.All(records, r => Assert.Single(r.Record.Tags));
         }
     }
 }

@@ -87,8 +87,8 @@ namespace TwinCAT.Measurement.Scope.API.Helper
             long currentId = 0;
             string currentAlias = "";
             Definition.TimeRange currentTime = new Definition.TimeRange();
-            // A single tag collection is created for the whole call and passed to every record, so
-            // later records also hold the tags of earlier ones.
+            // A new tag collection is created for every record below, so each record holds only
+            // its own tags.
             Definition.ITagCollection tags = Utilities.CollectionInitializer.CreateTagCollection();
 
             Definition.Tag currentTag = new Definition.Tag();
@@ -121,6 +121,7 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                 var end = XmlConvert.ToDateTime(reader.ReadElementString("EndTime"), XmlDateTimeSerializationMode.Local);
                 currentTime = new Definition.TimeRange(start, end);
                 // read the tags
+                tags = Utilities.CollectionInitializer.CreateTagCollection();
                 while (reader.Read())
                 {
                     // break at the end of tags
@@ -147,6 +148,7 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                 currentRecord = new Definition.Record(currentId, currentTime, currentAlias, tags);
 
                 // read the selections
+                currentSelections = new List<Definition.TimeRange>();
                 while (reader.Read())
                 {
                     // break at the end of selections
@@ -166,8 +168,8 @@ namespace TwinCAT.Measurement.Scope.API.Helper
                     var startTime = XmlConvert.ToDateTime(reader.ReadElementString("StartTime"), XmlDateTimeSerializationMode.Local);
                     var endTime = XmlConvert.ToDateTime(reader.ReadElementString("EndTime"), XmlDateTimeSerializationMode.Local);
                     item = new Definition.TimeRange(startTime, endTime);
-                    // currentSelections is also created once per call, so every record receives
-                    // the same list, which grows with each record read.
+                    // currentSelections is created anew for every record, so it holds only this
+                    // record's selections.
                     currentSelections.Add(item);
                 }
 
