@@ -110,5 +110,14 @@ namespace Tests.ScopeApi
             Assert.All(records, r => Assert.Single(r.Selections));
             Assert.All(records, r => Assert.Single(r.Record.Tags));
         }
+
+        // A copied array acquisition keeps a forced oversampling factor below its length.
+        [Fact]
+        public void CopiedArrayAcquisitionKeepsItsOversampling()
+        {
+            var acq = new AdsAcquisition { SymbolName = "MAIN.aValues", DataType = Scope2DataType.REAL64, ArrayLength = 10, ForceOversampling = true, Oversample = 4 };
+            Assert.Equal(4u, acq.Oversample);
+            Assert.Equal(4u, ((AdsAcquisition)acq.Clone()).Oversample);
+        }
     }
 }

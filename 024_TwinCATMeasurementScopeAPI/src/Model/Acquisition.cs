@@ -2709,16 +2709,16 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 Acquisition acq = org as Acquisition;
 
                 // The copy order matters. DataType and ArrayLength trigger handlers that overwrite
-                // VariableSize, Oversample, SaveOption and compression. ForceOversampling then
-                // corrects Oversample, and SaveOption and CompressionMode are copied last so their
-                // values survive.
+                // VariableSize, Oversample, SaveOption and compression. Oversample is copied after
+                // ArrayLength, and SaveOption and CompressionMode are copied last so their values
+                // survive.
                 this.UseLocalServer = acq.UseLocalServer;
                 this.VariableSize = acq.VariableSize;
                 this.DataType = acq.DataType;
                 this.ServerHandle = acq.ServerHandle;
                 this.BaseSampleTime = acq.BaseSampleTime;
-                this.Oversample = acq.Oversample;
                 this.ArrayLength = acq.ArrayLength;
+                this.Oversample = acq.Oversample;
                 this.Enabled = acq.Enabled;
                 this.UseTaskSampleTime = acq.UseTaskSampleTime;
                 this.ForceOversampling = acq.ForceOversampling;
