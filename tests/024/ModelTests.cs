@@ -119,5 +119,14 @@ namespace Tests.ScopeApi
             Assert.Equal(4u, acq.Oversample);
             Assert.Equal(4u, ((AdsAcquisition)acq.Clone()).Oversample);
         }
+
+        // Index limits set before any array length is known leave the scaling as it is.
+        [Fact]
+        public void IndexLimitsWithoutArrayLengthKeepTheScaling()
+        {
+            var scaling = new IndexScaling { MinIndex = 2, MaxIndex = 9 };
+            Assert.Equal(1.0, scaling.ScaleFactor);
+            Assert.Equal(0.0, scaling.Offset);
+        }
     }
 }

@@ -98,7 +98,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // 2.
             set
             {
-                if (this.MinIndex != value)
+                if (this.MinIndex != value && this.ArrayIndiecees.Length != 0)
                 {
                     double An = this.ArrayIndiecees[this.ArrayLength - 1];
                     // MaxIndex is read before ScaleFactor and Offset are written, because it
@@ -142,7 +142,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // new value.
             set
             {
-                if (this.MaxIndex != value)
+                if (this.MaxIndex != value && this.ArrayIndiecees.Length != 0)
                 {
                     double An = this.ArrayIndiecees[this.ArrayLength - 1];
                     double Bn = value;
