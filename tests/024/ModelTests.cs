@@ -120,6 +120,19 @@ namespace Tests.ScopeApi
             Assert.Equal(4u, ((AdsAcquisition)acq.Clone()).Oversample);
         }
 
+        // An axis in manual scaling, as the time axis always is, keeps its range and its mode
+        // editable.
+        [Fact]
+        public void ManualAxisKeepsRangeAndModeEditable()
+        {
+            var axis = new TimeAxis();
+            Assert.Equal(ScaleModes.MinMax, axis.ScalingMode);
+            var properties = axis.GetVisibleProperties();
+            Assert.False(properties["ManualMin"].IsReadOnly);
+            Assert.False(properties["ManualMax"].IsReadOnly);
+            Assert.False(properties["ScalingMode"].IsReadOnly);
+        }
+
         // Index limits set before any array length is known leave the scaling as it is.
         [Fact]
         public void IndexLimitsWithoutArrayLengthKeepTheScaling()

@@ -616,9 +616,9 @@ namespace TwinCAT.Measurement.Scope.API.Model {
 			// groups each axis's fields separately in the property editor.
 			this.SetCategory(string.Format("{0}[$SUFFIX$]Axis", Orientation), new[] { "ManualMax", "ManualMin", "Inverted", "ScalingMode", "Title", "Logarithmic" });
 			this.SetBrowsable(true, new[] { "Title", "ScalingMode", "ManualMax", "ManualMin", "Logarithmic" });
-			// Because the flag is ScalingMode == SM_Manual, the mode and limit fields are marked
-			// read-only exactly when the axis is in manual mode and editable in every other mode.
-			this.SetReadOnly(ScalingMode == ScaleModes.MinMax, "ScalingMode", "ManualMax", "ManualMin");
+			// The mode and limit fields are read-only only while the axis follows the aspect ratio
+			// of its group, which sets that mode and the range; in every other mode they are editable.
+			this.SetReadOnly(ScalingMode == ScaleModes.SynchronizeXY, "ScalingMode", "ManualMax", "ManualMin");
 			this.SetConverter(typeof(BaseScaleModeConverter), "ScalingMode");
 			SetDisplayNames();
 		}
