@@ -1,6 +1,7 @@
 using System.Linq;
 using Examples.Scope;
 using TwinCAT.Measurement.Scope.API;
+using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
 using Xunit;
@@ -31,6 +32,17 @@ namespace Tests.ScopeRecord
                 // released as the value crosses the threshold (the third value, 400 ms after the start), not on an earlier change
                 if (releases == 1) Assert.InRange(host.Project.EndRecordTime - host.Project.StartRecordTime, 3000000, 10000000);
             }
+        }
+
+        // A group exporting since the last trigger moves to a time range when its export leaves
+        // the DAT format, which alone allows that mode.
+        [Fact]
+        public void ExportTimeModeLeavesSinceLastTriggerForCsv()
+        {
+            var group = new TriggerGroup();
+            Assert.Equal(TriggerExportTimeModes.SinceLastTrigger, group.ExportTimeMode);
+            group.ExportConfiguration = new ExportConfiguration { Format_Properties = new CSVProperties() };
+            Assert.Equal(TriggerExportTimeModes.TimeRange, group.ExportTimeMode);
         }
     }
 }

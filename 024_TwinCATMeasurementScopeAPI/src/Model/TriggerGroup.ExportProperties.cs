@@ -689,7 +689,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
             // This runs on every configuration change, including undo and redo, after the field
             // already holds the new value.
             if (this.ExportTimeMode == TriggerExportTimeModes.SinceLastTrigger && this.ExportConfiguration != null && this.ExportConfiguration.Format != ExportFormat.DAT)
-                this.ExportTimeMode = TriggerExportTimeModes.SinceLastTrigger;
+                this.ExportTimeMode = TriggerExportTimeModes.TimeRange;
 
             this.ExportConfigurationChanged?.Invoke(this, EventArgs.Empty);
             this.RaisePropertyChanged(nameof(ExportConfiguration), true);
