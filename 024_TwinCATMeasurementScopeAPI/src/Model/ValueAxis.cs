@@ -111,7 +111,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                 }
                 else if (ScalingMode == ScaleModes.MinMax)
                 {
-                    ScalingMode = ScaleModes.MinMax;
+                    ScalingMode = ScaleModes.ZeroAutoGrowOnly;
                 }
             }
         }
