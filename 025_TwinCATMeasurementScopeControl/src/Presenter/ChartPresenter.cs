@@ -2310,7 +2310,9 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
             if (chartLayer != null)
             {
-                if (e.Added != null && e.Added.OfType<RefDataCollector>().Any())
+                // A layer only becomes a sequence layer when the added RefDataCollectors are its
+                // first.
+                if (e.Added != null && e.Added.OfType<RefDataCollector>().Any() && chartLayer.GetSubMember<RefDataCollector>().Count() == e.Added.OfType<RefDataCollector>().Count())
                 {
                     this.addSequenceChartLayer(chartLayer);
                 }
