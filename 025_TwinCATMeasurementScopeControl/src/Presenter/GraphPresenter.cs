@@ -408,8 +408,8 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
         protected virtual void Style_MemberContentChanged( object sender , ContentChangedArgs<MeasurementMemberBase> e )
         {
-            // Added parts are applied before removed ones, so a part both added and removed in one
-            // change ends up null.
+            // Added parts are applied before removed ones; a removed part clears only the part in
+            // use, so a new part of the same type stays.
             foreach ( var item in e.Added )
                 if ( item is MinMaxStyle )
                     this.MMStyle = item as MinMaxStyle;
@@ -418,11 +418,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 else if ( item is SeriesStyle )
                     this.SStyle = (SeriesStyle)item;
             foreach ( var item in e.Removed )
-                if ( item is MinMaxStyle )
+                if ( ReferenceEquals( item , this.MMStyle ) )
                     this.MMStyle = null;
-                else if ( item is CapStyle )
+                else if ( ReferenceEquals( item , this.CStyle ) )
                     this.CStyle = null;
-                else if ( item is SeriesStyle )
+                else if ( ReferenceEquals( item , this.SStyle ) )
                     this.SStyle = null;
         }
 
