@@ -70,5 +70,19 @@ namespace Tests.ScopeControl
                 Assert.Equal(graphs, charting.Charts.Sum(c => c.Graphs.Count));
             });
         }
+
+        [Fact]
+        public void LayerPresenterWithAGraphLetsItsLayerGoWhenDisposed()
+        {
+            var layer = new ChartLayer();
+            layer.AddMember(new RefDataCollector());
+            var type = typeof(ChartControlFactory).Assembly.GetType("TwinCAT.Measurement.Scope.Control.Presenter.SequenceChartLayerPresenter");
+            var presenter = (IDisposable)Activator.CreateInstance(type);
+            type.GetProperty("ChartLayer").SetValue(presenter, layer);
+            type.GetProperty("Graph", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(presenter, TwinCAT.Scope2.Charting.ChartingBase.Graph<TwinCAT.Scope2.Charting.ChartingBase.ChartValue, long>.GetUnconnectedInstance(TypeCode.Double, TypeCode.Int64));
+            presenter.Dispose();
+            Assert.Null(type.GetProperty("ChartLayer").GetValue(presenter));
+        }
     }
 }

@@ -192,7 +192,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         {
             if (this.Graph != null)
             {
-                var yInterpreter = this.RefDataCollector.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.Y); // search first acquisition interpreter
+                var yInterpreter = this.RefDataCollector?.FirstOrDefault<AcquisitionInterpreter>(x => x.Usage == DataUsage.Y); // search first acquisition interpreter
 
                 if (yInterpreter != null)
                 {

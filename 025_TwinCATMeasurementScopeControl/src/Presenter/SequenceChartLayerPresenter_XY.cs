@@ -148,7 +148,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
 
         private API.Model.Sequence _GetAcquisition(API.DataUsage dataUsage)
         {
-            return RefDataCollector.FirstOrDefault<API.Model.AcquisitionInterpreter>((x) => x.Usage == dataUsage)?.Acquisition as API.Model.Sequence;
+            return RefDataCollector?.FirstOrDefault<API.Model.AcquisitionInterpreter>((x) => x.Usage == dataUsage)?.Acquisition as API.Model.Sequence;
         }
 
 
