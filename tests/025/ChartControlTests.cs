@@ -84,5 +84,18 @@ namespace Tests.ScopeControl
             presenter.Dispose();
             Assert.Null(type.GetProperty("ChartLayer").GetValue(presenter));
         }
+
+        [Fact]
+        public void ShapeWithoutShapeStyleIsDrawnRoundInItsColour()
+        {
+            var graph = TwinCAT.Scope2.Charting.ChartingBase.Graph<double, double>.GetUnconnectedInstance();
+            var shape = new RoundShape();
+            var type = typeof(ChartControlFactory).Assembly.GetType("TwinCAT.Measurement.Scope.Control.Presenter.ShapePresenter");
+            using ((IDisposable)Activator.CreateInstance(type, graph, shape))
+            {
+                Assert.Equal(TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes.RoundShape, graph.SeriesType);
+                Assert.Equal(shape.DisplayColor.ToArgb(), graph.Color.ToArgb());
+            }
+        }
     }
 }

@@ -80,11 +80,11 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 if (style != null)
                 {
                     style.PropertyChanged += this.Style_PropertyChanged;
-
-                    // The style is applied once on attach; later edits arrive through
-                    // Style_PropertyChanged.
-                    this.ResetStyle();
                 }
+
+                // The style is applied once on attach, also without a ShapeStyle; later edits
+                // arrive through Style_PropertyChanged.
+                this.ResetStyle();
 
                 this.RefreshPoints();
             }
