@@ -704,7 +704,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
         }
         private void AddTransformOrigin()
         {
-            // Builds an invisible, faint copy of the curve behind the live graph, as a reference
+            // Builds a faint line copy of the curve behind the live graph, as a reference
             // for the untouched shape during a transform. It is built at most once, until
             // RemoveTransformOrigin runs.
             if (Graph?.XAxis?.ParentChart != null && _transformOrigin == null)
