@@ -154,8 +154,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                         slot.ConfigSlot.Module.ModuleIdent = selModuleIdent.Value.ToString();
                         // Rx is the output direction and Tx the input direction, seen from the
                         // master.
-                        slot.ConfigSlot.Module.RxPdo = (slotsManager ?? new SlotsManager(null)).GetPdos(slot, selModule, PdoTypeEnum.Rx);
-                        slot.ConfigSlot.Module.TxPdo = (slotsManager ?? new SlotsManager(null)).GetPdos(slot, selModule, PdoTypeEnum.Tx);
+                        var pdoManager = slotsManager ?? new SlotsManager(null);
+                        slot.ConfigSlot.Module.RxPdo = pdoManager.GetPdos(slot, selModule, PdoTypeEnum.Rx);
+                        slot.ConfigSlot.Module.TxPdo = pdoManager.GetPdos(slot, selModule, PdoTypeEnum.Tx);
                         if (slotsManager != null)
                         {
                             slotsManager.SaveSlotsConfig();
