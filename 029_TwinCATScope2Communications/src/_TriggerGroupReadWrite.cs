@@ -96,9 +96,9 @@ namespace TwinCAT.Scope2.Communications
 		public override void ReadFromStream(AdsBinaryReader reader)
 		{
 			base.ReadFromStream(reader);
-			// ReadString expects a length-prefixed string, while WriteToStream writes raw UTF-8
-			// bytes with no prefix.
-			this.imagePath = reader.ReadString();
+			// WriteToStream writes the path as length-prefixed UTF-8, so it is read as UTF-8 and
+			// not in the ADS reader's ANSI encoding.
+			this.imagePath = new BinaryReader(reader.BaseStream, UTF8Encoding.UTF8, true).ReadString();
 		}
 		protected override void WriteToStream(AdsBinaryWriter writer)
 		{

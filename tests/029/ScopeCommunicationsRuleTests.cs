@@ -225,5 +225,13 @@ namespace Tests.ScopeCommunications
             Assert.Equal(CSVSeperator.Tab, CSVSeperatorHelper.SeperatorFromString("|"));
             Assert.Equal('\t', new CSVProperties().ArraySeperatorChar);
         }
+
+        [Fact]
+        public void AnImageTriggerPathReadsBackAsWritten()
+        {
+            var sample = new ImageTriggerNotificationSample(1, 2, "C:\\Bilder\\Düse.png");
+            var read = new TriggerNotificationHeader(new TriggerNotificationHeader(5, new TriggerNotificationSample[] { sample }).ToAdsBuffer());
+            Assert.Equal("C:\\Bilder\\Düse.png", read.imageTriggerSamples.Single().imagePath);
+        }
     }
 }
