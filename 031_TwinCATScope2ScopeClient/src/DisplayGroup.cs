@@ -1476,7 +1476,7 @@ namespace TwinCAT.Scope2.ScopeClient
 
                     MarkerFrameEventArgs.MarkerFrame displayMarker;
 
-                    bool isLiveMarker = marker.ShowDisplayedValue && this.DisplayMode == scopeDisplayModes.MultiValuesArray && this.DisplayMode == scopeDisplayModes.SingleValue;
+                    bool isLiveMarker = marker.ShowDisplayedValue && (this.DisplayMode == scopeDisplayModes.MultiValuesArray || this.DisplayMode == scopeDisplayModes.SingleValue);
                     //show last values if in live mode.
 
                     if (
@@ -1487,9 +1487,9 @@ namespace TwinCAT.Scope2.ScopeClient
                         )
                     {
 						// Markers inside the buffered range, or in single-value modes inside the
-						// current frame, are read from local buffers. The branch below asks the
-						// server instead, and a marker outside both gets a frame holding only the
-						// marker.
+						// current frame or showing the displayed value, are read from local
+						// buffers. The branch below asks the server instead, and a marker outside
+						// both gets a frame holding only the marker.
 						displayMarker = new MarkerFrameEventArgs.MarkerFrame() { Marker = marker, Channels = new List<ClientChannel>(), Values = new List<object>(), Timestamps = new List<long>() };
 
 						long sampleTime = marker.TimePosition;

@@ -172,5 +172,34 @@ namespace Tests.ScopeClient
             Assert.Equal(0.01 * 0.01 * 1000, user.UnitScaleResult, 12);
             Assert.Equal(2.0, user.UnitOffsetResult, 12);
         }
+
+        [Fact]
+        public void ALiveValueMarkerOfASingleValueDisplayShowsTheDisplayedValue()
+        {
+            using (var host = Open())
+            {
+                var client = host.Client;
+                host.Write("MAIN.fLevel", 5);
+                host.Record(200);
+                var group = client.CreateGroup(scopeDisplayModes.SingleValue);
+                var frames = new List<DisplayFrameEventArgs>();
+                group.DisplayEvent += (s, e) => { lock (frames) frames.Add(e); };
+                group.BindChannel(host["Level"]);
+                group.SetDisplayWidth(client.EndTime - client.RecordStartTime, 1000);
+                group.Goto(client.RecordStartTime);
+                group.GetDisplay();
+                Wait(() => { lock (frames) return frames.Any(f => !f.RefreshTimeOnly && f.ChannelFrames.Any(c => c.Values.Count > 0)); });
+
+                var picks = new List<MarkerFrameEventArgs>();
+                group.MarkerEvent += (s, e) => { lock (picks) picks.Add(e); };
+                var marker = new DisplayGroupMarker { TimePosition = client.EndTime + 1000 * Tick, ShowDisplayedValue = true };
+                marker.AddClientChannel(host["Level"]);
+                group.BindMarker(marker);
+                Wait(() => { lock (picks) return picks.Count > 0; });
+                Assert.Equal(new object[] { 5.0 }, picks[0].MarkerFrames.Single().Values);
+                client.RemoveGroup(group.ClientHandle);
+                group.Dispose();
+            }
+        }
     }
 }
