@@ -398,9 +398,9 @@ namespace TwinCAT.Scope2.Communications
         {
             var reader = new AdsBinaryReader(stream);
             this.singleTriggerHandle = reader.ReadUInt32();
-            // Reads a length-prefixed string, but the writer emits the raw bytes without a length
-            // prefix.
-            this.observePath = reader.ReadString();
+            // The writer emits the path as length-prefixed UTF-8, so it is read as UTF-8 and not
+            // in the ADS reader's ANSI encoding.
+            this.observePath = new BinaryReader(reader.BaseStream, UTF8Encoding.UTF8, true).ReadString();
             this.useSubDirectories = reader.ReadBoolean();
         }
         public BindSingleDirTriggerSettings(byte[] buffer)

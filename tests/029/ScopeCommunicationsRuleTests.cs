@@ -227,11 +227,13 @@ namespace Tests.ScopeCommunications
         }
 
         [Fact]
-        public void AnImageTriggerPathReadsBackAsWritten()
+        public void TriggerPathsReadBackAsWritten()
         {
             var sample = new ImageTriggerNotificationSample(1, 2, "C:\\Bilder\\Düse.png");
             var read = new TriggerNotificationHeader(new TriggerNotificationHeader(5, new TriggerNotificationSample[] { sample }).ToAdsBuffer());
             Assert.Equal("C:\\Bilder\\Düse.png", read.imageTriggerSamples.Single().imagePath);
+            var dir = new BindTriggerGroupSettings(5, new BindSingleTriggerSettings[0], new[] { new BindSingleDirTriggerSettings(1, "C:\\Bilder\\Düse", true) });
+            Assert.Equal("C:\\Bilder\\Düse", new BindTriggerGroupSettings(dir.ToAdsBuffer()).singleDirSettings.Single().observePath);
         }
     }
 }
