@@ -448,7 +448,10 @@ namespace TwinCAT.Analytics.DataScout
           t.Clear();
           t.RedirectGraphValues += Oversampling_Track_RedirectGraphValues;
           t.RefreshChartData += Oversampling_Track_RefreshChartData;
-          _trackValues.Add(t, new Dictionary<long, object>());
+          lock (_cacheLock)
+          {
+            _trackValues.Add(t, new Dictionary<long, object>());
+          }
         }
 
         // Takes the first single child's color when none is set, falling back to cyan, so the
@@ -471,7 +474,10 @@ namespace TwinCAT.Analytics.DataScout
         }
 
         UpdateGraphs();
-        _trackValues = null;
+        lock (_cacheLock)
+        {
+          _trackValues = null;
+        }
       }
     }
 
@@ -529,7 +535,7 @@ namespace TwinCAT.Analytics.DataScout
         {
           lock (_cacheLock)
           {
-            if (_trackValues.ContainsKey(track))
+            if (_trackValues != null && _trackValues.ContainsKey(track))
             {
               // Dictionary.Add throws if a child reports the same timestamp twice before it is
               // drained.
@@ -546,9 +552,11 @@ namespace TwinCAT.Analytics.DataScout
 
             lock (_cacheLock)
             {
-              Dictionary<long, object> dic = _trackValues[track];
+              // Oversampling may have been switched off, or the child removed, since the check
+              // above.
+              Dictionary<long, object> dic;
 
-              if (dic.Count > 0)
+              if (_trackValues != null && _trackValues.TryGetValue(track, out dic) && dic.Count > 0)
               {
                 long[] keys = dic.Keys.OrderBy(x => x).ToArray();
                 // The sample period is taken from the first two cached timestamps; with only one
@@ -603,7 +611,7 @@ namespace TwinCAT.Analytics.DataScout
         {
           lock (_cacheLock)
           {
-            if (_trackValues.ContainsKey(track))
+            if (_trackValues != null && _trackValues.ContainsKey(track))
             {
               _trackValues[track].Clear();
             }
