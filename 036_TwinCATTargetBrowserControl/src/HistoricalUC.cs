@@ -258,6 +258,10 @@ namespace TwinCAT.TargetBrowser.Control
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // The event is static and keeps its listeners alive, so the view model listens only
+            // while this view is loaded; Unloaded lets it go.
+            TimestampTextBoxUC.ShowTimestampSelection += _viewModel.TimestampTextBoxUC_ShowTimestampSelection;
+
             if (!_init)
             {
                 _init = true;
@@ -268,6 +272,11 @@ namespace TwinCAT.TargetBrowser.Control
                 this.MainGrid.RowDefinitions[1].Height = new GridLength(0, GridUnitType.Pixel);
                 this.MainGrid.RowDefinitions[2].Height = new GridLength(0, GridUnitType.Pixel);
             }
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            TimestampTextBoxUC.ShowTimestampSelection -= _viewModel.TimestampTextBoxUC_ShowTimestampSelection;
         }
 
         private void RecordList_RecordsChanged(object sender, ValueEventArgs<ObservableCollection<RecordVM>> e)

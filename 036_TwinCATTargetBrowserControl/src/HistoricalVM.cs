@@ -48,10 +48,6 @@ namespace TwinCAT.TargetBrowser.Control
             // Brushes are built before any binding reads them, so the colour properties are never
             // null once construction ends.
             this.SetColors(new TargetBrowserColors());
-
-            // Subscribes to a static event, so the event keeps this instance alive and calls it
-            // for any timestamp text box that raises it.
-            TimestampTextBoxUC.ShowTimestampSelection += this.TimestampTextBoxUC_ShowTimestampSelection;
         }
 
         #endregion
@@ -265,7 +261,7 @@ namespace TwinCAT.TargetBrowser.Control
             this.ViewEnabled = true;
         }
 
-        private void TimestampTextBoxUC_ShowTimestampSelection(TimestampSelectionUC selection)
+        internal void TimestampTextBoxUC_ShowTimestampSelection(TimestampSelectionUC selection)
         {
             // A picker that is already open is replaced without being closed.
             this.TimestampSelectionUC = selection;
