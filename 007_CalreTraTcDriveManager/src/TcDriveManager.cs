@@ -241,8 +241,8 @@ namespace CalreTra.TcDriveManager
         /// Writes XML into a tree item that may be restructured, so any Solution Explorer selection
         /// on or under it is first moved to the "TIIC" item. The restore in finally runs only if
         /// that move succeeded, and the selection monitor is re-enabled only if it was actually
-        /// disabled. All exceptions, including one from ConsumeXml, are swallowed, so callers get
-        /// no failure signal.
+        /// disabled. Exceptions of the selection handling are swallowed; one from ConsumeXml
+        /// reaches the caller.
         /// </summary>
         public void EnsureConsumeXml(CalreTra.TcDriveManagerLib.TcSysManager tcSysManager, CalreTra.TcDriveManagerLib.TcSmTreeItem tcSmTreeItem, String xmlStr)
         {
@@ -287,6 +287,7 @@ namespace CalreTra.TcDriveManager
             }
             catch
             {
+                throw;
             }
             finally
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using CalreTra.TcDriveManager;
 using CalreTra.TcDriveManagerLib;
 using Examples.DriveManager;
@@ -35,6 +36,18 @@ namespace Tests.DriveProject
             int count = 0;
             while (drives.MoveNext()) { Assert.IsType<OADriveManagerFileItem>(drives.Current); count++; }
             Assert.Equal(2, count);
+        }
+
+        [Fact]
+        public void XmlThatTheTwinCATTreeItemRefusesFailsTheWrite()
+        {
+            var shell = new VsShell();
+            Dm2PackageVerb.Load(shell);
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dm2"), dir = Path.Combine(Path.GetTempPath(), "dm2xml-" + Guid.NewGuid().ToString("N"));
+            var project = Dm2JumpVerb.OpenSolution(shell, Path.Combine(data, "linked", "linked.tcdmproj"), Path.Combine(data, "linked.tsproj"), dir, out _);
+            var sysManager = project.DriveLogic.GetTcSysManager(Path.Combine(dir, "linked.tsproj"));
+            var drive = sysManager.LookupTreeItem("TIID^Device 1 (EtherCAT)^Drive 1 (AX8206)");
+            Assert.Throws<COMException>(() => project.Solution.EnsureConsumeXml(sysManager, drive, "<TreeItem><Comment>"));
         }
     }
 }
