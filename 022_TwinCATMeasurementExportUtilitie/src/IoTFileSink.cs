@@ -341,7 +341,7 @@ namespace TwinCAT.Measurement.Export.Utilities
                         {
                         }
 
-                        dataFile.Flush();
+                        dataFile?.Flush();
                     }
                 }
                 catch (Exception e)

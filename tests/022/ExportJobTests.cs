@@ -91,6 +91,18 @@ namespace Tests.Export
         }
 
         [Fact]
+        public void IotSinkWritesATableWhoseLastSampleFillsTheFile()
+        {
+            string dir = Dir();
+            using (var table = Table(dir, Speeds))
+            {
+                var config = new IotFileSinkConfiguration { DestinationPath = Path.Combine(dir, "iot"), MaxSampleCount = 3 };
+                Assert.True(ExportRun.Run(table, config, table.StartTime, table.EndTime));
+                Assert.Single(Directory.GetFiles(config.ExportedFolder, "*.tay"));
+            }
+        }
+
+        [Fact]
         public void SqlSinkCreatesAppendsAndOverwritesTablesOnTheServer()
         {
             string dir = Dir();
