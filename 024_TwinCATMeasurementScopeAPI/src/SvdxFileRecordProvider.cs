@@ -88,6 +88,7 @@ namespace TwinCAT.Measurement.Scope.API
             }
             catch (Exception)
             {
+                OnRecordsReceived(new List<Record>(), selectedRecords, true);
                 return;
             }
             finally

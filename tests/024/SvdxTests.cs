@@ -1,10 +1,12 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Examples.Scope;
 using TwinCAT.Measurement.Scope.API;
 using TwinCAT.Measurement.Scope.API.Export;
 using TwinCAT.Measurement.Scope.API.Model;
 using TwinCAT.Scope2.Communications;
+using TwinCAT.Scope2.Communications.TargetDefinitions;
 using Xunit;
 
 namespace Tests.ScopeRecord
@@ -35,6 +37,21 @@ namespace Tests.ScopeRecord
             // each column's changes on its own: the two symbols are written one after the other
             string Changes(int column) => string.Join(",", rows.Select(r => r[column]).Where((v, n) => n == 0 || rows[n - 1][column] != v));
             Assert.Equal("1,2,3/5,6,7", Changes(1) + "/" + Changes(3));
+        }
+
+        [Fact]
+        public void ARecordFileThatCannotBeReadIsReportedAsAnError()
+        {
+            string path = Path.Combine(ScopeApi.ScopeApiJobTests.TempDir(), "cut.svdx");
+            File.WriteAllBytes(path, new byte[0]);
+            var provider = new SvdxFileRecordProvider(path, new RecordsContainer());
+            RecordsEventArgs received = null;
+            var done = new ManualResetEventSlim();
+            provider.RecordsReceived += (s, e) => { received = e; done.Set(); };
+            provider.GetRecords();
+            Assert.True(done.Wait(10000));
+            Assert.True(received.Error);
+            Assert.Empty(received.Records);
         }
     }
 }
