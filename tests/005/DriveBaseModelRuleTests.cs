@@ -181,6 +181,18 @@ namespace Tests.DriveBase
         }
 
         [Fact]
+        public void TheGroupsBleederResistanceIsItsResistorsInParallel()
+        {
+            string Chopper(string code) => "<Drive><OrderCode>" + code + "</OrderCode>" + P("ModuleTypes", "8") + P("InternalBrakingResistance", "AX2090-BW65-0300") + "</Drive>";
+            var group = new DriveModuleGroup { DeviceList = Modules(Chopper("C1")).Select(m => new DriveModule(m)).ToList() };
+            Assert.Equal(47, group.BleederResistance.ValueInSI, 9);
+            // An axis module without a resistor adds none; three 47 Ω resistors give a third of it.
+            group.AxisList.Add(new DriveModule(DrivePoolExtra.Instance.LookupFromOrderCode("AX8108-x000-0000")));
+            group.DeviceList = Modules(Chopper("C1") + Chopper("C2") + Chopper("C3")).Select(m => new DriveModule(m)).ToList();
+            Assert.Equal(47 / 3.0, group.BleederResistance.ValueInSI, 9);
+        }
+
+        [Fact]
         public void ABiSSFeedbackKeepsItsCrcPolynomialAndItsInvertedCrc()
         {
             FeedbackParameterType F(FeedbackDataNameType name, string value) => new FeedbackParameterType { Name = name, Data = new DataType { Value = value } };

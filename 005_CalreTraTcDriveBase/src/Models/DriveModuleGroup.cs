@@ -438,14 +438,13 @@ namespace CalreTra.TcDriveBase.Models
                 // to get the greatest current lower resistance have to be chosen
                 // so Bleeder Resistance seen by the chopper must be the smallest
                 double parallelInternalResistanceSum = 1;
-                // The product starts at 1 and the sum at 0, so skipped resistors leave both
-                // unchanged.
+                // The numerator stays 1 and the sum of the conductances (1 / R) starts at 0, so
+                // skipped resistors and modules without one (0 Ω) leave it unchanged.
                 double parallelInternalResistanceSub = 0;
                 MDDouble outputBleederResistance = new MDDouble(0, new ResistanceUnit());
                 if ((BrakeResistanceConnection & (BrakeResistanceOption.INTERNAL | BrakeResistanceOption.INTERNALEXTERNAL)) != 0)
                 {
-                    parallelInternalResistanceSum = foreachSumation(parallelInternalResistanceSum, (a, b) => a * b.Model.ResistanceModule.Resistance.ValueInSI);
-                    parallelInternalResistanceSub = foreachSumation(parallelInternalResistanceSub, (a, b) => a + b.Model.ResistanceModule.Resistance.ValueInSI);
+                    parallelInternalResistanceSub = foreachSumation(parallelInternalResistanceSub, (a, b) => a + ((b.Model.ResistanceModule.Resistance.ValueInSI != 0) ? 1 / b.Model.ResistanceModule.Resistance.ValueInSI : 0));
 
 
 
@@ -457,14 +456,13 @@ namespace CalreTra.TcDriveBase.Models
 
                 if ((BrakeResistanceConnection & (BrakeResistanceOption.EXTERNAL | BrakeResistanceOption.INTERNALEXTERNAL)) != 0)
                 {
-                    // A module without an external resistor adds 1 to the product and 0 to the
-                    // sum. This keeps it from changing the result.
-                    parallelInternalResistanceSum = foreachSumation(parallelInternalResistanceSum, (a, b) => a * ((b.ExtBrakeResistance != null) ? b.ExtBrakeResistance.Resistance.ValueInSI : 1));
-                    parallelInternalResistanceSub = foreachSumation(parallelInternalResistanceSub, (a, b) => a + ((b.ExtBrakeResistance != null) ? b.ExtBrakeResistance.Resistance.ValueInSI : 0));
+                    // A module without an external resistor adds 0 to the sum of the
+                    // conductances. This keeps it from changing the result.
+                    parallelInternalResistanceSub = foreachSumation(parallelInternalResistanceSub, (a, b) => a + ((b.ExtBrakeResistance != null) ? 1 / b.ExtBrakeResistance.Resistance.ValueInSI : 0));
                 }
                 if (parallelInternalResistanceSub == 0)
                     return outputBleederResistance;
-                // Product over sum: two 100 Ω resistors give 10000 / 200 = 50 Ω.
+                // One over the sum of the conductances: two 100 Ω resistors give 1 / 0.02 = 50 Ω.
                 outputBleederResistance.ValueInSI = parallelInternalResistanceSum / parallelInternalResistanceSub;
                 return outputBleederResistance;
             }
