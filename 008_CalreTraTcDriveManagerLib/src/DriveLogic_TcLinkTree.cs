@@ -742,11 +742,11 @@ namespace CalreTra.TcDriveManagerLib
 								// For an AX8600 client, any upstream AX8xxx that is not a power
 								// supply is passed over. For other clients, an upstream AX8600 is
 								// not passed over.
-								isPreviousSlaveAX8xxx = !string.IsNullOrEmpty(treeItem.EtherCAT.Slave.Info.ProductRevision) && System.Text.RegularExpressions.Regex.IsMatch(treeItem.EtherCAT.Slave.Info.ProductRevision, AX8xxx) && !previousDrvRef.Data.IsPowerSupply;
+								isPreviousSlaveAX8xxx = !string.IsNullOrEmpty(previousItemValue.EtherCAT.Slave.Info.ProductRevision) && System.Text.RegularExpressions.Regex.IsMatch(previousItemValue.EtherCAT.Slave.Info.ProductRevision, AX8xxx) && !previousDrvRef.Data.IsPowerSupply;
 							}
 							else
 							{
-								isPreviousSlaveAX8xxx = !string.IsNullOrEmpty(treeItem.EtherCAT.Slave.Info.ProductRevision) && System.Text.RegularExpressions.Regex.IsMatch(treeItem.EtherCAT.Slave.Info.ProductRevision, AX8xxx) && !previousDrvRef.Data.IsPowerSupply && !string.IsNullOrEmpty(previousDrvRef.Data.ProductRevision) && !System.Text.RegularExpressions.Regex.IsMatch(previousDrvRef.Data.ProductRevision, "^AX8600");
+								isPreviousSlaveAX8xxx = !string.IsNullOrEmpty(previousItemValue.EtherCAT.Slave.Info.ProductRevision) && System.Text.RegularExpressions.Regex.IsMatch(previousItemValue.EtherCAT.Slave.Info.ProductRevision, AX8xxx) && !previousDrvRef.Data.IsPowerSupply && !string.IsNullOrEmpty(previousDrvRef.Data.ProductRevision) && !System.Text.RegularExpressions.Regex.IsMatch(previousDrvRef.Data.ProductRevision, "^AX8600");
 							}
 
 							if (isPreviousSlaveAX8xxx)
