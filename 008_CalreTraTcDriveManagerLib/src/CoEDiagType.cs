@@ -185,7 +185,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             else if (this.DataTypeIndex == 2)
             {
-                byte val = Parameter[0];
+                SByte val = (SByte)Parameter[0];
                 if (string.Compare(paraFormat, "x", true) == 0)
                     return val.ToString(paraFormat);
                 else
@@ -209,7 +209,7 @@ namespace CalreTra.TcDriveManagerLib
             }
             else if (this.DataTypeIndex == 5)
             {
-                SByte val = (SByte)Parameter[0];
+                byte val = Parameter[0];
                 if (string.Compare(paraFormat, "x", true) == 0)
                     return val.ToString(paraFormat);
                 else

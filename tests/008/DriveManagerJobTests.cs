@@ -239,5 +239,13 @@ namespace Tests.DriveManagerLib
             var unlinked = logic.DMProj.DriveRefs[1].Data.Inverter.Channels[0];
             Assert.Null(logic.GetTwinCATLogic(unlinked).GetNcScopeChartWrapper(unlinked));
         }
+
+        [Fact]
+        public void EightBitDiagnosisParametersPrintWithTheirSign()
+        {
+            // The flag's data type 2 is a signed byte (INTEGER8), 5 an unsigned one (UNSIGNED8).
+            Assert.Equal("-1", new CoEDiagParameter(new byte[] { 0x02, 0x00, 0xFF }, 0).GetParameterText("s"));
+            Assert.Equal("255", new CoEDiagParameter(new byte[] { 0x05, 0x00, 0xFF }, 0).GetParameterText("s"));
+        }
     }
 }
