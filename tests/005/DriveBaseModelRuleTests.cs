@@ -193,6 +193,16 @@ namespace Tests.DriveBase
         }
 
         [Fact]
+        public void FlangesHeldAsTheBaseTypeCompareTheirKind()
+        {
+            GearboxFlangeModel square = new QuadraticGearboxFlangeModel();
+            MotorFlangeModel motorSquare = new QuadraticMotorFlangeModel();
+            Assert.True(square == new QuadraticGearboxFlangeModel() && motorSquare == new QuadraticMotorFlangeModel());
+            Assert.False(square == new CylindricalGearboxFlangeModel());
+            Assert.False(motorSquare == new CylindricalMotorFlangeModel());
+        }
+
+        [Fact]
         public void ABiSSFeedbackKeepsItsCrcPolynomialAndItsInvertedCrc()
         {
             FeedbackParameterType F(FeedbackDataNameType name, string value) => new FeedbackParameterType { Name = name, Data = new DataType { Value = value } };

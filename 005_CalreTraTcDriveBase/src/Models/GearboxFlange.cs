@@ -187,7 +187,8 @@ namespace CalreTra.TcDriveBase.Models
             {
                 return Equals(lhs, rhs);
             }
-            return lhs.Equals(rhs);
+            // Equals(object) compares the runtime types and the subclass's own dimensions too.
+            return lhs.Equals((object)rhs);
         }
 
         public static bool operator !=(GearboxFlangeModel lhs, GearboxFlangeModel rhs)

@@ -186,7 +186,8 @@ namespace CalreTra.TcDriveBase.Models
                 // are null.
                 return Equals(lhs, rhs);
             }
-            return lhs.Equals(rhs);
+            // Equals(object) compares the runtime types and the subclass's own dimensions too.
+            return lhs.Equals((object)rhs);
         }
 
         public static bool operator !=(MotorFlangeModel lhs, MotorFlangeModel rhs)
