@@ -236,6 +236,17 @@ namespace Tests.DriveCommon
         }
 
         [Fact]
+        public void ParsersAreBuiltFromAnArrayOrTheSameListWithoutChangingIt()
+        {
+            var options = new OptionArg[] { new ArgumentArg("FOLDER", "folder", "The folder.") };
+            new CmdLineParse(options);
+            var list = options.ToList();
+            new CmdLineParse(list);
+            Assert.True(new CmdLineParse(list).Options.ContainsKey("PARSE_INFO_HELP"));
+            Assert.Single(list);
+        }
+
+        [Fact]
         public void ObjectValueSetsTextAndRefusesOtherNumbers()
         {
             var set = new ParameterCollection(new ParameterDefinition[] { new TextParameterDefinition("Name", "Name"), new DoubleParameterDefinition("Gain", "Gain") });

@@ -16,11 +16,10 @@ namespace Privalix.TcDriveCommon.CmdLineArg
         {
             optionalOptions = new List<OptionArg>();
             neccessaryOptions = new List<OptionArg>();
-            // Mutates the caller's list. Building a second parser from the same list adds a second
-            // help flag.
+            // The help flag is added to a copy, so the caller's list or array stays as given.
             if (autoHelp)
             {
-                options.Add(new FlagArg("PARSE_INFO_HELP", "-h", "Info", "Prints this help", "--help"));
+                options = new List<OptionArg>(options) { new FlagArg("PARSE_INFO_HELP", "-h", "Info", "Prints this help", "--help") };
             }
 
             Dictionary<string, OptionArg> allOptions = new Dictionary<string, OptionArg>();
