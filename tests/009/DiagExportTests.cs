@@ -1,4 +1,7 @@
 using System.IO;
+using CalreTra.TcBaseData;
+using CalreTra.TcDriveManagerLib;
+using CalreTra.TcDriveManagerUI.ViewModels;
 using Examples.DriveManager;
 using Tests.DriveManagerOnline;
 using Xunit;
@@ -22,6 +25,16 @@ namespace Tests.DriveManagerUI
             }
             Assert.Equal(new[] { "---------- Error log --------", "Type;Diagnostic Code;Message;", "Alarm;0x4101 @Ch A;Amplifier temperature high;", "Warning;0x8002 @Ch B;Feedback signal lost;", "Alarm;0x4101 @Ch B;Amplifier temperature high;" }, File.ReadAllLines(file));
             Assert.Contains("SaveFileDialog (Text file (*.txt)|*.txt|All files (*.*)|*.*) -> " + file, WpfShells.TakeShown());
+        }
+
+        [Fact]
+        public void MessageWithResetReactionAndTypeEntriesWithoutTextIsShown()
+        {
+            WpfShells.EnsureApplication();
+            // Entries as a device description gives them without a Text element.
+            var vm = new DiagMessageViewModel(new DMDiagMessageType(null) { DiagReset = new EnumInfoType(), DiagReaction = new EnumInfoType(), DiagType = new EnumInfoType() });
+            Assert.Equal(new[] { "[Reset]      ", "[Reaction] ", "[DiagType]       " }, vm.Info.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.None));
+            Assert.Null(vm.DiagResetText);
         }
     }
 }

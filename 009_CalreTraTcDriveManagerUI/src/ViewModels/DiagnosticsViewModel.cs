@@ -356,7 +356,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 StringBuilder sbInfo = new StringBuilder();
                 if (dmDigMessage.DiagReset != null)
                 {
-                    sbInfo.AppendLine(string.Concat("[Reset]      ", Extra.GetCultureName(dmDigMessage.DiagReset.Text.ToArray(), this.currentCulture.LCID)));
+                    sbInfo.AppendLine(string.Concat("[Reset]      ", Extra.GetCultureName(dmDigMessage.DiagReset.Text?.ToArray(), this.currentCulture.LCID)));
 
                     if (dmDigMessage.DiagReset.Text != null)
                     {
@@ -374,7 +374,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // DiagReactionComment
                 if (dmDigMessage.DiagReaction != null)
                 {
-                    sbInfo.AppendLine(string.Concat("[Reaction] ", Extra.GetCultureName(dmDigMessage.DiagReaction.Text.ToArray(), this.currentCulture.LCID)));
+                    sbInfo.AppendLine(string.Concat("[Reaction] ", Extra.GetCultureName(dmDigMessage.DiagReaction.Text?.ToArray(), this.currentCulture.LCID)));
 
                     if (dmDigMessage.DiagReaction.Text != null)
                     {
@@ -391,7 +391,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                 // DiagTypeComment
                 if (dmDigMessage.DiagType != null)
                 {
-                    sbInfo.Append(string.Concat("[DiagType]       ", Extra.GetCultureName(dmDigMessage.DiagType.Text.ToArray(), this.currentCulture.LCID)));
+                    sbInfo.Append(string.Concat("[DiagType]       ", Extra.GetCultureName(dmDigMessage.DiagType.Text?.ToArray(), this.currentCulture.LCID)));
 
                     if (dmDigMessage.DiagType.Text != null)
                     {
