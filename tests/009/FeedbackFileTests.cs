@@ -60,5 +60,15 @@ namespace Tests.DriveManagerUI
                 FeedbacksPool.Instance.DataSheetList.Remove(sheet);
             }
         }
+
+        [Fact]
+        public void ShowAllListTakesANullInterfaceListAsNoneOffered()
+        {
+            DriveLogic logic = MotorFileVerb.OpenProject(DriveManagerJobTests.Data("project.tsproj"), DriveManagerJobTests.Data("esi"), DriveManagerJobTests.NewFolder());
+            var absolute = new Dictionary<KindType, List<AbsolutePositionInterfaceType>> { { KindType.Item0Rotatory, null } };
+            var relative = new Dictionary<KindType, List<RelativePositionInterfaceType>> { { KindType.Item0Rotatory, null } };
+            var vm = new SelectFeedbackViewModel(logic, logic.DMProj.DriveRefs[0].Data.Inverter.Channels[0], null, absolute, relative, FeedbackTypeFeedbackUse.Commutation, false);
+            Assert.Empty(vm.FeedbackGroups);
+        }
     }
 }

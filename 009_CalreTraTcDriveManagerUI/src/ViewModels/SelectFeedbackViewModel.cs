@@ -798,6 +798,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
                 if (supportedAbsInterfaces != null
                     && supportedAbsInterfaces.ContainsKey(checkKind)
+                    && supportedAbsInterfaces[checkKind] != null
                     && supportedAbsInterfaces[checkKind].Contains(fd.AbsolutePosInterface))// interface filter
                 {
 
@@ -823,6 +824,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     {
                         ret = supportedRelInterfaces != null && 
                               supportedRelInterfaces.ContainsKey(checkKind) && 
+                              supportedRelInterfaces[checkKind] != null &&
                               supportedRelInterfaces[checkKind].Contains(fd.RelativePosInterface);
                     }
                 }
@@ -832,6 +834,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
                     ret = fd.AbsolutePosInterface == AbsolutePositionInterfaceType.Item0Nointerface &&
                           supportedRelInterfaces != null &&
                           supportedRelInterfaces.ContainsKey(checkKind) &&
+                          supportedRelInterfaces[checkKind] != null &&
                           supportedRelInterfaces[checkKind].Contains(fd.RelativePosInterface);
                 }
             }
