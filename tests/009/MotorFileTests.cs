@@ -78,5 +78,15 @@ namespace Tests.DriveManagerUI
             Assert.Equal(current, built.DataTable[0].item);
             Assert.Equal(inductance, built.DataTable[1].item);
         }
+
+        [Fact]
+        public void TakenOverSynchronousMotorWithAnEmptyInductanceCurveIsBuilt()
+        {
+            var taken = new DMMotorType { DatabaseType = new DSMotorType { ConstructType = ConstrTypeType.SyncRot }, DatabaseParameters = new System.Collections.Generic.List<DSParameterType> { new DSParameterType { Name = DataNameType.Lqi } } };
+            var sheets = new ManualDataSheetGenHelper();
+            sheets.InitReset(taken, ConstrTypeType.SyncRot, false, true, true);
+            Basic(sheets.CurrentMotorManualDataSheet, "M1");
+            Assert.DoesNotContain(Built(sheets.CurrentMotorManualDataSheet, true).DatabaseParameters, p => p.Name == DataNameType.Lqi);
+        }
     }
 }

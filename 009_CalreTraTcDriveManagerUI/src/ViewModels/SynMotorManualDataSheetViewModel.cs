@@ -489,7 +489,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             if (initmotorType != null && raisedFromTakeOver)//load电机时候，电机没有该section则不需要输入也不需要显示该section
             {
                 DSParameterType curPara = initmotorType.DatabaseParameters?.FirstOrDefault(p => p.Name == DataNameType.Lqi);
-                lqiCurveAvailable = (curPara != null);
+                lqiCurveAvailable = (curPara != null && !DMUtil.IsDataEmpty(curPara));
             }
             if (lqiCurveAvailable && ((lqiDataSheetParaCol == null) || raisedFromMotorChanged))
             {
