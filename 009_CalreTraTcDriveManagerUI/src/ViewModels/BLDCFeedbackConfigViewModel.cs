@@ -352,45 +352,52 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
         #region ParaViewMode
 
         /// <summary>
-        /// This handler is async void, so nothing wraps what the helper calls or the awaited
-        /// refreshes throw in a catch.
+        /// This handler is async void, so what the helper calls or the awaited refreshes throw is
+        /// caught and reported here.
         /// </summary>
         private async void paraViewExColl_ParaExViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (sender is ParaViewModelEx && e.PropertyName == "SetValue")
+            try
             {
-                // A change of commutation type first makes the helper configure the feedback to
-                // match. After that the type and its flags are read again.
-                if (sender == CommutationType)
+                if (sender is ParaViewModelEx && e.PropertyName == "SetValue")
                 {
-                    //Store Type First
-                    EL74xxTcHelper helper = GetEL74xxTcHelper();
-                    if (helper != null && CommutationType!=null && CommutationType.ParaData!=null)
+                    // A change of commutation type first makes the helper configure the feedback to
+                    // match. After that the type and its flags are read again.
+                    if (sender == CommutationType)
                     {
-                        helper.ConfigureFeedbackDueToCommutationType(DrvTree, CommutationType.ParaData);
-                    }
+                        //Store Type First
+                        EL74xxTcHelper helper = GetEL74xxTcHelper();
+                        if (helper != null && CommutationType!=null && CommutationType.ParaData!=null)
+                        {
+                            helper.ConfigureFeedbackDueToCommutationType(DrvTree, CommutationType.ParaData);
+                        }
 
-                    await RefreshCommutationTypeSelected();
+                        await RefreshCommutationTypeSelected();
+                    }
+                    else //Store
+                    {
+                        EL74xxTcHelper helper = GetEL74xxTcHelper();
+                        if (helper != null && CommutationType != null && CommutationType.ParaData != null)
+                        {
+                            helper.EnsureFeedbackDueToCommutationType(DrvTree, CommutationType.ParaData);
+                        }
+
+                        // Changing the encoder type also refreshes the parent, so views that depend on
+                        // the encoder update.
+                        if(isEncSeleted && sender == EncType)
+                        {
+                            string encType = (EncType != null) ? EncType.SetValue : Strings.unknown_1;
+                            PageInfo = string.Format(Strings.Encoder_type_0_is_configured,encType);
+
+                            if (ParentVM != null)
+                                await ParentVM.RefreshView();
+                        }
+                    }
                 }
-                else //Store
-                {
-                    EL74xxTcHelper helper = GetEL74xxTcHelper();
-                    if (helper != null && CommutationType != null && CommutationType.ParaData != null)
-                    {
-                        helper.EnsureFeedbackDueToCommutationType(DrvTree, CommutationType.ParaData);
-                    }
-
-                    // Changing the encoder type also refreshes the parent, so views that depend on
-                    // the encoder update.
-                    if(isEncSeleted && sender == EncType)
-                    {
-                        string encType = (EncType != null) ? EncType.SetValue : Strings.unknown_1;
-                        PageInfo = string.Format(Strings.Encoder_type_0_is_configured,encType);
-
-                        if (ParentVM != null)
-                            await ParentVM.RefreshView();
-                    }
-                }
+            }
+            catch (Exception ex)
+            {
+                WriteReport(ex);
             }
         }
 
