@@ -437,9 +437,8 @@ namespace CalreTra.TcDriveBase.Models
                 // does have more current through the lower resistance.
                 // to get the greatest current lower resistance have to be chosen
                 // so Bleeder Resistance seen by the chopper must be the smallest
-                double parallelInternalResistanceSum = 1;
-                // The numerator stays 1 and the sum of the conductances (1 / R) starts at 0, so
-                // skipped resistors and modules without one (0 Ω) leave it unchanged.
+                // The sum of the conductances (1 / R) starts at 0, so skipped resistors and
+                // modules without one (0 Ω) leave it unchanged.
                 double parallelInternalResistanceSub = 0;
                 MDDouble outputBleederResistance = new MDDouble(0, new ResistanceUnit());
                 if ((BrakeResistanceConnection & (BrakeResistanceOption.INTERNAL | BrakeResistanceOption.INTERNALEXTERNAL)) != 0)
@@ -463,7 +462,7 @@ namespace CalreTra.TcDriveBase.Models
                 if (parallelInternalResistanceSub == 0)
                     return outputBleederResistance;
                 // One over the sum of the conductances: two 100 Ω resistors give 1 / 0.02 = 50 Ω.
-                outputBleederResistance.ValueInSI = parallelInternalResistanceSum / parallelInternalResistanceSub;
+                outputBleederResistance.ValueInSI = 1 / parallelInternalResistanceSub;
                 return outputBleederResistance;
             }
         }
