@@ -38,5 +38,28 @@ namespace Tests.ScopeRecord
                 Assert.Equal(new[] { 5.0, 6, 7 }, count.Where((v, n) => n == 0 || count[n - 1] != v));
             }
         }
+
+        // An unsigned channel goes into a signed column of its width; a second export takes that table again.
+        [Fact]
+        public void SqlExportOfAnUnsignedChannelReusesTheMatchingTable()
+        {
+            string config = Path.Combine(ScopeApi.ScopeApiJobTests.TempDir(), "dbsrv.xml");
+            File.Copy(ScopeCommunications.ScopeCommunicationsJobTests.Data("dbsrv-2.xml"), config);
+            using (var server = new TF6420DBSrv.ADSCommunication.TF6420Server(new AmsNetId("10.1.1.13.1.1"), config))
+            using (var host = new ApiHost("10.1.1.13.1.1", new[] { "MAIN.nCount:UINT16" }))
+            {
+                ApiExportVerb.Record(host, 150, new[] { "MAIN.nCount:UINT16=5,6" });
+                var properties = new DataBaseProperties(new AmsNetId("10.1.1.13.1.1"), 1, false, false);
+                var table = new DataBaseTableDefinition { Title = "Counts" };
+                table.Columns.Add(new DataBaseColumnDefintion("nCount", "nCount"));
+                properties.Tables.Add(table);
+                var export = new ExportConfiguration { Format_Properties = properties, IncludeAllChannels = true, Silent = true };
+                Assert.True(ApiSteps.ExportBehindCheck(host.Project, export));
+                int rows = server.GetTables(1).Single(t => t.Name == "Counts").Rows.Count;
+                Assert.True(ApiSteps.Export(host.Project, export));
+                Assert.Equal(new[] { "Counts" }, server.GetTables(1).Select(t => t.Name).Where(n => n.StartsWith("Counts")));
+                Assert.Equal(2 * rows, server.GetTables(1).Single(t => t.Name == "Counts").Rows.Count);
+            }
+        }
     }
 }

@@ -304,9 +304,10 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 if (((ST_SchemaValue)schema[i]).sColumnName != table.Columns[i].Title)
                     return false;
 
-                // Unsigned scope types map to signed columns, so a column read back may not equal
-                // the unsigned scope type and the table is then recreated.
-                if (((ST_SchemaValue)schema[i]).DataType.ToScopeDataType() != dataTypes[i]) 
+                // Unsigned scope types map to signed columns, so the column read back is compared
+                // by the column type both map to; a column no scope type maps to never matches.
+                Scope2DataType columnType = ((ST_SchemaValue)schema[i]).DataType.ToScopeDataType();
+                if (columnType == Scope2DataType.VOID || Scope2ToColumnDataType(columnType) != Scope2ToColumnDataType(dataTypes[i])) 
                     return false;
             }
 
