@@ -64,6 +64,20 @@ namespace Tests.ScopeRecord
             Assert.Equal(new[] { "0.5", "1", "1.5" }, values.Where((v, n) => n == 0 || values[n - 1] != v));
         }
 
+        // One group for the project with a file per channel: each file holds its channel in a group of its own.
+        [Fact]
+        public void TdmsExportWithAProjectGroupAndAFilePerChannelWritesEachFile()
+        {
+            string path = Path.Combine(ScopeApi.ScopeApiJobTests.TempDir(), "t.tdms");
+            using (var host = new ApiHost("10.1.1.14.1.1", new[] { "MAIN.fLevel:REAL64", "MAIN.nCount:INT16" }))
+            {
+                ApiExportVerb.Record(host, 150, new[] { "MAIN.fLevel:REAL64=1,2", "MAIN.nCount:INT16=5,6" });
+                var properties = new TDMSProperties { GroupBy = TDMSGroupBY.Projekt, FilePer = TDMSGroupBY.Channel };
+                Assert.True(ApiSteps.ExportBehindCheck(host.Project, new ExportConfiguration { Format_Properties = properties, FilePath = path, IncludeAllChannels = true, Silent = true }));
+            }
+            Assert.Equal(new[] { "t_fLevel.tdms", "t_nCount.tdms" }, Directory.GetFiles(Path.GetDirectoryName(path), "*.tdms").Select(Path.GetFileName).OrderBy(f => f));
+        }
+
         [Fact]
         public void JpegExportWritesEachFrameOfTheImageChannelAsAnImageFile()
         {

@@ -79,7 +79,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
             if (this.GroupLevel == TDMSGroupBY.Projekt)
             {
                 Group = new(Project.Name);
-                File.Groups.Add(Group);
+                File?.Groups.Add(Group);
             }
             foreach (var detailList in Project.GetSubMember<Chart>())
             {
@@ -92,7 +92,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                 if (this.GroupLevel == TDMSGroupBY.Chart && !IsArrayChart)
                 {
                     Group = new(detailList.Name);
-                    File.Groups.Add(Group);
+                    File?.Groups.Add(Group);
                 }
                 foreach (var ag in detailList.GetSubMember<AxisGroup>())
                 {
@@ -104,7 +104,7 @@ namespace TwinCAT.Measurement.Scope.API.Export
                     if (this.GroupLevel == TDMSGroupBY.Axis && !IsArrayChart)
                     {
                         Group = new(ag.Name);
-                        File.Groups.Add(Group);
+                        File?.Groups.Add(Group);
                     }
                     foreach (var channel in ag.GetSubMember<Channel>())
                     {
@@ -124,9 +124,15 @@ namespace TwinCAT.Measurement.Scope.API.Export
                             File.Groups.Add(Group);
                         }
                         // Group and File are reused from the enclosing levels, so each channel
-                        // lands in the innermost file and group created so far; the file level
-                        // must not be finer than the group level, or a group is added to an older
-                        // file while later channels go to a new file that never receives it.
+                        // lands in the innermost file and group created so far. With a file level
+                        // finer than the group level, each new file gets its own group of that
+                        // name; the group left behind in an older file stays empty and is dropped
+                        // by Init.
+                        if (!File.Groups.Contains(Group))
+                        {
+                            Group = new(Group.GroupName);
+                            File.Groups.Add(Group);
+                        }
                         Group.Channels.Add(new ExportChannel(channel));
                     }
                 }
