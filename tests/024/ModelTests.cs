@@ -133,6 +133,18 @@ namespace Tests.ScopeApi
             Assert.False(properties["ScalingMode"].IsReadOnly);
         }
 
+        // An interpreter moved from a trigger set onto another leaves the set reusing the one it was moved onto.
+        [Fact]
+        public void InterpreterMovedFromATriggerSetLeavesTheSetReusingTheTarget()
+        {
+            var set = new ChannelTriggerSet();
+            var moved = new AcquisitionInterpreter { Acquisition = new AdsAcquisition { SymbolName = "MAIN.fPos", DataType = Scope2DataType.REAL64 } };
+            set.AddMember(moved);
+            var target = new AcquisitionInterpreter();
+            target.Move(set, moved);
+            Assert.Equal(target.Guid, set.ReusedAcquisitionOrInterpreterGuid);
+        }
+
         // Index limits set before any array length is known leave the scaling as it is.
         [Fact]
         public void IndexLimitsWithoutArrayLengthKeepTheScaling()

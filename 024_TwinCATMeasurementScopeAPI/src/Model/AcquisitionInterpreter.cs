@@ -1508,7 +1508,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                             }
                             return;
                         }
-                    //Copy AcquisitionInterpreter from one TriggerSet to another, disconnect TS's
+                    //Copy AcquisitionInterpreter from a TriggerSet, which then reuses this one as a Condition does
                     case ChannelTriggerSet cts:
                         {
                             // A TriggerSet source can only be moved when the scope can be
@@ -1520,7 +1520,7 @@ namespace TwinCAT.Measurement.Scope.API.Model
                                 cts.ReusedAcquisitionOrInterpreterGuid = Guid.Empty;
 
                             SetCopy(ai);
-                            cts.ReusedAcquisitionOrInterpreterGuid = Guid.Empty;
+                            cts.ReusedAcquisitionOrInterpreterGuid = Guid;
                             break;
                         }
                 }
