@@ -353,12 +353,12 @@ namespace TwinCAT.Measurement.Scope.API
 
             // Only one axis group supplies the horizontal cursors: the one holding the most
             // horizontal markers. On a tie, the first group in SubMember order is used, because
-            // OrderByDescending is stable. This requires at least one axis group in the chart.
+            // OrderByDescending is stable. A chart without axis groups adds no cursors here.
             UpdateSerializableCursorModule(
                 Chart.SubMember.OfType<AxisGroup>()
                 .OrderByDescending(x => x.SubMember.OfType<MarkerContainer>().SelectMany(y => y.GetUserUsableMarker()).Where(z => z.Orientation == CursorAlignment.Horizontal).Count())
-                .FirstOrDefault()
-                .SubMember.OfType<MarkerContainer>()
+                .Take(1)
+                .SelectMany(x => x.SubMember.OfType<MarkerContainer>())
                 .SelectMany(x => x.GetUserUsableMarker().Where(y => y.Orientation == CursorAlignment.Horizontal)),
                 sChart);
 
@@ -367,8 +367,8 @@ namespace TwinCAT.Measurement.Scope.API
             UpdateSerializableCursorModule(
                 Chart.SubMember.OfType<AxisGroup>()
                 .OrderByDescending(x => x.SubMember.OfType<MarkerContainer>().SelectMany(y => y.GetUserUsableMarker()).Where(z => z.Orientation == CursorAlignment.Vertical).Count())
-                .FirstOrDefault()
-                .SubMember.OfType<MarkerContainer>()
+                .Take(1)
+                .SelectMany(x => x.SubMember.OfType<MarkerContainer>())
                 .SelectMany(x => x.GetUserUsableMarker().Where(y => y.Orientation == CursorAlignment.Vertical)),
                 sChart);
             // Overwrite mode is set after the style object exists. CreateSerializableChartStyle
@@ -388,20 +388,20 @@ namespace TwinCAT.Measurement.Scope.API
             sChart.XYAxes = new List<ScopeXYAxisSerializable>(from x in Chart.SubMember.OfType<AxisGroup>() select CreateSerializableXYAxis(x));
 
             // The group with the most horizontal markers supplies horizontal cursors. Ties go to
-            // the first group, and at least one axis group is required.
+            // the first group; a chart without axis groups adds none.
             UpdateSerializableCursorModule(
                 Chart.SubMember.OfType<AxisGroup>()
                 .OrderByDescending(x => x.SubMember.OfType<MarkerContainer>().SelectMany(y => y.GetUserUsableMarker()).Where(z => z.Orientation == CursorAlignment.Horizontal).Count())
-                .FirstOrDefault()
-                .SubMember.OfType<MarkerContainer>()
+                .Take(1)
+                .SelectMany(x => x.SubMember.OfType<MarkerContainer>())
                 .SelectMany(x => x.GetUserUsableMarker().Where(y => y.Orientation == CursorAlignment.Horizontal)),
                 sChart);
 
             UpdateSerializableCursorModule(
                 Chart.SubMember.OfType<AxisGroup>()
                 .OrderByDescending(x => x.SubMember.OfType<MarkerContainer>().SelectMany(y => y.GetUserUsableMarker()).Where(z => z.Orientation == CursorAlignment.Vertical).Count())
-                .FirstOrDefault()
-                .SubMember.OfType<MarkerContainer>()
+                .Take(1)
+                .SelectMany(x => x.SubMember.OfType<MarkerContainer>())
                 .SelectMany(x => x.GetUserUsableMarker().Where(y => y.Orientation == CursorAlignment.Vertical)),
                 sChart);
 
@@ -435,8 +435,8 @@ namespace TwinCAT.Measurement.Scope.API
             UpdateSerializableCursorModule(
                 Chart.SubMember.OfType<AxisGroup>()
                 .OrderByDescending(x => x.SubMember.OfType<MarkerContainer>().SelectMany(y => y.GetUserUsableMarker()).Where(z => z.Orientation == CursorAlignment.Horizontal).Count())
-                .FirstOrDefault()
-                .SubMember.OfType<MarkerContainer>()
+                .Take(1)
+                .SelectMany(x => x.SubMember.OfType<MarkerContainer>())
                 .SelectMany(x => x.GetUserUsableMarker().Where(y => y.Orientation == CursorAlignment.Horizontal)),
                 sChart);
 

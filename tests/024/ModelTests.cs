@@ -145,6 +145,17 @@ namespace Tests.ScopeApi
             Assert.Equal(target.Guid, set.ReusedAcquisitionOrInterpreterGuid);
         }
 
+        // Charts without axis groups, as freshly added, are converted to the scope file without cursors.
+        [Fact]
+        public void ChartsWithoutAxisGroupsAreConvertedToTheScopeFile()
+        {
+            var project = new ScopeProject { HandleExceptions = false };
+            project.AddMember(new YTChart());
+            project.AddMember(new XYChart());
+            project.AddMember(new ArrayBarChart());
+            Assert.Equal(3, ScopeConverterSVProjectToTcScope.CreateSerializableScope(project).Charts.Count);
+        }
+
         // Index limits set before any array length is known leave the scaling as it is.
         [Fact]
         public void IndexLimitsWithoutArrayLengthKeepTheScaling()
