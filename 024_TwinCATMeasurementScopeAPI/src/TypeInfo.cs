@@ -346,7 +346,7 @@ namespace TwinCAT.Measurement.Scope.API
             unitProperties.Remove(tmpProp);
             // Empties the copy so only the sorted unit properties are added back; all other
             // properties are dropped from the result.
-            foreach (var node in sortedProperties.Nodes())
+            foreach (var node in sortedProperties.Nodes().ToList())
             {
                 node.Remove();
             }

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using TwinCAT.Ads;
 using TwinCAT.Measurement.ProjectBase;
 using TwinCAT.Measurement.Scope.API;
@@ -154,6 +155,17 @@ namespace Tests.ScopeApi
             project.AddMember(new XYChart());
             project.AddMember(new ArrayBarChart());
             Assert.Equal(3, ScopeConverterSVProjectToTcScope.CreateSerializableScope(project).Charts.Count);
+        }
+
+        // The unit properties come out once each in the order they are read, the others left out.
+        [Fact]
+        public void UnitPropertiesAreSortedOnceEach()
+        {
+            var properties = XElement.Parse("<Properties>" + string.Concat(new[] { "UserUnit", "Comment", "BaseUnit" }
+                .Select(n => $"<Property><Name>{n}</Name><Value>v</Value></Property>")) + "</Properties>");
+            var sorted = (XElement)typeof(TwinCAT.Measurement.Scope.API.TypeInfo).GetMethod("GetSortedProperties", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { properties });
+            Assert.Equal(new[] { "BaseUnit", "UserUnit" }, sorted.Elements().Select(p => p.Element("Name").Value));
         }
 
         // Index limits set before any array length is known leave the scaling as it is.
