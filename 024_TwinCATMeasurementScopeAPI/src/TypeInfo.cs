@@ -252,9 +252,9 @@ namespace TwinCAT.Measurement.Scope.API
                     {
                         if (child.Value == "BaseUnit")
                         {
-                            // The property value is taken from the node right after the Name
-                            // element, so Value must directly follow Name.
-                            config.Unit = Unit.ReadBaseUnitAttribute(child.NextNode.ToString());
+                            // The property value is the text of the element right after the
+                            // Name element, so Value must directly follow Name.
+                            config.Unit = Unit.ReadBaseUnitAttribute(((XElement)child.NextNode).Value);
                             List<Unit> uList = new List<Unit>() { config.Unit };
                             // A base unit already in the dictionary is not added again.
                             if (!UnitDictionary.Instance.SourceDict.ContainsKey(config.Unit.BaseUnit))
@@ -262,7 +262,7 @@ namespace TwinCAT.Measurement.Scope.API
                         }
                         else if (child.Value == "UnitTransformation")
                         {
-                            UnitTransformation transfo = UnitTransformation.ReadUnitTransformationAttribute(child.NextNode.ToString());
+                            UnitTransformation transfo = UnitTransformation.ReadUnitTransformationAttribute(((XElement)child.NextNode).Value);
                             if (!config.Unit.BaseUnit.Equals(transfo.BaseUnit))
                                 config.Unit = new Unit(transfo.BaseUnit, eUnitPrefix.none, 1.0, 0.0);
                             if (config.Unit.Symbol == null)
@@ -277,7 +277,7 @@ namespace TwinCAT.Measurement.Scope.API
                         }
                         else if (child.Value == "UserUnit")
                         {
-                            DerivedUnit userUnit = DerivedUnit.ReadUserUnitAttribute(child.NextNode.ToString());
+                            DerivedUnit userUnit = DerivedUnit.ReadUserUnitAttribute(((XElement)child.NextNode).Value);
                             if (!config.Transformation.TargetUnit.Equals(userUnit.BaseUnit))
                             {
                                 if (!config.Unit.BaseUnit.Equals(userUnit.BaseUnit))

@@ -157,15 +157,19 @@ namespace Tests.ScopeApi
             Assert.Equal(3, ScopeConverterSVProjectToTcScope.CreateSerializableScope(project).Charts.Count);
         }
 
-        // The unit properties come out once each in the order they are read, the others left out.
+        // The unit properties come out once each in the order they are read, the others left out,
+        // and each is read from the text of its value.
         [Fact]
-        public void UnitPropertiesAreSortedOnceEach()
+        public void UnitPropertiesAreSortedOnceEachAndReadFromTheirValues()
         {
-            var properties = XElement.Parse("<Properties>" + string.Concat(new[] { "UserUnit", "Comment", "BaseUnit" }
-                .Select(n => $"<Property><Name>{n}</Name><Value>v</Value></Property>")) + "</Properties>");
-            var sorted = (XElement)typeof(TwinCAT.Measurement.Scope.API.TypeInfo).GetMethod("GetSortedProperties", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .Invoke(null, new object[] { properties });
+            var properties = XElement.Parse("<Properties>" + string.Concat(new[] { ("UserUnit", "Temperature,Fahrenheit,°F,1.8,32,0"), ("Comment", "c"), ("BaseUnit", "Temperature") }
+                .Select(n => $"<Property><Name>{n.Item1}</Name><Value>{n.Item2}</Value></Property>")) + "</Properties>");
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var sorted = (XElement)typeof(TwinCAT.Measurement.Scope.API.TypeInfo).GetMethod("GetSortedProperties", flags).Invoke(null, new object[] { properties });
             Assert.Equal(new[] { "BaseUnit", "UserUnit" }, sorted.Elements().Select(p => p.Element("Name").Value));
+            var unit = (TwinCAT.TargetBrowser.Utilities.Units.UnitConfiguration)typeof(TwinCAT.Measurement.Scope.API.TypeInfo).GetMethod("ParseUnit", flags).Invoke(null, new object[] { properties });
+            Assert.Equal(TwinCAT.TargetBrowser.Utilities.Units.eUnitBase.Temperature, unit.Unit.BaseUnit);
+            Assert.Equal("Fahrenheit", unit.UserUnit.Name);
         }
 
         // Index limits set before any array length is known leave the scaling as it is.
