@@ -655,10 +655,12 @@ namespace TwinCAT.Scope2.ScopeClient
                         while (alive)
                         {
                             DisplayFrameEventArgs eventArg;
-                            // While overloaded the queue is not read. When recording, SlowDown
-                            // clears isOverload and the loop goes back to dequeuing.
+                            // While overloaded the queue is not read. The flag is cleared here, so
+                            // the loop goes back to dequeuing also when SlowDown does nothing
+                            // outside recording.
                             if (isOverload)
                             {
+                                isOverload = false;
                                 SlowDown();
                             }
                             else

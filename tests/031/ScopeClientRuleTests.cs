@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using TwinCAT.Ads;
 using TwinCAT.Scope2.Communications;
@@ -171,6 +172,23 @@ namespace Tests.ScopeClient
             var user = new UnitConfiguration(kiloPascal, bar, new UnitTransformation());
             Assert.Equal(0.01 * 0.01 * 1000, user.UnitScaleResult, 12);
             Assert.Equal(2.0, user.UnitOffsetResult, 12);
+        }
+
+        // An overload flagged while live, the client no longer recording, is cleared by the
+        // display thread instead of keeping it from the queue.
+        [Fact]
+        public void AnOverloadOutsideTheRecordIsClearedByTheDisplayThread()
+        {
+            using (var host = Open())
+            {
+                var group = host.Client.CreateGroup(scopeDisplayModes.XT);
+                var overload = typeof(DisplayGroup).GetField("isOverload", BindingFlags.Instance | BindingFlags.NonPublic);
+                overload.SetValue(group, true);
+                ((AutoResetEvent)typeof(DisplayGroup).GetField("displayQueueFilledEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(group)).Set();
+                Wait(() => !(bool)overload.GetValue(group), 1000);
+                host.Client.RemoveGroup(group.ClientHandle);
+                group.Dispose();
+            }
         }
 
         [Fact]
