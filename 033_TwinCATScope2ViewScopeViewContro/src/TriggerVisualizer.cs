@@ -172,10 +172,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                         {
                             cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                             cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
-                            cursor.Visible = false;
-                            cursor.Dispose();
                             cursor.Cursor.ParentChart.RemoveSubelement(cursor);
                             cursor.Cursor.ParentChart.Cursors.Remove(cursor.Cursor);
+                            cursor.Visible = false;
+                            cursor.Dispose();
                         }
                         marker.Cursors.Clear();
                     }
@@ -268,10 +268,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                     {
                         cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
                         cursor.MissingImage -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.PathEventArgs>(Cursor_MissingImage);
-                        cursor.Visible = false;
-                        cursor.Dispose();
                         cursor.Cursor.ParentChart.RemoveSubelement(cursor);
                         cursor.Cursor.ParentChart.Cursors.Remove(cursor.Cursor);
+                        cursor.Visible = false;
+                        cursor.Dispose();
                     }
                     marker.Cursors.Clear();
                 }

@@ -176,6 +176,46 @@ namespace Tests.ScopeView
                 });
         }
 
+        // The overview's trigger markers of a record, as the chart is moved, and after a disconnect.
+        [Fact]
+        public void OverviewTriggerMarkersAreRemovedOnDisconnect()
+        {
+            using (ScopeHost.Open(Data("line.tcscope"), true, false))
+                UiThread.Run(() => OverviewTriggerMarkers(1, (control, groups, cursors) =>
+                {
+                    Assert.Equal(groups[0].ReleaseInfos.Count(), cursors.Count);
+                    control.Operating.DisConnect(false);
+                    Assert.Empty(cursors);
+                }));
+        }
+
+        private static void OverviewTriggerMarkers(int groupCount, Action<ScopeViewControl, ScopeViewControlTriggerGroup[], TwinCAT.Scope2.Charting.ChartingBase.CursorCollection> check)
+        {
+            var control = Control();
+            control.ScopeError += (s, e) => e.Handled = true;
+            var form = new System.Windows.Forms.Form { Width = 900, Height = 600 };
+            ViewConfigVerb.Documents(control, form);
+            ScopeViewControlChart chart = control.Charts[0];
+            chart.Style.VisibleOverview = true;
+            var groups = Enumerable.Range(0, groupCount).Select(i => control.TriggerModule.NewTriggerGroup()).ToArray();
+            foreach (ScopeViewControlTriggerGroup group in groups)
+            {
+                group.TriggerAction = TriggerEventAction.NONE;
+                ScopeViewControlSingleTriggerSet set = group.NewTriggerSet();
+                set.ConnectedChannel = chart.Axes[0].Channels.First(c => c.Name == "Level");
+                set.ReleaseOption = TriggerReleaseOptions.RisingEdge;
+                set.Threshold = 150;
+            }
+            ViewSteps.Record(control, 2500);
+            chart.ChartOperating.StopDisplay();
+            chart.ChartOperating.Goto(control.Operating.StatusTimes.StartRecord); Ui.Pump(300);
+            var overview = (TwinCAT.Scope2.Charting.ChartingBase.ChartControl)typeof(ScopeViewControlChart)
+                .GetProperty("ChartControlOverview", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chart);
+            check(control, groups, overview.Charts[0].Cursors);
+            control.Dispose();
+            form.Dispose();
+        }
+
         [Fact]
         public void GotoMinusOneShowsTheEndOfTheRecord()
         {
