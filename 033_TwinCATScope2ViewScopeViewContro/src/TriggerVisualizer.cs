@@ -18,9 +18,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
     {
 
         /// <summary>
-        /// triggergroup chart subelements(markers)
+        /// triggergroup chart subelements(markers), keyed by release time and group index, so
+        /// groups releasing at the same time keep a marker each
         /// </summary>
-        protected SortedList<long, Marker> markers = new SortedList<long, Marker>();
+        protected SortedList<(long TimeStamp, int TriggerGroupIndex), Marker> markers = new SortedList<(long TimeStamp, int TriggerGroupIndex), Marker>();
 
         /// <summary>
         /// Guards the markers list. Every path that adds or removes markers takes the write lock or
@@ -258,12 +259,12 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 Marker marker;
                 marker.TimeStamp = relInfo.ReleaseTime;
 
-                // A marker already at this release time is reused. Its cursors are torn down and
-                // rebuilt for every chart, so title, colour and image are taken from the current
-                // group settings.
-                if (this.markers.ContainsKey(relInfo.ReleaseTime))
+                // A marker of this group already at this release time is reused. Its cursors are
+                // torn down and rebuilt for every chart, so title, colour and image are taken from
+                // the current group settings.
+                if (this.markers.ContainsKey((relInfo.ReleaseTime, idx)))
                 {
-                    marker = this.markers[relInfo.ReleaseTime];
+                    marker = this.markers[(relInfo.ReleaseTime, idx)];
                     foreach (CursorElement cursor in marker.Cursors)
                     {
                         cursor.MouseClick -= new EventHandler<TwinCAT.Scope2.Charting.ChartingBase.HandledMouseEventArgs>(Cursor_MouseClick);
@@ -344,8 +345,8 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                 }
                 // A reused marker is already in the list under the same key, so it is only added
                 // when new.
-                if (!this.markers.ContainsKey(marker.TimeStamp))
-                    markers.Add(marker.TimeStamp, marker);
+                if (!this.markers.ContainsKey((marker.TimeStamp, idx)))
+                    markers.Add((marker.TimeStamp, idx), marker);
             }
 
             finally
@@ -393,14 +394,14 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                 // Markers are keyed and sorted by release time, so only the two
                                 // ends need checking. Trimming from both ends removes everything
                                 // outside [start, end] without scanning the whole list.
-                                if (markers.First().Key < currentStart || markers.Last().Key > currentEnd)
+                                if (markers.First().Key.TimeStamp < currentStart || markers.Last().Key.TimeStamp > currentEnd)
                                 {
-                                    while (markers.Count > 0 && markers.First().Key < currentStart)
+                                    while (markers.Count > 0 && markers.First().Key.TimeStamp < currentStart)
                                     {
                                         this.RemoveMarker(markers.First().Value);
                                     }
 
-                                    while (markers.Count > 0 && markers.Last().Key > currentEnd)
+                                    while (markers.Count > 0 && markers.Last().Key.TimeStamp > currentEnd)
                                     {
                                         this.RemoveMarker(markers.Last().Value);
                                     }
@@ -414,7 +415,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                 // Maps a time to a 0..1 fraction of the visible range. For
                                 // example, start 1000, end 3000 and key 1500 give 0.25. A range
                                 // with zero width divides by zero and yields infinity or NaN.
-                                float coord = (float)(m.Key - currentStart) / (float)maxCoord;
+                                float coord = (float)(m.Key.TimeStamp - currentStart) / (float)maxCoord;
                                 foreach (CursorElement cur in m.Value.Cursors)
                                 {
                                     Axis xAxis = cur.Cursor.ParentChart.XAxes.First();
@@ -433,9 +434,9 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                             end))
                                     {
                                         // Existing markers were already repositioned above. Only
-                                        // release times that are not yet in the list get new
-                                        // cursors.
-                                        if (!this.markers.ContainsKey(relInfo.ReleaseTime))
+                                        // release times of the group that are not yet in the list
+                                        // get new cursors.
+                                        if (!this.markers.ContainsKey((relInfo.ReleaseTime, this.triggerModule.TriggerGroups.IndexOf(tg))))
                                         {
                                             this.AddMarker(relInfo, tg, start, end);
                                         }
@@ -465,7 +466,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
 
                 // The marker is removed from the list while the lock is held. Tearing down its
                 // cursors afterwards only affects this marker's own list.
-                this.markers.Remove(marker.TimeStamp);
+                this.markers.Remove((marker.TimeStamp, marker.TriggerGroupIndex));
             }
             finally
             {
@@ -597,9 +598,10 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
             {
                 this.rwLock.EnterWriteLock();
                 ScopeViewControlTriggerGroup tg = (ScopeViewControlTriggerGroup)sender;
-                if (this.markers.ContainsKey(e.ReleaseInfo.ReleaseTime))
+                int idx = this.triggerModule.TriggerGroups.IndexOf(tg);
+                if (this.markers.ContainsKey((e.ReleaseInfo.ReleaseTime, idx)))
                 {
-                    Marker marker = this.markers[e.ReleaseInfo.ReleaseTime];
+                    Marker marker = this.markers[(e.ReleaseInfo.ReleaseTime, idx)];
                     // Unhooks the comment handler together with the marker, so a removed release
                     // no longer triggers refreshes.
                     e.ReleaseInfo.CommentChanged -= new System.EventHandler(triggerReleaseInfo_CommentChanged);

@@ -189,6 +189,18 @@ namespace Tests.ScopeView
                 }));
         }
 
+        // Two trigger groups releasing at the same time stamps each keep their own markers.
+        [Fact]
+        public void TriggerGroupsReleasingTogetherEachShowTheirMarkers()
+        {
+            using (ScopeHost.Open(Data("line.tcscope"), true, false))
+                UiThread.Run(() => OverviewTriggerMarkers(2, (control, groups, cursors) =>
+                {
+                    Assert.Equal(groups[0].ReleaseInfos.Select(r => r.ReleaseTime), groups[1].ReleaseInfos.Select(r => r.ReleaseTime));
+                    Assert.Equal(2 * groups[0].ReleaseInfos.Count(), cursors.Count);
+                }));
+        }
+
         private static void OverviewTriggerMarkers(int groupCount, Action<ScopeViewControl, ScopeViewControlTriggerGroup[], TwinCAT.Scope2.Charting.ChartingBase.CursorCollection> check)
         {
             var control = Control();
