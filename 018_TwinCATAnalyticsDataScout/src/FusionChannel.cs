@@ -404,10 +404,9 @@ namespace TwinCAT.Analytics.DataScout
 
         public double MaxEndIndex()
         {
-            // This takes the smallest end of all sequences, not the largest, so the result is the
-            // end that every sequence reaches. With no sequences, double.MaxValue is used, which
-            // can overflow to positive infinity.
-            return this.ContainedAcquisitions.OfType<Sequence>().Select<Sequence, double>(x => x.MaxEndIndex()).DefaultIfEmpty(double.MaxValue).Min() * this.IndexSpacing + this.FirstIndex;
+            // This takes the largest end of all sequences, as LastIndex follows the longest one.
+            // With no sequences, double.MaxValue is used, which can overflow to positive infinity.
+            return this.ContainedAcquisitions.OfType<Sequence>().Select<Sequence, double>(x => x.MaxEndIndex()).DefaultIfEmpty(double.MaxValue).Max() * this.IndexSpacing + this.FirstIndex;
         }
 
         #region handling

@@ -34,5 +34,21 @@ namespace Tests.DataScout
             sequence.AddData(new List<object> { 1.5, 2.5 });
             Assert.Equal(1.5, new YIFusionChart().GetAcquisitionData(0, sequence).Item2);
         }
+
+        // A fusion channel of a 3 and a 5 sample sequence reaches the end of the longer one.
+        [Fact]
+        public void FusionChannelEndsWithItsLongestSequence()
+        {
+            var channel = new FusionChannel();
+            foreach (int count in new[] { 3, 5 })
+            {
+                var sequence = new AcquisitionSequence();
+                sequence.AddData(new List<object>(new object[count]));
+                var interpreter = new AcquisitionInterpreter();
+                channel.AddMember(interpreter);
+                interpreter.Acquisition = sequence;
+            }
+            Assert.Equal(5.0, channel.MaxEndIndex());
+        }
     }
 }
