@@ -387,8 +387,7 @@ namespace TwinCAT.Measurement.Scope.Control.Presenter
                 case "SeriesType":
                     if ( this.Graph != null )
                         this.Graph.SeriesType = (TwinCAT.Scope2.Charting.ChartingBase.SeriesTypes)this.SStyle.SeriesType;
-                    // Min and max curves are set to Normal here, while UpdateStyle makes them
-                    // Static.
+                    // Min and max curves stay plain lines, as UpdateStyle makes them.
                     if ( this.MinGraph != null )
                         this.MinGraph.SeriesType = SeriesTypes.Line;
                     if ( this.MaxGraph != null )
