@@ -196,7 +196,7 @@ namespace TwinCAT.Scope2.Communications {
                     case 8:
                         return Scope2DataType.UINT16;
                     case 9:
-                        return Scope2DataType.INT16;
+                        return Scope2DataType.INT32;
                     case 10:
                         return Scope2DataType.UINT64;
                     case 11:

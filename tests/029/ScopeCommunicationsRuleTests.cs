@@ -145,6 +145,12 @@ namespace Tests.ScopeCommunications
         }
 
         [Fact]
+        public void ADintTypeGuidGivesA32BitSignedType()
+        {
+            Assert.Equal(Scope2DataType.INT32, DataTypeConverter.GUIDToScope2DataType(new Guid("18071995-0000-0000-0000-000000000009")));
+        }
+
+        [Fact]
         public void StringSamplesTakeTheirSizeAndEndAtTheFirstZero()
         {
             var ops = new stringSampleOperations(6);
