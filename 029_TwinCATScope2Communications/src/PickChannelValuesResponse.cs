@@ -268,7 +268,8 @@ namespace TwinCAT.Scope2.Communications
             int size = this.GetBufferSize();
             for (int i = 0; i < this.ChannelHandles.Length; i++)
             {
-                // Every value must be non-null here, unlike in the writing loop further down.
+                // A null value (VOID or unsupported channel) adds nothing to the estimate.
+                if (Values[i] == null) continue;
                 Type vType = Values[i].GetType();
                 if (vType.IsArray)
                 {
@@ -335,7 +336,7 @@ namespace TwinCAT.Scope2.Communications
             for (int i = 0; i < this.ChannelHandles.Length; i++)
             {
                 writer.Write(this.ChannelHandles[i]);
-                Scope2DataType dataType = DataTypeConverter.TypeToScope2Datatype(this.Values[i].GetType());
+                Scope2DataType dataType = DataTypeConverter.TypeToScope2Datatype(this.Values[i]?.GetType());
                 writer.Write((UInt32)dataType);
                 switch (dataType)
                 {

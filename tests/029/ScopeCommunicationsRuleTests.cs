@@ -151,6 +151,18 @@ namespace Tests.ScopeCommunications
         }
 
         [Fact]
+        public void APickedVoidChannelIsWrittenAgainAsVoid()
+        {
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            writer.Write(10L); writer.Write(2);
+            writer.Write(1); writer.Write((uint)Scope2DataType.VOID);
+            writer.Write(2); writer.Write((uint)Scope2DataType.INT32); writer.Write(5);
+            var read = new PickChannelValuesResponse(new PickChannelValuesResponse(stream.ToArray()).ToAdsBuffer());
+            Assert.Equal(new object[] { null, 5 }, read.Values);
+        }
+
+        [Fact]
         public void StringSamplesTakeTheirSizeAndEndAtTheFirstZero()
         {
             var ops = new stringSampleOperations(6);
