@@ -378,7 +378,7 @@ namespace TwinCAT.TargetBrowser.Control
                 SwitchHistoricalVisibility(false);
             }
 
-            if (ucSymbolTree.lblMessage.Visibility == Visibility.Visible)
+            if (this.Dispatcher.Invoke(() => ucSymbolTree.lblMessage.Visibility) == Visibility.Visible)
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
