@@ -97,6 +97,7 @@ namespace Tests.TargetBrowserUtilities
             Assert.Equal(77.0, new DerivedUnit(celsius, eUnitPrefix.none, 1.8, 32, "Fahrenheit", "F").Scale(2500), 9);
             var speed = new DerivedUnit(new Unit(eUnitBase.Velocity, eUnitPrefix.none, 1, 0), eUnitPrefix.kilo, 3600, 0, "Speed", "m/h");
             Assert.Equal(36.0, speed.Scale(10), 9);
+            Assert.Equal(36.0, speed.Scale(10, (int)eUnitPrefix.kilo), 9);
         }
 
         [Fact]

@@ -783,8 +783,8 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
         /// <returns>raw value adjusted for a eUnitPrefix prefix</returns>
         public double Scale(double raw, int prefix)
         {
-            // multiply by scale factor and the given prefix with offset, then apply the inverse exponent
-            return (((_sourceUnit.Scale(raw) * _scaleFactor * System.Math.Pow(10, prefix)) + _offset) * System.Math.Pow(10, -prefix));
+            // As Scale(raw), but the given prefix takes the place of this unit's prefix
+            return (((_sourceUnit.Scale(raw) * _scaleFactor * System.Math.Pow(10, (int)_sourceUnit.Prefix)) + _offset) * System.Math.Pow(10, -prefix));
         }
 
         /// <summary>
