@@ -110,5 +110,16 @@ namespace Tests.TargetBrowserUtilities
             unit.ScaleFactor = 2;
             Assert.Equal(2.0, unit.ScaleFactor);
         }
+
+        [Fact]
+        public void ATransformationNamesItsChangedBaseUnit()
+        {
+            var trans = new UnitTransformation(eUnitBase.Voltage, eUnitBase.Acceleration, 2.5, "Sensor");
+            string changing = null, changed = null;
+            trans.PropertyChanging += (s, e) => changing = e.PropertyName;
+            trans.PropertyChanged += (s, e) => changed = e.PropertyName;
+            trans.BaseUnit = eUnitBase.Current;
+            Assert.Equal(new[] { "BaseUnit", "BaseUnit" }, new[] { changing, changed });
+        }
     }
 }

@@ -75,8 +75,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
             set
             {
                 // Order: validation may veto, then PropertyChanging fires while the old value
-                // still holds, then the field changes, then the change events fire. Both
-                // notifications carry the name "SourceUnit", not "BaseUnit".
+                // still holds, then the field changes, then the change events fire.
                 if ((_baseUnit != value) && this.OnSourceUnitValidating(value))
                 {
                     this.OnBeforeSourceUnitChanged();
@@ -105,7 +104,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
 
         protected internal virtual void OnBeforeSourceUnitChanged()
         {
-            this.RaisePropertyChanging("SourceUnit");
+            this.RaisePropertyChanging("BaseUnit");
         }
 
         public event EventHandler SourceUnitChanged;
@@ -116,7 +115,7 @@ namespace TwinCAT.TargetBrowser.Utilities.Units
             {
                 SourceUnitChanged(this, EventArgs.Empty);
             }
-            this.RaisePropertyChanged("SourceUnit");
+            this.RaisePropertyChanged("BaseUnit");
         }
 
         /// <summary>
