@@ -226,6 +226,17 @@ namespace Tests.DriveCommon
         }
 
         [Fact]
+        public void AFileReadUnderAlternativeRootNamesThrowsOrGivesNullAsAsked()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "x-" + Guid.NewGuid().ToString("N"));
+            File.WriteAllText(file, "<other/>");
+            Assert.Throws<InvalidOperationException>(() => XmlUtil.DeserializeXmlFile(file, typeof(string), new string[0], false));
+            File.WriteAllText(file, "<string>");
+            Assert.Null(XmlUtil.DeserializeXmlFile(file, typeof(string), new string[0], true));
+            Assert.Throws<XmlException>(() => XmlUtil.DeserializeXmlFile(file, typeof(string), new string[0], false));
+        }
+
+        [Fact]
         public void HelpKeepsAWordLongerThanTheDescriptionColumnWholeAndWrapsOn()
         {
             var parser = new CmdLineParse(new List<OptionArg> { new ArgumentArg("FOLDER", "folder", "Root such as /opt/TwinCAT/Functions/DriveManager/Peripherals/Motors of the motor sheets.") });

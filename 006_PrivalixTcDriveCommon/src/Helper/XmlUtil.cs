@@ -162,9 +162,10 @@ namespace Privalix.TcDriveCommon.Helper
         public static object DeserializeXmlFile(string filename, Type typ, IEnumerable<String> alternativeTypeNames, bool autoCatchException = true)
         {
             var xmlData = new XmlDocument();
-            // This load is outside any try block, so a missing or malformed file throws here even
-            // when autoCatchException is true.
-            xmlData.Load(filename);
+            // A missing or malformed file throws here only when autoCatchException is false.
+            try { xmlData.Load(filename); }
+            catch (Exception ex)
+            { if (!autoCatchException) { throw ex; } return null; }
             var rootNode = xmlData.DocumentElement;
             String nodeName = rootNode.Name;
  
@@ -205,9 +206,9 @@ namespace Privalix.TcDriveCommon.Helper
                 docCopy.Save(tmpFile);
                 filename = tmpFile;
             }
-            // The default autoCatchException is used here, so a failed read returns null instead
-            // of throwing.
-            return DeserializeXmlFile(filename, typ);
+            // The caller's autoCatchException is passed on, so a failed read returns null or throws
+            // as asked.
+            return DeserializeXmlFile(filename, typ, autoCatchException);
  
         }
  
