@@ -110,8 +110,9 @@ namespace Privalix.TcDriveCommon.CmdLineArg
             if (bufferWidth <= 0)
             {
                 // Console.BufferWidth can throw when no console is attached, for example when
-                // output is redirected.
-                bufferWidth = Console.BufferWidth;
+                // output is redirected; the width then stays 0 and the rows are not wrapped.
+                try { bufferWidth = Console.BufferWidth; }
+                catch (System.IO.IOException) { }
             }
 
 
