@@ -203,6 +203,21 @@ namespace Tests.DriveBase
         }
 
         [Fact]
+        public void AGearboxFlangeWithoutItsSideLengthOrDiameterIsNotBuilt()
+        {
+            GearboxParameterType P(GearboxDataNameType name, string value) => new GearboxParameterType { Name = name, Data = new DataType { Value = value } };
+            GearboxFlangeModel Flange(params GearboxParameterType[] own) => GearboxFlangeModel.CreateGearboxFlangeModel(new DriveSideFlangeParametersetType { Parameter = own.Concat(new[]
+            {
+                P(GearboxDataNameType.ShaftDiameterDriveSide, "0.009"), P(GearboxDataNameType.ShaftLengthDriveSide, "0.02"), P(GearboxDataNameType.CenterHoleDiameterDriveSide, "0.04"),
+                P(GearboxDataNameType.CenterHoleDepthDriveSide, "0.003"), P(GearboxDataNameType.PitchCircleDiameterDriveSide, "0.063"),
+                P(GearboxDataNameType.ThreadSizeDriveSide, "M5"), P(GearboxDataNameType.ThreadDepthDriveSide, "0.01"),
+            }).ToArray() });
+            Assert.IsType<QuadraticGearboxFlangeModel>(Flange(P(GearboxDataNameType.FlangeConstructionType, "0"), P(GearboxDataNameType.FlangeSideLengthDriveSide, "0.058")));
+            Assert.Null(Flange(P(GearboxDataNameType.FlangeConstructionType, "0")));
+            Assert.Null(Flange(P(GearboxDataNameType.FlangeConstructionType, "1")));
+        }
+
+        [Fact]
         public void ABiSSFeedbackKeepsItsCrcPolynomialAndItsInvertedCrc()
         {
             FeedbackParameterType F(FeedbackDataNameType name, string value) => new FeedbackParameterType { Name = name, Data = new DataType { Value = value } };

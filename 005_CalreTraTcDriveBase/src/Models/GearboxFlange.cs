@@ -108,10 +108,13 @@ namespace CalreTra.TcDriveBase.Models
 
             bool retValue = true;
 
-            // Shoulder length and shoulder diameter are not required here and may stay null.
+            // Shoulder length and shoulder diameter are not required here and may stay null; the
+            // flange side length or diameter of the model's type is.
             if (model.Thread == null || model.PitchCircleDiameter == null
                 || model.CenterHoleDepth == null || model.CenterHoleDiameter == null
-                || model.ShaftDiameter == null || model.ShaftLength == null)
+                || model.ShaftDiameter == null || model.ShaftLength == null
+                || model is QuadraticGearboxFlangeModel q && q.FlangeSideLength == null
+                || model is CylindricalGearboxFlangeModel c && c.FlangeDiameter == null)
             {
                 retValue = false;
             }
@@ -206,7 +209,7 @@ namespace CalreTra.TcDriveBase.Models
         protected override void SetParameter(DriveSideFlangeParametersetType paramSet)
         {
             GearboxParameterType actParam = paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.FlangeSideLengthDriveSide);
-            FlangeSideLength = UnitUtil.CreateMDDouble(actParam.Data);
+            FlangeSideLength = actParam == null ? null : UnitUtil.CreateMDDouble(actParam.Data);
         }
 
         public MDDouble FlangeSideLength { get; private set; }
@@ -265,7 +268,7 @@ namespace CalreTra.TcDriveBase.Models
         protected override void SetParameter(DriveSideFlangeParametersetType paramSet)
         {
             GearboxParameterType actParam = paramSet.Parameter.FirstOrDefault((p) => p.Name == GearboxDataNameType.FlangeDiameterDriveSide);
-            FlangeDiameter = UnitUtil.CreateMDDouble(actParam.Data);
+            FlangeDiameter = actParam == null ? null : UnitUtil.CreateMDDouble(actParam.Data);
         }
 
         public MDDouble FlangeDiameter { get; private set; }
