@@ -171,8 +171,8 @@ namespace CalreTra.TcDriveManagerLib
             {
                 // The result parameter is looked up in ConfigParaList. That list is filled only
                 // when the access parameter has related IDNs. With none, ConfigParaList stays null
-                // and this lookup throws.
-                SoEData soeDataAdvancedTuningAccess_Config_Result = (SoEData)advancedTuningBodePlotCmd.ConfigParaList.FirstOrDefault(p => p.Index == SoE.GetIDNfromStr(IDN_AnalysisAdvancedtuningAccess_Config_Result));
+                // and no result parameter is found, so the method returns null.
+                SoEData soeDataAdvancedTuningAccess_Config_Result = (SoEData)advancedTuningBodePlotCmd.ConfigParaList?.FirstOrDefault(p => p.Index == SoE.GetIDNfromStr(IDN_AnalysisAdvancedtuningAccess_Config_Result));
                 
                 if (soeDataAdvancedTuningAccess_Config_Result != null )
                 {

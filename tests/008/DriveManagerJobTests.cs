@@ -95,6 +95,16 @@ namespace Tests.DriveManagerLib
         }
 
         [Fact]
+        public void AnAx5000BodePlotWhoseAccessParameterHasNoRelatedIdnsIsNull()
+        {
+            var access = new SoEData();
+            typeof(ParaData).GetProperty("Index").SetValue(access, SoE.GetIDNfromStr("P-0-0652"));
+            var plot = typeof(AX5000TcHelper).GetMethod("GetAdvancedTuningBodePlot", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new AX5000TcHelper(null), new object[] { new DMInverterChannelType(null), new System.Collections.Generic.List<ParaData> { access } });
+            Assert.Null(((System.Threading.Tasks.Task<DMAdvancedTuningBodePlotModel>)plot).Result);
+        }
+
+        [Fact]
         public void UtilitiesComputeChecksumsTimeCommandsAndKeepTheWatchLog()
         {
             byte[] check = System.Text.Encoding.ASCII.GetBytes("123456789");
