@@ -89,7 +89,7 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             paraViewExColl.ParaExViewModelPropertyChanged += paraViewExColl_ParaExViewModelPropertyChanged;
         }
 
-        private EL74xxTcHelper.BLDCCommutationType curbldcCommutationType;
+        private EL74xxTcHelper.BLDCCommutationType? curbldcCommutationType;
 
         public ParaViewModelEx CommutationType
         {
@@ -403,9 +403,8 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
 
         /// <summary>
         /// This runs only when the helper reports a type different from the cached one. Reading the
-        /// same type again leaves the flags and PageInfo unchanged. The cache starts at the enum
-        /// default, so a drive whose type equals that default never sets its flags here. The
-        /// initial field values decide them instead.
+        /// same type again leaves the flags and PageInfo unchanged. The cache starts empty, so the
+        /// first refresh always sets them.
         /// </summary>
         private async Task RefreshCommutationTypeSelected()
         {
