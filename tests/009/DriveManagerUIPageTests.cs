@@ -130,6 +130,27 @@ namespace Tests.DriveManagerUI
             tcLogic.Dispose();
         }
 
+        [Fact]
+        public void EmptySlotThatMustHoldAModuleTakesTheChosenModule()
+        {
+            Catalogue.Use(true);
+            RegistryVerb.EnsureSeeded();
+            string dir = DriveManagerJobTests.NewFolder(), tsproj = DriveManagerJobTests.Data("project.tsproj");
+            var host = new Dm2Host();
+            host.UseDescriptions(DriveManagerJobTests.Data("esi"), dir);
+            var logic = host.OpenProject(tsproj, dir);
+            TwinCATLogic tcLogic = host.Offline(logic, tsproj, logic.DMProj.DriveRefs[0].Data);
+            DMSlotType slot = tcLogic.SlotsManager.Slots[54];
+            // A slot that must hold one module offers no "None", so its empty configuration matches no entry.
+            slot.ConfigSlot.MinInstances = "1";
+            var vm = new SlotViewModel(slot);
+            Assert.Null(vm.SetlectedModuleName);
+            vm.SetlectedModuleName = "Synchronous motor, rotary (0x000055F0)";
+            Assert.Equal("22000", slot.ConfigSlot.Module?.ModuleIdent);
+            Assert.Equal("Synchronous motor, rotary (0x000055F0)", vm.SetlectedModuleName);
+            tcLogic.Dispose();
+        }
+
             private static string[] Names(object page) =>
             ((System.Collections.IEnumerable)page.GetType().GetProperty(page is BasicSettingsViewModel || page is DeviceBasicSettingsViewModel ? "BasicSettingPageViewModels" : "PageViewModels").GetValue(page))
                 .Cast<DMBaseViewModel>().Select(p => p.Name).ToArray();

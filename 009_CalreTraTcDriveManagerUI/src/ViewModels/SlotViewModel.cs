@@ -115,9 +115,9 @@ namespace CalreTra.TcDriveManagerUI.ViewModels
             get { return selName; }
             set
             {
-                // While selName is null, the setter ignores every value, so slots with no matching
-                // entry cannot be changed here.
-                if (selName != null)
+                // A null value (the list clearing its selection) is ignored, so the shown module
+                // stays.
+                if (value != null)
                 {
                     selName = value;
                     TrySetSelectedModule();
