@@ -288,8 +288,10 @@ namespace TwinCAT.Measurement.Export.Utilities
 
         private bool MatchValueColumn(ST_SchemaValue val, IChannel Channel)
         {
-            // CreateTable writes the cleaned name.
-            return (val.sColumnName == RemoveIllegalCharacters(Channel.FullName)) && ToTypeCode(val.DataType) == Channel.TypeCode;
+            // CreateTable writes the cleaned name, and an unsigned channel into the signed column of
+            // its width, so the types are compared by their column type.
+            TypeCode columnType = ToTypeCode(val.DataType);
+            return (val.sColumnName == RemoveIllegalCharacters(Channel.FullName)) && columnType != TypeCode.Empty && TypeCodeToColumnDataType(columnType) == TypeCodeToColumnDataType(Channel.TypeCode);
         }
 
         /// <summary>

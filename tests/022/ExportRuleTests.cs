@@ -108,6 +108,13 @@ namespace Tests.Export
 
                 using (var text = ExportJobTests.Table(dir, "time;sName:STRING(10)\n1700000000;a\n"))
                     Assert.Throws<InvalidOperationException>(() => ExportRun.Run(text, config, text.StartTime, text.EndTime));
+
+                // An unsigned channel is stored in the signed column of its width, and that table is taken again.
+                config.TableName = "Counts";
+                using (var counts = ExportJobTests.Table(dir, "time;nCount:UINT\n1700000000;5\n"))
+                    for (int i = 0; i < 2; i++)
+                        Assert.True(ExportRun.Run(counts, config, counts.StartTime, counts.EndTime));
+                Assert.Equal(2, server.GetTable(2, "Counts").Rows.Count);
             }
         }
     }
