@@ -788,8 +788,8 @@ namespace TwinCAT.Measurement.Scope.API.Model
 
         protected override bool _Copy_CanCopyMember(MeasurementMemberBase member)
         {
-            // A member can be copied only when the project is above Config and a disconnect
-            // attempt failed. TryDisconnect is also called as a side effect of the check.
+            // As in the base, true refuses the copy: a member from another project is refused only
+            // when the scope cannot be disconnected. For such a member the check disconnects.
             return base._Copy_CanCopyMember(member) && !this.TryDisconnect();
         }
 
