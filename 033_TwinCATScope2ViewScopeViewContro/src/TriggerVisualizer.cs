@@ -428,6 +428,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                             {
                                 foreach (ScopeViewControlTriggerGroup tg in this.triggerModule.TriggerGroups)
                                 {
+                                    int idx = this.triggerModule.TriggerGroups.IndexOf(tg);
                                     foreach (TriggerGroupReleaseInfo relInfo in this.FindCurrentReleaseInfos(
                                             tg.ReleaseInfos,
                                             start,
@@ -436,7 +437,7 @@ namespace TwinCAT.Scope2.View.ScopeViewControlLib
                                         // Existing markers were already repositioned above. Only
                                         // release times of the group that are not yet in the list
                                         // get new cursors.
-                                        if (!this.markers.ContainsKey((relInfo.ReleaseTime, this.triggerModule.TriggerGroups.IndexOf(tg))))
+                                        if (!this.markers.ContainsKey((relInfo.ReleaseTime, idx)))
                                         {
                                             this.AddMarker(relInfo, tg, start, end);
                                         }
